@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+using NormeRex.Data.MatrixTransform;
+using NormeRex.Data.Xml;
+using NormeRex.QualityControl;
+using NormeRex.QualityControl.Reports;
+using Level = NormeRex.Data.Xml.Level;
+
+namespace Charts
+{
+    internal interface IMeasurementSelector
+    {
+        /// <summary>
+        /// When a measurement is given, selection may be narrowed relative to it.
+        /// </summary>
+        IList<IQualityMeasurement> SelectMeasurements(QualityControl settings, IQualityMeasurement measurement = null);
+    }
+}

@@ -1,0 +1,36 @@
+using NormeRex.Assets;
+using NormeRex.Desktop.Security;
+using NormeRex.PlugIns;
+using NormeRex.Desktop.QualityControl.Wizard;
+
+namespace NormeRex.Desktop.Analysis.ViewModels
+{
+    /// <summary>
+    /// Opens the protocol's current QC setup in the wizard for editing.
+    /// </summary>
+    public class QualityControlEditActionViewModel : QualityControlActionViewModelBase
+    {
+        public QualityControlEditActionViewModel(IDependencyContainer container)
+           : base(container)
+        {
+            Label = "Edit";
+            IconSource = Actions.QcEdit;
+        }
+
+        protected override void CommandExecute()
+        {
+            var result = ShowWizard();
+            HandleResult(result);
+
+        }
+
+        private QualityControlWizardResult ShowWizard()
+        {
+            ((IAuthorizedOperations)Security).AddAuditTrailEntryOperation(Operations.EditProtocolQC);
+            var settings = GetQualityControlWizardSettings();
+            // Takes the setup currently held by the protocol, not one loaded from file.
+            var qc = ProtocolQCGateway.Get();
+            return QualityControlWizard.OpenExistingQualityControlWizard(qc, settings);
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using NormeRex.Assets;
+using NormeRex.PlugIns;
+
+namespace NormeRex.Desktop.Analysis.ViewModels
+{
+    public class QualityControlRemoveActionViewModel : QualityControlActionViewModelBase
+    {
+        public QualityControlRemoveActionViewModel(IDependencyContainer container)
+            : base(container)
+        {
+            Label = "Remove";
+            IconSource = Actions.QcRemove;
+        }
+
+        protected override void CommandExecute()
+        {
+            ProtocolQCGateway.Remove();
+            // Announces the edit so other views refresh after the setup is removed.
+            DataHub.RaisePackageEdited(false, false, true);
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using System.CodeDom.Compiler;
+using Syncfusion.Windows.Tools;
+
+namespace NormeRex.Desktop.Analysis.Views
+{
+    /// <summary>
+    /// Interaction logic for WizardImportTargetStepControl.xaml
+    /// </summary>
+    public partial class WizardImportTargetStepControl
+    {
+        /// <summary>
+        /// The constructor only loads the XAML; this step has no code-behind logic.
+        /// </summary>
+        public WizardImportTargetStepControl()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,17 @@
+namespace NormeRex.Security.Data.Models
+{
+    public enum LoggingMethod
+    {
+        /// <summary>
+        /// None disables logging.
+        /// </summary>
+        None,
+        SQLite,
+        XML
+    }
+
+    /// <summary>
+    /// Returns false to refuse login for this identity.
+    /// </summary>
+    public delegate bool PolicyValidator(string identityName, string userId);
+}

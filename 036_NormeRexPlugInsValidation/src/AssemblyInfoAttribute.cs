@@ -1,0 +1,27 @@
+namespace NormeRex.PlugIns.Validation
+{
+    /// <summary>
+    /// Used by ConditionalValidationRule; returning true skips the guarded validator.
+    /// </summary>
+    public delegate bool Condition( );
+
+
+    public enum ErrorType
+    {
+        None,
+        General,
+        Warning
+    }
+
+
+    public interface IValidationRule
+    {
+        ValidationResult Validate();
+    }
+
+
+    /// <summary>
+    /// Wrapped by ValidationRuleBase and run again on each Validate call.
+    /// </summary>
+    public delegate ValidationResult Validator();
+}

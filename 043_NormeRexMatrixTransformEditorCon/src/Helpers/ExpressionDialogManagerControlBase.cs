@@ -1,0 +1,11 @@
+using NormeRex.Desktop.Controls;
+
+namespace NormeRex.MatrixTransform.EditorControl.Helpers
+{
+    /// <summary>
+    /// Empty base type for expression dialog manager controls.
+    /// </summary>
+    public abstract class ExpressionDialogManagerControlBase : DiCustomControl
+    {
+    }
+}

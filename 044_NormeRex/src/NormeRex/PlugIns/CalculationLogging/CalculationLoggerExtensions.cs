@@ -1,0 +1,9 @@
+namespace NormeRex.PlugIns.CalculationLogging
+{
+    /// <summary>
+    /// This class is empty and declares no extension methods.
+    /// </summary>
+    public class CalculationLoggerExtensions
+    {
+    }
+}

@@ -1,0 +1,4 @@
+using NormeRex.Data.Xml;
+
+namespace NormeRex.Desktop.Wizard.Steps {
+}

@@ -1,0 +1,2 @@
+namespace NormeRex.Desktop.Wizard.Steps {
+}

@@ -1,0 +1,41 @@
+using NormeRex.ContextSensitiveHelper;
+using NormeRex.Desktop.Logging;
+using NormeRex.PlugIns;
+using NormeRex.PlugIns.Desktop;
+using NormeRex.PlugIns.Licensing;
+using NormeRex.PlugIns.Logging;
+using NormeRex.PlugIns.Security;
+
+namespace App
+{
+   internal static class DesktopServiceRegistration
+   {
+		/// <summary>
+		/// Registers logging as singletons so every resolver shares one log and one configuration.
+		/// </summary>
+		public static IDependencyContainer RegisterLogging( this IDependencyContainer container )
+		{
+			container.RegisterSingleton<ILog, Log>();
+			container.RegisterSingleton<ILoggerConfiguration, Log4NetConfiguration>();
+			container.RegisterSingleton<ILogInitializer, LogInitializer>();
+			return container;
+		}
+
+		public static IDependencyContainer RegisterContextHelp( this IDependencyContainer container )
+		{
+			container.RegisterSingleton<IContextHelpFactory, FileHelpFactory>();
+			// Each resolve of IContextHelp asks the shared factory for a new instance, so the
+			// factory must be registered first.
+			container.RegisterFactory<IContextHelp>( c => c.Resolve<IContextHelpFactory>().Create() );
+			return container;
+		}
+
+		private static bool AutoRegisterNotAllowed( this IDependencyContainer container )
+		{
+			// Returns true when the licence has the DataCertStandalone feature; the licence
+			// features service must be registered before this runs.
+			return container.Resolve<ILicenseFeatures>().HasFeature(Features.DataCertStandalone);
+		}
+
+	}
+}

@@ -1,0 +1,30 @@
+using System;
+using MAPLUGINSRVRLib;
+using MADMINLib;
+using MAPLUGINUTLITITESLib;
+using MASSDATALib;
+using MREADERPLUGINLib;
+using MHLDLib;
+using DRCCLib;
+using DLogs;
+using System.Runtime.Serialization;
+
+namespace Manta2Integration
+{
+    /// <summary>
+    /// The serialization constructor below is required for the exception to cross remoting or
+    /// AppDomain boundaries.
+    /// </summary>
+    [Serializable()]
+    public class ReadingsRunEventSinkException : Exception
+    {
+        public ReadingsRunEventSinkException() { }
+        public ReadingsRunEventSinkException(string message) : base(message) { }
+        public ReadingsRunEventSinkException(string message, Exception inner) : base(message, inner) { }
+        protected ReadingsRunEventSinkException(
+            SerializationInfo info,
+            StreamingContext context)
+            : base(info, context) { }
+
+    }
+}

@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using App.Archiving;
+using GalaSoft.MvvmLight.Threading;
+using NormeRex.Common;
+using NormeRex.PlugIns;
+using NormeRex.PlugIns.Desktop;
+using NormeRex.Security.Data.Interfaces;
+using NormeRex.Security.Data.Models;
+
+namespace NormeRex.Security.UserManagement
+{
+    public class UserManagementConsole : IUserManagementConsole, IUserSessionConsole
+    {
+        #region Fields
+        private readonly IDependencyContainer _container;
+        private readonly IDispatcher _dispatcher;
+        #endregion
+        
+        #region Constructors
+
+        /// <summary>
+        /// The dispatcher is resolved once here. DispatcherHelper.Initialize ties MVVM Light's
+        /// helper to the thread that creates the console.
+        /// </summary>
+        public UserManagementConsole(IDependencyContainer container)
+        {
+            if (container == null)
+            {
+                throw new ArgumentNullException("container");
+            }
+            _container = container;
+            _dispatcher = Container.Resolve<IDispatcher>();
+
+            DispatcherHelper.Initialize();
+        }
+        #endregion
+
+        #region IUserManagementConsole Implementation
+        /// <summary>
+        /// Runs through the dispatcher so the window is created and shown modally on the UI thread.
+        /// An owner that is not a Window leaves Owner null.
+        /// </summary>
+        public void Display(object ownerWindowHandle)
+        {
+            bool? result = 
+                Dispatcher.Invoke(() =>
+                {
+                    UserManagementWindow userManagementWindow = Container.Resolve<UserManagementWindow>();
+                    userManagementWindow.Owner = ownerWindowHandle as Window;
+                    return userManagementWindow.ShowDialog();
+                });
+
+            
+        }
+
+        public bool DisplayChangePassword(object ownerWindowHandle, bool isMandatory)
+        {
+            Logger.Trace(String.Format("{0}.{1}", GetType(), "DisplayChangePassword"));
+
+            // The child container scopes the PasswordPolicy to this one call, so isMandatory
+            // affects only this dialog's resolutions. The container is disposed when the dialog
+            // returns.
+            using (IDependencyContainer container = Container.CreateChildContainer())
+            {
+                container.RegisterInstance<PasswordPolicy>(
+                    new PasswordPolicy(isMandatory));
+
+                bool? result =
+                    Dispatcher.Invoke(() =>
+                    {
+                        ChangePasswordWindow changePasswordWindow =
+                            container.Resolve<ChangePasswordWindow>();
+                        changePasswordWindow.Owner = ownerWindowHandle as Window;
+                        return changePasswordWindow.ShowDialog();
+                    });
+                // A null dialog result counts as false.
+                return result.GetValueOrDefault();
+            }
+        }
+        #endregion
+        #region Private Members
+
+        private IDependencyContainer Container
+        {
+            get
+            {
+                return _container;
+            }
+        }
+        private IDispatcher Dispatcher
+        {
+            get
+            {
+                return _dispatcher;
+            }
+        }
+
+        #endregion
+    }
+}

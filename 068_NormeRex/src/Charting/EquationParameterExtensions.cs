@@ -1,0 +1,74 @@
+using NormeRex.CurveFits.Data;
+using DataSeries = NormeRex.Data.Xml.ChartTypeDataSeries;
+
+namespace Charting
+{
+    internal static class EquationParameterExtensions
+    {
+        public static void ApplyFitParameter(this DataSeries series, FitParameter fitParameter)
+        {
+            // A series without an equation is left untouched, so the setters below can dereference
+            // Equation.
+            if (series.Equation is null)
+                return;
+            var parameterName = fitParameter.Parameter;
+            // Names other than a, b, c, d and m fall through every branch, and the fit parameter
+            // is silently ignored.
+            if (StringEquality.TextEquals(parameterName, "a"))
+            {
+                SetA(series, fitParameter.Value);
+            }
+            else if (StringEquality.TextEquals(parameterName, "b"))
+            {
+                SetB(series, fitParameter.Value);
+            }
+            else if (StringEquality.TextEquals(parameterName, "c"))
+            {
+                SetC(series, fitParameter.Value);
+            }
+            else if (StringEquality.TextEquals(parameterName, "d"))
+            {
+                SetD(series, fitParameter.Value);
+            }
+            else if (StringEquality.TextEquals(parameterName, "m"))
+            {
+                SetM(series, fitParameter.Value);
+            }
+        }
+
+        /// <summary>
+        /// Each setter expects Equation to be non-null. Only ApplyFitParameter checks for null
+        /// before calling them.
+        /// </summary>
+        public static void SetA(this DataSeries series, double value)
+        {
+            series.Equation.a = value;
+            // The Specified flag is set with each value so the XML serializer writes the element;
+            // setting only the value would leave it out of the output.
+            series.Equation.aSpecified = true;
+        }
+
+        public static void SetB(this DataSeries series, double value)
+        {
+            series.Equation.b = value;
+            series.Equation.bSpecified = true;
+        }
+
+        public static void SetC(this DataSeries series, double value)
+        {
+            series.Equation.c = value;
+        }
+
+        public static void SetD(this DataSeries series, double value)
+        {
+            series.Equation.d = value;
+            series.Equation.dSpecified = true;
+        }
+
+        public static void SetM(this DataSeries series, double value)
+        {
+            series.Equation.m = value;
+            series.Equation.mSpecified = true;
+        }
+    }
+}

@@ -1,0 +1,133 @@
+using NormeRex.Analysis.Transforms;
+using NormeRex.Data;
+using NormeRex.Data.Layout.LayoutDetails;
+using NormeRex.Data.Pmc;
+using NormeRex.Data.Xml;
+using NormeRex.PlugIns;
+using NormeRex.PlugIns.CalculationLogging;
+using NormeRex.PlugIns.Fitting;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Charting
+{
+	internal sealed class PositionJoinTransform : XYReductionTransform<TransformSettingsXYJoin>
+	{
+		public PositionJoinTransform(NormeRex.Data.Xml.Transform transform, ITransformContext context) : base(transform, context)
+		{
+		}
+
+		/// <summary>
+		/// Joining needs both inputs, so the single-matrix path is not supported.
+		/// </summary>
+		protected override IMatrix<double> TransformMatrix(IMatrix<double> matrix)
+		{
+			throw new System.NotSupportedException();
+		}
+
+		protected override IEnumerable<IMatrix<double>> SelectOutputMatrices(IReadOnlyList<IMatrix<double>> matrices)
+		{
+			return new List<IMatrix<double>>() { TransformMatrix(matrices) };
+		}
+
+		protected override bool ValidateSettingsCore(out string error)
+		{
+			error = null;
+			return true;
+		}
+
+		private IMatrix<double> TransformMatrix(IReadOnlyList<IMatrix<double>> matrices)
+		{
+			var matrix = matrices[0];
+			var matrix2 = matrices[1];
+			var empty = matrix.GetEmptyMatrix();
+			using (IEnumerator<int> enumerator = GetAllPositions().GetEnumerator())
+			{
+				int positionNdx;
+				while (enumerator.MoveNext())
+				{
+					positionNdx = enumerator.Current;
+					string positionId = ((NormeRex.Data.Layout.LayoutDetails.BaseLayout)base.LayoutDetails).GetPositionId(positionNdx);
+					base.CurrentLog = GetPositionLog(positionNdx);
+					List<XYDataPoint> list = GetPointsInRange(matrix[positionNdx], base.InputMatrices[0].ZIndex, positionNdx, false);
+					List<XYDataPoint> list2 = GetPointsInRange(matrix2[positionNdx], base.InputMatrices[1].ZIndex, positionNdx, false);
+					list2 = ShiftSecondSeries(list, list2);
+					LogJoinedPoints(list, list2);
+					List<XYDataPoint> list3 = list.Concat(list2).ToList();
+					if (list3.Any())
+					{
+						foreach (XYDataPoint item in list3)
+						{
+							// Unused or flagged points are still stored, but marked as excluded.
+							empty.AppendPointToKineticPosition(positionNdx, item.X, item.Y, !item.IsUsed || item.IsFlagged);
+						}
+						// Only used, unflagged points are charted as the fit series.
+						AddFlaggableSeries(list3.Where(point => point.IsUsed && !point.IsFlagged).ToList(), positionId, PointType.Fit, positionNdx, base.OutputMatrix.ZIndex);
+					}
+					else
+					{
+						// A position with no points in either series still gets an empty entry,
+						// keeping every position present in the output.
+						empty.AppendPointToKineticPosition(positionNdx);
+					}
+					ICalculationLoggerBase currentLog = base.CurrentLog;
+					currentLog.Write("Position calculated", CalculationLogLevel.Info);
+				}
+				return empty;
+			}
+		}
+
+		private void LogJoinedPoints(IReadOnlyList<XYDataPoint> firstPoints, IReadOnlyList<XYDataPoint> secondPoints)
+		{
+			int num = firstPoints.Count((XYDataPoint point) => point.IsUsed && !point.IsFlagged);
+			int num2 = secondPoints.Count((XYDataPoint point) => point.IsUsed && !point.IsFlagged);
+			NormeRex.PlugIns.CalculationLogging.ICalculationLoggerBase currentLog = base.CurrentLog;
+			currentLog.Write(StringConcatenator2.JoinNoteText($"Joined {num} point from '{base.InputMatrices[0].Name}' matrix and {num2} points ", $"from '{base.InputMatrices[1].Name}' matrix. Total points: {num + num2}"), CalculationLogLevel.Info);
+		}
+
+		private List<XYDataPoint> ShiftSecondSeries(List<XYDataPoint> firstPoints, List<XYDataPoint> secondPoints)
+		{
+			int count = firstPoints.Count;
+			double num = 0.0;
+			if (TransformSettings.CorrectSecondMatrixXSpecified)
+			{
+				switch (TransformSettings.CorrectSecondMatrixX)
+				{
+				case TransformSettingsXYJoinCorrectSecondMatrixX.Offset:
+				{
+					// The first series needs at least two points here, otherwise Average throws on
+					// an empty sequence; First and Last likewise throw when either series is
+					// empty.
+					double num2 = GetAverageSpacing(firstPoints);
+					double x = secondPoints.First().X;
+					double num3 = firstPoints.Last().X + num2;
+					// With a first series ending at 10 and spacing 2, a second series starting at
+					// 0 is moved by 12, so it starts at 12.
+					num = num3 - x;
+					break;
+				}
+				}
+			}
+			return secondPoints.Select(point =>
+			{
+				// The second series' indexes continue after the first: with 5 first points, index
+				// 0 becomes 5.
+				int num4 = point.Index + count;
+				// On an index axis the value is shifted by the first series' count, not by the
+				// offset; on other axes X gets the offset and Y is left unchanged.
+				return new XYDataPoint(num4, (XAxisDataType != XYReductionAxisDataType.Index) ? (point.X + num) : (point.X + count), (YAxisDataType != XYReductionAxisDataType.Index) ? point.Y : point.Y + (double)count, point.IsUsed, point.IsFlagged);
+			}).ToList();
+		}
+
+		private double GetAverageSpacing(List<XYDataPoint> points)
+		{
+			// Pairs each point with its predecessor, so n points give n-1 gaps.
+			return points.Skip(1).Zip(points, (XYDataPoint next, XYDataPoint previous) => next.X - previous.X).Average();
+		}
+
+		public override AnalysisControl CreateAnalysisControl(string id)
+		{
+			return BuildAnalysisControl(id, "Join", "Position", false);
+		}
+	}
+}

@@ -1,0 +1,333 @@
+using System;
+using Charting;
+using NormeRex.Analysis.Transforms;
+using NormeRex.Analysis.Transforms.GeneralCurveFitTransform;
+using NormeRex.Analysis.Transforms.StandardCurveFitTransform;
+using NormeRex.Analysis.Transforms.XYZInputTransforms;
+using NormeRex.Data.Xml;
+using Percentage = NormeRex.Analysis.Transforms.Percentage;
+using StandardCurveFit = NormeRex.Analysis.Transforms.StandardCurveFitTransform.StandardCurveFit;
+using NormeRex.PlugIns;
+using NormeRex.PlugIns.TransformDataCaching;
+
+namespace NormeRex.Analysis.Core.Transforms
+{
+    /// <summary>
+    /// A class used for the sole purpose of instantiating various transforms
+    /// </summary>
+    public class TransformFactory : ITransformFactory
+    {
+        #region Private Fields
+
+        /// <summary>
+        /// Both fields are set once in the constructor and never replaced, so every transform this
+        /// factory creates shares the same session data and context.
+        /// </summary>
+        private readonly AnalysisSessionData analysisSessionData;
+        private readonly ITransformContext transformContext;
+
+        #endregion
+
+        #region Instance Constructors
+
+        /// <summary>
+        /// Initializes a new instance of the TransformFactory class using the specified parameters.
+        /// </summary>
+        /// <param name="analysisSessionData">The <see cref="AnalysisSessionData"/> containing all analysis session related data.</param>
+        /// <param name="transformContext">The <see cref="ITransformContext"/> for the transform factory.</param>
+        public TransformFactory(AnalysisSessionData analysisSessionData, ITransformContext transformContext)
+        {
+            // A null session data is refused up front because every transform created here
+            // receives it in Init; failing here gives a clear argument error instead of a later
+            // failure inside a calculation.
+            if (analysisSessionData == null)
+            {
+                throw new ArgumentNullException(nameof(analysisSessionData));
+            }
+            this.analysisSessionData = analysisSessionData;
+            // The context is likewise required, since every transform constructor below is handed
+            // this same instance.
+            this.transformContext = transformContext ?? throw new ArgumentNullException(nameof(transformContext));
+        }
+
+        #endregion
+
+        #region Instance Properties
+
+        /// <summary>
+        /// Gets the <see cref="AnalysisSessionData"/> containing all analysis session related data.
+        /// </summary>
+        /// <remarks>
+        /// A valid non-null <see cref="AnalysisSessionData"/> instance will need to be attached to this
+        /// <see cref="TransformFactory"/> for cached data reuse during the analysis calculations.
+        /// </remarks>
+        private AnalysisSessionData AnalysisSessionData => analysisSessionData;
+
+        /// <summary>
+        /// Returns the same instance each time; transforms do not get a copy of their own.
+        /// </summary>
+        private ITransformContext Context => transformContext;
+
+        #endregion
+
+        #region Instance Methods
+
+        /// <summary>
+        /// Instantiates a transform object of the appropriate type
+        /// </summary>
+        public ITransform Create(Transform transformSettings, int zContainerIndex, int zTransformIndex)
+        {
+            // Declared as TransformBase rather than ITransform because Init is called after the
+            // switch; the definite-assignment rule holds because every case assigns it and the
+            // default throws.
+            TransformBase transform;
+
+            // transformSettings is dereferenced with no null check, so a null argument surfaces as
+            // a NullReferenceException rather than an ArgumentNullException like those in the
+            // constructor.
+            switch (transformSettings.ClassName)
+            {
+                // Percentage here is the alias set in the using directives, which pins it to the
+                // Transforms namespace.
+                case ClassName.Percentage:
+                    transform = new Percentage(transformSettings, Context);
+                    break;
+
+                case ClassName.SubtractMatrix:
+                    transform = new MatrixDifference(transformSettings, Context);
+                    break;
+                    
+                case ClassName.Factor:
+                    transform = new Factor(transformSettings, Context);
+                    break;
+
+                case ClassName.MatrixExpression:
+                    transform = new MatrixExpression(transformSettings, Context);
+                    break;
+
+                case ClassName.DualMatrixExpression:
+                    transform = new DualMatrixExpression(transformSettings, Context);
+                    break;
+
+                case ClassName.ClusterAnalysis:
+                    transform = new ClusterAnalysis(transformSettings, Context);
+                    break;
+
+                case ClassName.GroupCount:
+                    // The group statistics also share one class and differ only in the
+                    // GroupStatType passed first.
+                    transform = new GroupStatTransform(GroupStatType.Count, transformSettings, Context);
+                    break;
+
+                case ClassName.GroupAverage:
+                    transform = new GroupStatTransform(GroupStatType.Average, transformSettings, Context);
+                    break;
+
+                case ClassName.GroupCV:
+                    transform = new GroupStatTransform(GroupStatType.CV, transformSettings, Context);
+                    break;
+
+                case ClassName.GroupMedian:
+                    transform = new GroupStatTransform(GroupStatType.Median, transformSettings, Context);
+                    break;
+
+                case ClassName.GroupStDev:
+                    transform = new GroupStatTransform(GroupStatType.StDev, transformSettings, Context);
+                    break;
+                    
+                case ClassName.GroupMode:
+                    transform = new GroupStatTransform(GroupStatType.Mode, transformSettings, Context);
+                    break;                
+
+                case ClassName.AutoFlag:
+                    transform = new AutoFlag(transformSettings, Context);
+                    break;
+
+                case ClassName.DilutionFactors:
+                    transform = new DilutionFactors(transformSettings, Context);
+                    break;
+
+                case ClassName.BlankSubtraction:
+                    // BlankSubtraction maps to a class named BlankCorrection, and several other
+                    // cases below map to classes named differently from their ClassName, so a
+                    // search by class name alone does not find the case that creates them.
+                    transform = new BlankCorrection(transformSettings, Context);
+                    break;
+
+                case ClassName.SampleTypeConcentration:
+                    transform = new ExpressionBySampleType(transformSettings, Context);
+                    break;
+
+                case ClassName.StandardCurve:
+                    // StandardCurveFit is likewise fixed by alias to the StandardCurveFitTransform
+                    // namespace.
+                    transform = new StandardCurveFit(transformSettings, Context);
+                    break;
+
+                case ClassName.StandardCurveFromLibrary:
+                    transform = new StandardCurveFitFromLibraryTransform(transformSettings, Context);
+                    break;
+
+                case ClassName.GeneralCurveFit:
+                    transform = new GeneralCurveFit(transformSettings, Context);
+                    break;
+
+                case ClassName.DoseResponseCurve:
+                    transform = new DoseResponseCurves(transformSettings, Context);
+                    break;
+
+                case ClassName.ReplicateOutlier:
+                    transform = new ReplicateOutlierRemoval(transformSettings, Context);
+                    break;
+
+                case ClassName.PositionConcentration:
+                    transform = new ExpressionByPosition(transformSettings, Context);
+                    break;
+
+                case ClassName.GroupConcentration:
+                    transform = new ExpressionBySampleGroup(transformSettings, Context);
+                    break;
+
+                case ClassName.ReplicateConcentration:
+                    transform = new ExpressionBySampleReplicates(transformSettings, Context);
+                    break;
+
+                case ClassName.XYOutlierRemovalTransform:
+                    transform = new OutlierRemovalTransform(transformSettings, Context);
+                    break;
+
+                case ClassName.XYHorizontalOutlierRemovalTransform:
+                    transform = new HorizontalOutlierRemovalTransform(transformSettings, Context);
+                    break;
+
+                case ClassName.XYPositionJoinTransform:
+                    transform = new PositionJoinTransform(transformSettings, Context);
+                    break;
+
+                case ClassName.XYBlankCorrectionTransform:
+                    transform = new XYBlankCorrectionTransform(transformSettings, Context);
+                    break;
+
+                case ClassName.XYExpressionTransform:
+                    transform = new ExpressionTransform(transformSettings, Context);
+                    break;
+
+                case ClassName.XYDualExpressionTransform:
+                    transform = new DualExpressionTransform(transformSettings, Context);
+                    break;
+
+                case ClassName.XYReplicatesAverageTransform:
+                    transform = new XYReplicatesAverageTransform(transformSettings, Context);
+                    break;
+
+                case ClassName.XYReplicatesFunctionTransform:
+                    transform = new XYReplicatesFunctionTransform(transformSettings, Context);
+                    break;
+
+                case ClassName.XYFitTransform:
+                    transform = new FitTransform(transformSettings, Context);
+                    break;
+
+                case ClassName.XYBaselineCorrectionTransform:
+                    transform = new BaselineCorrectionTransform(transformSettings, Context);
+                    break;
+
+                case ClassName.XYReductionFitParameterTransform:
+                    // This case and the next build classes whose names end in Settings, yet each
+                    // is assigned as a TransformBase and initialised like the other transforms.
+                    transform = new XYReductionFitParameterSettings(transformSettings, Context);
+                    break;
+
+                case ClassName.XYReductionFunctionTransform:
+                    transform = new ReductionFunctionSettings(transformSettings, Context);
+                    break;
+
+                case ClassName.XYReductionAverageTransform:
+                    transform = new AverageTransform(transformSettings, Context);
+                    break;
+
+                case ClassName.XYReductionTotalTransform:
+                    transform = new TotalTransform(transformSettings, Context);
+                    break;
+
+                case ClassName.XYReductionAreaUnderCurveTransform:
+                    transform = new AreaUnderCurveTransform(transformSettings, Context);
+                    break;
+
+                case ClassName.XYReductionPeakTransform:
+                    transform = new ReductionPeakTransform(transformSettings, Context);
+                    break;
+
+                case ClassName.XYReductionPeakFitTransform:
+                    transform = new PeakFitTransform(transformSettings, Context);
+                    break;
+
+                case ClassName.XYReductionMaximumSlopeTransform:
+                    transform = new MaximumSlopeTransform(transformSettings, Context);
+                    break;
+
+                case ClassName.XYReductionYAtXTransform:
+                    transform = new YAtXCursorTransform(transformSettings, Context);
+                    break;
+
+                case ClassName.XYReductionXAtYTransform:
+                    transform = new XAtYReductionTransform(transformSettings, Context);
+                    break;
+
+                case ClassName.XYReductionXBetweenYTransform:
+                    transform = new XBetweenYReductionTransform(transformSettings, Context);
+                    break;
+
+                case ClassName.XYZFlagTransform:
+                    transform = new XYZFlag(transformSettings, Context);
+                    break;
+
+                case ClassName.XYZBlankCorrectionTransform:
+                    transform = new XYZBlankCorrection(transformSettings, Context);
+                    break;
+
+                case ClassName.XYZScanReductionAverageTransform:
+                    // The scan reductions share one generic class; the type argument picks the
+                    // settings type and the XYZGroupStatType picks the statistic, so the two must
+                    // stay matched, for example Median with TransformSettingsScanReductionMedian.
+                    transform = new XYZReductionGroupStat<TransformSettingsScanReductionAverage>(XYZGroupStatType.Average, transformSettings, Context);
+                    break;
+
+                case ClassName.XYZScanReductionMedianTransform:
+                    transform = new XYZReductionGroupStat<TransformSettingsScanReductionMedian>(XYZGroupStatType.Median, transformSettings, Context);
+                    break;
+
+                case ClassName.XYZScanReductionCountTransform:
+                    transform = new XYZReductionGroupStat<TransformSettingsScanReductionCount>(XYZGroupStatType.Count, transformSettings, Context);
+                    break;
+
+                case ClassName.XYZScanReductionPercentageCVTransform:
+                    transform = new XYZReductionGroupStat<TransformSettingsScanReductionPercentageCV>(XYZGroupStatType.CV, transformSettings, Context);
+                    break;
+
+                case ClassName.XYZScanReductionStandardDeviationTransform:
+                    transform = new XYZReductionGroupStat<TransformSettingsScanReductionStandardDeviation>(XYZGroupStatType.StDev, transformSettings, Context);
+                    break;
+
+                case ClassName.XYZReductionPeakTransform:
+                    transform = new XYZReductionPeak(transformSettings, Context);
+                    break;
+
+                default:
+                    // Any ClassName value without a case ends up here, including one added to the
+                    // enum later; adding a transform type therefore needs a new case as well, or
+                    // Create throws for every protocol that uses it.
+                    throw new ArgumentOutOfRangeException();
+            }
+
+            // Init runs here, after the switch, so every transform gets its chain position and the
+            // session data in one place; a new case only has to assign transform and break, never
+            // call Init itself.
+            transform.Init(zContainerIndex, zTransformIndex, this.AnalysisSessionData);
+
+            return transform;
+        }
+
+        #endregion
+    }
+}

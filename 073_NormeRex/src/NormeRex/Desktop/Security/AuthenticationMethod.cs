@@ -1,0 +1,8 @@
+namespace NormeRex.Desktop.Security
+{
+    public enum AuthenticationMethod
+    {
+        Windows,
+        MAD
+    }
+}

@@ -1,0 +1,9 @@
+using NormeRex.PlugIns;
+
+namespace NormeRex.Desktop.Security
+{
+    public interface IInternalSecurityAccountProvider
+    {
+        ImpersonationAccount GetManagerFolderAccount();
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Helpers
+{
+	internal class AssemblyInfoAttribute : Attribute
+	{
+		public AssemblyInfoAttribute(string str)
+		{
+		}
+	}
+}

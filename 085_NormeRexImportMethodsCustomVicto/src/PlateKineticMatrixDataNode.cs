@@ -1,0 +1,9 @@
+namespace NormeRex.ImportMethods.Custom.VictorNivoXlsx
+{
+    /// <summary>
+    /// Class PlateKineticMatrixDataNode.
+    /// </summary>
+    internal class PlateKineticMatrixDataNode
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace NormeRex.ImportMethods.Custom.VictorNivoXlsx
+{
+    /// <summary>
+    /// Class WellAbsKineticLegacyMatrixDataNode.
+    /// </summary>
+    internal class WellAbsKineticLegacyMatrixDataNode
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace NormeRex.ImportMethods.Custom.VictorNivoXlsx
+{
+    /// <summary>
+    /// Class WellKineticLegacy.
+    /// </summary>
+    internal class WellKineticLegacy
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace NormeRex.ImportMethods.Custom.VictorNivoXlsx
+{
+    /// <summary>
+    /// Class WellKineticMatrixDataNode.
+    /// </summary>
+    internal class WellKineticMatrixDataNode
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace NormeRex.ImportMethods.Custom.VictorNivoXlsx
+{
+    /// <summary>
+    /// Class WellZFocusScanMatrixDataNode.
+    /// </summary>
+    internal class WellZFocusScanMatrixDataNode
+    {
+    }
+}

@@ -1,0 +1,6 @@
+using log4net;
+using NormeRex.PlugIns.Interfaces;
+
+namespace NormeRex.Security.Common.Logs
+{
+}

@@ -1,0 +1,3 @@
+namespace NormeRex.Security.Common.Logs
+{
+}

@@ -1,0 +1,40 @@
+namespace NormeRex.Data.Helpers
+{
+    public static class SchemaBundles
+    {
+        /// <summary>
+        /// The assembly name also starts each resource name, so the two must change together.
+        /// </summary>
+        private const string AssemblyName = "NormeRex.Data";
+        private const string XsdFilePath = AssemblyName + ".XSD";
+
+        public static string GetMtaSchemaBundle()
+        {
+            // Comma-separated list of "assembly/resource" names; the order is kept as given, as
+            // loading may rely on types in earlier files coming first.
+            return AssemblyName + "/" + XsdFilePath + ".ScriptBase.xsd," + AssemblyName + "/" + XsdFilePath + ".BestFitSearch.xsd," +
+                   AssemblyName + "/" + XsdFilePath + ".ReportTypes.xsd," + AssemblyName + "/" + XsdFilePath + ".ReportSchema.xsd," +
+                   AssemblyName + "/" + XsdFilePath + ".ReportBaseSchema.xsd," + AssemblyName + "/" + XsdFilePath + ".ReportExcelRender.xsd," +
+                   AssemblyName + "/" + XsdFilePath + ".ReportWordRender.xsd," + AssemblyName + "/" + XsdFilePath + ".ReportSlidesRender.xsd," +
+                   AssemblyName + "/" + XsdFilePath + ".ReportHtmlRender.xsd," + AssemblyName + "/" + XsdFilePath + ".ChartCustomizations.xsd," +
+                   AssemblyName + "/" + XsdFilePath + ".MatrixTransformAnalysisCommon.xsd," + AssemblyName + "/" + XsdFilePath + ".MatrixTransformAnalysisReports.xsd," +
+                   AssemblyName + "/" + XsdFilePath + ".MatrixTransformAnalysis.xsd";
+        }
+
+        public static string GetReportSchemaBundle()
+        {
+            // Same format as the bundle above, a subset that holds only the report schemas.
+            return AssemblyName + "/" + XsdFilePath + ".ReportTypes.xsd," + AssemblyName + "/" + XsdFilePath + ".ReportBaseSchema.xsd," +
+                AssemblyName + "/" + XsdFilePath + ".ReportExcelRender.xsd," + AssemblyName + "/" + XsdFilePath + ".ReportSlidesRender.xsd," +
+                AssemblyName + "/" + XsdFilePath + ".ReportWordRender.xsd," + AssemblyName + "/" + XsdFilePath + ".ReportHtmlRender.xsd," +
+                AssemblyName + "/" + XsdFilePath + ".ReportSchema.xsd";
+        }
+
+        public static string GetQualityControlSchemaBundle()
+        {
+            // Quality control brings its own schema along with the shared base and chart schemas.
+            return AssemblyName + "/" + XsdFilePath + ".ReportBaseSchema.xsd," + AssemblyName + "/" + XsdFilePath + ".QualityControl.xsd," +
+                AssemblyName + "/" + XsdFilePath + ".ChartCustomizations.xsd";
+        }
+    }
+}

@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using NormeRex.Compute.Mermaid;
+using NormeRex.Data.Services;
+using NormeRex.Data.Validation;
+using NormeRex.Data.Xml;
+using NormeRex.VolImg;
+using NormeRex.MyMath;
+using NormeRex.Data.XmlClass;
+
+namespace NormeRex.Data.Report {
+    public abstract class TableDataBase : ITableData {
+        public string Id { get; set; }
+        public string SheetName { get; set; }
+        public string Title { get; set; }
+        /// <summary>
+        /// Nullable so that "not set" stays distinct from an explicit false.
+        /// </summary>
+        public bool? Float { get; set; }
+        public bool IsEmpty { get; set; }
+    }
+    public class TextData : TableDataBase {
+        public string Text { get; set; }
+        public string Color { get; set; }
+        public ReportTextStyle TextStyle { get; set; }
+        public bool IsItalic { get; set; }
+        public bool IsBold { get; set; }
+        public int SheetTextHeight { get; set; }
+    }
+    public class ThumbPlotTableData : TableDataBase {
+        /// <summary>
+        /// Each nullable size and scale value stays null when not set, which is distinct from an
+        /// explicit zero.
+        /// </summary>
+        public double? ThumbPlotHeight { get; set; }
+        public double? ThumbPlotWidth { get; set; }
+        public ThumbAutoScale? ThumbAutoScaleMaxZ { get; set; }
+        public ThumbAutoScale? ThumbAutoScaleMaxY { get; set; }
+        public ThumbAutoScale? ThumbAutoScaleMaxX { get; set; }
+        public ThumbAutoScale? ThumbAutoScaleMinZ { get; set; }
+        public ThumbAutoScale? ThumbAutoScaleMinY { get; set; }
+        public ThumbAutoScale? ThumbAutoScaleMinX { get; set; }
+        public double? ThumbScaleMaxZ { get; set; }
+        public double? ThumbScaleMaxY { get; set; }
+        public double? ThumbScaleMaxX { get; set; }
+        public double? ThumbScaleMinZ { get; set; }
+        public double? ThumbScaleMinY { get; set; }
+        public double? ThumbScaleMinX { get; set; }
+    }
+    public class SampleTableData : ThumbPlotTableData {
+        /// <summary>
+        /// A const is copied into calling assemblies at compile time, so changing it needs those
+        /// assemblies rebuilt too.
+        /// </summary>
+        public const string EvaluatorFilterVariable = "x";
+
+        public int ZContainerIndex { get; set; }
+        /// <summary>
+        /// New tables include a header row and use vertical orientation unless set otherwise.
+        /// </summary>
+        public bool IncludeHeader { get; set; } = true;
+        public BaseReportElementWithIdElementAlignment? ElementAlignment { get; set; }
+        public bool AutoFitExcel { get; set; }
+        public List<Row> Rows { get; set; } = new List<Row>();
+        public List<Header> ColumnHeaders { get; set; } = new List<Header>();
+        public RepOrientation RepOrientation { get; set; } = RepOrientation.Vertical;
+        public string[] Notes { get; set; }
+        public bool HasNotes {
+            get {
+                // When Notes is null the lifted comparison is null rather than true, so this
+                // returns false for both null and empty arrays.
+                return Notes?.Length > 0;
+            }
+        }
+        public class Row {
+            public Row() { }
+            public Row(int cellCount) {
+                // Enumerable.Range(1, cellCount) yields cellCount items, so 3 gives three separate
+                // Cell instances; 0 gives an empty list and a negative count throws
+                // ArgumentOutOfRangeException.
+                Cells = Enumerable.Range(1, cellCount).Select(_ => new Cell()).ToList();
+            }
+            public string BackgroundColor { get; set; }
+            public List<Cell> Cells { get; set; } = new List<Cell>();
+            public bool IsBold { get; set; }
+        }
+        public class Header {
+            public string HeaderName { get; set; }
+            public bool FormatAsText { get; set; }
+            public bool AutoFit { get; set; }
+            public bool IsHidden { get; set; }
+            public MatrixTransformColourScale ColorScales { get; set; }
+            public MatrixConditionalFormatting ConditionalFormatting { get; set; }
+        }
+    }
+    public class GeneralTableData : TableDataBase {
+        public class Cell {
+            /// <summary>
+            /// The value is fixed at construction, so editing a cell means replacing it in its row.
+            /// </summary>
+            private readonly string _value;
+            public Cell(string value) {
+                _value = value;
+            }
+            public string Value { get => _value; }
+        }
+        public class Row {
+            public Row() { }
+            private readonly List<Cell> _cells = new List<Cell>();
+
+            public List<Cell> Cells { get => _cells; }
+        }
+        /// <summary>
+        /// Header and Rows have no setters, so callers can only fill these instances and never
+        /// replace them; the header row is kept apart from Rows.
+        /// </summary>
+        private readonly Row _header = new Row();
+        public Row Header { get => _header; }
+        private readonly List<Row> _rows = new List<Row>();
+
+        public List<Row> Rows { get => _rows; }
+    }
+    public class TransformContentData : TableDataBase {
+        public List<ITableData> Items { get; set; }
+    }
+}

@@ -1,0 +1,27 @@
+using Unity;
+using NormeRex.Data.Report;
+using NormeRex.Data.Xml;
+
+namespace NormeRex.Data.ReportConverter
+{
+    /// <summary>
+    /// This is the base for table converters; its header columns auto-fit their width.
+    /// </summary>
+    public abstract class DataProcessingTableConverterBase<T> : ReportDataConverterBase<T> where T : ITableData
+    {
+        protected DataProcessingTableConverterBase(IUnityContainer container) : base(container)
+        {
+        }
+
+        protected ReportGroupTableHeaderCol CreateTableHeaderCol(string value)
+        {
+            return new ReportGroupTableHeaderCol
+            {
+                Value = value,
+                AutoFit = true,
+                AutoFitSpecified = true
+            };
+        }
+
+    }
+}

@@ -1,0 +1,251 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using NormeRex.Data.Report;
+using NormeRex.Data.Xml;
+using Unity;
+
+
+namespace NormeRex.Data.ReportConverter
+{
+    public class MatrixTableConverter : TableConverterBase<MatrixTableData>
+    {
+        public MatrixTableConverter(IUnityContainer container) : base(container) { }
+
+
+        public override IEnumerable<BaseReportElement> Convert(MatrixTableData data)
+        {
+            var reportItems = new List<BaseReportElement>();
+
+            // With no rows, nothing is emitted at all, not even the title or the page breaks.
+            if (!data.Rows.Any()) return reportItems;
+
+            // The table is framed by a landscape break before it and a portrait break after it, so
+            // the following content goes back to portrait. The early return for an empty table
+            // skips that closing break.
+            reportItems.Add(new PageBreak
+                {Orientation = PageBreakOrientation.Landscape, OrientationSpecified = true});
+
+            // Spaces are removed from the Id to form the caption id, so "My Table" gives
+            // "CaptionMyTable".
+            var titleElem = SpecifyTitle(data.Title, "Caption" + data.Id.Replace(" ", ""), data.SheetName);
+            // SpecifyTitle may return null here, and that case is tolerated by leaving the title
+            // out.
+            if(titleElem != null)
+                reportItems.Add(titleElem);
+
+            if (data.IsEmpty)
+            {
+                reportItems.Add(new ReportText
+                {
+                    Id = "EmptyTableTextInfo",
+                    MergeColumns = (uint)data.Header.Count + 1, MergeColumnsSpecified = true,
+                    Text = new[] { "Any matrix are not specified to this MatrixTable" },
+                    RowSpacingAfter = 0, RowSpacingAfterSpecified = true
+                });
+
+                return reportItems;
+            }
+
+
+            var table = CreateTable(data);
+
+            var colours = data.CombinedColorScales?.Select(c => new ReportGroupTableRep
+                { Index = c.Key, ColourScales = (ReportGroupTableHeaderColColourScales)c.Value })
+                .ToArray();
+
+            // Per-rep colour settings are attached only when at least one of them is not None; if
+            // all are None, RepSettings is left unset.
+            if (colours != null && colours.Any(c => c.ColourScales != ReportGroupTableHeaderColColourScales.None))
+            {
+                table.RepSettings = colours;
+            }
+            reportItems.Add(table);
+
+            reportItems.Add(new PageBreak {Orientation = PageBreakOrientation.Portrait, OrientationSpecified = true});
+
+            return reportItems;
+        }
+
+        private ReportGroupTable CreateTable(MatrixTableData data)
+        {
+            var rows = data.Rows
+                .Select(r => new ReportGroupTableRow
+                {
+                    Col = CreateRow(r, data.TypesInCell, data.IncludeThumbPlots)
+                })
+                .ToList();
+
+            var keyRow = AddKeyRow(data);
+
+            rows.Add(keyRow);
+
+            var returnTable = new ReportGroupTable
+            {
+                Id = data.Id,
+                AutoFitColumns = true,
+                SheetName = data.SheetName,
+                RepOrientation = ReportGroupTableRepOrientation.Vertical,
+                RepOrientationSpecified = true,
+                GroupSeparatorStyle = LineStyle.Dotted,
+                GroupSeparatorStyleSpecified = true,
+                ThumbPlotWidth = data.ThumbPlotWidth ?? 0,
+                ThumbPlotWidthSpecified = data.ThumbPlotWidth.HasValue,
+                ThumbPlotHeight = data.ThumbPlotHeight ?? 0,
+                ThumbPlotHeightSpecified = data.ThumbPlotHeight.HasValue,
+                ThumbAutoScaleMaxX = data.ThumbAutoScaleMaxX ?? ThumbAutoScale.Row,
+                ThumbAutoScaleMaxXSpecified = true,
+                ThumbAutoScaleMaxY = data.ThumbAutoScaleMaxY ?? ThumbAutoScale.Report,
+                ThumbAutoScaleMaxYSpecified = true,
+                ThumbAutoScaleMaxZ = data.ThumbAutoScaleMaxZ ?? ThumbAutoScale.Report,
+                ThumbAutoScaleMinX = data.ThumbAutoScaleMinX ?? ThumbAutoScale.Row,
+                ThumbAutoScaleMinXSpecified = true,
+                ThumbAutoScaleMinY = data.ThumbAutoScaleMinY ?? ThumbAutoScale.Report,
+                ThumbAutoScaleMinZ = data.ThumbAutoScaleMinZ ?? ThumbAutoScale.Report,
+                ThumbAutoScaleMinYSpecified = true,
+                ThumbScaleMinX = data.ThumbScaleMinX ?? 0,
+                ThumbScaleMinXSpecified = data.ThumbScaleMinX != null,
+                ThumbScaleMinY = data.ThumbScaleMinY ?? 0,
+                ThumbScaleMinYSpecified = data.ThumbScaleMinY != null,
+                ThumbScaleMinZ = data.ThumbScaleMinZ ?? 0,
+                ThumbScaleMinZSpecified = data.ThumbScaleMinZ != null,
+                ThumbScaleMaxX = data.ThumbScaleMaxX ?? 0,
+                ThumbScaleMaxXSpecified = data.ThumbScaleMaxX != null,
+                ThumbScaleMaxY = data.ThumbScaleMaxY ?? 0,
+                ThumbScaleMaxYSpecified = data.ThumbScaleMaxY != null,
+                ThumbScaleMaxZ = data.ThumbScaleMaxZ ?? 0,
+                ThumbScaleMaxZSpecified = data.ThumbScaleMaxZ != null,
+
+                ColourScales = (ReportGroupTableHeaderColColourScales) data.WholeTableColourScales,
+                ColourScalesSpecified = data.WholeTableColourScales != MatrixData.ColourScale.None,
+
+                Header = new ReportGroupTableHeader
+                {
+                    Col = SetHeaders(data)
+                },
+
+                Row = rows.ToArray()
+            };
+
+            return returnTable;
+        }
+
+        private static ReportGroupTableRow AddKeyRow(MatrixTableData report)
+        {
+            // A null return here still gets added to the row list by CreateTable, so the Row array
+            // can then end with a null entry.
+            if(report.Keys == null) return null;
+
+            var returnRow = new ReportGroupTableRow();
+
+            var reportGroupTableRowFirstCol = new List<ReportGroupTableRowCol>();
+
+            reportGroupTableRowFirstCol.Add(new ReportGroupTableRowCol{Text = new[]{"Key:"}});
+            var keyColumn = new ReportGroupTableRowCol();
+            // A single key goes in as plain text; two or more become one rep per key, stacked
+            // inside the same cell.
+            if (report.Keys.Count == 1)
+            {
+                keyColumn.Text = new[] {report.Keys[0]};
+            }
+            else
+            {
+                keyColumn.Rep = report.Keys
+                    .Select(c => new ReportGroupTableRowColRep {Text = new[] {c}})
+                    .ToArray();
+            }
+
+            reportGroupTableRowFirstCol.Add(keyColumn);
+
+            var keyColumnCount = reportGroupTableRowFirstCol.Count;
+            // The key row spans Header.Count + 2 columns in all: the title column, the header
+            // columns and one more, matching the empty-table text that merges Header.Count + 1
+            // columns. With 4 headers and 2 fixed cells, this adds 4 - 2 + 1 = 3 merged cells, for
+            // 5 in total.
+            for (var col = 1; col <= report.Header.Count - keyColumnCount + 1; col++)
+            {
+                reportGroupTableRowFirstCol.Add(new ReportGroupTableRowCol {MergeLeft = true, MergeLeftSpecified = true});
+            }
+
+
+            returnRow.Col = reportGroupTableRowFirstCol.ToArray();
+
+
+            return returnRow;
+        }
+        private static ReportGroupTableRowCol[] CreateRow(MatrixTableRow row, List<MatrixType> typesInCell, bool includeThumbPlots)
+        {
+            var reportGroupTableRowCols = new List<ReportGroupTableRowCol>
+            {
+                new ReportGroupTableRowCol {Text = new[] {row.Title}},
+            };
+
+            row.Cells.ForEach(
+                cell => reportGroupTableRowCols.Add(CreateRowCol(cell, typesInCell, includeThumbPlots)));
+
+            return reportGroupTableRowCols.ToArray();
+        }
+
+        private static ReportGroupTableRowCol CreateRowCol(Cell c, List<MatrixType> typesInCell, bool includeThumbPlots)
+        {
+            var returnColRep = new List<ReportGroupTableRowColRep>();
+
+            for (var index = 0; index < typesInCell.Count; index++)
+            {
+                // Reps are read by position, so every cell must hold at least as many reps as
+                // typesInCell has entries, or the indexer throws.
+                var rep = c.Reps[index];
+                switch (typesInCell[index])
+                {
+                    case MatrixType.Endpoint:
+                    case MatrixType.Field:
+
+                        returnColRep.Add(
+                            CreateTextRep(rep,
+                                null, null,
+                                typesInCell[index] == MatrixType.Field));
+                        break;
+
+                    case MatrixType.Kinetics:
+                    case MatrixType.Spectral:
+                    case MatrixType.ZFocusScan:
+
+                        // When thumb plots are off, an empty rep keeps the slot, so rep positions
+                        // stay aligned with typesInCell in every cell.
+                        returnColRep.Add(
+                            includeThumbPlots
+                                ? CreateThumbPlot(rep)
+                                : new ReportGroupTableRowColRep());
+                        break;
+
+                    case MatrixType.Scan:
+
+                        returnColRep.Add(CreateScanPlot(rep));
+                        break;
+
+                    default:
+                        // Any MatrixType without a case here stops the whole conversion instead of
+                        // being skipped.
+                        throw new ArgumentOutOfRangeException();
+                }
+            }
+
+            return new ReportGroupTableRowCol {Rep = returnColRep.ToArray()};
+        }
+
+        private ReportGroupTableHeaderCol[] SetHeaders(MatrixTableData report)
+        {
+
+            // The leading empty header sits above the row-title column that CreateRow puts first
+            // in each row.
+            var reportGroupTableHeaderColumns = new List<ReportGroupTableHeaderCol>
+                {new ReportGroupTableHeaderCol()};
+
+            report.Header.ForEach(
+                h => reportGroupTableHeaderColumns.Add(new ReportGroupTableHeaderCol {Value = h.ToString()}));
+
+
+            return reportGroupTableHeaderColumns.ToArray();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace NormeRex.Data.Roslyn.Events {
+    /// <summary>
+    /// Scripts get the report input and the UI.
+    /// </summary>
+    public interface ILoaded : IEventBase {
+        IReportIn In { get; }
+        IEventScriptingUi Ui { get; }
+    }
+}

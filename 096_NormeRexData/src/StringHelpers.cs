@@ -1,0 +1,43 @@
+using System;
+using System.Text.RegularExpressions;
+
+namespace NormeRex.Data
+{
+    public static class StringHelpers
+    {
+        /// <summary>
+        /// Null and empty both count as empty; whitespace does not.
+        /// </summary>
+        public static bool IsEmpty(this string s)
+        {
+            return string.IsNullOrEmpty(s);
+        }
+
+        public static string GetValueOrDefault(this string value, string defaultValue = null)
+        {
+            return string.IsNullOrEmpty(value) ? defaultValue : value;
+        }
+
+        public static string UnescapeDataString(this string str)
+        {
+            // Null and empty pass through unchanged instead of reaching Uri, which rejects null.
+            return string.IsNullOrEmpty(str) ? str : Uri.UnescapeDataString(str);
+        }
+
+        public static string EscapeDataString(this string str)
+        {
+            return string.IsNullOrEmpty(str) ? str : Uri.EscapeDataString(str);
+        }
+
+        /// <summary>
+        /// Adds spaces before capital letters
+        /// https://stackoverflow.com/a/17475392
+        /// </summary>
+        public static string AddSpacingBeforeCapitalLetters(string name)
+        {
+            // Splits before a capital that follows a lowercase letter, or before a capital
+            // starting a new word, but never at the start; "HTMLParser" becomes "HTML Parser".
+            return Regex.Replace(name, "((?<=\\p{Ll})\\p{Lu})|((?!\\A)\\p{Lu}(?>\\p{Ll}))", " $0");
+        }
+    }
+}

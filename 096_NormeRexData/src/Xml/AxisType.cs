@@ -1,0 +1,21 @@
+using System;
+using System.Xml.Serialization;
+using System.CodeDom.Compiler;
+
+namespace NormeRex.Data.Xml
+{
+	/// <remarks/>
+	[GeneratedCodeAttribute("xsd", "4.8.3928.0"), SerializableAttribute()]
+	public enum AxisType
+	{
+
+		/// <remarks/>
+		Cycle,
+
+		/// <remarks/>
+		Time,
+
+		/// <remarks/>
+		Distance,
+	}
+}

@@ -1,0 +1,35 @@
+using System;
+using System.Xml.Serialization;
+using System.CodeDom.Compiler;
+
+namespace NormeRex.Data.Xml
+{
+    /// <remarks/>
+    [GeneratedCodeAttribute("xsd", "4.8.3928.0"), SerializableAttribute(), XmlTypeAttribute(AnonymousType=true)]
+    public enum ChartTypeDataSeriesType
+    {
+        /// <remarks/>
+        Calculated,
+
+        /// <remarks/>
+        InputPoints,
+
+        /// <remarks/>
+        FitLine,
+
+        /// <remarks/>
+        General,
+
+        /// <remarks/>
+        MoveableX,
+
+        /// <remarks/>
+        MoveableY,
+
+        /// <remarks/>
+        Kinetic,
+
+        /// <remarks/>
+        SinglePointAxisMarker,
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Xml.Serialization;
+using System.CodeDom.Compiler;
+
+namespace NormeRex.Data.Xml
+{
+    /// <remarks/>
+    [GeneratedCodeAttribute("xsd", "4.8.3928.0"), SerializableAttribute(), XmlTypeAttribute(AnonymousType=true)]
+    public enum ChartTypeType
+    {
+        /// <remarks/>
+        ScatterXY = 0,
+
+        /// <remarks/>
+        [XmlEnumAttribute("3DPlate")]
+        Item3DPlate = 1,
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Xml.Serialization;
+using System.CodeDom.Compiler;
+
+namespace NormeRex.Data.Xml
+{
+	/// <remarks/>
+	[GeneratedCodeAttribute("xsd", "4.8.3928.0"), SerializableAttribute(), XmlTypeAttribute(Namespace = "http://www.normerex.com/matrixtransformanalysis")]
+	public enum CurveFitWeightInfinityResolution
+	{
+		/// <remarks/>
+		None,
+		/// <remarks/>
+		MaxFiniteMultipliedByFactor,
+	}
+}

@@ -1,0 +1,15 @@
+namespace NormeRex.Data.Xml {
+    using System.Xml.Serialization;
+    
+
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis")]
+    public class ImportCertificationReport : ReportTextItemBase {
+
+        public ImportCertificationReport() {
+        }
+    }
+}

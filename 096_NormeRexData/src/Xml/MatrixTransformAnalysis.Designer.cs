@@ -1,0 +1,564 @@
+namespace NormeRex.Data.Xml {
+
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
+    [System.SerializableAttribute()]
+    public enum MatrixTransformAnalysisMatrixType {
+        
+        /// <remarks/>
+        Endpoint,
+        
+        /// <remarks/>
+        Kinetics,
+        
+        /// <remarks/>
+        Scan,
+        
+        /// <remarks/>
+        Spectral,
+        
+        /// <remarks/>
+        Field,
+        
+        /// <remarks/>
+        ZFocusScan,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
+    [System.SerializableAttribute()]
+    public enum MatrixTransformAnalysisMatrixFieldType {
+        
+        /// <remarks/>
+        String,
+        
+        /// <remarks/>
+        Numeric,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
+    [System.SerializableAttribute()]
+    public enum MatrixTransformAnalysisMatrixReportContentsConditionalFormatting {
+        
+        /// <remarks/>
+        None,
+        
+        /// <remarks/>
+        DataBar,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
+    [System.SerializableAttribute()]
+    public enum MatrixTransformAnalysisMatrixReportContentsConditionalFormattingDataBarBorder {
+        
+        /// <remarks/>
+        Solid,
+        
+        /// <remarks/>
+        None,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
+    [System.SerializableAttribute()]
+    public enum MatrixTransformAnalysisMatrixReportContentsConditionalFormattingDataBarFill {
+        
+        /// <remarks/>
+        Solid,
+        
+        /// <remarks/>
+        Gradient,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
+    [System.SerializableAttribute()]
+    public enum MatrixTransformAnalysisMatrixReportContentsSampleTableReplicates {
+        
+        /// <remarks/>
+        Average,
+        
+        /// <remarks/>
+        List,
+        
+        /// <remarks/>
+        First,
+        
+        /// <remarks/>
+        VerifyAllEqual,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
+    [System.SerializableAttribute()]
+    public enum MatrixTransformAnalysisReportSampleTableFieldData {
+        
+        /// <remarks/>
+        Before,
+        
+        /// <remarks/>
+        After,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
+    [System.SerializableAttribute()]
+    public enum MatrixTransformAnalysisReportSampleTableRepOrientation {
+        
+        /// <remarks/>
+        Horizontal,
+        
+        /// <remarks/>
+        Vertical,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
+    [System.SerializableAttribute()]
+    public enum MatrixTransformAnalysisReportSampleTableOrderBySequence {
+        
+        /// <remarks/>
+        Ascending,
+        
+        /// <remarks/>
+        Descending,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
+    [System.SerializableAttribute()]
+    public enum MatrixTransformAnalysisReportXYPlotXAxisData {
+        
+        /// <remarks/>
+        X,
+        
+        /// <remarks/>
+        Index,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
+    [System.SerializableAttribute()]
+    public enum MatrixTransformAnalysisReportMatrixTableFieldData {
+        
+        /// <remarks/>
+        Before,
+        
+        /// <remarks/>
+        After,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
+    [System.SerializableAttribute()]
+    public enum MatrixTransformAnalysisReportMatrixTableArrangement {
+        
+        /// <remarks/>
+        Combined,
+        
+        /// <remarks/>
+        Separate,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
+    [System.SerializableAttribute()]
+    public enum MatrixTransformAnalysisTransformsTransformSettingsExcludedResults {
+        
+        /// <remarks/>
+        FlaggedNoValue,
+        
+        /// <remarks/>
+        FlaggedWithValue,
+        
+        /// <remarks/>
+        EqualInput,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
+    [System.SerializableAttribute()]
+    public enum MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction {
+        
+        /// <remarks/>
+        Average,
+        
+        /// <remarks/>
+        Median,
+        
+        /// <remarks/>
+        StandardDeviation,
+        
+        /// <remarks/>
+        PercentageCV,
+        
+        /// <remarks/>
+        Sum,
+        
+        /// <remarks/>
+        Minimum,
+        
+        /// <remarks/>
+        Maximum,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
+    [System.SerializableAttribute()]
+    public enum MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeResultIs {
+        
+        /// <remarks/>
+        Slope,
+        
+        /// <remarks/>
+        XAtCentreAbsolute,
+        
+        /// <remarks/>
+        YAtCentreAbsolute,
+        
+        /// <remarks/>
+        XAtCentreRelative,
+        
+        /// <remarks/>
+        YAtCentreRelative,
+        
+        /// <remarks/>
+        ExtrapolatedY,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
+    [System.SerializableAttribute()]
+    public enum MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeMaxIs {
+        
+        /// <remarks/>
+        FastestIncrease,
+        
+        /// <remarks/>
+        FastestDecrease,
+        
+        /// <remarks/>
+        Auto,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
+    [System.SerializableAttribute()]
+    public enum MatrixTransformAnalysisTransformsTransformSettingsXYReductionXAtYCursorType {
+        
+        /// <remarks/>
+        Absolute,
+        
+        /// <remarks/>
+        RelativeFromFirstMeasured,
+        
+        /// <remarks/>
+        RelativeFromFirstInRange,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
+    [System.SerializableAttribute()]
+    public enum MatrixTransformAnalysisTransformsTransformSettingsXYReductionXAtYResultIs {
+        
+        /// <remarks/>
+        Absolute,
+        
+        /// <remarks/>
+        RelativeFromFirstMeasured,
+        
+        /// <remarks/>
+        RelativeFromFirstInRange,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
+    [System.SerializableAttribute()]
+    public enum MatrixTransformAnalysisTransformsTransformSettingsXYReductionYAtXCursorType {
+        
+        /// <remarks/>
+        Absolute,
+        
+        /// <remarks/>
+        RelativeFromFirstMeasured,
+        
+        /// <remarks/>
+        RelativeFromFirstInRange,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
+    [System.SerializableAttribute()]
+    public enum MatrixTransformAnalysisTransformsTransformSettingsXYReductionXBetweenYCursorType {
+        
+        /// <remarks/>
+        Absolute,
+        
+        /// <remarks/>
+        RelativeFromFirstMeasured,
+        
+        /// <remarks/>
+        RelativeFromFirstInRange,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
+    [System.SerializableAttribute()]
+    public enum MatrixTransformAnalysisTransformsTransformSettingsXYReductionPeakFitResult {
+        
+        /// <remarks/>
+        X,
+        
+        /// <remarks/>
+        Y,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
+    [System.SerializableAttribute()]
+    public enum MatrixTransformAnalysisTransformsTransformSettingsXYReductionPeakFitPeak {
+        
+        /// <remarks/>
+        Max,
+        
+        /// <remarks/>
+        Min,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
+    [System.SerializableAttribute()]
+    public enum MatrixTransformAnalysisTransformsTransformSettingsXYReductionPeakResult {
+        
+        /// <remarks/>
+        X,
+        
+        /// <remarks/>
+        Y,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
+    [System.SerializableAttribute()]
+    public enum MatrixTransformAnalysisTransformsTransformSettingsXYJoinCorrectSecondMatrixX {
+        
+        /// <remarks/>
+        None,
+        
+        /// <remarks/>
+        GapIsAverageInterval,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
+    [System.SerializableAttribute()]
+    public enum MatrixTransformAnalysisTransformsTransformSettingsXYBaselineCorrectionMethod {
+        
+        /// <remarks/>
+        AverageBetweenX1AndX2,
+        
+        /// <remarks/>
+        AverageOfNLowest,
+        
+        /// <remarks/>
+        ProportionalN1LowestAndN2Highest,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
+    [System.SerializableAttribute()]
+    public enum MatrixTransformAnalysisTransformsTransformIncludeAssociation {
+        
+        /// <remarks/>
+        All,
+        
+        /// <remarks/>
+        Any,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
+    [System.SerializableAttribute()]
+    public enum MatrixTransformAnalysisTransformsTransformReportContentItemSampleTableColumnPosition {
+        
+        /// <remarks/>
+        LeftMost,
+        
+        /// <remarks/>
+        RightMost,
+        
+        /// <remarks/>
+        AfterOutputMatrix,
+        
+        /// <remarks/>
+        RightOfSample,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
+    [System.SerializableAttribute()]
+    public enum MatrixTransformAnalysisReportMatrixViewColouring {
+        
+        /// <remarks/>
+        Layout,
+        
+        /// <remarks/>
+        Heatmap,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
+    [System.SerializableAttribute()]
+    public enum MatrixTransformAnalysisTransformsTransformReportContentItemType {
+        
+        /// <remarks/>
+        SampleTableColumn,
+        
+        /// <remarks/>
+        Chart,
+        
+        /// <remarks/>
+        Table,
+        
+        /// <remarks/>
+        Text,
+        
+        /// <remarks/>
+        Equation,
+        
+        /// <remarks/>
+        Image,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlType(AnonymousType=true)]
+    public enum MatrixXAxisType {
+        
+        /// <remarks/>
+        Cycle,
+        
+        /// <remarks/>
+        Time,
+        
+        /// <remarks/>
+        Distance,
+    }
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlType(AnonymousType=true)]
+    public enum QualityControlObservationOutput {
+        
+        /// <remarks/>
+        Table,
+        
+        /// <remarks/>
+        CUSUM,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Levey-Jennings")]
+        LeveyJennings,
+        
+        /// <remarks/>
+        ControlChart,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlType(AnonymousType=true)]
+    public enum QualityControlObservationNumericalFormattingType {
+        
+        /// <remarks/>
+        DecimalPlaces,
+        
+        /// <remarks/>
+        SignificantFigures,
+        
+        /// <remarks/>
+        All,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/ReportExcelRender", AnonymousType = true)]
+    [System.SerializableAttribute()]
+    public enum ReportGroupTableHeaderColConditionalFormattingDataBarBorder {
+        
+        /// <remarks/>
+        Solid,
+        
+        /// <remarks/>
+        None,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/ReportExcelRender", AnonymousType = true)]
+    [System.SerializableAttribute()]
+    public enum ReportGroupTableHeaderColColourScales {
+        
+        /// <remarks/>
+        None,
+        
+        /// <remarks/>
+        GreenYellowRed,
+        
+        /// <remarks/>
+        RedYellowGreen,
+        
+        /// <remarks/>
+        GreenWhiteRed,
+        
+        /// <remarks/>
+        RedWhiteGreen,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/ReportExcelRender", AnonymousType = true)]
+    [System.SerializableAttribute()]
+    public enum ReportGroupTableHeaderColConditionalFormatting {
+        
+        /// <remarks/>
+        None,
+        
+        /// <remarks/>
+        DataBar,
+    }
+}

@@ -1,0 +1,44 @@
+namespace NormeRex.Data.Xml {
+    using System.Xml.Serialization;
+    
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
+    public class MatrixTransformAnalysisReportNotes : ReportTextItemBase {
+        
+        private bool excludeIfEmptyField;
+        
+        private bool excludeIfEmptyFieldSpecified;
+        
+        public MatrixTransformAnalysisReportNotes() {
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool ExcludeIfEmpty {
+            get {
+                return this.excludeIfEmptyField;
+            }
+            set {
+                this.excludeIfEmptyField = value;
+                this.RaisePropertyChanged("ExcludeIfEmpty");
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool ExcludeIfEmptySpecified {
+            get {
+                return this.excludeIfEmptyFieldSpecified;
+            }
+            set {
+                this.excludeIfEmptyFieldSpecified = value;
+                this.RaisePropertyChanged("ExcludeIfEmptySpecified");
+            }
+        }
+    }
+}

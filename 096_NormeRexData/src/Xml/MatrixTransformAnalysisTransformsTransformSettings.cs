@@ -1,0 +1,146 @@
+namespace NormeRex.Data.Xml {
+    using System.Xml.Serialization;
+    
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
+    public class MatrixTransformAnalysisTransformsTransformSettings : object, System.ComponentModel.INotifyPropertyChanged {
+        
+        private object itemField;
+        
+        private string typesField;
+        
+        private MatrixTransformAnalysisTransformsTransformSettingsExcludedResults excludedResultsField;
+        
+        private bool excludedResultsFieldSpecified;
+        
+        private string unitsField;
+        
+        public MatrixTransformAnalysisTransformsTransformSettings() {
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("AutoFlag", typeof(MatrixTransformAnalysisTransformsTransformSettingsAutoFlag))]
+        [System.Xml.Serialization.XmlElementAttribute("Average", typeof(MatrixTransformAnalysisTransformsTransformSettingsAverage))]
+        [System.Xml.Serialization.XmlElementAttribute("BlankCorrection", typeof(MatrixTransformAnalysisTransformsTransformSettingsBlankCorrection))]
+        [System.Xml.Serialization.XmlElementAttribute("DilutionFactors", typeof(MatrixTransformAnalysisTransformsTransformSettingsDilutionFactors))]
+        [System.Xml.Serialization.XmlElementAttribute("DoseResponseCurves", typeof(DoseResponseCurvesSettings))]
+        [System.Xml.Serialization.XmlElementAttribute("DualMatrixExpression", typeof(MatrixTransformAnalysisTransformsTransformSettingsDualMatrixExpression))]
+        [System.Xml.Serialization.XmlElementAttribute("ExpressionBySampleGroup", typeof(MatrixTransformAnalysisTransformsTransformSettingsExpressionBySampleGroup))]
+        [System.Xml.Serialization.XmlElementAttribute("ExpressionBySampleReplicates", typeof(MatrixTransformAnalysisTransformsTransformSettingsExpressionBySampleReplicates))]
+        [System.Xml.Serialization.XmlElementAttribute("ExpressionBySampleType", typeof(MatrixTransformAnalysisTransformsTransformSettingsExpressionBySampleType))]
+        [System.Xml.Serialization.XmlElementAttribute("Factor", typeof(MatrixTransformAnalysisTransformsTransformSettingsFactor))]
+        [System.Xml.Serialization.XmlElementAttribute("GeneralCurveFit", typeof(GeneralCurveFitSettings))]
+        [System.Xml.Serialization.XmlElementAttribute("Median", typeof(MatrixTransformAnalysisTransformsTransformSettingsMedian))]
+        [System.Xml.Serialization.XmlElementAttribute("MatrixDifference", typeof(MatrixTransformAnalysisTransformsTransformSettingsMatrixDifference))]
+        [System.Xml.Serialization.XmlElementAttribute("MatrixExpression", typeof(MatrixTransformAnalysisTransformsTransformSettingsMatrixExpression))]
+        [System.Xml.Serialization.XmlElementAttribute("Percentage", typeof(MatrixTransformAnalysisTransformsTransformSettingsPercentage))]
+        [System.Xml.Serialization.XmlElementAttribute("PercentageCV", typeof(MatrixTransformAnalysisTransformsTransformSettingsPercentageCV))]
+        [System.Xml.Serialization.XmlElementAttribute("PositionExpression", typeof(PositionExpressionSettingsData))]
+        [System.Xml.Serialization.XmlElementAttribute("ReplicateOutlierRemoval", typeof(MatrixTransformAnalysisTransformsTransformSettingsReplicateOutlierRemoval))]
+        [System.Xml.Serialization.XmlElementAttribute("ScanBlankCorrection", typeof(MatrixTransformAnalysisTransformsTransformSettingsScanBlankCorrection))]
+        [System.Xml.Serialization.XmlElementAttribute("ScanFlag", typeof(MatrixTransformAnalysisTransformsTransformSettingsScanFlag))]
+        [System.Xml.Serialization.XmlElementAttribute("ScanReductionAverage", typeof(MatrixTransformAnalysisTransformsTransformSettingsScanReductionAverage))]
+        [System.Xml.Serialization.XmlElementAttribute("ScanReductionCount", typeof(MatrixTransformAnalysisTransformsTransformSettingsScanReductionCount))]
+        [System.Xml.Serialization.XmlElementAttribute("ScanReductionMedian", typeof(MatrixTransformAnalysisTransformsTransformSettingsScanReductionMedian))]
+        [System.Xml.Serialization.XmlElementAttribute("ScanReductionPercentageCV", typeof(MatrixTransformAnalysisTransformsTransformSettingsScanReductionPercentageCV))]
+        [System.Xml.Serialization.XmlElementAttribute("ScanReductionPeak", typeof(MatrixTransformAnalysisTransformsTransformSettingsScanReductionPeak))]
+        [System.Xml.Serialization.XmlElementAttribute("ScanReductionStandardDeviation", typeof(MatrixTransformAnalysisTransformsTransformSettingsScanReductionStandardDeviation))]
+        [System.Xml.Serialization.XmlElementAttribute("StandardCurveFit", typeof(StandardCurveFitSettings))]
+        [System.Xml.Serialization.XmlElementAttribute("StandardCurveFitFromLibrary", typeof(MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFitFromLibrary))]
+        [System.Xml.Serialization.XmlElementAttribute("StandardDeviation", typeof(MatrixTransformAnalysisTransformsTransformSettingsStandardDeviation))]
+        [System.Xml.Serialization.XmlElementAttribute("StandardErrorOfMean", typeof(MatrixTransformAnalysisTransformsTransformSettingsStandardErrorOfMean))]
+        [System.Xml.Serialization.XmlElementAttribute("Variance", typeof(MatrixTransformAnalysisTransformsTransformSettingsVariance))]
+        [System.Xml.Serialization.XmlElementAttribute("XYBaselineCorrection", typeof(MatrixTransformAnalysisTransformsTransformSettingsXYBaselineCorrection))]
+        [System.Xml.Serialization.XmlElementAttribute("XYBlankCorrection", typeof(MatrixTransformAnalysisTransformsTransformSettingsXYBlankCorrection))]
+        [System.Xml.Serialization.XmlElementAttribute("XYDualExpression", typeof(MatrixTransformAnalysisTransformsTransformSettingsXYDualExpression))]
+        [System.Xml.Serialization.XmlElementAttribute("XYExpression", typeof(MatrixTransformAnalysisTransformsTransformSettingsXYExpression))]
+        [System.Xml.Serialization.XmlElementAttribute("XYFit", typeof(MatrixTransformAnalysisTransformsTransformSettingsXYFit))]
+        [System.Xml.Serialization.XmlElementAttribute("XYJoin", typeof(MatrixTransformAnalysisTransformsTransformSettingsXYJoin))]
+        [System.Xml.Serialization.XmlElementAttribute("XYOutlierRemoval", typeof(MatrixTransformAnalysisTransformsTransformSettingsXYOutlierRemoval))]
+        [System.Xml.Serialization.XmlElementAttribute("XYOutlierRemovalForHorizontal", typeof(MatrixTransformAnalysisTransformsTransformSettingsXYOutlierRemovalForHorizontal))]
+        [System.Xml.Serialization.XmlElementAttribute("XYReductionAreaUnderCurve", typeof(MatrixTransformAnalysisTransformsTransformSettingsXYReductionAreaUnderCurve))]
+        [System.Xml.Serialization.XmlElementAttribute("XYReductionAverage", typeof(MatrixTransformAnalysisTransformsTransformSettingsXYReductionAverage))]
+        [System.Xml.Serialization.XmlElementAttribute("XYReductionFitParameter", typeof(MatrixTransformAnalysisTransformsTransformSettingsXYReductionFitParameter))]
+        [System.Xml.Serialization.XmlElementAttribute("XYReductionFunction", typeof(MatrixTransformAnalysisTransformsTransformSettingsXYReductionFunction))]
+        [System.Xml.Serialization.XmlElementAttribute("XYReductionMaximumSlope", typeof(MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlope))]
+        [System.Xml.Serialization.XmlElementAttribute("XYReductionPeak", typeof(MatrixTransformAnalysisTransformsTransformSettingsXYReductionPeak))]
+        [System.Xml.Serialization.XmlElementAttribute("XYReductionPeakFit", typeof(MatrixTransformAnalysisTransformsTransformSettingsXYReductionPeakFit))]
+        [System.Xml.Serialization.XmlElementAttribute("XYReductionTotal", typeof(MatrixTransformAnalysisTransformsTransformSettingsXYReductionTotal))]
+        [System.Xml.Serialization.XmlElementAttribute("XYReductionXAtY", typeof(MatrixTransformAnalysisTransformsTransformSettingsXYReductionXAtY))]
+        [System.Xml.Serialization.XmlElementAttribute("XYReductionXBetweenY", typeof(MatrixTransformAnalysisTransformsTransformSettingsXYReductionXBetweenY))]
+        [System.Xml.Serialization.XmlElementAttribute("XYReductionYAtX", typeof(MatrixTransformAnalysisTransformsTransformSettingsXYReductionYAtX))]
+        [System.Xml.Serialization.XmlElementAttribute("XYReplicatesAverage", typeof(MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesAverage))]
+        [System.Xml.Serialization.XmlElementAttribute("XYReplicatesFunction", typeof(MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunction))]
+        public object Item {
+            get {
+                return this.itemField;
+            }
+            set {
+                this.itemField = value;
+                this.RaisePropertyChanged("Item");
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string Types {
+            get {
+                return this.typesField;
+            }
+            set {
+                this.typesField = value;
+                this.RaisePropertyChanged("Types");
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public MatrixTransformAnalysisTransformsTransformSettingsExcludedResults ExcludedResults {
+            get {
+                return this.excludedResultsField;
+            }
+            set {
+                this.excludedResultsField = value;
+                this.RaisePropertyChanged("ExcludedResults");
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool ExcludedResultsSpecified {
+            get {
+                return this.excludedResultsFieldSpecified;
+            }
+            set {
+                this.excludedResultsFieldSpecified = value;
+                this.RaisePropertyChanged("ExcludedResultsSpecified");
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string Units {
+            get {
+                return this.unitsField;
+            }
+            set {
+                this.unitsField = value;
+                this.RaisePropertyChanged("Units");
+            }
+        }
+        
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        
+        protected void RaisePropertyChanged(string propertyName) {
+            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
+            if ((propertyChanged != null)) {
+                propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+            }
+        }
+    }
+}

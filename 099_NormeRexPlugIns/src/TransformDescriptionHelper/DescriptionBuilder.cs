@@ -1,0 +1,202 @@
+using System;
+using System.Collections.Generic;
+using Core;
+using NormeRex.Data;
+using NormeRex.Data.MatrixTransform;
+using NormeRex.Data.MatrixTransform.Interface;
+using NormeRex.Data.Xml;
+using NormeRex.PlugIns.TransformDescriptionHelper;
+
+namespace NormeRex.PlugIns.TransformDescriptionHelper
+{
+	public class DescriptionBuilder
+	{
+		private readonly ICurveLibrary _curveLibrary;
+		private readonly Dictionary<ClassName, DescriptionHandler> _replacers;
+
+		public DescriptionBuilder( ICurveLibrary curveLibrary )
+		{
+			_curveLibrary = curveLibrary;
+			// The table is built once for each builder. The library-curve handler reads
+			// CurveLibrary when it is invoked, so it sees the instance given here.
+			_replacers    = _GetReplacers();
+		}
+
+		private ICurveLibrary CurveLibrary
+		{
+			get { return _curveLibrary; }
+		}
+
+		private Dictionary<ClassName, DescriptionHandler> Replacers
+		{
+			get { return _replacers; }
+		}
+
+		/// <summary>
+		/// A handler maps one request, holding a context and a transform, to the step's description
+		/// before sample-type names are filled in.
+		/// </summary>
+		private delegate DescriptionBase DescriptionHandler( DescriptionRequest container );
+
+		/// <summary>
+		/// Pairs the caller's context with the transform so each handler takes a single argument.
+		/// </summary>
+		private class DescriptionRequest
+		{
+			private readonly DescriptionContext _context;
+			private readonly Transform _transform;
+
+			public DescriptionRequest( DescriptionContext context, Transform transform )
+			{
+				_context   = context;
+				_transform = transform;
+			}
+
+			public DescriptionContext Context
+			{
+				get { return _context; }
+			}
+
+			public Transform Transform
+			{
+				get { return _transform; }
+			}
+		}
+
+		/// <summary>
+		/// Several step types share one handler when their settings implement a common interface;
+		/// for example, the five blank-correction-by-statistic types all use DescribeExpression. A
+		/// duplicate ClassName key in this initializer throws ArgumentException when the builder is
+		/// constructed.
+		/// </summary>
+		private Dictionary<ClassName, DescriptionHandler> _GetReplacers()
+		{
+			return new Dictionary<ClassName, DescriptionHandler>
+			       {
+			       { ClassName.MatrixTransform_TransformSettingsFactors,
+			         _ => TransformDescriptions.DescribeFactor( _GetAttribute<TransformSettingsFactor>( _ ) ) },
+			       { ClassName.MatrixTransform_TransformSettingsDilutionFactors,
+			         _ => TransformDescriptions.DescribeDilutionFactors( _GetAttribute<TransformSettingsDilutionFactors>( _ ) ) },
+			       { ClassName.MatrixTransform_StandardCurveFitSettings,
+			         _ => TransformDescriptions.DescribeStandardCurveFit( _GetAttribute<StandardCurveFitSettings>( _ ) ) },
+			       { ClassName.MatrixTransform_TransformSettingsStandardCurveFitFromLibrary,
+			         _ => TransformDescriptions.DescribeStandardCurveFromLibrary( _GetAttribute<TransformSettingsStandardCurveFitFromLibrary>( _ ), CurveLibrary ) },
+			       { ClassName.MatrixTransform_GeneralCurveFitSettings,
+			         _ => TransformDescriptions.DescribeGeneralCurveFit( _GetAttribute<GeneralCurveFitSettings>( _ ) ) },
+			       { ClassName.MatrixTransform_TransformSettingsXYReductionAreaUnderCurve,
+			         _ => TransformDescriptions.DescribeAreaUnderCurve( _GetAttribute<TransformSettingsXYReductionAreaUnderCurve>( _ ) ) },
+			       { ClassName.MatrixTransform_TransformSettingsXYReductionMaximumSlope,
+			         _ => TransformDescriptions.DescribeMaximumSlope( _GetAttribute<TransformSettingsXYReductionMaximumSlope>( _ ) ) },
+			       { ClassName.MatrixTransform_TransformSettingsPercentage,
+			         _ => TransformDescriptions.DescribePercentage( _GetAttribute<TransformSettingsPercentage>( _ ) ) },
+			       { ClassName.MatrixTransform_TransformSettingsXYFit,
+			         _ => TransformDescriptions.DescribeXYFit( _GetAttribute<TransformSettingsXYFit>( _ ) ) },
+			       { ClassName.MatrixTransform_TransformSettingsXYReductionFitParameter,
+			         _ => TransformDescriptions.DescribeXYReductionFitParameter( _GetAttribute<TransformSettingsXYReductionFitParameter>( _ ) ) },
+			       { ClassName.MatrixTransform_DoseResponseCurvesSettings,
+			         _ => TransformDescriptions.DescribeDoseResponseCurves( _GetAttribute<DoseResponseCurvesSettings>( _ ) ) },
+			       { ClassName.MatrixTransform_TransformSettingsExpressionBySampleType,
+			         _ => TransformDescriptions.DescribeExpressionBySampleType( _GetAttribute<TransformSettingsExpressionBySampleType>( _ ) ) },
+			       { ClassName.MatrixTransform_TransformSettingsExpressionBySampleGroup,
+			         _ => TransformDescriptions.DescribeExpressionBySampleGroup( _GetAttribute<TransformSettingsExpressionBySampleGroup>( _ ) ) },
+			       { ClassName.MatrixTransform_TransformSettingsClusterAnalysis,
+			         _ => TransformDescriptions.DescribeClusterAnalysis( _GetAttribute<TransformSettingsClusterAnalysis>( _ ) ) },
+			       { ClassName.MatrixTransform_TransformSettingsExpressionReplicateScatterPlot,
+			         _ => TransformDescriptions.DescribeXYExpression( _GetAttribute<IXYExpressionTransformSettings>( _ ), "y" ) },
+			       { ClassName.MatrixTransform_TransformSettingsExpressionReplicateYMinusXScatterPlot,
+			         _ => TransformDescriptions.DescribeXYExpression( _GetAttribute<IXYExpressionTransformSettings>( _ ), "x - y" ) },
+			       { ClassName.MatrixTransform_TransformSettingsExpressionBlankCorrectionByMean,
+			         _ => TransformDescriptions.DescribeExpression( _GetAttribute<IExpressionTransformSettings>( _ ) ) },
+			       { ClassName.MatrixTransform_TransformSettingsExpressionBlankCorrectionByLowerQuartile,
+			         _ => TransformDescriptions.DescribeExpression( _GetAttribute<IExpressionTransformSettings>( _ ) ) },
+			       { ClassName.MatrixTransform_TransformSettingsExpressionBlankCorrectionByMedian,
+			         _ => TransformDescriptions.DescribeExpression( _GetAttribute<IExpressionTransformSettings>( _ ) ) },
+			       { ClassName.MatrixTransform_TransformSettingsExpressionBlankCorrectionByUpperQuartile,
+			         _ => TransformDescriptions.DescribeExpression( _GetAttribute<IExpressionTransformSettings>( _ ) ) },
+			       { ClassName.MatrixTransform_TransformSettingsExpressionBlankCorrectionByMeanConfidenceInterval,
+			         _ => TransformDescriptions.DescribeExpression( _GetAttribute<IExpressionTransformSettings>( _ ) ) },
+			       { ClassName.MatrixTransform_TransformSettingsBlankCorrection,
+			         _ => TransformDescriptions.DescribeBlankCorrection( _GetAttribute<IBlankCorrectionTransformSettings>( _ ) ) },
+			       { ClassName.MatrixTransform_TransformSettingsExpressionNormalization,
+			         _ => TransformDescriptions.DescribeBlankCorrection( _GetAttribute<IBlankCorrectionTransformSettings>( _ ) ) },
+			       { ClassName.MatrixTransform_TransformSettingsExpressionNormalizationByMeanOfGroup,
+			         _ => TransformDescriptions.DescribeBlankCorrection( _GetAttribute<IBlankCorrectionTransformSettings>( _ ) ) },
+
+			       { ClassName.MatrixTransform_TransformSettingsExpressionNormalizationReductionExpressionByMeanOfGroup,
+			         _ => TransformDescriptions.WrapReductionPeak( _GetAttribute<IReductionPeakTransformSettings>( _ ) ) },
+			       { ClassName.MatrixTransform_TransformSettingsExpressionNormalizationByNormalizationSampleAndGroup,
+			         _ => TransformDescriptions.WrapReductionPeak( _GetAttribute<IReductionPeakTransformSettings>( _ ) ) },
+
+			       { ClassName.MatrixTransform_TransformSettingsXYReductionPeakFit,
+			         _ => TransformDescriptions.DescribeXYReductionPeakFit( _GetAttribute<TransformSettingsXYReductionPeakFit>( _ ) ) },
+			       { ClassName.MatrixTransform_TransformSettingsXYReductionMaximum,
+			         _ => TransformDescriptions.DescribeCursor( _GetAttribute<IXYReductionAtBasedTransformSettings>( _ ) ) },
+			       { ClassName.MatrixTransform_TransformSettingsXYReductionMinimumTransformSettings,
+			         _ => TransformDescriptions.DescribeCursor( _GetAttribute<IXYReductionAtBasedTransformSettings>( _ ) ) },
+			       { ClassName.MatrixTransform_TransformSettingsXYReductionValueAt,
+			         _ => TransformDescriptions.DescribeCursor( _GetAttribute<IXYReductionAtBasedTransformSettings>( _ ) ) },
+
+			       { ClassName.MatrixTransform_TransformSettingsStandardDeviaionOutlierRemoval,
+			         _ => TransformDescriptions.DescribeReplicateOutlierRemoval( _GetAttribute<IReplicateOutlierRemovalTransformSettings>( _ ) ) },
+			       { ClassName.MatrixTransform_TransformSettingsOutlierRemovalByReplicateCorrelation,
+			         _ => TransformDescriptions.DescribeReplicateOutlierRemoval( _GetAttribute<IReplicateOutlierRemovalTransformSettings>( _ ) ) }
+			       };
+		}
+
+		public string GetDescription( DescriptionContext context, Transform transform )
+		{
+			// A null context is treated as a caller error, unlike a null transform, which only
+			// means there is nothing to describe.
+			if ( context == null )
+				throw new ArgumentNullException( "context" );
+
+			// A missing transform or a transform without a settings item yields null rather than
+			// an exception, so callers must handle a null description. This check also guarantees
+			// that _GetAttribute never dereferences a null Settings or Item.
+			if ( transform == null
+			     || transform.Settings?.Item == null )
+				return null;
+
+			var container  = new DescriptionRequest( context, transform );
+
+			// The handler's result passes through AddSampleTypes and then AddSampleTypesPlural, so
+			// sample-type names are filled in for every step type, including the generic fallback;
+			// the two calls are nested, so the plural pass always sees the output of the singular
+			// one.
+			return TransformDescriptions.AddSampleTypesPlural(
+			           TransformDescriptions.AddSampleTypes(
+			               _GetReplacer( transform.ClassName ).Invoke( container ) ) ).Text;
+		}
+
+		private DescriptionHandler _GetReplacer( ClassName className )
+		{
+			DescriptionHandler replacer;
+			if ( !Replacers.TryGetValue( className, out replacer ) )
+				return _ => _GetAttribute<object>( _ );
+
+			return replacer;
+		}
+
+		/// <summary>
+		/// Wraps the transform's settings item together with the context, the sample types and the
+		/// generic descriptor text for its ClassName.
+		/// </summary>
+		private ItemDescription<T> _GetAttribute<T>( DescriptionRequest container )
+		{
+			// The cast goes through object, so a settings item that is not a T throws
+			// InvalidCastException here rather than failing at compile time; each entry in
+			// Replacers must therefore name a type that matches the settings class stored for that
+			// ClassName.
+			return new ItemDescription<T>( (T) (object) container.Transform.Settings.Item, container.Context,
+					container.Transform.Settings.Types, _GetTransformDescriptor(container.Transform.ClassName));
+		}
+
+		private string _GetTransformDescriptor( ClassName className )
+		{
+			// The indexer throws KeyNotFoundException when a ClassName is missing from
+			// TransformsInformation.DictionaryInfo, so every step type that reaches a handler,
+			// including the fallback, needs an entry there.
+			return TransformsInformation.DictionaryInfo[ className ].Description;
+		}
+	}
+}

@@ -1,0 +1,91 @@
+using System;
+using Aspose.Cells;
+using NormeRex.Data;
+using NormeRex.Data.Xml;
+
+namespace NormeRex.ImportMethods.Custom.SELVOVAN
+{
+    /// <summary>
+    /// Describes the matrices the import produces, matching what DataParser builds for each
+    /// structure.
+    /// </summary>
+    internal class MeasurementsSchemaParser : ParserBase
+    {
+        public MeasurementsSchemaParser(Worksheet worksheet) : base(worksheet)
+        { }
+
+        public SupportedMeasurements GetSchema(MeasurementsProperties properties)
+            => new SupportedMeasurements(
+                GetMatrices(properties),
+                properties.Width, properties.Height, false, false);
+
+        private Matrix[] GetMatrices(MeasurementsProperties properties)
+        {
+            switch (properties.GetStructure())
+            {
+                case KnownStructure.Endpoint:
+                    return GetSingleEndpoint();
+                case KnownStructure.DualEndpoint:
+                    return GetDualEndpoint();
+                case KnownStructure.Kinetics:
+                    // Kinetic files labelled with a wavelength on row 6 are spectral; others are
+                    // indexed by cycle or interval.
+                    return HasWavelength() ? GetSpectral() : GetIndexedKinetics();
+                default:
+                    throw new NotSupportedException("The given number of channels and cycles/intervals is not supported.");
+            }
+        }
+
+        private Matrix[] GetIndexedKinetics()
+            => new[]
+            {
+                GetMatrix("Raw", MatrixType.IndexedKinetic)
+            };
+
+        private Matrix[] GetSpectral()
+        {
+            var matrix = GetMatrix("Raw", MatrixType.SpectralKinetic);
+            matrix.Axes = new[] { new MatrixAxis() { Units = "nm", Name = "Wavelength", Type = AxisType.Spectral, TypeSpecified = true } };
+            return new[] { matrix };
+        }
+
+        /// <summary>
+        /// Row 6 is the first block label row when the block starts directly at row 5 after no
+        /// blank lines.
+        /// </summary>
+        private bool HasWavelength()
+            => ParseWavelength(6) != null;
+
+        /// <summary>
+        /// Ids Raw1 and Raw2 follow the order of the two plates in the file.
+        /// </summary>
+        private Matrix[] GetDualEndpoint()
+            => new[]
+            {
+                GetMatrix("Raw1"),
+                GetMatrix("Raw2")
+            };
+
+        private Matrix[] GetSingleEndpoint()
+            => new[]
+            {
+                GetMatrix("Raw")
+            };
+
+        private Matrix GetMatrix(
+                string id,
+                MatrixType type = MatrixType.Endpoint)
+            => new Matrix()
+            {
+                Id = id,
+                Type = type,
+                NumericalFormatting = GetFormatting()
+            };
+
+        /// <summary>
+        /// Every matrix is shown with six decimal places.
+        /// </summary>
+        private MatrixNumericalFormatting GetFormatting()
+            => new MatrixNumericalFormatting() { Type = MatrixNumericalFormattingType.DecimalPlaces, Precision = 6 };
+    }
+}

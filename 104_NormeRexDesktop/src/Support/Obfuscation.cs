@@ -1,0 +1,17 @@
+using System;
+
+namespace NormeRex.Desktop.Support
+{
+    internal static class BuildInfo
+    {
+		public static readonly DateTime BuildDate = new DateTime(2024, 6, 27);
+    }
+
+    internal class AssemblyInfoAttribute : Attribute
+    {
+        public AssemblyInfoAttribute(string str)
+        {
+
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace App {
+    
+    internal static class BuildInfo {
+        
+        public static readonly System.DateTime BuildDate = new System.DateTime(2024, 6, 27);
+    }
+}

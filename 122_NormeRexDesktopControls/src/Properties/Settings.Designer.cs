@@ -1,0 +1,19 @@
+namespace NormeRex.Desktop.Controls.Properties;
+
+/// <summary>
+/// Configuration settings.
+/// </summary>
+[global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "16.10.0.0")]
+internal sealed partial class Settings : global::System.Configuration.ApplicationSettingsBase
+{
+    private static Settings defaultInstance = ((Settings)(global::System.Configuration.SettingsBase.Synchronized(new Settings())));
+             
+    public static Settings Default
+    {
+        get
+        {
+            return defaultInstance;
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using NormeRex.Data.Xml;
+
+namespace NormeRex.PlugIns
+{
+    /// <summary>
+    /// Quality-control settings stored per protocol, with a separate flag for including them in the
+    /// report.
+    /// </summary>
+    public interface IProtocolQCGateway
+    {
+        bool Exists();
+        bool IsIncludedToReport();
+        QualityControl Get();
+        /// <summary>
+        /// Without an explicit flag, setting quality control leaves it out of the report.
+        /// </summary>
+        void Set(QualityControl qualityControl, bool includeToReport = false);
+        void Remove();
+    }
+}

@@ -1,0 +1,14 @@
+using NormeRex.Data.Xml;
+
+namespace NormeRex.PlugIns
+{
+    /// <summary>
+    /// Writable gateway; changes made through it can be observed via the inherited subscription.
+    /// </summary>
+    public interface IQCGateway : IReadOnlyQCGateway
+    {
+        void Set(QualityControl qualityControl);
+
+        void Remove();
+    }
+}

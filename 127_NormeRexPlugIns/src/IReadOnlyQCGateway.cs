@@ -1,0 +1,13 @@
+using NormeRex.Data.Xml;
+
+namespace NormeRex.PlugIns
+{
+    /// <summary>
+    /// Read-only view that also lets observers subscribe to quality-control changes.
+    /// </summary>
+    public interface IReadOnlyQCGateway : IObservable<QualityControl>
+    {
+        bool Exists();
+        QualityControl Get();
+    }
+}

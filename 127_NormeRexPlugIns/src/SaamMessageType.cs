@@ -1,0 +1,23 @@
+namespace NormeRex.PlugIns
+{
+    /// <summary>
+    /// SAAM warning type
+    /// </summary>
+    public enum SaamMessageType
+    {
+        /// <summary>
+        /// Just information without any requirements.
+        /// </summary>
+        Information,
+
+        /// <summary>
+        /// Exclamation about this measurement
+        /// </summary>
+        Exclamation,
+
+        /// <summary>
+        /// Warning about this instrument
+        /// </summary>
+        Warning
+    }
+}

@@ -1,0 +1,55 @@
+namespace NormeRex.PlugIns.Signatures
+{
+    /// <summary>
+    /// Operations a user may need authorship permission for; the formatting helpers below supply
+    /// message wording for each value.
+    /// </summary>
+    public enum AuthoredOperation
+    {
+        Save,
+        Export,
+        Print
+    }
+
+    public static class AuthoredOperationFormatting
+    {
+        public static string ToActiveVerb(this AuthoredOperation operation)
+        {
+            switch (operation)
+            {
+                case AuthoredOperation.Save: return "save";
+                case AuthoredOperation.Export: return "export";
+                case AuthoredOperation.Print: return "print";
+                // Values outside the three named members, such as an integer cast, yield an empty
+                // string rather than throwing, so messages degrade instead of failing.
+                default: return "";
+            }
+        }
+
+        public static string ToPassiveVerb(this AuthoredOperation operation)
+        {
+            switch (operation)
+            {
+                case AuthoredOperation.Save: return "saved";
+                case AuthoredOperation.Export: return "exported";
+                case AuthoredOperation.Print: return "printed";
+                default: return "";
+            }
+        }
+
+        /// <summary>
+        /// Present-participle form, for example "exporting" for Export, used when describing an
+        /// action in progress.
+        /// </summary>
+        public static string ToIngVerb(this AuthoredOperation operation)
+        {
+            switch (operation)
+            {
+                case AuthoredOperation.Save: return "saving";
+                case AuthoredOperation.Export: return "exporting";
+                case AuthoredOperation.Print: return "printing";
+                default: return "";
+            }
+        }
+    }
+}

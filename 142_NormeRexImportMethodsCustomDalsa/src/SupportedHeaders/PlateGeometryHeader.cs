@@ -1,0 +1,21 @@
+using System.Text.RegularExpressions;
+using NormeRex.ImportMethods.Custom.DalsalixIntelliflex.DataModels;
+
+namespace NormeRex.ImportMethods.Custom.DalsalixIntelliflex.SupportedHeaders
+{
+    /// <summary>
+    /// Recognizes the column that holds plate geometry and maps it to its own data model.
+    /// </summary>
+    public class PlateGeometryHeader : SupportedHeaderBase
+    {
+        public PlateGeometryHeader(string recognitionPattern, bool isRequiredForCompatibility = false)
+            : base(recognitionPattern, isRequiredForCompatibility)
+        {
+        }
+
+        protected override IDataModel CreateDataModel(string header, int zIndex, Match match)
+        {
+            return new PlateGeometryDataModel(header, zIndex);
+        }
+    }
+}

@@ -1,0 +1,6 @@
+using System;
+
+internal static class AssemblyParameters
+{
+    public static readonly DateTime ReleaseDate = new DateTime(2024, 06, 27);
+}

@@ -1,0 +1,13 @@
+using NormeRex.Security.Data.Models;
+
+namespace NormeRex.Security.Files
+{
+    /// <summary>
+    /// Rebuilds login and audit-trail records from the named master file.
+    /// </summary>
+    public interface ILogReader
+    {
+        LoginLog ExportLoginLogs(string sourceFileName);
+        AuditTrail ExportAuditTrail(string sourceFileName);
+    }
+}

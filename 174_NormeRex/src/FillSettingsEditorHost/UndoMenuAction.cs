@@ -1,0 +1,58 @@
+using System;
+using System.Windows.Media;
+
+using NormeRex.Desktop.Controls.LayoutEditor.UndoRedo;
+using NormeRex.Desktop.Controls.LayoutEditor.ViewModels.MenuActions;
+using NormeRex.Data.Layout.LayoutDetails;
+using NormeRex.Assets;
+
+using Actions = NormeRex.Assets.Actions;
+
+namespace FillSettingsEditorHost
+{
+    internal class UndoMenuAction : MenuActionViewModelBase
+    {
+        private readonly UndoRedoStack<NormeRex.Data.Layout.LayoutDetails.Layout> mUndoRedoStack;
+        private readonly NormeRex.Data.Layout.LayoutDetails.Layout mLayout;
+        private readonly string mStrLabel;
+        private readonly string mStrToolTip;
+        private readonly ImageSource mImgUndo;
+
+        public UndoMenuAction(UndoRedoStack<NormeRex.Data.Layout.LayoutDetails.Layout> undoRedoStack,
+            NormeRex.Data.Layout.LayoutDetails.Layout layout)
+        {
+            mUndoRedoStack = undoRedoStack;
+            mLayout = layout;
+
+            mStrLabel = "Undo";
+            mStrToolTip = "Undo last change";
+            mImgUndo = Actions.Undo;
+
+            // The handler keeps this object reachable from the stack for as long as the stack
+            // lives, since it is never unsubscribed.
+            UndoRedoStack.StackChanged += new Action(HandleStackChangedEvent);
+        }
+
+        private UndoRedoStack<NormeRex.Data.Layout.LayoutDetails.Layout> UndoRedoStack => mUndoRedoStack;
+        private NormeRex.Data.Layout.LayoutDetails.Layout Layout => mLayout;
+        public override string Label => mStrLabel;
+        public override string ToolTip => mStrToolTip;
+        public override ImageSource IconSource => mImgUndo;
+
+        /// <summary>
+        /// Read-only mode hides undo even when the stack holds undoable changes.
+        /// </summary>
+        public override bool ActionAvailable => IsReadOnly ? false : UndoRedoStack.CanUndo;
+
+        /// <summary>
+        /// Stack changes alter CanUndo without the view model knowing, so availability is re-raised
+        /// on each StackChanged.
+        /// </summary>
+        private void HandleStackChangedEvent() => RaisePropertyChanged(nameof(ActionAvailable));
+        /// <summary>
+        /// Undo is applied to the layout captured at construction, which must be the same instance
+        /// the stack's commands were recorded against.
+        /// </summary>
+        protected override void CommandExecute() => UndoRedoStack.Undo(Layout);
+    }
+}

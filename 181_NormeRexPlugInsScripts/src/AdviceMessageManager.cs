@@ -1,0 +1,22 @@
+using System;
+using NormeRex.PlugIns.Saam;
+
+namespace NormeRex.PlugIns.Scripts
+{
+    public class AdviceMessageManager : MarshalByRefObject, IAdviceMessageManager
+    {
+        private readonly Action<string, SaamMessageType> _showAdviceMessageAction;
+
+        public AdviceMessageManager(Action<string, SaamMessageType> showAdviceMessageAction) {
+            // A null action is refused at once rather than failing on the first Show.
+            _showAdviceMessageAction = showAdviceMessageAction ?? throw new ArgumentNullException(nameof(showAdviceMessageAction));
+        }
+
+        /// <summary>
+        /// Runs the supplied action synchronously with the caller's arguments.
+        /// </summary>
+        public void Show(string message, SaamMessageType messageType) {
+            _showAdviceMessageAction(message, messageType);
+        }
+    }
+}

@@ -1,0 +1,73 @@
+using System;
+
+namespace NormeRex.PlugIns.Licensing
+{
+    /// <summary>
+    /// Features.
+    /// </summary>
+    [Flags]
+    public enum Features
+    {
+        /// <summary>
+        /// No features.
+        /// </summary>
+        None = 0,
+        /// <summary>
+        /// Program Limited Access
+        /// </summary>
+        PLA = 1,
+        /// <summary>
+        /// Pro
+        /// </summary>
+        Pro = 2,
+
+        /// <summary>
+        /// Multiplex
+        /// </summary>
+        Multiplex = 4,
+
+        /// <summary>
+        /// QC
+        /// </summary>
+        QC = 8,
+
+        /// <summary>
+        /// Folder Polling
+        /// </summary>
+        FolderPoll = 16,
+
+        /// <summary>
+        /// Enterprise
+        /// </summary>
+        Enterprise = 32,
+
+        /// <summary>
+        /// Rack layouts
+        /// </summary>
+        RackLayouts = 64,
+        
+        /// <summary>
+        /// Enhanced security, passwords.
+        /// </summary>
+        EnhancedSecurity = 128,
+        /// <summary>
+        /// Security injection.
+        /// </summary>
+        SecurityInjection = 256,
+
+        /// <summary>
+        /// Nivo Control. A hidden feature.
+        /// </summary>
+        NivoControl = 512,
+
+        /// <summary>
+        /// Nivo GxP. A restriction feature.
+        /// </summary>
+        NivoGxP = 1024,
+
+        /// <summary>
+        /// Enhanced security, passwords training.
+        /// </summary>
+        EnhancedSecurityTraining = 2048
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace ImportHelpers
+{
+    internal static class BuildInfo
+    {
+        public static readonly DateTime BuildDate = new DateTime(2024, 6, 27);
+    }
+
+    internal class AssemblyInfoAttribute: Attribute
+    {
+        public AssemblyInfoAttribute(string str)
+        {
+        }
+    }
+}

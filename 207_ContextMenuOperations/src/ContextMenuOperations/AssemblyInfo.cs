@@ -1,0 +1,22 @@
+using System;
+
+namespace ContextMenuOperations
+{
+
+    internal static class BuildInfo
+    {
+
+        public static readonly DateTime BuildDate = new DateTime(2024, 6, 27);
+
+    }
+
+    internal class AssemblyInfoAttribute : Attribute
+    {
+
+        public AssemblyInfoAttribute(string value)
+        {
+        }
+
+    }
+
+}

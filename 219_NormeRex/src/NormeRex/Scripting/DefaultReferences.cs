@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Specialized;
+using System.Linq;
+using System.Reflection;
+using NormeRex.Analysis.Expressions;
+using NormeRex.Data;
+using NormeRex.Data.Pmc;
+using NormeRex.PlugIns;
+using NormeRex.PlugIns.Expressions;
+using NormeRex.PlugIns.Saam;
+
+namespace NormeRex.Scripting
+{
+    /// <summary>
+    /// Fixed set of assemblies and namespaces every script compiles against; the arrays are
+    /// returned directly, so callers can change them for all later runs.
+    /// </summary>
+    public static class DefaultReferences
+    {
+        /// <summary>
+        /// Each entry is resolved from a type it defines, so the reference follows whatever build
+        /// of that assembly is loaded.
+        /// </summary>
+        private static readonly Assembly[] assemblies = new[]
+        {
+            typeof(Console).Assembly, // mscorlib
+            typeof(ListDictionary).Assembly,
+            typeof(Queryable).Assembly, // System.Core
+            typeof(ScriptingHost).Assembly,
+            typeof(Position).Assembly,
+            typeof(PmcExtensions).Assembly,
+            typeof(AdviceMessageManager).Assembly,
+            typeof(SaamMessage).Assembly,
+            typeof(MatrixCollection).Assembly,
+            typeof(ContextualEvaluator).Assembly,
+            typeof(Evaluator).Assembly
+        };
+
+        /// <summary>
+        /// These become the script's implicit imports, so each must exist in one of the assemblies
+        /// above or compilation fails.
+        /// </summary>
+        private static readonly string[] namespaces = new[]
+        {
+            "System",
+            "System.Collections",
+            "System.Collections.Generic",
+            "System.IO",
+            "System.Linq",
+            "System.Text",
+            "NormeRex.Data",
+            "NormeRex.Data.Layout",
+            "NormeRex.Data.Pmc",
+            "NormeRex.Data.Persistence",
+            "NormeRex.Data.Roslyn",
+            "NormeRex.Data.Xml",
+            "NormeRex.PlugIns",
+            "NormeRex.PlugIns.Saam",
+            "NormeRex.PlugIns.Expressions",
+            "NormeRex.PlugIns.Scripts",
+            "NormeRex.PlugIns.Scripts.Events",
+            "NormeRex.PlugIns.Scripts.ReportModels",
+            "NormeRex.Analysis.Expressions"
+        };
+
+        public static Assembly[] Assemblies => assemblies;
+
+        public static string[] Namespaces => namespaces;
+    }
+}

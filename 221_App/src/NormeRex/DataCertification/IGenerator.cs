@@ -1,0 +1,8 @@
+namespace NormeRex.DataCertification
+{
+    public interface IGenerator
+    {
+        void GenerateCertificateFile(string dataFilePath, string primaryIdentifier,
+            CertificationMethod certificationMethod, string pcFingerPrint);
+    }
+}

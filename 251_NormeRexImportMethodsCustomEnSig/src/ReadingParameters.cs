@@ -1,0 +1,43 @@
+using System.Collections.Generic;
+using System.Linq;
+using NormeRex.Data.Xml;
+
+namespace NormeRex.ImportMethods.Custom.EnSight20
+{
+    internal enum KineticHandling
+    {
+        Undefined,
+        IterationsAsCycle,
+        PlateIterationAsCycle,
+        IterationLookupList
+    }
+
+    internal class ReadingParameters
+    {
+        /// <summary>
+        /// Only KineticHandling is set here; SpectralData starts empty.
+        /// </summary>
+        public static ReadingParameters CreateImagingKinetic(KineticHandling kineticHandling)
+        {
+            return new ReadingParameters(assayMatrixType.Imaging)
+            {
+                KineticHandling = kineticHandling
+            };
+        }
+
+        public ReadingParameters(assayMatrixType type, KineticHandling kineticHandling = KineticHandling.Undefined,
+            IEnumerable<WavelengthInfo> spectralData = null)
+        {
+            Type = type;
+            KineticHandling = kineticHandling;
+            // A null spectralData becomes an empty list, so SpectralData is never null. Non-null
+            // input is copied into a new list.
+            SpectralData = new List<WavelengthInfo>(spectralData == null ? Enumerable.Empty<WavelengthInfo>() : spectralData);
+        }
+
+        public assayMatrixType Type { get; }
+        public KineticHandling KineticHandling { get; private set; }
+
+        public List<WavelengthInfo> SpectralData { get; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace NormeRex.WebDesktopCommon.Layout
+{
+    /// <summary>
+    /// Group numbering choices; the third is absolute except for calibrator groups.
+    /// </summary>
+    public enum GroupNumbering
+    {
+        Absolute,
+        Relative,
+        AbsoluteExceptCalibrators
+    }
+}
