@@ -4,6 +4,7 @@ namespace NormeRex
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Linq;
+    using NormeRex.Common;
 
     /// <summary>
     /// Keeps FilteredSource as a copy of the items passing Filter, rebuilt in full on every change.

@@ -1,0 +1,10 @@
+namespace Helpers
+{
+    /// <summary>
+    /// Static text slot, as 190's Charting.TextHolder; unset, it holds null.
+    /// </summary>
+    internal sealed class TextHolder
+    {
+        internal static string Text;
+    }
+}
