@@ -5,7 +5,7 @@ using System.Linq;
 using NormeRex.Data;
 using NormeRex.Data.Cells;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Layout.LayoutDetails.AliquotScheme;
 using NormeRex.Data.Layout.MeasurementMaps;
 using NormeRex.Data.Xml;

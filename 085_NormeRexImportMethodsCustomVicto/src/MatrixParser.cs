@@ -8,7 +8,7 @@ using Aspose.Cells;
 using NormeRex.Data;
 using NormeRex.Data.Import;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Persistence;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;

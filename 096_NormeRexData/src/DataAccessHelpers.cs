@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using NormeRex.Data;
 using NormeRex.Data.Helpers;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 
 namespace NormeRex.Data

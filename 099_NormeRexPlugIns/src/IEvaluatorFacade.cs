@@ -1,7 +1,7 @@
 using NormeRex.PlugIns.Expressions;
 using NormeRex.Data.Xml;
 using NormeRex.Data.Report;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 
 namespace NormeRex.PlugIns
 {

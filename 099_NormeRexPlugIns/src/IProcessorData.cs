@@ -3,7 +3,7 @@ using NormeRex.Data;
 using NormeRex.Data.Analysis;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 
 namespace NormeRex.PlugIns
 {

@@ -2,7 +2,7 @@ namespace NormeRex.PlugIns.ImportMethod
 {
 	using NormeRex.Data;
 	using NormeRex.Data.Import;
-	using NormeRex.Data.Layout.LayoutDetails;
+	using static NormeRex.Data.Layout.LayoutDetails;
 	using NormeRex.Data.Xml;
 	using NormeRex.PlugIns.Configuration;
 	using NormeRex.PlugIns.Logging;

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using NormeRex.Data;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Report;
 using NormeRex.Data.Xml;

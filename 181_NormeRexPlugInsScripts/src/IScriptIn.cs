@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using NormeRex.Data;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.PlugIns.Interfaces;
 using NormeRex.PlugIns.Scripts.Events;

@@ -7,7 +7,7 @@ using System.Text;
 using NormeRex.Data;
 using NormeRex.Data.Analysis;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;

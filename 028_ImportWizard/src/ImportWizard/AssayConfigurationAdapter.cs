@@ -3,7 +3,7 @@ namespace ImportWizard
     using NormeRex.Data;
     using NormeRex.Desktop.Analysis.Core;
     using NormeRex.PlugIns.Interfaces;
-    using NormeRex.Data.Layout.LayoutDetails;
+    using static NormeRex.Data.Layout.LayoutDetails;
 
     /// <summary>
     /// Exposes the data hub's current layout and measurements to plug-ins; values are read on each

@@ -1,4 +1,4 @@
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using System;
 using System.Collections.Generic;
 using System.Linq;

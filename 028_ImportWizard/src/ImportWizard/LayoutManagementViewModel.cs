@@ -10,7 +10,7 @@ namespace ImportWizard
     using GalaSoft.MvvmLight.Threading;
     using NormeRex;
     using NormeRex.Data.Layout;
-    using NormeRex.Data.Layout.LayoutDetails;
+    using static NormeRex.Data.Layout.LayoutDetails;
     using NormeRex.Data.Pmc;
     using NormeRex.Data.Xml;
     using NormeRex.Desktop.Analysis.Core;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using NormeRex;
 using NormeRex.Data;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Analysis.Core;
 using NormeRex.Desktop.Analysis.Helpers;

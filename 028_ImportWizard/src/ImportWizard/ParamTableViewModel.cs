@@ -4,7 +4,7 @@ using NormeRex.Data;
 using NormeRex.Data.Assays;
 using NormeRex.Data.Helpers;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Series;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Analysis.Core;

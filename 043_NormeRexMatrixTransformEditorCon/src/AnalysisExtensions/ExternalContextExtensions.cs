@@ -4,7 +4,7 @@ using System.Linq;
 using NormeRex.Common;
 using NormeRex.Common.Desktop;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.MatrixTransform;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;

@@ -1,7 +1,7 @@
 using GalaSoft.MvvmLight.CommandWpf;
 using NormeRex.Common.Desktop.ApplicationHelpers;
 using NormeRex.Data;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Desktop.Dialogs;
 using NormeRex.Desktop.ProtocolWizard;

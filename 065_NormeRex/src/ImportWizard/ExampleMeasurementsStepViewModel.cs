@@ -6,7 +6,7 @@ using System.Linq;
 using GalaSoft.MvvmLight;
 using NormeRex.Data;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Desktop.Dialogs;
 using NormeRex.Desktop.Wizard.Steps;
 using NormeRex.PlugIns;

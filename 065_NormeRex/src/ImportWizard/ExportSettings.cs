@@ -1,7 +1,7 @@
 using NormeRex.Data;
 using NormeRex.Data.Assays;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Wizard.Steps;

@@ -6,7 +6,7 @@ using NormeRex;
 using NormeRex.Common.Desktop;
 using NormeRex.Data;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Layout.RackLayouts;
 using NormeRex.Data.Rules;
 using NormeRex.Data.Xml;

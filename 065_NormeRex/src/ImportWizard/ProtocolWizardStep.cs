@@ -9,7 +9,7 @@ using NormeRex;
 using NormeRex.Data;
 using NormeRex.Data.Assays;
 using NormeRex.Data.Import;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Persistence;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Controls;

@@ -7,7 +7,7 @@ using NormeRex.Analysis.Core.ReportContents;
 using NormeRex.CurveFits.Data.CurveFitData;
 using NormeRex.Data;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Report;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;

@@ -5,7 +5,7 @@ using System.Web;
 using NormeRex;
 using NormeRex.Analysis.Core.ReportContents;
 using NormeRex.Data;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
 using NormeRex.Data.XmlDefinitions;

@@ -11,7 +11,7 @@ using NormeRex.Analysis.Transforms;
 using NormeRex.CurveFits.Data.CurveFitData;
 using NormeRex.CurveFits.Data.LogTransform;
 using NormeRex.Data;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.CalculationLogging;
 

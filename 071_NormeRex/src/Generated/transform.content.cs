@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using NormeRex.Analysis.SampleTable;
 using NormeRex.Data;
 using NormeRex.Data.Analysis;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Report;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;

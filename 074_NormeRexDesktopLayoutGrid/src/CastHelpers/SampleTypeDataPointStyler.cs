@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Desktop.LayoutGrid;
 

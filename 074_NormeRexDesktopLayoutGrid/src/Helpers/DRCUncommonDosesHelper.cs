@@ -2,7 +2,7 @@
 
 using System.Linq;
 using NormeRex.Common.ObjectExtensions;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
 

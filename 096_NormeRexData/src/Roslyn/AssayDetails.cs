@@ -1,7 +1,7 @@
 namespace NormeRex.Data.Roslyn
 {
     using NormeRex.Data.Interfaces;
-    using NormeRex.Data.Layout.LayoutDetails;
+    using static NormeRex.Data.Layout.LayoutDetails;
     using NormeRex.Data.Pmc;
     using NormeRex.Data.Report;
     using NormeRex.Data.Xml;

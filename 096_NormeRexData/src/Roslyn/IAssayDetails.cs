@@ -1,4 +1,4 @@
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Interfaces;
 using NormeRex.Data.Xml;

@@ -3,7 +3,7 @@ using NormeRex.Data.Xml;
 using System;
 using System.Collections.Generic;
 using NormeRex.Data.Interfaces;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 
 namespace NormeRex.Data.Roslyn {
     public interface IReportIn {

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Windows.Media;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 
 namespace NormeRex.Data.Xml
 {

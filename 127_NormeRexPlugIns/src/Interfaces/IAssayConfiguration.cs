@@ -1,5 +1,5 @@
 using NormeRex.Data;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 
 namespace NormeRex.PlugIns.Interfaces
 {

@@ -1,6 +1,6 @@
 using System;
 using NormeRex.Data.Import;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns.Configuration;
 using NormeRex.PlugIns.ImportMethod;

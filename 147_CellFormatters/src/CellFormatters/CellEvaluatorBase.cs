@@ -6,7 +6,7 @@ namespace CellFormatters
     using NormeRex.Analysis.CellEvaluation;
     using NormeRex.Data;
     using NormeRex.Data.Layout;
-    using NormeRex.Data.Layout.LayoutDetails;
+    using static NormeRex.Data.Layout.LayoutDetails;
     using NormeRex.Data.Pmc;
     using NormeRex.Data.Report;
     using NormeRex.Data.Xml;

@@ -6,7 +6,7 @@ using NormeRex.Analysis.CellEvaluation;
 using NormeRex.Data;
 using NormeRex.Data.Helpers;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;

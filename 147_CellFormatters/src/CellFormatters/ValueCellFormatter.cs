@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using NormeRex.Analysis.CellEvaluation;
 using NormeRex.Data.Helpers;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;

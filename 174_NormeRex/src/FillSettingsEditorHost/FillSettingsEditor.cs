@@ -2,7 +2,7 @@ using System;
 using System.Windows.Input;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Desktop.Controls.LayoutEditor.FillSettings;
 using NormeRex.Desktop.Controls.LayoutEditor.Models;
 using NormeRex.Desktop.Controls.LayoutEditor.Observer;

@@ -3,7 +3,7 @@ using System.Windows.Media;
 
 using NormeRex.Desktop.Controls.LayoutEditor.UndoRedo;
 using NormeRex.Desktop.Controls.LayoutEditor.ViewModels.MenuActions;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Assets;
 
 using Actions = NormeRex.Assets.Actions;

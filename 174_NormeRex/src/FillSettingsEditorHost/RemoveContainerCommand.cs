@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Desktop.Controls.LayoutEditor.UndoRedo;
 
 namespace FillSettingsEditorHost

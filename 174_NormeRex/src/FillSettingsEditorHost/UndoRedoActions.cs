@@ -1,5 +1,5 @@
 using NormeRex.Desktop.Controls.LayoutEditor.UndoRedo;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 
 namespace FillSettingsEditorHost
 {

@@ -84,7 +84,7 @@ namespace Charting
     using NormeRex.Data;
     using NormeRex.Data.Assays;
     using NormeRex.Data.Layout;
-    using NormeRex.Data.Layout.LayoutDetails;
+    using static NormeRex.Data.Layout.LayoutDetails;
     using NormeRex.Data.Pmc;
     using NormeRex.Data.Xml;
     /// <summary>

@@ -1,6 +1,6 @@
 using NormeRex.Analysis.Expressions;
 using NormeRex.Data;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Expressions;

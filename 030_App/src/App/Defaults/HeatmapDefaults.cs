@@ -1,6 +1,6 @@
 using NormeRex.Data.Constants;
 using NormeRex.Data.HeatmapSettings;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Units;
 using NormeRex.Data.Xml;

@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Linq;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.LayoutRendering.Renderers;
 using NormeRex.PlugIns.LayoutRendering;
 

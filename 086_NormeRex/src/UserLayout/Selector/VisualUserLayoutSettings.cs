@@ -1,5 +1,5 @@
 using System;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.PlugIns.LayoutRendering;
 
 namespace NormeRex.UserLayout.Selector

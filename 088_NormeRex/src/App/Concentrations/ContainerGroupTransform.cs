@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.SampleData;
 

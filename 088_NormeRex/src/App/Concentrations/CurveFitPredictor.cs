@@ -1,7 +1,7 @@
 namespace App.Concentrations {
     using System;
 
-    using NormeRex.Data.Layout.LayoutDetails;
+    using static NormeRex.Data.Layout.LayoutDetails;
     using NormeRex.Data.Pmc;
     using NormeRex.Data.Xml;
     using NormeRex.PlugIns;

@@ -3,7 +3,7 @@ namespace App.Expressions
     using NormeRex.Data;
     using NormeRex.Data.Helpers;
     using NormeRex.Data.Layout;
-    using NormeRex.Data.Layout.LayoutDetails;
+    using static NormeRex.Data.Layout.LayoutDetails;
     using NormeRex.Data.Pickers;
     using NormeRex.Data.Pmc;
     using NormeRex.Data.Xml;

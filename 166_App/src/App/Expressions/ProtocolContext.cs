@@ -2,7 +2,7 @@ using System;
 
 using NormeRex.Data;
 using NormeRex.Data.Pmc;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.PlugIns.Expressions;
 
 namespace App.Expressions

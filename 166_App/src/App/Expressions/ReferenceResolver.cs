@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using NormeRex.Data;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.PlugIns.Expressions;
 
 namespace App.Expressions

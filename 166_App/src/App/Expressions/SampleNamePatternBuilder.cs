@@ -1,7 +1,7 @@
 namespace App.Expressions
 {
     using NormeRex.Data;
-    using NormeRex.Data.Layout.LayoutDetails;
+    using static NormeRex.Data.Layout.LayoutDetails;
     using NormeRex.Data.Xml;
     using NormeRex.PlugIns.Expressions;
     using System;

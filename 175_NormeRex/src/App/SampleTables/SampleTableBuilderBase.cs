@@ -5,7 +5,7 @@ using System.Linq;
 using NormeRex.Data;
 using NormeRex.Data.Assays;
 using NormeRex.Data.Helpers;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 
 namespace App.SampleTables
 {

@@ -7,7 +7,7 @@ using GongSolutions.Wpf.DragDrop;
 
 using NormeRex.Data;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Xml;
 
 namespace App.Interop

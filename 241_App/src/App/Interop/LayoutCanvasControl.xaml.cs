@@ -8,7 +8,7 @@ using System.Windows.Media;
 using System.Linq;
 using System.Windows.Shapes;
 using NormeRex.Data;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Xml;
 using NormeRex.Common;
 using Path = System.Windows.Shapes.Path;

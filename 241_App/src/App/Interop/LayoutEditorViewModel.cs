@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using GalaSoft.MvvmLight;
 using GongSolutions.Wpf.DragDrop;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Xml;
 
 namespace App.Interop

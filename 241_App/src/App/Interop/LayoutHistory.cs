@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 
 namespace App.Interop
 {

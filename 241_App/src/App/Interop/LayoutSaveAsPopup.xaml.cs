@@ -1,6 +1,6 @@
 using System.Linq;
 using NormeRex.Data.Extensions;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Xml;
 
 namespace App.Interop

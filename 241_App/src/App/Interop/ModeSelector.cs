@@ -2,7 +2,7 @@ using Microsoft.Win32;
 
 using NormeRex.Common;
 using NormeRex.Data;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Xml;
 
 namespace App.Interop

@@ -2,7 +2,7 @@ namespace App.Interop
 {
     using System.Windows;
 
-    using NormeRex.Data.Layout.LayoutDetails;
+    using static NormeRex.Data.Layout.LayoutDetails;
 
     /// <summary>
     /// Represents the event arguments for an action at a position.

@@ -1,5 +1,5 @@
 using System.Collections.ObjectModel;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 
 namespace App.Interop
 {

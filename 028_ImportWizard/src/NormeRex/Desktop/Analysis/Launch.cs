@@ -17,7 +17,7 @@ using NormeRex.Common.Desktop.Notifications;
 using NormeRex.Common.Desktop.Saam;
 using NormeRex.ContextSensitiveHelper;
 using NormeRex.Data;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Persistence;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Analysis.Core;

@@ -8,7 +8,7 @@ using NormeRex.Analysis.Serialization;
 using NormeRex.AnalysisPlugins.PlateQC.Models;
 using NormeRex.Data;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Validation;
 using NormeRex.Data.Xml;

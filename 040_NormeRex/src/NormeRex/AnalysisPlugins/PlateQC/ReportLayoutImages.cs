@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using NormeRex.Data.HeatmapSettings;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
 using NormeRex.LayoutRendering;

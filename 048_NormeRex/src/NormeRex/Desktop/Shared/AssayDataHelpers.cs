@@ -6,7 +6,7 @@ using System.Linq;
 using NormeRex.AssayPackageManager;
 using NormeRex.Data;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Persistence;
 using NormeRex.Data.Xml;

@@ -3,7 +3,7 @@ namespace NormeRex.Desktop.ProtocolWizard
     using NormeRex.Common.Desktop.ApplicationHelpers;
     using NormeRex.Common.Desktop.Configuration;
     using NormeRex.Data.Helpers;
-    using NormeRex.Data.Layout.LayoutDetails;
+    using static NormeRex.Data.Layout.LayoutDetails;
     using NormeRex.Data.Pmc;
     using NormeRex.Data.Persistence;
     using NormeRex.Data.Xml;

@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 using NormeRex.Common;
 using NormeRex.Common.Desktop.Configuration;
 using NormeRex.Data;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Persistence;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Licensing;

@@ -6,7 +6,7 @@ using NormeRex.Data;
 using NormeRex.Data.Analysis;
 using NormeRex.Data.Helpers;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.MatrixTransform;
 using NormeRex.Data.Persistence;
 using NormeRex.Data.Pmc;

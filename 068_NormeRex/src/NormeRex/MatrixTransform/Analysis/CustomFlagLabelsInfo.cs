@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using NormeRex.Data;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Xml;
 
 namespace NormeRex.MatrixTransform.Analysis

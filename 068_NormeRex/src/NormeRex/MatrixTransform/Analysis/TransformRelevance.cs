@@ -7,7 +7,7 @@ using NormeRex.CurveFits.Repository;
 using NormeRex.Data;
 using NormeRex.Data.Analysis;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Result;
 using NormeRex.Data.Xml;
 

@@ -4,7 +4,7 @@ using System.Linq;
 using App.Concentrations;
 using NormeRex.Analysis.SampleTable;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;

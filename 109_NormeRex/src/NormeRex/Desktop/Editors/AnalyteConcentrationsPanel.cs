@@ -7,7 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Threading;
 using NormeRex.Data;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.MatrixTransform;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Controls;

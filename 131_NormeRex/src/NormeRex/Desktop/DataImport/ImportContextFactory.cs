@@ -2,7 +2,7 @@ using System;
 using NormeRex.PlugIns.ImportMethod;
 using NormeRex.PlugIns.Logging;
 using NormeRex.Data.Import;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.PlugIns.Interfaces;
 using NormeRex.PlugIns.Configuration;
 using ImportSupport;

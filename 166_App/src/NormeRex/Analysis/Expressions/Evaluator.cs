@@ -14,7 +14,7 @@ using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
 
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 
 using NormeRex.Analysis.Expressions.Arguments;
 

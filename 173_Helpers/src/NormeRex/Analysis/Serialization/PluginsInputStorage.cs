@@ -10,7 +10,7 @@ using NormeRex.PlugIns.Transforms;
 using NormeRex.Data;
 using NormeRex.Data.Analysis;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Xml;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Persistence;

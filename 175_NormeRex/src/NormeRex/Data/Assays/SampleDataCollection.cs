@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 
 namespace NormeRex.Data.Assays
 {

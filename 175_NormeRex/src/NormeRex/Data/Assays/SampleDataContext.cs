@@ -1,6 +1,6 @@
 namespace NormeRex.Data.Assays
 {
-  using NormeRex.Data.Layout.LayoutDetails;
+  using static NormeRex.Data.Layout.LayoutDetails;
   using NormeRex.Data.Pmc;
 
   /// <summary>Holds the data for an assay</summary>

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using App.SampleTables;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 
 namespace NormeRex.Data.Assays { public class SampleSchema : IEnumerable<ISampleInfo>
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using NormeRex.Data.Helpers;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 
 namespace NormeRex.Data.Assays
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Persistence.Models;
 using NormeRex.Data.Pmc;
 

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using App;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Persistence.Models;
 using NormeRex.Data.Pmc.Legacy;

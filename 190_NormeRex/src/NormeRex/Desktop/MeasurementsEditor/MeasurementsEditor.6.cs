@@ -1,6 +1,6 @@
 using System.Linq;
 using System.Windows;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Rack;
 
 #region Aliases

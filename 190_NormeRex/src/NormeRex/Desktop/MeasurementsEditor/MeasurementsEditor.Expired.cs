@@ -8,7 +8,7 @@ using NormeRex.Common.Desktop;
 using NormeRex.Common.Desktop.ApplicationHelpers;
 using NormeRex.Data;
 using NormeRex.Data.Assays;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Desktop.Controls;
 using NormeRex.PlugIns.Configuration;

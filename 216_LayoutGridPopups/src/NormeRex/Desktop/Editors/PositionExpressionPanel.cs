@@ -1,6 +1,6 @@
 #region
 
-using System;using System.Collections.Generic;using System.Globalization;using System.Linq;using System.Threading;using System.Windows;using System.Windows.Data;using System.Windows.Threading;using LayoutGridPopups;using NormeRex.Data;using NormeRex.Data.Helpers;using NormeRex.Data.Layout.LayoutDetails;using NormeRex.Data.MatrixTransform;using NormeRex.Data.Pmc;using NormeRex.Data.Xml;using NormeRex.Desktop.LayoutGrid;using NormeRex.Desktop.Editors;using NormeRex.PlugIns.PropertyGrid;
+using System;using System.Collections.Generic;using System.Globalization;using System.Linq;using System.Threading;using System.Windows;using System.Windows.Data;using System.Windows.Threading;using LayoutGridPopups;using NormeRex.Data;using NormeRex.Data.Helpers;using static NormeRex.Data.Layout.LayoutDetails;using NormeRex.Data.MatrixTransform;using NormeRex.Data.Pmc;using NormeRex.Data.Xml;using NormeRex.Desktop.LayoutGrid;using NormeRex.Desktop.Editors;using NormeRex.PlugIns.PropertyGrid;
 
 #endregion
 

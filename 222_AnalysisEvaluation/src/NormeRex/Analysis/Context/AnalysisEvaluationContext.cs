@@ -8,7 +8,7 @@ using NormeRex.Analysis.Matrices;
 using NormeRex.Data;
 using NormeRex.Data.Analysis;
 using NormeRex.Data.Helpers;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Persistence;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;

@@ -1,4 +1,4 @@
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.RackLayoutEditor.Exceptions;
 using System;

@@ -1,6 +1,6 @@
 using NormeRex.Common;
 using NormeRex.Data;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Persistence;
 using NormeRex.Data.Persistence.ImportCells;
 using NormeRex.Data.Pmc;

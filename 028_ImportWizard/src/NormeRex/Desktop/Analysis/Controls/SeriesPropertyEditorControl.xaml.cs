@@ -7,7 +7,7 @@ using System.Windows;
 using NormeRex.Common;
 using NormeRex.Common.Desktop;
 using NormeRex.Data;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.PropertyEditor.EditorControls;

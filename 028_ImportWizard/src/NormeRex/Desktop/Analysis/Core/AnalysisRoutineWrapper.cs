@@ -4,7 +4,7 @@ using NormeRex.Desktop.Analysis.Models;
 using NormeRex.Desktop.Security;
 using NormeRex.Data;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Persistence;
 using NormeRex.Data.Xml;

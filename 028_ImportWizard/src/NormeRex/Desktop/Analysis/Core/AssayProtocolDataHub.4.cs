@@ -7,7 +7,7 @@ using NormeRex.Data;
 using NormeRex.Data.Assays;
 using NormeRex.Data.Helpers;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Persistence.Helpers;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Rack;

@@ -11,7 +11,7 @@ using NormeRex.Data.Exceptions;
 using NormeRex.Data.Extensions;
 using NormeRex.Data.Import;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Rack;
 using NormeRex.Data.Serialization;

@@ -3,7 +3,7 @@ namespace NormeRex.Desktop.Analysis.Core
     using System.Collections.Generic;
     using System.Linq;
 
-    using NormeRex.Data.Layout.LayoutDetails;
+    using static NormeRex.Data.Layout.LayoutDetails;
     using NormeRex.Data.Pmc;
     using NormeRex.PlugIns.ImportMethod;
 

@@ -2,7 +2,7 @@ namespace NormeRex.Desktop.Analysis.Core
 {
     using System;
 
-    using NormeRex.Data.Layout.LayoutDetails;
+    using static NormeRex.Data.Layout.LayoutDetails;
     using NormeRex.Data.Pmc;
 
     /// <summary>

@@ -1,6 +1,6 @@
 namespace NormeRex.Desktop.Analysis.Core
 {
-    using NormeRex.Data.Layout.LayoutDetails;
+    using static NormeRex.Data.Layout.LayoutDetails;
     using NormeRex.Data.Pmc;
 
     public class PlateFieldContainerChangedEventArgs : PlateBaseContainerChangedEventArgs<string>

@@ -7,7 +7,7 @@ using NormeRex.Common.Desktop;
 using NormeRex.Data;
 using NormeRex.Data.AppSettings;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Layout.WorkingVolumes;
 using NormeRex.Data.ModelProviding;
 using NormeRex.Data.Xml;

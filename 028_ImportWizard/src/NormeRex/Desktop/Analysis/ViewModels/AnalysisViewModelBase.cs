@@ -2,7 +2,7 @@ using System;
 using GalaSoft.MvvmLight;
 using NormeRex.Common.Desktop;
 using NormeRex.Data;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Analysis.Package;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using NormeRex.Data;
 using NormeRex.Data.HeatmapSettings;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Desktop.Analysis.Core;
 using NormeRex.Desktop.PlateControl.Enumerations;

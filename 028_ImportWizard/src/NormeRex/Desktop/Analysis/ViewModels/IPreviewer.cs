@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Windows;
 using NormeRex.Data;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Desktop.Analysis.Core;
 

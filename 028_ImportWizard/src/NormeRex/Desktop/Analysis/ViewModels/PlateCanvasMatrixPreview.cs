@@ -9,7 +9,7 @@ using NormeRex.Data;
 using NormeRex.Data.Helpers;
 using NormeRex.Data.HeatmapSettings;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Analysis.Core;

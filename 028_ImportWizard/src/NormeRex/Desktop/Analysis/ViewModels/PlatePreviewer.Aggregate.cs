@@ -9,7 +9,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
     using NormeRex.Desktop.PlateControl.Enumerations;
     using NormeRex.Exceptions;
     using NormeRex.Data.Layout;
-    using NormeRex.Data.Layout.LayoutDetails;
+    using static NormeRex.Data.Layout.LayoutDetails;
     using NormeRex.Data.Pmc;
     using NormeRex.Data.Xml;
     using NormeRex.Data.Xml.UserLayoutHelpers;

@@ -5,7 +5,7 @@ using GalaSoft.MvvmLight;
 using NormeRex.Data;
 using NormeRex.Data.Import;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.DataImport;

@@ -1,6 +1,6 @@
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Interfaces;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns.DI;
 using NormeRex.UserLayout.Selector;

@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using NormeRex.Common.Desktop;
 using NormeRex.Data;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Desktop.Controls;
 using NormeRex.Desktop.Security;
 using NormeRex.PlugIns.Interfaces;

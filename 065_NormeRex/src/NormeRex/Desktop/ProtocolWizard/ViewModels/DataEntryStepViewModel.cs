@@ -2,7 +2,7 @@ using System.Linq.Expressions;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using NormeRex.Common.Desktop.ApplicationHelpers;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Desktop.Dialogs;
 using NormeRex.Desktop.ProtocolWizard.Helpers;

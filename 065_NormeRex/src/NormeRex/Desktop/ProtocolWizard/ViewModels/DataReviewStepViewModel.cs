@@ -6,7 +6,7 @@ using NormeRex.Data;
 using NormeRex.Data.AssaySignal;
 using NormeRex.Data.Exceptions;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Layout.Well;
 using NormeRex.Data.Persistence;
 using NormeRex.Data.Persistence.Packgen;

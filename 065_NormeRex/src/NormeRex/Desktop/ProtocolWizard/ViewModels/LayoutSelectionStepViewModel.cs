@@ -9,7 +9,7 @@ using NormeRex.Common.Desktop;
 using NormeRex.Common.Desktop.Configuration;
 using NormeRex.Common.Desktop.Notifications;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Persistence;
 using NormeRex.Data.Persistence.RCI;
 using NormeRex.Data.Xml;

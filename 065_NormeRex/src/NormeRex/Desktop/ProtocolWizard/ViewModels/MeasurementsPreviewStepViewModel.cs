@@ -7,7 +7,7 @@ using GalaSoft.MvvmLight.Command;
 using NormeRex.Data;
 using NormeRex.Data.Xml;
 using NormeRex.Data.Pmc;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 
 using NormeRex.Desktop.Dialogs;
 using NormeRex.Desktop.Shared;

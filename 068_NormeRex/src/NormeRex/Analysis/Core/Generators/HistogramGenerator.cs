@@ -5,7 +5,7 @@ using Charting;
 using NormeRex.Analysis.Core.Generators.GeneratorBases;
 using NormeRex.Data;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Report;
 using NormeRex.Data.Xml;

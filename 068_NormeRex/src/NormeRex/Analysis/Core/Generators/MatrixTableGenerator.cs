@@ -3,7 +3,7 @@ using NormeRex.Analysis.Core.Generators.GeneratorBases;
 using NormeRex.Analysis.Core.Helpers;
 using NormeRex.Analysis.SampleTable.Extensions;
 using NormeRex.Data;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Report;
 using NormeRex.Data.Xml;
 using NormeRex.Data.Helpers;

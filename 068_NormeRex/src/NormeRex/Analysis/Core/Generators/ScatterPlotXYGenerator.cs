@@ -5,7 +5,7 @@ using System.Linq;
 using Charting;
 using NormeRex.Data;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.MatrixTransform;
 using NormeRex.Data.Processing;
 using NormeRex.Data.Report;

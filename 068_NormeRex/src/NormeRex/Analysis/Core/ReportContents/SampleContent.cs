@@ -1,5 +1,5 @@
 using NormeRex.Analysis.Core.ReportContents;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
 using System.Collections.Generic;

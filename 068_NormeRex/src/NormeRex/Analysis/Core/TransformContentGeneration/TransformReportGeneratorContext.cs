@@ -1,6 +1,6 @@
 using NormeRex.Analysis.Core.Helpers;
 using NormeRex.Data;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.MatrixTransform;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;

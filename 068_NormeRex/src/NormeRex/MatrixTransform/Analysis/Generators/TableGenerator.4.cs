@@ -8,7 +8,7 @@ using NormeRex.Assembly.PlugIn.Transform.Data;
 using NormeRex.Data;
 using NormeRex.Data.Helpers;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Report;
 using Rep = NormeRex.Data.Report.Cell.Rep;

@@ -9,7 +9,7 @@ using NormeRex.Data.Pmc;
 using NormeRex.Data.Report;
 using NormeRex.Data.Xml;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.MatrixTransform.Analysis;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Exceptions;

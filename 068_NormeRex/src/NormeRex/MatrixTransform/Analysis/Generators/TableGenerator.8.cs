@@ -6,7 +6,7 @@ using NormeRex.Analysis.Expressions;
 using NormeRex.CurveFits;
 using NormeRex.CurveFits.DoseResponses;
 using NormeRex.Data;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Persistence.RCI;
 using NormeRex.Data.Report;

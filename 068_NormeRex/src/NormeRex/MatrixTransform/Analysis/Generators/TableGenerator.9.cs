@@ -8,7 +8,7 @@ using NormeRex.CurveFits.Input;
 using NormeRex.CurveFits.Statistics;
 using NormeRex.Data;
 using NormeRex.Data.DataRepository;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Platemap;
 using NormeRex.Data.Platemap.Fields;
 using NormeRex.Data.Pmc;

@@ -3,7 +3,7 @@ using NormeRex.CurveFits.Data;
 using NormeRex.Data;
 using NormeRex.Data.Helpers;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Persistence;
 using NormeRex.Data.Report;
 using NormeRex.Data.Xml;

@@ -7,7 +7,7 @@ using System.Xml.Serialization;
 using NormeRex.Analysis.Expressions;
 using NormeRex.Data;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Report;
 using NormeRex.Data.Utilities;

@@ -3,7 +3,7 @@ using System.IO;
 using System.Xml.Linq;
 using NormeRex.Analysis.Expressions;
 using NormeRex.Data;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Persistence;
 using NormeRex.Data.Pmc;
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using NormeRex.Data;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 
 namespace NormeRex.MatrixTransform.Analysis.Helpers
 {

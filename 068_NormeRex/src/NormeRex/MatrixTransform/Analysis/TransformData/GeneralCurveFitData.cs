@@ -10,7 +10,7 @@ using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
 using NormeRex.MatrixTransform.Analysis.ReportContents;
 using NormeRex.MatrixTransform.Analysis.ProcessorData;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using System.Xml.Serialization;
 using NormeRex.MatrixTransform.Analysis.Transforms.StandardCurveFit;
 using NormeRex.MatrixTransform.Analysis.Logger;

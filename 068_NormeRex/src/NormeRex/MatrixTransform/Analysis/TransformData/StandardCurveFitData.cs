@@ -6,7 +6,7 @@ using NormeRex.CurveFits.Data;
 using NormeRex.CurveFits.Data.CurveFitData;
 using NormeRex.CurveFits.Data.LogTransform;
 using NormeRex.CurveFits.Fits.NonLinear;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Xml;
 using NormeRex.MatrixTransform.Analysis.Helpers;
 using NormeRex.MatrixTransform.Analysis.Logger;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using NormeRex.Analysis.Expressions;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Transformations;
 using NormeRex.Data.Xml;

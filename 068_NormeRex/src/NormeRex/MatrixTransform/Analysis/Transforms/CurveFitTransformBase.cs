@@ -12,7 +12,7 @@ using NormeRex.Data;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Report;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Xml;
 
 using NormeRex.CurveFits;

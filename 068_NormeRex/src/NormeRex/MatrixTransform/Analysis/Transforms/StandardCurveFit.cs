@@ -5,7 +5,7 @@ using System.Linq;
 using NormeRex.Analysis.Expressions;
 using NormeRex.CurveFits;
 using NormeRex.Data;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Persistence;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Report;

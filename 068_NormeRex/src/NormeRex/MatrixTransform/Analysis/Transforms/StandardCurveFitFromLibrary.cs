@@ -8,7 +8,7 @@ using NormeRex.CurveFits;
 using NormeRex.CurveFits.Data;
 using NormeRex.CurveFits.Data.LogTransform;
 using NormeRex.CurveFits.Weighting;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.MatrixTransform;
 using NormeRex.Data.Persistence;
 using NormeRex.Data.Pmc;

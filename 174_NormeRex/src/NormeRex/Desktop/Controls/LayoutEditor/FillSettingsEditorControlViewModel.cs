@@ -2,7 +2,7 @@ namespace NormeRex.Desktop.Controls.LayoutEditor
 {
     using System;
     using GalaSoft.MvvmLight;
-    using NormeRex.Data.Layout.LayoutDetails;
+    using static NormeRex.Data.Layout.LayoutDetails;
     using NormeRex.Desktop.Controls.LayoutEditor.Models;
     using NormeRex.Desktop.Controls.LayoutEditor.Observer;
     using NormeRex.Desktop.Controls.LayoutEditor.ViewModels;

@@ -10,7 +10,7 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using NormeRex.Data;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Controls.LayoutEditor.CanvasBehavior;
 using NormeRex.Desktop.Controls.LayoutEditor.Models;

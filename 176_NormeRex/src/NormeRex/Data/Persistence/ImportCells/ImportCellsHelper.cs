@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Aspose.Cells;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using System;
 
 namespace NormeRex.Data.Persistence.ImportCells

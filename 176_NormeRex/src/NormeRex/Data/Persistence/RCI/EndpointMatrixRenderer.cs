@@ -1,6 +1,6 @@
 using System.Drawing;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using System;
 using System.Linq;

@@ -1,7 +1,7 @@
 using System.Drawing;
 using NormeRex.Data.HeatmapSettings;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
 

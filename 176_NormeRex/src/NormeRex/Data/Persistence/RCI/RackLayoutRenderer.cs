@@ -8,7 +8,7 @@ using System.Text;
 using System.Threading;
 
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 
 namespace NormeRex.Data.Persistence.RCI
 {

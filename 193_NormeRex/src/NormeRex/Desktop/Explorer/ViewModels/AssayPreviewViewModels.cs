@@ -7,7 +7,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
     using GalaSoft.MvvmLight.Command;
     using GalaSoft.MvvmLight.Threading;
     using NormeRex.Data.Layout;
-    using NormeRex.Data.Layout.LayoutDetails;
+    using static NormeRex.Data.Layout.LayoutDetails;
     using NormeRex.Data.Rack;
     using NormeRex.Data.Xml;
     using NormeRex.Desktop.Explorer.Views;

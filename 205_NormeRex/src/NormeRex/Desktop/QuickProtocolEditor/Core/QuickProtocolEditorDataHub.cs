@@ -9,7 +9,7 @@ using System.Xml.Serialization;
 using NormeRex.Data;
 using NormeRex.Data.Assays;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Persistence;
 using NormeRex.Data.Persistence.Helpers;
 using NormeRex.Data.Pmc;

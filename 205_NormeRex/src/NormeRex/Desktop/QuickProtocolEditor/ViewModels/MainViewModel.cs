@@ -9,7 +9,7 @@ using Conversions;
 using GalaSoft.MvvmLight;
 using NormeRex.Data;
 using NormeRex.Data.Helpers;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.MatrixTransform;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.QuickProtocolEditor.Core;

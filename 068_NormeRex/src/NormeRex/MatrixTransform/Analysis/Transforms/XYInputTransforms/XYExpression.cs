@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using NormeRex.Data.Xml;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using System.ComponentModel.Composition;
 using NormeRex.MatrixTransform.Analysis.Helpers;
 using NormeRex.Data.Pmc;

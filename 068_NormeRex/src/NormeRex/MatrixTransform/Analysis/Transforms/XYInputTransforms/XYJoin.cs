@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using NormeRex.Data.Helpers;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
 using NormeRex.MatrixTransform.Analysis.Helpers;

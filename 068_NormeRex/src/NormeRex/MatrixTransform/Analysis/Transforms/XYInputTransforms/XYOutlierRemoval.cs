@@ -20,7 +20,7 @@ using NormeRex.Data.CurveFits.Curves.Response.ItemProperties;
 using NormeRex.Data.CurveFits.Parameters;
 using NormeRex.Data.Helpers;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
 using NormeRex.MatrixTransform.Analysis.Helpers;

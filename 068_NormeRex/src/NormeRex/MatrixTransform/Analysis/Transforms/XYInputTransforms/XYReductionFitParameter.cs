@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using NormeRex.CurveFits;
 using NormeRex.CurveFits.Data;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.MatrixTransform.Analysis.Helpers;
 using NormeRex.MatrixTransform.Analysis.Logger;
 using NormeRex.Data.Xml;

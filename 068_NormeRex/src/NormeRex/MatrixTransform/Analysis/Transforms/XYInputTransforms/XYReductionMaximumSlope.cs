@@ -5,7 +5,7 @@ using System.Xml.Linq;
 using NormeRex.Analysis.Expressions;
 using NormeRex.CurveFits.Data;
 using NormeRex.CurveFits.Fits;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Xml;
 using NormeRex.MatrixTransform.Analysis.Helpers;
 

@@ -5,7 +5,7 @@ using NormeRex.CurveFits;
 using NormeRex.CurveFits.Data;
 using NormeRex.Data;
 using NormeRex.Data.Helpers;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Xml;
 using NormeRex.MatrixTransform.Analysis.Engine;
 using NormeRex.MatrixTransform.Analysis.Helpers;

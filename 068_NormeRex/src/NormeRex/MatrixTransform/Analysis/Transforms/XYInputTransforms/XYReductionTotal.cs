@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using NormeRex.Analysis.Expressions;
 using NormeRex.Data.Helpers;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Xml;
 using NormeRex.Data.Xml.TransformAnalysis.ExceptionWarningTypes;
 using NormeRex.MatrixTransform.Analysis.Helpers;

@@ -6,7 +6,7 @@ using NormeRex.Data.Xml;
 using NormeRex.MatrixTransform.Analysis.Helpers;
 using NormeRex.MatrixTransform.Analysis.Logger;
 using NormeRex.Data.Helpers;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 
 namespace NormeRex.MatrixTransform.Analysis.Transforms.XYInputTransforms
 {

@@ -8,7 +8,7 @@ using NormeRex.Data.Helpers;
 using NormeRex.CurveFits.Data;
 using NormeRex.Data.Exceptions;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Results;
 using NormeRex.Data.Xml;
 using NormeRex.Data.Persistence;

@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using FillSettingsEditorHost;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Desktop.Controls.LayoutEditor.Controls;
 using NormeRex.Desktop.Controls.LayoutEditor.DataModels;
 using NormeRex.Desktop.Controls.LayoutEditor.FillSettings;

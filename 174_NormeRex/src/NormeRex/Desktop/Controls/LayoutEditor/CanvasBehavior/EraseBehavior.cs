@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using FillSettingsEditorHost;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Desktop.Controls.LayoutEditor.PlateCanvasControl.ControlEventArgs;
 using NormeRex.PlugIns;
 using NormeRex.Assets;

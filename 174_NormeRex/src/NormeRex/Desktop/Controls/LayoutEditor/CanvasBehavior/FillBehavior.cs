@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using FillSettingsEditorHost;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Desktop.Controls.LayoutEditor.Models;
 using NormeRex.Desktop.Controls.LayoutEditor.Observer;
 using NormeRex.Desktop.Controls.LayoutEditor.PlateCanvasControl;

@@ -1,6 +1,6 @@
 using System.Linq;
 
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Xml;
 
 namespace NormeRex.Desktop.Controls.LayoutEditor.PlateCanvasControl

@@ -9,7 +9,7 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using FillSettingsEditorHost;
 using NormeRex.Data;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Controls.DI;
 using NormeRex.Desktop.Controls.LayoutEditor.CanvasBehavior;

@@ -1,6 +1,6 @@
 namespace NormeRex.Desktop.Controls.LayoutEditor.UndoRedo
 {
-    using NormeRex.Data.Layout.LayoutDetails;
+    using static NormeRex.Data.Layout.LayoutDetails;
 
     /// <summary>
     /// Undo is meant to receive the same layout that Do changed, so the two calls reverse each

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Controls.LayoutEditor.Models;
 using NormeRex.Layout.Sampling;

@@ -8,7 +8,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using FillSettingsEditorHost;
 using GalaSoft.MvvmLight;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Desktop.Controls.LayoutEditor.UndoRedo;
 using NormeRex.PlugIns.LayoutRendering;
 

@@ -5,7 +5,7 @@ using System.Linq;
 using NormeRex.Analysis.Core.ReportContents;
 using NormeRex.Data;
 using NormeRex.Data.Helpers;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;

@@ -10,7 +10,7 @@ using NormeRex.Analysis.Tables.BuilderStrategies;
 using NormeRex.CurveFits.Data;
 using NormeRex.Data;
 using NormeRex.Data.CurveFitSetup.Xml;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.CalculationLogging;

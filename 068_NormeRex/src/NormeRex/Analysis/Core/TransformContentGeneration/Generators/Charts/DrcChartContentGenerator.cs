@@ -7,7 +7,7 @@ using NormeRex.Analysis.Core.Helpers;
 using NormeRex.Analysis.Core.ReportContents;
 using NormeRex.CurveFits.Data;
 using NormeRex.Data;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;

@@ -3,7 +3,7 @@ using NormeRex.Analysis.SampleTable;
 using NormeRex.CurveFits.Data;
 using NormeRex.Data;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.LayoutDetails;
+using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.CalculationLogging;
