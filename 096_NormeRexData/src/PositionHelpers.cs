@@ -348,7 +348,7 @@ namespace NormeRex.Data
         /// <typeparam name="T"></typeparam>
         /// <param name="containers">The containers.</param>
         /// <returns>List of data point references</returns>
-        public static List<DataPointReference> CreateDataPointReferences<T>(Containers<T> containers) where T : Container
+        public static List<DataPointReference> CreateDataPointReferences<T>(Containers<T> containers)
         {
             var ret = new List<DataPointReference>();
 
