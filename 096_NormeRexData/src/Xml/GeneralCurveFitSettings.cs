@@ -9,11 +9,6 @@
         using System.Xml;
         
         /// <remarks/>
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.7.3101.0")]
-        [System.SerializableAttribute()]
-        [System.Diagnostics.DebuggerStepThroughAttribute()]
-        [System.ComponentModel.DesignerCategoryAttribute("code")]
-        [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]
         public partial class GeneralCurveFitSettings {
             
             private System.Collections.Generic.List<CurveSettingsFitParameter> fitPointSettingsField;

@@ -473,7 +473,7 @@ namespace NormeRex.Data.Xml {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis")]
-    public class GeneralCurveFitSettings : GeneralCurveFitSettingsBase, IFitSettings, IChartSettings, IChartAxisTypeSettings {
+    public partial class GeneralCurveFitSettings : GeneralCurveFitSettingsBase, IFitSettings, IChartSettings, IChartAxisTypeSettings {
         private GeneralCurveFitSettingsPredictInput predictInputField;
         
         private bool predictInputFieldSpecified;

@@ -10,11 +10,6 @@
         
         
         /// <remarks/>
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.7.3101.0")]
-        [System.SerializableAttribute()]
-        [System.Diagnostics.DebuggerStepThroughAttribute()]
-        [System.ComponentModel.DesignerCategoryAttribute("code")]
-        [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]
         public partial class TransformSettingsDilutionFactors {
             
             private ClassName classNameField;

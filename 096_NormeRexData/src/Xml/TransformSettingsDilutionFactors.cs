@@ -8,7 +8,7 @@ namespace NormeRex.Data.Xml {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.com/matrixtransformanalysis", AnonymousType = true)]
-    public class TransformSettingsDilutionFactors : object, System.ComponentModel.INotifyPropertyChanged {
+    public partial class TransformSettingsDilutionFactors : object, System.ComponentModel.INotifyPropertyChanged {
         
         private string typesField;
         

@@ -1,0 +1,13 @@
+namespace NormeRex.Data.Xml {
+    
+    
+    /// <summary>
+    /// A curve file (".curve"): a fitted curve kept in a curve library, so that a later analysis
+    /// can read its samples from it.
+    /// </summary>
+    [System.SerializableAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlRootAttribute("Curve")]
+    public partial class Curve {
+    }
+}
