@@ -5,6 +5,7 @@ namespace NormeRex.Data.Roslyn
     using NormeRex.Data.Pmc;
     using NormeRex.Data.Report;
     using NormeRex.Data.Xml;
+    using NormeRex.PlugIns.Scripts;
     using System;
     using System.Linq;
 

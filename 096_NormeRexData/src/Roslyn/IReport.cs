@@ -1,4 +1,4 @@
-using NormeRex.Data.Roslyn.ReportModels;
+using NormeRex.PlugIns.Scripts.ReportModels;
 
 namespace NormeRex.Data.Roslyn {
     public interface IReport {

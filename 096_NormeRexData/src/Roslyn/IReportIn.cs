@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using NormeRex.Data.Interfaces;
 using static NormeRex.Data.Layout.LayoutDetails;
+using NormeRex.PlugIns.Scripts;
 
 namespace NormeRex.Data.Roslyn {
     public interface IReportIn {
