@@ -9,12 +9,10 @@ namespace NormeRex.Data
 	public class FormatHelper
 	{
 		public static readonly int DefaultFormatPrecision = 6;
-		public static readonly NumericalFormatting DefaultMatrixNumericalFormatting = new NumericalFormatting
+		public static readonly Xml.NumericalFormatting DefaultMatrixNumericalFormatting = new Xml.NumericalFormatting
 		{
-			Precision = DefaultFormatPrecision, 
-			PrecisionSpecified = true, 
-			Type = NumericalFormattingType.SignificantFigures, 
-			TypeSpecified = true
+			Precision = (byte)DefaultFormatPrecision, 
+			Type = NumericalFormattingType.SignificantFigures
 		};
 
 		/// <summary>
@@ -24,24 +22,21 @@ namespace NormeRex.Data
 		/// <param name="value"> The value to format. </param>
 		/// <param name="culture"> Used for multi-lingual support </param>
 		/// <returns> string of formatted number </returns>
-		public static string Format(NumericalFormatting formatting, double value, CultureInfo culture = null)
+		public static string Format(Xml.NumericalFormatting formatting, double value, CultureInfo culture = null)
 		{
 			// A null formatting falls back to six significant figures, the same as the default
 			// matrix formatting.
-			NumericalFormatting form = formatting ?? DefaultMatrixNumericalFormatting;
+			Xml.NumericalFormatting form = formatting ?? DefaultMatrixNumericalFormatting;
 
-			if (form.TypeSpecified)
+			// Only DecimalPlaces has its own branch; any other type is formatted as significant
+			// figures.
+			switch (form.Type)
 			{
-				// Only DecimalPlaces has its own branch; any other specified type, or none, is
-				// formatted as significant figures.
-				switch (form.Type)
-				{
-					case NumericalFormattingType.DecimalPlaces:
-						return NumericalFormatting.DecimalPlaces(value, form.PrecisionSpecified ? form.Precision : DefaultFormatPrecision, culture);
-				}
+				case NumericalFormattingType.DecimalPlaces:
+					return NumericalFormatting.DecimalPlaces(value, form.Precision, culture);
 			}
 
-			return NumericalFormatting.SignificantFigures(value, form.PrecisionSpecified ? form.Precision : DefaultFormatPrecision, culture);
+			return NumericalFormatting.SignificantFigures(value, form.Precision, culture);
 		}	
 
 		/// <summary>

@@ -470,7 +470,7 @@ namespace NormeRex.Data
         private static string ApplyReportLabelTransform(
             string label,
             double result,
-            NumericalFormatting formatting)
+            Xml.NumericalFormatting formatting)
         {
             // The transform result goes into the label's {x} using the evaluation's own number
             // formatting.

@@ -7,7 +7,7 @@ using System.Xml.Serialization;
 
 namespace NormeRex.Data
 {
-	public class XmlSchemaValidator
+	public static partial class XmlSchemaValidator
 	{
 		/// <summary>
 		/// Checks Xml and returns error position/message in case of errors. It also returns 

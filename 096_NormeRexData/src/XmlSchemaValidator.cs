@@ -9,7 +9,7 @@ using NormeRex.Data.Xml;
 
 namespace NormeRex.Data
 {
-    public static class XmlSchemaValidator
+    public static partial class XmlSchemaValidator
     {
         /// <summary>
         /// These names become the embedded resources NormeRex.Data.XSD.&lt;name&gt;.xsd, which are

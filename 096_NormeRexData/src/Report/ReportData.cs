@@ -1,13 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using NormeRex.Compute.Mermaid;
-using NormeRex.Data.Services;
-using NormeRex.Data.Validation;
 using NormeRex.Data.Xml;
-using NormeRex.VolImg;
-using NormeRex.MyMath;
-using NormeRex.Data.XmlClass;
 
 namespace NormeRex.Data.Report {
     public abstract class TableDataBase : ITableData {

@@ -28,7 +28,7 @@ namespace NormeRex.Data.ReportConverter
                 reportElements.Add(titleElement);
             }
 
-            var reportGroupImage = new ReportImage()
+            var reportGroupImage = new Xml.ReportImage()
             {
                 Id = data.Id,
                 SheetName = data.SheetName,

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using NormeRex.Data.Report;
 using NormeRex.Data.Xml;
-using NormeRex.PlugIns.DataAccess;
 using NormeRex.PlugIns.Reporting;
 using Unity;
 
@@ -350,7 +349,7 @@ namespace NormeRex.Data.ReportConverter
             return tableCells.ToArray();
         }
 
-        private ReportGroupTableRowColRep CreateReportTableRowColRepWellIndexYList(Cell.Rep rep)
+        private ReportGroupTableRowColRep CreateReportTableRowColRepWellIndexYList(Rep rep)
         {
             // The invariant list separator is ",", so the text does not depend on the machine's
             // culture.
@@ -373,7 +372,7 @@ namespace NormeRex.Data.ReportConverter
             };
         }
 
-        private ReportGroupTableRowColRep CreateReportTableRowColRepWellAList(Cell.Rep rep)
+        private ReportGroupTableRowColRep CreateReportTableRowColRepWellAList(Rep rep)
         {
             var listSeparator = CultureInfo.InvariantCulture.TextInfo.ListSeparator;
             var repText = new ReportGroupTableRowColRep
@@ -395,7 +394,7 @@ namespace NormeRex.Data.ReportConverter
             return repText;
         }
 
-        private ReportGroupTableRowColRep CreateReportTableRowColRepWellYList(Cell.Rep rep)
+        private ReportGroupTableRowColRep CreateReportTableRowColRepWellYList(Rep rep)
         {
             var repText = new ReportGroupTableRowColRep();
             repText.XYData = new XYData

@@ -18,7 +18,7 @@ namespace NormeRex.Data.ReportConverter
         /// customBackColor replaces the cell's back colour only when the cell already has a
         /// non-blank one, so uncoloured cells stay uncoloured.
         /// </summary>
-        internal static ReportGroupTableRowColRep CreateRep(Report.Cell.Rep cell, StockImageType? stockImageType, string customBackColor, bool formatAsText=false)
+        internal static ReportGroupTableRowColRep CreateRep(Report.Rep cell, StockImageType? stockImageType, string customBackColor, bool formatAsText=false)
         {
             // An icon set on the cell wins over stockImageType; if both are null, no icon is
             // marked Specified.
@@ -44,7 +44,7 @@ namespace NormeRex.Data.ReportConverter
         /// <summary>
         /// Flagged is marked Specified only when true, so an unflagged thumbnail emits no flag.
         /// </summary>
-        internal static ReportGroupTableRowColRep CreateThumbPlotRep(Report.Cell.Rep cell)
+        internal static ReportGroupTableRowColRep CreateThumbPlotRep(Report.Rep cell)
         {
            
             var r = new ReportGroupTableRowColRep
@@ -62,7 +62,7 @@ namespace NormeRex.Data.ReportConverter
         /// <summary>
         /// Heatmap cells require PositionWidth; a null width throws ArgumentNullException.
         /// </summary>
-        internal static ReportGroupTableRowColRep CreateHeatmapRep(Report.Cell.Rep cell)
+        internal static ReportGroupTableRowColRep CreateHeatmapRep(Report.Rep cell)
         {
             var r = new ReportGroupTableRowColRep
             {
