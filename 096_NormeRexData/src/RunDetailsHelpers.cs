@@ -31,7 +31,7 @@ namespace NormeRex.Data
                         // off the entry belongs to the first one.
                         var uContainerNum = dataPoins.ContainerSpecified ? dataPoins.Container : 1; //otherwise default;
                         var uMatrixNum = dataPoins.MatrixSpecified ? dataPoins.Matrix : 1; // otherwise default;
-                        var flaggedPositions = CsvFormatter.ReadCsvToInts(dataPoins.Value, Encoding.Utf8CzechSafe);
+                        var flaggedPositions = CsvFormatter.ReadCsvToInts(dataPoins.Value, Accessors.CultureHolder.Culture);
                         // Several entries may name the same container and matrix; their positions
                         // are merged, and duplicates are dropped only when a merge happens.
                         if (flaggedPoints.ContainsKey(uContainerNum))
@@ -84,7 +84,7 @@ namespace NormeRex.Data
                     // reader.
                     var uContainerNum = dataPoins.ContainerSpecified ? dataPoins.Container - 1 : 0;
                     var uMatrixNum = dataPoins.MatrixSpecified ? dataPoins.Matrix - 1 : 0;
-                    var flaggedPositions = CsvFormatter.ReadCsvToInts(dataPoins.Value, Encoding.Utf8CzechSafe);
+                    var flaggedPositions = CsvFormatter.ReadCsvToInts(dataPoins.Value, Accessors.CultureHolder.Culture);
                     for (int i2 = 0; i2 < flaggedPositions.Length; i2++)
                     {
                         var position = flaggedPositions[i2];
@@ -114,7 +114,7 @@ namespace NormeRex.Data
                     var uMatrixNum = dataPoint.MatrixSpecified ? dataPoint.Matrix - 1 : 0;
                     var u3rdDimIndex = dataPoint.PosId - 1;
 
-                    var points = CsvFormatter.ReadCsvToInts(dataPoint.Points, Encoding.Utf8CzechSafe);
+                    var points = CsvFormatter.ReadCsvToInts(dataPoint.Points, Accessors.CultureHolder.Culture);
                     for (int i2 = 0; i2 < points.Length; i2++)
                     {
                         var position = points[i2];
@@ -138,7 +138,7 @@ namespace NormeRex.Data
                 SelectFromMatrices(containers, (matrix, c, zcindex) =>
                 {
                     var positions = matrix.ExtractFlaggedPositions();
-                    var serializedFlaggedPositions = CsvFormatter.ConvertToCsv(positions, Encoding.Utf8CzechSafe);
+                    var serializedFlaggedPositions = CsvFormatter.ConvertToCsv(positions, Accessors.CultureHolder.Culture);
                     return new[]
                     {
                         new AssayRunDetailsAssayUserDataPositions()
@@ -163,7 +163,7 @@ namespace NormeRex.Data
             // key's points as CSV.
             return SelectFromMatrices(containers, (matrix, c, zcindex) => matrix.ExtractFlaggedPoints().Select((_) =>
                 {
-                    var serializedFlaggedPoints = CsvFormatter.ConvertToCsv(_.Value, Encoding.Utf8CzechSafe);
+                    var serializedFlaggedPoints = CsvFormatter.ConvertToCsv(_.Value, Accessors.CultureHolder.Culture);
                     return new AssayRunDetailsAssayUserDataPosition
                     {
                         Container = zcindex + 1,
@@ -194,14 +194,14 @@ namespace NormeRex.Data
         public static List<string> GetSampleNames(this AssayRunDetails runDetails)
         {
 
-            var arrayData = CsvFormatter.ReadCsvToInts(runDetails.Assay.ArrayTransNums, Encoding.Utf8CzechSafe);
+            var arrayData = CsvFormatter.ReadCsvToInts(runDetails.Assay.ArrayTransNums, Accessors.CultureHolder.Culture);
             // The column whose number is 0 in ArrayTransNums is the one that holds sample names;
             // its index selects the matching TableData column.
             var sampleColumn = arrayData.ToList().IndexOf(0);
             // When no column is numbered 0, the run has no sample names and an empty list is
             // returned.
             if (sampleColumn < 0) return new List<string>();
-            var sampleNames = CsvFormatter.UnescapeAndReadCsvToStrings(runDetails?.Assay?.UserData?.TableData[sampleColumn], Encoding.Utf8CzechSafe)
+            var sampleNames = CsvFormatter.UnescapeAndReadCsvToStrings(runDetails?.Assay?.UserData?.TableData[sampleColumn], Accessors.CultureHolder.Culture)
                 .ToList();
             return sampleNames;
         }

@@ -20,8 +20,8 @@ namespace NormeRex.Data.Pmc
         public static Containers<T> CreateSingleContainerSingleMatrixSinglePoint<T>(IEnumerable<T> dataPoints)
         {
             // Each value becomes its own one-point position, so the matrix holds as many positions
-            // as the sequence has items, and the single container carries an empty name.
-            var containers = new Containers<T>(new Container<T>(new Matrix1D<T>(dataPoints.Select(x => new Position1D<T>(x)))), string.Empty);
+            // as the sequence has items; the matrix gets the default name.
+            var containers = new Containers<T>(new Container<T>(new Matrix1D<T>(dataPoints.Select(x => new Position1D<T>(x)))));
 
             return containers;
         }
@@ -40,8 +40,7 @@ namespace NormeRex.Data.Pmc
             var containers = new Containers<T>(
                 new Container<T>(
                     matricesDataPoints.Select(matrixDataPoints => new Matrix1D<T>(CreatePositions(matrixDataPoints).ToList()))
-                    ),
-                string.Empty);
+                    ));
 
             return containers;
         }
@@ -73,7 +72,7 @@ namespace NormeRex.Data.Pmc
                 position.Add(new Position2D<T>(points));
             }
 
-            var containers = new Containers<T>(new Container<T>(new Matrix2D<T>(position)), string.Empty);
+            var containers = new Containers<T>(new Container<T>(new Matrix2D<T>(position)));
 
             return containers;
         }
@@ -121,8 +120,7 @@ namespace NormeRex.Data.Pmc
             }
 
             var containers = new Containers<double>(
-                new Container<double>(new Matrix3D<double>(position, positionWidth, positionHeight, string.Empty)),
-                string.Empty);
+                new Container<double>(new Matrix3D<double>(position, positionWidth, positionHeight, string.Empty)));
 
             return containers;
         }
@@ -139,8 +137,7 @@ namespace NormeRex.Data.Pmc
             // Unlike the single-point factory, each inner sequence is handed whole to one
             // Position1D, giving one position per inner sequence.
             var containers = new Containers<T>(
-                new Container<T>(new Matrix1D<T>(dataPoints.Select(values => new Position1D<T>(values)))),
-                string.Empty);
+                new Container<T>(new Matrix1D<T>(dataPoints.Select(values => new Position1D<T>(values)))));
 
             return containers;
         }

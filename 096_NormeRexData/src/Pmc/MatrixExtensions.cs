@@ -10,6 +10,33 @@ namespace NormeRex.Data.Pmc
     /// </summary>
     public static class MatrixExtensions
     {
+        /// <summary>
+        /// Field data is held in one-dimensional grids of text, one point per field.
+        /// </summary>
+        public static IEnumerable<Position1D<string>> ToPositionsOfFields(this IMatrix<string> matrix)
+        {
+            if (matrix is Matrix1D<string> matrix1d)
+            {
+                return matrix1d;
+            }
+
+            throw new NotSupportedException();
+        }
+
+        /// <summary>
+        /// The x values (e.g. the read times of a kinetic) of the first position that holds
+        /// points; null where the grid carries no x values or no position holds points.
+        /// </summary>
+        public static double[] ResolveXAxisValues(this IMatrix<double> matrix)
+        {
+            if (matrix is Matrix2D<double> matrix2d)
+            {
+                return matrix2d.FirstOrDefault(position => position.HasPoints)?.Select(point => point.X).ToArray();
+            }
+
+            return null;
+        }
+
         public static void SetEmptyPosition<TMatrix>(this TMatrix matrix, int positionIndex) where TMatrix : IMatrix<double>
         {
             if(matrix is Matrix1D<double> matrix1d)

@@ -358,10 +358,10 @@ namespace NormeRex.Data.ReportConverter
             {
                 XYData = new XYData
                 {
-                    Flagged = rep.IsFlagged,
-                    FlaggedSpecified = rep.IsFlagged,
+                    Flagged = rep.IsStrikeout,
+                    FlaggedSpecified = rep.IsStrikeout,
                     Chunk =
-                        rep.XyDatas.Select((c, index) => new XYDataChunk
+                        rep.Points.Select((c, index) => new XYDataChunk
                         {
                             Text = new[]
                                 {string.Format("{0}{1}{2}", index + 1, listSeparator, c.Y)},
@@ -379,10 +379,10 @@ namespace NormeRex.Data.ReportConverter
             {
                 XYData = new XYData
                 {
-                    Flagged = rep.IsFlagged,
-                    FlaggedSpecified = rep.IsFlagged,
+                    Flagged = rep.IsStrikeout,
+                    FlaggedSpecified = rep.IsStrikeout,
                     Chunk =
-                        rep.XyDatas.Select(c => new XYDataChunk
+                        rep.Points.Select(c => new XYDataChunk
                         {
                             Text = new[]
                                 {$"{c.X}{listSeparator}{c.Y}"},
@@ -399,10 +399,10 @@ namespace NormeRex.Data.ReportConverter
             var repText = new ReportGroupTableRowColRep();
             repText.XYData = new XYData
             {
-                Flagged = rep.IsFlagged,
-                FlaggedSpecified = rep.IsFlagged,
+                Flagged = rep.IsStrikeout,
+                FlaggedSpecified = rep.IsStrikeout,
                 Chunk =
-                    rep.XyDatas.Select(c => new XYDataChunk
+                    rep.Points.Select(c => new XYDataChunk
                     {
                         Text = new[] {c.HasValue ? c.Y : "-"},
                         IsFlagged = c.IsPointFlagged,

@@ -26,7 +26,7 @@ namespace NormeRex.Data.ReportConverter
             var r = new ReportGroupTableRowColRep
             {
                 Text = new[] {cell.Value},
-                Strikethrough = cell.IsFlagged,
+                Strikethrough = cell.IsStrikeout,
                 BackColour = 
                     !string.IsNullOrWhiteSpace(cell.Style?.BackColor) && !string.IsNullOrWhiteSpace(customBackColor)
                         ? customBackColor
@@ -52,8 +52,8 @@ namespace NormeRex.Data.ReportConverter
                 ThumbPlot = new ThumbPlot
                 {
                     Text = new[] {cell.Value},
-                    Flagged = cell.IsFlagged,
-                    FlaggedSpecified = cell.IsFlagged
+                    Flagged = cell.IsStrikeout,
+                    FlaggedSpecified = cell.IsStrikeout
                 }
             };
             return r;
@@ -69,8 +69,8 @@ namespace NormeRex.Data.ReportConverter
                 Heatmap = new Heatmap()
                 {
                     Text = new[] {cell.Value},
-                    Flagged = cell.IsFlagged,
-                    FlaggedSpecified = cell.IsFlagged,
+                    Flagged = cell.IsStrikeout,
+                    FlaggedSpecified = cell.IsStrikeout,
                     PositionWidth = cell.PositionWidth ?? throw new System.ArgumentNullException(nameof(cell.PositionWidth)),
                     PositionWidthSpecified = true
                 }

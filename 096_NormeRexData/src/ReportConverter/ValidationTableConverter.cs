@@ -128,7 +128,7 @@ namespace NormeRex.Data.ReportConverter
             {
                 // A row with no failed samples still gets an empty column here, keeping its column
                 // count equal to the header.
-                var failedSamples = row.FailedSamples ?? Array.Empty<NormeRex.Data.Report.Cell.Rep>();
+                var failedSamples = row.FailedSamples ?? Array.Empty<NormeRex.Data.Report.Rep>();
                 columns.Add(new ReportGroupTableRowCol
                 {
                     Rep = failedSamples

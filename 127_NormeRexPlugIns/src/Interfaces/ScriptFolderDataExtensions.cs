@@ -74,14 +74,14 @@ namespace NormeRex.PlugIns.Interfaces
             {
                 switch (destinationType.Value)
                 {
-                  case EventDestinationType.Local:
+                  case EventDestinationType.ThisAssay:
                     location = GetLocalScriptFileLocation(folderData, fileName);
                     break;
-                  case EventDestinationType.Global:
+                  case EventDestinationType.AllAssays:
                     location = GetGlobalScriptFileLocation(folderData, fileName);
                     break;
                   default:
-                    // Reached only for values outside the enum's declared Local and Global
+                    // Reached only for values outside the enum's declared ThisAssay and AllAssays
                     // members.
                     throw new ArgumentOutOfRangeException("destinationType", (object) destinationType, ValidationException.GeneralMessage);
                 }
