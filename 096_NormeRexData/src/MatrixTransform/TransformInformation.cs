@@ -29,6 +29,16 @@ namespace NormeRex.Data.MatrixTransform
         }
 
         /// <summary>
+        /// Initializes a new instance of the <see cref="TransformInformation" /> class for a transform with one output matrix.
+        /// </summary>
+        /// <param name="settingsType"> The settings type. </param>
+        /// <param name="defaultOutputMatrixName"> Default name of the output matrix. </param>
+        internal TransformInformation(Type settingsType, string defaultOutputMatrixName)
+            : this(settingsType, new[] { defaultOutputMatrixName })
+        {
+        }
+
+        /// <summary>
         /// Gets the settings type associated with the transform.
         /// </summary>
         public Type SettingsType => this.settingsType;
