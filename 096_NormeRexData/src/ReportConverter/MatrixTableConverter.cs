@@ -117,7 +117,7 @@ namespace NormeRex.Data.ReportConverter
                 ThumbScaleMaxZSpecified = data.ThumbScaleMaxZ != null,
 
                 ColourScales = (ReportGroupTableHeaderColColourScales) data.WholeTableColourScales,
-                ColourScalesSpecified = data.WholeTableColourScales != MatrixData.ColourScale.None,
+                ColourScalesSpecified = data.WholeTableColourScales != MatrixTransformColourScale.None,
 
                 Header = new ReportGroupTableHeader
                 {

@@ -5,7 +5,7 @@ namespace NormeRex.Data.Xml {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
     [System.SerializableAttribute()]
-    public enum MatrixTransformAnalysisMatrixType {
+    public enum RawMatrixType {
         
         /// <remarks/>
         Endpoint,
@@ -30,13 +30,16 @@ namespace NormeRex.Data.Xml {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
     [System.SerializableAttribute()]
-    public enum MatrixTransformAnalysisMatrixFieldType {
+    public enum RawMatrixFieldType {
         
         /// <remarks/>
         String,
         
         /// <remarks/>
         Numeric,
+        
+        /// <remarks/>
+        Temperature,
     }
 
     /// <remarks/>
@@ -140,7 +143,7 @@ namespace NormeRex.Data.Xml {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
     [System.SerializableAttribute()]
-    public enum MatrixTransformAnalysisReportXYPlotXAxisData {
+    public enum XYPlotReportXAxisData {
         
         /// <remarks/>
         X,
@@ -166,7 +169,7 @@ namespace NormeRex.Data.Xml {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
     [System.SerializableAttribute()]
-    public enum MatrixTransformAnalysisReportMatrixTableArrangement {
+    public enum MatrixTableReportArrangement {
         
         /// <remarks/>
         Combined,
@@ -428,7 +431,7 @@ namespace NormeRex.Data.Xml {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
     [System.SerializableAttribute()]
-    public enum MatrixTransformAnalysisReportMatrixViewColouring {
+    public enum MatrixViewReportColouring {
         
         /// <remarks/>
         Layout,
@@ -502,13 +505,16 @@ namespace NormeRex.Data.Xml {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlType(AnonymousType=true)]
-    public enum QualityControlObservationNumericalFormattingType {
+    public enum ObservationSettingsNumericalFormattingType {
         
         /// <remarks/>
         DecimalPlaces,
         
         /// <remarks/>
         SignificantFigures,
+        
+        /// <remarks/>
+        Scientific,
         
         /// <remarks/>
         All,

@@ -14,7 +14,7 @@ namespace NormeRex.Data.Xml {
         
         private bool fieldDataFieldSpecified;
         
-        private MatrixTransformAnalysisReportMatrixTableArrangement arrangementField;
+        private MatrixTableReportArrangement arrangementField;
         
         private bool arrangementFieldSpecified;
         
@@ -51,7 +51,7 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         [System.Xml.Serialization.XmlAttributeAttribute()]
-        public MatrixTransformAnalysisReportMatrixTableArrangement Arrangement {
+        public MatrixTableReportArrangement Arrangement {
             get {
                 return this.arrangementField;
             }

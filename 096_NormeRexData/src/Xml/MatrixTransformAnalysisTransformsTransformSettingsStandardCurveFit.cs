@@ -16,11 +16,11 @@ namespace NormeRex.Data.Xml {
         
         private CurveFitFlags flagsField;
         
-        private CurveFitEvaluationsEvaluation[] evaluationsField;
+        private CurveEvaluation[] evaluationsField;
         
         private object itemField;
         
-        private FitConstraintsConstraint[] fitConstraintsField;
+        private Constraint[] fitConstraintsField;
         
         private int standardTypeField;
         
@@ -131,7 +131,7 @@ namespace NormeRex.Data.Xml {
         }
         
         [System.Xml.Serialization.XmlArrayItemAttribute("Evaluation", IsNullable=false)]
-        public CurveFitEvaluationsEvaluation[] Evaluations {
+        public CurveEvaluation[] Evaluations {
             get {
                 return this.evaluationsField;
             }
@@ -140,8 +140,8 @@ namespace NormeRex.Data.Xml {
             }
         }
         
-        [System.Xml.Serialization.XmlElementAttribute("Plates", typeof(Plates))]
-        [System.Xml.Serialization.XmlElementAttribute("Plexes", typeof(Plexes))]
+        [System.Xml.Serialization.XmlElementAttribute("Plates", typeof(MultiplateSettings))]
+        [System.Xml.Serialization.XmlElementAttribute("Plexes", typeof(MultiplexSettings))]
         public object Item {
             get {
                 return this.itemField;
@@ -152,7 +152,7 @@ namespace NormeRex.Data.Xml {
         }
         
         [System.Xml.Serialization.XmlArrayItemAttribute("Constraint", IsNullable=false)]
-        public FitConstraintsConstraint[] FitConstraints {
+        public Constraint[] FitConstraints {
             get {
                 return this.fitConstraintsField;
             }

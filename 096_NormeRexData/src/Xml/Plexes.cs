@@ -7,8 +7,8 @@ namespace NormeRex.Data.Xml {
 	[System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
 	[System.Diagnostics.DebuggerStepThroughAttribute()]
 	[System.ComponentModel.DesignerCategoryAttribute("code")]
-	[System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", IsNullable=false)]
-	public class Plexes {
+	[System.Xml.Serialization.XmlRootAttribute("Plexes", Namespace="http://www.normerex.com/matrixtransformanalysis", IsNullable=false)]
+	public class MultiplexSettings {
 		
 		private PlexesContainer[] containerField;
 		
@@ -172,11 +172,11 @@ namespace NormeRex.Data.Xml {
 	[System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
 	[System.Diagnostics.DebuggerStepThroughAttribute()]
 	[System.ComponentModel.DesignerCategoryAttribute("code")]
-	[System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", IsNullable=false)]
-	public class Plates {
+	[System.Xml.Serialization.XmlRootAttribute("Plates", Namespace="http://www.normerex.com/matrixtransformanalysis", IsNullable=false)]
+	public class MultiplateSettings {
 		
 		private PlatesContainer[] containerField;
-		public Plates() {
+		public MultiplateSettings() {
 		}
 
 		/// <remarks/>
@@ -231,9 +231,9 @@ namespace NormeRex.Data.Xml {
 		
 		private ChartCustomization chartCustomizationField;
 		
-		private MatrixTransformAnalysisTransformsTransformSettingsDoseResponseCurvesEvaluation[] fitTableField;
+		private DoseResponseCurvesSettingsEvaluation[] fitTableField;
 		
-		private FitConstraintsConstraint[] fitConstraintsField;
+		private Constraint[] fitConstraintsField;
 		
 		private int typeField;
 		
@@ -299,7 +299,7 @@ namespace NormeRex.Data.Xml {
 		
 		/// <remarks/>
 		[System.Xml.Serialization.XmlArrayItemAttribute("Evaluation", IsNullable=false)]
-		public MatrixTransformAnalysisTransformsTransformSettingsDoseResponseCurvesEvaluation[] FitTable
+		public DoseResponseCurvesSettingsEvaluation[] FitTable
 		{
 			get
 			{
@@ -313,7 +313,7 @@ namespace NormeRex.Data.Xml {
 		
 		/// <remarks/>
 		[System.Xml.Serialization.XmlArrayItemAttribute("Constraint", IsNullable=false)]
-		public FitConstraintsConstraint[] FitConstraints
+		public Constraint[] FitConstraints
 		{
 			get
 			{
@@ -642,7 +642,7 @@ namespace NormeRex.Data.Xml {
 	[System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
 	[System.Diagnostics.DebuggerStepThroughAttribute()]
 	[System.ComponentModel.DesignerCategoryAttribute("code")]
-	public class MatrixTransformAnalysisTransformsTransformSettingsDoseResponseCurvesEvaluation {
+	public class DoseResponseCurvesSettingsEvaluation {
 		
 		private NumericalFormatting numericalFormattingField;
 		
@@ -651,7 +651,7 @@ namespace NormeRex.Data.Xml {
 		private string descriptionField;
 		
 		private string expressionField;
-		public MatrixTransformAnalysisTransformsTransformSettingsDoseResponseCurvesEvaluation() {
+		public DoseResponseCurvesSettingsEvaluation() {
 		}
 
 		/// <remarks/>
@@ -716,7 +716,7 @@ namespace NormeRex.Data.Xml {
 	[System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
 	[System.Diagnostics.DebuggerStepThroughAttribute()]
 	[System.ComponentModel.DesignerCategoryAttribute("code")]
-	public class FitConstraintsConstraint {
+	public class Constraint {
 		
 		private string coeffField;
 		
@@ -725,7 +725,7 @@ namespace NormeRex.Data.Xml {
 		private string lowerBoundField;
 		
 		private string upperBoundField;
-		public FitConstraintsConstraint() {
+		public Constraint() {
 		}
 
 		/// <remarks/>
@@ -801,11 +801,11 @@ namespace NormeRex.Data.Xml {
 		
 		private CurveFitFlags flagsField;
 		
-		private CurveFitEvaluationsEvaluation[] evaluationsField;
+		private CurveEvaluation[] evaluationsField;
 		
-		private FitConstraintsConstraint[] fitConstraintsField;
+		private Constraint[] fitConstraintsField;
 		
-		private MatrixTransformAnalysisTransformsTransformSettingsGeneralCurveFitData[] calibratorsField;
+		private GeneralCurveFitCalibratorsData[] calibratorsField;
 		
 		private FitMethod fitMethodField;
 		
@@ -908,7 +908,7 @@ namespace NormeRex.Data.Xml {
 		
 		/// <remarks/>
 		[System.Xml.Serialization.XmlArrayItemAttribute("Evaluation", IsNullable=false)]
-		public CurveFitEvaluationsEvaluation[] Evaluations
+		public CurveEvaluation[] Evaluations
 		{
 			get
 			{
@@ -922,7 +922,7 @@ namespace NormeRex.Data.Xml {
 		
 		/// <remarks/>
 		[System.Xml.Serialization.XmlArrayItemAttribute("Constraint", IsNullable=false)]
-		public FitConstraintsConstraint[] FitConstraints
+		public Constraint[] FitConstraints
 		{
 			get
 			{
@@ -936,7 +936,7 @@ namespace NormeRex.Data.Xml {
 		
 		/// <remarks/>
 		[System.Xml.Serialization.XmlArrayItemAttribute("Data", IsNullable=false)]
-		public MatrixTransformAnalysisTransformsTransformSettingsGeneralCurveFitData[] Calibrators
+		public GeneralCurveFitCalibratorsData[] Calibrators
 		{
 			get
 			{
@@ -1249,9 +1249,9 @@ namespace NormeRex.Data.Xml {
 	[System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
 	[System.Diagnostics.DebuggerStepThroughAttribute()]
 	[System.ComponentModel.DesignerCategoryAttribute("code")]
-	public class CurveFitEvaluationsEvaluation {
+	public class CurveEvaluation {
 		
-		private CurveFitEvaluationsEvaluationType typeField;
+		private CurveEvaluationType typeField;
 		
 		private string expressionField;
 		
@@ -1262,12 +1262,12 @@ namespace NormeRex.Data.Xml {
 		private bool plotField;
 		
 		private bool plotFieldSpecified;
-		public CurveFitEvaluationsEvaluation() {
+		public CurveEvaluation() {
 		}
 
 		/// <remarks/>
 		[System.Xml.Serialization.XmlAttributeAttribute()]
-		public CurveFitEvaluationsEvaluationType Type
+		public CurveEvaluationType Type
 		{
 			get
 			{
@@ -1356,12 +1356,12 @@ namespace NormeRex.Data.Xml {
 	[System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
 	[System.Diagnostics.DebuggerStepThroughAttribute()]
 	[System.ComponentModel.DesignerCategoryAttribute("code")]
-	public class MatrixTransformAnalysisTransformsTransformSettingsGeneralCurveFitData {
+	public class GeneralCurveFitCalibratorsData {
 		
 		private string xField;
 		
 		private string yField;
-		public MatrixTransformAnalysisTransformsTransformSettingsGeneralCurveFitData() {
+		public GeneralCurveFitCalibratorsData() {
 		}
 
 		/// <remarks/>
@@ -1399,10 +1399,10 @@ namespace NormeRex.Data.Xml {
 	[System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
 	[System.Diagnostics.DebuggerStepThroughAttribute()]
 	[System.ComponentModel.DesignerCategoryAttribute("code")]
-	public class MatrixTransformAnalysisTransformsTransformSettingsPositionExpression {
+	public class PositionExpressionSettingsData {
 		
 		private MatrixTransformAnalysisTransformsTransformSettingsPositionExpressionContainer[] containerField;
-		public MatrixTransformAnalysisTransformsTransformSettingsPositionExpression() {
+		public PositionExpressionSettingsData() {
 		}
 
 		/// <remarks/>

@@ -1,0 +1,50 @@
+namespace NormeRex.Data.Xml {
+    
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="", IsNullable=false)]
+    public class EvaluationResults : object, System.ComponentModel.INotifyPropertyChanged {
+        
+        private EvaluationResultsFlagged flaggedField;
+        
+        private EvaluationResultsVariable[] transformOutputVariablesField;
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public EvaluationResultsFlagged Flagged {
+            get {
+                return this.flaggedField;
+            }
+            set {
+                this.flaggedField = value;
+                this.RaisePropertyChanged("Flagged");
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlArrayItemAttribute("Variable", IsNullable=false)]
+        public EvaluationResultsVariable[] TransformOutputVariables {
+            get {
+                return this.transformOutputVariablesField;
+            }
+            set {
+                this.transformOutputVariablesField = value;
+                this.RaisePropertyChanged("TransformOutputVariables");
+            }
+        }
+        
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        
+        protected void RaisePropertyChanged(string propertyName) {
+            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
+            if ((propertyChanged != null)) {
+                propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+            }
+        }
+    }
+}

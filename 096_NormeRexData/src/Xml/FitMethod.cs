@@ -1,0 +1,96 @@
+namespace NormeRex.Data.Xml {
+    
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis")]
+    public enum FitMethod {
+        
+        /// <remarks/>
+        AutoSmoothedSpline,
+        
+        /// <remarks/>
+        BoilingCurve,
+        
+        /// <remarks/>
+        CubicRegression,
+        
+        /// <remarks/>
+        CubicSplineAkima,
+        
+        /// <remarks/>
+        CubicSplineNatural,
+        
+        /// <remarks/>
+        CubicSplineSmoothed,
+        
+        /// <remarks/>
+        CubicSplineSmoothing,
+        
+        /// <remarks/>
+        Exponential,
+        
+        /// <remarks/>
+        ExponentialBasic,
+        
+        /// <remarks/>
+        ExponentialDecay,
+        
+        /// <remarks/>
+        ExponentialHalfLife,
+        
+        /// <remarks/>
+        FallingExponential,
+        
+        /// <remarks/>
+        Gaussian,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("4PL")]
+        Item4PL,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("5PL")]
+        Item5PL,
+        
+        /// <remarks/>
+        LangmuirAdsorptionIsotherm,
+        
+        /// <remarks/>
+        LinearRegression,
+        
+        /// <remarks/>
+        MichaelisMenten,
+        
+        /// <remarks/>
+        PointToPoint,
+        
+        /// <remarks/>
+        PolynomialOrder4Regression,
+        
+        /// <remarks/>
+        PolynomialOrder5Regression,
+        
+        /// <remarks/>
+        Power,
+        
+        /// <remarks/>
+        PowerCurveWithIntercept,
+        
+        /// <remarks/>
+        QuadraticRegression,
+        
+        /// <remarks/>
+        QuarticRegression,
+        
+        /// <remarks/>
+        QuinticRegression,
+        
+        /// <remarks/>
+        BestFit,
+        
+        /// <remarks/>
+        Custom,
+    }
+}

@@ -1,0 +1,19 @@
+namespace NormeRex.Data.Xml {
+    
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]
+    public enum MatrixFieldType {
+        
+        /// <remarks/>
+        String,
+        
+        /// <remarks/>
+        Numeric,
+        
+        /// <remarks/>
+        Text,
+    }
+}

@@ -1,0 +1,28 @@
+namespace NormeRex.Data.Xml {
+    
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]
+    public enum MatrixType {
+        
+        /// <remarks/>
+        Endpoint,
+        
+        /// <remarks/>
+        Kinetics,
+        
+        /// <remarks/>
+        Scan,
+        
+        /// <remarks/>
+        Spectral,
+        
+        /// <remarks/>
+        Field,
+        
+        /// <remarks/>
+        ZFocusScan,
+    }
+}

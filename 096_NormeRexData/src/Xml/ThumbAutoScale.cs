@@ -1,0 +1,25 @@
+namespace NormeRex.Data.Xml {
+    
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/ReportSchema")]
+    public enum ThumbAutoScale {
+        
+        /// <remarks/>
+        Table,
+        
+        /// <remarks/>
+        Row,
+        
+        /// <remarks/>
+        Report,
+        
+        /// <remarks/>
+        MinRep,
+        
+        /// <remarks/>
+        MaxRep,
+    }
+}
