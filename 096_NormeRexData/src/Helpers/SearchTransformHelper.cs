@@ -12,31 +12,31 @@ namespace NormeRex.Data.Helpers
         /// This is a version of a BFS algorithm so that we travel up the tree one level at 
         /// a time until the first parent that matches the criteria.
         /// </remarks>
-        public static MatrixTransformAnalysisTransformsTransform FindParentWhere(this MatrixTransformAnalysis config, MatrixTransformAnalysisTransformsTransform child, Func<MatrixTransformAnalysisTransformsTransform, bool> condition, out string errorMessage)
+        public static Transform FindParentWhere(this MatrixTransformAnalysis config, Transform child, Func<Transform, bool> condition, out string errorMessage)
         {
             // Any exception during the search is caught and its message returned here, so a null
             // result can mean "not found" or "failed".
             errorMessage = null;
             try
             {
-                Queue<MatrixTransformAnalysisTransformsTransform> Q = new Queue<MatrixTransformAnalysisTransformsTransform>();
+                Queue<Transform> Q = new Queue<Transform>();
                 // The visited set stops cycles in the input/output links from looping forever, and
                 // it keeps a transform from being queued twice.
-                HashSet<MatrixTransformAnalysisTransformsTransform> visited = new HashSet<MatrixTransformAnalysisTransformsTransform>();
+                HashSet<Transform> visited = new HashSet<Transform>();
 
                 Q.Enqueue(child);
                 visited.Add(child);
 
                 while (Q.Count > 0)
                 {
-                    MatrixTransformAnalysisTransformsTransform input = Q.Dequeue();
+                    Transform input = Q.Dequeue();
                     // The start transform itself is tested first, so it can be its own match.
                     if (condition(input))
                         return input;
 
                     // Parents are transforms whose output id matches one of this transform's input
                     // ids, compared case-insensitively.
-                    foreach (MatrixTransformAnalysisTransformsTransform transform in config.Transforms.Transform.Where(t => t.Matrices.Output.Any(output => input.Matrices.Input.Any(i => String.Equals(i.Id, output.Id, StringComparison.OrdinalIgnoreCase)))))
+                    foreach (Transform transform in config.Transforms.Transform.Where(t => t.Matrices.Output.Any(output => input.Matrices.Input.Any(i => String.Equals(i.Id, output.Id, StringComparison.OrdinalIgnoreCase)))))
                     {
                         if (!visited.Contains(transform))
                         {
@@ -58,15 +58,15 @@ namespace NormeRex.Data.Helpers
         /// Searches both up and down from the selected transform. A match on both sides counts as
         /// ambiguous and gives null with an error message.
         /// </summary>
-        public static MatrixTransformAnalysisTransformsTransform FindNearestWhere(this MatrixTransformAnalysis config, MatrixTransformAnalysisTransformsTransform selectedTransform, Func<MatrixTransformAnalysisTransformsTransform, bool> condition, out string errorMessage)
+        public static Transform FindNearestWhere(this MatrixTransformAnalysis config, Transform selectedTransform, Func<Transform, bool> condition, out string errorMessage)
         {
             errorMessage = null;
             string pErrorMessage;
             // The selected transform is tested by both searches, so if it matches the condition
             // itself, both tp and tc are set and the result is the ambiguity error.
-            MatrixTransformAnalysisTransformsTransform tp = config.FindParentWhere(selectedTransform, condition, out pErrorMessage);
+            Transform tp = config.FindParentWhere(selectedTransform, condition, out pErrorMessage);
             string cErrorMessage;
-            MatrixTransformAnalysisTransformsTransform tc = config.FindChildWhere(selectedTransform, condition, out cErrorMessage);
+            Transform tc = config.FindChildWhere(selectedTransform, condition, out cErrorMessage);
 
             if (tp != null)
             {
@@ -97,26 +97,26 @@ namespace NormeRex.Data.Helpers
         /// a time until the first child that matches the criteria.
         /// </remarks>
 // ReSharper disable PossibleMultipleEnumeration
-        public static MatrixTransformAnalysisTransformsTransform FindChildWhere(this MatrixTransformAnalysis config, MatrixTransformAnalysisTransformsTransform parent, Func<MatrixTransformAnalysisTransformsTransform, bool> condition, out string errorMessage)
+        public static Transform FindChildWhere(this MatrixTransformAnalysis config, Transform parent, Func<Transform, bool> condition, out string errorMessage)
         {
             errorMessage = null;
             try
             {
-                Queue<MatrixTransformAnalysisTransformsTransform> Q = new Queue<MatrixTransformAnalysisTransformsTransform>();
-                HashSet<MatrixTransformAnalysisTransformsTransform> visited = new HashSet<MatrixTransformAnalysisTransformsTransform>();
+                Queue<Transform> Q = new Queue<Transform>();
+                HashSet<Transform> visited = new HashSet<Transform>();
 
                 Q.Enqueue(parent);
                 visited.Add(parent);
 
                 while (Q.Count > 0)
                 {
-                    MatrixTransformAnalysisTransformsTransform output = Q.Dequeue();
+                    Transform output = Q.Dequeue();
                     if (condition(output))
                         return output;
 
                     // Children are transforms whose input id matches one of this transform's
                     // output ids, compared case-insensitively.
-                    foreach (MatrixTransformAnalysisTransformsTransform transform in config.Transforms.Transform.Where(t => t.Matrices.Input.Any(i => output.Matrices.Output.Any(o => String.Equals(o.Id, i.Id, StringComparison.OrdinalIgnoreCase)))))
+                    foreach (Transform transform in config.Transforms.Transform.Where(t => t.Matrices.Input.Any(i => output.Matrices.Output.Any(o => String.Equals(o.Id, i.Id, StringComparison.OrdinalIgnoreCase)))))
                     {
                         if (!visited.Contains(transform))
                         {

@@ -46,7 +46,7 @@ namespace NormeRex.Data.Roslyn
             throw new PropertyNotAvailableException("Matrix Transform Analysis config cannot be updated from the report script element.");
         }
 
-        public MatrixTransformAnalysisTransformsTransform GetTransform(int uTransformIndex)
+        public Transform GetTransform(int uTransformIndex)
         {
             return MatrixTransformAnalysis.GetTransform(uTransformIndex);
         }
@@ -56,12 +56,12 @@ namespace NormeRex.Data.Roslyn
             return MatrixTransformAnalysis.GetTransformType(uTransformIndex);
         }
 
-        public MatrixTransformAnalysisTransformsTransform[] GetTransformsByType(ClassName transformType)
+        public Transform[] GetTransformsByType(ClassName transformType)
         {
             return MatrixTransformAnalysis.GetTransformsByType(transformType);
         }
 
-        public void SetTransform(int uTransformIndex, MatrixTransformAnalysisTransformsTransform transform)
+        public void SetTransform(int uTransformIndex, Transform transform)
         {
             throw new PropertyNotAvailableException("Matrix Transform Analysis config cannot be updated from the report script element.");
         }

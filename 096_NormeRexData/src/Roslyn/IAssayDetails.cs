@@ -23,13 +23,13 @@ namespace NormeRex.Data.Roslyn {
         /// The u prefix marks a transform index that differs from the zero-based z indexes used
         /// elsewhere.
         /// </summary>
-        MatrixTransformAnalysisTransformsTransform GetTransform(int uTransformIndex);
+        Transform GetTransform(int uTransformIndex);
         ClassName GetTransformType(int uTransformIndex);
         /// <summary>
         /// Returns every transform of the given type, which may be none.
         /// </summary>
-        MatrixTransformAnalysisTransformsTransform[] GetTransformsByType(ClassName transformType);
-        void SetTransform(int uTransformIndex, MatrixTransformAnalysisTransformsTransform transform);
+        Transform[] GetTransformsByType(ClassName transformType);
+        void SetTransform(int uTransformIndex, Transform transform);
         /// <summary>
         /// Note that the matrix index comes before the container index here, the reverse of
         /// IReportIn.

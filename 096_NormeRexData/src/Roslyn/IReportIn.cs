@@ -22,7 +22,7 @@ namespace NormeRex.Data.Roslyn {
         /// Raw holds the measured matrices and Calc holds the calculated ones, and the two have
         /// different element types.
         /// </summary>
-        MatrixTransformAnalysisMatrix[] Raw { get; }
+        RawMatrix[] Raw { get; }
         MatrixTransformAnalysisMatrix1[] Calc { get; }
         List<string> MatrixIds { get; }
         List<string> FieldDataIds { get; }

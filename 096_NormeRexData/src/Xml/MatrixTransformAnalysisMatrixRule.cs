@@ -12,7 +12,7 @@ namespace NormeRex.Data.Xml {
         
         private string labelField;
         
-        private MatrixTransformAnalysisMatrixRuleSymbol symbolField;
+        private RuleSymbol symbolField;
         
         private bool symbolFieldSpecified;
         
@@ -47,7 +47,7 @@ namespace NormeRex.Data.Xml {
         }
         
         [System.Xml.Serialization.XmlAttributeAttribute()]
-        public MatrixTransformAnalysisMatrixRuleSymbol Symbol {
+        public RuleSymbol Symbol {
             get {
                 return this.symbolField;
             }

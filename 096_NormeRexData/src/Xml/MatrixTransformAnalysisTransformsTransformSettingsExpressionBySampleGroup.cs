@@ -10,7 +10,7 @@ namespace NormeRex.Data.Xml
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
     public partial class MatrixTransformAnalysisTransformsTransformSettingsExpressionBySampleGroup : object, System.ComponentModel.INotifyPropertyChanged {
         
-        private MatrixTransformAnalysisTransformsTransformSettingsExpressionBySampleGroupExpression[] expressionField;
+        private TransformSettingsExpressionBySampleGroupExpression[] expressionField;
         
         private string typesField;
 
@@ -18,7 +18,7 @@ namespace NormeRex.Data.Xml
 
         /// <remarks/>
         [System.Xml.Serialization.XmlElementAttribute("Expression")]
-        public MatrixTransformAnalysisTransformsTransformSettingsExpressionBySampleGroupExpression[] Expression {
+        public TransformSettingsExpressionBySampleGroupExpression[] Expression {
             get {
                 return this.expressionField;
             }

@@ -68,7 +68,7 @@ namespace NormeRex.Data.Xml {
         
         private double limitPrecisionPcvField;
         
-        private MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFitLimitPrecisionPcvSource limitPrecisionPcvSourceField;
+        private LimitPrecisionPcvSource limitPrecisionPcvSourceField;
         
         private bool limitPrecisionPcvSourceFieldSpecified;
         
@@ -394,7 +394,7 @@ namespace NormeRex.Data.Xml {
         }
         
         [System.Xml.Serialization.XmlAttributeAttribute()]
-        public MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFitLimitPrecisionPcvSource LimitPrecisionPcvSource {
+        public LimitPrecisionPcvSource LimitPrecisionPcvSource {
             get {
                 return this.limitPrecisionPcvSourceField;
             }

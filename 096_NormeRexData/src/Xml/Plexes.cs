@@ -845,7 +845,7 @@ namespace NormeRex.Data.Xml {
 		
 		private string pointsOnCurveField;
 		
-		private MatrixTransformAnalysisTransformsTransformSettingsGeneralCurveFitPredictInput predictInputField;
+		private GeneralCurveFitSettingsPredictInput predictInputField;
 		
 		private bool predictInputFieldSpecified;
 		public MatrixTransformAnalysisTransformsTransformSettingsGeneralCurveFit() {
@@ -1216,7 +1216,7 @@ namespace NormeRex.Data.Xml {
 		
 		/// <remarks/>
 		[System.Xml.Serialization.XmlAttributeAttribute()]
-		public MatrixTransformAnalysisTransformsTransformSettingsGeneralCurveFitPredictInput PredictInput
+		public GeneralCurveFitSettingsPredictInput PredictInput
 		{
 			get
 			{

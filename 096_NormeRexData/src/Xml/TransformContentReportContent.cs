@@ -8,7 +8,7 @@ namespace NormeRex.Data.Xml
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
-    public class MatrixTransformAnalysisReportTransformContentContent : object, System.ComponentModel.INotifyPropertyChanged {
+    public class TransformContentReportContent : object, System.ComponentModel.INotifyPropertyChanged {
         
         private MatrixTransformAnalysisReportTransformContentContentSetting[] settingField;
         
@@ -18,7 +18,7 @@ namespace NormeRex.Data.Xml
         
         private string sheetNameField;
         
-        public MatrixTransformAnalysisReportTransformContentContent() {
+        public TransformContentReportContent() {
         }
         
         [System.Xml.Serialization.XmlElementAttribute("Setting")]

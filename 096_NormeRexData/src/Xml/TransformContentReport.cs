@@ -8,15 +8,15 @@ namespace NormeRex.Data.Xml
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
-    public class MatrixTransformAnalysisReportTransformContent : ReportItemBase {
+    public class TransformContentReport : ReportItemBase {
         
-        private MatrixTransformAnalysisReportTransformContentContent[] contentField;
+        private TransformContentReportContent[] contentField;
         
-        public MatrixTransformAnalysisReportTransformContent() {
+        public TransformContentReport() {
         }
         
         [System.Xml.Serialization.XmlElementAttribute("Content")]
-        public MatrixTransformAnalysisReportTransformContentContent[] Content {
+        public TransformContentReportContent[] Content {
             get {
                 return this.contentField;
             }

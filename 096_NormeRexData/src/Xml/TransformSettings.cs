@@ -8,7 +8,7 @@ namespace NormeRex.Data.Xml {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
-    public class MatrixTransformAnalysisTransformsTransformSettings : object, System.ComponentModel.INotifyPropertyChanged {
+    public class TransformSettings : object, System.ComponentModel.INotifyPropertyChanged {
         
         private object itemField;
         
@@ -20,41 +20,41 @@ namespace NormeRex.Data.Xml {
         
         private string unitsField;
         
-        public MatrixTransformAnalysisTransformsTransformSettings() {
+        public TransformSettings() {
         }
         
         /// <remarks/>
-        [System.Xml.Serialization.XmlElementAttribute("AutoFlag", typeof(MatrixTransformAnalysisTransformsTransformSettingsAutoFlag))]
-        [System.Xml.Serialization.XmlElementAttribute("Average", typeof(MatrixTransformAnalysisTransformsTransformSettingsAverage))]
+        [System.Xml.Serialization.XmlElementAttribute("AutoFlag", typeof(TransformSettingsAutoFlag))]
+        [System.Xml.Serialization.XmlElementAttribute("Average", typeof(TransformSettingsAverage))]
         [System.Xml.Serialization.XmlElementAttribute("BlankCorrection", typeof(MatrixTransformAnalysisTransformsTransformSettingsBlankCorrection))]
         [System.Xml.Serialization.XmlElementAttribute("DilutionFactors", typeof(MatrixTransformAnalysisTransformsTransformSettingsDilutionFactors))]
         [System.Xml.Serialization.XmlElementAttribute("DoseResponseCurves", typeof(DoseResponseCurvesSettings))]
-        [System.Xml.Serialization.XmlElementAttribute("DualMatrixExpression", typeof(MatrixTransformAnalysisTransformsTransformSettingsDualMatrixExpression))]
+        [System.Xml.Serialization.XmlElementAttribute("DualMatrixExpression", typeof(TransformSettingsDualMatrixExpression))]
         [System.Xml.Serialization.XmlElementAttribute("ExpressionBySampleGroup", typeof(MatrixTransformAnalysisTransformsTransformSettingsExpressionBySampleGroup))]
         [System.Xml.Serialization.XmlElementAttribute("ExpressionBySampleReplicates", typeof(MatrixTransformAnalysisTransformsTransformSettingsExpressionBySampleReplicates))]
-        [System.Xml.Serialization.XmlElementAttribute("ExpressionBySampleType", typeof(MatrixTransformAnalysisTransformsTransformSettingsExpressionBySampleType))]
-        [System.Xml.Serialization.XmlElementAttribute("Factor", typeof(MatrixTransformAnalysisTransformsTransformSettingsFactor))]
+        [System.Xml.Serialization.XmlElementAttribute("ExpressionBySampleType", typeof(TransformSettingsExpressionBySampleType))]
+        [System.Xml.Serialization.XmlElementAttribute("Factor", typeof(TransformSettingsFactor))]
         [System.Xml.Serialization.XmlElementAttribute("GeneralCurveFit", typeof(GeneralCurveFitSettings))]
-        [System.Xml.Serialization.XmlElementAttribute("Median", typeof(MatrixTransformAnalysisTransformsTransformSettingsMedian))]
-        [System.Xml.Serialization.XmlElementAttribute("MatrixDifference", typeof(MatrixTransformAnalysisTransformsTransformSettingsMatrixDifference))]
-        [System.Xml.Serialization.XmlElementAttribute("MatrixExpression", typeof(MatrixTransformAnalysisTransformsTransformSettingsMatrixExpression))]
-        [System.Xml.Serialization.XmlElementAttribute("Percentage", typeof(MatrixTransformAnalysisTransformsTransformSettingsPercentage))]
-        [System.Xml.Serialization.XmlElementAttribute("PercentageCV", typeof(MatrixTransformAnalysisTransformsTransformSettingsPercentageCV))]
+        [System.Xml.Serialization.XmlElementAttribute("Median", typeof(TransformSettingsMedian))]
+        [System.Xml.Serialization.XmlElementAttribute("MatrixDifference", typeof(TransformSettingsMatrixDifference))]
+        [System.Xml.Serialization.XmlElementAttribute("MatrixExpression", typeof(TransformSettingsMatrixExpression))]
+        [System.Xml.Serialization.XmlElementAttribute("Percentage", typeof(TransformSettingsPercentage))]
+        [System.Xml.Serialization.XmlElementAttribute("PercentageCV", typeof(TransformSettingsPercentageCV))]
         [System.Xml.Serialization.XmlElementAttribute("PositionExpression", typeof(PositionExpressionSettingsData))]
-        [System.Xml.Serialization.XmlElementAttribute("ReplicateOutlierRemoval", typeof(MatrixTransformAnalysisTransformsTransformSettingsReplicateOutlierRemoval))]
-        [System.Xml.Serialization.XmlElementAttribute("ScanBlankCorrection", typeof(MatrixTransformAnalysisTransformsTransformSettingsScanBlankCorrection))]
-        [System.Xml.Serialization.XmlElementAttribute("ScanFlag", typeof(MatrixTransformAnalysisTransformsTransformSettingsScanFlag))]
-        [System.Xml.Serialization.XmlElementAttribute("ScanReductionAverage", typeof(MatrixTransformAnalysisTransformsTransformSettingsScanReductionAverage))]
-        [System.Xml.Serialization.XmlElementAttribute("ScanReductionCount", typeof(MatrixTransformAnalysisTransformsTransformSettingsScanReductionCount))]
-        [System.Xml.Serialization.XmlElementAttribute("ScanReductionMedian", typeof(MatrixTransformAnalysisTransformsTransformSettingsScanReductionMedian))]
-        [System.Xml.Serialization.XmlElementAttribute("ScanReductionPercentageCV", typeof(MatrixTransformAnalysisTransformsTransformSettingsScanReductionPercentageCV))]
-        [System.Xml.Serialization.XmlElementAttribute("ScanReductionPeak", typeof(MatrixTransformAnalysisTransformsTransformSettingsScanReductionPeak))]
-        [System.Xml.Serialization.XmlElementAttribute("ScanReductionStandardDeviation", typeof(MatrixTransformAnalysisTransformsTransformSettingsScanReductionStandardDeviation))]
+        [System.Xml.Serialization.XmlElementAttribute("ReplicateOutlierRemoval", typeof(TransformSettingsReplicateOutlierRemoval))]
+        [System.Xml.Serialization.XmlElementAttribute("ScanBlankCorrection", typeof(TransformSettingsScanBlankCorrection))]
+        [System.Xml.Serialization.XmlElementAttribute("ScanFlag", typeof(TransformSettingsScanFlag))]
+        [System.Xml.Serialization.XmlElementAttribute("ScanReductionAverage", typeof(TransformSettingsScanReductionAverage))]
+        [System.Xml.Serialization.XmlElementAttribute("ScanReductionCount", typeof(TransformSettingsScanReductionCount))]
+        [System.Xml.Serialization.XmlElementAttribute("ScanReductionMedian", typeof(TransformSettingsScanReductionMedian))]
+        [System.Xml.Serialization.XmlElementAttribute("ScanReductionPercentageCV", typeof(TransformSettingsScanReductionPercentageCV))]
+        [System.Xml.Serialization.XmlElementAttribute("ScanReductionPeak", typeof(TransformSettingsScanReductionPeak))]
+        [System.Xml.Serialization.XmlElementAttribute("ScanReductionStandardDeviation", typeof(TransformSettingsScanReductionStandardDeviation))]
         [System.Xml.Serialization.XmlElementAttribute("StandardCurveFit", typeof(StandardCurveFitSettings))]
-        [System.Xml.Serialization.XmlElementAttribute("StandardCurveFitFromLibrary", typeof(MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFitFromLibrary))]
-        [System.Xml.Serialization.XmlElementAttribute("StandardDeviation", typeof(MatrixTransformAnalysisTransformsTransformSettingsStandardDeviation))]
-        [System.Xml.Serialization.XmlElementAttribute("StandardErrorOfMean", typeof(MatrixTransformAnalysisTransformsTransformSettingsStandardErrorOfMean))]
-        [System.Xml.Serialization.XmlElementAttribute("Variance", typeof(MatrixTransformAnalysisTransformsTransformSettingsVariance))]
+        [System.Xml.Serialization.XmlElementAttribute("StandardCurveFitFromLibrary", typeof(TransformSettingsStandardCurveFitFromLibrary))]
+        [System.Xml.Serialization.XmlElementAttribute("StandardDeviation", typeof(TransformSettingsStandardDeviation))]
+        [System.Xml.Serialization.XmlElementAttribute("StandardErrorOfMean", typeof(TransformSettingsStandardErrorOfMean))]
+        [System.Xml.Serialization.XmlElementAttribute("Variance", typeof(TransformSettingsVariance))]
         [System.Xml.Serialization.XmlElementAttribute("XYBaselineCorrection", typeof(MatrixTransformAnalysisTransformsTransformSettingsXYBaselineCorrection))]
         [System.Xml.Serialization.XmlElementAttribute("XYBlankCorrection", typeof(MatrixTransformAnalysisTransformsTransformSettingsXYBlankCorrection))]
         [System.Xml.Serialization.XmlElementAttribute("XYDualExpression", typeof(MatrixTransformAnalysisTransformsTransformSettingsXYDualExpression))]
@@ -72,10 +72,10 @@ namespace NormeRex.Data.Xml {
         [System.Xml.Serialization.XmlElementAttribute("XYReductionPeakFit", typeof(MatrixTransformAnalysisTransformsTransformSettingsXYReductionPeakFit))]
         [System.Xml.Serialization.XmlElementAttribute("XYReductionTotal", typeof(MatrixTransformAnalysisTransformsTransformSettingsXYReductionTotal))]
         [System.Xml.Serialization.XmlElementAttribute("XYReductionXAtY", typeof(MatrixTransformAnalysisTransformsTransformSettingsXYReductionXAtY))]
-        [System.Xml.Serialization.XmlElementAttribute("XYReductionXBetweenY", typeof(MatrixTransformAnalysisTransformsTransformSettingsXYReductionXBetweenY))]
-        [System.Xml.Serialization.XmlElementAttribute("XYReductionYAtX", typeof(MatrixTransformAnalysisTransformsTransformSettingsXYReductionYAtX))]
-        [System.Xml.Serialization.XmlElementAttribute("XYReplicatesAverage", typeof(MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesAverage))]
-        [System.Xml.Serialization.XmlElementAttribute("XYReplicatesFunction", typeof(MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunction))]
+        [System.Xml.Serialization.XmlElementAttribute("XYReductionXBetweenY", typeof(TransformSettingsXYReductionXBetweenY))]
+        [System.Xml.Serialization.XmlElementAttribute("XYReductionYAtX", typeof(TransformSettingsXYReductionYAtX))]
+        [System.Xml.Serialization.XmlElementAttribute("XYReplicatesAverage", typeof(TransformSettingsXYReplicatesAverage))]
+        [System.Xml.Serialization.XmlElementAttribute("XYReplicatesFunction", typeof(TransformSettingsXYReplicatesFunction))]
         public object Item {
             get {
                 return this.itemField;

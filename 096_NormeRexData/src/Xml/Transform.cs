@@ -8,23 +8,24 @@ namespace NormeRex.Data.Xml {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
-    public class MatrixTransformAnalysisTransformsTransform : object, System.ComponentModel.INotifyPropertyChanged {
+    public class Transform : object, System.ComponentModel.INotifyPropertyChanged {
         
-        private MatrixTransformAnalysisTransformsTransformMatrices matricesField;
+        private TransformMatrices matricesField;
         
-        private MatrixTransformAnalysisTransformsTransformSettings settingsField;
+        private TransformSettings settingsField;
         
-        private MatrixTransformAnalysisTransformsTransformInclude includeField;
+        private bool includeField;
         
-        private MatrixTransformAnalysisTransformsTransformReportContent reportContentField;
+        private TransformReportContent reportContentField;
         
         private ClassName classNameField;
         
-        public MatrixTransformAnalysisTransformsTransform() {
+        public Transform() {
+            this.includeField = true;
         }
         
         /// <remarks/>
-        public MatrixTransformAnalysisTransformsTransformMatrices Matrices {
+        public TransformMatrices Matrices {
             get {
                 return this.matricesField;
             }
@@ -35,7 +36,7 @@ namespace NormeRex.Data.Xml {
         }
         
         /// <remarks/>
-        public MatrixTransformAnalysisTransformsTransformSettings Settings {
+        public TransformSettings Settings {
             get {
                 return this.settingsField;
             }
@@ -46,7 +47,9 @@ namespace NormeRex.Data.Xml {
         }
         
         /// <remarks/>
-        public MatrixTransformAnalysisTransformsTransformInclude Include {
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        [System.ComponentModel.DefaultValueAttribute(true)]
+        public bool Include {
             get {
                 return this.includeField;
             }
@@ -57,7 +60,7 @@ namespace NormeRex.Data.Xml {
         }
         
         /// <remarks/>
-        public MatrixTransformAnalysisTransformsTransformReportContent ReportContent {
+        public TransformReportContent ReportContent {
             get {
                 return this.reportContentField;
             }

@@ -1,0 +1,107 @@
+namespace NormeRex.Data.Xml {
+    using System.Xml.Serialization;
+    
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
+    public class MatrixReportContents {
+        
+        private bool includeInMatrixTablesField;
+        
+        private bool includeInMatrixTablesSpecifiedField;
+        
+        private bool includeInSampleTablesField;
+        
+        private bool includeInSampleTablesSpecifiedField;
+        
+        private string sampleTableIdsField;
+        
+        private bool excludeIfEmptyField;
+        
+        private bool excludeIfEmptySpecifiedField;
+        
+        public MatrixReportContents() {
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool IncludeInMatrixTables {
+            get {
+                return this.includeInMatrixTablesField;
+            }
+            set {
+                this.includeInMatrixTablesField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool IncludeInMatrixTablesSpecified {
+            get {
+                return this.includeInMatrixTablesSpecifiedField;
+            }
+            set {
+                this.includeInMatrixTablesSpecifiedField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool IncludeInSampleTables {
+            get {
+                return this.includeInSampleTablesField;
+            }
+            set {
+                this.includeInSampleTablesField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool IncludeInSampleTablesSpecified {
+            get {
+                return this.includeInSampleTablesSpecifiedField;
+            }
+            set {
+                this.includeInSampleTablesSpecifiedField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string SampleTableIds {
+            get {
+                return this.sampleTableIdsField;
+            }
+            set {
+                this.sampleTableIdsField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool ExcludeIfEmpty {
+            get {
+                return this.excludeIfEmptyField;
+            }
+            set {
+                this.excludeIfEmptyField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool ExcludeIfEmptySpecified {
+            get {
+                return this.excludeIfEmptySpecifiedField;
+            }
+            set {
+                this.excludeIfEmptySpecifiedField = value;
+            }
+        }
+    }
+}

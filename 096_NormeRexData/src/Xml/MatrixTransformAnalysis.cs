@@ -1,0 +1,67 @@
+namespace NormeRex.Data.Xml {
+    using System.Xml.Serialization;
+    
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", IsNullable=false)]
+    public class MatrixTransformAnalysis {
+        
+        private RawMatrix[] rawField;
+        
+        private MatrixTransformAnalysisMatrix1[] matricesField;
+        
+        private MatrixTransformAnalysisTransforms transformsField;
+        
+        private MatrixTransformAnalysisReport reportField;
+        
+        public MatrixTransformAnalysis() {
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlArrayItemAttribute("Matrix", IsNullable=false)]
+        public RawMatrix[] Raw {
+            get {
+                return this.rawField;
+            }
+            set {
+                this.rawField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlArrayItemAttribute("Matrix", IsNullable=false)]
+        public MatrixTransformAnalysisMatrix1[] Matrices {
+            get {
+                return this.matricesField;
+            }
+            set {
+                this.matricesField = value;
+            }
+        }
+        
+        /// <remarks/>
+        public MatrixTransformAnalysisTransforms Transforms {
+            get {
+                return this.transformsField;
+            }
+            set {
+                this.transformsField = value;
+            }
+        }
+        
+        /// <remarks/>
+        public MatrixTransformAnalysisReport Report {
+            get {
+                return this.reportField;
+            }
+            set {
+                this.reportField = value;
+            }
+        }
+    }
+}

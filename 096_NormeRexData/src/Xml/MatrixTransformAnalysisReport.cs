@@ -1,0 +1,28 @@
+namespace NormeRex.Data.Xml {
+    using System.Xml.Serialization;
+    
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
+    public class MatrixTransformAnalysisReport {
+        
+        private ReportItemBase[] itemsField;
+        
+        public MatrixTransformAnalysisReport() {
+        }
+        
+        /// <remarks/>
+        public ReportItemBase[] Items {
+            get {
+                return this.itemsField;
+            }
+            set {
+                this.itemsField = value;
+            }
+        }
+    }
+}

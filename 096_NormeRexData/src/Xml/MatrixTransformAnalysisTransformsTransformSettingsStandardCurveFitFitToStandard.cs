@@ -1,0 +1,16 @@
+namespace NormeRex.Data.Xml {
+    
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
+    public enum MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFitFitToStandard {
+        
+        /// <remarks/>
+        Average,
+        
+        /// <remarks/>
+        Points,
+    }
+}
