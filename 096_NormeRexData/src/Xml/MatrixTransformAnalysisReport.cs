@@ -16,6 +16,19 @@ namespace NormeRex.Data.Xml {
         }
         
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("SampleTable", typeof(SampleTableReport))]
+        [System.Xml.Serialization.XmlElementAttribute("MatrixTable", typeof(MatrixTableReport))]
+        [System.Xml.Serialization.XmlElementAttribute("Layout", typeof(LayoutReport))]
+        [System.Xml.Serialization.XmlElementAttribute("MatrixView", typeof(MatrixViewReport))]
+        [System.Xml.Serialization.XmlElementAttribute("EvaluationsTable", typeof(MatrixTransformAnalysisReportEvaluationsTable))]
+        [System.Xml.Serialization.XmlElementAttribute("Notes", typeof(NotesReport))]
+        [System.Xml.Serialization.XmlElementAttribute("Histogram", typeof(HistogramReport))]
+        [System.Xml.Serialization.XmlElementAttribute("MeasurementMetaData", typeof(MatrixTransformAnalysisReportMeasurementMetaData))]
+        [System.Xml.Serialization.XmlElementAttribute("Text", typeof(TextReport))]
+        [System.Xml.Serialization.XmlElementAttribute("TransformContent", typeof(TransformContentReport))]
+        [System.Xml.Serialization.XmlElementAttribute("ScatterPlotXY", typeof(ScatterPlotXYReport))]
+        [System.Xml.Serialization.XmlElementAttribute("Script", typeof(MatrixTransformAnalysisReportScript))]
+        [System.Xml.Serialization.XmlElementAttribute("CurveOverlay", typeof(CurveOverlayReport))]
         public ReportItemBase[] Items {
             get {
                 return this.itemsField;

@@ -184,7 +184,7 @@ this.RaisePropertyChanged("N2Specified");
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class MatrixTransformAnalysisTransformsTransformSettingsXYBlankCorrection : XYBase {
+    public class TransformSettingsXYBlankCorrection : XYBase {
         
         private byte blankTypeField;
         
@@ -235,13 +235,13 @@ this.RaisePropertyChanged("BlankGroup");
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class MatrixTransformAnalysisTransformsTransformSettingsXYDualExpression : XYBase {
+    public class TransformSettingsXYDualExpression : XYBase {
         
         private string expressionField;
         
         private bool chartIncludeInputField;
         
-        public MatrixTransformAnalysisTransformsTransformSettingsXYDualExpression() {
+        public TransformSettingsXYDualExpression() {
             this.chartIncludeInputField = true;
         }
 
@@ -277,13 +277,13 @@ this.RaisePropertyChanged("ChartIncludeInput");
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class MatrixTransformAnalysisTransformsTransformSettingsXYExpression : XYBase {
+    public class TransformSettingsXYExpression : XYBase {
         
         private string expressionField;
         
         private bool chartIncludeInputField;
         
-        public MatrixTransformAnalysisTransformsTransformSettingsXYExpression() {
+        public TransformSettingsXYExpression() {
             this.chartIncludeInputField = true;
         }
 
@@ -319,7 +319,7 @@ this.RaisePropertyChanged("ChartIncludeInput");
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class MatrixTransformAnalysisTransformsTransformSettingsXYFit : XYBase {
+    public class TransformSettingsXYFit : XYBase {
         
         private FitMethod fitMethodField;
 
@@ -342,7 +342,7 @@ this.RaisePropertyChanged("FitMethod");
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class MatrixTransformAnalysisTransformsTransformSettingsXYJoin : System.ComponentModel.INotifyPropertyChanged {
+    public class TransformSettingsXYJoin : System.ComponentModel.INotifyPropertyChanged {
         
         private XYReductionAxisDataType xAxisDataField;
         
@@ -614,7 +614,7 @@ this.RaisePropertyChanged("MethodSpecified");
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class MatrixTransformAnalysisTransformsTransformSettingsXYReductionAverage : XYBase {
+    public class TransformSettingsXYReductionAverage : XYBase {
     }
     
     /// <remarks/>
@@ -660,7 +660,7 @@ this.RaisePropertyChanged("Parameter");
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class MatrixTransformAnalysisTransformsTransformSettingsXYReductionFunction : XYBase {
+    public class TransformSettingsXYReductionFunction : XYBase {
         
         private TransformFunction functionField;
         
@@ -869,7 +869,7 @@ this.RaisePropertyChanged("PeakSpecified");
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class MatrixTransformAnalysisTransformsTransformSettingsXYReductionPeakFit : XYBase {
+    public class TransformSettingsXYReductionPeakFit : XYBase {
         
         private string interpolationIncrementField;
         
@@ -887,7 +887,7 @@ this.RaisePropertyChanged("PeakSpecified");
         
         private bool peakFieldSpecified;
         
-        public MatrixTransformAnalysisTransformsTransformSettingsXYReductionPeakFit() {
+        public TransformSettingsXYReductionPeakFit() {
             this.fitMethodField = FitMethod.PolynomialOrder4Regression;
         }
 
@@ -995,7 +995,7 @@ this.RaisePropertyChanged("PeakSpecified");
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class MatrixTransformAnalysisTransformsTransformSettingsXYReductionTotal : XYBase {
+    public class TransformSettingsXYReductionTotal : XYBase {
     }
     
     /// <remarks/>

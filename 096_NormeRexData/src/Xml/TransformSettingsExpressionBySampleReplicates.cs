@@ -8,7 +8,7 @@ namespace NormeRex.Data.Xml
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
-    public partial class MatrixTransformAnalysisTransformsTransformSettingsExpressionBySampleReplicates : object, System.ComponentModel.INotifyPropertyChanged {
+    public partial class TransformSettingsExpressionBySampleReplicates : object, System.ComponentModel.INotifyPropertyChanged {
         
         private string valueField;
 

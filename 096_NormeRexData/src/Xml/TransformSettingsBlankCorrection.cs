@@ -8,7 +8,7 @@ namespace NormeRex.Data.Xml
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
-    public partial class MatrixTransformAnalysisTransformsTransformSettingsBlankCorrection : object, System.ComponentModel.INotifyPropertyChanged {
+    public partial class TransformSettingsBlankCorrection : object, System.ComponentModel.INotifyPropertyChanged {
         
         private MatrixTransformAnalysisTransformsTransformSettingsBlankCorrectionPosition[] mappingField;
         
@@ -20,7 +20,7 @@ namespace NormeRex.Data.Xml
 
         private System.ComponentModel.PropertyChangedEventHandler PropertyChangedEvent;
 
-        public MatrixTransformAnalysisTransformsTransformSettingsBlankCorrection() {
+        public TransformSettingsBlankCorrection() {
         }
         
         /// <remarks/>
