@@ -47,7 +47,7 @@ namespace NormeRex.Data.Roslyn
             throw new PropertyNotAvailableException("Matrix Transform Analysis config cannot be updated from the report script element.");
         }
 
-        public MatrixTransformAnalysisTransformsTransform GetTransform(int uTransformIndex)
+        public Transform GetTransform(int uTransformIndex)
         {
             return MatrixTransformAnalysis.GetTransform(uTransformIndex);
         }
@@ -57,12 +57,12 @@ namespace NormeRex.Data.Roslyn
             return MatrixTransformAnalysis.GetTransformType(uTransformIndex);
         }
 
-        public MatrixTransformAnalysisTransformsTransform[] GetTransformsByType(ClassName transformType)
+        public Transform[] GetTransformsByType(ClassName transformType)
         {
             return MatrixTransformAnalysis.GetTransformsByType(transformType);
         }
 
-        public void SetTransform(int uTransformIndex, MatrixTransformAnalysisTransformsTransform transform)
+        public void SetTransform(int uTransformIndex, Transform transform)
         {
             throw new PropertyNotAvailableException("Matrix Transform Analysis config cannot be updated from the report script element.");
         }

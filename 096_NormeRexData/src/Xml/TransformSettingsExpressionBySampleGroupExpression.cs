@@ -8,12 +8,26 @@ namespace NormeRex.Data.Xml
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
-    public partial class MatrixTransformAnalysisTransformsTransformSettingsExpressionBySampleReplicates : object, System.ComponentModel.INotifyPropertyChanged {
+    public partial class TransformSettingsExpressionBySampleGroupExpression : object, System.ComponentModel.INotifyPropertyChanged {
+        
+        private string sampleGroupField;
         
         private string valueField;
 
         private System.ComponentModel.PropertyChangedEventHandler PropertyChangedEvent;
 
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string SampleGroup {
+            get {
+                return this.sampleGroupField;
+            }
+            set {
+                this.sampleGroupField = value;
+                this.RaisePropertyChanged("SampleGroup");
+            }
+        }
+        
         /// <remarks/>
         [System.Xml.Serialization.XmlTextAttribute()]
         public string Value {

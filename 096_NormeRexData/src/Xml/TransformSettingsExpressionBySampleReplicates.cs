@@ -8,26 +8,12 @@ namespace NormeRex.Data.Xml
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
-    public partial class MatrixTransformAnalysisTransformsTransformSettingsExpressionBySampleGroupExpression : object, System.ComponentModel.INotifyPropertyChanged {
-        
-        private string sampleGroupField;
+    public partial class TransformSettingsExpressionBySampleReplicates : object, System.ComponentModel.INotifyPropertyChanged {
         
         private string valueField;
 
         private System.ComponentModel.PropertyChangedEventHandler PropertyChangedEvent;
 
-        /// <remarks/>
-        [System.Xml.Serialization.XmlAttributeAttribute()]
-        public string SampleGroup {
-            get {
-                return this.sampleGroupField;
-            }
-            set {
-                this.sampleGroupField = value;
-                this.RaisePropertyChanged("SampleGroup");
-            }
-        }
-        
         /// <remarks/>
         [System.Xml.Serialization.XmlTextAttribute()]
         public string Value {
