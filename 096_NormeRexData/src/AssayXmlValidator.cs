@@ -137,7 +137,7 @@ namespace NormeRex.Data
             {
                 var userLayout = assayLayouts.GetUserLayout(layoutIndex);
                 var layoutDetails = userLayout.ToLayoutDetails();
-                var failedChecks = layoutDetails.ValidateLayout(assayLayouts);
+                var failedChecks = LayoutDetailsFiltration.ValidateLayout(layoutDetails, assayLayouts);
                 if (failedChecks.Any())
                 {
                     // The index is zero-based and only the first failed check is shown, even when

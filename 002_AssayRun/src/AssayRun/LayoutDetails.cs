@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using AssayRun.Utility;
+using NormeRex.Data.Xml;
 
 namespace AssayRun
 {

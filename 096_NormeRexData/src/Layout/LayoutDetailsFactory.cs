@@ -15,7 +15,7 @@ namespace NormeRex.Data.Layout
         /// <returns>New instance of LayoutDetails.Layout</returns>
         public static LayoutDetails.Layout FromAssayData(assay assay, AssayRunDetails assayRunDetails)
         {
-            var userLayout = assayRunDetails.GetUserLayout(assay);
+            var userLayout = UserLayoutHelpers.GetUserLayout(assayRunDetails, assay);
             return ToLayoutDetails(userLayout, 0);
         }
 
@@ -60,7 +60,7 @@ namespace NormeRex.Data.Layout
                         lstSampleInfo.Add(new LayoutDetails.RackSampleInfo(
                             sample.TypeId,
                             sample.Group,
-                            userLayout.GroupSequence.ItemsElementName[i] == ItemsChoiceType.Dynamic));
+                            userLayout.GroupSequence.ItemsElementName[i] == ItemsChoiceType.DynamicSample));
                 }
             }
 

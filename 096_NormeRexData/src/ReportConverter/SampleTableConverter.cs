@@ -202,10 +202,9 @@ namespace NormeRex.Data.ReportConverter
                 updatedTable.FloatSpecified = true;
             }
 
-            // The comparison is exact and case-sensitive. Any value other than blank or "Vertical"
-            // gives horizontal orientation.
+            // Any value other than Vertical gives horizontal orientation.
             updatedTable.RepOrientation =
-                string.IsNullOrWhiteSpace(sampleTableData.RepOrientation) || sampleTableData.RepOrientation == "Vertical"
+                sampleTableData.RepOrientation == RepOrientation.Vertical
                     ? ReportGroupTableRepOrientation.Vertical
                     : ReportGroupTableRepOrientation.Horizontal;
             updatedTable.RepOrientationSpecified = true;

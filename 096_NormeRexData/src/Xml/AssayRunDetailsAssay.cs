@@ -1,0 +1,18 @@
+using System;
+using System.Xml.Serialization;
+
+namespace NormeRex.Data.Xml
+{
+	/// <remarks/>
+	[Serializable, XmlType(AnonymousType = true)]
+	public class AssayRunDetailsAssay
+	{
+		/// <remarks/>
+		public AssayRunDetailsAssayUserData UserData { get; set; }
+
+		/// <summary>Comma separated numbers, one for each column of the table data; the column
+		/// numbered 0 holds the sample names.</summary>
+		[XmlAttribute]
+		public string ArrayTransNums { get; set; }
+	}
+}

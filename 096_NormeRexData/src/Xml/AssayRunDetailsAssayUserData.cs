@@ -1,0 +1,25 @@
+using System;
+using System.Xml.Serialization;
+
+namespace NormeRex.Data.Xml
+{
+	/// <remarks/>
+	[Serializable, XmlType(AnonymousType = true)]
+	public class AssayRunDetailsAssayUserData
+	{
+		/// <remarks/>
+		public AssayRunDetailsAssayUserDataLayout Layout { get; set; }
+
+		/// <summary>One entry per table column, its values comma separated.</summary>
+		[XmlElement("TableData")]
+		public string[] TableData { get; set; }
+
+		/// <summary>The flagged positions, one entry for each container and matrix.</summary>
+		[XmlArrayItem("Positions", IsNullable = false)]
+		public AssayRunDetailsAssayUserDataPositions[] Flagged { get; set; }
+
+		/// <summary>The flagged points, one entry for each container, matrix and position.</summary>
+		[XmlArrayItem("Position", IsNullable = false)]
+		public AssayRunDetailsAssayUserDataPosition[] FlaggedPoints { get; set; }
+	}
+}

@@ -1,0 +1,27 @@
+using System;
+
+namespace NormeRex.Data.Xml
+{
+	/// <remarks/>
+	[Serializable]
+	public enum InherentType
+	{
+		/// <remarks/>
+		Unspecified,
+
+		/// <remarks/>
+		Calibrator,
+
+		/// <remarks/>
+		Blank,
+
+		/// <remarks/>
+		Control,
+
+		/// <remarks/>
+		Unknown,
+
+		/// <remarks/>
+		Normalizer,
+	}
+}

@@ -1,0 +1,19 @@
+using System;
+using System.Xml.Serialization;
+
+namespace NormeRex.Data.Xml
+{
+	/// <remarks/>
+	[Serializable, XmlType(AnonymousType = true)]
+	public enum LayoutEditorPopulationRuleMultiLayoutApplication
+	{
+		/// <remarks/>
+		Every,
+
+		/// <remarks/>
+		One,
+
+		/// <remarks/>
+		OneOrMore,
+	}
+}

@@ -1,0 +1,13 @@
+using System;
+using System.Xml.Serialization;
+
+namespace NormeRex.Data.Xml
+{
+	/// <remarks/>
+	[Serializable, XmlType(Namespace = "http://www.normerex.com/matrixtransformanalysis")]
+	public enum SampleGroupNumbers
+	{
+		/// <remarks/>
+		Include,
+	}
+}

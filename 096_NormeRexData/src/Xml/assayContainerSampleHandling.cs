@@ -1,0 +1,13 @@
+using System;
+using System.Xml.Serialization;
+
+namespace NormeRex.Data.Xml
+{
+	/// <remarks/>
+	[Serializable, XmlType(AnonymousType = true)]
+	public enum assayContainerSampleHandling
+	{
+		/// <remarks/>
+		ByPlex,
+	}
+}

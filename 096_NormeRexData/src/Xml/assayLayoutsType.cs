@@ -1,0 +1,16 @@
+using System;
+using System.Xml.Serialization;
+
+namespace NormeRex.Data.Xml
+{
+	/// <remarks/>
+	[Serializable, XmlType(AnonymousType = true)]
+	public enum assayLayoutsType
+	{
+		/// <summary>Layouts that do not set Type are plate layouts; only rack layouts write it.</summary>
+		Plate,
+
+		/// <remarks/>
+		Rack,
+	}
+}

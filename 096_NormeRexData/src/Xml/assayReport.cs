@@ -1,0 +1,11 @@
+using System;
+using System.Xml.Serialization;
+
+namespace NormeRex.Data.Xml
+{
+	/// <remarks/>
+	[Serializable, XmlType(AnonymousType = true)]
+	public class assayReport
+	{
+	}
+}

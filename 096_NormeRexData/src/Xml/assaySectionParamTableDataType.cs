@@ -1,0 +1,28 @@
+using System;
+using System.Xml.Serialization;
+
+namespace NormeRex.Data.Xml
+{
+	/// <remarks/>
+	[Serializable, XmlType(AnonymousType = true)]
+	public enum assaySectionParamTableDataType
+	{
+		/// <remarks/>
+		StandardConcs,
+
+		/// <remarks/>
+		Dose,
+
+		/// <remarks/>
+		DilutionFactors,
+
+		/// <remarks/>
+		RelativeDoseDilution,
+
+		/// <remarks/>
+		RecoveryFactors,
+
+		/// <remarks/>
+		ResultContribution,
+	}
+}
