@@ -14,7 +14,7 @@ namespace Aspose.Cells
             this.Type = type;
         }
 
-        public BorderType Type { get; }
+        internal BorderType Type { get; }
 
         public CellBorderType LineStyle { get; set; }
 
@@ -28,7 +28,7 @@ namespace Aspose.Cells
     }
 
     /// <summary>The border lines of a cell style, by side.</summary>
-    public class BorderCollection : IEnumerable<Border>
+    public class BorderCollection
     {
         private readonly Border[] borders =
         {
@@ -61,21 +61,10 @@ namespace Aspose.Cells
                 this.borders[i].Color = color;
         }
 
-        /// <summary>Sets the line style of the four sides.</summary>
-        public void SetStyle(CellBorderType style)
-        {
-            for (int i = 0; i < 4; i++)
-                this.borders[i].LineStyle = style;
-        }
-
         internal void CopyFrom(BorderCollection other)
         {
             for (int i = 0; i < this.borders.Length; i++)
                 this.borders[i].CopyFrom(other.borders[i]);
         }
-
-        public IEnumerator<Border> GetEnumerator() => ((IEnumerable<Border>)this.borders).GetEnumerator();
-
-        IEnumerator IEnumerable.GetEnumerator() => this.GetEnumerator();
     }
 }

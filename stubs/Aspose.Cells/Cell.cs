@@ -123,8 +123,6 @@ namespace Aspose.Cells
             }
         }
 
-        public bool IsFormula => this.XL.HasFormula;
-
         public bool IsMerged => this.XL.IsMerged();
 
         public void PutValue(string value)

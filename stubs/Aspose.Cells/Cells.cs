@@ -10,7 +10,7 @@ namespace Aspose.Cells
     /// The cells of a worksheet, zero-based; sizes of rows and columns. Widths are in characters
     /// of the default font, heights in points, and pixels at <see cref="CellsHelper.DPI"/>.
     /// </summary>
-    public class Cells : IEnumerable<Cell>
+    public class Cells
     {
         private readonly Worksheet worksheet;
         private int version;
@@ -56,11 +56,6 @@ namespace Aspose.Cells
 
         /// <summary>Index of the last column with anything in it (value, style, merge), or -1.</summary>
         public int MaxColumn { get { this.Measure(); return this.maxColumn; } }
-
-        public int Count
-        {
-            get { return System.Linq.Enumerable.Count(this.XL.CellsUsed(XLCellsUsedOptions.All)); }
-        }
 
         internal void Touch()
         {
@@ -182,7 +177,7 @@ namespace Aspose.Cells
         // Rows ------------------------------------------------------------------------------
 
         /// <summary>Height in points; 0 for a hidden row.</summary>
-        public double GetRowHeight(int row)
+        internal double GetRowHeight(int row)
         {
             var r = this.XL.Row(row + 1);
             return r.IsHidden ? 0 : r.Height;
@@ -242,47 +237,11 @@ namespace Aspose.Cells
             this.Touch();
         }
 
-        public void UnMerge(int firstRow, int firstColumn, int totalRows, int totalColumns)
-        {
-            this.XL.Range(firstRow + 1, firstColumn + 1, firstRow + totalRows, firstColumn + totalColumns).Unmerge();
-            this.Touch();
-        }
-
-        public Range CreateRange(int firstRow, int firstColumn, int totalRows, int totalColumns)
-        {
-            return new Range(this.worksheet, firstRow, firstColumn, totalRows, totalColumns);
-        }
-
-        public Range CreateRange(string upperLeftCell, string lowerRightCell)
-        {
-            var area = CellArea.CreateCellArea(upperLeftCell, lowerRightCell);
-            return new Range(this.worksheet, area.StartRow, area.StartColumn, area.EndRow - area.StartRow + 1, area.EndColumn - area.StartColumn + 1);
-        }
-
-        public Range CreateRange(string address)
-        {
-            var parts = address.Split(':');
-            return this.CreateRange(parts[0], parts[parts.Length - 1]);
-        }
-
         /// <summary>Resets the formatting (not the values) of the cells in the area.</summary>
-        public void ClearFormats(int startRow, int startColumn, int endRow, int endColumn)
-        {
-            this.XL.Range(startRow + 1, startColumn + 1, endRow + 1, endColumn + 1).Clear(XLClearOptions.AllFormats);
-            this.Touch();
-        }
-
         public void ClearFormats(CellArea area)
         {
-            this.ClearFormats(area.StartRow, area.StartColumn, area.EndRow, area.EndColumn);
+            this.XL.Range(area.StartRow + 1, area.StartColumn + 1, area.EndRow + 1, area.EndColumn + 1).Clear(XLClearOptions.AllFormats);
+            this.Touch();
         }
-
-        public IEnumerator<Cell> GetEnumerator()
-        {
-            foreach (var cell in this.XL.CellsUsed(XLCellsUsedOptions.All))
-                yield return new Cell(this.worksheet, cell.Address.RowNumber - 1, cell.Address.ColumnNumber - 1);
-        }
-
-        IEnumerator IEnumerable.GetEnumerator() => this.GetEnumerator();
     }
 }

@@ -15,12 +15,12 @@ namespace Aspose.Cells
         /// <summary>Screen resolution used for every pixel conversion (96 unless set).</summary>
         public static double DPI { get; set; } = 96;
 
-        public static string CellIndexToName(int row, int column)
+        internal static string CellIndexToName(int row, int column)
         {
             return ColumnIndexToName(column) + (row + 1).ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
 
-        public static string ColumnIndexToName(int column)
+        internal static string ColumnIndexToName(int column)
         {
             var sb = new StringBuilder();
             int dividend = column + 1;
@@ -34,7 +34,7 @@ namespace Aspose.Cells
             return sb.ToString();
         }
 
-        public static int ColumnNameToIndex(string columnName)
+        internal static int ColumnNameToIndex(string columnName)
         {
             int column = 0;
             foreach (char ch in columnName.ToUpperInvariant())
@@ -47,7 +47,7 @@ namespace Aspose.Cells
             return column - 1;
         }
 
-        public static void CellNameToIndex(string cellName, out int row, out int column)
+        internal static void CellNameToIndex(string cellName, out int row, out int column)
         {
             ParseReference(cellName, out row, out column);
             if (row < 0 || column < 0)

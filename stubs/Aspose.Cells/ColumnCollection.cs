@@ -32,18 +32,5 @@ namespace Aspose.Cells
             get => this.cells.GetColumnWidth(this.Index);
             set => this.cells.SetColumnWidth(this.Index, value);
         }
-
-        public bool IsHidden
-        {
-            get => this.cells.XL.Column(this.Index + 1).IsHidden;
-            set
-            {
-                if (value)
-                    this.cells.XL.Column(this.Index + 1).Hide();
-                else
-                    this.cells.XL.Column(this.Index + 1).Unhide();
-                this.cells.Touch();
-            }
-        }
     }
 }

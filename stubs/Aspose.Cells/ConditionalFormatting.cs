@@ -21,8 +21,6 @@ namespace Aspose.Cells
             this.worksheet = worksheet;
         }
 
-        public int Count => this.formats.Count;
-
         public FormatConditionCollection this[int index] => this.formats[index];
 
         /// <summary>Adds an empty set of areas and conditions; gives its index.</summary>
@@ -175,7 +173,7 @@ namespace Aspose.Cells
 
         public Color MaxColor { get; set; } = Color.Empty;
 
-        public bool Is3ColorScale { get; set; } = true;
+        internal bool Is3ColorScale { get; set; } = true;
     }
 
     public enum FormatConditionType

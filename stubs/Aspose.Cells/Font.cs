@@ -13,7 +13,7 @@ namespace Aspose.Cells
     {
         private string name = "Calibri";
         private double size = 11;
-        private bool isBold, isItalic, isStrikeout, isSuperscript, isSubscript;
+        private bool isBold, isItalic, isStrikeout;
         private FontUnderlineType underline;
         private Color color = Color.Empty;
 
@@ -31,10 +31,6 @@ namespace Aspose.Cells
 
         public bool IsStrikeout { get => this.isStrikeout; set { this.isStrikeout = value; this.OnChanged(nameof(this.IsStrikeout)); } }
 
-        public bool IsSuperscript { get => this.isSuperscript; set { this.isSuperscript = value; this.OnChanged(nameof(this.IsSuperscript)); } }
-
-        public bool IsSubscript { get => this.isSubscript; set { this.isSubscript = value; this.OnChanged(nameof(this.IsSubscript)); } }
-
         public FontUnderlineType Underline { get => this.underline; set { this.underline = value; this.OnChanged(nameof(this.Underline)); } }
 
         public Color Color { get => this.color; set { this.color = value; this.OnChanged(nameof(this.Color)); } }
@@ -51,8 +47,6 @@ namespace Aspose.Cells
             this.isBold = other.isBold;
             this.isItalic = other.isItalic;
             this.isStrikeout = other.isStrikeout;
-            this.isSuperscript = other.isSuperscript;
-            this.isSubscript = other.isSubscript;
             this.underline = other.underline;
             this.color = other.color;
         }
@@ -64,8 +58,6 @@ namespace Aspose.Cells
             this.isBold = font.Bold;
             this.isItalic = font.Italic;
             this.isStrikeout = font.Strikethrough;
-            this.isSuperscript = font.VerticalAlignment == XLFontVerticalTextAlignmentValues.Superscript;
-            this.isSubscript = font.VerticalAlignment == XLFontVerticalTextAlignmentValues.Subscript;
             this.underline = XLMap.FromXL(font.Underline);
             this.color = XLMap.ToColor(font.FontColor);
         }
@@ -77,9 +69,6 @@ namespace Aspose.Cells
             font.Bold = this.isBold;
             font.Italic = this.isItalic;
             font.Strikethrough = this.isStrikeout;
-            font.VerticalAlignment = this.isSuperscript ? XLFontVerticalTextAlignmentValues.Superscript
-                : this.isSubscript ? XLFontVerticalTextAlignmentValues.Subscript
-                : XLFontVerticalTextAlignmentValues.Baseline;
             font.Underline = XLMap.ToXL(this.underline);
             if (!this.color.IsEmpty)
                 font.FontColor = XLColor.FromColor(this.color);
@@ -95,12 +84,6 @@ namespace Aspose.Cells
                 case nameof(this.IsBold): text.SetBold(this.isBold); break;
                 case nameof(this.IsItalic): text.SetItalic(this.isItalic); break;
                 case nameof(this.IsStrikeout): text.SetStrikethrough(this.isStrikeout); break;
-                case nameof(this.IsSuperscript):
-                case nameof(this.IsSubscript):
-                    text.SetVerticalAlignment(this.isSuperscript ? XLFontVerticalTextAlignmentValues.Superscript
-                        : this.isSubscript ? XLFontVerticalTextAlignmentValues.Subscript
-                        : XLFontVerticalTextAlignmentValues.Baseline);
-                    break;
                 case nameof(this.Underline): text.SetUnderline(XLMap.ToXL(this.underline)); break;
                 case nameof(this.Color):
                     if (!this.color.IsEmpty)

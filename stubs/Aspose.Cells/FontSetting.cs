@@ -19,9 +19,9 @@ namespace Aspose.Cells
             this.Font.Changed = this.Apply;
         }
 
-        public int StartIndex { get; }
+        internal int StartIndex { get; }
 
-        public int Length { get; }
+        internal int Length { get; }
 
         public Font Font { get; }
 

@@ -15,8 +15,6 @@ namespace Aspose.Cells
             this.worksheet = worksheet;
         }
 
-        public int Count => this.links.Count;
-
         public Hyperlink this[int index] => this.links[index];
 
         /// <summary>Links the cell (and the area below and right of it) to the address; gives the link's index.</summary>

@@ -21,11 +21,11 @@ namespace Aspose.Cells
 
         private IXLRange XL => this.worksheet.XL.Range(this.FirstRow + 1, this.FirstColumn + 1, this.FirstRow + this.RowCount, this.FirstColumn + this.ColumnCount);
 
-        public int FirstRow { get; }
+        internal int FirstRow { get; }
 
         public int FirstColumn { get; }
 
-        public int RowCount { get; }
+        internal int RowCount { get; }
 
         public int ColumnCount { get; }
 

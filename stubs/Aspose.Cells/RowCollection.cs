@@ -32,18 +32,5 @@ namespace Aspose.Cells
             get => this.cells.GetRowHeight(this.Index);
             set => this.cells.SetRowHeight(this.Index, value);
         }
-
-        public bool IsHidden
-        {
-            get => this.cells.XL.Row(this.Index + 1).IsHidden;
-            set
-            {
-                if (value)
-                    this.cells.XL.Row(this.Index + 1).Hide();
-                else
-                    this.cells.XL.Row(this.Index + 1).Unhide();
-                this.cells.Touch();
-            }
-        }
     }
 }

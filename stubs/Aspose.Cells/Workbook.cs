@@ -76,11 +76,6 @@ namespace Aspose.Cells
                 this.defaultStyle.ApplyTo(sheet.Style);
         }
 
-        public Style CreateStyle()
-        {
-            return Style.FromXL(this.Book.Style, this);
-        }
-
         public Style CreateBuiltinStyle(BuiltinStyleType type)
         {
             return Style.FromXL(this.Book.Style, this);
@@ -121,15 +116,6 @@ namespace Aspose.Cells
             {
                 WorkbookWriter.Write(this, stream, format, saveOptions);
             }
-        }
-
-        public void Save(Stream stream, SaveOptions saveOptions)
-        {
-            if (stream == null)
-                throw new ArgumentNullException(nameof(stream));
-            if (saveOptions == null)
-                throw new ArgumentNullException(nameof(saveOptions));
-            WorkbookWriter.Write(this, stream, saveOptions.SaveFormat == SaveFormat.Auto ? SaveFormat.Xlsx : saveOptions.SaveFormat, saveOptions);
         }
 
         public void Dispose()

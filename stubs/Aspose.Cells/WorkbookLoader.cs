@@ -12,7 +12,8 @@ namespace Aspose.Cells
 {
     /// <summary>
     /// Opens a workbook file by its content: a zip package (xlsx, xlsm, ...) through ClosedXML, an
-    /// OLE2 compound file (xls) through NPOI, and anything else as delimited text.
+    /// OLE2 compound file (xls) through NPOI, and text as delimited values. Anything else, or a
+    /// file that fails to read, gives a <see cref="CellsException"/>.
     /// </summary>
     internal static class WorkbookLoader
     {
@@ -25,13 +26,38 @@ namespace Aspose.Cells
             int read = data.Read(head, 0, head.Length);
             data.Position = 0;
 
-            if (read >= 4 && head[0] == 0x50 && head[1] == 0x4B)
-                return new XLWorkbook(data);
+            try
+            {
+                if (read >= 4 && head[0] == 0x50 && head[1] == 0x4B)
+                    return new XLWorkbook(data);
 
-            if (read >= 8 && head[0] == 0xD0 && head[1] == 0xCF && head[2] == 0x11 && head[3] == 0xE0)
-                return LoadXls(data);
+                if (read >= 8 && head[0] == 0xD0 && head[1] == 0xCF && head[2] == 0x11 && head[3] == 0xE0)
+                    return LoadXls(data);
+            }
+            catch (Exception ex)
+            {
+                throw new CellsException("The file is damaged or its format is not supported: " + ex.Message, ex);
+            }
 
+            if (!LooksLikeText(data))
+                throw new CellsException("The file format is not supported.");
             return LoadText(data, extension);
+        }
+
+        /// <summary>Text has no NUL bytes (in its first 8 KB, after any UTF-16 byte order mark).</summary>
+        private static bool LooksLikeText(MemoryStream data)
+        {
+            var buffer = data.GetBuffer();
+            int length = (int)Math.Min(data.Length, 8192);
+            if (length >= 2 && ((buffer[0] == 0xFF && buffer[1] == 0xFE) || (buffer[0] == 0xFE && buffer[1] == 0xFF)))
+                return true;
+            for (int i = 0; i < length; i++)
+            {
+                if (buffer[i] == 0)
+                    return false;
+            }
+
+            return true;
         }
 
         private static XLWorkbook LoadXls(Stream data)
@@ -101,6 +127,14 @@ namespace Aspose.Cells
             if (cell.CellStyle != null)
             {
                 target.Style.Alignment.WrapText = cell.CellStyle.WrapText;
+                var font = cell.CellStyle.GetFont(cell.Sheet.Workbook);
+                if (font != null)
+                {
+                    target.Style.Font.FontName = font.FontName;
+                    target.Style.Font.FontSize = font.FontHeightInPoints;
+                    target.Style.Font.Bold = font.IsBold;
+                    target.Style.Font.Italic = font.IsItalic;
+                }
             }
         }
 

@@ -41,8 +41,6 @@ namespace Aspose.Cells
             set => this.XL.Name = value;
         }
 
-        public int Index => this.XL.Position - 1;
-
         public Cells Cells { get; }
 
         public PageSetup PageSetup { get; }
@@ -98,12 +96,6 @@ namespace Aspose.Cells
         public void AutoFitColumn(int columnIndex)
         {
             this.XL.Column(columnIndex + 1).AdjustToContents();
-            this.Cells.Touch();
-        }
-
-        public void AutoFitColumn(int columnIndex, int firstRow, int lastRow)
-        {
-            this.XL.Column(columnIndex + 1).AdjustToContents(firstRow + 1, lastRow + 1);
             this.Cells.Touch();
         }
 

@@ -63,6 +63,16 @@ namespace Aspose.Cells
 
             if (target.NumberOfSheets == 0)
                 target.CreateSheet("Sheet1");
+            try
+            {
+                // Stores the formulas' results in the file, as Excel does.
+                HSSFFormulaEvaluator.EvaluateAllFormulaCells(target);
+            }
+            catch (Exception)
+            {
+                // A formula NPOI cannot evaluate keeps no stored result; Excel computes it on opening.
+            }
+
             target.Write(stream, true);
         }
 

@@ -24,6 +24,11 @@ namespace Aspose.Cells.Charts
 
         public ChartType Type { get; set; }
 
+        public string Name { get; set; }
+
+        /// <summary>Whether only the values of visible (not hidden) cells are plotted.</summary>
+        public bool PlotVisibleCells { get; set; } = true;
+
         public SeriesCollection NSeries { get; }
 
         public ChartFrame ChartObject { get; }

@@ -3,11 +3,15 @@ using System.Collections.Generic;
 
 namespace Aspose.Cells.Charts
 {
-    /// <summary>Reads the numbers of a chart's cell range ("$B$2:$B$9", "Sheet1!B2:B9").</summary>
+    /// <summary>
+    /// Reads the numbers of a chart's cell range ("$B$2:$B$9", "Sheet1!B2:B9"); cells in hidden
+    /// rows or columns are left out when the chart plots visible cells only.
+    /// </summary>
     internal static class ChartData
     {
-        public static double[] ReadNumbers(Worksheet worksheet, string area)
+        public static double[] ReadNumbers(Chart chart, string area)
         {
+            var worksheet = chart.Worksheet;
             var result = new List<double>();
             if (string.IsNullOrEmpty(area))
                 return result.ToArray();
@@ -26,6 +30,8 @@ namespace Aspose.Cells.Charts
             {
                 for (int c = cellArea.StartColumn; c <= cellArea.EndColumn; c++)
                 {
+                    if (chart.PlotVisibleCells && (worksheet.XL.Row(r + 1).IsHidden || worksheet.XL.Column(c + 1).IsHidden))
+                        continue;
                     var cell = worksheet.Cells[r, c];
                     result.Add(cell.IsNumericValue ? cell.DoubleValue : double.NaN);
                 }

@@ -17,8 +17,6 @@ namespace Aspose.Cells.Charts
             this.chart = chart;
         }
 
-        public int Count => this.series.Count;
-
         public Series this[int index] => this.series[index];
 
         /// <summary>
@@ -77,13 +75,33 @@ namespace Aspose.Cells.Charts
             set => this.Marker.MarkerStyle = value;
         }
 
+        public int MarkerSize
+        {
+            get => this.Marker.MarkerSize;
+            set => this.Marker.MarkerSize = value;
+        }
+
+        /// <summary>The fill colour of the markers.</summary>
+        public System.Drawing.Color MarkerBackgroundColor
+        {
+            get => this.Marker.Area.ForegroundColor;
+            set => this.Marker.Area.ForegroundColor = value;
+        }
+
+        /// <summary>The outline colour of the markers.</summary>
+        public System.Drawing.Color MarkerForegroundColor
+        {
+            get => this.Marker.Border.Color;
+            set => this.Marker.Border.Color = value;
+        }
+
         public ErrorBar YErrorBar { get; } = new ErrorBar();
 
         public ChartPointCollection Points { get; }
 
         public LegendEntry LegendEntry { get; }
 
-        internal double[] GetYValues() => ChartData.ReadNumbers(this.chart.Worksheet, this.Values);
+        internal double[] GetYValues() => ChartData.ReadNumbers(this.chart, this.Values);
 
         internal double[] GetXValues()
         {
@@ -96,7 +114,7 @@ namespace Aspose.Cells.Charts
                 return x;
             }
 
-            return ChartData.ReadNumbers(this.chart.Worksheet, this.XValues);
+            return ChartData.ReadNumbers(this.chart, this.XValues);
         }
     }
 

@@ -16,8 +16,6 @@ namespace Aspose.Cells.Drawing
             this.worksheet = worksheet;
         }
 
-        public int Count => this.pictures.Count;
-
         public Picture this[int index] => this.pictures[index];
 
         /// <summary>Adds the image read from the stream at the cell; gives its index.</summary>

@@ -1,11 +1,10 @@
 // Stand-in for the outside library Aspose.Cells, handing the work on to ClosedXML/NPOI.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace Aspose.Cells.Drawing
 {
     /// <summary>The drawing objects of a worksheet or chart (kept in memory).</summary>
-    public class ShapeCollection : IEnumerable<Shape>
+    public class ShapeCollection
     {
         private readonly List<Shape> shapes = new List<Shape>();
 
@@ -18,8 +17,6 @@ namespace Aspose.Cells.Drawing
         }
 
         public int Count => this.shapes.Count;
-
-        public Shape this[int index] => this.shapes[index];
 
         /// <summary>Adds a shape anchored at a cell with offsets; height and width in pixels.</summary>
         public Shape AddAutoShape(AutoShapeType type, int upperLeftRow, int top, int upperLeftColumn, int left, int height, int width)
@@ -53,9 +50,5 @@ namespace Aspose.Cells.Drawing
         {
             this.shapes.RemoveAt(index);
         }
-
-        public IEnumerator<Shape> GetEnumerator() => this.shapes.GetEnumerator();
-
-        IEnumerator IEnumerable.GetEnumerator() => this.GetEnumerator();
     }
 }

@@ -15,8 +15,6 @@ namespace Aspose.Cells.Tables
             this.worksheet = worksheet;
         }
 
-        public int Count => this.tables.Count;
-
         public ListObject this[int index] => this.tables[index];
 
         /// <summary>Adds a table over the area (zero-based, inclusive); gives its index.</summary>
