@@ -16,7 +16,7 @@ namespace NormeRex.Data.MatrixTransform
         private readonly IReadOnlyCollection<string> _distinctElementIds;
         private readonly IReadOnlyCollection<string> _unusedDistinctElementIds;
 
-        public ReportPlaceholdersData(Report report)
+        public ReportPlaceholdersData(Xml.Report report)
         {
             // A null report or null item list gives an empty set of identifiers instead of an
             // exception.

@@ -13,9 +13,9 @@ namespace NormeRex.Data.ReportConverter
         {
         }
 
-        protected ReportGroupTableHeaderCol CreateTableHeaderCol(string value)
+        protected TableHeaderCell CreateTableHeaderCol(string value)
         {
-            return new ReportGroupTableHeaderCol
+            return new TableHeaderCell
             {
                 Value = value,
                 AutoFit = true,

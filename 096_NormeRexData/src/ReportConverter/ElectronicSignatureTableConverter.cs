@@ -39,32 +39,32 @@ namespace NormeRex.Data.ReportConverter
             // Each row has three columns: operation info aligned right, the user's name underlined
             // in the handwriting font, and the date and time. The strikethrough flag applies to
             // all three columns alike.
-            ReportGroupTable table = new ReportGroupTable
+            GroupTable table = new GroupTable
             {
                 Id = data.Id,
                 AutoFitColumns = true,
                 SheetName = data.SheetName,
                 DisplayTableBorder = false,
                 DisplayTableBorderSpecified = true,
-                Row = data.Rows.Select(item => new ReportGroupTableRow
+                Row = data.Rows.Select(item => new TableRow
                 {
                     Col = new[]
                     {
-                        new ReportGroupTableRowCol
+                        new TableCell
                         {
                             Text = new[] { item.OperationInfo },
                             Alignment = Alignment.Right,
                             AlignmentSpecified = true,
                             Strikethrough = item.IsStrikethrough
                         },
-                        new ReportGroupTableRowCol
+                        new TableCell
                         {
                             Text = new[] { item.UserFullName },
                             Underline = true,
                             FontName = fonsHandwriting?.Source ?? "Microsoft Sans Serif",
                             Strikethrough = item.IsStrikethrough
                         },
-                        new ReportGroupTableRowCol
+                        new TableCell
                         {
                             Text = new []{ item.DateTime },
                             Strikethrough = item.IsStrikethrough

@@ -34,13 +34,13 @@ namespace NormeRex.Data.ReportConverter
                 reportElements.Add(titleElement);
             }
 
-            ReportGroupTable table = new ReportGroupTable()
+            GroupTable table = new GroupTable()
             {
                 Id = data.Id,
                 AutoFitColumns = true,
                 SheetName = data.SheetName,
                 Header = GetTableHeader(data),
-                Row = data.Rows.Select(row => new ReportGroupTableRow()
+                Row = data.Rows.Select(row => new TableRow()
                 {
                     Col = GetTableCells(row, data.IncludeExpression, 
                     	data.IncludeDescription, data.DescriptionColumnIsBold, 
@@ -72,9 +72,9 @@ namespace NormeRex.Data.ReportConverter
         /// Header columns must be added in the same order and under the same flags as
         /// GetTableCells, or headers and cells fall out of line.
         /// </summary>
-        private ReportGroupTableHeader GetTableHeader(EvaluationTableData data)
+        private TableHeader GetTableHeader(EvaluationTableData data)
         {
-            var headerRow = new List<ReportGroupTableHeaderCol>();
+            var headerRow = new List<TableHeaderCell>();
 
             if (data.IncludeFirstColumn)
             {
@@ -101,7 +101,7 @@ namespace NormeRex.Data.ReportConverter
                     ConvertersHelper.ApplyConditionalFormatting(headerRow.Last(), data.MatrixConditionalFormatting);
                 }
             }
-            return new ReportGroupTableHeader()
+            return new TableHeader()
             {
                 Col = headerRow.ToArray(),
                 DisplayHeaderRowSpecified = !data.IncludeHeader,
@@ -113,15 +113,15 @@ namespace NormeRex.Data.ReportConverter
         /// Returns one cell per enabled column plus the result cell, so a row has between one and
         /// four cells.
         /// </summary>
-        private ReportGroupTableRowCol[] GetTableCells(EvaluationTableData.Row row, 
+        private TableCell[] GetTableCells(EvaluationTableData.Row row, 
         	bool includeExpression, bool includeDescription, bool descriptionColumnBold, 
         	bool includeFirstColumn, bool firstColumnBold)
         {
-            var retVal = new List<ReportGroupTableRowCol>();
+            var retVal = new List<TableCell>();
 
             if (includeFirstColumn)
             {
-                retVal.Add(new ReportGroupTableRowCol()
+                retVal.Add(new TableCell()
                 {
                     Text = new[] { row.FirstColumn },
                     Bold = firstColumnBold,
@@ -131,7 +131,7 @@ namespace NormeRex.Data.ReportConverter
 
             if (includeDescription)
             {
-                retVal.Add(new ReportGroupTableRowCol()
+                retVal.Add(new TableCell()
                 {
                     Text = new[] { row.Description },
                     Bold = descriptionColumnBold,
@@ -141,13 +141,13 @@ namespace NormeRex.Data.ReportConverter
 
             if (includeExpression)
             {
-                retVal.Add(new ReportGroupTableRowCol()
+                retVal.Add(new TableCell()
                 {
                     Text = new string[] { row.Expression }
                 });
             }
 
-            var resultCol = new ReportGroupTableRowCol();
+            var resultCol = new TableCell();
             // An error result is shown in red and wrapped in braces, for example "{x}", and
             // ignores the row style and stock image.
             if (row.IsError)

@@ -20,7 +20,7 @@ namespace NormeRex.Data.ReportConverter
 
         public override IEnumerable<BaseReportElement> Convert(GeneralTableData data)
         {
-            var reportGroupTable = new ReportGroupTable()
+            var reportGroupTable = new GroupTable()
             {
                 Id = data.Id,
                 AutoFitColumns = true,
@@ -29,11 +29,11 @@ namespace NormeRex.Data.ReportConverter
                 GroupSeparatorStyleSpecified = true,
                 AutoFit = AutoFitBehavior.AutoFitToContents,
                 AutoFitSpecified = true,
-                Header = new ReportGroupTableHeader()
+                Header = new TableHeader()
                 {
                     Col = GetTableHeader(data)
                 },
-                Row = data.Rows.Select(row => new ReportGroupTableRow()
+                Row = data.Rows.Select(row => new TableRow()
                 {
                     Col = GetTableCells(row)
                 }).ToArray()
@@ -44,23 +44,23 @@ namespace NormeRex.Data.ReportConverter
 
         #region private helper methods
 
-        private ReportGroupTableHeaderCol[] GetTableHeader(GeneralTableData data)
+        private TableHeaderCell[] GetTableHeader(GeneralTableData data)
         {
-            var tableCols = new List<ReportGroupTableHeaderCol>();
+            var tableCols = new List<TableHeaderCell>();
             // Header cells are converted to text with ToString, while row cells take their values
             // as they are.
-            data.Header.Cells.ForEach(cell => tableCols.Add(new ReportGroupTableHeaderCol()
+            data.Header.Cells.ForEach(cell => tableCols.Add(new TableHeaderCell()
             {
                 Value = cell.Value.ToString()
             }));
             return tableCols.ToArray();
         }
 
-        private ReportGroupTableRowCol[] GetTableCells(GeneralTableData.Row row)
+        private TableCell[] GetTableCells(GeneralTableData.Row row)
         {
             // Each row yields one cell per source cell, so the column count follows each row's own
             // data.
-            return row.Cells.Select(cell => new ReportGroupTableRowCol()
+            return row.Cells.Select(cell => new TableCell()
             {
                 Text = new[] { cell.Value }
             }).ToArray();

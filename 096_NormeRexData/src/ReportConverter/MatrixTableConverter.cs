@@ -50,13 +50,13 @@ namespace NormeRex.Data.ReportConverter
 
             var table = CreateTable(data);
 
-            var colours = data.CombinedColorScales?.Select(c => new ReportGroupTableRep
-                { Index = c.Key, ColourScales = (ReportGroupTableHeaderColColourScales)c.Value })
+            var colours = data.CombinedColorScales?.Select(c => new TableRepSettingsRep
+                { Index = c.Key, ColourScales = (ColourScales)c.Value })
                 .ToArray();
 
             // Per-rep colour settings are attached only when at least one of them is not None; if
             // all are None, RepSettings is left unset.
-            if (colours != null && colours.Any(c => c.ColourScales != ReportGroupTableHeaderColColourScales.None))
+            if (colours != null && colours.Any(c => c.ColourScales != ColourScales.None))
             {
                 table.RepSettings = colours;
             }
@@ -67,10 +67,10 @@ namespace NormeRex.Data.ReportConverter
             return reportItems;
         }
 
-        private ReportGroupTable CreateTable(MatrixTableData data)
+        private GroupTable CreateTable(MatrixTableData data)
         {
             var rows = data.Rows
-                .Select(r => new ReportGroupTableRow
+                .Select(r => new TableRow
                 {
                     Col = CreateRow(r, data.TypesInCell, data.IncludeThumbPlots)
                 })
@@ -80,12 +80,12 @@ namespace NormeRex.Data.ReportConverter
 
             rows.Add(keyRow);
 
-            var returnTable = new ReportGroupTable
+            var returnTable = new GroupTable
             {
                 Id = data.Id,
                 AutoFitColumns = true,
                 SheetName = data.SheetName,
-                RepOrientation = ReportGroupTableRepOrientation.Vertical,
+                RepOrientation = RepOrientation.Vertical,
                 RepOrientationSpecified = true,
                 GroupSeparatorStyle = LineStyle.Dotted,
                 GroupSeparatorStyleSpecified = true,
@@ -116,10 +116,10 @@ namespace NormeRex.Data.ReportConverter
                 ThumbScaleMaxZ = data.ThumbScaleMaxZ ?? 0,
                 ThumbScaleMaxZSpecified = data.ThumbScaleMaxZ != null,
 
-                ColourScales = (ReportGroupTableHeaderColColourScales) data.WholeTableColourScales,
+                ColourScales = (ColourScales) data.WholeTableColourScales,
                 ColourScalesSpecified = data.WholeTableColourScales != MatrixData.ColourScale.None,
 
-                Header = new ReportGroupTableHeader
+                Header = new TableHeader
                 {
                     Col = SetHeaders(data)
                 },
@@ -130,18 +130,18 @@ namespace NormeRex.Data.ReportConverter
             return returnTable;
         }
 
-        private static ReportGroupTableRow AddKeyRow(MatrixTableData report)
+        private static TableRow AddKeyRow(MatrixTableData report)
         {
             // A null return here still gets added to the row list by CreateTable, so the Row array
             // can then end with a null entry.
             if(report.Keys == null) return null;
 
-            var returnRow = new ReportGroupTableRow();
+            var returnRow = new TableRow();
 
-            var reportGroupTableRowFirstCol = new List<ReportGroupTableRowCol>();
+            var reportGroupTableRowFirstCol = new List<TableCell>();
 
-            reportGroupTableRowFirstCol.Add(new ReportGroupTableRowCol{Text = new[]{"Key:"}});
-            var keyColumn = new ReportGroupTableRowCol();
+            reportGroupTableRowFirstCol.Add(new TableCell{Text = new[]{"Key:"}});
+            var keyColumn = new TableCell();
             // A single key goes in as plain text; two or more become one rep per key, stacked
             // inside the same cell.
             if (report.Keys.Count == 1)
@@ -151,7 +151,7 @@ namespace NormeRex.Data.ReportConverter
             else
             {
                 keyColumn.Rep = report.Keys
-                    .Select(c => new ReportGroupTableRowColRep {Text = new[] {c}})
+                    .Select(c => new TableCellRep {Text = new[] {c}})
                     .ToArray();
             }
 
@@ -164,7 +164,7 @@ namespace NormeRex.Data.ReportConverter
             // 5 in total.
             for (var col = 1; col <= report.Header.Count - keyColumnCount + 1; col++)
             {
-                reportGroupTableRowFirstCol.Add(new ReportGroupTableRowCol {MergeLeft = true, MergeLeftSpecified = true});
+                reportGroupTableRowFirstCol.Add(new TableCell {MergeLeft = true, MergeLeftSpecified = true});
             }
 
 
@@ -173,11 +173,11 @@ namespace NormeRex.Data.ReportConverter
 
             return returnRow;
         }
-        private static ReportGroupTableRowCol[] CreateRow(MatrixTableRow row, List<MatrixType> typesInCell, bool includeThumbPlots)
+        private static TableCell[] CreateRow(MatrixTableRow row, List<MatrixType> typesInCell, bool includeThumbPlots)
         {
-            var reportGroupTableRowCols = new List<ReportGroupTableRowCol>
+            var reportGroupTableRowCols = new List<TableCell>
             {
-                new ReportGroupTableRowCol {Text = new[] {row.Title}},
+                new TableCell {Text = new[] {row.Title}},
             };
 
             row.Cells.ForEach(
@@ -186,9 +186,9 @@ namespace NormeRex.Data.ReportConverter
             return reportGroupTableRowCols.ToArray();
         }
 
-        private static ReportGroupTableRowCol CreateRowCol(Cell c, List<MatrixType> typesInCell, bool includeThumbPlots)
+        private static TableCell CreateRowCol(Cell c, List<MatrixType> typesInCell, bool includeThumbPlots)
         {
-            var returnColRep = new List<ReportGroupTableRowColRep>();
+            var returnColRep = new List<TableCellRep>();
 
             for (var index = 0; index < typesInCell.Count; index++)
             {
@@ -215,7 +215,7 @@ namespace NormeRex.Data.ReportConverter
                         returnColRep.Add(
                             includeThumbPlots
                                 ? CreateThumbPlot(rep)
-                                : new ReportGroupTableRowColRep());
+                                : new TableCellRep());
                         break;
 
                     case MatrixType.Scan:
@@ -230,19 +230,19 @@ namespace NormeRex.Data.ReportConverter
                 }
             }
 
-            return new ReportGroupTableRowCol {Rep = returnColRep.ToArray()};
+            return new TableCell {Rep = returnColRep.ToArray()};
         }
 
-        private ReportGroupTableHeaderCol[] SetHeaders(MatrixTableData report)
+        private TableHeaderCell[] SetHeaders(MatrixTableData report)
         {
 
             // The leading empty header sits above the row-title column that CreateRow puts first
             // in each row.
-            var reportGroupTableHeaderColumns = new List<ReportGroupTableHeaderCol>
-                {new ReportGroupTableHeaderCol()};
+            var reportGroupTableHeaderColumns = new List<TableHeaderCell>
+                {new TableHeaderCell()};
 
             report.Header.ForEach(
-                h => reportGroupTableHeaderColumns.Add(new ReportGroupTableHeaderCol {Value = h.ToString()}));
+                h => reportGroupTableHeaderColumns.Add(new TableHeaderCell {Value = h.ToString()}));
 
 
             return reportGroupTableHeaderColumns.ToArray();

@@ -63,9 +63,9 @@ namespace NormeRex.Data.ReportConverter
             return reportElements;
         }
 
-        private ReportGroupTable CreateReportTable(SampleTableData selectedSampleTableData)
+        private GroupTable CreateReportTable(SampleTableData selectedSampleTableData)
         {
-            var newReportGroupTable = new ReportGroupTable
+            var newReportGroupTable = new GroupTable
             {
                 Id = selectedSampleTableData.Id,
                 AutoFitColumns = true,
@@ -100,11 +100,11 @@ namespace NormeRex.Data.ReportConverter
                 GroupSeparatorStyleSpecified = true,
                 AutoFit = AutoFitBehavior.AutoFitToContents,
                 AutoFitSpecified = true,
-                Header = new ReportGroupTableHeader
+                Header = new TableHeader
                 {
                     Col = GetHeaders(selectedSampleTableData)
                 },
-                Row = selectedSampleTableData.Rows.Select(c => new ReportGroupTableRow
+                Row = selectedSampleTableData.Rows.Select(c => new TableRow
                 {
                     Col = CreateColumns(c, selectedSampleTableData),
                     BackColour = c.BackgroundColor
@@ -113,7 +113,7 @@ namespace NormeRex.Data.ReportConverter
             return newReportGroupTable;
         }
 
-        private void CreateNotes(SampleTableData sampleTableData, ReportGroupTable selectedReportTable,
+        private void CreateNotes(SampleTableData sampleTableData, GroupTable selectedReportTable,
             List<BaseReportElement> reportElements)
         {
             // Notes
@@ -127,7 +127,7 @@ namespace NormeRex.Data.ReportConverter
             reportElements.AddRange(sampleTableData.Notes.Select(note => CreateReportTextNote(note, selectedReportTable.Id, selectedReportTable.SheetName)));
         }
 
-        private void FilterRowsByColumn(SampleTableData sampleTableData, ReportGroupTable selectedReportTable,
+        private void FilterRowsByColumn(SampleTableData sampleTableData, GroupTable selectedReportTable,
             ref List<BaseReportElement> reportElements, out bool success)
         {
 
@@ -160,7 +160,7 @@ namespace NormeRex.Data.ReportConverter
             }
         }
 
-        private void HideFilterColumn(SampleTableData sampleTableData, ReportGroupTable updatedTable)
+        private void HideFilterColumn(SampleTableData sampleTableData, GroupTable updatedTable)
         {
             // The ElementAtOrDefault check skips hiding when the index lies beyond the header
             // columns, instead of throwing from RemoveAt.
@@ -188,7 +188,7 @@ namespace NormeRex.Data.ReportConverter
             updatedTable.Header.Col = headerColumns.ToArray();
         }
 
-        private void ConfigureReportTable(SampleTableData sampleTableData, ReportGroupTable updatedTable)
+        private void ConfigureReportTable(SampleTableData sampleTableData, GroupTable updatedTable)
         {
             if (sampleTableData.ElementAlignment.HasValue)
             {
@@ -206,12 +206,12 @@ namespace NormeRex.Data.ReportConverter
             // gives horizontal orientation.
             updatedTable.RepOrientation =
                 string.IsNullOrWhiteSpace(sampleTableData.RepOrientation) || sampleTableData.RepOrientation == "Vertical"
-                    ? ReportGroupTableRepOrientation.Vertical
-                    : ReportGroupTableRepOrientation.Horizontal;
+                    ? RepOrientation.Vertical
+                    : RepOrientation.Horizontal;
             updatedTable.RepOrientationSpecified = true;
         }
 
-        private bool FilterRows(SampleTableData sampleTableData, ReportGroupTable updatedTable, out List<string> appliedFilters)
+        private bool FilterRows(SampleTableData sampleTableData, GroupTable updatedTable, out List<string> appliedFilters)
         {
             // A configured column name takes precedence over the configured index and overwrites
             // it on the data. This means the error note and HideFilterColumn use the resolved
@@ -278,7 +278,7 @@ namespace NormeRex.Data.ReportConverter
             updatedTable.Row = filteredRows.ToArray();
             return true;
         }
-        private void SortRows(SampleTableData sampleTableData, ReportGroupTable updatedTable, bool descending)
+        private void SortRows(SampleTableData sampleTableData, GroupTable updatedTable, bool descending)
         {
             // Sort the results here
             var rows = updatedTable.Row.ToList();
@@ -298,7 +298,7 @@ namespace NormeRex.Data.ReportConverter
             updatedTable.Row = rows.ToArray();
         }
 
-        private void LimitRows(ReportGroupTable updatedTable, int rowLimit)
+        private void LimitRows(GroupTable updatedTable, int rowLimit)
         {
             // A limit of zero or less means no limit.
             if (rowLimit > 0)
@@ -307,7 +307,7 @@ namespace NormeRex.Data.ReportConverter
             }
         }
 
-        public int GetHeaderColumnIndex(ReportGroupTable updatedTable, string selectedColumnName)
+        public int GetHeaderColumnIndex(GroupTable updatedTable, string selectedColumnName)
         {
             // First throws InvalidOperationException when no header has this name. With duplicate
             // names, the first matching header wins.
@@ -315,10 +315,10 @@ namespace NormeRex.Data.ReportConverter
                 updatedTable.Header.Col.First(c => c.Value.Equals(selectedColumnName)));
         }
 
-        private ReportGroupTableRowColRep[] WriteTableCell(Cell cell)
+        private TableCellRep[] WriteTableCell(Cell cell)
         {
             var tableCells =
-                new List<ReportGroupTableRowColRep>();
+                new List<TableCellRep>();
             foreach (var rep in cell.Reps)
             {
                 // Each rep in the cell yields exactly one output entry, built according to the
@@ -350,12 +350,12 @@ namespace NormeRex.Data.ReportConverter
             return tableCells.ToArray();
         }
 
-        private ReportGroupTableRowColRep CreateReportTableRowColRepWellIndexYList(Cell.Rep rep)
+        private TableCellRep CreateReportTableRowColRepWellIndexYList(Cell.Rep rep)
         {
             // The invariant list separator is ",", so the text does not depend on the machine's
             // culture.
             var listSeparator = CultureInfo.InvariantCulture.TextInfo.ListSeparator;
-            return new ReportGroupTableRowColRep
+            return new TableCellRep
             {
                 XYData = new XYData
                 {
@@ -373,10 +373,10 @@ namespace NormeRex.Data.ReportConverter
             };
         }
 
-        private ReportGroupTableRowColRep CreateReportTableRowColRepWellAList(Cell.Rep rep)
+        private TableCellRep CreateReportTableRowColRepWellAList(Cell.Rep rep)
         {
             var listSeparator = CultureInfo.InvariantCulture.TextInfo.ListSeparator;
-            var repText = new ReportGroupTableRowColRep
+            var repText = new TableCellRep
             {
                 XYData = new XYData
                 {
@@ -395,9 +395,9 @@ namespace NormeRex.Data.ReportConverter
             return repText;
         }
 
-        private ReportGroupTableRowColRep CreateReportTableRowColRepWellYList(Cell.Rep rep)
+        private TableCellRep CreateReportTableRowColRepWellYList(Cell.Rep rep)
         {
-            var repText = new ReportGroupTableRowColRep();
+            var repText = new TableCellRep();
             repText.XYData = new XYData
             {
                 Flagged = rep.IsFlagged,
@@ -417,9 +417,9 @@ namespace NormeRex.Data.ReportConverter
             return repText;
         }
 
-        private ReportGroupTableRowColRep[] WriteTableCells(Cell cell, string ruleName)
+        private TableCellRep[] WriteTableCells(Cell cell, string ruleName)
         {
-            var repTexts = new List<ReportGroupTableRowColRep>();
+            var repTexts = new List<TableCellRep>();
             foreach (var rep in cell.Reps)
             {
                 var repText = ConvertToReportRepText(rep, cell.StockImage, ruleName, false);
@@ -429,7 +429,7 @@ namespace NormeRex.Data.ReportConverter
             return repTexts.ToArray();
         }
 
-        private ReportGroupTableHeaderCol[] GetHeaders(SampleTableData sampleTableData)
+        private TableHeaderCell[] GetHeaders(SampleTableData sampleTableData)
         {
             var headers = new List<SampleTableData.Header>();
             // The count of leading fixed columns (sample, sample number, positions). Conditional
@@ -461,13 +461,13 @@ namespace NormeRex.Data.ReportConverter
 
             headers.AddRange(sampleTableData.ColumnHeaders);
 
-            var reportTableHeaderCol = headers.Select(columnHeader => new ReportGroupTableHeaderCol
+            var reportTableHeaderCol = headers.Select(columnHeader => new TableHeaderCell
             {
                 Value = columnHeader.HeaderName,
                 AutoFitExcel = sampleTableData.AutoFitExcel,
                 AutoFitExcelSpecified = sampleTableData.AutoFitExcel,
                 ColourScales =
-                    (ReportGroupTableHeaderColColourScales)columnHeader.ColourScales,
+                    (ColourScales)columnHeader.ColourScales,
                 ColourScalesSpecified =
                     columnHeader.ColourScales != SampleTableData.Header.HeaderColourScaleDataBarType.None,
                 FormatAsTextSpecified = columnHeader.FormatAsText,
@@ -488,20 +488,20 @@ namespace NormeRex.Data.ReportConverter
                 // is 2, so ConditionalFormattings[0] styles header 2.
                 reportTableHeaderCol[headerColIndex + columnOffset].ConditionalFormatting =
                     colConfig.ConditionalFormattingSpecified
-                        ? (ReportGroupTableHeaderColConditionalFormatting)colConfig.ConditionalFormatting
-                        : ReportGroupTableHeaderColConditionalFormatting.None;
+                        ? (ConditionalFormatting)colConfig.ConditionalFormatting
+                        : ConditionalFormatting.None;
                 reportTableHeaderCol[headerColIndex + columnOffset].ConditionalFormattingSpecified = true;
                 reportTableHeaderCol[headerColIndex + columnOffset].ConditionalFormattingDataBarFill =
                     colConfig.ConditionalFormattingDataBarFillSpecified
                         ? colConfig.ConditionalFormattingDataBarFill
-                        : ReportGroupTableHeaderColConditionalFormattingDataBarFill.Solid;
+                        : ConditionalFormattingDataBarFill.Solid;
                 reportTableHeaderCol[headerColIndex + columnOffset].ConditionalFormattingDataBarFillColour =
                     colConfig.ConditionalFormattingDataBarFillColour ?? "#FFFFA500";
                 reportTableHeaderCol[headerColIndex + columnOffset].ConditionalFormattingDataBarFillSpecified = true;
                 reportTableHeaderCol[headerColIndex + columnOffset].ConditionalFormattingDataBarBorder = colConfig
                     .ConditionalFormattingDataBarBorderSpecified
                     ? colConfig.ConditionalFormattingDataBarBorder
-                    : ReportGroupTableHeaderColConditionalFormattingDataBarBorder.None;
+                    : ConditionalFormattingDataBarBorder.None;
                 // The border always takes the fill colour. Any separately configured border colour
                 // is not read here.
                 reportTableHeaderCol[headerColIndex + columnOffset]

@@ -93,7 +93,7 @@ namespace NormeRex.Data.ReportConverter
         public override IEnumerable<BaseReportElement> Convert(TransformConfigurationsData data)
         {
             var ret = new List<BaseReportElement>();
-            var rows = new List<ReportGroupTableRow>();
+            var rows = new List<TableRow>();
 
             if (!string.IsNullOrWhiteSpace(data.Title))
             {
@@ -129,7 +129,7 @@ namespace NormeRex.Data.ReportConverter
             }
 
             // The table is always added, even when there are no configurations and so no rows.
-            ret.Add(new ReportGroupTable
+            ret.Add(new GroupTable
             {
                 Id = data.Id,
                 AutoFitColumns = true,
@@ -141,7 +141,7 @@ namespace NormeRex.Data.ReportConverter
                 AutoFit = AutoFitBehavior.AutoFitToContents,
                 AutoFitSpecified = true,
 
-                RepOrientation = ReportGroupTableRepOrientation.Vertical,
+                RepOrientation = RepOrientation.Vertical,
                 RepOrientationSpecified = true,
 
                 DisplayTableBorder = false,
@@ -155,18 +155,18 @@ namespace NormeRex.Data.ReportConverter
 
         const int DefaultColNumForHeader = 8;
 
-        static ReportGroupTableRow GetHeaderRow(TransformConfigurationData data)
+        static TableRow GetHeaderRow(TransformConfigurationData data)
         {
             var stdHeads = new[]
             {
-                new ReportGroupTableRowCol
+                new TableCell
                 {
                     Text = new []{data.Header },
                     Bold = true, BoldSpecified = true
                 },
             }.Union(GetMergedCols(true, DefaultColNumForHeader - 1)).ToArray();
 
-            return new ReportGroupTableRow
+            return new TableRow
             {
                 Col = stdHeads
             };
@@ -176,18 +176,18 @@ namespace NormeRex.Data.ReportConverter
         /// A height of zero leaves the row height unset, so the row auto-fits to its wrapped
         /// summary.
         /// </summary>
-        static ReportGroupTableRow GetSummary(TransformConfigurationData data, int height)
+        static TableRow GetSummary(TransformConfigurationData data, int height)
         {
             var stdSummary = new[]
             {
-                new ReportGroupTableRowCol
+                new TableCell
                 {
                     Text = new []{data.Summary},
                     WrapText = true,
                 },
             }.Union(GetMergedCols(true, DefaultColNumForHeader - 1)).ToArray();
 
-            return new ReportGroupTableRow
+            return new TableRow
             {
                 Col = stdSummary,
                 AutoFit = true,
@@ -200,13 +200,13 @@ namespace NormeRex.Data.ReportConverter
         /// One empty cell plus columns - 1 merged cells, so the blank line spans the same width as
         /// the header rows.
         /// </summary>
-        static ReportGroupTableRow GetEmptyLine(int columns)
+        static TableRow GetEmptyLine(int columns)
         {
-                return new ReportGroupTableRow
+                return new TableRow
                 {
                     Col = new[]
                             {
-                                new ReportGroupTableRowCol(),
+                                new TableCell(),
                             }.Union(GetMergedCols(true, columns-1)).ToArray()
                 };
         }
@@ -215,11 +215,11 @@ namespace NormeRex.Data.ReportConverter
         /// Yields numCols identical cells, each merged into its left neighbour, so the first cell
         /// of a row stretches across all of them. Zero or negative numCols yields nothing.
         /// </summary>
-        static IEnumerable<ReportGroupTableRowCol> GetMergedCols(bool mergeLeft, int numCols)
+        static IEnumerable<TableCell> GetMergedCols(bool mergeLeft, int numCols)
         {
             for (var i = 0; i < numCols; i++)
             {
-                yield return new ReportGroupTableRowCol
+                yield return new TableCell
                 {
                     MergeLeft = mergeLeft,
                     MergeLeftSpecified = mergeLeft

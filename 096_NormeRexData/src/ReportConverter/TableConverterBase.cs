@@ -18,12 +18,12 @@ namespace NormeRex.Data.ReportConverter
         /// customBackColor replaces the cell's back colour only when the cell already has a
         /// non-blank one, so uncoloured cells stay uncoloured.
         /// </summary>
-        internal static ReportGroupTableRowColRep CreateRep(Report.Cell.Rep cell, StockImageType? stockImageType, string customBackColor, bool formatAsText=false)
+        internal static TableCellRep CreateRep(Report.Cell.Rep cell, StockImageType? stockImageType, string customBackColor, bool formatAsText=false)
         {
             // An icon set on the cell wins over stockImageType; if both are null, no icon is
             // marked Specified.
             var stockImage = cell.StockImage ?? stockImageType;
-            var r = new ReportGroupTableRowColRep
+            var r = new TableCellRep
             {
                 Text = new[] {cell.Value},
                 Strikethrough = cell.IsFlagged,
@@ -44,10 +44,10 @@ namespace NormeRex.Data.ReportConverter
         /// <summary>
         /// Flagged is marked Specified only when true, so an unflagged thumbnail emits no flag.
         /// </summary>
-        internal static ReportGroupTableRowColRep CreateThumbPlotRep(Report.Cell.Rep cell)
+        internal static TableCellRep CreateThumbPlotRep(Report.Cell.Rep cell)
         {
            
-            var r = new ReportGroupTableRowColRep
+            var r = new TableCellRep
             {
                 ThumbPlot = new ThumbPlot
                 {
@@ -62,9 +62,9 @@ namespace NormeRex.Data.ReportConverter
         /// <summary>
         /// Heatmap cells require PositionWidth; a null width throws ArgumentNullException.
         /// </summary>
-        internal static ReportGroupTableRowColRep CreateHeatmapRep(Report.Cell.Rep cell)
+        internal static TableCellRep CreateHeatmapRep(Report.Cell.Rep cell)
         {
-            var r = new ReportGroupTableRowColRep
+            var r = new TableCellRep
             {
                 Heatmap = new Heatmap()
                 {

@@ -46,16 +46,16 @@ namespace NormeRex.Data.ReportConverter
 
             // Each row passes the same flags that build the header, so the header and row columns
             // stay aligned one to one.
-            elements.Add(new ReportGroupTable
+            elements.Add(new GroupTable
             {
                 Id = data.Id,
-                RepOrientation = ReportGroupTableRepOrientation.Vertical,
+                RepOrientation = RepOrientation.Vertical,
                 RepOrientationSpecified = true,
                 AutoFitColumns = true,
                 SheetName = data.SheetName,
                 Header = CreateHeadersForTable(data, includeFailedSamples),
                 Row = data.Rows
-                .Select(row => new ReportGroupTableRow
+                .Select(row => new TableRow
                 {
                     Col = GenerateRowColumns(
                     row,
@@ -74,19 +74,19 @@ namespace NormeRex.Data.ReportConverter
         /// <summary>
         /// This is used to generate each row of a validation table representing each result column.
         /// </summary>
-        private ReportGroupTableRowCol[] GenerateRowColumns(
+        private TableCell[] GenerateRowColumns(
             ValidationTableData.Row row,
             bool includeExpressionColumn,
             bool includeDescriptionColumn,
             bool includeFailedSamples,
             bool resultColumnToLeft)
         {
-            var columns = new List<ReportGroupTableRowCol>();
+            var columns = new List<TableCell>();
 
             // Left side results column
             if (resultColumnToLeft)
             {
-                columns.Add(new ReportGroupTableRowCol
+                columns.Add(new TableCell
                 {
                     Text = new[] { row.Result },
                     StockImageIcon = row.Image,
@@ -97,7 +97,7 @@ namespace NormeRex.Data.ReportConverter
             // The expression columns
             if (includeExpressionColumn)
             {
-                columns.Add(new ReportGroupTableRowCol
+                columns.Add(new TableCell
                 {
                     Text = new[] { row.Expression }
                 });
@@ -106,7 +106,7 @@ namespace NormeRex.Data.ReportConverter
             // The description column
             if (includeDescriptionColumn)
             {
-                columns.Add(new ReportGroupTableRowCol
+                columns.Add(new TableCell
                 {
                     Text = new[] { row.Description }
                 });
@@ -115,7 +115,7 @@ namespace NormeRex.Data.ReportConverter
             // Right side results icon column
             if (!resultColumnToLeft)
             {
-                columns.Add(new ReportGroupTableRowCol
+                columns.Add(new TableCell
                 {
                     Text = new[] { row.Result },
                     StockImageIcon = row.Image,
@@ -129,10 +129,10 @@ namespace NormeRex.Data.ReportConverter
                 // A row with no failed samples still gets an empty column here, keeping its column
                 // count equal to the header.
                 var failedSamples = row.FailedSamples ?? Array.Empty<NormeRex.Data.Report.Cell.Rep>();
-                columns.Add(new ReportGroupTableRowCol
+                columns.Add(new TableCell
                 {
                     Rep = failedSamples
-                        .Select(s => new ReportGroupTableRowColRep { Text = new[] { s.Value } })
+                        .Select(s => new TableCellRep { Text = new[] { s.Value } })
                         .ToArray()
                 });
             }
@@ -145,13 +145,13 @@ namespace NormeRex.Data.ReportConverter
         /// <summary>
         /// Creates the validation table header with all of its column headers based on the user settings.
         /// </summary>
-        private ReportGroupTableHeader CreateHeadersForTable(ValidationTableData data, bool includeFailedSamples)
+        private TableHeader CreateHeadersForTable(ValidationTableData data, bool includeFailedSamples)
         {
             // With headers off, the table's Header is null rather than an empty column set.
             if (!data.IncludeHeader)
                 return null;
 
-            var columns = new List<ReportGroupTableHeaderCol>();
+            var columns = new List<TableHeaderCell>();
 
             // Left side result column
             if (data.ResultColumnPosition == TableResultsColumn.Left)
@@ -185,7 +185,7 @@ namespace NormeRex.Data.ReportConverter
                 columns.Add(CreateTableHeaderCol(FailedSamplesColumnHeader));
             }
 
-            return new ReportGroupTableHeader { Col = columns.ToArray() };
+            return new TableHeader { Col = columns.ToArray() };
         }
     }
 }

@@ -1,0 +1,26 @@
+namespace NormeRex.Data.Xml {
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    public class ContainerCellsReferences {
+        
+        private MatrixReferencesBase[] matricesField;
+        
+        public ContainerCellsReferences() {
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("Matrices")]
+        public MatrixReferencesBase[] Matrices {
+            get {
+                return this.matricesField;
+            }
+            set {
+                this.matricesField = value;
+            }
+        }
+    }
+}

@@ -1,0 +1,62 @@
+namespace NormeRex.Data.Xml {
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/ReportSchema")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.normerex.com/ReportSchema", IsNullable=false)]
+    public class Report : object, System.ComponentModel.INotifyPropertyChanged {
+        
+        private BaseReportElement[] itemsField;
+        
+        private string wordTemplateRemoveReferencesField;
+        
+        public Report() {
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("Chart", typeof(ReportChart))]
+        [System.Xml.Serialization.XmlElementAttribute("Comment", typeof(ReportComment))]
+        [System.Xml.Serialization.XmlElementAttribute("Equation", typeof(ReportEquation))]
+        [System.Xml.Serialization.XmlElementAttribute("EvaluableTable", typeof(EvaluableTable))]
+        [System.Xml.Serialization.XmlElementAttribute("Footer", typeof(ReportFooter))]
+        [System.Xml.Serialization.XmlElementAttribute("GroupTable", typeof(GroupTable))]
+        [System.Xml.Serialization.XmlElementAttribute("Header", typeof(ReportHeader))]
+        [System.Xml.Serialization.XmlElementAttribute("Hyperlink", typeof(ReportHyperlink))]
+        [System.Xml.Serialization.XmlElementAttribute("Image", typeof(ReportImage))]
+        [System.Xml.Serialization.XmlElementAttribute("PageBreak", typeof(PageBreak), Namespace="http://www.normerex.com/ReportWordRender")]
+        [System.Xml.Serialization.XmlElementAttribute("Text", typeof(ReportText))]
+        public BaseReportElement[] Items {
+            get {
+                return this.itemsField;
+            }
+            set {
+                this.itemsField = value;
+                this.RaisePropertyChanged("Items");
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute(Form=System.Xml.Schema.XmlSchemaForm.Qualified, Namespace="http://www.normerex.com/ReportWordRender")]
+        public string WordTemplateRemoveReferences {
+            get {
+                return this.wordTemplateRemoveReferencesField;
+            }
+            set {
+                this.wordTemplateRemoveReferencesField = value;
+                this.RaisePropertyChanged("WordTemplateRemoveReferences");
+            }
+        }
+        
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        
+        protected void RaisePropertyChanged(string propertyName) {
+            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
+            if ((propertyChanged != null)) {
+                propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+            }
+        }
+    }
+}

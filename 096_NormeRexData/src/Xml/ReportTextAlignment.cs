@@ -1,0 +1,18 @@
+namespace NormeRex.Data.Xml {
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/ReportSchema")]
+    public enum ReportTextAlignment {
+        
+        /// <remarks/>
+        Left,
+        
+        /// <remarks/>
+        Center,
+        
+        /// <remarks/>
+        Right,
+    }
+}
