@@ -62,9 +62,9 @@ namespace NormeRex.Data.ReportConverter
             return reportElements;
         }
 
-        private ReportGroupTable CreateReportTable(SampleTableData selectedSampleTableData)
+        private GroupTable CreateReportTable(SampleTableData selectedSampleTableData)
         {
-            var newReportGroupTable = new ReportGroupTable
+            var newReportGroupTable = new GroupTable
             {
                 Id = selectedSampleTableData.Id,
                 AutoFitColumns = true,
@@ -99,11 +99,11 @@ namespace NormeRex.Data.ReportConverter
                 GroupSeparatorStyleSpecified = true,
                 AutoFit = AutoFitBehavior.AutoFitToContents,
                 AutoFitSpecified = true,
-                Header = new ReportGroupTableHeader
+                Header = new TableHeader
                 {
                     Col = GetHeaders(selectedSampleTableData)
                 },
-                Row = selectedSampleTableData.Rows.Select(c => new ReportGroupTableRow
+                Row = selectedSampleTableData.Rows.Select(c => new TableRow
                 {
                     Col = CreateColumns(c, selectedSampleTableData),
                     BackColour = c.BackgroundColor
@@ -112,7 +112,7 @@ namespace NormeRex.Data.ReportConverter
             return newReportGroupTable;
         }
 
-        private void CreateNotes(SampleTableData sampleTableData, ReportGroupTable selectedReportTable,
+        private void CreateNotes(SampleTableData sampleTableData, GroupTable selectedReportTable,
             List<BaseReportElement> reportElements)
         {
             // Notes
@@ -126,7 +126,7 @@ namespace NormeRex.Data.ReportConverter
             reportElements.AddRange(sampleTableData.Notes.Select(note => CreateReportTextNote(note, selectedReportTable.Id, selectedReportTable.SheetName)));
         }
 
-        private void FilterRowsByColumn(SampleTableData sampleTableData, ReportGroupTable selectedReportTable,
+        private void FilterRowsByColumn(SampleTableData sampleTableData, GroupTable selectedReportTable,
             ref List<BaseReportElement> reportElements, out bool success)
         {
 
@@ -159,7 +159,7 @@ namespace NormeRex.Data.ReportConverter
             }
         }
 
-        private void HideFilterColumn(SampleTableData sampleTableData, ReportGroupTable updatedTable)
+        private void HideFilterColumn(SampleTableData sampleTableData, GroupTable updatedTable)
         {
             // The ElementAtOrDefault check skips hiding when the index lies beyond the header
             // columns, instead of throwing from RemoveAt.
@@ -187,7 +187,7 @@ namespace NormeRex.Data.ReportConverter
             updatedTable.Header.Col = headerColumns.ToArray();
         }
 
-        private void ConfigureReportTable(SampleTableData sampleTableData, ReportGroupTable updatedTable)
+        private void ConfigureReportTable(SampleTableData sampleTableData, GroupTable updatedTable)
         {
             if (sampleTableData.ElementAlignment.HasValue)
             {
@@ -204,12 +204,12 @@ namespace NormeRex.Data.ReportConverter
             // Any value other than Vertical gives horizontal orientation.
             updatedTable.RepOrientation =
                 sampleTableData.RepOrientation == RepOrientation.Vertical
-                    ? ReportGroupTableRepOrientation.Vertical
-                    : ReportGroupTableRepOrientation.Horizontal;
+                    ? RepOrientation.Vertical
+                    : RepOrientation.Horizontal;
             updatedTable.RepOrientationSpecified = true;
         }
 
-        private bool FilterRows(SampleTableData sampleTableData, ReportGroupTable updatedTable, out List<string> appliedFilters)
+        private bool FilterRows(SampleTableData sampleTableData, GroupTable updatedTable, out List<string> appliedFilters)
         {
             // A configured column name takes precedence over the configured index and overwrites
             // it on the data. This means the error note and HideFilterColumn use the resolved
@@ -276,7 +276,7 @@ namespace NormeRex.Data.ReportConverter
             updatedTable.Row = filteredRows.ToArray();
             return true;
         }
-        private void SortRows(SampleTableData sampleTableData, ReportGroupTable updatedTable, bool descending)
+        private void SortRows(SampleTableData sampleTableData, GroupTable updatedTable, bool descending)
         {
             // Sort the results here
             var rows = updatedTable.Row.ToList();
@@ -296,7 +296,7 @@ namespace NormeRex.Data.ReportConverter
             updatedTable.Row = rows.ToArray();
         }
 
-        private void LimitRows(ReportGroupTable updatedTable, int rowLimit)
+        private void LimitRows(GroupTable updatedTable, int rowLimit)
         {
             // A limit of zero or less means no limit.
             if (rowLimit > 0)
@@ -305,7 +305,7 @@ namespace NormeRex.Data.ReportConverter
             }
         }
 
-        public int GetHeaderColumnIndex(ReportGroupTable updatedTable, string selectedColumnName)
+        public int GetHeaderColumnIndex(GroupTable updatedTable, string selectedColumnName)
         {
             // First throws InvalidOperationException when no header has this name. With duplicate
             // names, the first matching header wins.
@@ -313,10 +313,10 @@ namespace NormeRex.Data.ReportConverter
                 updatedTable.Header.Col.First(c => c.Value.Equals(selectedColumnName)));
         }
 
-        private ReportGroupTableRowColRep[] WriteTableCell(Cell cell)
+        private TableCellRep[] WriteTableCell(Cell cell)
         {
             var tableCells =
-                new List<ReportGroupTableRowColRep>();
+                new List<TableCellRep>();
             foreach (var rep in cell.Reps)
             {
                 // Each rep in the cell yields exactly one output entry, built according to the
@@ -348,12 +348,12 @@ namespace NormeRex.Data.ReportConverter
             return tableCells.ToArray();
         }
 
-        private ReportGroupTableRowColRep CreateReportTableRowColRepWellIndexYList(Rep rep)
+        private TableCellRep CreateReportTableRowColRepWellIndexYList(Rep rep)
         {
             // The invariant list separator is ",", so the text does not depend on the machine's
             // culture.
             var listSeparator = CultureInfo.InvariantCulture.TextInfo.ListSeparator;
-            return new ReportGroupTableRowColRep
+            return new TableCellRep
             {
                 XYData = new XYData
                 {
@@ -371,10 +371,10 @@ namespace NormeRex.Data.ReportConverter
             };
         }
 
-        private ReportGroupTableRowColRep CreateReportTableRowColRepWellAList(Rep rep)
+        private TableCellRep CreateReportTableRowColRepWellAList(Rep rep)
         {
             var listSeparator = CultureInfo.InvariantCulture.TextInfo.ListSeparator;
-            var repText = new ReportGroupTableRowColRep
+            var repText = new TableCellRep
             {
                 XYData = new XYData
                 {
@@ -393,9 +393,9 @@ namespace NormeRex.Data.ReportConverter
             return repText;
         }
 
-        private ReportGroupTableRowColRep CreateReportTableRowColRepWellYList(Rep rep)
+        private TableCellRep CreateReportTableRowColRepWellYList(Rep rep)
         {
-            var repText = new ReportGroupTableRowColRep();
+            var repText = new TableCellRep();
             repText.XYData = new XYData
             {
                 Flagged = rep.IsStrikeout,
@@ -415,9 +415,9 @@ namespace NormeRex.Data.ReportConverter
             return repText;
         }
 
-        private ReportGroupTableRowColRep[] WriteTableCells(Cell cell, string ruleName)
+        private TableCellRep[] WriteTableCells(Cell cell, string ruleName)
         {
-            var repTexts = new List<ReportGroupTableRowColRep>();
+            var repTexts = new List<TableCellRep>();
             foreach (var rep in cell.Reps)
             {
                 var repText = ConvertToReportRepText(rep, cell.StockImage, ruleName, false);
@@ -427,7 +427,7 @@ namespace NormeRex.Data.ReportConverter
             return repTexts.ToArray();
         }
 
-        private ReportGroupTableHeaderCol[] GetHeaders(SampleTableData sampleTableData)
+        private TableHeaderCell[] GetHeaders(SampleTableData sampleTableData)
         {
             var headers = new List<SampleTableData.Header>();
             // The count of leading fixed columns (sample, sample number, positions). Conditional
@@ -459,13 +459,13 @@ namespace NormeRex.Data.ReportConverter
 
             headers.AddRange(sampleTableData.ColumnHeaders);
 
-            var reportTableHeaderCol = headers.Select(columnHeader => new ReportGroupTableHeaderCol
+            var reportTableHeaderCol = headers.Select(columnHeader => new TableHeaderCell
             {
                 Value = columnHeader.HeaderName,
                 AutoFitExcel = sampleTableData.AutoFitExcel,
                 AutoFitExcelSpecified = sampleTableData.AutoFitExcel,
                 ColourScales =
-                    (ReportGroupTableHeaderColColourScales)columnHeader.ColourScales,
+                    (ColourScales)columnHeader.ColourScales,
                 ColourScalesSpecified =
                     columnHeader.ColourScales != SampleTableData.Header.HeaderColourScaleDataBarType.None,
                 FormatAsTextSpecified = columnHeader.FormatAsText,
@@ -486,20 +486,20 @@ namespace NormeRex.Data.ReportConverter
                 // is 2, so ConditionalFormattings[0] styles header 2.
                 reportTableHeaderCol[headerColIndex + columnOffset].ConditionalFormatting =
                     colConfig.ConditionalFormattingSpecified
-                        ? (ReportGroupTableHeaderColConditionalFormatting)colConfig.ConditionalFormatting
-                        : ReportGroupTableHeaderColConditionalFormatting.None;
+                        ? (ConditionalFormatting)colConfig.ConditionalFormatting
+                        : ConditionalFormatting.None;
                 reportTableHeaderCol[headerColIndex + columnOffset].ConditionalFormattingSpecified = true;
                 reportTableHeaderCol[headerColIndex + columnOffset].ConditionalFormattingDataBarFill =
                     colConfig.ConditionalFormattingDataBarFillSpecified
                         ? colConfig.ConditionalFormattingDataBarFill
-                        : ReportGroupTableHeaderColConditionalFormattingDataBarFill.Solid;
+                        : ConditionalFormattingDataBarFill.Solid;
                 reportTableHeaderCol[headerColIndex + columnOffset].ConditionalFormattingDataBarFillColour =
                     colConfig.ConditionalFormattingDataBarFillColour ?? "#FFFFA500";
                 reportTableHeaderCol[headerColIndex + columnOffset].ConditionalFormattingDataBarFillSpecified = true;
                 reportTableHeaderCol[headerColIndex + columnOffset].ConditionalFormattingDataBarBorder = colConfig
                     .ConditionalFormattingDataBarBorderSpecified
                     ? colConfig.ConditionalFormattingDataBarBorder
-                    : ReportGroupTableHeaderColConditionalFormattingDataBarBorder.None;
+                    : ConditionalFormattingDataBarBorder.None;
                 // The border always takes the fill colour. Any separately configured border colour
                 // is not read here.
                 reportTableHeaderCol[headerColIndex + columnOffset]
