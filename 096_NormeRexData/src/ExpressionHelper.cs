@@ -15,7 +15,7 @@ namespace NormeRex.Data
             return ExpressionHelper.Translate(expression, CultureInfo.InvariantCulture, CultureInfo.CurrentCulture);
         }
         
-        public static string TranslateFromCurrentToInvariant(string expression)
+        public static string TranslateFromCurrentToInvariant(this string expression)
         {
             return ExpressionHelper.Translate(expression, CultureInfo.CurrentCulture, CultureInfo.InvariantCulture);
         }

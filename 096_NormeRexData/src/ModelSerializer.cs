@@ -28,7 +28,7 @@ namespace NormeRex.Data
         /// <typeparam name="T">The type of the object to be cloned</typeparam>
         /// <param name="original">The object to be serialized</param>
         /// <param name="suppressErrors">Whether or not to throw exceptions on error</param>
-        public static T Clone<T>(T original, Boolean suppressErrors = false)
+        public static T Clone<T>(this T original, Boolean suppressErrors = false)
         {
             try
             {
@@ -195,7 +195,7 @@ namespace NormeRex.Data
         /// <summary>Serialize the specified object to an XML string</summary>
         /// <typeparam name="T">The type of the object to write</typeparam>
         /// <param name="dataToSerialize">The data to serialize to the file</param>
-        public static String SerializeToString<T>(T dataToSerialize)
+        public static String SerializeToString<T>(this T dataToSerialize)
         {
             XmlWriterSettings xmlSettingsDefault = GetWriterSettings();
             

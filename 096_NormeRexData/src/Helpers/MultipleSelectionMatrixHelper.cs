@@ -62,7 +62,7 @@ namespace NormeRex.Data.Helpers
 			if (bindingsDocument == null)
 				return new List<string>();
 
-			if (typeof(T) == typeof(MatrixItem))
+			if (typeof(T) == typeof(MatrixTransformAnalysisMatrix1))
 				return BindingsDocumentHelper.GetMatrixCommonProperties(bindingsDocument);
 
 			return BindingsDocumentHelper.GetReportCommonProperties(bindingsDocument);

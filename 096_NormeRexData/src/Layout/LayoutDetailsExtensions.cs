@@ -427,11 +427,11 @@ namespace NormeRex.Data.Layout
 
         public static LayoutDetails.SampleInfo GetSampleAt(this LayoutDetails.Layout layout, Int32 zLayoutContainerIndex, Int32 zPositionIndex)
         {
-            // Returns null for any container or position index out of range. Unlike
-            // GetCorrespondingContainer, this does not clamp to the last container.
+            // Returns the default (empty) SampleInfo for any container or position index out of
+            // range. Unlike GetCorrespondingContainer, this does not clamp to the last container.
             if (!CheckIndexMax(layout, zLayoutContainerIndex) || !CheckIndexMaxPerPlate(layout, zPositionIndex))
             {
-                return null;
+                return default(LayoutDetails.SampleInfo);
             }
             return GetContainerPosition(layout, zLayoutContainerIndex, zPositionIndex);
         }
@@ -467,7 +467,7 @@ namespace NormeRex.Data.Layout
             // indexer.
             if (zRow >= layout.Height || zColumn >= layout.Width)
             {
-                return null;
+                return default(LayoutDetails.RackSampleInfo);
             }
 
             var index = zRow * layout.Width + zColumn;
@@ -1123,7 +1123,7 @@ namespace NormeRex.Data.Layout
 			var sampleInfos = layout.Containers[ containerNumber ].Positions;
 			// Position ids are looked up by zero-based index here, unlike the one-based uint
 			// overload.
-			return sampleInfos.IndexesWhere( cd => cd.IsUsed ).Select( layout.GetPositionId ).ToArray();
+			return EnumerableExtensions.IndexesWhere( sampleInfos, cd => cd.IsUsed ).Select( layout.GetPositionId ).ToArray();
 		}
 	}
 }

@@ -20,7 +20,7 @@ namespace NormeRex.Data.Xml
             // measurements.
             var mta = assay.GetMTAConfiguration();
             if (mta != null)
-                return mta.GetAllMatrices(mta.GetRawMatrices(), withEvaluations: false);
+                return mta.GetAllMatrices(mta.GetRawMatrices(), false);
 
             // The deep clone means callers can change the returned matrices without touching the
             // assay's own measurements.

@@ -189,5 +189,25 @@ namespace NormeRex.Data.Xml
 		/// Scan Reduction formulas: Count(Numeric or Other)
 		/// </summary>
 		ScanReductionCount,
+
+		/// <summary>
+		/// Layout
+		/// </summary>
+		Layout,
+
+		/// <summary>
+		/// Histogram
+		/// </summary>
+		Histogram,
+
+		/// <summary>
+		/// Scatter Plot XY
+		/// </summary>
+		ScatterPlotXY,
+
+		/// <summary>
+		/// Curve Overlay
+		/// </summary>
+		CurveOverlay,
 	}
 }

@@ -196,7 +196,7 @@ namespace NormeRex.Data.Xml
         /// <summary>
         /// This is a shallow copy: reference-type values are shared between source and dest.
         /// </summary>
-        public static void CopyObjectProperties<T>(T source, T dest) where T : class
+        public static void CopyObjectProperties<T>(this T source, T dest) where T : class
         {
             CopyPropertiesValues(source, dest);
         }
@@ -274,7 +274,7 @@ namespace NormeRex.Data.Xml
             return new Regex("(?<=[A-Z])(?=[A-Z][a-z])|(?<=[^A-Z])(?=[A-Z])|(?<=[A-Za-z])(?=[^A-Za-z])", RegexOptions.IgnorePatternWhitespace);
         }
 
-        public static void CopyPropertiesByNames<T>(T source, T dest, ChangedPropertyNode propsToCopy) where T : class
+        public static void CopyPropertiesByNames<T>(this T source, T dest, ChangedPropertyNode propsToCopy) where T : class
         {
             if (source == null || dest == null)
             {
@@ -351,7 +351,7 @@ namespace NormeRex.Data.Xml
             public List<ChangedPropertyNode> Children { get; set; }
         }
 
-        public static ChangedPropertyNode GetChangedPropertyNode<T>(T oldObject, T newObject, ICollection<string> propertyNamesToCheckChanges) where T : class, new()
+        public static ChangedPropertyNode GetChangedPropertyNode<T>(this T oldObject, T newObject, ICollection<string> propertyNamesToCheckChanges) where T : class, new()
         {
             var changedPropertyNode = RecursiveCore(oldObject, newObject, propertyNamesToCheckChanges, CheckValueTypePropertiesNotEqual);
 
@@ -368,7 +368,7 @@ namespace NormeRex.Data.Xml
             return equalPropertyNode?.FirstOrDefault();
         }
 
-        public static ChangedPropertyNode GetEqualPropertyNodeForItems<T>(T oldObject, T newObject, ICollection<string> propertyNamesToCheckChanges) where T : class, new()
+        public static ChangedPropertyNode GetEqualPropertyNodeForItems<T>(this T oldObject, T newObject, ICollection<string> propertyNamesToCheckChanges) where T : class, new()
         {
             return GetEqualPropertyNode(oldObject, newObject, propertyNamesToCheckChanges);
         }
