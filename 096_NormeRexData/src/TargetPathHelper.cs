@@ -379,6 +379,15 @@ namespace NormeRex.Data
         #endregion create directory_when_needed
 
         #endregion path operations
+
+        /// <summary>
+        /// A macro value becomes part of a folder or file name, so it is cleaned like a file name:
+        /// path separators and other invalid file-name characters are replaced with a space.
+        /// </summary>
+        private static string CleanMacroValue(string macroValue)
+        {
+            return CleanFileName(macroValue);
+        }
     }
 
     /// <summary>
