@@ -6,5 +6,17 @@ namespace NormeRex.Data.Xml {
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis")]
     public enum CurveFitWeightMethod {
+        None,
+        Concentration,
+        ConcentrationSquared,
+        ConcentrationNumerical,
+        Response,
+        ResponseSquared,
+        ResponseNumerical,
+        OneOverConcentration,
+        OneOverConcentrationSquared,
+        OneOverReading,
+        OneOverReadingSquared,
+        ReadingSquared,
     }
 }

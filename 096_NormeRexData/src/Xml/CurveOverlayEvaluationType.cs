@@ -6,5 +6,7 @@ namespace NormeRex.Data.Xml {
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
     public enum CurveOverlayEvaluationType {
+        X,
+        FitParameter,
     }
 }

@@ -5,5 +5,7 @@ namespace NormeRex.Data.Xml {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
     [System.SerializableAttribute()]
     public enum CurveParameter {
+        /// <summary>No caller names a value yet; XmlSerializer needs one.</summary>
+        Default,
     }
 }

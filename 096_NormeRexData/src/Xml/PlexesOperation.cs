@@ -6,5 +6,6 @@ namespace NormeRex.Data.Xml {
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
     public enum PlexesOperation {
+        Multiply,
     }
 }

@@ -6,5 +6,7 @@ namespace NormeRex.Data.Xml {
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]
     public enum TimeKineticScaleType {
+        Linear,
+        Protected,
     }
 }

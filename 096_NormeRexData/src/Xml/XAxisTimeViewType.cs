@@ -6,5 +6,9 @@ namespace NormeRex.Data.Xml {
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis")]
     public enum XAxisTimeViewType {
+        Seconds,
+        Minutes,
+        Hours,
+        Days,
     }
 }

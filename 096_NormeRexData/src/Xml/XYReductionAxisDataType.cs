@@ -6,5 +6,7 @@ namespace NormeRex.Data.Xml {
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis")]
     public enum XYReductionAxisDataType {
+        Index,
+        Value,
     }
 }
