@@ -18,7 +18,7 @@ namespace NormeRex.Security.Files
   #region Class SQLiteLogEditor
   // ReSharper disable once InconsistentNaming
   [Serializable]
-  class SQLiteLogEditor : SQLiteGatewayBase, ILogReader, ILogWriter
+  class SQLiteLogEditor : SQLiteGatewayBase, ILogEditor, ILogReader, ILogWriter
   {
     #region Constants
     const string Password = "DATABASE_PASSWORD_PLACEHOLDER";

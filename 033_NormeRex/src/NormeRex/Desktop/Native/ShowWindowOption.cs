@@ -1,0 +1,10 @@
+namespace NormeRex.Desktop.Native
+{
+	/// <summary>
+	/// The show commands of ShowWindow.
+	/// </summary>
+	public enum ShowWindowOption
+	{
+		RESTORE = 9,
+	}
+}
