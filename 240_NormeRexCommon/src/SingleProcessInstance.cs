@@ -7,7 +7,7 @@ namespace NormeRex.Common
 {
     public static class SingleProcessInstance
     {
-        public static bool Validate(out Mutex mainMutex)
+        public static bool Validate(ref Mutex mainMutex)
         {
             Process currentProcess = Process.GetCurrentProcess();
             string currentGuid = "A603E267-A1B4-405A-89D3-CBEF404AA817";

@@ -6,7 +6,7 @@ using System.Threading;
 using System.Xml;
 using Common.Helpers;
 using Common.Logs;
-using NormeRex.PlugIns.Interfaces.Common;
+using NormeRex.Security.Common;
 using NormeRex.PlugIns.Interfaces.Security;
 
 namespace Common
@@ -226,13 +226,13 @@ namespace Common
             DateTime expirationDate;
             switch (_fileInitFrequency)
             {
-                case LogFileInitFrequency.Daily:
+                case LogFileInitFrequency.Day:
                     expirationDate = newestLogFileCreated.AddDays(1);
                     break;
-                case LogFileInitFrequency.Weekly:
+                case LogFileInitFrequency.Week:
                     expirationDate = newestLogFileCreated.AddDays(7);
                     break;
-                case LogFileInitFrequency.Monthly:
+                case LogFileInitFrequency.Month:
                     // AddMonths clamps to the end of the month, so a log made on the 31st expires
                     // on the last day of a shorter month.
                     expirationDate = newestLogFileCreated.AddMonths(1);

@@ -1,0 +1,9 @@
+namespace NormeRex
+{
+	/// <summary>
+	/// A node of plain text.
+	/// </summary>
+	public interface ITextNode : INode
+	{
+	}
+}
