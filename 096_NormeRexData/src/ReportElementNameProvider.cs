@@ -17,72 +17,72 @@ namespace NormeRex.Data
 
             switch (report)
             {
-                case Evaluations _:
+                case MatrixTransformAnalysisReportEvaluationsTable _:
                     reportName = "Evaluations Table";
                     break;
-                case Validations _:
+                case ValidationsTableReport _:
                     reportName = "Validations Table";
                     break;
-                case Advice _:
+                case AdviceTableReport _:
                     reportName = "Advice Table";
                     break;
-                case CurveOverlay _:
+                case CurveOverlayReport _:
                     reportName = "Curve Overlay";
                     break;
-                case Layout _:
+                case LayoutReport _:
                     reportName = "Layout";
                     break;
-                case SampleTable _:
+                case SampleTableReport _:
                     reportName = "Sample Table";
                     break;
-                case SampleTableCustom _:
+                case SampleTableCustomColumnsReport _:
                     reportName = "Sample Table (Custom Columns)";
                     break;
-                case Matrices _:
+                case MatrixTableReport _:
                     reportName = "Matrix Table";
                     break;
-                case MeasurementMetaData _:
+                case MatrixTransformAnalysisReportMeasurementMetaData _:
                     reportName = "Measurement Meta Data";
                     break;
-                case Notes _:
+                case NotesReport _:
                     reportName = "Notes";
                     break;
-                case SimpleText _:
+                case TextReport _:
                     reportName = "Text";
                     break;
-                case Transforms _:
+                case TransformsConfigurationReport _:
                     reportName = "Transforms Configuration";
                     break;
-                case XyScatterPlot _:
+                case ScatterPlotXYReport _:
                     reportName = "Scatter Plot XY";
                     break;
-                case MatrixView _:
+                case MatrixViewReport _:
                     reportName = "Matrix View";
                     break;
-                case Histogram _:
+                case HistogramReport _:
                     reportName = "Histogram";
                     break;
-                case XyPlot _:
+                case XYPlotReport _:
                     reportName = "XY Plot";
                     break;
-                case ImportCertification _:
+                case ImportCertificationReport _:
                     reportName = "Import Certification";
                     break;
                 // The name shown for this type is "Electronic Signature(s)", which differs from
                 // the type name.
-                case CertificationNote _:
+                case MatrixTransformAnalysisReportElectronicSignature _:
                     reportName = "Electronic Signature(s)";
                     break;
-                case TransformContent _:
+                case TransformContentReport _:
                     reportName = "Transform Content";
                     break;
-                case Script _:
+                case MatrixTransformAnalysisReportScript _:
                     reportName = "Script";
                     break;
-                case QCResults _:
+                case MatrixTransformAnalysisReportQCResults _:
                     reportName = "QC Results";
                     break;
-                case XmlBlock _:
+                case XmlReport _:
                     reportName = "Report XML";
                     break;
                 // Unlisted types and a null report both fall here rather than throwing an error.

@@ -11,8 +11,21 @@ namespace NormeRex.Data
 			DisplayName = name;
 		}
 
+		/// <summary>
+		/// A column named after its content, such as a matrix, that records the class of the
+		/// transform producing it and its place in the format order; the name is also its id.
+		/// </summary>
+		public SampleTableColumn (string name, Xml.ClassName? transformClassName, int? formatOrder = null)
+			: this(name, name)
+		{
+			TransformClassName = transformClassName;
+			FormatOrder = formatOrder;
+		}
+
 		public string Id { get; }
 		public string DisplayName { get; }
 		public string Value { get; set; }
+		public Xml.ClassName? TransformClassName { get; }
+		public int? FormatOrder { get; }
 	}
 }

@@ -30,6 +30,15 @@ namespace NormeRex.Data
         }
 
         /// <summary>
+        /// Appends postfix to the string, so "Table1".PostFix("Title") gives "Table1Title"; a null
+        /// string or postfix counts as empty.
+        /// </summary>
+        public static string PostFix(this string s, string postfix)
+        {
+            return s + postfix;
+        }
+
+        /// <summary>
         /// Adds spaces before capital letters
         /// https://stackoverflow.com/a/17475392
         /// </summary>

@@ -13,6 +13,8 @@ namespace NormeRex.Data.Report
         /// </summary>
         private int _sheetTextHeight;
 
+        private bool _excludeIfEmpty;
+
         public NoteData()
         {
         }
@@ -27,6 +29,16 @@ namespace NormeRex.Data.Report
         {
             get => _sheetTextHeight;
             set => _sheetTextHeight = value;
+        }
+
+        /// <summary>
+        /// When set, a note with blank text is left out of the report instead of printing a
+        /// placeholder.
+        /// </summary>
+        public bool ExcludeIfEmpty
+        {
+            get => _excludeIfEmpty;
+            set => _excludeIfEmpty = value;
         }
     }
 }

@@ -60,6 +60,48 @@ namespace NormeRex.Data.Report {
         public List<Header> ColumnHeaders { get; set; } = new List<Header>();
         public RepOrientation RepOrientation { get; set; } = RepOrientation.Vertical;
         public string[] Notes { get; set; }
+        /// <summary>
+        /// The leading fixed columns: sample, sample number and positions. A blank sample or
+        /// positions name leaves that column out; the sample number column is shown only when
+        /// IncludeSampleNumberColumn is set.
+        /// </summary>
+        public string SampleColumnName { get; set; } = MatrixTransform.TransformConstants.SampleColumnName;
+        public string SampleNumberColumnName { get; set; } = MatrixTransform.TransformConstants.SampleNumberColumnName;
+        public string PositionsColumnName { get; set; } = MatrixTransform.TransformConstants.PositionsColumnName;
+        public bool IncludeSampleNumberColumn { get; set; }
+        /// <summary>
+        /// One entry per configured column, counted from the first column after the fixed ones; a
+        /// null entry keeps that column's default formatting.
+        /// </summary>
+        public List<MatrixConditionalFormatting> ConditionalFormattings { get; set; } = new List<MatrixConditionalFormatting>();
+        /// <summary>
+        /// Zero-based index of the column the row filters read; null means no filtering. A set
+        /// SelectedFilterColumnName takes precedence and resolves the index from the header names.
+        /// </summary>
+        public int? FilterRowsByColumnIndex { get; set; }
+        public string SelectedFilterColumnName { get; set; }
+        public bool FilterColumnHide { get; set; }
+        public string FilterRows { get; set; }
+        public string FilterRowsRegularExpression { get; set; }
+        /// <summary>
+        /// Evaluated by SimpleEvaluator with the cell value in the variable EvaluatorFilterVariable.
+        /// </summary>
+        public string FilterRowsNumericExpression { get; set; }
+        public ISimpleEvaluator SimpleEvaluator { get; set; }
+        public bool IsFilterRowsSpecified => !string.IsNullOrEmpty(FilterRows);
+        public bool IsFilterRowsRegularExpressionSpecified => !string.IsNullOrEmpty(FilterRowsRegularExpression);
+        public bool IsFilterRowsNumericExpressionSpecified => !string.IsNullOrEmpty(FilterRowsNumericExpression);
+        public bool IsAtLeastOneFilterRowSpecified =>
+            IsFilterRowsSpecified || IsFilterRowsRegularExpressionSpecified || IsFilterRowsNumericExpressionSpecified;
+        /// <summary>
+        /// Zero-based index of the column the rows are sorted by; null leaves the row order as is.
+        /// </summary>
+        public int? OrderByColumnIndex { get; set; }
+        public bool OrderByDescending { get; set; }
+        /// <summary>
+        /// Maximum number of rows; zero or less means no limit.
+        /// </summary>
+        public int LimitRows { get; set; }
         public bool HasNotes {
             get {
                 // When Notes is null the lifted comparison is null rather than true, so this

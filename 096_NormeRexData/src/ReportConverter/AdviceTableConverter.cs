@@ -28,10 +28,10 @@ namespace NormeRex.Data.ReportConverter
                     Id = $"{data.Id}_{i + 1}",
                     MergeColumnsForSingleLine = !dataItem.MessageMergeColumns.HasValue,
                     MergeColumnsForSingleLineSpecified = !dataItem.MessageMergeColumns.HasValue,
-                    MergeColumns = dataItem.MessageMergeColumns != null && dataItem.MessageMergeColumns.Value,
+                    MergeColumns = dataItem.MessageMergeColumns.GetValueOrDefault(),
                     MergeColumnsSpecified = dataItem.MessageMergeColumns != null,
                     Link = dataItem.Link,
-                    LinkDispalyText = dataItem.LinkDisplayText,
+                    LinkDisplayText = dataItem.LinkDisplayText,
                     IconPosition = dataItem.IconPosition.GetValueOrDefault(),
                     IconPositionSpecified = dataItem.IconPosition != null,
                     Colour = reportTextStyle == ReportTextStyle.Error ? "Red" : "Black"

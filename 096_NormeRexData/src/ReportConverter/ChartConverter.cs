@@ -84,7 +84,7 @@ namespace NormeRex.Data.ReportConverter
                 Min = isY ? chartData.YMin : chartData.XMin,
                 MinSpecified = isY ? chartData.YMinSpecified : chartData.XMinSpecified,
                 Title = isY ? chartData.YAxisTitle : chartData.XAxisTitle,
-                Type = (isY ? chartData.YAxisType : chartData.XAxisType) == NormeRex.Data.Report.AxisType.Linear ? ReportChartAxisType.Linear : ReportChartAxisType.Logarithmic
+                Type = (isY ? chartData.YAxisType : chartData.XAxisType) == ChartAxisType.Linear ? ReportChartAxisType.Linear : ReportChartAxisType.Logarithmic
             };
 
             var axisLogBase = isY ? chartData.YAxisLogBase : chartData.XAxisLogBase;

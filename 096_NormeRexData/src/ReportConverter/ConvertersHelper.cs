@@ -1,9 +1,36 @@
 namespace NormeRex.Data.ReportConverter {
     using Report;
+    using Unity;
     using Xml;
 
     public static class ConvertersHelper {
         const string DataBarDefaultColour = "#FFFFA500"; // OrangeColour
+
+        /// <summary>
+        /// Registers each converter under IReportDataConverter of the data type it converts, the
+        /// key ReportConverter resolves by, and returns the same container.
+        /// </summary>
+        public static IUnityContainer RegisterReportConverters(IUnityContainer container) {
+            container.RegisterType<IReportDataConverter<AdviceTableData>, AdviceTableConverter>();
+            container.RegisterType<IReportDataConverter<ChartData>, ChartConverter>();
+            container.RegisterType<IReportDataConverter<ElectronicSignatureTableData>, ElectronicSignatureTableConverter>();
+            container.RegisterType<IReportDataConverter<EquationData>, EquationConverter>();
+            container.RegisterType<IReportDataConverter<EvaluationTableData>, EvaluationTableConverter>();
+            container.RegisterType<IReportDataConverter<GeneralTableData>, GeneralTableConverter>();
+            container.RegisterType<IReportDataConverter<LayoutData>, LayoutConverter>();
+            container.RegisterType<IReportDataConverter<MatrixTableData>, MatrixTableConverter>();
+            container.RegisterType<IReportDataConverter<NoteData>, NoteConverter>();
+            container.RegisterType<IReportDataConverter<QCResultsData>, QCContentConverter>();
+            container.RegisterType<IReportDataConverter<ReportElementData>, ReportElementConverter>();
+            container.RegisterType<IReportDataConverter<ReportXmlData>, ReportXmlConverter>();
+            container.RegisterType<IReportDataConverter<SampleTableData>, SampleTableConverter>();
+            container.RegisterType<IReportDataConverter<ScriptData>, ScriptXmlConverter>();
+            container.RegisterType<IReportDataConverter<TextData>, TextConverter>();
+            container.RegisterType<IReportDataConverter<TransformConfigurationsData>, TransformConfigurationConverter>();
+            container.RegisterType<IReportDataConverter<TransformContentData>, TransformContentConverter>();
+            container.RegisterType<IReportDataConverter<ValidationTableData>, ValidationTableConverter>();
+            return container;
+        }
 
         /// <summary>
         /// Warning16 maps to "Yellow", Question16 to "Red", and any other image to an empty string.

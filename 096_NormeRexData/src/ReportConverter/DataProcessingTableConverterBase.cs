@@ -23,5 +23,13 @@ namespace NormeRex.Data.ReportConverter
             };
         }
 
+        /// <summary>
+        /// Id of an element linked to a table, such as its title: the table id followed by the
+        /// suffix, so table "T1" and "Title" give "T1Title".
+        /// </summary>
+        protected static string GenerateLinkIDFromTableID(string tableId, string suffix)
+        {
+            return tableId + suffix;
+        }
     }
 }

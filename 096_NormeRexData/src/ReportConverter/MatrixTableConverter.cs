@@ -201,7 +201,7 @@ namespace NormeRex.Data.ReportConverter
                     case MatrixType.Field:
 
                         returnColRep.Add(
-                            CreateTextRep(rep,
+                            CreateRep(rep,
                                 null, null,
                                 typesInCell[index] == MatrixType.Field));
                         break;
@@ -214,13 +214,13 @@ namespace NormeRex.Data.ReportConverter
                         // stay aligned with typesInCell in every cell.
                         returnColRep.Add(
                             includeThumbPlots
-                                ? CreateThumbPlot(rep)
+                                ? CreateThumbPlotRep(rep)
                                 : new TableCellRep());
                         break;
 
                     case MatrixType.Scan:
 
-                        returnColRep.Add(CreateScanPlot(rep));
+                        returnColRep.Add(CreateHeatmapRep(rep));
                         break;
 
                     default:

@@ -7,7 +7,7 @@ using Unity;
 
 namespace NormeRex.Data.ReportConverter
 {
-    public abstract class ReportDataConverterBase<T> : IReportDataConverter where T : ITableData
+    public abstract class ReportDataConverterBase<T> : IReportDataConverter<T> where T : ITableData
     {
         private readonly IUnityContainer container;
 

@@ -11,7 +11,7 @@ namespace NormeRex.Data.ReportConverter
         {
         }
 
-        protected static IEnumerable<BaseReportElement> GetReportItems(ReportXmlData report)
+        protected static IEnumerable<BaseReportElement> GetReportItems(RuntimeGeneratedElementBase report)
         {
             // A report with errors contributes only its error text, never its partial elements.
             return !report.ContainsErrors ? report.ReportElements : new List<BaseReportElement> { report.ErrorMessageText };

@@ -324,7 +324,7 @@ namespace NormeRex.Data.ReportConverter
                 switch (cell.Type)
                 {
                     case RepDataType.ThumbPlot:
-                        tableCells.Add(CreateThumbPlot(rep));
+                        tableCells.Add(CreateThumbPlotRep(rep));
                         break;
                     case RepDataType.ListY:
                         tableCells.Add(CreateReportTableRowColRepWellYList(rep));
@@ -336,7 +336,7 @@ namespace NormeRex.Data.ReportConverter
                         tableCells.Add(CreateReportTableRowColRepWellIndexYList(rep));
                         break;
                     case RepDataType.Heatmap:
-                        tableCells.Add(CreateHeatMapColumn(rep));
+                        tableCells.Add(CreateHeatmapRep(rep));
                         break;
                     default:
                         // A cell type without a mapping here is rejected instead of being silently
@@ -465,9 +465,9 @@ namespace NormeRex.Data.ReportConverter
                 AutoFitExcel = sampleTableData.AutoFitExcel,
                 AutoFitExcelSpecified = sampleTableData.AutoFitExcel,
                 ColourScales =
-                    (ColourScales)columnHeader.ColourScales,
+                    (ColourScales)columnHeader.ColorScales,
                 ColourScalesSpecified =
-                    columnHeader.ColourScales != SampleTableData.Header.HeaderColourScaleDataBarType.None,
+                    columnHeader.ColorScales != MatrixTransformColourScale.None,
                 FormatAsTextSpecified = columnHeader.FormatAsText,
                 FormatAsText = columnHeader.FormatAsText
             }).ToArray();
