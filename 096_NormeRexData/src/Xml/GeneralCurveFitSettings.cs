@@ -13,7 +13,7 @@
             
             private System.Collections.Generic.List<CurveSettingsFitParameter> fitPointSettingsField;
             
-            private TransformSettings[] transformAnalysisField;
+            private object[] transformAnalysisField;
             
             private bool evaluateMultipleSeriesField;
             
@@ -28,7 +28,7 @@
             }
             
             /// <remarks/>
-            [System.Xml.Serialization.XmlArrayAttribute(Order=0)]
+            [System.Xml.Serialization.XmlArrayAttribute()]
             [System.Xml.Serialization.XmlArrayItemAttribute("FitParameter", IsNullable=false)]
             public System.Collections.Generic.List<CurveSettingsFitParameter> FitPointSettings {
                 get {
@@ -40,7 +40,7 @@
             }
             
             /// <remarks/>
-            [System.Xml.Serialization.XmlArrayAttribute(Order=1)]
+            [System.Xml.Serialization.XmlArrayAttribute()]
             [System.Xml.Serialization.XmlArrayItemAttribute("Peak", typeof(TransformSettingsXYReductionPeak), IsNullable=false)]
             [System.Xml.Serialization.XmlArrayItemAttribute("XAtY", typeof(TransformSettingsXYReductionXAtY), IsNullable=false)]
             [System.Xml.Serialization.XmlArrayItemAttribute("MaximumSlope", typeof(TransformSettingsXYReductionMaximumSlope), IsNullable=false)]
@@ -65,7 +65,7 @@
             [System.Xml.Serialization.XmlArrayItemAttribute("CsvExport", typeof(TransformSettingsCsvExport), IsNullable=false)]
             [System.Xml.Serialization.XmlArrayItemAttribute("Text", typeof(TransformSettingsText), IsNullable=false)]
             [System.Xml.Serialization.XmlArrayItemAttribute("XYAreaUnderCurve", typeof(TransformSettingsXYReductionAreaUnderCurve), IsNullable=false)]
-            public TransformSettings[] TransformAnalysis {
+            public object[] TransformAnalysis {
                 get {
                     return this.transformAnalysisField;
                 }
@@ -75,7 +75,7 @@
             }
             
             /// <remarks/>
-            [System.Xml.Serialization.XmlElementAttribute(Order=2)]
+            [System.Xml.Serialization.XmlElementAttribute()]
             public bool EvaluateMultipleSeries {
                 get {
                     return this.evaluateMultipleSeriesField;
@@ -97,7 +97,7 @@
             }
             
             /// <remarks/>
-            [System.Xml.Serialization.XmlElementAttribute(Order=3)]
+            [System.Xml.Serialization.XmlElementAttribute()]
             public float PermissableDifferenceBetweenVerticalScales {
                 get {
                     return this.permissableDifferenceBetweenVerticalScalesField;

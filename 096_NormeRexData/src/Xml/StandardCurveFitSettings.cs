@@ -13,8 +13,8 @@
         [System.SerializableAttribute()]
         [System.Diagnostics.DebuggerStepThroughAttribute()]
         [System.ComponentModel.DesignerCategoryAttribute("code")]
-        [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]
-        public partial class StandardCurveFitSettings {
+        [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis")]
+        public partial class StandardCurveFitSettings : StandardCurveFitSettingsBase {
             
             private System.Collections.Generic.List<CurveSettingsFitParameter> fitPointSettingsField;
             
@@ -23,7 +23,7 @@
             }
             
             /// <remarks/>
-            [System.Xml.Serialization.XmlArrayAttribute(Order=0)]
+            [System.Xml.Serialization.XmlArrayAttribute()]
             [System.Xml.Serialization.XmlArrayItemAttribute("FitParameter", IsNullable=false)]
             public System.Collections.Generic.List<CurveSettingsFitParameter> FitPointSettings {
                 get {

@@ -17,7 +17,7 @@
         [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]
         public partial class TransformSettingsXYOutlierRemoval {
             
-            private TransformSettings[] transformsField;
+            private object[] transformsField;
             
             private ClassName classNameField;
             
@@ -47,7 +47,7 @@
             [System.Xml.Serialization.XmlArrayItemAttribute("ExpressionBySampleGroup", typeof(TransformSettingsExpressionBySampleGroup), IsNullable=false)]
             [System.Xml.Serialization.XmlArrayItemAttribute("ExpressionBySampleType", typeof(TransformSettingsExpressionBySampleType), IsNullable=false)]
             [System.Xml.Serialization.XmlArrayItemAttribute("MatrixExpression", typeof(TransformSettingsMatrixExpression), IsNullable=false)]
-            public TransformSettings[] Transforms {
+            public object[] Transforms {
                 get {
                     return this.transformsField;
                 }
