@@ -17,6 +17,11 @@ namespace NormeRex.Data.Roslyn
         /// Settings are shared between assays of the same type
         /// </summary>
         [Description("All Assays")]
-        AllAssays
+        AllAssays,
+
+        /// <summary>
+        /// No event scripts are run
+        /// </summary>
+        NoEvent
     }
 }
