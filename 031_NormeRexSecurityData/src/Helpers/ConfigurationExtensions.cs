@@ -67,7 +67,7 @@ namespace NormeRex.Security.Data.Helpers
             var element = configuration.FindSetting(key);
             if (element is null)
             {
-                element = new AppSetting {key = key};
+                element = new add {key = key};
                 configuration.AddSetting(element);
             }
 
@@ -75,8 +75,8 @@ namespace NormeRex.Security.Data.Helpers
             element.value = value ?? "";
         }
 
-        /// <summary> Find the AppSetting element corresponding to the specified key. </summary>
-        private static AppSetting FindSetting(this configuration configuration, string key)
+        /// <summary> Find the add element corresponding to the specified key. </summary>
+        private static add FindSetting(this configuration configuration, string key)
         {
             // Keys match ignoring case, so "Timeout" and "TIMEOUT" name the same setting; only the
             // first match is used.
@@ -84,7 +84,7 @@ namespace NormeRex.Security.Data.Helpers
                 string.Equals(key, e.key, StringComparison.OrdinalIgnoreCase));
         }
 
-        private static void AddSetting(this configuration configuration, AppSetting appSetting)
+        private static void AddSetting(this configuration configuration, add appSetting)
         {
             configuration.EditSettings(elements => elements.Add(appSetting));
         }
@@ -109,9 +109,9 @@ namespace NormeRex.Security.Data.Helpers
         /// appSettings is an array, so edits go through a list and the array is replaced; a null
         /// array is treated as empty first.
         /// </summary>
-        private static void EditSettings(this configuration configuration, Action<System.Collections.Generic.IList<AppSetting>> edit)
+        private static void EditSettings(this configuration configuration, Action<System.Collections.Generic.IList<add>> edit)
         {
-            if (configuration.appSettings is null) configuration.appSettings = System.Array.Empty<AppSetting>();
+            if (configuration.appSettings is null) configuration.appSettings = System.Array.Empty<add>();
             var collection = configuration.appSettings.ToList();
             edit(collection);
             configuration.appSettings = collection.ToArray();

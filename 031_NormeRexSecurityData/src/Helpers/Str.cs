@@ -15,6 +15,17 @@ namespace NormeRex.Security.Data.Helpers
         }
 
         /// <summary> Compare case sensitive </summary>
+        /// <summary> Short for <see cref="IsEmpty"/>. </summary>
+        public static bool E(this string s)
+        {
+            return string.IsNullOrEmpty(s);
+        }
+
+        public static bool Cmp(string a, string b)
+        {
+            return EqualsOrdinal(a, b);
+        }
+
         public static bool EqualsOrdinal(string a, string b)
         {
             return string.Equals(a, b, System.StringComparison.Ordinal);

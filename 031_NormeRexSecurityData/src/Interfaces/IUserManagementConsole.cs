@@ -1,3 +1,5 @@
+using NormeRex.PlugIns.Interfaces.Security;
+
 namespace NormeRex.Security.Data.Interfaces
 {
     /// <summary>

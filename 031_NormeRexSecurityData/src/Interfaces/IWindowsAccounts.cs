@@ -1,3 +1,4 @@
+using NormeRex.Security.Common;
 using NormeRex.Security.Data.Models;
 
 namespace NormeRex.Security.Data.Interfaces

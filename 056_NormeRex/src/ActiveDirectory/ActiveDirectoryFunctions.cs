@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.DirectoryServices;
 using System.Linq;
 using NormeRex.PlugIns.Logging;
+using NormeRex.Security.Common;
 using NormeRex.Security.Common.AD;
 using NormeRex.Security.Data.Helpers;
 using NormeRex.Security.Data.Interfaces;

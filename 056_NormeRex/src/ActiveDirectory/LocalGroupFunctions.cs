@@ -8,6 +8,7 @@ using System.DirectoryServices.AccountManagement;
 using System.Linq;
 using System.Security.Principal;
 using NormeRex.PlugIns.Logging;
+using NormeRex.Security.Common;
 using NormeRex.Security.Common.AD;
 using NormeRex.Security.Data.Helpers;
 using NormeRex.Security.Data.Interfaces;

@@ -1,4 +1,5 @@
 using System;
+using NormeRex.Common;
 
 
 namespace NormeRex.Security.Common

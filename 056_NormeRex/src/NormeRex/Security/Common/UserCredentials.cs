@@ -1,3 +1,5 @@
+using NormeRex.Security.Data.Models;
+
 namespace NormeRex.Security.Common
 {
     /// <summary>
@@ -71,7 +73,7 @@ namespace NormeRex.Security.Common
         /// </summary>
         public string Identity
         {
-            get { return WinUsers.GetIdentityName(UserName, Domain); }
+            get { return NormeRex.Security.Data.Models.Identity.GetIdentityName(UserName, WinContext.GetExtendedDomainName(Domain)); }
         }
     }
 }

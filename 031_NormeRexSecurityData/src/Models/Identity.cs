@@ -1,0 +1,48 @@
+using NormeRex.Security.Data.Interfaces;
+
+namespace NormeRex.Security.Data.Models
+{
+    /// <summary> Identity names: "DOMAIN\user", or the plain user name where there is no domain. </summary>
+    public static class Identity
+    {
+        /// <summary> Splits "DOMAIN\user" or "user@domain"; a plain name gives an empty domain. </summary>
+        public static void ParseIdentityName(string identityName, out string userName, out string domain)
+        {
+            identityName = identityName ?? string.Empty;
+            var slash = identityName.IndexOf('\\');
+            if (slash >= 0)
+            {
+                domain = identityName.Substring(0, slash);
+                userName = identityName.Substring(slash + 1);
+                return;
+            }
+
+            var at = identityName.IndexOf('@');
+            if (at >= 0)
+            {
+                userName = identityName.Substring(0, at);
+                domain = identityName.Substring(at + 1);
+                return;
+            }
+
+            userName = identityName;
+            domain = string.Empty;
+        }
+
+        public static string GetIdentityName(string userName, string domain)
+        {
+            return string.IsNullOrEmpty(domain) ? userName : domain + "\\" + userName;
+        }
+
+        /// <summary> A name without domain is taken to be of the default domain. </summary>
+        public static string GetIdentityName(string userName, string domain, string defaultDomain)
+        {
+            return GetIdentityName(userName, string.IsNullOrEmpty(domain) ? defaultDomain : domain);
+        }
+
+        public static string GetIdentityName(ISecurityIdentity identity, string defaultDomain)
+        {
+            return GetIdentityName(identity.Name, identity.Domain, defaultDomain);
+        }
+    }
+}

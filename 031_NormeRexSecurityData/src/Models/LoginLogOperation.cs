@@ -1,0 +1,31 @@
+namespace NormeRex.Security.Data.Models
+{
+    using System.Collections.Generic;
+    using System.Xml.Serialization;
+    using NormeRex.Security.Data.Interfaces;
+
+    [System.Serializable]
+    public class LoginLogOperation : ILogRecord
+    {
+        [XmlAttribute(DataType = "date")]
+        public System.DateTime Date { get; set; }
+
+        [XmlAttribute(DataType = "time")]
+        public System.DateTime Time { get; set; }
+
+        [XmlAttribute]
+        public string UserName { get; set; }
+
+        [XmlAttribute]
+        public string UserId { get; set; }
+
+        [XmlAttribute]
+        public LoginLogOperationType Type { get; set; }
+
+        [XmlAttribute]
+        public bool Success { get; set; }
+
+        [XmlAttribute]
+        public string Description { get; set; }
+    }
+}
