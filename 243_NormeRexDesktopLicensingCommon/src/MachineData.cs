@@ -7,6 +7,7 @@ using System.Linq;
 using System.Management;
 using System.Net.NetworkInformation;
 using System.Text;
+using NormeRex.Common;
 
 namespace NormeRex.Desktop.Licensing.Common
 {
@@ -153,7 +154,7 @@ namespace NormeRex.Desktop.Licensing.Common
             var empty = Guid.Empty;
             // The registry value may end in NUL characters, so these are trimmed before parsing.
             // If the value is missing, the default is the empty GUID.
-            var uniqId = RegistryHelper.GetRegistryValueEx(KEY_WOW64_64KEY, valueName, empty.ToString()).TrimEnd('\0');
+            var uniqId = ((string)RegistryHelper.GetRegistryValueEx(KEY_WOW64_64KEY, valueName, empty.ToString())).TrimEnd('\0');
 
             var idBytes = Guid.Parse(uniqId).ToByteArray();
             var result = new byte[8];
