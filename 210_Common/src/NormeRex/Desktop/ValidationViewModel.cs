@@ -78,7 +78,7 @@ namespace NormeRex.Desktop
 		}
 		protected void AddRule<T>(System.Linq.Expressions.Expression<Func<T>> propertyName, IList<Func<string>> rules)
 		{
-			IValidationRule[] validationRules = rules.Select<Func<string>, IValidationRule>(rule => new ValidationRule(rule)).ToArray();
+			IValidationRule[] validationRules = rules.Select<Func<string>, IValidationRule>(rule => new ValidationRule(rule, rule)).ToArray();
 			this.AddRule(propertyName, validationRules);
 		}
 		protected void AddRule<T>(System.Linq.Expressions.Expression<Func<T>> propertyName, IValidationRule[] rules)

@@ -91,7 +91,7 @@ namespace NormeRex.Desktop.RackLayoutEditor
             int numberOfSamplesInFixedRack = 0;
             foreach (var elementName in userLayoutType.GroupSequence.ItemsElementName)
             {
-                if (elementName == ItemsChoiceType.DynamicSection)
+                if (elementName == ItemsChoiceType.DynamicSample)
                     return;
             }
 
@@ -127,7 +127,7 @@ namespace NormeRex.Desktop.RackLayoutEditor
             int numberOfSections = userLayoutType.GroupSequence.ItemsElementName.Length;
             // If there is no dynamic section, FirstOrDefault returns the enum default. That
             // default is found only if some section has it, otherwise the index is -1.
-            int indexOfDynamicSection = Array.IndexOf(userLayoutType.GroupSequence.ItemsElementName, userLayoutType.GroupSequence.ItemsElementName.FirstOrDefault(x => x == ItemsChoiceType.DynamicSection));
+            int indexOfDynamicSection = Array.IndexOf(userLayoutType.GroupSequence.ItemsElementName, userLayoutType.GroupSequence.ItemsElementName.FirstOrDefault(x => x == ItemsChoiceType.DynamicSample));
             // This is always 0 and LastIndexOf gives Length - 1, so an empty ItemsElementName
             // array throws here.
             int indexOfFirstSection = Array.IndexOf(userLayoutType.GroupSequence.ItemsElementName, userLayoutType.GroupSequence.ItemsElementName.First());
@@ -507,7 +507,7 @@ namespace NormeRex.Desktop.RackLayoutEditor
                 {
                     sampleTypeDictionary[sample.TypeId].Add(sample.Group);
 
-                    if (userLayoutType.GroupSequence.ItemsElementName[i] == ItemsChoiceType.DynamicSection && !dynamicTypes.Contains(sample.TypeId))
+                    if (userLayoutType.GroupSequence.ItemsElementName[i] == ItemsChoiceType.DynamicSample && !dynamicTypes.Contains(sample.TypeId))
                         dynamicTypes.Add(sample.TypeId);
                 }
             }
