@@ -17,7 +17,7 @@ namespace MisNet
             // so points added during enumeration are skipped.
             for (int zIndex = 1; zIndex <= nPoints; ++zIndex)
             {
-                MCREADINGSLib.ISingleReadData singleReadData = readings.Item(zIndex);
+                MCREADINGSLib.ISingleReadData singleReadData = (MCREADINGSLib.ISingleReadData)readings.Item(zIndex);
                 yield return singleReadData;
             }
         }
