@@ -1,8 +1,6 @@
-using NormeRex.Data.Constants;
 using NormeRex.Data.HeatmapSettings;
 using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
-using NormeRex.Data.Units;
 using NormeRex.Data.Xml;
 
 namespace App.Defaults

@@ -1,7 +1,5 @@
-using NormeRex.Data.Constants;
 using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
-using NormeRex.Data.Units;
 using NormeRex.Data.Xml;
 
 namespace App.Defaults
