@@ -9,7 +9,7 @@ namespace NormeRex.PlugIns.IO
     public interface IContentSaver
     {
         void Save(EvaluationResults evaluationResults, string path);
-        void Save(AnalysisControl analysisChart, string path);
+        void Save(NormeRex.Data.Xml.AnalysisControl analysisChart, string path);
         void Save(Report report, string path);
         void Save(string content, string path);
         /// <summary>
