@@ -16,7 +16,7 @@ namespace NormeRex.Data
         /// <summary>Deserializes the object at the specified location</summary>
         /// <typeparam name="T">The type of the object to read from the file</typeparam>
         /// <param name="filePath">The location of the file to deserialize</param>
-        public static T DeserializeFile<T>(String filePath)
+        public static T DeserializeFile<T>(this String filePath)
         {
             return DeserializeFile<T>(filePath, false);
         }
@@ -25,7 +25,7 @@ namespace NormeRex.Data
         /// <typeparam name="T">The type of the object to read from the file</typeparam>
         /// <param name="filePath">The location of the file to deserialize</param>
         /// <param name="suppressErrors">Whether or not to suppress any exceptions</param>
-        public static T DeserializeFile<T>(String filePath, Boolean suppressErrors)
+        public static T DeserializeFile<T>(this String filePath, Boolean suppressErrors)
         {
             // A missing file returns default(T) whether or not errors are suppressed, so a missing
             // file and an empty read look the same to the caller.
@@ -54,7 +54,7 @@ namespace NormeRex.Data
         /// <summary>Deserializes the object from the specified string</summary>
         /// <typeparam name="T">The type of the object to read from the string</typeparam>
         /// <param name="xml">The XML text to deserialize</param>
-        public static T DeserializeString<T>(String xml)
+        public static T DeserializeString<T>(this String xml)
         {
             return DeserializeString<T>(xml, false);
         }
@@ -63,7 +63,7 @@ namespace NormeRex.Data
         /// <typeparam name="T">The type of the object to read from the string</typeparam>
         /// <param name="xmlText">The XML text to deserialize</param>
         /// <param name="suppressErrors">Whether or not to suppress any exceptions</param>
-        public static T DeserializeString<T>(String xmlText, Boolean suppressErrors)
+        public static T DeserializeString<T>(this String xmlText, Boolean suppressErrors)
         {
             // Null, empty and whitespace-only text return default(T) before any parsing, so none
             // of them ever throws.
@@ -83,7 +83,7 @@ namespace NormeRex.Data
         /// <summary>Deserializes the object from the provided stream</summary>
         /// <typeparam name="T">The type of the object to read from the stream</typeparam>
         /// <param name="stream">The stream to deserialize from</param>
-        public static T DeserializeStream<T>(Stream stream)
+        public static T DeserializeStream<T>(this Stream stream)
         {
             return DeserializeStream<T>(stream, false);
         }
@@ -92,7 +92,7 @@ namespace NormeRex.Data
         /// <typeparam name="T">The type of the object to read from the stream</typeparam>
         /// <param name="stream">The stream to deserialize from</param>
         /// <param name="suppressErrors">Whether or not to suppress any exceptions</param>
-        public static T DeserializeStream<T>(Stream stream, Boolean suppressErrors)
+        public static T DeserializeStream<T>(this Stream stream, Boolean suppressErrors)
         {
             // Detecting the encoding from the byte order mark lets UTF-16 or UTF-8 input with a
             // BOM be read correctly. Disposing the reader also closes the caller's stream.
