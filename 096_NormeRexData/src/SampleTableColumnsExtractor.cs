@@ -82,7 +82,7 @@ namespace NormeRex.Data
                 tableColumn => tableColumn.DisplayName
                 .Equals
                 (
-                  reportContent.ReportContentName,
+                  reportContent.DisplayName,
                   StringComparison.CurrentCultureIgnoreCase
                 )
               ) + 1,
@@ -177,7 +177,7 @@ namespace NormeRex.Data
         (
           matrixId: transformResult.Id,
           matrixName: transformResult.Name,
-          matrixType: MatrixTransform.TransformRelevance
+          matrixType: MatrixTransformAnalysisExtensions
           .ToAssayMatrixType(transformResult.Type)
         );
       }

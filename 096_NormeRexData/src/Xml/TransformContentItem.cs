@@ -12,6 +12,12 @@ namespace NormeRex.Data.Xml {
         
         private string idField;
         
+        private string nameField;
+        
+        private TransformContentItemType typeField;
+        
+        private MatrixTransformAnalysisTransformsTransformReportContentItemSampleTableColumnPosition sampleTableColumnPositionField;
+        
         public TransformContentItem() {
         }
         
@@ -23,6 +29,39 @@ namespace NormeRex.Data.Xml {
             }
             set {
                 this.idField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string Name {
+            get {
+                return this.nameField;
+            }
+            set {
+                this.nameField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public TransformContentItemType Type {
+            get {
+                return this.typeField;
+            }
+            set {
+                this.typeField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public MatrixTransformAnalysisTransformsTransformReportContentItemSampleTableColumnPosition SampleTableColumnPosition {
+            get {
+                return this.sampleTableColumnPositionField;
+            }
+            set {
+                this.sampleTableColumnPositionField = value;
             }
         }
     }
