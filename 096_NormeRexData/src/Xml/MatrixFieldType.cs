@@ -15,5 +15,8 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         Text,
+        
+        /// <remarks>No field type is given (the default of the evaluator's ForMatrix).</remarks>
+        NotDefined,
     }
 }
