@@ -14,6 +14,8 @@ namespace NormeRex.Data.Xml {
         
         private CalculationLog[] logsField;
         
+        private string textField;
+        
         /// <remarks/>
         [System.Xml.Serialization.XmlArrayItemAttribute(IsNullable=false)]
         public Meta[] MetaData {
@@ -33,6 +35,17 @@ namespace NormeRex.Data.Xml {
             }
             set {
                 this.logsField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string Text {
+            get {
+                return this.textField;
+            }
+            set {
+                this.textField = value;
             }
         }
     }

@@ -11,17 +11,17 @@ namespace NormeRex.Desktop.CalculationLogging
     : ICalculationLogsFilter
   {
     /// <summary>
-    /// Keyed by the maximum level to keep: Trace keeps no entry by itself, Info keeps all, Warn
-    /// keeps Warn and Error.
+    /// Keyed by the maximum level to keep: None keeps no entry by itself, Detailed keeps all,
+    /// Summary keeps Summary and Error.
     /// </summary>
     readonly Dictionary<CalculationLogLevel, LevelPredicate>
       filters
       = new Dictionary<CalculationLogLevel, LevelPredicate>
       {
-        { CalculationLogLevel.Trace, (logLevel) => false },
+        { CalculationLogLevel.None, (logLevel) => false },
         { CalculationLogLevel.Error, (logLevel) => logLevel == CalculationLogLevel.Error },
-        { CalculationLogLevel.Warn, (logLevel) => logLevel == CalculationLogLevel.Error || logLevel == CalculationLogLevel.Warn },
-        { CalculationLogLevel.Info, (logLevel) => true }
+        { CalculationLogLevel.Summary, (logLevel) => logLevel == CalculationLogLevel.Error || logLevel == CalculationLogLevel.Summary },
+        { CalculationLogLevel.Detailed, (logLevel) => true }
       };
 
     private Dictionary<CalculationLogLevel, LevelPredicate>
