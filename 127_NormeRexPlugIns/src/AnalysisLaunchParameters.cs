@@ -18,7 +18,7 @@ namespace NormeRex.PlugIns
         private string _fieldDataIndex;
         private string _sampleIDsFilePath;
         private string _containerIDsFilePath;
-        private ReportFormat _reportFormat;
+        private Reporting.ReportFormat _reportFormat;
 
         private string _xsltOutputExtension;
         private string _xsltFilePath;
@@ -106,7 +106,7 @@ namespace NormeRex.PlugIns
 
         public bool IsContainerIDsImportSet => !string.IsNullOrEmpty(ContainerIDsFilePath);
 
-        public ReportFormat ReportFormat
+        public Reporting.ReportFormat ReportFormat
         {
             get => _reportFormat;
             set => _reportFormat = value;

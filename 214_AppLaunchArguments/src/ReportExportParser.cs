@@ -2,6 +2,7 @@ using System;
 using NormeRex.CommandLine;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Reporting;
+using ReportFormat = NormeRex.PlugIns.Reporting.ReportFormat;
 namespace App.LaunchArguments
 {
     /// <summary>
@@ -51,7 +52,7 @@ namespace App.LaunchArguments
             return this.TrimTrailingFlag(NoLaunchFlag, ref value);
         }
         /// <summary>
-        /// Expects upper-case input; any unknown name gives NONE, which Serialize then drops.
+        /// Expects upper-case input; any unknown name gives None, which Serialize then drops.
         /// </summary>
         private ReportFormat ParseReportFormat(string format)
         {
@@ -75,11 +76,11 @@ namespace App.LaunchArguments
             {
                 return ReportFormat.XSLT;
             }
-            return ReportFormat.NONE;
+            return ReportFormat.None;
         }
         public string Serialize(AnalysisLaunchParameters model)
         {
-            if (model.ReportFormat == ReportFormat.NONE)
+            if (model.ReportFormat == ReportFormat.None)
             {
                 return "";
             }

@@ -1,15 +1,15 @@
 namespace NormeRex.PlugIns.Reporting
 {
 	/// <summary>
-	/// Unknown is zero, so an unset value is read as Unknown.
+	/// None is zero, so an unset value is read as None.
 	/// </summary>
 	public enum ReportFormat
 	{
-		Unknown = 0,
-		Pdf = 1,
-		Xlsx = 2,
-		Docx = 3,
-		Xml = 4,
-		Xslt = 5,
+		None = 0,
+		PDF = 1,
+		XLSX = 2,
+		DOCX = 3,
+		XML = 4,
+		XSLT = 5,
 	}
 }

@@ -1,0 +1,10 @@
+namespace App.LaunchArguments
+{
+    internal sealed class ArrayLengthUtilities
+    {
+        internal static int GetArrayLength(string[] array)
+        {
+            return array.Length;
+        }
+    }
+}

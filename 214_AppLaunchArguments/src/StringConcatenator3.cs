@@ -1,0 +1,10 @@
+namespace App.LaunchArguments
+{
+    internal sealed class StringConcatenator3
+    {
+        internal static string Concatenate(string first, string second, string third)
+        {
+            return first + second + third;
+        }
+    }
+}
