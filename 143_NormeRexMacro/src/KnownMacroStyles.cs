@@ -47,17 +47,15 @@ namespace NormeRex.Macro
         private static MacroKeyBracesFormatter CurlyAndTriFormatter { get; } = new MacroKeyBracesFormatter("{{{", "}}}");
 
         /// <summary>
-        /// This is initialised before EscapedTriFormatter, which is declared below it. Static
-        /// initialisers run in textual order, so EscapedTriFormatter is still null when it is
-        /// passed here.
-        /// </summary>
-        private static IMacroKeyFormatter CurlyAndEscapedTriFormatter { get; } = new DualKeyFormatter(CurlyAndTriFormatter, EscapedTriFormatter);
-
-        /// <summary>
         /// The backslashes are part of the bracket text. A key is written with backslash-escaped
         /// triple brackets.
         /// </summary>
         private static MacroKeyBracesFormatter EscapedTriFormatter { get; } = new MacroKeyBracesFormatter("\\[\\[\\[", "\\]\\]\\]");
+
+        /// <summary>
+        /// Declared after EscapedTriFormatter: static initialisers run in textual order.
+        /// </summary>
+        private static IMacroKeyFormatter CurlyAndEscapedTriFormatter { get; } = new DualKeyFormatter(CurlyAndTriFormatter, EscapedTriFormatter);
 
         private static readonly IMacroKeyStyle triBrackets = new MacroKeyStyle(TriBracketsFormatter);
 
@@ -76,6 +74,6 @@ namespace NormeRex.Macro
         /// </summary>
         private static readonly IMacroKeyStyle triOrCurly = new MacroKeyStyle(CurlyBracesFormatter, new ProxyKeyFormatter(CurlyBracesFormatter, TriBracketsFormatter));
 
-        private static readonly IMacroKeyStyle pure = new MacroKeyStyle(new MacroKeyPureFormatter());
+        private static readonly IMacroKeyStyle pure = new MacroKeyStyle(new BuildInfo.WordMacroKeyFormatter());
     }
 }

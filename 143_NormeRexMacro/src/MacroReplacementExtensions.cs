@@ -2,6 +2,7 @@ namespace NormeRex.Macro
 {
     using System;
     using System.Collections.Generic;
+    using System.IO;
     using System.Linq;
     using System.Security;
 
@@ -48,6 +49,12 @@ namespace NormeRex.Macro
                 : inputString;
 
         #region INTERNALS
+
+        /// <summary>
+        /// Replaces the characters that may not stand in a file name with a space.
+        /// </summary>
+        private static string NormalizeForFileName(string value)
+            => ReplaceCharacters(value, Path.GetInvalidFileNameChars());
 
         /// <summary>
         /// Replaces every occurrence of each listed character with a space, one character after
