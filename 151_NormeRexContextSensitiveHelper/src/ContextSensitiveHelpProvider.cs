@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using System.ComponentModel.Design;
 using NormeRex.Common.Util;
-using NormeRex.Common.UI;
 using log4net;
 
 namespace NormeRex.ContextSensitiveHelper

@@ -54,5 +54,20 @@ namespace NormeRex.PlugIns.Interfaces.Desktop
         /// </summary>
         /// <returns></returns>
         IEnumerable<string> GetResultsExportConfigPaths();
+
+        /// <summary>
+        /// Current protocol file name without extension.
+        /// </summary>
+        string GetProtocolName();
+
+        /// <summary>
+        /// Main results file name (excluding folder and extension).
+        /// </summary>
+        string MainResultsFilename { get; }
+
+        /// <summary>
+        /// Main results file name (including folder and extension).
+        /// </summary>
+        string MainResultsPath { get; }
     }
 }
