@@ -1,6 +1,8 @@
 namespace NormeRex.Macro
 {
     using System;
+    using System.Linq;
+    using System.Text.RegularExpressions;
     using BuildInfo;
 
     /// <summary>
@@ -29,9 +31,10 @@ namespace NormeRex.Macro
 
         /// <summary>
         /// The key expression is placed into the format pattern as a named group, so the matcher
-        /// reads the key from that group. The pattern must therefore be regex-safe once formatted.
+        /// reads the key from that group. The text around the placeholder is matched literally, so
+        /// a key is found in the form that Format writes it.
         /// </summary>
-        private string Expression => Format($"(?<{MacroGroupKey}>{MacroExpression})");
+        private string Expression => string.Join($"(?<{MacroGroupKey}>{MacroExpression})", Pattern.Split(new[] { "{0}" }, StringSplitOptions.None).Select(Regex.Escape));
 
         public string Format(object value)
         {
