@@ -70,10 +70,10 @@ namespace NormeRex.Data.Interfaces
             if (destinationType != null)
                 switch (destinationType)
                 {
-                    case EventDestinationType.ThisAssay:
+                    case EventDestinationType.Local:
                         path = folderData.GetScriptFileLocation(fileName, true);
                         break;
-                    case EventDestinationType.AllAssays:
+                    case EventDestinationType.Global:
                         path = folderData.GetScriptFileLocation(fileName, false);
                         break;
                     // Reached only for values outside the two known destination types, for example

@@ -11,12 +11,12 @@ namespace NormeRex.Data.Roslyn
         /// Settings are saved per assay name
         /// </summary>
         [Description("This Assay")]
-        ThisAssay,
+        Local,
 
         /// <summary>
         /// Settings are shared between assays of the same type
         /// </summary>
         [Description("All Assays")]
-        AllAssays
+        Global
     }
 }

@@ -74,14 +74,14 @@ namespace NormeRex.PlugIns.Interfaces
             {
                 switch (destinationType.Value)
                 {
-                  case EventDestinationType.ThisAssay:
+                  case EventDestinationType.Local:
                     location = GetLocalScriptFileLocation(folderData, fileName);
                     break;
-                  case EventDestinationType.AllAssays:
+                  case EventDestinationType.Global:
                     location = GetGlobalScriptFileLocation(folderData, fileName);
                     break;
                   default:
-                    // Reached only for values outside the enum's declared ThisAssay and AllAssays
+                    // Reached only for values outside the enum's declared Local and Global
                     // members.
                     throw new ArgumentOutOfRangeException("destinationType", (object) destinationType, ValidationException.GeneralMessage);
                 }
