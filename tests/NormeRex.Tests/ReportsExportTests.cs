@@ -60,9 +60,9 @@ namespace NormeRex.Tests
         [Fact]
         public void EventConfigRoundTripsAndDefaultsToNoEvent()
         {
-            var config = new EventConfig(EventDestinationType.AllAssays, "log.txt", "g", "l", "a");
+            var config = new EventConfig(EventDestinationType.Global, "log.txt", "g", "l", "a");
             var parsed = EventConfig.Parse(config.ToString());
-            Assert.Equal(EventDestinationType.AllAssays, parsed.Type);
+            Assert.Equal(EventDestinationType.Global, parsed.Type);
             Assert.Equal("a", parsed.LocalAssembliesFolder);
             Assert.Equal(EventDestinationType.NoEvent, EventConfig.Parse("").Type);
         }

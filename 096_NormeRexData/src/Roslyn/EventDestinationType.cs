@@ -11,13 +11,13 @@ namespace NormeRex.Data.Roslyn
         /// Settings are saved per assay name
         /// </summary>
         [Description("This Assay")]
-        ThisAssay,
+        Local,
 
         /// <summary>
         /// Settings are shared between assays of the same type
         /// </summary>
         [Description("All Assays")]
-        AllAssays,
+        Global,
 
         /// <summary>
         /// No event scripts are run
