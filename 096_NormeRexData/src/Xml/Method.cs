@@ -9,6 +9,8 @@ namespace NormeRex.Data.Xml {
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/bestfitsearch")]
     public class Method : object, System.ComponentModel.INotifyPropertyChanged {
         
+        private MethodEstimate[] estimateField;
+        
         private string factoryNameField;
         
         private string displayNameField;
@@ -16,6 +18,17 @@ namespace NormeRex.Data.Xml {
         private string expressionField;
         
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("Estimate")]
+        public MethodEstimate[] Estimate {
+            get {
+                return this.estimateField;
+            }
+            set {
+                this.estimateField = value;
+                this.RaisePropertyChanged("Estimate");
+            }
+        }
+        
         [System.Xml.Serialization.XmlAttributeAttribute()]
         public string FactoryName {
             get {

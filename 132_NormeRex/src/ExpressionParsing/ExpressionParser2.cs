@@ -7,6 +7,7 @@ using Extreme.Mathematics;
 using Extreme.Mathematics.Curves;
 using Extreme.Mathematics.SpecialFunctions;
 using NormeRex.ExpressionCompiler;
+using Real = NormeRex.ExpressionCompiler.DerivedMath;
 
 namespace ExpressionParsing
 {
