@@ -1,8 +1,8 @@
 using NormeRex.CurveFits;
 using NormeRex.CurveFits.BestFit;
-using NormeRex.CurveFits.CurveFitSplineFactory;
 using NormeRex.Data;
 using NormeRex.Data.Xml;
+using Method = NormeRex.Data.Xml.Method;
 using System;
 using System.Collections.Generic;
 
@@ -195,11 +195,11 @@ namespace NormeRex.PlugIns.Fitting
                 return new Weights();
             }
 
-            var weightInfinityResolution = settings.WeightInfinityResolution == CurveFitWeightInfinityResolution.NoResolution
-                ? InfinityWeightResolution.NoResolution
-                : InfinityWeightResolution.ResolveUsingFiniteMax;
+            var weightInfinityResolution = settings.WeightInfinityResolution == CurveFitWeightInfinityResolution.None
+                ? InfinityWeightResolution.None
+                : InfinityWeightResolution.MaxFiniteMultipliedByFactor;
 
-            if (weightInfinityResolution == InfinityWeightResolution.ResolveUsingFiniteMax)
+            if (weightInfinityResolution == InfinityWeightResolution.MaxFiniteMultipliedByFactor)
             {
                 // The finite-max resolution is used only when a factor was specified; otherwise it
                 // falls through to no resolution with factor 1.
@@ -210,7 +210,7 @@ namespace NormeRex.PlugIns.Fitting
                 }
             }
 
-            return new Weights(fitSettingsWeightMethodStr, InfinityWeightResolution.NoResolution, 1);
+            return new Weights(fitSettingsWeightMethodStr, InfinityWeightResolution.None, 1);
         }
     }
 }

@@ -1,5 +1,6 @@
 using NormeRex.CurveFits.BestFit;
 using NormeRex.Data.Xml;
+using BestFitSearch = NormeRex.Data.Xml.BestFitSearch;
 using System.Collections.Generic;
 
 namespace NormeRex.PlugIns.Fitting

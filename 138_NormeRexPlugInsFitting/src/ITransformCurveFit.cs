@@ -31,8 +31,8 @@ namespace NormeRex.PlugIns.Fitting
         /// <summary>
         /// Both axes default to no log transform.
         /// </summary>
-        void Fit(LogTransform.LogType xLogType = LogTransform.LogType.NoLog,
-                 LogTransform.LogType yLogType = LogTransform.LogType.NoLog);
+        void Fit(LogTransform.LogType xLogType = LogTransform.LogType.None,
+                 LogTransform.LogType yLogType = LogTransform.LogType.None);
 
         PredictResult CalculateX(double y);
         PredictResult CalculateY(double x);

@@ -92,5 +92,17 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         Custom,
+        
+        Polynomial,
+        
+        UserDefined,
+        
+        Akima,
+        
+        NaturalCubic,
+        
+        SmoothedCubic,
+        
+        SmoothingCubic,
     }
 }

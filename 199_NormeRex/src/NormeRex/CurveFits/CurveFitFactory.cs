@@ -3,7 +3,10 @@ using System.Collections.Generic;
 using NormeRex.CurveFits.Data;
 using NormeRex.CurveFits.Fits;
 using NormeRex.CurveFits.Fits.Compiled;
-using NormeRex.CurveFits.Fits.Legacy;
+using NormeRex.CurveFits.Fits.CubicSpline;
+using NormeRex.CurveFits.Fits.CubicSpline.AutoSmoothed;
+using NormeRex.CurveFits.Fits.NonLinear;
+using NormeRex.CurveFits.Fits.Polynomial;
 
 namespace NormeRex.CurveFits;
 
@@ -14,45 +17,45 @@ namespace NormeRex.CurveFits;
 public static class CurveFitFactory {
     private static readonly Dictionary<string, Type> CurveFits =
         new() {
-            { "Linear Regression" , typeof(LinearRegressionCompiled) },
-            { "LinearRegression" , typeof(LinearRegressionCompiled) },
+            { "Linear Regression" , typeof(LinearRegression) },
+            { "LinearRegression" , typeof(LinearRegression) },
             
-            { "Cubic Spline", typeof(CubicSplineNaturalCompiled)},
-            { "Natural Cubic Spline" , typeof(CubicSplineNaturalCompiled)},
+            { "Cubic Spline", typeof(CubicSplineNatural)},
+            { "Natural Cubic Spline" , typeof(CubicSplineNatural)},
             
-            { "PointToPoint", typeof(PointToPointInterpolatorCompiled) },
-            { "Point-to-Point", typeof(PointToPointInterpolatorCompiled) },
+            { "PointToPoint", typeof(PointToPoint) },
+            { "Point-to-Point", typeof(PointToPoint) },
             
-            { "AutoSmoothedSpline", typeof(AutoSmoothedCubicSplineCompiled) },
-            { "Auto Smoothed Spline", typeof(AutoSmoothedCubicSplineCompiled) },
+            { "AutoSmoothedSpline", typeof(AutoSmoothedSpline) },
+            { "Auto Smoothed Spline", typeof(AutoSmoothedSpline) },
             
-            { "Akima Cubic Spline", typeof(CubicSplineAkimaCompiled)},
-            { "Smoothed Cubic Spline", typeof(CubicSplineSmoothedCompiled)},
-            { "Smoothing Cubic Spline", typeof(CubicSplineSmoothedCompiled)},
-            { "4PL", typeof(FourPL)},
-            { "5PL", typeof(FivePL)},
-            { "Power", typeof(PowerCompiled)},
+            { "Akima Cubic Spline", typeof(CubicSplineAkima)},
+            { "Smoothed Cubic Spline", typeof(CubicSplineSmoothing)},
+            { "Smoothing Cubic Spline", typeof(CubicSplineSmoothing)},
+            { "4PL", typeof(FourParameterLogistic)},
+            { "5PL", typeof(FiveParameterLogistic)},
+            { "Power", typeof(PowerCurve)},
             { "PowerCurveWithIntercept", typeof(PowerCurveWithIntercept)},
-            { "BoilingCurve", typeof(BoilingCurveCompiled)},
-            { "QuadraticRegression", typeof(QuadraticRegressionCompiled)},
-            { "Quadratic Regression", typeof(QuadraticRegressionCompiled)},
-            { "CubicRegression", typeof(CubicRegressionCompiled)},
-            { "Cubic Regression", typeof(CubicRegressionCompiled)},
-            { "PolynomialOrder4Regression", typeof(PolynomialOrder4RegressionCompiled)},
-            { "QuarticRegression", typeof(PolynomialOrder4RegressionCompiled)},
-            { "Quartic Regression", typeof(PolynomialOrder4RegressionCompiled)},
-            { "PolynomialOrder5Regression", typeof(PolynomialOrder5RegressionCompiled)},
-            { "QuinticRegression", typeof(PolynomialOrder5RegressionCompiled)},
-            { "Quintic Regression", typeof(PolynomialOrder5RegressionCompiled)},
-            { "MichaelisMenten", typeof(MichaelisMentenCompiled)},
-            { "Michaelis-Menten", typeof(MichaelisMentenCompiled)},
-            { "ExponentialDecay", typeof(ExponentialDecayCompiled)},
-            { "FallingExponential", typeof(ExponentialDecayCompiled)},
+            { "BoilingCurve", typeof(BoilingCurve)},
+            { "QuadraticRegression", typeof(QuadraticRegression)},
+            { "Quadratic Regression", typeof(QuadraticRegression)},
+            { "CubicRegression", typeof(CubicRegression)},
+            { "Cubic Regression", typeof(CubicRegression)},
+            { "PolynomialOrder4Regression", typeof(QuarticRegression)},
+            { "QuarticRegression", typeof(QuarticRegression)},
+            { "Quartic Regression", typeof(QuarticRegression)},
+            { "PolynomialOrder5Regression", typeof(QuinticRegression)},
+            { "QuinticRegression", typeof(QuinticRegression)},
+            { "Quintic Regression", typeof(QuinticRegression)},
+            { "MichaelisMenten", typeof(MichaelisMenten)},
+            { "Michaelis-Menten", typeof(MichaelisMenten)},
+            { "ExponentialDecay", typeof(ExponentialDecay)},
+            { "FallingExponential", typeof(ExponentialDecay)},
             { "ExponentialHalfLife", typeof(ExponentialHalfLife)},
             { "ExponentialBasic", typeof(ExponentialBasic)},
-            { "Exponential", typeof(ExponentialCompiled)},
-            { "LangmuirAdsorptionIsotherm", typeof(LangmuirCompiled)},
-            { "Gaussian", typeof(GaussianCompiled)}
+            { "Exponential", typeof(Exponential)},
+            { "LangmuirAdsorptionIsotherm", typeof(LangmuirAdsorptionIsotherm)},
+            { "Gaussian", typeof(Gaussian)}
         };
 
     /// <summary>

@@ -150,14 +150,14 @@ namespace NormeRex.CurveFits
             {
                 if (!isLogX &&
                     !isLogY &&
-                    curveFit.XTransform == CurveFitCalibrationTransformID.None &&
-                    curveFit.YTransform == CurveFitCalibrationTransformID.None)
+                    curveFit.XTransform == LogTransform.LogType.None &&
+                    curveFit.YTransform == LogTransform.LogType.None)
                 {
                     // An untransformed straight line on linear axes needs only its two end points.
                     numPointsOverride = 2;
                 }
             }
-            else if (curveFit is CubicSpline || curveFit is PointToPoint)
+            else if (curveFit is Fits.CubicSpline.CubicSpline || curveFit is PointToPoint)
             {
                 var numDataPoints = curveFit.DataTransformed.Count;
                 // Uses at least one point per data point, so a spline or point-to-point line with

@@ -106,7 +106,7 @@ namespace NormeRex.CurveFits
       if (!IsFitUserDefined(Fit))
         throw new CurveFitException("Estimate line only relevant for UserDefined fit");
 
-      return FitLinePoints.CreateFitLineDataPointsTuple(Fit, MinX, MaxX, IsXAxisLog, IsYAxisLog, estimateLine: true).ToArray();
+      return FitLinePoints.CreateFitLineDataPointsTuple(Fit, MinX, MaxX, IsXAxisLog, IsYAxisLog, useInitialEstimatesOnly: true).ToArray();
     }
 
     /// <summary>

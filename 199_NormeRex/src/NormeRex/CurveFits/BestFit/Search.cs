@@ -9,6 +9,7 @@ namespace NormeRex.CurveFits.BestFit
   using System.Linq;
   using System.Threading;
   using Syncfusion.Calculate;
+  using CurveFitSupport;
 
   public class Search
   {
@@ -125,7 +126,7 @@ namespace NormeRex.CurveFits.BestFit
 
     private ScoredFitResult CreateFit(Method method, CurveFitData data, LogTransform.LogType xTransform, LogTransform.LogType yTransform, string weights = null)
     {
-      FitResult currentResult = new CurveFitFactory(method, data, this.IsExpressionInvariant, weights).Fit(xTransform, yTransform);
+      FitResult currentResult = CurveFitBuilder.CreateCurveFit(method, data, this.IsExpressionInvariant, weights).Fit(xTransform, yTransform);
       double currentScore = CalculateScore(currentResult);
 
       return new ScoredFitResult(currentResult, currentScore, method);
@@ -216,7 +217,7 @@ namespace NormeRex.CurveFits.BestFit
 
         // A failed evaluation scores 0, the same as a missing or non-finite goodness measure, so
         // such fits rank with the weakest rather than stopping the search.
-        if (calcContext.TryEvaluate(expression, out string resultError, out result_score))
+        if (calcContext.TryEvaluateExpression(expression, out string resultError, out result_score))
         {
           this.currentFit = null;
           return result_score;

@@ -12,6 +12,13 @@ namespace NormeRex.CurveFits.Data
         { }
 
         /// <summary>
+        /// Every measure, each NaN: the measures of a fit whose statistics could not be computed.
+        /// </summary>
+        public static GoodnessMeasures NaN =>
+            new GoodnessMeasures(System.Enum.GetValues(typeof(GoodnessMeasureType)).Cast<GoodnessMeasureType>()
+                .Select(type => new GoodnessMeasure(type, double.NaN)).ToList());
+
+        /// <summary>
         /// Copies the items into this list, so later changes to the passed list do not affect this
         /// one; a null list throws.
         /// </summary>

@@ -14,7 +14,6 @@ using Extreme.Statistics;
 using CurveFitSupport;
 
 using NormeRex.CurveFits.Data;
-using NormeRex.CurveFits.Resources;
 
 namespace NormeRex.CurveFits.Fits
 {
@@ -23,6 +22,10 @@ namespace NormeRex.CurveFits.Fits
 	/// </summary>
 	public class LinearRegression : CurveFitBase
 	{
+		public LinearRegression(CurveFitData data, Weights weights = null) : base(data, weights)
+		{
+		}
+
 		protected override FitResult FitToTransformedData()
 		{
 			// Two points are the minimum that fix a slope and an intercept; fewer gives a failed

@@ -93,6 +93,19 @@ namespace NormeRex.CurveFits.Fits
             return linearRegression.CalculateY(x);
         }
 
+        // The lines work on untransformed values (each does its own transform), so the transformed forms go through them.
+        public override PredictResult CalculateXTransformed(double y)
+        {
+            var result = CalculateX(LogTransform.AntiLog(y, YTransform));
+            return result.Success ? PredictResult.CreateSuccess(LogTransform.Log(result.Result, XTransform)) : result;
+        }
+
+        public override PredictResult CalculateYTransformed(double x)
+        {
+            var result = CalculateY(LogTransform.AntiLog(x, XTransform));
+            return result.Success ? PredictResult.CreateSuccess(LogTransform.Log(result.Result, YTransform)) : result;
+        }
+
         private LinearRegression FindLinearRegressionWithXInRange(double x)
         {
             for (var i = 0; i < _numberOfFits; i++)

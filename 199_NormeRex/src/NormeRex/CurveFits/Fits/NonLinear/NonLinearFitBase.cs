@@ -48,6 +48,13 @@ namespace NormeRex.CurveFits.Fits.NonLinear
 
         #region Constructor
 
+        protected NonLinearFitBase(CurveFitData data, INonLinearCurve nonlinearCurve, Weights weights = null)
+            : base(data, weights)
+        {
+            NonlinearCurve = nonlinearCurve;
+            ClearCoefficientConstraints();
+        }
+
         #endregion
 
         #region Public Methods

@@ -102,6 +102,46 @@ namespace NormeRex.CurveFits.Fits.CubicSpline.AutoSmoothed
         public double[] Extrema => this._extrema;
 
         /// <summary>
+        /// Starts from the interpolating spline (smoothing 1) and lowers the smoothing by SmoothingIncrement until
+        /// the spline has no more than MaxInflectionPoints inflection points and MaxExtrema extrema, or MaxIterations
+        /// is reached, or the smoothing reaches 0 (the least-squares line). RootMeanSquare is the weighted root mean
+        /// square of the residuals of the spline returned.
+        /// </summary>
+        public Extreme.Mathematics.Curves.CubicSpline Fit(Extreme.Mathematics.Vector<double> x, Extreme.Mathematics.Vector<double> y, Extreme.Mathematics.Vector<double> weights)
+        {
+            var xValues = x.ToArray();
+            var yValues = y.ToArray();
+            var s = 1.0;
+            this._iterationsNeeded = 0;
+            while (true)
+            {
+                this._iterationsNeeded++;
+                this._spline = Extreme.Mathematics.Curves.CubicSpline.CreateSmooth(xValues, yValues, s);
+                this._s = s;
+                var points = MinMaxPointsOfSpline(this._spline);
+                this._extrema = points.Item1;
+                this._inflectionPoints = points.Item2;
+                if ((this._inflectionPoints.Length <= this._maxInflectionPoints && this._extrema.Length <= this._maxExtrema)
+                    || this._iterationsNeeded >= this._maxIterations || s <= 0.0)
+                {
+                    break;
+                }
+                s = Math.Max(0.0, s - this._smoothingIncrement);
+            }
+
+            double sumOfSquares = 0.0, sumOfWeights = 0.0;
+            for (var i = 0; i < xValues.Length; i++)
+            {
+                var weight = weights == null ? 1.0 : weights[i];
+                var residual = yValues[i] - this._spline.ValueAt(xValues[i]);
+                sumOfSquares += weight * residual * residual;
+                sumOfWeights += weight;
+            }
+            this._rms = sumOfWeights > 0 ? Math.Sqrt(sumOfSquares / sumOfWeights) : double.NaN;
+            return this._spline;
+        }
+
+        /// <summary>
         /// Roots within _eps of either end of the whole spline are ignored, and a root within _eps
         /// of the last one kept is skipped, so a root found at the end of one interval and the
         /// start of the next is counted once.
