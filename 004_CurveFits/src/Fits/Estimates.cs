@@ -1,4 +1,6 @@
 using System.Linq;
+using NormeRex.CurveFits.Data;
+using NormeRex.CurveFits.Fits;
 
 namespace CurveFits.Fits
 {
@@ -17,7 +19,7 @@ namespace CurveFits.Fits
 		{
 			var linear = new LinearRegression(data);
 			// No log transform on either axis, so the estimate is in the data's own units.
-			linear.Fit(Data.LogTransform.LogType.None, Data.LogTransform.LogType.None);
+			linear.Fit(LogTransform.LogType.None, LogTransform.LogType.None);
 			var x = linear.CalculateX(y);
 			// Falls back to 0 when the regression fails, so a failure looks the same as a real
 			// estimate of 0.

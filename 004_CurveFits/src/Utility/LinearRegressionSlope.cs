@@ -1,5 +1,6 @@
 using System;
-using CurveFits.Data;
+using NormeRex.CurveFits.Data;
+using NormeRex.CurveFits.Fits;
 
 namespace CurveFits.Utility
 {
