@@ -74,13 +74,13 @@ namespace NormeRex.DataCertification.Generator
             string result;
             switch (method)
             {
-                case CertificationMethod.SHA256:
+                case CertificationMethod.HashSha256WithDigitalSignature:
                     result = CreateSha256Certificate(dataFile, identifier, pcFingerPrint);
                     break;
-                    case CertificationMethod.HMACSHA256:
+                    case CertificationMethod.DigitalSignature:
                     result = CreateHMACSHA256Certificate(dataFile, identifier, pcFingerPrint);
                     break;
-                case CertificationMethod.MD5:
+                case CertificationMethod.HashSha256:
                     result = CreateMd5Certificate(dataFile, identifier, pcFingerPrint);
                     break;
                 default:
@@ -107,7 +107,7 @@ namespace NormeRex.DataCertification.Generator
             var dataFileInfo = new FileInfo(dataFile);
 
             // Создаем хэш.
-            var hash = new HashGenerator(CertificationMethod.MD5)
+            var hash = new HashGenerator(CertificationMethod.HashSha256)
                            {
                                Data = FileGateway.ReadFileData(dataFileInfo),
                                FileName = dataFileInfo.Name,
@@ -149,7 +149,7 @@ namespace NormeRex.DataCertification.Generator
             HashGenerator hash;
             try
             {
-                hash = new HashGenerator(CertificationMethod.SHA256)
+                hash = new HashGenerator(CertificationMethod.HashSha256WithDigitalSignature)
                            {
                                Data = FileGateway.ReadFileData(dataFileInfo),
                                FileName = dataFileInfo.Name,
@@ -197,7 +197,7 @@ namespace NormeRex.DataCertification.Generator
             HashGenerator hash;
             try
             {
-                hash = new HashGenerator(CertificationMethod.HMACSHA256)
+                hash = new HashGenerator(CertificationMethod.DigitalSignature)
                 {
                     Data = FileGateway.ReadFileData(dataFileInfo),
                     FileName = dataFileInfo.Name,

@@ -62,10 +62,10 @@ namespace NormeRex.DataCertification.Validator
             List<ValidationErrorCode> results;
             switch (certificationMethod)
             {
-                case CertificationMethod.Md5Hash:
+                case CertificationMethod.HashSha256:
                     results = ValidateMd5Hash(dataFilePath, primaryIdentifier, myAssayCertificatePath, checkIsFromThisPc, pcFingerPrint);
                     break;
-                case CertificationMethod.Sha256Hash:
+                case CertificationMethod.HashSha256WithDigitalSignature:
                     results = ValidateSha256Hash(dataFilePath, primaryIdentifier, myAssayCertificatePath, checkIsFromThisPc, pcFingerPrint);
                     break;
                 case CertificationMethod.DigitalSignature:
@@ -89,7 +89,7 @@ namespace NormeRex.DataCertification.Validator
             }
             if (results.All((code) => code != ValidationErrorCode.CertificateFileNotFound))
             {
-                var originalHashGenerator = ReadInputFile(dataFilePath, primaryIdentifier, pcFingerPrint, CertificationMethod.Md5Hash);
+                var originalHashGenerator = ReadInputFile(dataFilePath, primaryIdentifier, pcFingerPrint, CertificationMethod.HashSha256);
                 Certificate currentCertificate;
                 try
                 {
@@ -151,7 +151,7 @@ namespace NormeRex.DataCertification.Validator
                 HashGenerator originalHashGenerator;
                 try
                 {
-                    originalHashGenerator = ReadInputFile(dataFilePath, primaryIdentifier, pcFingerPrint, CertificationMethod.Sha256Hash);
+                    originalHashGenerator = ReadInputFile(dataFilePath, primaryIdentifier, pcFingerPrint, CertificationMethod.HashSha256WithDigitalSignature);
                 }
                 catch (PfxFileNotExistsException exception)
                 {
