@@ -2,13 +2,13 @@ using System;
 using System.IO;
 using System.Reflection;
 using log4net;
-using NormeRex.DataCertification.Common;
 using NormeRex.DataCertification.Common.Exceptions;
 using NormeRex.DataCertification.Common.Gateways;
 using NormeRex.DataCertification.Logging;
 
 namespace NormeRex.DataCertification.Generator
 {
+    using NormeRex.DataCertification.Common;
     public static class Generator
     {
         private static readonly Type CurrentName = MethodBase.GetCurrentMethod().DeclaringType;

@@ -63,10 +63,10 @@ namespace App.Certification
 			if (error != null)
 				return new[] {error};
 
-			var hashFunction = CryptographicHashFunctionProvider.cecc3769586e84cf256c84250b3a84eb7(certificationMethod);
-			var filesDigest = CertifiedFileReader.ceb588702722e70088eecb7bd241f47a5(dataFilePath, pcFingerPrint, primaryIdentifier);
+			var hashFunction = CryptographicHashFunctionProvider.ResolveStrategy(certificationMethod);
+			var filesDigest = CertifiedFileReader.LoadFileCertificationData(dataFilePath, pcFingerPrint, primaryIdentifier);
 			var certificateVerifier = new CertificateVerifier(hashFunction);
-			var resultFlags = checkIsFromThisPc ? ResultFlags.CheckIsFromThisPc : ResultFlags.None;
+			var resultFlags = checkIsFromThisPc ? ResultFlags.Enabled : ResultFlags.None;
 			// Materialized once, so logging and the caller see the same codes without enumerating
 			// Verify again.
 			var errorCodes = certificateVerifier.Verify(filesDigest, certificate, resultFlags).ToArray();

@@ -25,7 +25,7 @@ namespace App.Certification
 
             try
             {
-                XmlFileSerializer.SerializeObject<Certificate>(data, certificationFileDestination);
+                XmlFile.SaveXml<Certificate>(data, certificationFileDestination);
             }
             catch (Exception ex)
             {
@@ -39,7 +39,7 @@ namespace App.Certification
         {
             try
             {
-                var result = XmlFileSerializer.DeserializeObject<Certificate>(certificatePath);
+                var result = XmlFile.LoadXml<Certificate>(certificatePath);
                 if (result.FileData == null || result.FileCreationDateTime == null || result.FileModifiedDateTime == null || result.PcFingerPrint == null || result.Identifier == null || result.FileName == null)
                     throw new CertificateFileCorruptedException("certificate");
                 return result;

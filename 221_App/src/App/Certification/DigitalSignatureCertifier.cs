@@ -61,7 +61,7 @@ namespace App.Certification
             if (data == null) throw new ArgumentNullException(nameof(data));
             if (string.IsNullOrEmpty(encryptedData)) throw new ArgumentException(nameof(encryptedData));
 
-            return VerifyBytes(GetBytes(data), Convert.FromBase64String(encryptedData));
+            return VerifyBytes(GetBytes(data), HexConverter.FromHexString(encryptedData.Replace("-", "")));
         }
 
         public bool VerifyBytes(byte[] data, byte[] encryptedData)

@@ -30,7 +30,7 @@ namespace App.Certification
             if (data == null) throw new ArgumentNullException(nameof(data));
             if (string.IsNullOrEmpty(encryptedData)) throw new ArgumentException(nameof(encryptedData));
 
-            var encrptedDataBytes = Convert.FromBase64String(encryptedData);
+            var encrptedDataBytes = HexConverter.FromHexString(encryptedData.Replace("-", ""));
 
             return _digitalSignature.VerifyBytes(_sha256Hash.ComputeProof(data), encrptedDataBytes);
         }

@@ -32,7 +32,7 @@ namespace App.Certification
 		{
 			Log.Info(nameof(CreatePcFingerPrint));
 			var fingerprint =
-				FingerPrintGenerator.ce4999f8e220bf315915b4ee26e9cf41e();
+				NormeRex.DataCertification.Common.Util.PcFingerPrint.Get();
 			Settings.SetString(PcFingerPrint, fingerprint);
 			// Reads the value back and throws if it differs, so a write that silently failed is
 			// caught here.

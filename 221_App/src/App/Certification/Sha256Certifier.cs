@@ -43,7 +43,7 @@ namespace App.Certification
             if (data == null) throw new ArgumentNullException(nameof(data));
             if (string.IsNullOrEmpty(encryptedData)) throw new ArgumentException(nameof(encryptedData));
 
-            return (Convert.ToBase64String(ComputeProof(data)).Equals(encryptedData));
+            return (BitConverter.ToString(ComputeProof(data)).Equals(encryptedData));
         }
 
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using NormeRex.DataCertification.Common;
 using NormeRex.DataCertification.Common.Cryptography;
 using NormeRex.DataCertification.Common.Exceptions;
 using NormeRex.DataCertification.Common.Gateways;
@@ -13,6 +12,7 @@ using NormeRex.DataCertification.Validator.Enums;
 
 namespace NormeRex.DataCertification.Validator
 {
+    using NormeRex.DataCertification.Common;
     public static class Validator
     {
         private static readonly Type ClassType = MethodBase.GetCurrentMethod().DeclaringType;
