@@ -9,6 +9,6 @@ namespace NormeRex.Desktop.DataCertification
     public static class CertificationConstants
     {
         public const string PrimaryIdentifier = "DCAC0ED-6BFE-4E7C-A509-8F817D6AACDC";
-        public const CertificationMethod Method = CertificationMethod.Algorithmic;
+        public const CertificationMethod Method = CertificationMethod.HashSha256WithDigitalSignature;
     }
 }

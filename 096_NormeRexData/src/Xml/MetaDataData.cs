@@ -10,5 +10,13 @@ namespace NormeRex.Data.Xml {
         
         public MetaDataData() {
         }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string ShortName { get; set; }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string Value { get; set; }
     }
 }
