@@ -86,7 +86,7 @@ namespace NormeRex
 
         public void RegisterSingleton<T>()
         {
-            this.container.RegisterType(typeof(T), null, null, new ContainerControlledLifetimeManager());
+            this.container.RegisterType(null, typeof(T), null, new ContainerControlledLifetimeManager());
         }
 
         public void RegisterSingleton<TFrom, TTo>() where TTo : TFrom
@@ -101,7 +101,7 @@ namespace NormeRex
 
         public void RegisterType<T>(TypeLifetimes lifetime)
         {
-            this.container.RegisterType(typeof(T), null, null, CreateLifetimeManager(lifetime));
+            this.container.RegisterType(null, typeof(T), null, CreateLifetimeManager(lifetime));
         }
 
         public void RegisterType<TFrom, TTo>() where TTo : TFrom
