@@ -7,6 +7,7 @@ namespace NormeRex.Tests
     using log4net.Appender;
     using NormeRex.DataCertification;
     using NormeRex.DataCertification.Gateways;
+    using NormeRex.DataCertification.Validator.Enums;
     using NormeRex.Desktop.DataCertification;
     using NormeRex.Desktop.Logging;
     using NormeRex.PlugIns;
@@ -14,6 +15,7 @@ namespace NormeRex.Tests
     using NormeRex.PlugIns.Interfaces;
     using NormeRex.PlugIns.IO;
     using Xunit;
+    using Common = NormeRex.DataCertification.Common;
     using ILog = NormeRex.PlugIns.Logging.ILog;
 
     /// <summary>
@@ -138,6 +140,31 @@ namespace NormeRex.Tests
 
             ChangeOneByte(data);
             Assert.Equal(new[] { "The data in the file has changed." }, validator.ValidateFiles(new[] { data }));
+        }
+
+        [Fact]
+        public void OlderDesktopPathChecksTheFingerPrintStoredInTheRegistry()
+        {
+            // 048's DataCertification: 081's registry gateway, 007's generator and 062's validator.
+            // Mono keeps the machine registry in MONO_REGISTRY_PATH, read at its first use.
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(folder, "registry"));
+            using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"Software\NormeRex\Common"))
+            {
+                key.SetValue("PCFingerPrint", "PC-1");
+                key.SetValue("HideCertificateFiles", "0");
+            }
+            var data = WriteData("plate.csv", "A1;1.25");
+            var certificate = Common.Gateways.XmlGateway.GetCertificateFileName(data);
+            var fingerPrint = Common.Gateways.RegistryGateway.LoadPcFingerPrint();
+
+            DataCertification.Generator.Generator.GenerateCertificateFile(data, "ID", Common.CertificationMethod.HashSha256, fingerPrint);
+            Assert.Empty(DataCertification.Validator.Validator.ValidateCertificateFile(data, "ID", certificate, Common.CertificationMethod.HashSha256, true, fingerPrint));
+            Assert.Equal(ValidationErrorCode.CertificateFileCreatedOnAnotherPc, Assert.Single(
+                DataCertification.Validator.Validator.ValidateCertificateFile(data, "ID", certificate, Common.CertificationMethod.HashSha256, true, "PC-2")));
+
+            ChangeOneByte(data);
+            Assert.Contains(ValidationErrorCode.DataFileDataChanged,
+                DataCertification.Validator.Validator.ValidateCertificateFile(data, "ID", certificate, Common.CertificationMethod.HashSha256, false, fingerPrint));
         }
 
         private void SetFingerPrint(string fingerPrint)
