@@ -50,6 +50,11 @@ namespace NormeRex.Common
             Write.Logger.Log(MethodBase.GetCurrentMethod().DeclaringType, log4net.Core.Level.Trace, message, exception);
         }
 
+        public static void Debug(string message, Exception exception = null)
+        {
+            Write.Debug(message, exception);
+        }
+
         private static void ConfigLogger()
         {
             const string pattern = "%date %level (%property{appId}) - %message%newline%exception";

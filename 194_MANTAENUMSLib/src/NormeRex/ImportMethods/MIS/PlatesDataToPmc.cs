@@ -154,7 +154,7 @@ namespace NormeRex.ImportMethods.MIS
                     wellData.Data.Reset();
                     wellData.Data.MoveNext();
                     var kineticData = GetKineticData(wellData.Data);
-                    type = MatrixType.Kinetic;
+                    type = MatrixType.Kinetics;
                     IMatrix<double> matrix = ContainersFactory.CreateSingleContainerSingleMatrixKinetics(kineticData).First()[0];
 
                     // A kinetic matrix in which no position has points counts as empty, the same
