@@ -59,6 +59,11 @@ namespace LoginLog
             private set { _userName = value; }
         }
 
+        public string UserId
+        {
+            get { return _logoperation.UserId; }
+        }
+
         public string Content
         {
             get { return _content; }

@@ -1,6 +1,4 @@
-using NormeRex.Security.Common.Configure.WindowsEventMsgFilters;
 using NormeRex.Security.Data.Models;
-using NormeRex.Security.Data.Repository;
 using System.Runtime.Serialization;
 using System.Security.Principal;
 
