@@ -10,9 +10,10 @@ namespace NormeRex.PlugIns.Desktop
     {
         Idle = 0,
         Background = 1,
-        Render = 2,
-        Normal = 3,
-        Send = 4
+        Loaded = 2,
+        Render = 3,
+        Normal = 4,
+        Send = 5
     }
 
     public interface IDispatcher : IDisposable
