@@ -204,12 +204,12 @@ namespace NormeRex.Security.Logs.SQLite
         {
             // The enum name becomes the stored Type, e.g. "Login", so renaming an enum member
             // changes what new rows store while older rows keep the old text.
-            this.LogOperation(userName, userId, string.Format("{0}", global::NormeRex.Security.Data.Models.LoginLogOperationType.Login), success, description);
+            this.LogOperation(userName, userId, string.Format("{0}", global::NormeRex.Security.Data.Models.LoginLogOperationType.LogIn), success, description);
         }
         
         public void LogUserLockedOut(string userName, string userId, string description)
         {
-            this.LogOperation(userName, userId, string.Format("{0}", global::NormeRex.Security.Data.Models.LoginLogOperationType.UserLockedOut), false, description);
+            this.LogOperation(userName, userId, string.Format("{0}", global::NormeRex.Security.Data.Models.LoginLogOperationType.AccountLockedOut), false, description);
         }
         
         public void LogLogOut(string userName, string userId, string description)
@@ -229,7 +229,7 @@ namespace NormeRex.Security.Logs.SQLite
         {           
             // Logs only the type, user and success; the description is named but its value is left
             // out of the debug message.
-            base.Log.Debug(string.Format("SQLiteLoginLogProvider.Log{0}(userName: {1}, userId: {2}, success: {3}, description).", type, userName, userId, success), global::NormeRex.Base.Constants.Tags.Src);
+            base.Log.Debug(string.Format("SQLiteLoginLogProvider.Log{0}(userName: {1}, userId: {2}, success: {3}, description).", type, userName, userId, success));
             global::NormeRex.Security.Logs.SQLite.LoginLogRecord record = new global::NormeRex.Security.Logs.SQLite.LoginLogRecord {
                         Id = System.Guid.NewGuid(),
                         Timestamp = System.DateTime.Now.ToBinary(),
@@ -359,7 +359,7 @@ namespace NormeRex.Security.Logs.SQLite
         /// </summary>
         public string ToCSV()
         {
-            return global::NormeRex.Data.CsvFormatter.ConvertToCsv(this.GetProperties(), ",");
+            return global::NormeRex.Data.CsvFormatter.ConvertToCsv(this.GetProperties(), global::System.Globalization.CultureInfo.InvariantCulture);
         }
         
         /// <summary>
