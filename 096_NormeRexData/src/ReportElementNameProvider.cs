@@ -76,7 +76,7 @@ namespace NormeRex.Data
                 case TransformContentReport _:
                     reportName = "Transform Content";
                     break;
-                case MatrixTransformAnalysisReportScript _:
+                case ScriptReport _:
                     reportName = "Script";
                     break;
                 case MatrixTransformAnalysisReportQCResults _:

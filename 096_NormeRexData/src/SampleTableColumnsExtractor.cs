@@ -95,7 +95,7 @@ namespace NormeRex.Data
 
     private bool _isMatrixIncludedInTransformSampleTable
     (
-      MatrixTransformAnalysisMatrix1 matrix,
+      MatrixSettings matrix,
       string sampleTableId
     )
     {

@@ -42,7 +42,7 @@ namespace NormeRex.Data
         /// Adds spaces before capital letters
         /// https://stackoverflow.com/a/17475392
         /// </summary>
-        public static string AddSpacingBeforeCapitalLetters(string name)
+        public static string AddSpacingBeforeCapitalLetters(this string name)
         {
             // Splits before a capital that follows a lowercase letter, or before a capital
             // starting a new word, but never at the start; "HTMLParser" becomes "HTML Parser".

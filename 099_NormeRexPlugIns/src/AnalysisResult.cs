@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using NormeRex.Data.Analysis;
 using NormeRex.Data.Report;
 using NormeRex.Data.Xml;
+using ReportImage = NormeRex.Data.Report.ReportImage;
 
 namespace NormeRex.PlugIns {
     /// <summary>Represents the <see cref="EvaluationResults" /> for analysis.</summary>
@@ -18,7 +19,7 @@ namespace NormeRex.PlugIns {
         private readonly EvaluationResults evaluationResults;
         private readonly Report report;
         private readonly IReadOnlyList<ReportImage> images;
-        private readonly IReadOnlyList<NamedItem<AnalysisControl>> reportCharts;
+        private readonly IReadOnlyList<NamedItem<Data.Xml.AnalysisControl>> reportCharts;
         private readonly IReadOnlyList<AnalysisControlChartData> transformCharts;
         private readonly CalculationLogs calculationLogs;
         /// <summary>Creates a new instance of the <see cref="AnalysisResult" /> class.</summary>
@@ -30,7 +31,7 @@ namespace NormeRex.PlugIns {
         /// <param name="transformCharts">Transform charts used during analysis.</param>
         /// <param name="calculationLogs">Calculation logs from the analysis.</param>
         public AnalysisResult(string formattedPmc, EvaluationResults evaluationResults, Report report,
-                              IReadOnlyList<ReportImage> images, IReadOnlyList<NamedItem<AnalysisControl>> reportCharts,
+                              IReadOnlyList<ReportImage> images, IReadOnlyList<NamedItem<Data.Xml.AnalysisControl>> reportCharts,
                               IReadOnlyList<AnalysisControlChartData> transformCharts, CalculationLogs calculationLogs) {
             // No argument is checked, so a null passes straight through. A property then returns
             // null, and callers must allow for that.
@@ -53,7 +54,7 @@ namespace NormeRex.PlugIns {
         /// <summary>Images associated with the analysis.</summary>
         public IReadOnlyList<ReportImage> Images { get { return images; } }
         /// <summary>Report charts associated with the analysis.</summary>
-        public IReadOnlyList<NamedItem<AnalysisControl>> ReportCharts { get { return reportCharts; } }
+        public IReadOnlyList<NamedItem<Data.Xml.AnalysisControl>> ReportCharts { get { return reportCharts; } }
         /// <summary>Transform charts used to produce the analysis.</summary>
         public IReadOnlyList<AnalysisControlChartData> TransformCharts { get { return transformCharts; } }
         /// <summary>Logs that track steps taken during the analysis calculations.</summary>

@@ -1,6 +1,5 @@
 using System;
 using NormeRex.Data.Xml;
-using NormeRex.Data.Transform;
 using NormeRex.Data.Analysis;
 
 namespace NormeRex.PlugIns
@@ -30,6 +29,6 @@ namespace NormeRex.PlugIns
         /// Creates transform control.
         /// </summary>
         /// <returns>Transform control.</returns>
-        AnalysisControl CreateAnalysisControl(string id);
+        Data.Xml.AnalysisControl CreateAnalysisControl(string id);
     }
 }

@@ -1,6 +1,4 @@
 using NormeRex.PlugIns.CalculationLogging;
-using NormeRex.PlugIns.Data;
-using NormeRex.PlugIns.Data.Xml;
 using NormeRex.PlugIns.Fitting;
 using NormeRex.PlugIns.TransformReportItemGeneration;
 

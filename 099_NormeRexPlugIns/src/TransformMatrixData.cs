@@ -61,7 +61,7 @@ namespace NormeRex.PlugIns
 
         public string FormatValueAsDefault(double value, string units = "")
         {
-            return NormeRex.Data.DoubleFormatting.Format(value, null, units);
+            return NormeRex.Data.DoubleFormatting.Format(value, (NormeRex.Data.Xml.NumericalFormatting)null, units);
         }
 
         private IEnumerable<IMatrixFacade> GetMatrices(IEnumerable<string> matrixIds)

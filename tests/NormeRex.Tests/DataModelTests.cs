@@ -16,7 +16,7 @@ namespace NormeRex.Tests
             var protocol = new MatrixTransformAnalysis
             {
                 Raw = new[] { new RawMatrix { Id = "M1", Name = "Counts", Type = RawMatrixType.Kinetics } },
-                Matrices = new[] { new MatrixTransformAnalysisMatrix1 { Id = "M2" } },
+                Matrices = new[] { new MatrixSettings { Id = "M2" } },
             };
             var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
             try

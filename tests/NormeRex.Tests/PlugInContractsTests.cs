@@ -10,8 +10,8 @@ namespace NormeRex.Tests
 
     public class PlugInContractsTests
     {
-        private static MatrixTransformAnalysisMatrix1 Matrix(string id, string name, RawMatrixType type, bool inSampleTables = true) =>
-            new MatrixTransformAnalysisMatrix1
+        private static MatrixSettings Matrix(string id, string name, RawMatrixType type, bool inSampleTables = true) =>
+            new MatrixSettings
             {
                 Id = id, Name = name, Type = type,
                 ReportContents = new MatrixReportContents { IncludeInSampleTables = inSampleTables, IncludeInSampleTablesSpecified = !inSampleTables },

@@ -7,7 +7,7 @@ namespace NormeRex.Data.Helpers {
     /// Groups the report scripts with the folder locations they are resolved against.
     /// </summary>
     public interface IScriptExternalContext {
-        IEnumerable<MatrixTransformAnalysisReportScript> Scripts { get; }
+        IEnumerable<ScriptReport> Scripts { get; }
         IScriptFolderData FolderData { get; }
     }
 }

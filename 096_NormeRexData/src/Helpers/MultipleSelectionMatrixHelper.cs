@@ -62,7 +62,7 @@ namespace NormeRex.Data.Helpers
 			if (bindingsDocument == null)
 				return new List<string>();
 
-			if (typeof(T) == typeof(MatrixTransformAnalysisMatrix1))
+			if (typeof(T) == typeof(MatrixSettings))
 				return BindingsDocumentHelper.GetMatrixCommonProperties(bindingsDocument);
 
 			return BindingsDocumentHelper.GetReportCommonProperties(bindingsDocument);

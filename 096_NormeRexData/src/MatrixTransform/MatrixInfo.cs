@@ -18,7 +18,7 @@ namespace NormeRex.Data.MatrixTransform
         /// Seeds the default container entry from matrixSetting, so matrixSetting and its
         /// ReportContents must not be null.
         /// </summary>
-        public MatrixInfo(int index, string name, MatrixType type, MatrixTransformAnalysisMatrix1 matrixSetting, string xAxisTitle = "X", string yAxisTitle = "Y",string customFlagLabel=null, bool xAxisIsTime=false, AxisTimeScale? timeScale = null, MatrixFieldType fieldType = MatrixFieldType.String, bool isRaw = false)
+        public MatrixInfo(int index, string name, MatrixType type, MatrixSettings matrixSetting, string xAxisTitle = "X", string yAxisTitle = "Y",string customFlagLabel=null, bool xAxisIsTime=false, AxisTimeScale? timeScale = null, MatrixFieldType fieldType = MatrixFieldType.String, bool isRaw = false)
         {
             Index = index;
             Type = type;
@@ -55,7 +55,7 @@ namespace NormeRex.Data.MatrixTransform
         /// </summary>
         public string Name => _matrixContainerDefinition[DefaultContainerIndex].Name;
         public MatrixType Type { get; }
-        public MatrixTransformAnalysisMatrix1 MatrixSetting { get; }
+        public MatrixSettings MatrixSetting { get; }
         public string XAxisTitle { get; }
         public string YAxisTitle { get; }
         public string CustomFlagLabel { get; }

@@ -24,7 +24,7 @@ namespace NormeRex.Data.Roslyn {
         /// different element types.
         /// </summary>
         RawMatrix[] Raw { get; }
-        MatrixTransformAnalysisMatrix1[] Calc { get; }
+        MatrixSettings[] Calc { get; }
         List<string> MatrixIds { get; }
         List<string> FieldDataIds { get; }
         FieldContainers FieldData { get; }

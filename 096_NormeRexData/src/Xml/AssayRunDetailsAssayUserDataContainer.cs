@@ -7,5 +7,8 @@ namespace NormeRex.Data.Xml
 	[Serializable, XmlType(AnonymousType = true)]
 	public class AssayRunDetailsAssayUserDataContainer
 	{
+		/// <remarks>The container's name, shown where the analysis names its containers.</remarks>
+		[XmlAttribute]
+		public string Name { get; set; }
 	}
 }

@@ -18,5 +18,11 @@ namespace NormeRex.Data.Xml {
         OneOverReading,
         OneOverReadingSquared,
         ReadingSquared,
+        OneOverX,
+        OneOverXSquared,
+        OneOverY,
+        OneOverYSquared,
+        XSquared,
+        YSquared,
     }
 }

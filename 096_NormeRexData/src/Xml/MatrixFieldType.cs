@@ -18,5 +18,8 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks>No field type is given (the default of the evaluator's ForMatrix).</remarks>
         NotDefined,
+        
+        /// <remarks>The background (blank) field of a matrix.</remarks>
+        Background,
     }
 }

@@ -13,7 +13,7 @@ namespace NormeRex.Data.Xml {
         
         private RawMatrix[] rawField;
         
-        private MatrixTransformAnalysisMatrix1[] matricesField;
+        private MatrixSettings[] matricesField;
         
         private MatrixTransformAnalysisTransforms transformsField;
         
@@ -35,7 +35,7 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         [System.Xml.Serialization.XmlArrayItemAttribute("Matrix", IsNullable=false)]
-        public MatrixTransformAnalysisMatrix1[] Matrices {
+        public MatrixSettings[] Matrices {
             get {
                 return this.matricesField;
             }

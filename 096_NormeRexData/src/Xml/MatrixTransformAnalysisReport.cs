@@ -27,7 +27,7 @@ namespace NormeRex.Data.Xml {
         [System.Xml.Serialization.XmlElementAttribute("Text", typeof(TextReport))]
         [System.Xml.Serialization.XmlElementAttribute("TransformContent", typeof(TransformContentReport))]
         [System.Xml.Serialization.XmlElementAttribute("ScatterPlotXY", typeof(ScatterPlotXYReport))]
-        [System.Xml.Serialization.XmlElementAttribute("Script", typeof(MatrixTransformAnalysisReportScript))]
+        [System.Xml.Serialization.XmlElementAttribute("Script", typeof(ScriptReport))]
         [System.Xml.Serialization.XmlElementAttribute("CurveOverlay", typeof(CurveOverlayReport))]
         public ReportItemBase[] Items {
             get {

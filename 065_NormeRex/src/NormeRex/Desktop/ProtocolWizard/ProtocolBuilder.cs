@@ -217,7 +217,7 @@ namespace NormeRex.Desktop.ProtocolWizard
             var fieldMatrices = assayMatrices.GetFieldMatrices();
 
             var rawMatrices = new MatrixTransformAnalysisMatrix[] { };
-            var matrices = new MatrixTransformAnalysisMatrix1[] { };
+            var matrices = new MatrixSettings[] { };
 
             if (assayMatrices != null)
             {
@@ -250,13 +250,13 @@ namespace NormeRex.Desktop.ProtocolWizard
                     return !NumericalMatrixNumberExceedsLimit || idx == 0;
                 }
 
-                MatrixTransformAnalysisMatrix1 NewMatrix(assayMatrix assayMatrix, int idx)
+                MatrixSettings NewMatrix(assayMatrix assayMatrix, int idx)
                 {
                     var toDisplayPlatePosition = IsToDisplayPlatePosition(assayMatrix, idx);
                     // The Specified flags are the opposite of the include values. A matrix that is
                     // displayed leaves both include attributes unspecified, and a hidden matrix
                     // writes them out explicitly as false.
-                    var result = new MatrixTransformAnalysisMatrix1
+                    var result = new MatrixSettings
                     {
                         Id = $"{assayMatrix.GetAssayMatrixTypeName()}{idx + 1}",
 

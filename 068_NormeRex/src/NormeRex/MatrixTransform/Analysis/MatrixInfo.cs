@@ -21,14 +21,14 @@ namespace NormeRex.MatrixTransform.Analysis
 		/// </summary>
 		public string Name => _containersMatrixInfo[DefaultContainerIndex].Name;
 		public assayMatrixType Type { get; }
-		public MatrixTransformAnalysisMatrix1 MatrixSetting { get; }
+		public MatrixSettings MatrixSetting { get; }
 		public string XAxisTitle { get; }
 		public string YAxisTitle { get; }
 		public string CustomFlagLabel { get; }
 
 		public IEnumerable<KeyValuePair<int, string>> MatrixUnits => _containersMatrixInfo.Select(x => new KeyValuePair<int, string>(x.Key, x.Value.Units));
 
-		public MatrixInfo(int index, string name, assayMatrixType type, MatrixTransformAnalysisMatrix1 matrixSetting, string xAxixTitle = "X", string yAxixTitle = "Y", string customFlagLabel = null)
+		public MatrixInfo(int index, string name, assayMatrixType type, MatrixSettings matrixSetting, string xAxixTitle = "X", string yAxixTitle = "Y", string customFlagLabel = null)
 		{
 			Index = index;
 			Type = type;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using NormeRex.CurveFits.BestFit;
 using NormeRex.Data;
 using NormeRex.Data.Xml;
+using BestFitSearch = NormeRex.Data.Xml.BestFitSearch;
 using NormeRex.PlugIns.Fitting;
 
 namespace NormeRex.Analysis.Fitting

@@ -144,7 +144,7 @@ namespace NormeRex.MatrixTransform.Analysis.Generators
             : cell;
       }
 
-      private Cell FormatKineticPositions(Matrix2D<double> matrix, MatrixTransformAnalysisMatrix1 settings, List<int> positions, MatrixTransformAnalysisReportSampleTableXYData mtaTableXyData)
+      private Cell FormatKineticPositions(Matrix2D<double> matrix, MatrixSettings settings, List<int> positions, MatrixTransformAnalysisReportSampleTableXYData mtaTableXyData)
       {
          var result = Enumerable.Range(1, positions.Count).Select(_ => new XyDataPosition()).ToList();
          for (var i = 0; i < positions.Count; i++)
@@ -186,7 +186,7 @@ namespace NormeRex.MatrixTransform.Analysis.Generators
          return FormatKineticRep(result, mtaTableXyData, settings.NumericalFormatting);
       }
 
-      private Cell FormatEndpointPositionsAsKinetic(Matrix1D<double> matrix, MatrixTransformAnalysisMatrix1 settings, List<int> positions, MatrixTransformAnalysisReportSampleTableXYData mtaTableXyData)
+      private Cell FormatEndpointPositionsAsKinetic(Matrix1D<double> matrix, MatrixSettings settings, List<int> positions, MatrixTransformAnalysisReportSampleTableXYData mtaTableXyData)
       {
          var result = Enumerable.Range(1, positions.Count).Select(_ => new XyDataPosition()).ToList();
          for (var i = 0; i < positions.Count; i++)

@@ -188,7 +188,7 @@ namespace NormeRex.MatrixTransform.Analysis.Generators
         /// <summary>
         /// Prapares endpoint cell details for average view.
         /// </summary>
-        private Cell FormatEndointSampleAsAverage(SampleInfo sampleInfo, int zContainerNum, KeyValuePair<string, MatrixInfo> matrixInfo, Dictionary<string, string> customFlagLabels, MatrixTransformAnalysisMatrix1 settings)
+        private Cell FormatEndointSampleAsAverage(SampleInfo sampleInfo, int zContainerNum, KeyValuePair<string, MatrixInfo> matrixInfo, Dictionary<string, string> customFlagLabels, MatrixSettings settings)
         {
             double result;
             var sample = _layout.SampleName(sampleInfo);

@@ -8,7 +8,7 @@ namespace NormeRex.Data.Xml {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
-    public class MatrixTransformAnalysisMatrix1 {
+    public class MatrixSettings {
         
         private NumericalFormatting numericalFormattingField;
         
@@ -22,7 +22,7 @@ namespace NormeRex.Data.Xml {
         
         private string unitsField;
         
-        public MatrixTransformAnalysisMatrix1() {
+        public MatrixSettings() {
         }
         
         /// <remarks/>
