@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using NormeRex.CurveFits.BestFit;
 using NormeRex.CurveFits.Data;
-using NormeRex.CurveFits.Fit;
 using NormeRex.CurveFits.Utility;
 using NormeRex.Data;
 using NormeRex.Data.Analysis;
@@ -13,6 +12,7 @@ using NormeRex.PlugIns;
 using NormeRex.PlugIns.Fitting;
 using NormeRex.PlugIns.Saam;
 using NormeRex.PlugIns.Expressions;
+using MethodEstimate = NormeRex.Data.Xml.MethodEstimate;
 
 namespace BuildInfo
 {

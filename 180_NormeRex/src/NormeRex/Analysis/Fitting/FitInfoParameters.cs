@@ -1,6 +1,5 @@
 using NormeRex.CurveFits.BestFit;
 using NormeRex.CurveFits.Data;
-using NormeRex.CurveFits.Fit;
 using NormeRex.CurveFits.Utility;
 using NormeRex.Data;
 using NormeRex.Data.Analysis;

@@ -198,6 +198,12 @@ namespace NormeRex.Analysis.Fitting
 			GetNonLinearFit()?.SetParameterConfidenceInterval(value);
 		}
 
+		/// <summary>Only a nonlinear fit takes coefficient constraints.</summary>
+		public bool IsConstraintsSupported()
+		{
+			return GetNonLinearFit() != null;
+		}
+
 		private NonLinearFitBase GetNonLinearFit()
 		{
 			return CurveFit as NonLinearFitBase;
