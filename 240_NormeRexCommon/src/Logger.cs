@@ -55,6 +55,11 @@ namespace NormeRex.Common
             Write.Error(message, exception);
         }
 
+        public static void Debug(string message, Exception exception = null)
+        {
+            Write.Debug(message, exception);
+        }
+
         private static void ConfigLogger()
         {
             const string pattern = "%date %level (%property{appId}) - %message%newline%exception";
