@@ -119,19 +119,19 @@ namespace NormeRex.Data.Assays
         }
 
         /// <summary>
-        /// Maps table type to the operations a user may pick; S and D only scale, P and R allow all
-        /// four.
+        /// Maps table type to the operations a user may pick; standard concentrations and dilution
+        /// factors only scale, doses and relative dose dilutions allow all four.
         /// </summary>
         public static SeriesOptions GetSeriesOptions(this ParamTableDetails details)
         {
             switch (details.Type)
             {
-                case assaySectionParamTableDataType.S:
-                case assaySectionParamTableDataType.D:
+                case assaySectionParamTableDataType.StandardConcs:
+                case assaySectionParamTableDataType.DilutionFactors:
                     return SeriesOptions.MulDiv;
 
-                case assaySectionParamTableDataType.P:
-                case assaySectionParamTableDataType.R:
+                case assaySectionParamTableDataType.Dose:
+                case assaySectionParamTableDataType.RelativeDoseDilution:
                     return SeriesOptions.PlusMinusMulDiv;
 
                 default:
