@@ -54,7 +54,7 @@ namespace NormeRex.PlugIns.Expressions
         /// <summary>
         /// Gets the layout that corresponds to the data being processed.
         /// </summary>
-        Layout Layout { get; }
+        Data.Layout.LayoutDetails.Layout Layout { get; }
 
         /// <summary>
         /// Gets the data of the protocol.

@@ -22,7 +22,7 @@ namespace NormeRex.PlugIns.Expressions
         /// <summary>
         /// Gets the layout applicable to the data.
         /// </summary>
-        Layout Layout { get; }
+        Data.Layout.LayoutDetails.Layout Layout { get; }
 
         /// <summary>
         /// Gets the measurement types of the container.

@@ -74,7 +74,7 @@ namespace NormeRex.Layout.Sampling
 
         private ShapeKey GetShapeKey()
         {
-            var direction = SampleShapeConfig.IsFillDirectionByRow ? FillDirection.ByRow : FillDirection.ByColumn;
+            var direction = SampleShapeConfig.IsFillDirectionByRow ? FillDirection.Horizontal : FillDirection.Vertical;
             var type = ShapeType.None;
 
             if (SampleShapeConfig.IsRectangularFill)
