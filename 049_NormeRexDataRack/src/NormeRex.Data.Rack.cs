@@ -99,7 +99,7 @@ namespace NormeRex.Data.Rack
                         "{0} : {1} is invalid, it must be {2} type",
                         "Type",
                         userLayoutType.Type,
-                        LayoutType.RACK));
+                        LayoutType.Rack));
             }
 
             if (numberOfSamples <= 0)
@@ -866,10 +866,10 @@ namespace NormeRex.Data.Rack
         /// </returns>
         private static bool ValidType(this UserLayoutType userLayoutType)
         {
-            // An unset Type counts as invalid, even when its default value equals RACK.
+            // An unset Type counts as invalid, even when its default value equals Rack.
             if (userLayoutType.TypeSpecified)
             {
-                return userLayoutType.Type == LayoutType.RACK;
+                return userLayoutType.Type == LayoutType.Rack;
             }
 
             return false;

@@ -12,5 +12,8 @@ namespace NormeRex.Data.Xml
 
 		/// <remarks/>
 		Sample,
+
+		/// <remarks/>
+		UnusedSpace,
 	}
 }

@@ -13,6 +13,7 @@ namespace NormeRex.Data.Xml
 		/// <remarks/>
 		[XmlElement("DynamicSample", typeof(SampleGroupSequence))]
 		[XmlElement("Sample", typeof(SampleGroupSequence))]
+		[XmlElement("UnusedSpace", typeof(SampleGroupSequence))]
 		[XmlChoiceIdentifier("ItemsElementName")]
 		public SampleGroupSequence[] Items { get; set; }
 
