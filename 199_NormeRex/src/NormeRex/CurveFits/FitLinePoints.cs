@@ -21,9 +21,9 @@ namespace NormeRex.CurveFits
 
         [Obsolete]
         public static IEnumerable<Tuple<double, double>> CreateFitLineDataPointsTuple(CurveFitBase curveFit, double minX, double maxX, bool isXAxisLog, bool isYAxisLog,
-            int numPointsOverride = 0, bool useInitialEstimatesOnly = false)
+            int numPointsOverride = 0, bool useInitialEstimatesOnly = false, bool allowExtrapolationBeyondX = true)
         {
-            return FitLinePoints.CreateFitLineDataPoints(curveFit, minX, maxX, isXAxisLog, isYAxisLog, numPointsOverride, useInitialEstimatesOnly)
+            return FitLinePoints.CreateFitLineDataPoints(curveFit, minX, maxX, isXAxisLog, isYAxisLog, numPointsOverride, useInitialEstimatesOnly, allowExtrapolationBeyondX)
                 .Select(i => Tuple.Create(i.X, i.Y));
         }
         #endregion
@@ -35,11 +35,11 @@ namespace NormeRex.CurveFits
         }
 
         public static IEnumerable<Point> CreateFitLineDataPoints(CurveFitBase curveFit, double minX, double maxX, bool isXAxisLog, bool isYAxisLog, int numPointsOverride = 0,
-            bool useInitialEstimatesOnly = false)
+            bool useInitialEstimatesOnly = false, bool allowExtrapolationBeyondX = true)
         {
             ErrorChecking(minX, maxX, isXAxisLog);
 
-            var points = CreateMeanFitLinePoints(curveFit, minX, maxX, isXAxisLog);
+            var points = CreateMeanFitLinePoints(curveFit, minX, maxX, isXAxisLog, allowExtrapolationBeyondX);
             if (points != null)
             {
                 return points;
@@ -74,9 +74,9 @@ namespace NormeRex.CurveFits
         /// Returns null when this shortcut does not apply, which sends the caller to the general
         /// sampling path. Point-to-point on a linear X axis is drawn through the averaged data
         /// itself. The ends are extended to minX/maxX only when they lie beyond the data and the
-        /// prediction succeeds.
+        /// prediction succeeds and extrapolation beyond the data is allowed.
         /// </summary>
-        private static IReadOnlyList<Point> CreateMeanFitLinePoints(CurveFitBase curveFit, double minX, double maxX, bool isLogX)
+        private static IReadOnlyList<Point> CreateMeanFitLinePoints(CurveFitBase curveFit, double minX, double maxX, bool isLogX, bool allowExtrapolationBeyondX)
         {
             if (isLogX)
             {
@@ -93,7 +93,7 @@ namespace NormeRex.CurveFits
             var averagedData = twoPoint.AveragedData;
 
             // First() and Last() throw if AveragedData is empty.
-            if (minX < averagedData.First().X)
+            if (allowExtrapolationBeyondX && minX < averagedData.First().X)
             {
                 var predict = twoPoint.CalculateY(minX);
                 if (predict.Success) result.Add(new Point(minX, predict.Result));
@@ -101,7 +101,7 @@ namespace NormeRex.CurveFits
 
             result.AddRange(averagedData.Select(i => new Point(i.X, i.Y)));
 
-            if (maxX > averagedData.Last().X)
+            if (allowExtrapolationBeyondX && maxX > averagedData.Last().X)
             {
                 var predict = twoPoint.CalculateY(maxX);
                 if (predict.Success) result.Add(new Point(maxX, predict.Result));

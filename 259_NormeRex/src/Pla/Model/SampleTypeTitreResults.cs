@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using CurveFits;
+using NormeRex.CurveFits.Data;
 using NormeRex.AnalysisPlugins.Pla;
 
 namespace Pla.Model

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Xml.Linq;
-using CurveFits;
+using NormeRex.CurveFits.Data;
 
 namespace Pla.ReportElementBuilders
 {
@@ -30,18 +30,18 @@ namespace Pla.ReportElementBuilders
 				title);
 		}
 
-		public static string PlusMinusErrorValue(double errorValue)
+		public static string PlusMinusErrorValue(this double errorValue)
 		{
 			return string.Format("(±{0})", ResultValue(errorValue));
 		}
 
-		public static string ResultValue(double value)
+		public static string ResultValue(this double value)
 		{
 			// Every reported number is rounded to 4 significant figures.
 			return NormeRex.Data.NumericalFormatting.SignificantFigures(value, 4, null); 
 		}
 
-		public static XAttribute TargetSheetNameOrNull(string targetSheetName)
+		public static XAttribute TargetSheetNameOrNull(this string targetSheetName)
 		{
 			// A null attribute is ignored by XElement, so callers can pass this result straight in
 			// as content.

@@ -1,4 +1,4 @@
-using CurveFits;
+using NormeRex.CurveFits.Data;
 
 namespace NormeRex.AnalysisPlugins.Pla
 {

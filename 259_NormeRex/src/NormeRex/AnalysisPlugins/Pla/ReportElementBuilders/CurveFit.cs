@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using CurveFits;
-using CurveFits.CurveFitData;
-using CurveFits.Data;
-using NormeRex.Data.Persistence;
+using NormeRex.CurveFits;
+using NormeRex.CurveFits.Data;
 using Pla.ReportElementBuilders;
 using NormeRex.AnalysisPlugins.Pla.ReportElementBuilders;
 
@@ -53,7 +51,7 @@ namespace NormeRex.AnalysisPlugins.Pla.ReportElementBuilders
         {
             // The log x axis takes its range from the fitted line alone; calibration points
             // outside that span can land outside the axis Min and Max.
-            var curvePoints = curveFit.CreateFitLineDataPointsTuple(true, false, 0).ToArray();
+            var curvePoints = FitLinePoints.CreateFitLineDataPointsTuple(curveFit, true, false, 0).ToArray();
             var xs = curvePoints.Select(point => point.Item1).ToArray();
             // Min and Max throw InvalidOperationException when the fitted line yields no points,
             // so a fit with no line points fails while the chart is being built.

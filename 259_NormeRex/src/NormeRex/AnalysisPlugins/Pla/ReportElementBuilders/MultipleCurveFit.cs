@@ -2,12 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using CurveFits;
+using NormeRex.CurveFits;
+using NormeRex.CurveFits.Data;
 using Pla.Helpers;
 using Pla.ReportElementBuilders;
 
 namespace NormeRex.AnalysisPlugins.Pla.ReportElementBuilders
 {
+    using Common = global::Pla.ReportElementBuilders.Common;
+
     public static class MultipleCurveFit
     {
         /// <summary>
