@@ -35,7 +35,7 @@ namespace NormeRex.PlugIns
             return generatorContext.GetProcessorData().FieldData;
         }
 
-        public static Layout GetLayout(this IGeneratorContext generatorContext)
+        public static Data.Layout.LayoutDetails.Layout GetLayout(this IGeneratorContext generatorContext)
         {
             return generatorContext.GetProcessorData().LayoutDetails;
         }

@@ -35,7 +35,7 @@ namespace NormeRex.PlugIns
         /// <summary>
         /// Gets layout details.
         /// </summary>
-        Layout LayoutDetails { get; }
+        Data.Layout.LayoutDetails.Layout LayoutDetails { get; }
 
         /// <summary>
         /// Gets matrix info and lists into analysis option node.
