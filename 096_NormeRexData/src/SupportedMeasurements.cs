@@ -70,6 +70,11 @@ namespace NormeRex.Data
         }
 
         /// <summary>
+        /// No measurements: no matrices and no wells, as a failed content validation reports.
+        /// </summary>
+        public static SupportedMeasurements None => new SupportedMeasurements(Array.Empty<Matrix>(), 0, 0);
+
+        /// <summary>
         /// Passes an empty matrix array, so both Matrices and FieldMatrices are empty.
         /// </summary>
         public static SupportedMeasurements GetUnrestricted(int width, int height, bool usePlexContainers, bool isRack = false)

@@ -53,7 +53,7 @@ namespace App.Import
                 default:
                     // Every compatible method is listed so the ambiguity can be resolved by
                     // choosing one.
-                    var scriptData = found.Select(c => new ImportScriptData(c.Method.Key, c.IsRack, ImportMethod.CustomScript, c.Name)).ToArray();
+                    var scriptData = found.Select(c => new ImportScriptData(c.Method.Key, c.IsRack, ImportMethod.Custom, c.Name)).ToArray();
                     throw new AmbiguousImportScriptException("", scriptData);
             }
         }

@@ -16,14 +16,14 @@ namespace App.Import
         public static IIntegrityValidationSummary CreateEmpty()
         {
             // Success carries no error message, so ErrorMessage stays at its default.
-            return new IntegritySummary() { Type = IntegrityValidationSummaryType.SUCCESS };
+            return new IntegritySummary() { Type = IntegrityValidationSummaryType.Success };
         }
 
         public static IIntegrityValidationSummary CreateFailure(RichTextMessage errorMessage)
         {
             return new IntegritySummary()
             {
-                Type = IntegrityValidationSummaryType.FAIL,
+                Type = IntegrityValidationSummaryType.Error,
                 ErrorMessage = errorMessage
             };
         }
@@ -35,7 +35,7 @@ namespace App.Import
         {
             return new IntegritySummary()
             {
-                Type = IntegrityValidationSummaryType.VALIDATION_FAILED_AND_PROCEED,
+                Type = IntegrityValidationSummaryType.Warning,
                 ErrorMessage = errorMessage
             };
         }

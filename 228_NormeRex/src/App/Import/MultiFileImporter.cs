@@ -1,5 +1,4 @@
 using System.Linq;
-using NormeRex.RichText;
 using NormeRex.Data.Import;
 using NormeRex.Data.Pmc;
 using NormeRex.PlugIns.ImportMethod;

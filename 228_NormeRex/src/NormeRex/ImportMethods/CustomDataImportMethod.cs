@@ -2,7 +2,6 @@ using NormeRex.PlugIns.ImportMethod;
 using NormeRex.Data.Import;
 using NormeRex.Data;
 using NormeRex.Data.Pmc;
-using NormeRex.RichText;
 using NormeRex.ImportMethods;
 
 namespace NormeRex.ImportMethods

@@ -63,7 +63,7 @@ namespace NormeRex.ImportMethods
 		{
 			// Null or empty config means no event destination, with all folders set to empty.
 			if (string.IsNullOrEmpty(config))
-				return new EventConfig(EventDestinationType.None, string.Empty, string.Empty, string.Empty);
+				return new EventConfig(EventDestinationType.NoEvent, string.Empty, string.Empty, string.Empty);
 
 			var parts = config.Split(CHAR_SEPARATOR);
 			// Enum.Parse is case sensitive here and throws on an unknown name.

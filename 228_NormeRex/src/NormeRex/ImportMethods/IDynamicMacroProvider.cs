@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using NormeRex.PlugIns.ImportMethod;
 
 namespace NormeRex.ImportMethods
 {

@@ -51,7 +51,7 @@ namespace NormeRex.ImportMethods
             {
                 var summaryType = GetSummaryType(failure);
 
-                if (summaryType != IntegrityValidationSummaryType.SUCCESS)
+                if (summaryType != IntegrityValidationSummaryType.Success)
                 {
                     return CreateIntegritySummary(failure, summaryType);
                 }
@@ -68,10 +68,10 @@ namespace NormeRex.ImportMethods
         {
             return result.Result switch
             {
-                FileIntegrityValidationResultType.NoGradeValidation => IntegrityValidationSummaryType.SUCCESS,
-                FileIntegrityValidationResultType.DigitallySigned => IntegrityValidationSummaryType.SUCCESS,
-                FileIntegrityValidationResultType.NoNormeRexSignatureFile => _allowFailures ? IntegrityValidationSummaryType.VALIDATION_FAILED_AND_PROCEED : IntegrityValidationSummaryType.FAIL,
-                FileIntegrityValidationResultType.TamperedFile => _allowFailures ? IntegrityValidationSummaryType.VALIDATION_FAILED_AND_PROCEED : IntegrityValidationSummaryType.FAIL,
+                FileIntegrityValidationResultType.Unsupported => IntegrityValidationSummaryType.Success,
+                FileIntegrityValidationResultType.Success => IntegrityValidationSummaryType.Success,
+                FileIntegrityValidationResultType.CheckSumMissing => _allowFailures ? IntegrityValidationSummaryType.Warning : IntegrityValidationSummaryType.Error,
+                FileIntegrityValidationResultType.Failed => _allowFailures ? IntegrityValidationSummaryType.Warning : IntegrityValidationSummaryType.Error,
                 _ => throw new ArgumentOutOfRangeException()
             };
 
@@ -83,9 +83,9 @@ namespace NormeRex.ImportMethods
             // anyway.
             return summaryType switch
                    {
-                       IntegrityValidationSummaryType.SUCCESS => IntegritySummary.CreateEmpty(),
-                       IntegrityValidationSummaryType.FAIL => IntegritySummary.CreateFailure(CreateRichError(failedFile)),
-                       IntegrityValidationSummaryType.VALIDATION_FAILED_AND_PROCEED => IntegritySummary.CreateWarning(CreateRichError(failedFile)),
+                       IntegrityValidationSummaryType.Success => IntegritySummary.CreateEmpty(),
+                       IntegrityValidationSummaryType.Error => IntegritySummary.CreateFailure(CreateRichError(failedFile)),
+                       IntegrityValidationSummaryType.Warning => IntegritySummary.CreateWarning(CreateRichError(failedFile)),
                        _ => throw new ArgumentOutOfRangeException(nameof(summaryType), summaryType, "Unknown Type")
                    };
         }

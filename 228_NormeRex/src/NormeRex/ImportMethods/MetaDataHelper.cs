@@ -28,9 +28,9 @@ namespace NormeRex.ImportMethods
         /// </summary>
         public static MetaData AppendNamePrefix(MetaData meta, string prefix)
           => new MetaData(
-            LongName: prefix + (string.IsNullOrEmpty(prefix) ? "" : " - ") + meta.LongName,
-            ShortName: Transform(prefix) + meta.ShortName,
-            Value: meta.Value);
+            longName: prefix + (string.IsNullOrEmpty(prefix) ? "" : " - ") + meta.LongName,
+            shortName: Transform(prefix) + meta.ShortName,
+            value: meta.Value);
 
         public static IEnumerable<MetaData> AppendNamePrefix(IEnumerable<MetaData> metaData, string namePrefix)
           => metaData.Select(c => AppendNamePrefix(c, namePrefix));

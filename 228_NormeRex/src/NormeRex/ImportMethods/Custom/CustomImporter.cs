@@ -126,12 +126,12 @@ namespace NormeRex.ImportMethods.Custom
         {
             try
             {
-                Log.Debug(string.Format("Getting import method {0}", reference), "CustomImporter");
+                Log.Debug(string.Format("Getting import method {0}", reference));
                 
                 var importMethod = Collection.Create(reference);
                 var result = execution(importMethod);
 
-                Log.Debug("Import performed successfully.", "CustomImporter");
+                Log.Debug("Import performed successfully.");
                 return result;
             }
             catch (CustomImportMessageException)
@@ -196,7 +196,7 @@ namespace NormeRex.ImportMethods.Custom
             ICustomImportMethodRef reference = null)
         {
             if (!result.Success)
-                return ImportResult.CreateError(RichTextMessageConverter.ToRichTextMessage(result.ErrorMessage), ImportMethod.CustomPlugIn);
+                return ImportResult.CreateError(RichTextMessageConverter.ToRichTextMessage(result.ErrorMessage), ImportMethod.Custom);
 
             var measurements = result.Measurements;
             // Without context measurements the method's layout is used as is.
