@@ -24,5 +24,11 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         ZFocusScan,
+        
+        /// <remarks/>
+        Raw,
+        
+        /// <remarks/>
+        Float_and_String,
     }
 }

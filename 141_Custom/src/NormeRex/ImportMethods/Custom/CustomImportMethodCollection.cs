@@ -32,7 +32,7 @@ internal class CustomImportMethodCollection : ICustomImportMethodCollection
     public CustomImportMethodCollection(ILog log)
     {
         Log = log ?? throw new ArgumentNullException(nameof(log));
-        PlugInFactory = new PlugInFactory();
+        PlugInFactory = new Factory.PlugInFactory();
 
         var assemblyFilepath = typeof(CustomImportMethodCollection).Assembly.Location;
         var assemblyFolder = Path.GetDirectoryName(assemblyFilepath);

@@ -40,7 +40,7 @@ namespace NormeRex.ImportMethods.Custom.Msd.txt
         private static readonly string[] ExcludedMeta = { "Spot ", "Legend ", "SpotID " };
 
         private static readonly SupportedMeasurements _actualMeasurements =
-            new SupportedMeasurements(new Matrix[] { new Matrix() { Id = "Raw1", Type = MatrixType.RAW }, }, LayoutWidth, LayoutHeight, false, false);
+            new SupportedMeasurements(new Matrix[] { new Matrix() { Id = "Raw1", Type = MatrixType.Raw }, }, LayoutWidth, LayoutHeight, false, false);
 
         #endregion
 
@@ -105,7 +105,7 @@ namespace NormeRex.ImportMethods.Custom.Msd.txt
                 MetaData[] meta = file.GetDefaultMetaData().Concat(ImportMetadata(lines)).ToArray();
 
                 string source = string.Join(Environment.NewLine, lines);
-                SupportedMeasurements supportedMeasurements = new SupportedMeasurements(new[] { new Matrix() { Type = MatrixType.RAW } }, LayoutWidth, LayoutHeight, true, false);
+                SupportedMeasurements supportedMeasurements = new SupportedMeasurements(new[] { new Matrix() { Type = MatrixType.Raw } }, LayoutWidth, LayoutHeight, true, false);
 
                 return new CustomImportResult(meta, source, containers, null, supportedMeasurements, "Parse text file and import multiplex data.", null);
             }

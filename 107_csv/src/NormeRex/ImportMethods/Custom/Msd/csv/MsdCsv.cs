@@ -28,15 +28,15 @@ public class MsdCsv : MarshalByRefObject, IImportMethodCustom
    private static readonly SupportedMeasurements
      _actualMeasurements = new SupportedMeasurements
        (new[] {
-               new Xml.Matrix
+               new Data.Xml.Matrix
                {
                Id = "Raw1",
-               Type = Xml.MatrixType.Float_and_String
+               Type = Data.Xml.MatrixType.Float_and_String
                }
                },
        LayoutWidth, LayoutHeight,
-       supportsImageMatrix: false,
-       supportsPolygonField: false);
+       usePlexContainers: false,
+       isRack: false);
    public string Name => "MsdCsv";
 
    public bool CheckCompatibility(IImportFile file, IImportContext context)
@@ -71,14 +71,14 @@ public class MsdCsv : MarshalByRefObject, IImportMethodCustom
       string rawFile = string.Join(Environment.NewLine, lines);
       SupportedMeasurements actualMeasurements = new( 
                 new[] {
-               new Xml.Matrix
+               new Data.Xml.Matrix
                {
-               Type = Xml.MatrixType.Float_and_String
+               Type = Data.Xml.MatrixType.Float_and_String
                }
                   },
       12, 8,
-      supportsImageMatrix: true,
-      supportsPolygonField: false
+      usePlexContainers: true,
+      isRack: false
       
       );
 
@@ -93,7 +93,7 @@ public class MsdCsv : MarshalByRefObject, IImportMethodCustom
 
    private CompatibilityValidator GetValidator() => new CompatibilityValidator(
        Name, new ContentValidator(IsFileContentCompatible),
-       hasHeaders: true, FileExtension
+       requiredMultiplex: true, FileExtension
        );
 
    private ContentValidationResult IsFileContentCompatible(IImportFile file,IImportContext importContext)
@@ -131,7 +131,7 @@ public class MsdCsv : MarshalByRefObject, IImportMethodCustom
                {
                // Drops zero padding so "A01" becomes "A1" before mapping; the minus one turns the
                // one-based position into an array index.
-               int wellPosition = (Regex.IsMatch(Well, "[A-Z]0[1-9]") ? Well.Replace("0", "") : Well).ToPositionNum(LayoutWidth, LayoutHeight) - 1;
+               int wellPosition = PositionHelpers.ToPositionNum((Regex.IsMatch(Well, "[A-Z]0[1-9]") ? Well.Replace("0", "") : Well), LayoutWidth, LayoutHeight) - 1;
                // A later row for the same assay and well overwrites the earlier value.
                data[wellPosition] = [value];
                }
