@@ -1,5 +1,6 @@
 namespace NormeRex.PlugIns.ImportMethod
 {
+	using NormeRex.Data;
 	using NormeRex.Data.Import;
 
 	/// <summary>

@@ -7,7 +7,7 @@ namespace NormeRex.PlugIns.ImportMethod
 		/// <summary>
 		/// Failure result always tagged as a Mis import.
 		/// </summary>
-		public MisInvalidConfigurationImportResult(string errorMessage) : base(errorMessage, ImportMethod.Mis)
+		public MisInvalidConfigurationImportResult(string errorMessage) : base(errorMessage, ImportMethod.MIS)
 		{
 		}
 	}
