@@ -7,7 +7,7 @@ namespace NormeRex.Security.Data.Models
         /// </summary>
         None,
         SQLite,
-        XML
+        Xml
     }
 
     /// <summary>

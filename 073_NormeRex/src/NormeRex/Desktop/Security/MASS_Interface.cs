@@ -1,7 +1,6 @@
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Desktop;
-using NormeRex.PlugIns.Impersonation;
 using NormeRex.PlugIns.Interfaces;
 using NormeRex.PlugIns.IO;
 using NormeRex.Security.Data.Interfaces;

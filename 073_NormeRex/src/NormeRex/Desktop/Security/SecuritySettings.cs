@@ -1,5 +1,6 @@
 using NormeRex.Security.Data.Models;
 using NormeRex.PlugIns;
+using NormeRex.Security.SecurityManagement;
 using System;
 using System.Collections.Generic;
 

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Security.Cryptography;
 using NormeRex.Common;
-using NormeRex.Common.Logger;
+using static NormeRex.Common.Logger;
 
 namespace NormeRex.Desktop.Security
 {
