@@ -8,7 +8,7 @@ namespace NormeRex.WebDesktopCommon.Layout
     /// deserializes straight into this type.
     /// </summary>
     [XmlRoot("microplate")]
-    public class LayoutEditorPopulation
+    public partial class LayoutEditorPopulation
     {
         [XmlAttribute("height")]
         public int Height;
@@ -25,24 +25,5 @@ namespace NormeRex.WebDesktopCommon.Layout
 
         [XmlArrayItem("rule")]
         public List<Rule> Rules;
-
-        /// <summary>
-        /// Fields below are never read from or written to XML; on the Manta path they keep their
-        /// defaults apart from CurveSelection.
-        /// </summary>
-        [XmlIgnore] 
-        public bool IsMultiple;
-        [XmlIgnore] 
-        public string ContainerName;
-        [XmlIgnore]
-        public bool SelectCalibratorsAverageOption;
-        [XmlIgnore]
-        public string CalibratorGroups;
-        [XmlIgnore]
-        public bool GroupCalibratorTypes;
-        [XmlIgnore]
-        public string CurveSelection;
-        [XmlIgnore]
-        public string SelectCurveByGroupTypes;
     }
 }

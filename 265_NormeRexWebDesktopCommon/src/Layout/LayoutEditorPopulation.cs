@@ -6,8 +6,7 @@ using System.Diagnostics;
 
 namespace NormeRex.WebDesktopCommon.Layout
 {
-    [XmlRoot("LayoutEditorPopulation")]
-	public class LayoutEditorPopulation
+	public partial class LayoutEditorPopulation
 	{
 		/// <summary>
 		/// Filled lazily by GetTypeMatches.
@@ -21,21 +20,6 @@ namespace NormeRex.WebDesktopCommon.Layout
             MultipleLayout = MultipleLayoutType.ThumbsVertical.ToString();
             GroupNumbering = Layout.GroupNumbering.Absolute.ToString();
         }
-
-		[XmlAttribute]
-		public int Width { get; set; }
-		[XmlAttribute]
-		public int Height { get; set; }
-		[XmlAttribute]
-		public string Default { get; set; }
-		[XmlAttribute]
-		public bool EraseOnly { get; set; }
-        [XmlAttribute]
-        public bool RackMode { get; set; }
-
-		public List<SampleType> SampleTypes { get; set; }
-
-		public List<Rule> Rules { get; set; }
 
         [XmlAttribute]
         public bool IsMultiple { get; set; }
