@@ -37,7 +37,7 @@ namespace NormeRex.Desktop.Launcher
 
 		void ShowUnsupportedFileNotification(string packageFullPath)
 		{
-			var notification = NotificationService.Show(StringConcat3.Concat("The given file ", Path.GetFileName(packageFullPath), " is not supported."), title: "NormeRex", type: NotificationType.Error, options: NotificationOptionsHolder.DefaultOptions);
+			var notification = NotificationService.Show(StringConcat3.Concat("The given file ", Path.GetFileName(packageFullPath), " is not supported."), header: "NormeRex", type: NotificationType.Error, overrideOptions: NotificationOptionsHolder.DefaultOptions);
 		}
 
 		/// <summary>
@@ -73,7 +73,7 @@ namespace NormeRex.Desktop.Launcher
 				// found" message instead of a start failure.
 				if (!File.Exists(packageFullPath))
 				{
-					var notification = NotificationService.Show(StringConcat3.Concat("The given assay ", GetPackageKind(isProtocol).ToLower(), " could not be found at the specified location."), title: "NormeRex", type: NotificationType.Error, options: NotificationOptionsHolder.DefaultOptions);
+					var notification = NotificationService.Show(StringConcat3.Concat("The given assay ", GetPackageKind(isProtocol).ToLower(), " could not be found at the specified location."), header: "NormeRex", type: NotificationType.Error, overrideOptions: NotificationOptionsHolder.DefaultOptions);
 					return;
 				}
 
@@ -83,7 +83,7 @@ namespace NormeRex.Desktop.Launcher
 
 				var fileName = Path.GetFileName(packageFullPath);
 				// This is shown only after Process.Start has returned without throwing.
-				var launchNotification = NotificationService.Show(StringConcat4.Concat(GetActionText(isProtocol), " ", fileName, "..."), StringConcat3.Concat(GetActionText(isProtocol), " ", GetPackageKind(isProtocol)), options: NotificationOptionsHolder.DefaultOptions);
+				var launchNotification = NotificationService.Show(StringConcat4.Concat(GetActionText(isProtocol), " ", fileName, "..."), StringConcat3.Concat(GetActionText(isProtocol), " ", GetPackageKind(isProtocol)), overrideOptions: NotificationOptionsHolder.DefaultOptions);
 			}
 			catch (Exception ex)
 			{
@@ -134,7 +134,7 @@ namespace NormeRex.Desktop.Launcher
 			{
 				// The notification and debug log come before the start attempt, so they appear
 				// even when the start fails.
-				var notification = NotificationService.Show("Opening", "Quick Protocol Editor", options: NotificationOptionsHolder.DefaultOptions);
+				var notification = NotificationService.Show("Opening", "Quick Protocol Editor", overrideOptions: NotificationOptionsHolder.DefaultOptions);
 				Log.Debug("NormeRex Desktop Quick Protocol Editor executed.", ExceptionHolder.NullException);
 
 				var process = Process.Start(Locations.ProtocolEditorAppPath, StringConcat3.Concat("\"", packageFullPath, "\""));
@@ -148,7 +148,7 @@ namespace NormeRex.Desktop.Launcher
 
 		void ShowStartFailedNotification(string applicationName)
 		{
-			var notification = NotificationService.Show(StringConcat2.Concat(applicationName, " could not be started at the moment. Please try reinstalling NormeRex Desktop or contact your administrator."), title: "NormeRex", type: NotificationType.Error, options: NotificationOptionsHolder.DefaultOptions);
+			var notification = NotificationService.Show(StringConcat2.Concat(applicationName, " could not be started at the moment. Please try reinstalling NormeRex Desktop or contact your administrator."), header: "NormeRex", type: NotificationType.Error, overrideOptions: NotificationOptionsHolder.DefaultOptions);
 		}
 	}
 }
