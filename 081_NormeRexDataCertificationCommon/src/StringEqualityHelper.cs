@@ -1,12 +1,10 @@
-using System;
-
 /// <summary>
-/// Compares command-line and setting values without regard to case.
+/// Whether two strings are the same, character for character (as the == operator of strings).
 /// </summary>
 public static class StringEqualityHelper
 {
 	public static bool AreEqual(string value, string expected)
 	{
-		return string.Equals(value, expected, StringComparison.OrdinalIgnoreCase);
+		return value == expected;
 	}
 }
