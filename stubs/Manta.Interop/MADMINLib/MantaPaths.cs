@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 
 namespace MADMINLib
 {
-    public class MantaPaths : IMantaPaths
+    public class MantaPaths
     {
         private const int REGDB_E_CLASSNOTREG = unchecked((int)0x80040154);
 
