@@ -10,12 +10,24 @@ namespace NormeRex.Macro
     /// </summary>
     public class DualKeyFormatter : MarshalByRefObject, IMacroKeyFormatter, IMacroMatcher
     {
+        private readonly IMacroKeyFormatter writer;
+
         private readonly IMacroKeyFormatter first;
 
         private readonly IMacroKeyFormatter second;
 
         public DualKeyFormatter(IMacroKeyFormatter first, IMacroKeyFormatter second)
+            : this(first, first, second)
         {
+        }
+
+        /// <summary>
+        /// Keys are written in the form of <paramref name="writer"/>; <paramref name="first"/> is matched
+        /// before <paramref name="second"/>.
+        /// </summary>
+        protected DualKeyFormatter(IMacroKeyFormatter writer, IMacroKeyFormatter first, IMacroKeyFormatter second)
+        {
+            this.writer = writer;
             this.first = first;
             this.second = second;
         }
@@ -24,12 +36,12 @@ namespace NormeRex.Macro
 
         public string Format(object value)
         {
-            return this.first.Format(value);
+            return this.writer.Format(value);
         }
 
         public string Format(string value)
         {
-            return this.first.Format(value);
+            return this.writer.Format(value);
         }
 
         public string Replace(string input, ReplacementEvaluator evaluator)
