@@ -14,18 +14,19 @@ namespace NormeRex.Security.Data.Helpers
             return string.IsNullOrEmpty(s);
         }
 
-        /// <summary> Compare case sensitive </summary>
         /// <summary> Short for <see cref="IsEmpty"/>. </summary>
         public static bool E(this string s)
         {
-            return string.IsNullOrEmpty(s);
+            return IsEmpty(s);
         }
 
+        /// <summary> Short for <see cref="EqualsOrdinal"/>. </summary>
         public static bool Cmp(string a, string b)
         {
             return EqualsOrdinal(a, b);
         }
 
+        /// <summary> Compare case sensitive </summary>
         public static bool EqualsOrdinal(string a, string b)
         {
             return string.Equals(a, b, System.StringComparison.Ordinal);
