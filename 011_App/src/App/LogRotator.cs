@@ -111,11 +111,11 @@ namespace App
         {
             switch (MasterFile.InitFrequency)
             {
-                case LogFileInitFrequency.Daily:
+                case LogFileInitFrequency.Day:
                     return begin.AddDays(1);
-                case LogFileInitFrequency.Weekly:
+                case LogFileInitFrequency.Week:
                     return begin.AddDays(7);
-                case LogFileInitFrequency.Monthly:
+                case LogFileInitFrequency.Month:
                     // AddMonths clamps to the last day, so a file created on 31 January expires on
                     // 28 or 29 February.
                     return begin.AddMonths(1);

@@ -6,10 +6,7 @@ namespace NormeRex.Security.LoginLog
     using System.Xml.Serialization;
 
     using NormeRex.Data;
-    using NormeRex.MetaData;
     using NormeRex.Security.Data.Interfaces;
-
-    using Props = NormeRex.Security.Data.Helpers.PropertyNames.LoginLogOperation;
 
     [XmlType("Operation")]
     public class ExportableLoginOperation : Data.Models.LoginLogOperation,

@@ -13,8 +13,6 @@ namespace NormeRex.Security.LoginLog
     using NormeRex.Security.Data.Models;
     using NormeRex.Security.Logs;
 
-    using Properties;
-
     /// <summary>
     /// A simple xml file based login log.
     /// </summary>
@@ -32,22 +30,22 @@ namespace NormeRex.Security.LoginLog
 
         public void LogLogInAttempt(string userName, string userId, bool success, string description = "")
         {
-            LogOperation(CreateOperation(userName, userId, LoginLogOperationType.attempt, success, description));
+            LogOperation(CreateOperation(userName, userId, LoginLogOperationType.LogIn, success, description));
         }
 
         public void LogUserLockedOut(string userName, string userId, string description)
         {
-            LogOperation(CreateOperation(userName, userId, LoginLogOperationType.locked, false, description));
+            LogOperation(CreateOperation(userName, userId, LoginLogOperationType.AccountLockedOut, false, description));
         }
 
         public void LogLogOut(string userName, string userId, string description)
         {
-            LogOperation(CreateOperation(userName, userId, LoginLogOperationType.logout, true, description));
+            LogOperation(CreateOperation(userName, userId, LoginLogOperationType.LogOut, true, description));
         }
 
         public void LogAuthentication(string userName, string userId, string description)
         {
-            LogOperation(CreateOperation(userName, userId, LoginLogOperationType.authentication, true, description));
+            LogOperation(CreateOperation(userName, userId, LoginLogOperationType.Authentication, true, description));
         }
 
         private void LogOperation(ExportableLoginOperation logEntry)
