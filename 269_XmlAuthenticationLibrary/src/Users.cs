@@ -1,4 +1,7 @@
 using System.Xml.Serialization;
+using NormeRex.Security.Data.Models;
+
+namespace XmlAuthenticationLibrary;
 
 /// <remarks/>
 [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.18020")]

@@ -8,6 +8,7 @@ namespace NormeRex.Tests
     using NormeRex.PlugIns;
     using NormeRex.PlugIns.IO;
     using NormeRex.PlugIns.Logging;
+    using Auth = NormeRex.PlugIns.Interfaces.Security;
     using NormeRex.Security.Data.Interfaces;
     using NormeRex.Security.Data.Models;
     using NormeRex.Security.Logs;
@@ -101,6 +102,38 @@ namespace NormeRex.Tests
                 File.WriteAllText(logFile, File.ReadAllText(logFile).Replace("anna", "eve"), System.Text.Encoding.Unicode);
                 Assert.Throws<InconsistentLogConfigurationException>(() => trail.EnumerateRecords(r => true));
             }
+        }
+        private const string UsersFile =
+            "<Users>" +
+            "<User UserName='anna' Password='secret' Enabled='true' Group='g1' Level='User' />" +
+            "<User UserName='bert' Password='secret' Enabled='false' Group='g1' Level='User' />" +
+            "<User UserName='carl' Password='secret' Enabled='true' Locked='true' Group='g1' Level='User' />" +
+            "</Users>";
+
+        /// <summary> 269's XML module, created by assembly and class name as the security configuration's AuthenticationAssembly/AuthenticationClass name it. </summary>
+        [Fact]
+        public void XmlAuthenticationAcceptsTheRightPasswordOnly()
+        {
+            var config = Path.Combine(folder, "Users.xml");
+            File.WriteAllText(config, UsersFile);
+            var module = container.Resolve<IPlugInFactory>().CreatePlugIn<Auth.IAuthentication>("NormeRex", "XmlAuthenticationLibrary.SimpleXmlAuthentication");
+            var users = (Auth.IUserManagement)module;
+            users.Initialise(config, false);
+            Auth.UserLogInFailedEventArgs failed = null;
+            users.UserLogInFailed += (s, e) => failed = e;
+
+            Assert.True(module.LogIn("Anna", "secret", false));
+            Assert.Equal("anna", module.LoggedInUser);
+            module.LogOut();
+            Assert.Null(module.LoggedInUser);
+
+            Assert.False(module.LogIn("anna", "wrong", false));
+            Assert.Equal("anna", failed.UserName);
+            Assert.False(module.LogIn("bert", "secret", false));
+            Assert.False(module.LogIn("carl", "secret", false));
+            Assert.True(failed.IsLockedOut);
+            Assert.False(module.LogIn(true, false));
+            Assert.Null(module.LoggedInUser);
         }
     }
 }

@@ -1,6 +1,6 @@
 using System;
 using NormeRex.PlugIns.Interfaces.Security;
-using LoginManagementLibrary;
+using NormeRex.Security.Common;
 
 namespace XmlAuthenticationLibrary
 {
@@ -31,8 +31,9 @@ namespace XmlAuthenticationLibrary
       DefaultPassword = password;
     }
 
-    bool IDefaultCredentialsContainer.AutoLogIn(out string providedUserName)
+    bool IDefaultCredentialsContainer.AutoLogIn()
     {
+      string providedUserName;
       var result = LogIn(GetUserCredentials, null, out providedUserName);
       return string.IsNullOrEmpty(result);
     }

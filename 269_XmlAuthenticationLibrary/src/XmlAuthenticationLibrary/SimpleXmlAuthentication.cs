@@ -7,7 +7,10 @@ using System.Security.Principal;
 using Common;
 using Common.Helpers;
 using Common.UI.Helpers;
-using LoginManagementLibrary;
+using NormeRex.Security.Common;
+using NormeRex.Security.Common.Exceptions;
+using UsersUser = NormeRex.Security.Data.Models.UsersUser;
+using UsersUserRecord = NormeRex.Security.Data.Models.UsersUserRecord;
 using NormeRex.PlugIns.Interfaces.Security;
 
 namespace XmlAuthenticationLibrary
@@ -32,7 +35,7 @@ namespace XmlAuthenticationLibrary
 
     public SimpleXmlAuthentication()
     {
-      _timeOutTimer = new AuthenticationTimeOutTimer();
+      _timeOutTimer = new AuthenticationTimeOutTimer(new NormeRex.Desktop.Logging.Log());
       _timeOutTimer.TimeOut += OnTimeOut;
     }
 
@@ -115,7 +118,7 @@ namespace XmlAuthenticationLibrary
       if (user != null)
       {
         LoggedInUser = user.UserName;
-        _timeOutTimer.Start();
+        _timeOutTimer.Reset();
         return null;
       }
       return "LogIn attempt failed.";
@@ -139,7 +142,7 @@ namespace XmlAuthenticationLibrary
       if (LoggedInUser == null) throw new UserNotLoggedInException();
       var userName = LoggedInUser.ToString();
       LoggedInUser = null;
-      RaiseLogOut(userName, LogOutType.LoggedOut);
+      RaiseLogOut(userName, LogOutType.UserLogOut);
     }
 
     private void OnTimeOut(AuthenticationTimeOutTimer timer)
@@ -147,7 +150,7 @@ namespace XmlAuthenticationLibrary
       if (LoggedInUser == null) throw new UserNotLoggedInException();
       var userName = LoggedInUser.ToString();
       LoggedInUser = null;
-      RaiseLogOut(userName, LogOutType.TimedOut);
+      RaiseLogOut(userName, LogOutType.TimeOut);
     }
 
     public void ResetLogOutTimeOutTimer()
@@ -170,13 +173,14 @@ namespace XmlAuthenticationLibrary
       {
         LoggedOut(this, new LogOutEventArgs(userName, logOutType));
       }
+      RaiseUserStateChanged(userName, logOutType == LogOutType.TimeOut ? SessionChangedState.SessionAutoLogOutTimeOut : SessionChangedState.LoggedOutFromSession);
     }
 
     public virtual void SetUserLoginSummary(string userName, string lastLoginAttempt)
     {
       var user = GetUserSettings(userName);
       // MA-1091 if user is admin, do not update the loginattempt.
-      if (user != null && user.Level == UserLevel.Admin) { return; }
+      if (user != null && user.Level == UserLevel.SystemAdministrator) { return; }
 
       var existingUser = FindUserInCollection(userName);
       if (existingUser == null)
@@ -204,7 +208,7 @@ namespace XmlAuthenticationLibrary
 
     public virtual SecurityLevels ConsoleAccess
     {
-      get { return SecurityLevels.BasicForms; }
+      get { return SecurityLevels.SecurityAdministrator; }
     }
 
     public bool TryStartEditingSession()
@@ -251,9 +255,9 @@ namespace XmlAuthenticationLibrary
       SaveChanges();
     }
 
-    public void UpdateUser(IUserSettings settings)
+    public void UpdateUser(string originalUserName, IUserSettings settings)
     {
-      var existingUser = FindUserInCollection(settings.UserName);
+      var existingUser = FindUserInCollection(originalUserName);
       if (existingUser == null)
       {
         throw new InvalidOperationException("User with a given name does not exist");
@@ -441,6 +445,154 @@ namespace XmlAuthenticationLibrary
       if (string.IsNullOrEmpty(DefaultUserName)) return false;
       var result = LogIn(_ => new UserCredentials(DefaultUserName, DefaultPassword), null, out providedUserName);
       return string.IsNullOrEmpty(result);
+    }
+
+    private bool _isAnonymousAllowed;
+    private string _anonymousUserName;
+
+    string IAuthentication.LoggedInUser
+    {
+      get { return LoggedInUser == null ? null : LoggedInUser.ToString(); }
+    }
+
+    // The users file is read in this process; there is no session shared through a service.
+    public virtual bool IsSessionSupported
+    {
+      get { return false; }
+    }
+
+    public virtual string UserDomainName
+    {
+      get { return Environment.MachineName; }
+    }
+
+    public string AnonymousUserName
+    {
+      get { return _anonymousUserName; }
+    }
+
+    public void Initialise(bool isSynchronized)
+    {
+    }
+
+    public virtual void Initialise(string config, bool isAnonymousAllowed, string anonymousUserName = null)
+    {
+      _isAnonymousAllowed = isAnonymousAllowed;
+      _anonymousUserName = anonymousUserName;
+      Initialise(config);
+    }
+
+    public virtual void ReloadData()
+    {
+      Initialise(_config);
+    }
+
+    public bool LogIn(bool logInAsAnonymous, bool currentUserIsAnonymous)
+    {
+      if (logInAsAnonymous)
+      {
+        ValidateState();
+        if (!_isAnonymousAllowed) return false;
+        LeaveCurrentUser(currentUserIsAnonymous);
+        LoggedInUser = AnonymousUserName;
+        RaiseUserStateChanged(AnonymousUserName, SessionChangedState.LoggedInToSession);
+        return true;
+      }
+
+      LeaveCurrentUser(currentUserIsAnonymous);
+      return CompleteLogIn(LogIn(GetUserCredentials, null, out var providedUserName), providedUserName);
+    }
+
+    public bool LogIn(string userName, string password, bool currentUserIsAnonymous)
+    {
+      ValidateState();
+      var user = FindUserInCollection(userName);
+      if (user != null && user.Locked)
+      {
+        RaiseUserLogInFailed(userName, "The user account is locked.", true);
+        return false;
+      }
+
+      LeaveCurrentUser(currentUserIsAnonymous);
+      return CompleteLogIn(LogIn(_ => new UserCredentials(userName, password), null, out var providedUserName), providedUserName);
+    }
+
+    /// <summary>
+    /// An anonymous session gives way to the user logging in.
+    /// </summary>
+    private void LeaveCurrentUser(bool currentUserIsAnonymous)
+    {
+      if (currentUserIsAnonymous && LoggedInUser != null)
+      {
+        LoggedInUser = null;
+      }
+    }
+
+    private bool CompleteLogIn(string errorMessage, string providedUserName)
+    {
+      if (errorMessage != null)
+      {
+        if (!string.IsNullOrEmpty(providedUserName)) RaiseUserLogInFailed(providedUserName, errorMessage, false);
+        return false;
+      }
+      if (LoggedInUser == null) return false;
+
+      var settings = GetUserSettings(LoggedInUser.ToString());
+      if (settings.IsPasswordChangeRequired && UserPasswordChangeRequired != null)
+      {
+        var args = new UserPasswordChangeRequiredEventArgs { UserName = settings.UserName };
+        UserPasswordChangeRequired(this, args);
+        if (args.Cancel)
+        {
+          _timeOutTimer.Stop();
+          LoggedInUser = null;
+          return false;
+        }
+      }
+      RaiseUserStateChanged(settings.UserName, SessionChangedState.LoggedInToSession);
+      return true;
+    }
+
+    bool IAuthentication.ValidateState()
+    {
+      return _isInitialised && _userCollection != null;
+    }
+
+    public event EventHandler<UserStateChangedEventArgs> UserStateChanged;
+
+    public event EventHandler<UserLogInFailedEventArgs> UserLogInFailed;
+
+    public event EventHandler<UserPasswordChangeRequiredEventArgs> UserPasswordChangeRequired;
+
+    private void RaiseUserStateChanged(string userName, SessionChangedState state)
+    {
+      if (UserStateChanged != null)
+      {
+        UserStateChanged(this, new UserStateChangedEventArgs(userName, state));
+      }
+    }
+
+    private void RaiseUserLogInFailed(string userName, string errorMessage, bool isLockedOut)
+    {
+      if (UserLogInFailed != null)
+      {
+        UserLogInFailed(this, new UserLogInFailedEventArgs { UserName = userName, ErrorMessage = errorMessage, IsLockedOut = isLockedOut });
+      }
+    }
+
+    public virtual IUserSettings GetOrAddUserSettings(string userName, bool addToCollection = false)
+    {
+      var settings = GetUserSettings(userName);
+      if (settings != null || !addToCollection) return settings;
+
+      CreateUser(new EditableUserSettings { UserName = userName, IsEnabled = true, Level = UserLevel.User, LastPasswordChange = DateTime.UtcNow, PasswordHistory = new string[0] });
+      return GetUserSettings(userName);
+    }
+
+    public bool AutoLogIn()
+    {
+      string providedUserName;
+      return AutoLogIn(out providedUserName);
     }
   }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using NormeRex.PlugIns.Interfaces.Security;
+using UsersUserLevel = NormeRex.Security.Data.Models.UserLevel;
 
 namespace XmlAuthenticationLibrary
 {
@@ -30,7 +31,7 @@ namespace XmlAuthenticationLibrary
       }
       catch (Exception)
       {
-        return UserLevel.Scientist;
+        return UserLevel.User;
       }
     }
   }
