@@ -2,6 +2,7 @@ namespace NormeRex
 {
     using System;
     using System.IO;
+    using NormeRex.Common;
 
     /// <summary>
     /// Builds file paths that no other caller will be given.
@@ -16,6 +17,15 @@ namespace NormeRex
         {
             var folder = string.IsNullOrEmpty(directory) ? Path.GetTempPath() : directory;
             return Path.Combine(folder, Guid.NewGuid().ToString("N") + extension);
+        }
+
+        /// <summary>
+        /// A file name in the folder that no file there has yet: "name (1).ext", "name (2).ext", ...;
+        /// with allowNonIndexedFileName "name.ext" itself is tried first.
+        /// </summary>
+        public static string GenerateUnique(string folder, string fileNameCore, string ext, bool allowNonIndexedFileName)
+        {
+            return FilePathHelper.GenerateUniqueFileNameInFolder(folder, fileNameCore, ext, allowNonIndexedFileName);
         }
     }
 }
