@@ -11,12 +11,12 @@ namespace NormeRex.PlugIns
         /// <summary>
         /// The event occurs when SAAM is requested for visualization.
         /// </summary>
-        event Action<PluginSaamMessageInfo> PluginSaamMessageRequested;
+        event Action<Saam.PluginSaamMessageInfo> PluginSaamMessageRequested;
 
         /// <summary>
         /// Visualizes SAAM.
         /// </summary>
         /// <param name="msgInfo">Information to visualize in SAAM.</param>
-        void ShowSaam(PluginSaamMessageInfo msgInfo);
+        void ShowSaam(Saam.PluginSaamMessageInfo msgInfo);
     }
 }

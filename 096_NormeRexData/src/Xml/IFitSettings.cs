@@ -23,5 +23,11 @@ namespace NormeRex.Data.Xml {
         double WeightInfinityReplacementFiniteMaxFactor { get; }
         
         bool WeightInfinityReplacementFiniteMaxFactorSpecified { get; }
+        
+        bool FitMethodPerContainer { get; }
+        
+        double FitParameterConfidenceInterval { get; }
+        
+        Constraint[] FitConstraints { get; }
     }
 }

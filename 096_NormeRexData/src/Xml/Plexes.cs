@@ -10,7 +10,7 @@ namespace NormeRex.Data.Xml {
 	[System.Xml.Serialization.XmlRootAttribute("Plexes", Namespace="http://www.normerex.com/matrixtransformanalysis", IsNullable=false)]
 	public class MultiplexSettings {
 		
-		private PlexesContainer[] containerField;
+		private MultiplexSettingsContainer[] containerField;
 		
 		private double factorField;
 		
@@ -22,7 +22,7 @@ namespace NormeRex.Data.Xml {
 
 		/// <remarks/>
 		[System.Xml.Serialization.XmlElementAttribute("Container")]
-		public PlexesContainer[] Container
+		public MultiplexSettingsContainer[] Container
 		{
 			get
 			{
@@ -97,7 +97,7 @@ namespace NormeRex.Data.Xml {
 	[System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
 	[System.Diagnostics.DebuggerStepThroughAttribute()]
 	[System.ComponentModel.DesignerCategoryAttribute("code")]
-	public class PlexesContainer {
+	public class MultiplexSettingsContainer {
 		
 		private double startConcentrationField;
 		
@@ -106,7 +106,7 @@ namespace NormeRex.Data.Xml {
 		private string concentrationsField;
 		
 		private string unitsField;
-		public PlexesContainer() {
+		public MultiplexSettingsContainer() {
 		}
 
 		/// <remarks/>
@@ -164,6 +164,21 @@ namespace NormeRex.Data.Xml {
 				this.unitsField = value;
 			}
 		}
+		/// <remarks/>
+		[System.Xml.Serialization.XmlAttributeAttribute()]
+		public CurveFitWeightMethod WeightMethod { get; set; }
+
+		/// <remarks/>
+		[System.Xml.Serialization.XmlIgnoreAttribute()]
+		public bool WeightMethodSpecified { get; set; }
+
+		/// <remarks/>
+		[System.Xml.Serialization.XmlAttributeAttribute()]
+		public FitMethod FitMethod { get; set; }
+
+		/// <remarks/>
+		[System.Xml.Serialization.XmlIgnoreAttribute()]
+		public bool FitMethodSpecified { get; set; }
 	}
 	
 	/// <remarks/>

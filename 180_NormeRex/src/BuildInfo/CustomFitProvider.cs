@@ -13,6 +13,8 @@ using NormeRex.PlugIns.Fitting;
 using NormeRex.PlugIns.Saam;
 using NormeRex.PlugIns.Expressions;
 using MethodEstimate = NormeRex.Data.Xml.MethodEstimate;
+using PluginSaamMessageInfo = NormeRex.PlugIns.Saam.PluginSaamMessageInfo;
+using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
 
 namespace BuildInfo
 {
@@ -61,7 +63,7 @@ namespace BuildInfo
             var fitMethod = GetFitMethod();
             switch (fitMethod)
             {
-                case FitMethod.BestFitSearch:
+                case FitMethod.BestFit:
                     ApplyBestFitSearch(fitInfo);
                     break;
 

@@ -113,7 +113,7 @@ namespace NormeRex.Analysis.Fitting
 			var hasConstraints = transformParameters.FitSettings.FitConstraints?.Any() == true;
 			var hasConstraintSupportedMethod =
 				fitInfo.UsedFitMethod.HasValue &&
-				(fitInfo.UsedFitMethod == FitMethod.nonlineark || fitInfo.UsedFitMethod == FitMethod.logisticrk);
+				(fitInfo.UsedFitMethod == FitMethod.Item4PL || fitInfo.UsedFitMethod == FitMethod.Item5PL);
 
 			return hasConstraints && hasConstraintSupportedMethod;
 		}
@@ -141,7 +141,7 @@ namespace NormeRex.Analysis.Fitting
 			// Expressions are evaluated against the first input matrix of the transform, in its
 			// fit field.
 			var fitMatrix = ProcessorData.MatricesInfo[transformDefinition.Matrices.Input[0].Id];
-			return AnalysisContext.GetEvaluator().ForContainer(zContainerIndex).ForMatrix(fitMatrix.ZIndex, MatrixFieldType.fit);
+			return AnalysisContext.GetEvaluator().ForContainer(zContainerIndex).ForMatrix(fitMatrix.ZIndex, MatrixFieldType.Numeric);
 		}
 
 		private void ApplyConstraints(IReadOnlyList<Constraint> constraints, IContextualEvaluator evaluator, ITransformCurveFit curveFit, ICalculationLoggerBase logger, ClassName transformClassName, int currentTransformNo)
@@ -192,7 +192,7 @@ namespace NormeRex.Analysis.Fitting
 							.Append("' ")
 							.Append($"in transform #{currentTransformNo + 1}. Coefficient value is not applied.")
 							.ToString(),
-						CalculationLogLevel.essential);
+						CalculationLogLevel.Summary);
 
 				// Throws after logging, which aborts constraint application and the Create call
 				// for this transform.

@@ -62,7 +62,7 @@ namespace NormeRex.MatrixTransform.Analysis.TransformData
             {
                 WeightMethodStr = CurveFitHelper.GetWeightMethodString(settings.WeightMethod);
             }
-            if (settings.FitMethod == FitMethod.BestFitSearch)
+            if (settings.FitMethod == FitMethod.BestFit)
             {
                 if (settings.BestFitSearch == null)
                 {

@@ -1,0 +1,7 @@
+namespace BuildInfo
+{
+    internal sealed class StringArrayFactory
+    {
+        internal static string[] CreateArray(int length) => new string[length];
+    }
+}

@@ -1,0 +1,7 @@
+namespace BuildInfo
+{
+    internal sealed class StringConcatenator
+    {
+        internal static string Concatenate(string first, string second) => first + second;
+    }
+}

@@ -1,0 +1,7 @@
+namespace BuildInfo
+{
+    internal sealed class StringInequalityCheck
+    {
+        internal static bool NotEqual(string first, string second) => first != second;
+    }
+}
