@@ -135,9 +135,11 @@ namespace NormeRex.PlugIns.Fitting
 
             switch (fitMethod)
             {
+                case FitMethod.Item4PL:
+                case FitMethod.Item5PL:
                 case FitMethod.Polynomial:
                 case FitMethod.UserDefined:
-                    // Strips "Item" from the enum name for Polynomial and UserDefined.
+                    // Strips "Item" from the enum name ("Item4PL" is the factory's "4PL").
                     name = name.Replace("Item", "");
                     break;
                 case FitMethod.Akima:
