@@ -146,15 +146,18 @@ namespace Aspose.Words.Internal
                     var salt = new byte[16];
                     using (var random = RandomNumberGenerator.Create())
                         random.GetBytes(salt);
-                    const int spinCount = 100000;
+                    const uint spinCount = 100000;
                     settings.Append(new DocumentProtection
                     {
                         Edit = DocumentProtectionValues.ReadOnly,
                         Enforcement = OnOffValue.FromBoolean(true),
-                        AlgorithmName = "SHA-512",
-                        SpinCount = spinCount,
-                        SaltValue = Convert.ToBase64String(salt),
-                        HashValue = Convert.ToBase64String(PasswordHash.Compute(this.doc.ProtectionPassword ?? string.Empty, salt, spinCount)),
+                        CryptographicProviderType = CryptProviderValues.RsaAdvancedEncryptionStandard,
+                        CryptographicAlgorithmClass = CryptAlgorithmClassValues.Hash,
+                        CryptographicAlgorithmType = CryptAlgorithmValues.TypeAny,
+                        CryptographicAlgorithmSid = 14,
+                        CryptographicSpinCount = spinCount,
+                        Salt = Convert.ToBase64String(salt),
+                        Hash = Convert.ToBase64String(PasswordHash.Compute(this.doc.ProtectionPassword ?? string.Empty, salt, spinCount)),
                     });
                 }
 
@@ -646,15 +649,18 @@ namespace Aspose.Words.Internal
         }
     }
 
-    /// <summary>The password hash of document protection: SHA-512 of salt and password, then spun.</summary>
+    /// <summary>
+    /// The password hash of document protection: SHA-512 of salt and password (UTF-16), then hashed
+    /// again with each iteration number. Word's own older pre-hash of the password is not applied.
+    /// </summary>
     internal static class PasswordHash
     {
-        internal static byte[] Compute(string password, byte[] salt, int spinCount)
+        internal static byte[] Compute(string password, byte[] salt, uint spinCount)
         {
             using (var sha = SHA512.Create())
             {
                 var hash = sha.ComputeHash(salt.Concat(Encoding.Unicode.GetBytes(password)).ToArray());
-                for (var i = 0; i < spinCount; i++)
+                for (uint i = 0; i < spinCount; i++)
                     hash = sha.ComputeHash(hash.Concat(BitConverter.GetBytes(i)).ToArray());
                 return hash;
             }
