@@ -216,6 +216,17 @@ namespace Aspose.Slides.Internal
                     element = this.NewElement(shape, slidePart, dx, dy);
                 }
 
+                if (shape.Source != null && !string.IsNullOrEmpty(shape.ClickUrl))
+                {
+                    var properties = element.Descendants<P.NonVisualDrawingProperties>().FirstOrDefault();
+                    if (properties != null)
+                    {
+                        properties.RemoveAllChildren<D.HyperlinkOnClick>();
+                        var relationship = slidePart.AddHyperlinkRelationship(new Uri(shape.ClickUrl, UriKind.RelativeOrAbsolute), true);
+                        properties.PrependChild(new D.HyperlinkOnClick { Id = relationship.Id });
+                    }
+                }
+
                 this.ApplyLocks(shape, element);
                 return element;
             }
