@@ -18,6 +18,21 @@ namespace NormeRex.PlugIns.Expressions
         /// <summary>
         /// String value expression.
         /// </summary>
-        String
+        String,
+
+        /// <summary>
+        /// No parameter: an argument beyond the signature's parameters, which the parser refuses.
+        /// </summary>
+        None,
+
+        /// <summary>
+        /// A keyword argument written as PREFIX.value (e.g. SAMPLETYPE.Blank), formatted back with its prefix.
+        /// </summary>
+        KeyWord,
+
+        /// <summary>
+        /// Numeric value expression (the same as <see cref="Double"/>).
+        /// </summary>
+        Numeric = Double
     }
 }

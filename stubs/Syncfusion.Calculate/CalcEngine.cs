@@ -1,20 +1,35 @@
 // Stand-in for Syncfusion.Calculate's CalcEngine (not served by any registry): the formula syntax of our callers
 // ([name] references, + - * / ^, functions with the culture's argument separator) evaluated by NCalc.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 using NCalc;
 using NCalc.Exceptions;
 
 namespace Syncfusion.Calculate
 {
-    public class CalcEngine
+    public class CalcEngine : IDisposable
     {
         public delegate string LibraryFunction(string args);
 
+        private const string TrueValue = "TRUE";
+        private const string FalseValue = "FALSE";
+
         private readonly IDictionary<string, string> values;
         private readonly Dictionary<string, LibraryFunction> libraryFunctions = new Dictionary<string, LibraryFunction>(StringComparer.OrdinalIgnoreCase);
+        private Exception libraryComputationException;
+
+        /// <summary>The error texts results may be (index 1 a syntax error, 3 a division by zero, 5 an unknown name).</summary>
+        public ArrayList ErrorStrings { get; } = new ArrayList { "#N/A", "invalid expression", "#VALUE!", "#DIV/0!", "#NUM!", "#NAME?" };
+
+        /// <summary>Whether an exception thrown in a library function reaches the caller (else its message is the result).</summary>
+        public bool RethrowLibraryComputationExceptions { get; set; }
+
+        /// <summary>Spreadsheet evaluation rules; the stand-in always follows them (TRUE/FALSE results, #-error texts).</summary>
+        public bool ExcelLikeComputations { get; set; }
 
         public CalcEngine(IDictionary<string, string> values)
         {
@@ -35,13 +50,105 @@ namespace Syncfusion.Calculate
             return true;
         }
 
-        internal string ParseAndCompute(string formula)
+        /// <summary>Removes a library function; false when there is none of that name.</summary>
+        public bool RemoveFunction(string name)
+        {
+            return name != null && this.libraryFunctions.Remove(name);
+        }
+
+        /// <summary>Checks a formula's syntax and returns it in the form ComputeFormula takes; a syntax error throws, or
+        /// with rethrows off is returned as its error text.</summary>
+        public string ParseFormula(string formula)
+        {
+            var text = StripFormula(formula);
+            var check = new Expression(text.Replace("^", "**"), ExpressionOptions.IgnoreCaseAtBuiltInFunctions);
+            if (check.HasErrors())
+            {
+                if (this.RethrowLibraryComputationExceptions)
+                {
+                    throw new FormatException((string)this.ErrorStrings[1] + ": " + check.Error?.Message);
+                }
+                return (string)this.ErrorStrings[1];
+            }
+            return text;
+        }
+
+        /// <summary>Computes a parsed formula: a number in the current culture, TRUE/FALSE, text or an error text.</summary>
+        public string ComputeFormula(string parsedFormula)
+        {
+            try
+            {
+                return this.ParseAndCompute(parsedFormula);
+            }
+            catch (ArgumentException) when (!this.RethrowLibraryComputationExceptions)
+            {
+                // An unknown name among the values.
+                return (string)this.ErrorStrings[1];
+            }
+        }
+
+        /// <summary>The value of an argument (a number, text or formula); an error value throws, or with rethrows off is
+        /// returned as its text.</summary>
+        public string GetValueFromArg(string arg)
+        {
+            var text = (arg ?? string.Empty).Trim();
+            var result = this.ErrorStrings.Contains(text) ? text : this.ComputeFormula(text);
+            if (this.ErrorStrings.Contains(result) && this.RethrowLibraryComputationExceptions)
+            {
+                throw new ArgumentException(result);
+            }
+            return result;
+        }
+
+        /// <summary>Forgets the exception a library function threw in an earlier computation.</summary>
+        public void ClearLibraryComputationException()
+        {
+            this.libraryComputationException = null;
+        }
+
+        /// <summary>IF(condition, then, else) over evaluated arguments: TRUE or a non-zero number picks the second.</summary>
+        public string ComputeIf(string args)
+        {
+            var parts = (args ?? string.Empty).Split(ParseArgumentSeparator);
+            if (parts.Length != 3)
+            {
+                return (string)this.ErrorStrings[0];
+            }
+            var condition = parts[0].Trim();
+            bool isTrue = string.Equals(condition, TrueValue, StringComparison.OrdinalIgnoreCase)
+                || (double.TryParse(condition, NumberStyles.Float, CultureInfo.CurrentCulture, out var number) && number != 0);
+            return (isTrue ? parts[1] : parts[2]).Trim();
+        }
+
+        public string ComputeTrue(string args)
+        {
+            return TrueValue;
+        }
+
+        public string ComputeFalse(string args)
+        {
+            return FalseValue;
+        }
+
+        public void Dispose()
+        {
+            this.libraryFunctions.Clear();
+            this.libraryComputationException = null;
+        }
+
+        private static string StripFormula(string formula)
         {
             var text = (formula ?? string.Empty).Trim();
             if (text.StartsWith("="))
             {
                 text = text.Substring(1);
             }
+            return text;
+        }
+
+        internal string ParseAndCompute(string formula)
+        {
+            var text = StripFormula(formula);
             // ^ is the power operator here; NCalc spells it **.
             text = text.Replace("^", "**");
 
@@ -61,7 +168,16 @@ namespace Syncfusion.Calculate
                 var arguments = Enumerable.Range(0, args.Parameters.Count).Select(i => args.Parameters.Evaluate(i)).ToArray();
                 if (this.libraryFunctions.TryGetValue(name, out var function))
                 {
-                    var result = function(string.Join(ParseArgumentSeparator.ToString(), arguments.Select(ToText)));
+                    string result;
+                    try
+                    {
+                        result = function(string.Join(ParseArgumentSeparator.ToString(), arguments.Select(ToText)));
+                    }
+                    catch (Exception ex)
+                    {
+                        this.libraryComputationException = ex;
+                        throw;
+                    }
                     args.Result = double.TryParse(result, NumberStyles.Float, CultureInfo.CurrentCulture, out var number) ? (object)number : result;
                     return;
                 }
@@ -94,6 +210,15 @@ namespace Syncfusion.Calculate
             {
                 value = expression.Evaluate(default);
             }
+            catch (Exception) when (this.libraryComputationException != null)
+            {
+                var libraryException = this.libraryComputationException;
+                if (this.RethrowLibraryComputationExceptions)
+                {
+                    ExceptionDispatchInfo.Capture(libraryException).Throw();
+                }
+                return libraryException.Message;
+            }
             catch (NCalcFunctionNotFoundException)
             {
                 return "#NAME?";
@@ -114,7 +239,7 @@ namespace Syncfusion.Calculate
             switch (value)
             {
                 case bool b:
-                    return b ? "TRUE" : "FALSE";
+                    return b ? TrueValue : FalseValue;
                 case string s:
                     return s;
                 case null:

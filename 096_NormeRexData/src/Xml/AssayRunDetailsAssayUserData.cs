@@ -8,7 +8,20 @@ namespace NormeRex.Data.Xml
 	public class AssayRunDetailsAssayUserData
 	{
 		/// <remarks/>
+		public AssayRunDetailsAssayUserDataRawData RawData { get; set; }
+
+		/// <remarks/>
+		public AssayRunDetailsAssayUserDataFieldData FieldData { get; set; }
+
+		/// <remarks/>
 		public AssayRunDetailsAssayUserDataLayout Layout { get; set; }
+
+		/// <remarks/>
+		public AssayRunDetailsAssayUserDataAnalysisOptions AnalysisOptions { get; set; }
+
+		/// <summary>The run properties that belong to no transform.</summary>
+		[XmlArrayItem("Item", IsNullable = false)]
+		public AssayRunDetailsAssayUserDataItem[] Properties { get; set; }
 
 		/// <summary>One entry per table column, its values comma separated.</summary>
 		[XmlElement("TableData")]

@@ -37,7 +37,7 @@ namespace App.Expressions
             }
             catch (Exception ex)
             {
-                throw new CalculationException(FunctionName, ex.Message);
+                throw new NormeRex.PlugIns.Expressions.CalculationException(FunctionName, ex.Message);
             }
         }
 

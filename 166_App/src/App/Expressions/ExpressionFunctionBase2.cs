@@ -4,7 +4,6 @@ namespace App.Expressions
     using NormeRex.Data.Helpers;
     using NormeRex.Data.Layout;
     using static NormeRex.Data.Layout.LayoutDetails;
-    using NormeRex.Data.Pickers;
     using NormeRex.Data.Pmc;
     using NormeRex.Data.Xml;
     using NormeRex.PlugIns.Expressions;
@@ -199,7 +198,7 @@ namespace App.Expressions
         {
             if (this.Layout == null)
             {
-                throw new CalculationException(
+                throw new NormeRex.PlugIns.Expressions.CalculationException(
                     propertyName,
                     "There is no layout associated with this evaluation.");
             }
@@ -210,7 +209,7 @@ namespace App.Expressions
             // A UPositionIndex of 0 means no position context has been set.
             if (this.Context.UPositionIndex == 0)
             {
-                throw new CalculationException(
+                throw new NormeRex.PlugIns.Expressions.CalculationException(
                     propertyName,
                     "The position number context has not been specified.");
             }

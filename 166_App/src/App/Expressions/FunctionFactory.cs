@@ -88,7 +88,7 @@ namespace App.Expressions
             // letter-based.
             if (int.TryParse(str, NumberStyles.Integer, CultureInfo.InvariantCulture, out var val))
                 return new FieldDescriptor(val, false);
-            else if (PositionHelpers.TryParseIndexFromLetters(str, ref val))
+            else if (PositionHelpers.TryParseIndexFromLetters(str, out val))
                 return new FieldDescriptor(val, true);
             else
                 return null;

@@ -252,22 +252,22 @@ new int[1];
         {
             // Only checks that a layout exists; the position number does not require the position
             // to be in the layout, unlike group, type and replicate.
-            LayoutReader.EnsureLayout("PosNum");
+            LayoutReader.GetLayout("PosNum");
             return FormatValue(CurrentContext.UPositionIndex);
         }
         public string GetPositionGroup(string arguments)
         {
-            LayoutReader.EnsurePositionInLayout("PosGroup");
+            LayoutReader.RequireLayoutAndPosition("PosGroup");
             return FormatValue(CurrentSampleInfo.Group);
         }
         public string GetPositionType(string arguments)
         {
-            LayoutReader.EnsurePositionInLayout("PosType");
+            LayoutReader.RequireLayoutAndPosition("PosType");
             return FormatValue(CurrentSampleInfo.TypeId);
         }
         public string GetPositionReplicate(string arguments)
         {
-            LayoutReader.EnsurePositionInLayout("PosReplicate");
+            LayoutReader.RequireLayoutAndPosition("PosReplicate");
             int typeId = CurrentSampleInfo.TypeId; int group = CurrentSampleInfo.Group; int replicateNumber = GetReplicateNumber(Context.ZPositionIndex, typeId, group);
             return FormatValue(replicateNumber);
         }

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using NormeRex.Data;
 using NormeRex.Data.Xml;
+using NumericalFormatting = NormeRex.Data.Xml.NumericalFormatting;
 
 namespace App.Expressions
 {
@@ -28,9 +29,9 @@ namespace App.Expressions
         static readonly System.Collections.Generic.Dictionary<string, NumericalFormatting> NumericalFormattingTypes =
             new System.Collections.Generic.Dictionary<string, NumericalFormatting>
             {
-                [DoublePrecAlias] = new NumericalFormatting { Type = NumericalFormattingType.Decimal, Precision = 3 }, 
+                [DoublePrecAlias] = new NumericalFormatting { Type = NumericalFormattingType.DecimalPlaces, Precision = 3 }, 
                 [SignificantFiguresAlias] = new NumericalFormatting { Type = NumericalFormattingType.SignificantFigures, Precision = 6 },
-                [AllDigitsAlias] = new NumericalFormatting { Type = NumericalFormattingType.AllDigits }
+                [AllDigitsAlias] = new NumericalFormatting { Type = NumericalFormattingType.All }
             };
 
         string NumericalFormattingRegex => _numericalFormattingRegex;

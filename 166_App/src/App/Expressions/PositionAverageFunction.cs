@@ -5,6 +5,7 @@ using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns.Expressions;
+using App.Interop;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -124,7 +125,7 @@ namespace App.Expressions
             var cIdx = GetContainerIdx(context);
             var c = Layout.Containers[cIdx];
             var sample = GetSample(cIdx, context.SampleInfo, group);
-            return c.GetPositionIdsByTypeAndGroup(sample, LayoutRowCountMeaning.LongCountAsIs, 1)
+            return c.GetPositionIdsByTypeAndGroup(sample, LayoutRowCountMeaning.LayoutGroups, 1)
                 .Select(pId => new PositionExpression(context.Expression, pId, context));
         }
 

@@ -165,7 +165,7 @@ namespace App.Expressions
 
             // Reached only when neither kind of matrix exists for the given container and matrix
             // numbers.
-            throw new CalculationException( functionName, "The specified selection yielded no results." );
+            throw new NormeRex.PlugIns.Expressions.CalculationException( functionName, "The specified selection yielded no results." );
         }
 
         private IEnumerable<IPosition> ParsePositionsForGetPxYXValuesByType( string arguments, string functionName )
@@ -191,7 +191,7 @@ namespace App.Expressions
             if ( mtrx1D != null )
                 return positions.Select( pos => DataAccessHelpers.GetPosition<Position1D<double>, Matrix1D<double>, double>( mtrx1D, (int)pos - 1 ) );
 
-            throw new CalculationException( functionName, "The specified selection yielded no results." );
+            throw new NormeRex.PlugIns.Expressions.CalculationException( functionName, "The specified selection yielded no results." );
         }
 
         private IEnumerable<IPosition> ParsePositionsForGetPxYXValuesByGrpTyp( string arguments, string functionName )
@@ -218,7 +218,7 @@ namespace App.Expressions
             if ( mtrx1D != null )
                 return positions.Select( pos => DataAccessHelpers.GetPosition<Position1D<double>, Matrix1D<double>, double>( mtrx1D, (int)pos - 1 ) );
 
-            throw new CalculationException( functionName, "The specified selection yielded no results." );
+            throw new NormeRex.PlugIns.Expressions.CalculationException( functionName, "The specified selection yielded no results." );
         }
 
         private IEnumerable<IPosition> ParsePositionsForGetPxYXValuesByIndex( string arguments, string functionName )
@@ -278,7 +278,7 @@ namespace App.Expressions
             if ( idxPositions.Any() == false )
             {
                 var msg = $"GroupNum is out of range (there is no {typeName} on this layout).";
-                throw new CalculationException( functionName, msg );
+                throw new NormeRex.PlugIns.Expressions.CalculationException( functionName, msg );
             }
 
             // Replicate numbers run from 1 to the count of matching positions; with 3 matching
@@ -286,7 +286,7 @@ namespace App.Expressions
             if ( idxPositions.Length < replicate )
             {
                 var msg = $"ReplicateNum is out of range (valid range is 1->{idxPositions.Length} for {typeName}).";
-                throw new CalculationException( functionName, msg );
+                throw new NormeRex.PlugIns.Expressions.CalculationException( functionName, msg );
             }
 
             var containerIndex = container - 1;

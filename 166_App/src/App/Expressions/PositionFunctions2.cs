@@ -2,6 +2,7 @@
 
 using NormeRex.Data.Pmc;
 using NormeRex.PlugIns.Expressions;
+using App.Interop;
 using System;
 using System.Linq;
 using System.Runtime.CompilerServices;

@@ -2,7 +2,6 @@ namespace App.Expressions
 {
     using NormeRex.Data;
     using static NormeRex.Data.Layout.LayoutDetails;
-    using NormeRex.Data.Pickers;
     using NormeRex.Data.Xml;
     using NormeRex.PlugIns.Expressions;
     using System;
@@ -32,6 +31,14 @@ namespace App.Expressions
         /// CurrentContext returns the same object as Context.
         /// </summary>
         protected IFunctionContext CurrentContext
+        {
+            get { return this.Context; }
+        }
+
+        /// <summary>
+        /// The current container, matrix and position numbers, which omitted arguments default to.
+        /// </summary>
+        protected IFunctionContext DefaultIndexes
         {
             get { return this.Context; }
         }

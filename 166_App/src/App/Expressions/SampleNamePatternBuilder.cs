@@ -18,6 +18,15 @@ namespace App.Expressions
         private readonly string[] usedSampleNames;
         private readonly string contextModifier;
 
+        public SampleNamePatternBuilder(Layout layout, ILocale locale)
+        {
+            this.layout = layout;
+            this.locale = locale;
+            // The names as regular-expression text, so names with special characters match as written.
+            this.usedSampleNames = layout.SampleTypes.Select(sampleType => System.Text.RegularExpressions.Regex.Escape(sampleType.Name)).ToArray();
+            this.contextModifier = BuildTrailingParameters();
+        }
+
         private Layout Layout
         {
             get { return this.layout; }

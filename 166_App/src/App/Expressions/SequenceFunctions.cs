@@ -86,7 +86,7 @@ namespace App.Expressions
             }
             catch (Exception e)
             {
-                throw new CalculationException(function, e.Message);
+                throw new NormeRex.PlugIns.Expressions.CalculationException(function, e.Message);
             }
         }
     }

@@ -54,7 +54,7 @@ namespace App.Expressions
 			}
 			catch (Exception ex)
 			{
-				throw new CalculationException("XPath", FormatFailureMessage(query) + " " + ex.Message);
+				throw new NormeRex.PlugIns.Expressions.CalculationException("XPath", FormatFailureMessage(query) + " " + ex.Message);
 			}
 		}
 		#endregion // Public methods
@@ -80,16 +80,16 @@ namespace App.Expressions
 			if (string.IsNullOrEmpty(documentName))
 			{
 				if (Context.Xml == null)
-					throw new CalculationException("XPath", "The Xml context is not specified.");
+					throw new NormeRex.PlugIns.Expressions.CalculationException("XPath", "The Xml context is not specified.");
 
 				return Context.Xml;
 			}
 
 			if (Context.Xmls == null)
-				throw new CalculationException("XPath", "The Xmls context is not specified.");
+				throw new NormeRex.PlugIns.Expressions.CalculationException("XPath", "The Xmls context is not specified.");
 
 			if (!Context.Xmls.ContainsKey(documentName))
-				throw new CalculationException("XPath", "The Xmls context does not contain a document with name \"" + documentName + "\".");
+				throw new NormeRex.PlugIns.Expressions.CalculationException("XPath", "The Xmls context does not contain a document with name \"" + documentName + "\".");
 
 			return Context.Xmls[documentName];
 		}
@@ -118,7 +118,7 @@ namespace App.Expressions
 			// An empty result is treated as failure, whether no node matched or the node was
 			// empty.
 			if (string.IsNullOrEmpty(value))
-				throw new CalculationException("XPath", FormatFailureMessage(query));
+				throw new NormeRex.PlugIns.Expressions.CalculationException("XPath", FormatFailureMessage(query));
 
 			// XML values use invariant formatting. They are converted to the user's number format
 			// so the formula parser reads them.

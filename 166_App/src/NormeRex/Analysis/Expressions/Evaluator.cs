@@ -19,10 +19,13 @@ using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Analysis.Expressions.Arguments;
 
 using NormeRex.PlugIns.Expressions;
+using App.Interop;
 
 using Syncfusion.Calculate;
 
 using LibraryFunction = Syncfusion.Calculate.CalcEngine.LibraryFunction;
+using NumericalFormatting = NormeRex.Data.Xml.NumericalFormatting;
+using CalculationException = App.Expressions.CalculationException;
 
 namespace NormeRex.Analysis.Expressions
 {
@@ -432,7 +435,7 @@ namespace NormeRex.Analysis.Expressions
         #endregion Private Methods
         #region Public Constructors
 
-        public Evaluator(Containers<double> pmc, FieldContainers fieldData, SupportedMeasurements measurements, Layout layout)
+        public Evaluator(Containers<double> pmc, FieldContainers fieldData, SupportedMeasurements measurements, LayoutDetails.Layout layout)
             : this(new ProtocolContext { NumericData = pmc, FieldData = fieldData, Measurements = measurements, Layout = layout }) { }
 
         public Evaluator()
@@ -515,7 +518,7 @@ namespace NormeRex.Analysis.Expressions
 
         public SupportedMeasurements Measurements { get { return this.ProtocolContext.Measurements; } }
 
-        public Layout Layout { get { return this.ProtocolContext.Layout; } }
+        public LayoutDetails.Layout Layout { get { return this.ProtocolContext.Layout; } }
 
         public EvaluatorContext DataContext { get { return this.dataContext; } }
 
@@ -845,7 +848,7 @@ namespace NormeRex.Analysis.Expressions
         /// </summary>
         private string FormatResult(NumericalFormatting nformat, string result)
         {
-            if (nformat == null || nformat.Type == NumericalFormattingType.Unformatted ||
+            if (nformat == null || nformat.Type == NumericalFormattingType.All ||
                 !double.TryParse(result, NumberStyles.Float, CultureInfo.CurrentCulture, out double r))
             {
                 return result;

@@ -7,7 +7,7 @@ namespace NormeRex.Data.Persistence
 
     using global::App;
     using global::NormeRex.Data.Layout;
-    using global::NormeRex.Data.Layout.LayoutDetails;
+    using static global::NormeRex.Data.Layout.LayoutDetails;
     using global::NormeRex.Data.Pmc;
     using global::NormeRex.Data.Persistence.Models;
     using global::NormeRex.Data.Xml;

@@ -8,7 +8,6 @@ using NormeRex.Data.Layout;
 using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Persistence.Models;
-using NormeRex.Data.Pmc.Legacy;
 using NormeRex.Data.Xml;
 
 namespace NormeRex.Data.Persistence

@@ -37,7 +37,7 @@ namespace NormeRex.Analysis.Expressions.Helpers
             // integer part ending in the decimal mark, digits, and an optional exponent, for
             // example "-1.5e3".
             var regEx = string.Format(@"(?<SampleOrPosition>[a-zA-Z]+\d*(?:\.\d*){{0,2}})|(?<Number>[-]?([0-9]*[{0}])?[0-9]+([eE][-+]?[0-9]+)?)|(?<Separator>{1})", 
-                from.NumberFormat.NumberDecimalSeparator, CsvFormatter.DetermineSeparator(from));
+                from.NumberFormat.NumberDecimalSeparator, CsvFormatter.DetermineListSeparator(from));
             var matches = Regex.Matches(expression, regEx, RegexOptions.IgnoreCase);
             foreach (Match match in matches)
             {
@@ -45,7 +45,7 @@ namespace NormeRex.Analysis.Expressions.Helpers
                 {
                     translated = translated.Remove(match.Groups["Separator"].Index, match.Groups["Separator"].Length);
                     // The source list separator is swapped for the target culture's separator.
-                    translated = translated.Insert(match.Groups["Separator"].Index, CsvFormatter.DetermineSeparator(to));
+                    translated = translated.Insert(match.Groups["Separator"].Index, CsvFormatter.DetermineListSeparator(to));
                 }
                 if (match.Groups["Number"].Success)
                 {

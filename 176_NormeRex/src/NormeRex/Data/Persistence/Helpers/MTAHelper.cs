@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using NormeRex.Data.Core.IO;
 using NormeRex.Data.Xml;
 
 namespace NormeRex.Data.Persistence.Helpers

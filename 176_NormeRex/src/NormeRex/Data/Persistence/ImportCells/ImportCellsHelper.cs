@@ -172,7 +172,7 @@ namespace NormeRex.Data.Persistence.ImportCells
                 return workbook.Worksheets[0];
         }
 
-        private static CellArea GetTargetCellArea(string selectionReference, Cells cells)
+        private static CellArea GetTargetCellArea(string selectionReference, Aspose.Cells.Cells cells)
         {
             selectionReference = SimplifyReferenceString(selectionReference);
 

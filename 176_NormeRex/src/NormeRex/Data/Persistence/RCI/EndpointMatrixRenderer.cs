@@ -15,11 +15,11 @@ namespace NormeRex.Data.Persistence.RCI
     public class EndpointMatrixRenderer : LayoutRenderer
     {
         private const int BorderWidth = 1;
-        private readonly NumericalFormatting numericalFormatting;
+        private readonly Xml.NumericalFormatting numericalFormatting;
         
         private float? textSize = null;
 
-        public EndpointMatrixRenderer(Matrix1D<double> matrix, Layout.LayoutDetails.Layout layout, int zPlateIndex, NumericalFormatting numericalFormatting = null)
+        public EndpointMatrixRenderer(Matrix1D<double> matrix, Layout.LayoutDetails.Layout layout, int zPlateIndex, Xml.NumericalFormatting numericalFormatting = null)
             : base(layout, layout.GetContainerIndexByPlateIndex(zPlateIndex))
         {
             PlateIndex = zPlateIndex;
@@ -31,7 +31,7 @@ namespace NormeRex.Data.Persistence.RCI
             SizeChanged += () => textSize = null;
         }
 
-        protected NumericalFormatting NumericalFormatting => numericalFormatting;
+        protected Xml.NumericalFormatting NumericalFormatting => numericalFormatting;
 
         protected Matrix1D<double> Matrix { get; }
 

@@ -15,7 +15,7 @@ namespace NormeRex.Data.Persistence.RCI
     {
         private readonly HeatmapScaleSettings heatmapSettings;
 
-        public HeatmapRenderer(Matrix1D<double> matrix, Layout.LayoutDetails.Layout layout, int zPlateIndex, NumericalFormatting numericalFormatting = null)
+        public HeatmapRenderer(Matrix1D<double> matrix, Layout.LayoutDetails.Layout layout, int zPlateIndex, Xml.NumericalFormatting numericalFormatting = null)
             :
             base(matrix, layout, zPlateIndex, numericalFormatting)
         {

@@ -48,7 +48,7 @@ namespace NormeRex.Data.Persistence.RCI
             return (int) LegendHeight;
         }
 
-        internal static void DrawHeatmapLegend(Graphics graphics, double minimum, double maximum, float legendWidth, string fontName = "Tahoma", NumericalFormatting numericalFormatting = null)
+        internal static void DrawHeatmapLegend(Graphics graphics, double minimum, double maximum, float legendWidth, string fontName = "Tahoma", Xml.NumericalFormatting numericalFormatting = null)
         {
             const float hMargin = 5;
             const float vMargin = 10;
@@ -105,7 +105,7 @@ namespace NormeRex.Data.Persistence.RCI
         /// Without a formatting setting, values use 4 significant figures. Any type other than
         /// DecimalPlaces uses significant figures with the given precision.
         /// </summary>
-        public static string GetDoubleFormatedText(double value, NumericalFormatting numericalFormatting)
+        public static string GetDoubleFormatedText(double value, Xml.NumericalFormatting numericalFormatting)
         {
             if (numericalFormatting != null)
             {

@@ -1,0 +1,27 @@
+using System;
+using System.Xml.Serialization;
+
+namespace NormeRex.Data.Xml
+{
+	/// <summary>
+	/// The run's raw data: the measured values as text, and the names of its matrices.
+	/// </summary>
+	[Serializable, XmlType(AnonymousType = true)]
+	public class AssayRunDetailsAssayUserDataRawData
+	{
+		/// <remarks/>
+		public AssayRunDetailsAssayUserDataRawDataContents Contents { get; set; }
+
+		/// <remarks/>
+		[XmlArrayItem("Matrix", IsNullable = false)]
+		public AssayRunDetailsAssayUserDataRawDataMatrix[] MatrixNames { get; set; }
+
+		/// <remarks/>
+		[XmlAttribute]
+		public bool IsGridMode { get; set; }
+
+		/// <remarks/>
+		[XmlAttribute]
+		public int NumPlates { get; set; }
+	}
+}
