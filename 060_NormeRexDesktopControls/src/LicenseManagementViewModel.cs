@@ -5,6 +5,7 @@ using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Windows;
 
+using NormeRex.Common;
 using NormeRex.PlugIns.Licensing;
 using NormeRex.PlugIns.Logging;
 

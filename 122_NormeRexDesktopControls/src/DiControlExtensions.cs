@@ -2,6 +2,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Media;
 using NormeRex.PlugIns;
+using NormeRex.PlugIns.Desktop;
 
 namespace NormeRex.Desktop.Controls;
 

@@ -12,7 +12,7 @@ namespace NormeRex.PlugIns.PropertyGrid
     /// </summary>
     public interface IProtocolContext : IExternalContext
     {
-        Layout Layout { get; }
+        Data.Layout.LayoutDetails.Layout Layout { get; }
         Containers<double> Containers { get; }
         SupportedMeasurements Measurements { get; }
         IReadOnlyList<string> PlateIDs { get; }

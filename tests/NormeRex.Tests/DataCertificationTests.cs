@@ -120,11 +120,11 @@ namespace NormeRex.Tests
         }
 
         [Theory]
-        [InlineData(typeof(NivoCertificateValidator), ".md5")]
-        [InlineData(typeof(SHA256HashCertificateValidator), ".sha256")]
-        public void InstrumentHashFileValidatesAndAChangedByteIsRefused(Type validatorType, string extension)
+        [InlineData(".md5")]
+        [InlineData(".sha256")]
+        public void InstrumentHashFileValidatesAndAChangedByteIsRefused(string extension)
         {
-            var validator = validatorType == typeof(NivoCertificateValidator)
+            var validator = extension == ".md5"
                 ? (ICertificateValidator)container.Resolve<NivoCertificateValidator>()
                 : container.Resolve<SHA256HashCertificateValidator>();
             var data = WriteData("export.xlsx", "Nivo export");

@@ -321,6 +321,16 @@ namespace ContentSelection
             RaiseSelectionChanged();
         }
 
+        private bool CanExclude()
+        {
+            return SelectedIncluded != null;
+        }
+
+        private bool CanInclude()
+        {
+            return SelectedExcluded != null;
+        }
+
         private bool CanExcludeAll()
         {
             return included.Any();

@@ -1,5 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Windows;
+using System.Windows.Interop;
 
 namespace NormeRex.Desktop.Native
 {
@@ -19,5 +21,16 @@ namespace NormeRex.Desktop.Native
 
 		[DllImport("user32.dll")]
 		public static extern bool SetForegroundWindow(IntPtr hWnd);
+
+		[DllImport("user32.dll", SetLastError = true)]
+		public static extern bool SetWindowPos(IntPtr hWnd, IntPtr hWndInsertAfter, int x, int y, int cx, int cy, SetWindowPosFlags uFlags);
+
+		/// <summary>
+		/// The window's handle (zero while the window has none yet).
+		/// </summary>
+		public static IntPtr GetHandler(Window window)
+		{
+			return new WindowInteropHelper(window).Handle;
+		}
 	}
 }

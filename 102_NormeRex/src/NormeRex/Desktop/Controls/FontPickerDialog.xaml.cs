@@ -32,9 +32,9 @@ namespace NormeRex.Desktop.Controls {
             this.FontName = (this.fontFamilyList.SelectedItem as FontFamily)?.Source ?? "Tahoma";
         }
         private void SelectFont(string fontName) {
-            this.fontFamilyList.SelectedIndex = this.fontFamilyList.Items.SourceCollection
-                .OfType<FontFamily>()
-                .IndexWhere(d => d.Source.Equals(fontName, StringComparison.CurrentCultureIgnoreCase));
+            this.fontFamilyList.SelectedIndex = EnumerableExtensions.IndexWhere(this.fontFamilyList.Items.SourceCollection
+                .OfType<FontFamily>(),
+                d => d.Source.Equals(fontName, StringComparison.CurrentCultureIgnoreCase));
             this.fontFamilyList.ScrollIntoView(this.fontFamilyList.SelectedItem);
         }
         private void UpDown_OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
@@ -58,7 +58,7 @@ namespace NormeRex.Desktop.Controls {
 
             // For example, at 13 this finds 14 (index 5): wheel up gives 14, wheel down gives 12.
             // Below 8 or above 96 nothing changes.
-            var i = this.sizes.IndexWhere(d => d > this.sizeUpDown.Value);
+            var i = EnumerableExtensions.IndexWhere(this.sizes, d => d > this.sizeUpDown.Value);
             if (i < 0 || (i - 1) < 0)
                 return;
 

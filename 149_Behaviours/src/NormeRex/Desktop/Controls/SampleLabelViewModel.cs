@@ -24,6 +24,14 @@ namespace NormeRex.Desktop.Controls
         private int _symbolIndex;
         private string _condition;
 
+        /// <summary>
+        /// A new rule: the given condition, no label, no sample types, no symbol and no highlight.
+        /// </summary>
+        public SampleLabelViewModel(string conditionInvariant, IEnumerable<ISelectableItem> collection, bool isSampleTypesColumnVisible, bool isHighlightColumnVisible)
+            : this(conditionInvariant, string.Empty, string.Empty, 0, false, collection: collection, isSampleTypesColumnVisible: isSampleTypesColumnVisible, isHighlightColumnVisible: isHighlightColumnVisible)
+        {
+        }
+
         public SampleLabelViewModel(string conditionInvariant, string label, string types, int symbolIndex, bool highlightTableRow, string highlightColour = "", string textColour = "", IEnumerable<ISelectableItem> collection = null, bool isSampleTypesColumnVisible = false, bool isHighlightColumnVisible = false)
         {
 			// The selection wrapper is created and subscribed before types are assigned, so later
