@@ -221,7 +221,7 @@ namespace NormeRex.ImportMethods.Custom.Dalsalixxponent
         private SupportedMeasurements GetSupportedMeasurements (PlateDimensions supportedPlateDimension)
         {
             // A single scalar matrix is declared whatever the analyte count.
-            Matrix[] matrices = new[] { new Matrix { Id = "Raw1", Type = MatrixType.Scalar } };
+            Matrix[] matrices = new[] { new Matrix { Id = "Raw1", Type = MatrixType.Endpoint } };
             return new SupportedMeasurements(matrices, supportedPlateDimension.Width, supportedPlateDimension.Height, true, false);
         }
     }

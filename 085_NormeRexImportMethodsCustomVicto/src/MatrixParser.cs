@@ -88,7 +88,7 @@ namespace NormeRex.ImportMethods.Custom.VictorNivoXlsx
         {
             var data = string.Join(Environment.NewLine, positions.Select(pair => pair.Key + " " +
                                      string.Join(" ", (pair.Value))));
-            var measurements = CreateMeasurements(MatrixType.Spectrum);
+            var measurements = CreateMeasurements(MatrixType.Spectral);
 
             return BuildMatrix(data, measurements);
         }
@@ -293,7 +293,7 @@ namespace NormeRex.ImportMethods.Custom.VictorNivoXlsx
                 row++;
             }
 
-            return BuildMatrix(builder.ToString(), CreateMeasurements(MatrixType.Spectrum));
+            return BuildMatrix(builder.ToString(), CreateMeasurements(MatrixType.Spectral));
         }
 
         public IMatrix<double> ParseSpectrumCanBeEndpointMatrix(Worksheet worksheet, ImportOperation importOperation)

@@ -105,13 +105,13 @@ namespace NormeRex.ImportMethods.Custom.VictorNivoXlsx {
                     matrix.Type = MatrixType.Endpoint;
                     break;
                 case MeasurementType.Kinetics:
-                    matrix.Type = MatrixType.Kinetic;
+                    matrix.Type = MatrixType.Kinetics;
                     matrix.XAxisType = AxisType.Time;
                     matrix.XAxisTypeSpecified = true;
                     break;
                 case MeasurementType.Spectrum:
                     // Spectrum read from the plate sheet becomes a single endpoint value per well.
-                    matrix.Type = importOperation.IsPlateData ? MatrixType.Endpoint : MatrixType.Spectrum;
+                    matrix.Type = importOperation.IsPlateData ? MatrixType.Endpoint : MatrixType.Spectral;
                     break;
                 case MeasurementType.ZFocusScan:
                     matrix.Type = MatrixType.Scan;
@@ -120,7 +120,7 @@ namespace NormeRex.ImportMethods.Custom.VictorNivoXlsx {
                     matrix.XAxisUnits = "mm";
                     break;
                 case MeasurementType.Scan:
-                    matrix.Type = MatrixType.Fluorescence_Polarization;
+                    matrix.Type = MatrixType.Scan;
                     break;
                 default:
                     throw new NotSupportedException($"The {importOperation.Details.Type} is not supported.");

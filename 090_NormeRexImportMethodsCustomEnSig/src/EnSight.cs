@@ -159,7 +159,7 @@ namespace NormeRex.ImportMethods.Custom.EnSight30
             // XYZ snippets need the position grid size from the matching operation in the
             // measurement sequence. The match is by operation name. A missing or non-numeric size
             // rejects the file.
-            foreach (var xyzMatrixSnippet in snippets.Where(x => x.ReadingParameters.Type == NormeRex.Data.Xml.MatrixType.xyz))
+            foreach (var xyzMatrixSnippet in snippets.Where(x => x.ReadingParameters.Type == NormeRex.Data.Xml.MatrixType.Scan))
             {
                 var operationsMs = measurementOperationsNodes?.FirstOrDefault(x =>
                     x.Attributes["name"]?.Value == xyzMatrixSnippet.Name);
@@ -316,14 +316,14 @@ namespace NormeRex.ImportMethods.Custom.EnSight30
             var hasSpectralData = DetermineIsWavelengthScan(operationMeasurementSequenceNode, out var spectralData);
             var plateIteration = MaxPlateIteration(result);
             var iteration = MaxIteration(result);
-            var type = NormeRex.Data.Xml.MatrixType.simple;
+            var type = NormeRex.Data.Xml.MatrixType.Endpoint;
             var kineticHandling = KineticHandling.Undefined;
 
             // A wavelength scan wins over iteration counts, so spectral data is never classed as
             // kinetic.
             if (hasSpectralData)
             {
-                type = NormeRex.Data.Xml.MatrixType.spectral;
+                type = NormeRex.Data.Xml.MatrixType.Spectral;
             }
             else if (plateIteration == 1 && iteration == 1)
             {
@@ -331,12 +331,12 @@ namespace NormeRex.ImportMethods.Custom.EnSight30
                 // returns true and the type becomes xyz.
                 type = result.All(x => x.Attributes?[XYZPointXAxisAttributeName]?.Specified == true &&
                                        x.Attributes?[XYZPointYAxisAttributeName]?.Specified == true)
-                    ? NormeRex.Data.Xml.MatrixType.xyz
-                    : NormeRex.Data.Xml.MatrixType.simple;
+                    ? NormeRex.Data.Xml.MatrixType.Scan
+                    : NormeRex.Data.Xml.MatrixType.Endpoint;
             }
             else
             {
-                type = NormeRex.Data.Xml.MatrixType.kinetic;
+                type = NormeRex.Data.Xml.MatrixType.Kinetics;
                 kineticHandling = StoreKineticMetaData(plateIteration, iteration);
             }
 
@@ -438,7 +438,7 @@ namespace NormeRex.ImportMethods.Custom.EnSight30
             var maxCycle = Math.Max(maxIteration, maxPlateIteration);
 
             if (maxCycle < 2)
-                return new ReadingParameters(NormeRex.Data.Xml.MatrixType.simple, KineticHandling.Undefined);
+                return new ReadingParameters(NormeRex.Data.Xml.MatrixType.Endpoint, KineticHandling.Undefined);
 
             // When plateIteration never exceeds 1, iterations number the cycles. Otherwise plate
             // iterations do.
@@ -679,9 +679,9 @@ namespace NormeRex.ImportMethods.Custom.EnSight30
         {
             return matrix.ReadingParameters.Type switch
             {
-                Data.Xml.MatrixType.simple => GetEndpointMatrix(points, index, matrixSize, p => (Data.Pmc.Point1D<double>)p),
-                Data.Xml.MatrixType.kinetic or Data.Xml.MatrixType.spectral or Data.Xml.MatrixType.plate => GetKineticMatrix(points, index, matrixSize),
-                Data.Xml.MatrixType.xyz => GetXYZMatrix(matrix, points, index, matrixSize),
+                Data.Xml.MatrixType.Endpoint => GetEndpointMatrix(points, index, matrixSize, p => (Data.Pmc.Point1D<double>)p),
+                Data.Xml.MatrixType.Kinetics or Data.Xml.MatrixType.Spectral => GetKineticMatrix(points, index, matrixSize),
+                Data.Xml.MatrixType.Scan => GetXYZMatrix(matrix, points, index, matrixSize),
                 _ => null,
             };
         }
@@ -936,7 +936,7 @@ namespace NormeRex.ImportMethods.Custom.EnSight30
 
         private List<IterationResult> BuildIterationResultList(IEnumerable<ImportedResult> matrix, ReadingParameters parameters)
         {
-            if (parameters.Type != NormeRex.Data.Xml.MatrixType.kinetic)
+            if (parameters.Type != NormeRex.Data.Xml.MatrixType.Kinetics)
                 return null;
 
             if (parameters.KineticHandling != KineticHandling.IterationLookupList)
@@ -956,20 +956,20 @@ namespace NormeRex.ImportMethods.Custom.EnSight30
 
             switch (readingParameters.Type)
             {
-                case Data.Xml.MatrixType.simple:
+                case Data.Xml.MatrixType.Endpoint:
                     return new ValueWithAddress<Data.Pmc.PointBase>(plate0Based, zMatrix, position0Based, 0, new Data.Pmc.Point1D<double>(value, false));
-                case Data.Xml.MatrixType.kinetic:
+                case Data.Xml.MatrixType.Kinetics:
                     var cycleNum = GetKineticHandlingCycleNum(result, readingParameters, iterationResultList);
                     // Time in the file is in milliseconds, e.g. 2500 becomes 2.5 s.
                     var timeSec = result.Time / 1000d;
                     return new ValueWithAddress<Data.Pmc.PointBase>(plate0Based, zMatrix, position0Based, cycleNum, new Data.Pmc.Point2D<double>(timeSec, value, false));
-                case Data.Xml.MatrixType.spectral:
+                case Data.Xml.MatrixType.Spectral:
                     // For spectral data the Time field carries the wavelength, and the x value of
                     // the point is that wavelength.
                     var wl = result.Time;
                     var cycle = result.Iteration - 1;
                     return new ValueWithAddress<Data.Pmc.PointBase>(plate0Based, zMatrix, position0Based, cycle, new Data.Pmc.Point2D<double>(wl, value, false));
-                case Data.Xml.MatrixType.xyz:
+                case Data.Xml.MatrixType.Scan:
                     return new ValueWithAddress<Data.Pmc.PointBase>(plate0Based, zMatrix, position0Based, 0, new Data.Pmc.Point3D<double>(result.PositionX, result.PositionY, value, false));
                 default:
                     throw new NotImplementedException();
@@ -1184,12 +1184,12 @@ namespace NormeRex.ImportMethods.Custom.EnSight30
             {
                 // Text values are kept only for simple and kinetic types. The numeric reading
                 // above has already been parsed and becomes NaN for text.
-                case Data.Xml.MatrixType.simple when isField:
+                case Data.Xml.MatrixType.Endpoint when isField:
                     var readingString = ImportReadingString(dataPointNode, isPrimary);
                     return new ImportedFieldResult(uPlateIndex, position, readingString);
-                case Data.Xml.MatrixType.simple:
+                case Data.Xml.MatrixType.Endpoint:
                     return new ImportedResult(uPlateIndex, position, reading);
-                case Data.Xml.MatrixType.kinetic:
+                case Data.Xml.MatrixType.Kinetics:
                 {
                     // A missing plateIterationStart is stored as an empty string, and missing
                     // iteration attributes as 0.
@@ -1203,7 +1203,7 @@ namespace NormeRex.ImportMethods.Custom.EnSight30
                     var readingStr = ImportReadingString(dataPointNode, isPrimary);
                     return new ImportedFieldResult(uPlateIndex, position, readingStr, plateIteration, iteration, time, incubation);
                 }
-                case Data.Xml.MatrixType.spectral:
+                case Data.Xml.MatrixType.Spectral:
                 {
                     var wavelength = GetWavelengthFromDataPointNode(dataPointNode);
                     var wavelengthInfo = parameters.SpectralData?.FirstOrDefault();
@@ -1221,7 +1221,7 @@ namespace NormeRex.ImportMethods.Custom.EnSight30
                     return new ImportedResult(uPlateIndex, position, reading, wavelengthIndex, wavelengthIndex,
                         wavelength, null);
                 }
-                case Data.Xml.MatrixType.xyz:
+                case Data.Xml.MatrixType.Scan:
                 {
                     // Coordinates are parsed with the current culture, unlike readings, which use
                     // the invariant culture.

@@ -1,5 +1,4 @@
 using NormeRex.Data;
-using NormeRex.Data.Import.ImportMethods.Common;
 
 namespace NormeRex.ImportMethods.Custom.EnSight30
 {

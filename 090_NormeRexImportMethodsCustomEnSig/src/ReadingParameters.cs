@@ -10,7 +10,7 @@ namespace NormeRex.ImportMethods.Custom.EnSight30
 		{
 			// The constructor's kinetic handling argument is overwritten by the initializer, so
 			// the passed value always wins.
-			var createImagingKinetic = new ReadingParameters(MatrixType.Kinetic, KineticHandling.Undefined)
+			var createImagingKinetic = new ReadingParameters(MatrixType.Kinetics, KineticHandling.Undefined)
 			{
 				KineticHandling = kineticHandling
 			};

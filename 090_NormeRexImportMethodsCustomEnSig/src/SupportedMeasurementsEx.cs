@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using NormeRex.Data;
 using NormeRex.Data.Xml;
 
 namespace NormeRex.ImportMethods.Custom.EnSight30
@@ -38,7 +39,7 @@ namespace NormeRex.ImportMethods.Custom.EnSight30
 					fieldSnippets.Add(matrixResultDefinition);
 					// Field snippets add a Field matrix only when their reading type is Numeric;
 					// other field snippets are kept in FieldSnippets with no matrix.
-					if (matrixResultDefinition.ReadingParameters.Type == MatrixType.Numeric)
+					if (matrixResultDefinition.ReadingParameters.Type == MatrixType.Endpoint)
 					{
 						allMatrices.Add(new Matrix
 						{
@@ -56,8 +57,8 @@ namespace NormeRex.ImportMethods.Custom.EnSight30
 						Id = fullName,
 						Name = fullName,
 						Type = matrixResultDefinition.ReadingParameters.Type,
-						XAxisTypeSpecified = matrixResultDefinition.ReadingParameters.Type == MatrixType.Kinetic,
-						XAxisType = AxisType.Arbitrary,
+						XAxisTypeSpecified = matrixResultDefinition.ReadingParameters.Type == MatrixType.Kinetics,
+						XAxisType = AxisType.Cycle,
 					});
 				}
 			}

@@ -145,18 +145,18 @@ namespace NormeRex.ImportMethods.Custom.EnSight20 {
 
             var maxPlateIteration = MaxPlateIteration(allOpearationDataChildNodes);
             var maxIteration = MaxIteration(allOpearationDataChildNodes);
-            var readingType = MatrixType.Standard;
+            var readingType = MatrixType.Endpoint;
             kineticTimeIsCycle = false;
 
             _isWavelengthScan = DetermineIsWavelengthScan(xmlDoc, out _numWavelengthScanMatrices);
             if (_isWavelengthScan) {
-                readingType = MatrixType.WavelengthScan;
+                readingType = MatrixType.Spectral;
             }
             else if (maxPlateIteration == 1 && maxIteration == 1) {
-                readingType = MatrixType.Standard;
+                readingType = MatrixType.Endpoint;
             }
             else {
-                readingType = MatrixType.Kinetic;
+                readingType = MatrixType.Kinetics;
                 kineticTimeIsCycle = StoreKineticMetaData(maxPlateIteration, maxIteration);
             }
 
@@ -303,7 +303,7 @@ namespace NormeRex.ImportMethods.Custom.EnSight20 {
 
             var matrices = 
                 Enumerable.Range(1, numMatrices)
-                    .Select(i => new Matrix() { Type = readingType, XAxisTypeSpecified = readingType != MatrixType.Standard, XAxisType = kineticTimeIsCycle?AxisType.Iteration:AxisType.Time})
+                    .Select(i => new Matrix() { Type = readingType, XAxisTypeSpecified = readingType != MatrixType.Endpoint, XAxisType = kineticTimeIsCycle?AxisType.Cycle:AxisType.Time})
                     .ToArray();
             importInfo = new SupportedMeasurementsEx(matrices, plateWidth, plateHeight, numPlates, false, false);
             return true;
@@ -334,7 +334,7 @@ namespace NormeRex.ImportMethods.Custom.EnSight20 {
 
             var matrices =
                 firstResultAnalysisParameters
-                    .Select(mn => new Matrix () {Id = mn, Name = mn, Type = readingType, XAxisTypeSpecified = readingType == MatrixType.Kinetic, XAxisType = AxisType.Time})
+                    .Select(mn => new Matrix () {Id = mn, Name = mn, Type = readingType, XAxisTypeSpecified = readingType == MatrixType.Kinetics, XAxisType = AxisType.Time})
                     .ToArray();
 
             importInfo = new SupportedMeasurementsEx(matrices, plateWidth, plateHeight, numPlates, false, false);
@@ -387,11 +387,11 @@ namespace NormeRex.ImportMethods.Custom.EnSight20 {
 
             // A maximum of 0 is treated the same as 1.
             if (maxPlateIteration == 1 || maxPlateIteration == 0) {
-                return MatrixType.Standard;
+                return MatrixType.Endpoint;
             }
 
             _kineticHandling = KineticHandling.PlateIterationAsCycle;
-            return MatrixType.Kinetic;
+            return MatrixType.Kinetics;
         }
 
         private static int GetMaxResultsAttribute(XmlNodeList evaluationResult, string attributeName) {
@@ -611,7 +611,7 @@ namespace NormeRex.ImportMethods.Custom.EnSight20 {
 
                         var iterationResultList =
                             BuildIterationResultList(importedValuesForMatrix,
-                                _importInfo.Matrices[zMatrixIndex].Type == MatrixType.Kinetic);
+                                _importInfo.Matrices[zMatrixIndex].Type == MatrixType.Kinetics);
 
                         foreach (var importedValueForMatrix in importedValuesForMatrix) {
                             // NaN stands for a reading that could not be parsed, and such points
@@ -636,7 +636,7 @@ namespace NormeRex.ImportMethods.Custom.EnSight20 {
                     .GroupBy(p => p.zContainerIndex)
                     .OrderBy(g => g.Key)
                     .Select(c => new Container<double>(_importInfo.Matrices
-                                 .Select((matrix, i) => matrix.Type != MatrixType.Standard ? GetKineticMatrix(c, i) 
+                                 .Select((matrix, i) => matrix.Type != MatrixType.Endpoint ? GetKineticMatrix(c, i) 
                                      : GetEndpointMatrix(c, i, p => (Point1D<double>) p)).ToList()));
 
                 var fieldContainers = importedFields
@@ -819,7 +819,7 @@ namespace NormeRex.ImportMethods.Custom.EnSight20 {
             var matrixResult = result.Result;
 
 
-            if (_importInfo.Matrices[zMatrix].Type == MatrixType.Standard) {
+            if (_importInfo.Matrices[zMatrix].Type == MatrixType.Endpoint) {
                 var endpointPoint = new Point1D<double>(matrixResult, false);
 
                 return new ValueWithAddress<PointBase>(
@@ -830,7 +830,7 @@ namespace NormeRex.ImportMethods.Custom.EnSight20 {
                     endpointPoint);
             }
 
-            if (_importInfo.Matrices[zMatrix].Type == MatrixType.Kinetic) {
+            if (_importInfo.Matrices[zMatrix].Type == MatrixType.Kinetics) {
                 int zIterationIndex;
                 switch (_kineticHandling) {
                     case KineticHandling.Undefined:
@@ -873,7 +873,7 @@ namespace NormeRex.ImportMethods.Custom.EnSight20 {
                     kineticPoint);
             }
 
-            if (_importInfo.Matrices[zMatrix].Type == MatrixType.WavelengthScan) {
+            if (_importInfo.Matrices[zMatrix].Type == MatrixType.Spectral) {
                 double wavelength = result.Time;
 
                 int iterationIndex = result.Iteration - 1;  // zIterationIndex: index in the kinetics array (wavelengths in this case)
@@ -1198,11 +1198,11 @@ namespace NormeRex.ImportMethods.Custom.EnSight20 {
 
             var result = ImportReading(dataPointNode, isPrimary);
 
-            if (readingType == MatrixType.Standard) {
+            if (readingType == MatrixType.Endpoint) {
                 return new ImportedResult(plateNum, position, result);
             }
 
-            if (readingType == MatrixType.Kinetic) {
+            if (readingType == MatrixType.Kinetics) {
                 var iterationAttribute = dataPointNode.Attributes?["plateIterationStart"];
                 var iterationPlateIterationAttribute = iterationAttribute == null ? "" : iterationAttribute.Value;
                 var plateIteration = dataPointNode.AttributeValueAsInt("plateIteration", false);
@@ -1211,7 +1211,7 @@ namespace NormeRex.ImportMethods.Custom.EnSight20 {
                 return new ImportedResult(plateNum, position, result, plateIteration, iteration, time, iterationPlateIterationAttribute);
             }
 
-            if (readingType == MatrixType.WavelengthScan) {
+            if (readingType == MatrixType.Spectral) {
                 int wavelength = GetWavelengthFromDataPointNode(dataPointNode);
                 // targetMatrix picks this matrix's own start/end/step, so the wavelengthscan nodes
                 // and the matrices must line up by position.

@@ -39,12 +39,12 @@ namespace NormeRex.ImportMethods.Custom.SELVOVAN
         private Matrix[] GetIndexedKinetics()
             => new[]
             {
-                GetMatrix("Raw", MatrixType.IndexedKinetic)
+                GetMatrix("Raw", MatrixType.Kinetics)
             };
 
         private Matrix[] GetSpectral()
         {
-            var matrix = GetMatrix("Raw", MatrixType.SpectralKinetic);
+            var matrix = GetMatrix("Raw", MatrixType.Spectral);
             matrix.Axes = new[] { new MatrixAxis() { Units = "nm", Name = "Wavelength", Type = AxisType.Spectral, TypeSpecified = true } };
             return new[] { matrix };
         }

@@ -45,7 +45,8 @@ namespace NormeRex.ImportMethods.Custom.SELVOVAN
             => new CompatibilityValidator(
                 Name,
                 ValidateContent,
-                fileExtensions: FileExtension);
+                requiredMultiplex: null,
+                supportedExtensions: FileExtension);
 
         private ContentValidationResult ValidateContent(IImportFile file, IImportContext context)
         {
@@ -75,7 +76,7 @@ namespace NormeRex.ImportMethods.Custom.SELVOVAN
                 var schema = parser.GetSchema(properties);
                 var data = parser.GetData(properties);
                 // No metadata is produced; the raw file is passed along with the data and schema.
-                return new CustomImportResult(new MetaData[0], file.GetRaw(), data, null, schema);
+                return new CustomImportResult(new MetaData[0], file.GetRaw(), data, null, schema, Name);
             }
         }
     }

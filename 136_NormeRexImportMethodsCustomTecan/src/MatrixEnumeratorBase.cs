@@ -70,12 +70,12 @@ namespace NormeRex.ImportMethods.Custom.Tecan
                 case TecanMatrixType.Spectral:
                     return MatrixType.Spectral;
                 case TecanMatrixType.Field:
-                    return MatrixType.Fluorescence;
+                    return MatrixType.Field;
                 case TecanMatrixType.ZFocusScan:
                     return MatrixType.ZFocusScan;
                 case TecanMatrixType.Scan:
                 case TecanMatrixType.ScanArea:
-                    return MatrixType.Scanning;
+                    return MatrixType.Scan;
 
                 default:
                     throw new ArgumentOutOfRangeException(nameof(tecanMatrixType), tecanMatrixType, null);

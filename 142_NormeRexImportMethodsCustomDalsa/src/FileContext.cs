@@ -30,7 +30,7 @@ namespace NormeRex.ImportMethods.Custom.DalsalixIntelliflex
         /// The extension comparison is ordinal and case-sensitive, so a path ending in ".CSV"
         /// fails.
         /// </summary>
-        public static bool ValidateFile(IImportFile file) => file.Exists && file.Path.EndsWith(Constants.FileExtension);
+        public static bool ValidateFile(IImportFile file) => file.Exists && file.Path.EndsWith(Utility.Constants.FileExtension);
 
         /// <summary>
         /// Errors while disposing are swallowed so that a finalizer or Dispose call never throws.

@@ -72,8 +72,8 @@ namespace NormeRex.ImportMethods.Custom.DalsalixIntelliflex
         {
             var compatibilityValidator = new CompatibilityValidator(Name,
                                                                     Validate,
-                                                                    validateMeasurements: true,
-                                                                    validExtensions: new[] { Constants.FileExtension });
+                                                                    requiredMultiplex: true,
+                                                                    supportedExtensions: new[] { Utility.Constants.FileExtension });
 
             return compatibilityValidator.Validate(file, context);
         }

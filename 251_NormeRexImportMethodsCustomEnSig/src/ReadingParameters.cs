@@ -19,13 +19,13 @@ namespace NormeRex.ImportMethods.Custom.EnSight20
         /// </summary>
         public static ReadingParameters CreateImagingKinetic(KineticHandling kineticHandling)
         {
-            return new ReadingParameters(assayMatrixType.Imaging)
+            return new ReadingParameters(MatrixType.Kinetics)
             {
                 KineticHandling = kineticHandling
             };
         }
 
-        public ReadingParameters(assayMatrixType type, KineticHandling kineticHandling = KineticHandling.Undefined,
+        public ReadingParameters(MatrixType type, KineticHandling kineticHandling = KineticHandling.Undefined,
             IEnumerable<WavelengthInfo> spectralData = null)
         {
             Type = type;
@@ -35,7 +35,7 @@ namespace NormeRex.ImportMethods.Custom.EnSight20
             SpectralData = new List<WavelengthInfo>(spectralData == null ? Enumerable.Empty<WavelengthInfo>() : spectralData);
         }
 
-        public assayMatrixType Type { get; }
+        public MatrixType Type { get; }
         public KineticHandling KineticHandling { get; private set; }
 
         public List<WavelengthInfo> SpectralData { get; }

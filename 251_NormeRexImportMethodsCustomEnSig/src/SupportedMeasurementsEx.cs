@@ -8,9 +8,9 @@ namespace NormeRex.ImportMethods.Custom.EnSight20
     internal class SupportedMeasurementsEx : SupportedMeasurements
     {
         public int NumPlates { get; }
-        private readonly assayMatrix[] _allMatrices;
+        private readonly Matrix[] _allMatrices;
 
-        public SupportedMeasurementsEx(assayMatrix[] matrices, int width, int height, int numPlates, bool usePlexContainers = false, bool isRack = false) : base(matrices, width, height, usePlexContainers, isRack)
+        public SupportedMeasurementsEx(Matrix[] matrices, int width, int height, int numPlates, bool usePlexContainers = false, bool isRack = false) : base(matrices, width, height, usePlexContainers, isRack)
         {
             _allMatrices = matrices;
             NumPlates = numPlates;

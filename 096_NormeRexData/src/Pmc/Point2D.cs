@@ -21,7 +21,8 @@ namespace NormeRex.Data.Pmc
         /// <param name="x"></param>
         /// <param name="y"></param>
         /// <param name="flagged"></param>
-        public Point2D(T x, T y, bool flagged = false) : base(true, flagged)
+        /// <param name="isEmpty">True for a point that holds no reading (its values are kept, HasValue is false).</param>
+        public Point2D(T x, T y, bool flagged = false, bool isEmpty = false) : base(!isEmpty, flagged)
         {
             X = x;
             Y = y;

@@ -11,6 +11,8 @@ namespace NormeRex.Data.Xml {
         
         private MatrixNumericalFormatting numericalFormattingField;
         
+        private MatrixAxis[] axesField;
+        
         private string idField;
         
         private string nameField;
@@ -38,6 +40,18 @@ namespace NormeRex.Data.Xml {
             set {
                 this.numericalFormattingField = value;
                 this.RaisePropertyChanged("NumericalFormatting");
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlArrayItemAttribute("Axis", IsNullable=false)]
+        public MatrixAxis[] Axes {
+            get {
+                return this.axesField;
+            }
+            set {
+                this.axesField = value;
+                this.RaisePropertyChanged("Axes");
             }
         }
         

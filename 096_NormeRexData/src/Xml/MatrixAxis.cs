@@ -12,6 +12,10 @@ namespace NormeRex.Data.Xml {
         
         private string unitsField;
         
+        private AxisType typeField;
+        
+        private bool typeFieldSpecified;
+        
         /// <remarks/>
         [System.Xml.Serialization.XmlAttributeAttribute()]
         public string Name {
@@ -33,6 +37,30 @@ namespace NormeRex.Data.Xml {
             set {
                 this.unitsField = value;
                 this.RaisePropertyChanged("Units");
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public AxisType Type {
+            get {
+                return this.typeField;
+            }
+            set {
+                this.typeField = value;
+                this.RaisePropertyChanged("Type");
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool TypeSpecified {
+            get {
+                return this.typeFieldSpecified;
+            }
+            set {
+                this.typeFieldSpecified = value;
+                this.RaisePropertyChanged("TypeSpecified");
             }
         }
         

@@ -62,7 +62,7 @@ namespace NormeRex.ImportMethods.Custom.DalsalixIntelliflex.Builders
 																		   new MetaDataHeader("BEAD TYPE"),
 																		   new MetaDataHeader("OPERATING MODE"),
 																		   new PositionsHeader("WELL LOCATION", isRequiredForCompatibility: true),
-																		   new AnalyteNameHeader($"{Constants.RegionRegExPattern} {Constants.ReporterRegExPattern} ANALYTE")
+																		   new AnalyteNameHeader($"{Utility.Constants.RegionRegExPattern} {Utility.Constants.ReporterRegExPattern} ANALYTE")
 																	   };
 
 		private IReadOnlyList<IDataModel> _models;

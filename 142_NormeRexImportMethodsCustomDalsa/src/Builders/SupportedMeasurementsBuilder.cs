@@ -42,7 +42,7 @@ namespace NormeRex.ImportMethods.Custom.DalsalixIntelliflex.Builders
 				Id = $"Raw{zMatrixIndex + 1}",
 				Name = dataModel.Name,
 				NumericalFormatting = GetNumericalFormatting(),
-				Type = MatrixType.Scalar
+				Type = MatrixType.Endpoint
 			};
 		}
 
@@ -63,7 +63,7 @@ namespace NormeRex.ImportMethods.Custom.DalsalixIntelliflex.Builders
 		{
 			return new MatrixNumericalFormatting
 			{
-				Type = MatrixNumericalFormattingType.Real
+				Type = MatrixNumericalFormattingType.All
 			};
 		}
 	}

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using NormeRex.Data.Adding;
 using NormeRex.ImportMethods.Custom.DalsalixIntelliflex.DataModels;
 using NormeRex.ImportMethods.Custom.DalsalixIntelliflex.ParserModels;
 

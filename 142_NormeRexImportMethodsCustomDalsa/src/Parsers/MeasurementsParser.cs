@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using NormeRex.Data.DataModels.IndexContainers;
-using NormeRex.Data.DataModels.RawMatrices;
 using NormeRex.Data.Import;
 using NormeRex.ImportMethods.Custom.DalsalixIntelliflex.DataModels;
 using NormeRex.ImportMethods.Custom.DalsalixIntelliflex.ParserModels;

@@ -11,7 +11,7 @@ namespace NormeRex.ImportMethods.Custom.DalsalixIntelliflex.SupportedHeaders
         {
             // Both fragments must appear verbatim in the pattern; otherwise the named groups are
             // absent and index parsing below would fail.
-            if (!recognitionPattern.Contains(Constants.RegionRegExPattern) || !recognitionPattern.Contains(Constants.ReporterRegExPattern))
+            if (!recognitionPattern.Contains(Utility.Constants.RegionRegExPattern) || !recognitionPattern.Contains(Utility.Constants.ReporterRegExPattern))
             {
                 throw new ArgumentException("Analyte headers must contains region and reporter regex patterns.");
             }
@@ -21,8 +21,8 @@ namespace NormeRex.ImportMethods.Custom.DalsalixIntelliflex.SupportedHeaders
         /// The group holds digits only, but a very long run of digits overflows int.Parse and
         /// throws.
         /// </summary>
-        protected int GetRegionIndex(Match match) => int.Parse(match.Groups[Constants.RegionIndexCaptureGroupName].Value);
+        protected int GetRegionIndex(Match match) => int.Parse(match.Groups[Utility.Constants.RegionIndexCaptureGroupName].Value);
 
-        protected int GetReporterIndex(Match match) => int.Parse(match.Groups[Constants.ReporterIndexCaptureGroupName].Value);
+        protected int GetReporterIndex(Match match) => int.Parse(match.Groups[Utility.Constants.ReporterIndexCaptureGroupName].Value);
     }
 }

@@ -24,7 +24,7 @@ namespace NormeRex.ImportMethods.Custom.DalsalixIntelliflex.SupportedHeaders
         {
             // Removes the marker together with the space after it, so "R12: Median" becomes
             // "Median"; a marker with no following space is kept.
-            return Regex.Replace(header, Constants.RegionRegExPattern + " ", string.Empty, RegexOptions.IgnoreCase);
+            return Regex.Replace(header, Utility.Constants.RegionRegExPattern + " ", string.Empty, RegexOptions.IgnoreCase);
         }
     }
 }
