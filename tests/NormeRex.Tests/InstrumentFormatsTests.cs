@@ -29,7 +29,8 @@ namespace NormeRex.Tests
             var custom = Path.Combine(Path.GetDirectoryName(library), "Custom");
             Directory.CreateDirectory(custom);
             WritePlugIn(Path.Combine(custom, "Formats2.dll"), library,
-                "public class SelvovanPlugIn : NormeRex.ImportMethods.Custom.SELVOVAN.SELVOVAN { }");
+                "public class SelvovanPlugIn : NormeRex.ImportMethods.Custom.SELVOVAN.SELVOVAN { }\n" +
+                "public class TecanPlugIn : NormeRex.ImportMethods.Custom.Tecan.Tecan { }");
         }
 
         private static void WritePlugIn(string path, string library, string source)
@@ -93,6 +94,45 @@ namespace NormeRex.Tests
             var bad = Import(Write("bad.csv", new[] { "SELVOVAN", "Plate 1", "", "Channels: 2", "No. of Cycles: 1" }.Concat(SelvovanPlate("Wavelength: 450nm", 0))), measurements);
             Assert.False(bad.Success);
             Assert.IsType<NoImportMethodsFoundImportResult>(bad);
+        }
+
+        [Fact]
+        public void Tecan_icontrol_endpoint_workbook_is_imported()
+        {
+            var path = Path.Combine(_dir, "tecan.xlsx");
+            using (var workbook = new ClosedXML.Excel.XLWorkbook())
+            {
+                var sheet = workbook.AddWorksheet("Sheet1");
+                sheet.Cell(1, 1).Value = "Application: Tecan i-control";
+                sheet.Cell(2, 1).Value = "Plate";
+                sheet.Cell(2, 5).Value = "Flat bottom [12x8]";
+                sheet.Cell(3, 1).Value = "Label: OD450";
+                sheet.Cell(4, 1).Value = "<>";
+                for (var c = 1; c <= 12; c++)
+                    sheet.Cell(4, c + 1).Value = c;
+                for (var r = 0; r < 8; r++)
+                {
+                    sheet.Cell(5 + r, 1).Value = ((char)('A' + r)).ToString();
+                    for (var c = 1; c <= 12; c++)
+                        sheet.Cell(5 + r, c + 1).Value = r * 12 + c + 0.5;
+                }
+                workbook.SaveAs(path);
+            }
+            var measurements = new SupportedMeasurements(new[] { new Matrix { Id = "Raw1", Name = "OD450", Type = MatrixType.Endpoint } }, 12, 8, false, false);
+
+            var result = Import(path, measurements);
+
+            Assert.True(result.Success, result.ErrorMessage?.ToString());
+            Assert.Equal(1.5, Value(result, 0, 0));
+            Assert.Equal(96.5, Value(result, 0, 95));
+
+            // an application other than i-control or SparkControl: no custom method takes the workbook
+            using (var workbook = new ClosedXML.Excel.XLWorkbook(path))
+            {
+                workbook.Worksheet(1).Cell(1, 1).Value = "Application: Other";
+                workbook.SaveAs(Path.Combine(_dir, "other.xlsx"));
+            }
+            Assert.IsType<NoImportMethodsFoundImportResult>(Import(Path.Combine(_dir, "other.xlsx"), measurements));
         }
 
         private class TestFile : IImportFile
