@@ -319,8 +319,8 @@ namespace ReportExport
             // row orientation it also needs a rowspan of 1.
             if (!(((dataTable.Header != null) && (dataTable.Header.DisplayHeaderRow)) || (currentRow != 0)))
             {
-                if ((dataTable.RepOrientation == RepOrientation.Column) ||
-                    ((rowspan == 1) && (dataTable.RepOrientation == RepOrientation.Row)))
+                if ((dataTable.RepOrientation == RepOrientation.Vertical) ||
+                    ((rowspan == 1) && (dataTable.RepOrientation == RepOrientation.Horizontal)))
 
                     SetBorderLine(style,
                                 Aspose.Cells.BorderType.TopBorder,
@@ -352,7 +352,7 @@ namespace ReportExport
 
                 if (ReportHelpers.MaxRepCount(dataTable, colIndex)
                     == 1 || cell.Column == columnStartColumnMap[colIndex]
-                    || dataTable.RepOrientation == RepOrientation.Row)
+                    || dataTable.RepOrientation == RepOrientation.Horizontal)
                 {
                     SetBorderLine(style, BorderType.LeftBorder, dataTable.TableBorderColour,
                         ThinBorderStyle);
@@ -364,7 +364,7 @@ namespace ReportExport
             {
                 if (ReportHelpers.MaxRepCount(dataTable, colIndex) == 1 ||
                     (cell.Column == (columnStartColumnMap[colIndex] + ReportHelpers.MaxRepCount(dataTable, colIndex) - 1)
-                    || dataTable.RepOrientation == RepOrientation.Row))
+                    || dataTable.RepOrientation == RepOrientation.Horizontal))
                 {
 
                     SetBorderLine(style, BorderType.RightBorder, dataTable.TableBorderColour,
@@ -559,7 +559,7 @@ namespace ReportExport
 
                 // In column orientation a column covers its rep count. In row orientation it
                 // covers its header merge count, when that is above 1.
-                if (dataTable.RepOrientation == RepOrientation.Column)
+                if (dataTable.RepOrientation == RepOrientation.Vertical)
                 {
                     pivot = targetCount;
                 }
@@ -608,7 +608,7 @@ namespace ReportExport
             int maxMergeCount = 1;
 
             // Row orientation always gives 1, because reps stack down rather than across.
-            if (gridTable.RepOrientation == RepOrientation.Row)
+            if (gridTable.RepOrientation == RepOrientation.Horizontal)
             {
                 return maxMergeCount;
             }
@@ -660,7 +660,7 @@ namespace ReportExport
                         // In row orientation each rep's offset is the number of rows before it.
                         // Reps of 1, 3 and 2 rows give offsets 0, 1 and 4 and a total of 6. Column
                         // orientation gives offsets of 0 and the tallest rep.
-                        repSpacingInternal.Add((dataTable.RepOrientation == RepOrientation.Row) ? currentRepTotalElement : 0);
+                        repSpacingInternal.Add((dataTable.RepOrientation == RepOrientation.Horizontal) ? currentRepTotalElement : 0);
 
                         int numOfRow = 0;
 
@@ -676,7 +676,7 @@ namespace ReportExport
                         }
 
 
-                        if (dataTable.RepOrientation == RepOrientation.Row)
+                        if (dataTable.RepOrientation == RepOrientation.Horizontal)
                         {
                             currentRepTotalElement = currentRepTotalElement + numOfRow;
                         }
@@ -777,7 +777,7 @@ namespace ReportExport
         {
             // Column orientation registers number consecutive indexes starting at CurrentColumn.
             // Row orientation registers only CurrentColumn.
-            if (dataTable.RepOrientation == RepOrientation.Column)
+            if (dataTable.RepOrientation == RepOrientation.Vertical)
             {
                 for (int i = 0; i < number; i++)
                 {

@@ -6,6 +6,7 @@ using Aspose.Slides;
 using Aspose.Slides.Charts;
 using System.Drawing;
 using NormeRex.Data.Xml;
+using ChartType = Aspose.Slides.Charts.ChartType;
 
 namespace ReportExport
 {
@@ -91,7 +92,7 @@ namespace ReportExport
         {
             switch (crosses)
             {
-                case AxisCrosses.Min:
+                case AxisCrosses.MinimumAxisValue:
                     // MinValue is round-tripped through text in the current culture and parsed
                     // back as a float; if parsing fails, the crossing is left unchanged.
                     var minValueText = axis.MinValue.ToString(CultureInfo.CurrentCulture);
@@ -101,10 +102,10 @@ namespace ReportExport
                         axis.CrossAt = minValue;
                     }
                     break;
-                case AxisCrosses.Max:
+                case AxisCrosses.MaximumAxisValue:
                     axis.CrossType = CrossesType.Maximum;
                     break;
-                case AxisCrosses.Prescribed:
+                case AxisCrosses.AxisValue:
                     axis.CrossType = CrossesType.Custom;
                     // The prescribed value is narrowed to float, so doubles beyond float precision
                     // are rounded, e.g. 0.1234567891 becomes about 0.1234568.

@@ -2,6 +2,7 @@ using System;
 using Aspose.Slides;
 using Aspose.Slides.Charts;
 using NormeRex.Data.Xml;
+using ChartType = Aspose.Slides.Charts.ChartType;
 
 namespace ReportExport
 {
@@ -245,7 +246,7 @@ namespace ReportExport
         private void AddSeriesMarkerStyle(ReportChart repChart, ReportChartSeries series, IChartSeries chartSeries)
         {
             // Fit line series should not show marker unless a marker is specified AND should have tiny marker sizes
-            if (series.Type == ReportChartSeriesType.Fit)
+            if (series.Type == ReportChartSeriesType.FitLine)
             {
                 // Check for exponential fit and modify accordingly
                 if (repChart.FitLine.Type == ReportChartFitLineType.Exponential)

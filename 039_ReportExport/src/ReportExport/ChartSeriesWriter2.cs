@@ -6,7 +6,7 @@ namespace ReportExport {
             WriteSeriesData(worksheet, state, chart, seriesIndex);
             // The boolean tells Aspose whether the values area is read down columns (vertical)
             // rather than across rows.
-            int addedIndex = excelChart.NSeries.Add(SeriesRanges[seriesIndex].ValuesArea, (series.Orientation == NormeRex.Data.Xml.ReportChartSeriesOrientation.Vertical));
+            int addedIndex = excelChart.NSeries.Add(SeriesRanges[seriesIndex].ValuesArea, (series.Orientation == NormeRex.Data.Xml.ReportChartSeriesOrientation.Columns));
             Aspose.Cells.Charts.Series chartSeries = excelChart.NSeries[addedIndex];
             chartSeries.XValues = SeriesRanges[seriesIndex].XValuesArea;
             ReportChartWriter.ApplySeriesName(chartSeries, series);

@@ -29,31 +29,31 @@ namespace ReportExport {
 		/// </summary>
 		public static ColorScalesSchema CreateSchema(ColourScales colorScales) {
 			switch(colorScales) {
-				case ColourScales.ClearTransparent:
+				case ColourScales.None:
 					return new ColorScalesSchema {
 						MinColor = allPalletColors["White"],
 						MediumColor = allPalletColors["White"],
 						MaxColor = allPalletColors["White"]
 					};
-				case ColourScales.MiddleYellow:
+				case ColourScales.GreenYellowRed:
 					return new ColorScalesSchema {
 						MinColor = allPalletColors["Green"],
 						MediumColor = allPalletColors["Yellow"],
 						MaxColor = allPalletColors["Red"]
 					};
-				case ColourScales.MiddleYellowReversed:
+				case ColourScales.RedYellowGreen:
 					return new ColorScalesSchema {
 						MinColor = allPalletColors["Red"],
 						MediumColor = allPalletColors["Yellow"],
 						MaxColor = allPalletColors["Green"]
 					};
-				case ColourScales.MiddleWhite:
+				case ColourScales.GreenWhiteRed:
 					return new ColorScalesSchema {
 						MinColor = allPalletColors["Green"],
 						MediumColor = allPalletColors["White"],
 						MaxColor = allPalletColors["Red"]
 					};
-				case ColourScales.MiddleWhiteReversed:
+				case ColourScales.RedWhiteGreen:
 					return new ColorScalesSchema {
 						MinColor = allPalletColors["Red"],
 						MediumColor = allPalletColors["White"],

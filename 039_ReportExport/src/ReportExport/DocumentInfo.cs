@@ -83,7 +83,7 @@ namespace ReportExport
 		{
 			// Macros are registered only for the Reporting context, the one FindReferences asks
 			// for.
-			this.TypesMap[NormeRex.Macro.Desktop.MacroContextTypes.Reporting] = this.GetFixed(GetFexMacroo(elements));
+			this.TypesMap[NormeRex.Macro.Desktop.MacroContextTypes.ReportElements] = this.GetFixed(GetFexMacroo(elements));
 		}
 
 		private IEnumerable<IMacro> GetFexMacroo(IEnumerable<BaseReportElementWithId> elements)
@@ -96,7 +96,7 @@ namespace ReportExport
 	{
 		public StringMacroSource(IEnumerable<string> names, NormeRex.PlugIns.Logging.ILog log) : base(log)
 		{
-			this.TypesMap[NormeRex.Macro.Desktop.MacroContextTypes.Reporting] = this.GetFixed(names.Select((string name) => new NamedMacro(name)));
+			this.TypesMap[NormeRex.Macro.Desktop.MacroContextTypes.ReportElements] = this.GetFixed(names.Select((string name) => new NamedMacro(name)));
 		}
 	}
 }

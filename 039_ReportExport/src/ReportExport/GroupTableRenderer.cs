@@ -127,7 +127,7 @@ namespace ReportExport
         {
           // With replicates laid out across columns, each header cell spans the largest replicate
           // count of its column, so the header lines up with the cells RenderRow writes.
-          var colSpan = table.RepOrientation == RepOrientation.R   // Multi replicate spanning do not merge on header..
+          var colSpan = table.RepOrientation == RepOrientation.Horizontal   // Multi replicate spanning do not merge on header..
                          ? ReportHelpers.MaxRepCount(table, colIndex)
                          : 1;
           var headerStr = table.Header.Col[colIndex].Value ?? string.Empty;
@@ -193,7 +193,7 @@ namespace ReportExport
     /// <returns>System.String.</returns>
     private void RenderRow(HtmlTextWriter htmlWriter, GroupTable table, int rowIndex, string elementId)
     {
-      if (table.RepOrientation == RepOrientation.C)
+      if (table.RepOrientation == RepOrientation.Vertical)
       {
         var loopCount = this.GetNumberOfReps(table, rowIndex);
         for (int lc = 0; lc < loopCount; lc++)
@@ -437,7 +437,7 @@ namespace ReportExport
 
       // The triangle type is drawn as a 12x3 bar with its outline in the fill colour; every other
       // type, including null, becomes a 16x16 circle.
-      if (type == ShapeIconType.sirTriangle)
+      if (type == ShapeIconType.Line)
       {
         stroke = fill;
         return @"<svg width=""16"" height=""10"" ><rect x=""0"" y=""3"" width=""12"" height=""3"" stroke=""" + stroke + @""" stroke-width=""1"" fill=""" + fill + @""" /></svg>";
@@ -622,7 +622,7 @@ namespace ReportExport
       // Row orientation keeps one table row per data row; column orientation adds a table row for
       // each replicate, taking the largest Rep length in the row with a floor of 1 (e.g. reps 2
       // and 3 give 3 rows).
-      return table.RepOrientation == RepOrientation.R 
+      return table.RepOrientation == RepOrientation.Horizontal 
         ? 1
         : table.Row[colorrowIndex].Col.Where(c => c.RepSpecified).Select(tc => tc.Rep.Length).Concat(new[] { 1 }).Max();
     }
@@ -648,9 +648,9 @@ namespace ReportExport
     {
       switch (alignment)
       {
-        case Alignment.center:
+        case Alignment.Centre:
           return "center";
-        case Alignment.left:
+        case Alignment.Left:
           return "left";
         default:
           return "right";

@@ -199,7 +199,7 @@ namespace ReportExport
             // In horizontal orientation all reps sit on one inner row. Cells with fewer reps than
             // the column maximum are padded with blank cells, so columns line up across rows. For
             // example, with a maximum of 4 and 3 reps, one blank is added.
-            if (qReportElement.RepOrientation == RepOrientation.Horisontal)
+            if (qReportElement.RepOrientation == RepOrientation.Horizontal)
                 for (int idx = gSepLength - thisCell.Rep.Count(), blankCell = 0; blankCell < idx; blankCell++)
                 {
                     var current1Cell = word.InsertCell();
@@ -697,7 +697,7 @@ namespace ReportExport
             {
                 case Alignment.Left:
                     return ParagraphAlignment.Left;
-                case Alignment.Center:
+                case Alignment.Centre:
                     return ParagraphAlignment.Center;
                 case Alignment.Right:
                     return ParagraphAlignment.Right;

@@ -7,6 +7,7 @@ using Aspose.Cells.Charts;
 using Aspose.Cells.Drawing;
 using Chart = Aspose.Cells.Charts.Chart;
 using NormeRex.Data.Xml;
+using ChartType = Aspose.Cells.Charts.ChartType;
 using FillType = Aspose.Cells.Drawing.FillType;
 
 namespace ReportExport
@@ -104,11 +105,11 @@ namespace ReportExport
 
         internal static void ApplyAxes(Chart chart, ReportChart reportChart, SheetLayoutState context)
         {
-            var categoryAxisData = reportChart.Axis.First(a => a.Id == ReportChartAxisID.X);
+            var categoryAxisData = reportChart.Axis.First(a => a.Id == ReportChartAxisID.x);
             // Log bounds are adjusted before FormatSingleAxis so that SetMinMax applies the
             // rounded values. Both axes must exist in the report, otherwise First throws.
             AdjustLogAxisBounds(categoryAxisData, context);
-            var valueAxisData = reportChart.Axis.First(a => a.Id == ReportChartAxisID.Y);
+            var valueAxisData = reportChart.Axis.First(a => a.Id == ReportChartAxisID.y);
             AdjustLogAxisBounds(valueAxisData, context);
 
             FormatSingleAxis(chart.CategoryAxis, categoryAxisData, context, reportChart, false);
@@ -144,7 +145,7 @@ namespace ReportExport
 
             axis.TickLabels.Font.Name = context.GetFontNameOrDefault(axis.TickLabels.Font.Name);
 
-            axis.IsLogarithmic = reportChartAxis.Type == ReportChartAxisType.Log;
+            axis.IsLogarithmic = reportChartAxis.Type == ReportChartAxisType.Logarithmic;
             if (axis.IsLogarithmic)
             {
                 if (reportChartAxis.AxisLogBaseSpecified)
@@ -269,14 +270,14 @@ namespace ReportExport
         {
             switch (axisCrosses)
             {
-                case AxisCrosses.AutoZero:
+                case AxisCrosses.Automatic:
                     axis.CrossType = CrossType.Automatic;
                     break;
-                case AxisCrosses.Custom:
+                case AxisCrosses.AxisValue:
                     axis.CrossType = CrossType.Custom;
                     axis.CrossAt = crossesValue;
                     break;
-                case AxisCrosses.Max:
+                case AxisCrosses.MaximumAxisValue:
                     axis.CrossType = CrossType.Maximum;
                     break;
                 case AxisCrosses.Automatic:
@@ -546,13 +547,13 @@ namespace ReportExport
         {
             var xHeader = worksheet.Cells[worksheetElements.CurrentSeriesXRow,
                 worksheetElements.CurrentSeriesXColumn];
-            FillCell(xHeader, reportChart.Axis.First(a => a.Id == ReportChartAxisID.X).Title);
+            FillCell(xHeader, reportChart.Axis.First(a => a.Id == ReportChartAxisID.x).Title);
             FormatDataCell(xHeader, isHeader: true, reportChartSeries.Orientation,
                 isNotFirstPoint: !reportChartSeries.Hidden);
 
             var yHeader = worksheet.Cells[worksheetElements.CurrentSeriesYRow,
                 worksheetElements.CurrentSeriesYColumn];
-            FillCell(yHeader, reportChart.Axis.First(a => a.Id == ReportChartAxisID.Y).Title);
+            FillCell(yHeader, reportChart.Axis.First(a => a.Id == ReportChartAxisID.y).Title);
             FormatDataCell(yHeader, isHeader: true, reportChartSeries.Orientation,
                 isNotFirstPoint: !reportChartSeries.Hidden);
 
@@ -761,7 +762,7 @@ namespace ReportExport
                 return;
             }
 
-            if (reportChartAxis.Type == ReportChartAxisType.Log)
+            if (reportChartAxis.Type == ReportChartAxisType.Logarithmic)
             {
                 // Only for the older binary format: the log-axis lower bound is rounded down to a
                 // power of ten, e.g. Min 37 becomes 10 and Min 0.04 becomes 0.01. This overwrites
@@ -771,7 +772,7 @@ namespace ReportExport
                 reportChartAxis.Min = Math.Pow(10, Math.Floor(Math.Log10(reportChartAxis.Min)));
             }
 
-            if (reportChartAxis.Type == ReportChartAxisType.Log)
+            if (reportChartAxis.Type == ReportChartAxisType.Logarithmic)
             {
                 // The upper bound is rounded up to a power of ten, e.g. Max 370 becomes 1000 and
                 // an exact 100 stays 100.

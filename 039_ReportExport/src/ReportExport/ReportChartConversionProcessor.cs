@@ -8,6 +8,7 @@ using Aspose.Cells.Charts;
 using Aspose.Cells.Drawing;
 
 using NormeRex.Data.Xml;
+using ChartType = Aspose.Cells.Charts.ChartType;
 using NormeRex.Data.Persistence;
 #endregion
 
@@ -191,20 +192,20 @@ namespace ReportExport
 
             // Scatter series keep the chart's default type. A fit line with a type other than
             // spline or linear also keeps it.
-            if (reportChartSeries.Type != ReportChartSeriesType.scatter)
+            if (reportChartSeries.Type != ReportChartSeriesType.Scatter)
             {
-                if (reportChartSeries.Type == ReportChartSeriesType.fitLine)
+                if (reportChartSeries.Type == ReportChartSeriesType.FitLine)
                 {
-                    if (reportChart.FitLine.Type == ReportChartFitLineType.spline)
+                    if (reportChart.FitLine.Type == ReportChartFitLineType.Spline)
                     {
                         newSeries.Type = ChartType.ScatterConnectedByCurvesWithoutDataMarker;
                     }
-                    else if (reportChart.FitLine.Type == ReportChartFitLineType.linear)
+                    else if (reportChart.FitLine.Type == ReportChartFitLineType.Linear)
                     {
                         newSeries.Type = ChartType.ScatterConnectedByLinesWithoutDataMarker;
                     }
                 }
-                else if (reportChartSeries.Type == ReportChartSeriesType.line)
+                else if (reportChartSeries.Type == ReportChartSeriesType.Line)
                 {
                     newSeries.Type = ChartType.ScatterConnectedByLinesWithoutDataMarker;
                 }
@@ -276,7 +277,7 @@ namespace ReportExport
             // The bool argument tells NSeries.Add whether the range is vertical, i.e. whether
             // values run down a column.
             int series = xlChart.NSeries.Add(sYRef, reportChartSeries.Orientation
-                    == ReportChartSeriesOrientation.vertical);
+                    == ReportChartSeriesOrientation.Columns);
 
             return xlChart.NSeries[series];
         }

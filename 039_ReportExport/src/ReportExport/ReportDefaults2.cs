@@ -187,16 +187,16 @@ namespace ReportExport
                 // A fresh two-slot array is filled in order, so X lands at index 0 and Y at index
                 // 1.
                 chart.Axis = new global::NormeRex.Data.Xml.ReportChartAxis[2];
-                AddAxis(chart, global::NormeRex.Data.Xml.ReportChartAxisID.X);
-                AddAxis(chart, global::NormeRex.Data.Xml.ReportChartAxisID.Y);
+                AddAxis(chart, global::NormeRex.Data.Xml.ReportChartAxisID.x);
+                AddAxis(chart, global::NormeRex.Data.Xml.ReportChartAxisID.y);
             } else {
                 // X and Y are checked separately, so a chart with only Y gets X prepended, and one
                 // with neither gets Y then X at the front.
-                if ((System.Linq.Enumerable.FirstOrDefault(chart.Axis, ((global::System.Func<global::NormeRex.Data.Xml.ReportChartAxis, bool>)(axis => (axis.Id == global::NormeRex.Data.Xml.ReportChartAxisID.X)))) == null)) {
-                    InsertAxis(chart, global::NormeRex.Data.Xml.ReportChartAxisID.X);
+                if ((System.Linq.Enumerable.FirstOrDefault(chart.Axis, ((global::System.Func<global::NormeRex.Data.Xml.ReportChartAxis, bool>)(axis => (axis.Id == global::NormeRex.Data.Xml.ReportChartAxisID.x)))) == null)) {
+                    InsertAxis(chart, global::NormeRex.Data.Xml.ReportChartAxisID.x);
                 }
-                if ((System.Linq.Enumerable.FirstOrDefault(chart.Axis, ((global::System.Func<global::NormeRex.Data.Xml.ReportChartAxis, bool>)(axis => (axis.Id == global::NormeRex.Data.Xml.ReportChartAxisID.Y)))) == null)) {
-                    InsertAxis(chart, global::NormeRex.Data.Xml.ReportChartAxisID.Y);
+                if ((System.Linq.Enumerable.FirstOrDefault(chart.Axis, ((global::System.Func<global::NormeRex.Data.Xml.ReportChartAxis, bool>)(axis => (axis.Id == global::NormeRex.Data.Xml.ReportChartAxisID.y)))) == null)) {
+                    InsertAxis(chart, global::NormeRex.Data.Xml.ReportChartAxisID.y);
                 }
             }
         }

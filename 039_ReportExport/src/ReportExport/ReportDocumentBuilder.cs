@@ -367,7 +367,7 @@ namespace ReportExport
             if (header.AlignmentSpecified)
                 alignment = header.Alignment == NormeRex.Data.Xml.Alignment.Left
                     ? ParagraphAlignment.Left
-                    : header.Alignment == NormeRex.Data.Xml.Alignment.Center
+                    : header.Alignment == NormeRex.Data.Xml.Alignment.Centre
                         ? ParagraphAlignment.Center
                         : ParagraphAlignment.Right;
 
@@ -388,7 +388,7 @@ namespace ReportExport
             if (footer.AlignmentSpecified)
                 alignment = footer.Alignment == NormeRex.Data.Xml.Alignment.Left
                     ? ParagraphAlignment.Left
-                    : footer.Alignment == NormeRex.Data.Xml.Alignment.Center
+                    : footer.Alignment == NormeRex.Data.Xml.Alignment.Centre
                         ? ParagraphAlignment.Center
                         : ParagraphAlignment.Right;
 

@@ -319,7 +319,7 @@ namespace ReportExport
                 // Horizontal chart - occupies 2 rows.
                 // Vertical chart - occupies len(SeriesPoints) + 1 rows.
                 // Floating chart - starts below the current row.
-                var cur = item.Orientation == ReportChartSeriesOrientation.Vertical ? item.Point.Length + 1 : 2;
+                var cur = item.Orientation == ReportChartSeriesOrientation.Columns ? item.Point.Length + 1 : 2;
                 // A floating series starts one row below the row the previous series ended on, not
                 // from the top. With maxnum 0, a vertical series of 3 points sets currentRow to 4,
                 // and a following floating horizontal series ends at 4 + 1 + 2 = 7.

@@ -4,6 +4,8 @@ using Aspose.Words.Drawing;
 using Aspose.Words.Fields;
 using Aspose.Words.Tables;
 using NormeRex.Data.Xml;
+using AutoFitBehavior = Aspose.Words.Tables.AutoFitBehavior;
+using LineStyle = Aspose.Words.LineStyle;
 using System.Drawing;
 using System.IO;
 using NormeRex.ReportXmlConversion.Helpers;

@@ -242,7 +242,7 @@ namespace ReportExport
 			// The header cannot be null here, because a null header gives empty text and returns
 			// above.
 			if (header.AlignmentSpecified)
-				alignment = header.Alignment == Alignment.Left ? 0 : (header.Alignment == Alignment.Center ? 1 : 2);
+				alignment = header.Alignment == Alignment.Left ? 0 : (header.Alignment == Alignment.Centre ? 1 : 2);
 
 			ApplyHeaderOrFooter(workbook, text, alignment, true);
 		}
@@ -270,7 +270,7 @@ namespace ReportExport
 			// The footer cannot be null here, because a null footer gives empty text and returns
 			// above.
 			if (footer.AlignmentSpecified)
-				alignment = footer.Alignment == Alignment.Left ? 0 : (footer.Alignment == Alignment.Center ? 1 : 2);
+				alignment = footer.Alignment == Alignment.Left ? 0 : (footer.Alignment == Alignment.Centre ? 1 : 2);
 
 			ApplyHeaderOrFooter(workbook, text, alignment, false);
 		}

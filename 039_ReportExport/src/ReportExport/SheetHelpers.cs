@@ -13,7 +13,7 @@ namespace ReportExport
         {
             switch (textAlignment)
             {
-                case Alignment.Center:
+                case Alignment.Centre:
                     return TextAlignmentType.Center;
                 case Alignment.Right:
                     return TextAlignmentType.Right;

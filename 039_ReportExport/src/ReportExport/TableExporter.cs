@@ -83,7 +83,7 @@ namespace ReportExport
 
                 // With replicates stacked down a column, group separators are drawn after every
                 // row except rows that contain a merge-left cell.
-                if (table.RepOrientation == RepOrientation.Column)
+                if (table.RepOrientation == RepOrientation.Vertical)
                 {
                     if (!ReportHelpers.RowHasMergeLeft(table, rowIndex))
                     {
@@ -134,7 +134,7 @@ namespace ReportExport
 
                     // A column needs multi-column header handling only when replicates are laid
                     // out across (row orientation) and some row has more than one replicate.
-                    if (table.RepOrientation == RepOrientation.Column
+                    if (table.RepOrientation == RepOrientation.Vertical
                         || ReportHelpers.MaxRepCount(table, columnIndex) == 1)
                     {
                         WriteSingleRepHeaderCell(worksheet, context,
@@ -253,7 +253,7 @@ namespace ReportExport
             var headerCell = worksheet.Cells[context.CurrentCellRow, context.CurrentColumn];
             var columnsUsed = 1;
 
-            if (table.RepOrientation == RepOrientation.Row)
+            if (table.RepOrientation == RepOrientation.Horizontal)
             {
                 var repCount = ReportHelpers.MaxRepCount(table, columnIndex);
 
@@ -664,7 +664,7 @@ namespace ReportExport
                 int repPosition;
                 // At every multiple of rowSpan, the grid moves to the next column and row 0.
                 // repPosition -1 marks that wrap unless a replicate starts there.
-                if (cellIndex != 0 && table.RepOrientation == RepOrientation.Row && cellIndex % rowSpan == 0)
+                if (cellIndex != 0 && table.RepOrientation == RepOrientation.Horizontal && cellIndex % rowSpan == 0)
                 {
                     rowOffset = 0;
                     repPosition = -1;
@@ -725,7 +725,7 @@ namespace ReportExport
 
                 // After the last cell in row orientation, the column moves on so the cursor skips
                 // past the final replicate column.
-                if (cellIndex == cellCount - 1 && table.RepOrientation == RepOrientation.Row)
+                if (cellIndex == cellCount - 1 && table.RepOrientation == RepOrientation.Horizontal)
                 {
                     columnOffset++;
                 }
@@ -740,7 +740,7 @@ namespace ReportExport
 
             // Column orientation keeps the replicates in one column block, so the cursor moves by
             // the merge width. Row orientation moves by the number of replicate columns used.
-            if (table.RepOrientation == RepOrientation.Column)
+            if (table.RepOrientation == RepOrientation.Vertical)
             {
                 context.CurrentColumn += mergeWidth;
             }
@@ -760,7 +760,7 @@ namespace ReportExport
         {
             var repIndex = -1;
 
-            if (orientation == RepOrientation.Row)
+            if (orientation == RepOrientation.Horizontal)
             {
                 if (cellIndex % rowSpan == 0)
                 {
@@ -888,7 +888,7 @@ namespace ReportExport
 
             bool drawRowSeparator;
             if (rep != null && rep.RepSeparator &&
-                table.RepOrientation == RepOrientation.Column && cellIndex != 0)
+                table.RepOrientation == RepOrientation.Vertical && cellIndex != 0)
             {
                 // In column orientation, a separator is drawn only where a new replicate starts,
                 // never inside one replicate's rows.
@@ -900,7 +900,7 @@ namespace ReportExport
             }
 
             bool drawColumnSeparator;
-            if (rep != null && rep.RepSeparator && table.RepOrientation == RepOrientation.Row)
+            if (rep != null && rep.RepSeparator && table.RepOrientation == RepOrientation.Horizontal)
             {
                 // In row orientation, the first replicate column gets no left separator, because
                 // the cell border already covers it.
@@ -1036,7 +1036,7 @@ namespace ReportExport
 
                     var columnSpan = 1;
 
-                    if (table.RepOrientation == RepOrientation.Row)
+                    if (table.RepOrientation == RepOrientation.Horizontal)
                     {
                         columnSpan = repCount;
                     }
@@ -1051,7 +1051,7 @@ namespace ReportExport
                         // is ambiguous.
                         if (headerCell.MergeColumns == 1)
                         {
-                            if (table.RepOrientation == RepOrientation.Row)
+                            if (table.RepOrientation == RepOrientation.Horizontal)
                             {
                                 for (var columnOffset = 0; columnOffset < repCount; columnOffset++)
                                 {
@@ -1087,14 +1087,14 @@ namespace ReportExport
 
                     var columnSpan = 1;
 
-                    if (table.RepOrientation == RepOrientation.Row)
+                    if (table.RepOrientation == RepOrientation.Horizontal)
                     {
                         columnSpan = repCount;
                     }
 
                     if (columnWidths[columnIndex].HasValue)
                     {
-                        if (table.RepOrientation == RepOrientation.Row)
+                        if (table.RepOrientation == RepOrientation.Horizontal)
                         {
                             for (var columnOffset = 0; columnOffset < repCount; columnOffset++)
                             {
@@ -1208,7 +1208,7 @@ namespace ReportExport
                 // Column orientation spans the header merge width. Row orientation spans one
                 // column per replicate. areaColumn must move the same way as the writers or the
                 // bars land on the wrong column.
-                var columnSpan = table.RepOrientation == RepOrientation.Column ?
+                var columnSpan = table.RepOrientation == RepOrientation.Vertical ?
                     (headerCell.MergeColumnsSpecified ? (int)headerCell.MergeColumns : 1) : ReportHelpers.MaxRepCount(table, columnIndex);
 
                 if (headerCell.ConditionalFormattingSpecified)
@@ -1351,7 +1351,7 @@ namespace ReportExport
                 var maxExtraReps = table.Row.Select(row => row.Col[columnIndex].Rep).Max(reps => reps?.Length - 1);
 
                 var extraReps = maxExtraReps ?? 0;
-                var extraColumns = table.RepOrientation == RepOrientation.Row ? extraReps : 0;
+                var extraColumns = table.RepOrientation == RepOrientation.Horizontal ? extraReps : 0;
 
                 if (headerCell.ColourScalesSpecified && headerCell.ColourScales != ColourScales.None)
                 {

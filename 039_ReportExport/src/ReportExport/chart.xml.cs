@@ -228,7 +228,7 @@ namespace ReportExport
             // in the matching export target.
             return (series.Target == ReportChartSeriesTarget.None) ||
                    ((series.Target == ReportChartSeriesTarget.Print) &&
-                         (exportContext.Target == TargetType.Print)) ||
+                         (exportContext.Target == TargetType.Export)) ||
                    ((series.Target == ReportChartSeriesTarget.ReportWeb) &&
                          (exportContext.Target == TargetType.Preview));
         }

@@ -14,5 +14,7 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         Dotted,
+        Thick,
+        Dash,
     }
 }

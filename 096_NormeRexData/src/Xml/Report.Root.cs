@@ -50,6 +50,102 @@ namespace NormeRex.Data.Xml {
             }
         }
         
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public ReportPageSize PageSize { get; set; }
+        
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool PageSizeSpecified { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public ReportPageOrientation PageOrientation { get; set; }
+        
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool PageOrientationSpecified { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string PageSizePerSheet { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string PageOrientationPerSheet { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool AllColumnsInOnePagePerSheet { get; set; }
+        
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool AllColumnsInOnePagePerSheetSpecified { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public SheetPrintScaling SheetPrintScaling { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string SheetOrdering { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public Protect Protect { get; set; }
+        
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool ProtectSpecified { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string ProtectionPassword { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public ReportProtectWord ProtectWord { get; set; }
+        
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool ProtectWordSpecified { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string WordProtectionPassword { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string WordTemplate { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool WordTemplateRemoveUnusedReferences { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string SlidesTemplate { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string ModifyPassword { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool ShapeLock { get; set; }
+        
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool ShapeLockSpecified { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string FontName { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public double FontSize { get; set; }
+        
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool FontSizeSpecified { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string WatermarkText { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool WatermarkOutline { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public double WatermarkTransparency { get; set; }
+        
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool WatermarkTransparencySpecified { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public double WatermarkOutlineTransparency { get; set; }
+        
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool WatermarkOutlineTransparencySpecified { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string WatermarkFontName { get; set; }
+        
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
         
         protected void RaisePropertyChanged(string propertyName) {

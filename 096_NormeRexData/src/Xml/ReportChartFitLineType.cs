@@ -8,5 +8,9 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         Defined,
+        Linear,
+        Exponential,
+        Logarithmic,
+        Spline,
     }
 }

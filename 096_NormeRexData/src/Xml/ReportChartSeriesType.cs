@@ -17,5 +17,7 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         Line,
+        Scatter,
+        FitLine,
     }
 }

@@ -17,5 +17,17 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         CertificationError,
+        Note,
+        Success,
+        Attention,
+        Info,
+        Warning,
+        Body,
+        Default,
+        Plain,
+        Control,
+        Code,
+        NoFormatting,
+        excel_hyperlink,
     }
 }

@@ -63,7 +63,7 @@ namespace NormeRex.ReportXmlConversion.ExcelManager.Helpers
             var Text = HttpDecoder.DecodeString(textInfo.Text.First());
 
            // Plain style writes the decoded text only, with no styling, link or icon.
-           if (textInfo.Style == ReportTextStyle.none)
+           if (textInfo.Style == ReportTextStyle.None)
             {
              cell.Value = Text;
             }
@@ -71,7 +71,7 @@ namespace NormeRex.ReportXmlConversion.ExcelManager.Helpers
             {
                 // The icon prefix is applied to the text before styling, and the hyperlink step
                 // may overwrite this value.
-                cell.Value = ModifyTextWithIconPos(Text, textInfo.IconPosition == IconPosition.left, textInfo.Style == ReportTextStyle.excel_hyperlink);
+                cell.Value = ModifyTextWithIconPos(Text, textInfo.IconPosition == IconPosition.Left, textInfo.Style == ReportTextStyle.excel_hyperlink);
                 var advise = AdviseMessageSchemaFactory.Create(textInfo.Style);
                 StyleAdviseMessageCell(cell, advise);
                 GenerateLinkForExcelHyperLinks(cell, textInfo);
@@ -229,7 +229,7 @@ namespace NormeRex.ReportXmlConversion.ExcelManager.Helpers
             var style = cell.GetStyle();
             // The hyperlink text is rebuilt from the first text entry with the icon prefix. It
             // replaces the value AddMessage set before.
-            var textWithIcon = ModifyTextWithIconPos(cellData.Text[0], cellData.IconPosition == IconPosition.left, false);
+            var textWithIcon = ModifyTextWithIconPos(cellData.Text[0], cellData.IconPosition == IconPosition.Left, false);
 
             // The link covers only this one cell. The visible link look comes from the character
             // range formatting below, not from the cell style.
@@ -443,7 +443,7 @@ namespace NormeRex.ReportXmlConversion.ExcelManager.Helpers
                 var msgHeight = cell.GetHeightOfValue();
                 // When Icon position is above, we need to align the picture horizontally center, Otherwise,
                 // We need to align the picture in middle
-                if (advisMessageInCell.AdviseMessage.IconPosition == IconPosition.left)
+                if (advisMessageInCell.AdviseMessage.IconPosition == IconPosition.Left)
                 {
                     PlaceImageInMiddle(requiredPicture, cell, worksheet, mergedCellsPixelWidth);
                 }
