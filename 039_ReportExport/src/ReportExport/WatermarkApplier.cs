@@ -6,7 +6,7 @@ namespace ReportExport
 	using System.Drawing;
 	using System;
 	using NodeType = Aspose.Words.NodeType;
-	using BaseReportElement = NormeRex.Data.Xml.Base.BaseReportElement;
+	using BaseReportElement = NormeRex.Data.Xml.BaseReportElement;
 	using Aspose.Words.Layout;
 
 	internal class WatermarkApplier
