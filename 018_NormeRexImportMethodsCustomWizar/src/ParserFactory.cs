@@ -38,10 +38,10 @@ namespace NormeRex.ImportMethods.Custom.Wizard2Xml
         /// Counts, CPM and DPM are shown with no decimals; efficiency and error use two.
         /// </summary>
         private readonly MatrixNumericalFormatting DP0NumericalFormatting =
-            new MatrixNumericalFormatting { Type = MatrixNumericalFormattingType.FixedDecimalPoints, Precision = 0 };
+            new MatrixNumericalFormatting { Type = MatrixNumericalFormattingType.DecimalPlaces, Precision = 0 };
 
         private readonly MatrixNumericalFormatting DP2NumericalFormatting =
-            new MatrixNumericalFormatting { Type = MatrixNumericalFormattingType.FixedDecimalPoints, Precision = 2 };
+            new MatrixNumericalFormatting { Type = MatrixNumericalFormattingType.DecimalPlaces, Precision = 2 };
 
         public ParserFactory(Collector collector)
         {

@@ -1,3 +1,4 @@
+using NormeRex.Common;
 using NormeRex.Data.Xml;
 using NormeRex.ImportMethods.Custom.Wizard2Xml.Model;
 using System.Linq;

@@ -264,13 +264,13 @@ namespace NormeRex.ImportMethods.Custom.Wizard2Xml.Model
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class WizardMeasurementDataMeasurementList {
         
-        private WizardMeasurementDataMeasurementListMeasurement[] measurementField;
+        private Measurement[] measurementField;
 
-        private string numberOfSamplesField;
+        private int numberOfSamplesField;
         
         /// <remarks/>
         [System.Xml.Serialization.XmlElementAttribute("Measurement")]
-        public WizardMeasurementDataMeasurementListMeasurement[] Measurement {
+        public Measurement[] Measurement {
             get {
                 return this.measurementField;
             }
@@ -280,8 +280,8 @@ namespace NormeRex.ImportMethods.Custom.Wizard2Xml.Model
         }
 
         /// <remarks/>
-        [System.Xml.Serialization.XmlAttributeAttribute(DataType="integer")]
-        public string NumberOfSamples {
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public int NumberOfSamples {
             get {
                 return this.numberOfSamplesField;
             }
@@ -297,27 +297,27 @@ namespace NormeRex.ImportMethods.Custom.Wizard2Xml.Model
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.81.0")]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public partial class WizardMeasurementDataMeasurementListMeasurement {
+    public partial class Measurement {
         
-        private WizardMeasurementDataMeasurementListMeasurementSpectrumChannelCounts spectrumChannelCountsField;
+        private MeasurementSpectrumChannelCounts spectrumChannelCountsField;
         
-        private WizardMeasurementDataMeasurementListMeasurementIsotope[] isotopeListField;
+        private MeasurementIsotope[] isotopeListField;
         
         private string idField;
         
         private string rackField;
         
-        private string rackSizeField;
+        private int rackSizeField;
         
         private string samplePositionInRackField;
         
-        private string repeatField;
+        private int repeatField;
         
         private string detectorField;
         
         private string isHolderDetectedField;
         
-        private decimal deadTimePercentField;
+        private string deadTimePercentField;
         
         private string sampleBarCodeField;
         
@@ -327,10 +327,10 @@ namespace NormeRex.ImportMethods.Custom.Wizard2Xml.Model
         
         private string startTimeField;
         
-        private decimal sampleCountTimeSecsField;
+        private string sampleCountTimeSecsField;
         
         /// <remarks/>
-        public WizardMeasurementDataMeasurementListMeasurementSpectrumChannelCounts SpectrumChannelCounts {
+        public MeasurementSpectrumChannelCounts SpectrumChannelCounts {
             get {
                 return this.spectrumChannelCountsField;
             }
@@ -341,7 +341,7 @@ namespace NormeRex.ImportMethods.Custom.Wizard2Xml.Model
         
         /// <remarks/>
         [System.Xml.Serialization.XmlArrayItemAttribute("Isotope", IsNullable=false)]
-        public WizardMeasurementDataMeasurementListMeasurementIsotope[] IsotopeList {
+        public MeasurementIsotope[] IsotopeList {
             get {
                 return this.isotopeListField;
             }
@@ -373,8 +373,8 @@ namespace NormeRex.ImportMethods.Custom.Wizard2Xml.Model
         }
         
         /// <remarks/>
-        [System.Xml.Serialization.XmlAttributeAttribute(DataType="integer")]
-        public string RackSize {
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public int RackSize {
             get {
                 return this.rackSizeField;
             }
@@ -395,8 +395,8 @@ namespace NormeRex.ImportMethods.Custom.Wizard2Xml.Model
         }
         
         /// <remarks/>
-        [System.Xml.Serialization.XmlAttributeAttribute(DataType="integer")]
-        public string Repeat {
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public int Repeat {
             get {
                 return this.repeatField;
             }
@@ -429,7 +429,7 @@ namespace NormeRex.ImportMethods.Custom.Wizard2Xml.Model
         
         /// <remarks/>
         [System.Xml.Serialization.XmlAttributeAttribute()]
-        public decimal DeadTimePercent {
+        public string DeadTimePercent {
             get {
                 return this.deadTimePercentField;
             }
@@ -484,7 +484,7 @@ namespace NormeRex.ImportMethods.Custom.Wizard2Xml.Model
         
         /// <remarks/>
         [System.Xml.Serialization.XmlAttributeAttribute()]
-        public decimal SampleCountTimeSecs {
+        public string SampleCountTimeSecs {
             get {
                 return this.sampleCountTimeSecsField;
             }
@@ -500,7 +500,7 @@ namespace NormeRex.ImportMethods.Custom.Wizard2Xml.Model
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.81.0")]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public partial class WizardMeasurementDataMeasurementListMeasurementSpectrumChannelCounts {
+    public partial class MeasurementSpectrumChannelCounts {
         private string numberOfChannelsField;
         
         private decimal kevEnergyPerChannelField;
@@ -547,21 +547,21 @@ namespace NormeRex.ImportMethods.Custom.Wizard2Xml.Model
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.81.0")]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public partial class WizardMeasurementDataMeasurementListMeasurementIsotope {
+    public partial class MeasurementIsotope {
         
         private string nameField;
         
-        private decimal countsField;
+        private double countsField;
         
-        private decimal cPMField;
+        private double cPMField;
         
-        private decimal dPMField;
+        private double dPMField;
         
-        private decimal efficiencyField;
+        private double efficiencyField;
         
-        private decimal errorCpmPercentField;
+        private double errorCpmPercentField;
         
-        private IsotopeFlag infoFlagField;
+        private string infoFlagField;
         
         private string diagnosticInfoField;
         
@@ -578,7 +578,7 @@ namespace NormeRex.ImportMethods.Custom.Wizard2Xml.Model
 
         /// <remarks/>
         [System.Xml.Serialization.XmlAttributeAttribute()]
-        public decimal Counts {
+        public double Counts {
             get {
                 return this.countsField;
             }
@@ -589,7 +589,7 @@ namespace NormeRex.ImportMethods.Custom.Wizard2Xml.Model
         
         /// <remarks/>
         [System.Xml.Serialization.XmlAttributeAttribute()]
-        public decimal CPM {
+        public double CPM {
             get {
                 return this.cPMField;
             }
@@ -600,7 +600,7 @@ namespace NormeRex.ImportMethods.Custom.Wizard2Xml.Model
         
         /// <remarks/>
         [System.Xml.Serialization.XmlAttributeAttribute()]
-        public decimal DPM {
+        public double DPM {
             get {
                 return this.dPMField;
             }
@@ -611,7 +611,7 @@ namespace NormeRex.ImportMethods.Custom.Wizard2Xml.Model
         
         /// <remarks/>
         [System.Xml.Serialization.XmlAttributeAttribute()]
-        public decimal Efficiency {
+        public double Efficiency {
             get {
                 return this.efficiencyField;
             }
@@ -622,7 +622,7 @@ namespace NormeRex.ImportMethods.Custom.Wizard2Xml.Model
         
         /// <remarks/>
         [System.Xml.Serialization.XmlAttributeAttribute()]
-        public decimal ErrorCpmPercent {
+        public double ErrorCpmPercent {
             get {
                 return this.errorCpmPercentField;
             }
@@ -633,7 +633,7 @@ namespace NormeRex.ImportMethods.Custom.Wizard2Xml.Model
         
         /// <remarks/>
         [System.Xml.Serialization.XmlAttributeAttribute()]
-        public IsotopeFlag InfoFlag {
+        public string InfoFlag {
             get {
                 return this.infoFlagField;
             }

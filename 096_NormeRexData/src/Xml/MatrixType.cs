@@ -30,5 +30,14 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         Float_and_String,
+        
+        /// <remarks/>
+        Sample,
+        
+        /// <remarks/>
+        WellPlate,
+        
+        /// <remarks/>
+        Plate,
     }
 }

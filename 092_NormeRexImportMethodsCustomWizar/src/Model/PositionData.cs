@@ -5,7 +5,7 @@ namespace NormeRex.ImportMethods.Custom.Wizard2Xml.Model
     /// <summary>
     /// The values for one position; IsFlagged marks a position with no holder detected.
     /// </summary>
-    public class PositionDataModel<T> : List<T>
+    public class PositionData<T> : List<T>
     {
         #region Public Properties
 
@@ -15,12 +15,17 @@ namespace NormeRex.ImportMethods.Custom.Wizard2Xml.Model
 
         #region Constructors
 
-        public PositionDataModel()
+        public PositionData()
         {
         }
 
-        public PositionDataModel(IEnumerable<T> items) : base(items)
+        public PositionData(IEnumerable<T> items) : base(items)
         {
+        }
+
+        public PositionData(IEnumerable<T> items, bool isFlagged) : base(items)
+        {
+            IsFlagged = isFlagged;
         }
 
         #endregion

@@ -1,0 +1,9 @@
+namespace NormeRex.ImportMethods.Custom.Wizard2Xml.Parsers
+{
+    /// <summary>
+    /// A parser made of other parsers.
+    /// </summary>
+    public interface ICompositeParser : IParser
+    {
+    }
+}
