@@ -176,6 +176,7 @@ namespace NormeRex.ImportMethods.Custom.Wizard2Xml
                 case MatrixType.Sample:
                 case MatrixType.WellPlate:
                 case MatrixType.Plate:
+                case MatrixType.Field:
                     return new Matrix1D<T>(
                         matrixData.Select(x => new Position1D<T>(x) {IsFlagged = x.IsFlagged}));
                 default:

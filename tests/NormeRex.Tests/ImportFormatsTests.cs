@@ -1,0 +1,160 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using NormeRex.Data;
+using NormeRex.Data.Import;
+using NormeRex.Data.Xml;
+using NormeRex.PlugIns.Configuration;
+using NormeRex.PlugIns.ImportMethod;
+using NormeRex.PlugIns.IO;
+using NormeRex.PlugIns.Logging;
+using Xunit;
+using static NormeRex.Data.Layout.LayoutDetails;
+
+namespace NormeRex.Tests
+{
+    /// <summary>
+    /// Issue 9: instrument formats imported through the Custom import method, which loads each format's method from a
+    /// plug-in assembly in its Custom folder (one assembly a method, chosen by the import settings as the program does).
+    /// </summary>
+    public class ImportFormatsTests : IDisposable
+    {
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "nrx-formats-" + Guid.NewGuid().ToString("N"));
+
+        public ImportFormatsTests() => Directory.CreateDirectory(_dir);
+
+        public void Dispose() => Directory.Delete(_dir, true);
+
+        /// <summary>
+        /// The methods stand in the one library, whose WPF types Mono cannot load: each gets a plug-in assembly of its own
+        /// in Custom/Formats (out of the folder's own scan, so the tests of other methods do not see them).
+        /// </summary>
+        private static string PlugIn(Type method)
+        {
+            var library = method.Assembly.Location;
+            var key = Path.Combine("Formats", method.Name + ".dll");
+            var path = Path.Combine(Path.GetDirectoryName(library), "Custom", key);
+            if (File.Exists(path))
+                return key;
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            var compilation = Microsoft.CodeAnalysis.CSharp.CSharpCompilation.Create(
+                method.Name + "." + Guid.NewGuid().ToString("N"),
+                new[] { Microsoft.CodeAnalysis.CSharp.CSharpSyntaxTree.ParseText($"public class {method.Name}PlugIn : {method.FullName} {{ }}") },
+                new[] { typeof(object).Assembly.Location, library }.Select(r => Microsoft.CodeAnalysis.MetadataReference.CreateFromFile(r)),
+                new Microsoft.CodeAnalysis.CSharp.CSharpCompilationOptions(Microsoft.CodeAnalysis.OutputKind.DynamicallyLinkedLibrary));
+            var temp = path + "." + Guid.NewGuid().ToString("N");
+            using (var stream = File.Create(temp))
+            {
+                var emitted = compilation.Emit(stream);
+                Assert.True(emitted.Success, string.Join("; ", emitted.Diagnostics));
+            }
+            try { File.Move(temp, path); } catch (IOException) { File.Delete(temp); }
+            return key;
+        }
+
+        /// <summary>
+        /// A new protocol (no layout yet) takes the measurements that the file brings.
+        /// </summary>
+        private static IImportResult Import(Type method, string path)
+        {
+            var context = new TestContext(new SupportedMeasurements(new Matrix[0], 0, 0), ImportMethodSettings.Custom(PlugIn(method)));
+            return new NormeRex.ImportMethods.Custom.Custom().Import(new TestFile(path), context);
+        }
+
+        private string Write(string name, params string[] lines)
+        {
+            var path = Path.Combine(_dir, name);
+            File.WriteAllLines(path, lines);
+            return path;
+        }
+
+        private static double Value(IImportResult result, int container, int matrix, int position, int point = 0)
+            => ((NormeRex.Data.Pmc.Point1D<double>)result.ImportedData[container][matrix][position][point]).Value;
+
+        private static string[] Names(IImportResult result) => result.ImportedData.NamesOfMatrices.ToArray();
+
+        private static string WizardXml(string cpm) =>
+            "<WizardMeasurementData WizardSoftwareVersion=\"1.2\" MeasuredBy=\"Ann\" InstrumentSerialNumber=\"W2-7\" ProtocolName=\"RIA\" ProtocolID=\"3\">" +
+            "<IsotopeList><Isotope Name=\"I-125\" LowerEnergyWindowKev=\"15\" UpperEnergyWindowKev=\"75\" /></IsotopeList>" +
+            "<MeasurementList NumberOfSamples=\"2\">" +
+            "<Measurement ID=\"1\" Rack=\"1\" RackSize=\"5\" SamplePositionInRack=\"1\" Repeat=\"1\" Detector=\"1\" IsHolderDetected=\"True\" SampleBarCode=\"S1\">" +
+            "<SpectrumChannelCounts NumberOfChannels=\"3\" KevEnergyPerChannel=\"2\">4,5,6</SpectrumChannelCounts>" +
+            $"<IsotopeList><Isotope Name=\"I-125\" Counts=\"100\" CPM=\"{cpm}\" DPM=\"1500\" Efficiency=\"80\" ErrorCpmPercent=\"1.5\" InfoFlag=\"U\" /></IsotopeList></Measurement>" +
+            "<Measurement ID=\"2\" Rack=\"1\" RackSize=\"5\" SamplePositionInRack=\"2\" Repeat=\"1\" Detector=\"1\" IsHolderDetected=\"False\" SampleBarCode=\"S2\">" +
+            "<SpectrumChannelCounts NumberOfChannels=\"3\" KevEnergyPerChannel=\"2\">7,8,9</SpectrumChannelCounts>" +
+            "<IsotopeList><Isotope Name=\"I-125\" Counts=\"20\" CPM=\"240\" DPM=\"300\" Efficiency=\"80\" ErrorCpmPercent=\"3\" /></IsotopeList></Measurement>" +
+            "</MeasurementList></WizardMeasurementData>";
+
+        [Fact]
+        public void Wizard2Xml_rack_file_is_imported_by_its_three_methods()
+        {
+            var path = Write("wizard.xml", WizardXml("1200"));
+
+            var cpm = Import(typeof(NormeRex.ImportMethods.Custom.Wizard2Xml.CPM.Wizard2XmlCpm), path);
+            Assert.True(cpm.Success, cpm.ErrorMessage?.ToString());
+            Assert.Equal(new[] { "I-125 CPM" }, Names(cpm));
+            Assert.True(cpm.Measurements.IsRack);
+            Assert.Equal(5, cpm.Measurements.Width);
+            Assert.Equal(1200, Value(cpm, 0, 0, 0));
+            Assert.Equal(240, Value(cpm, 0, 0, 1));
+            Assert.True(cpm.ImportedData[0][0][1].IsFlagged);
+            Assert.Contains(cpm.MetaData, m => m.ShortName == "MeasuredBy" && m.Value == "Ann");
+
+            var spectral = Import(typeof(NormeRex.ImportMethods.Custom.Wizard2Xml.SpectralCPM.Wizard2XmlSpectralCpm), path);
+            Assert.True(spectral.Success, spectral.ErrorMessage?.ToString());
+            Assert.Equal(new[] { "SpectrumChannelCounts", "I-125 CPM" }, Names(spectral));
+            Assert.Equal(new double[] { 7, 8, 9 }, Enumerable.Range(0, 3).Select(i => Value(spectral, 0, 0, 1, i)));
+
+            var all = Import(typeof(NormeRex.ImportMethods.Custom.Wizard2Xml.All.Wizard2XmlAll), path);
+            Assert.True(all.Success, all.ErrorMessage?.ToString());
+            Assert.Contains("I-125 Efficiency", Names(all));
+            Assert.Contains("SampleBarCode", all.ImportedFieldData.NamesOfMatrices);
+
+            // a count that is not a number: the file is not the method's
+            var bad = Import(typeof(NormeRex.ImportMethods.Custom.Wizard2Xml.CPM.Wizard2XmlCpm), Write("bad.xml", WizardXml("many")));
+            Assert.IsType<NoImportMethodsFoundImportResult>(bad);
+        }
+
+        private class TestFile : IImportFile
+        {
+            public TestFile(string path) => Path = path;
+            public string Path { get; }
+            public string MainFileName => System.IO.Path.GetFileName(Path);
+            public DateTime CreatedDate => File.GetCreationTime(Path);
+            public DateTime ModifiedDate => File.GetLastWriteTime(Path);
+            public bool Exists => File.Exists(Path);
+            public Stream OpenRead() => File.OpenRead(Path);
+            public IFile WriteTo(IFolder folder) => throw new NotSupportedException();
+        }
+
+        private class TestContext : IImportContext
+        {
+            public TestContext(SupportedMeasurements measurements, ImportMethodSettings settings)
+            {
+                Measurements = measurements;
+                Settings = settings;
+            }
+
+            public DataType DataType => DataType.Measurements;
+            public SupportedMeasurements Measurements { get; }
+            public BaseLayout Layout => null;
+            public ImportMethodSettings Settings { get; }
+            public ImportConfig ImportConfig => null;
+            public IPrimitiveStorage Storage => null;
+            public ILog Log { get; } = new TestLog();
+        }
+
+        private class TestLog : ILog
+        {
+            public readonly List<string> Lines = new List<string>();
+            public void SetApplicationName(string applicationName = null) { }
+            public void Trace(string message, Exception exception = null) => Lines.Add(message);
+            public void Debug(string message, Exception exception = null) => Lines.Add(message);
+            public void Info(string message, Exception exception = null) => Lines.Add(message);
+            public void Warn(string message, Exception exception = null) => Lines.Add(message);
+            public void Error(string message, Exception exception = null) => Lines.Add(message + " " + exception);
+            public void Fatal(string message, Exception exception = null) => Lines.Add(message);
+        }
+    }
+}
