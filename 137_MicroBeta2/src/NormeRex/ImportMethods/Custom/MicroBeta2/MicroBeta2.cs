@@ -18,7 +18,7 @@ namespace NormeRex.ImportMethods.Custom.MicroBeta2
     public string Name => "MicroBeta2";
 
     public bool CheckCompatibility(IImportFile file, IImportContext context) =>
-      new CompatibilityValidator(Name, ValidateContent, supportedExtensions: _supportedExtensions).Validate(file, context);
+      new CompatibilityValidator(Name, ValidateContent, null, _supportedExtensions).Validate(file, context);
 
     private ContentValidationResult ValidateContent(IImportFile file, IImportContext context)
     {
@@ -190,9 +190,9 @@ namespace NormeRex.ImportMethods.Custom.MicroBeta2
         Type = MatrixType.Raw,
         Id = "Raw1",
         Name = "Raw",
-        NumericalFormatting = new MatrixNumericalFormatting { Type = MatrixNumericalFormattingType.Default, Precision = 0 }
+        NumericalFormatting = new MatrixNumericalFormatting { Type = MatrixNumericalFormattingType.All, Precision = 0 }
       }
-    }, columns: 12, rows: 8, eventCodesCanBeProvided: false, enableAutoPamsoft: false);
+    }, width: 12, height: 8);
 
     private SupportedMeasurements Measurements { get; } = BuildSupportedMeasurements();
   }
