@@ -56,9 +56,9 @@ namespace NormeRex.Tests
         /// <summary>
         /// A new protocol (no layout yet) takes the measurements that the file brings.
         /// </summary>
-        private static IImportResult Import(Type method, string path)
+        private static IImportResult Import(Type method, string path, bool multiplex = false)
         {
-            var context = new TestContext(new SupportedMeasurements(new Matrix[0], 0, 0), ImportMethodSettings.Custom(PlugIn(method)));
+            var context = new TestContext(new SupportedMeasurements(new Matrix[0], 0, 0, multiplex), ImportMethodSettings.Custom(PlugIn(method)));
             return new NormeRex.ImportMethods.Custom.Custom().Import(new TestFile(path), context);
         }
 
@@ -114,6 +114,60 @@ namespace NormeRex.Tests
             // a count that is not a number: the file is not the method's
             var bad = Import(typeof(NormeRex.ImportMethods.Custom.Wizard2Xml.CPM.Wizard2XmlCpm), Write("bad.xml", WizardXml("many")));
             Assert.IsType<NoImportMethodsFoundImportResult>(bad);
+        }
+
+        [Fact]
+        public void Dalsalix21_median_block_is_imported_one_plate_per_analyte()
+        {
+            var path = Write("dalsalix.csv",
+                "Program,Dalsalix,Build,2.1", "Batch,B7", "",
+                "Data Type:,Count", "Location, Sample,IL-6,TNF,Total Events,Notes", "A1,S1,5,6,50,", "",
+                "Data Type:,Median", "\"Location\",\" Sample\",\"IL-6\",\"TNF\",\"Total Events\",\"Notes\"",
+                "A1,S1,100,200,50,x", "B2,S2,300,n/a,60,x", "");
+
+            var result = Import(typeof(NormeRex.ImportMethods.Custom.Dalsalix21.Dalsalix21), path, multiplex: true);
+
+            Assert.True(result.Success, result.ErrorMessage?.ToString());
+            Assert.Equal(new[] { "IL-6", "TNF" }, result.ContainerIDs);
+            Assert.Equal(new[] { "Median" }, Names(result));
+            Assert.Equal(100, Value(result, 0, 0, 0));
+            Assert.Equal(300, Value(result, 0, 0, 13));
+            Assert.Equal(200, Value(result, 1, 0, 0));
+            Assert.False(result.ImportedData[1][0][13][0].HasValue);
+
+            // a median block whose titles lack the events column
+            var bad = Import(typeof(NormeRex.ImportMethods.Custom.Dalsalix21.Dalsalix21),
+                Write("bad.csv", "Program,Dalsalix", "Data Type:,Median", "Location, Sample,IL-6", "A1,S1,100"), multiplex: true);
+            Assert.IsType<NoImportMethodsFoundImportResult>(bad);
+        }
+
+        private static string[] MicroBetaFile(string rowB) => new[]
+            {
+                "run.dat", "RUN INFORMATION:", "================", "Counting protocol no:  5  2024-06-27 10:15", "Operator: Ann", "COLUMNS:",
+                "PLATES:", "=======", "Plate 1", "", "", "", "", "", "", "   1 2 3 4 5 6 7 8 9 10 11 12",
+                "A 1 2 3 4 5 6 7 8 9 10 11 12", rowB,
+            }.Concat(Enumerable.Range(0, 6).Select(r => (char)('C' + r) + " 0 0 0 0 0 0 0 0 0 0 0 0"))
+            .Concat(new[] { "", "", "Total count rate: 123 CPM" }).ToArray();
+
+        [Fact]
+        public void MicroBeta2_plates_are_imported_with_run_information()
+        {
+            var path = Write("run.dat", MicroBetaFile("B 13 14.5 15 16 17 18 19 20 21 22 23 24"));
+
+            var result = Import(typeof(NormeRex.ImportMethods.Custom.MicroBeta2.MicroBeta2), path);
+
+            Assert.True(result.Success, result.ErrorMessage?.ToString());
+            Assert.Equal(new[] { "Plate 1" }, result.ContainerIDs);
+            Assert.Equal(96, result.Measurements.GetNumWells());
+            Assert.Equal(14.5, Value(result, 0, 0, 13));
+            Assert.Contains(result.MetaData, m => m.ShortName == "Counting protocol no" && m.Value == "5");
+            Assert.Contains(result.MetaData, m => m.ShortName == "Operator" && m.Value == "Ann");
+            Assert.Contains(result.MetaData, m => m.ShortName == "Total count rate" && m.Value == "123 CPM");
+
+            // a row of eleven values
+            var bad = Import(typeof(NormeRex.ImportMethods.Custom.MicroBeta2.MicroBeta2), Write("bad.dat", MicroBetaFile("B 13 14 15 16 17 18 19 20 21 22 23")));
+            Assert.False(bad.Success);
+            Assert.Contains("number of values in the line #2 is not valid", bad.ErrorMessage.ToString());
         }
 
         private class TestFile : IImportFile
