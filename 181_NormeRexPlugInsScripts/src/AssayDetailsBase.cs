@@ -52,7 +52,7 @@ namespace NormeRex.PlugIns.Scripts
     #endregion
     #region Public Properties
 
-    public Layout LayoutDetails => ProcessorData.LayoutDetails;
+    public NormeRex.Data.Layout.LayoutDetails.Layout LayoutDetails => ProcessorData.LayoutDetails;
     public Containers<double> Containers => ProcessorData.Containers;
 
     /// <summary>

@@ -38,7 +38,7 @@ namespace NormeRex.PlugIns.Scripts
         /// <summary>
         /// Gets the layout details.
         /// </summary>
-        Layout LayoutDetails { get; }
+        NormeRex.Data.Layout.LayoutDetails.Layout LayoutDetails { get; }
 
         /// <summary>
         /// Gets the measurements to measure.

@@ -1,5 +1,6 @@
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns.Scripts.ReportModels;
+using ReportItemBase = NormeRex.PlugIns.Scripts.ReportModels.ReportItemBase;
 
 namespace NormeRex.PlugIns.Scripts
 {

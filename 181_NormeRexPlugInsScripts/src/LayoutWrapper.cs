@@ -21,7 +21,7 @@ namespace NormeRex.PlugIns.Scripts
 
         private IProcessorData ProcessorData { get; }
 
-        private Layout Layout => ProcessorData.LayoutDetails;
+        private NormeRex.Data.Layout.LayoutDetails.Layout Layout => ProcessorData.LayoutDetails;
         private SupportedMeasurements Measurements => ProcessorData.Measurements;
         private List<string> UnknownSampleNames => ProcessorData.UnknownSampleNames;
 

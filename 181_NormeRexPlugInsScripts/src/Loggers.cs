@@ -1,6 +1,5 @@
 using System;
 using NormeRex.Data.Roslyn;
-using NormeRex.PlugIns.ImportMethod.Logger;
 using NormeRex.PlugIns.Interfaces;
 
 namespace NormeRex.PlugIns.Scripts

@@ -1,6 +1,5 @@
 using System;
 using NormeRex.Data.Xml;
-using NormeRex.PlugIns.BenchTop;
 using NormeRex.PlugIns.Interfaces;
 
 namespace NormeRex.PlugIns.Scripts

@@ -1,10 +1,11 @@
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
-using NormeRex.Data.Helpers;
+using static NormeRex.Data.Helpers.EnumerableExtensions;
 using NormeRex.Data.MatrixTransform;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns.Scripts.ReportModels;
+using ReportItemBase = NormeRex.PlugIns.Scripts.ReportModels.ReportItemBase;
 
 namespace NormeRex.PlugIns.Scripts
 {

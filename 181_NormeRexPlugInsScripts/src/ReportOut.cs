@@ -7,6 +7,13 @@ namespace NormeRex.PlugIns.Scripts
         private List<string> _outStrings;
         private int _textCounter;
 
+        /// <summary>
+        /// The log lines go to the given script log path, tagged as a report script.
+        /// </summary>
+        public ReportOut(string logsFilePath) : base(logsFilePath, null) {
+            OutStrings = new List<string>();
+        }
+
         public List<string> OutStrings
         {
             get => _outStrings;

@@ -2,11 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using NormeRex.Data;
-using NormeRex.Data.Helpers;
+using static NormeRex.Data.Helpers.EnumerableExtensions;
 using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.PlugIns.Expressions;
-using NormeRex.PlugIns.Expressions.EvaluatorData;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns.Interfaces;
 
@@ -142,7 +141,7 @@ namespace NormeRex.PlugIns.Scripts
     {
       // The index counts only non-field-data raw matrices and is -1 style output of IndexWhere
       // when absent; comparison ignores case under the current culture.
-      var index = Raw.Where(m => m.Type != MatrixType.FieldData).IndexWhere(m => m.Id.Equals(matrixId, StringComparison.CurrentCultureIgnoreCase));
+      var index = Raw.Where(m => m.Type != MatrixType.Field).IndexWhere(m => m.Id.Equals(matrixId, StringComparison.CurrentCultureIgnoreCase));
 
       return index;
     }
@@ -151,7 +150,7 @@ namespace NormeRex.PlugIns.Scripts
     {
       // Field-data indexes are counted among field-data raw matrices only, so they overlap with
       // MatrixIndexFromMatrixId values.
-      var index = Raw.Where(m => m.Type == MatrixType.FieldData).IndexWhere(m => m.Id.Equals(matrixId, StringComparison.CurrentCultureIgnoreCase));
+      var index = Raw.Where(m => m.Type == MatrixType.Field).IndexWhere(m => m.Id.Equals(matrixId, StringComparison.CurrentCultureIgnoreCase));
 
       return index;
     }
@@ -201,7 +200,7 @@ namespace NormeRex.PlugIns.Scripts
         throw new NotSupportedException($"Evaluate method is unavailable for assay protocol. Calculate it and try again.");
 
       double res = 0;
-      var hasError = evaluator.Evaluate(expression, ref res);
+      var hasError = evaluator.Evaluate(expression, out res);
 
       // A non-empty string from the evaluator is an error message and is rethrown; otherwise res
       // holds the result.

@@ -15,7 +15,7 @@ namespace NormeRex.PlugIns.Scripts
         /// process.
         /// </summary>
         private static MinimumLogLevel _minLogLevel = MinimumLogLevel.Detailed;
-        private static string _template = StringHolder.StringValue;
+        private static string _template;
 
         private const string DayTemplate = "{d}";
         private const string DateTemplate = "{date}";
@@ -37,7 +37,7 @@ namespace NormeRex.PlugIns.Scripts
         public void Write(string message, LogLevel level) {
             // Logging is skipped when off, when the level exceeds the minimum, or when no file
             // path is set.
-            if (_minLogLevel == MinimumLogLevel.Off || (int)level > (int)_minLogLevel || string.IsNullOrEmpty(_logsFilePath)) {
+            if (_minLogLevel == MinimumLogLevel.None || (int)level > (int)_minLogLevel || string.IsNullOrEmpty(_logsFilePath)) {
                 return;
             }
 

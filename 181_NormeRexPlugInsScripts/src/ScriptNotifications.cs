@@ -22,7 +22,7 @@ namespace NormeRex.PlugIns.Scripts
             => Enum.GetValues(typeof(EventType))
                    .Cast<EventType>()
                    .ToDictionary(x => x,
-                                 x => new NotificationKind(Guid.NewGuid(), null, "<NotificationHide/>"));
+                                 x => new NotificationKind(Guid.NewGuid(), null, new[] { "<NotificationHide/>" }));
 
         public static IReadOnlyDictionary<EventType, NotificationKind> Global => GlobalImpl;
         public static IReadOnlyDictionary<EventType, NotificationKind> Local => LocalImpl;

@@ -1,8 +1,6 @@
 using System;
 using NormeRex.Data.Xml;
-using NormeRex.PlugIns.BaseClasses;
 using NormeRex.PlugIns.Interfaces;
-using NormeRex.PlugIns.Scripts.Exceptions;
 
 namespace NormeRex.PlugIns.Scripts
 {
@@ -35,6 +33,11 @@ namespace NormeRex.PlugIns.Scripts
 
     private QualityControl QualityControl { get => _qualityControl; set => _qualityControl = value; }
     private GatewayCall LatestCall { get => _latestCall; set => _latestCall = value; }
+
+    public bool Exists()
+    {
+      return QualityControl != null;
+    }
 
     public QualityControl Get()
     {

@@ -21,5 +21,8 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks>The background (blank) field of a matrix.</remarks>
         Background,
+        
+        /// <remarks>The main (measured) field of a matrix, which a script's expressions are evaluated on.</remarks>
+        Main,
     }
 }

@@ -9,5 +9,8 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         ThumbPlot,
+        
+        /// <remarks>The scan data drawn as a spectrum (the value a script's sample value is read as).</remarks>
+        Spectrum,
     }
 }

@@ -9,5 +9,8 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         ThumbPlot,
+        
+        /// <remarks>The XY data drawn as a curve (the value a script's sample value is read as).</remarks>
+        Curve,
     }
 }

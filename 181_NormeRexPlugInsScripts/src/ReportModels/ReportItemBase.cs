@@ -4,7 +4,7 @@ using NormeRex.Data.Xml;
 namespace NormeRex.PlugIns.Scripts.ReportModels
 {
     [Serializable]
-    public abstract class ReportItemBase
+    public abstract partial class ReportItemBase
     {
         public string Id { get; set; }
         public string SheetName { get; set; }
