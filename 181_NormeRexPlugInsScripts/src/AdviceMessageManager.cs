@@ -5,9 +5,9 @@ namespace NormeRex.PlugIns.Scripts
 {
     public class AdviceMessageManager : MarshalByRefObject, IAdviceMessageManager
     {
-        private readonly Action<string, SaamMessageType> _showAdviceMessageAction;
+        private readonly Action<string, Saam.SaamMessageType> _showAdviceMessageAction;
 
-        public AdviceMessageManager(Action<string, SaamMessageType> showAdviceMessageAction) {
+        public AdviceMessageManager(Action<string, Saam.SaamMessageType> showAdviceMessageAction) {
             // A null action is refused at once rather than failing on the first Show.
             _showAdviceMessageAction = showAdviceMessageAction ?? throw new ArgumentNullException(nameof(showAdviceMessageAction));
         }
@@ -15,7 +15,7 @@ namespace NormeRex.PlugIns.Scripts
         /// <summary>
         /// Runs the supplied action synchronously with the caller's arguments.
         /// </summary>
-        public void Show(string message, SaamMessageType messageType) {
+        public void Show(string message, Saam.SaamMessageType messageType) {
             _showAdviceMessageAction(message, messageType);
         }
     }

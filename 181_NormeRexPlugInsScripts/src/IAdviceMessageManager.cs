@@ -12,6 +12,6 @@ namespace NormeRex.PlugIns.Scripts
         /// </summary>
         /// <param name="message">The message to appear.</param>
         /// <param name="messageType">The type of message to show.</param>
-        void Show(string message, SaamMessageType messageType);
+        void Show(string message, Saam.SaamMessageType messageType);
     }
 }

@@ -16,15 +16,13 @@ namespace NormeRex.Scripting.Events
     using AppSupport;
     using NormeRex.PlugIns;
     using NormeRex.PlugIns.Configuration;
-    using NormeRex.PlugIns.DI;
     using NormeRex.PlugIns.Expressions;
     using NormeRex.PlugIns.ImportMethod;
     using NormeRex.PlugIns.Licensing;
     using NormeRex.PlugIns.Logging;
     using NormeRex.PlugIns.Saam;
+    using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
     using NormeRex.PlugIns.Scripts;
-    using NormeRex.PlugIns.Transforms;
-    using NormeRex.RichText;
     using NormeRex.Scripting;
     using System;
     using System.Collections.Generic;

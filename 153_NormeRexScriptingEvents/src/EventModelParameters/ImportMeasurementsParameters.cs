@@ -3,7 +3,7 @@ namespace NormeRex.Scripting.Events.EventModelParameters
     using NormeRex.Data;
     using NormeRex.PlugIns.ImportMethod;
     using Data.Roslyn;
-    using Data.Layout.LayoutDetails;
+    using static Data.Layout.LayoutDetails;
 
     /// <summary>
     /// Parameters for importing measurements, carrying either one file or a set of files and the
@@ -14,7 +14,7 @@ namespace NormeRex.Scripting.Events.EventModelParameters
         private IImportFile _file;
         private IImportFile[] _files;
         private EventDestinationType _destinationType;
-        private Layout _layoutDetails;
+        private Data.Layout.LayoutDetails.Layout _layoutDetails;
         private SupportedMeasurements _measurements;
 
         public ImportMeasurementsParameters()
@@ -69,7 +69,7 @@ namespace NormeRex.Scripting.Events.EventModelParameters
         /// <summary>
         /// May be null when no layout applies to the import.
         /// </summary>
-        public Layout LayoutDetails
+        public Data.Layout.LayoutDetails.Layout LayoutDetails
         {
             get
             {

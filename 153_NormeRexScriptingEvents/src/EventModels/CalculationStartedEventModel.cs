@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using NormeRex.PlugIns.Expressions;
+using NormeRex.PlugIns.Scripts;
 using NormeRex.PlugIns.Scripts.Events;
 using NormeRex.Scripting.Events.EventModelParameters;
 

@@ -1,6 +1,5 @@
 using System;
 
-using NormeRex.Data.Xml.Adapters;
 using NormeRex.PlugIns.Scripts;
 using NormeRex.Scripting.Events.EventModelParameters;
 

@@ -35,5 +35,13 @@ namespace NormeRex.Scripting.Events.EventModels
 			: base(parameters)
 		{
 		}
+
+		/// <summary>
+		/// Commits the event's data (<see cref="In"/>) once the script has run; nothing is committed while it is unset.
+		/// </summary>
+		public void Commit()
+		{
+			In?.Commit();
+		}
 	}
 }

@@ -3,7 +3,6 @@ using System.Linq;
 
 using NormeRex.Data;
 using static NormeRex.Data.Layout.LayoutDetails;
-using NormeRex.Data.Persistence;
 using NormeRex.Data.Pmc;
 using NormeRex.PlugIns.ImportMethod;
 using NormeRex.PlugIns.Scripts;
@@ -22,11 +21,11 @@ namespace NormeRex.Scripting.Events.EventModels
 
 		private EventImportResult _importResult;
 
-		private readonly Layout _layoutDetails;
+		private readonly NormeRex.Data.Layout.LayoutDetails.Layout _layoutDetails;
 
 		private readonly SupportedMeasurements _measurements;
 
-		public EventImport(IImportFile file, IImportFile[] files, Layout layoutDetails, SupportedMeasurements measurements)
+		public EventImport(IImportFile file, IImportFile[] files, NormeRex.Data.Layout.LayoutDetails.Layout layoutDetails, SupportedMeasurements measurements)
 		{
 			// Constructor arguments are not checked. FilePath throws if the file is null, and
 			// FilePaths throws if the file array is null.
@@ -64,7 +63,7 @@ namespace NormeRex.Scripting.Events.EventModels
 		/// <summary>
 		/// Provides details of the layout to import data in.
 		/// </summary>
-		public Layout LayoutDetails => _layoutDetails;
+		public NormeRex.Data.Layout.LayoutDetails.Layout LayoutDetails => _layoutDetails;
 
 		public SupportedMeasurements Measurements => _measurements;
 

@@ -6,7 +6,6 @@ using NormeRex.Data.Xml;
 using NormeRex.PlugIns.Scripts;
 using NormeRex.PlugIns.Scripts.Events;
 using NormeRex.Scripting.Events.EventModelParameters;
-using NormeRex.Types;
 
 namespace NormeRex.Scripting.Events.EventModels
 {

@@ -10,6 +10,7 @@ namespace NormeRex.Scripting.Events.EventModels
     using NormeRex.Data.Xml;
     using NormeRex.PlugIns.Scripts;
     using NormeRex.PlugIns.Scripts.ReportModels;
+    using ReportItemBase = NormeRex.PlugIns.Scripts.ReportModels.ReportItemBase;
 
     /// <summary>
     /// Holds the report as serialized XML; every edit deserializes it, changes the items and
