@@ -8,6 +8,7 @@ using Common.Helpers;
 using Common.Logs;
 using NormeRex.Security.Common;
 using NormeRex.PlugIns.Interfaces.Security;
+using ProtectedFileSerializer = Common.Helpers.ProtectedFileSerializer;
 
 namespace Common
 {

@@ -5,7 +5,6 @@ namespace Auditing
     using System.Linq;
     using System.Reflection;
     using System.Text;
-    using NormeRex.PlugIns.Factory;
     using NormeRex.PlugIns.Security;
     using NormeRex.Security.Data.Interfaces;
     using NormeRex.Security.SecurityManagement;

@@ -12,6 +12,7 @@ using NormeRex.Security.Common.Exceptions;
 using UsersUser = NormeRex.Security.Data.Models.UsersUser;
 using UsersUserRecord = NormeRex.Security.Data.Models.UsersUserRecord;
 using NormeRex.PlugIns.Interfaces.Security;
+using ProtectedFileSerializer = Common.Helpers.ProtectedFileSerializer;
 
 namespace XmlAuthenticationLibrary
 {
