@@ -1,6 +1,7 @@
 using NormeRex.Desktop.Security;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Logging;
+using NormeRex.Security.Common;
 using NormeRex.Security.Data.Helpers;
 using NormeRex.Security.Data.Interfaces;
 using NormeRex.Security.Data.Models;
