@@ -27,5 +27,79 @@ namespace NormeRex
         {
             return FilePathHelper.GenerateUniqueFileNameInFolder(folder, fileNameCore, ext, allowNonIndexedFileName);
         }
+
+        /// <summary>
+        /// Whether the path is a full one (a drive or share root and the path under it), not one
+        /// relative to the working folder or to the current drive.
+        /// </summary>
+        public static bool IsFull(string path)
+        {
+            if (string.IsNullOrEmpty(path) || !Path.IsPathRooted(path))
+                return false;
+
+            var root = Path.GetPathRoot(path);
+            return root.Length > 0 && (root[root.Length - 1] == Path.DirectorySeparatorChar || root[root.Length - 1] == Path.AltDirectorySeparatorChar
+                                       || root.StartsWith(@"\\", StringComparison.Ordinal));
+        }
+
+        /// <summary>
+        /// Whether the path lies on a network share: a UNC path or a drive mapped to a share.
+        /// </summary>
+        public static bool IsNetwork(string path)
+        {
+            if (string.IsNullOrEmpty(path))
+                return false;
+
+            if (path.StartsWith(@"\\", StringComparison.Ordinal) || path.StartsWith("//", StringComparison.Ordinal))
+                return true;
+
+            if (!IsFull(path))
+                return false;
+
+            try
+            {
+                return new DriveInfo(Path.GetPathRoot(path)).DriveType == DriveType.Network;
+            }
+            catch (ArgumentException)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// The path in one form, so that two spellings of one folder compare equal: full, with the
+        /// platform's separators and, with trimEndSeparator, without a trailing separator.
+        /// </summary>
+        public static string Normalize(string path, bool trimEndSeparator)
+        {
+            if (string.IsNullOrEmpty(path))
+                return path;
+
+            var result = Path.GetFullPath(path.Replace(Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar));
+            if (trimEndSeparator && result.Length > Path.GetPathRoot(result).Length)
+                result = result.TrimEnd(Path.DirectorySeparatorChar);
+
+            return result;
+        }
+
+        /// <summary>
+        /// The text made usable as a file or key name: the characters a file name may not hold
+        /// (as the "\" of DOMAIN\user) become "_".
+        /// </summary>
+        public static string Escape(string name)
+        {
+            if (string.IsNullOrEmpty(name))
+                return name;
+
+            var invalid = Path.GetInvalidFileNameChars();
+            var chars = name.ToCharArray();
+            for (var i = 0; i < chars.Length; i++)
+            {
+                if (Array.IndexOf(invalid, chars[i]) >= 0 || chars[i] == '\\' || chars[i] == '/')
+                    chars[i] = '_';
+            }
+
+            return new string(chars);
+        }
     }
 }

@@ -188,7 +188,7 @@ namespace NormeRex.Desktop.Configuration
         /// </summary>
         public string XsltFolderPath
         {
-            get { return GetFolderPathAt(AssayDataFolderName.Xsl); }
+            get { return GetFolderPathAt(AssayDataFolderName.Xslt); }
         }
 
         /// <summary>
@@ -204,7 +204,7 @@ namespace NormeRex.Desktop.Configuration
         /// </summary>
         public string QualityControlFolderPath
         {
-            get { return GetFolderPathAt(AssayDataFolderName.Quality); }
+            get { return GetFolderPathAt(AssayDataFolderName.QualityControl); }
         }
 
         /// <summary>

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 using NormeRex.Desktop.Security;
-using NormeRex.Exceptions;
 using NormeRex.PlugIns.Configuration;
 using NormeRex.PlugIns.Desktop;
 using NormeRex.PlugIns.IO;

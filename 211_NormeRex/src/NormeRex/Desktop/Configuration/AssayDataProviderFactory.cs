@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using Infrastructure;
 using NormeRex.PlugIns;
-using NormeRex.Desktop.AssayDataProvider;
 using NormeRex.PlugIns.Configuration;
 using NormeRex.PlugIns.Logging;
 
@@ -46,7 +45,7 @@ namespace NormeRex.Desktop.Configuration
         public IAssayDataProvider Create()
         {
             // Returns the built-in provider and ignores any plug-in settings in the configuration.
-            return Container.Resolve<AssayDataProvider.AssayDataProvider>();
+            return Container.Resolve<AssayDataProvider>();
         }
 
         /// <summary>Loads and creates the admin data provider plugin named in the given configuration.</summary>

@@ -1,6 +1,5 @@
 using System.Globalization;
 using NormeRex.PlugIns.Configuration;
-using NormeRex.PlugIns.Configuration.Definition;
 
 namespace NormeRex.Desktop.Configuration
 {

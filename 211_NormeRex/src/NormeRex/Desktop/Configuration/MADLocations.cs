@@ -1,6 +1,5 @@
 using System.IO;
 using NormeRex.PlugIns.Configuration;
-using NormeRex.PlugIns.Configuration.Definition;
 
 namespace NormeRex.Desktop.Configuration
 {

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using NormeRex.PlugIns.Configuration;
-using NormeRex.PlugIns.Configuration.Definition;
 
 namespace NormeRex.Desktop.Configuration
 {

@@ -1,5 +1,4 @@
 using NormeRex.PlugIns.Configuration;
-using NormeRex.PlugIns.Configuration.Definition;
 
 namespace NormeRex.Desktop.Configuration
 {

@@ -161,13 +161,13 @@ namespace NormeRex.Desktop.Configuration
         {
             switch (type)
             {
-                case ItemType.Project:
+                case ItemType.Assembly:
                     return FileType.project;
 
                 case ItemType.Protocol:
                     return FileType.protocol;
 
-                case ItemType.Data:
+                case ItemType.Results:
                     return FileType.data;
 
                 default:

@@ -1,0 +1,10 @@
+namespace Infrastructure
+{
+    /// <summary>
+    /// Static text slot, as 079's Helpers.TextHolder; unset, it holds null.
+    /// </summary>
+    internal sealed class TextHolder
+    {
+        internal static string Text;
+    }
+}
