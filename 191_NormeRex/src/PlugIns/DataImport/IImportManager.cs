@@ -1,3 +1,4 @@
+using NormeRex.Data;
 using NormeRex.Data.Import;
 using NormeRex.PlugIns.ImportMethod;
 

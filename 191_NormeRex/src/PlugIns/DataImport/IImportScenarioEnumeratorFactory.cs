@@ -1,3 +1,4 @@
+using NormeRex.Data;
 using NormeRex.Data.Import;
 
 namespace NormeRex.PlugIns.DataImport

@@ -1,4 +1,5 @@
 using System;
+using NormeRex.Data;
 using NormeRex.Data.Import;
 using NormeRex.PlugIns.DataImport;
 

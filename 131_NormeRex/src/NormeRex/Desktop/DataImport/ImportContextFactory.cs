@@ -1,6 +1,7 @@
 using System;
 using NormeRex.PlugIns.ImportMethod;
 using NormeRex.PlugIns.Logging;
+using NormeRex.Data;
 using NormeRex.Data.Import;
 using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.PlugIns.Interfaces;

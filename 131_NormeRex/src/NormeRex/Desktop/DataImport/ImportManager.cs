@@ -3,6 +3,7 @@ namespace NormeRex.Desktop.DataImport
 	using System;
 	using ImportSupport;
 	using NormeRex.Desktop.Security;
+	using NormeRex.Data;
 	using NormeRex.Data.Import;
 	using NormeRex.Data.Xml;
 	using NormeRex.PlugIns.DataImport;

@@ -2,6 +2,7 @@ using System;
 using NormeRex.PlugIns.DataImport;
 using NormeRex.PlugIns.Licensing;
 using NormeRex.PlugIns.Desktop;
+using NormeRex.Data;
 using NormeRex.Data.Import;
 using NormeRex.PlugIns.Logging;
 using ImportSupport;

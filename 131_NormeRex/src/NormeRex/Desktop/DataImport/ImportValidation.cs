@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Collections.Generic;
+using NormeRex.Data;
 using NormeRex.Data.Import;
 using NormeRex.Desktop.Security;
 using NormeRex.PlugIns.DataImport;
