@@ -1,0 +1,132 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using NormeRex.Desktop;
+using NormeRex.Desktop.Configuration;
+using NormeRex.Desktop.DataImport;
+using NormeRex.Factory;
+using PlugInFactory = NormeRex.Factory.PlugInFactory;
+using NormeRex.PlugIns;
+using NormeRex.PlugIns.Configuration;
+using NormeRex.PlugIns.Logging;
+using Xunit;
+
+namespace NormeRex.Tests
+{
+    /// <summary>
+    /// Issue 8: the import methods found by 131's ImportMethodProvider in the ImportMethods folder of the installation
+    /// (211's MADLocations), and the admin data provider made by 211's factory.
+    /// </summary>
+    public class ImportPipelineTests : IDisposable
+    {
+        private readonly string _install = Path.Combine(Path.GetTempPath(), "nrx-install-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            if (Directory.Exists(_install))
+                Directory.Delete(_install, true);
+        }
+
+        private MADLocations Locations()
+        {
+            var storage = new MemoryStorage();
+            ((IPrimitiveLocation)storage.Machine.MAD).SetString("InstallLocation", _install);
+            return new MADLocations(storage);
+        }
+
+        /// <summary>
+        /// An import method assembly as shipped: a concrete method (the library's Custom method) and an abstract one.
+        /// </summary>
+        private static void WritePlugIn(string path)
+        {
+            var library = typeof(NormeRex.ImportMethods.Custom.Custom).Assembly.Location;
+            var source = "namespace Shipped { public class CustomMethod : NormeRex.ImportMethods.Custom.Custom { }\n" +
+                         "public abstract class HalfMethod : NormeRex.ImportMethods.Custom.Custom { } }";
+            var compilation = Microsoft.CodeAnalysis.CSharp.CSharpCompilation.Create(
+                Path.GetFileNameWithoutExtension(path),
+                new[] { Microsoft.CodeAnalysis.CSharp.CSharpSyntaxTree.ParseText(source) },
+                new[] { typeof(object).Assembly.Location, library }.Select(r => Microsoft.CodeAnalysis.MetadataReference.CreateFromFile(r)),
+                new Microsoft.CodeAnalysis.CSharp.CSharpCompilationOptions(Microsoft.CodeAnalysis.OutputKind.DynamicallyLinkedLibrary));
+            using (var stream = File.Create(path))
+                Assert.True(compilation.Emit(stream).Success);
+        }
+
+        [Fact]
+        public void Import_methods_are_found_in_the_ImportMethods_folder_of_the_installation()
+        {
+            var locations = Locations();
+            Directory.CreateDirectory(locations.ImportMethodsFolderPath);
+            var plugIn = Path.Combine(locations.ImportMethodsFolderPath, "Shipped.dll");
+            WritePlugIn(plugIn);
+            File.WriteAllText(Path.Combine(locations.ImportMethodsFolderPath, "Broken.dll"), "not an assembly");
+            var log = new TestLog();
+
+            var provider = new ImportMethodProvider(locations, new ProxyFactory(log), new PlugInFactory(), log);
+
+            var found = provider.Enumerate().ToList();
+            var method = Assert.Single(found);
+            Assert.Equal(NormeRex.Data.Xml.ImportMethod.Custom, method.Method);
+            Assert.Equal("Shipped.CustomMethod", method.TypeName);
+            Assert.Equal(plugIn, method.AssemblyPath);
+            Assert.Same(method, provider[NormeRex.Data.Xml.ImportMethod.Custom]);
+            Assert.Null(provider[NormeRex.Data.Xml.ImportMethod.Cells]);
+            Assert.Contains(log.Lines, l => l.Contains("Broken.dll") && l.Contains("could not be loaded"));
+
+            var created = provider.Create(method);
+            Assert.Equal("Shipped.CustomMethod", created.GetType().FullName);
+            Assert.NotSame(created, provider.Create(method));
+        }
+
+        [Fact]
+        public void No_ImportMethods_folder_gives_an_empty_provider()
+        {
+            var log = new TestLog();
+            var provider = new ImportMethodProvider(Locations(), new ProxyFactory(log), new PlugInFactory(), log);
+
+            Assert.True(provider.IsEmpty);
+            Assert.Empty(provider.Enumerate());
+        }
+
+        [Fact]
+        public void Admin_data_provider_keeps_the_data_root_and_the_folder_filters()
+        {
+            var storage = new MemoryStorage();
+            using (var container = new DependencyContainer())
+            {
+                container.RegisterInstance<IPrimitiveStorage>(storage);
+                container.RegisterInstance<INormeRexDesktopLocations>(new MADLocations(storage));
+                container.RegisterInstance<ILog>(new TestLog());
+                container.RegisterInstance<IPlugInFactory>(new PlugInFactory());
+                var factory = new AssayDataProviderFactory(container);
+
+                var provider = factory.Create();
+                Assert.Equal("", provider.DataRootFilePath);
+                provider.DataRootFilePath = _install;
+
+                var again = factory.Create();
+                Assert.Equal(_install, again.DataRootFilePath);
+                Assert.Equal(new[] { "Protocols", "Measurements", "Results", "Layouts", "Reports", "XSLT", "Tweaks", "QC", "Curves", "Scripts" }, again.FolderNames);
+                Assert.Equal("*.assay-protocol;*.apr", again.GetFileFilter("Protocols"));
+                Assert.Equal("*.*", again.GetFileFilter("Measurements"));
+                Assert.Null(again.GetFileFilter("QC"));
+                Assert.Null(again.GetFileFilter("protocols"));
+            }
+        }
+
+        /// <summary>
+        /// Passed to the loader in the proxy's domain, so it is called back across domains.
+        /// </summary>
+        private class TestLog : MarshalByRefObject, ILog
+        {
+            public readonly List<string> Lines = new List<string>();
+            public void SetApplicationName(string applicationName = null) { }
+            public void Trace(string message, Exception exception = null) => Lines.Add(message);
+            public void Debug(string message, Exception exception = null) => Lines.Add(message);
+            public void Info(string message, Exception exception = null) => Lines.Add(message);
+            public void Warn(string message, Exception exception = null) => Lines.Add(message);
+            public void Error(string message, Exception exception = null) => Lines.Add(message);
+            public void Fatal(string message, Exception exception = null) => Lines.Add(message);
+        }
+    }
+}
