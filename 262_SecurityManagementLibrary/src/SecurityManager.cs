@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Principal;
 using Common;
+using NormeRex.Security.Common.Exceptions;
+using XmlAuthenticationLibrary;
 using NormeRex.PlugIns.Interfaces.Security;
 using System.Globalization;
 using System.Windows;
@@ -44,9 +46,9 @@ namespace SecurityManagementLibrary
         //private
         private void OnAuthenticationLogOut(object sender, LogOutEventArgs e)
         {
-            // The entry type follows the log out reason. Logging failures are swallowed by
-            // UseLoginLog.
-            UseLoginLog((log) => { if (e.Type == LogOutType.TimeOut) { log.LogLogOutTimeOut(e.User); } else { log.LogLogOut(e.User); } });
+            // The current login log has one log out entry for both reasons. Logging failures are
+            // swallowed by UseLoginLog.
+            UseLoginLog((log) => log.LogLogOut(e.User));
 
             // State is cleared before consoles are closed and before subscribers are notified, so
             // handlers already see no logged in user.
@@ -75,7 +77,7 @@ namespace SecurityManagementLibrary
             if (LoggedInUser == null) return false;
             // Returns false, not an exception, when no one is logged in or the user's settings are
             // missing. The group comes from the stored settings.
-            IUserSettings userSettings = UserManagementFunc( (um) => um.GetUserSettings(LoggedInUser.ToString()));
+            IUserSettings userSettings = UserManagementFunc( (um) => um.GetOrAddUserSettings(LoggedInUser.ToString()));
             if (userSettings == null) return false;
             return _authorisation.CanUserPerformOperation(userSettings.Group, definition, operation);
         }
@@ -173,7 +175,7 @@ namespace SecurityManagementLibrary
                     throw new SecurityManagerException("User is not logged in");
                 }
 
-                IUserSettings user = UserManagementFunc((um) => um.GetUserSettings(LoggedInUser.ToString()));
+                IUserSettings user = UserManagementFunc((um) => um.GetOrAddUserSettings(LoggedInUser.ToString()));
                 if (user == null)
                 {
                     throw new SecurityManagerException("Internal application exception. Logged in user does not exist");
@@ -227,7 +229,7 @@ namespace SecurityManagementLibrary
             _userManagement = userManagement;
             _securityOptionsManagement = securityOptionsManagement;
             // From here on, log outs raised by the plugin go through OnAuthenticationLogOut.
-            _authentication.LoggedOut += OnAuthenticationLogOut;
+            _authentication.UserStateChanged += OnAuthenticationUserStateChanged;
             _authorisation = authorisation;
             _logInLog = logInLog;
             _auditTrail = auditTrail;
@@ -314,7 +316,7 @@ namespace SecurityManagementLibrary
                 UseLoginLog((log) => log.LogLogInAttempt(providedUserName, false, message));
             }
 
-            IUserSettings userSettings = _userManagement.GetUserSettings(providedUserName);
+            IUserSettings userSettings = _userManagement.GetOrAddUserSettings(providedUserName);
             // A user who authenticated but has no stored settings is an inconsistency and throws.
             // A failed attempt for an unknown name just ends as a failure.
             if (userSettings == null)
@@ -383,7 +385,7 @@ namespace SecurityManagementLibrary
                 {
                     // An InvalidOperationException from the plugin becomes a failure message. The
                     // user name is still passed on, so the attempt is logged and counted.
-                    message = _authentication.AutoLogIn(userName, password);
+                    message = _authentication.LogIn(userName, password, false) ? null : "LogIn attempt failed.";
                 }
                 catch (InvalidOperationException)
                 {
@@ -493,9 +495,9 @@ namespace SecurityManagementLibrary
             // out. No log out entry is written, the UserLoggedOut event is not raised, bound
             // consoles stay open and LoggedInUser is not cleared, so callers that need it cleared
             // must do that themselves. The handler is attached again afterwards.
-            _authentication.LoggedOut -= OnAuthenticationLogOut;
+            _authentication.UserStateChanged -= OnAuthenticationUserStateChanged;
             _authentication.LogOut();
-            _authentication.LoggedOut += OnAuthenticationLogOut;
+            _authentication.UserStateChanged += OnAuthenticationUserStateChanged;
 
         }
 
@@ -552,8 +554,8 @@ namespace SecurityManagementLibrary
                     IDefaultCredentialsContainer credentialsContainer = (IDefaultCredentialsContainer)_authentication;
                     if (!String.IsNullOrEmpty(credentialsContainer.DefaultUserName))
                     {
-                        if (!credentialsContainer.AutoLogIn(out providedUserName) ||
-                            String.IsNullOrEmpty(providedUserName))
+                        providedUserName = credentialsContainer.AutoLogIn() ? _authentication.LoggedInUser : null;
+                        if (String.IsNullOrEmpty(providedUserName))
                         {
                             SecurityWarning warning = new SecurityWarning("Your auto-login credentials are incorrect. You will be prompted to log in manually.", "Incorrect credentials");
                             RaiseSecurityWarning(warning);
@@ -568,7 +570,7 @@ namespace SecurityManagementLibrary
                     }
                 }
 
-                message = _authentication.LogIn(ownerWindowHandle, out providedUserName);
+                message = LogInInteractively(out providedUserName);
             }
             catch (UserAlreadyLoggedInException) // do not consider this sutuaction exception and auto log in the user (though this logic seems to be specific)
             {
@@ -684,11 +686,13 @@ namespace SecurityManagementLibrary
         {
             get 
             {
-                return _authentication.LoginWindowTitle;
+                var xmlAuthentication = _authentication as SimpleXmlAuthentication;
+                return xmlAuthentication == null ? null : xmlAuthentication.LoginWindowTitle;
             }
             set
             {
-                _authentication.LoginWindowTitle = value;
+                var xmlAuthentication = _authentication as SimpleXmlAuthentication;
+                if (xmlAuthentication != null) xmlAuthentication.LoginWindowTitle = value;
             }
         }
         /// <summary>
@@ -733,7 +737,7 @@ namespace SecurityManagementLibrary
             _authentication.ResetLogOutTimeOutTimer();
 
             String operatingUser = LoggedInUser.ToString();
-            IUserSettings loggedUser = _userManagement.GetUserSettings(operatingUser);
+            IUserSettings loggedUser = _userManagement.GetOrAddUserSettings(operatingUser);
 
             try
             {
@@ -772,7 +776,7 @@ namespace SecurityManagementLibrary
             console.Closed += OnConsoleClosed;
             _boundConsoles.Add(console);
 
-            console.Display(ownerWindowHandle, consoleConfiguration, _authorisation, _logInLog, _auditTrail, GetUserManagementValidator(), GetGroupManagementValidator(), LoggedInLastSummary);
+            console.Display(ownerWindowHandle, consoleConfiguration, null, _authorisation, _logInLog, _auditTrail, GetUserManagementValidator(), GetGroupManagementValidator(), LoggedInLastSummary);
 
             // Display blocks until the console closes. The security options are pushed to the
             // authentication plugin again in case they were edited there.
@@ -791,21 +795,21 @@ namespace SecurityManagementLibrary
         private bool CheckUserPermissions(UserLevel level)
         {
             // Flags are tested in this order, and the first one set decides.
-            if (_userManagement.ConsoleAccess == SecurityLevels.NoAccess) return false;
+            if (_userManagement.ConsoleAccess == SecurityLevels.None) return false;
 
-            if ((_userManagement.ConsoleAccess & SecurityLevels.AdministratorAccess) > 0)
+            if ((_userManagement.ConsoleAccess & SecurityLevels.WindowsAdministrator) > 0)
             {
                 // Requires a Windows administrator who is not a Viewer.
-                return CheckCurrentUserIsWindowsAdministrator() && level != UserLevel.Viewer;
+                return CheckCurrentUserIsWindowsAdministrator() && level != UserLevel.Guest;
             }
 
-            if ((_userManagement.ConsoleAccess & SecurityLevels.SecurityAdministratorAccess) > 0)
+            if ((_userManagement.ConsoleAccess & SecurityLevels.SecurityAdministrator) > 0)
             {
                 // Windows rights are not checked here.
-                return level == UserLevel.SystemAdministrator || level == UserLevel.SecurityAdministrator;
+                return level == UserLevel.SystemAdministrator || level == UserLevel.UserAdministrator;
             }
 
-            if ((_userManagement.ConsoleAccess & SecurityLevels.SystemAdministratorAccess) > 0)
+            if ((_userManagement.ConsoleAccess & SecurityLevels.SecurityWindowsAdministrator) > 0)
             {
                 return level == UserLevel.SystemAdministrator && CheckCurrentUserIsWindowsAdministrator();
             }
@@ -882,7 +886,7 @@ namespace SecurityManagementLibrary
             console.Closed += OnConsoleClosed;
             _boundConsoles.Add(console);
 
-            return console.DisplayChangePassword(ownerWindowHandle, consoleConfiguration, force);
+            return console.DisplayChangePassword(ownerWindowHandle, consoleConfiguration, null, force);
         }
 
         //private

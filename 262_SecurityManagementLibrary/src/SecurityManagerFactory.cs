@@ -358,7 +358,10 @@ namespace SecurityManagementLibrary
 			}
 
 			var authentication = PlugInFactory.CreatePlugIn<IAuthentication>(authenticationAddress.AssemblyName, authenticationAddress.ClassName);
-			authentication.Initialise(GetCompletePath(authenticationConfig, configFolder));
+			authentication.Initialise(false);
+			// The users file is given to the module's user management, as the current contracts have it
+			if (authentication is IUserManagement)
+				((IUserManagement) authentication).Initialise(GetCompletePath(authenticationConfig, configFolder), false);
 			// Auto-login credentials reach the plug-in only when it implements
 			// IDefaultCredentialsContainer. Otherwise they are ignored, and null values are passed
 			// through as they are.

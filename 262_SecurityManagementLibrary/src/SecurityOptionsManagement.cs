@@ -48,6 +48,16 @@ namespace SecurityManagementLibrary
 		public int SessionDuration { get; private set; }
 
 		/// <summary>
+		/// Processes do not share a log in session in this generation: false.
+		/// </summary>
+		public bool SynchronizeMultipleProcesses { get; private set; }
+
+		/// <summary>
+		/// No authentication controller is named in this generation: null.
+		/// </summary>
+		public string AuthenticationControllerAssemblyName { get; private set; }
+
+		/// <summary>
 		/// Constructs an instance of the class filling all the options specified in parameters.
 		/// </summary>
 		/// <param name="failedLoginCount">The number of failed login attempts (total).</param>
@@ -339,7 +349,7 @@ namespace SecurityManagementLibrary
 	/// <para/>Provides all mandatory functionality to work with users
 	/// with automatic audit trail of all changes.
 	/// </summary>
-	class UserManagementProxy : IUserManagement
+	partial class UserManagementProxy : IUserManagement
 	{
 		private readonly IUserManagement _workerInstance;
 		private readonly IAuditTrail _auditTrail;
@@ -473,10 +483,10 @@ namespace SecurityManagementLibrary
 		/// to open the "config" file (its content) or in the way that current instance works
 		/// in such cases the details are provided internally).
 		/// </exception>
-		public void Initialise(string config)
+		public void Initialise(string config, bool isAnonymousAllowed, string anonymousUserName = null)
 		{
 			// Initialisation is passed to the worker and is not audited.
-			_workerInstance.Initialise(config);
+			_workerInstance.Initialise(config, isAnonymousAllowed, anonymousUserName);
 		}
 
 		/// <summary>
@@ -500,9 +510,9 @@ namespace SecurityManagementLibrary
 		/// <exception cref="AuthenticationException">Thrown if the specified user is not registered
 		/// in this instance or <seealso cref="IInitialisable.Initialise"/> method was not successfully called
 		/// before.</exception>
-		public IUserSettings GetUserSettings(string userName)
+		public IUserSettings GetOrAddUserSettings(string userName, bool addToCollection = false)
 		{
-			return _workerInstance.GetUserSettings(userName);
+			return _workerInstance.GetOrAddUserSettings(userName, addToCollection);
 		}
 
         /// <summary>
@@ -537,9 +547,9 @@ namespace SecurityManagementLibrary
         /// Thrown if any error occurs while trying
         /// to save the new settings into the backup file (in such cases the details are provided internally).
         /// </exception>
-        public void UpdateUser(IUserSettings settings)
+        public void UpdateUser(string originalUserName, IUserSettings settings)
 		{
-			_workerInstance.UpdateUser(settings);
+			_workerInstance.UpdateUser(originalUserName, settings);
 			_auditTrail.AddEntry(_userName, "UpdateUser", BuildAuditTrailRecord(settings));
 		}
 

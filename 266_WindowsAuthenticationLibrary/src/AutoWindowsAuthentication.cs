@@ -1,6 +1,6 @@
 using System;
 using NormeRex.PlugIns.Interfaces.Security;
-using LoginManagementLibrary;
+using NormeRex.Security.Common;
 using System.Security.Principal;
 
 namespace WindowsAuthenticationLibrary
@@ -27,7 +27,7 @@ namespace WindowsAuthenticationLibrary
 
             var prevUserName = LoggedInUser.ToString();
             LoggedInUser = null;            
-            RaiseLogOut(prevUserName, LogOutType.Explicit);            
+            RaiseLogOut(prevUserName, LogOutType.UserLogOut);            
         }
 
         #region IDefaultCredentialsContainer Members
@@ -55,8 +55,9 @@ namespace WindowsAuthenticationLibrary
             DefaultUserName = defaultUserName;
         }
 
-        bool IDefaultCredentialsContainer.AutoLogIn(out string providedUserName)
+        bool IDefaultCredentialsContainer.AutoLogIn()
         {
+            string providedUserName;
             // Succeeds when LogIn returns a null or empty message; it throws if a user is already
             // logged in.
             var logInResult = LogIn(GetUserCredentials, null, out providedUserName);

@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Security.Principal;
-using LoginManagementLibrary;
+using NormeRex.Security.Common;
+using NormeRex.Security.Common.Exceptions;
 using NormeRex.PlugIns.Interfaces.Security;
 using Common;
 using System.Runtime.InteropServices;
@@ -93,7 +94,7 @@ namespace WindowsAuthenticationLibrary
             // State is cleared and listeners are notified before the Windows session ends, because
             // nothing after ExitWindowsEx can be relied on to run.
             LoggedInUser = null;
-            RaiseLogOut(prevUserName, LogOutType.Explicit);
+            RaiseLogOut(prevUserName, LogOutType.UserLogOut);
 
             // Flags 0 request a plain logoff of the interactive Windows session, not a shutdown.
             ExitWindowsEx(0,0);      
@@ -102,7 +103,7 @@ namespace WindowsAuthenticationLibrary
         
         public override SecurityLevels ConsoleAccess
         {
-            get { return SecurityLevels.User; }
+            get { return SecurityLevels.None; }
         }
 
         public override bool PasswordManagement
@@ -114,7 +115,7 @@ namespace WindowsAuthenticationLibrary
         {
             IUserSettings setting = GetUserSettings(userName);
             // Unknown users and administrators get no summary file written.
-            if (setting == null || setting.Level == UserLevel.Administrator)
+            if (setting == null || setting.Level == UserLevel.SystemAdministrator)
             {
                 return;
             }

@@ -8,7 +8,8 @@ using System.Linq;
 using System.Security.Principal;
 using Common;
 using Common.Helpers;
-using LoginManagementLibrary;
+using NormeRex.Security.Common;
+using NormeRex.Security.Common.Exceptions;
 using NormeRex.PlugIns.Interfaces.Security;
 using XmlAuthenticationLibrary;
 
@@ -267,7 +268,7 @@ namespace WindowsGroupAuthenticationLibrary
         {
             LoggedInUser = userName;
             LoggedInUserPassword = password;
-            _timeOutTimer.Start();
+            _timeOutTimer.Reset();
             SaveRecentlyLoggedInUser(userName);
         }
 
@@ -328,7 +329,7 @@ namespace WindowsGroupAuthenticationLibrary
             userSettings.FullName = string.IsNullOrEmpty(details.FullName) ? details.UserName : details.FullName;
             // Each listing writes the current Windows full name back to the stored user. An empty
             // full name falls back to the user name.
-            UpdateUser(userSettings);
+            UpdateUser(userSettings.UserName, userSettings);
             return userSettings;
         }
 
@@ -351,7 +352,7 @@ namespace WindowsGroupAuthenticationLibrary
                                    LastLoginAttempt = null,
                                    LastPasswordChange = new DateTime(),
                                    Level = StringComparer.InvariantCultureIgnoreCase.Equals(_userCollection.WindowsGroupSysAdmin, userName)
-                                               ? UserLevel.SysAdmin : UserLevel.Scientist,
+                                               ? UserLevel.SystemAdministrator : UserLevel.User,
                                    Password = null,
                                    PasswordHistory = new string[0],
                                    IsPasswordChangeRequired = _usersWithChangePasswordRequired.Contains(userName, StringComparer.InvariantCultureIgnoreCase)

@@ -11,6 +11,14 @@ namespace Common.Helpers
     /// </summary>
     public static class ProtectedFileSerializer
     {
+        /// <summary>
+        /// The machine-wide folder of the protected security files.
+        /// </summary>
+        public static string ProtectedFolder
+        {
+            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "NormeRex"); }
+        }
+
         public static T Deserialize<T>(string filePath)
         {
             using (var stream = File.OpenRead(filePath))
