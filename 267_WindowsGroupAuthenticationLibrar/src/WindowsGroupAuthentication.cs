@@ -8,9 +8,11 @@ using System.Linq;
 using System.Security.Principal;
 using Common;
 using Common.Helpers;
-using LoginManagementLibrary;
+using NormeRex.Security.Common;
+using NormeRex.Security.Common.Exceptions;
 using NormeRex.PlugIns.Interfaces.Security;
 using XmlAuthenticationLibrary;
+using ProtectedFileSerializer = Common.Helpers.ProtectedFileSerializer;
 
 namespace WindowsGroupAuthenticationLibrary
 {
@@ -267,7 +269,7 @@ namespace WindowsGroupAuthenticationLibrary
         {
             LoggedInUser = userName;
             LoggedInUserPassword = password;
-            _timeOutTimer.Start();
+            _timeOutTimer.Reset();
             SaveRecentlyLoggedInUser(userName);
         }
 
@@ -328,7 +330,7 @@ namespace WindowsGroupAuthenticationLibrary
             userSettings.FullName = string.IsNullOrEmpty(details.FullName) ? details.UserName : details.FullName;
             // Each listing writes the current Windows full name back to the stored user. An empty
             // full name falls back to the user name.
-            UpdateUser(userSettings);
+            UpdateUser(userSettings.UserName, userSettings);
             return userSettings;
         }
 
@@ -351,7 +353,7 @@ namespace WindowsGroupAuthenticationLibrary
                                    LastLoginAttempt = null,
                                    LastPasswordChange = new DateTime(),
                                    Level = StringComparer.InvariantCultureIgnoreCase.Equals(_userCollection.WindowsGroupSysAdmin, userName)
-                                               ? UserLevel.SysAdmin : UserLevel.Scientist,
+                                               ? UserLevel.SystemAdministrator : UserLevel.User,
                                    Password = null,
                                    PasswordHistory = new string[0],
                                    IsPasswordChangeRequired = _usersWithChangePasswordRequired.Contains(userName, StringComparer.InvariantCultureIgnoreCase)
