@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using Aspose.Slides.Charts;
+using Aspose.Words.Internal;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
 
