@@ -110,7 +110,7 @@ namespace LogsPanelInternal
       NotificationService.Show(
         logsName + " saved.",
         Header + " Saved",
-        NotificationType.Standard,
+        NotificationType.Information,
         NotificationOptionsHolder.Options
       );
     }
