@@ -85,7 +85,7 @@ namespace NormeRex.Data.Persistence
 					dataToSerialize,
 					CreateWriterSettings(),
 					serializationStream,
-					XmlNamespacesHolder.XmlNamespaces
+					global::Accessors.XmlSerializerNamespacesCache.CachedNamespaces
 				);
 				// Always true once written; a failure throws instead.
 				return true;
@@ -98,7 +98,7 @@ namespace NormeRex.Data.Persistence
 				dataToSerialize,
 				CreateWriterSettings(),
 				writeStream,
-				XmlNamespacesHolder.XmlNamespaces
+				global::Accessors.XmlSerializerNamespacesCache.CachedNamespaces
 			);
 		}
 
@@ -145,7 +145,7 @@ namespace NormeRex.Data.Persistence
 			return SerializeWithSettings(
 				dataToSerialize,
 				CreateWriterSettings(),
-				XmlNamespacesHolder.XmlNamespaces
+				global::Accessors.XmlSerializerNamespacesCache.CachedNamespaces
 			);
 		}
 

@@ -76,7 +76,7 @@ namespace NormeRex.Data.Persistence
         {
             // Matching the end of the local name also catches prefixed or extended element names;
             // matching elements are not searched further down.
-            if (element.Name.LocalName.EndsWith(GetXmlElementName(typeof(BaseChartByValueView))))
+            if (element.Name.LocalName.EndsWith(GetXmlElementName(typeof(ReportChart))))
             {
                 RemoveCustomizableChartType(element);
             }
@@ -118,7 +118,7 @@ namespace NormeRex.Data.Persistence
             // Element names come from the XmlElement attributes on Items, so renaming that
             // property or its mapping changes which elements are migrated; null is returned when
             // it is absent.
-            var property = typeof(BaseChartByValueView).GetProperty("Items");
+            var property = typeof(Xml.Report).GetProperty("Items");
             if (property == null)
             {
                 return null;
@@ -183,7 +183,7 @@ namespace NormeRex.Data.Persistence
 
         private static string ReportNamespace()
         {
-            return XmlNamespace<Report>();
+            return XmlNamespace<Xml.Report>();
         }
 
         private static string XmlNamespace<T>()

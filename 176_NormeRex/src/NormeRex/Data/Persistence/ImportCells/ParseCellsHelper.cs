@@ -110,9 +110,9 @@ namespace NormeRex.Data.Persistence.ImportCells
         {
             if (settings == null) throw new ArgumentNullException("settings");
 
-            // When SomeDelimitersAsOne was never specified the config stores "true", so a round
+            // When SomeDelimitersAsOne was never specified it reads its default, true, so a round
             // trip through GetConfigParseSettings turns the flag on.
-            var delimitersOne = !settings.SomeDelimitersAsOneSpecified || settings.SomeDelimitersAsOne;
+            var delimitersOne = settings.SomeDelimitersAsOne;
 
             return string.Concat(selectionReference, "|", 
                 settings.IgnoredText, "|",

@@ -626,17 +626,17 @@ namespace NormeRex.Data.Persistence.RCI
 
         protected virtual void DrawLegend(Graphics graphics)
         {
-            SampleTypesLegendRenderer.Draw(graphics, LayoutDetails.GetUsedSampleTypes(ContainerIndex), FontName);
+            SampleTypesLegendRenderer.DrawSampleTypes(graphics, LayoutDetails.GetUsedSampleTypes(ContainerIndex), FontName);
         }
 
         protected virtual float GetLegendWidth(float coreImageWidth)
         {
-            return ShouldDrawLegend ? SampleTypesLegendRenderer.GetLegendWidth(LayoutDetails.SampleTypes, FontName) : 0;
+            return ShouldDrawLegend ? SampleTypesLegendRenderer.GetLegendSampleTypesTotalWidth(LayoutDetails.SampleTypes, FontName) : 0;
         }
 
         protected virtual float GetLegendHeight()
         {
-            return ShouldDrawLegend ? SampleTypesLegendRenderer.OverallHeight : 0;
+            return ShouldDrawLegend ? SampleTypesLegendRenderer.HEIGHT : 0;
         }
 
         #endregion

@@ -633,7 +633,7 @@ namespace NormeRex.Data.Persistence.RCI
 
         protected virtual void DrawLegend(Graphics graphics)
         {
-            SampleTypesLegendRenderer.DrawLegend(graphics, LayoutDetails.SampleTypes, FontName);
+            SampleTypesLegendRenderer.DrawSampleTypes(graphics, LayoutDetails.SampleTypes, FontName);
         }
 
         /// <summary>
@@ -644,7 +644,7 @@ namespace NormeRex.Data.Persistence.RCI
         {
             if (ShouldDrawLegend)
             {
-                return SampleTypesLegendRenderer.GetMaxLegendWidth(LayoutDetails.SampleTypes, FontName);
+                return SampleTypesLegendRenderer.GetLegendSampleTypesTotalWidth(LayoutDetails.SampleTypes, FontName);
             }
 
             return 0;
@@ -658,7 +658,7 @@ namespace NormeRex.Data.Persistence.RCI
         {
             if (ShouldDrawLegend)
             {
-                return SampleTypesLegendRenderer.LegendHeight;
+                return SampleTypesLegendRenderer.HEIGHT;
             }
 
             return 0;
