@@ -18,5 +18,10 @@ namespace MADMINLib
         {
             get { throw new COMException("The MAdmin.MantaPaths class is not registered.", REGDB_E_CLASSNOTREG); }
         }
+
+        public string ParentDataDirForAllUsers
+        {
+            get { throw new COMException("The MAdmin.MantaPaths class is not registered.", REGDB_E_CLASSNOTREG); }
+        }
     }
 }

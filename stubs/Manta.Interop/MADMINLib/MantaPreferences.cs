@@ -1,0 +1,22 @@
+// Stand-in for the MantaPreferences class of the legacy instrument software's COM library (MADMINLib), which
+// is not served. That software is not installed here, so creating the class fails as COM does when a
+// class is not registered (REGDB_E_CLASSNOTREG).
+using System.Runtime.InteropServices;
+
+namespace MADMINLib
+{
+    public class MantaPreferences
+    {
+        private const int REGDB_E_CLASSNOTREG = unchecked((int)0x80040154);
+
+        public MantaPreferences()
+        {
+            throw new COMException("The MAdmin.MantaPreferences class is not registered: the legacy instrument software is not installed.", REGDB_E_CLASSNOTREG);
+        }
+
+        public bool UseSecurity
+        {
+            get { throw new COMException("The MAdmin.MantaPreferences class is not registered.", REGDB_E_CLASSNOTREG); }
+        }
+    }
+}
