@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Common;
+using NormeRex.Security.Common.Exceptions;
 using NormeRex.PlugIns.Interfaces.Security;
 
 namespace UserManagementLibrary.Transactions
@@ -11,7 +12,7 @@ namespace UserManagementLibrary.Transactions
     /// CommitChanges. Reads come from the copy; capability flags and sessions pass straight
     /// through.
     /// </summary>
-    public class TransactionUserManagement : IUserManagement
+    public partial class TransactionUserManagement : IUserManagement
     {
         private readonly IUserManagement _originalInstance;
         private readonly Func<IEnumerable<IUserSettings>, string> _validator;
@@ -45,7 +46,7 @@ namespace UserManagementLibrary.Transactions
 
         public void Initialise(string config)
         {
-            _originalInstance.Initialise(config);
+            _originalInstance.Initialise(config, false);
             UpdateUserCollectionFromOriginal();
         }
 

@@ -42,7 +42,7 @@ namespace UserManagementLibrary.Transactions
                     userManagement.CreateUser(Settings);
                     break;
                 case UserActionType.Update:
-                    userManagement.UpdateUser(Settings);
+                    userManagement.UpdateUser(Settings.UserName, Settings);
                     break;
                 case UserActionType.SetPassword:
                     // StringValue is the old password and StringValue2 the new one, matching the
