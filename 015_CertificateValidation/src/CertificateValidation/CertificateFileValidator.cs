@@ -38,13 +38,13 @@ namespace CertificateValidation
         {
             try
             {
-                // This path always checks with the Nivo method and the machine fingerprint from
-                // the registry, whatever method the certificate names.
+                // This path always checks with the desktop certificate's method and the machine
+                // fingerprint from the registry, whatever method the certificate names.
                 return CertificateValidator.ValidateCertificateFile(
                     certificate.OriginalFilePath,
                     "DCAC0ED-6BFE-4E7C-A509-8F817D6AACDC",
                     certificate.FilePath,
-                    CertificationMethod.Nivo,
+                    CertificationMethod.HashSha256WithDigitalSignature,
                     validateOrigin,
                     RegistryGateway.LoadPcFingerPrint()).ToArray();
             }

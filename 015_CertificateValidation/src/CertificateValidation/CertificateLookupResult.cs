@@ -34,7 +34,7 @@ namespace CertificateValidation
 
         public static CertificateLookupResult Success(CertificateCandidate certificate)
         {
-            return new CertificateLookupResult(certificate, NormeRex.Desktop.DataCertification.Validator.Properties.Resources.ValidationSuccessful);
+            return new CertificateLookupResult(certificate);
         }
     }
 }

@@ -60,18 +60,18 @@ namespace CertificateValidation
         }
 
         /// <summary>
-        /// Both the current and the legacy crypto file names map to the Crypto method.
+        /// Both the current and the legacy crypto file names map to the NormeRex Desktop method.
         /// </summary>
         private CertificateCandidate CreateCertificateForFilename(string originalFilePath)
         {
             return new CertificateCandidate(originalFilePath, XmlGateway.GetCertificateFileName(originalFilePath),
-                DataCertificationMethod.Crypto);
+                DataCertificationMethod.NormeRexDesktop);
         }
 
         private CertificateCandidate CreateCertificateForFilenameLegacy(string originalFilePath)
         {
             return new CertificateCandidate(originalFilePath, XmlGateway.GetCertificateFileNameLegacy(originalFilePath),
-                DataCertificationMethod.Crypto);
+                DataCertificationMethod.NormeRexDesktop);
         }
 
         private CertificateCandidate CreateCertificateForNivoFilename(string originalFilePath)

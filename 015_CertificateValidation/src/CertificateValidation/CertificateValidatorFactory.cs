@@ -32,7 +32,7 @@ internal class CertificateValidatorFactory
 
         switch (certificate.CertificationMethod)
         {
-            case DataCertificationMethod.CdsFingerprint:
+            case DataCertificationMethod.NormeRexDesktop:
                 {
                     return Container.Resolve<CertificateFileValidator>();
                 }
@@ -40,7 +40,7 @@ internal class CertificateValidatorFactory
                 {
                     return Container.Resolve<NivoHashCertificateValidator>();
                 }
-            case DataCertificationMethod.Sha256:
+            case DataCertificationMethod.SHA256:
                 {
                     return Container.Resolve<Sha256CertificateValidator>();
                 }

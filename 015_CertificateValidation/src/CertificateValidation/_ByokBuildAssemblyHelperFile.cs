@@ -33,7 +33,7 @@ namespace CertificateValidation
         /// <summary>
         /// Adds each message in turn, so the collection raises a change for every item.
         /// </summary>
-        public void Add(System.Collections.Generic.IEnumerable<string> messages) => NormeRex.CollectionExtensions.AddRange<string>(_messages, messages);
+        public void Add(System.Collections.Generic.IEnumerable<string> messages) => NormeRex.Common.CollectionExtensions.AddRange<string>(_messages, messages);
         public void Clear() => _messages.Clear();
     }
 }

@@ -5,7 +5,6 @@ using System.Windows;
 using NormeRex.CommandLine;
 using NormeRex.CommandLine.Desktop;
 using NormeRex.Data.Xml;
-using NormeRex.Desktop.Analysis.Launcher.Properties;
 using NormeRex.Desktop.Security;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Configuration;
@@ -168,7 +167,7 @@ namespace NormeRex.Desktop.Analysis.Launcher.ViewModels
             // separately; the quoted path appears only in the displayed CommandLine.
             Process.Start(ApplicationPath, BuildArguments());
 
-            PopupNotificationService.Show("Launching " + Path.GetFileName(AnalysisLaunchParameters.AssayPackageFilePath) + "...", "Launching Protocol", NotificationType.OK);
+            PopupNotificationService.Show("Launching " + Path.GetFileName(AnalysisLaunchParameters.AssayPackageFilePath) + "...", "Launching Protocol", NotificationType.Information);
         }
 
         private bool CanLaunchProcessExec()
@@ -184,7 +183,7 @@ namespace NormeRex.Desktop.Analysis.Launcher.ViewModels
             string file = null;
 
             // Protect against users clicking Cancel
-            if (!FileDialog.TrySaveFile(initialDirectory, ref file, MainWindow.Self, "Txt files|*.txt"))
+            if (!FileDialog.TrySaveFile(initialDirectory, out file, MainWindow.Self, "Txt files|*.txt"))
             {
                 return;
             }
@@ -194,7 +193,7 @@ namespace NormeRex.Desktop.Analysis.Launcher.ViewModels
                 // Reading CommandLine here rebuilds it, so the file receives the quoted
                 // application path followed by the current arguments.
                 File.WriteAllText(file, this.CommandLine);
-                PopupNotificationService.Show("Command line parameters file saved to " + file + ".", "NormeRex", NotificationType.OK);
+                PopupNotificationService.Show("Command line parameters file saved to " + file + ".", "NormeRex", NotificationType.Information);
             }
             catch (Exception e)
             {
@@ -216,8 +215,8 @@ namespace NormeRex.Desktop.Analysis.Launcher.ViewModels
         {
             // The command line is reported invalid while EditorError holds any text, and that text
             // becomes the message; an empty or null EditorError means no error.
-            AddRule(() => this.CommandLine, new ValidationRule(() =>
-                string.IsNullOrEmpty(EditorError), () => EditorError));
+            AddRule(() => this.CommandLine, new IValidationRule[] { new ValidationRule(() =>
+                string.IsNullOrEmpty(EditorError), () => EditorError) });
         }
 
         private string BuildCommandLine()
