@@ -33,6 +33,7 @@ namespace NormeRex.ImportMethods.Custom.DalsalixIntelliflex.Parsers
             return fieldDataModel.MatrixFieldType switch
             {
                 NormeRex.Data.Xml.MatrixFieldType.String => ParseStringFieldDataModel(fieldDataModel),
+                NormeRex.Data.Xml.MatrixFieldType.Text => ParseStringFieldDataModel(fieldDataModel),
                 NormeRex.Data.Xml.MatrixFieldType.Numeric => ParseNumericFieldDataModel(fieldDataModel),
                 _ => throw new ArgumentOutOfRangeException(nameof(fieldDataModel)),
             };

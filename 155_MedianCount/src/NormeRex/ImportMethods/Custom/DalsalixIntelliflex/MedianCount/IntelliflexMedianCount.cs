@@ -6,6 +6,9 @@ using NormeRex.PlugIns.ImportMethod;
 
 namespace NormeRex.ImportMethods.Custom.DalsalixIntelliflex.MedianCount
 {
+    // the class, not the namespace NormeRex.Constants
+    using Constants = Utility.Constants;
+
     // ReSharper disable once UnusedMember.Global
     public class IntelliflexMedianCount : MarshalByRefObject, IImportMethodCustom
     {

@@ -7,6 +7,9 @@ using NormeRex.PlugIns.ImportMethod;
 
 namespace NormeRex.ImportMethods.Custom.DalsalixIntelliflex.All
 {
+	// the class, not the namespace NormeRex.Constants
+	using Constants = Utility.Constants;
+
 	/// <summary>
 	/// Import method that accepts every per-well field and every per-region measurement column;
 	/// recognition and import are handed to a shared IntelliflexImportMethod built with this column

@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using NormeRex.Data;
+using NormeRex.Data.Import;
+using NormeRex.Data.Xml;
+using NormeRex.PlugIns.Configuration;
+using NormeRex.PlugIns.ImportMethod;
+using NormeRex.PlugIns.IO;
+using NormeRex.PlugIns.Logging;
+using Xunit;
+using static NormeRex.Data.Layout.LayoutDetails;
+
+namespace NormeRex.Tests
+{
+    /// <summary>
+    /// Issue 9 (third batch): Intelliflex MedianCount and All, Kaleido 4.0 and EnSight 3.0 files imported through the
+    /// Custom method, which loads the format's method from a plug-in assembly in its Custom folder (one assembly a
+    /// method, chosen by the import settings as the program does).
+    /// </summary>
+    public class ImportFormats2Tests : IDisposable
+    {
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "nrx-formats2-" + Guid.NewGuid().ToString("N"));
+
+        public ImportFormats2Tests() => Directory.CreateDirectory(_dir);
+
+        public void Dispose() => Directory.Delete(_dir, true);
+
+        /// <summary>
+        /// Each method gets a plug-in assembly of its own in Custom/Formats2 (out of the folder's own scan, so the
+        /// tests of other methods do not see it).
+        /// </summary>
+        private static string PlugIn(Type method)
+        {
+            var library = method.Assembly.Location;
+            var key = Path.Combine("Formats2", method.Name + ".dll");
+            var path = Path.Combine(Path.GetDirectoryName(library), "Custom", key);
+            if (File.Exists(path))
+                return key;
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            var compilation = Microsoft.CodeAnalysis.CSharp.CSharpCompilation.Create(
+                method.Name + "." + Guid.NewGuid().ToString("N"),
+                new[] { Microsoft.CodeAnalysis.CSharp.CSharpSyntaxTree.ParseText($"public class {method.Name}PlugIn : {method.FullName} {{ }}") },
+                new[] { typeof(object).Assembly.Location, library }.Select(r => Microsoft.CodeAnalysis.MetadataReference.CreateFromFile(r)),
+                new Microsoft.CodeAnalysis.CSharp.CSharpCompilationOptions(Microsoft.CodeAnalysis.OutputKind.DynamicallyLinkedLibrary));
+            var temp = path + "." + Guid.NewGuid().ToString("N");
+            using (var stream = File.Create(temp))
+            {
+                var emitted = compilation.Emit(stream);
+                Assert.True(emitted.Success, string.Join("; ", emitted.Diagnostics));
+            }
+            try { File.Move(temp, path); } catch (IOException) { File.Delete(temp); }
+            return key;
+        }
+
+        /// <summary>A new protocol (no layout yet) takes the measurements that the file brings.</summary>
+        private static IImportResult Import(Type method, string path, bool multiplex = false)
+        {
+            var context = new TestContext(new SupportedMeasurements(new Matrix[0], 0, 0, multiplex), ImportMethodSettings.Custom(PlugIn(method)));
+            return new NormeRex.ImportMethods.Custom.Custom().Import(new TestFile(path), context);
+        }
+
+        private string Write(string name, params string[] lines)
+        {
+            var path = Path.Combine(_dir, name);
+            File.WriteAllLines(path, lines);
+            return path;
+        }
+
+        private static T Point<T>(IImportResult result, int container, int matrix, int position, int point = 0)
+            => (T)(object)result.ImportedData[container][matrix][position][point];
+
+        private static T Point<T>(NormeRex.Data.Pmc.FieldContainers fields, int matrix, int position)
+            => (T)(object)fields[0][matrix][position][0];
+
+        private static double Value(IImportResult result, int container, int matrix, int position)
+            => Point<NormeRex.Data.Pmc.Point1D<double>>(result, container, matrix, position).Value;
+
+        private static string[] Names(IImportResult result) => result.ImportedData.NamesOfMatrices.ToArray();
+
+        /// <summary>Intelliflex export: one row a well, the plate's columns, then per region and reporter the statistics.</summary>
+        private string IntelliflexFile(string name, string geometry, string b2Median) => Write(name,
+            "PLATE NAME,PLATE GEOMETRY,SERIAL NUMBER,WELL LOCATION,SAMPLE ID,R1: RP1 ANALYTE,R1: RP1 MEDIAN,R1: RP1 COUNT,R2: RP1 ANALYTE,R2: RP1 MEDIAN,R2: RP1 COUNT",
+            $"P1,{geometry},SN-5,A1,S1,IL-6,10.5,50,TNF,20.5,60",
+            $"P1,{geometry},SN-5,B2,S2,IL-6,{b2Median},51,TNF,21.5,61");
+
+        [Fact]
+        public void Intelliflex_median_and_count_are_imported_one_plate_per_region()
+        {
+            var method = typeof(NormeRex.ImportMethods.Custom.DalsalixIntelliflex.MedianCount.IntelliflexMedianCount);
+
+            var result = Import(method, IntelliflexFile("flex.csv", "Plate96Well", "11.5"), multiplex: true);
+
+            Assert.True(result.Success, result.ErrorMessage?.ToString());
+            Assert.Equal(new[] { "IL-6", "TNF" }, result.ContainerIDs);
+            Assert.Equal(new[] { "RP1 MEDIAN", "RP1 COUNT" }, Names(result));
+            Assert.Equal(10.5, Value(result, 0, 0, 0));
+            Assert.Equal(11.5, Value(result, 0, 0, 13));
+            Assert.Equal(61, Value(result, 1, 1, 13));
+            Assert.Contains(result.MetaData, m => m.Value == "SN-5");
+
+            // a median that is not a number: the method's own message reaches the program
+            var bad = Assert.Throws<CustomImportMessageException>(() => Import(method, IntelliflexFile("bad.csv", "Plate96Well", "n/a"), multiplex: true));
+            Assert.Equal("R1: RP1 MEDIAN contains invalid data \"n/a\".", bad.Message);
+        }
+
+        [Fact]
+        public void Intelliflex_all_imports_the_well_fields_beside_the_statistics()
+        {
+            var method = typeof(NormeRex.ImportMethods.Custom.DalsalixIntelliflex.All.IntelliflexAll);
+
+            var result = Import(method, IntelliflexFile("flex.csv", "Plate96Well", "11.5"), multiplex: true);
+
+            Assert.True(result.Success, result.ErrorMessage?.ToString());
+            Assert.Equal(new[] { "RP1 MEDIAN", "RP1 COUNT" }, Names(result));
+            var fields = result.ImportedFieldData.NamesOfMatrices.ToList();
+            Assert.Contains("SAMPLE ID", fields);
+            Assert.Equal("S2", Point<NormeRex.Data.Pmc.Point1D<string>>(result.ImportedFieldData, fields.IndexOf("SAMPLE ID"), 13).Value);
+            Assert.Equal(20.5, Value(result, 1, 0, 0));
+
+            // a plate geometry the instrument does not have
+            var bad = Assert.Throws<CustomImportMessageException>(() => Import(method, IntelliflexFile("bad.csv", "Plate48Well", "11.5"), multiplex: true));
+            Assert.Equal("The plate geometry \"Plate48Well\" is currently not supported.", bad.Message);
+        }
+
+        private class TestFile : IImportFile
+        {
+            public TestFile(string path) => Path = path;
+            public string Path { get; }
+            public string MainFileName => System.IO.Path.GetFileName(Path);
+            public DateTime CreatedDate => File.GetCreationTime(Path);
+            public DateTime ModifiedDate => File.GetLastWriteTime(Path);
+            public bool Exists => File.Exists(Path);
+            public Stream OpenRead() => File.OpenRead(Path);
+            public IFile WriteTo(IFolder folder) => throw new NotSupportedException();
+        }
+
+        private class TestContext : IImportContext
+        {
+            public TestContext(SupportedMeasurements measurements, ImportMethodSettings settings)
+            {
+                Measurements = measurements;
+                Settings = settings;
+            }
+
+            public DataType DataType => DataType.Measurements;
+            public SupportedMeasurements Measurements { get; }
+            public BaseLayout Layout => null;
+            public ImportMethodSettings Settings { get; }
+            public ImportConfig ImportConfig => null;
+            public IPrimitiveStorage Storage => null;
+            public ILog Log { get; } = new TestLog();
+        }
+
+        private class TestLog : ILog
+        {
+            public void SetApplicationName(string applicationName = null) { }
+            public void Trace(string message, Exception exception = null) { }
+            public void Debug(string message, Exception exception = null) { }
+            public void Info(string message, Exception exception = null) { }
+            public void Warn(string message, Exception exception = null) { }
+            public void Error(string message, Exception exception = null) { }
+            public void Fatal(string message, Exception exception = null) { }
+        }
+    }
+}
