@@ -6,12 +6,9 @@ namespace NormeRex.Desktop.Reporting
 	using System.Text.RegularExpressions;
 
 	using NormeRex.Common;
-	using NormeRex.Common.Extensions;
 	using NormeRex.Data.Xml;
-	using NormeRex.Data.Xml.Extensions;
 	using NormeRex.Desktop.Security;
 	using NormeRex.PlugIns.Packages;
-	using NormeRex.ReportXmlConversion.Helpers;
 
 	/// <summary>
 	/// Class provides helper for reporting in NormeRex Desktop application
