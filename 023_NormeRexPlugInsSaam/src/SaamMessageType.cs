@@ -18,6 +18,11 @@ namespace NormeRex.PlugIns.Saam
         /// <summary>
         /// The warning message
         /// </summary>
-        Warning
+        Warning,
+
+        /// <summary>
+        /// The error message
+        /// </summary>
+        Error
     }
 }

@@ -2,12 +2,14 @@ using System;
 using System.IO;
 
 using NormeRex.Data.Helpers;
+using NormeRex.DataCertification.Validator.Helpers;
 using NormeRex.Data.Roslyn;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Interfaces;
 using NormeRex.PlugIns.Licensing;
 using NormeRex.PlugIns.Logging;
 using NormeRex.PlugIns.Saam;
+using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
 using NormeRex.PlugIns.Scripts;
 using NormeRex.Scripting.Events.EventModelParameters;
 using NormeRex.Scripting.Events.EventModels;

@@ -35,27 +35,27 @@ namespace NormeRex.Data.Roslyn
         /// This is a convenience method to provide the results matrix rather
         /// than create a new transform just for this purpose.
         /// </remarks>
-        ReportPreRender,
+        PreRender,
 
         /// <summary>
         /// About to save the protocol.
         /// </summary>
-        PreProtocolSave,
+        PreSave,
 
         /// <summary>
         /// The protocol was successfully saved.
         /// </summary>
-        ProtocolSaved,
+        Saved,
 
         /// <summary>
         /// About to save the results to a session file(.mrslt).
         /// </summary>
-        PreResultsSave,
+        PreSaveImported,
 
         /// <summary>
         /// The results were succesfully saved.
         /// </summary>
-        ResultsSaved,
+        SavedImported,
 
         /// <summary>
         /// Before exiting.
@@ -79,6 +79,11 @@ namespace NormeRex.Data.Roslyn
         /// <summary>
         /// Announces that a calculation has begun.
         /// </summary>
-        CalculationStarted
+        CalculationStarted,
+
+        /// <summary>
+        /// Transforms imported measurements; only the script of the import's destination (local or global) runs.
+        /// </summary>
+        TransformData
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using NormeRex;
+using NormeRex.Common;
 using NormeRex.Data.Xml;
 using NormeRex.Scripting.Events.Exceptions;
 

@@ -3,6 +3,7 @@ using System.Linq;
 
 using NormeRex.Data;
 using static NormeRex.Data.Layout.LayoutDetails;
+using NormeRex.Data.Persistence;
 using NormeRex.Data.Pmc;
 using NormeRex.PlugIns.ImportMethod;
 using NormeRex.PlugIns.Scripts;

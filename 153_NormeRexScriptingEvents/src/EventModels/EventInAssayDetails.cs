@@ -18,6 +18,13 @@ namespace NormeRex.Scripting.Events.EventModels
         protected override bool IsPluginMta { get { return matrixTransformAnalysisOperations.IsSupported; } }
         public override string AssayProtocolFilePath { get { return _assayProtocolFilePath; } }
 
+        public EventInAssayDetails(EventParametersBase parameters, NormeRex.PlugIns.IEvaluatorFacade evaluatorFacade)
+            : base(parameters.ProcessorData, evaluatorFacade)
+        {
+            matrixTransformAnalysisOperations = parameters.MatrixTransformAnalysisOperations;
+            _assayProtocolFilePath = parameters.AssayProtocolFilePath;
+        }
+
         /// <summary>
         /// Rejects a null analysis before anything reaches the operations object.
         /// </summary>

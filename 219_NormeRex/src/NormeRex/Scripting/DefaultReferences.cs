@@ -8,6 +8,8 @@ using NormeRex.Data.Pmc;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Expressions;
 using NormeRex.PlugIns.Saam;
+using NormeRex.PlugIns.Scripts;
+using Position = NormeRex.Data.Xml.Position;
 
 namespace NormeRex.Scripting
 {
@@ -28,11 +30,11 @@ namespace NormeRex.Scripting
             typeof(Queryable).Assembly, // System.Core
             typeof(ScriptingHost).Assembly,
             typeof(Position).Assembly,
-            typeof(PmcExtensions).Assembly,
+            // typeof(PmcExtensions).Assembly, comes with 176 (in the one library its assembly is ScriptingHost's, above)
             typeof(AdviceMessageManager).Assembly,
-            typeof(SaamMessage).Assembly,
-            typeof(MatrixCollection).Assembly,
-            typeof(ContextualEvaluator).Assembly,
+            typeof(global::NormeRex.PlugIns.Saam.PluginSaamMessageInfo).Assembly, // the Saam contracts (023); their SaamMessage stands nowhere
+            // typeof(MatrixCollection).Assembly, comes with 162 (the one library, as above)
+            // typeof(ContextualEvaluator).Assembly, comes with 222 (the one library, as above)
             typeof(Evaluator).Assembly
         };
 
@@ -51,7 +53,7 @@ namespace NormeRex.Scripting
             "NormeRex.Data",
             "NormeRex.Data.Layout",
             "NormeRex.Data.Pmc",
-            "NormeRex.Data.Persistence",
+            // "NormeRex.Data.Persistence", comes with 176: a script import of a namespace that stands nowhere fails every script
             "NormeRex.Data.Roslyn",
             "NormeRex.Data.Xml",
             "NormeRex.PlugIns",

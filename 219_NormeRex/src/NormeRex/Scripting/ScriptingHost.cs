@@ -49,7 +49,7 @@ namespace NormeRex.Scripting
         {
             // The runner takes the options current at this moment; a later UpdateAssemblies does
             // not affect it.
-            var script = new ScriptRunner<T>(code, globals, _scriptOptions);
+            var script = new global::Support.ScriptRunner<T>(code, globals, _scriptOptions);
             if (!ExecuteIsolated)
             {
                 return ExecuteInIsolation(new IsolatedInvoker());

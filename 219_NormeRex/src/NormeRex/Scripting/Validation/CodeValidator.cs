@@ -91,23 +91,23 @@ namespace NormeRex.Scripting.Validation
 			}
 
 			// Several event types share one mock because their script surface is the same, so
-			// PreSave and PreCheckIn compile against identical members. A new event type throws
+			// PreSave and PreSaveImported compile against identical members. A new event type throws
 			// here until it gets a case.
 			switch (eventType)
 			{
-				case EventType.LoadedReport:
+				case EventType.Loaded:
 					return ScriptingHost.CreateScript<LoadedMock>(code, out diagnostics);
 				case EventType.PreCalculate:
 					return ScriptingHost.CreateScript<PreCalculateMock>(code, out diagnostics);
-				case EventType.CalculatedReport:
+				case EventType.Calculated:
 					return ScriptingHost.CreateScript<CalculatedMock>(code, out diagnostics);
 				case EventType.PreRender:
 					return ScriptingHost.CreateScript<PreRenderMock>(code, out diagnostics);
 				case EventType.PreSave:
-				case EventType.PreCheckIn:
+				case EventType.PreSaveImported:
 					return ScriptingHost.CreateScript<PreSaveMock>(code, out diagnostics);
 				case EventType.Saved:
-				case EventType.CheckedIn:
+				case EventType.SavedImported:
 					return ScriptingHost.CreateScript<SavedMock>(code, out diagnostics);
 				case EventType.PreExit:
 					return ScriptingHost.CreateScript<PreExitMock>(code, out diagnostics);

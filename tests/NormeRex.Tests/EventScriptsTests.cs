@@ -1,0 +1,130 @@
+namespace NormeRex.Tests
+{
+    using System;
+    using System.IO;
+    using System.Linq;
+    using NormeRex.Data;
+    using NormeRex.Data.Roslyn;
+    using NormeRex.Desktop.Logging;
+    using NormeRex.PlugIns.Configuration;
+    using NormeRex.PlugIns.Interfaces;
+    using NormeRex.PlugIns.Logging;
+    using NormeRex.PlugIns.Scripts;
+    using NormeRex.Scripting;
+    using NormeRex.Scripting.Validation;
+    using Xunit;
+    using Script = NormeRex.Data.Xml.Script.Script;
+
+    /// <summary>
+    /// Protocol scripts through the scripting host (219): compiled with Roslyn against the default references and
+    /// imports, run against the script's globals, compile errors reported as the script editor shows them.
+    /// 153's event models wait for 176 (see lib/NormeRex.csproj), so the host runs a script against the report
+    /// script's output object (181), made as the report script runner makes its host.
+    /// </summary>
+    public class EventScriptsTests
+    {
+        [Fact]
+        public void ProtocolScriptRunsThroughTheScriptingHost()
+        {
+            var script = ("<Script xmlns:b=\"http://schemas.example/ScriptBase\">" +
+                          "<b:Namespaces><b:Namespace Name=\"System.Globalization\" /></b:Namespaces>" +
+                          "<b:Code>WriteTextElement(EventType.PreExit + \" \" + new[] { 1, 2, 3 }.Sum().ToString(CultureInfo.InvariantCulture), 1);</b:Code>" +
+                          "</Script>").DeserializeString<Script>();
+            var host = CreateHost();
+            var output = new ReportOut(null);
+
+            host.UpdateAssemblies(script.Assemblies, script.Namespaces);
+            var result = host.Execute(script.Code, output);
+
+            Assert.True(result.Executed);
+            Assert.True(result.Success, result.Exception?.ToString());
+            Assert.Same(output, result.Globals);
+            Assert.Equal(new[] { "<Text Id=\"Text0\" exr:RowSpacingBefore=\"1\" exr:RowSpacingAfter=\"0\">PreExit 6</Text>" }, output.OutStrings);
+        }
+
+        [Fact]
+        public void ScriptThatDoesNotCompileIsReportedNotRun()
+        {
+            var host = CreateHost();
+            var output = new ReportOut(null);
+            host.UpdateAssemblies();
+
+            var result = host.Execute("WriteTextElement(\"a\");\nWriteTextElemnt(\"b\");", output);
+
+            Assert.True(result.Executed);
+            Assert.False(result.Success);
+            Assert.True(result.HasCompilationErrors);
+            Assert.Contains("WriteTextElemnt", result.Exception.Message);
+            Assert.Empty(output.OutStrings);
+        }
+
+        [Fact]
+        public void ScriptEditorGetsTheCompileErrorsOfAnEventScript()
+        {
+            var container = new DependencyContainer();
+            container.RegisterInstance<IScriptFolderData>(new ScriptFolder());
+            container.RegisterInstance(CreateHost());
+
+            using (var validator = new CodeValidator(container))
+            {
+                validator.UpdateAssemblies();
+
+                Assert.True(validator.GetIsCodeValid("Ui.ToString(); Out.LogError(new Exception(\"x\"));", EventType.PreExit));
+                var errors = validator.GetCompilationErrors("var n = In.Protocol;\nIn.Nothing();", EventType.PreExit).ToArray();
+
+                var error = Assert.Single(errors);
+                Assert.Equal(2, error.Line);
+                Assert.Equal(3, error.Column);
+                Assert.Contains("'Nothing'", error.Message);
+                Assert.False(validator.GetIsCodeValid("In.Nothing();", EventType.PreExit));
+                // A script of the import event compiles against the import model, which has no In
+                Assert.False(validator.GetIsCodeValid("var n = In.Protocol;", EventType.ImportMeasurements));
+            }
+        }
+
+        private static ScriptingHost CreateHost()
+        {
+            ILog log = new Log();
+            return new ScriptingHost(new AssemblyLoader(new Locations(Path.GetTempPath()), log), log) { ExecuteIsolated = false };
+        }
+
+        private class ScriptFolder : IScriptFolderData
+        {
+            public string[] ScriptFilePaths => new string[0];
+            public string[] GlobalScriptFilePaths => new string[0];
+            public string LocalEventScriptsFolder => null;
+            public string GlobalEventScriptsFolder => null;
+            public string LocalAssembliesFolder => null;
+            public string ScriptLogsFile => null;
+            public event EventHandler PathsUpdated;
+        }
+
+        private class Locations : INormeRexDesktopLocations
+        {
+            public Locations(string installationFolder)
+            {
+                InstallationFolder = installationFolder;
+            }
+
+            public string CommonAppData => null;
+            public string InstallationFolder { get; }
+            public string LocalAppData => null;
+            public string AssayDataConfigFilePath => null;
+            public string ExplorerAppPath => null;
+            public string AnalysisAppPath => null;
+            public string AnalysisLauncherAppPath => null;
+            public string LayoutEditorAppPath => null;
+            public string SecurityBackupAppPath => null;
+            public string SecurityWizardAppPath => null;
+            public string SecuritySummaryAppPath => null;
+            public string SecurityManagementAppPath => null;
+            public string ProtocolEditorAppPath => null;
+            public string ExportMethodsFolderPath => null;
+            public string ImportMethodsFolderPath => null;
+            public string PrecannedDataFolder => null;
+            public string WocFolder => null;
+            public string HelpFolder => null;
+            public string PluginsFolder => null;
+        }
+    }
+}
