@@ -59,6 +59,23 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void IsolatedScriptWritesToTheCallersObjectAndItsExceptionComesBack()
+        {
+            var host = CreateHost();
+            host.ExecuteIsolated = true;
+            var output = new ReportOut(null);
+            host.UpdateAssemblies();
+
+            var result = host.Execute("WriteTextElement(\"written\");\nthrow new InvalidOperationException(\"no plate\");", output);
+
+            Assert.True(result.Executed);
+            Assert.False(result.HasCompilationErrors);
+            Assert.Equal("no plate", result.Exception.Message);
+            Assert.Null(result.Globals);
+            Assert.Equal(new[] { "<Text Id=\"Text0\" exr:RowSpacingBefore=\"0\" exr:RowSpacingAfter=\"0\">written</Text>" }, output.OutStrings);
+        }
+
+        [Fact]
         public void ScriptEditorGetsTheCompileErrorsOfAnEventScript()
         {
             var container = new DependencyContainer();
