@@ -7,6 +7,7 @@ namespace NormeRex.PlugIns.Notifications
     {
         Information,
         Warning,
-        Error
+        Error,
+        Success
     }
 }

@@ -1,8 +1,11 @@
 namespace NormeRex.Tests
 {
     using System;
+    using System.Collections.Generic;
     using System.IO;
     using System.Linq;
+    using NormeRex.Desktop.Impersonation;
+    using NormeRex.Desktop.Security;
     using NormeRex.Desktop.Logging;
     using NormeRex.PlugIns;
     using NormeRex.PlugIns.IO;
@@ -14,7 +17,7 @@ namespace NormeRex.Tests
     using Xunit;
     using Auth = NormeRex.PlugIns.Interfaces.Security;
 
-    /// <summary> The security programs: user management (264's transactions over 269's XML users). </summary>
+    /// <summary> The security programs: user management (264's transactions over 269's XML users), the protected file operations and shell entries of the context menu's secure delete and duplicate. </summary>
     public class SecurityProgramsTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "NormeRexSecurityPrograms" + Guid.NewGuid().ToString("N"));
@@ -94,6 +97,103 @@ namespace NormeRex.Tests
             Assert.True(transaction.GetOrAddUserSettings("anna").IsEnabled);
             Assert.True(store.GetOrAddUserSettings("anna").IsEnabled);
             Assert.Null(transaction.ValidateCollection());
+        }
+        // --- Context menu: the protected file operations the secure delete and duplicate run through, and their shell entries ---
+
+        /// <summary> The operating system's impersonation: records the account each delegate runs under. </summary>
+        private class Impersonation : IImpersonation
+        {
+            public readonly List<ImpersonationAccount> Accounts = new List<ImpersonationAccount>();
+            public object Impersonate(ImpersonationAccount account, Delegate d, params object[] args) { Accounts.Add(account); return d.DynamicInvoke(args); }
+            public void Impersonate(ImpersonationAccount account, Action action) { Accounts.Add(account); action(); }
+            public void Impersonate<T>(ImpersonationAccount account, Action<T> action, T arg) { Accounts.Add(account); action(arg); }
+            public T Impersonate<T>(ImpersonationAccount account, Func<T> func) { Accounts.Add(account); return func(); }
+            public T Impersonate<T>(ImpersonationAccount account, Func<T> func, T fallbackValue) { Accounts.Add(account); return func(); }
+            public T Impersonate<TArg, T>(ImpersonationAccount account, Func<TArg, T> func, TArg arg) { Accounts.Add(account); return func(arg); }
+            public T Impersonate<TArg, T>(ImpersonationAccount account, Func<TArg, T> func, TArg arg, T fallbackValue) { Accounts.Add(account); return func(arg); }
+        }
+
+        /// <summary> A secure delete (207's DeleteOperation runs File.Delete through these operations): a file of the
+        /// protected data folder is deleted under the internal data account, or the folder's own credentials; others as the user. </summary>
+        [Fact]
+        public void ProtectedFilesAreDeletedUnderTheDataFolderAccount()
+        {
+            var dataFolder = Path.Combine(folder, "Data");
+            Directory.CreateDirectory(dataFolder);
+            var protectedFile = Path.Combine(dataFolder, "Assay.mrx");
+            var otherFile = Path.Combine(folder, "Other.mrx");
+            File.WriteAllText(protectedFile, "x");
+            File.WriteAllText(otherFile, "x");
+            var configuration = new SecurityConfiguration { Enable = true };
+            configuration.DataFolder.Path = dataFolder;
+            configuration.DataFolder.IsProtected = true;
+            var impersonation = new Impersonation();
+            IProtectedFileOperations operations = new ImpersonatedFileOperations(configuration, impersonation, container.Resolve<ILog>());
+            Func<string, bool> delete = f => { File.Delete(f); return true; };
+
+            Assert.True(operations.Execute(delete, protectedFile));
+            Assert.True(operations.Execute(delete, otherFile));
+
+            Assert.False(File.Exists(protectedFile) || File.Exists(otherFile));
+            Assert.Equal(EnhancedSecuritySettings.AccountAssayDataUserName, impersonation.Accounts[0].UserName);
+            Assert.True(impersonation.Accounts[1].IsEmpty);
+
+            configuration.DataFolder.UseCustomCredentials = true;
+            configuration.DataFolder.Username = "labdata";
+            operations = new ImpersonatedFileOperations(configuration, impersonation, container.Resolve<ILog>());
+            operations.Execute(f => File.Exists(f), protectedFile);
+            Assert.Equal("labdata", impersonation.Accounts[2].UserName);
+
+            configuration.Enable = false;
+            operations = new ImpersonatedFileOperations(configuration, impersonation, container.Resolve<ILog>());
+            operations.Execute(f => File.Exists(f), protectedFile);
+            Assert.True(impersonation.Accounts[3].IsEmpty);
+        }
+
+        private class Installation : NormeRex.PlugIns.Configuration.IInstallation
+        {
+            public string InstallationFolder { get; set; }
+        }
+
+        /// <summary> Enabling security puts "Secure Copy + Paste" and "Secure Delete" on the assay files' shell menus,
+        /// each running the context menu program with its verb on the clicked file. </summary>
+        [Fact]
+        public void SecureFileOperationsAreAddedToTheAssayFilesShellMenus()
+        {
+            var fileTypes = new[] { "AssayProtocol", "AssayResults", "AssaySampleLayout" };
+            var created = fileTypes.Where(t => Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(t) == null).ToList();
+            foreach (var t in fileTypes)
+            {
+                Microsoft.Win32.Registry.ClassesRoot.CreateSubKey(t + "\\shell").Dispose();
+            }
+            try
+            {
+                var operations = new NormeRex.Desktop.Security.Helpers.SecureFileOperations(new Installation { InstallationFolder = folder });
+
+                operations.SetupSecureFileOperations();
+
+                using (var delete = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey("AssayResults\\shell\\Secure Delete\\command"))
+                {
+                    var program = Path.Combine(folder, "NormeRex.Desktop.Security.ContextMenu.exe");
+                    Assert.Equal("\"" + program + "\" /delete \"%1\"", delete.GetValue(""));
+                }
+                using (var copy = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey("AssayProtocol\\shell\\Secure Copy + Paste\\command"))
+                {
+                    Assert.EndsWith("/duplicate \"%1\"", (string)copy.GetValue(""));
+                }
+
+                using (var separator = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey("AssaySampleLayout\\shell\\Secure Separator"))
+                {
+                    Assert.Equal(8, separator.GetValue("CommandFlags"));
+                }
+            }
+            finally
+            {
+                foreach (var t in created)
+                {
+                    Microsoft.Win32.Registry.ClassesRoot.DeleteSubKeyTree(t);
+                }
+            }
         }
     }
 }

@@ -126,7 +126,7 @@ namespace ContextMenuOperations
 
         private bool ValidateTargetPath(string filePath, out string errorMessage)
         {
-            return NormeRex.Paths.TryValidate(filePath, false, true, out errorMessage);
+            return NormeRex.Common.FilePathHelper.TryValidateFilePath(filePath, false, true, out errorMessage);
         }
 
         private bool ValidateTargetFileDoesNotExist(string filePath, out string errorMessage)

@@ -99,7 +99,7 @@ namespace NormeRex.Desktop.Security.Helpers
         {
             // Opened writable because both setup and removal modify subkeys; a missing file type
             // key aborts the whole operation.
-            var registryKeyRoot = Registry.ClassesRoot.OpenSubKey(registryKeyName + "\\shell", /* writable */ true);
+            var registryKeyRoot = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(registryKeyName + "\\shell", /* writable */ true);
             if (registryKeyRoot == null)
                 throw new InvalidProgramException("Cannot find registry key " + registryKeyName);
 
