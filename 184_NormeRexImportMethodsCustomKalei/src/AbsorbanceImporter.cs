@@ -12,7 +12,7 @@ namespace NormeRex.ImportMethods.Custom.Kaleido40
 	{
 		protected override MatrixNumericalFormatting Formatting
 		{
-			get { return new MatrixNumericalFormatting { Type = MatrixNumericalFormattingType.Decimals, Precision = 3 }; }
+			get { return new MatrixNumericalFormatting { Type = MatrixNumericalFormattingType.DecimalPlaces, Precision = 3 }; }
 		}
 
 		public AbsorbanceImporter(absorbanceOperation op, PlateDimensions dimensions, int repeats, Version version)

@@ -40,7 +40,7 @@ namespace NormeRex.ImportMethods.Custom.Kaleido40
 		private static MatrixNumericalFormatting GetMpFormatting()
 		{
 			return new MatrixNumericalFormatting {
-				Type = MatrixNumericalFormattingType.Decimals,
+				Type = MatrixNumericalFormattingType.DecimalPlaces,
 				Precision = 2
 			};
 		}

@@ -12,7 +12,7 @@ namespace NormeRex.ImportMethods.Custom.Kaleido40
 		/// Ratio matrices use five decimals because ratios need more precision than the raw channel
 		/// results.
 		/// </summary>
-		protected override MatrixNumericalFormatting RatioFormatting => new MatrixNumericalFormatting { Type = MatrixNumericalFormattingType.Decimals, Precision = 5 };
+		protected override MatrixNumericalFormatting RatioFormatting => new MatrixNumericalFormatting { Type = MatrixNumericalFormattingType.DecimalPlaces, Precision = 5 };
 
 		/// <summary>
 		/// The ratio matrix for channel 3 is parsed from the plain ratio result, not from the HTRF

@@ -39,7 +39,7 @@ namespace NormeRex.ImportMethods.Custom.Kaleido40
 
 		protected virtual MatrixNumericalFormatting Formatting => new MatrixNumericalFormatting
 		{
-			Type = MatrixNumericalFormattingType.General,
+			Type = MatrixNumericalFormattingType.All,
 			Precision = 0
 		};
 
@@ -83,7 +83,7 @@ namespace NormeRex.ImportMethods.Custom.Kaleido40
 				Name = "Time",
 				NumericalFormatting = new MatrixNumericalFormatting
 				{
-					Type = MatrixNumericalFormattingType.General,
+					Type = MatrixNumericalFormattingType.All,
 					Precision = 3
 				}
 			};
@@ -98,7 +98,7 @@ namespace NormeRex.ImportMethods.Custom.Kaleido40
 					Name = "Window",
 					NumericalFormatting = new MatrixNumericalFormatting
 					{
-						Type = MatrixNumericalFormattingType.General,
+						Type = MatrixNumericalFormattingType.All,
 						Precision = 0
 					}
 				};

@@ -124,6 +124,58 @@ namespace NormeRex.Tests
             Assert.Equal("The plate geometry \"Plate48Well\" is currently not supported.", bad.Message);
         }
 
+        private const string Filter = "<filter_Module_Settings><emission_Wavelength>560</emission_Wavelength></filter_Module_Settings>";
+
+        private static string KaleidoPoint(string well, int repeat, string time, params (string name, string value)[] values) =>
+            $"<measurementData><Plate_Barcode>BC-7</Plate_Barcode><Well_ID>{well}</Well_ID><Repeat>{repeat}</Repeat><Window>1</Window>" +
+            $"<Time>{time}</Time>" + string.Concat(values.Select(v => $"<{v.name}>{v.value}</{v.name}>")) + "</measurementData>";
+
+        /// <summary>
+        /// Kaleido 4.0 export: an absorbance read, a two-channel fluorescence read and a luminescence read run twice in
+        /// a loop (the protocol lists it once a run, under one guid), on a 96-well plate.
+        /// </summary>
+        private string KaleidoFile(string name, string version) => Write(name,
+            $"<export version=\"{version}\" application=\"Kaleido 4.0.1\">",
+            "<protocol name=\"ELISA\"><plate numberOfColumns=\"12\" numberOfRows=\"8\" />",
+            "<operations><absorbanceOperation name=\"OD450\" guid=\"abs\" />",
+            "<fluorescenceOperation name=\"FI\" guid=\"fi\"><filter_Module_Settings><emission_Wavelength>520</emission_Wavelength><emission_Wavelength>620</emission_Wavelength></filter_Module_Settings></fluorescenceOperation>",
+            "<luminescenceOperation name=\"Glow\" guid=\"lum\">" + Filter + "</luminescenceOperation><luminescenceOperation name=\"Glow\" guid=\"lum\">" + Filter + "</luminescenceOperation></operations>",
+            "<screen instrumentSerialNumber=\"K-42\" started=\"2024-06-27T10:00:00Z\" ended=\"2024-06-27T10:05:00Z\">",
+            "<operationData operation_Name=\"OD450\">" + KaleidoPoint("A1", 1, "00:00:00", ("Result_Channel_1", "0.512")) + KaleidoPoint("B2", 1, "00:00:00", ("Result_Channel_1", "INF")) + "</operationData>",
+            "<operationData operation_Name=\"FI\">" + KaleidoPoint("A1", 1, "00:00:10", ("Result_Channel_1", "1500"), ("Result_Channel_2", "700")) + "</operationData>",
+            "<operationData operation_Name=\"Glow\">" + KaleidoPoint("A1", 1, "00:00:20", ("Result_Channel_1", "30")) + KaleidoPoint("A1", 2, "00:01:30.5", ("Result_Channel_1", "45")) + "</operationData>",
+            "</screen></protocol>",
+            "<comments><comment timestamp=\"2024-06-27T10:06:00Z\" type=\"Note\" creatorID=\"ann\">plate sealed</comment></comments>",
+            "</export>");
+
+        [Fact]
+        public void Kaleido40_export_is_imported_with_one_matrix_a_channel_and_its_loop_as_kinetics()
+        {
+            var method = typeof(NormeRex.ImportMethods.Custom.Kaleido40.Kaleido40);
+
+            var result = Import(method, KaleidoFile("kaleido.xml", "4.0.1"));
+
+            Assert.True(result.Success, result.ErrorMessage?.ToString());
+            Assert.Equal(new[] { "BC-7" }, result.ContainerIDs);
+            Assert.Equal(new[] { "OD450", "FI (Channel 1)", "FI (Channel 2)", "Glow" }, Names(result));
+            Assert.Equal(new[] { "abs", "fi-1", "fi-2", "lum" }, result.Measurements.Matrices.Select(m => m.Id));
+            Assert.Equal(96, result.ImportedData[0][0].NumPositions);
+            Assert.Equal(0.512, Value(result, 0, 0, 0));
+            var infinite = Point<NormeRex.Data.Pmc.Point1D<double>>(result, 0, 0, 13);
+            Assert.True(double.IsPositiveInfinity(infinite.Value) && infinite.IsFlagged);
+            Assert.False(result.ImportedData[0][0][1][0].HasValue);
+            Assert.Equal(700, Value(result, 0, 2, 0));
+            var glow = Point<NormeRex.Data.Pmc.Point2D<double>>(result, 0, 3, 0, 1);
+            Assert.Equal(90.5, glow.X);
+            Assert.Equal(45, glow.Y);
+            Assert.Equal(AxisType.Time, result.Measurements.Matrices[3].XAxisType);
+            Assert.Contains(result.MetaData, m => m.ShortName == "InstrumentSerialNumber" && m.Value == "K-42");
+            Assert.Contains(result.MetaData, m => m.ShortName == "Comments" && m.Value.EndsWith("Note (ann) - plate sealed"));
+
+            // a file of another major version: no custom method takes it
+            Assert.IsType<NoImportMethodsFoundImportResult>(Import(method, KaleidoFile("old.xml", "3.5")));
+        }
+
         private class TestFile : IImportFile
         {
             public TestFile(string path) => Path = path;

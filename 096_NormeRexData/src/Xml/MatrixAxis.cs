@@ -16,6 +16,8 @@ namespace NormeRex.Data.Xml {
         
         private bool typeFieldSpecified;
         
+        private MatrixNumericalFormatting numericalFormattingField;
+        
         /// <remarks/>
         [System.Xml.Serialization.XmlAttributeAttribute()]
         public string Name {
@@ -61,6 +63,18 @@ namespace NormeRex.Data.Xml {
             set {
                 this.typeFieldSpecified = value;
                 this.RaisePropertyChanged("TypeSpecified");
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public MatrixNumericalFormatting NumericalFormatting {
+            get {
+                return this.numericalFormattingField;
+            }
+            set {
+                this.numericalFormattingField = value;
+                this.RaisePropertyChanged("NumericalFormatting");
             }
         }
         
