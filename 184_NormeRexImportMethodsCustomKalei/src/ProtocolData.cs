@@ -21,7 +21,7 @@ namespace NormeRex.ImportMethods.Custom.Kaleido40
 		{
 			Protocol = protocol ?? throw new ArgumentNullException(nameof(protocol));
 			Version = version;
-			Dimensions = new PlateDimensions(protocol.plate.numberOfColumns, protocol.plate.numberOfRows);
+			Dimensions = new PlateDimensions(protocol.plateMap.wellsX, protocol.plateMap.wellsY);
 		}
 
 		/// <summary>
@@ -30,7 +30,7 @@ namespace NormeRex.ImportMethods.Custom.Kaleido40
 		/// </summary>
 		public IEnumerable<UniqueOperation> GetOperations()
 		{
-			return (Protocol.operations ?? new operationBase[0])
+			return (Protocol.measurementSequence?.operations ?? new operationBase[0])
 				.GroupBy(o => o.guid)
 				.Select(g => new UniqueOperation(g.First(), g.Count()));
 		}

@@ -132,20 +132,21 @@ namespace NormeRex.Tests
 
         /// <summary>
         /// Kaleido 4.0 export: an absorbance read, a two-channel fluorescence read and a luminescence read run twice in
-        /// a loop (the protocol lists it once a run, under one guid), on a 96-well plate.
+        /// a loop (the measurement sequence lists it once a run, under one guid), on a 96-well plate.
         /// </summary>
         private string KaleidoFile(string name, string version) => Write(name,
             $"<export version=\"{version}\" application=\"Kaleido 4.0.1\">",
-            "<protocol name=\"ELISA\"><plate numberOfColumns=\"12\" numberOfRows=\"8\" />",
-            "<operations><absorbanceOperation name=\"OD450\" guid=\"abs\" />",
+            "<protocol name=\"ELISA\"><plateMap wellsX=\"12\" wellsY=\"8\" />",
+            "<measurementSequence><operations><absorbanceOperation name=\"OD450\" guid=\"abs\" />",
             "<fluorescenceOperation name=\"FI\" guid=\"fi\"><filter_Module_Settings><emission_Wavelength>520</emission_Wavelength><emission_Wavelength>620</emission_Wavelength></filter_Module_Settings></fluorescenceOperation>",
-            "<luminescenceOperation name=\"Glow\" guid=\"lum\">" + Filter + "</luminescenceOperation><luminescenceOperation name=\"Glow\" guid=\"lum\">" + Filter + "</luminescenceOperation></operations>",
-            "<screen instrumentSerialNumber=\"K-42\" started=\"2024-06-27T10:00:00Z\" ended=\"2024-06-27T10:05:00Z\">",
+            "<luminescenceOperation name=\"Glow\" guid=\"lum\">" + Filter + "</luminescenceOperation><luminescenceOperation name=\"Glow\" guid=\"lum\">" + Filter + "</luminescenceOperation></operations></measurementSequence>",
+            "<screen instrumentSerialNumber=\"K-42\" started=\"2024-06-27T10:00:00Z\" ended=\"2024-06-27T10:05:00Z\"><measurementData>",
             "<operationData operation_Name=\"OD450\">" + KaleidoPoint("A1", 1, "00:00:00", ("Result_Channel_1", "0.512")) + KaleidoPoint("B2", 1, "00:00:00", ("Result_Channel_1", "INF")) + "</operationData>",
             "<operationData operation_Name=\"FI\">" + KaleidoPoint("A1", 1, "00:00:10", ("Result_Channel_1", "1500"), ("Result_Channel_2", "700")) + "</operationData>",
             "<operationData operation_Name=\"Glow\">" + KaleidoPoint("A1", 1, "00:00:20", ("Result_Channel_1", "30")) + KaleidoPoint("A1", 2, "00:01:30.5", ("Result_Channel_1", "45")) + "</operationData>",
-            "</screen></protocol>",
+            "</measurementData></screen></protocol>",
             "<comments><comment timestamp=\"2024-06-27T10:06:00Z\" type=\"Note\" creatorID=\"ann\">plate sealed</comment></comments>",
+            "<electronicSignatures><Protocol><electronicSignature Time=\"2024-06-27T09:00:00Z\" TypeOfSignature=\"Approved\" Signer=\"bob\" /></Protocol></electronicSignatures>",
             "</export>");
 
         [Fact]
@@ -171,6 +172,7 @@ namespace NormeRex.Tests
             Assert.Equal(AxisType.Time, result.Measurements.Matrices[3].XAxisType);
             Assert.Contains(result.MetaData, m => m.ShortName == "InstrumentSerialNumber" && m.Value == "K-42");
             Assert.Contains(result.MetaData, m => m.ShortName == "Comments" && m.Value.EndsWith("Note (ann) - plate sealed"));
+            Assert.Contains(result.MetaData, m => m.ShortName == "ProtocolElectronicSignatures" && m.Value.EndsWith("Approved - bob"));
 
             // a file of another major version: no custom method takes it
             Assert.IsType<NoImportMethodsFoundImportResult>(Import(method, KaleidoFile("old.xml", "3.5")));

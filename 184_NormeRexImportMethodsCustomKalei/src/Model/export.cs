@@ -29,24 +29,18 @@ namespace NormeRex.ImportMethods.Custom.Kaleido40.Model
 	}
 
 	/// <summary>
-	/// The measurement protocol: the plate it runs on, its operations (an operation repeated in a loop stands once
-	/// for each run, under the same guid) and the screens measured with it.
+	/// The measurement protocol: the plate map, the measurement sequence with its operations (an operation
+	/// repeated in a loop stands once for each run, under the same guid) and the screens measured with it.
 	/// </summary>
 	[Serializable]
 	[XmlType(AnonymousType = true)]
 	public partial class exportProtocol
 	{
-		[XmlElement("plate")]
-		public exportProtocolPlate plate { get; set; }
+		[XmlElement("plateMap")]
+		public exportProtocolPlateMap plateMap { get; set; }
 
-		[XmlArray("operations")]
-		[XmlArrayItem("absorbanceOperation", typeof(absorbanceOperation), IsNullable = false)]
-		[XmlArrayItem("fluorescenceOperation", typeof(fluorescenceOperation), IsNullable = false)]
-		[XmlArrayItem("luminescenceOperation", typeof(luminescenceOperation), IsNullable = false)]
-		[XmlArrayItem("luminescenceUltraSensitiveOperation", typeof(luminescenceUltraSensitiveOperation), IsNullable = false)]
-		[XmlArrayItem("timeResolvedFluorescenceOperation", typeof(timeResolvedFluorescenceOperation), IsNullable = false)]
-		[XmlArrayItem("fluorescencePolarizationOperation", typeof(fluorescencePolarizationOperation), IsNullable = false)]
-		public operationBase[] operations { get; set; }
+		[XmlElement("measurementSequence")]
+		public exportProtocolMeasurementSequence measurementSequence { get; set; }
 
 		[XmlElement("screen")]
 		public exportProtocolScreen[] screen { get; set; }
@@ -55,16 +49,30 @@ namespace NormeRex.ImportMethods.Custom.Kaleido40.Model
 		public string name { get; set; }
 	}
 
-	/// <summary>The plate format: wells in a row and rows.</summary>
+	/// <summary>The plate format: wells in a row (X) and in a column (Y).</summary>
 	[Serializable]
 	[XmlType(AnonymousType = true)]
-	public partial class exportProtocolPlate
+	public partial class exportProtocolPlateMap
 	{
 		[XmlAttribute]
-		public int numberOfColumns { get; set; }
+		public int wellsX { get; set; }
 
 		[XmlAttribute]
-		public int numberOfRows { get; set; }
+		public int wellsY { get; set; }
+	}
+
+	[Serializable]
+	[XmlType(AnonymousType = true)]
+	public partial class exportProtocolMeasurementSequence
+	{
+		[XmlArray("operations")]
+		[XmlArrayItem("absorbanceOperation", typeof(absorbanceOperation), IsNullable = false)]
+		[XmlArrayItem("fluorescenceOperation", typeof(fluorescenceOperation), IsNullable = false)]
+		[XmlArrayItem("luminescenceOperation", typeof(luminescenceOperation), IsNullable = false)]
+		[XmlArrayItem("luminescenceUltraSensitiveOperation", typeof(luminescenceUltraSensitiveOperation), IsNullable = false)]
+		[XmlArrayItem("timeResolvedFluorescenceOperation", typeof(timeResolvedFluorescenceOperation), IsNullable = false)]
+		[XmlArrayItem("fluorescencePolarizationOperation", typeof(fluorescencePolarizationOperation), IsNullable = false)]
+		public operationBase[] operations { get; set; }
 	}
 
 	/// <summary>One measured plate: the instrument, when it ran, and the data of each operation.</summary>
@@ -72,7 +80,8 @@ namespace NormeRex.ImportMethods.Custom.Kaleido40.Model
 	[XmlType(AnonymousType = true)]
 	public partial class exportProtocolScreen
 	{
-		[XmlElement("operationData")]
+		[XmlArray("measurementData")]
+		[XmlArrayItem("operationData", IsNullable = false)]
 		public exportProtocolScreenOperationData[] measurementData { get; set; }
 
 		[XmlAttribute]
@@ -136,13 +145,13 @@ namespace NormeRex.ImportMethods.Custom.Kaleido40.Model
 	[Serializable]
 	public partial class electronicSignature
 	{
-		[XmlElement]
+		[XmlAttribute]
 		public DateTime Time { get; set; }
 
-		[XmlElement]
+		[XmlAttribute]
 		public string TypeOfSignature { get; set; }
 
-		[XmlElement]
+		[XmlAttribute]
 		public string Signer { get; set; }
 	}
 }
