@@ -10,6 +10,7 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using NormeRex.Desktop.Controls.CustomProperties;
 using NormeRex.Desktop.Controls.Core;
+using NormeRex.Desktop.Controls.Helpers;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Editors;
 using NormeRex.PlugIns.PropertyGrid;

@@ -39,6 +39,29 @@ namespace Syncfusion.Calculate
         /// <summary>The character between function arguments in formulas and in the text handed to library functions.</summary>
         public static char ParseArgumentSeparator { get; set; } = ',';
 
+        /// <summary>The decimal separator of numbers in formulas (the stand-in reads numbers in the current culture).</summary>
+        public static char ParseDecimalSeparator { get; set; } = '.';
+
+        /// <summary>The functions formulas may call by name (the stand-in has no built-in library of its own here:
+        /// the few NCalc functions and those added).</summary>
+        public Dictionary<string, LibraryFunction> LibraryFunctions => this.libraryFunctions;
+
+        /// <summary>Spreadsheet settings our callers turn off; the stand-in has no sheets, ranges or cell formulas.</summary>
+        public bool SupportRangeOperands { get; set; }
+
+        public bool SupportsSheetRanges { get; set; }
+
+        public bool UseFormulaValues { get; set; }
+
+        public string ValidPrecedingChars { get; set; }
+
+        /// <summary>Parses and computes a formula (ParseFormula, then ComputeFormula).</summary>
+        public string ParseAndComputeFormula(string formula)
+        {
+            var parsed = this.ParseFormula(formula);
+            return this.ErrorStrings.Contains(parsed) ? parsed : this.ComputeFormula(parsed);
+        }
+
         /// <summary>Adds a function that formulas may call by name; it gets its evaluated arguments as text.</summary>
         public bool AddFunction(string name, LibraryFunction func)
         {

@@ -84,5 +84,10 @@ namespace NormeRex.Desktop.Controls.CustomProperties
         {
             // not used
         }
+
+        /// <summary>
+        /// As <see cref="GetValue" />: no stored text of its own.
+        /// </summary>
+        public override string GetValueSerialized() => null;
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Controls.Core;
-using NormeRex.Desktop.Controls.Generated;
 
 namespace NormeRex.Desktop.Controls.CustomProperties
 {

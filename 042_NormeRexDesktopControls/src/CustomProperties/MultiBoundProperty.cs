@@ -66,4 +66,12 @@ internal sealed class MultiBoundProperty : BoundPropertyBase<string>
     {
         // not used
     }
+
+    /// <summary>
+    /// As <see cref="Value" />, the first child's stored text.
+    /// </summary>
+    public override string GetValueSerialized()
+    {
+        return _properties.FirstOrDefault()?.GetValueSerialized();
+    }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using NormeRex.Common;
 using NormeRex.Data;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Controls.Core;

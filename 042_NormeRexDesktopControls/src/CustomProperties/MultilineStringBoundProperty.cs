@@ -1,6 +1,5 @@
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Controls.Core;
-using NormeRex.Desktop.Controls.Generated;
 
 namespace NormeRex.Desktop.Controls.CustomProperties
 {

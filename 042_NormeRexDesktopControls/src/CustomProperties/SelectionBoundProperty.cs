@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using NormeRex.Common;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Controls.Core;
 using NormeRex.PlugIns.PropertyGrid;

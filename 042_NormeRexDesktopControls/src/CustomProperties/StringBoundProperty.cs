@@ -2,7 +2,6 @@ using System;
 using System.Text.RegularExpressions;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Controls.Core;
-using NormeRex.Desktop.Controls.Generated;
 
 namespace NormeRex.Desktop.Controls.CustomProperties
 {

@@ -26,7 +26,7 @@ namespace NormeRex.Desktop.Controls.Editors
 
             var sourceObject = property.GetCustomProperty();
             // Two-way so toggling writes back through the property's validation.
-            var b = new Binding(nameof(sourceObject.Value))
+            var b = new Binding(nameof(BoundPropertyBase<object>.Value))
             {
                 Mode = BindingMode.TwoWay,
                 Source = sourceObject,

@@ -57,7 +57,7 @@ namespace NormeRex.Desktop.Controls.Editors
 
         private static Binding CreateValueBinding(BoundPropertyBase source)
         {
-            return new Binding(nameof(source.Value))
+            return new Binding(nameof(BoundPropertyBase<object>.Value))
             {
                 Mode = BindingMode.TwoWay,
                 Source = source,

@@ -138,7 +138,7 @@ namespace NormeRex.Desktop.Controls.Editors
             {
                 // Points validation at the plug-in control's ValidateCurrentValue.
                 e.Context = pack.Control;
-                e.ValidationMethod = nameof(BoundPropertyBase.ValidateCurrentValue);
+                e.ValidationMethod = nameof(IPropertyEditor.ValidateCurrentValue);
             }
         }
 

@@ -29,7 +29,7 @@ namespace NormeRex.Desktop.Controls.Editors
 
             var sourceObject = property.GetCustomProperty();
 
-            var b = new Binding(nameof(sourceObject.Value))
+            var b = new Binding(nameof(BoundPropertyBase<object>.Value))
             {
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,

@@ -45,7 +45,7 @@ namespace NormeRex.Desktop.Controls.Editors
             var summaryBinding = new Binding
             {
                 Path = new PropertyPath(
-                    nameof(SelectionBoundProperty.Summary)),
+                    nameof(MultiSelectionBoundProperty.Summary)),
                 Mode = BindingMode.OneWay,
                 Source = customProperty,
                 ValidatesOnExceptions = true,
@@ -59,7 +59,7 @@ namespace NormeRex.Desktop.Controls.Editors
             var checkAllBinding = new Binding
             {
                 Path = new PropertyPath(
-                    nameof(SelectionBoundProperty.CheckAll)),
+                    nameof(MultiSelectionBoundProperty.CheckAll)),
                 Mode = BindingMode.TwoWay,
                 Source = customProperty,
             };
@@ -69,7 +69,7 @@ namespace NormeRex.Desktop.Controls.Editors
             var checkAllVisibleBinding = new Binding
             {
                 Path = new PropertyPath(
-                    nameof(SelectionBoundProperty.CheckAllVisible)),
+                    nameof(MultiSelectionBoundProperty.CheckAllVisible)),
                 Mode = BindingMode.TwoWay,
                 Source = customProperty,
             };

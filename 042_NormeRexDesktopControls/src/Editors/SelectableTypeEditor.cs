@@ -50,7 +50,7 @@ namespace NormeRex.Desktop.Controls.Editors
             var indexBinding = new Binding
             {
                 Path = new PropertyPath(
-                    nameof(SelectionBoundProperty.SelectedItemIndex)),
+                    nameof(SingleSelectionBoundProperty.SelectedItemIndex)),
                 Mode = BindingMode.TwoWay,
                 Source = customProperty,
                 ValidatesOnExceptions = true,

@@ -8,6 +8,9 @@ using Syncfusion.Windows.Shared;
 
 namespace NormeRex.Desktop.Controls.Editors
 {
+    // Syncfusion's picker, not the palette-based NormeRex.Desktop.Controls.ColorPicker (167) of the enclosing namespace
+    using ColorPicker = Syncfusion.Windows.Shared.ColorPicker;
+
     /// <summary>
     /// Colour editor for brush values; works on the Brush, with gradients turned off.
     /// </summary>

@@ -14,5 +14,9 @@ namespace NormeRex.Data.Xml
 		Bold,
 		/// <remarks/>
 		Italic,
+		/// <remarks/>
+		TemporaryDisplayname,
+		/// <remarks/>
+		UserDefinedDisplayname,
 	}
 }

@@ -30,5 +30,23 @@ namespace NormeRex.Data.Xml
 		OuterXml,
 		/// <remarks/>
 		MultiBinding,
+		/// <remarks/>
+		SimpleString,
+		/// <remarks/>
+		MultiLineText,
+		/// <remarks/>
+		Boolean,
+		/// <remarks/>
+		Integer,
+		/// <remarks/>
+		BrushHexRgbCode,
+		/// <remarks/>
+		SingleSelectionString,
+		/// <remarks/>
+		SelectionString,
+		/// <remarks/>
+		ChildXml,
+		/// <remarks/>
+		MultipleStrings,
 	}
 }

@@ -10,5 +10,13 @@ namespace NormeRex.Data.Xml {
         
         public BindingsSelection() {
         }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("Choice")]
+        public BindingsSelectionChoice[] Choice { get; set; }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string Id { get; set; }
     }
 }

@@ -29,23 +29,6 @@ namespace NormeRex.Desktop.PropertyEditor.Annotations
 	}
 
 	/// <summary>
-	/// Indicates how method, constructor invocation or property access
-	/// over collection type affects content of the collection
-	/// </summary>
-	[Flags]
-	public enum CollectionAccessType
-	{
-		/// <summary>Method does not use or modify content of the collection</summary>
-		None = 0x0,
-		/// <summary>Method only reads content of the collection</summary>
-		Read = 0x00000001,
-		/// <summary>Method can change content of the collection but does not add new elements</summary>
-		ModifyExistingContent = 0x00000002,
-		/// <summary>Method can add new elements to the collection</summary>
-		UpdatedContent = ModifyExistingContent | 0x00000004,
-	}
-
-	/// <summary>
 	/// Indicates the usage intent of an expression, such as method invocation, property access, unary operator.
 	/// </summary>
 	[Flags]

@@ -12,7 +12,7 @@ namespace NormeRex.PlugIns.Interfaces.Desktop
         /// <summary>
         /// Property names refer to properties on the context object, which are bound by name.
         /// </summary>
-        void SetupValueBinding(object context, string valuePropertyName, string isReadOnlyPropertyName);
+        void SetupValueBinding(object context, string valuePropertyName, bool isWriteable);
         void SetupSingleSelectionBinding(object context, string collectionPropertyName, string selectedIndexPropertyName);
         void ClearValueBinding();
         /// <summary>
