@@ -1,4 +1,5 @@
 using System;
+using NormeRex.Desktop.Dialogs;
 
 namespace NormeRex.Desktop.Wizard.Protocol
 {

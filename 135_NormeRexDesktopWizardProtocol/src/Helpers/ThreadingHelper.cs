@@ -1,5 +1,6 @@
 using NormeRex.Desktop.Wizard.Protocol;
 using System;
+using NormeRex.Desktop.Dialogs;
 
 namespace NormeRex.Desktop.Wizard.Protocol.Helpers
 {
