@@ -68,6 +68,16 @@ namespace NormeRex.PlugIns.Licensing
         /// <summary>
         /// Enhanced security, passwords training.
         /// </summary>
-        EnhancedSecurityTraining = 2048
+        EnhancedSecurityTraining = 2048,
+
+        /// <summary>
+        /// Data certification as a program of its own.
+        /// </summary>
+        DataCertStandalone = 4096,
+
+        /// <summary>
+        /// Compliance with SILIA: data certification by the NIVO certificate only.
+        /// </summary>
+        ComplianceWithSILIA = 8192
     }
 }

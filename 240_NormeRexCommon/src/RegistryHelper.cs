@@ -12,5 +12,13 @@ namespace NormeRex.Common
         {
             return Registry.GetValue(keyName, valueName, defaultValue) ?? defaultValue;
         }
+
+        /// <summary>
+        /// Writes a value by the full key name, e.g. "HKEY_CURRENT_USER\SOFTWARE\...", creating the key if needed.
+        /// </summary>
+        public static void SetRegistryValueEx(string keyName, string valueName, object value, RegistryValueKind valueKind)
+        {
+            Registry.SetValue(keyName, valueName, value, valueKind);
+        }
     }
 }

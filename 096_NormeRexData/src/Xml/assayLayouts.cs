@@ -38,6 +38,10 @@ namespace NormeRex.Data.Xml
 		[XmlAttribute]
 		public string CalibratorIds { get; set; }
 
+		/// <summary>Whether the layout editor may only erase positions (no new samples).</summary>
+		[XmlAttribute, DefaultValue(false)]
+		public bool EraseOnly { get; set; }
+
 		/// <remarks/>
 		[XmlAttribute, DefaultValue(assayLayoutsType.Plate)]
 		public assayLayoutsType Type { get; set; }

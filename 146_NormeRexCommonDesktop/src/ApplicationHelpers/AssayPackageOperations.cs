@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using log4net;
-using NormeRex.Desktop.Notifications;
+using NormeRex.PlugIns.Notifications;
 using NormeRex.PlugIns.Interfaces;
 
 namespace NormeRex.Common.Desktop.ApplicationHelpers
@@ -59,7 +59,7 @@ namespace NormeRex.Common.Desktop.ApplicationHelpers
                 _popupNotificationService.Show(
                     $"{(isResults ? "Opening " : "Launching ")}{assayPackageName}...",
                     $"{(isResults ? "Opening Results" : "Launching Protocol")}",
-                    NotificationType.Notification);
+                    NotificationType.Information);
             }
             catch (Exception ex)
             {
@@ -100,7 +100,7 @@ namespace NormeRex.Common.Desktop.ApplicationHelpers
                 _popupNotificationService.Show(
                     $"Opening",
                     $"Quick Protocol Editor",
-                    NotificationType.Notification);
+                    NotificationType.Information);
 
                 Logger.Write.Debug("NormeRex Desktop Quick Protocol Editor executed.");
 

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using NormeRex.Data.Xml;
 using NormeRex.Data.Persistence;
+using NormeRex.PlugIns.Configuration;
 using NormeRex.PlugIns.Interfaces.Desktop;
 using System.Reflection;
 using Microsoft.Win32;

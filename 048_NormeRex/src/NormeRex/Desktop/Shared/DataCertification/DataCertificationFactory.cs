@@ -59,13 +59,13 @@ namespace NormeRex.Desktop.Shared.DataCertification
         {
           switch (method)
           {
-            case DataCertificationMethod.NormeRexCertificate:
+            case DataCertificationMethod.NormeRexDesktop:
               certificateValidator = Container.Resolve<NormeRexCertificateValidator>();
               break;
-            case DataCertificationMethod.NIVOCertificate:
+            case DataCertificationMethod.Nivo:
               certificateValidator = Container.Resolve<NivoCertificateValidator>();
               break;
-            case DataCertificationMethod.SHA256Hash:
+            case DataCertificationMethod.SHA256:
               certificateValidator = Container.Resolve<SHA256HashCertificateValidator>();
               break;
             // An unknown or unset method falls back to no validation rather than failing.
