@@ -178,6 +178,44 @@ namespace NormeRex.Tests
             Assert.IsType<NoImportMethodsFoundImportResult>(Import(method, KaleidoFile("old.xml", "3.5")));
         }
 
+        private static string EnSightPoint(int n, string well, int iteration, string time, string element, string value) =>
+            $"<dp{n} wellId=\"{well}\" plateBC=\"BC-9 \" plateIteration=\"1\" iteration=\"{iteration}\" time=\"{time}\"><{element} isPrimaryResult=\"true\">{value}</{element}></dp{n}>";
+
+        /// <summary>EnSight 3.0 export: an absorbance endpoint and a luminescence read twice (kinetics), on a 96-well plate.</summary>
+        private string EnSightFile(string name, string lastWell) => Write(name,
+            "<export version=\"3.0.0\"><protocol guid=\"p-1\" name=\"Viability\" owner=\"ann\">",
+            "<plateType name=\"96 Standard\" /><plateMap wellsX=\"12\" wellsY=\"8\" />",
+            "<measurementSequence><operations><absorbance name=\"Abs\" /><luminescence name=\"Glow\" /></operations></measurementSequence>",
+            "<screen><measurementData>",
+            "<operationData operationName=\"Abs\" technologyAbreviation=\"ABS\">" + EnSightPoint(1, "A1", 1, "0", "absorbance", "0.25") + EnSightPoint(2, lastWell, 1, "0", "absorbance", "1.5") + "</operationData>",
+            "<operationData operationName=\"Glow\" technologyAbreviation=\"LUM\">" + EnSightPoint(1, "A1", 1, "10", "luminescence", "300") + EnSightPoint(2, "A1", 2, "70", "luminescence", "450") + "</operationData>",
+            "</measurementData></screen></protocol>",
+            "<comments><comment timestamp=\"2024-06-27T10:06:00Z\" type=\"Note\" creatorID=\"ann\"><text>lid on</text></comment></comments></export>");
+
+        [Fact]
+        public void EnSight30_export_is_imported_with_endpoint_and_kinetic_operations()
+        {
+            var method = typeof(NormeRex.ImportMethods.Custom.EnSight30.EnSight);
+
+            var result = Import(method, EnSightFile("ensight.xml", "B2"));
+
+            Assert.True(result.Success, result.ErrorMessage?.ToString());
+            Assert.Equal(new[] { "BC-9 " }, result.ContainerIDs);
+            Assert.Equal(new[] { "Abs", "Glow" }, Names(result));
+            Assert.Equal(0.25, Value(result, 0, 0, 0));
+            Assert.Equal(1.5, Value(result, 0, 0, 13));
+            Assert.Equal(MatrixType.Kinetics, result.Measurements.Matrices[1].Type);
+            var second = Point<NormeRex.Data.Pmc.Point2D<double>>(result, 0, 1, 0, 1);
+            Assert.Equal(450, second.Y);
+            Assert.Contains(result.MetaData, m => m.ShortName == "PlateBarcode" && m.Value == "BC-9");
+            Assert.Contains(result.MetaData, m => m.ShortName == "Comments" && m.Value.EndsWith("Note (ann) - lid on"));
+
+            // a data point whose well is not a well id: the method's message comes back
+            var bad = Import(method, EnSightFile("bad.xml", "B"));
+            Assert.False(bad.Success);
+            Assert.Equal("WellId B is not a valid Well ID", bad.ErrorMessage.ToString());
+        }
+
         private class TestFile : IImportFile
         {
             public TestFile(string path) => Path = path;
