@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using Aspose.Cells;
+using NormeRex.Common;
 using NormeRex.Data;
 using NormeRex.Data.Import;
 using NormeRex.Data.Layout;
@@ -99,12 +100,12 @@ namespace NormeRex.ImportMethods.Custom.VictorNivoXlsx
         /// </summary>
         private IMatrix<double> BuildMatrix(string data, SupportedMeasurements measurements)
         {
-            return ((Containers<double>)data.Parse(measurements, null, null, false, true))[0][0];
+            return ((Containers<double>)PmcExtensions.Parse(data, measurements, null, null, false, true))[0][0];
         }
 
         public IMatrix<double> ParseKineticWithHorizontalOrVerticalOrientation(Worksheet worksheet, ImportOperation importOperation)
         {
-            if (importOperation.Details.Technology != Technology.FI)
+            if (importOperation.Details.Technology != DetectionTechnology.FI)
             {
                 return ParseKineticWithHorizontalOrientation(worksheet, importOperation);
             }
@@ -201,7 +202,7 @@ namespace NormeRex.ImportMethods.Custom.VictorNivoXlsx
                 }
 
                 // ToPositionNum is 1-based, so 1 is subtracted to index the list.
-                int index = positionLabel.ToPositionNum(Width, Height) - 1;
+                int index = PositionHelpers.ToPositionNum(positionLabel, Width, Height) - 1;
                 string text = plateWorksheet.Cells[row, 1].StringValue;
                 values[index] = double.TryParse(text, out double temp) ? temp : double.NaN;
                 row++;
@@ -365,7 +366,7 @@ namespace NormeRex.ImportMethods.Custom.VictorNivoXlsx
                 if (!string.IsNullOrEmpty(positionLabel))
                 {
                     positionRow = 0;
-                    positionIndex = positionLabel.ToPositionNum(Width, Height);
+                    positionIndex = PositionHelpers.ToPositionNum(positionLabel, Width, Height);
                 }
                 else if(positionRow == positionHeight)
                 {

@@ -1,4 +1,3 @@
-using NormeRex.Types;
 
 namespace NormeRex.ImportMethods.Custom.VictorNivoXlsx
 {

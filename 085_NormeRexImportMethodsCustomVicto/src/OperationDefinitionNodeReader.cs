@@ -77,7 +77,7 @@ namespace NormeRex.ImportMethods.Custom.VictorNivoXlsx {
             while (!_dataReader.IsMatch(lookAheadRow)) {
                 string text = GetCellValue(lookAheadRow, 0);
 
-                if (text.IsValidName()) {
+                if (SpectrumExtensions.IsValidName(text)) {
                     string result = ReadFirstValidChunk(lookAheadRow);
                     currentRow = lookAheadRow;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Aspose.Cells;
-using NormeRex.Data.Formula;
 using NormeRex.Data.Import;
 using NormeRex.PlugIns.Logging;
 
@@ -97,7 +96,7 @@ namespace NormeRex.ImportMethods.Custom.VictorNivoXlsx
 
                 // FI kinetics lay each matrix out as its own column, so one operation is added per
                 // non-empty header cell from column 3 onward, each remembering its column.
-                if (details.Technology == Technology.FI && details.Type == MeasurementType.Kinetics)
+                if (details.Technology == DetectionTechnology.FI && details.Type == MeasurementType.Kinetics)
                 {
                     for (int j = 3; !string.IsNullOrEmpty(worksheet.Cells[startRow - 1, j].StringValue); j++)
                     {

@@ -129,7 +129,7 @@ namespace NormeRex.ImportMethods.Custom.VictorNivoXlsx {
 
         private static MatrixNumericalFormatting GetNumericalFormatting() {
             return new MatrixNumericalFormatting {
-                Type = MatrixNumericalFormattingType.SignificantDigits
+                Type = MatrixNumericalFormattingType.SignificantFigures
             };
         }
 
@@ -197,7 +197,7 @@ namespace NormeRex.ImportMethods.Custom.VictorNivoXlsx {
         }
 
         protected virtual int GetSortingOrder(ImportOperation operation) {
-            var index = Declarations.IndexWhere(d => d.IsMatch(operation));
+            var index = EnumerableExtensions.IndexWhere(Declarations, d => d.IsMatch(operation));
 
             // Operations with no matching declaration sort last.
             return index <= -1 ? int.MaxValue : index;

@@ -86,11 +86,12 @@ namespace NormeRex.ImportMethods.Custom.VictorNivoXlsx
                         return new CustomImportResult("Input file is not compatible with this import method.");
                     }
 
-                    return new CustomImportResult(metadata: metadata,
-                        data: result.Data,
-                        containerIds: result.ContainerIds,
+                    return new CustomImportResult(metaData: metadata,
+                        rawData: null,
+                        importedData: result.Data,
+                        containerIDs: result.ContainerIds,
                         measurements: parser.Measurements,
-                        importMethodName: this.Name);
+                        importedMethodDescription: this.Name);
                 }
                 finally
                 {

@@ -31,6 +31,8 @@ namespace NormeRex.Data.Xml {
         
         private string yAxisTitleField;
         
+        private string unitsField;
+        
         /// <remarks/>
         [System.Xml.Serialization.XmlElementAttribute()]
         public MatrixNumericalFormatting NumericalFormatting {
@@ -160,6 +162,18 @@ namespace NormeRex.Data.Xml {
             set {
                 this.yAxisTitleField = value;
                 this.RaisePropertyChanged("YAxisTitle");
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string Units {
+            get {
+                return this.unitsField;
+            }
+            set {
+                this.unitsField = value;
+                this.RaisePropertyChanged("Units");
             }
         }
         
