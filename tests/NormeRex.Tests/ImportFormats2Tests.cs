@@ -178,6 +178,27 @@ namespace NormeRex.Tests
             Assert.IsType<NoImportMethodsFoundImportResult>(Import(method, KaleidoFile("old.xml", "3.5")));
         }
 
+        [Fact]
+        public void Kaleido_nexus_export_adds_the_ratio_of_a_two_channel_htrf_read()
+        {
+            var path = Write("nexus.xml",
+                "<export version=\"4.1.0\" application=\"Kaleido Nexus\"><protocol name=\"HTRF\"><plateMap wellsX=\"12\" wellsY=\"8\" />",
+                "<measurementSequence><operations><timeResolvedFluorescenceOperation name=\"TRF\" guid=\"trf\"><filter_Module_Settings>" +
+                "<emission_Wavelength>620</emission_Wavelength><emission_Wavelength>665</emission_Wavelength></filter_Module_Settings></timeResolvedFluorescenceOperation></operations></measurementSequence>",
+                "<screen instrumentSerialNumber=\"K-42\" started=\"2024-06-27T10:00:00Z\" ended=\"2024-06-27T10:05:00Z\"><measurementData>",
+                "<operationData operation_Name=\"TRF\">" + KaleidoPoint("A1", 1, "00:00:00", ("Result_Channel_1", "20000"), ("Result_Channel_2", "5000"), ("Result_Ratio", "0.25"), ("Result_HTRFRatio", "2500")) + "</operationData>",
+                "</measurementData></screen></protocol><comments /></export>");
+
+            var result = Import(typeof(NormeRex.ImportMethods.Custom.Kaleido40.Kaleido40), path);
+
+            Assert.True(result.Success, result.ErrorMessage?.ToString());
+            Assert.Equal(new[] { "TRF (Channel 1)", "TRF (Channel 2)", "TRF (HTRF)" }, Names(result));
+            Assert.Equal(new[] { "trf-1", "trf-2", "trf-htrf" }, result.Measurements.Matrices.Select(m => m.Id));
+            Assert.Equal(2500, Value(result, 0, 2, 0));
+            Assert.Equal(MatrixNumericalFormattingType.DecimalPlaces, result.Measurements.Matrices[2].NumericalFormatting.Type);
+            Assert.Equal(5, result.Measurements.Matrices[2].NumericalFormatting.Precision);
+        }
+
         private static string EnSightPoint(int n, string well, int iteration, string time, string element, string value) =>
             $"<dp{n} wellId=\"{well}\" plateBC=\"BC-9 \" plateIteration=\"1\" iteration=\"{iteration}\" time=\"{time}\"><{element} isPrimaryResult=\"true\">{value}</{element}></dp{n}>";
 
