@@ -30,7 +30,7 @@ namespace NormeRex.Scripting
             typeof(Queryable).Assembly, // System.Core
             typeof(ScriptingHost).Assembly,
             typeof(Position).Assembly,
-            // typeof(PmcExtensions).Assembly, comes with 176 (in the one library its assembly is ScriptingHost's, above)
+            // typeof(PmcExtensions).Assembly, stays out with 176's pad-text parsers (in the one library its assembly is ScriptingHost's, above)
             typeof(AdviceMessageManager).Assembly,
             typeof(global::NormeRex.PlugIns.Saam.PluginSaamMessageInfo).Assembly, // the Saam contracts (023); their SaamMessage stands nowhere
             // typeof(MatrixCollection).Assembly, comes with 162 (the one library, as above)
@@ -53,7 +53,7 @@ namespace NormeRex.Scripting
             "NormeRex.Data",
             "NormeRex.Data.Layout",
             "NormeRex.Data.Pmc",
-            // "NormeRex.Data.Persistence", comes with 176: a script import of a namespace that stands nowhere fails every script
+            "NormeRex.Data.Persistence",
             "NormeRex.Data.Roslyn",
             "NormeRex.Data.Xml",
             "NormeRex.PlugIns",
