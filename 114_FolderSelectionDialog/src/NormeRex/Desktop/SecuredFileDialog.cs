@@ -11,7 +11,6 @@ using NormeRex.PlugIns.DataImport;
 using NormeRex.PlugIns.Desktop;
 using NormeRex.PlugIns.IO;
 using NormeRex.PlugIns.Logging;
-using NormeRex.RichText;
 
 namespace NormeRex.Desktop
 {
@@ -268,7 +267,7 @@ namespace NormeRex.Desktop
 
         private bool ValidateIsEditMeasurementsUpdates()
         {
-            if (_importValidation.GetImportSecurityUserLevel(false, out RichTextMessage message) == ImportPermissionLevel.NotAllowed)
+            if (_importValidation.GetImportSecurityUserLevel(false, out RichTextMessage message) == ImportPermissionLevel.Forbidden)
             {
                 _messageBoxManager.Show(
                     (string)message, 
