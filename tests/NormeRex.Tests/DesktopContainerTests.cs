@@ -1,12 +1,15 @@
 namespace NormeRex.Tests
 {
     using System;
+    using System.Collections.Generic;
     using System.IO;
     using System.Linq;
     using NormeRex.Common.Desktop;
     using NormeRex.Common.Desktop.ApplicationHelpers;
+    using NormeRex.Common.Desktop.Configuration;
     using NormeRex.Data;
     using NormeRex.Data.Xml;
+    using NormeRex.PlugIns.Interfaces.Desktop;
     using Xunit;
     using FileType = NormeRex.Data.Xml.FileType;
     using RecentFilesManager = NormeRex.Common.Desktop.RecentFilesManager;
@@ -113,6 +116,24 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void DataRootFolderIsMadeWithTheProvidersFoldersAndTheirFilters()
+        {
+            var root = Path.Combine(folder, "Data");
+            var adminData = new AdminData(new FolderList { DataRootFilePath = root });
+
+            adminData.InitializeDataRootFolder(root, feature => false);
+
+            Assert.True(Directory.Exists(Path.Combine(root, "Protocols")) && Directory.Exists(Path.Combine(root, "Measurements")) && Directory.Exists(Path.Combine(root, "Results")));
+            Assert.Equal(Path.Combine(root, "Measurements"), adminData.MeasurementsFolderPath);
+            Assert.Equal("*.assay-results", adminData.GetFileFilter(Path.Combine(root, "Results", "run 1.assay-results")));
+            Assert.Equal("*.*", adminData.GetFileFilter(Path.Combine(folder, "elsewhere.txt")));
+            // Folders are found by their place in the enum: a provider without a Layouts folder has none.
+            Assert.Throws<NotSupportedException>(() => adminData.LayoutsFolderPath);
+            // A root that is not a full path is refused before anything is copied into it.
+            Assert.Throws<ApplicationUserMessageException>(() => adminData.InitializeDataRootFolder("Data", feature => false));
+        }
+
+        [Fact]
         public void UserLayoutFilesAreReadAndUnreadableOnesSkipped()
         {
             var layout = new UserLayoutType { Type = LayoutType.Rack, TypeSpecified = true };
@@ -165,6 +186,16 @@ namespace NormeRex.Tests
             {
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", before);
             }
+        }
+
+        /// <summary>The data root's folders as an admin data provider lists them (three of them here).</summary>
+        private sealed class FolderList : IAdminDataProvider
+        {
+            public string DataRootFilePath { get; set; }
+            public IEnumerable<string> PageNames => new[] { "Protocols" };
+            public IEnumerable<string> FolderNames => new[] { "Protocols", "Measurements", "Results" };
+            public string GetFolderShowFiles(string folderName) => folderName == "Results" ? "*.assay-results" : "*.assay-protocol";
+            public string GetPreviewPath(string filePath) => filePath;
         }
     }
 }
