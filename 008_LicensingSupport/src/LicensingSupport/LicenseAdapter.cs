@@ -1,5 +1,6 @@
 namespace LicensingSupport
 {
+  using NormeRex.Desktop.Licensing;
   using NormeRex.Desktop.Licensing.Common;
   using NormeRex.PlugIns.Licensing;
   using System;

@@ -35,7 +35,7 @@ namespace NormeRex.Desktop.Licensing
         if (this.Security.IsEnabled)
         {
           UserLevel? userType = this.Security.UserType;
-          UserLevel administrator = UserLevel.Administrator;
+          UserLevel administrator = UserLevel.SystemAdministrator;
           // A null user type never matches, so an unknown user is refused while security is on.
           return userType.GetValueOrDefault () == administrator & userType.HasValue;
         }
