@@ -148,6 +148,33 @@ namespace NormeRex.Tests
             Assert.True(viewModel.IsCommandLineStringTooLong);
         }
 
+        [Fact]
+        public void SecurityBackupArchiveHoldsTheConfigurationFilesOnlyForItsPassword()
+        {
+            // The Security Backup (168) saves the exported configuration through 170's ConfigurationBackup, which
+            // compresses it with the backup password by the desktop's FileCompression (123), as NormeRexDesktopContainer
+            // registers it. The start itself waits for that container (README).
+            container.RegisterSingleton<IFileSystem, NormeRex.Desktop.IO.DiskFileSystem>();
+            container.RegisterSingleton<IFileCompression, NormeRex.Desktop.IO.FileCompression>();
+            var fileSystem = container.Resolve<IFileSystem>();
+            var configuration = fileSystem.GetFolder(Directory.CreateDirectory(Path.Combine(folder, "Configuration")).FullName);
+            File.WriteAllText(Path.Combine(configuration.Path, "Security.config"), "<configuration/>");
+            File.WriteAllText(Path.Combine(configuration.Path, "Users.xml"), "<users/>");
+            var backup = fileSystem.GetFile(Path.Combine(folder, "ES Backup.bak"));
+
+            container.Resolve<IFileCompression>().Compress(configuration, backup, "backup password");
+            Assert.DoesNotContain("<users/>", File.ReadAllText(backup.Path));
+
+            var restored = fileSystem.GetFolder(Directory.CreateDirectory(Path.Combine(folder, "Restored")).FullName);
+            container.Resolve<IFileCompression>().Decompress(backup, restored, "backup password");
+            Assert.Equal("<users/>", File.ReadAllText(Path.Combine(restored.Path, "Users.xml")));
+            Assert.Equal("<configuration/>", File.ReadAllText(Path.Combine(restored.Path, "Security.config")));
+
+            var other = fileSystem.GetFolder(Directory.CreateDirectory(Path.Combine(folder, "Other")).FullName);
+            Assert.ThrowsAny<Exception>(() => container.Resolve<IFileCompression>().Decompress(backup, other, "another password"));
+            Assert.Empty(Directory.GetFiles(other.Path));
+        }
+
         /// <summary>
         /// As the Validator's App goes on once the licence check and the DesktopRsa feature check have passed: the
         /// certification types of NormeRexDesktopContainer, then the App's own three singletons, then the main view model.
