@@ -149,30 +149,46 @@ namespace NormeRex.Tests
         }
 
         [Fact]
-        public void SecurityBackupArchiveHoldsTheConfigurationFilesOnlyForItsPassword()
+        public void SecurityConfigurationIsBackedUpToDocumentsAndImportedOnlyWithTheBackupPassword()
         {
-            // The Security Backup (168) saves the exported configuration through 170's ConfigurationBackup, which
-            // compresses it with the backup password by the desktop's FileCompression (123), as NormeRexDesktopContainer
-            // registers it. The start itself waits for that container (README).
+            // What the Security Backup (168) calls once the configuration is exported: 170's ConfigurationBackup, as
+            // 020's SecurityContainerExtensions registers it, over the desktop IO of NormeRexDesktopContainer (123). The
+            // registry settings stand in: the product's (073's Registry) cannot be made here (README).
+            var password = "";
             container.RegisterSingleton<IFileSystem, NormeRex.Desktop.IO.DiskFileSystem>();
             container.RegisterSingleton<IFileCompression, NormeRex.Desktop.IO.FileCompression>();
+            container.RegisterSingleton<IFileStorage, NormeRex.Desktop.IO.FileStorage>();
+            container.RegisterSingleton<ISandboxBuilder, NormeRex.Desktop.IO.SandboxBuilder>();
+            container.RegisterInstance(Fake<IRegistrySettings>(("get_BackupPassword", _ => password)));
+            container.RegisterSingleton<IConfigurationBackup, NormeRex.Security.Files.ConfigurationBackup>();
             var fileSystem = container.Resolve<IFileSystem>();
-            var configuration = fileSystem.GetFolder(Directory.CreateDirectory(Path.Combine(folder, "Configuration")).FullName);
-            File.WriteAllText(Path.Combine(configuration.Path, "Security.config"), "<configuration/>");
-            File.WriteAllText(Path.Combine(configuration.Path, "Users.xml"), "<users/>");
-            var backup = fileSystem.GetFile(Path.Combine(folder, "ES Backup.bak"));
+            var exported = fileSystem.GetFolder(Directory.CreateDirectory(Path.Combine(folder, "Export")).FullName);
+            File.WriteAllText(Path.Combine(exported.Path, "Security.config"), "<configuration/>");
+            File.WriteAllText(Path.Combine(exported.Path, "Users.xml"), "<users/>");
+            var backup = container.Resolve<IConfigurationBackup>();
 
-            container.Resolve<IFileCompression>().Compress(configuration, backup, "backup password");
-            Assert.DoesNotContain("<users/>", File.ReadAllText(backup.Path));
+            Assert.Null(backup.Create(fileSystem.GetFolder(Path.Combine(folder, "none"))));
+            var file = backup.Create(exported);
+            try
+            {
+                Assert.Equal(fileSystem.KnownFolders.Documents.Path, Path.GetDirectoryName(file.Path));
+                Assert.Matches(@"^ES Backup \d\d-\d\d-\d\d_\d\d-\d\d-\d\d\.bak$", Path.GetFileName(file.Path));
+                Assert.DoesNotContain("<users/>", File.ReadAllText(file.Path));
 
-            var restored = fileSystem.GetFolder(Directory.CreateDirectory(Path.Combine(folder, "Restored")).FullName);
-            container.Resolve<IFileCompression>().Decompress(backup, restored, "backup password");
-            Assert.Equal("<users/>", File.ReadAllText(Path.Combine(restored.Path, "Users.xml")));
-            Assert.Equal("<configuration/>", File.ReadAllText(Path.Combine(restored.Path, "Security.config")));
+                using (var imported = backup.Import(file))
+                {
+                    Assert.Equal("<users/>", File.ReadAllText(Path.Combine(imported.Path, "Users.xml")));
+                    Assert.Equal("<configuration/>", File.ReadAllText(Path.Combine(imported.Path, "Security.config")));
+                }
 
-            var other = fileSystem.GetFolder(Directory.CreateDirectory(Path.Combine(folder, "Other")).FullName);
-            Assert.ThrowsAny<Exception>(() => container.Resolve<IFileCompression>().Decompress(backup, other, "another password"));
-            Assert.Empty(Directory.GetFiles(other.Path));
+                // Made without a backup password (its fallback key), it cannot be imported once a password is set.
+                password = "changed";
+                Assert.Equal("Unable to extract files from the given backup.", Assert.Throws<ArgumentException>(() => backup.Import(file)).Message);
+            }
+            finally
+            {
+                File.Delete(file.Path);
+            }
         }
 
         /// <summary>
