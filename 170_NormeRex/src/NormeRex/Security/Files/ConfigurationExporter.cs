@@ -1,8 +1,7 @@
 using System;
-using ConfigurationReaders;
+using Helpers;
 using NormeRex.Data;
 using NormeRex.Desktop.Security;
-using NormeRex.Desktop.Security.AccountManagement;
 using NormeRex.PlugIns.IO;
 using NormeRex.PlugIns.Logging;
 using NormeRex.Security.Data.Models;
