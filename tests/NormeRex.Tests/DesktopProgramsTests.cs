@@ -148,6 +148,49 @@ namespace NormeRex.Tests
             Assert.True(viewModel.IsCommandLineStringTooLong);
         }
 
+        [Fact]
+        public void SecurityConfigurationIsBackedUpToDocumentsAndImportedOnlyWithTheBackupPassword()
+        {
+            // What the Security Backup (168) calls once the configuration is exported: 170's ConfigurationBackup, as
+            // 020's SecurityContainerExtensions registers it, over the desktop IO of NormeRexDesktopContainer (123). The
+            // registry settings stand in: the product's (073's Registry) cannot be made here (README).
+            var password = "";
+            container.RegisterSingleton<IFileSystem, NormeRex.Desktop.IO.DiskFileSystem>();
+            container.RegisterSingleton<IFileCompression, NormeRex.Desktop.IO.FileCompression>();
+            container.RegisterSingleton<IFileStorage, NormeRex.Desktop.IO.FileStorage>();
+            container.RegisterSingleton<ISandboxBuilder, NormeRex.Desktop.IO.SandboxBuilder>();
+            container.RegisterInstance(Fake<IRegistrySettings>(("get_BackupPassword", _ => password)));
+            container.RegisterSingleton<IConfigurationBackup, NormeRex.Security.Files.ConfigurationBackup>();
+            var fileSystem = container.Resolve<IFileSystem>();
+            var exported = fileSystem.GetFolder(Directory.CreateDirectory(Path.Combine(folder, "Export")).FullName);
+            File.WriteAllText(Path.Combine(exported.Path, "Security.config"), "<configuration/>");
+            File.WriteAllText(Path.Combine(exported.Path, "Users.xml"), "<users/>");
+            var backup = container.Resolve<IConfigurationBackup>();
+
+            Assert.Null(backup.Create(fileSystem.GetFolder(Path.Combine(folder, "none"))));
+            var file = backup.Create(exported);
+            try
+            {
+                Assert.Equal(fileSystem.KnownFolders.Documents.Path, Path.GetDirectoryName(file.Path));
+                Assert.Matches(@"^ES Backup \d\d-\d\d-\d\d_\d\d-\d\d-\d\d\.bak$", Path.GetFileName(file.Path));
+                Assert.DoesNotContain("<users/>", File.ReadAllText(file.Path));
+
+                using (var imported = backup.Import(file))
+                {
+                    Assert.Equal("<users/>", File.ReadAllText(Path.Combine(imported.Path, "Users.xml")));
+                    Assert.Equal("<configuration/>", File.ReadAllText(Path.Combine(imported.Path, "Security.config")));
+                }
+
+                // Made without a backup password (its fallback key), it cannot be imported once a password is set.
+                password = "changed";
+                Assert.Equal("Unable to extract files from the given backup.", Assert.Throws<ArgumentException>(() => backup.Import(file)).Message);
+            }
+            finally
+            {
+                File.Delete(file.Path);
+            }
+        }
+
         /// <summary>
         /// As the Validator's App goes on once the licence check and the DesktopRsa feature check have passed: the
         /// certification types of NormeRexDesktopContainer, then the App's own three singletons, then the main view model.
