@@ -6,6 +6,7 @@ using NormeRex.Desktop.FolderPoll;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.External;
 using NormeRex.PlugIns.Reporting;
+using ReportFormat = NormeRex.PlugIns.Reporting.ReportFormat;
 
 namespace NormeRex.Desktop.Controls
 {

@@ -6,11 +6,10 @@ namespace NormeRex.Desktop.Controls
     using System.Collections.Generic;
     using GalaSoft.MvvmLight;
     using NormeRex.CommandLine.Desktop;
-    using NormeRex.Desktop.Security.Common;
     using NormeRex.PlugIns;
     using NormeRex.PlugIns.Configuration;
-    using NormeRex.PlugIns.FolderWatcher;
     using NormeRex.PlugIns.Reporting;
+    using ReportFormat = NormeRex.PlugIns.Reporting.ReportFormat;
     
     public class FolderPollIntegrationViewModel : ObservableObject
     {
