@@ -110,5 +110,29 @@ namespace NormeRex.Tests
                 Assert.Equal(expected, (bool)evaluatorType.GetMethod("Evaluate").Invoke(evaluator, new object[] { condition }));
             }
         }
+    
+
+        [Fact]
+        public void CredentialsAskForUserPasswordAndDomainOnlyWhileImpersonationIsOn()
+        {
+            var credentials = new NormeRex.Desktop.Controls.CredentialsViewModel();
+            System.ComponentModel.IDataErrorInfo errors = credentials;
+
+            // Off: nothing is required.
+            Assert.True(string.IsNullOrEmpty(errors["Username"]));
+            Assert.False(credentials.HasErrors);
+
+            // Turning impersonation on, then asking the fields to validate again.
+            credentials.IsValidationEnabled = true;
+            credentials.Validate();
+            Assert.Equal("Please provide a valid username", errors["Username"]);
+            Assert.Equal("Please provide a valid password", errors["Password"]);
+            // The domain starts as "." (the local machine), which counts as given.
+            Assert.True(string.IsNullOrEmpty(errors["Domain"]));
+
+            credentials.Username = "operator";
+            credentials.Password = "secret";
+            Assert.False(credentials.HasErrors);
+        }
     }
 }

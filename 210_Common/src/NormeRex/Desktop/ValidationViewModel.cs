@@ -81,7 +81,7 @@ namespace NormeRex.Desktop
 			IValidationRule[] validationRules = rules.Select<Func<string>, IValidationRule>(rule => new ValidationRule(rule, rule)).ToArray();
 			this.AddRule(propertyName, validationRules);
 		}
-		protected void AddRule<T>(System.Linq.Expressions.Expression<Func<T>> propertyName, IValidationRule[] rules)
+		protected void AddRule<T>(System.Linq.Expressions.Expression<Func<T>> propertyName, params IValidationRule[] rules)
 		{
 			string name = GetPropertyName(propertyName);
 			// Dictionary.Add throws if the same property gets rules twice; all of its rules must
