@@ -134,5 +134,51 @@ namespace NormeRex.Tests
             credentials.Password = "secret";
             Assert.False(credentials.HasErrors);
         }
+
+        [Fact]
+        public void WizardBackSkipsForwardOnlyStepsAndClosesUnsuccessfullyAtTheFirstStep()
+        {
+            var wizard = new NormeRex.Desktop.Dialogs.WizardViewModel();
+            bool? closedWith = null;
+            wizard.Closing += (sender, args) => closedWith = args.IsSuccess;
+            var first = new WizardStep();
+            var progress = new ForwardOnlyWizardStep();
+            var last = new WizardStep();
+
+            wizard.Init(first);
+            first.GoTo(progress);
+            progress.GoTo(last);
+            Assert.Same(last, wizard.CurrentStep);
+            Assert.Equal(1, progress.Activations);
+
+            last.GoBack();
+            Assert.Same(first, wizard.CurrentStep);
+            Assert.Null(closedWith);
+
+            first.GoBack();
+            Assert.Equal(false, closedWith);
+        }
+
+        private class WizardStep : NormeRex.Desktop.Dialogs.IWizardStep
+        {
+            public int Activations { get; private set; }
+            public bool IsBackButtonAvailable => true;
+            public bool IsNextButtonAvailable => true;
+            public bool IsCancelButtonAvailable => true;
+            public bool IsFinishButtonAvailable => false;
+            public bool CanComplete => true;
+            public bool IsRequestedProgress => false;
+            public event Action<NormeRex.Desktop.Dialogs.IWizardStep, NormeRex.Desktop.Dialogs.IWizardStep> NavigatingTo;
+            public event Action<NormeRex.Desktop.Dialogs.IWizardStep> NavigatingBack;
+            public event Action<NormeRex.Desktop.Dialogs.IWizardStep, NormeRex.Desktop.Dialogs.WizardClosingEventArgs> Closing;
+            public void Activate() => Activations++;
+            public void MoveNext() { }
+            public void GoTo(NormeRex.Desktop.Dialogs.IWizardStep next) => NavigatingTo?.Invoke(this, next);
+            public void GoBack() => NavigatingBack?.Invoke(this);
+        }
+
+        private class ForwardOnlyWizardStep : WizardStep, NormeRex.Desktop.Dialogs.IForwardOnlyWizardStep
+        {
+        }
     }
 }
