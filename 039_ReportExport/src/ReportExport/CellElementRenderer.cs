@@ -12,7 +12,7 @@ namespace ReportExport
             ReportHelpers.RequireNotNull(exportContext, "exportContext");
             ReportHelpers.RequireNotNull(elementInfo, "elementInfo");
 
-            var cellsInfo = ((CellsElement)elementInfo).Items;
+            var cellsInfo = ((NormeRex.Data.Xml.Cells)elementInfo).Items;
 
             for (int i = 0; i < cellsInfo.Length; i++)
             {

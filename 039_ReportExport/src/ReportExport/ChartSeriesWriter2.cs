@@ -6,9 +6,9 @@ namespace ReportExport {
             WriteSeriesData(worksheet, state, chart, seriesIndex);
             // The boolean tells Aspose whether the values area is read down columns (vertical)
             // rather than across rows.
-            int addedIndex = excelChart.NSeries.Add(SeriesRanges[seriesIndex].ValuesArea, (series.Orientation == NormeRex.Data.Xml.ReportChartSeriesOrientation.Columns));
+            int addedIndex = excelChart.NSeries.Add(SeriesRanges[seriesIndex].YRange, (series.Orientation == NormeRex.Data.Xml.ReportChartSeriesOrientation.Columns));
             Aspose.Cells.Charts.Series chartSeries = excelChart.NSeries[addedIndex];
-            chartSeries.XValues = SeriesRanges[seriesIndex].XValuesArea;
+            chartSeries.XValues = SeriesRanges[seriesIndex].XRange;
             ReportChartWriter.ApplySeriesName(chartSeries, series);
             ApplyErrorBars(seriesIndex, series, chartSeries);
             if (!string.IsNullOrEmpty(series.Colour)) {

@@ -54,13 +54,13 @@ namespace ReportExport
         /// </summary>
         internal void Render(BaseReportElement elementInfo)
         {
-            if ((elementInfo as ReportTable) != null)
+            if ((elementInfo as ReportText) != null)
             {
                 this.Get<TextReportRenderer>().Render(_Presentation, elementInfo, _UseTemplate);
                 return;
             }
 
-            if ((elementInfo as ReportFigure) != null)
+            if ((elementInfo as GroupTable) != null)
             {
                 this.Get<GroupTableSlideBuilder>().Render(_Presentation, elementInfo, _UseTemplate);
                 return;
@@ -96,7 +96,7 @@ namespace ReportExport
                 return;
             }
 
-            if ((elementInfo as ReportMarkup) != null)
+            if ((elementInfo as ReportHyperlink) != null)
             {
                 this.Get<HyperlinkReportRenderer>().Render(_Presentation, elementInfo, _UseTemplate);
                 return;

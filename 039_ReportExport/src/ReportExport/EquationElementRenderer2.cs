@@ -37,7 +37,7 @@ namespace ReportExport
 
             var equationContext = new EquationImageElement(exportContext.CurrentCellRow, exportContext.CurrentColumn, ReportImageLoader.ConvertToPng(stream));
 
-            exportContext.Options.Add(equationContext);
+            exportContext.Options.AddElement(equationContext);
 
             var equationPicture = equationContext.GetPicture(worksheet);
 

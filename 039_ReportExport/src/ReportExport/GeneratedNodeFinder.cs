@@ -41,7 +41,7 @@ namespace ReportExport
 		protected override Node ProcessRun(DocumentSnapshot snapshot, Run run)
 		{
 			return this.ElementGeneratorFactory.Create(this.ReportElement)
-				.Render(this.ReportElement, run).FirstOrDefault();
+				.EnumerateRunNodes(this.ReportElement, run).FirstOrDefault();
 		}
 	}
 }

@@ -47,7 +47,7 @@ namespace ReportExport
 				// With shape icons anywhere in the table, every row starts 30 high. Otherwise it
 				// starts at the letter height. The array holds one entry per table row and is
 				// passed as row heights to AddTable.
-				colWidths[index] = !TableHasShapeIcons(tbl) ? ReportProperies.LetterHeight : 30d;
+				colWidths[index] = !TableHasShapeIcons(tbl) ? ReportProperies.EffectiveFontSize : 30d;
 			}
 			if (coreReport)
 			{
@@ -431,7 +431,7 @@ namespace ReportExport
 			Point pos = TableLayout.GetCellOffset(slideCell, cell, isAttribute);
 			ShapeType shapeType = TableLayout.ToShapeType(ShapeIconExtensions.GetShapeIconType(cell, isAttribute));
 			// Each icon is a square one letter height wide and high.
-			IAutoShape shp = slideCell.Slide.Shapes.AddAutoShape(shapeType, pos.X, pos.Y, (float)ReportProperies.LetterHeight, (float)ReportProperies.LetterHeight);
+			IAutoShape shp = slideCell.Slide.Shapes.AddAutoShape(shapeType, pos.X, pos.Y, (float)ReportProperies.EffectiveFontSize, (float)ReportProperies.EffectiveFontSize);
 			shp.LineFormat.FillFormat.FillType = FillType.Solid;
 			shp.LineFormat.FillFormat.SolidFillColor.Color = ReportHelpers.ParseColor(ShapeIconExtensions.GetShapeLineColour(cell, isAttribute));
 			shp.LineFormat.Width = 1;
@@ -442,8 +442,8 @@ namespace ReportExport
 		private void UpdateSlideText(string displayText, bool isValue, ICell cell)
 		{
 			IPortion portion = cell.TextFrame.Paragraphs[0].Portions[0];
-			portion.PortionFormat.FontHeight = (float)ReportProperies.LetterHeight;
-			portion.PortionFormat.LatinFont = new FontData(ReportProperies.Font);
+			portion.PortionFormat.FontHeight = (float)ReportProperies.EffectiveFontSize;
+			portion.PortionFormat.LatinFont = new FontData(ReportProperies.EffectiveFontName);
 			TextShapes.ApplyPortionFormat(portion, ReportProperies);
 			// Values are written as they are. Any other text goes through expression translation
 			// first.
@@ -457,7 +457,7 @@ namespace ReportExport
 			shape.TextFrame.TextFrameFormat.WrapText = NullableBool.True;
 			IPortion headerText = shape.TextFrame.Paragraphs[0].Portions[0];
 			headerText.PortionFormat.FontBold = NullableBool.True;
-			headerText.PortionFormat.FontHeight = (float)ReportProperies.LetterHeight;
+			headerText.PortionFormat.FontHeight = (float)ReportProperies.EffectiveFontSize;
 			headerText.PortionFormat.FillFormat.FillType = FillType.Solid;
 			headerText.PortionFormat.FillFormat.SolidFillColor.Color = Color.Black;
 			TextShapes.ApplyPortionFormat(headerText, ReportProperies);
@@ -471,7 +471,7 @@ namespace ReportExport
 			shape.TextFrame.TextFrameFormat.WrapText = NullableBool.True;
 			IPortion headerText = shape.TextFrame.Paragraphs[0].Portions[0];
 			headerText.PortionFormat.FontBold = NullableBool.True;
-			headerText.PortionFormat.FontHeight = (float)ReportProperies.LetterHeight;
+			headerText.PortionFormat.FontHeight = (float)ReportProperies.EffectiveFontSize;
 			headerText.PortionFormat.FillFormat.FillType = FillType.Solid;
 			headerText.PortionFormat.FillFormat.SolidFillColor.Color = Color.Black;
 			TextShapes.ApplyPortionFormat(headerText, ReportProperies);

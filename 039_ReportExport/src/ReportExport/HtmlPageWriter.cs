@@ -20,7 +20,7 @@ namespace ReportExport
 
 			private const Int32 DefaultLeftMargin       = 20;
 			private const Int32 DefaultBottomMargin     = 20;
-			private readonly SlideBuilder mReport;
+			private readonly ReportElementHolder mReport;
 
 
 		#endregion

@@ -3,7 +3,6 @@
 using Aspose.Cells;
 using Aspose.Cells.Drawing;
 
-using NormeRex.Data.Media;
 using NormeRex.Data.Xml;
 #endregion
     
@@ -42,7 +41,7 @@ namespace ReportExport
                 pPictureCol = xlReportDocument.CurrentColumn;
             }
             ReportImageElement pPictureElement = new ReportImageElement(pImage, xlReportDocument, pPictureRow, pPictureCol);
-            xlReportDocument.Options.Add(pPictureElement);
+            xlReportDocument.Options.AddElement(pPictureElement);
 
             Picture pInsertPicture = pPictureElement.GetPicture(xlWorksheet);
             // Row count for the picture is measured from the current cell row, even when the

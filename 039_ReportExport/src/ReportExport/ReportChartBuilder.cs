@@ -280,7 +280,7 @@ namespace ReportExport
                 case AxisCrosses.MaximumAxisValue:
                     axis.CrossType = CrossType.Maximum;
                     break;
-                case AxisCrosses.Automatic:
+                case AxisCrosses.MinimumAxisValue:
                     axis.CrossType = CrossType.Custom;
                     // Automatic is turned into a custom crossing at a computed value rather than
                     // left to the chart, so the other axis sits at the low end of the data.

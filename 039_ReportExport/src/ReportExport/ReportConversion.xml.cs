@@ -110,7 +110,7 @@ namespace ReportExport
         /// </summary>
         private int IndexOfWorksheet(string name, string[] acrossSheetHints)
         {
-            return acrossSheetHints.IndexWhere(h => !IsRegexPattern(h)
+            return EnumerableExtensions.IndexWhere(acrossSheetHints, h => !IsRegexPattern(h)
                 ? string.Equals(name, h, StringComparison.OrdinalIgnoreCase)
                 : Regex.IsMatch(name, h, RegexOptions.IgnoreCase));
         }

@@ -149,7 +149,7 @@ namespace ReportExport
 
                 nodes.AddRange(
                     rendererFactory.Create(element)
-                        .Render(element));
+                        .RenderToNodes(element));
 
                 isFirstElement = false;
             }

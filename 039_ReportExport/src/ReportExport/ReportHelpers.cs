@@ -11,7 +11,7 @@ using NormeRex.ReportXmlConversion.Exceptions;
 
 namespace ReportExport
 {
-    internal static class ReportHelpers
+    internal static partial class ReportHelpers
     {
         public const int DefaultChartWidth = 4;
         public const int MinimumSpan = 1;

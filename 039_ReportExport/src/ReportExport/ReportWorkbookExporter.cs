@@ -298,7 +298,7 @@ namespace ReportExport
 				}
 			}
 
-			info.Options.SetPageArea(newWorksheet);
+			info.Options.InsertAllPictures(newWorksheet);
 			AddWatermarks(newWorksheet);
 		}
 
@@ -371,7 +371,7 @@ namespace ReportExport
 				return pageLayout.FirstPageWidth;
 			}
 
-			Cells cells = worksheet.Cells;
+			Aspose.Cells.Cells cells = worksheet.Cells;
 			double width = Math.Max(MinimumPageWidth, pageLayout.FirstPageWidth);
 			// Picks the column just before the first hidden one if there is one, otherwise the
 			// column right after the content.
@@ -402,7 +402,7 @@ namespace ReportExport
 
 		private PageLayout GetHorizontalPageBreaksAndWatermkPostprocessing(Worksheet worksheet)
 		{
-			Cells cells = worksheet.Cells;
+			Aspose.Cells.Cells cells = worksheet.Cells;
 			if (cells.MaxColumn < 0 || cells.MaxRow < 0)
 			{
 				return PageLayout.Empty;

@@ -15,19 +15,19 @@ using NormeRex.ReportXmlConversion;
 namespace ReportExport
 {
     /// <summary>
-    /// Collects report elements into a SlideBuilder instead of writing output, applying defaults to
+    /// Collects report elements into a ReportElementHolder instead of writing output, applying defaults to
     /// each element on the way in.
     /// </summary>
-    internal class ElementListBuilder : ReportExporterBase<SlideBuilder>
+    internal class ElementListBuilder : ReportExporterBase<ReportElementHolder>
     {
         public ElementListBuilder(ReportExportSettings properties) : base(properties) { }
 
-        protected override SlideBuilder CreateTarget()
+        protected override ReportElementHolder CreateTarget()
         {
-            return new SlideBuilder();
+            return new ReportElementHolder();
         }
 
-        protected override void WriteElement(SlideBuilder outputXmlElement, BaseReportElement inputElement)
+        protected override void WriteElement(ReportElementHolder outputXmlElement, BaseReportElement inputElement)
         {
             // Defaults are applied to the input element itself, so the same instance added below
             // carries them.

@@ -2,6 +2,7 @@ using Aspose.Cells;
 using Aspose.Cells.Drawing;
 using Aspose.Cells.Tables;
 using NormeRex;
+using NormeRex.Common;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
 using NormeRex.ReportXmlConversion.ExcelManager.Helpers;
@@ -444,7 +445,7 @@ namespace ReportExport
             }
             else if (tableCell.StockImage != null || tableCell.StockImageIconSpecified)
             {
-                c997777e38165ee3b0a6ceb2658c2234c(targetCell, tableCell,
+                InsertStockImage(targetCell, tableCell,
                     tableCell.StockImage != null ? tableCell.StockImage.Type : tableCell.StockImageIcon,
                     table.AutoFitColumns, false);
             }
@@ -461,7 +462,7 @@ namespace ReportExport
                 // or a plot.
                 if (tableCell.Rep[0].StockImageIconSpecified)
                 {
-                    c997777e38165ee3b0a6ceb2658c2234c(targetCell, tableCell, tableCell.Rep[0].StockImageIcon,
+                    InsertStockImage(targetCell, tableCell, tableCell.Rep[0].StockImageIcon,
                         table.AutoFitColumns, true);
                 }
             }
@@ -565,8 +566,8 @@ namespace ReportExport
             var cells = targetCell.Worksheet.Cells;
 
             var imageStream = renderAsBitmap
-                ? heatmapRenderer.c1d49226b1a8f6eb3a937f478360172ff(heatmap)
-                : heatmapRenderer.ca298649112def621766c9791179eda9d(heatmap);
+                ? heatmapRenderer.GetSmallSizePng(heatmap)
+                : heatmapRenderer.GetLargeSizePng(heatmap);
 
             var pictureIndex =
                 targetCell.Worksheet.Pictures.Add(targetCell.Row, targetCell.Column, ReportImageLoader.ConvertToPng(imageStream));
@@ -594,8 +595,8 @@ namespace ReportExport
         private void InsertThumbPlot(Cell targetCell, ThumbPlot thumbPlot, bool autoFitColumns, bool renderAsBitmap)
         {
             var imageStream = renderAsBitmap
-                ? thumbPlotRenderer.c1d49226b1a8f6eb3a937f478360172ff(thumbPlot)
-                : thumbPlotRenderer.ca298649112def621766c9791179eda9d(thumbPlot);
+                ? thumbPlotRenderer.GetSmallSizePng(thumbPlot)
+                : thumbPlotRenderer.GetLargeSizePng(thumbPlot);
             var pictureIndex = targetCell.Worksheet.Pictures.Add(targetCell.Row, targetCell.Column, ReportImageLoader.ConvertToPng(imageStream));
 
             var picture = targetCell.Worksheet.Pictures[pictureIndex];
@@ -869,7 +870,7 @@ namespace ReportExport
 
                 if (stockImageIcon != null)
                 {
-                    c997777e38165ee3b0a6ceb2658c2234c(targetCell, tableCell
+                    InsertStockImage(targetCell, tableCell
                         , stockImageIcon.Value, table.AutoFitColumns, true);
                 }
             }

@@ -13,5 +13,8 @@ namespace NormeRex.Data.Xml
 		
 		/// <remarks/>
 		ToBottom,
+		VerticalCenterLeft,
+		Left,
+		Right,
 	}
 }

@@ -16,5 +16,8 @@ namespace NormeRex.Data.Xml {
         Dotted,
         Thick,
         Dash,
+        
+        /// <remarks/>
+        Single,
     }
 }

@@ -28,6 +28,9 @@ namespace NormeRex.Data.Xml {
         [System.Xml.Serialization.XmlElementAttribute("Image", typeof(ReportImage))]
         [System.Xml.Serialization.XmlElementAttribute("PageBreak", typeof(PageBreak), Namespace="http://www.normerex.com/ReportWordRender")]
         [System.Xml.Serialization.XmlElementAttribute("Text", typeof(ReportText))]
+        [System.Xml.Serialization.XmlElementAttribute("Cells", typeof(Cells), Namespace="http://www.normerex.com/ReportExcelRender")]
+        [System.Xml.Serialization.XmlElementAttribute("ExcelPageBreak", typeof(ExcelPageBreak), Namespace="http://www.normerex.com/ReportExcelRender")]
+        [System.Xml.Serialization.XmlElementAttribute("HtmlPage", typeof(HtmlPage), Namespace="http://www.normerex.com/ReportHtmlRender")]
         public BaseReportElement[] Items {
             get {
                 return this.itemsField;

@@ -502,6 +502,14 @@ namespace NormeRex.Data.Xml {
                 RaisePropertyChanged("Rep");
             }
         }
+        
+        /// <summary>True when the cell holds replicates.</summary>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool RepSpecified {
+            get {
+                return this.repField != null && this.repField.Length > 0;
+            }
+        }
     }
     
     /// <remarks/>

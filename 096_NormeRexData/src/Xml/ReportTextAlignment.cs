@@ -14,5 +14,8 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         Right,
+        
+        /// <remarks/>
+        Centre,
     }
 }

@@ -29,5 +29,10 @@ namespace NormeRex.Data.Xml {
         Code,
         NoFormatting,
         excel_hyperlink,
+        InTableText,
+        InTableHeading,
+        InTableHeadingUnit,
+        JavaScriptSource,
+        OuterClassTaskSource,
     }
 }

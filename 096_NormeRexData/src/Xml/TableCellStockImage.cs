@@ -10,5 +10,8 @@ namespace NormeRex.Data.Xml {
         
         public TableCellStockImage() {
         }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public StockImageType Type { get; set; }
     }
 }

@@ -8,6 +8,9 @@ using System.Diagnostics.CodeAnalysis;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using SaveFileFormatExcel = Aspose.Cells.SaveFormat;
+using SaveFileFormatWord = Aspose.Words.SaveFormat;
+using SaveFileFormatSlides = Aspose.Slides.Export.SaveFormat;
 
 namespace NormeRex.ReportXmlConversion.Helpers
 {

@@ -29,7 +29,7 @@ var chart =
 if (chart == null)
             return null;
 
-            SlideBuilder slideBuilder =
+            ReportElementHolder slideBuilder =
                    new ElementListBuilder(
                          new ReportExportSettings(
                                report,
