@@ -1,0 +1,131 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using ClosedXML.Excel;
+using DocumentFormat.OpenXml.Packaging;
+using NormeRex.Data.Persistence;
+using NormeRex.Data.Xml;
+using NormeRex.Desktop.Logging;
+using NormeRex.ReportXmlConversion;
+using PdfSharp.Pdf.Content;
+using PdfSharp.Pdf.Content.Objects;
+using PdfSharp.Pdf.IO;
+using Xunit;
+
+namespace NormeRex.Tests
+{
+    public class ReportExport2Tests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "ReportExport2Tests_" + Guid.NewGuid().ToString("N"));
+
+        public ReportExport2Tests()
+        {
+            Directory.CreateDirectory(folder);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(folder, true);
+        }
+
+        // A results report as the report builders write it: a title text and a table of samples with their results.
+        private const string ReportXml =
+            "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n" +
+            "<Report xmlns=\"http://www.normerex.com/ReportSchema\" FontName=\"Arial\">\n" +
+            "  <Text Id=\"Title\">Potency results</Text>\n" +
+            "  <GroupTable Id=\"Results\" AutoFitColumns=\"true\">\n" +
+            "    <Header DisplayHeaderRow=\"true\">\n" +
+            "      <Col>Sample</Col>\n" +
+            "      <Col>Potency</Col>\n" +
+            "    </Header>\n" +
+            "    <Row><Col>S1</Col><Col>1.25</Col></Row>\n" +
+            "    <Row><Col>S2</Col><Col>0.875</Col></Row>\n" +
+            "  </GroupTable>\n" +
+            "</Report>\n";
+
+        // As the desktop's reporting does: the report file is read into the model, then converted to the file asked for.
+        private string Convert(FileSaveFormat format, string extension, ConverterEngineType engine = ConverterEngineType.Default)
+        {
+            var path = Path.Combine(folder, "report.xml");
+            File.WriteAllText(path, ReportXml, Encoding.UTF8);
+            var output = Path.Combine(folder, "report." + extension);
+            IXmlReportConverter converter = new XmlConverter(new Log());
+
+            var report = NormeRexObjectSerializer.DeserializeFile<Report>(path);
+            converter.Convert(report, new ReportConversionParameters { XmlReportPath = path, OutputFilePath = output, Format = format, EngineType = engine });
+            return output;
+        }
+
+        [Fact]
+        public void ReportXmlBecomesAWorkbookHoldingItsValues()
+        {
+            var output = Convert(FileSaveFormat.Xlsx, "xlsx");
+
+            using (var book = new XLWorkbook(output))
+            {
+                // Text of a style other than Normal is indented to leave room for its icon.
+                var cells = book.Worksheet(1).CellsUsed().Select(c => c.GetString().Trim()).ToList();
+                Assert.Contains("Potency results", cells);
+                Assert.Contains("Sample", cells);
+                Assert.Contains("S2", cells);
+                Assert.Contains(book.Worksheet(1).CellsUsed(), c => c.GetString() == "0.875" || (c.DataType == XLDataType.Number && c.GetDouble() == 0.875));
+            }
+        }
+
+        [Fact]
+        public void ReportXmlBecomesAWordDocumentHoldingItsValues()
+        {
+            var output = Convert(FileSaveFormat.Docx, "docx");
+
+            using (var doc = WordprocessingDocument.Open(output, false))
+            {
+                var text = doc.MainDocumentPart.Document.Body.InnerText;
+                Assert.Contains("Potency results", text);
+                Assert.Contains("Sample", text);
+                Assert.Contains("S1", text);
+                Assert.Contains("1.25", text);
+            }
+        }
+
+        [Fact]
+        public void ReportXmlBecomesAPdf()
+        {
+            var output = Convert(FileSaveFormat.Pdf, "pdf", ConverterEngineType.Word);
+
+            var text = PdfText(output);
+            Assert.Contains("Potency results", text);
+            Assert.Contains("Sample", text);
+            Assert.Contains("0.875", text);
+        }
+
+        // The text shown on the PDF's pages: the strings of its Tj/TJ operators (the fonts are WinAnsi encoded).
+        private static string PdfText(string path)
+        {
+            var text = new StringBuilder();
+            using (var document = PdfReader.Open(path, PdfDocumentOpenMode.Import))
+            {
+                foreach (var page in document.Pages)
+                {
+                    foreach (var op in ContentReader.ReadContent(page).OfType<COperator>().Where(o => o.OpCode.Name == "Tj" || o.OpCode.Name == "TJ"))
+                    {
+                        var strings = op.Operands[0] is CArray array ? array.OfType<CString>() : op.Operands.OfType<CString>();
+                        foreach (var value in strings)
+                            text.Append(value.Value);
+                        text.Append(' ');
+                    }
+                }
+            }
+            return text.ToString();
+        }
+
+        [Fact]
+        public void TheWorkbookEngineRefusesAWordFormat()
+        {
+            var error = Assert.Throws<FormatException>(() => Convert(FileSaveFormat.Docx, "docx", ConverterEngineType.Excel));
+
+            Assert.Contains("Docx", error.Message);
+            Assert.False(File.Exists(Path.Combine(folder, "report.docx")));
+        }
+    }
+}
