@@ -120,6 +120,30 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void ReportXmlBecomesSlidesHoldingItsValues()
+        {
+            var output = Convert(FileSaveFormat.Pptx, "pptx");
+
+            using (var presentation = PresentationDocument.Open(output, false))
+            {
+                var text = string.Join(" ", presentation.PresentationPart.SlideParts.Select(p => p.Slide.InnerText));
+                Assert.Contains("Potency results", text);
+                Assert.Contains("Sample", text);
+                Assert.Contains("0.875", text);
+            }
+        }
+
+        [Fact]
+        public void ReportXmlBecomesAnHtmlPage()
+        {
+            var text = File.ReadAllText(Convert(FileSaveFormat.HTMLPage, "html", ConverterEngineType.HTML));
+
+            Assert.Contains("Potency results", text);
+            Assert.Contains("S2", text);
+            Assert.Contains("0.875", text);
+        }
+
+        [Fact]
         public void TheWorkbookEngineRefusesAWordFormat()
         {
             var error = Assert.Throws<FormatException>(() => Convert(FileSaveFormat.Docx, "docx", ConverterEngineType.Excel));
