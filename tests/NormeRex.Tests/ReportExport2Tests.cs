@@ -45,10 +45,10 @@ namespace NormeRex.Tests
             "</Report>\n";
 
         // As the desktop's reporting does: the report file is read into the model, then converted to the file asked for.
-        private string Convert(FileSaveFormat format, string extension, ConverterEngineType engine = ConverterEngineType.Default)
+        private string Convert(FileSaveFormat format, string extension, ConverterEngineType engine = ConverterEngineType.Default, string reportXml = ReportXml)
         {
             var path = Path.Combine(folder, "report.xml");
-            File.WriteAllText(path, ReportXml, Encoding.UTF8);
+            File.WriteAllText(path, reportXml, Encoding.UTF8);
             var output = Path.Combine(folder, "report." + extension);
             IXmlReportConverter converter = new XmlConverter(new Log());
 
@@ -70,6 +70,26 @@ namespace NormeRex.Tests
                 Assert.Contains("Sample", cells);
                 Assert.Contains("S2", cells);
                 Assert.Contains(book.Worksheet(1).CellsUsed(), c => c.GetString() == "0.875" || (c.DataType == XLDataType.Number && c.GetDouble() == 0.875));
+            }
+        }
+
+        [Fact]
+        public void CellsOfTheReportAreWrittenByAddressNumbersAsNumbersUnlessKeptAsText()
+        {
+            var xml = "<Report xmlns=\"http://www.normerex.com/ReportSchema\" xmlns:x=\"http://www.normerex.com/ReportExcelRender\">" +
+                      "<x:Cells><x:Cell Target=\"B5\" Value=\"1.50\" Bold=\"true\" /><x:Cell Target=\"C5\" Value=\"007\" FormatAsText=\"true\" />" +
+                      "<x:Cell Target=\"D5\" Value=\"Plate 1\" /></x:Cells></Report>";
+
+            using (var book = new XLWorkbook(Convert(FileSaveFormat.Xlsx, "xlsx", reportXml: xml)))
+            {
+                var sheet = book.Worksheet(1);
+                Assert.Equal(XLDataType.Number, sheet.Cell("B5").DataType);
+                Assert.Equal(1.5, sheet.Cell("B5").GetDouble());
+                Assert.Equal("1.50", sheet.Cell("B5").GetFormattedString());
+                Assert.True(sheet.Cell("B5").Style.Font.Bold);
+                Assert.Equal(XLDataType.Text, sheet.Cell("C5").DataType);
+                Assert.Equal("007", sheet.Cell("C5").GetString());
+                Assert.Equal("Plate 1", sheet.Cell("D5").GetString());
             }
         }
 
