@@ -1,5 +1,7 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
+using System.Linq;
 
 namespace QuavaRia
 {
@@ -18,6 +20,20 @@ namespace QuavaRia
                 graphics.DrawImage(source, 0, 0, width, height);
             }
             return result;
+        }
+
+        /// <summary>
+        /// The format of the image stored in the file, whatever its extension says; one of the
+        /// ImageFormat instances (ImageFormat.Png, ...) when it is a known one, so callers can compare with ==.
+        /// </summary>
+        public static ImageFormat GetImageFormat(string filePath)
+        {
+            using (Image image = Image.FromFile(filePath))
+            {
+                ImageFormat[] knownFormats = { ImageFormat.Png, ImageFormat.Bmp, ImageFormat.Jpeg, ImageFormat.Gif, ImageFormat.Tiff,
+                                               ImageFormat.Emf, ImageFormat.Wmf, ImageFormat.Icon, ImageFormat.Exif, ImageFormat.MemoryBmp };
+                return knownFormats.FirstOrDefault(format => format.Guid == image.RawFormat.Guid) ?? image.RawFormat;
+            }
         }
     }
 }

@@ -127,6 +127,22 @@ namespace MHLDLib {
             get;
         }
         
+        [DispId(39)]
+        int NumAdditionalParams {
+            [DispId(39)]
+            get;
+        }
+        
+        [System.Runtime.CompilerServices.SpecialName]
+        [DispId(40)]
+        [return: MarshalAs(UnmanagedType.BStr)]
+        string get_AdditionalParamShortName([In()] int lParamNum);
+        
+        [System.Runtime.CompilerServices.SpecialName]
+        [DispId(41)]
+        [return: MarshalAs(UnmanagedType.BStr)]
+        string get_AdditionalParamData([In()] int lParamNum);
+        
         [DispId(43)]
         bool AnyReadings {
             [DispId(43)]

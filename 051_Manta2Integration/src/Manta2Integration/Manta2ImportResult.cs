@@ -1,5 +1,4 @@
 using MIMPORTSLib;
-using MIMPORTSLib.MIMPORTSLib_Helpers;
 
 namespace Manta2Integration
 {

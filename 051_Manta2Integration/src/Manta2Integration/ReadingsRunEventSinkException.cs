@@ -1,11 +1,7 @@
 using System;
-using MAPLUGINSRVRLib;
 using MADMINLib;
-using MAPLUGINUTLITITESLib;
 using MASSDATALib;
-using MREADERPLUGINLib;
 using MHLDLib;
-using DRCCLib;
 using DLogs;
 using System.Runtime.Serialization;
 

@@ -72,7 +72,7 @@ namespace MisNet
             // -1 means not found.
             for (int zNum = 1; zNum <= numParams; ++zNum)
             {
-                if (rcm[zNum].ToLower() == input.ToLower())
+                if (rcm.get_AdditionalParamShortName(zNum).ToLower() == input.ToLower())
                 {
                     return zNum;
                 }
