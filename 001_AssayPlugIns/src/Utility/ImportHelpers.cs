@@ -5,6 +5,7 @@ using System.Linq;
 
 using QuavaRia;
 using AssayPlugIns.Utility.LinqExtensions;
+using AssayRun.Utility;
 
 namespace AssayPlugIns.Utility
 {
