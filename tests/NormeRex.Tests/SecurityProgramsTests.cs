@@ -12,6 +12,7 @@ namespace NormeRex.Tests
     using NormeRex.PlugIns.Logging;
     using NormeRex.Security.Data.Interfaces;
     using NormeRex.Security.Data.Models;
+    using NormeRex.Security.UserManagement.Transactions;
     using UserManagementLibrary.Transactions;
     using XmlAuthenticationLibrary;
     using Xunit;
@@ -98,6 +99,88 @@ namespace NormeRex.Tests
             Assert.True(store.GetOrAddUserSettings("anna").IsEnabled);
             Assert.Null(transaction.ValidateCollection());
         }
+        // --- Groups and rights (061's staged group changes) ---
+
+        private class Op : Auth.AuthorisationOperation
+        {
+            public Op(string id, bool value) : base(id, id, id, value) { }
+            public override Auth.AuthorisationOperation DeepClone() => new Op(Id, Value);
+        }
+
+        private class Definition : Auth.AuthorisationDefinition
+        {
+            public Definition(string id, IEnumerable<Auth.AuthorisationOperation> operations) : base(id, id, operations) { }
+            public override Auth.AuthorisationDefinition DeepClone() => new Definition(Id, Operations.Select(o => o.DeepClone()).ToList());
+        }
+
+        private class Group : Auth.AuthorisationGroup
+        {
+            public Group(string id, string name, params Auth.AuthorisationDefinition[] definitions) : base(id, name, "", definitions) { }
+            public override Auth.AuthorisationGroup DeepClone() => new Group(Id, Name, Definitions.Select(d => d.DeepClone()).ToArray());
+        }
+
+        /// <summary> An authorisation module's stored groups (no module of 127's contracts stands in the repo). </summary>
+        private class GroupStore : Auth.IAuthorisation
+        {
+            public readonly List<Auth.AuthorisationGroup> Groups = new List<Auth.AuthorisationGroup>();
+            public void Initialise(string groupsConfig, string definitionsConfig) { }
+            public bool CanUserPerformOperation(string userGroupId, string definition, string operation) => throw new NotSupportedException();
+            public IEnumerable<Auth.AuthorisationGroupTitle> GetAvailableAuthorisationGroups() => Groups.Select(g => new Auth.AuthorisationGroupTitle(g.Id, g.Name, g.Description)).ToList();
+            public Auth.AuthorisationGroup GetAuthorisationGroupDetails(string groupId) => Groups.Single(g => g.Id == groupId).DeepClone();
+            public Auth.AuthorisationGroup BuildGroupTemplate() => new Group(Guid.NewGuid().ToString("N"), "", new Definition("Results", new[] { new Op("Delete", false) }));
+            public void CreateAuthorisationGroup(Auth.AuthorisationGroup group) => Groups.Add(group);
+            public void UpdateAuthorisationGroup(Auth.AuthorisationGroup group) => Groups[Groups.FindIndex(g => g.Id == group.Id)] = group;
+            public void RemoveAuthorisationGroup(string groupName) => Groups.RemoveAll(g => g.Name == groupName);
+        }
+
+        /// <summary> Adding a group, granting it a right and removing another reach the module only on commit, in order. </summary>
+        [Fact]
+        public void GroupChangesAreStagedAndCommittedInOrder()
+        {
+            var store = new GroupStore();
+            store.Groups.Add(new Group("g1", "Analysts", new Definition("Results", new[] { new Op("Delete", false) })));
+            var groups = new TransactionGroupManagement(store, g => null);
+
+            var reviewers = groups.BuildGroupTemplate();
+            reviewers.Name = "Reviewers";
+            groups.CreateAuthorisationGroup(reviewers);
+            var granted = groups.GetAuthorisationGroupDetails(reviewers.Id).DeepClone();
+            granted.Definitions.Single().Operations.Single().Value = true;
+            groups.UpdateAuthorisationGroup(granted);
+            groups.RemoveAuthorisationGroup("Analysts");
+
+            Assert.True(groups.CanUserPerformOperation(reviewers.Id, "Results", "Delete"));
+            Assert.Equal(new[] { "Analysts" }, store.Groups.Select(g => g.Name));
+
+            groups.Commit();
+
+            Assert.True(groups.Changed);
+            Assert.Equal(new[] { "Reviewers" }, store.Groups.Select(g => g.Name));
+            Assert.True(store.Groups.Single().Definitions.Single().Operations.Single().Value);
+        }
+
+        [Fact]
+        public void GroupNamesMustBeGivenFreeAndNotReserved()
+        {
+            var store = new GroupStore();
+            store.Groups.Add(new Group("g1", "Analysts"));
+            var groups = new TransactionGroupManagement(store, g => g.Count() > 1 ? "Too many groups" : null);
+
+            Assert.Throws<InvalidOperationException>(() => groups.CreateAuthorisationGroup(new Group("g2", "")));
+            Assert.Throws<InvalidOperationException>(() => groups.CreateAuthorisationGroup(new Group("g2", "Analysts")));
+            Assert.Throws<InvalidOperationException>(() => groups.CreateAuthorisationGroup(new Group("g2", "None")));
+            groups.UpdateAuthorisationGroup(new Group("g1", "Analysts"));
+            groups.CreateAuthorisationGroup(new Group("g2", "Reviewers"));
+            Assert.Equal("Too many groups", groups.Validate());
+
+            groups.Reset();
+            groups.Commit();
+
+            Assert.False(groups.Changed);
+            Assert.Null(groups.Validate());
+            Assert.Single(store.Groups);
+        }
+
         // --- Context menu: the protected file operations the secure delete and duplicate run through, and their shell entries ---
 
         /// <summary> The operating system's impersonation: records the account each delegate runs under. </summary>
