@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
+using NormeRex.Common;
 using NormeRex.Security.Common.Filtering;
 using NormeRex.Security.Data.Helpers;
 using NormeRex.Security.Data.Interfaces;
@@ -309,7 +310,7 @@ namespace NormeRex.Security.Common.UI.ViewModels
             foreach (var userName in source.Where(l => l.UserId.E()).Select(l => l.UserName).Distinct(StringComparer.OrdinalIgnoreCase))
             {
                 // skip users that are already listed under the same name
-                if (result.Any(e => e.UserName.Cmpi(userName)))
+                if (result.Any(e => Str.Cmpi(e.UserName, userName)))
                     continue;
 
                 result.Add(new UserFilterKey(null, userName));
