@@ -12,6 +12,7 @@ namespace NormeRex.Tests
     using NormeRex.PlugIns.Logging;
     using NormeRex.Security.Data.Interfaces;
     using NormeRex.Security.Data.Models;
+    using NormeRex.Desktop.Security.ConfigurationSummary.ViewModels;
     using NormeRex.Security.UserManagement.Transactions;
     using UserManagementLibrary.Transactions;
     using XmlAuthenticationLibrary;
@@ -179,6 +180,61 @@ namespace NormeRex.Tests
             Assert.False(groups.Changed);
             Assert.Null(groups.Validate());
             Assert.Single(store.Groups);
+        }
+
+        // --- Configuration summary (158) ---
+
+        private static string[] Summary(SecurityConfiguration configuration) =>
+            new ConfigurationSummaryMainViewModel(configuration).ConfigurationSummary
+                .Select(l => l.Key.Trim(' ', '\u2022') + (l.IsHeader ? "" : "=" + l.Value)).ToArray();
+
+        /// <summary> The summary of a configuration with security on, in the program's section order. </summary>
+        [Fact]
+        public void ConfigurationSummaryListsTheSecuritySettings()
+        {
+            var configuration = new SecurityConfiguration { Enable = true };
+            configuration.Administrators.Primary = "lab@CORP";
+            configuration.Authentication.Method = AuthenticationMethod.MAD;
+            configuration.Authentication.Context = AuthenticationContext.Local | AuthenticationContext.Domain;
+            configuration.Authentication.DomainName = "CORP";
+            configuration.Authentication.RoutineAccount = "LabUser";
+            configuration.Authentication.Group = "NormeRexDesktopUsers";
+            configuration.Autologin.Enabled = true;
+            configuration.Autologin.AuthorizationGroup = "Operators";
+            configuration.ApprovedImport.Enabled = true;
+            configuration.ApprovedImport.Folder = @"D:\Import";
+            configuration.DataCertification.Method = NormeRex.PlugIns.Interfaces.DataCertificationMethod.SHA256;
+            configuration.ReportProtection.Enabled = true;
+            configuration.ReportProtection.WordProtectReportElementsOnly = true;
+
+            Assert.Equal(new[]
+            {
+                "Enhanced Security", "Enabled:=Yes",
+                "Administrator:=CORP\\lab",
+                "Authentication", "Method:=NormeRex Desktop Log In", "Context:=", "Local Machine:=Yes", "Domain:=CORP",
+                "Windows Log In Account:=LabUser", "User Group:=NormeRexDesktopUsers",
+                "Autologin Account", "Enabled:=Yes", "Group:=Operators",
+                "Approved Import Folder", "Enabled:=Yes", "Path:=D:\\Import", "Import impersonation:=No",
+                "Data Certification", "Method:=SHA256 Hash",
+                "Word/Excel Report Protection", "Enabled:=Yes", "Word Protection:=Only Results",
+                "Electronic Signatures", "Enabled:=No",
+            }, Summary(configuration));
+        }
+
+        [Fact]
+        public void ConfigurationSummaryOfWindowsLogInShowsTheDataFolderAndOfSecurityOffOnlyThatItIsOff()
+        {
+            var configuration = new SecurityConfiguration { Enable = true };
+            configuration.Authentication.Method = AuthenticationMethod.Windows;
+            configuration.DataFolder.Path = @"D:\Data";
+            configuration.DataFolder.IsProtected = true;
+
+            var lines = Summary(configuration);
+
+            Assert.Equal(new[] { "Method:=Windows Log In", "Context:=", "Local Machine Users:=No" }, lines.Skip(3).Take(3));
+            Assert.Equal(new[] { "Assay Data Folder", "Path:=D:\\Data", "Secure File Protection:=Yes", "Approved Import Folder" }, lines.Skip(6).Take(4));
+            Assert.DoesNotContain("Autologin Account", lines);
+            Assert.Equal(new[] { "Enhanced Security", "Enabled:=No" }, Summary(new SecurityConfiguration()));
         }
 
         // --- Context menu: the protected file operations the secure delete and duplicate run through, and their shell entries ---

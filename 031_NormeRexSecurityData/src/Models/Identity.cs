@@ -44,5 +44,12 @@ namespace NormeRex.Security.Data.Models
         {
             return GetIdentityName(identity.Name, identity.Domain, defaultDomain);
         }
+
+        /// <summary> The name in the "DOMAIN\user" form, from either form; a name without domain keeps none, or takes the default domain. </summary>
+        public static string CorrectIdentityName(string identityName, string defaultDomain = null)
+        {
+            ParseIdentityName(identityName, out var userName, out var domain);
+            return GetIdentityName(userName, domain, defaultDomain);
+        }
     }
 }

@@ -3,15 +3,22 @@ using NormeRex.PlugIns;
 namespace NormeRex.Desktop.Security
 {
     /// <summary>
-    /// The desktop's security configuration: whether Enhanced Security is on, the protected assay data
-    /// folder, the approved import folder and the internal accounts. A new configuration has security
-    /// off, the user's default data folder and no approved import folder.
+    /// The desktop's security configuration: whether Enhanced Security is on, its administrators, the
+    /// authentication and autologin, the protected assay data folder, the approved import folder, data
+    /// certification, report protection, electronic signatures and the internal accounts. A new
+    /// configuration has security off, the user's default data folder and no approved import folder.
     /// </summary>
     public class SecurityConfiguration : CloneableConfigurationBase<SecurityConfiguration>
     {
         private readonly AssayDataFolder dataFolder = new AssayDataFolder { Path = EnhancedSecuritySettings.DefaultUsersDataFolder };
         private readonly ApprovedImportFolder approvedImport = new ApprovedImportFolder();
         private readonly InternalAccounts internalAccounts = new InternalAccounts();
+        private readonly Administrators administrators = new Administrators();
+        private readonly Authentication authentication = new Authentication();
+        private readonly Autologin autologin = new Autologin();
+        private readonly DataCertification dataCertification = new DataCertification();
+        private readonly ReportProtection reportProtection = new ReportProtection();
+        private readonly ElectronicSignatures signatures = new ElectronicSignatures();
 
         public bool Enable { get; set; }
 
@@ -28,6 +35,36 @@ namespace NormeRex.Desktop.Security
         public InternalAccounts InternalAccounts
         {
             get { return this.internalAccounts; }
+        }
+
+        public Administrators Administrators
+        {
+            get { return this.administrators; }
+        }
+
+        public Authentication Authentication
+        {
+            get { return this.authentication; }
+        }
+
+        public Autologin Autologin
+        {
+            get { return this.autologin; }
+        }
+
+        public DataCertification DataCertification
+        {
+            get { return this.dataCertification; }
+        }
+
+        public ReportProtection ReportProtection
+        {
+            get { return this.reportProtection; }
+        }
+
+        public ElectronicSignatures Signatures
+        {
+            get { return this.signatures; }
         }
 
         /// <summary>
@@ -51,6 +88,12 @@ namespace NormeRex.Desktop.Security
             this.DataFolder.CopyTo(target.DataFolder);
             this.ApprovedImport.CopyTo(target.ApprovedImport);
             this.InternalAccounts.CopyTo(target.InternalAccounts);
+            this.Administrators.CopyTo(target.Administrators);
+            this.Authentication.CopyTo(target.Authentication);
+            this.Autologin.CopyTo(target.Autologin);
+            this.DataCertification.CopyTo(target.DataCertification);
+            this.ReportProtection.CopyTo(target.ReportProtection);
+            this.Signatures.CopyTo(target.Signatures);
         }
     }
 }

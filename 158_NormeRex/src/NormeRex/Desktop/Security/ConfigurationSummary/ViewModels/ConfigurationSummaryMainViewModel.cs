@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GalaSoft.MvvmLight;
+using NormeRex.PlugIns.Interfaces;
 using NormeRex.Security.Data;
 using NormeRex.Security.Data.Helpers;
 using NormeRex.Security.Data.Models;
-using NormeRex.Types;
 
 
 namespace NormeRex.Desktop.Security.ConfigurationSummary.ViewModels
@@ -87,8 +87,8 @@ namespace NormeRex.Desktop.Security.ConfigurationSummary.ViewModels
             yield return new SummaryLine("Method: ", LogInString(), 1);
             yield return new SummaryLine("Context:", 1);
             var loclUsers = Configuration.Authentication.Context.HasFlag(
-                                AuthenticationContext.LocalMachine);
-            var isRoutine = Configuration.Authentication.Method == AuthenticationMethod.NormeRexLogIn;
+                                AuthenticationContext.Local);
+            var isRoutine = Configuration.Authentication.Method == AuthenticationMethod.MAD;
 
             // Under NormeRex log in the local-machine line appears only when that context is set;
             // under other methods it always appears, with Yes or No.
@@ -195,7 +195,7 @@ namespace NormeRex.Desktop.Security.ConfigurationSummary.ViewModels
         private IEnumerable<SummaryLine> DataFolderLines()
         {
             // No data folder section under NormeRex log in.
-            if (Configuration.Authentication.Method == AuthenticationMethod.NormeRexLogIn)
+            if (Configuration.Authentication.Method == AuthenticationMethod.MAD)
             {
                 yield break;
             }
