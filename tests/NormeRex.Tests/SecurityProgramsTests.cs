@@ -13,6 +13,8 @@ namespace NormeRex.Tests
     using NormeRex.Security.Data.Interfaces;
     using NormeRex.Security.Data.Models;
     using NormeRex.Desktop.Security.ConfigurationSummary.ViewModels;
+    using NormeRex.Security.Common.Filtering;
+    using NormeRex.Security.Common.UI.ViewModels;
     using NormeRex.Security.UserManagement.Transactions;
     using UserManagementLibrary.Transactions;
     using XmlAuthenticationLibrary;
@@ -235,6 +237,66 @@ namespace NormeRex.Tests
             Assert.Equal(new[] { "Assay Data Folder", "Path:=D:\\Data", "Secure File Protection:=Yes", "Approved Import Folder" }, lines.Skip(6).Take(4));
             Assert.DoesNotContain("Autologin Account", lines);
             Assert.Equal(new[] { "Enhanced Security", "Enabled:=No" }, Summary(new SecurityConfiguration()));
+        }
+
+        // --- Log filters (203): the user list of the audit trail and login log views ---
+
+        private class Record : IFilterableItem
+        {
+            public Record(string userId, string userName) { UserId = userId; UserName = userName; }
+            public DateTime TimeStamp => new DateTime(2026, 1, 1);
+            public string UserId { get; }
+            public string UserName { get; }
+            public string Content => "";
+            public string FormattedTimeStamp => "";
+            public string Type => "";
+        }
+
+        /// <summary> The security module's users, by id. </summary>
+        private class DirectoryUsers : IUserManagement
+        {
+            public bool PasswordValidation => false;
+            public bool ExplicitAuthentication => true;
+            public bool CanCreateUsers => false;
+            public string UserDomainName => null;
+            public string AnonymousUserName => null;
+            public SecurityLevels ConsoleAccess => default(SecurityLevels);
+            public void Init(UserManagementSettings settings) { }
+            public void ReloadData(bool authenticate = false, Action<DataLoadSummary> onReloaded = null) { }
+            public void ReadConfig() { }
+            public IEnumerable<IUserSettings> GetUsers() => throw new NotSupportedException();
+            public IUserSettings GetUserSettings(string userId) => userId == "u1" ? new UserSettings { UserName = "anna" } : null;
+            public ISecurityIdentity FindSystemIdentity(string identityName) => null;
+            public string ValidateUser(IUserSettings user) => null;
+            public void AddUser(IUserSettings settings) { }
+            public void RenameUser(string oldName, IUserSettings settings) { }
+            public void UpdateUser(string userId, IUserSettings updatedSettings) { }
+            public void SetUserPassword(string userId, string oldPassword, string newPassword) { }
+            public void SetUserEnabledState(string userId, bool state) { }
+            public void SetUserLockedState(string userId, bool state) { }
+            public void SetUserLoginSummary(string userId, string message) { }
+        }
+
+        /// <summary> Users are listed by id with their current name, unknown ids as unresolved with the names logged, and
+        /// entries without id by name unless that user is listed already. </summary>
+        [Fact]
+        public void LogFilterListsTheLoggedUsersByIdThenByName()
+        {
+            var filter = new FilterOptionsViewModel<Record>(new DirectoryUsers());
+
+            filter.Initialize(new[]
+            {
+                new Record("u1", "anna.old"), new Record("u1", "anna"), new Record("u2", "bob"), new Record("u2", "Bob"),
+                new Record(null, "carl"), new Record("", "ANNA"),
+            }).Wait();
+
+            Assert.Equal(new[] { "anna", "carl", "Unresolved (bob)" }, filter.Users.Select(u => u.UserName));
+            Assert.Equal(new[] { "u1", null, "u2" }, filter.Users.Select(u => u.UserId));
+            Assert.False(filter.HasActiveConstraints);
+            filter.SelectedUserIndex = 2;
+            filter.IsUserFilterEnabled = true;
+            Assert.Equal("u2", filter.SelectedUser.UserId);
+            Assert.True(filter.HasActiveConstraints);
         }
 
         // --- Context menu: the protected file operations the secure delete and duplicate run through, and their shell entries ---
