@@ -12,6 +12,10 @@ namespace NormeRex.Tests
     using NormeRex.PlugIns.Logging;
     using NormeRex.Security.Data.Interfaces;
     using NormeRex.Security.Data.Models;
+    using NormeRex.Desktop.Security.ConfigurationSummary.ViewModels;
+    using NormeRex.Security.Common.Filtering;
+    using NormeRex.Security.Common.UI.ViewModels;
+    using NormeRex.Security.UserManagement.Transactions;
     using UserManagementLibrary.Transactions;
     using XmlAuthenticationLibrary;
     using Xunit;
@@ -98,6 +102,203 @@ namespace NormeRex.Tests
             Assert.True(store.GetOrAddUserSettings("anna").IsEnabled);
             Assert.Null(transaction.ValidateCollection());
         }
+        // --- Groups and rights (061's staged group changes) ---
+
+        private class Op : Auth.AuthorisationOperation
+        {
+            public Op(string id, bool value) : base(id, id, id, value) { }
+            public override Auth.AuthorisationOperation DeepClone() => new Op(Id, Value);
+        }
+
+        private class Definition : Auth.AuthorisationDefinition
+        {
+            public Definition(string id, IEnumerable<Auth.AuthorisationOperation> operations) : base(id, id, operations) { }
+            public override Auth.AuthorisationDefinition DeepClone() => new Definition(Id, Operations.Select(o => o.DeepClone()).ToList());
+        }
+
+        private class Group : Auth.AuthorisationGroup
+        {
+            public Group(string id, string name, params Auth.AuthorisationDefinition[] definitions) : base(id, name, "", definitions) { }
+            public override Auth.AuthorisationGroup DeepClone() => new Group(Id, Name, Definitions.Select(d => d.DeepClone()).ToArray());
+        }
+
+        /// <summary> An authorisation module's stored groups (no module of 127's contracts stands in the repo). </summary>
+        private class GroupStore : Auth.IAuthorisation
+        {
+            public readonly List<Auth.AuthorisationGroup> Groups = new List<Auth.AuthorisationGroup>();
+            public void Initialise(string groupsConfig, string definitionsConfig) { }
+            public bool CanUserPerformOperation(string userGroupId, string definition, string operation) => throw new NotSupportedException();
+            public IEnumerable<Auth.AuthorisationGroupTitle> GetAvailableAuthorisationGroups() => Groups.Select(g => new Auth.AuthorisationGroupTitle(g.Id, g.Name, g.Description)).ToList();
+            public Auth.AuthorisationGroup GetAuthorisationGroupDetails(string groupId) => Groups.Single(g => g.Id == groupId).DeepClone();
+            public Auth.AuthorisationGroup BuildGroupTemplate() => new Group(Guid.NewGuid().ToString("N"), "", new Definition("Results", new[] { new Op("Delete", false) }));
+            public void CreateAuthorisationGroup(Auth.AuthorisationGroup group) => Groups.Add(group);
+            public void UpdateAuthorisationGroup(Auth.AuthorisationGroup group) => Groups[Groups.FindIndex(g => g.Id == group.Id)] = group;
+            public void RemoveAuthorisationGroup(string groupName) => Groups.RemoveAll(g => g.Name == groupName);
+        }
+
+        /// <summary> Adding a group, granting it a right and removing another reach the module only on commit, in order. </summary>
+        [Fact]
+        public void GroupChangesAreStagedAndCommittedInOrder()
+        {
+            var store = new GroupStore();
+            store.Groups.Add(new Group("g1", "Analysts", new Definition("Results", new[] { new Op("Delete", false) })));
+            var groups = new TransactionGroupManagement(store, g => null);
+
+            var reviewers = groups.BuildGroupTemplate();
+            reviewers.Name = "Reviewers";
+            groups.CreateAuthorisationGroup(reviewers);
+            var granted = groups.GetAuthorisationGroupDetails(reviewers.Id).DeepClone();
+            granted.Definitions.Single().Operations.Single().Value = true;
+            groups.UpdateAuthorisationGroup(granted);
+            groups.RemoveAuthorisationGroup("Analysts");
+
+            Assert.True(groups.CanUserPerformOperation(reviewers.Id, "Results", "Delete"));
+            Assert.Equal(new[] { "Analysts" }, store.Groups.Select(g => g.Name));
+
+            groups.Commit();
+
+            Assert.True(groups.Changed);
+            Assert.Equal(new[] { "Reviewers" }, store.Groups.Select(g => g.Name));
+            Assert.True(store.Groups.Single().Definitions.Single().Operations.Single().Value);
+        }
+
+        [Fact]
+        public void GroupNamesMustBeGivenFreeAndNotReserved()
+        {
+            var store = new GroupStore();
+            store.Groups.Add(new Group("g1", "Analysts"));
+            var groups = new TransactionGroupManagement(store, g => g.Count() > 1 ? "Too many groups" : null);
+
+            Assert.Throws<InvalidOperationException>(() => groups.CreateAuthorisationGroup(new Group("g2", "")));
+            Assert.Throws<InvalidOperationException>(() => groups.CreateAuthorisationGroup(new Group("g2", "Analysts")));
+            Assert.Throws<InvalidOperationException>(() => groups.CreateAuthorisationGroup(new Group("g2", "None")));
+            groups.UpdateAuthorisationGroup(new Group("g1", "Analysts"));
+            groups.CreateAuthorisationGroup(new Group("g2", "Reviewers"));
+            Assert.Equal("Too many groups", groups.Validate());
+
+            groups.Reset();
+            groups.Commit();
+
+            Assert.False(groups.Changed);
+            Assert.Null(groups.Validate());
+            Assert.Single(store.Groups);
+        }
+
+        // --- Configuration summary (158) ---
+
+        private static string[] Summary(SecurityConfiguration configuration) =>
+            new ConfigurationSummaryMainViewModel(configuration).ConfigurationSummary
+                .Select(l => l.Key.Trim(' ', '\u2022') + (l.IsHeader ? "" : "=" + l.Value)).ToArray();
+
+        /// <summary> The summary of a configuration with security on, in the program's section order. </summary>
+        [Fact]
+        public void ConfigurationSummaryListsTheSecuritySettings()
+        {
+            var configuration = new SecurityConfiguration { Enable = true };
+            configuration.Administrators.Primary = "lab@CORP";
+            configuration.Authentication.Method = AuthenticationMethod.MAD;
+            configuration.Authentication.Context = AuthenticationContext.Local | AuthenticationContext.Domain;
+            configuration.Authentication.DomainName = "CORP";
+            configuration.Authentication.RoutineAccount = "LabUser";
+            configuration.Authentication.Group = "NormeRexDesktopUsers";
+            configuration.Autologin.Enabled = true;
+            configuration.Autologin.AuthorizationGroup = "Operators";
+            configuration.ApprovedImport.Enabled = true;
+            configuration.ApprovedImport.Folder = @"D:\Import";
+            configuration.DataCertification.Method = NormeRex.PlugIns.Interfaces.DataCertificationMethod.SHA256;
+            configuration.ReportProtection.Enabled = true;
+            configuration.ReportProtection.WordProtectReportElementsOnly = true;
+
+            Assert.Equal(new[]
+            {
+                "Enhanced Security", "Enabled:=Yes",
+                "Administrator:=CORP\\lab",
+                "Authentication", "Method:=NormeRex Desktop Log In", "Context:=", "Local Machine:=Yes", "Domain:=CORP",
+                "Windows Log In Account:=LabUser", "User Group:=NormeRexDesktopUsers",
+                "Autologin Account", "Enabled:=Yes", "Group:=Operators",
+                "Approved Import Folder", "Enabled:=Yes", "Path:=D:\\Import", "Import impersonation:=No",
+                "Data Certification", "Method:=SHA256 Hash",
+                "Word/Excel Report Protection", "Enabled:=Yes", "Word Protection:=Only Results",
+                "Electronic Signatures", "Enabled:=No",
+            }, Summary(configuration));
+        }
+
+        [Fact]
+        public void ConfigurationSummaryOfWindowsLogInShowsTheDataFolderAndOfSecurityOffOnlyThatItIsOff()
+        {
+            var configuration = new SecurityConfiguration { Enable = true };
+            configuration.Authentication.Method = AuthenticationMethod.Windows;
+            configuration.DataFolder.Path = @"D:\Data";
+            configuration.DataFolder.IsProtected = true;
+
+            var lines = Summary(configuration);
+
+            Assert.Equal(new[] { "Method:=Windows Log In", "Context:=", "Local Machine Users:=No" }, lines.Skip(3).Take(3));
+            Assert.Equal(new[] { "Assay Data Folder", "Path:=D:\\Data", "Secure File Protection:=Yes", "Approved Import Folder" }, lines.Skip(6).Take(4));
+            Assert.DoesNotContain("Autologin Account", lines);
+            Assert.Equal(new[] { "Enhanced Security", "Enabled:=No" }, Summary(new SecurityConfiguration()));
+        }
+
+        // --- Log filters (203): the user list of the audit trail and login log views ---
+
+        private class Record : IFilterableItem
+        {
+            public Record(string userId, string userName) { UserId = userId; UserName = userName; }
+            public DateTime TimeStamp => new DateTime(2026, 1, 1);
+            public string UserId { get; }
+            public string UserName { get; }
+            public string Content => "";
+            public string FormattedTimeStamp => "";
+            public string Type => "";
+        }
+
+        /// <summary> The security module's users, by id. </summary>
+        private class DirectoryUsers : IUserManagement
+        {
+            public bool PasswordValidation => false;
+            public bool ExplicitAuthentication => true;
+            public bool CanCreateUsers => false;
+            public string UserDomainName => null;
+            public string AnonymousUserName => null;
+            public SecurityLevels ConsoleAccess => default(SecurityLevels);
+            public void Init(UserManagementSettings settings) { }
+            public void ReloadData(bool authenticate = false, Action<DataLoadSummary> onReloaded = null) { }
+            public void ReadConfig() { }
+            public IEnumerable<IUserSettings> GetUsers() => throw new NotSupportedException();
+            public IUserSettings GetUserSettings(string userId) => userId == "u1" ? new UserSettings { UserName = "anna" } : null;
+            public ISecurityIdentity FindSystemIdentity(string identityName) => null;
+            public string ValidateUser(IUserSettings user) => null;
+            public void AddUser(IUserSettings settings) { }
+            public void RenameUser(string oldName, IUserSettings settings) { }
+            public void UpdateUser(string userId, IUserSettings updatedSettings) { }
+            public void SetUserPassword(string userId, string oldPassword, string newPassword) { }
+            public void SetUserEnabledState(string userId, bool state) { }
+            public void SetUserLockedState(string userId, bool state) { }
+            public void SetUserLoginSummary(string userId, string message) { }
+        }
+
+        /// <summary> Users are listed by id with their current name, unknown ids as unresolved with the names logged, and
+        /// entries without id by name unless that user is listed already. </summary>
+        [Fact]
+        public void LogFilterListsTheLoggedUsersByIdThenByName()
+        {
+            var filter = new FilterOptionsViewModel<Record>(new DirectoryUsers());
+
+            filter.Initialize(new[]
+            {
+                new Record("u1", "anna.old"), new Record("u1", "anna"), new Record("u2", "bob"), new Record("u2", "Bob"),
+                new Record(null, "carl"), new Record("", "ANNA"),
+            }).Wait();
+
+            Assert.Equal(new[] { "anna", "carl", "Unresolved (bob)" }, filter.Users.Select(u => u.UserName));
+            Assert.Equal(new[] { "u1", null, "u2" }, filter.Users.Select(u => u.UserId));
+            Assert.False(filter.HasActiveConstraints);
+            filter.SelectedUserIndex = 2;
+            filter.IsUserFilterEnabled = true;
+            Assert.Equal("u2", filter.SelectedUser.UserId);
+            Assert.True(filter.HasActiveConstraints);
+        }
+
         // --- Context menu: the protected file operations the secure delete and duplicate run through, and their shell entries ---
 
         /// <summary> The operating system's impersonation: records the account each delegate runs under. </summary>
