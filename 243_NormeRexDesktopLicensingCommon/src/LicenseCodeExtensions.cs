@@ -11,7 +11,7 @@ namespace NormeRex.Desktop.Licensing.Common
         /// Returns an empty string when the key has neither the "##exception:" nor the "ERROR"
         /// prefix, so an empty result means no in-response error was found.
         /// </summary>
-        public static string GetInResponseError(string licenseKey)
+        public static string GetInResponseError(this string licenseKey)
         {
             try
             {

@@ -1,3 +1,4 @@
+using NormeRex.Common;
 using NormeRex.Desktop.Licensing;
 using NormeRex.Desktop.Licensing.Common;
 using NormeRex.PlugIns.Logging;

@@ -5,7 +5,9 @@ using System.Linq;
 using System.Reflection;
 using LogicNP.CryptoLicensing;
 using Microsoft.Win32;
+using NormeRex.Common;
 using NormeRex.Desktop.Licensing.Common;
+using NormeRex.Desktop.Licensing.Common.ExchangeModels;
 using Newtonsoft.Json;
 
 namespace NormeRex.Desktop.Licensing
@@ -49,14 +51,16 @@ namespace NormeRex.Desktop.Licensing
                     guid.ToString("B"));
         }
 
+        // 243's MachineDataHelper (the encrypted machine code) is not built: its encryptor's keys stand nowhere. The
+        // machine code and its check are the licence library's own, which refuses.
         public override byte[] GetLocalMachineCode()
         {
-            return MachineDataHelper.GetLocalMachineCode();
+            return base.GetLocalMachineCode();
         }
 
         public override bool IsMachineCodeValid()
         {
-            bool result = MachineDataHelper.AreMachineCodesEqual(GetLocalMachineCode(), MachineCode);
+            bool result = base.IsMachineCodeValid();
             return result;
         }
 
