@@ -7,6 +7,9 @@ using System.IO;
 using Common;
 using Common.WebServiceTypes;
 using NormeRex.PlugIns.Interfaces.Security;
+using NormeRex.Security.Common.Exceptions;
+using SecurityOptions = SecurityManagementLibrary.SecurityOptions;
+using XmlAuthenticationLibrary;
 
 namespace AuthenticationWebService
 {
@@ -19,7 +22,7 @@ namespace AuthenticationWebService
         private readonly SingleEditorAccess _singleEditorAccess = new SingleEditorAccess();
         private readonly List<IXmlAuthenticationServiceCallback> _callbacks = new List<IXmlAuthenticationServiceCallback>();
 
-        protected abstract IAuthentication Authentication { get; }
+        protected abstract SimpleXmlAuthentication Authentication { get; }
         protected abstract IUserManagement UserManagement { get; }
 
         public void RegisterClient( string windowsUserName )
@@ -158,7 +161,7 @@ namespace AuthenticationWebService
         {
             try
             {
-                var userSettings = UserManagement.GetUserSettings( userName );
+                var userSettings = UserManagement.GetOrAddUserSettings( userName );
                 return ( userSettings == null ) ? null : new UserSettings( userSettings );
             }
             catch ( Exception exc ) 
@@ -202,7 +205,7 @@ namespace AuthenticationWebService
             try
             {
                 _singleEditorAccess.ValidateClient( clientId );
-                UserManagement.UpdateUser( userSettings );
+                UserManagement.UpdateUser( userSettings.UserName, userSettings );
             }
             catch ( Exception exc )
             {
@@ -264,21 +267,21 @@ namespace AuthenticationWebService
 
         protected AuthenticationExceptionDetails GetExceptionDetails( Exception exc )
         {
-            var details = new AuthenticationExceptionDetails { Type = ExceptionType.OtherException, Message = exc.Message };
+            var details = new AuthenticationExceptionDetails { Type = ExceptionType.Unexpected, Message = exc.Message };
 
             if ( exc is ObjectNotInitialisedException )
             {
-                details.Type = ExceptionType.NotInitialisedException;
+                details.Type = ExceptionType.NotInitialised;
             }
 
             if ( exc is UserAlreadyLoggedInException )
             {
-                details.Type = ExceptionType.UserAlreadyLoggedInException;
+                details.Type = ExceptionType.UserAlreadyLoggedIn;
             }
 
             if ( exc is UserNotLoggedInException )
             {
-                details.Type = ExceptionType.UserNotLoggedInException;
+                details.Type = ExceptionType.UserNotLoggedIn;
             }
 
             return details;

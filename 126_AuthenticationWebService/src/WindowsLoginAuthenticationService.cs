@@ -12,7 +12,7 @@ namespace AuthenticationWebService
             Authentication.LoggedOut += OnLoggedOut;
         }
 
-        protected override IAuthentication Authentication
+        protected override XmlAuthenticationLibrary.SimpleXmlAuthentication Authentication
         {
             get { return _authImplementation; }
         }
@@ -27,7 +27,7 @@ namespace AuthenticationWebService
             ( (IDefaultCredentialsContainer)_authImplementation ).Initialise( userName, password );
 
             string error;
-            bool success = ( (IDefaultCredentialsContainer)_authImplementation ).AutoLogIn( out error );
+            bool success = _authImplementation.AutoLogIn( out error );
 
             return success ? null : "error (to be changed)";
         }

@@ -4,12 +4,13 @@ using NormeRex.PlugIns.Interfaces.Security;
 using Common;
 using Common.WebServiceTypes;
 using XmlAuthenticationLibrary;
+using NormeRex.Security.Common.Exceptions;
 
 namespace AuthenticationWebService
 {
     public sealed class XmlLoginAuthenticationService : AuthenticationServiceBase
     {
-        protected override IAuthentication Authentication
+        protected override SimpleXmlAuthentication Authentication
         {
             get { return _authImplementation; }
         }
