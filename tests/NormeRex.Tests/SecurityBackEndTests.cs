@@ -5,9 +5,12 @@ namespace NormeRex.Tests
     using System.ServiceModel;
     using AuthenticationWebService;
     using global::Common.WebServiceTypes;
+    using NormeRex.Security.Data.Interfaces;
+    using NormeRex.Security.SyncService;
     using Xunit;
 
-    /// <summary> The security back-end's services: the authentication web service (126) called in-process. </summary>
+    /// <summary> The security back-end's services: the authentication web service (126) called in-process, the sync
+    /// service's session bookkeeping (220) driven directly. </summary>
     public class SecurityBackEndTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "NormeRexSecurityBackEnd" + Guid.NewGuid().ToString("N"));
@@ -69,6 +72,71 @@ namespace NormeRex.Tests
 
             service.CloseSession(first);
             Assert.True(service.TryGetEditingRights(second));
+        }
+
+        /// <summary> The sync service reads its controller program from the application settings when the session
+        /// handles are first used: each run gets its own domain with its own settings file. </summary>
+        private string RunSyncService(bool controllerExists)
+        {
+            var controller = Path.Combine(folder, "AuthController" + Guid.NewGuid().ToString("N") + ".exe");
+            if (controllerExists)
+                File.WriteAllText(controller, "");
+            var config = Path.Combine(folder, "SyncService.config");
+            File.WriteAllText(config, "<configuration><appSettings><add key='AuthenticationControllerAssemblyName' value='" + controller + "' /></appSettings></configuration>");
+            var domain = AppDomain.CreateDomain("SyncService", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
+            try
+            {
+                var runner = (SyncServiceRunner)domain.CreateInstanceAndUnwrap(typeof(SyncServiceRunner).Assembly.FullName, typeof(SyncServiceRunner).FullName);
+                return runner.Run();
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        public class SyncServiceRunner : MarshalByRefObject
+        {
+            private class Client : IAuthenticationServiceCallback
+            {
+                public string Changes = "";
+                public void UserStateChanged(string userName, string userId, SessionChangedState changedState) => Changes += $"{userName}/{userId}/{changedState};";
+                public void UserAuthenticated(bool success) { }
+            }
+
+            public string Run()
+            {
+                try
+                {
+                    using (var session = new IdentityHandle(3, new NormeRex.Desktop.Logging.Log()))
+                    {
+                        // The controller reports the log-in; a client that registers later is told who is logged in
+                        session.OnUserStateChanged(@"CORP\anna", "u1", SessionChangedState.LoggedInToSession).Wait();
+                        var client = new Client();
+                        var state = session.Register(client);
+                        // The log-out reaches the registered client, and the next client finds nobody logged in
+                        session.OnUserStateChanged(@"CORP\anna", "u1", SessionChangedState.LoggedOutFromSession).Wait();
+                        var later = session.Register(new Client());
+                        return $"{state.UserName}/{state.UserId}/{state.IsSuspended} {client.Changes} {later.UserName ?? "nobody"}";
+                    }
+                }
+                catch (TypeInitializationException e)
+                {
+                    return e.InnerException.GetType().Name + ": " + e.InnerException.Message;
+                }
+            }
+        }
+
+        [Fact]
+        public void SyncServiceTellsEachSessionClientWhoIsLoggedIn()
+        {
+            Assert.Equal(@"CORP\anna/u1/False CORP\anna/u1/LoggedOutFromSession; nobody", RunSyncService(true));
+        }
+
+        [Fact]
+        public void SyncServiceRefusesAMissingControllerProgram()
+        {
+            Assert.Equal("FaultException: Authentication Controller assembly is invalid.", RunSyncService(false));
         }
     }
 }

@@ -23,7 +23,7 @@ namespace Helpers
             RegisterSingleton<ILogInitializer, LogInitializer>();
             RegisterSingleton<IPrimitiveStorage, RegistryStorage>();
             RegisterSingleton<INormeRexDesktopLocations, MADLocations>();
-            RegisterSingleton<IPlugInFactory, PlugInFactory>();
+            RegisterSingleton<IPlugInFactory, NormeRex.Factory.PlugInFactory>();
         }
     }
 }

@@ -501,7 +501,7 @@ namespace NormeRex.Security.SyncService
                 await LogOut();
             }
 
-            var type = !anonymous ? ControlHandle.PromptForCredentials : ControlHandle.Anonymous;
+            var type = !anonymous ? ControlHandle.RequestLogInUserSession : ControlHandle.LogInAnonymousSession;
 
             await RequestAuthActionAsync(type);
         }
@@ -513,7 +513,7 @@ namespace NormeRex.Security.SyncService
         {
             Log.Debug($"LogOut for session: {_sessionId}. Clients: {_clients.Count}.");
 
-            await RequestAuthActionAsync(ControlHandle.LogOut);
+            await RequestAuthActionAsync(ControlHandle.LogOutSession);
 
             Log.Debug($"LogOut call completed, session: {_sessionId}");
         }
@@ -696,7 +696,7 @@ namespace NormeRex.Security.SyncService
                 if (IsSuspended)
                 {
                     Log.Debug("Current logged in user is suspended, bring the dialog");
-                    RequestAuthAction(ControlHandle.TimeoutShowDialog);
+                    RequestAuthAction(ControlHandle.RequestResumeUserSessionOnTimeOut);
                 }
             }
             catch (Exception ex)
@@ -750,7 +750,7 @@ namespace NormeRex.Security.SyncService
                 if (!hasAnyClients)
                 {
                     Log.Debug($"Requesting timeout logout for {_userIdentityName};{_userId}.");
-                    await RequestAuthActionAsync(ControlHandle.TimeoutLogOut);
+                    await RequestAuthActionAsync(ControlHandle.SessionTimeOutAutoLogOut);
                     return;
                 }
 
@@ -759,8 +759,8 @@ namespace NormeRex.Security.SyncService
                     HandleUserStateChangedAsync(
                         _userIdentityName,
                         _userId,
-                        SessionChangedState.InactivateTimeOut);
-                await RequestAuthActionAsync(ControlHandle.TimeoutShowDialog);
+                        SessionChangedState.SessionAutoLogOutTimeOut);
+                await RequestAuthActionAsync(ControlHandle.RequestResumeUserSessionOnTimeOut);
             }
             catch (Exception e)
             {
@@ -847,7 +847,7 @@ namespace NormeRex.Security.SyncService
             // false. Suspended is true only for InactivateTimeOut.
             _userIdentityName = isAuthenticated ? userIdentityName : default(string);
             _userId = isAuthenticated ? userId : default(string);
-            _isSuspended = state == SessionChangedState.InactivateTimeOut;
+            _isSuspended = state == SessionChangedState.SessionAutoLogOutTimeOut;
 
             Log.Debug($"New State: {_userIdentityName};{_userId};{_isSuspended}.");
         }
@@ -861,7 +861,7 @@ namespace NormeRex.Security.SyncService
             // already see a logged-out user.
             LogOutOnlyRegardlessOfSuspendState();
 
-            await RequestAuthActionAsync(ControlHandle.LogOut);
+            await RequestAuthActionAsync(ControlHandle.LogOutSession);
         }
 
         /// <summary>
@@ -869,7 +869,7 @@ namespace NormeRex.Security.SyncService
         /// </summary>
         private void LogOutOnlyRegardlessOfSuspendState()
         {
-            UpdateCurrentUserState(_userIdentityName, _userId, SessionChangedState.LoggedOut);
+            UpdateCurrentUserState(_userIdentityName, _userId, SessionChangedState.LoggedOutFromSession);
         }
 
         /// <summary>
@@ -903,8 +903,8 @@ namespace NormeRex.Security.SyncService
 
             // Only requests that put UI in front of the user wait for the session to be unlocked.
             // LogOut and TimeoutLogOut go through while the session is locked.
-            if (request == ControlHandle.PromptForCredentials ||
-                request == ControlHandle.TimeoutShowDialog)
+            if (request == ControlHandle.RequestLogInUserSession ||
+                request == ControlHandle.RequestResumeUserSessionOnTimeOut)
             {
                 _ = _isReadyReceiveRequest.WaitOne();
             }
