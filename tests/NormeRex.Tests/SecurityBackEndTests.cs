@@ -74,6 +74,26 @@ namespace NormeRex.Tests
             Assert.True(service.TryGetEditingRights(second));
         }
 
+        /// <summary> 123's compression, as the app metadata container registers it (IFileCompression over the disk file system). </summary>
+        [Fact]
+        public void FolderIsZippedWithAPasswordAndRestored()
+        {
+            var files = new NormeRex.Desktop.IO.DiskFileSystem(new NormeRex.Desktop.Logging.Log());
+            NormeRex.PlugIns.IO.IFileCompression compression = new NormeRex.Desktop.IO.FileCompression();
+            var source = Path.Combine(folder, "config");
+            Directory.CreateDirectory(source);
+            File.WriteAllText(Path.Combine(source, "Users.xml"), UsersFile);
+            var archive = files.GetFile(Path.Combine(folder, "config.zip"));
+
+            compression.Compress(files.GetFolder(source), archive, "s3cret");
+
+            Assert.ThrowsAny<Exception>(() => compression.Decompress(archive, files.GetFolder(Path.Combine(folder, "wrong")), "guess"));
+            var restored = Path.Combine(folder, "restored");
+            Directory.CreateDirectory(restored);
+            compression.Decompress(archive, files.GetFolder(restored), "s3cret");
+            Assert.Equal(UsersFile, File.ReadAllText(Path.Combine(restored, "Users.xml")));
+        }
+
         /// <summary> The sync service reads its controller program from the application settings when the session
         /// handles are first used: each run gets its own domain with its own settings file. </summary>
         private string RunSyncService(bool controllerExists)
