@@ -18,6 +18,8 @@ namespace NormeRex.Data.Xml {
         private MatrixTransformAnalysisTransforms transformsField;
         
         private MatrixTransformAnalysisReport reportField;
+
+        private MatrixTransformAnalysisMacro[] macrosField;
         
         public MatrixTransformAnalysis() {
         }
@@ -61,6 +63,17 @@ namespace NormeRex.Data.Xml {
             }
             set {
                 this.reportField = value;
+            }
+        }
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlArrayItemAttribute("Macro", IsNullable=false)]
+        public MatrixTransformAnalysisMacro[] Macros {
+            get {
+                return this.macrosField;
+            }
+            set {
+                this.macrosField = value;
             }
         }
     }

@@ -2,15 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using NormeRex.Data;
-using NormeRex.Data.Assays.Timing;
 using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Rack;
 using NormeRex.Data.Xml;
-using NormeRex.Desktop.QuickProtocolEditor.Resources;
 using NormeRex.Desktop.Security;
 using NormeRex.PlugIns.Logging;
-using NormeRex.Desktop.ProviderLayer.PopulateContainers;
 
 namespace NormeRex.Desktop.QuickProtocolEditor.Core
 {
@@ -73,7 +70,7 @@ namespace NormeRex.Desktop.QuickProtocolEditor.Core
 
         /// <summary>Gets the current layout.</summary>
         /// <value>The current layout.</value>
-        public Layout CurrentLayout =>
+        public NormeRex.Data.Layout.LayoutDetails.Layout CurrentLayout =>
             this._currentLayout.ToLayoutSequence(this.ActiveContainerCollection.NumPositions);
 
         /// <summary>Gets the active container

@@ -20,7 +20,7 @@ namespace NormeRex.Desktop.Nivo.Launcher.Configuration {
         /// empty array, never null.
         /// </summary>
         public NivoLauncher Load() {
-            var settings = ModelSerializer.DeserializeFile<NivoLauncher>(_settingsFilePath, optional: true) ??
+            var settings = ModelSerializer.DeserializeFile<NivoLauncher>(_settingsFilePath) ??
                            new NivoLauncher();
             settings.Measurement = settings.Measurement ?? new NivoLauncherMeasurement[0];
             return settings;
