@@ -28,7 +28,7 @@ namespace NormeRex.Desktop.LayoutGrid
                                         new PropertyMetadata(default(string)));
 
         public static readonly DependencyProperty LayoutProperty =
-            DependencyProperty.Register("Layout", typeof(Layout), typeof(ParamLayoutControl),
+            DependencyProperty.Register("Layout", typeof(global::NormeRex.Data.Layout.LayoutDetails.Layout), typeof(ParamLayoutControl),
                                         new PropertyMetadata(null, OnLayoutChanged));
 
         public static readonly DependencyProperty ContainersProperty =
@@ -107,9 +107,9 @@ namespace NormeRex.Desktop.LayoutGrid
         /// <summary>
         /// BindableProperty "Layout"
         /// </summary>
-        public Layout Layout
+        public global::NormeRex.Data.Layout.LayoutDetails.Layout Layout
         {
-            get { return (Layout)this.GetValue(LayoutProperty); }
+            get { return (global::NormeRex.Data.Layout.LayoutDetails.Layout)this.GetValue(LayoutProperty); }
             set { this.SetValue(LayoutProperty, value); }
         }
 
@@ -608,7 +608,7 @@ namespace NormeRex.Desktop.LayoutGrid
         /// The corrected layout puts the container being shown at the front, based on the current
         /// mode and index.
         /// </summary>
-        private Layout CorrectedLayout(int rangeIndex)
+        private global::NormeRex.Data.Layout.LayoutDetails.Layout CorrectedLayout(int rangeIndex)
         {
             return LayoutHelper.WithLeadingContainer(Layout, IsAllPlatesMode, rangeIndex);
         }
@@ -619,7 +619,7 @@ namespace NormeRex.Desktop.LayoutGrid
         /// the corrected one. In per-plate mode, they come from the container in the corrected
         /// layout that matches the shown index.
         /// </summary>
-        private IStyleProvider GetStyleProvider(Layout correctedLayout, int containerIndex)
+        private IStyleProvider GetStyleProvider(global::NormeRex.Data.Layout.LayoutDetails.Layout correctedLayout, int containerIndex)
         {
             var coloringSchema = correctedLayout.GetColoringSchema(containerIndex);
             IEnumerable<IndexedPosition> indexedPositions;

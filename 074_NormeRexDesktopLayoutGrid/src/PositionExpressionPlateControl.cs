@@ -62,7 +62,7 @@ public class PositionExpressionPlateControl : Control, IGridControl
     }
 
     public static readonly DependencyProperty LayoutProperty = DependencyProperty.Register(
-        nameof(Layout), typeof(Layout), typeof(PositionExpressionPlateControl),
+        nameof(Layout), typeof(global::NormeRex.Data.Layout.LayoutDetails.Layout), typeof(PositionExpressionPlateControl),
         new PropertyMetadata(null, OnLayoutPropertyChanged));
 
     private static void OnLayoutPropertyChanged(
@@ -78,9 +78,9 @@ public class PositionExpressionPlateControl : Control, IGridControl
         c.UpdateItemControlCollection();
     }
 
-    public Layout Layout
+    public global::NormeRex.Data.Layout.LayoutDetails.Layout Layout
     {
-        get => (Layout)GetValue(LayoutProperty);
+        get => (global::NormeRex.Data.Layout.LayoutDetails.Layout)GetValue(LayoutProperty);
         set => SetValue(LayoutProperty, value);
     }
 
@@ -413,7 +413,7 @@ public class PositionExpressionPlateControl : Control, IGridControl
         renderer.Render(gridStyle, styleProvider);
     }
 
-    private Layout GetLayout(int matrixIndex)
+    private global::NormeRex.Data.Layout.LayoutDetails.Layout GetLayout(int matrixIndex)
     {
         return this.Layout.GetMatrixStyle(isAllPlatesMode: IsAllPlatesMode,matrixIndex);
     }

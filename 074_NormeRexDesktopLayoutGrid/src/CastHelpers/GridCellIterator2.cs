@@ -4,7 +4,6 @@ using System.Linq;
 using NormeRex.Desktop.LayoutGrid;
 using NormeRex.Desktop.LayoutGrid.LayoutGridManagement.CellIterators;
 using NormeRex.Desktop.LayoutGrid.LayoutGridManagement.Models;
-using NormeRex.Types.CollectionExtensions;
 // ReSharper disable LoopCanBeConvertedToQuery
 
 namespace CastHelpers

@@ -1,7 +1,6 @@
 #region Using directives ///////////////////////////////////////////////////////////////////////////////////
 
 using System.Linq;
-using NormeRex.Common.ObjectExtensions;
 using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;

@@ -121,6 +121,7 @@ namespace NormeRex.Desktop.LayoutGrid.LayoutGridManagement
         public ITooltipProvider TooltipProvider
         {
             get { return _tooltipProvider; }
+            set => _tooltipProvider = value;
         }
 
         public event Action<CellValue> CellDataChanged
@@ -154,7 +155,7 @@ namespace NormeRex.Desktop.LayoutGrid.LayoutGridManagement
 
         private void GridOnCellToolTipOpening(object sender, GridCellToolTipOpeningEventArgs e)
         {
-            // TooltipProvider has no setter here, so if it was never set this call fails.
+            // If TooltipProvider was never set this call fails.
             var data = Addresses.Get(gridControl.Model[e.Cell.RowIndex, e.Cell.ColumnIndex]);
             var previewToolTip = e.Popup.Content as GridRenderStyleInfo;
             if(previewToolTip != null)

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Media;
 using NormeRex.Data;
 using NormeRex.Data.Pmc;
-using NormeRex.Desktop.Common.Media;
 using NormeRex.Desktop.LayoutGrid.LayoutGridManagement.Models;
 
 namespace NormeRex.Desktop.LayoutGrid.LayoutGridManagement.DataIterators
