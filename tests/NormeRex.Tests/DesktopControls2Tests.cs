@@ -2,6 +2,7 @@ namespace NormeRex.Tests
 {
     using System;
     using System.Collections.Generic;
+    using System.Linq;
     using System.Reflection;
     using NormeRex.Data.Xml;
     using Xunit;
@@ -14,6 +15,13 @@ namespace NormeRex.Tests
     public class DesktopControls2Tests
     {
         private static readonly Assembly Library = typeof(CurveFitOutOfRangeLabel).Assembly;
+
+        private sealed class EvaluationContext : NormeRex.PlugIns.PropertyGrid.IEvaluationContext
+        {
+            public NormeRex.PlugIns.PropertyGrid.IDialogSessionManager SessionManager => null;
+            public NormeRex.PlugIns.PropertyGrid.ITransformAnalysisContext TransformContext => null;
+            public int UTransformIndex => 1;
+        }
 
         private static object ParseTransform(string value)
         {
@@ -47,6 +55,31 @@ namespace NormeRex.Tests
             Assert.Equal(2, defaults.Count);
             Assert.Equal("> Curve", defaults["Above"]);
             Assert.Equal("< Curve", defaults["Below"]);
+        }
+
+        [Fact]
+        public void OutOfRangeLabel_SavesTheCustomLimit_AndChoosingDefaultSavesNoLimit()
+        {
+            var contextType = Library.GetType("CurveFitSupport.OutOfRangeFitContext", true);
+            var context = Activator.CreateInstance(contextType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
+                new object[] { new EvaluationContext(), "Linear", "a*x+b", "Upper", new Dictionary<string, string> { { "Linear", "highest standard" } } }, null);
+            var viewModelType = Library.GetType("CurveFitSupport.OutOfRangeLabelViewModel", true);
+            var viewModel = Activator.CreateInstance(viewModelType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { context }, null);
+
+            // (LoadLabel also requeries the WPF command, which Mono cannot load: the edits are made as the screen makes them)
+            var limitTypes = ((System.Collections.IEnumerable)viewModelType.GetProperty("LimitTypes").GetValue(viewModel)).Cast<object>().ToArray();
+            viewModelType.GetProperty("IsEnabled").SetValue(viewModel, true);
+            viewModelType.GetProperty("Label").SetValue(viewModel, "> ULOQ");
+            viewModelType.GetProperty("SelectedLimitType").SetValue(viewModel, limitTypes[1]);
+            viewModelType.GetProperty("LimitExpression").SetValue(viewModel, "x > 1000");
+            var kept = (CurveFitOutOfRangeLabel)viewModelType.GetMethod("BuildLabel").Invoke(viewModel, null);
+            Assert.Equal("x > 1000", kept.Limit);
+            Assert.Equal("> ULOQ", kept.Result);
+
+            viewModelType.GetProperty("SelectedLimitType").SetValue(viewModel, limitTypes[0]);
+            var label = (CurveFitOutOfRangeLabel)viewModelType.GetMethod("BuildLabel").Invoke(viewModel, null);
+            Assert.Equal(string.Empty, label.Limit);
+            Assert.True(label.Enabled);
         }
 
         [Fact]
