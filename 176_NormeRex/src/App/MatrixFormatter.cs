@@ -26,6 +26,12 @@ namespace App
 
         private XyMatrixFormatter XyFormatter { get { return this.xyFormatter; } }
 
+        protected override string RenderPosition(NormeRex.Data.Pmc.IMatrix<double> matrix, int positionIndex)
+        {
+            // GetLabel hands the whole matrix to the indexed or X;Y formatter, which render the positions.
+            throw new NotSupportedException();
+        }
+
         public override string GetLabel(NormeRex.Data.Pmc.IMatrix<double> matrix)
         {
             // The one-dimensional check runs first, so a matrix that passes both casts is labelled

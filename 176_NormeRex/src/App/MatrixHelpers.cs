@@ -65,11 +65,11 @@ namespace App
         /// </summary>
         private MatrixNumericalFormatting CreateMatrixFormatting()
         {
-            if (Context.Type == XmlContextType.ExactDataPreservation)
+            if (Context.Type == NormeRex.Data.Persistence.ExportType.PreciseInvariant)
             {
                 return new MatrixNumericalFormatting
                 {
-                    Type = MatrixNumericalFormattingType.General
+                    Type = MatrixNumericalFormattingType.All
                 };
             }
             // Falls back to the default matrix formatting when the matrix has none.
@@ -180,18 +180,18 @@ namespace App
         {
             switch (matrix.Type)
             {
-                case MatrixType.Binary:
+                case MatrixType.Endpoint:
                     return new DoubleMatrixFormatter(Context, matrix, MatrixWidth);
 
-                case MatrixType.Intensities:
-                case MatrixType.Ratios:
-                case MatrixType.PValues:
+                case MatrixType.Kinetics:
+                case MatrixType.Spectral:
+                case MatrixType.ZFocusScan:
                     return new MatrixFormatter(Context, matrix, MatrixWidth);
 
-                case MatrixType.Flags:
+                case MatrixType.Scan:
                     return new Matrix3DExporter(Context, matrix, MatrixWidth);
 
-                case MatrixType.RgbColor:
+                case MatrixType.Field:
                     return new StringMatrixFormatter(Context, matrix, MatrixWidth);
 
                 default:

@@ -106,11 +106,11 @@ namespace App
       {
         switch (padPlateMatrix.DataType)
         {
-          case MatrixType.Concentration:
+          case MatrixType.Endpoint:
             return ResolveConcentrationMatrix(padPlateMatrix, layoutContainer, isRack);
-          case MatrixType.Cycle:
-          case MatrixType.EndPoint:
-          case MatrixType.Kinetic:
+          case MatrixType.Spectral:
+          case MatrixType.ZFocusScan:
+          case MatrixType.Kinetics:
             return ResolveKineticMatrix(padPlateMatrix, layoutContainer, isRack);
           case MatrixType.Scan:
             return ResolveScanMatrix(padPlateMatrix, layoutContainer, isRack);
@@ -133,7 +133,7 @@ namespace App
     /// </summary>
     private IMatrix<double> ResolveConcentrationMatrix(MatrixEntry padPlateMatrix, Container layoutContainer, bool isRack = false)
     {
-      if (padPlateMatrix.MatrixDataType != MatrixDataType.Multiple1DPoints)
+      if (padPlateMatrix.MatrixDataType != MatrixDataType.X)
         throw new NotSupportedException("This matrix type is not currently supported.");
 
       var ret = Parse_Single1DPoints(padPlateMatrix.Data);
@@ -392,12 +392,12 @@ namespace App
       IMatrix<double> ret;
       switch (padPlateMatrix.MatrixDataType)
       {
-        case MatrixDataType.Multiple1DPoints:
+        case MatrixDataType.X:
           ret = Parse_Multiple1DPoints(padPlateMatrix.Data, isRack);
           if (!isRack && hasLayoutContainer)
             ret = SynchronizeMatrixWithLayout((Matrix1D<double>)ret, layoutContainer);
           break;
-        case MatrixDataType.Multiple2DPoints:
+        case MatrixDataType.XY:
           ret = Parse_Multiple2DPoints(padPlateMatrix.Data, isRack);
           // Unlike the 1D branch, this one also synchronizes for rack data whenever a layout is
           // given.

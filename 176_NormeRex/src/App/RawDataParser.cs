@@ -85,8 +85,8 @@ namespace App
                         Regex = RegexFloatMxnFixedCount,
                         MatrixCount = 1,
                         ErrorMessage = "The raw data should contain {0} numerical values separated by spaces.",
-                        DataType = MatrixType.Default,
-                        MatrixDataType = MatrixDataType.Normal
+                        DataType = MatrixType.Endpoint,
+                        MatrixDataType = MatrixDataType.X
                     },
                     new MatrixPattern
                     {
@@ -95,8 +95,8 @@ namespace App
                         MatrixCount = 1,
                         ErrorMessage =
                             "The raw data should contain lists of numerical values (the measurements) separated by spaces for each well, with each list starting with the well identifier for a {0}x{1} plate.",
-                        DataType = MatrixType.AxeColumn,
-                        MatrixDataType = MatrixDataType.Normal
+                        DataType = MatrixType.Kinetics,
+                        MatrixDataType = MatrixDataType.X
                     },
                     new MatrixPattern
                     {
@@ -105,8 +105,8 @@ namespace App
                         MatrixCount = 1,
                         ErrorMessage =
                             "The raw data should contain lists of numerical values (the measurements) separated by spaces for each well, with each list starting with the well identifier for a {0}x{1} plate.",
-                        DataType = MatrixType.AxeColumn,
-                        MatrixDataType = MatrixDataType.Float96
+                        DataType = MatrixType.Kinetics,
+                        MatrixDataType = MatrixDataType.XY
                     },
                     new MatrixPattern
                     {
@@ -115,8 +115,8 @@ namespace App
                         MatrixCount = 1,
                         ErrorMessage =
                             "The raw data should contain lists of numerical values (the measurements) separated by spaces for each well, with each list starting with the well identifier for a {0}x{1} plate.",
-                        DataType = MatrixType.RowAxe,
-                        MatrixDataType = MatrixDataType.Normal
+                        DataType = MatrixType.Spectral,
+                        MatrixDataType = MatrixDataType.X
                     },
                     new MatrixPattern
                     {
@@ -125,8 +125,8 @@ namespace App
                         MatrixCount = 1,
                         ErrorMessage =
                             "The raw data should contain lists of numerical values (the measurements) separated by spaces for each well, with each list starting with the well identifier for a {0}x{1} plate.",
-                        DataType = MatrixType.RowAxe,
-                        MatrixDataType = MatrixDataType.Float96
+                        DataType = MatrixType.Spectral,
+                        MatrixDataType = MatrixDataType.XY
                     },
                     new MatrixPattern
                     {
@@ -135,8 +135,8 @@ namespace App
                         MatrixCount = 1,
                         ErrorMessage =
                             "The raw data should contain lists of numerical values (the measurements) separated by spaces for each well, with each list starting with the well identifier for a {0}x{1} plate.",
-                        DataType = MatrixType.ColumnAxe,
-                        MatrixDataType = MatrixDataType.Float96
+                        DataType = MatrixType.ZFocusScan,
+                        MatrixDataType = MatrixDataType.XY
                     },
                     new MatrixPattern
                     {
@@ -145,10 +145,10 @@ namespace App
                         Regex =
                             DiHeaderSyntax() + "\\s(" + RegexOneCoordMxn + "[\\s]*)*$",
                         MatrixCount = 1,
-                        DataType = MatrixType.IndexValue,
+                        DataType = MatrixType.Scan,
                         ErrorMessage =
                             "The raw data should contain valid indices and lists of numerical values (the measurements) separated by spaces for each well, with each list starting with the well identifier for a {0}x{1} plate.",
-                        MatrixDataType = MatrixDataType.IndicesMatrixItem
+                        MatrixDataType = MatrixDataType.XYZ
                     }
                 };
         }
@@ -200,7 +200,7 @@ namespace App
 
         internal static string FindSingleLinePattern(CultureInfo culture)
         {
-            return ValuePattern(culture, FormatCfgEntries.First(c => c.MatrixDataType == MatrixDataType.IndicesMatrixItem).SingleLineRegex);
+            return ValuePattern(culture, FormatCfgEntries.First(c => c.MatrixDataType == MatrixDataType.XYZ).SingleLineRegex);
         }
 
         /// <summary>
@@ -288,7 +288,7 @@ namespace App
             {
                 // The Default message takes one placeholder (an 8x12 plate gives 96). The other
                 // messages take width and height separately.
-                entry.ErrorMessage = entry.DataType.Equals(MatrixType.Default)
+                entry.ErrorMessage = entry.DataType.Equals(MatrixType.Endpoint)
                 ? string.Format(entry.ErrorMessage, measurements.Width * measurements.Height)
                 : string.Format(entry.ErrorMessage, measurements.Width, measurements.Height);
             }
@@ -645,7 +645,7 @@ namespace App
 
         private bool RegexLineFormatCheck(MatrixPattern f, string data, ContainerLayout size)
         {
-            if (f.DataType != MatrixType.Default)
+            if (f.DataType != MatrixType.Endpoint)
             {
                 // Very large non-Default data is checked line by line with SingleLineRegex instead
                 // of one regex over the whole text. Default is excluded because its count spans
@@ -656,7 +656,7 @@ namespace App
                     return data.Split(new[] {'\r', '\n'}, System.StringSplitOptions.RemoveEmptyEntries).All(rx.IsMatch);
                 }
             }
-            if (f.DataType == MatrixType.IndexValue)
+            if (f.DataType == MatrixType.Scan)
             {
                 // Multiline lets ^ and $ anchor at line breaks, which the header-plus-rows
                 // IndexValue pattern needs.

@@ -35,7 +35,7 @@ namespace App
 		{
 			// With an unknown field type the text is treated as an invariant-culture number and
 			// reformatted. Text that is not a number throws FormatException.
-			return Matrix.FieldType == MatrixFieldType.Unknown
+			return Matrix.FieldType == MatrixFieldType.Numeric
 				? FormatNumericValue(position)
 				: position[0].Value;
 		}

@@ -178,7 +178,7 @@ namespace NormeRex.Data.Persistence
                     // The matrix index selects the expected field type; more matrices than the
                     // layout lists would index past its end.
                     var fieldType = measurements?.FieldMatrices[matrices.Count].FieldType;
-                    if (fieldType == MatrixFieldType.QuantMatrix)
+                    if (fieldType == MatrixFieldType.Numeric)
                     {
                         value = ReadNumber(value);
                     }
