@@ -1,17 +1,41 @@
+using System;
+using System.IO;
 using System.Linq;
 using NormeRex.Data;
 using NormeRex.Data.Layout;
 using NormeRex.Data.Persistence;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
+using NormeRex.Desktop.Logging;
+using NormeRex.PlugIns.Configuration;
+using NormeRex.PlugIns.ImportMethod;
+using NormeRex.PlugIns.Interfaces;
+using NormeRex.PlugIns.IO;
+using NormeRex.PlugIns.Logging;
+using NormeRex.PlugIns.Scripts;
+using NormeRex.Scripting.Events;
+using NormeRex.Scripting.Events.EventModelParameters;
+using NormeRex.Scripting.Events.EventModels;
 using Xunit;
 
 namespace NormeRex.Tests
 {
     // Issue 4 (176): pad text (the plate reader's text pasted into the pad) parsed by PmcExtensions.Parse into PMC
     // containers and formatted back by PmcExtensions.Format; the waiters that read pad text through it.
-    public class PmcTextTests
+    public class PmcTextTests : IDisposable
     {
+        private readonly string _root = Path.Combine(Path.GetTempPath(), "pmctext-" + Guid.NewGuid().ToString("N"));
+
+        public PmcTextTests()
+        {
+            Directory.CreateDirectory(_root);
+        }
+
+        public void Dispose()
+        {
+            if (Directory.Exists(_root)) Directory.Delete(_root, true);
+        }
+
         private static SupportedMeasurements EndpointAndKinetic()
         {
             return new SupportedMeasurements(new[]
@@ -71,6 +95,81 @@ namespace NormeRex.Tests
             var error = Assert.Throws<PmcParserException>(() => PmcExtensions.Parse(text, EndpointAndKinetic(), (LayoutDetails.BaseLayout)null));
 
             Assert.Equal("The input does not contain a valid data. Every plate must contain the same count of matrices!", error.Message);
+        }
+
+        [Fact]
+        public void ImportEventScriptParsesThePadTextOfItsFile()
+        {
+            // 153: the protocol's ImportMeasurements event script turns the imported file into containers
+            var dataPath = Path.Combine(_root, "plate.txt");
+            File.WriteAllText(dataPath, TwoPlates);
+            var scriptPath = Path.Combine(_root, "ImportMeasurements.script.xml");
+            File.WriteAllText(scriptPath, "<Script xmlns:b=\"http://schemas.example/ScriptBase\"><b:Code>" +
+                "Import.ImportResult = new NormeRex.PlugIns.Scripts.EventImportResult(Import.Measurements, Import.ParsePadData(System.IO.File.ReadAllText(Import.FilePath)));" +
+                "</b:Code></Script>");
+            var container = new DependencyContainer();
+            ILog log = new Log();
+            container.RegisterInstance<IScriptFolderData>(new ScriptFolder(scriptPath));
+            container.RegisterInstance<INormeRexDesktopLocations>(new Locations(_root));
+            container.RegisterInstance(log);
+            var parameters = new ImportMeasurementsParameters { File = new TestFile(dataPath), Measurements = EndpointAndKinetic(), EventType = NormeRex.Data.Roslyn.EventType.ImportMeasurements };
+
+            var results = new ScriptCodeExecutor(container, false).Execute<ImportMeasurementsEventModel>(parameters);
+
+            var local = results.LocalResult;
+            Assert.True(local.Success, local.Exception?.ToString());
+            var imported = ((ImportMeasurementsEventModel)local.Globals).Import.ImportResult;
+            Assert.True(imported.Success);
+            Assert.Equal(new[] { "Absorbance", "Kinetic read" }, imported.Containers.NamesOfMatrices);
+            Assert.Equal(40.0, ((Matrix1D<double>)imported.Containers[1][0])[3][0].Value);
+        }
+
+        private class TestFile : IImportFile
+        {
+            public TestFile(string path) => Path = path;
+            public string Path { get; }
+            public string MainFileName => System.IO.Path.GetFileName(Path);
+            public DateTime CreatedDate => File.GetCreationTime(Path);
+            public DateTime ModifiedDate => File.GetLastWriteTime(Path);
+            public bool Exists => File.Exists(Path);
+            public Stream OpenRead() => File.OpenRead(Path);
+            public IFile WriteTo(IFolder folder) => throw new NotSupportedException();
+        }
+
+        private class ScriptFolder : IScriptFolderData
+        {
+            public ScriptFolder(string localScript) => ScriptFilePaths = new[] { localScript };
+            public string[] ScriptFilePaths { get; }
+            public string[] GlobalScriptFilePaths => new string[0];
+            public string LocalEventScriptsFolder => null;
+            public string GlobalEventScriptsFolder => null;
+            public string LocalAssembliesFolder => null;
+            public string ScriptLogsFile => null;
+            public event EventHandler PathsUpdated;
+        }
+
+        private class Locations : INormeRexDesktopLocations
+        {
+            public Locations(string installationFolder) => InstallationFolder = installationFolder;
+            public string CommonAppData => null;
+            public string InstallationFolder { get; }
+            public string LocalAppData => null;
+            public string AssayDataConfigFilePath => null;
+            public string ExplorerAppPath => null;
+            public string AnalysisAppPath => null;
+            public string AnalysisLauncherAppPath => null;
+            public string LayoutEditorAppPath => null;
+            public string SecurityBackupAppPath => null;
+            public string SecurityWizardAppPath => null;
+            public string SecuritySummaryAppPath => null;
+            public string SecurityManagementAppPath => null;
+            public string ProtocolEditorAppPath => null;
+            public string ExportMethodsFolderPath => null;
+            public string ImportMethodsFolderPath => null;
+            public string PrecannedDataFolder => null;
+            public string WocFolder => null;
+            public string HelpFolder => null;
+            public string PluginsFolder => null;
         }
     }
 }

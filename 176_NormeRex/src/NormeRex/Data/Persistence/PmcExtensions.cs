@@ -223,14 +223,14 @@ namespace NormeRex.Data.Persistence
         /// <param name="isLocalized">Whether the data uses the local culture.</param>
         /// <returns>The parsed containers.</returns>
         [Obsolete("use Parse(string, SupportedMeasurements, LayoutDetails.BaseLayout, List<DataPointReference>, bool, bool)", false)]
-        public static Containers<double> Parse(string data, SupportedMeasurements supportedMeasurements, Layout layout, List<DataPointReference> dataPointReferences = null, bool denyMultiplePlate = false, bool isLocalized = false)
+        public static Containers<double> Parse(this string data, SupportedMeasurements supportedMeasurements, Layout layout, List<DataPointReference> dataPointReferences = null, bool denyMultiplePlate = false, bool isLocalized = false)
         {
             // The Layout is cast to BaseLayout, so this call goes to the BaseLayout overload and
             // does not call itself.
             return Parse(data, supportedMeasurements, (BaseLayout)layout, dataPointReferences, denyMultiplePlate, isLocalized);
         }
 
-        public static Containers<double> Parse(string data, SupportedMeasurements supportedMeasurements, 
+        public static Containers<double> Parse(this string data, SupportedMeasurements supportedMeasurements, 
             BaseLayout layout,
             List<DataPointReference> dataPointReferences = null,
             bool denyMultiplePlate = false,
