@@ -2,11 +2,13 @@ using System;
 using System.IO;
 using System.Linq;
 using NormeRex.Data;
+using NormeRex.Data.Import;
 using NormeRex.Data.Layout;
 using NormeRex.Data.Persistence;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Logging;
+using NormeRex.ImportMethods.Direct;
 using NormeRex.PlugIns.Configuration;
 using NormeRex.PlugIns.ImportMethod;
 using NormeRex.PlugIns.Interfaces;
@@ -122,6 +124,35 @@ namespace NormeRex.Tests
             Assert.True(imported.Success);
             Assert.Equal(new[] { "Absorbance", "Kinetic read" }, imported.Containers.NamesOfMatrices);
             Assert.Equal(40.0, ((Matrix1D<double>)imported.Containers[1][0])[3][0].Value);
+        }
+
+        [Fact]
+        public void DirectImportMethodImportsARawTextFile()
+        {
+            // 163/078: the "Split and Parse" import method reads the file's lines as pad text for the protocol's measurements
+            var path = Path.Combine(_root, "reader.txt");
+            File.WriteAllText(path, TwoPlates.Replace("\n", "\r\n"));
+
+            var result = new Direct().Import(new TestFile(path), new TestContext(EndpointAndKinetic()));
+
+            Assert.True(result.Success, result.ErrorMessage?.ToString());
+            Assert.Equal(DataType.Measurements, result.ImportedType);
+            Assert.Equal(2, result.ImportedData.Count);
+            Assert.Equal(new[] { "Absorbance", "Kinetic read" }, result.ImportedData.NamesOfMatrices);
+            Assert.Equal(new[] { MatrixType.Endpoint, MatrixType.Kinetics }, result.Measurements.Matrices.Select(m => m.Type).ToArray());
+            Assert.Equal(new[] { 4.0, 5, 6 }, ((Matrix1D<double>)result.ImportedData[0][1])[5].Select(p => p.Value));
+        }
+
+        private class TestContext : IImportContext
+        {
+            public TestContext(SupportedMeasurements measurements) => Measurements = measurements;
+            public DataType DataType => DataType.Measurements;
+            public SupportedMeasurements Measurements { get; }
+            public LayoutDetails.BaseLayout Layout => null;
+            public ImportMethodSettings Settings => null;
+            public ImportConfig ImportConfig => null;
+            public IPrimitiveStorage Storage => null;
+            public ILog Log { get; } = new Log();
         }
 
         private class TestFile : IImportFile

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using NormeRex.Data;
-using NormeRex.Data.Import;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns.ImportMethod;
 

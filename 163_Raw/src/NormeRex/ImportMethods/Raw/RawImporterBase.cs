@@ -83,8 +83,8 @@ namespace NormeRex.ImportMethods.Raw
         {
             return dataFile.Context.DataType switch
             {
-                DataType.Single => ImportMeasurements(dataFile, context),
-                DataType.List or DataType.NumericList or DataType.Text => ImportListData(dataFile, context),
+                DataType.Measurements => ImportMeasurements(dataFile, context),
+                DataType.ListNumeric or DataType.SingleNumeric or DataType.ListText => ImportListData(dataFile, context),
                 _ => ImportResult.CreateError("The specified import data type is not supported.", Method)
             };
         }
@@ -106,7 +106,7 @@ namespace NormeRex.ImportMethods.Raw
             var measurements = file.Context.Measurements;
             var data = ParseSingleMeasurementsFile(file, ref measurements);
             var meta = (file.Meta ?? Array.Empty<MetaData>()).Concat(GetContextualMetadata(context)).ToArray();
-            return new ImportResult(Method, DataType.Single)
+            return new ImportResult(Method, DataType.Measurements)
             {
                 ImportedData = data,
                 Measurements = measurements,
@@ -123,11 +123,11 @@ namespace NormeRex.ImportMethods.Raw
             var layout = file.Context.Layout;
             if (layout is null && (measurements is null || !measurements.Matrices.Any()))
             {
-                var result = GetParser().ParseUnconstrained(file.Lines, measurements, ref measurements);
+                var result = GetParser().ParseUnconstrained(file.Lines, measurements, out measurements);
                 return result;
             }
 
-            return GetParser().Parse(file.Lines, measurements, layout);
+            return GetParser().Parse(file.Lines, measurements, layout, null, false);
         }
 
         public IImportResult ImportMultipleFiles(IEnumerable<IImportFile> files, IImportContext context)
@@ -149,7 +149,7 @@ namespace NormeRex.ImportMethods.Raw
         {
             switch (context.DataType)
             {
-                case DataType.Single:
+                case DataType.Measurements:
                     return;
                 default:
                     throw new Exception($"{context.DataType} data is not supported.");
@@ -182,7 +182,7 @@ namespace NormeRex.ImportMethods.Raw
                 throw new Exception("Import file collection is empty.");
             }
             meta.AddRange(GetContextualMetadata(context));
-            return new ImportResult(Method, DataType.Single)
+            return new ImportResult(Method, DataType.Measurements)
             {
                 ImportedData = new Containers<double>(data),
                 Measurements = measurements,
