@@ -8,6 +8,7 @@ using NormeRex.Data.Persistence;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Logging;
+using NormeRex.ImportMethods.Custom.VictorNivoXlsx;
 using NormeRex.ImportMethods.Direct;
 using NormeRex.PlugIns.Configuration;
 using NormeRex.PlugIns.ImportMethod;
@@ -141,6 +142,40 @@ namespace NormeRex.Tests
             Assert.Equal(new[] { "Absorbance", "Kinetic read" }, result.ImportedData.NamesOfMatrices);
             Assert.Equal(new[] { MatrixType.Endpoint, MatrixType.Kinetics }, result.Measurements.Matrices.Select(m => m.Type).ToArray());
             Assert.Equal(new[] { 4.0, 5, 6 }, ((Matrix1D<double>)result.ImportedData[0][1])[5].Select(p => p.Value));
+        }
+
+        [Fact]
+        public void VictorNivoWellKineticsAreReadThroughThePadTextParser()
+        {
+            // 085: a Victor Nivo export's well kinetics (time;value pairs per well) become pad text read by 176's parser
+            var path = Path.Combine(_root, "nivo.xlsx");
+            using (var workbook = new ClosedXML.Excel.XLWorkbook())
+            {
+                Rows(workbook.AddWorksheet("Parameters"), new[] { "Parameters" }, new[] { "PLATE FORMAT", "6 wells (2x3)" });
+                Rows(workbook.AddWorksheet("Well results"), new[] { "Well results" }, new[] { "Plate", "1" }, new[] { "Barcode", "PL-1" },
+                    new[] { "1 OPERATION", "ABS-Well Kinetics" }, new[] { "TEMPERATURE", "25" }, new[] { "Abs 450" },
+                    new[] { "Well", "Time", "0", "30", "60" }, new[] { "A1", "", "0.1", "0.2", "0.3" }, new[] { "B3", "", "1.5", "2.5", "3.5" });
+                workbook.SaveAs(path);
+            }
+
+            var result = new VictorNivoXlsx().Import(new TestFile(path), new TestContext(null));
+
+            Assert.True(result.Success, result.ErrorMessage);
+            var matrix = Assert.Single(result.Measurements.Matrices);
+            Assert.Equal(Tuple.Create(MatrixType.Kinetics, "Abs 450", 3, 2), Tuple.Create(matrix.Type, matrix.Name, result.Measurements.Width, result.Measurements.Height));
+            Assert.Equal(new[] { "PL-1" }, result.ContainerIDs);
+            var kinetics = (Matrix2D<double>)result.ImportedData[0][0];
+            Assert.Equal(6, kinetics.NumPositions);
+            Assert.Equal(new[] { 0.0, 30, 60 }, kinetics[5].Select(p => p.X));
+            Assert.Equal(new[] { 1.5, 2.5, 3.5 }, kinetics[5].Select(p => p.Y));
+            Assert.Empty(kinetics[1]);
+        }
+
+        private static void Rows(ClosedXML.Excel.IXLWorksheet sheet, params string[][] rows)
+        {
+            for (var r = 0; r < rows.Length; r++)
+                for (var c = 0; c < rows[r].Length; c++)
+                    if (rows[r][c].Length > 0) sheet.Cell(r + 1, c + 1).SetValue(rows[r][c]);
         }
 
         private class TestContext : IImportContext
