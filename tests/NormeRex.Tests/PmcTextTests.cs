@@ -90,6 +90,22 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void ScanTextWithItsIndicesHeaderRoundTrips()
+        {
+            // A scan: the header gives the grid of X and Y indices (a count, a range), each well row one value a grid cell
+            var scan = new SupportedMeasurements(new[] { new Matrix { Id = "Raw", Name = "Scan", Type = MatrixType.Scan } }, 2, 1);
+            const string text = "Indices X:3;Y:0.5:+0.5:3;Units:mm\nA1 1 2 3 4 5 6 7 8 9\nA2 - 2 3 4 5 6 7 8 9.5";
+
+            var containers = PmcExtensions.Parse(text, scan, (LayoutDetails.BaseLayout)null);
+
+            var matrix = (Matrix3D<double>)containers[0][0];
+            Assert.Equal("mm", matrix.PositionUnits);
+            Assert.Equal(Tuple.Create(3.0, 1.5, 9.5), Tuple.Create(matrix[1][8].X, matrix[1][8].Y, matrix[1][8].Z));
+            Assert.False(matrix[1][0].HasValue);
+            Assert.Equal(text, containers.Format(scan).Replace("\r\n", "\n"));
+        }
+
+        [Fact]
         public void MalformedPadTextIsRefused()
         {
             // A garbled value line is read as the name of a third matrix, which the first plate does not have
