@@ -106,6 +106,23 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void FieldTextParsesAndFormatsBack()
+        {
+            // Field data: a name line, then a well id and its value a line; a numeric field's values are read as numbers
+            var fields = new SupportedMeasurements(new[]
+            {
+                new Matrix { Id = "Field1", Name = "Operator", Type = MatrixType.Field, FieldType = MatrixFieldType.String },
+                new Matrix { Id = "Field2", Name = "Temperature", Type = MatrixType.Field, FieldType = MatrixFieldType.Numeric },
+            }, 3, 2);
+
+            var containers = PmcFieldDataParser.Parse("Operator\nA1 Anna B.\nTemperature\nA1 1,5\nB2 37", fields);
+
+            Assert.Equal(new[] { "Operator", "Temperature" }, containers.NamesOfMatrices);
+            Assert.Equal("1.5", ((Matrix1D<string>)containers[0][1])[0][0].Value);
+            Assert.Equal("Operator\nA1 Anna B.\nTemperature\nA1 1.50000\nB2 37.0000", containers.Format(fields).Replace("\r\n", "\n"));
+        }
+
+        [Fact]
         public void MalformedPadTextIsRefused()
         {
             // A garbled value line is read as the name of a third matrix, which the first plate does not have
