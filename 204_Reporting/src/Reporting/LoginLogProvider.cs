@@ -13,6 +13,9 @@ using NormeRex.Types;
 
 namespace Reporting
 {
+	// The global namespace LoginLog (of another part) would hide the model type.
+	using LoginLog = NormeRex.Security.Data.Models.LoginLog;
+
 	/// <summary>
 	/// Supplies the base log view with login-specific loading, row creation and rebuilding of a
 	/// login log from the rows shown.
