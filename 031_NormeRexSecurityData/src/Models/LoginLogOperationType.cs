@@ -12,6 +12,7 @@ namespace NormeRex.Security.Data.Models
         LogIn,
         LogOut,
         AccountLockedOut,
-        LogOutTimeOut
+        LogOutTimeOut,
+        Error
     }
 }

@@ -1,8 +1,5 @@
 using System;
 using NormeRex.Desktop.Security;
-using NormeRex.Desktop.Security.AccountManagement;
-using NormeRex.Desktop.Security.AuthorisationManagement;
-using NormeRex.Desktop.Security.Installation;
 using NormeRex.Security.Data.Interfaces;
 using NormeRex.Security.Files;
 

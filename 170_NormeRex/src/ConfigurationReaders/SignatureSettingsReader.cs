@@ -1,7 +1,5 @@
 using System;
 using NormeRex.Desktop.Security;
-using NormeRex.Desktop.Security.AccountManagement;
-using NormeRex.Desktop.Security.AuthorisationManagement;
 using NormeRex.PlugIns.IO;
 using NormeRex.PlugIns.Logging;
 using NormeRex.Security.Files;

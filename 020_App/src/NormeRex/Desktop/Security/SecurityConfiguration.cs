@@ -19,6 +19,8 @@ namespace NormeRex.Desktop.Security
         private readonly DataCertification dataCertification = new DataCertification();
         private readonly ReportProtection reportProtection = new ReportProtection();
         private readonly ElectronicSignatures signatures = new ElectronicSignatures();
+        private readonly Logs logs = new Logs();
+        private readonly ImportedDataModels extended = new ImportedDataModels();
 
         public bool Enable { get; set; }
 
@@ -67,6 +69,16 @@ namespace NormeRex.Desktop.Security
             get { return this.signatures; }
         }
 
+        public Logs Logs
+        {
+            get { return this.logs; }
+        }
+
+        public ImportedDataModels Extended
+        {
+            get { return this.extended; }
+        }
+
         /// <summary>
         /// The account the protected data folder is written under: its custom credentials when given,
         /// else the internal assay data account; an unprotected folder is written as the user.
@@ -94,6 +106,8 @@ namespace NormeRex.Desktop.Security
             this.DataCertification.CopyTo(target.DataCertification);
             this.ReportProtection.CopyTo(target.ReportProtection);
             this.Signatures.CopyTo(target.Signatures);
+            this.Logs.CopyTo(target.Logs);
+            this.Extended.CopyTo(target.Extended);
         }
     }
 }

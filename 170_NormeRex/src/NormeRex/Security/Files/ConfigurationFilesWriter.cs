@@ -6,6 +6,7 @@ using NormeRex.PlugIns.Logging;
 
 namespace NormeRex.Security.Files
 {
+  using Logs = NormeRex.Desktop.Security.Logs;
   /// <summary>
   /// Writes the security configuration to the configuration files through the gateway, then writes
   /// the login log and audit trail through the writer chosen for the logging method.

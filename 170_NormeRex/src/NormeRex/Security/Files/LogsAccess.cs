@@ -55,7 +55,7 @@ namespace NormeRex.Security.Files
             // storage.
             return method switch
             {
-                LoggingMethod.Database => SQLiteLogEditor,
+                LoggingMethod.SQLite => SQLiteLogEditor,
                 LoggingMethod.Xml => XmlLogEditor,
                 _ => throw new NotSupportedException($"The {method} logging method is not supported.")
             };

@@ -170,7 +170,7 @@ namespace NormeRex.Security.Files
     /// With credentials off the logon type is reset to interactive, whatever value was configured.
     /// </summary>
     private LogonType WithCredentialsOrDefault(LogonType value, bool useCustomCredentials, 
-      LogonType defaultValue = LogonType.LOGON32_LOGON_INTERACTIVE)
+      LogonType defaultValue = LogonType.Interactive)
     {
       return !useCustomCredentials
         ? defaultValue

@@ -15,6 +15,9 @@ using NormeRex.Security.SQLite;
 
 namespace NormeRex.Security.Files
 {
+  using AuditTrail = NormeRex.Security.Data.Models.AuditTrail;
+  using LoginLog = NormeRex.Security.Data.Models.LoginLog;
+  using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
   #region Class SQLiteLogEditor
   // ReSharper disable once InconsistentNaming
   [Serializable]

@@ -16,6 +16,8 @@ using JetBrains.Annotations;
 
 namespace NormeRex.Security.Files
 {
+  using AuditTrail = NormeRex.Security.Data.Models.AuditTrail;
+  using LoginLog = NormeRex.Security.Data.Models.LoginLog;
     [Serializable]
     internal class XmlLogEditor : ILogEditor,
         ILogReader, ILogWriter
