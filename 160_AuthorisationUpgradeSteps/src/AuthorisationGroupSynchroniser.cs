@@ -58,7 +58,7 @@ namespace Authorisation.UpgradeSteps
 
             foreach (var templateUpdatedDefinition in UpdatedDefinitions)
             {
-                var definitionId = definitions.IndexWhere(d => d.Id == templateUpdatedDefinition.Id);
+                var definitionId = LINQWhereExtensions.IndexWhere(definitions, d => d.Id == templateUpdatedDefinition.Id);
                 var otherDefinition = otherDefinitions != null ? otherDefinitions.FirstOrDefault(d => d.Id == templateUpdatedDefinition.Id) : null;
 
                 // Skip when the user has no definition with this id, or when the template

@@ -3,6 +3,7 @@ using NormeRex.Security.Data.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Shared;
 
 namespace Authorisation.UpgradeSteps
 {
