@@ -10,7 +10,7 @@ using NormeRex.Desktop.Controls;
 
 namespace
 
-          NormeRex.Desktop.Controls { public enum NotificationPanelType { Information, Warning, Error, Note, Success }
+          NormeRex.Desktop.Controls { using Notifications = global::NormeRex.Assets.Notifications; public enum NotificationPanelType { Information, Warning, Error, Note, Success }
 public class NotificationPanel : ContentControl
 {
     public static readonly DependencyProperty TypeProperty;

@@ -48,7 +48,7 @@ namespace NormeRex.Security
 			RegisterSingleton<IFileCompression, FileCompression>();
 
 			// Providers
-			RegisterSingleton<IPlugInFactory, PlugInFactory>();
+			RegisterSingleton<IPlugInFactory, NormeRex.Factory.PlugInFactory>();
 
 			RegisterSingleton<IImpersonation, NativeImpersonation>();
 			RegisterSingleton<IProtectedFileOperations, ImpersonatedFileOperations>();
