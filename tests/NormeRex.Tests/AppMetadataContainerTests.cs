@@ -1,6 +1,7 @@
 namespace NormeRex.Tests
 {
     using System;
+    using System.IO;
     using NormeRex.Desktop.Impersonation;
     using NormeRex.PlugIns;
     using NormeRex.PlugIns.Security;
@@ -23,6 +24,29 @@ namespace NormeRex.Tests
             Assert.IsType<NativeImpersonation>(impersonation);
             Assert.Same(impersonation, container.Resolve<IImpersonation>());
             Assert.Equal(Environment.UserName, impersonation.Impersonate(ImpersonationAccount.Empty, () => Environment.UserName));
+        }
+
+        [Fact]
+        public void FolderAccessWithoutImpersonationIsCheckedAsTheCurrentUser()
+        {
+            var impersonation = new Container().Resolve<IImpersonation>();
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            try
+            {
+                var settings = new ImpersonationSettings(false, "nobody", "wrong");
+
+                var result = impersonation.ValidateFolderAccess(settings, folder);
+                Assert.True(result.IsValid && result.CanRead && result.CanWrite);
+                Assert.Empty(Directory.GetFiles(folder));
+
+                var missing = impersonation.ValidateFolderAccess(settings, Path.Combine(folder, "missing"));
+                Assert.True(missing.IsCredentialsValid);
+                Assert.False(missing.IsFolderPathValid);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
         }
     }
 }
