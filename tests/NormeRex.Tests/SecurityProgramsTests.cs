@@ -312,7 +312,6 @@ namespace NormeRex.Tests
             public T Impersonate<T>(ImpersonationAccount account, Func<T> func, T fallbackValue) { Accounts.Add(account); return func(); }
             public T Impersonate<TArg, T>(ImpersonationAccount account, Func<TArg, T> func, TArg arg) { Accounts.Add(account); return func(arg); }
             public T Impersonate<TArg, T>(ImpersonationAccount account, Func<TArg, T> func, TArg arg, T fallbackValue) { Accounts.Add(account); return func(arg); }
-            public NormeRex.Impersonation.ImpersonationResult ValidateFolderAccess(ImpersonationSettings settings, string folderPath) => throw new NotSupportedException();
         }
 
         /// <summary> A secure delete (207's DeleteOperation runs File.Delete through these operations): a file of the

@@ -23,12 +23,6 @@ namespace NormeRex.PlugIns
 		T Impersonate<TArg, T>(ImpersonationAccount account, Func<TArg, T> func, TArg arg);
 
 		T Impersonate<TArg, T>(ImpersonationAccount account, Func<TArg, T> func, TArg arg, T fallbackValue);
-
-		/// <summary>
-		/// Checks that the settings' account (or the current user, without impersonation) can log on and reach the
-		/// folder, and whether it may read and write there.
-		/// </summary>
-		NormeRex.Impersonation.ImpersonationResult ValidateFolderAccess(ImpersonationSettings settings, string folderPath);
 	}
 
 

@@ -8,6 +8,15 @@ namespace NormeRex.PlugIns
 
 	public static class ImpersonationSettingsExtensions
 	{
+		/// <summary>
+		/// Checks whether the settings' account (or the current user, without impersonation) can reach the folder,
+		/// read and write there.
+		/// </summary>
+		public static ImpersonationResult ValidateFolderAccess(this IImpersonation impersonation, ImpersonationSettings settings, string folderPath)
+		{
+			return ImpersonateOrDefault(impersonation, settings, folderPath);
+		}
+
 		private static ImpersonationResult ImpersonateOrDefault(IImpersonation impersonation, ImpersonationSettings settings, string folderPath)
 		{
 			// The folder test runs directly as the current process account when impersonation is

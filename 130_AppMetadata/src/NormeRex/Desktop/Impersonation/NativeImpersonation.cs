@@ -60,51 +60,6 @@ namespace NormeRex.Desktop.Impersonation
 			return Impersonate(account, () => func(arg), fallbackValue);
 		}
 
-		public ImpersonationResult ValidateFolderAccess(ImpersonationSettings settings, string folderPath)
-		{
-			try
-			{
-				ImpersonationAccount account = settings.UseImpersonation ? settings : ImpersonationAccount.Empty;
-				IntPtr token = IntPtr.Zero;
-				if (!account.IsEmpty)
-				{
-					if (!LogOn(account, out token)) return ImpersonationResult.InvalidCredentials;
-					CloseHandle(token);
-				}
-
-				return Run(account, () => TestFolder(folderPath));
-			}
-			catch (Exception ex)
-			{
-				return ImpersonationResult.Exception(ex);
-			}
-		}
-
-		private static ImpersonationResult TestFolder(string folderPath)
-		{
-			if (string.IsNullOrEmpty(folderPath) || !Directory.Exists(folderPath)) return ImpersonationResult.InvalidPath;
-
-			bool canRead = Test(() => Directory.EnumerateFiles(folderPath).FirstOrDefault());
-			bool canWrite = Test(() =>
-			{
-				string path = Path.Combine(folderPath, $"{Guid.NewGuid()}.tmp");
-				File.Create(path).Dispose();
-				File.Delete(path);
-			});
-
-			return ImpersonationResult.Valid(canRead, canWrite);
-		}
-
-		private static bool Test(Action action)
-		{
-			try
-			{
-				action();
-				return true;
-			}
-			catch (Exception) { return false; }
-		}
-
 		private static T Run<T>(ImpersonationAccount account, Func<T> func)
 		{
 			if (account == null || account.IsEmpty) return func();
