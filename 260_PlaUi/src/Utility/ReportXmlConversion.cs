@@ -39,7 +39,7 @@ namespace PlaUi.Utility
     private static string CreateHtmlFileFromReportXml(string reportXml)
     {
       string temporaryFile = StringToTempFile(reportXml);
-      const FileSaveFormat format = FileSaveFormat.Html32;
+      const FileSaveFormat format = FileSaveFormat.Html;
       // GetTempFileName creates an empty file, so this deletes it and changes the extension to
       // obtain a free name ending in .htm.
       string outputFileName = GetTempFileNamWithExtension("htm");

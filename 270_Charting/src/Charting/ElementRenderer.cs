@@ -52,6 +52,13 @@ namespace Charting
 		/// The xml namespace.
 		/// </summary>
 		protected const string XmlNamespaceUri = "http://www.normerex.com/ReportExcelRender";
+
+		/// <summary>
+		/// The names the argument checks give for the worksheet and the layout state.
+		/// </summary>
+		protected const string Worksheet = "worksheet";
+
+		protected const string ElementPosition = "elementPosition";
 		#endregion
 
 

@@ -471,7 +471,7 @@ namespace Charting
             // CSV output cannot hold drawn shapes, so an oval is written as a filled-circle
             // character coloured with the fill colour. Any other shape type writes an empty
             // string.
-            if (fsf == FileSaveFormat.csv)
+            if (fsf == FileSaveFormat.CSV)
             {
                 string shapeText = string.Empty;
                 AutoShapeType astType = cellInfo.AutoShapeType;

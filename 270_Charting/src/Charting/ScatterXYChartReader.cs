@@ -418,10 +418,10 @@ namespace Charting
     {
       if (chartSeries.IsHidden)
       {
-        // Hidden series share one column to the right of all visible data, placed after any hidden
-        // columns already used, and take one new row each.
+        // Hidden series take a pair of columns (X, then Y) to the right of all visible data, placed
+        // after any hidden columns already used, and take one new row each.
         seriesPosition.CurrentSeriesXColumn = exportContext.MaxCurrentCellColumn + exportContext.HiddenColumnsCount + 1;
-        seriesPosition.CurrentSeriesYColumn = exportContext.MaxCurrentCellColumn + exportContext.HiddenColumnsCount + 1;
+        seriesPosition.CurrentSeriesYColumn = exportContext.MaxCurrentCellColumn + exportContext.HiddenColumnsCount + 2;
         seriesPosition.CurrentSeriesXRow = exportContext.CurrentCellRowHidden;
         seriesPosition.CurrentSeriesYRow = exportContext.CurrentCellRowHidden;
 
@@ -514,7 +514,7 @@ namespace Charting
     public void AdjustAxisMinMaxValues(ChartAxis axis, SheetLayoutState exportContext)
     {
       // Axis bounds change only for CSV output; every other format keeps the values from the XML.
-      if (exportContext.FileSaveFormat != FileSaveFormat.Csv)
+      if (exportContext.FileSaveFormat != FileSaveFormat.CSV)
         return;
 
       // Non-log bounds are widened outward to whole powers of ten, so Min 250 becomes 100 and Max

@@ -30,7 +30,7 @@ namespace Charting
         {
             var validatedStructure = HelperUtilities.ValidateNotNull(fileStructure, EmbeddedStringReader.ReadString(1748));
             var validatedPath = HelperUtilities.ValidateStringNotNullAndNotEmpty(filePath, EmbeddedStringReader.ReadString(1765));
-            var isHtml = (saveFormat == FileSaveFormat.HTML || saveFormat == FileSaveFormat.MHTML);
+            var isHtml = (saveFormat == FileSaveFormat.Html || saveFormat == FileSaveFormat.MHTML);
             var workbook = new Workbook();
             var sheetIndex = 0;
             for (;;)
@@ -88,18 +88,18 @@ namespace Charting
                             if (element == lastTitledTable)
                                 SetPrintTitleRows(layout, element as GroupTableInfo, worksheet);
                         }
-                        InstanceRegistry.GetWorkbookPartProvider().Render(worksheet, layout, element);
+                        InstanceRegistry.GetWorkbookPartProvider().RenderElement(worksheet, layout, element);
                     }
                     else if (element is ScatterXYChartInfo)
-                        InstanceRegistry.GetSheetPartProvider().Render(worksheet, layout, element);
+                        InstanceRegistry.GetSheetPartProvider().RenderElement(worksheet, layout, element);
                     else if (element is HyperlinkInfo)
-                        InstanceRegistry.GetSharedStringsProvider().Render(worksheet, layout, element);
+                        InstanceRegistry.GetSharedStringsProvider().RenderElement(worksheet, layout, element);
                     else if (element is TextInfo)
-                        InstanceRegistry.GetStylesPartProvider().Render(worksheet, layout, element);
+                        InstanceRegistry.GetStylesPartProvider().RenderElement(worksheet, layout, element);
                     else if (element is ImageInfo)
-                        InstanceRegistry.GetRelationshipProvider().Render(worksheet, layout, element);
+                        InstanceRegistry.GetRelationshipProvider().RenderElement(worksheet, layout, element);
                     else if (element is WatermarkInfo)
-                        InstanceRegistry.GetContentTypesProvider().Render(worksheet, layout, element);
+                        InstanceRegistry.GetContentTypesProvider().RenderElement(worksheet, layout, element);
 
                     // The next element starts below the tallest element of the current set,
                     // measured from the set's start row, so floated elements side by side do not

@@ -168,22 +168,22 @@ namespace Charting
             switch (xmlNode.Name)
             {
                 case GROUP_TABLE_NODE:
-                    baseElement = InstanceRegistry.GetWorkbookPartProvider().ParseDefinition(xmlNode);
+                    baseElement = InstanceRegistry.GetWorkbookPartProvider().CreateElementInfo(xmlNode);
                     break;
                 case CHART_NODE:
-                    baseElement = InstanceRegistry.GetSheetPartProvider().ParseDefinition(xmlNode);
+                    baseElement = InstanceRegistry.GetSheetPartProvider().CreateElementInfo(xmlNode);
                     break;
                 case TEXT_NODE:
-                    baseElement = InstanceRegistry.GetStylesPartProvider().ParseDefinition(xmlNode);
+                    baseElement = InstanceRegistry.GetStylesPartProvider().CreateElementInfo(xmlNode);
                     break;
                 case HYPERLINK_NODE:
-                    baseElement = InstanceRegistry.GetSharedStringsProvider().ParseDefinition(xmlNode);
+                    baseElement = InstanceRegistry.GetSharedStringsProvider().CreateElementInfo(xmlNode);
                     break;
                 case IMAGE_NODE:
-                    baseElement = InstanceRegistry.GetRelationshipProvider().ParseDefinition(xmlNode);
+                    baseElement = InstanceRegistry.GetRelationshipProvider().CreateElementInfo(xmlNode);
                     break;
                 case WATERMARK_NODE:
-                    baseElement = InstanceRegistry.GetContentTypesProvider().ParseDefinition(xmlNode);
+                    baseElement = InstanceRegistry.GetContentTypesProvider().CreateElementInfo(xmlNode);
                     break;
             }
 

@@ -69,6 +69,11 @@ namespace XmlToExcel
 		Xlsb = 16,
 
 		/// <summary>
+		/// Web archive (single-file HTML)
+		/// </summary>
+		MHTML = 17,
+
+		/// <summary>
 		/// XPS Format
 		/// </summary>
 		XPS = 20,
