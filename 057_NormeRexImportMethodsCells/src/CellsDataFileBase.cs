@@ -29,7 +29,7 @@ namespace NormeRex.ImportMethods.Cells
 			return Context.DataType switch
 			{
 				DataType.Measurements => ReadMeasurementsData(reader),
-				DataType.Reagents or DataType.Samples or DataType.Counts => ReadList(reader),
+				DataType.ListNumeric or DataType.SingleNumeric or DataType.ListText => ReadList(reader),
 				_ => throw new NotSupportedException()
 			};
 		}

@@ -1,3 +1,4 @@
+using NormeRex.Data;
 using NormeRex.Data.Import;
 using NormeRex.Data.Xml;
 using NormeRex.ImportMethods.Raw;
@@ -50,7 +51,7 @@ namespace NormeRex.ImportMethods.Cells
 			// empty matrices throw.
 			if (measurements?.Matrices is not null && measurements.Matrices.Any())
             {
-				if (measurements.Matrices.All(m => m.Type == MatrixType.Regular))
+				if (measurements.Matrices.All(m => m.Type == MatrixType.Endpoint))
                 {
 					return;
                 }

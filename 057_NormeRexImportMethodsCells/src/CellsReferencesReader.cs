@@ -6,8 +6,6 @@ using NormeRex.Data;
 using NormeRex.Data.Cells;
 using NormeRex.Data.Layout;
 using static NormeRex.Data.Layout.LayoutDetails;
-using NormeRex.Data.Layout.LayoutDetails.AliquotScheme;
-using NormeRex.Data.Layout.MeasurementMaps;
 using NormeRex.Data.Xml;
 
 namespace NormeRex.ImportMethods.Cells
@@ -31,7 +29,7 @@ namespace NormeRex.ImportMethods.Cells
 
 		private int? EvaluateUsedPositions() => Layout switch
 		{
-			Layout { } l when !Measurements.IsRack => l.Containers[0].NumPositionsUsed(),
+			LayoutDetails.Layout { } l when !Measurements.IsRack => l.Containers[0].NumPositionsUsed(),
 			_ => null
 		};
 

@@ -9,6 +9,8 @@ namespace NormeRex.Data.Xml {
         
         private MatrixReferencesBase[] matricesField;
         
+        private string idReferenceField;
+        
         public ContainerCellsReferences() {
         }
         
@@ -20,6 +22,19 @@ namespace NormeRex.Data.Xml {
             }
             set {
                 this.matricesField = value;
+            }
+        }
+        
+        /// <summary>
+        /// The cells the container's (plate's) id is read from.
+        /// </summary>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string IdReference {
+            get {
+                return this.idReferenceField;
+            }
+            set {
+                this.idReferenceField = value;
             }
         }
     }

@@ -17,6 +17,10 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string LongName { get; set; }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
         public string Value { get; set; }
     }
 }

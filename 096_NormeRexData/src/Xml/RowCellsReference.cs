@@ -5,7 +5,7 @@ namespace NormeRex.Data.Xml {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class RowCellsReference {
+    public class RowCellsReference : DataReferenceBase {
         
         private string referenceField;
         
@@ -14,7 +14,7 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         [System.Xml.Serialization.XmlAttributeAttribute()]
-        public string Reference {
+        public override string Reference {
             get {
                 return this.referenceField;
             }

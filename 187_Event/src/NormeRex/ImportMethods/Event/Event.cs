@@ -14,7 +14,7 @@ using NormeRex.Scripting.Events.EventModelParameters;
 using NormeRex.PlugIns.Interfaces;
 using NormeRex.Scripting.Events.EventModels;
 using EventType = NormeRex.Data.Roslyn.EventType;
-using DataType = NormeRex.Data.Import.DataType;
+using DataType = NormeRex.Data.DataType;
 
 namespace NormeRex.ImportMethods.Event
 {
@@ -74,12 +74,12 @@ namespace NormeRex.ImportMethods.Event
         {
             var eventConfig = context.Settings.EventConfig;
 
-            var executor = CreateManager(eventConfig).PrepareExecutor<ImportMeasurementsParameters>(EventType.Import);
+            var executor = CreateManager(eventConfig).PrepareExecutor<ImportMeasurementsParameters>(EventType.ImportMeasurements);
             // A null executor means the parameters could not be prepared; callers turn it into a
             // script-init failure.
             if (executor == null) return null;
 
-            executor.Parameters.LayoutDetails = context.Layout as Layout;
+            executor.Parameters.LayoutDetails = context.Layout as Data.Layout.LayoutDetails.Layout;
             executor.Parameters.Measurements = context.Measurements;
             // Null when no local scripts folder is configured; otherwise
             // "<LocalScriptsFolder>\Content".
@@ -102,7 +102,7 @@ namespace NormeRex.ImportMethods.Event
 
         private IImportResult Import(EventScriptingExecutor<ImportMeasurementsParameters> executor)
         {
-            var execution = executor.Execute(EventType.Import);
+            var execution = executor.Execute(EventType.ImportMeasurements);
             return ProcessExecutionResults(execution);
         }
 
