@@ -7,5 +7,7 @@ namespace NormeRex.Data.Xml {
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
     public enum PlexesOperation {
         Multiply,
+        /// <remarks/>
+        Divide,
     }
 }

@@ -54,7 +54,7 @@ namespace Syncfusion.Windows.Shared
     {
         public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(
             nameof(Value), typeof(double?), typeof(DoubleTextBox),
-            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnValueChanged));
 
         public static readonly DependencyProperty MinValueProperty = DependencyProperty.Register(
             nameof(MinValue), typeof(double), typeof(DoubleTextBox), new PropertyMetadata(double.MinValue));
@@ -78,6 +78,14 @@ namespace Syncfusion.Windows.Shared
         {
             get => (double)GetValue(MaxValueProperty);
             set => SetValue(MaxValueProperty, value);
+        }
+
+        /// <summary>Raised with the old and new value each time Value changes.</summary>
+        public event PropertyChangedCallback ValueChanged;
+
+        private static void OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((DoubleTextBox)d).ValueChanged?.Invoke(d, e);
         }
     }
 }

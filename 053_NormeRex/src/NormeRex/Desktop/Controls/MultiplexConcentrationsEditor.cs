@@ -18,6 +18,8 @@ using GridControlBase = Syncfusion.Windows.Controls.Grid.GridControlBase;
 
 namespace NormeRex.Desktop.Controls
 {
+    using Layout = NormeRex.Data.Layout.LayoutDetails.Layout;
+
     #region Main Grid
 
     /// <summary>
@@ -42,7 +44,7 @@ namespace NormeRex.Desktop.Controls
 
         #region [Private Vars]
 
-        private readonly DelayOperationEngine m_fatorDelayed = new DelayOperationEngine(delay: 400d);
+        private readonly DelayOperationEngine m_fatorDelayed = new DelayOperationEngine(400d);
         private IList<StatusLabel> m_analyteNames = new List<StatusLabel>();
 
         private readonly SeriesGridEventsProcessor m_plexCellsProcessor;
@@ -883,8 +885,7 @@ namespace NormeRex.Desktop.Controls
                 var amountOfDifferentConcentrations =
                     Layout.GetTotalSampleGroupCount(
                         sampleType,
-                        includeOnlyDataContainersInByRowSelections: true,
-                        rowIdToIgnore: null);
+                        usePlexContainers: false);
                 calibratorNames = Enumerable.Range(1, amountOfDifferentConcentrations)
                     .Select(i => new StatusLabel
                         {

@@ -38,7 +38,7 @@ namespace NormeRex.Desktop.Controls
 
         public static readonly DependencyProperty SeriesOptionsProperty =
             DependencyProperty.Register(nameof(SeriesOptions), typeof(SeriesOptions), typeof(SeriesTableEditor),
-                new PropertyMetadata(SeriesOptions.None, OnSeriesOptionsChanged));
+                new PropertyMetadata(SeriesOptions.Plus, OnSeriesOptionsChanged));
 
         public static readonly DependencyPropertyKey IsSeriesOnProperty =
             DependencyProperty.RegisterReadOnly(nameof(IsSeriesOn), typeof(bool), typeof(SeriesTableEditor),
@@ -1366,7 +1366,7 @@ namespace NormeRex.Desktop.Controls
             // With replicate grouping, the stored full-length data is reduced to one value per
             // shown row before filling.
             string[] backup = GetOnlyNumDefaultSamplesArray(BackupRightColumnData);
-            if (RightColumnType == RightColumnType.Number)
+            if (RightColumnType == RightColumnType.Numeric)
             {
                 FillRightColumnNumbers(backup, useCurrentCulture, ignoreSequence);
             }
@@ -1395,8 +1395,8 @@ namespace NormeRex.Desktop.Controls
             if (!ignoreSequence)
             {
                 isSequence = RightColumnDataManager.TryResolveNumericSequence(
-                    array, SeriesOptions, useCurrentCulture, ref baseNumber, ref factorValue, ref operation,
-                    ref repeat);
+                    array, SeriesOptions, useCurrentCulture, out baseNumber, out factorValue, out operation,
+                    out repeat);
                 // A detected sequence is accepted only when its repeat count is zero or repeats
                 // are enabled, and when its factor is not near zero (|factor| > 0.001). Otherwise
                 // the values load as plain numbers.
@@ -1410,7 +1410,7 @@ namespace NormeRex.Desktop.Controls
                 // ApplyRightColumnDataToCells. fillingData makes that call return early, so cells
                 // are computed once, after all parameters are set.
                 fillingData = true;
-                factorFillText = NumericInputHelper.FormatAsInvariantString(baseNumber, RightColumnType.Number,
+                factorFillText = NumericInputHelper.FormatAsInvariantString(baseNumber, RightColumnType.Numeric,
                     out bool _);
                 // A single value cannot define a factor or an operation, so those keep their
                 // current settings.
@@ -1522,12 +1522,12 @@ namespace NormeRex.Desktop.Controls
         {
             if (plusOperationToggle != null)
             {
-                // SeriesOptions.None still shows the plus toggle.
+                // SeriesOptions.Plus still shows the plus toggle.
                 plusOperationToggle.Visibility = new[]
                 {
-                    SeriesOptions.None,
+                    SeriesOptions.Plus,
                     SeriesOptions.PlusMinus,
-                    SeriesOptions.All
+                    SeriesOptions.PlusMinusMulDiv
                 }.Contains(SeriesOptions) ? Visibility.Visible : Visibility.Collapsed;
             }
 
@@ -1536,7 +1536,7 @@ namespace NormeRex.Desktop.Controls
                 minusOperationToggle.Visibility = new[]
                 {
                     SeriesOptions.PlusMinus,
-                    SeriesOptions.All
+                    SeriesOptions.PlusMinusMulDiv
                 }.Contains(SeriesOptions) ? Visibility.Visible : Visibility.Collapsed;
             }
 
@@ -1545,7 +1545,7 @@ namespace NormeRex.Desktop.Controls
                 mulOperationToggle.Visibility = new[]
                 {
                     SeriesOptions.MulDiv,
-                    SeriesOptions.All
+                    SeriesOptions.PlusMinusMulDiv
                 }.Contains(SeriesOptions) ? Visibility.Visible : Visibility.Collapsed;
             }
 
@@ -1554,7 +1554,7 @@ namespace NormeRex.Desktop.Controls
                 divOperationToggle.Visibility = new[]
                 {
                     SeriesOptions.MulDiv,
-                    SeriesOptions.All
+                    SeriesOptions.PlusMinusMulDiv
                 }.Contains(SeriesOptions) ? Visibility.Visible : Visibility.Collapsed;
             }
 
@@ -1592,7 +1592,7 @@ namespace NormeRex.Desktop.Controls
         private void UpdateLeftColumnSampleType()
         {
             IList<string> leftColSource;
-            if (LeftColumnType == LeftColumnType.NoSampleType)
+            if (LeftColumnType == LeftColumnType.Sequence)
             {
                 // Without sample types, labels are LeftColumnData followed by a 1-based index.
                 // Example: "S" gives S1, S2, S3.
@@ -1746,7 +1746,7 @@ namespace NormeRex.Desktop.Controls
                     case 2:
                         if (index < modelCollection.Count)
                         {
-                            bool hasNumeric = RightColumnType == RightColumnType.Number;
+                            bool hasNumeric = RightColumnType == RightColumnType.Numeric;
                             RightColumnModel rm = new RightColumnModel
                             {
                                 IsNumeric = hasNumeric,
@@ -1822,7 +1822,7 @@ namespace NormeRex.Desktop.Controls
                 {
                     leftWidth = Math.Max(MeasureTextWidth(line.LeftColumnData, typeface, font.FontSize, foreground),
                         leftWidth);
-                    string rightText = RightColumnType != RightColumnType.Number
+                    string rightText = RightColumnType != RightColumnType.Numeric
                         ? line.RightColumnData
                         : line.RightColumnNumericData.ToString(CultureInfo.CurrentCulture);
                     rightWidth = Math.Max(MeasureTextWidth(rightText, typeface, font.FontSize, foreground),
@@ -1973,7 +1973,7 @@ namespace NormeRex.Desktop.Controls
             string rightColOld = modelObj.RightColumnData;
             bool canConvert = false;
             string rightColNew =
-                NumericInputHelper.FormatAsUserString(style.CellValue, RightColumnType, ref canConvert);
+                NumericInputHelper.FormatAsUserString(style.CellValue, RightColumnType, out canConvert);
             // Unchanged text returns early, so re-committing a value raises no DataChanged.
             if (rightColOld.Equals(rightColNew, StringComparison.InvariantCulture))
             {
@@ -1988,7 +1988,7 @@ namespace NormeRex.Desktop.Controls
             }
 
             modelObj.RightColumnData = rightColNew;
-            if (RightColumnType == RightColumnType.Number)
+            if (RightColumnType == RightColumnType.Numeric)
             {
                 // Parses in the current culture, matching FormatAsUserString output. Failure
                 // stores 1.
@@ -2015,7 +2015,7 @@ namespace NormeRex.Desktop.Controls
             // Reset reloads values derived from the label CSV when sample types are used, and
             // empty data otherwise. Sequence detection is skipped.
             string[] data =
-                !string.IsNullOrEmpty(LeftColumnData) && LeftColumnType != LeftColumnType.NoSampleType
+                !string.IsNullOrEmpty(LeftColumnData) && LeftColumnType != LeftColumnType.Sequence
                     ? CsvFormatter.ReadCsvToStrings(LeftColumnData)
                     : new string[0];
             SetRightColumnData(data, true, true);

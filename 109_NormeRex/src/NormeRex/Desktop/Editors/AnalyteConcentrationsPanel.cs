@@ -9,6 +9,7 @@ using System.Windows.Threading;
 using NormeRex.Data;
 using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.MatrixTransform;
+using NormeRex.Common;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Controls;
 using NormeRex.PlugIns.PropertyGrid;
@@ -222,9 +223,9 @@ namespace NormeRex.Desktop.Editors
                _concentrationEditor.Factor = settings.Factor;
                // Only an explicit Divide gives Divide. A missing or other operation falls back to
                // Multiply.
-               _concentrationEditor.OperationType = (settings.OperationSpecified && settings.Operation == MultiplexSettingsOperation.Divide) 
-                  ? OperationType.Divide 
-                  : OperationType.Multiply;
+               _concentrationEditor.OperationType = (settings.OperationSpecified && settings.Operation == PlexesOperation.Divide) 
+                  ? OperationType.Division 
+                  : OperationType.Multiplication;
                _concentrationEditor.StartConcentrations = settings.Container?.Select(item => item.StartConcentrationSpecified ? item.StartConcentration : Double.NaN).ToArray();
             }
             else if (settings.Container != null)
@@ -256,7 +257,7 @@ namespace NormeRex.Desktop.Editors
       {
          base.ClearBinding();
 
-         BindingExpressionBase bindingExpression = BindingOperations.ClearBinding(_concentrationEditor, MultiplexConcentrationsEditor.IsReadOnlyProperty);
+         BindingOperations.ClearBinding(_concentrationEditor, MultiplexConcentrationsEditor.IsReadOnlyProperty);
       }
 
       #endregion
@@ -319,7 +320,7 @@ namespace NormeRex.Desktop.Editors
                FactorSpecified = true,
                Factor = _concentrationEditor.Factor,
                OperationSpecified = true,
-               Operation = (_concentrationEditor.OperationType == OperationType.Multiply) ? MultiplexSettingsOperation.Multiply : MultiplexSettingsOperation.Divide,
+               Operation = (_concentrationEditor.OperationType == OperationType.Multiplication) ? PlexesOperation.Multiply : PlexesOperation.Divide,
                Container = _concentrationEditor.ActualStartConcentrations.Select((c, i) => new MultiplexSettingsContainer
                {
                   StartConcentrationSpecified = true,
@@ -384,9 +385,9 @@ namespace NormeRex.Desktop.Editors
       {
          switch (opType)
          {
-            case OperationType.Multiply:
+            case OperationType.Multiplication:
                return "x";
-            case OperationType.Divide:
+            case OperationType.Division:
                return "÷";
             default:
                return "?";
@@ -440,7 +441,7 @@ namespace NormeRex.Desktop.Editors
             string[] parts = settings.Split(';');
 
             int standardType = 0;
-            MatrixNumericalFormattingType formattingType = MatrixNumericalFormattingType.Linear;
+            MatrixNumericalFormattingType formattingType = MatrixNumericalFormattingType.All;
             int formattingPrecision = 6;
 
             foreach (var part in parts)
