@@ -27,7 +27,7 @@ namespace NormeRex.Scripting.Ui {
         
         private void AssemblyItem_OnContextMenuOpening(object sender, System.Windows.Controls.ContextMenuEventArgs e) {
             NormeRex.Scripting.Ui.ViewModels.AssemblyViewModel k = this.Context.SelectedAssembly;
-            e.Handled = (this.Context.IsReadOnly || (((this.Context.DestinationType != NormeRex.Data.Roslyn.EventDestinationType.Activity) 
+            e.Handled = (this.Context.IsReadOnly || (((this.Context.DestinationType != NormeRex.Data.Roslyn.EventDestinationType.Local) 
                         || k == null)
                         || ((k.AssemblyType != NormeRex.Scripting.Ui.ViewModels.AssemblyType.File) || !System.IO.File.Exists(k.Path))));
         }

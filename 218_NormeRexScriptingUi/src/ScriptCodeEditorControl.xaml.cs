@@ -157,7 +157,7 @@ namespace NormeRex.Scripting.Ui
         {
             // Only markers that carry errors produce a tooltip; other markers at the offset are
             // skipped.
-            var marker = _textMarkerService.GetMarkersAtOffset(Editor.Document.GetOffset(location)).FirstOrDefault(x => x.Errors != null);
+            var marker = _textMarkerService.GetMarkersAtOffset(Editor.Document.GetOffset(location)).FirstOrDefault(x => x.IsError);
 
             if (marker == null)
                 return;

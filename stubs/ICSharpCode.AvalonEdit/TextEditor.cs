@@ -22,6 +22,9 @@ namespace ICSharpCode.AvalonEdit
         /// <summary>Raised when the text of the document changes.</summary>
         public event EventHandler TextChanged;
 
+        /// <summary>Raised when <see cref="Document"/> is replaced.</summary>
+        public event EventHandler DocumentChanged;
+
         public TextDocument Document
         {
             get => this.document;
@@ -39,8 +42,12 @@ namespace ICSharpCode.AvalonEdit
                 }
 
                 this.TextChanged?.Invoke(this, EventArgs.Empty);
+                this.DocumentChanged?.Invoke(this, EventArgs.Empty);
             }
         }
+
+        /// <summary>The editing area (caret and text view) of the editor.</summary>
+        public ICSharpCode.AvalonEdit.Editing.TextArea TextArea { get; } = new ICSharpCode.AvalonEdit.Editing.TextArea();
 
         public TextEditorOptions Options { get; set; } = new TextEditorOptions();
 
@@ -65,6 +72,11 @@ namespace ICSharpCode.AvalonEdit
         }
 
         public void ScrollToHome()
+        {
+        }
+
+        /// <summary>Scrolls the given line and column into view (the stand-in has no view to scroll).</summary>
+        public void ScrollTo(int line, int column)
         {
         }
 

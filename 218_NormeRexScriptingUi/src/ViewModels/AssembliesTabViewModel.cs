@@ -21,6 +21,8 @@ namespace NormeRex.Scripting.Ui.ViewModels
 
     using Microsoft.Win32;
 
+    using NormeRex.Common;
+
     using NormeRex.Data.Roslyn;
     using NormeRex.Data.Xml.Script;
     using NormeRex.PlugIns;
@@ -28,9 +30,10 @@ namespace NormeRex.Scripting.Ui.ViewModels
     using NormeRex.PlugIns.Desktop;
     using NormeRex.PlugIns.Interfaces;
     using NormeRex.PlugIns.Saam;
-    using NormeRex.PlugIns.Ui;
 
     using Syncfusion.Windows.Tools.Controls;
+
+    using ILocalSettingsProvider = NormeRex.PlugIns.Configuration.ILocalSettingsProvider;
 
     using Script = NormeRex.Data.Xml.Script.Script;
 
@@ -370,7 +373,7 @@ namespace NormeRex.Scripting.Ui.ViewModels
         {
             // System destinations have no protocol folder, so no local assemblies are listed for
             // them.
-            if (this.DestinationType == EventDestinationType.System)
+            if (this.DestinationType == EventDestinationType.Global)
             {
                 return;
             }
@@ -596,7 +599,7 @@ namespace NormeRex.Scripting.Ui.ViewModels
             // assemblies of other kinds go into the recent items.
             foreach (var item in list.Where(item => item.IsIncluded && item.AssemblyType != AssemblyType.Default && item.AssemblyType != AssemblyType.Error).Select(item => item.Path))
             {
-                this.RecentItems.Add(item, ItemType.Attachment);
+                this.RecentItems.Add(item, ItemType.Assembly);
             }
         }
 

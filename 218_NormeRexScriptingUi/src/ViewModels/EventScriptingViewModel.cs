@@ -21,6 +21,7 @@ using NormeRex.PlugIns.Interfaces;
 using NormeRex.PlugIns.Saam;
 using NormeRex.Scripting.Validation;
 using Script = NormeRex.Data.Xml.Script.Script;
+using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
 
 namespace NormeRex.Scripting.Ui.ViewModels;
 
@@ -82,7 +83,7 @@ public partial class EventScriptingViewModel : ViewModelBase
         foreach (var tab in _tabs)
         {
             // Read-only state is pushed to every tab before the StateChanged subscription.
-            tab.SetIsReadOnly(IsReadOnly);
+            tab.SetReadOnlyState(IsReadOnly);
             tab.StateChanged += OnStateChanged;
         }
 
@@ -164,7 +165,7 @@ public partial class EventScriptingViewModel : ViewModelBase
         }
     }
 
-    public NotificationPanelType MessageType => CanProcessEvent ? NotificationPanelType.Info : NotificationPanelType.Error;
+    public NotificationPanelType MessageType => CanProcessEvent ? NotificationPanelType.Information : NotificationPanelType.Error;
 
     public string MessageText => GetMessageText();
 
@@ -295,7 +296,7 @@ public partial class EventScriptingViewModel : ViewModelBase
 
         // BeforeFirstItemLoaded reverses the usual precedence: a local event runs before the
         // global one. For all other types the global event runs before the assay event.
-        var (secondaryScope, primaryScope) = SelectedEventType?.Type == EventType.BeforeFirstItemLoaded ? ("local", "global") : ("global", "assay");
+        var (secondaryScope, primaryScope) = SelectedEventType?.Name == "BeforeFirstItemLoaded" ? ("local", "global") : ("global", "assay");
         return $"A {secondaryScope} {SelectedEventType?.Name} event also exists; the {secondaryScope}-level event will be executed before the {primaryScope}-level event.";
     }
 
@@ -370,7 +371,7 @@ public partial class EventScriptingViewModel : ViewModelBase
     private void OwnOnPermissionsChanged(object sender, EventArgs e)
     {
         foreach (var tab in _tabs)
-            tab.SetIsReadOnly(IsReadOnly);
+            tab.SetReadOnlyState(IsReadOnly);
         if (IsReadOnly)
             IsEdited = false;
         RaisePropertyChanged(nameof(IsReadOnly));
@@ -477,7 +478,7 @@ public partial class EventScriptingViewModel : ViewModelBase
         // correct and retry.
         if (!Validate())
         {
-            this.ValidationNotificationType = NotificationPanelType.InAppError;
+            this.ValidationNotificationType = NotificationPanelType.Error;
             this.IsSuccessfullyApplied = false;
             HasErrors = true;
             this.IsValidationNotificationMessageVisible = true;

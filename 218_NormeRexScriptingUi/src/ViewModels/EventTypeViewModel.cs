@@ -12,7 +12,7 @@ namespace NormeRex.Scripting.Ui.ViewModels
         private readonly string _displayName;
         private EventType? _eventType;
         
-        public EventTypeViewModel(string name, EventType? eventType)
+        public EventTypeViewModel(string name, EventType? eventType = null)
         {
             Type = eventType;
             _displayName = name;

@@ -8,8 +8,6 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using NormeRex.Common;
 using NormeRex.Data;
-using NormeRex.Data.Roslyn.Configuration;
-using NormeRex.Data.Xml.Index;
 using NormeRex.Data.Xml.ScriptEditorConfiguration;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Configuration;
@@ -85,7 +83,7 @@ namespace NormeRex.Scripting.Ui.ViewModels
         private List<RecentAssemblyViewModel> GetRecentItems(AssemblyViewModel[] addedAssemblies)
         {
             // Entries the loader cannot load are dropped without notice.
-            var entries = RecentItems.Get(ItemType.Assemblies);
+            var entries = RecentItems.Get(ItemType.Assembly);
             var items = new List<RecentAssemblyViewModel>();
 
             foreach (string entry in entries)
@@ -153,7 +151,7 @@ namespace NormeRex.Scripting.Ui.ViewModels
 
         private void ClearRecentAssemblies()
         {
-            RecentItems.Clear(ItemType.Assemblies);
+            RecentItems.Clear(ItemType.Assembly);
             // Common entries come from the configuration, so they survive clearing. ToArray takes
             // a snapshot so that removing does not change the collection while it is enumerated.
             var toRemove = Assemblies.Where(t => !t.IsCommon).ToArray();

@@ -36,7 +36,7 @@ namespace NormeRex.Scripting.Ui.ViewModels
             private set { _definitionModel = value; }
         }
 
-        public static RecentAssemblyViewModel CreateSuccessModel(AssemblyDefinitionModel model, bool isIncluded)
+        public static RecentAssemblyViewModel CreateSuccessModel(AssemblyDefinitionModel model, bool isIncluded = false)
         {
             // GAC entries are keyed by full name, file entries by path, matching
             // AssemblyViewModel.CreateSuccessModel.

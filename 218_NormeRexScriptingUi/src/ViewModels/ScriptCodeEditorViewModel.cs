@@ -1,6 +1,7 @@
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Threading;
 using ICSharpCode.AvalonEdit.Document;
+using NormeRex.Common;
 using NormeRex.Data.Roslyn;
 using NormeRex.PlugIns;
 using NormeRex.Scripting.Ui.Services;

@@ -2,7 +2,6 @@ using System;
 using Converters;
 using GalaSoft.MvvmLight;
 using NormeRex.Data.Roslyn;
-using NormeRex.Data.Roslyn.Configuration;
 using NormeRex.PlugIns;
 
 namespace NormeRex.Scripting.Ui.ViewModels

@@ -1,7 +1,6 @@
 using System;
 using NormeRex.Data;
 using NormeRex.Data.Roslyn;
-using NormeRex.Data.Roslyn.Exceptions;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.XmlEditor;
 using NormeRex.PlugIns;

@@ -1,0 +1,47 @@
+namespace NormeRex.Tests
+{
+    using System;
+    using System.Reflection;
+    using NormeRex.Scripting;
+    using NormeRex.Scripting.Ui.ViewModels;
+    using Xunit;
+
+    /// <summary>
+    /// The event-scripts editor of the Analysis program (218), below its screens: the entries of its assemblies tab.
+    /// The rest does not run under Mono: the code editor's view model reaches AvalonEdit's editor (a WPF control)
+    /// through its error markers, the main view model holds the tabs with WPF controls and resolves the security
+    /// client (whose contract names WPF types), and every assembly the tabs load goes through 219's global assembly
+    /// cache lookup (fusion.dll, Windows only).
+    /// </summary>
+    public class ScriptingUiTests
+    {
+        [Fact]
+        public void AssemblyEntriesShowTheirNamespacesOrWhyTheyHaveNoneAndMatchByNameOrPathOfOneVersion()
+        {
+            var name = new AssemblyName("Plate.Tools") { Version = new Version(1, 2, 0, 0), CodeBase = new Uri("file:///tmp/lib/Plate.Tools.dll").AbsoluteUri };
+            var definition = AssemblyDefinitionModel.CreateFromAssemblyName(name);
+
+            var loaded = AssemblyViewModel.CreateSuccessModel(definition, new[] { new NamespaceViewModel("Plate.Tools.Io") }, true);
+            var empty = AssemblyViewModel.CreateSuccessModel(definition, new NamespaceViewModel[0], false, AssemblyType.Recent);
+            var failed = AssemblyViewModel.CreateFailedModel("/tmp/lib/Broken.dll", "Broken");
+
+            Assert.Equal(AssemblyType.File, loaded.AssemblyType);
+            Assert.Equal("/tmp/lib/Plate.Tools.dll", loaded.Path);
+            Assert.Equal("Plate.Tools.Io", Assert.Single(loaded.Namespaces).Name);
+            // An assembly without namespaces, or one that could not be read, lists one message item, never to be loaded
+            var none = Assert.Single(empty.Namespaces);
+            Assert.Equal(AssemblyType.Recent, empty.AssemblyType);
+            Assert.True(none.IsMessageItem);
+            Assert.Equal("(This assembly does not contain any namespaces.)", none.CorruptedReasonMessage);
+            Assert.Equal(AssemblyType.Error, failed.AssemblyType);
+            Assert.True(failed.IsIncluded);
+            Assert.Equal("The assembly /tmp/lib/Broken.dll couldn't be processed.", Assert.Single(failed.Namespaces).CorruptedReasonMessage);
+
+            // A list holds an assembly once: the same name (any case) from another folder, or the same path, of the same version
+            var otherFolder = AssemblyDefinitionModel.CreateFromAssemblyName(new AssemblyName("plate.tools") { Version = new Version(1, 2, 0, 0), CodeBase = new Uri("file:///opt/Plate.Tools.dll").AbsoluteUri });
+            var otherVersion = AssemblyDefinitionModel.CreateFromAssemblyName(new AssemblyName("Plate.Tools") { Version = new Version(2, 0, 0, 0), CodeBase = name.CodeBase });
+            Assert.True(loaded.Equals(RecentAssemblyViewModel.CreateSuccessModel(otherFolder)));
+            Assert.False(loaded.Equals(RecentAssemblyViewModel.CreateSuccessModel(otherVersion)));
+        }
+    }
+}
