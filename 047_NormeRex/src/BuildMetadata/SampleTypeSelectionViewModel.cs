@@ -173,7 +173,7 @@ namespace BuildMetadata
                 Id = maxId,
                 Colour = Colors.Lime.ToString(),
                 Name = string.Format("SampleType{0}", maxId),
-                InherentType = InherentType.Test,
+                InherentType = InherentType.Unknown,
                 InherentTypeSpecified = true
             };
             var viewModel = CheckableSampleTypeViewModel.Create(Container, type,

@@ -5,7 +5,9 @@ using System.Windows.Data;
 using NormeRex.Desktop.Controls;
 using NormeRex.Desktop.Wizard.Steps;
 using NormeRex.PlugIns;
+using NormeRex.PlugIns.Desktop;
 using Syncfusion.Windows.Shared;
+using ColorPicker = Syncfusion.Windows.Shared.ColorPicker;
 
 namespace BuildMetadata
 {

@@ -5,22 +5,11 @@ namespace NormeRex.Data.Xml {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class ColumnCellsReference {
+    public class ColumnCellsReference : DataReferenceBase {
         
-        private string referenceField;
         
         public ColumnCellsReference() {
         }
         
-        /// <remarks/>
-        [System.Xml.Serialization.XmlAttributeAttribute()]
-        public string Reference {
-            get {
-                return this.referenceField;
-            }
-            set {
-                this.referenceField = value;
-            }
-        }
     }
 }

@@ -5,22 +5,11 @@ namespace NormeRex.Data.Xml {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class PositionCellsReference {
+    public class PositionCellsReference : DataReferenceBase {
         
-        private string referenceField;
         
         public PositionCellsReference() {
         }
         
-        /// <remarks/>
-        [System.Xml.Serialization.XmlAttributeAttribute()]
-        public string Reference {
-            get {
-                return this.referenceField;
-            }
-            set {
-                this.referenceField = value;
-            }
-        }
     }
 }

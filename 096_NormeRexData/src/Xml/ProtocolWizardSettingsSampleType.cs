@@ -29,5 +29,13 @@ namespace NormeRex.Data.Xml
 		/// <remarks/>
 		[XmlIgnore]
 		public bool InherentTypeSpecified { get; set; }
+
+		/// <remarks>Whether the wizard offers the sample type selected from the start.</remarks>
+		[XmlAttribute]
+		public bool Default { get; set; }
+
+		/// <remarks/>
+		[XmlIgnore]
+		public bool DefaultSpecified { get; set; }
 	}
 }

@@ -25,7 +25,7 @@ namespace NormeRex.Constants
         /// </summary>
         /// <param name="path">The path to analyze</param>
         /// <returns>Returns whether or not the given path has an Excel extention</returns>
-        public static bool IsExcelPath( string path )
+        public static bool IsExcelPath( this string path )
         {
             // Returning early for null or empty keeps EndsWith from being called on a null path.
             if ( string.IsNullOrEmpty( path ) ) return false;

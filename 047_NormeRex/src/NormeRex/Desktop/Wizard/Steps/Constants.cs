@@ -5,7 +5,6 @@ using NormeRex.Data.Layout;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.DataImport;
-using NormeRex.PlugIns.DI;
 using NormeRex.PlugIns.Notifications;
 using NormeRex.Types;
 

@@ -7,9 +7,7 @@ using System.Linq;
 using System.Windows;
 using GalaSoft.MvvmLight.CommandWpf;
 using NormeRex.Data.Import;
-using NormeRex.Desktop.Controls.Primitives;
-using NormeRex.Desktop.Controls.Primitives.PropertyGrid;
-using NormeRex.Desktop.DI;
+using DataType = NormeRex.Data.DataType;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.DataImport;
 using NormeRex.PlugIns.Desktop;
@@ -17,6 +15,7 @@ using NormeRex.PlugIns.IO;
 using NormeRex.PlugIns.Licensing;
 using NormeRex.PlugIns.Validation;
 using NormeRex.Desktop.Security;
+using NormeRex.Common;
 
 namespace NormeRex.Desktop.Wizard.Steps
 {
@@ -54,8 +53,8 @@ namespace NormeRex.Desktop.Wizard.Steps
 
             // Multiple-plate mode and the existing import configuration are offered only for raw
             // data, whatever the caller passes.
-            IsOpenedAsMultiplePlate = isMultipleFilesAllowed && DataType == DataType.RawData;
-            ImportConfigExists = importConfigExists && DataType == DataType.RawData;
+            IsOpenedAsMultiplePlate = isMultipleFilesAllowed && DataType == DataType.Measurements;
+            ImportConfigExists = importConfigExists && DataType == DataType.Measurements;
             // When an import configuration exists, it is used by default.
             UseExistingImportConfig = ImportConfigExists;
 
@@ -499,7 +498,7 @@ namespace NormeRex.Desktop.Wizard.Steps
         private bool GetHasSecurityErrors()
         {
             // Only the rule registered under FileNameSecurity counts as a security error. That
-            // rule exists only when the Encryption license feature is present, so without it this
+            // rule exists only when the EnhancedSecurity license feature is present, so without it this
             // is always false.
             var list = RuleMap.Where(i => i.Key.Equals("FileNameSecurity")).Select(i => i.Value).ToList();
             // The rules are re-run here so the result reflects the current files, not the last
@@ -556,7 +555,7 @@ namespace NormeRex.Desktop.Wizard.Steps
             AddRule(() => Filename, isSingleValidation);
             AddRule(() => Files, isMultiValidation);
 
-            if (_licenseFeatures.HasFeature(Features.Encryption))
+            if (_licenseFeatures.HasFeature(Features.EnhancedSecurity))
             {
                 // One registration covers both the single-file and multi-file rules, so security
                 // checks apply in either mode.
@@ -605,7 +604,7 @@ namespace NormeRex.Desktop.Wizard.Steps
         /// </summary>
         private void UpdateAutoImportMeasurementsEnability()
         {
-            if(DataType == DataType.RawData)
+            if(DataType == DataType.Measurements)
             {
                 // Using an existing import configuration and auto-importing measurements exclude
                 // each other. Other data types leave the enablement untouched.

@@ -3,6 +3,7 @@ using System.Linq;
 using System.IO;
 using NormeRex.Constants;
 using NormeRex.Data.Import;
+using DataType = NormeRex.Data.DataType;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns.DataImport;
 using NormeRex.PlugIns.ImportMethod;

@@ -8,12 +8,10 @@ using GalaSoft.MvvmLight;
 using NormeRex.Data;
 using NormeRex.Data.Cells;
 using NormeRex.Data.Import;
-using NormeRex.Data.Import.Text;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns.DataImport;
 using NormeRex.PlugIns.IO;
 using NormeRex.PlugIns.Notifications;
-using NormeRex.RichText;
 using NormeRex.Types;
 
 using Binding = System.Windows.Data.Binding;

@@ -60,7 +60,7 @@ namespace NormeRex.Desktop.Wizard.Steps
 
         private static string GetMeasurementTypeDescription(MatrixType type)
         {
-            return type == MatrixType.Kinetic ? "Kinetic" : String.Format("{0}", type);
+            return type == MatrixType.Kinetics ? "Kinetic" : String.Format("{0}", type);
         }
 
         /// <summary>
@@ -114,11 +114,11 @@ namespace NormeRex.Desktop.Wizard.Steps
         {
             // Only kinetic matrices get an X axis; it is time-stamped when the options ask for
             // timestamps, otherwise cycle-numbered.
-            if (matrix.Type == MatrixType.Kinetic)
+            if (matrix.Type == MatrixType.Kinetics)
             {
                 matrix.XAxisTypeSpecified = true;
                 matrix.XAxisType = options.KineticsIncludeTimeStamp
-                    ? AxisType.TimeUTC
+                    ? AxisType.Time
                     : AxisType.Cycle;
             }
         }

@@ -1,5 +1,4 @@
 using NormeRex.PlugIns;
-using NormeRex.Data.Reporting;
 using NormeRex.Macro.Desktop;
 using NormeRex.Macro.Desktop.Utility;
 using NormeRex.Macro;

@@ -1,5 +1,4 @@
 using System;
-using NormeRex.Types.Desktop;
 using NormeRex.PlugIns;
 using NormeRex.Desktop.Dialogs;
 

@@ -28,6 +28,14 @@ namespace NormeRex.Desktop.Wizard.Steps
 		private Dispatcher UIDispatcher => _uiDispatcher;
 
 		/// <summary>
+		/// Resolves the step from the container on the UI dispatcher.
+		/// </summary>
+		public T Create<T>() where T : IWizardStep
+		{
+			return Create<T>(() => Container.Resolve<T>());
+		}
+
+		/// <summary>
 		/// Resolves the step from the container and runs the initializer on it, both on the UI
 		/// dispatcher.
 		/// </summary>
