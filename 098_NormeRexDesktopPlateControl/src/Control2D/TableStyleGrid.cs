@@ -18,6 +18,7 @@ using StringAlignment = System.Drawing.StringAlignment;
 using MessageBox = System.Windows.MessageBox;
 using TextRenderer = System.Windows.Forms.TextRenderer;
 using Cursors = System.Windows.Input.Cursors;
+using Cursor = System.Windows.Input.Cursor;
 
 #endregion
 

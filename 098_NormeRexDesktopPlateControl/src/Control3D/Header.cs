@@ -8,7 +8,7 @@ namespace NormeRex.Desktop.PlateControl.Control3D
     class Header : CubePlate
     {
         #region Свойства
-        public LocationType LocType {get;set;}
+        public Enumerations.LocationType LocType {get;set;}
         #endregion
     }
 }

@@ -11,6 +11,7 @@ using NormeRex.Desktop.PlateControl.Enumerations;
 using NormeRex.Desktop.PlateControl.Exceptions;
 using NormeRex.Desktop.PlateControl.Points;
 using NormeRex.Desktop.PlateControl.PlateControlData.Element;
+using Cursor = System.Windows.Input.Cursor;
 
 namespace NormeRex.Desktop.PlateControl.PlateControlData
 {

@@ -1,4 +1,4 @@
-namespace PlateControls {
+namespace NormeRex.Desktop.PlateControl {
 	
 	
 	/// <summary>
@@ -11,14 +11,14 @@ namespace PlateControls {
 	[global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
 	[global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
 	[global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-	internal class GraphicResources {
+	internal class PlateResources {
 		
 		private static global::System.Resources.ResourceManager resourceMan;
 		
 		private static global::System.Globalization.CultureInfo resourceCulture;
 		
 		[global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
-		internal GraphicResources() {
+		internal PlateResources() {
 		}
 		
 		/// <summary>
@@ -28,7 +28,7 @@ namespace PlateControls {
 		internal static global::System.Resources.ResourceManager ResourceManager {
 			get {
 				if (object.ReferenceEquals(resourceMan, null)) {
-					global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("A.Resources", typeof(GraphicResources).Assembly);
+					global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("A.Resources", typeof(PlateResources).Assembly);
 					resourceMan = temp;
 				}
 				return resourceMan;

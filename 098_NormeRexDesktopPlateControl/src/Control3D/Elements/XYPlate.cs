@@ -7,6 +7,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Media.Media3D;
 using NormeRex.Desktop.PlateControl.Enumerations;
 using NormeRex.Desktop.PlateControl.Points;
+using Point3D = System.Windows.Media.Media3D.Point3D;
 
 namespace NormeRex.Desktop.PlateControl.Control3D.Elements
 {
