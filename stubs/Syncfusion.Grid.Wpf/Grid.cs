@@ -112,11 +112,11 @@ namespace Syncfusion.Windows.Controls.Grid
         }
     }
 
-    public enum GridControlLengthUnitType { None, Auto, Star, Pixel }
+    public enum GridControlLengthUnitType { None }
 
-    public enum GridWrapCellBehavior { None, WrapRow, WrapBothDirection }
+    public enum GridWrapCellBehavior { None, WrapBothDirection }
 
-    public enum EnterKeyBehaviour { None, MoveToNextRow, Edit }
+    public enum EnterKeyBehaviour { None, Edit }
 
     [Flags]
     public enum GridSelectionFlags { None = 0, Cell = 1, Keyboard = 2 }
