@@ -135,6 +135,21 @@ namespace NormeRex.Tests
                 "<GroupTable Id=\"Results\" RepOrientation=\"Vertical\" " + Exr + "><Header><Col exr:MergeColumns=\"2\">Sample</Col></Header></GroupTable>"));
         }
 
+        // 068's chart axis scaling: a data range is widened to about ten ticks of 2, 5 or 10 times a power of ten.
+        [Fact]
+        public void ChartAxisRangeIsWidenedToNiceTickBoundaries()
+        {
+            Type rangeType = Library.GetType("Charting.SegmentRange");
+            MethodInfo expand = Library.GetType("Charting.AxisScaling").GetMethod("ExpandToTickBoundaries");
+            object range = expand.Invoke(null, new[] { Activator.CreateInstance(rangeType, 3.0, 97.0) });
+            Assert.Equal(0.0, (double)rangeType.GetProperty("Min").GetValue(range));
+            Assert.Equal(100.0, (double)rangeType.GetProperty("Max").GetValue(range));
+
+            range = expand.Invoke(null, new[] { Activator.CreateInstance(rangeType, 0.013, 0.0475) });
+            Assert.Equal(0.01, (double)rangeType.GetProperty("Min").GetValue(range), 10);
+            Assert.Equal(0.05, (double)rangeType.GetProperty("Max").GetValue(range), 10);
+        }
+
         [Fact]
         public void ConvertingAMissingReportFileThrows()
         {
