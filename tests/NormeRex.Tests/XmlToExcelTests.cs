@@ -89,6 +89,27 @@ namespace NormeRex.Tests
             }
         }
 
+        // Replicates of a table in horizontal orientation (separator lines under each row) stand one under the other;
+        // the sample's cell spans them and the next sample starts below.
+        [Fact]
+        public void ReplicatesOfAHorizontalTableStandUnderEachOther()
+        {
+            object writer = Renderer("GetWorkbookPartProvider");
+            ElementInfo table = Parse(writer,
+                "<GroupTable Id=\"Replicates\" RepOrientation=\"Horizontal\"><Header><Col>Sample</Col><Col>OD</Col></Header>" +
+                "<Row><Col>S1</Col><Col><Rep>0.5</Rep><Rep>0.7</Rep></Col></Row><Row><Col>S2</Col><Col><Rep>0.9</Rep></Col></Row></GroupTable>");
+            using (var workbook = new Workbook())
+            {
+                Worksheet worksheet = workbook.Worksheets[0];
+                Render(writer, worksheet, table);
+                Assert.Equal(0.5, worksheet.Cells["B2"].DoubleValue);
+                Assert.Equal(0.7, worksheet.Cells["B3"].DoubleValue);
+                Assert.True(worksheet.Cells["A2"].IsMerged);
+                Assert.Equal("S2", worksheet.Cells["A4"].StringValue);
+                Assert.Equal(0.9, worksheet.Cells["B4"].DoubleValue);
+            }
+        }
+
         [Fact]
         public void ChartSeriesIsPlottedFromItsHiddenColumnsXBesideY()
         {
