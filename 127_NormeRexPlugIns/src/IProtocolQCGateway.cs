@@ -10,11 +10,11 @@ namespace NormeRex.PlugIns
     {
         bool Exists();
         bool IsIncludedToReport();
-        QualityControl Get();
+        Data.Xml.QualityControl Get();
         /// <summary>
         /// Without an explicit flag, setting quality control leaves it out of the report.
         /// </summary>
-        void Set(QualityControl qualityControl, bool includeToReport = false);
+        void Set(Data.Xml.QualityControl qualityControl, bool includeToReport = false);
         void Remove();
     }
 }

@@ -7,7 +7,7 @@ namespace NormeRex.PlugIns
     /// </summary>
     public interface IQCGateway : IReadOnlyQCGateway
     {
-        void Set(QualityControl qualityControl);
+        void Set(Data.Xml.QualityControl qualityControl);
 
         void Remove();
     }

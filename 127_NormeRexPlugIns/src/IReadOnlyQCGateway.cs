@@ -5,9 +5,9 @@ namespace NormeRex.PlugIns
     /// <summary>
     /// Read-only view that also lets observers subscribe to quality-control changes.
     /// </summary>
-    public interface IReadOnlyQCGateway : IObservable<QualityControl>
+    public interface IReadOnlyQCGateway : IObservable<Data.Xml.QualityControl>
     {
         bool Exists();
-        QualityControl Get();
+        Data.Xml.QualityControl Get();
     }
 }

@@ -12,7 +12,7 @@ namespace NormeRex.PlugIns.Scripts
     /// </summary>
     private enum GatewayCall { None, SetQualityControl, RemoveQualityControl }
     private bool _includeToReport;
-    private QualityControl _qualityControl;
+    private Data.Xml.QualityControl _qualityControl;
     private GatewayCall _latestCall;
 
     public TransactionQualityControlGateway(IProtocolQCGateway protocolQCGateway)
@@ -31,7 +31,7 @@ namespace NormeRex.PlugIns.Scripts
     private IProtocolQCGateway ProtocolQCGateway => protocolQCGateway;
     private bool IncludeToReport { get => _includeToReport; set => _includeToReport = value; }
 
-    private QualityControl QualityControl { get => _qualityControl; set => _qualityControl = value; }
+    private Data.Xml.QualityControl QualityControl { get => _qualityControl; set => _qualityControl = value; }
     private GatewayCall LatestCall { get => _latestCall; set => _latestCall = value; }
 
     public bool Exists()
@@ -39,12 +39,12 @@ namespace NormeRex.PlugIns.Scripts
       return QualityControl != null;
     }
 
-    public QualityControl Get()
+    public Data.Xml.QualityControl Get()
     {
       return QualityControl;
     }
 
-    public void Set(QualityControl qualityControl, bool includeToReport = false)
+    public void Set(Data.Xml.QualityControl qualityControl, bool includeToReport = false)
     {
       QualityControl = qualityControl;
       // Once set, IncludeToReport stays true for later Set calls that pass false.

@@ -26,6 +26,21 @@ namespace NormeRex.Data.Analysis
 
         public List<UncalculatedExpression> UncalculatedExpressions { get; } = new List<UncalculatedExpression>();
 
+        /// <summary>
+        /// The outputs of an analysis evaluated before: the transform output variables saved with its evaluation
+        /// results, by their reference names and containers.
+        /// </summary>
+        public static AnalysisOutputs LoadFromEvaluationResults(EvaluationResults evaluationResults)
+        {
+            var outputs = new AnalysisOutputs();
+            foreach (var variable in evaluationResults?.TransformOutputVariables ?? new EvaluationResultsVariable[0])
+            {
+                outputs.AddVariable(AnalysisVariable.Create(variable.ReferenceName, variable.Value, 0, variable.ContainerIndex, 0, false));
+            }
+
+            return outputs;
+        }
+
         public void AddVariable(AnalysisVariable variable)
         {
             analysisVariables.Add(variable);

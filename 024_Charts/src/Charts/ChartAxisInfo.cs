@@ -58,7 +58,7 @@ namespace Charts
 
             var predicate = new Func<double, bool>(IsResultOutOfSDRange);
 
-            return EvaluationResults.IndexesWhere(predicate).ToArray();
+            return EnumerableExtensions.IndexesWhere(EvaluationResults, predicate).ToArray();
         }
 
         private bool IsResultOutOfSDRange(double result)

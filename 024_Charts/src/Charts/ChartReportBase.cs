@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using NormeRex.Data;
 using NormeRex.Data.ReportConverter;
 using NormeRex.Data.Xml;
 using NormeRex.Data.Helpers;
@@ -69,7 +70,7 @@ namespace Charts
                 MaxY = chartDataRange.Max,
                 ChartSeries = GetChartSeries().ToArray(),
                 Style = style,
-                ChartCustomization = Settings.ChartCustomization ?? ChartCustomizationExtensions.CreateChartCustomization(CustomizableChartType.QualityControl)
+                ChartCustomization = Settings.ChartCustomization ?? ChartCustomizationExtensions.CreateChartCustomization(CustomizableChartType.QCResults)
             };
             yield return CreateChart(chartCreationData);
         }
@@ -98,14 +99,14 @@ namespace Charts
         {
             // The range is widened by a 0.1 margin so the limit lines and extreme points are not
             // drawn on the plot edge.
-            return AxisRange.WithMargin(ComputeDataRange(), 0.1);
+            return AxisRange.Pad(ComputeDataRange(), 0.1);
         }
 
         protected virtual AxisRange ComputeDataRange()
         {
             // An empty preset DataRange means the range comes from the evaluation results
             // themselves.
-            return DataRange.IsEmpty ? AxisRange.Create(EvaluationResults) : DataRange;
+            return DataRange.IsInfiniteOrNaN ? AxisRange.GetFromEnumerable(EvaluationResults) : DataRange;
         }
 
         private BaseReportElement CreateChart(ChartContext chartData)
@@ -117,8 +118,8 @@ namespace Charts
             };
             // The last argument marks which axis is being customized: false for the X axis, true
             // for the Y axis.
-            ConvertersHelper.ApplyCustomizationToAxis(axis[0], chartData.ChartCustomization, CustomizableChartType.QualityControl, false);
-            ConvertersHelper.ApplyCustomizationToAxis(axis[1], chartData.ChartCustomization, CustomizableChartType.QualityControl, true);
+            ConvertersHelper.ApplyCustomizationToAxis(axis[0], chartData.ChartCustomization, CustomizableChartType.QCResults, false);
+            ConvertersHelper.ApplyCustomizationToAxis(axis[1], chartData.ChartCustomization, CustomizableChartType.QCResults, true);
 
             var chart = new ReportChart
             {
@@ -130,7 +131,7 @@ namespace Charts
                 FitLine = new ReportChartFitLine { Type = ReportChartFitLineType.InvertedStep },
                 LegendPosition = Position.Left,
                 LegendPositionSpecified = true,
-                CustomizableChartType = CustomizableChartType.QualityControl,
+                CustomizableChartType = CustomizableChartType.QCResults,
                 CustomizableChartTypeSpecified = true,
                 Width = MaxElementWidth,
                 Height = "345pt",
@@ -156,7 +157,7 @@ namespace Charts
             return new ReportChartAxis
             {
                 Type = ReportChartAxisType.Category,
-                Id = ReportChartAxisID.X,
+                Id = ReportChartAxisID.x,
                 Title = "Observation",
                 Min = 1,
                 MinSpecified = true,
@@ -173,7 +174,7 @@ namespace Charts
             return new ReportChartAxis
             {
                 Type = ReportChartAxisType.Category,
-                Id = ReportChartAxisID.Y,
+                Id = ReportChartAxisID.y,
                 Title = result.YAxisTitle,
                 Min = result.MinY,
                 MinSpecified = true,

@@ -14,7 +14,7 @@ namespace Charts
 		protected internal CusumChart(ObservationSet observations)
 			: base(observations)
 		{
-			DataRange = CreateDataRange(0d, SD, Settings.SDLimits);
+			DataRange = CalculateDataRange(0d, SD, Settings.SDLimits);
 			// Materialised once so the running sums are computed a single time; both sums start at
 			// zero.
 			bounds = CalculateBounds(0d).ToArray();
@@ -36,7 +36,7 @@ namespace Charts
 				return Array.Empty<int>();
 			}
 
-			return bounds.IndexesWhere(IsOutOfRange).ToArray();
+			return EnumerableExtensions.IndexesWhere(bounds, IsOutOfRange).ToArray();
 		}
 
 		private bool IsOutOfRange(CusumBounds point)
@@ -72,7 +72,7 @@ namespace Charts
 			List<double> list2 = list;
 			// Limit lines are included so the axis always shows them alongside both sums; an empty
 			// range adds nothing.
-			if (!DataRange.IsEmpty)
+			if (!DataRange.IsInfiniteOrNaN)
 			{
 				list2.Add(DataRange.Max);
 				list2.Add(DataRange.Min);
@@ -136,7 +136,7 @@ namespace Charts
 		private IEnumerable<ReportChartSeries> GetLimitLines(int startIndex, int count, ChartReportBase.SeriesStyle appearance)
 		{
 			// No limit lines are drawn when the range is empty.
-			if (!DataRange.IsEmpty)
+			if (!DataRange.IsInfiniteOrNaN)
 			{
 				yield return CreateLimitSeries(startIndex, count, DataRange.Max, "Upper CUSUM", appearance);
 				yield return CreateLimitSeries(startIndex, count, DataRange.Min, "Lower CUSUM", appearance);

@@ -24,7 +24,7 @@ namespace Charts
             var isExpressionSupported = AreAllExpressionSupported();
             // Logger is read from the base, which the base constructor has already set by this
             // point.
-            evaluatorProvider = new ObservationEvaluatorProvider(Logger, isExpressionSupported);
+            evaluatorProvider = new XmlTransformer(Logger, isExpressionSupported);
         }
 
         protected override IEvaluatorProvider EvaluatorProvider

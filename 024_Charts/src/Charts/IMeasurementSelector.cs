@@ -3,7 +3,6 @@ using NormeRex.Data.MatrixTransform;
 using NormeRex.Data.Xml;
 using NormeRex.QualityControl;
 using NormeRex.QualityControl.Reports;
-using Level = NormeRex.Data.Xml.Level;
 
 namespace Charts
 {

@@ -31,7 +31,7 @@ internal abstract class ControlChartBase : ChartReportBase
         sdLimits = Math.Round(Settings.SDLimits);
         // The range is built in the constructor from the rounded limit, so a setting of 2.0004
         // gives the same range as 2.
-        DataRange = CreateDataRange(Mean, SD, SDLimits);
+        DataRange = CalculateDataRange(Mean, SD, SDLimits);
     }
 
     private double SDLimits => sdLimits;

@@ -2,7 +2,6 @@ using GalaSoft.MvvmLight.CommandWpf;
 using NormeRex.Common;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Dialogs;
-using NormeRex.Desktop.Security.Common;
 using NormeRex.Desktop.Tools;
 using NormeRex.Macro;
 using NormeRex.Macro.Desktop;

@@ -2,7 +2,6 @@ using GalaSoft.MvvmLight;
 using NormeRex.Data;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.QualityControl.Wizard.Models;
-using NormeRex.Desktop.Validation;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Validation;
 using System;
@@ -54,10 +53,10 @@ namespace NormeRex.Desktop.QualityControl.Wizard.ViewModels
 		/// </summary>
 		private static readonly IReadOnlyList<StandardDeviationLimit> _standardDeviationLimits = new List<StandardDeviationLimit>
 		{
-			new StandardDeviationLimit(description: "(No limit)", value: 0.0),
-			new StandardDeviationLimit(description: "1", value: 1.0),
-			new StandardDeviationLimit(description: "2", value: 2.0),
-			new StandardDeviationLimit(description: "3", value: 3.0)
+			new StandardDeviationLimit(name: "(No limit)", value: 0.0),
+			new StandardDeviationLimit(name: "1", value: 1.0),
+			new StandardDeviationLimit(name: "2", value: 2.0),
+			new StandardDeviationLimit(name: "3", value: 3.0)
 		};
 
 		private static readonly IReadOnlyList<OutputType> _outputTypes = Enum
@@ -210,7 +209,7 @@ namespace NormeRex.Desktop.QualityControl.Wizard.ViewModels
 				{
 					case OutputType.ControlChart:
 					case OutputType.LeveyJennings:
-					case OutputType.CUSUM:
+					case OutputType.Cusum:
 						return true;
 				}
 
@@ -331,7 +330,7 @@ namespace NormeRex.Desktop.QualityControl.Wizard.ViewModels
 				case OutputType.LeveyJennings:
 					return SelectedStandardDeviationLimit.Value;
 
-				case OutputType.CUSUM:
+				case OutputType.Cusum:
 					return Limits;
 			}
 

@@ -10,5 +10,21 @@ namespace NormeRex.Data.Xml {
         
         public QualityControlFiles() {
         }
+        
+        /// <summary>Results files named one by one.</summary>
+        [System.Xml.Serialization.XmlElementAttribute("File")]
+        public QualityControlFile[] File { get; set; }
+        
+        /// <summary>A folder searched with <see cref="Search"/> for results files.</summary>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string Folder { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string Search { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public SortBy SortBy { get; set; }
+        
+        public Limit Limit { get; set; }
     }
 }

@@ -17,5 +17,11 @@ namespace NormeRex.Data.Xml {
         
         [global::System.Xml.Serialization.XmlAttributeAttribute()]
         public ObservationsArrangement Arrangement { get; set; }
+        
+        /// <summary>
+        /// How the report's sheets are scaled when printed.
+        /// </summary>
+        [global::System.Xml.Serialization.XmlAttributeAttribute()]
+        public SheetPrintScaling SheetPrintScaling { get; set; }
     }
 }

@@ -12,5 +12,7 @@ namespace NormeRex.Data.Xml
 
 		/// <remarks/>
 		Vertical,
+
+		Portrait,
 	}
 }

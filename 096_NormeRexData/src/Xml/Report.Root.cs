@@ -80,6 +80,9 @@ namespace NormeRex.Data.Xml {
         [System.Xml.Serialization.XmlAttributeAttribute()]
         public SheetPrintScaling SheetPrintScaling { get; set; }
         
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool SheetPrintScalingSpecified { get; set; }
+        
         [System.Xml.Serialization.XmlAttributeAttribute()]
         public string SheetOrdering { get; set; }
         

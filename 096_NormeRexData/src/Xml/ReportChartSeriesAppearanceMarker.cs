@@ -23,5 +23,7 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         StockImage,
+        
+        X,
     }
 }

@@ -14,5 +14,9 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         ReportWeb,
+        
+        Item2,
+        
+        Item3,
     }
 }

@@ -26,5 +26,7 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         HTML,
+        
+        Area,
     }
 }

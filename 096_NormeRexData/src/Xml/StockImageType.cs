@@ -48,5 +48,15 @@ namespace NormeRex.Data.Xml {
         BP,
         ArrowheadPink,
         Animal,
+        
+        Tick,
+        
+        Cross,
+        
+        Error,
+        
+        TriangleUp,
+        
+        TriangleDown,
     }
 }

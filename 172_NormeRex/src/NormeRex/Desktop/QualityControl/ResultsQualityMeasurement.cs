@@ -331,9 +331,9 @@ namespace NormeRex.Desktop.QualityControl
                 throw new InvalidOperationException("Invalid package.");
             var evaluationResult = ModelSerializer.DeserializeFile<EvaluationResults>(evaluationResultFilePath);
             var assayRunDetails = ModelSerializer.DeserializeFile<AssayRunDetails>(assayRunDetailsFilePath);
-            // Sample value sets are not supplied and fitting is turned off, so the context only
-            // reflects results that were already evaluated.
-            var processorData = ProcessorDataFactory .Create(evaluationResult, assayRunDetails, sampleValueSets: null, isFittingActive: false);
+            // No plate-level vector properties are supplied, so the context only reflects results
+            // that were already evaluated.
+            var processorData = ProcessorDataFactory .Create(evaluationResult, assayRunDetails);
             var analysisOutputs = AnalysisOutputs.LoadFromEvaluationResults(evaluationResult);
             return AnalysisContextFactory.Build(processorData, analysisOutputs);
         }

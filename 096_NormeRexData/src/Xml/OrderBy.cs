@@ -1,0 +1,11 @@
+namespace NormeRex.Data.Xml {
+    
+    
+    [System.SerializableAttribute()]
+    public enum OrderBy {
+        
+        MostRecentFirst,
+        
+        OldestFirst,
+    }
+}

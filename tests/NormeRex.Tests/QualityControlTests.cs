@@ -1,0 +1,142 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using NormeRex.Data;
+using NormeRex.Data.Xml;
+using NormeRex.Desktop.IO;
+using NormeRex.Desktop.QualityControl;
+using NormeRex.PlugIns.IO;
+using NormeRex.PlugIns.Logging;
+using NormeRex.QualityControl;
+using NormeRex.QualityControl.Reports;
+using Xunit;
+
+namespace NormeRex.Tests
+{
+    using QualityControl = NormeRex.Data.Xml.QualityControl;
+
+    // Issue 14 (qc): the QC settings (*.qc.xml), the results files they name, and the QC analysis (024) of results
+    // reports as the Analysis program's reporter runs it (172's current results measurement, 024's rules and tables).
+    public class QualityControlTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "qc-" + Guid.NewGuid().ToString("N"));
+        private readonly TestLog log = new TestLog();
+
+        public QualityControlTests()
+        {
+            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+            Directory.CreateDirectory(folder);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void QcSettingsFileIsSavedAndReadAndItsFolderGivesTheNewestResultsWithinTheLimit()
+        {
+            for (int i = 1; i <= 3; i++)
+            {
+                var run = Path.Combine(folder, "run" + i + ".assay-results");
+                File.WriteAllText(run, "results");
+                File.SetLastWriteTimeUtc(run, new DateTime(2026, 1, i, 0, 0, 0, DateTimeKind.Utc));
+            }
+            File.WriteAllText(Path.Combine(folder, "notes.txt"), "not a results file");
+            var qcFile = Path.Combine(folder, "control.qc.xml");
+            var settings = new QualityControl
+            {
+                Files = new QualityControlFiles
+                {
+                    Folder = folder,
+                    Search = "*.assay-results",
+                    Limit = new Limit { Number = 2, NumberSpecified = true, OrderBy = OrderBy.MostRecentFirst }
+                },
+                Observations = new[] { CreateObservation(new ObservationSettingsRule { Expression = "x<5", Description = "Below 5" }) }
+            };
+
+            Assert.True(ModelSerializer.SerializeToFile(settings, qcFile));
+            var read = qcFile.DeserializeFile<QualityControl>();
+
+            Assert.Equal("x<5", read.Observations.Single().Rules.Single().Expression);
+            Assert.True(read.Files.Limit.NumberSpecified);
+            var files = new QualitySettingsMeasurementEnumerator(FileOperations.Default, new DiskFileSystem(log)).Enumerate(read).ToList();
+            Assert.Equal(new[] { "run3", "run2" }, files.Select(f => f.Name));
+        }
+
+        [Fact]
+        public void QcAnalysisOfTheCurrentResultsReportsTheFailingRule()
+        {
+            var history = new[] { 4.0, 4.5 }.Select((value, i) =>
+                new ResultsQualityMeasurement(null, null, WriteReport("past" + i, value), "Run" + i, new DateTime(2026, 1, i + 1), new assay()));
+            var current = ResultsQualityMeasurement.CreateCurrent(null, null, WriteReport("current", 10), "Run3.assay-results", new assay());
+            var settings = new QualityControl
+            {
+                Files = new QualityControlFiles(),
+                Observations = new[]
+                {
+                    CreateObservation(
+                        new ObservationSettingsRule { Expression = "mean(obs)>0", Description = "Positive mean" },
+                        new ObservationSettingsRule { Expression = "x<5", Description = "Latest below 5" })
+                }
+            };
+
+            var result = new QualityControlAnalysis(new MeasurementList(history), log)
+                .PerformAnalysis(settings, new QcConfiguration(false), current);
+
+            Assert.True(result.IsSuccess, result.ErrorMessage);
+            var observation = result.ObservationReports.Single();
+            Assert.Equal(ObservationResultType.Fail, observation.Result.Type);
+            Assert.Equal("Latest below 5", observation.Result.Summary);
+            var rules = result.GenerateMergedReport().Items.OfType<GroupTable>().Single(t => t.Id == "ControlRulesTable");
+            Assert.Equal(new[] { " Pass", " Fail" }, rules.Row.Select(r => r.Col[0].Text[0]));
+            Assert.Equal("Yellow", rules.Row[1].BackColour);
+            Assert.Equal(new[] { 4.0, 4.5, 10.0 }, observation.Variables.Single(v => v.Name == "QC.Control").Value);
+        }
+
+        private static ObservationSettings CreateObservation(params ObservationSettingsRule[] rules)
+        {
+            return new ObservationSettings
+            {
+                Name = "Control",
+                Expression = "/Report/Value",
+                IsExpressionXPath = true,
+                Output = ObservationOutput.Table,
+                Rules = rules
+            };
+        }
+
+        private string WriteReport(string name, double value)
+        {
+            var path = Path.Combine(folder, name + ".report.xml");
+            File.WriteAllText(path, "<Report><Value>" + value.ToString(CultureInfo.InvariantCulture) + "</Value></Report>");
+            return path;
+        }
+
+        private sealed class MeasurementList : IQualityMeasurementProvider
+        {
+            private readonly IEnumerable<IQualityMeasurement> measurements;
+
+            public MeasurementList(IEnumerable<IQualityMeasurement> measurements)
+            {
+                this.measurements = measurements;
+            }
+
+            public IEnumerable<IQualityMeasurement> GetMeasurements(QualityControl qualityControl) => measurements;
+        }
+
+        private sealed class TestLog : ILog
+        {
+            public void SetApplicationName(string applicationName = null) { }
+            public void Trace(string message, Exception exception = null) { }
+            public void Debug(string message, Exception exception = null) { }
+            public void Info(string message, Exception exception = null) { }
+            public void Warn(string message, Exception exception = null) { }
+            public void Error(string message, Exception exception = null) { }
+            public void Fatal(string message, Exception exception = null) { }
+        }
+    }
+}
