@@ -97,6 +97,30 @@ namespace NormeRex.Tests
             Assert.Equal(new[] { 4.0, 4.5, 10.0 }, observation.Variables.Single(v => v.Name == "QC.Control").Value);
         }
 
+        [Fact]
+        public void LeveyJenningsObservationFailsWithTheResultOutsideItsSDLimitsHighlighted()
+        {
+            var runs = new[] { 10, 10.2, 9.8, 10.1, 9.9 }.Select((value, i) =>
+                new ResultsQualityMeasurement(null, null, WriteReport("run" + i, value), "Run" + i, new DateTime(2026, 1, i + 1), new assay()));
+            var current = ResultsQualityMeasurement.CreateCurrent(null, null, WriteReport("current", 15), "Run6.assay-results", new assay());
+            var observation = CreateObservation();
+            observation.Output = ObservationOutput.LeveyJennings;
+            observation.SDLimits = 2;
+            observation.SDLimitsSpecified = true;
+            var settings = new QualityControl { Files = new QualityControlFiles(), Observations = new[] { observation } };
+
+            var result = new QualityControlAnalysis(new MeasurementList(runs), log).PerformAnalysis(settings, new QcConfiguration(false), current);
+
+            Assert.True(result.IsSuccess, result.ErrorMessage);
+            Assert.Equal(ObservationResultType.Fail, result.ObservationReports.Single().Result.Type);
+            var report = result.GenerateMergedReport();
+            var chart = report.Items.OfType<ReportChart>().Single();
+            Assert.Equal("Levey–Jennings", chart.Title);
+            Assert.Equal(new[] { "6" }, chart.Data.Single(d => d.Name == "Above Range").Point.Select(p => p.X));
+            var summary = report.Items.OfType<GroupTable>().Single(t => t.Id == "ControlObservationsSummary");
+            Assert.Equal(" 1 (of 6) observations are outside the ±2SD range; these are highlighted.", summary.Row.Single().Col[0].Text[0]);
+        }
+
         private static ObservationSettings CreateObservation(params ObservationSettingsRule[] rules)
         {
             return new ObservationSettings
