@@ -58,8 +58,9 @@ namespace NormeRex.Tests
                 Observations = new[] { CreateObservation(new ObservationSettingsRule { Expression = "x<5", Description = "Below 5" }) }
             };
 
-            Assert.True(ModelSerializer.SerializeToFile(settings, qcFile));
-            var read = qcFile.DeserializeFile<QualityControl>();
+            // As the QC wizard saves and opens them (054's finish step and context factory).
+            FileOperations.Default.Serialize(qcFile, settings);
+            var read = FileOperations.Default.Deserialize<QualityControl>(qcFile, false);
 
             Assert.Equal("x<5", read.Observations.Single().Rules.Single().Expression);
             Assert.True(read.Files.Limit.NumberSpecified);
