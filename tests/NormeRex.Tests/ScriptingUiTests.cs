@@ -1,7 +1,12 @@
 namespace NormeRex.Tests
 {
     using System;
+    using System.Linq;
     using System.Reflection;
+    using NormeRex.Data;
+    using NormeRex.Data.Report;
+    using NormeRex.Data.Xml;
+    using NormeRex.PlugIns;
     using NormeRex.Scripting;
     using NormeRex.Scripting.Ui.ViewModels;
     using Xunit;
@@ -42,6 +47,38 @@ namespace NormeRex.Tests
             var otherVersion = AssemblyDefinitionModel.CreateFromAssemblyName(new AssemblyName("Plate.Tools") { Version = new Version(2, 0, 0, 0), CodeBase = name.CodeBase });
             Assert.True(loaded.Equals(RecentAssemblyViewModel.CreateSuccessModel(otherFolder)));
             Assert.False(loaded.Equals(RecentAssemblyViewModel.CreateSuccessModel(otherVersion)));
+        }
+    }
+
+    /// <summary>
+    /// Issue 6: the report XML of an analysis built from its report data (table data) by the report converter the
+    /// engine's report generators are given (IReportConverter; 096's converters, see README on 038).
+    /// </summary>
+    public class ReportBuildersTests
+    {
+        [Fact]
+        public void ReportXmlIsBuiltFromTheReportDataOfAnAnalysis()
+        {
+            IReportConverter converter = NormeRex.Data.ReportConverter.ReportConverter.Instance;
+
+            var report = converter.Convert(new ITableData[]
+            {
+                new TextData { Id = "Summary", Title = "Summary", Text = "12 of 12 wells passed", IsBold = true },
+                new NoteData { Id = "Remarks", Text = " ", ExcludeIfEmpty = true },
+                new NoteData { Id = "Notes" },
+            });
+
+            var texts = report.Items.Cast<ReportText>().ToArray();
+            Assert.Equal(new[] { "SummaryTitle", "Summary", "NotesTitle", "Notes" }, texts.Select(t => t.Id));
+            Assert.Equal("Summary:", texts[0].Text.Single());
+            Assert.True(texts[1].Bold);
+            // An empty note marked to be left out is; another prints its placeholder in italics
+            Assert.Equal("(No notes specified.)", texts[3].Text.Single());
+            Assert.True(texts[3].Italics);
+
+            var xml = ModelSerializer.SerializeToString(report);
+            Assert.Equal(new[] { "Summary:", "12 of 12 wells passed", "Notes:", "(No notes specified.)" },
+                ModelSerializer.DeserializeString<Report>(xml).Items.Cast<ReportText>().Select(t => t.Text.Single()));
         }
     }
 }

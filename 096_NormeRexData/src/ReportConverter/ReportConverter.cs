@@ -8,7 +8,7 @@ using Unity;
 
 namespace NormeRex.Data.ReportConverter
 {
-    public class ReportConverter
+    public class ReportConverter : NormeRex.PlugIns.IReportConverter
     {
         #region Singleton...
 
