@@ -36,6 +36,7 @@ namespace NormeRex.Data.Xml {
         }
         
         /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
         public abstract string Reference { get; set; }
     }
 }
