@@ -345,7 +345,7 @@ namespace NormeRex.Desktop.PlateControl
             set
             {
                 // The well shape can be changed only for numeric and textual plates.
-                if (plateData.PlateControlDataType == PlateControlDataType.Numerical ||
+                if (plateData.PlateControlDataType == PlateControlDataType.Numeric ||
                     plateData.PlateControlDataType == PlateControlDataType.Textual)
                 {
                     this.plateData.PosShape = value;
@@ -472,7 +472,7 @@ namespace NormeRex.Desktop.PlateControl
                         this.plateData = new PlateDataXY();
                     else if (value == PlateControlDataType.XYZList)
                         this.plateData = new PlateDataXYZ();
-                    else if (value == PlateControlDataType.Numerical || value == PlateControlDataType.Textual)
+                    else if (value == PlateControlDataType.Numeric || value == PlateControlDataType.Textual)
                         this.plateData = new PlateDataNumeric();
 
                     plateData.LoadParameterFromObject(plateDataF);
@@ -581,14 +581,14 @@ namespace NormeRex.Desktop.PlateControl
             get
             {
                 // Non-numerical plates report Auto, and the setter refuses a format for them.
-                if (plateData.PlateControlDataType == PlateControlDataType.Numerical)
+                if (plateData.PlateControlDataType == PlateControlDataType.Numeric)
                     return (plateData.NumericFormat);
                 return (NumericFormat.Auto);
             }
 
             set
             {
-                if (plateData.PlateControlDataType == PlateControlDataType.Numerical)
+                if (plateData.PlateControlDataType == PlateControlDataType.Numeric)
                 {
                     plateData.NumericFormat = value;
                     plateView.NumericFormat = plateData.NumericFormat;
@@ -603,7 +603,7 @@ namespace NormeRex.Desktop.PlateControl
         {
             get
             {
-                if (plateData.PlateControlDataType == PlateControlDataType.Numerical)
+                if (plateData.PlateControlDataType == PlateControlDataType.Numeric)
                 {
                     return plateData.NumericFormatData;
                 }
@@ -620,7 +620,7 @@ namespace NormeRex.Desktop.PlateControl
                 }
                 else if (value < 0) throw new System.ArgumentOutOfRangeException("value");
                 // For non-numerical data the value is range-checked and then discarded.
-                if (plateData.PlateControlDataType == PlateControlDataType.Numerical)
+                if (plateData.PlateControlDataType == PlateControlDataType.Numeric)
                 {
                     plateData.NumericFormatData = value;
                     plateView.NumericFormatData = plateData.NumericFormatData;
@@ -818,7 +818,7 @@ namespace NormeRex.Desktop.PlateControl
         {
             get
             {
-                return this.plateView.ViewState3DInit;
+                return this.plateView.ViewState3dInit;
             }
             set
             {
@@ -829,13 +829,13 @@ namespace NormeRex.Desktop.PlateControl
                 }
                 else
                 {
-                    plateView.ViewState3DInit = value;
+                    plateView.ViewState3dInit = value;
                 }
             }
         }
         public ViewState3d ViewState3dLoad
         {
-            get { return this.plateView.ViewState3DLoad; }
+            get { return this.plateView.ViewState3dLoad; }
             set
             {
                 if (this.PlateControlDataType == PlateControlDataType.Textual)
@@ -844,7 +844,7 @@ namespace NormeRex.Desktop.PlateControl
                 }
                 else
                 {
-                    this.plateView.ViewState3DLoad = value;
+                    this.plateView.ViewState3dLoad = value;
                 }
             }
         }
@@ -860,7 +860,7 @@ namespace NormeRex.Desktop.PlateControl
         private bool checkDataTypesCompatibility(PlateControlDataType baseType, PlateControlDataType newType)
         {
             if (baseType == newType) return true;
-            if (baseType == PlateControlDataType.Numerical && newType == PlateControlDataType.Textual)
+            if (baseType == PlateControlDataType.Numeric && newType == PlateControlDataType.Textual)
                 return true;
             return false;
         }
@@ -1008,7 +1008,7 @@ namespace NormeRex.Desktop.PlateControl
             if (!this.BatchMode)
             {
                 this.plateView.IsDirty = true;
-                this.plateView._isFirstAnimated = false;
+                this.plateView.isFirstAnimated = false;
                 this.Redraw(); ;
             }
             else
@@ -1018,7 +1018,7 @@ namespace NormeRex.Desktop.PlateControl
         }
         public override void SetPointNumeric(uint uPosition, double dData)
         {
-            if (this.plateData.PlateControlDataType == PlateControlDataType.Numerical)
+            if (this.plateData.PlateControlDataType == PlateControlDataType.Numeric)
             {
                 if ((uPosition < 1) || (((uPosition) > this.PositionsDown * this.PositionsAcross)))
                 { throw new System.ArgumentOutOfRangeException("uPosition"); }
@@ -1357,8 +1357,7 @@ namespace NormeRex.Desktop.PlateControl
             else
             {
                 plateData.SetPosIsCrossed(uPosition, isCrossed);
-                // The view also receives the total well count, for example 96 on an 8 by 12 plate.
-                plateView.SetPosIsCrossed((int)uPosition, (int)(this.PositionsDown * this.PositionsAcross), isCrossed);
+                plateView.SetPosIsCrossed((int)uPosition, isCrossed);
             }
         }
         public override void SetPosIsFlagged(uint uPosition, bool isFlagged)
@@ -1498,7 +1497,7 @@ namespace NormeRex.Desktop.PlateControl
 
             switch (plateData.PlateControlDataType)
             {
-                case PlateControlDataType.Numerical:
+                case PlateControlDataType.Numeric:
                     break;
                 case PlateControlDataType.XYList:
                     if (!((PlateDataXY)this.plateData).GetPosition(uPosition).ContainsPoint(num))
@@ -1692,7 +1691,7 @@ namespace NormeRex.Desktop.PlateControl
             {
                 if (!this.IsXYList && !this.IsXYZList && plateData.PositionIsNotNull(uPosition))
                 {
-                    if (plateData.PlateControlDataType == PlateControlDataType.Numerical)
+                    if (plateData.PlateControlDataType == PlateControlDataType.Numeric)
                     {
                         string stringValue = ((PlateDataNumeric)plateData).GetPosition(uPosition).Value;
 

@@ -10,17 +10,24 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Media3D;
 using System.Windows.Threading;
-using WPFPlateControl.Animation;
-using WPFPlateControl.ApplicationConfigReader;
-using WPFPlateControl.Control3D.Elements;
-using WPFPlateControl.Enumerations;
-using WPFPlateControl.MouseEvents;
-using WPFPlateControl.PlateControlData;
-using WPFPlateControl.Text3D;
+using NormeRex.Desktop.PlateControl.Animation;
+using NormeRex.Desktop.PlateControl.ApplicationConfigReader;
+using NormeRex.Desktop.PlateControl.Control3D.Elements;
+using NormeRex.Desktop.PlateControl.Enumerations;
+
+using NormeRex.Desktop.PlateControl.PlateControlData;
+using NormeRex.Desktop.PlateControl.Text3D;
 
 
-namespace WPFPlateControl.Control3D
+namespace NormeRex.Desktop.PlateControl.Base
 {
+    using NormeRex.Desktop.PlateControl.Control3D;
+    using Cursor = System.Windows.Input.Cursor;
+    using LocationType = NormeRex.Desktop.PlateControl.Enumerations.LocationType;
+    using PlateArgs = NormeRex.Desktop.PlateControl.LocationType.PlateArgs;
+    using LocationMouseOverEventHandler = NormeRex.Desktop.PlateControl.LocationType.LocationMouseOverEventHandler;
+    using LocationMouseButtonEventHandler = NormeRex.Desktop.PlateControl.LocationType.LocationMouseButtonEventHandler;
+
     /// <summary>
     /// Контрол для 3-d вида планшета.
     /// </summary>
@@ -1764,10 +1771,11 @@ namespace WPFPlateControl.Control3D
                 IsDirty = true;
         }
 
-        internal static LocationMouseOverEventHandler MouseOver;
-        internal static LocationMouseButtonDownEventHandler MouseButtonDown;
-        internal static LocationMouseButtonUpEventHandler MouseButtonUp;
-        internal static LocationMouseButtonDoubleClickEventHandler MouseButtonDouble;
+        internal static LocationMouseOverEventHandler _mouseOver;
+        internal static LocationMouseButtonEventHandler _mouseButtonDown;
+        internal static LocationMouseButtonEventHandler _mouseButtonUp;
+        internal static LocationMouseButtonEventHandler _mouseButtonDoubleClick;
+        internal static LocationMouseButtonEventHandler _mouseButtonClick;
 
         internal void ViewZoomIn()
         {
@@ -2792,7 +2800,7 @@ namespace WPFPlateControl.Control3D
                 if (!isMoving)
                     Cursor = Cursors.Arrow;
             }
-            else if (result.VisualHit is PlanarText || result.VisualHit is RibbonText)
+            else if (result.VisualHit is SolidText)
             {
                 // Header text sits on top of the header tiles. The point is hit-tested again so
                 // the click can be reported as the header beneath the text.
@@ -2847,8 +2855,8 @@ namespace WPFPlateControl.Control3D
         {
             int posnum;
             LocationType locType = GetLocationType(result, out posnum);  
-            if (MouseButtonDown != null)
-                MouseButtonDown(ConvertMouseButton(mouseButton), locType, posnum);
+            if (_mouseButtonDown != null)
+                _mouseButtonDown(ConvertMouseButton(mouseButton), locType, posnum);
         }
 
         /// <summary>
@@ -2860,8 +2868,8 @@ namespace WPFPlateControl.Control3D
         {
             int posnum;
             LocationType locType = GetLocationType(result, out posnum);
-            if (MouseButtonUp != null)
-                MouseButtonUp(ConvertMouseButton(mouseButton), locType, posnum);
+            if (_mouseButtonUp != null)
+                _mouseButtonUp(ConvertMouseButton(mouseButton), locType, posnum);
         }
 
         /// <summary>
@@ -2880,8 +2888,8 @@ namespace WPFPlateControl.Control3D
             {
                 latestLocation = locType;
                 latestId = posnum;
-                if (MouseOver != null)
-                    MouseOver(locType, posnum);
+                if (_mouseOver != null)
+                    _mouseOver(locType, posnum);
                 if (isMouseLeave)
                     isMouseLeave = false;
             }
@@ -2896,8 +2904,8 @@ namespace WPFPlateControl.Control3D
         {
             int posnum;
             LocationType locType = GetLocationType(result, out posnum);
-            if (MouseButtonDouble != null)
-                MouseButtonDouble(ConvertMouseButton(mouseButton), locType, posnum);
+            if (_mouseButtonDoubleClick != null)
+                _mouseButtonDoubleClick(ConvertMouseButton(mouseButton), locType, posnum);
         }
 
         private void setTimerHoverText()
@@ -3176,7 +3184,7 @@ namespace WPFPlateControl.Control3D
                     System.Windows.Media.VisualTreeHelper.HitTest(this, pt);
             if (result != null)
             {
-                if (MouseButtonDown != null)
+                if (_mouseButtonDown != null)
                     MouseDownHandler(result, e.ChangedButton);
             }
             // Double-clicks are detected here by hand. A second press of the same button within
@@ -3196,7 +3204,7 @@ namespace WPFPlateControl.Control3D
                     // A right double-click resets the camera to the whole top view.
                     if (e.ChangedButton == System.Windows.Input.MouseButton.Right && doubleMouseButton == System.Windows.Input.MouseButton.Right)
                         ViewTopWhole();
-                    if (MouseButtonDouble != null && doubleMouseButton == e.ChangedButton)
+                    if (_mouseButtonDoubleClick != null && doubleMouseButton == e.ChangedButton)
                         MouseDoubleHandler(result, e.ChangedButton);
                 }
                 clickTime = DateTime.Now.Ticks;
@@ -3313,7 +3321,7 @@ namespace WPFPlateControl.Control3D
                     System.Windows.Media.VisualTreeHelper.HitTest(this, pt);
             if (result != null)
             {
-                if (MouseButtonUp != null)
+                if (_mouseButtonUp != null)
                     MouseUpHandler(result, e.ChangedButton);
             }              
         }

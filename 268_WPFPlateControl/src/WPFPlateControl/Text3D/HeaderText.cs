@@ -1,4 +1,4 @@
-namespace WPFPlateControl.Text3D
+namespace NormeRex.Desktop.PlateControl.Text3D
 {
     using Enumerations;
 
