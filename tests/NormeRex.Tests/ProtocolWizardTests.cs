@@ -1,15 +1,42 @@
 namespace NormeRex.Tests
 {
+    using System;
+    using System.IO;
     using System.Linq;
+    using log4net;
+    using log4net.Appender;
+    using NormeRex.Data.Cells;
     using NormeRex.Data.Xml;
+    using NormeRex.Desktop.Impersonation;
+    using NormeRex.Desktop.IO;
+    using NormeRex.Desktop.Logging;
+    using NormeRex.Desktop.Security;
     using NormeRex.Desktop.Wizard.Steps;
+    using NormeRex.PlugIns.DataImport;
     using Xunit;
+    using DataType = NormeRex.Data.DataType;
+    using ILog = NormeRex.PlugIns.Logging.ILog;
 
     /// <summary>
     /// The New Protocol Wizard's steps (047) beneath their screens: the measurements a new protocol gets.
     /// </summary>
-    public class ProtocolWizardTests
+    [Collection("log4net")]
+    public class ProtocolWizardTests : IDisposable
     {
+        private readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "pw-" + Guid.NewGuid().ToString("N"))).FullName;
+
+        public ProtocolWizardTests()
+        {
+            var repository = LogManager.GetRepository(typeof(Log).Assembly);
+            if (!repository.Configured)
+                log4net.Config.BasicConfigurator.Configure(repository, new MemoryAppender());
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(folder, true);
+        }
+
         private static readonly ProtocolWizardSettingsTechnology[] Technologies =
         {
             new ProtocolWizardSettingsTechnology { Name = "Absorbance (OD)", Formatting = ProtocolWizardSettingsTechnologyFormatting.DecimalPlaces, Precision = 3 },
@@ -65,6 +92,73 @@ namespace NormeRex.Tests
 
             Assert.Equal("RFU", built.Matrix.Units);
             Assert.Null(built.Technology);
+        }
+    
+        [Fact]
+        public void TextImportStepReadsTheRawFileAndOffersItsDelimiters()
+        {
+            // A raw measurement file as a plate reader writes it, chosen on the data files step.
+            var path = Path.Combine(folder, "Plate1.csv");
+            File.WriteAllText(path, "Well,OD\r\nA1,0.123\r\nA2,0.456\r\n");
+            var log = new Log();
+            var operations = new ImpersonatedFileOperations(new SecurityConfiguration(), new NativeImpersonation(), log);
+            var selection = new ImportSource(new DiskFileSystem(log).GetFile(path));
+            var context = new TextImportContext { FileSelection = selection };
+            context.PreviewFile = new PreviewBuilder(operations, log, new ParseCellsConverter()).CreatePreview(selection);
+            var container = new DependencyContainer();
+            container.RegisterInstance<ILog>(log);
+            var updates = 0;
+
+            var step = new ExcelTextImportConfigurationViewModel(container);
+            step.Init(context, () => updates++);
+
+            Assert.Equal(File.ReadAllText(path), step.Content);
+            Assert.False(step.IsInMultipleFilesMode);
+            Assert.False(context.IsExcelFileImport);
+            // A .csv file starts with the comma alone; the step is valid.
+            Assert.Equal(new[] { "Comma" }, step.Delimiters.Where(d => d.IsSelected).Select(d => d.Name));
+            Assert.True(step.Validate());
+            step.IsRowsSkipEnabled = true;
+            step.RowsToSkip = 1;
+            var settings = step.GetSettings();
+            Assert.Equal("%2C", settings.Delimiters);
+            Assert.Equal(1, settings.SkipRows);
+
+            // With no delimiter left the step does not validate; each change is reported to the step.
+            step.Delimiters.Single(d => d.IsSelected).IsSelected = false;
+            Assert.False(step.Validate());
+            step.OtherDelimiters.IsSelected = true;
+            Assert.True(step.Validate());
+            Assert.Equal(2, updates);
+        }
+
+        [Fact]
+        public void TextFilesOtherThanCsvStartWithTabAndSpace()
+        {
+            var path = Path.Combine(folder, "Plate1.txt");
+            File.WriteAllText(path, "A1\t0.123\r\n");
+            var log = new Log();
+            var selection = new ImportSource(new DiskFileSystem(log).GetFile(path));
+            var context = new TextImportContext { FileSelection = selection };
+            context.PreviewFile = new PreviewBuilder(new ImpersonatedFileOperations(new SecurityConfiguration(), new NativeImpersonation(), log), log, new ParseCellsConverter()).CreatePreview(selection);
+            var container = new DependencyContainer();
+            container.RegisterInstance<ILog>(log);
+
+            var step = new ExcelTextImportConfigurationViewModel(container);
+            step.Init(context, () => { });
+            step.RowsToSkip = 3;
+
+            Assert.Equal(new[] { "Tab", "Space" }, step.Delimiters.Where(d => d.IsSelected).Select(d => d.Name));
+            var settings = step.GetSettings();
+            Assert.Equal("%09%20", settings.Delimiters);
+            // Rows are skipped only when the option is on.
+            Assert.Equal(0, settings.SkipRows);
+        }
+
+        private class TextImportContext : ImportWizardContextBase
+        {
+            public override DataType TargetDataType => DataType.Measurements;
+            public override NormeRex.Data.SupportedMeasurements Measurements => null;
         }
     }
 }
