@@ -99,12 +99,13 @@ namespace NormeRex.Tests
         {
             // A raw measurement file as a plate reader writes it, chosen on the data files step.
             var path = Path.Combine(folder, "Plate1.csv");
-            File.WriteAllText(path, "Well,OD\r\nA1,0.123\r\nA2,0.456\r\n");
+            File.WriteAllText(path, "Well,OD\nA1,0.123\nA2,0.456\n");
             var log = new Log();
             var operations = new ImpersonatedFileOperations(new SecurityConfiguration(), new NativeImpersonation(), log);
             var selection = new ImportSource(new DiskFileSystem(log).GetFile(path));
             var context = new TextImportContext { FileSelection = selection };
-            context.PreviewFile = new PreviewBuilder(operations, log, new ParseCellsConverter()).CreatePreview(selection);
+            var previewBuilder = new PreviewBuilder(operations, log, new ParseCellsConverter());
+            context.PreviewFile = previewBuilder.CreatePreview(selection);
             var container = new DependencyContainer();
             container.RegisterInstance<ILog>(log);
             var updates = 0;
@@ -124,6 +125,11 @@ namespace NormeRex.Tests
             Assert.Equal("%2C", settings.Delimiters);
             Assert.Equal(1, settings.SkipRows);
 
+            // As the step moves on: the file is parsed into the spreadsheet the cells steps read.
+            var spreadsheet = previewBuilder.CreateSpreadsheet(selection, settings);
+            using (var reader = new ExcelReader(spreadsheet.OpenRead()))
+                Assert.Equal(new[] { "A1", "0.123", "A2", "0.456" }, reader.ReadCellsData("A1:B2"));
+
             // With no delimiter left the step does not validate; each change is reported to the step.
             step.Delimiters.Single(d => d.IsSelected).IsSelected = false;
             Assert.False(step.Validate());
@@ -136,7 +142,7 @@ namespace NormeRex.Tests
         public void TextFilesOtherThanCsvStartWithTabAndSpace()
         {
             var path = Path.Combine(folder, "Plate1.txt");
-            File.WriteAllText(path, "A1\t0.123\r\n");
+            File.WriteAllText(path, "A1\t0.123\n");
             var log = new Log();
             var selection = new ImportSource(new DiskFileSystem(log).GetFile(path));
             var context = new TextImportContext { FileSelection = selection };
