@@ -1,0 +1,16 @@
+// Stand-in for SciChart's chart surface contract (SciChart.Charting.Visuals, not served): its axes and the suspension
+// of its redraws.
+namespace SciChart.Charting.Visuals
+{
+    using System;
+    using SciChart.Charting.Visuals.Axes;
+
+    public interface ISciChartSurface
+    {
+        AxisCollection XAxes { get; }
+
+        AxisCollection YAxes { get; }
+
+        IDisposable SuspendUpdates();
+    }
+}
