@@ -117,8 +117,10 @@ namespace XmlToExcel
 
         private static int GetElementWidth(ElementInfo element)
         {
+            // As the group table writer lays columns out: reps side by side in vertical orientation,
+            // one column (or its merged columns) in horizontal orientation.
             if (element is GroupTableInfo table)
-                return table.Columns.Sum(c => Math.Max(Math.Max(c.CellCount, c.MergeColumns), 1));
+                return table.Columns.Sum(c => table.RepOrientation != GroupTableRepOrientation.Horizontal ? c.CellCount : Math.Max(c.MergeColumns, 1));
             if (element is ScatterXYChartInfo chart)
                 return GetMaxColumnForChart(chart) + 2;
             if (element is XmlToExcel.ObjectModel.TextInfo text)
