@@ -122,6 +122,23 @@ namespace NormeRex.Tests
             Assert.Equal(" 1 (of 6) observations are outside the ±2SD range; these are highlighted.", summary.Row.Single().Col[0].Text[0]);
         }
 
+        [Fact]
+        public void CurrentResultsWithoutTheirReportAreExcludedAndTheObservationReportsTheError()
+        {
+            var runs = new[] { 4.0, 4.5 }.Select((value, i) =>
+                new ResultsQualityMeasurement(null, null, WriteReport("run" + i, value), "Run" + i, new DateTime(2026, 1, i + 1), new assay()));
+            var current = ResultsQualityMeasurement.CreateCurrent(null, null, Path.Combine(folder, "missing.report.xml"), "Run3.assay-results", new assay());
+            var settings = new QualityControl { Files = new QualityControlFiles(), Observations = new[] { CreateObservation() } };
+
+            var result = new QualityControlAnalysis(new MeasurementList(runs), log).PerformAnalysis(settings, new QcConfiguration(false), current);
+
+            var observation = result.ObservationReports.Single();
+            Assert.Equal(ObservationResultType.Error, observation.Result.Type);
+            Assert.Equal("The observation expression (/Report/Value) could not be evaluated for some observations. Failed to evaluate XPath expression.", observation.Result.Summary);
+            var excluded = result.GenerateMergedReport().Items.OfType<GroupTable>().Single(t => t.Id == "ControlExcludedObservationsTable");
+            Assert.Equal(new[] { "(Current)", "Failed to evaluate XPath expression." }, excluded.Row.Single().Col.Take(2).Select(c => c.Text[0]));
+        }
+
         private static ObservationSettings CreateObservation(params ObservationSettingsRule[] rules)
         {
             return new ObservationSettings
