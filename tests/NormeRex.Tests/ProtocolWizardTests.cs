@@ -12,6 +12,9 @@ namespace NormeRex.Tests
     using NormeRex.Desktop.Logging;
     using NormeRex.Desktop.Security;
     using NormeRex.Desktop.Wizard.Steps;
+    using NormeRex.Macro;
+    using NormeRex.Macro.Desktop;
+    using NormeRex.PlugIns.IO;
     using NormeRex.PlugIns.DataImport;
     using Xunit;
     using DataType = NormeRex.Data.DataType;
@@ -159,6 +162,51 @@ namespace NormeRex.Tests
             Assert.Equal("%09%20", settings.Delimiters);
             // Rows are skipped only when the option is on.
             Assert.Equal(0, settings.SkipRows);
+        }
+
+        [Fact]
+        public void DestinationStepValidatesTheFolderAndFileNameTemplates()
+        {
+            var log = new Log();
+            var container = new DependencyContainer();
+            container.RegisterInstance<ILog>(log);
+            container.RegisterInstance<IProtectedFileOperations>(new ImpersonatedFileOperations(new SecurityConfiguration(), new NativeImpersonation(), log));
+            container.RegisterInstance<IRootMacroSource>(new MacroSource(folder));
+            var step = new FilePathMacroSelectionViewModel(container);
+
+            step.Init(false, Path.Combine("[[[MyResultsFolder]]]", "Plates"), "[[[ProtocolName]]] results", false);
+
+            Assert.False(step.HasErrors);
+            // Validating the folder probes it on disk and removes what it created.
+            Assert.False(Directory.Exists(Path.Combine(folder, "Plates")));
+
+            step.Folder = "";
+            Assert.Equal("The folder name cannot be empty", step["Folder"]);
+            // A marker left in the expanded path is refused.
+            step.Folder = Path.Combine("[[[MyResultsFolder]]]", "<Plate>");
+            Assert.Equal("The string contains [1] not replaced macros.", step["Folder"]);
+            // The length is that of the expanded name: "Assay1" and 250 more fit, 257 letters do not.
+            step.Filename = "[[[ProtocolName]]]" + new string('x', 250);
+            Assert.Null(step["Filename"]);
+            step.Filename = new string('x', 257);
+            Assert.Equal("The file name length can not be greater than 256 symbols.", step["Filename"]);
+            Assert.True(step.HasErrors);
+        }
+
+        private class MacroSource : IRootMacroSource
+        {
+            private readonly string resultsFolder;
+
+            public MacroSource(string resultsFolder)
+            {
+                this.resultsFolder = resultsFolder;
+            }
+
+            public IMacroBundle GetMacros(MacroContext context) => new FixedMacroBundle(KnownMacroStyles.TriBrackets, new IMacro[]
+            {
+                new FixedMacro("MyResultsFolder", "Results folder", resultsFolder, isPath: true),
+                new FixedMacro("ProtocolName", "Protocol name", "Assay1"),
+            });
         }
 
         private class TextImportContext : ImportWizardContextBase
