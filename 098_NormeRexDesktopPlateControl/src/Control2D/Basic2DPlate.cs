@@ -181,9 +181,13 @@ namespace NormeRex.Desktop.PlateControl.Control2D
             }
         }
 
+        /// <summary>
+        /// The inner border's line; the cells of XYZ lists keep theirs at none (as their squares
+        /// are built).
+        /// </summary>
         internal void SetThickness(double left, double top, double right, double bottom)
         {
-            InnerBorder.BorderThickness = new Thickness(left, top, right, bottom);
+            InnerBorder.BorderThickness = isXYZList ? new Thickness(0) : new Thickness(left, top, right, bottom);
         }
 
         #endregion
