@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using NormeRex.PlugIns.Transforms; 
+using NormeRex.Analysis.Transforms; 
 using NormeRex.Data;
 using NormeRex.Data.Report;
 using NormeRex.Data.Xml;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using NormeRex.Analysis.CellEvaluation;
-using NormeRex.Data.Extensions;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns.Expressions;
 namespace Generated

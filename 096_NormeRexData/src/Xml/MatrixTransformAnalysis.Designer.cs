@@ -145,11 +145,13 @@ namespace NormeRex.Data.Xml {
     [System.SerializableAttribute()]
     public enum XYPlotReportXAxisData {
         
-        /// <remarks/>
-        X,
+        /// <remarks>The points' X (time) values (the analysis engine's name).</remarks>
+        [System.Xml.Serialization.XmlEnumAttribute("X")]
+        Time,
         
-        /// <remarks/>
-        Index,
+        /// <remarks>The points' index, one a computation cycle (the analysis engine's name).</remarks>
+        [System.Xml.Serialization.XmlEnumAttribute("Index")]
+        ComputationCycles,
     }
 
     /// <remarks/>
@@ -182,16 +184,30 @@ namespace NormeRex.Data.Xml {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.normerex.example/matrixtransformanalysis", AnonymousType = true)]
     [System.SerializableAttribute()]
-    public enum MatrixTransformAnalysisTransformsTransformSettingsExcludedResults {
+    public enum TransformSettingsExcludedResults {
         
         /// <remarks/>
         FlaggedNoValue,
         
-        /// <remarks/>
-        FlaggedWithValue,
+        /// <remarks>The excluded point keeps its value and is flagged (the analysis engine's name).</remarks>
+        [System.Xml.Serialization.XmlEnumAttribute("FlaggedWithValue")]
+        ForceFlagOn,
+        
+        /// <remarks>The excluded point keeps its value, unflagged, equal to the input (the analysis engine's name).</remarks>
+        [System.Xml.Serialization.XmlEnumAttribute("EqualInput")]
+        ForceFlagOff,
+        
+        /// <remarks>Defaults the analysis engine's transforms give when no value is set; like FlaggedNoValue they flag with no value.</remarks>
+        None,
         
         /// <remarks/>
-        EqualInput,
+        Both,
+        
+        /// <remarks/>
+        Hidden,
+        
+        /// <remarks/>
+        Never,
     }
 
     /// <remarks/>

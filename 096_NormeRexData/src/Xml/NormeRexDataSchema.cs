@@ -184,7 +184,7 @@ this.RaisePropertyChanged("N2Specified");
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class TransformSettingsXYBlankCorrection : XYBase {
+    public class TransformSettingsXYBlankCorrection : XYRangedBase {
         
         private byte blankTypeField;
         
@@ -235,7 +235,7 @@ this.RaisePropertyChanged("BlankGroup");
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class TransformSettingsXYDualExpression : XYBase {
+    public class TransformSettingsXYDualExpression : XYRangedBase {
         
         private string expressionField;
         
@@ -277,7 +277,7 @@ this.RaisePropertyChanged("ChartIncludeInput");
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class TransformSettingsXYExpression : XYBase {
+    public class TransformSettingsXYExpression : XYRangedBase {
         
         private string expressionField;
         
@@ -319,7 +319,7 @@ this.RaisePropertyChanged("ChartIncludeInput");
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class TransformSettingsXYFit : XYBase {
+    public class TransformSettingsXYFit : XYRangedBase {
         
         private FitMethod fitMethodField;
 
@@ -342,7 +342,7 @@ this.RaisePropertyChanged("FitMethod");
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class TransformSettingsXYJoin : System.ComponentModel.INotifyPropertyChanged {
+    public class TransformSettingsXYJoin : XYBase, System.ComponentModel.INotifyPropertyChanged {
         
         private XYReductionAxisDataType xAxisDataField;
         
@@ -614,7 +614,7 @@ this.RaisePropertyChanged("MethodSpecified");
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class TransformSettingsXYReductionAverage : XYBase {
+    public class TransformSettingsXYReductionAverage : XYRangedBase {
     }
     
     /// <remarks/>
@@ -660,7 +660,7 @@ this.RaisePropertyChanged("Parameter");
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class TransformSettingsXYReductionFunction : XYBase {
+    public class TransformSettingsXYReductionFunction : XYRangedBase {
         
         private TransformFunction functionField;
         
@@ -869,7 +869,7 @@ this.RaisePropertyChanged("PeakSpecified");
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class TransformSettingsXYReductionPeakFit : XYBase {
+    public class TransformSettingsXYReductionPeakFit : XYRangedBase {
         
         private string interpolationIncrementField;
         
@@ -995,7 +995,7 @@ this.RaisePropertyChanged("PeakSpecified");
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class TransformSettingsXYReductionTotal : XYBase {
+    public class TransformSettingsXYReductionTotal : XYRangedBase {
     }
     
     /// <remarks/>

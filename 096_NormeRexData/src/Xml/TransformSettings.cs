@@ -14,7 +14,7 @@ namespace NormeRex.Data.Xml {
         
         private string typesField;
         
-        private MatrixTransformAnalysisTransformsTransformSettingsExcludedResults excludedResultsField;
+        private TransformSettingsExcludedResults excludedResultsField;
         
         private bool excludedResultsFieldSpecified;
         
@@ -100,7 +100,7 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         [System.Xml.Serialization.XmlAttributeAttribute()]
-        public MatrixTransformAnalysisTransformsTransformSettingsExcludedResults ExcludedResults {
+        public TransformSettingsExcludedResults ExcludedResults {
             get {
                 return this.excludedResultsField;
             }
@@ -131,6 +131,20 @@ namespace NormeRex.Data.Xml {
             set {
                 this.unitsField = value;
                 this.RaisePropertyChanged("Units");
+            }
+        }
+        
+        private bool flagCascadeField;
+        
+        /// <remarks>Whether a flagged input position flags the transform's output position (read by the analysis engine's transforms).</remarks>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool FlagCascade {
+            get {
+                return this.flagCascadeField;
+            }
+            set {
+                this.flagCascadeField = value;
+                this.RaisePropertyChanged("FlagCascade");
             }
         }
         

@@ -7,7 +7,8 @@ using NormeRex.Data;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns.Fitting;
 using NormeRex.PlugIns.SampleData;
-using NormeRex.PlugIns.Transforms;
+using NormeRex.PlugIns;
+using NormeRex.Analysis.Transforms;
 
 namespace App.Concentrations
 {

@@ -15,8 +15,8 @@ namespace NormeRex.PlugIns.CalculationLogging
     public interface ICalculationLoggerBase: IDisposable
     {
         /// <summary>
-        /// Returns a logger so writes can be chained.
+        /// Returns a logger so writes can be chained. Without a level the text is a detail.
         /// </summary>
-        ICalculationLoggerBase Write(string text, CalculationLogLevel level);
+        ICalculationLoggerBase Write(string text, CalculationLogLevel level = CalculationLogLevel.Detailed);
     }
 }

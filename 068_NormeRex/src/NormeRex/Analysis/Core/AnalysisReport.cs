@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using NormeRex.PlugIns.SampleTableDataSource;
 using NormeRex.Analysis.Transforms;
 using NormeRex.PlugIns.CalculationLogging;
-using NormeRex.Data.Univariate;
 using MTSampleTable = NormeRex.Data.Xml.SampleTable;
 using NormeRex.Data.Analysis;
 

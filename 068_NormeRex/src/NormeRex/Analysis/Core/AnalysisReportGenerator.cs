@@ -9,7 +9,6 @@ using NormeRex.Data;
 using NormeRex.Data.Report;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
-using NormeRex.PlugIns.Common.Helpers;
 
 namespace NormeRex.Analysis.Core
 {

@@ -10,7 +10,6 @@ using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.MatrixTransform;
 using NormeRex.Data.Persistence;
 using NormeRex.Data.Pmc;
-using NormeRex.Data.Pmc.Info;
 using NormeRex.Data.Report;
 using NormeRex.Data.Xml;
 using NormeRex.Analysis.Core.Generators;
@@ -111,7 +110,7 @@ namespace NormeRex.Analysis.Core
       get { return ProcessorData.ActiveContainerIndices; }
     }
 
-    private Layout Layout
+    private LayoutDetails.Layout Layout
     {
       get { return ProcessorData.LayoutDetails; }
     }

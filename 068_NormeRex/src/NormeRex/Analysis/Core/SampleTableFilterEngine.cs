@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using NormeRex.Analysis.SampleTable;
 using NormeRex.Data.Report;
-using NormeRex.Data.Report.SampleTableData;
+using static NormeRex.Data.Report.SampleTableData;
 using NormeRex.Data.ReportConverter;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;

@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Linq;
 using NormeRex.Analysis.SampleTable;
 using NormeRex.Data.Report;
-using NormeRex.Data.Report.SampleTableData;
+using static NormeRex.Data.Report.SampleTableData;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.CalculationLogging;

@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using NormeRex.Analysis.CellEvaluation;
 using NormeRex.Data.Analysis;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Layout.Specifications;
 using NormeRex.Data.Report;
 using NormeRex.Data.Xml;
-using NormeRex.PlugIns.Transforms;
+using NormeRex.PlugIns;
+using NormeRex.Analysis.Transforms;
 using NormeRex.Types;
-using NormeRex.Types.Collections;
-using NormeRex.Types.DomesticatedExpressions;
 
 
 namespace NormeRex.Analysis.SampleTable

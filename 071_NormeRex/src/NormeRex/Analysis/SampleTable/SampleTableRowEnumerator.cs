@@ -3,7 +3,7 @@ namespace NormeRex.Analysis.SampleTable
     #region Using Directives
 
     using Data.Layout;
-    using Data.Layout.LayoutDetails;
+    using static Data.Layout.LayoutDetails;
     using System;
     using System.Collections.Generic;
     using System.Linq;
@@ -21,7 +21,7 @@ namespace NormeRex.Analysis.SampleTable
         ///   Creates a new enumerator for the samples of a given Z container.
         /// </summary>
         /// <param name="layout"> The current layout. </param>
-        public SampleTableRowEnumerator(Layout layout, int zContainerIndex,
+        public SampleTableRowEnumerator(NormeRex.Data.Layout.LayoutDetails.Layout layout, int zContainerIndex,
                                         string includedTypes)
         {
             Layout = layout ?? throw new ArgumentNullException(nameof(layout));
@@ -37,7 +37,7 @@ namespace NormeRex.Analysis.SampleTable
         /// <summary>
         /// The current layout.
         /// </summary>
-        private Layout Layout { get; }
+        private NormeRex.Data.Layout.LayoutDetails.Layout Layout { get; }
         private int ZContainerIndex { get; }
         private int[] IncludedTypeIds { get; }
 

@@ -2,7 +2,6 @@ namespace NormeRex.AnalysisPlugins.MatrixTransform
 {
     using Analysis.Scripts;
     using Desktop.CalculationLogging;
-    using LayoutRendering;
     using PlugIns;
     using PlugIns.CalculationLogging;
     using PlugIns.LayoutRendering;

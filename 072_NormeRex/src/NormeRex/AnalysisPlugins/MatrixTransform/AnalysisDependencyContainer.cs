@@ -6,7 +6,6 @@ namespace NormeRex.AnalysisPlugins.MatrixTransform
     using Analysis.Core.Transforms;
     using Analysis.Core.TransformContentGeneration;
     using Analysis.Fitting;
-    using Analysis.Reports;
     using Analysis.Transforms;
     using PlugIns.CalculationLogging;
     using Data.Analysis;

@@ -29,7 +29,7 @@ namespace NormeRex.Analysis.Transforms
         private readonly DataPointCalculatorFunction<TMatrix> dataPointCalculator;
         #endregion
 
-        private Layout Layout { get { return context.ProcessorData.LayoutDetails; } }
+        private LayoutDetails.Layout Layout { get { return context.ProcessorData.LayoutDetails; } }
         private ICalculationLoggerBase CurrentBlankLogger { get; set; }
         private BlankCorrectionResult PreviousResult { get; set; }
 

@@ -1,25 +1,15 @@
-using NormeRex.Analysis.Saam;
 using NormeRex.Analysis.SampleTable;
-using NormeRex.Analysis.Transforms.Util;
-using NormeRex.Analysis.Util;
 using NormeRex.Common;
 using NormeRex.Data.Analysis;
-using NormeRex.Data.Functions;
 using NormeRex.Data.Layout;
 using NormeRex.Data.Pmc;
-using Pipettes;
-using NormeRex.Data.PlateSetup;
-using NormeRex.Data.Primitives;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.CalculationLogging;
 using NormeRex.PlugIns.Expressions;
 using NormeRex.PlugIns.Fitting;
 using NormeRex.PlugIns.Saam;
-using NormeRex.PlugIns.TransformArguments;
-using NormeRex.PlugIns.TransformArguments.Saam;
 using NormeRex.PlugIns.TransformDataCaching;
-using Pipettes.ErrorHandling;
 using App.Concentrations;
 using System;
 using System.Collections.Generic;
@@ -28,7 +18,6 @@ using Iu = NormeRex.Data.Layout.LayoutDetails.IndexUtil;
 using Evd = NormeRex.Data.Xml.CurveEvaluationType;
 using SampleInfo = NormeRex.Data.Layout.LayoutDetails.SampleInfo;
 using BaseLayout = NormeRex.Data.Layout.LayoutDetails.BaseLayout;
-using NormeRex.Data.Statistics;
 using Extreme.Mathematics.Curves;
 
 namespace NormeRex.Analysis.Transforms

@@ -69,7 +69,7 @@ namespace NormeRex.Analysis.Transforms
 
         private string CheckMatrixCompatibilityAndGetErrorMessage(IMatrix matrix0, IMatrix matrix1)
         {
-            if (matrix0.DataType != MatrixDataType.Endpoint || matrix1.DataType != MatrixDataType.Endpoint)
+            if (matrix0.DataType != MatrixDataType.X || matrix1.DataType != MatrixDataType.X)
             {
                 return GetType().Name + " transform support only Endpoint data type.";
             }

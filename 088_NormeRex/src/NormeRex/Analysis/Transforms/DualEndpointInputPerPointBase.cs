@@ -4,7 +4,6 @@ using NormeRex.PlugIns;
 using NormeRex.PlugIns.Expressions;
 using NormeRex.Data;
 using NormeRex.Types;
-using NormeRex.PlugIns.Transforms;
 
 namespace NormeRex.Analysis.Transforms
 {

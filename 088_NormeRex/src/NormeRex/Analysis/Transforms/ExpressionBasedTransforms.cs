@@ -5,10 +5,9 @@ using NormeRex.Data;
 using NormeRex.Data.Analysis;
 using NormeRex.Data.Layout;
 using NormeRex.Data.Pmc;
-using NormeRex.Data.Workflow;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns.Expressions;
-using NormeRex.PlugIns.Transforms;
+using NormeRex.PlugIns;
 using NormeRex.Types.Extensions;
 
 using System;

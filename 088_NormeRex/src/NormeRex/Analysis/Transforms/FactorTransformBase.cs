@@ -1,7 +1,7 @@
 using NormeRex.Data.Pmc;
 using NormeRex.PlugIns.Expressions;
 using NormeRex.Data.Xml;
-using NormeRex.PlugIns.Transforms;
+using NormeRex.PlugIns;
 
 #nullable enable
 

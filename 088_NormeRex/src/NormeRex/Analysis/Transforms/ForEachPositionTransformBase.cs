@@ -3,7 +3,7 @@ using NormeRex.Data.Xml;
 using NormeRex.Types.Extensions;
 using NormeRex.PlugIns.Expressions;
 using NormeRex.Data.Layout;
-using NormeRex.PlugIns.Transforms;
+using NormeRex.PlugIns;
 using NormeRex.Data;
 
 using System.Collections.Generic;

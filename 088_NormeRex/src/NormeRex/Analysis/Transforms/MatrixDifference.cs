@@ -22,7 +22,7 @@ namespace NormeRex.Analysis.Transforms
 			// Always left minus right, so swapping inputs flips the sign.
 			var result = lVal - rVal;
 
-			CurrentLog.Write($"{lVal} - {rVal} = {result}", CalculationLogLevel.Debug);
+			CurrentLog.Write($"{lVal} - {rVal} = {result}", CalculationLogLevel.Detailed);
 
 			// The result is never flagged here, even for NaN or infinite readings.
 			return new Point1D<double>(result, false);

@@ -15,12 +15,12 @@ namespace NormeRex.Analysis.Transforms
     /// </summary>
     public class OutputMatrixFactory
     {
-        private readonly Layout _layout;
+        private readonly LayoutDetails.Layout _layout;
         private readonly int _zContainerIndex;
         private readonly Int32[] _usedTypes;
         private readonly Func<PointBase, PointBase> _excludedHandler;
 
-        public OutputMatrixFactory(Layout layout, int zContainerIndex, Int32[] usedTypes, TransformSettingsExcludedResults excludedHandling)
+        public OutputMatrixFactory(LayoutDetails.Layout layout, int zContainerIndex, Int32[] usedTypes, TransformSettingsExcludedResults excludedHandling)
         {
             _layout = layout;
             _zContainerIndex = zContainerIndex;
@@ -30,7 +30,7 @@ namespace NormeRex.Analysis.Transforms
             _excludedHandler = BuildPointHandler(excludedHandling);
         }
 
-        private Layout Layout
+        private LayoutDetails.Layout Layout
         {
             get { return _layout; }
         }

@@ -3,7 +3,6 @@ namespace NormeRex.Analysis.Transforms
     using System.Collections.Generic;
     using Data.Pmc;
     using Data.Xml;
-    using PlugIns.Transforms;
 
     /// <summary>
     /// The percentage transform.

@@ -15,7 +15,7 @@ namespace NormeRex.Analysis.Transforms
     /// </summary>
     public class SampleDilutionBuilder
     {
-        private readonly Layout _layout;
+        private readonly LayoutDetails.Layout _layout;
         private readonly Containers<Double> _containers;
         private readonly DoseResponseCurvesSettings _transformSettings;
         private readonly Int32 _zContainerIndex;
@@ -23,7 +23,7 @@ namespace NormeRex.Analysis.Transforms
         private Double[] _dilutions;
         private Matrix1D<Double> _dilutionsMatrix;
 
-        public SampleDilutionBuilder(Layout layout, Containers<Double> containers,
+        public SampleDilutionBuilder(LayoutDetails.Layout layout, Containers<Double> containers,
             DoseResponseCurvesSettings drcSettings, Int32 zContainerIndex)
         {
             _layout = layout ?? throw new ArgumentNullException("layout");
@@ -33,7 +33,7 @@ namespace NormeRex.Analysis.Transforms
             _init();
         }
 
-        private Layout Layout
+        private LayoutDetails.Layout Layout
         {
             get { return _layout; }
         }

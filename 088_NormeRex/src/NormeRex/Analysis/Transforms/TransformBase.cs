@@ -116,7 +116,7 @@ namespace NormeRex.Analysis.Transforms
         private TransformOutput executeMain()
         {
             TransformName = GetTransformName();
-            TransformLogger = TransformContext.Logger.Write($"Evaluating '{TransformName}' transform. Container index: {ZContainerIndex + 1}", CalculationLogLevel.Information);
+            TransformLogger = TransformContext.Logger.Write($"Evaluating '{TransformName}' transform. Container index: {ZContainerIndex + 1}", CalculationLogLevel.Summary);
 
             // Inputs are taken from this container only, so Init must have set ZContainerIndex
             // before Execute runs.
@@ -133,7 +133,7 @@ namespace NormeRex.Analysis.Transforms
             var outputMatrices = Execute(inputMatrices, out var reportContent, out var flagLabels).ToList();
             fillOutputMatrices(outputMatrices);
             logOutputVariables();
-            TransformLogger.Write($"Evaluation of '{TransformName}' transform finished", CalculationLogLevel.Information);
+            TransformLogger.Write($"Evaluation of '{TransformName}' transform finished", CalculationLogLevel.Summary);
             // Every report item is stamped with the one-based transform number and zero-based
             // plate index, e.g. transform index 2 on plate 0 gives UTransformNumber 3 and
             // ZPlateIndex 0.
@@ -348,7 +348,7 @@ namespace NormeRex.Analysis.Transforms
         protected Report ConvertToReport(ICalculationLoggerBase logger, IEnumerable<IReportContent> content)
         {
             logger = logger?.Write($"Transform '{TransformName}' analysis control description elements generation started"
-                    , CalculationLogLevel.Information);
+                    , CalculationLogLevel.Summary);
             var rowDataCollection = TransformContext.TransformReportItemGeneratorFactory.ConvertTransformContent(content, logger);
             return TransformContext.ReportConverter.Convert(rowDataCollection);
         }
@@ -363,6 +363,14 @@ namespace NormeRex.Analysis.Transforms
         protected IReadOnlyList<int> GetAllPositions()
         {
             return getSamplesOfFieldTypes(LayoutDetails.SampleTypeIds);
+        }
+
+        /// <summary>
+        /// The positions of the sample types the transform includes (UsedTypes); all positions when its settings name none.
+        /// </summary>
+        protected IReadOnlyList<int> GetAllUsedPositions()
+        {
+            return UsedTypes == null ? GetAllPositions() : getSamplesOfFieldTypes(UsedTypes);
         }
 
         private IReadOnlyList<int> getSamplesOfFieldTypes(IReadOnlyList<int> ids)
@@ -408,7 +416,7 @@ namespace NormeRex.Analysis.Transforms
 
         protected string FormatValueAsDefault(double value, string units = "")
         {
-            return DoubleFormatting.Format(value, null, units);
+            return DoubleFormatting.Format(value, (NormeRex.Data.Xml.NumericalFormatting)null, units);
         }
 
         /// <summary>
@@ -475,6 +483,17 @@ namespace NormeRex.Analysis.Transforms
         }
 
         /// <summary>
+        /// A series type (kinetics, scan, spectral, z-focus scan) asks for a matrix of series (XY or XYZ points); any other
+        /// type for a matrix of one value a position.
+        /// </summary>
+        private static bool matrixTypeHasTheSameType(MatrixType expectedType, IMatrix<double> matrix)
+        {
+            bool expectsSeries = expectedType == MatrixType.Kinetics || expectedType == MatrixType.Scan
+                || expectedType == MatrixType.Spectral || expectedType == MatrixType.ZFocusScan;
+            return expectsSeries == (matrix.DataType != MatrixDataType.X);
+        }
+
+        /// <summary>
         /// When a sample type and group occur on exactly one of several containers, that
         /// container's input matrix is used instead of the given one, and its positions are
         /// returned. Otherwise the given matrix is kept with the current layout container's
@@ -484,7 +503,7 @@ namespace NormeRex.Analysis.Transforms
             int sampleType, int group, out IEnumerable<int> indexes) where T : IMatrix<double>
         {
             int[][] listOfPositionsUsed = Enumerable.Range(0, Containers.ResolveNumberOfContainers(UsePlexContainers))
-                .Select(c => LayoutDetails.GetCorrespondingContainer(c).GetPositionIdsByTypeAndGroup(new SampleInfo(sampleType, group), rc: 1).Select(b => (int)b - 1).ToArray())
+                .Select(c => LayoutDetails.GetCorrespondingContainer(c).GetPositionIdsByTypeAndGroup(new SampleInfo(sampleType, group), numberOfsequentialReplicates: 1).Select(b => (int)b - 1).ToArray())
                 .ToArray();
             var result = matrix;
             if (listOfPositionsUsed.Length > 1)
@@ -542,10 +561,10 @@ namespace NormeRex.Analysis.Transforms
         {
             string[] strLines = lines?.ToArray();
             if (strLines?.Any() != true) { return; }
-            var list = TransformLogger.Write(header, CalculationLogLevel.Information);
+            var list = TransformLogger.Write(header, CalculationLogLevel.Summary);
             foreach (var line in strLines)
             {
-                var log = list.Write(line, CalculationLogLevel.Information);
+                var log = list.Write(line, CalculationLogLevel.Summary);
             }
         }
 
@@ -587,13 +606,13 @@ namespace NormeRex.Analysis.Transforms
         protected NormeRex.PlugIns.CalculationLogging.ICalculationLoggerBase GetPositionLog(int zPositionIndex)
         {
             var posId = LayoutDetails.GetPositionId(zPositionIndex);
-            return TransformLogger.Write($"Position {posId} calculation", CalculationLogLevel.Debug);
+            return TransformLogger.Write($"Position {posId} calculation", CalculationLogLevel.Detailed);
         }
 
         protected NormeRex.PlugIns.CalculationLogging.ICalculationLoggerBase GetSampleLog(SampleInfo sample)
         {
             var sampleName = GetSampleName(sample);
-            return TransformLogger.Write($"Sample '{sampleName}' evaluation", CalculationLogLevel.Debug);
+            return TransformLogger.Write($"Sample '{sampleName}' evaluation", CalculationLogLevel.Detailed);
         }
 
         /// <summary>
@@ -617,9 +636,9 @@ namespace NormeRex.Analysis.Transforms
             return result;
         }
 
-        protected void ShowSaam(NotificationKind kind, string message, SaamMessageType type, bool canSuppress = false, bool raiseLogView = true, string topicId = null)
+        protected void ShowSaam(NotificationKind kind, string message, NormeRex.PlugIns.Saam.SaamMessageType type, bool canSuppress = false, bool raiseLogView = true, string topicId = null)
         {
-            var saamMessage = new PluginSaamMessageInfo(kind, message, type, canSuppress, raiseLogView, topicId);
+            var saamMessage = new NormeRex.PlugIns.Saam.PluginSaamMessageInfo(kind, message, type, canSuppress, raiseLogView, topicId);
             // Nothing is shown when no notice service is available.
             AnalysisDependencies.SaamService?.ShowSaam(saamMessage);
         }

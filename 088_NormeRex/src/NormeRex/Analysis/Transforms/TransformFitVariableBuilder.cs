@@ -5,7 +5,6 @@ using NormeRex.CurveFits.Data;
 using NormeRex.Data.Analysis;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Fitting;
-using NormeRex.PlugIns.Transforms;
 
 namespace NormeRex.Analysis.Transforms
 {

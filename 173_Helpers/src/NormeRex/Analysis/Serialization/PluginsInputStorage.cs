@@ -6,7 +6,8 @@ using System.Collections.Generic;
 
 using Helpers;
 using NormeRex.PlugIns.IO;
-using NormeRex.PlugIns.Transforms;
+using NormeRex.PlugIns;
+using NormeRex.Analysis.Transforms;
 using NormeRex.Data;
 using NormeRex.Data.Analysis;
 using NormeRex.Data.Layout;
@@ -63,7 +64,7 @@ namespace NormeRex.Analysis.Serialization
 
         public AssayRunDetails AssayRunDetails => assayRunDetails;
 
-        public Layout Layout { get; private set; }
+        public LayoutDetails.Layout Layout { get; private set; }
 
         public Containers<double> Containers { get; private set; }
 
@@ -165,7 +166,7 @@ namespace NormeRex.Analysis.Serialization
                 containers.NumPositions);
         }
 
-        private Containers<double> CreateAssayContainers(Layout layout, 
+        private Containers<double> CreateAssayContainers(LayoutDetails.Layout layout, 
             SupportedMeasurements measurementsContainer, MatrixTransformAnalysis mtaConfig = null)
         {
             var flaggedPoints = RunDetailsHelpers.GetFlaggedPointsAndPositions(AssayRunDetails)?.ToList();

@@ -133,7 +133,7 @@ namespace NormeRex.Analysis.Context
                 yield return sourceMacros;
         }
 
-        private void ValidateLayout(Layout layout)
+        private void ValidateLayout(LayoutDetails.Layout layout)
         {
             // Every container index is checked; the first one with invalid group numbering stops
             // processing with an exception.

@@ -22,7 +22,7 @@ namespace NormeRex.Analysis.Context
     class AnalysisProcessorData : IProcessorData
     {
         public AnalysisProcessorData(SupportedMeasurements measurements, MatrixTransformAnalysis matrixTransformAnalysis, Containers<double> containers,
-            FieldContainers fieldData, Layout layout)
+            FieldContainers fieldData, NormeRex.Data.Layout.LayoutDetails.Layout layout)
         {
             Extensions = new Dictionary<string, string>();
             FieldDataCache = new FieldMatrixCache();
@@ -49,7 +49,7 @@ namespace NormeRex.Analysis.Context
 
         public assay Assay { get; set; }
         public AssayRunDetails AssayRunDetails { get; set; }
-        public Layout LayoutDetails { get; set; }
+        public NormeRex.Data.Layout.LayoutDetails.Layout LayoutDetails { get; set; }
         public MatrixTransformAnalysis MatrixTransformAnalysis { get; set; }
         public Containers<double> Containers { get; set; }
         public FieldContainers FieldData { get; set; }

@@ -7,7 +7,6 @@ using NormeRex.CurveFits.Data;
 using NormeRex.CurveFits.Fits;
 using NormeRex.Data;
 using NormeRex.Data.Xml;
-using NormeRex.Data.Xml.Extensions;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Fitting;
 

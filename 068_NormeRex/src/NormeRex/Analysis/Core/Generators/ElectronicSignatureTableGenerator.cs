@@ -1,7 +1,6 @@
 using System;
 using NormeRex.Analysis.Core.Generators.GeneratorBases;
 using NormeRex.Data;
-using NormeRex.Data.ConverterUtils;
 using NormeRex.Data.Persistence;
 using NormeRex.Data.Report;
 using NormeRex.Data.Xml;

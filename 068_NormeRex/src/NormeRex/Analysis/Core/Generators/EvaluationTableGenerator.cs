@@ -4,7 +4,6 @@ using System.Linq;
 using Charting;
 using NormeRex.Analysis.Core.Helpers;
 using NormeRex.Analysis.Core.Generators.GeneratorBases;
-using NormeRex.Analysis.Transforms.Cells;
 using NormeRex.Data;
 using NormeRex.Data.Analysis;
 using NormeRex.Data.Persistence;
@@ -13,7 +12,6 @@ using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.CalculationLogging;
 using NormeRex.PlugIns.Expressions;
-using NormeRex.PlugIns.Types;
 
 namespace NormeRex.Analysis.Core.Generators
 {

@@ -1,7 +1,6 @@
 using NormeRex.Analysis.CellEvaluation;
 using NormeRex.Analysis.Core.Generators.GeneratorBases;
 using NormeRex.Analysis.Core.Helpers;
-using NormeRex.Analysis.SampleTable.Extensions;
 using NormeRex.Data;
 using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Report;

@@ -7,7 +7,6 @@ using NormeRex.Data;
 using NormeRex.Data.Layout;
 using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.MatrixTransform;
-using NormeRex.Data.Processing;
 using NormeRex.Data.Report;
 using NormeRex.Data.Xml;
 using NormeRex.Analysis.Core.Generators.GeneratorBases;

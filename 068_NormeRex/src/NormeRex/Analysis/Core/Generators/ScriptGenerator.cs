@@ -1,15 +1,11 @@
 using NormeRex.Analysis.Core.Helpers;
 using NormeRex.Analysis.Expressions;
 using NormeRex.Data;
-using NormeRex.Data.Files;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Report;
 using NormeRex.Data.Xml;
-using NormeRex.Data.Xml.Reports;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Scripting;
-using NormeRex.Types.Matrix;
-using NormeRex.Types.Vectors;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -4,14 +4,11 @@ using System.Linq;
 using NormeRex.Analysis.Core.Generators.GeneratorBases;
 using NormeRex.Data;
 using NormeRex.Data.Helpers;
-using NormeRex.Data.Linq;
 using NormeRex.Data.MatrixTransform;
 using NormeRex.Data.Report;
 using NormeRex.Data.Xml;
-using NormeRex.Plugins.Layout;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.CalculationLogging;
-using NormeRex.PlugIns.Layout;
 
 namespace NormeRex.Analysis.Core.Generators
 {

@@ -5,12 +5,7 @@ using System.Text.RegularExpressions;
 using Charting;
 using NormeRex.Analysis.Core.Helpers;
 using NormeRex.Analysis.Transforms;
-using NormeRex.Analysis.Utilities;
-using NormeRex.Analysis.Tables.Utilities;
 using NormeRex.Analysis.Core.Generators.GeneratorBases;
-using NormeRex.Analysis.Core.Utilities;
-using NormeRex.CurveFits.AssayCurveFits.Utilities;
-using NormeRex.CurveFits.Utilities;
 using NormeRex.Data;
 using NormeRex.Data.Analysis;
 using NormeRex.Data.Layout;
@@ -19,7 +14,6 @@ using NormeRex.Data.Report;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.CalculationLogging;
-using NormeRex.PlugIns.Transforms;
 
 namespace NormeRex.Analysis.Core.Generators
 {

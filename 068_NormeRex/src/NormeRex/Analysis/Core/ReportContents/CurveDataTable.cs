@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
-using NormeRex.Analysis.CellEvaluation.Runner;
 using NormeRex.Analysis.Core.Helpers;
 using NormeRex.Analysis.SampleTable;
-using NormeRex.Analysis.Tables.BuilderStrategies;
 using NormeRex.Data;
-using NormeRex.Data.CurveFitSetup.Xml;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
 

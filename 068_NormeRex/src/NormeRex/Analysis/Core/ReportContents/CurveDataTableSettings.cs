@@ -1,8 +1,8 @@
 using System;
 using NormeRex.Data;
 using NormeRex.Data.Xml;
-using NormeRex.Analysis.Core.ReportContentsBuilders;
-using NormeRex.PlugIns.Transforms;
+using NormeRex.PlugIns;
+using NormeRex.Analysis.Transforms;
 using NormeRex.PlugIns.Fitting;
 using NormeRex.CurveFits.Fits;
 

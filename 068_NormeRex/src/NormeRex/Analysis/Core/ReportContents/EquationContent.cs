@@ -1,4 +1,3 @@
-using NormeRex.Analysis.Transforms.ReportContents;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Fitting;

@@ -34,7 +34,7 @@ namespace NormeRex.Analysis.Core.TransformContentGeneration
         public IProcessorData ProcessorData => AnalysisContext.ProcessorData;
         public Containers<double> Containers => ProcessorData.Containers;
         public IReadOnlyList<int> ActiveContainerIndices => ProcessorData.ActiveContainerIndices;
-        public Layout Layout => ProcessorData.LayoutDetails;
+        public NormeRex.Data.Layout.LayoutDetails.Layout Layout => ProcessorData.LayoutDetails;
         public SupportedMeasurements Measurements => ProcessorData.Measurements;
         public ITransformSessionData TransformSessionData => AnalysisSessionData[ZTransformIndex];
 

@@ -3,7 +3,6 @@
 using System;
 using System.Linq;
 using NormeRex.Data.Analysis;
-using NormeRex.Data.Common;
 using NormeRex.Data.Report;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;

@@ -5,7 +5,6 @@ using NormeRex.Data;
 using NormeRex.Data.Analysis;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Report;
-using NormeRex.Data.Report.Tables;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.CalculationLogging;

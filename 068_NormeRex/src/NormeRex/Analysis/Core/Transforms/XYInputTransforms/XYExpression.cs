@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using NormeRex.Analysis.Collections;
 using NormeRex.Analysis.Transforms;
 using NormeRex.Data;
 using static NormeRex.Data.Layout.LayoutDetails;

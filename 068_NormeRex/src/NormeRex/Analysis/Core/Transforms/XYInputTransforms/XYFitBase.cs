@@ -7,7 +7,7 @@ namespace NormeRex.Analysis.Core.Transforms.XYInputTransforms
     using NormeRex.Analysis.Core.TransformContentGeneration.Generators.Tables;
     using NormeRex.Analysis.Transforms;
     using NormeRex.CurveFits.Data;
-    using NormeRex.CurveFits.Data.LogTransform;
+    using static NormeRex.CurveFits.Data.LogTransform;
     using NormeRex.Data;
     using NormeRex.Data.Layout;
     using NormeRex.Data.Pmc;

@@ -5,7 +5,8 @@ using NormeRex.Data;
 using NormeRex.Data.Layout;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
-using NormeRex.PlugIns.Transforms;
+using NormeRex.PlugIns;
+using NormeRex.Analysis.Transforms;
 
 namespace NormeRex.Analysis.Core.Transforms.XYInputTransforms
 {

@@ -1,10 +1,10 @@
 using System.Collections.Generic;
 using NormeRex.Data;
 using NormeRex.Data.Layout;
-using NormeRex.Data.Linq;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
-using NormeRex.PlugIns.Transforms;
+using NormeRex.PlugIns;
+using NormeRex.Analysis.Transforms;
 
 namespace NormeRex.Analysis.Core.Transforms.XYInputTransforms
 {

@@ -6,7 +6,7 @@ using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Fitting;
-using NormeRex.PlugIns.Transforms;
+using NormeRex.Analysis.Transforms;
 
 namespace NormeRex.Analysis.Core.Transforms.XYInputTransforms
 {

@@ -2,7 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using NormeRex.Data;
 using NormeRex.Data.Xml;
-using NormeRex.PlugIns.Transforms;
+using NormeRex.PlugIns;
+using NormeRex.Analysis.Transforms;
 
 namespace NormeRex.Analysis.Core.Transforms.XYInputTransforms
 {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System;
 using System.Linq;
 using NormeRex.CurveFits.Data;
-using NormeRex.CurveFits.Data.LogTransform;
+using static NormeRex.CurveFits.Data.LogTransform;
 using NormeRex.Analysis.Transforms;
 using NormeRex.Data;
 using NormeRex.Data.Xml;

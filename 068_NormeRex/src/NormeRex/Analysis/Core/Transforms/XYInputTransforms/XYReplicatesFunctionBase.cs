@@ -5,7 +5,6 @@ using NormeRex.Analysis.Transforms;
 using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Xml;
 using NormeRex.Data.Pmc;
-using NormeRex.Data.Xml.Extensions;
 using NormeRex.PlugIns;
 
 namespace NormeRex.Analysis.Core.Transforms.XYInputTransforms

@@ -18,7 +18,7 @@ namespace NormeRex.Analysis.Core.TransformContentGeneration.Generators.Charts
   {
     private const int Decimals = 7;
 
-    private Layout Layout => this.ProcessorData.LayoutDetails;
+    private LayoutDetails.Layout Layout => this.ProcessorData.LayoutDetails;
 
     public ChartReplicateSampleGroup(
       IProcessorData processorData,
