@@ -44,7 +44,7 @@ namespace NormeRex.Desktop.Controls
             MouseEnter += PlayButtonOnMouseEnter;
             MouseLeave += PlayButtonOnMouseLeave;
 
-            Cursor = Cursors.Hand;
+            Cursor = System.Windows.Input.Cursors.Hand;
         }
 
         private void PlayButtonOnMouseLeave(object sender, MouseEventArgs mouseEventArgs)
