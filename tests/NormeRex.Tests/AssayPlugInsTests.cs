@@ -35,6 +35,43 @@ namespace NormeRex.Tests
             Assert.Throws<ArgumentException>(() => new MisNetMacros().ExpandImportMacros(new object(), "<Import:FD>"));
         }
 
+        [Fact]
+        public void RunEventSinkForwardsEachBatchOfNewReadingsAsWellAndValue()
+        {
+            // The instrument adds its readings to the run's collection (as MisNet adds endpoints), then reports how many are new.
+            var readings = new MCREADINGSLib.Readings();
+            AddEndpoint(readings, 0.25, 5);
+            AddEndpoint(readings, 0.5, 6);
+            AddEndpoint(readings, 1.75, 7);
+            var sink = new Manta2Integration.ReadingsRunEventSink { Readings = readings };
+            var forwarded = new List<(int Well, double Value)>();
+            sink.ReadingEventPosEndpoint += (well, value) => forwarded.Add((well, value));
+
+            sink.ReadingsMade(2);
+            sink.ReadingsMade(1);
+
+            Assert.Equal(new[] { (5, 0.25), (6, 0.5), (7, 1.75) }, forwarded);
+            Assert.Equal(3, sink.NumProcessed);
+        }
+
+        [Fact]
+        public void RunEventSinkWrapsAFailingHandlerAndKeepsTheBatchUnread()
+        {
+            var readings = new MCREADINGSLib.Readings();
+            AddEndpoint(readings, 0.25, 5);
+            var sink = new Manta2Integration.ReadingsRunEventSink { Readings = readings };
+            sink.ReadingEventPosEndpoint += (well, value) => throw new InvalidOperationException("handler");
+
+            var error = Assert.Throws<Manta2Integration.ReadingsRunEventSinkException>(() => sink.ReadingsMade(1));
+
+            Assert.IsType<InvalidOperationException>(error.InnerException);
+            Assert.Equal(0, sink.NumProcessed);
+        }
+
+        /// <summary>MisNet's ReadingsHelpers.AddEndpoint, reached by reflection (its IReadings is an embedded type of the library).</summary>
+        private static void AddEndpoint(MCREADINGSLib.Readings readings, double value, int well) =>
+            typeof(ReadingsHelpers).GetMethod("AddEndpoint").Invoke(null, new object[] { readings, value, 1, 1, well });
+
         private static object MantaUsage(bool isImported, params (string ShortName, string LongName, string Data)[] parameters) =>
             new Com(typeof(MisNetMacros).Assembly.GetType("MHLDLib.IReadConfigurationMantaUsage", true), isImported, parameters).GetTransparentProxy();
 

@@ -8,7 +8,6 @@ using MASSDATALib;
 using MCREADINGSLib;
 
 using MHLDLib;
-using MHLMANTADLib;
 
 
 namespace Manta2Integration
