@@ -23,12 +23,12 @@ namespace NormeRex.Data
 
 		#region Reading
 
-		public static int[] ReadCsvToInts(string csv, CultureInfo culture = null)
+		public static int[] ReadCsvToInts(this string csv, CultureInfo culture = null)
         {
             return ReadCsvTo(csv, (s, cult) => int.Parse(s, cult), culture);
         }
 
-        public static double[] ReadCsvToDoubles(string csv, CultureInfo culture = null)
+        public static double[] ReadCsvToDoubles(this string csv, CultureInfo culture = null)
         {
             return ReadCsvTo(csv, (s, cult) => double.Parse(s, cult), culture);
         }
@@ -61,24 +61,24 @@ namespace NormeRex.Data
             }
         }
 		
-		public static string ConvertToCsv(IEnumerable<byte> values, CultureInfo culture = null)
+		public static string ConvertToCsv(this IEnumerable<byte> values, CultureInfo culture = null)
 		{
 			return ConvertToCsv(values, (val, cultInfo) => val.ToString("D", cultInfo), culture);
 		}
 
-        public static string ConvertToCsv(IEnumerable<int> values, CultureInfo culture = null)
+        public static string ConvertToCsv(this IEnumerable<int> values, CultureInfo culture = null)
         {
             return ConvertToCsv(values, (val, cultInfo) => val.ToString("D", cultInfo), culture);
         }
 
-        public static string ConvertToCsv(IEnumerable<double> array, CultureInfo culture = null)
+        public static string ConvertToCsv(this IEnumerable<double> array, CultureInfo culture = null)
         {
             // "R" keeps the round-trip form, so doubles read back through ReadCsvToDoubles with
             // the same culture are unchanged.
             return ConvertToCsv(array, (val, cultInfo) => val.ToString("R", cultInfo), culture);
         }
 
-        public static string ConvertToCsv(IEnumerable<string> values, CultureInfo culture = null)
+        public static string ConvertToCsv(this IEnumerable<string> values, CultureInfo culture = null)
         {
             return ConvertToCsv(values, (val, cultInfo) => val, culture);
         }

@@ -12,5 +12,18 @@ namespace NormeRex.Data.Xml {
         
         public TransformSettingsFactor() {
         }
+        
+        private string valueField;
+        
+        /// <remarks>The factor (a number or an expression) the Factor transform multiplies by.</remarks>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string Value {
+            get {
+                return this.valueField;
+            }
+            set {
+                this.valueField = value;
+            }
+        }
     }
 }

@@ -90,7 +90,7 @@ namespace NormeRex.Analysis.Transforms
 
             ICalculationLoggerBase loggerBase = CurrentLog.Write(
                 $"{value.Value} - {bValue} = {resultValue}",
-                CalculationLogLevel.Information);
+                CalculationLogLevel.Summary);
 
             return new Point1D<double>((double)resultValue, false);
         }

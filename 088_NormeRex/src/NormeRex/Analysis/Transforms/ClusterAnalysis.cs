@@ -84,11 +84,11 @@ namespace NormeRex.Analysis.Transforms
 
 		private int[] GetClusterPredictions(SortedList<int, ClusterPoint> data)
 			{
-				TransformLogger.Write($"Performing K-Means Cluster analysis for {data.Count} points and {ClusterCount} clusters.", CalculationLogLevel.Information);
+				TransformLogger.Write($"Performing K-Means Cluster analysis for {data.Count} points and {ClusterCount} clusters.", CalculationLogLevel.Summary);
 				var tableData = CreateData(data.Values);
 				var model = PerformClustering(tableData);
 				var indexToPredictedIndex = GetOrderedClusterIndices(model);
-				TransformLogger.Write($"K-Means Cluster analysis has completed.", CalculationLogLevel.Information);
+				TransformLogger.Write($"K-Means Cluster analysis has completed.", CalculationLogLevel.Summary);
 
 				// K-means labels clusters arbitrarily; remapping through the center order makes
 				// the output cluster numbers stable, so the cluster with the smallest first-axis

@@ -143,7 +143,7 @@ namespace NormeRex.Analysis.Transforms
 		protected TransformCurveFitResult PerformFitCalculation(ITransformCurveFit fit, ICalculationLoggerBase logger, string fitName = null)
 		{
 			var suffix = string.IsNullOrEmpty(fitName) ? "" : " for " + fitName;
-			var logEntry = logger.Write(fit.FitInfo.FitMethodDisplayName + " fitting" + suffix, CalculationLogLevel.Info);
+			var logEntry = logger.Write(fit.FitInfo.FitMethodDisplayName + " fitting" + suffix, CalculationLogLevel.Summary);
 
 			// A failed fit is returned to the caller rather than thrown; callers must check
 			// IsSuccess.
@@ -181,7 +181,7 @@ namespace NormeRex.Analysis.Transforms
 
 		private void PerformSuccessfulFitLogging(ITransformCurveFit fit, ICalculationLoggerBase logger)
 		{
-			var successLogEntry = logger.Write(fit.FitInfo.FitMethodDisplayName + " fitted successfully", CalculationLogLevel.Info);
+			var successLogEntry = logger.Write(fit.FitInfo.FitMethodDisplayName + " fitted successfully", CalculationLogLevel.Summary);
 			if (!fit.Weights.IsNone)
 			{
 				var weights = fit.Weights.GetWeights(fit.FittedResult.DataTransformed);
@@ -207,7 +207,7 @@ namespace NormeRex.Analysis.Transforms
 				var intercept = fit.FittedResult.FitParameters.ByParameter("c").Value;
 				var logEntry = logger.Write(
 					String.Format("Linear regression results: slope={0}, intercept={1}", slope, intercept),
-					CalculationLogLevel.Info);
+					CalculationLogLevel.Summary);
 			}
 			else
 				CurveFitHelper.LogFitData(logger, fit.FittedResult);
@@ -230,7 +230,7 @@ namespace NormeRex.Analysis.Transforms
 			var dataPoints = string.Join(separator, curveFitData.Select(p => $"({p.X}, {p.Y})"));
 			// An empty data set is logged as "None" rather than an empty list.
 			dataPoints = string.IsNullOrEmpty(dataPoints) ? "None" : dataPoints;
-			var dataLog = logger.Write("Prepared calibration data: " + dataPoints, CalculationLogLevel.Info);
+			var dataLog = logger.Write("Prepared calibration data: " + dataPoints, CalculationLogLevel.Summary);
 		}
 
 		private InvalidTransformConfigurationException InvalidTransformConfigurationException(string message, string helpTopicId)

@@ -42,7 +42,7 @@ namespace NormeRex.Analysis.Transforms
 			if (CurveFitFlags?.Flag?.Any() != true)
 				return false;
 
-			var customLabelsLogEntry = logger.Write("Evaluating custom flag label rules", CalculationLogLevel.Info);
+			var customLabelsLogEntry = logger.Write("Evaluating custom flag label rules", CalculationLogLevel.Summary);
 			var isFlagged = false;
 			foreach (var rule in CurveFitFlags.Flag)
 			{
@@ -80,7 +80,7 @@ namespace NormeRex.Analysis.Transforms
 				: "There was no matching custom flag label rules. The sample is not flagged.";
 			var flagsEvaluatedLogEntry = customLabelsLogEntry.Write(
 				logMessage + " Evaluation of custom flag label rules finished",
-				CalculationLogLevel.Info);
+				CalculationLogLevel.Summary);
 			return isFlagged;
 		}
 	}

@@ -141,7 +141,7 @@ namespace NormeRex.Analysis.Transforms
                 }
                 else
                 {
-                    CurrentLog.Write("Sample evaluated", CalculationLogLevel.Info);
+                    CurrentLog.Write("Sample evaluated", CalculationLogLevel.Summary);
                     // A failed fit sets every position of the group to NaN with the first flag
                     // set, the same call used for a NaN dose at the target response.
                     outputMatrix.SetValueByPositions(positions, double.NaN, true, false);
@@ -275,7 +275,7 @@ namespace NormeRex.Analysis.Transforms
                 if (!double.IsNaN(predX.Result))
                 {
                    CurrentLog.Write(string.Format("The dose at response {0} for {1}: {2}",
-                        responseForDose, sampleName, predX.Result), CalculationLogLevel.Info);
+                        responseForDose, sampleName, predX.Result), CalculationLogLevel.Summary);
                     return;
                 }
             }

@@ -193,7 +193,7 @@ namespace NormeRex.Analysis.Transforms
             // For example, an input of 2.5 with a factor of 4 gives 10.
             var pointValue = variable.Value * _factor.Value;
 
-            CurrentLog.Write($"Input value = {variable.Value}, multiplied by '{_factor.Value}' = {pointValue}", CalculationLogLevel.Verbose);
+            CurrentLog.Write($"Input value = {variable.Value}, multiplied by '{_factor.Value}' = {pointValue}", CalculationLogLevel.Detailed);
 
             return new Point1D<double>(pointValue);
         }

@@ -80,7 +80,7 @@ namespace NormeRex.Analysis.Transforms
 				return;
 
 			var positionIdsCsv = string.Join(", ", positionIndexes.Select(GetOutputName).ToList());
-			CurrentLog.Write($"Positions: {positionIdsCsv}", CalculationLogLevel.Verbose);
+			CurrentLog.Write($"Positions: {positionIdsCsv}", CalculationLogLevel.Detailed);
 
 			// Keys are matrix indexes, so a repeated position index would make ToDictionary throw.
 			Dictionary<int, double> variables = positionIndexes
@@ -101,7 +101,7 @@ namespace NormeRex.Analysis.Transforms
 				CurrentLog.Write($@"Unable to calculate result. All replicates are flagged", CalculationLogLevel.Critical);
 				return;
 			}
-			CurrentLog.Write($@"Sample evaluated", CalculationLogLevel.Verbose);
+			CurrentLog.Write($@"Sample evaluated", CalculationLogLevel.Detailed);
 
 			// Set the results in the output matrix
 			outputMatrix.SetValueByPositions(positionIndexes, result.Value, result.IsFlagged, result.HasValue);
@@ -123,13 +123,13 @@ namespace NormeRex.Analysis.Transforms
 			if (string.IsNullOrEmpty(evalError))
 			{
 				CurrentLog.Write($@"Input values = {inputsCsv}, expression '{Expression}' = {doubleValue}",
-					CalculationLogLevel.Verbose);
+					CalculationLogLevel.Detailed);
 				return new Point1D<double>(doubleValue);
 			}
 
 			// ... failed
 			// put a missing value and flag the field
-			CurrentLog.Write($@"Input values = {inputsCsv}, expression '{Expression}' could not be evaluated. Output matrix {sampleName} replicates are flagged. {evalError}", CalculationLogLevel.Verbose);
+			CurrentLog.Write($@"Input values = {inputsCsv}, expression '{Expression}' could not be evaluated. Output matrix {sampleName} replicates are flagged. {evalError}", CalculationLogLevel.Detailed);
 			return Point1D<double>.Flagged;
 		}
 

@@ -37,7 +37,7 @@ namespace NormeRex.Analysis.Transforms
             // variables need to handle them themselves.
             double pointValue = variable.Value * factor.Value;
 
-            CurrentLog.Write($"Input value = {variable.Value}, multiplied by {factor} = {pointValue}", CalculationLogLevel.Verbose);
+            CurrentLog.Write($"Input value = {variable.Value}, multiplied by {factor} = {pointValue}", CalculationLogLevel.Detailed);
 
             return new Point1D<double>(pointValue);
         }

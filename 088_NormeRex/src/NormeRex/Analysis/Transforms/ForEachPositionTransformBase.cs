@@ -49,7 +49,7 @@ namespace NormeRex.Analysis.Transforms
 
                 CalculateOutputPosition(sourceMatrix[z], transformed[z], z);
 
-                CurrentLog.Write("Position calculated", CalculationLogLevel.Verbose);
+                CurrentLog.Write("Position calculated", CalculationLogLevel.Detailed);
             }
 
             return transformed;
@@ -112,13 +112,13 @@ namespace NormeRex.Analysis.Transforms
 
         private void LogAutomaticallyFlaggedOutput()
         {
-            CurrentLog.Write("The input position is flagged. The output position will be flagged automatically", CalculationLogLevel.Verbose);
+            CurrentLog.Write("The input position is flagged. The output position will be flagged automatically", CalculationLogLevel.Detailed);
         }
 
         private void LogAutomaticallyFlaggedOutput(int p)
         {
             // The point number in the log is one-based, so index 0 is logged as point '1'.
-            CurrentLog.Write($"The input point '{p + 1}' is flagged. The output point will be flagged automatically", CalculationLogLevel.Verbose);
+            CurrentLog.Write($"The input point '{p + 1}' is flagged. The output point will be flagged automatically", CalculationLogLevel.Detailed);
         }
     }
 }

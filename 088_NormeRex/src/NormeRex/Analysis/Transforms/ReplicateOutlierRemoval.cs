@@ -154,7 +154,7 @@ namespace NormeRex.Analysis.Transforms
                 string positionsLabel = string.Join(", ", returnedStringValues);
                 // Zero-based positions are turned back into one-based well numbers for the layout
                 // lookup.
-                ICalculationLoggerBase positionsLog = CurrentLog.Write("Positions: " + positionsLabel, CalculationLogLevel.Calculation2);
+                ICalculationLoggerBase positionsLog = CurrentLog.Write("Positions: " + positionsLabel, CalculationLogLevel.Detailed);
 
                 // A group whose replicates are all flagged produces no log beyond the positions
                 // line and no output values.
@@ -166,13 +166,13 @@ namespace NormeRex.Analysis.Transforms
                     // flagged in the output.
                     List<int> ignoredPositions = new List<int>();
                     string valuesLabel = string.Join(", ", inputValues);
-                    CurrentLog.Write("Values: " + valuesLabel + ".", CalculationLogLevel.Calculation2);
+                    CurrentLog.Write("Values: " + valuesLabel + ".", CalculationLogLevel.Detailed);
 
                     // A %CV needs at least two values, so one remaining replicate is copied
                     // through unchanged.
                     if (inputValues.Count < 2)
                     {
-                        CurrentLog.Write("Replicate outlier removal is skipped " + $"because there is only {inputValues.Count} not-flagged sample in the group.", CalculationLogLevel.Calculation2);
+                        CurrentLog.Write("Replicate outlier removal is skipped " + $"because there is only {inputValues.Count} not-flagged sample in the group.", CalculationLogLevel.Detailed);
 
                         // Set the group outputs as well
                         Matrix1D<double> group = outputMatrix.CopyValuesFromMatrix(values, positions);
@@ -189,7 +189,7 @@ namespace NormeRex.Analysis.Transforms
                         // first %CV is already the final one.
                         string stepLabel = sampleCv > _pcvThreshold && noOfRemainingOutliers > 0 && inputValues.Count > 2
                             ? "Initial" : "Final";
-                        CurrentLog.Write($"{stepLabel} %CV: {sampleCv.SignificantFigures(6)} (of values {valuesLabel}) is {operatorLabel} threshold ({_pcvThreshold})", CalculationLogLevel.Calculation2);
+                        CurrentLog.Write($"{stepLabel} %CV: {sampleCv.SignificantFigures(6)} (of values {valuesLabel}) is {operatorLabel} threshold ({_pcvThreshold})", CalculationLogLevel.Detailed);
                         // Perform removing values
                         while (sampleCv > _pcvThreshold && noOfRemainingOutliers > 0 && inputValues.Count > 2)
                         {
@@ -212,7 +212,7 @@ namespace NormeRex.Analysis.Transforms
                             // positions and inputValues stay index-aligned, so the same index
                             // identifies the well and its value.
                             string outlierWellPositionId = LayoutDetailsExtensions.GetPositionId((BaseLayout)LayoutDetails, (uint)(positions[positionOfMaximumDeviation] + 1));
-                            CurrentLog.Write($"{outlierWellPositionId} ({inputValues[positionOfMaximumDeviation]}) is outlier.", CalculationLogLevel.Calculation2);
+                            CurrentLog.Write($"{outlierWellPositionId} ({inputValues[positionOfMaximumDeviation]}) is outlier.", CalculationLogLevel.Detailed);
                             // Flag this value
                             inputValues.RemoveAt(positionOfMaximumDeviation);
                             // Recorded before positions.RemoveAt, which would otherwise shift the
@@ -240,7 +240,7 @@ namespace NormeRex.Analysis.Transforms
                                 label = "New";
                             }
 
-                            CurrentLog.Write($"{label} %CV: {sampleCv.SignificantFigures(6)} (of values {valuesLabel}) is {operatorLabel} threshold ({_pcvThreshold})", CalculationLogLevel.Calculation2);
+                            CurrentLog.Write($"{label} %CV: {sampleCv.SignificantFigures(6)} (of values {valuesLabel}) is {operatorLabel} threshold ({_pcvThreshold})", CalculationLogLevel.Detailed);
 
                             // Only two replicates remain with removals still allowed, so both are
                             // dropped; clearing outputPositions leaves no unflagged value for this
@@ -254,7 +254,7 @@ namespace NormeRex.Analysis.Transforms
 
                                 // This message is written whenever two replicates remain with
                                 // removals left, even when the %CV is already under the threshold.
-                                CurrentLog.Write($"The %CV exceeds threshold ({_pcvThreshold}) with 2 replicates. Both replicates are removed.", CalculationLogLevel.Calculation2);
+                                CurrentLog.Write($"The %CV exceeds threshold ({_pcvThreshold}) with 2 replicates. Both replicates are removed.", CalculationLogLevel.Detailed);
                             }
                         }
                         // Set the group outputs as well
