@@ -1,3 +1,4 @@
+using JetBrains.Annotations;
 using GalaSoft.MvvmLight.Command;
 using NormeRex.PlugIns;
 

@@ -1,0 +1,169 @@
+namespace NormeRex.Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Configuration;
+    using System.IO;
+    using System.Xml;
+    using NormeRex.Desktop.Explorer.Helpers;
+    using NormeRex.Desktop.Explorer.Navigation;
+    using NormeRex.Desktop.Logging;
+    using NormeRex.PlugIns.Configuration;
+    using Xunit;
+
+    /// <summary>
+    /// Issue 15: the Explorer shell (193). Its folder-step history (back and forward, as the main window's
+    /// Backward/Forward commands use it) and its portable user settings file.
+    /// </summary>
+    public class ExplorerShellTests
+    {
+        [Fact]
+        public void FolderStepsGoBackAndForwardAndANewStepDropsTheForwardHistory()
+        {
+            var navigation = new MExplorerNavigationService();
+            var seen = new List<string>();
+            navigation.Navigated += (from, to) => seen.Add(from.Id + ">" + to.Id);
+
+            navigation.NavigateTo(new StepParameters("welcome", null));
+            navigation.NavigateTo(new StepParameters("protocols", @"C:\Data\Protocols"));
+            navigation.NavigateTo(new StepParameters("results", @"C:\Data\Results"));
+
+            navigation.GoBack();
+            Assert.Equal("protocols", navigation.CurrentStep.Id);
+            Assert.Equal(@"C:\Data\Protocols", navigation.CurrentStep.Configuration);
+            Assert.True(navigation.CanGoForward);
+
+            navigation.GoForward();
+            Assert.Equal("results", navigation.CurrentStep.Id);
+
+            navigation.GoBack();
+            navigation.NavigateTo(new StepParameters("layouts", null));
+            Assert.False(navigation.CanGoForward);
+
+            navigation.GoBack();
+            navigation.GoBack();
+            Assert.Equal("welcome", navigation.CurrentStep.Id);
+            // The empty step before the first page is never pushed, so there is nothing further back.
+            Assert.False(navigation.CanGoBack);
+            Assert.Throws<NavigationException>(() => navigation.GoBack());
+            Assert.Equal(">welcome", seen[0]);
+            Assert.Equal("results>protocols", seen[3]);
+        }
+
+        [Fact]
+        public void ClearedHistoryStartsOverWithoutRaisingNavigated()
+        {
+            var navigation = new MExplorerNavigationService();
+            navigation.NavigateTo(new StepParameters("welcome", null));
+            navigation.NavigateTo(new StepParameters("protocols", null));
+            var raised = 0;
+            navigation.Navigated += (from, to) => raised++;
+
+            navigation.ClearHistory();
+
+            Assert.Equal(0, raised);
+            Assert.Null(navigation.CurrentStep.Id);
+            Assert.False(navigation.CanGoBack);
+            Assert.Throws<NavigationException>(() => navigation.GoForward());
+            navigation.NavigateTo(new StepParameters("nivo", null));
+            Assert.False(navigation.CanGoBack);
+        }
+
+        [Fact]
+        public void UserSettingsAreSavedPerMachineOrRoamingAndReadBackByTheNextProvider()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "explorer-settings-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                var locations = new Locations(Path.Combine(folder, "LocalAppData"));
+                var width = Property("WindowWidth", roaming: false);
+                var root = Property("AssayDataRoot", roaming: true);
+                var values = new SettingsPropertyValueCollection
+                {
+                    new SettingsPropertyValue(width) { SerializedValue = "1024" },
+                    new SettingsPropertyValue(root) { SerializedValue = @"D:\Assay Data" },
+                };
+
+                new PortableSettingsProvider(locations, new Log()).SetPropertyValues(new SettingsContext(), values);
+
+                var file = new XmlDocument();
+                file.Load(Path.Combine(locations.LocalAppData, "user.settings"));
+                Assert.Equal("1024", file.SelectSingleNode("Settings/" + Environment.MachineName + "/WindowWidth").InnerText);
+                Assert.Equal(@"D:\Assay Data", file.SelectSingleNode("Settings/AssayDataRoot").InnerText);
+
+                var props = new SettingsPropertyCollection { width, root, Property("Missing", roaming: false) };
+                var read = new PortableSettingsProvider(locations, new Log()).GetPropertyValues(new SettingsContext(), props);
+                Assert.Equal("1024", read["WindowWidth"].SerializedValue);
+                Assert.Equal(@"D:\Assay Data", read["AssayDataRoot"].SerializedValue);
+                Assert.Equal(string.Empty, read["Missing"].SerializedValue);
+            }
+            finally
+            {
+                if (Directory.Exists(folder))
+                {
+                    Directory.Delete(folder, true);
+                }
+            }
+        }
+
+        [Fact]
+        public void AnUnreadableSettingsFileIsReadAsEmptyAndOverwrittenOnSave()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "explorer-settings-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                Directory.CreateDirectory(folder);
+                File.WriteAllText(Path.Combine(folder, "user.settings"), "<Settings><broken>");
+                var provider = new PortableSettingsProvider(new Locations(folder), new Log());
+                var width = Property("WindowWidth", roaming: false);
+
+                var read = provider.GetPropertyValues(new SettingsContext(), new SettingsPropertyCollection { width });
+                Assert.Equal(string.Empty, read["WindowWidth"].SerializedValue);
+
+                provider.SetPropertyValues(new SettingsContext(), new SettingsPropertyValueCollection { new SettingsPropertyValue(width) { SerializedValue = "800" } });
+                var file = new XmlDocument();
+                file.Load(Path.Combine(folder, "user.settings"));
+                Assert.Equal("800", file.SelectSingleNode("Settings/" + Environment.MachineName + "/WindowWidth").InnerText);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        private static SettingsProperty Property(string name, bool roaming)
+        {
+            var property = new SettingsProperty(name) { PropertyType = typeof(string), SerializeAs = SettingsSerializeAs.String };
+            if (roaming)
+            {
+                property.Attributes.Add(typeof(SettingsManageabilityAttribute), new SettingsManageabilityAttribute(SettingsManageability.Roaming));
+            }
+
+            return property;
+        }
+
+        private class Locations : INormeRexDesktopLocations
+        {
+            public Locations(string localAppData) { LocalAppData = localAppData; }
+            public string LocalAppData { get; }
+            public string InstallationFolder => LocalAppData;
+            public string CommonAppData => LocalAppData;
+            public string AssayDataConfigFilePath => null;
+            public string ExplorerAppPath => null;
+            public string AnalysisAppPath => null;
+            public string AnalysisLauncherAppPath => null;
+            public string LayoutEditorAppPath => null;
+            public string SecurityBackupAppPath => null;
+            public string SecurityWizardAppPath => null;
+            public string SecuritySummaryAppPath => null;
+            public string SecurityManagementAppPath => null;
+            public string ProtocolEditorAppPath => null;
+            public string ExportMethodsFolderPath => null;
+            public string ImportMethodsFolderPath => null;
+            public string PrecannedDataFolder => null;
+            public string WocFolder => null;
+            public string HelpFolder => null;
+            public string PluginsFolder => null;
+        }
+    }
+}
