@@ -4,7 +4,18 @@ namespace NormeRex.Tests
     using System.Collections.Generic;
     using System.Configuration;
     using System.IO;
+    using System.IO.Compression;
+    using System.Linq;
     using System.Xml;
+    using NormeRex.Desktop.Explorer.ViewModels;
+    using NormeRex.Desktop.Impersonation;
+    using NormeRex.Desktop.IO;
+    using NormeRex.Desktop.Security;
+    using NormeRex.Packages;
+    using NormeRex.PlugIns;
+    using NormeRex.PlugIns.Desktop;
+    using NormeRex.PlugIns.IO;
+    using NormeRex.PlugIns.Packages;
     using NormeRex.Desktop.Explorer.Helpers;
     using NormeRex.Desktop.Explorer.Navigation;
     using NormeRex.Desktop.Logging;
@@ -131,6 +142,54 @@ namespace NormeRex.Tests
             }
         }
 
+        [Fact]
+        public void AProtocolRequestIsPackedWithItsDescriptionAndNoUnchosenAttachments()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "explorer-request-" + Guid.NewGuid().ToString("N"));
+            var zip = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "ProtocolRequest.zip");
+            try
+            {
+                var log = new Log();
+                var sandbox = new Sandbox(Path.Combine(folder, "sandbox"));
+                var container = new DependencyContainer();
+                container.RegisterInstance<NormeRex.PlugIns.Logging.ILog>(log);
+                container.RegisterInstance<ISandbox>(sandbox);
+                container.RegisterFactory<IFileDialog>(c => null);
+                container.RegisterFactory<IAssayData>(c => null);
+                container.RegisterInstance<IAssayPackageManager>(new AssayPackageManager(new FileStorage(log), sandbox, log));
+                container.RegisterInstance<IProtectedFileOperations>(new ImpersonatedFileOperations(new SecurityConfiguration(), new NativeImpersonation(), log));
+                var request = new RequestProtocolWindowViewModel(container)
+                {
+                    Manufacturer = "Kits Ltd",
+                    ProductCode = "K-42",
+                    Description = "TNF-alpha ELISA",
+                };
+
+                var path = request.CreateRequest();
+
+                Assert.Equal(zip, path);
+                var unpacked = Path.Combine(folder, "unpacked");
+                ZipFile.ExtractToDirectory(path, unpacked);
+                Assert.Equal(new[] { "protocolRequest.xml" }, Directory.GetFiles(unpacked).Select(Path.GetFileName).ToArray());
+                var root = new XmlDocument();
+                root.Load(Path.Combine(unpacked, "protocolRequest.xml"));
+                Assert.Equal("K-42", root.DocumentElement.GetAttribute("ProductCode"));
+                Assert.Equal(string.Empty, root.DocumentElement.GetAttribute("AssayName"));
+                Assert.Equal(string.Empty, root.DocumentElement.GetAttribute("ExampleRawDataFileName"));
+                Assert.Equal("TNF-alpha ELISA", root.DocumentElement["Description"].InnerText);
+                // The staging folder under the sandbox is gone once the zip is made.
+                Assert.False(Directory.Exists(Path.Combine(sandbox.Root, "ProtocolRequestTmp")));
+            }
+            finally
+            {
+                File.Delete(zip);
+                if (Directory.Exists(folder))
+                {
+                    Directory.Delete(folder, true);
+                }
+            }
+        }
+
         private static SettingsProperty Property(string name, bool roaming)
         {
             var property = new SettingsProperty(name) { PropertyType = typeof(string), SerializeAs = SettingsSerializeAs.String };
@@ -140,6 +199,26 @@ namespace NormeRex.Tests
             }
 
             return property;
+        }
+
+        private sealed class Sandbox : ISandbox
+        {
+            public Sandbox(string root) { Root = root; Directory.CreateDirectory(root); }
+            public string Root { get; }
+            public string Path => Root;
+            public string Name => System.IO.Path.GetFileName(Root);
+            public ISandbox CreateNested(string name = null) => new Sandbox(System.IO.Path.Combine(Root, name ?? Guid.NewGuid().ToString("N")));
+            public string GeneratePath(string fileExtension, string subDirectory = null) => System.IO.Path.Combine(Root, Guid.NewGuid().ToString("N") + fileExtension);
+            public bool Exists() => Directory.Exists(Root);
+            public void Create() => Directory.CreateDirectory(Root);
+            public void Delete(bool recursive) => Directory.Delete(Root, recursive);
+            public void Dispose() { }
+            public IEnumerable<IFolder> EnumerateFolders() => throw new NotSupportedException();
+            public IReadOnlyList<IFile> GetFiles(string pattern = "*", bool recursive = false) => throw new NotSupportedException();
+            public IEnumerable<IFile> EnumerateFiles(string pattern = "*", bool recursive = false) => throw new NotSupportedException();
+            public IFolder GetSubFolder(string folderName) => throw new NotSupportedException();
+            public IFile GetFile(string fileName) => throw new NotSupportedException();
+            public IFile GetUniqueFile(string fileNameCore, string ext, bool allowNonIndexed = false) => throw new NotSupportedException();
         }
 
         private class Locations : INormeRexDesktopLocations

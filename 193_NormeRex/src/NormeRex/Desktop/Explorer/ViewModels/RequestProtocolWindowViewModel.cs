@@ -334,8 +334,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
         private string BrowseProtocolFile(string fileTypeFilter)
         {
             string filePath;
-            bool result = FileDialog.TryOpenFile(AssayData.XsltFolderPath, out filePath, null, fileTypeFilter,
-                                                 DialogOption.None);
+            bool result = FileDialog.TryOpenFile(AssayData.XsltFolderPath, out filePath, null, fileTypeFilter);
             return filePath;
         }
 
