@@ -19,7 +19,6 @@ using NormeRex.Desktop.IO;
 using NormeRex.Desktop.Impersonation;
 using NormeRex.Desktop.Launcher;
 using NormeRex.Desktop.Licensing;
-using NormeRex.Desktop.Licensing.Configuration;
 using NormeRex.Macro.Desktop;
 using NormeRex.Desktop.DataCertification;
 using NormeRex.Desktop.DataImport;
@@ -41,10 +40,7 @@ using NormeRex.PlugIns.Configuration;
 using NormeRex.PlugIns.DataImport;
 using NormeRex.PlugIns.Desktop;
 using NormeRex.PlugIns.External;
-using NormeRex.PlugIns.Factory;
-using NormeRex.PlugIns.FolderPoll;
 using NormeRex.PlugIns.IO;
-using NormeRex.PlugIns.Impersonation;
 using NormeRex.PlugIns.ImportMethod;
 using NormeRex.PlugIns.Interfaces;
 using NormeRex.PlugIns.Launcher;
@@ -56,7 +52,6 @@ using NormeRex.PlugIns.ProtocolWizard;
 using NormeRex.PlugIns.Saam;
 using NormeRex.PlugIns.Security;
 using NormeRex.PlugIns.Signatures;
-using NormeRex.PlugIns.Transforms;
 using NormeRex.ReportXmlConversion;
 using NormeRex.Security.Files;
 using NormeRex.Security.Data;
@@ -71,6 +66,10 @@ using NormeRex.Desktop.Licensing;
 using NormeRex.Desktop.Notifications;
 using NormeRex.Desktop.QualityControl;
 using IProtectedFileOperations = NormeRex.PlugIns.IO.IProtectedFileOperations;
+using ILocalSettingsProvider = NormeRex.PlugIns.Configuration.ILocalSettingsProvider;
+using IMessageBoxManager = NormeRex.PlugIns.Desktop.IMessageBoxManager;
+using IProgressNotification = NormeRex.Common.Desktop.IProgressNotification;
+using PlugInFactory = NormeRex.Factory.PlugInFactory;
 
 namespace NormeRex.Desktop.Shared
 {
@@ -203,7 +202,7 @@ namespace NormeRex.Desktop.Shared
 
       #region Assay Package Support
 
-      RegisterSingleton<IAssayPackageManager, AssayPackageManager>();
+      RegisterSingleton<IAssayPackageManager, NormeRex.Packages.AssayPackageManager>();
       RegisterSingleton<ISandboxPackageFactory, TemporaryDisposablePackageFactory>();
       // The package factory is registered both as the sandbox interface and as itself, so it can
       // be resolved either way.
@@ -244,7 +243,7 @@ namespace NormeRex.Desktop.Shared
       RegisterSingleton<IProcessorDataFactory, ProcessorDataFactory>();
       RegisterSingleton<IAnalysisContextFactory, AnalysisContextFactory>();
       RegisterSingleton<IFontSource, SystemFontSource>();
-      RegisterSingleton<IReportConverter, ReportConverter>();
+      RegisterFactory<IReportConverter>(container => NormeRex.Data.ReportConverter.ReportConverter.Instance);
 
       #region XmlTweaks
       RegisterSingleton<ITweaksApplier, TweaksApplier>();
@@ -320,9 +319,9 @@ namespace App
         throw new ArgumentNullException(nameof(security));
 
       Security = security;
-      // forceThrow false makes a missing permission return false instead of throwing.
+      // showNotifications false makes a missing permission return false without a message.
       localCertificateRequired = Security.CanPerformOperation(
-        Operations.ImportMeasurementRequiresCertificationFromThisPC, forceThrow: false);
+        Operations.ImportMeasurementRequiresCertificationFromThisPC, showNotifications: false);
     }
 
     public bool IsLocalCertificateRequired =>
