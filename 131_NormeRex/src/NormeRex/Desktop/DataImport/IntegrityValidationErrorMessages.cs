@@ -1,6 +1,5 @@
 using System;
 using NormeRex.Desktop.Security;
-using NormeRex.RichText;
 
 namespace NormeRex.Desktop.DataImport
 {
