@@ -57,7 +57,7 @@ namespace NormeRex.Desktop.DataImport
         {
             var data = new ImportResultData()
             {
-                ImportedData = result.ImportedData.Format(result.Measurements, false, ExportType.Output1, false),
+                ImportedData = result.ImportedData.Format(result.Measurements, false, ExportType.PreciseInvariant, false),
                 FieldData = result.ImportedFieldData == null ? null : result.ImportedFieldData.Format(result.Measurements, false),
                 ContainerIDs = result.ContainerIDs,
                 Raw = result.RawData
