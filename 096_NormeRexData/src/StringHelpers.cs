@@ -39,6 +39,15 @@ namespace NormeRex.Data
         }
 
         /// <summary>
+        /// The name of a metadata item taken from a cell's text: without surrounding blanks and
+        /// without the colon of a label ("Operator: " gives "Operator"); null stays null.
+        /// </summary>
+        public static string TrimMetaDataItemName(string name)
+        {
+            return name?.Trim().TrimEnd(':').Trim();
+        }
+
+        /// <summary>
         /// Adds spaces before capital letters
         /// https://stackoverflow.com/a/17475392
         /// </summary>

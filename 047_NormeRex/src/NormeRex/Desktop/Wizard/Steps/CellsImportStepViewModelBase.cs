@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using NormeRex.Data.Import;
+using DataType = NormeRex.Data.DataType;
 using NormeRex.Desktop.Dialogs;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Desktop;
@@ -111,9 +112,9 @@ namespace NormeRex.Desktop.Wizard.Steps
             {
                 case DataType.Measurements :
                     return "measurement data";
-                case DataType.Numeric :
+                case DataType.ListNumeric :
                     return "numeric values";
-                case DataType.SingleValue:
+                case DataType.SingleNumeric:
                     return "a single numeric value";
                 // Any data type not listed falls back to a generic wording.
                 default:

@@ -8,6 +8,7 @@ namespace NormeRex.Desktop.Wizard.Steps
 
     using GalaSoft.MvvmLight;
 
+    using NormeRex.Common;
     using NormeRex.Data;
     using NormeRex.Data.Xml;
 
@@ -249,21 +250,21 @@ namespace NormeRex.Desktop.Wizard.Steps
             // ToDictionary throws if two entries share an Index.
             names = references.Rows.ToDictionary(r => r.Index, r => r.Reference);
 
-            return MatrixContentType.Grid;
+            return MatrixContentType.Rows;
         }
 
         private MatrixContentType GetArrangement(ColumnsMatrixReferences references, out IReadOnlyDictionary<int, string> names)
         {
             names = references.Columns.ToDictionary(r => r.Index, r => r.Reference);
 
-            return MatrixContentType.Grid;
+            return MatrixContentType.Columns;
         }
 
         private MatrixContentType GetArrangement(PositionsMatrixReferences references, out IReadOnlyDictionary<int, string> names)
         {
             names = references.Positions.ToDictionary(r => r.Index, r => r.Reference);
 
-            return MatrixContentType.Grid;
+            return MatrixContentType.Positions;
         }
     }
 }

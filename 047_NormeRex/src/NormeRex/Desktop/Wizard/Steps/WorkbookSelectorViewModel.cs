@@ -195,7 +195,7 @@ namespace NormeRex.Desktop.Wizard.Steps
 			for (int i = 0; i < array2.Length; i++)
 			{
 				IBorder obj = array2[i];
-				obj.LineStyle = LineStyle.Dash;
+				obj.LineStyle = SpreadsheetGear.LineStyle.Dash;
 				obj.Weight = BorderWeight.Hairline;
 				obj.Color = Colors.LightGray;
 			}
