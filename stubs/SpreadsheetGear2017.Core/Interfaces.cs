@@ -91,6 +91,7 @@ namespace SpreadsheetGear
         IWorksheet Worksheet { get; }
         IWorkbookSet WorkbookSet { get; }
         IRange Cells { get; }
+        IRange Columns { get; }
         IInterior Interior { get; }
         IFont Font { get; }
         IBorders Borders { get; }
@@ -230,6 +231,19 @@ namespace SpreadsheetGear.Shapes
     {
         int Count { get; }
         IShape this[int index] { get; }
+    }
+}
+
+namespace SpreadsheetGear.Advanced.Cells
+{
+    /// <summary>The kind of a cell's value.</summary>
+    public enum ValueType
+    {
+        Empty,
+        Number,
+        Text,
+        Logical,
+        Error
     }
 }
 

@@ -51,6 +51,11 @@ namespace SpreadsheetGear
         public IWorksheet Worksheet => Sheet;
         public IWorkbookSet WorkbookSet => Sheet.WorkbookSet;
         public IRange Cells => this;
+
+        /// <summary>The same cells, enumerated column by column (each item a column of the range).</summary>
+        public IRange Columns => new Range(Sheet, Row, Column, LastRow, LastColumn) { byColumns = true };
+
+        private bool byColumns;
         public IInterior Interior => this;
         public IFont Font => this;
         public IBorders Borders => this;
@@ -186,6 +191,13 @@ namespace SpreadsheetGear
 
         public IEnumerator GetEnumerator()
         {
+            if (byColumns)
+            {
+                for (var c = Column; c <= LastColumn; c++)
+                    yield return new Range(Sheet, Row, c, LastRow, c);
+                yield break;
+            }
+
             for (var r = Row; r <= LastRow; r++)
                 for (var c = Column; c <= LastColumn; c++)
                     yield return new Range(Sheet, r, c, r, c);

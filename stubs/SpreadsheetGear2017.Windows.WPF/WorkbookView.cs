@@ -10,7 +10,7 @@ using SpreadsheetGear.Shapes;
 
 namespace SpreadsheetGear.Windows.Controls
 {
-    public class WorkbookView : Control
+    public class WorkbookView : Control, IDisposable
     {
         private readonly object viewLock = new object();
         private readonly Stack<object> heldLocks = new Stack<object>();
@@ -45,6 +45,15 @@ namespace SpreadsheetGear.Windows.Controls
 
         public IWorksheet ActiveWorksheet => activeWorkbook?.WindowInfo.ActiveWorksheet;
 
+        /// <summary>The index of the active sheet's tab (-1 while no workbook is shown).</summary>
+        public int ActiveTabIndex
+        {
+            get => ActiveSheet?.Index ?? -1;
+            set => ActiveSheet = activeWorkbook?.Sheets[value];
+        }
+
+        public bool AcceptKeyboardActiveOnEntry { get; set; }
+
         public IRange RangeSelection => activeWorkbook?.WindowInfo.RangeSelection;
 
         /// <summary>The shapes the user selected: none, since the stand-in shows nothing to select.</summary>
@@ -62,6 +71,7 @@ namespace SpreadsheetGear.Windows.Controls
         public event EventHandler<ScrollPositionChangedEventArgs> ScrollPositionChanged;
         public event EventHandler<RangeSelectionChangingEventArgs> RangeSelectionChanging;
         public event EventHandler<RangeSelectionChangedEventArgs> RangeSelectionChanged;
+        public event EventHandler<ShapeSelectionChangedEventArgs> ShapeSelectionChanged;
 
         /// <summary>Takes the lock of the shown workbook set (of the view itself while it shows none).</summary>
         public void GetLock()
@@ -83,6 +93,13 @@ namespace SpreadsheetGear.Windows.Controls
                 Monitor.Exit(target);
         }
 
+        /// <summary>Lets the shown workbook go (the view shows none afterwards).</summary>
+        public void Dispose()
+        {
+            activeWorkbook = null;
+        }
+
+        protected virtual void OnShapeSelectionChanged(ShapeSelectionChangedEventArgs e) => ShapeSelectionChanged?.Invoke(this, e);
         protected virtual void OnActiveTabChanged(ActiveTabChangedEventArgs e) => ActiveTabChanged?.Invoke(this, e);
         protected virtual void OnShowError(ShowErrorEventArgs e) => ShowError?.Invoke(this, e);
         protected virtual void OnScrollPositionChanged(ScrollPositionChangedEventArgs e) => ScrollPositionChanged?.Invoke(this, e);
@@ -123,6 +140,16 @@ namespace SpreadsheetGear.Windows.Controls
         }
 
         public IRange RangeSelection { get; }
+    }
+
+    public class ShapeSelectionChangedEventArgs : EventArgs
+    {
+        public ShapeSelectionChangedEventArgs(IShapeRange shapeSelection)
+        {
+            ShapeSelection = shapeSelection;
+        }
+
+        public IShapeRange ShapeSelection { get; }
     }
 
     public class RangeSelectionChangedEventArgs : EventArgs
