@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using NormeRex.Common.Desktop;
+using NormeRex.Common.Desktop.ApplicationHelpers;
 using NormeRex.Data;
 using NormeRex.Data.Cells;
 using NormeRex.Data.Xml;
@@ -77,6 +78,17 @@ namespace NormeRex.Tests
             Assert.Equal(MatrixContentType.Rows, matrix.Arrangements.ElementAt(matrix.SelectedArrangementIndex));
             Assert.Equal(new[] { "Sheet1!$A$1:$D$1", "Sheet1!$A$2:$D$2" }, exported.Rows.Select(r => r.Reference));
             Assert.Equal("Sheet1!$F$1", exported.NameReference);
+        }
+
+        [Fact]
+        public void EditedProtocolOverviewBecomesParagraphsAndIsShownDecoded()
+        {
+            var nl = Environment.NewLine;
+            var sections = OverviewSectionFormatter.Format("Dilute the samples." + nl + nl + "Read at 450 &amp; 620 nm.");
+
+            Assert.Equal(new[] { "Dilute the samples.", "Read at 450 &amp; 620 nm." }, sections.Select(p => p.Text.Single()));
+            Assert.Equal("Dilute the samples." + nl + nl + "Read at 450 & 620 nm.",
+                OverviewSectionFormatter.FormatToViewOverview(sections.Select(p => p.Text.Single()).ToArray()).TrimEnd());
         }
 
         [Fact]
