@@ -11,7 +11,7 @@ namespace NormeRex.Desktop.Analysis.Helpers
         /// Returns null, not an empty sequence, when layout is null. Sample types with Id 0 or 1
         /// are left out of the selectable list.
         /// </summary>
-        public static IEnumerable<ISelectableItem> BuildSampleTypesCollection(this Layout layout)
+        public static IEnumerable<ISelectableItem> BuildSampleTypesCollection(this NormeRex.Data.Layout.LayoutDetails.Layout layout)
         {
             return layout?.SampleTypes
                 .Where(t => t.Id > 1)

@@ -32,7 +32,7 @@ namespace NormeRex.Desktop.Analysis.Helpers
                 return LongRunningTaskStarted(message);
             }
             // Only the first subscriber's task is returned when several handlers are attached.
-            return TaskEx.FromResult(0);
+            return Task.FromResult(0);
         }
 
         /// <summary>
@@ -46,7 +46,7 @@ namespace NormeRex.Desktop.Analysis.Helpers
             {
                 return LongRunningTaskCompleted();
             }
-            return TaskEx.FromResult(0);
+            return Task.FromResult(0);
         }
 
         /// <summary>
@@ -95,7 +95,7 @@ namespace NormeRex.Desktop.Analysis.Helpers
                     // The events fire inside the lock; a handler that calls
                     // SetLongRunningTaskState again on the same thread re-enters the lock, which a
                     // Monitor allows.
-                    return OnLongRunningTaskStarted(message) ?? TaskEx.FromResult(0);
+                    return OnLongRunningTaskStarted(message) ?? Task.FromResult(0);
                 }
 
                 //if there aren't any operations, and we were waiting before, then
@@ -105,13 +105,13 @@ namespace NormeRex.Desktop.Analysis.Helpers
                     // Completed is raised only on the transition from at least one operation to
                     // none. For example, start, start, end, end raises Started once and Completed
                     // once.
-                    return OnLongRunningTaskCompleted() ?? TaskEx.FromResult(0);
+                    return OnLongRunningTaskCompleted() ?? Task.FromResult(0);
                 }
 
                 //there's either no history of an operation and there's no operations now,
                 //or there already history of an operation and there's still an operation.
                 //Either way, the UI is handling the state transition.
-                return TaskEx.FromResult(0);
+                return Task.FromResult(0);
             }
         }
 

@@ -9,7 +9,7 @@ namespace NormeRex.Desktop.Analysis.Helpers
         /// The configuration is opened once, when the type is first used, so changes made to the
         /// file later are not seen.
         /// </summary>
-        private static readonly Configuration configuration = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+        private static readonly System.Configuration.Configuration configuration = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
 
         [SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes")]
         public static string GetValue(string key)
