@@ -27,10 +27,17 @@ namespace SpreadsheetGear
             if (!File.Exists(filename))
                 throw new FileNotFoundException($"Could not find file '{filename}'.", filename);
 
-            using (var stream = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            // Read into memory (the file may be open elsewhere); ClosedXML keeps the stream of a loaded workbook for saving
+            byte[] content;
+            using (var file = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            using (var copy = new MemoryStream())
             {
-                return IsOle2(stream) ? XlsReader.Read(stream) : new XLWorkbook(stream);
+                file.CopyTo(copy);
+                content = copy.ToArray();
             }
+
+            var stream = new MemoryStream(content, false);
+            return IsOle2(stream) ? XlsReader.Read(stream) : new XLWorkbook(stream);
         }
 
         private static bool IsOle2(Stream stream)
