@@ -84,6 +84,7 @@ namespace SpreadsheetGear
         int Column { get; }
         int RowCount { get; }
         int ColumnCount { get; }
+        long CellCount { get; }
         object Value { get; set; }
         string Text { get; }
         string Formula { get; set; }

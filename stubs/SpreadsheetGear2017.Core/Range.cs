@@ -48,6 +48,7 @@ namespace SpreadsheetGear
         public int Column { get; }
         public int RowCount => LastRow - Row + 1;
         public int ColumnCount => LastColumn - Column + 1;
+        public long CellCount => (long)RowCount * ColumnCount;
         public IWorksheet Worksheet => Sheet;
         public IWorkbookSet WorkbookSet => Sheet.WorkbookSet;
         public IRange Cells => this;

@@ -66,12 +66,12 @@ namespace SpreadsheetGear.Windows.Controls
         public bool AllowWorkbookDesigner { get; set; } = true;
         public bool AllowEditCommands { get; set; } = true;
 
-        public event EventHandler<ActiveTabChangedEventArgs> ActiveTabChanged;
-        public event EventHandler<ShowErrorEventArgs> ShowError;
-        public event EventHandler<ScrollPositionChangedEventArgs> ScrollPositionChanged;
-        public event EventHandler<RangeSelectionChangingEventArgs> RangeSelectionChanging;
-        public event EventHandler<RangeSelectionChangedEventArgs> RangeSelectionChanged;
-        public event EventHandler<ShapeSelectionChangedEventArgs> ShapeSelectionChanged;
+        public event ActiveTabChangedEventHandler ActiveTabChanged;
+        public event ShowErrorEventHandler ShowError;
+        public event ScrollPositionChangedEventHandler ScrollPositionChanged;
+        public event RangeSelectionChangingEventHandler RangeSelectionChanging;
+        public event RangeSelectionChangedEventHandler RangeSelectionChanged;
+        public event ShapeSelectionChangedEventHandler ShapeSelectionChanged;
 
         /// <summary>Takes the lock of the shown workbook set (of the view itself while it shows none).</summary>
         public void GetLock()
@@ -106,6 +106,18 @@ namespace SpreadsheetGear.Windows.Controls
         protected virtual void OnRangeSelectionChanging(RangeSelectionChangingEventArgs e) => RangeSelectionChanging?.Invoke(this, e);
         protected virtual void OnRangeSelectionChanged(RangeSelectionChangedEventArgs e) => RangeSelectionChanged?.Invoke(this, e);
     }
+
+    public delegate void ActiveTabChangedEventHandler(object sender, ActiveTabChangedEventArgs e);
+
+    public delegate void ShowErrorEventHandler(object sender, ShowErrorEventArgs e);
+
+    public delegate void ScrollPositionChangedEventHandler(object sender, ScrollPositionChangedEventArgs e);
+
+    public delegate void RangeSelectionChangingEventHandler(object sender, RangeSelectionChangingEventArgs e);
+
+    public delegate void RangeSelectionChangedEventHandler(object sender, RangeSelectionChangedEventArgs e);
+
+    public delegate void ShapeSelectionChangedEventHandler(object sender, ShapeSelectionChangedEventArgs e);
 
     public class ActiveTabChangedEventArgs : EventArgs
     {
