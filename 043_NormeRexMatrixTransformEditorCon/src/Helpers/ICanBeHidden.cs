@@ -1,5 +1,4 @@
 using NormeRex.PlugIns.PropertyGrid;
-using NormeRex.RichText.Utils;
 
 namespace NormeRex.MatrixTransform.EditorControl.Helpers
 {

@@ -3,6 +3,7 @@ namespace NormeRex.MatrixTransform.EditorControl.Helpers
     using System.IO;
     using System.Reflection;
     using NormeRex.Data.Xml;
+    using NormeRex.Data.MatrixTransform;
 
     /// <summary>
     /// Finds the HTML help page for a transform next to the assembly holding TransformsInformation.
