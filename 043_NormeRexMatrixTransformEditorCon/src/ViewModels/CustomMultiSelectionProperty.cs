@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using GalaSoft.MvvmLight;
-using NormeRex.PlugIns.Interfaces.Desktop;
-using NormeRex.Desktop.PropertyEditor.CustomProperties;
+using NormeRex.PlugIns.PropertyGrid;
+using NormeRex.Desktop.Editors;
 
 namespace NormeRex.MatrixTransform.EditorControl.ViewModels
 {

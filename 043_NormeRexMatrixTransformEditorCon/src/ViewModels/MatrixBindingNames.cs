@@ -1,4 +1,3 @@
-using NormeRex.Data.Matrices;
 
 namespace NormeRex.MatrixTransform.EditorControl.ViewModels
 {
