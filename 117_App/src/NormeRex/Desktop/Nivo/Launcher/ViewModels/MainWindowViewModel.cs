@@ -12,6 +12,7 @@ using App;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 
+using NormeRex.Common;
 using NormeRex.CommandLine.Desktop;
 using NormeRex.Desktop.Nivo.Automation;
 using NormeRex.Desktop.Nivo.Launcher.Configuration;
@@ -222,7 +223,9 @@ namespace NormeRex.Desktop.Nivo.Launcher.ViewModels
 
         #region Private Methods
         private IEnumerable<ProtocolViewModel> GetConfigurableProtocols()
-            => content.Measurement.Select(m => new ProtocolViewModel(AssayData, m));
+            => content.Measurement.Select(m => { var p = new ProtocolViewModel(AssayData, m.Name); p.ApplyConfig(m); return p; });
+
+        private bool CanStartMeasurements() => !progress.IsBusy;
 
         private void OnConfigurationChanged(object sender, NivoLauncherMeasurement e)
         {
@@ -261,7 +264,7 @@ namespace NormeRex.Desktop.Nivo.Launcher.ViewModels
         #endregion Private Methods
         #region Implementation
 
-        private class StatusProgressReporter : ViewModelBase, IVisualProgressReporter, IObserver<StatusMessage>
+        private class StatusProgressReporter : ViewModelBase, IVisualProgressReporter, System.IObserver<StatusMessage>
         {
             private readonly IMessageBoxManager messageBoxManager;
             private readonly Dispatcher dispatcher;
@@ -343,25 +346,25 @@ namespace NormeRex.Desktop.Nivo.Launcher.ViewModels
                     {
                         messageBoxManager.Show(
                             $"Nivo processing could not be started. {error.Message}",
-                            caption: "Nivo Launcher",
+                            title: "Nivo Launcher",
                             button: MessageBoxButton.OK,
-                            image: MessageBoxImage.Error);
+                            icon: MessageBoxImage.Error);
                     }
-                    else if (error is NivoException)
+                    else if (error is NivoExecutionException)
                     {
                         messageBoxManager.Show(
                             $"Nivo processing has failed: {error.Message}",
-                            caption: "Nivo Launcher",
+                            title: "Nivo Launcher",
                             button: MessageBoxButton.OK,
-                            image: MessageBoxImage.Error);
+                            icon: MessageBoxImage.Error);
                     }
                     else
                     {
                         messageBoxManager.Show(
                             "Nivo processing has failed. See error details in a log file.",
-                            caption: "Nivo Launcher",
+                            title: "Nivo Launcher",
                             button: MessageBoxButton.OK,
-                            image: MessageBoxImage.Error);
+                            icon: MessageBoxImage.Error);
                     }
                 });
             }
