@@ -1,3 +1,4 @@
+using NormeRex.Common;
 using NormeRex.Data.MatrixTransform;
 using NormeRex.Data.Xml;
 using NormeRex.MatrixTransform.EditorControl.Models;

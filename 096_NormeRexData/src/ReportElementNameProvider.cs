@@ -17,7 +17,7 @@ namespace NormeRex.Data
 
             switch (report)
             {
-                case MatrixTransformAnalysisReportEvaluationsTable _:
+                case EvaluationsTableReport _:
                     reportName = "Evaluations Table";
                     break;
                 case ValidationsTableReport _:

@@ -7,11 +7,17 @@ namespace NormeRex.Data.Xml {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis")]
-    public class EvaluationTableEvaluation : object, System.ComponentModel.INotifyPropertyChanged {
+    public class EvaluationTableEvaluation : object, System.ComponentModel.INotifyPropertyChanged, IExpressionTableItem {
         
         private NumericalFormatting numericalFormattingField;
         
         private Rule[] reportLabelsField;
+        
+        private string matrixIdField;
+        
+        private string expressionField;
+        
+        private string descriptionField;
         
         /// <remarks/>
         [System.Xml.Serialization.XmlElementAttribute()]
@@ -34,6 +40,42 @@ namespace NormeRex.Data.Xml {
             set {
                 this.reportLabelsField = value;
                 this.RaisePropertyChanged("ReportLabels");
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string MatrixId {
+            get {
+                return this.matrixIdField;
+            }
+            set {
+                this.matrixIdField = value;
+                this.RaisePropertyChanged("MatrixId");
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string Expression {
+            get {
+                return this.expressionField;
+            }
+            set {
+                this.expressionField = value;
+                this.RaisePropertyChanged("Expression");
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string Description {
+            get {
+                return this.descriptionField;
+            }
+            set {
+                this.descriptionField = value;
+                this.RaisePropertyChanged("Description");
             }
         }
         

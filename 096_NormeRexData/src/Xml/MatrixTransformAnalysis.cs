@@ -9,7 +9,7 @@ namespace NormeRex.Data.Xml {
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
     [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", IsNullable=false)]
-    public class MatrixTransformAnalysis {
+    public partial class MatrixTransformAnalysis {
         
         private RawMatrix[] rawField;
         

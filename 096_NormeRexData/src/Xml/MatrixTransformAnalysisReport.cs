@@ -20,7 +20,7 @@ namespace NormeRex.Data.Xml {
         [System.Xml.Serialization.XmlElementAttribute("MatrixTable", typeof(MatrixTableReport))]
         [System.Xml.Serialization.XmlElementAttribute("Layout", typeof(LayoutReport))]
         [System.Xml.Serialization.XmlElementAttribute("MatrixView", typeof(MatrixViewReport))]
-        [System.Xml.Serialization.XmlElementAttribute("EvaluationsTable", typeof(MatrixTransformAnalysisReportEvaluationsTable))]
+        [System.Xml.Serialization.XmlElementAttribute("EvaluationsTable", typeof(EvaluationsTableReport))]
         [System.Xml.Serialization.XmlElementAttribute("Notes", typeof(NotesReport))]
         [System.Xml.Serialization.XmlElementAttribute("Histogram", typeof(HistogramReport))]
         [System.Xml.Serialization.XmlElementAttribute("MeasurementMetaData", typeof(MatrixTransformAnalysisReportMeasurementMetaData))]

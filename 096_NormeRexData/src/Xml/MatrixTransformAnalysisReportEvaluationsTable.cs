@@ -8,7 +8,7 @@ namespace NormeRex.Data.Xml {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
-    public class MatrixTransformAnalysisReportEvaluationsTable : ReportItemBase {
+    public class EvaluationsTableReport : ReportItemBase {
         
         private bool includeHeaderField;
         
@@ -26,7 +26,7 @@ namespace NormeRex.Data.Xml {
         
         private string headerResultsField;
         
-        public MatrixTransformAnalysisReportEvaluationsTable() {
+        public EvaluationsTableReport() {
         }
         
         /// <remarks/>

@@ -97,9 +97,9 @@ namespace NormeRex.MatrixTransform.Analysis.Generators
                     yield return this.GenerateValidationTable(pmc, zContainerNum, (MatrixTransformAnalysisReportValidationsTable)item);
                 }
 
-                if (item is MatrixTransformAnalysisReportEvaluationsTable)
+                if (item is EvaluationsTableReport)
                 {
-                    yield return this.GenerateEvaluationTable(pmc, zContainerNum, (MatrixTransformAnalysisReportEvaluationsTable)item);
+                    yield return this.GenerateEvaluationTable(pmc, zContainerNum, (EvaluationsTableReport)item);
                 }
 
                 if (item is MatrixTransformAnalysisReportNotes)

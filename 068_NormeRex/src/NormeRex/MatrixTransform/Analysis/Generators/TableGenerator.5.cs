@@ -457,7 +457,7 @@ namespace NormeRex.MatrixTransform.Analysis.Generators
             return evaluationTableData;
         }
 
-        private ITableData GenerateEvaluationTable(Containers<double> pmc, int zContainerNum, MatrixTransformAnalysisReportEvaluationsTable item)
+        private ITableData GenerateEvaluationTable(Containers<double> pmc, int zContainerNum, EvaluationsTableReport item)
         {
             var evaluationTableFromSettings = _config.EvaluationTables?.FirstOrDefault(x => x.Id == item.Id);
             if (evaluationTableFromSettings == null)
