@@ -24,5 +24,8 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         Image,
+        
+        /// <remarks>A sample table column of the factor each sample was multiplied by (DilutionFactors).</remarks>
+        FactorColumn,
     }
 }

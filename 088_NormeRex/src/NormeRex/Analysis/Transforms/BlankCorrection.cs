@@ -58,7 +58,7 @@ namespace NormeRex.Analysis.Transforms
             // Only the first point at this z position feeds the blank average; its flag is carried
             // along.
             Point1D<double> basePoint = matrix[zPosition][0];
-            return new List<IDataPoint> {new XDataPoint(0, basePoint.GetValue(), true, basePoint.IsFlagged) };
+            return new List<IDataPoint> {new XDataPoint(0, basePoint.GetValue<double>(), true, basePoint.IsFlagged) };
         }
 
         #endregion private methods
@@ -99,7 +99,7 @@ namespace NormeRex.Analysis.Transforms
         {
             // Settings are read here because ValidateSettings is the first place TransformSettings
             // gets assigned; the checks below and EnumerateTransformSettings depend on it.
-            TransformSettings = TransformSettingsHelpers.GetTransformConfigurationFromTransform<TransformSettingsBlankCorrection>(Transform);
+            TransformSettings = Transform.Settings?.Item as TransformSettingsBlankCorrection;
 
             // Short-circuit order matters: each check assumes the previous one passed, and
             // errorMessage keeps the text of the first failing check.

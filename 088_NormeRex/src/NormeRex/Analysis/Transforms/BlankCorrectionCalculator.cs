@@ -127,7 +127,7 @@ namespace NormeRex.Analysis.Transforms
             var positionsCountLog = CurrentBlankLogger.Write("Used blank positions: " + joinedBlankPositionNames);
             switch (settings.BlankCorrectionCalculationType)
             {
-                case BlankCorrectionCalculationType.MultipleValues:
+                case BlankCorrectionCalculationType.PointByPointAverage:
                     return CalculateBlankValuesUsingExistingPoints(blankData);
                 case BlankCorrectionCalculationType.SingleAverage:
                     return CalculateAverageBlankValue(blankData);

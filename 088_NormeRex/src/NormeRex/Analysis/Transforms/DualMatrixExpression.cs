@@ -22,17 +22,17 @@ namespace NormeRex.Analysis.Transforms
         {
             // Evaluation follows the current culture, which can affect how decimal separators in
             // the expression are read.
-            var evaluationError = GetEvaluator().WithVar("x", left).WithVar("y", right).TryEvaluateInCurrentCulture(TransformSettings.Value, out var calculationResult);
+            var evaluationError = GetEvaluator().WithVar("x", left).WithVar("y", right).TryEvaluateInCurrentCulture(TransformSettings.Expression, out var calculationResult);
 
             if (string.IsNullOrEmpty(evaluationError))
             {
-                CurrentLog.Write($"{FormatDualInput(left, right)}, expression '{TransformSettings.Value}' = {calculationResult}");
+                CurrentLog.Write($"{FormatDualInput(left, right)}, expression '{TransformSettings.Expression}' = {calculationResult}");
                 return new Point1D<double>(calculationResult);
             }
 
             // A failed evaluation is logged as an error and flags only this point; the other
             // points go on being calculated.
-            CurrentLog.Write(FormatDualInput(left, right) + ", expression " + $"'{TransformSettings.Value}' could not be evaluated. " + "Output position is flagged. " + evaluationError, CalculationLogLevel.Error);
+            CurrentLog.Write(FormatDualInput(left, right) + ", expression " + $"'{TransformSettings.Expression}' could not be evaluated. " + "Output position is flagged. " + evaluationError, CalculationLogLevel.Error);
 
             return Point1D<double>.Flagged;
         }
@@ -50,7 +50,7 @@ namespace NormeRex.Analysis.Transforms
 
             // A missing or empty expression fails validation, so Calculate never runs without a
             // formula.
-            if (string.IsNullOrEmpty(TransformSettings?.Value))
+            if (string.IsNullOrEmpty(TransformSettings?.Expression))
             {
                 errorMessage = "The dual matrix expression is not specified.";
                 TransformLogger.Write(errorMessage, CalculationLogLevel.Error);
@@ -62,7 +62,7 @@ namespace NormeRex.Analysis.Transforms
 
         protected override System.Collections.Generic.IEnumerable<string> EnumerateTransformSettings()
         {
-            yield return FormatTransformSetting("Dual Matrix Expression", FormatSettingStringValue(TransformSettings.Value));
+            yield return "Dual Matrix Expression: " + FormatSettingStringValue(TransformSettings.Expression);
         }
     }
 }

@@ -146,7 +146,7 @@ namespace NormeRex.Analysis.Transforms
                 CurrentLog = GetSampleLog(sampleInfo);
 
                 // select all positions with this group id
-                List<int> positions = LayoutDetailsExtensions.GetPositionIdsByTypeAndGroup(LayoutContainer, sampleInfo, LayoutRowCountMeaning.WellNumber, 1).Select(wellNumber => (int)wellNumber - 1).ToList().Where(position => !values[position].IsFlagged && values[position].FirstOrDefault()?.IsFlagged == false).ToList();
+                List<int> positions = LayoutDetailsExtensions.GetPositionIdsByTypeAndGroup(LayoutContainer, sampleInfo, LayoutRowCountMeaning.LayoutGroups, 1).Select(wellNumber => (int)wellNumber - 1).ToList().Where(position => !values[position].IsFlagged && values[position].FirstOrDefault()?.IsFlagged == false).ToList();
                 // Separate copy of the kept positions, because the loop removes from positions
                 // while the output still needs the survivors.
                 List<int> outputPositions = positions.Select(position => position).ToList();
@@ -175,7 +175,7 @@ namespace NormeRex.Analysis.Transforms
                         CurrentLog.Write("Replicate outlier removal is skipped " + $"because there is only {inputValues.Count} not-flagged sample in the group.", CalculationLogLevel.Detailed);
 
                         // Set the group outputs as well
-                        Matrix1D<double> group = outputMatrix.CopyValuesFromMatrix(values, positions);
+                        Matrix1D<double> group = outputMatrix.CopyValuesFromMatrix(values, positions, false);
                     }
                     else
                     {
