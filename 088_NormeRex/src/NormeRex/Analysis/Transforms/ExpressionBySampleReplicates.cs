@@ -67,7 +67,7 @@ namespace NormeRex.Analysis.Transforms
 			CurrentLog = GetSampleLog(ss);
 
 			// Get the positions and values for the samples with the given group and concentration
-			var positions = LayoutContainer.GetPositionIdsByTypeAndGroup(ss, LayoutRowCountMeaning.Concentrations, 1);
+			var positions = LayoutContainer.GetPositionIdsByTypeAndGroup(ss, LayoutRowCountMeaning.LayoutGroups, 1);
 			// Layout position ids are 1-based and matrix indexes 0-based, so id 1 becomes index 0.
 			// GetOutputName converts back.
 			var positionIndexes = positions.Select(p => (int) p - 1).ToList();
@@ -93,12 +93,12 @@ namespace NormeRex.Analysis.Transforms
 			// and the method returns before writing to the output matrix.
 			try
 			{
-				var sampleName = LayoutDetails.GetSampleName(ss, ZContainerIndex, UsePlexContainers);
+				var sampleName = LayoutDetails.GetSampleName(ss, ZContainerIndex, UsePlexContainers, null);
 				result = EvaluateExpression(sampleName, variables);
 			}
 			catch
 			{
-				CurrentLog.Write($@"Unable to calculate result. All replicates are flagged", CalculationLogLevel.Critical);
+				CurrentLog.Write($@"Unable to calculate result. All replicates are flagged", CalculationLogLevel.Error);
 				return;
 			}
 			CurrentLog.Write($@"Sample evaluated", CalculationLogLevel.Detailed);
@@ -162,7 +162,7 @@ namespace NormeRex.Analysis.Transforms
 			if (string.IsNullOrEmpty(Expression))
 			{
 				errorMessage = "The replicates expression is not specified.";
-				TransformLogger.Write(errorMessage, CalculationLogLevel.Critical);
+				TransformLogger.Write(errorMessage, CalculationLogLevel.Error);
 				return false;
 			}
 
