@@ -17,7 +17,7 @@
         [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]
         public partial class TransformSettingsExpressionBySampleType {
             
-            private string expressionField;
+            private TransformSettingsExpressionBySampleTypeExpression[] expressionField;
             
             private string controlField;
             
@@ -30,8 +30,8 @@
             private bool hasErrorValueFieldSpecified;
             
             /// <remarks/>
-            [System.Xml.Serialization.XmlElementAttribute(Order=0)]
-            public string Expression {
+            [System.Xml.Serialization.XmlElementAttribute("Expression", Order=0)]
+            public TransformSettingsExpressionBySampleTypeExpression[] Expression {
                 get {
                     return this.expressionField;
                 }
