@@ -4,10 +4,8 @@ using System.Globalization;
 using System.Linq;
 using NormeRex.CurveFits;
 using NormeRex.CurveFits.Data;
-using NormeRex.CurveFits.Data.LogTransform;
 using NormeRex.Data;
 using NormeRex.Data.Analysis;
-using NormeRex.Data.Mobile;
 using NormeRex.Data.Report;
 using NormeRex.Data.ReportConverter;
 using NormeRex.Data.Xml;
@@ -25,16 +23,16 @@ namespace NormeRex.PlugIns
         public static readonly Dictionary<string, GoodnessMeasureType> GoodnessParametersUserInputName =
             new Dictionary<string, GoodnessMeasureType>
             {
-                {"r2", GoodnessMeasureType.R2},
-                {"ar2", GoodnessMeasureType.AR2},
+                {"r2", GoodnessMeasureType.RSquared},
+                {"ar2", GoodnessMeasureType.AdjustedRSquared},
                 {"p", GoodnessMeasureType.PValue},
-                {"se", GoodnessMeasureType.Se},
+                {"se", GoodnessMeasureType.StandardError},
                 {"sse", GoodnessMeasureType.SumOfSquaredErrors},
-                {"f", GoodnessMeasureType.F},
+                {"f", GoodnessMeasureType.FStatistic},
                 {"aic", GoodnessMeasureType.AIC},
-                {"aicc", GoodnessMeasureType.AICC},
+                {"aicc", GoodnessMeasureType.AICc},
                 {"bic", GoodnessMeasureType.BIC},
-                {"dws", GoodnessMeasureType.DurbinWatsonStatistic},
+                {"dws", GoodnessMeasureType.DWS},
                 {"dof", GoodnessMeasureType.DegreesOfFreedom}
             };
 
@@ -42,14 +40,14 @@ namespace NormeRex.PlugIns
         {
             switch (logType)
             {
-                // LgXLgY, X and Y map to the matching log transform. None and any unrecognized
+                // Log10, LogN and Log2 map to the matching log transform. None and any unrecognized
                 // value map to no transform.
-                case CurveFitLogType.LgXLgY:
-                    return LogTransform.LogType.LogXLogY;
-                case CurveFitLogType.X:
-                    return LogTransform.LogType.LogX;
-                case CurveFitLogType.Y:
-                    return LogTransform.LogType.LogY;
+                case CurveFitLogType.Log10:
+                    return LogTransform.LogType.Log10;
+                case CurveFitLogType.LogN:
+                    return LogTransform.LogType.LogN;
+                case CurveFitLogType.Log2:
+                    return LogTransform.LogType.Log2;
                 case CurveFitLogType.None:
                 default:
                     return LogTransform.LogType.None;
@@ -60,12 +58,12 @@ namespace NormeRex.PlugIns
         {
             switch (logType)
             {
-                case CurveLibraryFitLogType.LgXLgY:
-                    return LogTransform.LogType.LogXLogY;
-                case CurveLibraryFitLogType.X:
-                    return LogTransform.LogType.LogX;
-                case CurveLibraryFitLogType.Y:
-                    return LogTransform.LogType.LogY;
+                case CurveLibraryFitLogType.Log10:
+                    return LogTransform.LogType.Log10;
+                case CurveLibraryFitLogType.LogN:
+                    return LogTransform.LogType.LogN;
+                case CurveLibraryFitLogType.Log2:
+                    return LogTransform.LogType.Log2;
                 case CurveLibraryFitLogType.None:
                 default:
                     return LogTransform.LogType.None;
@@ -79,24 +77,24 @@ namespace NormeRex.PlugIns
             // current culture.
             if (fitResult.FitParameters != null)
             {
-                var parameterLogger = logger.Write("Coefficients", CalculationLogLevel.BasicStatistics);
+                var parameterLogger = logger.Write("Coefficients", CalculationLogLevel.Detailed);
                 foreach (var parameter in fitResult.FitParameters)
                 {
                     var writeAfterVoiding = parameterLogger.Write(parameter.Parameter + "(" + parameter.Description + "): " +
                                                                   parameter.Value.SignificantFigures((int)DoubleFormatting
                                                                       .DefaultFormatPrecision, CultureInfo.CurrentCulture),
-                        CalculationLogLevel.BasicStatistics);
+                        CalculationLogLevel.Detailed);
                 }
             }
 
             if (fitResult.GoodnessMeasures != null)
             {
-                var goodnessLogger = logger.Write("Goodness measures", CalculationLogLevel.BasicStatistics);
+                var goodnessLogger = logger.Write("Goodness measures", CalculationLogLevel.Detailed);
                 foreach (var goodness in fitResult.GoodnessMeasures)
                 {
                     goodnessLogger.Write(goodness.ShortName + ": " +
                                          goodness.Value.SignificantFigures((int)DoubleFormatting.DefaultFormatPrecision, CultureInfo.CurrentCulture),
-                        CalculationLogLevel.BasicStatistics);
+                        CalculationLogLevel.Detailed);
                 }
             }
         }
@@ -104,22 +102,22 @@ namespace NormeRex.PlugIns
         public static void WriteWeightInfinityResolutionToLog(ICalculationLoggerBase logger, ITransformCurveFit dataCurveFit)
         {
             var weightsLogger =
-                logger.Write("Weight infinity resolution", CalculationLogLevel.BasicStatistics);
+                logger.Write("Weight infinity resolution", CalculationLogLevel.Detailed);
             var resolution = dataCurveFit.Weights.WeightInfinityResolution;
             // The log text explains how the fit treats infinite weights. For Normalize it includes
             // the factor applied to the largest finite calibrator weight.
             switch (resolution)
             {
-                case InfinityWeightResolution.Ignore:
+                case InfinityWeightResolution.None:
                     var ignoreMessage =
-                        weightsLogger.Write("Any infinite weights are used", CalculationLogLevel.BasicStatistics);
+                        weightsLogger.Write("Any infinite weights are used", CalculationLogLevel.Detailed);
                     break;
-                case InfinityWeightResolution.Normalize:
+                case InfinityWeightResolution.MaxFiniteMultipliedByFactor:
                     var weightsMessage =
                         weightsLogger.Write(
                             "Any infinite weight will be replaced by a finite weight which is computed as the maximum finite weight in the calibrators multiplied by " +
                             $"{dataCurveFit.Weights.WeightInfinityReplacementFiniteMaxFactor}",
-                            CalculationLogLevel.BasicStatistics);
+                            CalculationLogLevel.Detailed);
                     break;
                 default:
                     // Only Ignore and Normalize can be logged. Any other resolution throws.
@@ -158,7 +156,7 @@ namespace NormeRex.PlugIns
             }
             // When an axis crossing is set to Value, a numeric value is required. An empty value
             // parses to NaN and is rejected here, and malformed text throws inside the parse.
-            if (chartCustomization.VerticalAxisCrosses == CurveFitAxisCrosses.Value)
+            if (chartCustomization.VerticalAxisCrosses == CurveFitAxisCrosses.AxisValue)
             {
                 var valueForYCross = TryParseTransformValue(chartCustomization.VerticalAxisCrossesValue, reportName, reportId,  "'Y Crosses X at Value'");
                 if (double.IsNaN(valueForYCross))
@@ -170,7 +168,7 @@ namespace NormeRex.PlugIns
                     };
                 }
             }
-            if (chartCustomization.HorizontalAxisCrosses == CurveFitAxisCrosses.Value)
+            if (chartCustomization.HorizontalAxisCrosses == CurveFitAxisCrosses.AxisValue)
             {
                 var valueForXCross = TryParseTransformValue(chartCustomization.HorizontalAxisCrossesValue, reportName, reportId, "'X Crosses Y at Value'");
                 if (double.IsNaN(valueForXCross))
@@ -247,15 +245,15 @@ namespace NormeRex.PlugIns
             // to Auto, so the Value branches below only parse when the user chose Value.
             chartType.HorizontalAxisCrosses = chartCustomization.HorizontalAxisCrossesSpecified
                 ? (AxisCrosses)chartCustomization.HorizontalAxisCrosses
-                : AxisCrosses.Auto;
+                : AxisCrosses.Automatic;
             chartType.HorizontalAxisCrossesSpecified = chartCustomization.HorizontalAxisCrossesSpecified;
 
             chartType.VerticalAxisCrosses = chartCustomization.VerticalAxisCrossesSpecified
                 ? (AxisCrosses)chartCustomization.VerticalAxisCrosses
-                : AxisCrosses.Auto;
+                : AxisCrosses.Automatic;
             chartType.VerticalAxisCrossesSpecified = chartCustomization.VerticalAxisCrossesSpecified;
 
-            if (chartType.VerticalAxisCrosses == AxisCrosses.Value)
+            if (chartType.VerticalAxisCrosses == AxisCrosses.AxisValue)
             {
                 chartType.VerticalAxisCrossesValue = TryParseTransformValue(
                     chartCustomization.VerticalAxisCrossesValue,
@@ -263,7 +261,7 @@ namespace NormeRex.PlugIns
                     "'Y Crosses X at Value'");
             }
 
-            if (chartType.HorizontalAxisCrosses == AxisCrosses.Value)
+            if (chartType.HorizontalAxisCrosses == AxisCrosses.AxisValue)
             {
                 chartType.HorizontalAxisCrossesValue = TryParseTransformValue(
                     chartCustomization.HorizontalAxisCrossesValue, transformName, transformId,
@@ -388,12 +386,12 @@ namespace NormeRex.PlugIns
             var type = numericalFormatting?.Type;
             switch (type)
             {
-                case MatrixNumericalFormattingType.FixedDecimal:
+                case MatrixNumericalFormattingType.DecimalPlaces:
                     // A precision of 0 gives the plain integer format "0".
                     if (numericalFormatting.Precision == 0) return "0";
-                    return ((int)numericalFormatting.Precision).GetDecimalPlacesFormat();
+                    return DoubleFormattingTypes.GetDecimalPlacesFormat((int)numericalFormatting.Precision);
                 case MatrixNumericalFormattingType.Scientific:
-                    return ((int)numericalFormatting.Precision).GetScientificFormat();
+                    return DoubleFormattingTypes.GetScientificFormat((int)numericalFormatting.Precision);
                 default:
                     // No formatting type, or an unhandled one, gives an empty string, while an
                     // unknown matrix gives null. Both leave the axis format empty, so a later

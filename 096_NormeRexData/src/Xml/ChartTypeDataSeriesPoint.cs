@@ -10,5 +10,13 @@ namespace NormeRex.Data.Xml {
         
         public ChartTypeDataSeriesPoint() {
         }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public double Y { get; set; }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public double Error { get; set; }
     }
 }

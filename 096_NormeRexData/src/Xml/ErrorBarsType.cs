@@ -8,5 +8,17 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         None,
+        
+        /// <remarks/>
+        Range,
+        
+        /// <remarks/>
+        StandardDeviation,
+        
+        /// <remarks/>
+        StandardError,
+        
+        /// <remarks/>
+        CV,
     }
 }
