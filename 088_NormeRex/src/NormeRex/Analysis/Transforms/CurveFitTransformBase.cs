@@ -12,6 +12,7 @@ using NormeRex.PlugIns.Fitting;
 using NormeRex.PlugIns.Saam;
 using NormeRex.PlugIns.TransformDataCaching;
 using NormeRex.CurveFits;
+using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
 
 namespace NormeRex.Analysis.Transforms
 {
@@ -38,9 +39,9 @@ namespace NormeRex.Analysis.Transforms
 		{
 			_fitSettings = GetSettings<IFitSettings>(transform);
 			_chartSettings = GetSettings<IChartSettings>(transform);
-			// When no axis type is specified, X defaults to PlusMinus and Y to Plus.
-			_xAxisType = ((IChartAxisTypeSettings)ChartSettings).XAxisTypeSpecified ? ((IChartAxisTypeSettings)ChartSettings).XAxisType : ChartAxisType.PlusMinus;
-			_yAxisType = ((IChartAxisTypeSettings)ChartSettings).YAxisTypeSpecified ? ((IChartAxisTypeSettings)ChartSettings).YAxisType : ChartAxisType.Plus;
+			// When no axis type is specified, both axes default to Linear (the model's axis types are Linear and Logarithmic).
+			_xAxisType = ChartSettings.XAxisTypeSpecified ? ChartSettings.XAxisType : ChartAxisType.Linear;
+			_yAxisType = ChartSettings.YAxisTypeSpecified ? ChartSettings.YAxisType : ChartAxisType.Linear;
 			// Deferred so the variable builder is only created when a derived transform first asks
 			// for FitTovBuilder.
 			_fitVariableBuilder = new Lazy<TransformFitVariableBuilder>(() => new TransformFitVariableBuilder(GetTransformVariableBuilder()));
@@ -158,7 +159,7 @@ namespace NormeRex.Analysis.Transforms
 				string helpTopicId;
 				var message = GetPointDeficitMessage(fit, fitResult.ErrorMessage, fitName, out helpTopicId);
 				var unsuccessfulFitLogEntry = logEntry.Write(message, CalculationLogLevel.Error);
-				ShowSaam(MtaKnownNotifications.CurveNotFitted, message, SaamMessageType.Error, helpTopicId: helpTopicId);
+				ShowSaam(MtaKnownNotifications.CurveNotFitted, message, SaamMessageType.Error, topicId: helpTopicId);
 			}
 			return fitResult;
 		}
@@ -194,14 +195,14 @@ namespace NormeRex.Analysis.Transforms
 					var message = "Transform is configured with weight method " +
 						WeightsParser.GetWeightsMethodFriendlyName(fit.FitInfo.WeightMethod) +
 						". This results a calibrator with infinite weight which may unexpectedly skew the fit.";
-					ShowSaam(title, message, SaamMessageType.Warning, helpTopicId: null);
+					ShowSaam(title, message, SaamMessageType.Warning, topicId: null);
 
 				}
 			}
 			CurveFitHelper.WriteWeightInfinityResolutionToLog(logger, fit);
 			// Linear fits log just slope "m" and intercept "c"; other methods log their full
 			// parameter set.
-			if (fit.FitInfo.UsedFitMethod == FitMethod.Linear)
+			if (fit.FitInfo.UsedFitMethod == FitMethod.LinearRegression)
 			{
 				var slope = fit.FittedResult.FitParameters.ByParameter("m").Value;
 				var intercept = fit.FittedResult.FitParameters.ByParameter("c").Value;
@@ -255,7 +256,7 @@ namespace NormeRex.Analysis.Transforms
 		protected override IEnumerable<string> EnumerateTransformSettings()
 		{
 			yield return "Fit Method: " + FitHelper.GetFitMethodStringForDisplaying(FitSettings.FitMethod);
-			if (FitSettings.FitMethod == FitMethod.Expression)
+			if (FitSettings.FitMethod == FitMethod.Custom)
 				yield return "Fit Expression: " + FormatSettingStringValue(FitSettings.Method?.Expression);
 			var weightMethod = WeightsParser.GetWeightsMethodFriendlyName(FitSettings.WeightMethod);
 			// Falls back to "None" when the friendly name is null or empty.
