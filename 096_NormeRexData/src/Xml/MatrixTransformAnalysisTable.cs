@@ -6,14 +6,14 @@ namespace NormeRex.Data.Xml {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
-    public class MatrixTransformAnalysisTable {
+    public class ValidationTable : IExpressionTable {
         
-        private MatrixTransformAnalysisTableCondition[] conditionField;
+        private ValidationTableCondition[] conditionField;
         
         private string idField;
         
         [System.Xml.Serialization.XmlElementAttribute("Condition")]
-        public MatrixTransformAnalysisTableCondition[] Condition {
+        public ValidationTableCondition[] Condition {
             get {
                 return this.conditionField;
             }
@@ -29,6 +29,16 @@ namespace NormeRex.Data.Xml {
             }
             set {
                 this.idField = value;
+            }
+        }
+        
+        /// <summary>
+        /// The table's items (its Condition array; none when the array is absent), as the editor lists them.
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public System.Collections.Generic.IReadOnlyList<IExpressionTableItem> Expressions {
+            get {
+                return (System.Collections.Generic.IReadOnlyList<IExpressionTableItem>)this.conditionField ?? new IExpressionTableItem[0];
             }
         }
     }
