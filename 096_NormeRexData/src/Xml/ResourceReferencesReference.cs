@@ -10,5 +10,13 @@ namespace NormeRex.Data.Xml {
         
         public ResourceReferencesReference() {
         }
+
+        /// <summary> The text shown for the reference (the link is shown where it is empty). </summary>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string Text { get; set; }
+
+        /// <summary> The address the reference opens. </summary>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string Link { get; set; }
     }
 }

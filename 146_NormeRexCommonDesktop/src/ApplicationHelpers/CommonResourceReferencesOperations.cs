@@ -32,7 +32,7 @@ namespace NormeRex.Common.Desktop.ApplicationHelpers
             // Callers always get a non-null Reference array, empty when nothing was deserialized
             // or the file holds no references.
             if (resourceReferences == null || resourceReferences.Reference == null)
-                return new ResourceReferences { Reference = new ReportElementResourceReference[0] };
+                return new ResourceReferences { Reference = new ResourceReferencesReference[0] };
             return resourceReferences;
         }
 

@@ -15,13 +15,13 @@ namespace App.Auditing
         {
             switch (operation)
             {
-                case AuthoredOperation.SavingResults:
+                case AuthoredOperation.Save:
                     return Operations.ResultsAuthorshipForSaving;
 
-                case AuthoredOperation.ExportingResults:
+                case AuthoredOperation.Export:
                     return Operations.ResultsAuthorshipForExporting;
 
-                case AuthoredOperation.PrintingResults:
+                case AuthoredOperation.Print:
                     return Operations.ResultsAuthorshipForPrinting;
             }
 

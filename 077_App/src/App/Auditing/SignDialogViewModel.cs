@@ -242,7 +242,7 @@ namespace App.Auditing
         {
             // Throws if SelectedReason is null, which happens when Configure receives an empty
             // list and the property is read or raised.
-            get => _shouldTakeAuthorship && ShouldSaveDocument && !SelectedReason.HasAction(ActionType.Save);
+            get => _shouldTakeAuthorship && ShouldSaveDocument && !SelectedReason.HasAction(ActionType.TakeAuthorship);
         }
 
         /// <summary>

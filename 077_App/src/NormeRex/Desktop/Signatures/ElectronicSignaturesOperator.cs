@@ -18,6 +18,7 @@ using NormeRex.Security.Common;
 using NormeRex.Security.Data.Helpers;
 using NormeRex.Security.Data.Interfaces;
 using NormeRex.Security.Data.Models;
+using ActionType = NormeRex.Security.Data.Models.ActionType;
 
 namespace NormeRex.Desktop.Signatures
 {
@@ -124,7 +125,7 @@ namespace NormeRex.Desktop.Signatures
 
 			var reasons = allReasons?.Where(reason => 
 				this.SignaturesSettings.CanUserSignDocument(reason.Id, isProtocol) && 
-				(!isLocked || reason.HasAction(ActionType.UnLock)) && 
+				(!isLocked || reason.HasAction(ActionType.Unlock)) && 
 				(null == forceActionTypes || (reason.Action?.All(a => forceActionTypes.Contains(a.Type)) ?? false))
 				).ToList();
 
@@ -138,7 +139,7 @@ namespace NormeRex.Desktop.Signatures
 			// cannot sign a document requiring authorship if not authorized for authorship
 			if (canSignAuthorship)
 			{
-				if(false == this.HasAction(ActionType.Sign, false, false))
+				if(false == this.HasAction(ActionType.TakeAuthorship, false, false))
 					return this.DisplayAuthorshipRequiredMessage();
 			}
 
@@ -146,7 +147,7 @@ namespace NormeRex.Desktop.Signatures
 			bool isReadOnlyUnlocked = isDocumentReadOnly && !isLocked;
 			if (isReadOnlyUnlocked)
 			{
-				if (false == this.HasAction(ActionType.UnLock, isProtocol, false))
+				if (false == this.HasAction(ActionType.Unlock, isProtocol, false))
 				{
 					string message = $"The {documentDisplayName} file is read-only, and this account is not authorized to unlock {documentDisplayName} files. Contact your administrator for more information.";
 					var messageBoxResult = messageBoxManager.Show(message, "Enhanced Security", MessageBoxButton.OK, MessageBoxImage.Hand);
@@ -171,9 +172,9 @@ namespace NormeRex.Desktop.Signatures
 			{
 				if (dialog.ShouldSaveDocument)
 				{
-					if (false == reason.HasAction(ActionType.Sign))
+					if (false == reason.HasAction(ActionType.TakeAuthorship))
 					{
-						var firstReasonSupportingAuthorship = allReasons.First(r => r.HasAction(ActionType.Sign));
+						var firstReasonSupportingAuthorship = allReasons.First(r => r.HasAction(ActionType.TakeAuthorship));
 						signature = this.CreateElectronicSignature(false, firstReasonSupportingAuthorship);
 						signsXmlFile.Sign = (signsXmlFile.Sign != null) ? signsXmlFile.Sign.Union(new[] { signature }).ToArray() : new[] { signature };
 					}
@@ -189,7 +190,7 @@ namespace NormeRex.Desktop.Signatures
 
 			// extract the actions for the reason
 			bool isLockDocument = reason.Action?.Any(r => r.Type == ActionType.Lock) ?? false;
-			bool isUnlockDocument = isReadOnlyUnlocked || (reason.Action?.Any(r => r.Type == ActionType.UnLock) ?? false);
+			bool isUnlockDocument = isReadOnlyUnlocked || (reason.Action?.Any(r => r.Type == ActionType.Unlock) ?? false);
 
 			// log the result of the signature
 			AuthorizedOperations.AddAuditTrailEntryOperation($"Electronic Signature", signature.Description);
@@ -245,11 +246,11 @@ namespace NormeRex.Desktop.Signatures
 		public SignaturesState ValidateSignatures(string electronicSignaturesFilePath)
 		{
 			if (!SignaturesSettings.UseElectronicSignatures)
-				return SignaturesState.Unprotected;
+				return SignaturesState.NotSigned;
 
 			// If a results file doesn't exist, then there are currently no signatures
 			if (!File.Exists(electronicSignaturesFilePath))
-				return SignaturesState.Unprotected;
+				return SignaturesState.NotSigned;
 
 			var sign_xml = ModelSerializer.DeserializeFile<Signs>(electronicSignaturesFilePath, true);
 			if (null == sign_xml)
@@ -412,12 +413,12 @@ namespace NormeRex.Desktop.Signatures
 					AuthorizedOperations.AddAuditTrailEntryOperation(
 						operationType,
 						reason);
-					this.DisplayResultsAuthorshipRequiredPromptOperationNotificationAndMessageCancelled(operation, operation == AuthoredOperation.Saving);
+					this.DisplayResultsAuthorshipRequiredPromptOperationNotificationAndMessageCancelled(operation, operation == AuthoredOperation.Save);
 					return SignatureReport.CreateUnsigned();
 				}
 
 				var isLocked = this.GetIsLocked(electronicSignaturesFilePath);
-				var canSignAuthorship = this.HasAction(ActionType.Sign, false, isLocked);
+				var canSignAuthorship = this.HasAction(ActionType.TakeAuthorship, false, isLocked);
 
 				string authorshipWarningMessage = $"The results cannot be {operation.ToPassiveVerb()} without an authorship signature";
 				if (!canSignAuthorship)
@@ -427,7 +428,7 @@ namespace NormeRex.Desktop.Signatures
 						operationType,
 						cannotAuthorshipSignMessage);
 					var messageBoxResult = MessageBoxManager.Show(cannotAuthorshipSignMessage, "Enhanced Security", MessageBoxButton.OK, MessageBoxImage.Exclamation);
-					this.DisplayResultsAuthorshipRequiredPromptOperationNotificationAndMessageCancelled(operation, operation == AuthoredOperation.Saving);
+					this.DisplayResultsAuthorshipRequiredPromptOperationNotificationAndMessageCancelled(operation, operation == AuthoredOperation.Save);
 					return SignatureReport.CreateUnsigned();
 				}
 
@@ -439,19 +440,19 @@ namespace NormeRex.Desktop.Signatures
 					AuthorizedOperations.AddAuditTrailEntryOperation(
 						operationType,
 						$"{authorshipWarningMessage}. The signature prompt was cancelled by the user.");
-					this.DisplayResultsAuthorshipRequiredPromptOperationNotificationAndMessageCancelled(operation, operation == AuthoredOperation.Saving);
+					this.DisplayResultsAuthorshipRequiredPromptOperationNotificationAndMessageCancelled(operation, operation == AuthoredOperation.Save);
 					return SignatureReport.CreateUnsigned();
 				}
 
 				// display the signature dialog
-				var awesomeLock = this.DisplaySignDialog(electronicSignaturesFilePath, false, false, isDocumentReadOnly, new[] { ActionType.Sign });
+				var awesomeLock = this.DisplaySignDialog(electronicSignaturesFilePath, false, false, isDocumentReadOnly, new[] { ActionType.TakeAuthorship });
 				if (false == awesomeLock.IsSigned || false == this.IsAuthor(electronicSignaturesFilePath))
 				{
 					// signing was cancelled or failed
 					AuthorizedOperations.AddAuditTrailEntryOperation(
 						operationType,
 						$"{authorshipWarningMessage}. The signature prompt was cancelled by the user.");
-					this.DisplayResultsAuthorshipRequiredPromptOperationNotificationAndMessageCancelled(operation, operation == AuthoredOperation.Saving);
+					this.DisplayResultsAuthorshipRequiredPromptOperationNotificationAndMessageCancelled(operation, operation == AuthoredOperation.Save);
 					return SignatureReport.CreateUnsigned();
 				}
 				return awesomeLock;
@@ -480,7 +481,7 @@ namespace NormeRex.Desktop.Signatures
 		private bool HasAction(ActionType actionType, bool isProtocol, bool isLocked)
 		{
 			var definitions = this.GetElectronicSignatureDefinitions();
-			return definitions?.Reason?.Where(reason => reason.HasAction(actionType) && (!isLocked || reason.HasAction(ActionType.UnLock))).Any(reason => this.SignaturesSettings.CanUserSignDocument(reason.Id, isProtocol)) == true;
+			return definitions?.Reason?.Where(reason => reason.HasAction(actionType) && (!isLocked || reason.HasAction(ActionType.Unlock))).Any(reason => this.SignaturesSettings.CanUserSignDocument(reason.Id, isProtocol)) == true;
 		}
 
 		public bool GetIsDocumentLocked(string documentPath)
@@ -552,7 +553,7 @@ namespace NormeRex.Desktop.Signatures
 			return this.GetDocumentStateViaReader(electronicSignaturesFilePath,
 				(ActionType[] actionType, Data.Xml.SignsSign currentSignature, ref Data.Xml.SignsSign latestSignature) =>
 				{
-					if ((actionType.Contains(ActionType.Lock) || actionType.Contains(ActionType.UnLock)) &&
+					if ((actionType.Contains(ActionType.Lock) || actionType.Contains(ActionType.Unlock)) &&
 						!actionType.Contains(ActionType.Approve) && !actionType.Contains(ActionType.Disapprove))
 					{
 						latestSignature = currentSignature;
@@ -568,7 +569,7 @@ namespace NormeRex.Desktop.Signatures
 			return this.GetDocumentStateViaReader<bool>(electronicSignaturesFilePath,
 				(ActionType[] actionType, Data.Xml.SignsSign currentSignature, ref Data.Xml.SignsSign latestSignature) =>
 				{
-					if (actionType.Contains(ActionType.Lock) || actionType.Contains(ActionType.UnLock))
+					if (actionType.Contains(ActionType.Lock) || actionType.Contains(ActionType.Unlock))
 					{
 						latestSignature = currentSignature;
 						return true;
@@ -668,7 +669,7 @@ namespace NormeRex.Desktop.Signatures
 
 		private bool IsAuthorSignature(ActionType[] actionTypes, Data.Xml.SignsSign currentSignature, ref Data.Xml.SignsSign latestSignature)
 		{
-			if (!actionTypes.Contains(ActionType.Sign) ||
+			if (!actionTypes.Contains(ActionType.TakeAuthorship) ||
 				currentSignature.UserId != this.AuthenticatedAccount.LoggedInUserId)
 			{
 				return false;
