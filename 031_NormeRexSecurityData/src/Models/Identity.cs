@@ -51,5 +51,15 @@ namespace NormeRex.Security.Data.Models
             ParseIdentityName(identityName, out var userName, out var domain);
             return GetIdentityName(userName, domain, defaultDomain);
         }
+
+        /// <summary> The user name of an identity name, without its domain; null for null. </summary>
+        public static string GetUserName(string identityName)
+        {
+            if (identityName == null)
+                return null;
+
+            ParseIdentityName(identityName, out var userName, out _);
+            return userName;
+        }
     }
 }

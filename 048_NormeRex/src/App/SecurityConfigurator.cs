@@ -195,7 +195,7 @@ namespace App
 
 		private void ReinitializeConfiguration()
 		{
-			Configuration = ConfigurationBuilder.Build(isVerbose: false);
+			Configuration = ConfigurationBuilder.Build(importExtendedData: false);
 		}
 
 		/// <summary>

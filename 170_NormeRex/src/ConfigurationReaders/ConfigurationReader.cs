@@ -11,6 +11,7 @@ namespace ConfigurationReaders
     using NormeRex.Security.Data.Interfaces;
     using NormeRex.Security.Data.Models;
     using NormeRex.Security.Files;
+    using CultureInfoHolder = NormeRex.Analysis.Expressions.CultureInfoHolder;
 
     internal class AdministratorsReader : IConfigurationReader
     {
@@ -98,7 +99,7 @@ namespace ConfigurationReaders
 
             // The class name is compared by Cmpi. If no plugin matches, or the setting is absent,
             // the result is the default value of the key type.
-            return SecuritySettings.AuthenticationPlugins.FirstOrDefault(p => p.Value.ClassName.Cmpi(authenticationClass)).Key;
+            return SecuritySettings.AuthenticationPlugins.FirstOrDefault(p => Str.Cmpi(p.Value.ClassName, authenticationClass)).Key;
         }
 
         /// <summary>

@@ -107,7 +107,7 @@ namespace ConfigurationReaders
             var administrators = Configuration.Administrators.GetAdministrators().Select(CorrectUserName).ToArray();
             // The corrected administrator names are stored as a comma-separated list before any
             // accounts are created from them.
-            Model.LocalSysAdmin = CsvFormatter.ConvertToCsv(administrators, string.Empty);
+            Model.LocalSysAdmin = CsvFormatter.ConvertToCsv(administrators, System.Globalization.CultureInfo.InvariantCulture);
 
             foreach (var adminName in administrators)
                 CreateAdministratorIfDoesNotExist(adminName);
@@ -124,7 +124,7 @@ namespace ConfigurationReaders
         {
             var users = Model;
 
-            users.WindowsGroup   = Configuration.Authentication.Method == AuthenticationMethod.MixedMode ? Configuration.Authentication.Group : string.Empty;
+            users.WindowsGroup   = Configuration.Authentication.Method == AuthenticationMethod.MAD ? Configuration.Authentication.Group : string.Empty;
             users.UserManagementLocalSpecified = true;
             users.UserManagementLocal          = (Configuration.Authentication.Context & AuthenticationContext.Local) != 0;
             // The Specified flag always equals the domain flag, so domain management is written
@@ -143,7 +143,7 @@ namespace ConfigurationReaders
             var user = Model.GetOrCreateUser("MAD Autologin", "fa364d55-a888-47b2-a75b-35f77576ab6d");
 
             user.Group = Configuration.Autologin.AuthorizationGroup;
-            user.Level = UserLevel.Cell;
+            user.Level = UserLevel.User;
         }
 
         private void CreateAdministratorIfDoesNotExist(string name)
@@ -160,7 +160,7 @@ namespace ConfigurationReaders
             if (string.IsNullOrEmpty(user.Group))
                 user.Group = "Unrestricted";
 
-            user.Level = UserLevel.Administrator;
+            user.Level = UserLevel.SystemAdministrator;
         }
 
         private string GetAdminIdFromWindowsSid(string name)

@@ -8,6 +8,8 @@ namespace NormeRex.Desktop.Security
     {
         private string dataAccountUsername = EnhancedSecuritySettings.AccountAssayDataUserName;
         private string dataAccountPassword = EnhancedSecuritySettings.AccountAssayDataPassword;
+        private string managerAccountUsername = EnhancedSecuritySettings.AccountSecurityDataUserName;
+        private string managerAccountPassword = EnhancedSecuritySettings.AccountSecurityDataPassword;
 
         public string DataAccountUsername
         {
@@ -25,6 +27,32 @@ namespace NormeRex.Desktop.Security
         {
             target.DataAccountUsername = this.DataAccountUsername;
             target.DataAccountPassword = this.DataAccountPassword;
+            target.ManagerAccountUsername = this.ManagerAccountUsername;
+            target.ManagerAccountPassword = this.ManagerAccountPassword;
+        }
+
+        /// <summary> The local account the security manager's folder is written under. </summary>
+        public string ManagerAccountUsername
+        {
+            get { return this.managerAccountUsername; }
+            set { this.managerAccountUsername = value; }
+        }
+
+        public string ManagerAccountPassword
+        {
+            get { return this.managerAccountPassword; }
+            set { this.managerAccountPassword = value; }
+        }
+
+        /// <summary> True while the data account's password is the built-in one (none was kept in the registry). </summary>
+        public bool IsDataAccountPasswordDefault
+        {
+            get { return this.DataAccountPassword == EnhancedSecuritySettings.AccountAssayDataPassword; }
+        }
+
+        public bool IsManagerAccountPasswordDefault
+        {
+            get { return this.ManagerAccountPassword == EnhancedSecuritySettings.AccountSecurityDataPassword; }
         }
     }
 }

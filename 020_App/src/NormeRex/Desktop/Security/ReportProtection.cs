@@ -25,6 +25,10 @@ namespace NormeRex.Desktop.Security
         {
             target.Enabled = this.Enabled;
             target.WordProtectReportElementsOnly = this.WordProtectReportElementsOnly;
+            target.Password = this.Password;
         }
+
+        /// <summary> The password Excel and Word reports are protected with. </summary>
+        public string Password { get; set; }
     }
 }

@@ -108,6 +108,16 @@ namespace NormeRex.Desktop.Security
             this.Signatures.CopyTo(target.Signatures);
             this.Logs.CopyTo(target.Logs);
             this.Extended.CopyTo(target.Extended);
+            this.Options.CopyTo(target.Options);
+        }
+
+        /// <summary> The session and user-refresh options of the log-in. </summary>
+        public AuthenticationOptions Options { get; } = AuthenticationOptions.Default;
+
+        /// <summary> The internal account the security manager's protected folder is written under. </summary>
+        public ImpersonationAccount GetManagerFolderImpersonationAccount()
+        {
+            return new ImpersonationAccount(this.InternalAccounts.ManagerAccountUsername, this.InternalAccounts.ManagerAccountPassword);
         }
     }
 }

@@ -1,7 +1,7 @@
 #region Using
-using EnhancedSecurity;
+using static NormeRex.Desktop.Shared.EnhancedSecurity;
 using NormeRex.ImportMethods;
-using NormeRex.Common.Logger;
+using static NormeRex.Common.Logger;
 using NormeRex.Data;
 using NormeRex.Data.Persistence;
 using NormeRex.Data.Xml;

@@ -3,6 +3,7 @@ namespace NormeRex.Desktop.Security
     public enum AuthenticationMethod
     {
         Windows,
-        MAD
+        MAD,
+        DelegatedAuthentication
     }
 }
