@@ -110,7 +110,7 @@ namespace LNet
         {
             handleRegistration = false;
             // Returns an empty string when the licence is valid and the failure message otherwise.
-            if(Licensing.ValidateLicense(null, handleRegistration, out string message))
+            if(Licensing.ValidateLicense(null, handleRegistration, out ErrorType errorType, out string message))
                 return "";
 
             return message;
@@ -127,15 +127,15 @@ namespace LNet
 
         public bool HasFeature(int feature)
         {
-            return Licensing.LicenseHasFeature(feature);
+            return Licensing.CurrentLicenseHasFeature(feature);
         }
         public bool HasEnhancedSecurity()
         {
-            return Licensing.LicenseHasFeature(1);
+            return Licensing.CurrentLicenseHasFeature(1);
         }
         public bool IsUpgradeFrom2x()
         {
-            return Licensing.LicenseHasFeature(2);
+            return Licensing.CurrentLicenseHasFeature(2);
         }
 
         public void ShowCurrentLicenseDetails(object hWndParent)

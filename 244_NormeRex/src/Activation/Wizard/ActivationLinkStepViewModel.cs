@@ -117,7 +117,7 @@ namespace Activation.Wizard
         {
             try
             {
-                var appName = _licensing.GetApplicationName();
+                var appName = _licensing.GetCurrentLicenseDetails().ApplicationName;
 
                 var path = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
                 var fileName = appName + "_" + _licensing.GetCurrentLicenseDetails().Email + "_" + DateTime.Now.ToString("yyyy-MM-dd") + "T" + DateTime.Now.ToString("HH-mm") + ".html";
@@ -145,7 +145,7 @@ namespace Activation.Wizard
 
         private void OnSaveToFile()
         {
-            var appName = _licensing.GetApplicationName();
+            var appName = _licensing.GetCurrentLicenseDetails().ApplicationName;
             var kind = IsActivation ? "activation" : "deactivation";
 
             var saveFileDialog = new SaveFileDialog
@@ -216,7 +216,7 @@ namespace Activation.Wizard
         {
             if (!IsActivation)
             {
-                var appName = _licensing.GetApplicationName();
+                var appName = _licensing.GetCurrentLicenseDetails().ApplicationName;
                 System.Windows.MessageBox.Show(null, "Please press Next to continue and complete the Wizard.", appName);
                 return false;
             }

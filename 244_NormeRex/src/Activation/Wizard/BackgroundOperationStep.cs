@@ -12,10 +12,10 @@ namespace Activation.Wizard
     /// </summary>
     internal class BackgroundOperationStep : WizardStepViewModelBase
     {
-        private readonly StepFactory _operation;
+        private readonly WizardOperationProcessor _operation;
         private string _error;
 
-        public BackgroundOperationStep([NotNull] StepFactory operation, [NotNull] ILog log)
+        public BackgroundOperationStep([NotNull] WizardOperationProcessor operation, [NotNull] ILog log)
             : base(log)
         {
             if (operation == null) throw new ArgumentNullException("operation");

@@ -101,7 +101,7 @@ namespace Activation.Wizard
             // Closing is refused until the user ticks the confirmation.
             if (!IsConfirmed)
             {
-                var appName = _licensing.GetApplicationName();
+                var appName = _licensing.GetCurrentLicenseDetails().ApplicationName;
                 MessageBox.Show("Please follow the instructions to finish the Wizard or go back to access the deactivation link.", appName);
                 return false;
             }

@@ -3,6 +3,8 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using NormeRex.Desktop.Licensing.Common;
 using NormeRex.PlugIns.Logging;
+using NormeRex.Desktop.Licensing.UI.Models;
+using NormeRex.Desktop.Licensing.UI.Views;
 
 namespace Activation.Wizard
 {
@@ -206,7 +208,7 @@ namespace Activation.Wizard
             // Opens the registration wizard, which may change the registration state. Once it
             // returns, the link visibility is worked out again so the link disappears after a
             // successful registration.
-            RegistrationService.ShowWizard(null, this._licensing, this.Log, LicensingWizardMode.Registration);
+            LicenseWizardWindow.RunWizard(null, this._licensing, this.Log, WizardMode.Registration);
 
             this.ShowRegistrationLink = this._licensing.GetIsRegistrationDesirable() && this.IsLicenseValid;
             // The command's enabled state must be refreshed after ShowRegistrationLink changes,

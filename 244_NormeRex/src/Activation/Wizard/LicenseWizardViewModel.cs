@@ -6,6 +6,7 @@ using GalaSoft.MvvmLight;
 using JetBrains.Annotations;
 
 using NormeRex.Desktop.Licensing.Common;
+using NormeRex.Desktop.Licensing.UI.Models;
 using NormeRex.Desktop.Licensing.UI.ViewModels;
 using NormeRex.PlugIns.Logging;
 #endregion
@@ -34,7 +35,7 @@ namespace Activation.Wizard
         public LicenseWizardViewModel(
             [NotNull] IClientLicensing licensing,
             [NotNull] ILog log,
-            LicensingWizardMode wizardKind)
+            WizardMode wizardKind)
         {
             if (licensing == null)
                 throw new ArgumentNullException(nameof(licensing));
@@ -50,27 +51,27 @@ namespace Activation.Wizard
             // title like "App - License  Wizard".
             switch (wizardKind)
             {
-                case LicensingWizardMode.DemoLicenseActivation:
+                case WizardMode.ActivationFull:
                     CurrentStep = new LicenseActivationChoiceViewModel(licensing, log);
                     subTitle = " " + "Activation";
                     break;
-                case LicensingWizardMode.N2LicensingActivation:
+                case WizardMode.ActivationSerial:
                     CurrentStep = new ActivationMethodStep(licensing, log);
                     subTitle = " " + "Activation";
                     break;
-                case LicensingWizardMode.SerialLicenseNewUserStepViewModel:
+                case WizardMode.ActivationSubscription:
                     CurrentStep = new SubscriptionLoginStepViewModel(licensing, log);
                     subTitle = " " + "Activation";
                     break;
-                case LicensingWizardMode.SerialLicenseActualizationWizard:
+                case WizardMode.Actualization:
                     CurrentStep = new SerialLicenseActualizationStepViewModel(licensing, log);
                     subTitle = " " + "Activation";
                     break;
-                case LicensingWizardMode.UnlicensingWizard:
+                case WizardMode.Deactivation:
                     CurrentStep = new LicenseDeactivationViewModel(licensing, log);
                     subTitle = " " + "Deactivation";
                     break;
-                case LicensingWizardMode.Registration:
+                case WizardMode.Registration:
                     // The registration step sequence supplies its own first step; only that step
                     // is attached to this wizard.
                     var registrationStep = new RegistrationWizard(_licensing, log);

@@ -106,7 +106,8 @@ namespace Activation.Wizard
 
             // On failure the error text from licensing is shown as is and the wizard is told
             // activation failed.
-            if (!_licensing.TryActivateManually(LicenseKey, out var status, out var error))
+            var error = _licensing.TryActivateManually(LicenseKey);
+            if (error != null)
             {
                 ErrorMessage = error;
                 IsFail = true;

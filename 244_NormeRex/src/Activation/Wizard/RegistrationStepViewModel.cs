@@ -51,7 +51,7 @@ namespace Activation.Wizard
 			}
 			set
 			{
-				if (StringChangeDetector.Equals(_userName, value))
+				if (string.Equals(_userName, value))
 					return;
 
 				_userName = value;
@@ -67,7 +67,7 @@ namespace Activation.Wizard
 			}
 			set
 			{
-				if (StringChangeDetector.Equals(_company, value))
+				if (string.Equals(_company, value))
 					return;
 
 				_company = value;
@@ -83,7 +83,7 @@ namespace Activation.Wizard
 			}
 			set
 			{
-				if (StringChangeDetector.Equals(_country, value))
+				if (string.Equals(_country, value))
 					return;
 
 				_country = value;

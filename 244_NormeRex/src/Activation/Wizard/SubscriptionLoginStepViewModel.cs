@@ -32,7 +32,7 @@ namespace Activation.Wizard
 			}
 			set
 			{
-				if (StringChangeDetector.Equals(_login, value))
+				if (string.Equals(_login, value))
 					return;
 
 				_login = value;
@@ -48,7 +48,7 @@ namespace Activation.Wizard
 			}
 			set
 			{
-				if (StringChangeDetector.Equals(_password, value))
+				if (string.Equals(_password, value))
 					return;
 
 				_password = value;
@@ -80,7 +80,7 @@ namespace Activation.Wizard
 			}
 			private set
 			{
-				if (StringChangeDetector.Equals(_errorMessage, value))
+				if (string.Equals(_errorMessage, value))
 					return;
 
 				_errorMessage = value;
@@ -115,9 +115,8 @@ namespace Activation.Wizard
 				return;
 			}
 
-			ErrorType errorType;
-			if (!_licensing.TryActivateSubscriptionLicense(Login, Password, 
-				out errorType, out errorMessage))
+			errorMessage = _licensing.TryActivateSubscriptionLicense(Login, Password);
+			if (errorMessage != null)
 			{
 				// IsFail is never reset, so after one failure it stays true even when a later
 				// attempt succeeds; only the message changes.

@@ -30,10 +30,10 @@ namespace NormeRex.Desktop.Shared
 					? ClientLicensingManagement.GetLicensingForApplication(new ClientLicensingConfiguration(
 																"00000000-0000-0000-0000-000000000000",
 																"NormeRex Desktop",
-																Constants.AvailableFeatures.Values.ToArray())
+																NormeRex.Common.Constants.AvailableFeatures.Values.ToArray())
 															{
 																LicensingServiceHost = "",
-																ReleaseDate = Constants.ReleaseDate,
+																ReleaseDate = LicensingSupport.ReleaseInfo.ReleaseDate,
 																IsSubscriptionActivationAllowed = false,
 															})
 					: _builder();
@@ -61,11 +61,13 @@ namespace NormeRex.Desktop.Shared
 		/// <param name="ownerWindow">The owner window of the dialog</param>
 		public static void DisplaySupportExpiredDialog(Window ownerWindow)
 		{
-			var result = new ContactSupportDialog
+			var result = new LicensingSupport.LicenseSupportExpiredDialog
 			{
 				Owner = ownerWindow,
 				ExtendLicenseHandler = GetExtendLicenseHandler(Instance.GetCurrentLicenseDetails()),
-				ContactSupportHandler = GetContactSupportHandler()
+				ContactSupportHandler = GetContactSupportHandler(),
+				expiryTextRun = { Text = ExtendLicenseUriBase },
+				contactTextRun = { Text = ContactSupportEmail }
 			}.ShowDialog();
 		}
 
@@ -98,7 +100,7 @@ namespace NormeRex.Desktop.Shared
 				}
 				else
 				{
-					MessageBox.Show(licenseError, "Invalid License", MessageBoxButton.OK, MessageBoxImage.Error);
+					System.Windows.MessageBox.Show(licenseError, "Invalid License", MessageBoxButton.OK, MessageBoxImage.Error);
 				}
 
 				// The interface is not initialised when validation fails.

@@ -38,6 +38,17 @@ namespace NormeRex.Desktop.Licensing
             client = new LicenseService(config, log);
         }
 
+        /// <summary>
+        /// The licensing management of one application, made from its configuration with the licensing's log, its
+        /// dialogs initialized.
+        /// </summary>
+        public static ClientLicensingManagement GetLicensingForApplication(IClientLicensingConfiguration config)
+        {
+            var management = new ClientLicensingManagement(config, new NormeRex.Desktop.Logging.Log());
+            management.InitializeInterface();
+            return management;
+        }
+
         private ILog Log { get { return log; } }
         public void InitializeInterface()
         {
@@ -62,10 +73,10 @@ namespace NormeRex.Desktop.Licensing
                     return false;
             }
 
-            // A Full license is removed locally before the new activation runs. A non-null message
+            // A Serial license is removed locally before the new activation runs. A non-null message
             // from the removal means it failed, so activation is abandoned rather than run over
             // the old license.
-            if (client.GetCurrentLicenseType() == LicenseType.Full)
+            if (client.GetCurrentLicenseType() == LicenseType.Serial)
             {
                 if (client.DeactivateLicenseLocally() is var message && message != null)
                 {
@@ -87,7 +98,7 @@ namespace NormeRex.Desktop.Licensing
             // A license that fails only because it is not actualized still counts here, since
             // actualizing is what cures that error.
             var hasValidLicense = client.TryValidateCurrentLicense(out errType, out errMsg) || errType == ErrorType.NotActualized;
-            if (!hasValidLicense || client.GetCurrentLicenseType() != LicenseType.Full )
+            if (!hasValidLicense || client.GetCurrentLicenseType() != LicenseType.Serial )
             {
                 license.ShowWarning(ownerWindowHandle, ErrorCantActualize);
                 return false;
@@ -135,21 +146,21 @@ namespace NormeRex.Desktop.Licensing
         {
             if (!client.GetIsRegistrationDesirable()) return;
 
-            var dismissed = client.Settings.Dismissed;
+            var dismissed = client.Settings.DismissRegistrationDialog;
             if (dismissed) return;
 
-            // With no stored install date the delay counts as long over, so the prompt can appear
+            // With no stored activation date the delay counts as long over, so the prompt can appear
             // at once.
-            var installDate = client.Settings.InstallDate ?? DateTime.MinValue;
+            var installDate = client.Settings.ActivationDate ?? DateTime.MinValue;
 
-            // The prompt is held back until more than 14 days have passed since install. For an
-            // install on the 1st at noon, the prompt can first show on the 15th after noon.
+            // The prompt is held back until more than 14 days have passed since activation. For an
+            // activation on the 1st at noon, the prompt can first show on the 15th after noon.
             if (installDate.AddDays(maxDelayDays) >= DateTime.Now) return;
 
             var tryToRegister = license.ShowQuestionWithDismiss(ownerWindowHandle, "Your product is not registered yet. Do you want to register it now?", ref dismissed);
             // The dismiss choice is saved even when the user declines, so a dismissed prompt never
             // returns.
-            client.Settings.Dismissed = dismissed;
+            client.Settings.DismissRegistrationDialog = dismissed;
 
             if (!tryToRegister) return;
 
@@ -194,13 +205,13 @@ namespace NormeRex.Desktop.Licensing
         {
             wasDeactivated = false;
 
-            if (client.TryValidateCurrentLicense())
+            if (client.TryValidateCurrentLicense() == null)
             {
                 license.ShowLicenseDetails(ownerWindowHandle, () => DeactivateLicense(ownerWindowHandle));
 
                 // The callback may have deactivated the license while the dialog was open. A
                 // license that no longer validates afterwards is read as deactivated.
-                wasDeactivated = !client.TryValidateCurrentLicense();
+                wasDeactivated = client.TryValidateCurrentLicense() != null;
             }
             else
             {
@@ -243,11 +254,11 @@ namespace NormeRex.Desktop.Licensing
         public bool? DeactivateLicense(object ownerWindowHandle)
         {
             var license_type = client.GetCurrentLicenseType();
-            // A null type means no license is installed at all. Any type other than Full is a
+            // A null type means no license is installed at all. Any type other than Serial is a
             // subscription, which cannot be removed from here.
             if (license_type != null)
             {
-                if (license_type == LicenseType.Full)
+                if (license_type == LicenseType.Serial)
                 {
                     return license.RunLicenseDeactivation(ownerWindowHandle);
                 }

@@ -34,6 +34,11 @@ namespace NormeRex.Desktop.Licensing.UI.Models
         /// A registration, which is used to re-download a license
         /// hot key pair.
         /// </summary>
-        Registration = 5
+        Registration = 5,
+
+        /// <summary>
+        /// A re-activation (actualization) of the current serial license.
+        /// </summary>
+        Actualization = 6
     }
 }

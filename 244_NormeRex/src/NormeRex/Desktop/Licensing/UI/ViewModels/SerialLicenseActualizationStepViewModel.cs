@@ -96,8 +96,8 @@ namespace NormeRex.Desktop.Licensing.UI.ViewModels
 			// The chosen factory runs inside BackgroundOperationStep, which receives any error
 			// message through the out parameter.
 			var nextStep = IsOnlineActivation ?
-				new StepFactory(OnlineActivation) :
-				new StepFactory(OfflineActivation);
+				new WizardOperationProcessor(OnlineActivation) :
+				new WizardOperationProcessor(OfflineActivation);
 
 			var step = new BackgroundOperationStep(nextStep, Log);
 			RaiseNavigatingTo(step);

@@ -120,5 +120,10 @@ namespace NormeRex.Desktop.Licensing.UI.ViewModels
 		{
 			return true;
 		}
+
+		/// <summary>
+		/// A step with a tag is skipped together with the step below it when the wizard goes back.
+		/// </summary>
+		public object OwnerTag { get; set; }
 	}
 }

@@ -1,7 +1,8 @@
 using System;
 using System.Windows;
+using Activation.Wizard;
 using NormeRex.Desktop.Licensing.Common;
-using NormeRex.Desktop.Licensing.UI.ViewModels;
+using NormeRex.PlugIns.Logging;
 
 namespace NormeRex.Desktop.Licensing.UI.Views
 {
@@ -16,9 +17,9 @@ namespace NormeRex.Desktop.Licensing.UI.Views
       /// Owner is set only when the handle is a WPF Window; any other object leaves the dialog
       /// unowned. A null handler hides the Deactivate button.
       /// </summary>
-      public static void ShowDialog(object ownerWindowHandle, IClientLicensing licensing, Func<bool?> deactivateLicenseHandler)
+      public static void ShowDialog(object ownerWindowHandle, IClientLicensing licensing, ILog log, Func<bool?> deactivateLicenseHandler)
       {
-         var window = new LicenseDetailsWindow(licensing, deactivateLicenseHandler)
+         var window = new LicenseDetailsWindow(licensing, log, deactivateLicenseHandler)
                                  {
                                     Owner = ownerWindowHandle as Window
                                  };
@@ -26,11 +27,11 @@ namespace NormeRex.Desktop.Licensing.UI.Views
          window.ShowDialog();
       }
 
-      private LicenseDetailsWindow(IClientLicensing licensing, Func<bool?> deactivateLicenseHandler)
+      private LicenseDetailsWindow(IClientLicensing licensing, ILog log, Func<bool?> deactivateLicenseHandler)
       {
          InitializeComponent();
 
-         DataContext = new LicenseDetailsViewModel(licensing);
+         DataContext = new LicenseDetailsViewModel(licensing, log);
          _deactivateLicenseHandler = deactivateLicenseHandler;
 
          bool isDeactivationEnabled = (_deactivateLicenseHandler != null);

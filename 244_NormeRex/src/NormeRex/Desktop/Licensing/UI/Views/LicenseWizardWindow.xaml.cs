@@ -1,8 +1,9 @@
 using System.ComponentModel;
 using System.Windows;
+using Activation.Wizard;
 using NormeRex.Desktop.Licensing.Common;
 using NormeRex.Desktop.Licensing.UI.Models;
-using NormeRex.Desktop.Licensing.UI.ViewModels;
+using NormeRex.PlugIns.Logging;
 
 namespace NormeRex.Desktop.Licensing.UI.Views
 {
@@ -16,22 +17,22 @@ namespace NormeRex.Desktop.Licensing.UI.Views
          get { return DataContext as LicenseWizardViewModel; }
       }
 
-      private LicenseWizardWindow(IClientLicensing licensing, WizardMode mode)
+      private LicenseWizardWindow(IClientLicensing licensing, ILog log, WizardMode mode)
       {
          InitializeComponent();
 
-         DataContext = new LicenseWizardViewModel(licensing, mode);
+         DataContext = new LicenseWizardViewModel(licensing, log, mode);
 
-         ViewModel.Closing += OnViewModelClosingRequested;
+         ViewModel.Closed += OnViewModelClosingRequested;
       }
 
       /// <summary>
       /// Shows the wizard modally and returns the activation state a step last reported; null if no
       /// step reported one.
       /// </summary>
-      public static bool? RunWizard(Window ownerWindow, IClientLicensing licensing, WizardMode mode)
+      public static bool? RunWizard(Window ownerWindow, IClientLicensing licensing, ILog log, WizardMode mode)
       {
-         var window = new LicenseWizardWindow(licensing, mode);
+         var window = new LicenseWizardWindow(licensing, log, mode);
          window.Owner = ownerWindow;
 
          // Only the activation modes get their own taskbar entry.
@@ -52,7 +53,7 @@ namespace NormeRex.Desktop.Licensing.UI.Views
       private void OnWindowClosing(object sender, CancelEventArgs e)
       {
          // The current step can veto closing, including closing by the "X" button or Alt+F4.
-         e.Cancel = !ViewModel.ConfirmWizardClosing();
+         e.Cancel = !ViewModel.CanClose();
       }
    }
 }
