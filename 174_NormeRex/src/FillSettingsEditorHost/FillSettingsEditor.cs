@@ -45,7 +45,7 @@ namespace FillSettingsEditorHost
 
         private IDependencyContainer Container { get { return container; } }
 
-        private bool IsUnusedSample { get { return Settings.SampleTypeId == LayoutDetails.UnusedType; } }
+        private bool IsUnusedSample { get { return Settings.SampleTypeId == NormeRex.Data.Layout.LayoutDetails.UnusedType; } }
 
         private IDisposable FillSettingsEditorObserver { get { return fillEditSettingsObserver; } }
 

@@ -1,9 +1,7 @@
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Annotations.Storage;
-using NormeRex.Assets.Resources.LayoutEditor;
 using static NormeRex.Data.Layout.LayoutDetails;
-using NormeRex.RichText;
 // ReSharper disable once CheckNamespace
 namespace FillSettingsEditorHost
 {

@@ -7,5 +7,9 @@ namespace FillSettingsEditorHost
     {
         Off = 0,
         On = 1,
+        // The names the fill behaviour and the editor read the results under: the OK button gives Off, Cancel gives On
+        Apply = Off,
+        Cancel = On,
+        Applied = Apply,
     }
 }

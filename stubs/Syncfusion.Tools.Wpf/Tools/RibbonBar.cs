@@ -6,5 +6,8 @@ namespace Syncfusion.Windows.Tools.Controls
 
     public class RibbonBar : ItemsControl
     {
+        public void Dispose()
+        {
+        }
     }
 }

@@ -1,6 +1,5 @@
 using FillSettingsEditorHost;
 using static NormeRex.Data.Layout.LayoutDetails;
-using NormeRex.Desktop.Controls.DI;
 using NormeRex.Desktop.Controls.LayoutEditor.FillSettings;
 using NormeRex.Desktop.Controls.LayoutEditor.Models;
 using NormeRex.Desktop.Controls.LayoutEditor.UndoRedo;

@@ -27,11 +27,11 @@ using IDependencyContainer = NormeRex.PlugIns.IDependencyContainer;
 
 namespace NormeRex.Desktop.Controls.LayoutEditor
 {
-    public class LayoutEditorViewModel : ViewModelBase, IObserver<FillEditSettingsViewModel>, IDisposable
+    public class LayoutEditorViewModel : ViewModelBase, Observer.IObserver<FillEditSettingsViewModel>, IDisposable
     {
         #region Private feilds
 
-        private readonly UndoRedoStack<Layout> undoRedoStack;
+        private readonly UndoRedoStack<Data.Layout.LayoutDetails.Layout> undoRedoStack;
         private readonly CanvasBehaviorFactory canvasBehaviorFactory;
 
         private readonly FillEditSettingsViewModel fillEditSettings;
@@ -60,7 +60,7 @@ namespace NormeRex.Desktop.Controls.LayoutEditor
             this.fillEditSettings = this.Container.Resolve<FillEditSettingsViewModel>();
             this.fillEditSettingsObserver = this.FillEditSettings.Subscribe(this);
             this.FillSettingsEditor = this.Container.Resolve<FillSettingsEditorControlViewModel>();
-            this.undoRedoStack = this.Container.Resolve<UndoRedoStack<Layout>>();
+            this.undoRedoStack = this.Container.Resolve<UndoRedoStack<Data.Layout.LayoutDetails.Layout>>();
             this.canvasBehaviorFactory = new CanvasBehaviorFactory(container);
 
             this.SaveCommand = new RelayCommand(() => this.SaveExecute());
@@ -77,7 +77,7 @@ namespace NormeRex.Desktop.Controls.LayoutEditor
             this.InitializeData();
         }
 
-        private UndoRedoStack<Layout> UndoRedoStack => this.undoRedoStack;
+        private UndoRedoStack<Data.Layout.LayoutDetails.Layout> UndoRedoStack => this.undoRedoStack;
 
         private CanvasBehaviorFactory CanvasBehaviorFactory => this.canvasBehaviorFactory;
 
@@ -346,7 +346,7 @@ namespace NormeRex.Desktop.Controls.LayoutEditor
 
         #region LayoutSaved event
 
-        public event Action<Layout> LayoutSaved;
+        public event Action<Data.Layout.LayoutDetails.Layout> LayoutSaved;
 
         #endregion
 
@@ -399,7 +399,7 @@ namespace NormeRex.Desktop.Controls.LayoutEditor
             {
                 this.SaamProvider.Display(
                     KnownNotifications.MultiplePlateTipInformation,
-                    SaamMessageType.Informational,
+                    SaamMessageType.Information,
                     true, true,
                     "The numbering for each sample group on each and every plate should always start at 1. (When the data analysis is performed the group numbering will be made contiguous across plates.) <a>More...</a>",
                     new LinkAction(this.OpenMultiPlateGroupNumberingHelp));
@@ -424,7 +424,7 @@ namespace NormeRex.Desktop.Controls.LayoutEditor
         /// Position edits only need the affected plate redrawn; container inserts, removes and
         /// moves need the plate list rebuilt, and some also change which calibrator curves exist.
         /// </summary>
-        private void UndoRedoStack_UndoRedoExecuted(ICommand<Layout> command)
+        private void UndoRedoStack_UndoRedoExecuted(ICommand<Data.Layout.LayoutDetails.Layout> command)
         {
             var sampleCommand = command as CanvasTransform;
             if (sampleCommand != null)
@@ -493,7 +493,7 @@ namespace NormeRex.Desktop.Controls.LayoutEditor
 
             if (!this.LayoutBuilder.UserLayout.Containers[this.LayoutBuilder.CurrentContainer].Positions.Any(p => p.IsUsed))
             {
-                this.SaamProvider.Display(KnownNotifications.FillAllUnusedSamples, SaamMessageType.Informational, true, true, "Double-click on a position to fill the whole layout with the selected sample type.");
+                this.SaamProvider.Display(KnownNotifications.FillAllUnusedSamples, SaamMessageType.Information, true, true, "Double-click on a position to fill the whole layout with the selected sample type.");
             }
             else
             {
@@ -766,7 +766,7 @@ namespace NormeRex.Desktop.Controls.LayoutEditor
             this.UndoRedoStack.Do(new ContainerMoveCommand(e.OldStartingIndex, e.NewStartingIndex), this.LayoutBuilder.UserLayout);
         }
 
-        private void AddPlate(Layout sourceLayout, int index)
+        private void AddPlate(Data.Layout.LayoutDetails.Layout sourceLayout, int index)
         {
             var plate = new PlateViewModel(this.LayoutRenderer, this.UndoRedoStack, sourceLayout, this.Curves, index);
             this.Plates.Add(plate);
@@ -812,7 +812,7 @@ namespace NormeRex.Desktop.Controls.LayoutEditor
             if (this.IsReadOnly)
             {
                 this.SaamProvider.Remove(KnownNotifications.MultiplePlateTipInformation);
-                this.SaamProvider.Display(KnownNotifications.NoPermissionsForEditLayout, SaamMessageType.Important, false, false,
+                this.SaamProvider.Display(KnownNotifications.NoPermissionsForEditLayout, SaamMessageType.Warning, false, false,
                     KnownNotifications.NoPermissionsForEditLayout.Description);
             }
         }

@@ -12,5 +12,10 @@ namespace NormeRex.Desktop.LayoutEditor.Control.Properties
         public Settings() {}
         
         public static Settings Default => defaultInstance;
+
+        // The colour of a layout well whose sample type is not among the layout's (174's plate canvas reads it)
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("#FFFFFFFF")]
+        public string LayoutDefaultColour => (string)this["LayoutDefaultColour"];
     }
 }

@@ -4,7 +4,6 @@ using System.Windows.Controls.Primitives;
 using FillSettingsEditorHost;
 using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Desktop.Controls.LayoutEditor.Controls;
-using NormeRex.Desktop.Controls.LayoutEditor.DataModels;
 using NormeRex.Desktop.Controls.LayoutEditor.FillSettings;
 using NormeRex.Desktop.Controls.LayoutEditor.Models;
 using NormeRex.Desktop.Controls.LayoutEditor.PlateCanvasControl;
@@ -24,7 +23,7 @@ namespace NormeRex.Desktop.Controls.LayoutEditor.CanvasBehavior
         private readonly IDependencyContainer container;
         private readonly LayoutBuilder layoutBuilder;
         private readonly FillEditSettingsViewModel fillEditSettings;
-        private readonly UndoRedoStack<Layout> undoRedoStack;
+        private readonly UndoRedoStack<Data.Layout.LayoutDetails.Layout> undoRedoStack;
 
         private PlateCanvas plateCanvas;
 
@@ -35,7 +34,7 @@ namespace NormeRex.Desktop.Controls.LayoutEditor.CanvasBehavior
             this.container = container;
             layoutBuilder = container.Resolve<LayoutBuilder>();
             fillEditSettings = container.Resolve<FillEditSettingsViewModel>();
-            undoRedoStack = container.Resolve<UndoRedoStack<Layout>>();
+            undoRedoStack = container.Resolve<UndoRedoStack<Data.Layout.LayoutDetails.Layout>>();
         }
 
         protected IDependencyContainer Container { get { return container; } }
@@ -44,7 +43,7 @@ namespace NormeRex.Desktop.Controls.LayoutEditor.CanvasBehavior
 
         protected FillEditSettingsViewModel FillEditSettings { get { return fillEditSettings; } }
 
-        protected UndoRedoStack<Layout> UndoRedoStack { get { return undoRedoStack; } }
+        protected UndoRedoStack<Data.Layout.LayoutDetails.Layout> UndoRedoStack { get { return undoRedoStack; } }
 
         protected PlateCanvas PlateCanvas { get { return plateCanvas; } set { plateCanvas = value; } }
 

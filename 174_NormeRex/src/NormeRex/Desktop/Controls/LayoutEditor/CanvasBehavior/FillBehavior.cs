@@ -9,7 +9,6 @@ using NormeRex.Desktop.Controls.LayoutEditor.Observer;
 using NormeRex.Desktop.Controls.LayoutEditor.PlateCanvasControl;
 using NormeRex.Desktop.Controls.LayoutEditor.ViewModels;
 using NormeRex.Desktop.Tools;
-using NormeRex.Layout.Sampling.LayoutModification;
 using NormeRex.Layout.Sampling.Models;
 using NormeRex.PlugIns;
 using NormeRex.Desktop.Controls.LayoutEditor.PlateCanvasControl.ControlEventArgs;

@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 using GongSolutions.Wpf.DragDrop;
-using GongSolutions.Wpf.DragDrop.Utilities;
 using NormeRex.Desktop.Controls.LayoutEditor.ViewModels;
 using DragDrop = GongSolutions.Wpf.DragDrop.DragDrop;
 

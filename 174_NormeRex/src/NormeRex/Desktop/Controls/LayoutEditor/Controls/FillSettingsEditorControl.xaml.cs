@@ -1,10 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using FillSettingsEditorHost;
-using NormeRex.Assets.Resources;
 using NormeRex.Desktop.Controls.LayoutEditor.Observer;
-using NormeRex.Desktop.Controls.LayoutEditor.DataModels;
-using NormeRex.Desktop.Controls.LayoutEditor.Localization.Extensions;
 using NormeRex.Desktop.Controls.LayoutEditor.Models;
 using NormeRex.Desktop.Controls.LayoutEditor.PlateCanvasControl;
 

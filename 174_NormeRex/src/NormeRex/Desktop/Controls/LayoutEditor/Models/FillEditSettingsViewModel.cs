@@ -2,13 +2,14 @@ using System.Collections.Generic;
 using System.Linq;
 using GalaSoft.MvvmLight;
 using NormeRex.Data.Layout;
-using NormeRex.Desktop.Controls.LayoutEditor.Observer;
 using NormeRex.Desktop.Controls.LayoutEditor.ViewModels;
 using NormeRex.Layout.Sampling.Models;
 using NormeRex.PlugIns;
 	
 namespace NormeRex.Desktop.Controls.LayoutEditor.Models
 {
+  using NormeRex.Desktop.Controls.LayoutEditor.Observer;
+
   /// <summary>
   /// Fill settings for the dialog; every setter except the sample type notifies observers after
   /// raising PropertyChanged, and only when the value actually changes.

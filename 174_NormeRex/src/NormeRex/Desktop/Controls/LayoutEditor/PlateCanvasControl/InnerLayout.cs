@@ -18,7 +18,7 @@ namespace NormeRex.Desktop.Controls.LayoutEditor.PlateCanvasControl
         /// <summary>
         /// containerIndex must be a valid index into layout.Containers.
         /// </summary>
-        public InnerLayout(Layout layout, int containerIndex)
+        public InnerLayout(Data.Layout.LayoutDetails.Layout layout, int containerIndex)
         {
             this._layoutDimensions = new UserLayoutTypeLayoutDimensions
             {

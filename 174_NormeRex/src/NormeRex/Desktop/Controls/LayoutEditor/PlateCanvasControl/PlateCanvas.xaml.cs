@@ -11,10 +11,9 @@ using FillSettingsEditorHost;
 using NormeRex.Data;
 using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Xml;
-using NormeRex.Desktop.Controls.DI;
 using NormeRex.Desktop.Controls.LayoutEditor.CanvasBehavior;
 using NormeRex.Desktop.Controls.LayoutEditor.PlateCanvasControl.ControlEventArgs;
-using NormeRex.Desktop.Controls.LayoutEditor.Properties;
+using NormeRex.Desktop.LayoutEditor.Control.Properties;
 using NormeRex.Desktop.Tools;
 using NormeRex.PlugIns.Logging;
 using Path = System.Windows.Shapes.Path;
@@ -360,9 +359,9 @@ namespace NormeRex.Desktop.Controls.LayoutEditor.PlateCanvasControl
         /// </summary>
         public Rect GetSelectedArea (int firstPosition, int secondPosition)
         {
-            Logger.Debug(string.Format("Fill Dialog Position algorithm: screen resolution {0}x{1}", SystemParameters.PrimaryScreenWidth, SystemParameters.PrimaryScreenHeight), PlugInCategory.Layout);
-            Logger.Debug(string.Format("Fill Dialog Position algorithm: layout dimension {0}x{1}", Layout.LayoutDimensions.Width, Layout.LayoutDimensions.Height), PlugInCategory.Layout);
-            Logger.Debug(string.Format("Fill Dialog Position algorithm: first position {0}, second position {1}", firstPosition, secondPosition), PlugInCategory.Layout);
+            Logger.Debug(string.Format("Fill Dialog Position algorithm: screen resolution {0}x{1}", SystemParameters.PrimaryScreenWidth, SystemParameters.PrimaryScreenHeight));
+            Logger.Debug(string.Format("Fill Dialog Position algorithm: layout dimension {0}x{1}", Layout.LayoutDimensions.Width, Layout.LayoutDimensions.Height));
+            Logger.Debug(string.Format("Fill Dialog Position algorithm: first position {0}, second position {1}", firstPosition, secondPosition));
 
             int[] lineCoord = {firstPosition,secondPosition};
             int min = lineCoord.Min ();
@@ -499,7 +498,7 @@ namespace NormeRex.Desktop.Controls.LayoutEditor.PlateCanvasControl
             {
                 SampleType local = sampleType;
                 _cellBackgroundBrushes.Add(local.Id, 
-                                           new SolidColorBrush(NormeRex.Data.Layout.LayoutDetails.ColorConverter.ToMediaColor(System.Windows.Media.ColorConverter.ConvertFromString(Layout.SampleTypes.First(a => a.Id == local.Id).Colour)) ?? Colors.White));
+                                           new SolidColorBrush((System.Windows.Media.ColorConverter.ConvertFromString(Layout.SampleTypes.First(a => a.Id == local.Id).Colour) as Color?) ?? Colors.White));
             }
         }
 
@@ -670,7 +669,7 @@ namespace NormeRex.Desktop.Controls.LayoutEditor.PlateCanvasControl
                 else
                 {
                     // First throws if the cached type id is missing from Layout.SampleTypes.
-                    var color = NormeRex.Data.Layout.LayoutDetails.ColorConverter.ToMediaColor(System.Windows.Media.ColorConverter.ConvertFromString(Layout.SampleTypes.First(a => a.Id == _oldPositions[actionOnPosition].TypeId).Colour));
+                    var color = (System.Windows.Media.ColorConverter.ConvertFromString(Layout.SampleTypes.First(a => a.Id == _oldPositions[actionOnPosition].TypeId).Colour) as Color?);
                     foundEllipse.Fill = new SolidColorBrush(color ?? Colors.White);
                 }
             }
@@ -736,7 +735,7 @@ namespace NormeRex.Desktop.Controls.LayoutEditor.PlateCanvasControl
             SampleType sampleTypeObject = Layout.SampleTypes.FirstOrDefault(st => st.Id == info.TypeId);
             // If the type id is not among the sample types, the default colour from settings is
             // used. If the conversion yields no colour, white is used.
-            SolidColorBrush backgroundColor = new SolidColorBrush(NormeRex.Data.Layout.LayoutDetails.ColorConverter.ToMediaColor(System.Windows.Media.ColorConverter.ConvertFromString(sampleTypeObject == null ? Settings.Default.LayoutDefaultColour : sampleTypeObject.Colour)) ?? Colors.White);
+            SolidColorBrush backgroundColor = new SolidColorBrush((System.Windows.Media.ColorConverter.ConvertFromString(sampleTypeObject == null ? Settings.Default.LayoutDefaultColour : sampleTypeObject.Colour) as Color?) ?? Colors.White);
 
             //draw ellipse
             string childLayoutShapeName = GenerateName(ShapeTypeCellLayout, indexRow, indexCol);

@@ -1,0 +1,13 @@
+// Stand-in for Syncfusion's RibbonToggleButton (Syncfusion.Tools.Wpf, not served): a plain WPF toggle button on a ribbon bar; it
+// renders nothing of its own.
+namespace Syncfusion.Windows.Tools.Controls
+{
+    using System.Windows.Controls.Primitives;
+
+    public class RibbonToggleButton : ToggleButton
+    {
+        public void Dispose()
+        {
+        }
+    }
+}
