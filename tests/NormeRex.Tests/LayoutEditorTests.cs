@@ -238,6 +238,48 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void TheFillSettingsDialogOffersTheDirectionOnlyForMoreThanOneLineAndReportsOkAsApplied()
+        {
+            var editorContainer = EditorContainer(null, PlateLayout());
+            var host = typeof(LayoutBuilder).Assembly;
+            var dialogType = host.GetType("FillSettingsEditorHost.FillSettingsEditor", true);
+            var dialog = Activator.CreateInstance(dialogType, editorContainer);
+            var settings = editorContainer.Resolve<FillEditSettingsViewModel>();
+            settings.IsRectangularFill = true;
+            var range = Activator.CreateInstance(host.GetType("FillSettingsEditorHost.PageRange", true));
+            var type = range.GetType();
+
+            // Positions 0 and 2 share the first row of the 3-wide plate; 0 and 3 share a column; 0 and 4 span both.
+            foreach (var (end, available) in new[] { (2, false), (3, false), (4, true) })
+            {
+                type.GetProperty("Start").SetValue(range, 0);
+                type.GetProperty("End").SetValue(range, end);
+                dialogType.GetMethod("UpdateIsSingleLine").Invoke(dialog, new[] { range });
+                Assert.Equal(available, (bool)dialogType.GetProperty("IsFillDirectionSelectionAvailable").GetValue(dialog));
+            }
+
+            // The fill behaviour applies the preview on OK and discards it on Cancel, under the names it reads.
+            var results = new System.Collections.Generic.List<object>();
+            var resultChosen = dialogType.GetEvent("ResultChosen");
+            var state = host.GetType("FillSettingsEditorHost.SelectionState", true);
+            var record = typeof(Recorder).GetMethod(nameof(Recorder.Record)).MakeGenericMethod(state);
+            resultChosen.AddEventHandler(dialog, Delegate.CreateDelegate(resultChosen.EventHandlerType, new Recorder(results), record));
+            ((System.Windows.Input.ICommand)dialogType.GetProperty("OkCommand").GetValue(dialog)).Execute(null);
+            ((System.Windows.Input.ICommand)dialogType.GetProperty("CancelCommand").GetValue(dialog)).Execute(null);
+            Assert.Equal(new[] { Enum.Parse(state, "Apply"), Enum.Parse(state, "Cancel") }, results);
+            Assert.Equal(Enum.Parse(state, "Applied"), results[0]);
+        }
+
+        private class Recorder
+        {
+            private readonly System.Collections.Generic.List<object> results;
+
+            public Recorder(System.Collections.Generic.List<object> results) => this.results = results;
+
+            public void Record<T>(T value) => results.Add(value);
+        }
+
+        [Fact]
         public void WithNoLayoutTheEditorStartsOnThePopulationsDefault()
         {
             var population = new LayoutEditorPopulation
