@@ -26,14 +26,14 @@ namespace NormeRex.Desktop.LayoutGrid
 		/// <summary>
 		/// Doses count as equal when they differ by less than 1e-6, so 0.1+0.2 and 0.3 match.
 		/// </summary>
-		public static bool AreDosesEqual(double d1, double d2) => Math.Abs(d1 - d2) < 0.000001;
+		public static bool AreDosesEqual(this double d1, double d2) => Math.Abs(d1 - d2) < 0.000001;
 
 		/// <summary>
 		/// Folds all plates pairwise with Zip: a position keeps its dose only if every plate
 		/// agrees, otherwise it becomes 0; the result is as long as the shortest layout. An empty
 		/// input throws, because Aggregate has no seed.
 		/// </summary>
-		public static Containers<double> MergeContainers(IEnumerable<Container<double>> containers) =>
+		public static Containers<double> MergeContainers(this IEnumerable<Container<double>> containers) =>
 			new(new Container<double>(containers
 				.Select(container => container[0] as Matrix1D<double>)
 				.Aggregate((current, next) => new Matrix1D<double>(current.Zip(next, (c, n)
@@ -194,7 +194,7 @@ namespace NormeRex.Desktop.LayoutGrid
 				.Max(t => t.Width) + 20; // 20 = horizontal padding of cell contents + margin in index 0 of meta grid
 		}
 
-		public static void UpdateItemControlCollection(ComboBox control,
+		public static void UpdateItemControlCollection(this ComboBox control,
 			ICollection<IndexedItem> newCollection,
 			ref int selectedIndex,
 			ref bool suppressSelectionChanged)

@@ -5,6 +5,7 @@ using NormeRex.Data.Layout;
 using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
+using NormeRex.Desktop.Analysis.Helpers;
 using NormeRex.Desktop.Controls;
 using NormeRex.Desktop.LayoutGrid.LayoutGridManagement.Formatting;
 using NormeRex.Desktop.LayoutGrid.LayoutGridManagement.Models;
@@ -587,12 +588,12 @@ namespace NormeRex.Desktop.LayoutGrid
 
             var styleProvider = GetStyleProvider(correctedLayout, containerRangeToDisplay);
             var fullLayoutDimensions = new GridContentSize(
-                                                            numberOfContainerRows: 1,
+                                                            matricesCount: 1,
                                                             correctedLayout.Width,
                                                             correctedLayout.Height,
                                                             Containers.NumPositions,
-                                                            cols: 1,
-                                                            rows: 1);
+                                                            positionWidth: 1,
+                                                            positionHeight: 1);
             var factory = new LayoutRendererFactory(gridControl, fullLayoutDimensions);
             var grid = factory.CreateNumeric(Containers, localPdrs, MatrixType.Calibration.AsArray());
             grid.Render(gridStyle, styleProvider);

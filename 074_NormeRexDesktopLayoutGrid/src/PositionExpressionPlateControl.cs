@@ -8,6 +8,7 @@ using NormeRex.Data;
 using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
+using NormeRex.Desktop.Analysis.Helpers;
 using NormeRex.Desktop.Controls;
 using NormeRex.Desktop.LayoutGrid.LayoutGridControls;
 using NormeRex.Desktop.LayoutGrid.LayoutGridManagement.Formatting;
@@ -415,7 +416,7 @@ public class PositionExpressionPlateControl : Control, IGridControl
 
     private global::NormeRex.Data.Layout.LayoutDetails.Layout GetLayout(int matrixIndex)
     {
-        return this.Layout.GetMatrixStyle(isAllPlatesMode: IsAllPlatesMode,matrixIndex);
+        return this.Layout.WithLeadingContainer(isAllPlatesMode: IsAllPlatesMode,matrixIndex);
     }
 
     private int GetSelectedMatrixIndex()

@@ -47,7 +47,7 @@ namespace NormeRex.Data
 				return usePlexContainers ? PlexContainerHeader : PlateContainerHeader;
 		}
 
-		public static string GetContainerName(bool usePlexContainers, bool isRack = false)
+		public static string GetContainerName(this bool usePlexContainers, bool isRack = false)
 		{
 			if (isRack)
 				return RackContainerHeader;

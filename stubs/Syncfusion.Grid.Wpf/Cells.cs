@@ -3,7 +3,7 @@ using System.Windows;
 
 namespace Syncfusion.Windows.Controls.Cells
 {
-    public struct RowColumnIndex
+    public partial struct RowColumnIndex
     {
         public RowColumnIndex(int rowIndex, int columnIndex)
         {
@@ -18,11 +18,11 @@ namespace Syncfusion.Windows.Controls.Cells
         public override string ToString() => $"R{RowIndex}C{ColumnIndex}";
     }
 
-    public class CoveredCellInfo
+    public partial class CoveredCellInfo
     {
     }
 
-    public class CellMarginsInfo
+    public partial class CellMarginsInfo
     {
         public CellMarginsInfo(double left, double top, double right, double bottom)
         {

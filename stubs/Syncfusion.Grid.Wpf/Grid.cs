@@ -12,7 +12,7 @@ using Syncfusion.Windows.Controls.Cells;
 
 namespace Syncfusion.Windows.Controls.Grid
 {
-    public class GridRangeInfo
+    public partial class GridRangeInfo
     {
         private GridRangeInfo(int top, int left, int bottom, int right)
         {
@@ -30,7 +30,7 @@ namespace Syncfusion.Windows.Controls.Grid
         public static GridRangeInfo Cols(int left, int right) => new GridRangeInfo(0, left, int.MaxValue, right);
     }
 
-    public class GridFontInfo
+    public partial class GridFontInfo
     {
         public FontFamily FontFamily { get; set; } = new FontFamily("Segoe UI");
         public FontStyle FontStyle { get; set; } = FontStyles.Normal;
@@ -47,7 +47,7 @@ namespace Syncfusion.Windows.Controls.Grid
         public const string DataBoundTemplate = "DataBoundTemplate";
     }
 
-    public class GridStyleInfo
+    public partial class GridStyleInfo
     {
         private object cellValue;
 
@@ -114,7 +114,7 @@ namespace Syncfusion.Windows.Controls.Grid
 
     public enum GridControlLengthUnitType { None }
 
-    public enum GridWrapCellBehavior { None, WrapBothDirection }
+    public enum GridWrapCellBehavior { None, WrapBothDirection, WrapGrid }
 
     public enum EnterKeyBehaviour { None, Edit }
 
@@ -125,7 +125,7 @@ namespace Syncfusion.Windows.Controls.Grid
 
     public enum GridDirectionType { Left, Right, Up, Down }
 
-    public class GridModelOptions
+    public partial class GridModelOptions
     {
         public GridControlLengthUnitType ColumnSizer { get; set; }
         public bool ExcelLikeCurrentCell { get; set; }
@@ -163,7 +163,7 @@ namespace Syncfusion.Windows.Controls.Grid
     }
 
     /// <summary>The grid's cells (one style each, kept by row and column), sizes and options.</summary>
-    public class GridModel
+    public partial class GridModel
     {
         private readonly Dictionary<(int, int), GridStyleInfo> cells = new Dictionary<(int, int), GridStyleInfo>();
 
@@ -173,7 +173,7 @@ namespace Syncfusion.Windows.Controls.Grid
             CutPaste = new GridModelCutPaste(this);
         }
 
-        internal GridControl ActiveGridView { get; }
+        public GridControl ActiveGridView { get; }
         public int RowCount { get; set; }
         public int ColumnCount { get; set; }
         public GridLineSizes RowHeights { get; } = new GridLineSizes();
@@ -190,7 +190,7 @@ namespace Syncfusion.Windows.Controls.Grid
             {
                 if (!cells.TryGetValue((rowIndex, columnIndex), out var style))
                 {
-                    style = new GridStyleInfo();
+                    style = new GridStyleInfo { GridModel = this, RowIndex = rowIndex, ColumnIndex = columnIndex };
                     cells[(rowIndex, columnIndex)] = style;
                 }
                 return style;
@@ -216,7 +216,7 @@ namespace Syncfusion.Windows.Controls.Grid
         }
     }
 
-    public class GridCurrentCell
+    public partial class GridCurrentCell
     {
         private readonly GridControl grid;
 
@@ -316,11 +316,11 @@ namespace Syncfusion.Windows.Controls.Grid
         public GridStyleInfo Style { get; set; }
     }
 
-    public class GridSelectionChangedEventArgs : SyncfusionRoutedEventArgs
+    public partial class GridSelectionChangedEventArgs : SyncfusionRoutedEventArgs
     {
     }
 
-    public class GridCellMouseControllerEventArgs : SyncfusionRoutedEventArgs
+    public partial class GridCellMouseControllerEventArgs : SyncfusionRoutedEventArgs
     {
     }
 
@@ -330,13 +330,13 @@ namespace Syncfusion.Windows.Controls.Grid
         public bool Cancel { get; set; }
     }
 
-    public class GridControlBase : Control
+    public partial class GridControlBase : Control
     {
     }
 
     /// <summary>The grid control: its model, current cell and cell events. The events of drawing and mouse are
     /// never raised (nothing is drawn); moving and editing the current cell raise theirs.</summary>
-    public class GridControl : GridControlBase
+    public partial class GridControl : GridControlBase
     {
         public GridControl()
         {

@@ -19,7 +19,7 @@ namespace NormeRex.Desktop.LayoutGrid.Helpers
         {
             // The default dilution series per container is built from the layout and commonDoses.
             // It is the reference every container is compared against.
-            var containersDefault = DRCSerializer.GetDefaultContainers(layout, containers, types, commonDoses);
+            var containersDefault = NormeRex.Data.MatrixTransformAnalysisExtensions.GetDefaultDoseContainers(layout, containers, types, commonDoses);
 
             var uncommonDosesSettingsData = new UncommonDosesSettingsData
                                             {

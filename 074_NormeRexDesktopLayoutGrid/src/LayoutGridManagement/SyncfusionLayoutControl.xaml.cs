@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
+using CastHelpers;
 using NormeRex.Common;
 using NormeRex.Data.Pmc;
 using NormeRex.Desktop.LayoutGrid.LayoutGridManagement.Formatting;
@@ -113,8 +114,8 @@ namespace NormeRex.Desktop.LayoutGrid.LayoutGridManagement
 
         public ICellValidatorFormatter CellValueConverter
         {
-            // With no converter set, a new NoFormatter is returned on each access.
-            get => _cellValueConverter ?? new NoFormatter();
+            // With no converter set, the pass-through formatter (every value valid, text unchanged) is returned.
+            get => _cellValueConverter ?? PassThroughFormatter.Instance;
             set => _cellValueConverter = value;
         }
 

@@ -39,5 +39,17 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         Plate,
+        
+        /// <remarks/>
+        DynamicFits,
+        
+        /// <remarks/>
+        KineticInterpretation,
+        
+        /// <remarks/>
+        QuantitativeMelting,
+        
+        /// <remarks/>
+        Calibration,
     }
 }

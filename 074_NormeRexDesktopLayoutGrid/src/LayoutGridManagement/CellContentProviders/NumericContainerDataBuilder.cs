@@ -51,6 +51,8 @@ public class NumericContainerDataBuilder : ContainerDataBuilderBase<double>
         switch (matrixType)
         {
             case MatrixType.Endpoint:
+            // The dose editor's doses (ParamLayoutControl) hold one value a position, as an endpoint matrix does.
+            case MatrixType.Calibration:
                 return new EndpointMatrixNumericDataIterator
                     (
                         matrixData,
@@ -58,8 +60,8 @@ public class NumericContainerDataBuilder : ContainerDataBuilderBase<double>
                         Style,
                         StyleProvider
                     );
-            // Dynamic, fitted and interpreted kinetic results all share one kinetic reader.
-            case MatrixType.Dynamic:
+            // Dynamic (the model's Kinetics), fitted and interpreted kinetic results all share one kinetic reader.
+            case MatrixType.Kinetics:
             case MatrixType.DynamicFits:
             case MatrixType.KineticInterpretation:
                 return new KineticMatrixNumericDataIterator

@@ -38,13 +38,13 @@ namespace NormeRex.Desktop.LayoutGrid.LayoutGridManagement.DataIterators
             var position1D = position as Position1D<double>;
             if ( position1D != null )
             {
-                return position1D.GetPathData( _lower, _upper, KineticScalingType.Global, true );
+                return position1D.GetPathData( _lower, _upper, KineticScalingType.Plate, true );
             }
 
             var position2D = position as Position2D<double>;
             if ( position2D != null )
             {
-                return position2D.GetPathData( _lower, _upper, KineticScalingType.Global, true );
+                return position2D.GetPathData( _lower, _upper, KineticScalingType.Plate, true );
             }
 
             return "";

@@ -40,7 +40,7 @@ namespace NormeRex.Desktop.LayoutGrid.LayoutGridManagement.Factories
         /// </summary>
         public ICellIterator Create()
         {
-            return new LayoutGridIterators.GridCellIterator2(this.LayoutGridStyle, GridContentSize);
+            return new CastHelpers.GridCellIterator2(this.LayoutGridStyle, GridContentSize);
         }
     }
 }
