@@ -81,7 +81,7 @@ namespace NormeRex.Data
         }
 
         public static string TranslateInvariantListToCurrentCultureSummary(
-            IEnumerable<string> list)
+            this IEnumerable<string> list)
         {
             // Each item is translated before being joined, and an empty result is shown as "N/A".
             var csv = CsvFormatter.ConvertToCsv(list.Select(TranslateFromInvariantToCurrent), CultureInfo.CurrentCulture);

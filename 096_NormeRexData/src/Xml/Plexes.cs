@@ -1416,13 +1416,13 @@ namespace NormeRex.Data.Xml {
 	[System.ComponentModel.DesignerCategoryAttribute("code")]
 	public class PositionExpressionSettingsData {
 		
-		private MatrixTransformAnalysisTransformsTransformSettingsPositionExpressionContainer[] containerField;
+		private PositionExpressionSettingsDataContainer[] containerField;
 		public PositionExpressionSettingsData() {
 		}
 
 		/// <remarks/>
 		[System.Xml.Serialization.XmlElementAttribute("Container")]
-		public MatrixTransformAnalysisTransformsTransformSettingsPositionExpressionContainer[] Container
+		public PositionExpressionSettingsDataContainer[] Container
 		{
 			get
 			{
@@ -1433,6 +1433,22 @@ namespace NormeRex.Data.Xml {
 				this.containerField = value;
 			}
 		}
+
+		private bool useCommonContainerField;
+
+		/// <remarks/>
+		[System.Xml.Serialization.XmlAttributeAttribute()]
+		public bool UseCommonContainer
+		{
+			get
+			{
+				return this.useCommonContainerField;
+			}
+			set
+			{
+				this.useCommonContainerField = value;
+			}
+		}
 	}
 	
 	/// <remarks/>
@@ -1441,17 +1457,17 @@ namespace NormeRex.Data.Xml {
 	[System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
 	[System.Diagnostics.DebuggerStepThroughAttribute()]
 	[System.ComponentModel.DesignerCategoryAttribute("code")]
-	public class MatrixTransformAnalysisTransformsTransformSettingsPositionExpressionContainer {
+	public class PositionExpressionSettingsDataContainer {
 		
-		private MatrixTransformAnalysisTransformsTransformSettingsPositionExpressionContainerExpression[] expressionField;
+		private PositionExpressionSettingsDataContainerExpression[] expressionField;
 		
 		private int numField;
-		public MatrixTransformAnalysisTransformsTransformSettingsPositionExpressionContainer() {
+		public PositionExpressionSettingsDataContainer() {
 		}
 
 		/// <remarks/>
 		[System.Xml.Serialization.XmlElementAttribute("Expression")]
-		public MatrixTransformAnalysisTransformsTransformSettingsPositionExpressionContainerExpression[] Expression
+		public PositionExpressionSettingsDataContainerExpression[] Expression
 		{
 			get
 			{
@@ -1484,12 +1500,12 @@ namespace NormeRex.Data.Xml {
 	[System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
 	[System.Diagnostics.DebuggerStepThroughAttribute()]
 	[System.ComponentModel.DesignerCategoryAttribute("code")]
-	public class MatrixTransformAnalysisTransformsTransformSettingsPositionExpressionContainerExpression {
+	public class PositionExpressionSettingsDataContainerExpression {
 		
 		private string positionsField;
 		
 		private string valueField;
-		public MatrixTransformAnalysisTransformsTransformSettingsPositionExpressionContainerExpression() {
+		public PositionExpressionSettingsDataContainerExpression() {
 		}
 
 		/// <remarks/>

@@ -266,7 +266,7 @@ namespace NormeRex.Desktop.Editors
             {
                 containers.Add(CreateEmptyFeatureContainer(positionsCount));
             }
-            return new FieldContainers(containers, "PositionExpressionsContainer");
+            return new FieldContainers(containers, new[] { "PositionExpressionsContainer" });
         }
 
         private Container<string> CreateEmptyFeatureContainer(int positionsCount)
