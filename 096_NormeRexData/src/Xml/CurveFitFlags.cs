@@ -9,6 +9,20 @@ namespace NormeRex.Data.Xml {
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis")]
     public class CurveFitFlags : object, System.ComponentModel.INotifyPropertyChanged {
         
+        private CurveFitFlagsFlag[] flagField;
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("Flag")]
+        public CurveFitFlagsFlag[] Flag {
+            get {
+                return this.flagField;
+            }
+            set {
+                this.flagField = value;
+                this.RaisePropertyChanged("Flag");
+            }
+        }
+        
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
         
         protected void RaisePropertyChanged(string propertyName) {

@@ -24,5 +24,11 @@ namespace NormeRex.Data.Xml {
         OneOverYSquared,
         XSquared,
         YSquared,
+        
+        /// <remarks/>
+        OneOverXSquaredTimesY,
+        
+        /// <remarks/>
+        OneOverYSquaredTimesX,
     }
 }

@@ -9,5 +9,8 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         Output,
+        
+        /// <remarks/>
+        Input,
     }
 }

@@ -1264,7 +1264,7 @@ namespace NormeRex.Data.Xml {
 	[System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
 	[System.Diagnostics.DebuggerStepThroughAttribute()]
 	[System.ComponentModel.DesignerCategoryAttribute("code")]
-	public class CurveEvaluation {
+	public class CurveEvaluation : IEvaluation {
 		
 		private CurveEvaluationType typeField;
 		

@@ -14,7 +14,7 @@
         [System.Diagnostics.DebuggerStepThroughAttribute()]
         [System.ComponentModel.DesignerCategoryAttribute("code")]
         [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis")]
-        public partial class StandardCurveFitSettings : StandardCurveFitSettingsBase {
+        public partial class StandardCurveFitSettings : StandardCurveFitSettingsBase, IFitSettings, IChartSettings, IChartAxisTypeSettings, ICurveFitWithLimits {
             
             private System.Collections.Generic.List<CurveSettingsFitParameter> fitPointSettingsField;
             
@@ -31,6 +31,211 @@
                 }
                 set {
                     this.fitPointSettingsField = value;
+                }
+            }
+
+            // Joined from MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFit (the same
+            // settings under the xsd's long name; left out of the build): the members it had that this lacked.
+            
+            private int standardTypeField;
+            
+            private string concentrationsField;
+            
+            private int zeroTypeField;
+            
+            private bool zeroTypeFieldSpecified;
+            
+            private int zeroGroupField;
+            
+            private bool zeroGroupFieldSpecified;
+            
+            private MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFitFitToStandard fitToStandardField;
+            
+            private bool xTransformFieldSpecified;
+            
+            private bool yTransformFieldSpecified;
+            
+            private double limitAccuracyField = 20D;
+            
+            private double limitPrecisionPcvField = 20D;
+            
+            private LimitPrecisionPcvSource limitPrecisionPcvSourceField;
+            
+            private bool limitPrecisionPcvSourceFieldSpecified;
+            
+            private ErrorBarsType errorBarsField;
+            
+            private bool errorBarsFieldSpecified;
+            
+            /// <remarks/>
+            public bool FitMethodPerContainer {
+                get;
+            }
+            
+            /// <remarks/>
+            [System.Xml.Serialization.XmlAttributeAttribute()]
+            public int StandardType {
+                get {
+                    return this.standardTypeField;
+                }
+                set {
+                    this.standardTypeField = value;
+                }
+            }
+            
+            /// <remarks/>
+            [System.Xml.Serialization.XmlAttributeAttribute()]
+            public string Concentrations {
+                get {
+                    return this.concentrationsField;
+                }
+                set {
+                    this.concentrationsField = value;
+                }
+            }
+            
+            /// <remarks/>
+            [System.Xml.Serialization.XmlAttributeAttribute()]
+            public int ZeroType {
+                get {
+                    return this.zeroTypeField;
+                }
+                set {
+                    this.zeroTypeField = value;
+                }
+            }
+            
+            /// <remarks/>
+            [System.Xml.Serialization.XmlIgnoreAttribute()]
+            public bool ZeroTypeSpecified {
+                get {
+                    return this.zeroTypeFieldSpecified;
+                }
+                set {
+                    this.zeroTypeFieldSpecified = value;
+                }
+            }
+            
+            /// <remarks/>
+            [System.Xml.Serialization.XmlAttributeAttribute()]
+            public int ZeroGroup {
+                get {
+                    return this.zeroGroupField;
+                }
+                set {
+                    this.zeroGroupField = value;
+                }
+            }
+            
+            /// <remarks/>
+            [System.Xml.Serialization.XmlIgnoreAttribute()]
+            public bool ZeroGroupSpecified {
+                get {
+                    return this.zeroGroupFieldSpecified;
+                }
+                set {
+                    this.zeroGroupFieldSpecified = value;
+                }
+            }
+            
+            /// <remarks/>
+            [System.Xml.Serialization.XmlAttributeAttribute()]
+            public MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFitFitToStandard FitToStandard {
+                get {
+                    return this.fitToStandardField;
+                }
+                set {
+                    this.fitToStandardField = value;
+                }
+            }
+            
+            /// <remarks/>
+            [System.Xml.Serialization.XmlIgnoreAttribute()]
+            public bool XTransformSpecified {
+                get {
+                    return this.xTransformFieldSpecified;
+                }
+                set {
+                    this.xTransformFieldSpecified = value;
+                }
+            }
+            
+            /// <remarks/>
+            [System.Xml.Serialization.XmlIgnoreAttribute()]
+            public bool YTransformSpecified {
+                get {
+                    return this.yTransformFieldSpecified;
+                }
+                set {
+                    this.yTransformFieldSpecified = value;
+                }
+            }
+            
+            /// <remarks/>
+            [System.Xml.Serialization.XmlAttributeAttribute()]
+            [System.ComponentModel.DefaultValueAttribute(20D)]
+            public double LimitAccuracy {
+                get {
+                    return this.limitAccuracyField;
+                }
+                set {
+                    this.limitAccuracyField = value;
+                }
+            }
+            
+            /// <remarks/>
+            [System.Xml.Serialization.XmlAttributeAttribute()]
+            [System.ComponentModel.DefaultValueAttribute(20D)]
+            public double LimitPrecisionPcv {
+                get {
+                    return this.limitPrecisionPcvField;
+                }
+                set {
+                    this.limitPrecisionPcvField = value;
+                }
+            }
+            
+            /// <remarks/>
+            [System.Xml.Serialization.XmlAttributeAttribute()]
+            public LimitPrecisionPcvSource LimitPrecisionPcvSource {
+                get {
+                    return this.limitPrecisionPcvSourceField;
+                }
+                set {
+                    this.limitPrecisionPcvSourceField = value;
+                }
+            }
+            
+            /// <remarks/>
+            [System.Xml.Serialization.XmlIgnoreAttribute()]
+            public bool LimitPrecisionPcvSourceSpecified {
+                get {
+                    return this.limitPrecisionPcvSourceFieldSpecified;
+                }
+                set {
+                    this.limitPrecisionPcvSourceFieldSpecified = value;
+                }
+            }
+            
+            /// <remarks/>
+            [System.Xml.Serialization.XmlAttributeAttribute()]
+            public ErrorBarsType ErrorBars {
+                get {
+                    return this.errorBarsField;
+                }
+                set {
+                    this.errorBarsField = value;
+                }
+            }
+            
+            /// <remarks/>
+            [System.Xml.Serialization.XmlIgnoreAttribute()]
+            public bool ErrorBarsSpecified {
+                get {
+                    return this.errorBarsFieldSpecified;
+                }
+                set {
+                    this.errorBarsFieldSpecified = value;
                 }
             }
         }

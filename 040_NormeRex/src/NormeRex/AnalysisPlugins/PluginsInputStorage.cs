@@ -601,11 +601,11 @@ namespace NormeRex.AnalysisPlugins
                             "Can not apply concentration settings from the section to StandardCurveFit transform because it is not applicable for Multiplex assay");
                     }
 
-                    MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFit concentrationsTransform =
+                    StandardCurveFitSettings concentrationsTransform =
                         null;
                     if (transform.Settings != null)
                     {
-                        concentrationsTransform = transform.Settings.Item as MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFit;
+                        concentrationsTransform = transform.Settings.Item as StandardCurveFitSettings;
                     }
 
                     // Concentrations are replaced only for an 8 by 12 table; any other shape keeps

@@ -15,8 +15,8 @@ namespace App.Concentrations
         private readonly IReadOnlyDictionary<FitMethod, string> _knownLimitConditions =
             new Dictionary<FitMethod, string>()
             {
-                {FitMethod.FivePl, "max(a,d)"},
-                {FitMethod.FourPl, "max(a,d)"}
+                {FitMethod.Item5PL, "max(a,d)"},
+                {FitMethod.Item4PL, "max(a,d)"}
             };
 
         /// <summary>

@@ -15,8 +15,8 @@ namespace App.Concentrations
         private readonly IReadOnlyDictionary<FitMethod, string> _knownLimitConditions =
             new Dictionary<FitMethod, string>()
             {
-                {FitMethod.FivePl, "min(a,d)"},
-                {FitMethod.FourPl, "min(a,d)"}
+                {FitMethod.Item5PL, "min(a,d)"},
+                {FitMethod.Item4PL, "min(a,d)"}
             };
 
         /// <summary>

@@ -78,7 +78,7 @@ namespace App.Concentrations
             var result = outOfRangeOutput.IsNumericResult ?
                 string.Format("Out of range result '{0}' applied as output", outOfRangeOutput.NumericResult) :
                 string.Format("Out of range label '{0}' applied", outOfRangeOutput.NumericResult);
-            logger.Write($"Input value = {inputValue}. {RangeName} range limit {conditionString} = {conditionValue}. {result}", CalculationLogLevel.Standard);
+            logger.Write($"Input value = {inputValue}. {RangeName} range limit {conditionString} = {conditionValue}. {result}", CalculationLogLevel.Detailed);
         }
         
         /// <summary>

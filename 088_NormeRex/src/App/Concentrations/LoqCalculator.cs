@@ -62,7 +62,7 @@ namespace App.Concentrations
                     var group = enumerator.Current;
                     // Either back-calculate X from the mean response, or average the replicates'
                     // own calculated values.
-                    var calculated = Settings.CalculateFrom == CurveFitCalculateFrom.Value
+                    var calculated = Settings.CalculateFrom == CurveFitCalculateFrom.Average
                         ? CalculateFromAverageValue(group)
                         : AverageCalcValue(group);
                     var expected = group.Parameter;
@@ -107,10 +107,10 @@ namespace App.Concentrations
             SampleGroupInfo group, double calculated)
         {
             var pcvSource = Settings.LimitPrecisionPcvSource;
-            var fromValue = Settings.CalculateFrom == CurveFitCalculateFrom.Value;
+            var fromValue = Settings.CalculateFrom == CurveFitCalculateFrom.Average;
             // When CV comes from calculated values while calculating from the mean value, only the
             // single back-calculated mean is available, so the CV falls through to zero.
-            var values = pcvSource == LimitPrecisionPcvSource.Value
+            var values = pcvSource == LimitPrecisionPcvSource.Input
                 ? (from replicate in @group.Data
                     where !replicate.IsFlagged
                     select replicate.Value).ToArray()

@@ -61,7 +61,7 @@ namespace App.Concentrations
         private InvalidTransformConfigurationException EmptyConcentrationsException(string message)
         {
             // The index shown to the user is one-based.
-            return new InvalidTransformConfigurationException(message, TransformsInformation.DictionaryInfo[ClassName.StandardCurveFitSettings].DisplayName, ZTransformIndex + 1);
+            return new InvalidTransformConfigurationException(message, TransformsInformation.DictionaryInfo[ClassName.StandardCurveFit].DisplayName, ZTransformIndex + 1);
         }
 
         private bool TryGetConcentrations(MultiplateSettings multiplateSettings, out double[] concentrations)
@@ -104,7 +104,7 @@ namespace App.Concentrations
                 concentrationsList.Add(startConcentration);
                 // Each standard is the previous one multiplied or divided by Factor, e.g. start
                 // 100, factor 2, Divide and 4 standards gives 100, 50, 25, 12.5.
-                startConcentration = multiplexSettings.Operation == MultiplexSettingsOperation.Multiply ? startConcentration * multiplexSettings.Factor : startConcentration / multiplexSettings.Factor;
+                startConcentration = multiplexSettings.Operation == PlexesOperation.Multiply ? startConcentration * multiplexSettings.Factor : startConcentration / multiplexSettings.Factor;
             }
             concentrations = concentrationsList.ToArray();
             return true;
@@ -117,7 +117,7 @@ namespace App.Concentrations
                 return false;
             try
             {
-                concentrations = CsvFormatter.ReadCsvToDoubles(concentrationsString, CsvFormatter.DecimalsSeparator);
+                concentrations = CsvFormatter.ReadCsvToDoubles(concentrationsString, null);
                 return true;
             }
             catch

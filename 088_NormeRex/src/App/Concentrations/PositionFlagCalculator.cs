@@ -96,7 +96,7 @@ namespace App.Concentrations
     private IReadOnlyList<int> GetPositionIndexesWithData(IReadOnlyList<int> positions, ICalculationLoggerBase logger)
     {
       var positionsWithData = positions.Where(index => this.Context.InputMatrix[index].GetPositionDataState()
-          == PositionDataState.HasData).ToArray();
+          == PositionDataState.NotFlagged).ToArray();
 
       this.LogPositions(positionsWithData, logger);
 
@@ -132,7 +132,7 @@ namespace App.Concentrations
 
     private IEnumerable<IndexedItem<ComputeResult>> CalculateResultsForPositionsWithData(IReadOnlyList<int> positionsWithData, ICalculationLoggerBase logger)
     {
-      if (this.Context.CalculateFrom == CurveFitCalculateFrom.Values)
+      if (this.Context.CalculateFrom == CurveFitCalculateFrom.Average)
       {
         return this.CalculateResultsForPositionsWithDataFromValues(positionsWithData, logger);
       }
@@ -204,7 +204,7 @@ namespace App.Concentrations
     {
       // With the input on the Y axis the curve is solved for X; otherwise the value is used as X
       // and Y is returned.
-      var prediction = this.Context.PredictInput == GeneralCurveFitSettingsPredictInput.Y
+      var prediction = this.Context.PredictInput == GeneralCurveFitSettingsPredictInput.Response
           ? this.Context.TransformCurveFit.CalculateX(value)
           : this.Context.TransformCurveFit.CalculateY(value);
 

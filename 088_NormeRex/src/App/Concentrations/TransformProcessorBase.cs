@@ -113,7 +113,7 @@ namespace App.Concentrations
       var matrices = this.TransformMatrixData.InputMatrices
         .Select(matrix => this.ProcessorData.GetMatrix(matrix, containerIndex))
         .ToArray();
-      return Matrix1DAsCast.TryAsMatrix1D(matrices[0]);
+      return matrices[0] as Matrix1D<double>;
     }
   }
 }

@@ -14,7 +14,6 @@ using App.Concentrations;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Iu = NormeRex.Data.Layout.LayoutDetails.IndexUtil;
 using Evd = NormeRex.Data.Xml.CurveEvaluationType;
 using SampleInfo = NormeRex.Data.Layout.LayoutDetails.SampleInfo;
 using BaseLayout = NormeRex.Data.Layout.LayoutDetails.BaseLayout;
@@ -169,7 +168,8 @@ namespace NormeRex.Analysis.Transforms
             ShowSaam(
                 MtaKnownNotifications.StandardCurveFitSampleOutsideOfTheRange,
                 "Some of the samples are outside of the quantification range of the curve (i.e. their concentrations " +
-                "cannot be calculated from the curve). These samples have been flagged." );
+                "cannot be calculated from the curve). These samples have been flagged.",
+                NormeRex.PlugIns.Saam.SaamMessageType.Warning);
         }
 
         protected IEnumerable<CurveEvaluationResult> CalculateFitEvaluations(ITransformCurveFit transformCurveFit,
@@ -184,7 +184,7 @@ namespace NormeRex.Analysis.Transforms
 
             ValidateEvaluations(evaluations);
 
-            var evaluationsLog = TransformLogger.Write("Evaluations calculation", CalculationLogLevel.Default);
+            var evaluationsLog = TransformLogger.Write("Evaluations calculation", CalculationLogLevel.Detailed);
 
             foreach (var evaluation in evaluations)
             {
@@ -200,7 +200,7 @@ namespace NormeRex.Analysis.Transforms
 
                 // A parameter-only evaluation uses the evaluated value itself and never touches
                 // the curve.
-                if (evaluation.Type == Evd.ParameterOnly)
+                if (evaluation.Type == Evd.Parameter)
                 {
                     yield return GetParameterOnlyResult(evaluationsLog, evaluation, failureMessage, evaluatedSource);
                     continue;
@@ -210,11 +210,11 @@ namespace NormeRex.Analysis.Transforms
 
                 switch (evaluation.Type)
                 {
-                    case Evd.Y:
+                    case Evd.CalcX:
                         evaluateLabel = "y";
                         evaluateParameterLabel = "x";
                         break;
-                    case Evd.X:
+                    case Evd.CalcY:
                         evaluateLabel = "x";
                         evaluateParameterLabel = "y";
                         break;
@@ -225,11 +225,11 @@ namespace NormeRex.Analysis.Transforms
                 if (string.IsNullOrEmpty(failureMessage))
                 {
                     evaluationsLog
-                        .Write($"{evaluateLabel} = {evaluation.Expression} = {evaluatedSource}", CalculationLogLevel.Default);
+                        .Write($"{evaluateLabel} = {evaluation.Expression} = {evaluatedSource}", CalculationLogLevel.Detailed);
 
                     // A Y evaluation treats the expression as a response and returns the
                     // concentration (x); an X evaluation goes the other way.
-                    var predictFromCurveResult = evaluation.Type == Evd.Y
+                    var predictFromCurveResult = evaluation.Type == Evd.CalcX
                         ? transformCurveFit.CalculateX(evaluatedSource)
                         : transformCurveFit.CalculateY(evaluatedSource);
 
@@ -280,7 +280,7 @@ namespace NormeRex.Analysis.Transforms
                     AddEvaluationVariable(evaluation.Name, evaluatedSource);
                 }
 
-                log.Write($"Expression '{evaluation.Expression}' = {evaluatedSource}", CalculationLogLevel.Default);
+                log.Write($"Expression '{evaluation.Expression}' = {evaluatedSource}", CalculationLogLevel.Detailed);
 
                 return CurveEvaluationResult.Successful(evaluation, evaluatedSource);
             }
@@ -299,10 +299,10 @@ namespace NormeRex.Analysis.Transforms
                 EvaluationVariables
                     .Aggregate(
                         GetEvaluator(),
-                        (e, kv) => e.WithVar(kv.Key, kv.Value, caseSensitive: false)
+                        (e, kv) => e.WithVar(kv.Key, kv.Value)
                     )
-                    .WithVar("miny", transformCurveFit.InputData.Min(s => s.Y), caseSensitive: false)
-                    .WithVar("maxy", transformCurveFit.InputData.Max(s => s.Y), caseSensitive: false)
+                    .WithVar("miny", transformCurveFit.InputData.Min(s => s.Y))
+                    .WithVar("maxy", transformCurveFit.InputData.Max(s => s.Y))
                 ;
         }
 

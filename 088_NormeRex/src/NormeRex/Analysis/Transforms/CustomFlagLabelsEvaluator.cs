@@ -46,13 +46,13 @@ namespace NormeRex.Analysis.Transforms
 			var isFlagged = false;
 			foreach (var rule in CurveFitFlags.Flag)
 			{
-				// ResultSuccess rules are skipped when the calculation failed; every other rule
+				// Output rules are skipped when the calculation failed; every other rule
 				// type is still evaluated.
-				if (calculatedResult.Success || rule.Type != CurveFitFlagsFlagType.ResultSuccess)
+				if (calculatedResult.Success || rule.Type != CurveFitFlagsFlagType.Output)
 				{
-					// InputSignal rules test the raw signal; all other types test the calculated
+					// Input rules test the raw signal; all other types test the calculated
 					// result.
-					var xValue = rule.Type == CurveFitFlagsFlagType.InputSignal ? inputValue : calculatedResult.Result;
+					var xValue = rule.Type == CurveFitFlagsFlagType.Input ? inputValue : calculatedResult.Result;
 					double conditionResult;
 					string errorMessage = Evaluator.WithVar("x", xValue).TryEvaluateInCurrentCulture(rule.Condition, out conditionResult);
 					// A rule whose condition fails to evaluate is logged and skipped, and later

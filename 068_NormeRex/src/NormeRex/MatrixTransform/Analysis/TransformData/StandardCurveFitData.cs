@@ -150,7 +150,7 @@ namespace NormeRex.MatrixTransform.Analysis.TransformData
         private const int ChartContentRowAfter = 1;
         private static IAnalysisLogger _logger;
         private IProcessorData _analysisData;
-        private MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFit _settings;
+        private StandardCurveFitSettings _settings;
         private MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFitFitToStandard _fitToStandard;
         private bool _isPlates;
         private Dictionary<int, Tuple<string, string>> _sampleTypesAndColors;
@@ -162,7 +162,7 @@ namespace NormeRex.MatrixTransform.Analysis.TransformData
         private string _xAxisTitle;
         private string _yAxisTitle;
 
-        private MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFit StandardCurveFit => Transform.Settings.Item as MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFit;
+        private StandardCurveFitSettings StandardCurveFit => Transform.Settings.Item as StandardCurveFitSettings;
         internal bool IsFitted { get; private set; }
         public bool XYAxisTransformIsLog { get; set; }
         public double XMin { get; private set; }
@@ -249,7 +249,7 @@ namespace NormeRex.MatrixTransform.Analysis.TransformData
             if (analysisData.MatrixTransformAnalysis.Transforms.Transform[tIndex].ClassName != ClassName.StandardCurveFit)
                 return Enumerable.Empty<ITransformData>();
             var scfTransform = analysisData.MatrixTransformAnalysis.Transforms.Transform[tIndex];
-            var scfSettings = scfTransform.Settings.Item as MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFit;
+            var scfSettings = scfTransform.Settings.Item as StandardCurveFitSettings;
             if (scfSettings == null)
                 return Enumerable.Empty<ITransformData>();
             var standardType = scfSettings.StandardType;
@@ -315,7 +315,7 @@ namespace NormeRex.MatrixTransform.Analysis.TransformData
             return curveDataList;
         }
 
-        private static void ShowSaamIfConcentrationsContainsZero(IEnumerable<double> conc, MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFit scfSettings, string inputName, string outputName, int tIndex)
+        private static void ShowSaamIfConcentrationsContainsZero(IEnumerable<double> conc, StandardCurveFitSettings scfSettings, string inputName, string outputName, int tIndex)
         {
             List<double> concentration = conc.ToList();
             // Values closer to zero than this count as zero. With the default or automatic-log x
@@ -348,7 +348,7 @@ namespace NormeRex.MatrixTransform.Analysis.TransformData
         /// the per-analyte CSV, or else a dilution series. Anything else falls back to the
         /// transform-wide CSV.
         /// </summary>
-        private static bool GetConcentration(IProcessorData analysisData, MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFit scfSettings, int usedCurvePlate, int standardType,
+        private static bool GetConcentration(IProcessorData analysisData, StandardCurveFitSettings scfSettings, int usedCurvePlate, int standardType,
             int tIndex, out double[] usedConcentration)
         {
 
@@ -498,7 +498,7 @@ namespace NormeRex.MatrixTransform.Analysis.TransformData
         /// <param name="scfSettings"> </param>
         /// <param name="standardType"> </param>
         /// <param name="concentrations"> </param>
-        private static Dictionary<int, List<SampleInfo>> PrepareSampleForStandardCurve(IProcessorData analysisData, StandardCurveFitData scfData, MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFit scfSettings, int standardType, double[] concentrations, int tIndex)
+        private static Dictionary<int, List<SampleInfo>> PrepareSampleForStandardCurve(IProcessorData analysisData, StandardCurveFitData scfData, StandardCurveFitSettings scfSettings, int standardType, double[] concentrations, int tIndex)
         {
             var samples = new Dictionary<int, List<SampleInfo>>{
                 {standardType, analysisData.LayoutDetails.SampleGroups(analysisData.LayoutDetails.GetContainerIndexByPlateIndex(scfData.UsedCurvePlate)).Where(x => x.TypeId == standardType).ToList()}
@@ -625,7 +625,7 @@ namespace NormeRex.MatrixTransform.Analysis.TransformData
             _logger = logger;
         }
 
-        private void SetData(IProcessorData analysisData, MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFit settings, int tIndex)
+        private void SetData(IProcessorData analysisData, StandardCurveFitSettings settings, int tIndex)
         {
             _analysisData = analysisData;
             _settings = settings;
@@ -645,7 +645,7 @@ namespace NormeRex.MatrixTransform.Analysis.TransformData
             PrepareCurveFit(_analysisData, _settings, _tIndex, transformOutputData);
         }
 
-        private void PrepareCurveFit(IProcessorData analysisData, MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFit settings, int tIndex, TransformOutputData transformOutputData)
+        private void PrepareCurveFit(IProcessorData analysisData, StandardCurveFitSettings settings, int tIndex, TransformOutputData transformOutputData)
         {
             PrepareSettings(analysisData, settings);
 
@@ -817,7 +817,7 @@ namespace NormeRex.MatrixTransform.Analysis.TransformData
         /// When every group has at most one well, no LOQ is computed and LLOQ/ULOQ stay at their
         /// previous values.
         /// </summary>
-        private void CalculateLOQ(MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFit settings)
+        private void CalculateLOQ(StandardCurveFitSettings settings)
         {
             IsSinglet = StandardData.All(x => x.Data.Count <= 1);
             if (IsSinglet) // no calc for singlets
@@ -843,7 +843,7 @@ namespace NormeRex.MatrixTransform.Analysis.TransformData
         /// </summary>
         /// <param name="analysisData"></param>
         /// <param name="settings"></param>
-        private void PrepareSettings(IProcessorData analysisData, MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFit settings)
+        private void PrepareSettings(IProcessorData analysisData, StandardCurveFitSettings settings)
         {
             ContainersCount = analysisData.Containers.Count;
             _isPlates = !analysisData.Measurements.UsePlexContainers;

@@ -195,7 +195,7 @@ namespace NormeRex.MatrixTransform.Analysis.Transforms {
 		}
 
 		private void CalculateFitEvaluationTable(string id, bool toRight = false) {
-			var evaluations = (Transform.Settings?.Item as MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFit)?.Evaluations;
+			var evaluations = (Transform.Settings?.Item as StandardCurveFitSettings)?.Evaluations;
 			Logger.WriteCalculationLog("Calculation of FitEvaluationTable:", Analysis.Logger.AnalysisLoggerLevel.Summary);
 			var evalTable = new EvaluationTable { ID = id };
 			evalTable.TableData.IncludeDescription = true;
@@ -358,7 +358,7 @@ namespace NormeRex.MatrixTransform.Analysis.Transforms {
 		}
 
 		private bool ValidateSettings() {
-			if(!ValidateSettingsOfType<MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFit>())
+			if(!ValidateSettingsOfType<StandardCurveFitSettings>())
 				return false;
 
 			if(Data==null) {
@@ -373,7 +373,7 @@ namespace NormeRex.MatrixTransform.Analysis.Transforms {
 			//No user options on this page yet.
 			PredictInput = MatrixTransformAnalysisTransformsTransformSettingsGeneralCurveFitPredictInput.UnknownReplicates;
 
-			var settings = (MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFit)Transform.Settings.Item;
+			var settings = (StandardCurveFitSettings)Transform.Settings.Item;
 
 			_fitMethod = Data.FitSettings.UsedFitMethod;
 			CustomFlagsRules = settings.Flags;

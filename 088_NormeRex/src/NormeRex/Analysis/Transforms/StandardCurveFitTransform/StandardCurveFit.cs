@@ -18,6 +18,9 @@ using NormeRex.PlugIns.Fitting;
 using NormeRex.PlugIns.SampleData;
 using NormeRex.PlugIns.Saam;
 using NormeRex.PlugIns.TransformDataCaching;
+using SampleInfo = NormeRex.Data.Layout.LayoutDetails.SampleInfo;
+using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
+using NormeRex.Common;
 #endregion
 
 namespace NormeRex.Analysis.Transforms.StandardCurveFitTransform
@@ -131,7 +134,7 @@ namespace NormeRex.Analysis.Transforms.StandardCurveFitTransform
             return new CurveFitData(data);
         }
 
-        private IEnumerable<CurveFitData.CurveFitDataPoint> FitToStandardData(StandardCurveFitSettingsFitToStandard settings)
+        private IEnumerable<CurveFitData.CurveFitDataPoint> FitToStandardData(MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFitFitToStandard settings)
         {
             foreach (var sample in StandardData)
             {
@@ -143,7 +146,7 @@ namespace NormeRex.Analysis.Transforms.StandardCurveFitTransform
 
                 // AllData gives one point per unflagged replicate. Any other setting gives one
                 // point per group, at its average response.
-                if (settings == StandardCurveFitSettingsFitToStandard.AllData)
+                if (settings == MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFitFitToStandard.Points)
                 {
                     foreach (var point in sample.Data)
                     {
@@ -246,7 +249,7 @@ namespace NormeRex.Analysis.Transforms.StandardCurveFitTransform
                 var currentWeightMethod = FitSettings.WeightMethod;
                 // Under these weightings a zero calibrator gives an infinite weight. This branch
                 // alone sets a help topic.
-                if (currentWeightMethod == CurveFitWeightMethod.InverseKSquared || currentWeightMethod == CurveFitWeightMethod.InverseY2)
+                if (currentWeightMethod == CurveFitWeightMethod.OneOverYSquaredTimesX || currentWeightMethod == CurveFitWeightMethod.OneOverYSquared)
                 {
                     topicId = "C_Desktop\\E_MatrixTransformAnalysis\\Standard Curve Fit\\Zero Concentration Calibrator";
                     return string.Concat("The weighting method ", methodStr, " is used with a standard concentration that has a value of zero. This cannot be computed. Consider user WeightInfinityResolution option. <a>More...</a>");
@@ -261,7 +264,7 @@ namespace NormeRex.Analysis.Transforms.StandardCurveFitTransform
             if (cannotFitZeroXValue)
             {
                 var currentWeightMethod = FitSettings.WeightMethod;
-                if (currentWeightMethod == CurveFitWeightMethod.InverseX2 || currentWeightMethod == CurveFitWeightMethod.InverseYX2)
+                if (currentWeightMethod == CurveFitWeightMethod.OneOverXSquared || currentWeightMethod == CurveFitWeightMethod.OneOverXSquaredTimesY)
                 {
                     return string.Concat("The weighting method ", methodStr, " is used with a standard concentration that has a value of zero. This cannot be computed. Please select a different weighting method for this data.");
                 }
@@ -324,7 +327,7 @@ namespace NormeRex.Analysis.Transforms.StandardCurveFitTransform
             var evaluationResult = CurveEvaluationResult.Successful(new CurveEvaluation
                                                                     {
                                                                         Description = "LLOQ " + GetUnits(),
-                                                                        Type = CurveEvaluationType.Value,
+                                                                        Type = CurveEvaluationType.Parameter,
                                                                     }, quantitationLimits.LLOQ);
 
             return evaluationResult;
@@ -335,7 +338,7 @@ namespace NormeRex.Analysis.Transforms.StandardCurveFitTransform
             var evaluationResult = CurveEvaluationResult.Successful(new CurveEvaluation
                                                                     {
                                                                         Description = "ULOQ " + GetUnits(),
-                                                                        Type = CurveEvaluationType.Value,
+                                                                        Type = CurveEvaluationType.Parameter,
                                                                     }, quantitationLimits.ULOQ);
 
             return evaluationResult;
@@ -431,7 +434,7 @@ namespace NormeRex.Analysis.Transforms.StandardCurveFitTransform
 
         private void SetAnalysisSession(double[] concentrations)
         {
-            PredictInput = GeneralCurveFitSettingsPredictInput.YValue;
+            PredictInput = GeneralCurveFitSettingsPredictInput.Response;
             Concentrations = concentrations;
             CustomFlagsRules = cfSettings.Flags;
             CurveFitOutOfRange = cfSettings.OutOfRange;
@@ -475,7 +478,7 @@ namespace NormeRex.Analysis.Transforms.StandardCurveFitTransform
             var allConcentrationsAreEqual = concentrations.Distinct().Count() == 1;
             if (allConcentrationsAreEqual)
             {
-                var transformDisplayName = TransformsInformation.DictionaryInfo[ClassName.MatrixTransformStandardCurveFit].DisplayName;
+                var transformDisplayName = TransformsInformation.DictionaryInfo[ClassName.StandardCurveFit].DisplayName;
 
                 errorMessage = $"Cannot plot curve fit line in transform {transformDisplayName} {UTransformIndex}. " + "All concentration are equal. XMin = XMax.";
                 TransformLogger.Write(errorMessage, CalculationLogLevel.Error);
