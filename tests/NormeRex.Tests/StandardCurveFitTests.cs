@@ -6,6 +6,7 @@ namespace NormeRex.Tests
     using System.Globalization;
     using System.Linq;
     using NormeRex.Analysis.Fitting;
+    using NormeRex.Analysis.Transforms.GeneralCurveFitTransform;
     using NormeRex.Analysis.Transforms.StandardCurveFitTransform;
     using NormeRex.Data;
     using NormeRex.Data.Analysis;
@@ -102,6 +103,57 @@ namespace NormeRex.Tests
             Assert.Single(run.Containers[0]);
         }
 
+        [Fact]
+        public void AGeneralCurveFitReadsTheSamplesFromTheCurveThroughItsCalibrators()
+        {
+            // The calibrators given as expressions, on y = 10x + 5; the plate's standards are not read.
+            var run = new Run(General(), 0, 0, 0, 0, 0, 0, 35, 55);
+
+            ExecuteGeneral(run);
+
+            var output = Assert.IsType<Matrix1D<double>>(run.Containers[0][1]);
+            Assert.Equal(3.0, output[6][0].Value, 6);
+            Assert.Equal(5.0, output[7][0].Value, 6);
+            Assert.Contains(run.Logger.Lines, l => l.Contains("X expression '2*2' evaluated value '4.00000', Y expression '45' evaluated value '45.0000'"));
+        }
+
+        [Fact]
+        public void AGeneralCurveFitPredictingFromConcentrationsReadsTheResponses()
+        {
+            var settings = General();
+            settings.PredictInput = GeneralCurveFitSettingsPredictInput.Concentration;
+            settings.PredictInputSpecified = true;
+            var run = new Run(settings, 0, 0, 0, 0, 0, 0, 3, 5);
+
+            ExecuteGeneral(run);
+
+            var output = Assert.IsType<Matrix1D<double>>(run.Containers[0][1]);
+            Assert.Equal(35.0, output[6][0].Value, 6);
+            Assert.Equal(55.0, output[7][0].Value, 6);
+        }
+
+        private static void ExecuteGeneral(Run run)
+        {
+            var transform = new GeneralCurveFit(run.Transform, run);
+            transform.Init(0, 0, new AnalysisSessionData());
+            transform.Execute();
+        }
+
+        private static GeneralCurveFitSettings General()
+        {
+            return new GeneralCurveFitSettings
+            {
+                FitMethod = FitMethod.LinearRegression,
+                CalculateFrom = CurveFitCalculateFrom.Replicates,
+                Calibrators = new[]
+                {
+                    new GeneralCurveFitCalibratorsData { X = "1", Y = "15" },
+                    new GeneralCurveFitCalibratorsData { X = "2", Y = "25" },
+                    new GeneralCurveFitCalibratorsData { X = "2*2", Y = "45" },
+                },
+            };
+        }
+
         private static void Execute(Run run)
         {
             var transform = new StandardCurveFit(run.Transform, run);
@@ -127,7 +179,7 @@ namespace NormeRex.Tests
         {
             private readonly List<Facade> facades = new List<Facade> { new Facade(0, "Raw"), new Facade(1, "Conc") };
 
-            public Run(StandardCurveFitSettings fitSettings, params double[] raw)
+            public Run(object fitSettings, params double[] raw)
             {
                 LayoutDetails = (LayoutDetails.Layout)ModelSerializer.DeserializeString<UserLayoutType>(PlateLayout).ToLayoutDetailsBase();
                 Containers = new Containers<double>(new Container<double>(new[] { new Matrix1D<double>(raw.Select(v => new Position1D<double>(v))) }), new[] { "Raw" });
@@ -136,7 +188,7 @@ namespace NormeRex.Tests
                 settings.Item = fitSettings;
                 Transform = new Transform
                 {
-                    ClassName = ClassName.StandardCurveFit,
+                    ClassName = fitSettings is GeneralCurveFitSettings ? ClassName.GeneralCurveFit : ClassName.StandardCurveFit,
                     Matrices = new TransformMatrices
                     {
                         Input = new[] { new InputMatrix { Id = "Raw" } },

@@ -56,7 +56,7 @@ namespace App.Concentrations
                 // A value of zero or less cannot be log-transformed when a log type is set. The
                 // formatted value itself becomes the error text, which marks the axis as failed.
                 if (CanTransformValue(logType) && result <= 0)
-                    errorMessage = result.SignificantFigures(MaximumSignificantFigures, CultureSlot.Culture);
+                    errorMessage = result.SignificantFigures(MaximumSignificantFigures, System.Globalization.CultureInfo.CurrentCulture);
             }
             return new CalibratorAxisCalculationResult(errorMessage, expression, result);
         }
@@ -69,7 +69,7 @@ namespace App.Concentrations
         {
             // A failed axis shows its error text in place of a value. For a non-positive value on
             // a log axis, this is the number itself to six significant figures.
-            var evaluatedValue = result.IsSuccess ? result.EvaluatedValue.SignificantFigures(MaximumSignificantFigures, CultureSlot.Culture) : result.ErrorMessage;
+            var evaluatedValue = result.IsSuccess ? result.EvaluatedValue.SignificantFigures(MaximumSignificantFigures, System.Globalization.CultureInfo.CurrentCulture) : result.ErrorMessage;
             return name + " expression '" + result.RawValue + "' evaluated value '" + evaluatedValue + "'";
         }
 
@@ -77,6 +77,6 @@ namespace App.Concentrations
         /// Every listed log type applies a log transform to some axis, and that transform requires
         /// a positive input. Values of CurveFitLogType not listed skip the positivity check.
         /// </summary>
-        private static bool CanTransformValue(CurveFitLogType value) => value == CurveFitLogType.AxisAndY || value == CurveFitLogType.YOnly || value == CurveFitLogType.AxisOnly;
+        private static bool CanTransformValue(CurveFitLogType value) => value == CurveFitLogType.Log10 || value == CurveFitLogType.LogN || value == CurveFitLogType.Log2;
     }
 }

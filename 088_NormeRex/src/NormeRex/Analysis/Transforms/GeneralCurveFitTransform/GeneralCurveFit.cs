@@ -82,7 +82,7 @@ namespace NormeRex.Analysis.Transforms.GeneralCurveFitTransform
             AddEvaluationVariables(transformCurveFit.FittedResult);
 
             // The input must be a Matrix1D; any other matrix type throws on this cast.
-            return CollectionExtensions.AsArray(CreateOutputMatrix(transformCurveFit, (Matrix1D<double>)inputData));
+            return ObjectExtensions.AsArray(CreateOutputMatrix(transformCurveFit, (Matrix1D<double>)inputData));
         }
 
         /// <summary>
@@ -181,8 +181,8 @@ namespace NormeRex.Analysis.Transforms.GeneralCurveFitTransform
             // A calibrator X within 1e-11 of zero makes variance and coefficient-of-variation
             // weighting fail, so that case gets its own message naming the weighting method.
             if (data.Any(p => Math.Abs(p.X) < 1e-11)
-                && (FitSettings.WeightMethod == CurveFitWeightMethod.Variance
-                || FitSettings.WeightMethod == CurveFitWeightMethod.CoefficientOfVariation))
+                && (FitSettings.WeightMethod == CurveFitWeightMethod.OneOverXSquared
+                || FitSettings.WeightMethod == CurveFitWeightMethod.OneOverXSquaredTimesY))
             {
                 return $"The weighting method {weightMethodString} is used with a concentration that has "
                     + "a value of zero. This cannot be computed. Consider user WeightInfinityResolution option.";
@@ -191,8 +191,8 @@ namespace NormeRex.Analysis.Transforms.GeneralCurveFitTransform
             // A Y value within 1e-11 of zero has the same effect on logarithmic and reciprocal
             // weighting. When both checks match, the X check wins because it runs first.
             if (data.Any(p => Math.Abs(p.Y) < 1e-11)
-                && (FitSettings.WeightMethod == CurveFitWeightMethod.Logarithmic
-                || FitSettings.WeightMethod == CurveFitWeightMethod.Reciprocal))
+                && (FitSettings.WeightMethod == CurveFitWeightMethod.OneOverYSquared
+                || FitSettings.WeightMethod == CurveFitWeightMethod.OneOverYSquaredTimesX))
             {
                 return $"The weighting method {weightMethodString} is used with a concentration that has "
                     + "a value of zero. This cannot be computed. Please select a different weighting method for this data.";
@@ -285,7 +285,7 @@ namespace NormeRex.Analysis.Transforms.GeneralCurveFitTransform
             // When PredictInput was not given in the settings, prediction falls back to the data.
             PredictInput = Cache.Settings.PredictInputSpecified
                 ? Cache.Settings.PredictInput
-                : GeneralCurveFitSettingsPredictInput.Data;
+                : GeneralCurveFitSettingsPredictInput.Response;
         }
     }
 }
