@@ -10,7 +10,9 @@ namespace NormeRex.PlugIns.Validation
     {
         None,
         General,
-        Warning
+        Warning,
+        Operational,
+        Product
     }
 
 

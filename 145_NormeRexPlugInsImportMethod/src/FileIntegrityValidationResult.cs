@@ -9,7 +9,8 @@ namespace NormeRex.PlugIns.ImportMethod
 		Unsupported,
 		Failed,
 		Success,
-		CheckSumMissing
+		CheckSumMissing,
+		Ignored
 	}
 
 	[System.Serializable]

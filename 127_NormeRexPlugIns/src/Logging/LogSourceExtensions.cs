@@ -12,5 +12,29 @@ namespace NormeRex.PlugIns.Logging
         {
             log.Debug($"{source}: {message}", null);
         }
+
+        /// <summary>
+        /// Writes the message as an Info entry, led by the name of its source.
+        /// </summary>
+        public static void Info(this ILog log, string message, string source)
+        {
+            log.Info($"{source}: {message}", null);
+        }
+
+        /// <summary>
+        /// Writes the message as a Warn entry, led by the name of its source.
+        /// </summary>
+        public static void Warn(this ILog log, string message, string source)
+        {
+            log.Warn($"{source}: {message}", null);
+        }
+
+        /// <summary>
+        /// Writes the message as an Error entry, led by the name of its source.
+        /// </summary>
+        public static void Error(this ILog log, string message, string source)
+        {
+            log.Error($"{source}: {message}", null);
+        }
     }
 }

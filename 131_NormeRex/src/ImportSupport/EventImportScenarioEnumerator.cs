@@ -10,6 +10,8 @@ using NormeRex.PlugIns.DataImport;
 using NormeRex.PlugIns.Desktop;
 using NormeRex.PlugIns.ImportMethod;
 using NormeRex.PlugIns.Logging;
+using NormeRex.DataCertification.Validator.Helpers;
+using Logging = NormeRex.Desktop.Logging;
 
 // ReSharper disable ConvertToAutoProperty
 namespace ImportSupport
@@ -56,7 +58,7 @@ namespace ImportSupport
 			this.messageBoxManager = messageBoxManager ?? throw new ArgumentNullException(nameof(messageBoxManager));
 			this.mainWindow = mainWindow;
 			this.suppressDialogs = suppressDialogs;
-			method = Provider[ImportMethod.ImportScript];
+			method = Provider[ImportMethod.Event];
 		}
 
 		#endregion // Constructors
@@ -148,7 +150,7 @@ namespace ImportSupport
 		}
 
 		/// <summary>
-		/// Fixed order: NewContainer first, then Workspace, then null to end. Because any other
+		/// Fixed order: Local first, then Global, then null to end. Because any other
 		/// value gives null, a finished enumeration stays finished until Reset.
 		/// </summary>
 		private Nullable<EventDestinationType> GetNextDestination()
@@ -156,9 +158,9 @@ namespace ImportSupport
 			switch ( CurrentDestination )
 			{
 				case null:
-					return EventDestinationType.NewContainer;
-				case EventDestinationType.NewContainer:
-					return EventDestinationType.Workspace;
+					return EventDestinationType.Local;
+				case EventDestinationType.Local:
+					return EventDestinationType.Global;
 				default:
 					return null;
 			}

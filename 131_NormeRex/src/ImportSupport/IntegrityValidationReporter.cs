@@ -1,5 +1,6 @@
 using System;
 using NormeRex;
+using NormeRex.Common;
 using NormeRex.Desktop.Security;
 using NormeRex.PlugIns.ImportMethod;
 
@@ -41,13 +42,14 @@ namespace ImportSupport
             // Any result type not listed throws, so a new type needs its own case here.
             switch (fileValidationResult.Result)
             {
-                case FileIntegrityValidationResultType.ValidationSkipped:
+                case FileIntegrityValidationResultType.Unsupported:
                     return CreateSkippedDescription(fileValidationResult.FilePath);
 
-                case FileIntegrityValidationResultType.NotValid:
+                case FileIntegrityValidationResultType.Failed:
+                case FileIntegrityValidationResultType.CheckSumMissing:
                     return CreateFailureDescription(fileValidationResult.FilePath, fileValidationResult.ErrorMessage);
 
-                case FileIntegrityValidationResultType.Valid:
+                case FileIntegrityValidationResultType.Success:
                     return CreateSuccessDescription(fileValidationResult.FilePath);
 
                 // Ignored files get the same audit text as valid ones, so the trail does not tell

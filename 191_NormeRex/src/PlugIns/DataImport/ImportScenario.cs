@@ -30,5 +30,10 @@ namespace NormeRex.PlugIns.DataImport
         /// Gets the settings to use to when importing the newly-selected data.
         /// </summary>
         public ImportMethodSettings Settings => settings;
+
+        /// <summary>
+        /// The scenario of no method and no settings, current once an enumeration has ended.
+        /// </summary>
+        public static readonly ImportScenario Empty = new ImportScenario(null, null);
     }
 }

@@ -31,7 +31,7 @@ namespace NormeRex.Desktop.DataImport
         /// <summary>
         /// Read on every call rather than cached, so a licence change is seen by the next Create.
         /// </summary>
-        private bool CanImportScripts => LicenseFeatures.HasFeature(Features.ImportScripts);
+        private bool CanImportScripts => LicenseFeatures.HasFeature(Features.NivoGxP);
         private IMessageBoxManager MessageBoxManager { get; }
         private IMainWindow MainWindow { get; }
         private ILog Log { get; }
@@ -40,8 +40,8 @@ namespace NormeRex.Desktop.DataImport
 
         /// <summary>
         /// Order of checks decides the result: an empty provider wins over everything, then
-        /// non-text data, then the licence, then skipScriptImport. Only text data without the
-        /// script licence and without skipScriptImport gets the two-stage sequence.
+        /// non-measurement data, then the licence, then skipScriptImport. Only measurement data without the
+        /// Nivo GxP licence and without skipScriptImport gets the two-stage sequence.
         /// </summary>
         public IImportScenarioEnumerator Create(ImportConfiguration configuration, DataType dataType, bool skipScriptImport = false, bool suppressDialogs = false)
         {
@@ -50,13 +50,13 @@ namespace NormeRex.Desktop.DataImport
                 return new EmptyScenarioEnumerator();
             }
 
-            if (dataType != DataType.Text)
+            if (dataType != DataType.Measurements)
             {
                 return new ImportScenarioEnumerator(Provider, Log, configuration);
             }
 
             // When the licence has the script import feature, skipScriptImport and suppressDialogs
-            // are ignored for text data.
+            // are ignored for measurement data.
             if (CanImportScripts)
             {
                 return new NivoXlsxImportScenarioEnumerator(Provider, Log, configuration);

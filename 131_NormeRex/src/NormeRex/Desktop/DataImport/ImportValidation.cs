@@ -150,7 +150,7 @@ namespace NormeRex.Desktop.DataImport
                 return approvedFolderResult;
             }
 
-            if (dataType == DataType.Measurement)
+            if (dataType == DataType.Measurements)
             {
                 if (Authorization.CanPerformOperation(Operations.ImportMeasurement, addToAuditTrail))
                 {
@@ -175,7 +175,7 @@ namespace NormeRex.Desktop.DataImport
                 return ValidationResult.Success();
             }
 
-            if (dataType != DataType.Measurement)
+            if (dataType != DataType.Measurements)
             {
                 return ValidationResult.Success();
             }
@@ -214,7 +214,7 @@ namespace NormeRex.Desktop.DataImport
                 return ValidationResult.Success();
             }
 
-            if (dataType != DataType.Measurement)
+            if (dataType != DataType.Measurements)
             {
                 return ValidationResult.Success();
             }
@@ -250,7 +250,7 @@ namespace NormeRex.Desktop.DataImport
 
             if (!Settings.HasSecurityFeature)
             {
-                return ImportPermissionLevel.None;
+                return ImportPermissionLevel.Unrestricted;
             }
 
             if (Authorization.CanPerformOperation(Operations.ImportFromAnyFolder, false))
@@ -260,7 +260,7 @@ namespace NormeRex.Desktop.DataImport
                     Authorization.AddAuditTrailEntryOperation(Operations.ImportFromAnyFolder);
                 }
 
-                return ImportPermissionLevel.None;
+                return ImportPermissionLevel.Unrestricted;
             }
 
             if (!Authorization.CanPerformOperation(Operations.ImportFromApprovedFolder, addToAuditTrail))
@@ -271,7 +271,7 @@ namespace NormeRex.Desktop.DataImport
                     Authorization.AddAuditTrailEntryOperation("ApprovedFolderValidate",
                         "Import is blocked because the User does not have permission to import from approved folder");
                 }
-                return ImportPermissionLevel.Denied;
+                return ImportPermissionLevel.Forbidden;
             }
 
             if (string.IsNullOrEmpty(Settings.ApprovedFolderPath))
@@ -282,10 +282,10 @@ namespace NormeRex.Desktop.DataImport
                     Authorization.AddAuditTrailEntryOperation("ApprovedFolderValidate",
                         "Import is blocked because the Approved Folder for import has not been specified.");
                 }
-                return ImportPermissionLevel.Denied;
+                return ImportPermissionLevel.Forbidden;
             }
 
-            return ImportPermissionLevel.ApprovedFolderOnly;
+            return ImportPermissionLevel.ApprovedOnly;
         }
 
         private ValidationResult ValidateFileOrDirectoryInApprovedFolder(IEnumerable<IFile> fileSystemEntries, bool addToAuditTrail)
@@ -294,9 +294,9 @@ namespace NormeRex.Desktop.DataImport
 
             switch (permissionLevel)
             {
-                case ImportPermissionLevel.None:
+                case ImportPermissionLevel.Unrestricted:
                     return ValidationResult.Success();
-                case ImportPermissionLevel.ApprovedFolderOnly:
+                case ImportPermissionLevel.ApprovedOnly:
                     break;
                 default:
                     return ValidationResult.Failed(errorMessage, ErrorType.Operational);

@@ -1,0 +1,305 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Runtime.Serialization;
+using NormeRex.Data;
+using NormeRex.Data.Import;
+using Matrix = NormeRex.Data.Xml.Matrix;
+using MatrixType = NormeRex.Data.Xml.MatrixType;
+using NormeRex.Desktop;
+using NormeRex.Desktop.Configuration;
+using NormeRex.Desktop.DataImport;
+using NormeRex.Desktop.Security;
+using NormeRex.Factory;
+using NormeRex.PlugIns;
+using NormeRex.PlugIns.Configuration;
+using NormeRex.PlugIns.DataImport;
+using NormeRex.PlugIns.ImportMethod;
+using NormeRex.PlugIns.Interfaces;
+using NormeRex.PlugIns.IO;
+using NormeRex.PlugIns.Licensing;
+using NormeRex.PlugIns.Logging;
+using Xunit;
+using ImportMethod = NormeRex.Data.Xml.ImportMethod;
+using PlugInFactory = NormeRex.Factory.PlugInFactory;
+
+namespace NormeRex.Tests
+{
+    /// <summary>
+    /// Issue 8: 131's import manager, as 048's NormeRexDesktopContainer registers it with its validation, scenario
+    /// enumerator factory, method provider, executor and context factory: a plate reader's text file imported through
+    /// the methods found in the ImportMethods folder of the installation (run in the import host's own domain), the
+    /// scenarios tried in turn, and the imports the validation and the licence refuse.
+    /// </summary>
+    public class ImportManagerTests : IDisposable
+    {
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "nrx-manager-" + Guid.NewGuid().ToString("N"));
+        private readonly DependencyContainer _container = new DependencyContainer();
+        private readonly Security _security = new Security();
+        private readonly ValidationSettings _settings = new ValidationSettings();
+        private readonly HashSet<Features> _features = new HashSet<Features>();
+
+        public ImportManagerTests()
+        {
+            Directory.CreateDirectory(_dir);
+            var storage = new MemoryStorage();
+            ((IPrimitiveLocation)storage.Machine.MAD).SetString("InstallLocation", Path.Combine(_dir, "install"));
+            var log = new TestLog();
+            _container.RegisterInstance<ILog>(log);
+            _container.RegisterInstance<IPrimitiveStorage>(storage);
+            _container.RegisterInstance<INormeRexDesktopLocations>(new MADLocations(storage));
+            _container.RegisterInstance<IProxyFactory>(new ProxyFactory(log));
+            _container.RegisterInstance<IPlugInFactory>(new PlugInFactory());
+            _container.RegisterInstance(FileOperations.Default);
+            _container.RegisterSingleton<IFileStorage, NormeRex.Desktop.IO.FileStorage>();
+            _container.RegisterSingleton<ISandboxBuilder, NormeRex.Desktop.IO.SandboxBuilder>();
+            _container.RegisterInstance<IAuthorizedOperations>(_security);
+            _container.RegisterInstance<IImportValidationSettings>(_settings);
+            _container.RegisterInstance(Fake<PlugIns.Interfaces.ICertificateValidator>(("ValidateFiles", _ => new string[0])));
+            _container.RegisterInstance(Fake<ILicenseFeatures>(("HasFeature", a => a[0] is Features f && _features.Contains(f))));
+            _container.RegisterInstance(Fake<IAssayConfiguration>(("get_SupportedMeasurements", _ => Plate())));
+            _container.RegisterInstance(Fake<ICommonSettings>());
+            _container.RegisterInstance(Fake<IHostState>(("get_IsOpen", _ => true)));
+            _container.RegisterInstance(Fake<IScriptImportSettingsProvider>());
+
+            // Data Import Support, as NormeRexDesktopContainer registers it
+            _container.RegisterSingleton<IImportValidation, ImportValidation>();
+            _container.RegisterSingleton<IImportMethodProvider, ImportMethodProvider>();
+            _container.RegisterSingleton<IImportMethodExecutor, ImportMethodExecutor>();
+            _container.RegisterType<IImportContextFactory, ImportContextFactory>();
+            _container.RegisterFactory<IImportScenarioEnumeratorFactory>(ScenarioEnumeratorFactory);
+            _container.RegisterType<IImportManager, ImportManager>(TypeLifetimes.Hierarchy);
+        }
+
+        /// <summary>
+        /// The container's ImportScenarioEnumeratorFactory, made without its constructor: its screen services (the main
+        /// window and the message boxes the script scenario asks through) name WPF types, which Mono cannot load, not
+        /// even in a stand-in. Its other services are the container's.
+        /// </summary>
+        private static IImportScenarioEnumeratorFactory ScenarioEnumeratorFactory(IDependencyContainer container)
+        {
+            var factory = FormatterServices.GetUninitializedObject(typeof(ImportScenarioEnumeratorFactory));
+            void Set(string property, object value) => typeof(ImportScenarioEnumeratorFactory)
+                .GetField($"<{property}>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(factory, value);
+            Set("Provider", container.Resolve<IImportMethodProvider>());
+            Set("LicenseFeatures", container.Resolve<ILicenseFeatures>());
+            Set("ScriptImportSettingsProvider", container.Resolve<IScriptImportSettingsProvider>());
+            Set("Log", container.Resolve<ILog>());
+            return (IImportScenarioEnumeratorFactory)factory;
+        }
+
+        public void Dispose()
+        {
+            _container.Dispose();
+            Directory.Delete(_dir, true);
+        }
+
+        /// <summary>
+        /// The ImportMethods folder as shipped: an assembly of built-in methods (the library's Direct and Cells; the
+        /// library itself holds WPF types that Mono cannot load).
+        /// </summary>
+        private void LayOutImportMethods()
+        {
+            var folder = _container.Resolve<INormeRexDesktopLocations>().ImportMethodsFolderPath;
+            Directory.CreateDirectory(folder);
+            var library = typeof(NormeRex.ImportMethods.Direct.Direct).Assembly.Location;
+            var source = "namespace BuiltIn { public class Direct : NormeRex.ImportMethods.Direct.Direct { }\n" +
+                         "public class Cells : NormeRex.ImportMethods.Cells.Cells { } }";
+            var compilation = Microsoft.CodeAnalysis.CSharp.CSharpCompilation.Create(
+                "BuiltIn" + Guid.NewGuid().ToString("N"),
+                new[] { Microsoft.CodeAnalysis.CSharp.CSharpSyntaxTree.ParseText(source) },
+                new[] { typeof(object).Assembly.Location, library }.Select(r => Microsoft.CodeAnalysis.MetadataReference.CreateFromFile(r)),
+                new Microsoft.CodeAnalysis.CSharp.CSharpCompilationOptions(Microsoft.CodeAnalysis.OutputKind.DynamicallyLinkedLibrary));
+            using (var stream = File.Create(Path.Combine(folder, "BuiltIn.dll")))
+                Assert.True(compilation.Emit(stream).Success);
+        }
+
+        /// <summary>
+        /// One endpoint read of a plate of 3 x 2 wells.
+        /// </summary>
+        private static SupportedMeasurements Plate()
+            => new SupportedMeasurements(new[] { new Matrix { Id = "Raw1", Name = "Absorbance", Type = MatrixType.Endpoint } }, 3, 2);
+
+        /// <summary>
+        /// The plate reader's text export.
+        /// </summary>
+        private ImportSource ReaderFile(string folder = null)
+        {
+            folder = folder ?? _dir;
+            Directory.CreateDirectory(folder);
+            var path = Path.Combine(folder, "reader.txt");
+            File.WriteAllText(path, "Plate 1\r\nAbsorbance\r\n0.125 0.25 0.5\r\n1 2 2.75\r\n");
+            return new ImportSource(new NormeRex.Desktop.IO.DiskFileSystem(new TestLog()).GetFile(path));
+        }
+
+        /// <summary>
+        /// Measurements imported without the script scenario (its retry asks through a WPF message box).
+        /// </summary>
+        private IImportResult Import(ImportSource source, ImportConfiguration configuration)
+            => _container.Resolve<IImportManager>().Import(source, configuration, DataType.Measurements, skipScript: true);
+
+        private static double Value(IImportResult result, int position)
+            => ((NormeRex.Data.Pmc.Point1D<double>)result.ImportedData[0][0][position][0]).Value;
+
+        [Fact]
+        public void Plate_reader_text_file_is_imported_through_the_method_found_in_the_ImportMethods_folder()
+        {
+            LayOutImportMethods();
+            var source = ReaderFile();
+
+            var result = Import(source, new ImportConfiguration(null, ImportMethodSettings.Default));
+
+            Assert.True(result.Success, result.ErrorMessage?.ToString());
+            Assert.Equal(ImportMethod.Direct, result.ImportedMethod);
+            Assert.Equal(new[] { 0.125, 0.25, 0.5, 1, 2, 2.75 }, Enumerable.Range(0, 6).Select(p => Value(result, p)));
+            Assert.Equal(new[] { "DataImport/ImportMeasurement: Imported Measurements from " + source.File }, _security.Audit);
+        }
+
+        [Fact]
+        public void A_configured_method_that_fails_is_followed_by_the_others_only_when_asked()
+        {
+            LayOutImportMethods();
+
+            var alone = Import(ReaderFile(), new ImportConfiguration(ImportMethod.Cells, ImportMethodSettings.Default));
+            Assert.False(alone.Success);
+            Assert.Empty(_security.Audit);
+
+            var tryAll = Import(ReaderFile(), new ImportConfiguration(ImportMethod.Cells, ImportMethodSettings.Default, tryAllOnError: true));
+            Assert.True(tryAll.Success, tryAll.ErrorMessage?.ToString());
+            Assert.Equal(ImportMethod.Direct, tryAll.ImportedMethod);
+        }
+
+        [Fact]
+        public void No_import_methods_and_a_missing_file_are_refused()
+        {
+            var none = Import(ReaderFile(), new ImportConfiguration(null, ImportMethodSettings.Default));
+            Assert.False(none.Success);
+            Assert.Equal("No compatible import methods were found.", none.ErrorMessage.ToString());
+
+            var path = Path.Combine(_dir, "gone.txt");
+            var missing = Import(new ImportSource(new NormeRex.Desktop.IO.DiskFileSystem(new TestLog()).GetFile(path)),
+                new ImportConfiguration(null, ImportMethodSettings.Default));
+            Assert.False(missing.Success);
+            Assert.Equal($"File does not exist at {path}. Please provide a valid path.", missing.ErrorMessage.ToString());
+        }
+
+        [Fact]
+        public void With_enhanced_security_a_file_outside_the_approved_folder_is_blocked()
+        {
+            LayOutImportMethods();
+            _settings.HasSecurityFeature = true;
+            _settings.ApprovedFolderPath = Path.Combine(_dir, "approved");
+            _security.Allowed.Add(Operations.ImportFromApprovedFolder);
+            _security.Allowed.Add(Operations.ImportMeasurement);
+            var validation = _container.Resolve<IImportValidation>();
+            Assert.Equal(ImportPermissionLevel.ApprovedOnly, validation.GetImportSecurityUserLevel(false, out _));
+
+            var outside = Import(ReaderFile(), new ImportConfiguration(null, ImportMethodSettings.Default));
+            Assert.IsType<SecurityBlockedImportResult>(outside);
+            Assert.Equal("Import is blocked because file is not in Approved Folder.", outside.ErrorMessage.ToString());
+            Assert.Contains("BlockDataImport: Import blocked. Reason: Import is blocked because file is not in Approved Folder.", _security.Audit);
+
+            var inside = Import(ReaderFile(_settings.ApprovedFolderPath), new ImportConfiguration(null, ImportMethodSettings.Default));
+            Assert.True(inside.Success, inside.ErrorMessage?.ToString());
+        }
+
+        [Fact]
+        public void Permission_levels_follow_the_user_rights_and_the_approved_folder()
+        {
+            var validation = _container.Resolve<IImportValidation>();
+            Assert.Equal(ImportPermissionLevel.Unrestricted, validation.GetImportSecurityUserLevel(false, out _));
+
+            _settings.HasSecurityFeature = true;
+            Assert.Equal(ImportPermissionLevel.Forbidden, validation.GetImportSecurityUserLevel(false, out var denied));
+            Assert.Equal("Import is blocked because the User does not have permission to import. Please contact the administrator.", denied.ToString());
+            var refused = Import(ReaderFile(), new ImportConfiguration(null, ImportMethodSettings.Default));
+            Assert.IsType<SecurityBlockedImportResult>(refused);
+
+            _security.Allowed.Add(Operations.ImportFromApprovedFolder);
+            Assert.Equal(ImportPermissionLevel.Forbidden, validation.GetImportSecurityUserLevel(false, out var unset));
+            Assert.Equal("Import is blocked because the Approved Folder for import has not been specified. Please contact the administrator.", unset.ToString());
+
+            _security.Allowed.Add(Operations.ImportFromAnyFolder);
+            Assert.Equal(ImportPermissionLevel.Unrestricted, validation.GetImportSecurityUserLevel(false, out _));
+            var notAllowed = validation.ValidateImportPermissions(ReaderFile(), DataType.Measurements, false);
+            Assert.Equal("Measurements import is not allowed.", notAllowed.ErrorMessage.ToString());
+        }
+
+        [Fact]
+        public void Under_a_Nivo_GxP_licence_only_the_Nivo_plug_in_may_import_measurements()
+        {
+            LayOutImportMethods();
+            _features.Add(Features.NivoGxP);
+
+            var direct = Import(ReaderFile(), new ImportConfiguration(ImportMethod.Direct, ImportMethodSettings.Default));
+            Assert.IsType<IncompatibleFileForRestrictedImportResult>(direct);
+            Assert.StartsWith("Your product is licensed for Nivo GxP", direct.ErrorMessage.ToString());
+
+            // No custom import method in the folder: nothing to import with
+            var any = Import(ReaderFile(), new ImportConfiguration(null, ImportMethodSettings.Default));
+            Assert.False(any.Success);
+            Assert.Equal("Victor Nivo import plugin was not loaded.", any.ErrorMessage.ToString());
+        }
+
+        private class Security : IAuthorizedOperations
+        {
+            public readonly HashSet<Operation> Allowed = new HashSet<Operation>();
+            public readonly List<string> Audit = new List<string>();
+            public bool IsEnabled => true;
+            public bool CanPerformOperation(Operation operation, bool addToAuditTrail = false, bool showNotifications = false) => Allowed.Contains(operation);
+            public void AddAuditTrailEntryOperation(string type, string description) => Audit.Add(type + ": " + description);
+            public void AddAuditTrailEntryOperation(Operation op) => Audit.Add(op.Def + "/" + op.Op);
+            public void AddAuditTrailEntryOperation(Operation op, string description) => Audit.Add(op.Def + "/" + op.Op + ": " + description);
+        }
+
+        private class ValidationSettings : IImportValidationSettings
+        {
+            public bool HasSecurityFeature { get; set; }
+            public string ApprovedFolderPath { get; set; }
+            public double ImportFileSizeLimitMB => 0;
+            public int IgnoredFileModificationDuration => 0;
+        }
+
+        /// <summary>
+        /// Passed to the import host in its own domain, so it is called back across domains.
+        /// </summary>
+        private class TestLog : MarshalByRefObject, ILog
+        {
+            public void SetApplicationName(string applicationName = null) { }
+            public void Trace(string message, Exception exception = null) { }
+            public void Debug(string message, Exception exception = null) { }
+            public void Info(string message, Exception exception = null) { }
+            public void Warn(string message, Exception exception = null) { }
+            public void Error(string message, Exception exception = null) { }
+            public void Fatal(string message, Exception exception = null) { }
+        }
+
+        /// <summary>
+        /// A service whose members answer their type's default unless given.
+        /// </summary>
+        private static T Fake<T>(params (string Method, Func<object[], object> Answer)[] answers)
+            => (T)new FakeProxy(typeof(T), answers.ToDictionary(a => a.Method, a => a.Answer)).GetTransparentProxy();
+
+        private class FakeProxy : RealProxy
+        {
+            private readonly Dictionary<string, Func<object[], object>> answers;
+
+            public FakeProxy(Type type, Dictionary<string, Func<object[], object>> answers) : base(type) => this.answers = answers;
+
+            public override IMessage Invoke(IMessage message)
+            {
+                var call = (IMethodCallMessage)message;
+                var method = (MethodInfo)call.MethodBase;
+                var args = call.Args.ToArray();
+                var result = answers.TryGetValue(method.Name, out var answer)
+                    ? answer(args)
+                    : method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+                return new ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
+            }
+        }
+    }
+}
