@@ -222,5 +222,18 @@ namespace NormeRex.Common
                 return 0;
             }
         }
+
+        /// <summary>
+        /// An entry marked with the area it comes from (a name or a security manager LogSource).
+        /// </summary>
+        public static void Debug(string message, object source)
+        {
+            Write.Debug($"[{source}] {message}");
+        }
+
+        public static void Warn(string message, Exception exception = null)
+        {
+            Write.Warn(message, exception);
+        }
     }
 }

@@ -25,6 +25,13 @@ namespace NormeRex.Security.Data.Interfaces
         /// Logout caused by inactivity timeout, distinct from LoggedOutFromSession.
         /// </summary>
         [EnumMember]SessionAutoLogOutTimeOut,
+        [EnumMember]LogInFailed,
+        [EnumMember]ReAuthentication,
+        [EnumMember]Locked,
+        [EnumMember]Unlocked,
+        [EnumMember]RemoteLogout,
+        [EnumMember]LoggedOff,
+        [EnumMember]None,
     };
 
 }

@@ -51,5 +51,15 @@ namespace NormeRex.Security.Data.Models
             ParseIdentityName(identityName, out var userName, out var domain);
             return GetIdentityName(userName, domain, defaultDomain);
         }
+
+        /// <summary>
+        /// A user of this machine: a name without a domain, or one whose domain is the machine's
+        /// name (or "."); any other domain makes it a domain user.
+        /// </summary>
+        public static bool IsLocalUser(string identityName)
+        {
+            ParseIdentityName(identityName, out _, out var domain);
+            return string.IsNullOrEmpty(domain) || domain == "." || string.Equals(domain, System.Environment.MachineName, System.StringComparison.OrdinalIgnoreCase);
+        }
     }
 }

@@ -1,4 +1,5 @@
 using NormeRex.ContextSensitiveHelper;
+using NormeRex.Desktop.Security;
 using NormeRex.Desktop.Logging;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Desktop;
@@ -35,6 +36,20 @@ namespace App
 			// Returns true when the licence has the DataCertStandalone feature; the licence
 			// features service must be registered before this runs.
 			return container.Resolve<ILicenseFeatures>().HasFeature(Features.DataCertStandalone);
+		}
+
+		/// <summary>
+		/// The desktop's security services that the programs resolve from the container: the
+		/// application context (its licence flag is the Enhanced Security feature, read when the
+		/// context is made) and the security client, shared by the whole process.
+		/// </summary>
+		public static IDependencyContainer RegisterDesktopServices( this IDependencyContainer container )
+		{
+			container.RegisterInstance<IsFeatureEnabledDelegate>( () => container.Resolve<ILicenseFeatures>().HasFeature(Features.EnhancedSecurity) );
+			container.RegisterSingleton<ApplicationContextFactory>();
+			container.RegisterFactory<IApplicationContext, ApplicationContextFactory>( factory => factory.Create(), FactoryLifetimes.Hierarchy );
+			container.RegisterSingleton<ISecurityManagerClient, SecurityManagerClient>();
+			return container;
 		}
 
 	}

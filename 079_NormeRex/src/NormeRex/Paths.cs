@@ -101,5 +101,13 @@ namespace NormeRex
 
             return new string(chars);
         }
+
+        /// <summary>
+        /// Whether the path can name a file, with the reason when not (the common path check).
+        /// </summary>
+        public static bool TryValidate(string path, bool relativePathAllowed, bool networkPathAllowed, out string errorMessage)
+        {
+            return NormeRex.Common.FilePathHelper.TryValidateFilePath(path, relativePathAllowed, networkPathAllowed, out errorMessage);
+        }
     }
 }

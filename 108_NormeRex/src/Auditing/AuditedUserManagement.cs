@@ -155,9 +155,9 @@ namespace Auditing
         private string ActionOptionsToString(IUserSettings options, IUserSettings reference = null)
         {
             StringBuilder stringBuilder = new StringBuilder();
-            // Properties are looked up on UserSettingsBase. GetValue throws if an object passed in
-            // does not derive from that type.
-            Type type = typeof(UserSettingsBase);
+            // Properties are looked up on IUserSettings, so every implementation of the settings
+            // can be read.
+            Type type = typeof(IUserSettings);
             foreach (PropertyInfo propertyInfo in new[]
                      {
                          type.GetProperty("UserName"), type.GetProperty("FullName"), type.GetProperty("CustomFullName"),
@@ -178,7 +178,7 @@ namespace Auditing
                     }
                 }
 
-                if (propertyInfo.Name == nameof(UserSettingsBase.Group))
+                if (propertyInfo.Name == nameof(IUserSettings.Group))
                 {
                     // Groups are stored as ids. The audit shows the group's name, falling back to
                     // the raw id when the lookup is missing or finds nothing.

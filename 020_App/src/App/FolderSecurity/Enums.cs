@@ -7,6 +7,7 @@ using LogicNP.FileViewControl;
 using NormeRex.PlugIns.IO;
 using NormeRex.Security.Data.Interfaces;
 using NormeRex.Security.Data.Models;
+using NormeRex.Security.Common;
 using NormeRex.Security.SecurityManagement;
 
 #nullable disable

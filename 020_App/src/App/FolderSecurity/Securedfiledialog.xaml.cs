@@ -11,7 +11,6 @@ using System.Windows.Interop;
 using LogicNP.FileViewControl;
 using NormeRex;
 using NormeRex.Common;
-using NormeRex.DependencyContainer;
 using NormeRex.Security.Data.Helpers;
 using Button=System.Windows.Controls.Button;
 using MessageBox=System.Windows.MessageBox;

@@ -2,14 +2,12 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 using System.Windows;
+using System.Windows.Threading;
 using App.FolderSecurity;
 using Microsoft.Win32;
-using NormeRex.Desktop.Security.Common;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Configuration;
 using NormeRex.PlugIns.Desktop;
-using NormeRex.PlugIns.DI;
-using NormeRex.PlugIns.Impersonation;
 using NormeRex.PlugIns.Interfaces;
 using NormeRex.PlugIns.Logging;
 using NormeRex.PlugIns.Security;
@@ -456,6 +454,19 @@ namespace NormeRex.Desktop.Security
         ~SecurityManagerClient()
         {
             ReleaseUnmanagedResources();
+        }
+
+        /// <summary>
+        /// Creates the security manager on the thread of the given dispatcher (the message loop of
+        /// a program that keeps the session, such as the authentication controller); false when
+        /// security is off or the manager could not be loaded.
+        /// </summary>
+        public bool Initialize(Dispatcher dispatcher)
+        {
+            if (!IsEnabled)
+                return false;
+
+            return dispatcher.Invoke(() => _securityManagerLazy.Value != null);
         }
 
         private SecurityManager CreateSecurityManager()

@@ -17,5 +17,10 @@ namespace NormeRex.Desktop.Native
 		/// Shows the window.
 		/// </summary>
 		SWP_SHOWWINDOW = 0x0040,
+
+		/// <summary>
+		/// Keeps the current position (x and y are ignored).
+		/// </summary>
+		SWP_NOMOVE = 0x0002,
 	}
 }

@@ -6,5 +6,8 @@ namespace NormeRex.Desktop.Native
 	public enum ShowWindowOption
 	{
 		RESTORE = 9,
+		Hide = 0,
+		Show = 5,
+		Restore = 9,
 	}
 }

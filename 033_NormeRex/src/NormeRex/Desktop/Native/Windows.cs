@@ -32,5 +32,24 @@ namespace NormeRex.Desktop.Native
 		{
 			return new WindowInteropHelper(window).Handle;
 		}
+
+		[DllImport("user32.dll", SetLastError = true, CharSet = CharSet.Unicode)]
+		public static extern IntPtr FindWindowEx(IntPtr hwndParent, IntPtr hwndChildAfter, string lpszClass, string lpszWindow);
+
+		/// <summary>
+		/// Called for each top-level window of a thread; false stops the enumeration.
+		/// </summary>
+		public delegate bool EnumThreadDelegate(IntPtr hWnd, IntPtr lParam);
+
+		[DllImport("user32.dll")]
+		public static extern bool EnumThreadWindows(int dwThreadId, EnumThreadDelegate lpfn, IntPtr lParam);
+
+		/// <summary>
+		/// Moves the window into or out of the topmost band, keeping its place and size.
+		/// </summary>
+		public static bool SetWindowZOrder(IntPtr hWnd, SetWindowPosZOrderOptions zOrder)
+		{
+			return SetWindowPos(hWnd, new IntPtr((int)zOrder), 0, 0, 0, 0, SetWindowPosFlags.SWP_NOSIZE | SetWindowPosFlags.SWP_NOMOVE);
+		}
 	}
 }

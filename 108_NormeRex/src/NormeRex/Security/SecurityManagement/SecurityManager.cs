@@ -522,7 +522,7 @@ namespace NormeRex.Security.SecurityManagement
 		}
 
 		/// <summary>
-		/// Novice is returned when nobody is logged in, which makes CanManageSecuritySettings false
+		/// Guest is returned when nobody is logged in, which makes CanManageSecuritySettings false
 		/// for every console access setting.
 		/// </summary>
 		public UserLevel LoggedInUserLevel
@@ -531,7 +531,7 @@ namespace NormeRex.Security.SecurityManagement
 			{
 				if (!IsLoggedIn)
 				{
-					return UserLevel.Novice;
+					return UserLevel.Guest;
 				}
 
 				return GetLoggedInUserInfo().Level;
@@ -728,19 +728,19 @@ namespace NormeRex.Security.SecurityManagement
 
 			switch (e.State)
 			{
-				case SessionChangedState.LoggedIn:
+				case SessionChangedState.LoggedInToSession:
 					HandleUserLoggedIn(e);
 					break;
 
-				case SessionChangedState.Suspended:
+				case SessionChangedState.SessionSuspended:
 					AddAuditTrailEntryOperation("Authentication", $"{LoggedInUserName} session was suspended due to inactivity.");
 					break;
 
-				case SessionChangedState.Resumed:
+				case SessionChangedState.SessionResumed:
 					AddAuditTrailEntryOperation("Authentication", $"{LoggedInUserName} session was resumed.");
 					break;
 
-				case SessionChangedState.Unauthenticated:
+				case SessionChangedState.SessionUnauthenticated:
 					// Log-outs are audited only when explicit authentication is configured.
 					if (ExplicitAuthentication)
 					{
@@ -966,7 +966,7 @@ namespace NormeRex.Security.SecurityManagement
 
 			switch (e.State)
 			{
-				case SessionChangedState.LoggedIn:
+				case SessionChangedState.LoggedInToSession:
 					{
 						UpdateLoginSummaryFailed();
 
@@ -975,7 +975,7 @@ namespace NormeRex.Security.SecurityManagement
 
 						break;
 					}
-				case SessionChangedState.Unauthenticated:
+				case SessionChangedState.SessionUnauthenticated:
 					{
 						// The exit entry is written under the identity carried by the event,
 						// because the session user may already be cleared.
@@ -1119,19 +1119,19 @@ namespace NormeRex.Security.SecurityManagement
 
 		private bool CanManageSecuritySettings(UserLevel level)
 		{
-			// A Windows administrator still needs a level above Novice.
-			var isAdmin = SystemContext.IsCurrentUserWinAdmin && level != UserLevel.Novice;
-			var isSupervisor = level == UserLevel.Supervisor || level == UserLevel.SuperSupervisor;
+			// A Windows administrator still needs a level above Guest.
+			var isAdmin = SystemContext.IsCurrentUserWinAdmin && level != UserLevel.Guest;
+			var isSupervisor = level == UserLevel.UserAdministrator || level == UserLevel.SystemAdministrator;
 
-			// With the AdministratorsAndSupervisors setting, both conditions are required. Any
+			// With the SecurityWindowsAdministrator setting, both conditions are required. Any
 			// unknown setting denies access.
 			switch (UserManagement.ConsoleAccess)
 			{
-				case SecurityLevels.Administrators:
+				case SecurityLevels.SecurityAdministrator:
 					return isSupervisor;
-				case SecurityLevels.DesktopAdministrators:
+				case SecurityLevels.WindowsAdministrator:
 					return isAdmin;
-				case SecurityLevels.AdministratorsAndSupervisors:
+				case SecurityLevels.SecurityWindowsAdministrator:
 					return isAdmin && isSupervisor;
 				default:
 					return false;
@@ -1315,9 +1315,9 @@ namespace NormeRex.Security.SecurityManagement
 		public bool ExplicitAuthentication => UserManagement.ExplicitAuthentication;
 
 		/// <summary>
-		/// Reloads with false and an empty string as the reload parameters.
+		/// Reloads without authenticating and without a callback.
 		/// </summary>
-		public void ReloadUsers() => UserManagement.ReloadData(false, string.Empty);
+		public void ReloadUsers() => UserManagement.ReloadData(false);
 
 		public IEnumerable<IUserSettings> GetUsers() => UserManagement.GetUsers();
 
