@@ -25,6 +25,7 @@ using NormeRex.PlugIns.Licensing;
 using NormeRex.PlugIns.Logging;
 using Xunit;
 using ImportMethod = NormeRex.Data.Xml.ImportMethod;
+using EventDestinationType = NormeRex.Data.Roslyn.EventDestinationType;
 using PlugInFactory = NormeRex.Factory.PlugInFactory;
 
 namespace NormeRex.Tests
@@ -33,7 +34,7 @@ namespace NormeRex.Tests
     /// Issue 8: 131's import manager, as 048's NormeRexDesktopContainer registers it with its validation, scenario
     /// enumerator factory, method provider, executor and context factory: a plate reader's text file imported through
     /// the methods found in the ImportMethods folder of the installation (run in the import host's own domain), the
-    /// scenarios tried in turn, and the imports the validation and the licence refuse.
+    /// scenarios tried in turn, the imports the validation and the licence refuse, and the settings of the script scenario.
     /// </summary>
     public class ImportManagerTests : IDisposable
     {
@@ -245,6 +246,25 @@ namespace NormeRex.Tests
             Assert.Equal("Victor Nivo import plugin was not loaded.", any.ErrorMessage.ToString());
         }
 
+        [Fact]
+        public void Script_settings_come_from_the_package_folders_only_for_a_user_who_may_run_scripts()
+        {
+            var log = new TestLog();
+            var folders = Fake<IScriptFolderData>(
+                ("get_ScriptLogsFile", _ => "import.script.log"), ("get_GlobalEventScriptsFolder", _ => "Global"),
+                ("get_LocalEventScriptsFolder", _ => "Local"), ("get_LocalAssembliesFolder", _ => "Assemblies"));
+            var provider = new PackageScriptImportSettingsProvider(_security, folders, log);
+
+            Assert.Null(provider.GetSettings(EventDestinationType.Local));
+            Assert.Equal(new[] { "DataImport: Event import failed. User do not have permission to execute scripts." }, log.Lines);
+
+            _security.Allowed.Add(Operations.ExecuteScripts);
+            var config = provider.GetSettings(EventDestinationType.Global).EventConfig;
+            Assert.Equal(EventDestinationType.Global, config.Type);
+            Assert.Equal(new[] { "import.script.log", "Global", "Local", "Assemblies" },
+                new[] { config.LogsFile, config.GlobalScriptsFolder, config.LocalScriptsFolder, config.LocalAssembliesFolder });
+        }
+
         private class Security : IAuthorizedOperations
         {
             public readonly HashSet<Operation> Allowed = new HashSet<Operation>();
@@ -269,11 +289,12 @@ namespace NormeRex.Tests
         /// </summary>
         private class TestLog : MarshalByRefObject, ILog
         {
+            public readonly List<string> Lines = new List<string>();
             public void SetApplicationName(string applicationName = null) { }
             public void Trace(string message, Exception exception = null) { }
             public void Debug(string message, Exception exception = null) { }
             public void Info(string message, Exception exception = null) { }
-            public void Warn(string message, Exception exception = null) { }
+            public void Warn(string message, Exception exception = null) => Lines.Add(message);
             public void Error(string message, Exception exception = null) { }
             public void Fatal(string message, Exception exception = null) { }
         }
