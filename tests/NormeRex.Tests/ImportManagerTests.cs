@@ -43,6 +43,7 @@ namespace NormeRex.Tests
         private readonly Security _security = new Security();
         private readonly ValidationSettings _settings = new ValidationSettings();
         private readonly HashSet<Features> _features = new HashSet<Features>();
+        private bool _hostOpen = true;
 
         public ImportManagerTests()
         {
@@ -64,7 +65,7 @@ namespace NormeRex.Tests
             _container.RegisterInstance(Fake<ILicenseFeatures>(("HasFeature", a => a[0] is Features f && _features.Contains(f))));
             _container.RegisterInstance(Fake<IAssayConfiguration>(("get_SupportedMeasurements", _ => Plate())));
             _container.RegisterInstance(Fake<ICommonSettings>());
-            _container.RegisterInstance(Fake<IHostState>(("get_IsOpen", _ => true)));
+            _container.RegisterInstance(Fake<IHostState>(("get_IsOpen", _ => _hostOpen)));
             _container.RegisterInstance(Fake<IScriptImportSettingsProvider>());
 
             // Data Import Support, as NormeRexDesktopContainer registers it
@@ -172,6 +173,19 @@ namespace NormeRex.Tests
             var tryAll = Import(ReaderFile(), new ImportConfiguration(ImportMethod.Cells, ImportMethodSettings.Default, tryAllOnError: true));
             Assert.True(tryAll.Success, tryAll.ErrorMessage?.ToString());
             Assert.Equal(ImportMethod.Direct, tryAll.ImportedMethod);
+        }
+
+        [Fact]
+        public void An_import_ends_without_its_result_once_the_host_is_closed()
+        {
+            LayOutImportMethods();
+            _hostOpen = false;
+
+            var result = Import(ReaderFile(), new ImportConfiguration(null, ImportMethodSettings.Default));
+
+            Assert.IsType<InterruptedImportResult>(result);
+            Assert.Equal("Import process aborted: the host was closed.", result.ErrorMessage.ToString());
+            Assert.Empty(_security.Audit);
         }
 
         [Fact]
