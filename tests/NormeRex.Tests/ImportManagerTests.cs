@@ -25,6 +25,7 @@ using NormeRex.PlugIns.Licensing;
 using NormeRex.PlugIns.Logging;
 using Xunit;
 using ImportMethod = NormeRex.Data.Xml.ImportMethod;
+using EventDestinationType = NormeRex.Data.Roslyn.EventDestinationType;
 using PlugInFactory = NormeRex.Factory.PlugInFactory;
 
 namespace NormeRex.Tests
@@ -33,7 +34,7 @@ namespace NormeRex.Tests
     /// Issue 8: 131's import manager, as 048's NormeRexDesktopContainer registers it with its validation, scenario
     /// enumerator factory, method provider, executor and context factory: a plate reader's text file imported through
     /// the methods found in the ImportMethods folder of the installation (run in the import host's own domain), the
-    /// scenarios tried in turn, and the imports the validation and the licence refuse.
+    /// scenarios tried in turn, the imports the validation and the licence refuse, and the settings of the script scenario.
     /// </summary>
     public class ImportManagerTests : IDisposable
     {
@@ -42,6 +43,7 @@ namespace NormeRex.Tests
         private readonly Security _security = new Security();
         private readonly ValidationSettings _settings = new ValidationSettings();
         private readonly HashSet<Features> _features = new HashSet<Features>();
+        private bool _hostOpen = true;
 
         public ImportManagerTests()
         {
@@ -63,7 +65,7 @@ namespace NormeRex.Tests
             _container.RegisterInstance(Fake<ILicenseFeatures>(("HasFeature", a => a[0] is Features f && _features.Contains(f))));
             _container.RegisterInstance(Fake<IAssayConfiguration>(("get_SupportedMeasurements", _ => Plate())));
             _container.RegisterInstance(Fake<ICommonSettings>());
-            _container.RegisterInstance(Fake<IHostState>(("get_IsOpen", _ => true)));
+            _container.RegisterInstance(Fake<IHostState>(("get_IsOpen", _ => _hostOpen)));
             _container.RegisterInstance(Fake<IScriptImportSettingsProvider>());
 
             // Data Import Support, as NormeRexDesktopContainer registers it
@@ -174,6 +176,19 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void An_import_ends_without_its_result_once_the_host_is_closed()
+        {
+            LayOutImportMethods();
+            _hostOpen = false;
+
+            var result = Import(ReaderFile(), new ImportConfiguration(null, ImportMethodSettings.Default));
+
+            Assert.IsType<InterruptedImportResult>(result);
+            Assert.Equal("Import process aborted: the host was closed.", result.ErrorMessage.ToString());
+            Assert.Empty(_security.Audit);
+        }
+
+        [Fact]
         public void No_import_methods_and_a_missing_file_are_refused()
         {
             var none = Import(ReaderFile(), new ImportConfiguration(null, ImportMethodSettings.Default));
@@ -245,6 +260,25 @@ namespace NormeRex.Tests
             Assert.Equal("Victor Nivo import plugin was not loaded.", any.ErrorMessage.ToString());
         }
 
+        [Fact]
+        public void Script_settings_come_from_the_package_folders_only_for_a_user_who_may_run_scripts()
+        {
+            var log = new TestLog();
+            var folders = Fake<IScriptFolderData>(
+                ("get_ScriptLogsFile", _ => "import.script.log"), ("get_GlobalEventScriptsFolder", _ => "Global"),
+                ("get_LocalEventScriptsFolder", _ => "Local"), ("get_LocalAssembliesFolder", _ => "Assemblies"));
+            var provider = new PackageScriptImportSettingsProvider(_security, folders, log);
+
+            Assert.Null(provider.GetSettings(EventDestinationType.Local));
+            Assert.Equal(new[] { "DataImport: Event import failed. User do not have permission to execute scripts." }, log.Lines);
+
+            _security.Allowed.Add(Operations.ExecuteScripts);
+            var config = provider.GetSettings(EventDestinationType.Global).EventConfig;
+            Assert.Equal(EventDestinationType.Global, config.Type);
+            Assert.Equal(new[] { "import.script.log", "Global", "Local", "Assemblies" },
+                new[] { config.LogsFile, config.GlobalScriptsFolder, config.LocalScriptsFolder, config.LocalAssembliesFolder });
+        }
+
         private class Security : IAuthorizedOperations
         {
             public readonly HashSet<Operation> Allowed = new HashSet<Operation>();
@@ -269,11 +303,12 @@ namespace NormeRex.Tests
         /// </summary>
         private class TestLog : MarshalByRefObject, ILog
         {
+            public readonly List<string> Lines = new List<string>();
             public void SetApplicationName(string applicationName = null) { }
             public void Trace(string message, Exception exception = null) { }
             public void Debug(string message, Exception exception = null) { }
             public void Info(string message, Exception exception = null) { }
-            public void Warn(string message, Exception exception = null) { }
+            public void Warn(string message, Exception exception = null) => Lines.Add(message);
             public void Error(string message, Exception exception = null) { }
             public void Fatal(string message, Exception exception = null) { }
         }
