@@ -23,5 +23,14 @@ namespace NormeRex.Data.Xml
 
 		/// <remarks/>
 		Normalizer,
+
+		/// <remarks/>
+		Sample,
+
+		/// <remarks/>
+		QCNegControl,
+
+		/// <remarks/>
+		QCBlankControl,
 	}
 }

@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-namespace CastHelpers
+namespace NormeRex.Desktop.RackLayoutEditor.Control.ViewModels
 {
     using GalaSoft.MvvmLight;
     using NormeRex.Data.Xml;

@@ -5,32 +5,35 @@ using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
 
-namespace CastHelpers
+namespace NormeRex.Desktop.RackLayoutEditor.Control.ViewModels
 {
     using NormeRex.Data.Xml;
+    using NormeRex.Desktop.RackLayoutEditor.Control.ControlEventArgs;
+    using NormeRex.Desktop.RackLayoutEditor.Control.Helpers;
+    using NormeRex.Desktop.RackLayoutEditor.Control.UndoRedo;
 
     /// <summary>
     /// Holds the editable group sequence and turns each edit into an index-based change record
     /// raised through GroupSequenceChanged.
     /// </summary>
-    internal class SampleGroupViewModel
+    internal class GroupSequenceDataGridViewModel
     {
         #region Fields
 
-        public event EventHandler<ChangeEditorActionEventArgs> GroupSequenceChanged;
+        public event EventHandler<PropertyChangedActionEventArgs> PropertyChanged;
 
         private SampleViewModel editValue;
 
-        private readonly SampleListViewModel groupSequenceSamples;
+        private readonly MainGridCollection groupSequenceSamples;
 
         #endregion
 
         #region Constructors
 
-        public SampleGroupViewModel()
+        public GroupSequenceDataGridViewModel()
         {
             // The list owns its own sample type grid, which LoadLayout refills from the layout.
-            this.groupSequenceSamples = new SampleListViewModel(new SampleTypesViewModel());
+            this.groupSequenceSamples = new MainGridCollection(new SampleTypesViewModel());
             this.GroupSequenceSamples.CollectionChanged += this.GroupSequenceSamples_CollectionChanged;
         }
 
@@ -51,7 +54,7 @@ namespace CastHelpers
             }
         }
 
-        public SampleListViewModel GroupSequenceSamples
+        public MainGridCollection GroupSequenceSamples
         {
             get
             {
@@ -67,7 +70,7 @@ namespace CastHelpers
         /// </summary>
         private void GroupSequenceSamples_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            var samples = (SampleListViewModel)sender;
+            var samples = (MainGridCollection)sender;
             if (e.Action == NotifyCollectionChangedAction.Add)
             {
                 foreach (var sample in samples)
@@ -88,7 +91,7 @@ namespace CastHelpers
         /// </summary>
         private void GroupSequenceSample_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            SampleFieldEditor changeGrouping = null;
+            ChangeEditorAction changeGrouping = null;
             var sample = ((SampleEditorViewModel)sender).Sample;
             var propertyName = e.PropertyName;
             switch (propertyName)
@@ -102,9 +105,9 @@ namespace CastHelpers
 
                     // The record carries the sample's position and field with the new value from
                     // the sample and the value from EditValue.
-                    changeGrouping = new SampleFieldEditor(
+                    changeGrouping = new ChangeEditorAction(
                         this.GroupSequenceSamples.IndexOfSample(sample),
-                        SampleFieldEditor.EditableSampleField.Group,
+                        ChangeEditorAction.SampleValue.Group,
                         sample.Group,
                         this.EditValue.Group);
                     break;
@@ -114,9 +117,9 @@ namespace CastHelpers
                         return;
                     }
 
-                    changeGrouping = new SampleFieldEditor(
+                    changeGrouping = new ChangeEditorAction(
                         this.GroupSequenceSamples.IndexOfSample(sample),
-                        SampleFieldEditor.EditableSampleField.Replicates,
+                        ChangeEditorAction.SampleValue.Replicates,
                         sample.Replicates,
                         this.EditValue.Replicates);
                     break;
@@ -126,9 +129,9 @@ namespace CastHelpers
                         return;
                     }
 
-                    changeGrouping = new SampleFieldEditor(
+                    changeGrouping = new ChangeEditorAction(
                         this.GroupSequenceSamples.IndexOfSample(sample),
-                        SampleFieldEditor.EditableSampleField.TypeId,
+                        ChangeEditorAction.SampleValue.Type,
                         sample.Type.Id,
                         this.EditValue.Type.Id);
                     break;
@@ -139,9 +142,9 @@ namespace CastHelpers
             }
 
             //raise the event
-            if (this.GroupSequenceChanged != null)
+            if (this.PropertyChanged != null)
             {
-                this.GroupSequenceChanged(this, new ChangeEditorActionEventArgs(changeGrouping));
+                this.PropertyChanged(this, new PropertyChangedActionEventArgs(changeGrouping));
             }
         }
 
@@ -149,7 +152,7 @@ namespace CastHelpers
         /// Returns each removed sample keyed by its former index, so the caller can put them back
         /// at the same positions.
         /// </summary>
-        public Dictionary<int, SampleViewModel> ClearSamples()
+        public Dictionary<int, SampleViewModel> Clear()
         {
             var dictionary = new Dictionary<int, SampleViewModel>();
             for (int index = 0; index < this.GroupSequenceSamples.Count; index++)
@@ -163,7 +166,7 @@ namespace CastHelpers
             return dictionary;
         }
 
-        public Dictionary<int, SampleViewModel> RemoveSamples(IList selectedItems)
+        public Dictionary<int, SampleViewModel> Delete(IList selectedItems)
         {
             var remove = new List<int>();
             foreach (var item in selectedItems)
@@ -194,9 +197,9 @@ namespace CastHelpers
         /// <summary>
         /// Add new sample groups of the specified type
         /// </summary>
-        public Dictionary<int, SampleViewModel> AddSampleGroup(
+        public Dictionary<int, SampleViewModel> AddSamples(
             UserLayoutType userLayoutType,
-            SelectionPlacement checkedSampleType,
+            AddSampleType checkedSampleType,
             int checkedSampleTypeId,
             int numberOfAddedGroups,
             int numberOfAddedReplicates,
@@ -223,9 +226,9 @@ namespace CastHelpers
                     }
                 }
 
-                // One Complex entry anywhere in the sequence switches the lock rule to depend on
+                // One dynamic section anywhere in the sequence switches the lock rule to depend on
                 // neighbouring groups.
-                if (userLayoutType.GroupSequence.ItemsElementName.Any(x => x == ItemsChoiceType.Complex))
+                if (userLayoutType.GroupSequence.ItemsElementName.Any(x => x == ItemsChoiceType.DynamicSample))
                 {
                     isComplexSample = true;
                 }
@@ -235,7 +238,7 @@ namespace CastHelpers
                 {
                     switch (checkedSampleType)
                     {
-                        case SelectionPlacement.BeforeSelection:
+                        case AddSampleType.BeforeSelection:
                             // Inserting at the start has no previous neighbour, so the new groups
                             // are locked.
                             if (maxIndex <= 0)
@@ -251,7 +254,7 @@ namespace CastHelpers
                             }
 
                             break;
-                        case SelectionPlacement.AfterSelection:
+                        case AddSampleType.AfterSelection:
 
                             // Inserting after the last selected item at the end of the list has no
                             // next neighbour, so the new groups are locked.
@@ -266,7 +269,7 @@ namespace CastHelpers
                             }
 
                             break;
-                        case SelectionPlacement.Append:
+                        case AddSampleType.Append:
                             enableIsFixed = true;
                             break;
                     }
@@ -299,17 +302,17 @@ namespace CastHelpers
 
                 switch (checkedSampleType)
                 {
-                    case SelectionPlacement.BeforeSelection:
+                    case AddSampleType.BeforeSelection:
                         // Before a selection starting at 4, groups go to 4, 5, 6 and push the
                         // selection down.
                         maximumGroup = maxIndex + index - 1;
                         break;
-                    case SelectionPlacement.AfterSelection:
+                    case AddSampleType.AfterSelection:
                         // After a selection of 3 starting at 4, groups go to 7, 8, 9 directly
                         // behind the last selected item.
                         maximumGroup = maxIndex + (selectedItems.Count - 1) + index;
                         break;
-                    case SelectionPlacement.Append:
+                    case AddSampleType.Append:
                         maximumGroup = this.GroupSequenceSamples.Count;
                         break;
                 }
@@ -326,7 +329,7 @@ namespace CastHelpers
         /// <summary>
         /// Returns only the indices whose lock state actually changed, leaving unchanged ones out.
         /// </summary>
-        public List<int> SetSamplesFixed(IList selectedItems, bool enabled)
+        public List<int> MakeSamplesSertainSectionType(IList selectedItems, bool enabled)
         {
             var changedList = new List<int>();
             foreach (SampleEditorViewModel item in selectedItems)
@@ -346,7 +349,7 @@ namespace CastHelpers
         /// Replaces the whole sequence and its sample types; types are loaded first so each sample
         /// can resolve its type by id.
         /// </summary>
-        public void LoadLayout(UserLayoutType userLayoutType)
+        public void BuildDatagrid(UserLayoutType userLayoutType)
         {
             //clear the existing group sequence
             this.GroupSequenceSamples.ClearSamples();
@@ -381,7 +384,7 @@ namespace CastHelpers
                                     .SampleTypes
                                     .FirstOrDefault(tp => tp.Id == sample.TypeId),
                                     IsFixed = userLayoutType.GroupSequence.ItemsElementName[groupIndex] ==
-                                            ItemsChoiceType.Fixed
+                                            ItemsChoiceType.Sample
                         };
 
                         this.GroupSequenceSamples.AddSample(sampleBase);

@@ -4,18 +4,18 @@ using System.Collections.Specialized;
 using System.Linq;
 using GalaSoft.MvvmLight;
 
-namespace CastHelpers
+namespace NormeRex.Desktop.RackLayoutEditor.Control.ViewModels
 {
     /// <summary>
     /// Wraps each sample in a SampleEditorViewModel bound to the shared sample types, and forwards
     /// the inner collection's change events with this list as the sender.
     /// </summary>
-    class SampleListViewModel : ViewModelBase, IEnumerable<SampleEditorViewModel>, INotifyCollectionChanged
+    class MainGridCollection : ViewModelBase, IEnumerable<SampleEditorViewModel>, INotifyCollectionChanged
     {
         readonly System.Collections.ObjectModel.ObservableCollection<SampleEditorViewModel> _observableCollection;
         readonly SampleTypesViewModel _mainGridViewModel;
 
-        public SampleListViewModel(SampleTypesViewModel mainGridViewModel)
+        public MainGridCollection(SampleTypesViewModel mainGridViewModel)
         {
             _mainGridViewModel = mainGridViewModel;
             _observableCollection = new System.Collections.ObjectModel.ObservableCollection<SampleEditorViewModel>();

@@ -1,6 +1,7 @@
 namespace CastHelpers
 {
     using System.ComponentModel;
+    using NormeRex.Desktop.RackLayoutEditor.Control.Helpers;
 
     /// <summary>
     /// Wraps a placement so a view can bind to its description text through Value.
@@ -9,7 +10,7 @@ namespace CastHelpers
     {
         #region Constructors
 
-        public SampleTypeDisplay(SelectionPlacement addSampleType)
+        public SampleTypeDisplay(AddSampleType addSampleType)
         {
             this.AddSampleType = addSampleType;
         }
@@ -17,7 +18,7 @@ namespace CastHelpers
         #endregion
 
         #region Properties
-        public SelectionPlacement AddSampleType { get; set; }
+        public AddSampleType AddSampleType { get; set; }
 
         public string Value
         {
@@ -33,7 +34,7 @@ namespace CastHelpers
         /// </summary>
         /// <param name="placement">The placement</param>
         /// <returns>The attribute value</returns>
-        public static string GetDescription(SelectionPlacement placement)
+        public static string GetDescription(AddSampleType placement)
         {
             // Reflection looks up the enum field by name, so this only works for a single defined
             // member; a combined or undefined value has no matching field.

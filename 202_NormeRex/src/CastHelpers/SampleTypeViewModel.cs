@@ -3,7 +3,7 @@ using GalaSoft.MvvmLight;
 using NormeRex.Data.Xml;
 using SampleType = NormeRex.Data.Xml.SampleType;
 
-namespace CastHelpers
+namespace NormeRex.Desktop.RackLayoutEditor.Control.ViewModels
 {
     /// <summary>
     /// View model for one sample type. Group defaults to 1 and AddDynamic to false; only the

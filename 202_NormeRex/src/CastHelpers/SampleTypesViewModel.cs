@@ -5,7 +5,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 
 
-namespace CastHelpers
+namespace NormeRex.Desktop.RackLayoutEditor.Control.ViewModels
 {
     class SampleTypesViewModel : ViewModelBase
     {

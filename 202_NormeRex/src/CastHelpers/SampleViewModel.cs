@@ -3,7 +3,7 @@ using NormeRex.Data.Xml;
 using System;
 using System.Linq.Expressions;
 
-namespace CastHelpers
+namespace NormeRex.Desktop.RackLayoutEditor.Control.ViewModels
 {
     /// <summary>
     /// View model for one sample row in the grid.

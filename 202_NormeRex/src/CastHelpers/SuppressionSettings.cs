@@ -1,13 +1,13 @@
-namespace CastHelpers
+namespace NormeRex.Desktop.RackLayoutEditor.Control.ViewModels
 {
     /// <summary>
     /// Plain flag holder. Suppression is off until set, and setting it raises no notification.
     /// </summary>
-    class SuppressionSettings
+    class SuppressUserLayoutViewModel
     {
         bool _suppress;
 
-        public SuppressionSettings()
+        public SuppressUserLayoutViewModel()
         {
             Suppress = false;
         }

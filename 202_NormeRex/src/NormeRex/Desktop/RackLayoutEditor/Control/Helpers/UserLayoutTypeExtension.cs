@@ -48,7 +48,7 @@ namespace NormeRex.Desktop.RackLayoutEditor.Control.Helpers
             {
                 // Fixed sections are written as static_ and all others as editable.
                 userLayout.GroupSequence.ItemsElementName[groupSequenceIndex] =
-                    groupSequenceIsFixed[groupSequenceIndex] ? ItemsChoiceType.static_ : ItemsChoiceType.editable;
+                    groupSequenceIsFixed[groupSequenceIndex] ? ItemsChoiceType.Sample : ItemsChoiceType.DynamicSample;
 
                 userLayout.GroupSequence.Items[groupSequenceIndex] = new SampleGroupSequence
                 {
@@ -75,7 +75,7 @@ namespace NormeRex.Desktop.RackLayoutEditor.Control.Helpers
         /// Flattens the sections back into one list, and each sample takes IsFixed from the element
         /// name of its section.
         /// </summary>
-        public static List<SampleViewModel> MakeSampleListFromUserLayoutType(UserLayoutType userLayout)
+        public static List<SampleViewModel> MakeSampleListFromUserLayoutType(this UserLayoutType userLayout)
         {
             var sampleTypes = new List<SampleTypeViewModel>();
             foreach (SampleType sampleType in userLayout.SampleTypes)
@@ -98,7 +98,7 @@ namespace NormeRex.Desktop.RackLayoutEditor.Control.Helpers
                             Group = sample.Group,
                             IsFixed =
                                 userLayout.GroupSequence.ItemsElementName[sampleGroupSequenceIndex] ==
-                                ItemsChoiceType.static_,
+                                ItemsChoiceType.Sample,
                             Type = sampleTypes.FirstOrDefault(x => x.Id == sample.TypeId),
                             Replicates = sample.Replicates
                         });
