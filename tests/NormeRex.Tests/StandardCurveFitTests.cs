@@ -6,6 +6,7 @@ namespace NormeRex.Tests
     using System.Globalization;
     using System.Linq;
     using NormeRex.Analysis.Fitting;
+    using NormeRex.Analysis.Transforms;
     using NormeRex.Analysis.Transforms.GeneralCurveFitTransform;
     using NormeRex.Analysis.Transforms.StandardCurveFitTransform;
     using NormeRex.Data;
@@ -132,6 +133,65 @@ namespace NormeRex.Tests
             Assert.Equal(55.0, output[7][0].Value, 6);
         }
 
+        [Fact]
+        public void DoseResponseCurvesGiveEachSampleGroupTheDoseAtTheResponse()
+        {
+            // Group 1 on y = 10x + 5, group 2 on y = 20x, at the doses 1, 2 and 4.
+            var run = new Run(Doses(), DoseLayout, 15, 25, 45, 0, 20, 40, 80, 0);
+
+            ExecuteDoses(run);
+
+            // The dose at the response 35: 3 for group 1, 1.75 for group 2, on each position of the group.
+            var output = Assert.IsType<Matrix1D<double>>(run.Containers[0][1]);
+            Assert.Equal(3.0, output[0][0].Value, 6);
+            Assert.Equal(3.0, output[2][0].Value, 6);
+            Assert.Equal(1.75, output[4][0].Value, 6);
+            Assert.Equal(1.75, output[6][0].Value, 6);
+            Assert.Contains(run.Logger.Lines, l => l.StartsWith("The dose at response") && l.EndsWith(": 3"));
+        }
+
+        [Fact]
+        public void DoseResponseCurvesGivingTheDosesWriteEachPositionsOwnDose()
+        {
+            var settings = Doses();
+            settings.MatrixOutput = DoseResponseCurvesMatrixOutput.Doses;
+            var run = new Run(settings, DoseLayout, 15, 25, 45, 0, 20, 40, 80, 0);
+
+            ExecuteDoses(run);
+
+            var output = Assert.IsType<Matrix1D<double>>(run.Containers[0][1]);
+            Assert.Equal(new[] { 1.0, 2.0, 4.0 }, new[] { output[0][0].Value, output[1][0].Value, output[2][0].Value });
+            Assert.Equal(new[] { 1.0, 2.0, 4.0 }, new[] { output[4][0].Value, output[5][0].Value, output[6][0].Value });
+        }
+
+        // A 4 x 2 plate: sample groups (type 3) at 1-3 and 5-7, one position a dose; 4 and 8 unused.
+        private const string DoseLayout =
+            "<UserLayoutType><LayoutDimensions Width=\"4\" Height=\"2\" />" +
+            "<SampleTypes><SampleType Id=\"1\" Name=\"Unused\" /><SampleType Id=\"3\" Name=\"Sample\" /></SampleTypes>" +
+            "<SingleLayoutLight NumPositions=\"6\"><LayoutPositions>" +
+            "<LayoutPos Id=\"1\" TypeId=\"3\" Group=\"1\" /><LayoutPos Id=\"2\" TypeId=\"3\" Group=\"1\" /><LayoutPos Id=\"3\" TypeId=\"3\" Group=\"1\" />" +
+            "<LayoutPos Id=\"5\" TypeId=\"3\" Group=\"2\" /><LayoutPos Id=\"6\" TypeId=\"3\" Group=\"2\" /><LayoutPos Id=\"7\" TypeId=\"3\" Group=\"2\" />" +
+            "</LayoutPositions></SingleLayoutLight></UserLayoutType>";
+
+        private static void ExecuteDoses(Run run)
+        {
+            var transform = new DoseResponseCurves(run.Transform, run);
+            transform.Init(0, 0, new AnalysisSessionData());
+            transform.Execute();
+        }
+
+        private static DoseResponseCurvesSettings Doses()
+        {
+            // A linear fit a sample group (type 3) on the doses listed for each group, the dose read at the response 35.
+            return new DoseResponseCurvesSettings
+            {
+                Type = "3",
+                Doses = "1,2,4",
+                ResponseForDoseCalculation = "35",
+                FitMethod = FitMethod.LinearRegression,
+            };
+        }
+
         private static void ExecuteGeneral(Run run)
         {
             var transform = new GeneralCurveFit(run.Transform, run);
@@ -180,15 +240,21 @@ namespace NormeRex.Tests
             private readonly List<Facade> facades = new List<Facade> { new Facade(0, "Raw"), new Facade(1, "Conc") };
 
             public Run(object fitSettings, params double[] raw)
+                : this(fitSettings, PlateLayout, raw)
             {
-                LayoutDetails = (LayoutDetails.Layout)ModelSerializer.DeserializeString<UserLayoutType>(PlateLayout).ToLayoutDetailsBase();
+            }
+
+            public Run(object fitSettings, string layout, params double[] raw)
+            {
+                LayoutDetails = (LayoutDetails.Layout)ModelSerializer.DeserializeString<UserLayoutType>(layout).ToLayoutDetailsBase();
                 Containers = new Containers<double>(new Container<double>(new[] { new Matrix1D<double>(raw.Select(v => new Position1D<double>(v))) }), new[] { "Raw" });
                 // The transform as a protocol holds it: the raw matrix in, the samples (type 3) calculated.
                 var settings = ModelSerializer.DeserializeString<TransformSettings>("<TransformSettings Types=\"3\" />");
                 settings.Item = fitSettings;
                 Transform = new Transform
                 {
-                    ClassName = fitSettings is GeneralCurveFitSettings ? ClassName.GeneralCurveFit : ClassName.StandardCurveFit,
+                    ClassName = fitSettings is GeneralCurveFitSettings ? ClassName.GeneralCurveFit
+                        : fitSettings is DoseResponseCurvesSettings ? ClassName.DoseResponseCurves : ClassName.StandardCurveFit,
                     Matrices = new TransformMatrices
                     {
                         Input = new[] { new InputMatrix { Id = "Raw" } },
@@ -246,7 +312,7 @@ namespace NormeRex.Tests
             MetaDataData[] IProcessorData.CertificationMetaData => null;
             AssayRunDetailsAssayUserDataContainer[] IProcessorData.ContainerIDsNames => null;
             string IProcessorData.ReportNotes => null;
-            Dictionary<string, double> IProcessorData.ScalarProperties => null;
+            Dictionary<string, double> IProcessorData.ScalarProperties { get; } = new Dictionary<string, double>();
             IReadOnlyDictionary<string, IEnumerable<double>> IProcessorData.VectorProperties => null;
             IReadOnlyList<int> IProcessorData.ActiveContainerIndices => new[] { 0 };
             IMatrix<double> IProcessorData.GetMatrix(string matrixId, int zContainerIndex) => GetMatrix(this[matrixId], zContainerIndex);

@@ -9,5 +9,8 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         Group,
+        
+        /// <remarks/>
+        ByContainers,
     }
 }

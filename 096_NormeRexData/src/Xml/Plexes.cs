@@ -657,7 +657,7 @@ namespace NormeRex.Data.Xml {
 	[System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
 	[System.Diagnostics.DebuggerStepThroughAttribute()]
 	[System.ComponentModel.DesignerCategoryAttribute("code")]
-	public class DoseResponseCurvesSettingsEvaluation {
+	public class DoseResponseCurvesSettingsEvaluation : IEvaluation {
 		
 		private NumericalFormatting numericalFormattingField;
 		
@@ -721,6 +721,32 @@ namespace NormeRex.Data.Xml {
 			set
 			{
 				this.expressionField = value;
+			}
+		}
+		
+		private string nameField;
+		
+		/// <remarks/>
+		[System.Xml.Serialization.XmlAttributeAttribute()]
+		public string Name
+		{
+			get
+			{
+				return this.nameField;
+			}
+			set
+			{
+				this.nameField = value;
+			}
+		}
+		
+		/// <summary>A fit table entry is an expression on the sample's fit parameters, read as it is.</summary>
+		[System.Xml.Serialization.XmlIgnoreAttribute()]
+		public CurveEvaluationType Type
+		{
+			get
+			{
+				return CurveEvaluationType.Parameter;
 			}
 		}
 	}

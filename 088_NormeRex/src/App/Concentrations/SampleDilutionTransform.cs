@@ -35,7 +35,7 @@ namespace App.Concentrations
     {
       get
       {
-        return DoseResponseCurvesAsCast.TryAsDoseResponseCurves(this.Transform.Settings.Item);
+        return this.Transform.Settings.Item as DoseResponseCurvesSettings;
       }
     }
 
@@ -70,7 +70,7 @@ namespace App.Concentrations
     {
       // Settings.Type holds a culture-formatted list of sample type ids, and its order sets the
       // order of the groups.
-      var dilutionValues = CsvFormatter.ReadCsvToInts(this.Settings.Type, CultureSlot.Culture);
+      var dilutionValues = CsvFormatter.ReadCsvToInts(this.Settings.Type, System.Globalization.CultureInfo.CurrentCulture);
 
       var orderOfValues = dilutionValues
         .Select((dilution, index) => new { Dilution = dilution, Index = index })

@@ -114,7 +114,7 @@ namespace NormeRex.Analysis.Transforms
                     CurrentLog.Write("Failed to fit the sample. " +
                         string.Format("It contains {0} non-flagged position(s), ", sg.Data.Count) +
                         string.Format("while {0} were expected", doses == null ? 0 : doses.Count),
-                        CalculationLogLevel.Warning);
+                        CalculationLogLevel.Error);
                     continue;
                 }
                 
@@ -283,7 +283,7 @@ namespace NormeRex.Analysis.Transforms
             CurrentLog.Write(
                     "The dose at response " + responseForDose + " could not be calculated from the curve for " +
                     sampleName + ": " + predX.ErrorMessage,
-                    CalculationLogLevel.Warning);
+                    CalculationLogLevel.Error);
         }
 
         private void StoreCalculatedDoses(Matrix1D<double> outputMatrix, SampleGroupInfo sg, IReadOnlyList<int> positions, IReadOnlyList<double> doses)
@@ -433,7 +433,7 @@ namespace NormeRex.Analysis.Transforms
         private void EnsureNonOverlappingParameters(DoseResponseCurvesSettings settings)
         {
 
-            if (settings.FitMethod == FitMethod.Points)
+            if (settings.FitMethod == FitMethod.PointToPoint)
             {
                 throw new NotSupportedException($"{settings.FitMethod} - This method is not supported in {TransformShortName}");
             }
@@ -490,7 +490,7 @@ namespace NormeRex.Analysis.Transforms
             else
             {
                 errorMessage = $"Expression {expression} could not be evaluated: {errorMessage}";
-                TransformLogger.Write(errorMessage, CalculationLogLevel.Warning);
+                TransformLogger.Write(errorMessage, CalculationLogLevel.Error);
                 return false;
             }
 

@@ -69,7 +69,7 @@ namespace NormeRex.Analysis.Transforms
         {
             switch (TransformSettings.DoseBy)
             {
-                case DoseResponseCurvesSettingsDoseBy.ByDoses:
+                case DoseResponseCurvesSettingsDoseBy.Group:
                     return Dilutions;
                 case DoseResponseCurvesSettingsDoseBy.ByContainers:
                     return buildFromContainers(sample);
@@ -86,12 +86,12 @@ namespace NormeRex.Analysis.Transforms
             // Doses are parsed before the early return because ByDoses returns this array directly
             // from Build, and ByContainers passes it to GetDefaultDoseContainers.
             Dilutions = TransformSettings.Doses.ReadCsvToDoubles();
-            if (TransformSettings.DoseBy == DoseResponseCurvesSettingsDoseBy.ByDoses)
+            if (TransformSettings.DoseBy == DoseResponseCurvesSettingsDoseBy.Group)
             {
                 return;
             }
 
-            var doseContainers = Layout.GetDefaultDoseContainers(Containers, containerTypeId, Dilutions);
+            var doseContainers = MatrixTransformAnalysisExtensions.GetDefaultDoseContainers(Layout, Containers, containerTypeId, Dilutions);
             // Only the first entry of the dose container at ZContainerIndex is used, and it is
             // expected to be a one-dimensional matrix; another type makes this cast throw.
             DilutionsMatrix = (Matrix1D<Double>)doseContainers[ZContainerIndex][0];
