@@ -114,10 +114,10 @@ namespace App.Heatmap
             // A display value not listed here falls through and yields an empty string.
             switch (factorDisplay)
             {
-                case FactorDisplay.Joined:
+                case FactorDisplay.BracketedRatio:
                     renderText2 = string.Format("(1:{0})", sampleInfo.Factor);
                     break;
-                case FactorDisplay.Separated:
+                case FactorDisplay.Ratio:
                     renderText2 = string.Format("1:{0}", sampleInfo.Factor);
                     break;
                 case FactorDisplay.None:

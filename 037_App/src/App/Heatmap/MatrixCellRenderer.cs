@@ -8,6 +8,7 @@ using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
 using NormeRex.LayoutRendering.Renderers;
 using NormeRex.PlugIns.LayoutRendering;
+using NumericalFormatting = NormeRex.Data.Xml.NumericalFormatting;
 
 namespace App.Heatmap
 {

@@ -39,23 +39,23 @@ namespace NormeRex.LayoutRendering
         {
             switch (renderType)
             {
-                case RenderType.ValueMatrix:
+                case RenderType.Layout:
                     {
                         return _layoutRendererLazy.Value;
                     }
-                case RenderType.InterpolationMatrix:
+                case RenderType.RackLayout:
                     {
                         return _rackLayoutRendererLazy.Value;
                     }
-                case RenderType.RawPmcValueMatrix:
+                case RenderType.EndpointMatrix:
                     {
                         return _matrixCellRendererLazy.Value;
                     }
-                case RenderType.RawPmcInterpolationMatrix:
+                case RenderType.KineticMatrix:
                     {
                         return _trendRendererLazy.Value;
                     }
-                case RenderType.Layout:
+                case RenderType.Heatmap:
                     {
                         return _heatmapLegendRendererLazy.Value;
                     }

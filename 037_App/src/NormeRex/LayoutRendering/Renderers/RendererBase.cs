@@ -8,7 +8,7 @@ namespace NormeRex.LayoutRendering.Renderers
     using System.Text;
     using App.Heatmap;
     using Data.Layout;
-    using Data.Layout.LayoutDetails;
+    using static Data.Layout.LayoutDetails;
     using Data.Xml;
     using PlugIns.LayoutRendering;
 
@@ -437,11 +437,11 @@ namespace NormeRex.LayoutRendering.Renderers
                 {
                     switch (renderSettings.Style.PositionType)
                     {
-                        case PositionType.Rectangle:
+                        case PositionType.Circle:
                             DrawRectanglePosition(renderSettings, graphics, positionRow, positionColumn,
                                                   isDynamicSample, imageBox, drawPen, positionSize, sampleColor, brush);
                             break;
-                        case PositionType.Grid:
+                        case PositionType.Square:
                             DrawGridPosition(graphics, isDynamicSample, imageBox, sampleColor, brush, drawPen);
                             break;
                     }
@@ -764,7 +764,7 @@ namespace NormeRex.LayoutRendering.Renderers
                     case SizeUnits.pt:
                         return ComputeImageSizeForPoints(renderSettings.Style.Size, getGraphics.DpiX, getGraphics.DpiY);
                     // 2 in at 96 dpi gives 192 px.
-                    case SizeUnits.in_:
+                    case SizeUnits.inch:
                         return ComputeImageSizeForInches(renderSettings.Style.Size, getGraphics.DpiX, getGraphics.DpiY);
                     // 5.08 cm at 96 dpi gives 5.08*96/2.54 = 192 px.
                     case SizeUnits.cm:
