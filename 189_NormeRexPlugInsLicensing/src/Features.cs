@@ -78,6 +78,11 @@ namespace NormeRex.PlugIns.Licensing
         /// <summary>
         /// Compliance with SILIA: data certification by the NIVO certificate only.
         /// </summary>
-        ComplianceWithSILIA = 8192
+        ComplianceWithSILIA = 8192,
+
+        /// <summary>
+        /// Applications with a theme of their own (a protocol's logo).
+        /// </summary>
+        ThemeableApplications = 16384
     }
 }

@@ -15,7 +15,7 @@ namespace ImportWizard
     /// <summary>
     /// Object representing the settings selected in the protocol wizard.
     /// </summary>
-    class ExportSettings
+    partial class ExportSettings
     {
         /// <summary>
         /// Reference to the license features.
@@ -232,7 +232,7 @@ namespace ImportWizard
                     {
                         // The matrix is copied before its Id is overwritten, so the selected
                         // measurement objects keep their original Ids.
-                        matrix = matrix.CopyReflectionObject();
+                        matrix = ModelExtensions.CopyReflectionObject(matrix);
                         // The Id is the matrix type name plus a 1-based position in this sequence,
                         // e.g. the third measurement becomes its type name followed by "3". Two
                         // measurements of different types at the same position get different
@@ -255,7 +255,7 @@ namespace ImportWizard
                                     // Numbering restarts at 1 for field data matrices. A field
                                     // matrix and a measurement can therefore share a number but
                                     // differ in type-name prefix.
-                                    matrix = matrix.CopyReflectionObject();
+                                    matrix = ModelExtensions.CopyReflectionObject(matrix);
                                     matrix.Id = $"{matrix.GetAssayMatrixTypeName()}{index + 1}";
 
                                     return matrix;
@@ -310,7 +310,7 @@ namespace ImportWizard
                                 Id = matrix.Id,
                                 Name = matrix.Id,
                                 Type = toRawMatrixType(matrix.Type),
-                                FieldType = matrix.FieldType
+                                FieldType = toRawMatrixFieldType(matrix.FieldType)
                             }
                         )
                         .Union(
@@ -321,7 +321,7 @@ namespace ImportWizard
                                         Id = matrix.Id,
                                         Name = matrix.Id,
                                         Type = toRawMatrixType(matrix.Type),
-                                        FieldType = matrix.FieldType
+                                        FieldType = toRawMatrixFieldType(matrix.FieldType)
                                     }
                                 )
                         )
@@ -393,7 +393,7 @@ namespace ImportWizard
             // Field data matrices are all shown or all hidden, depending on their own limit flag.
             // Numeric matrices past the limit are hidden except the first, so the report keeps at
             // least one numeric matrix.
-            if (matrix.Type == MatrixType.FieldData)
+            if (matrix.Type == MatrixType.Field)
                 return !FieldMatrixNumberExceedsLimit;
             else
                 return !NumericalMatrixNumberExceedsLimit || index == 0;
@@ -418,7 +418,7 @@ namespace ImportWizard
                 Units = matrix.Units,
                 ReportContents = new MatrixReportContents
                 {
-                    SampleTableReplicates = SampleTableReplicates.RuntimeConstants,
+                    SampleTableReplicates = MatrixTransformAnalysisMatrixReportContentsSampleTableReplicates.RuntimeConstants,
                     IncludeInMatrixTablesSpecified = !includeInReport,
                     IncludeInMatrixTables = includeInReport,
                     IncludeInSampleTablesSpecified = !includeInReport,
@@ -428,7 +428,7 @@ namespace ImportWizard
 
             // Field data matrices of the Sample field type always get the default formatting.
             // Every other matrix keeps its own formatting, converted to the settings model.
-            model.NumericalFormatting = matrix.Type == MatrixType.FieldData && matrix.FieldType == MatrixFieldType.Sample
+            model.NumericalFormatting = matrix.Type == MatrixType.Field && matrix.FieldType == MatrixFieldType.Sample
                 ? NumericalFormattingExtensions.DefaultNumericalFormatting
                 : matrix.NumericalFormatting.Convert();
 
@@ -447,14 +447,14 @@ namespace ImportWizard
             {
                 case MatrixType.Endpoint:
                     return RawMatrixType.Endpoint;
-                case MatrixType.WellScan:
-                    return RawMatrixType.WellScan;
-                case MatrixType.Kinetic:
-                    return RawMatrixType.Kinetic;
+                case MatrixType.Scan:
+                    return RawMatrixType.Scan;
+                case MatrixType.Kinetics:
+                    return RawMatrixType.Kinetics;
                 case MatrixType.Spectral:
                     return RawMatrixType.Spectral;
-                case MatrixType.FieldData:
-                    return RawMatrixType.FieldData;
+                case MatrixType.Field:
+                    return RawMatrixType.Field;
                 default:
                     return RawMatrixType.Numeric;
             }

@@ -24,5 +24,11 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks>The main (measured) field of a matrix, which a script's expressions are evaluated on.</remarks>
         Main,
+        
+        /// <remarks>Field data given per sample (the protocol wizard's field data matrices of the sample table).</remarks>
+        Sample,
+        
+        /// <remarks>Field data based on the plate map (the layout's positions).</remarks>
+        PlateMap,
     }
 }

@@ -103,5 +103,9 @@ namespace NormeRex.Data.Xml {
                 this.excludeIfEmptySpecifiedField = value;
             }
         }
+        
+        /// <remarks>How a sample table shows the matrix's replicates (written by the protocol wizard).</remarks>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public MatrixTransformAnalysisMatrixReportContentsSampleTableReplicates SampleTableReplicates { get; set; }
     }
 }

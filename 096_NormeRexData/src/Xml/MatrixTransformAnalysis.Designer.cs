@@ -24,6 +24,9 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         ZFocusScan,
+        
+        /// <remarks>A numeric matrix of no other kind (the protocol wizard's fallback).</remarks>
+        Numeric,
     }
 
     /// <remarks/>
@@ -98,6 +101,9 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         VerifyAllEqual,
+        
+        /// <remarks>The replicates as the run's constants give them (the protocol wizard's choice).</remarks>
+        RuntimeConstants,
     }
 
     /// <remarks/>

@@ -202,5 +202,11 @@ namespace NormeRex.Data.Xml {
                     return MatrixNumericalFormattingType.All;
             }
         }
+
+        /// <summary>
+        /// The default formatting of a matrix's settings: none written, so the analysis applies its default (as
+        /// <see cref="Convert(MatrixNumericalFormatting)"/> gives for an unchanged formatting).
+        /// </summary>
+        public static NumericalFormatting DefaultNumericalFormatting => default;
     }
 }

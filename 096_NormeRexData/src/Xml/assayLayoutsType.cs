@@ -12,5 +12,8 @@ namespace NormeRex.Data.Xml
 
 		/// <remarks/>
 		Rack,
+
+		/// <summary>A cross-tab layout: its sample table lists sample numbers rather than positions.</summary>
+		CrossTab,
 	}
 }
