@@ -19,6 +19,7 @@ namespace NormeRex.Tests
     using NormeRex.Security.Data.Models;
     using NormeRex.Security.Files;
     using NormeRex.Security.SecurityManagement;
+    using NormeRex.Security.SecurityManagement.Transactions;
     using Xunit;
 
     /// <summary>
@@ -167,6 +168,27 @@ namespace NormeRex.Tests
             Assert.StartsWith("Failed to initialize the SecurityManager instance. Could not create PlugIn", error.Message);
         }
 
+        [Fact]
+        public void UserChangesOfTheConsoleAreStagedThenCommittedToTheUserStoreAsAnUpdate()
+        {
+            // The security manager opens its user management console over this transaction (108's own copy)
+            var module = new UsersModule(container);
+            var transaction = new TransactionUserManagement(module);
+            transaction.UpdateUser("u1", new UserSettings(module.GetUserSettings("u1")) { FullName = "Anna Berg" });
+            transaction.SetUserLockedState("u1", true);
+
+            Assert.True(transaction.HasPendingChanges);
+            Assert.Equal("Anna Berg", transaction.GetUserSettings("u1").FullName);
+            Assert.Null(module.GetUserSettings("u1").FullName);
+            Assert.False(module.GetUserSettings("u1").IsLocked);
+
+            transaction.CommitChanges();
+            Assert.Equal("Anna Berg", module.GetUserSettings("u1").FullName);
+            Assert.True(module.GetUserSettings("u1").IsLocked);
+            Assert.False(transaction.HasPendingChanges);
+            Assert.True(transaction.HasSubmittedChanges);
+        }
+
         private sealed class SilentDialog : IAuthenticationDialog
         {
             public void DisplayError(string errorMessage, string title) { }
@@ -238,7 +260,7 @@ namespace NormeRex.Tests
             public string ValidateUser(IUserSettings settings) => null;
             public void AddUser(IUserSettings settings) { }
             public void RenameUser(string oldName, IUserSettings settings) { }
-            public void UpdateUser(string userId, IUserSettings updatedSettings) { }
+            public void UpdateUser(string userId, IUserSettings updatedSettings) { if (userId == user.UserId) user.FullName = updatedSettings.FullName; }
             public void SetUserPassword(string userId, string oldPassword, string newPassword) { }
             public void SetUserEnabledState(string userId, bool state) { }
             public void SetUserLockedState(string userId, bool state) => user.IsLocked = state;

@@ -187,7 +187,7 @@ namespace NormeRex.Security.SecurityManagement.Transactions
 
             user.UserName = settings.UserName;
             user.UserId = settings.UserId;
-            this.RegisterAction(UserChangeRequest.ForUpdateUser(oldName, settings));
+            this.RegisterAction(UserChangeRequest.ForRenameUser(oldName, settings));
         }
 
         public void UpdateUser(string userId, IUserSettings updatedSettings)
@@ -205,7 +205,7 @@ namespace NormeRex.Security.SecurityManagement.Transactions
             user.Group = updatedSettings.Group;
             user.Level = updatedSettings.Level;
 
-            this.RegisterAction(UserChangeRequest.ForRenameUser(user.UserId, updatedSettings));
+            this.RegisterAction(UserChangeRequest.ForUpdateUser(user.UserId, updatedSettings));
         }
 
 
