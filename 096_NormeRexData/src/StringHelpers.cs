@@ -57,5 +57,22 @@ namespace NormeRex.Data
             // starting a new word, but never at the start; "HTMLParser" becomes "HTML Parser".
             return Regex.Replace(name, "((?<=\\p{Ll})\\p{Lu})|((?!\\A)\\p{Lu}(?>\\p{Ll}))", " $0");
         }
+
+        /// <summary>
+        /// Ordinal comparison with case ignored; two nulls are equal.
+        /// </summary>
+        public static bool EqualsIgnoreCase(this string s, string other)
+        {
+            return string.Equals(s, other, StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// Appends suffix unless the string already ends with it, so "C:\Results" and "C:\Results\"
+        /// both give "C:\Results\"; a null string gives the suffix alone.
+        /// </summary>
+        public static string AppendIfMissing(this string s, string suffix)
+        {
+            return s != null && s.EndsWith(suffix, StringComparison.Ordinal) ? s : s + suffix;
+        }
     }
 }

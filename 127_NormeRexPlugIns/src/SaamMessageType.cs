@@ -18,6 +18,16 @@ namespace NormeRex.PlugIns
         /// <summary>
         /// Warning about this instrument
         /// </summary>
-        Warning
+        Warning,
+
+        /// <summary>
+        /// Error (the desktop's security state)
+        /// </summary>
+        Error,
+
+        /// <summary>
+        /// Alert for the administrator (the licence's support ending)
+        /// </summary>
+        AdministratorAlert
     }
 }

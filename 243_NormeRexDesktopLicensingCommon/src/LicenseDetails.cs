@@ -93,6 +93,12 @@ namespace NormeRex.Desktop.Licensing.Common
         /// Gets or sets the error message.
         /// </summary>
         public string ErrorMessage { get; set; }
+
+        /// <summary>
+        /// No licence: the details shown when the licensing cannot give any (not valid, no
+        /// features, no dates).
+        /// </summary>
+        public static readonly LicenseDetails None = new LicenseDetails();
     }
 
     public static class LicenseDetailsExtensions

@@ -11,5 +11,10 @@ namespace NormeRex.Data.Xml {
         
         public ResultsExport() {
         }
+        
+        /// <summary>
+        /// Where the exported results go (folder and file name, with macros).
+        /// </summary>
+        public FilePath Destination { get; set; }
     }
 }

@@ -102,7 +102,7 @@ namespace NormeRex.Desktop.Security
         /// </summary>
         public bool IsAnonymousAllowed => IsEnabled && ExplicitAuthentication && SafeSecurityManager?.IsAnonymousAllowed == true;
 
-        private bool IsSessionSupported => SafeSecurityManager?.IsSessionSupported ?? false;
+        public bool IsSessionSupported => SafeSecurityManager?.IsSessionSupported ?? false;
 
         public bool UseElectronicSignatures => IsEnabled && Configuration.Signatures.Enabled;
         public bool SignatureRequiresSignerToRemainValid => UseElectronicSignatures && Configuration.Signatures.SignatureRequiresSignerToRemainValid;

@@ -44,7 +44,7 @@ namespace NormeRex.Desktop.Shared
             // The dedicated account is used only when secure file protection is set in the
             // registry when this type is first used. Otherwise every impersonated call goes
             // through an empty account.
-            ImpersonationData = Registry.SecureFileProtection ? new ImpersonationAssayData(new ImpersonationAccount("MAD Assay Data", "<impersonation-account-password>")) : new ImpersonationAssayData(ImpersonationAccount.Empty);
+            ImpersonationData = Registry.SecureFileProtection ? new ImpersonationAssayData(new NormeRex.PlugIns.ImpersonationAccount("MAD Assay Data", "<impersonation-account-password>")) : new ImpersonationAssayData(NormeRex.PlugIns.ImpersonationAccount.Empty);
 
             SystemEvents.PowerModeChanged += OnPowerModeChanged;
         }
@@ -118,7 +118,7 @@ namespace NormeRex.Desktop.Shared
         {
             if (Client.IsEnabled)
             {
-                Client.AddLogOutMonitoringForWindow(window);
+                Client.Register(window);
             }
         }
 
@@ -133,7 +133,7 @@ namespace NormeRex.Desktop.Shared
         /// </returns>
         public static bool CanPerformOperation(Operation operation, bool addToAuditTrail = false, bool showNotifications = false)
         {
-            return Client.CanPerformOperation(operation.Def, operation.Op, addToAuditTrail, showNotifications);
+            return Client.CanPerformOperation(operation, addToAuditTrail, showNotifications);
         }
 
         public static void NotifyEnhancedSecurityNotLicensed()
@@ -416,7 +416,7 @@ namespace NormeRex.Desktop.Shared
         /// <returns>Location of the copied file, in a temporary location.</returns>
         public static string ProtectedFileCopyToTemp(string sourceFilePath)
         {
-            string targetFilePath = FilePathHelper.Instance.GenerateTemporaryFilePath(Path.GetExtension(sourceFilePath), true);
+            string targetFilePath = NormeRex.Common.FilePathHelper.GenerateTemporaryFilePath(Path.GetExtension(sourceFilePath));
 
             ProtectedFileCopy(sourceFilePath, targetFilePath, false, true);
 

@@ -13,6 +13,7 @@ using NormeRex.Desktop.Licensing;
 using NormeRex.Desktop.Licensing.Common;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Interfaces.Security;
+using SaamMessageType = NormeRex.PlugIns.SaamMessageType;
 
 namespace NormeRex.Desktop.Shared
 {
@@ -515,7 +516,7 @@ namespace NormeRex.Desktop.Shared
 
             // When enhanced security is on, only an administrator gets the license controls. When
             // it is off, every user gets them.
-            IsLicenseControlsAvailable = EnhancedSecurity.Client.IsEnabled ? EnhancedSecurity.Client.UserType == UserLevel.Admin : true;
+            IsLicenseControlsAvailable = EnhancedSecurity.Client.IsEnabled ? EnhancedSecurity.Client.UserType == NormeRex.Security.Data.Models.UserLevel.SystemAdministrator : true;
 
             // Upgrading is offered only when the controls are available, feature names exist and
             // at least one feature is still disabled.

@@ -6,6 +6,7 @@ using NormeRex.Data;
 using NormeRex.Data.Persistence;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns.Interfaces.Desktop;
+using NormeRex.PlugIns.ImportMethod;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -168,7 +169,7 @@ namespace NormeRex.Desktop.Shared
         public static string GetExportedReportFilePath(string extension, FilePath destinationOverride, bool ignoreExportSettings = false, bool considerResultsFileNaming = false)
         {
 	        var filePathPaths = AssayPackageExports.GetFilePathConfigPaths().ToList();
-	        var resultsConfigPath = AssayPackageExports.GetResultsExportConfigPath();
+	        var resultsConfigPath = AssayPackageExports.GetResultsExportConfigPaths().FirstOrDefault();
 	        FilePath uniqueFilePath;
 
 	        if (destinationOverride != null)

@@ -117,7 +117,9 @@ namespace NormeRex.Desktop.Shared
       RegisterSingleton<ILicenseValidator, NormeRexDesktopLicenseOperator>();
       RegisterSingleton<ILicenseOperator, NormeRexDesktopLicenseOperator>();
       RegisterSingleton<ILicensePermissions, LicensePermissions>();
-      RegisterSingleton<LicenseManagementViewModel>();
+      // 060's view model, made from the licence operator, permissions and features registered above (048's older
+      // one of this namespace is made once, over MADLicense, as its static Instance)
+      RegisterSingleton<NormeRex.Desktop.Controls.LicenseManagementViewModel>();
 
       #region Data Import Support
       RegisterSingleton<IImportValidationSettings, ImportValidationSettings>();

@@ -36,6 +36,11 @@ namespace NormeRex.Desktop.Security
         bool GetIsSystemSecured(out string host);
         Task BringAuthenticationWindowToFront();
         string GetResolvedRootFolder();
+        /// <summary>
+        /// Whether the security manager keeps a session (the power handler of the desktop's
+        /// security facade ends the process on suspend only then).
+        /// </summary>
+        bool IsSessionSupported { get; }
     }
 
     public interface ISecurityState

@@ -141,7 +141,7 @@ namespace NormeRex.Common.Desktop.Saam
             }
         }
 
-        private static void EnqueueAddSaam(SaamSettings saamSettings)
+        private static void EnqueueAddSaam(NormeRex.PlugIns.Interfaces.Desktop.SaamSettings saamSettings)
         {
             // The static field is read once into a local, so the null check and the call use the
             // same host even if another thread rebinds in between.
@@ -155,7 +155,7 @@ namespace NormeRex.Common.Desktop.Saam
             saamHostControlLocal.EnqueueAddSaam(saamSettings);
         }
 
-        public static void DisplaySaam(NotificationKind id, SaamMessageType type, bool canClose, bool canStopShowing, String message, String commandName = null,
+        public static void DisplaySaam(NotificationKind id, NormeRex.PlugIns.SaamMessageType type, bool canClose, bool canStopShowing, String message, String commandName = null,
                                        params Action<string>[] linkActions)
         {
             // Throws NullReferenceException if id is null. The Guid overload avoids this for
@@ -163,12 +163,12 @@ namespace NormeRex.Common.Desktop.Saam
             DisplaySaam(id.Id, type, canClose, canStopShowing, message, commandName, linkActions);
         }
 
-        public static void DisplaySaam(Guid id, SaamMessageType type, bool canClose, bool canStopShowing, String message, String commandName = null,
+        public static void DisplaySaam(Guid id, NormeRex.PlugIns.SaamMessageType type, bool canClose, bool canStopShowing, String message, String commandName = null,
                                        params Action<string>[] linkActions)
         {
             // Hands the notice to the host queue and returns. Nothing here checks whether it was
             // shown, or checks for duplicates.
-            EnqueueAddSaam(new SaamSettings(id , type, canClose, canStopShowing, message, commandName, linkActions));
+            EnqueueAddSaam(new NormeRex.PlugIns.Interfaces.Desktop.SaamSettings(id , type, canClose, canStopShowing, message, commandName, linkActions));
         }
 
         #region Get all known notifications
