@@ -26,6 +26,7 @@ namespace NormeRex.Tests
             var protocol = CreateAssay(settings);
 
             Assert.Equal("ELISA", protocol.name);
+            Assert.Equal(typeof(assay).Assembly.GetName().Version.ToString(), protocol.version);
             Assert.Equal(new[] { "Raw1", "Raw2", "Field1" }, protocol.Measurements.Select(m => m.Id));
             Assert.Equal("OD450", endpoint.Id); // the chosen matrices keep their Ids
             var plate = Assert.IsType<SimpleLayout>(protocol.Layouts.Items.Single());

@@ -1,3 +1,4 @@
+using NormeRex.Common.Desktop.Configuration;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns.Licensing;
 
@@ -10,7 +11,7 @@ namespace ImportWizard
     partial class ExportSettings
     {
         /// <summary>
-        /// Builds the assay of the protocol from the chosen settings: its name, the measurement and field data
+        /// Builds the assay of the protocol from the chosen settings: its name, the version it is made with, the measurement and field data
         /// matrices (with their Ids), the layout (pointing at the default raw and field data files when there are
         /// such matrices), plex sample handling, the MatrixTransform analysis settings and, with a themeable
         /// licence, the logo.
@@ -26,6 +27,7 @@ namespace ImportWizard
             var assay = new assay
             {
                 name = Name,
+                version = NormeRexConfigurationManager.GetNormeRexVersion().ToString(),
                 Measurements = matrices,
                 Layouts = layouts,
                 containerSampleHandlingSpecified = UsePlexContainers,
