@@ -92,6 +92,26 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void AMultiplexAnalyteTakesItsOwnConcentrationsAndFitMethod()
+        {
+            // The transform's own fit a quadratic one without concentrations; the analyte (container 1) a linear one on 1, 2 and 4.
+            var settings = Settings();
+            settings.Concentrations = null;
+            settings.FitMethod = FitMethod.QuadraticRegression;
+            settings.Item = new MultiplexSettings
+            {
+                Container = new[] { new MultiplexSettingsContainer { Concentrations = "1,2,4", FitMethod = FitMethod.LinearRegression, FitMethodSpecified = true } },
+            };
+            var run = new Run(settings, 15, 15, 25, 25, 45, 45, 35, 55);
+
+            Execute(run);
+
+            var output = Assert.IsType<Matrix1D<double>>(run.Containers[0][1]);
+            Assert.Equal(3.0, output[6][0].Value, 6);
+            Assert.Contains(run.Logger.Lines, l => l.StartsWith("Linear regression results: slope=10"));
+        }
+
+        [Fact]
         public void ConcentrationsNotMatchingTheStandardGroupsAreRefused()
         {
             var settings = Settings();

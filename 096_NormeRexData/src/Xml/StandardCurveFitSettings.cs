@@ -67,9 +67,15 @@
             
             private bool errorBarsFieldSpecified;
             
-            /// <remarks/>
+            /// <summary>
+            /// Multiplex settings (Item) carry a fit and weight method for each container (analyte), which the fit
+            /// then takes where they are specified.
+            /// </summary>
+            [System.Xml.Serialization.XmlIgnoreAttribute()]
             public bool FitMethodPerContainer {
-                get;
+                get {
+                    return this.Item is MultiplexSettings;
+                }
             }
             
             /// <remarks/>
