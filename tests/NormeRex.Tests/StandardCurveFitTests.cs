@@ -79,6 +79,26 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void ACustomFlagRuleOnTheResultFlagsTheSampleWithItsLabel()
+        {
+            var settings = Settings();
+            settings.Flags = new CurveFitFlags
+            {
+                Flag = new[] { new CurveFitFlagsFlag { Type = CurveFitFlagsFlagType.Output, Condition = "x > 4", Label = "over 4" } },
+            };
+            var run = new Run(settings, 15, 15, 25, 25, 45, 45, 35, 55);
+
+            Execute(run);
+
+            // The sample reading 5 keeps its concentration, flagged under the rule's label; the one reading 3 passes.
+            var output = Assert.IsType<Matrix1D<double>>(run.Containers[0][1]);
+            Assert.Equal(5.0, output[7][0].Value, 6);
+            Assert.True(output[7].IsFlagged);
+            Assert.False(output[6].IsFlagged);
+            Assert.Equal("over 4", run.CustomFlagLabels.Get(0, "Conc", run.LayoutDetails.GetPositionId(7)));
+        }
+
+        [Fact]
         public void TheLimitsOfQuantitationAreTheStandardsWithinAccuracyAndPrecision()
         {
             // The top standard's duplicates (35, 55) read back 3 and 5: a %CV of about 35, over the 20 allowed.
