@@ -202,6 +202,45 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void AListShowsEachMatrixAsAColumnOfPositionsUnderItsName()
+        {
+            // Two matrices of three positions, one cell a position, with a matrix header row.
+            var iterator = new NormeRex.Desktop.LayoutGrid.LayoutGridManagement.Factories.ListCellIteratorFactory(
+                new LayoutGridStyle { IncludeMatrixHeaders = true }, new GridContentSize(2, 3, 1, 3, 1, 1)).Create();
+            string At(IEnumerable<CellAddress> cells) => string.Join(" ", cells.Select(c => $"{c.StartRow},{c.StartColumn}"));
+
+            Assert.Equal("", At(iterator.GetHorizontalFrame()));
+            Assert.Equal("1,0 2,0 3,0", At(iterator.GetVerticalFrame().Take(3)));
+            Assert.Equal("0,1", At(iterator.GetNameCell()));
+            Assert.Equal("1,1 2,1 3,1", At(iterator.GetContentCells()));
+            Assert.Equal("0,2", At(iterator.GetNameCell()));
+            Assert.Equal("1,2 2,2 3,2", At(iterator.GetContentCells()));
+        }
+
+        [Fact]
+        public void ExpressionCellsAreShownInTheUsersCultureAndStoredInvariant()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var formatter = new StringCellValidatorFormatter(new[] { StringMatrixFormattingType.Expression, StringMatrixFormattingType.Numeric });
+                var expression = new DataPointReference(0, 0, 1, 0);
+                var number = new DataPointReference(0, 1, 1, 0);
+
+                Assert.Equal("x*1,5", formatter.ToVisual(expression, "x*1.5"));
+                Assert.Equal("x*1.5", formatter.ToData(expression, "x*1,5"));
+                Assert.True(formatter.Validate(expression, "any text"));
+                Assert.False(formatter.Validate(number, "x"));
+                Assert.Equal("2.5", formatter.ToData(number, "2,5"));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void NumericCellsShowTheMatrixFormattingAndStoreInvariantText()
         {
             var culture = Thread.CurrentThread.CurrentCulture;
