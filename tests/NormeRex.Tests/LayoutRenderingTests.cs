@@ -75,11 +75,12 @@ namespace NormeRex.Tests
         private static RenderStyle Style(PositionType positionType) =>
             new RenderStyle(new ImageSize(400, 300, SizeUnits.px)) { PositionType = positionType, TransparentBackground = false };
 
-        private static Color CellCorner(Bitmap bitmap, int row, int column) =>
-            bitmap.GetPixel((int)(5 + column * 97.5f + 6), (int)(3.75f + row * 97.5f + 6));
+        private static Color At(Bitmap bitmap, int row, int column, int dx, int dy) =>
+            bitmap.GetPixel((int)(5 + column * 97.5f + dx), (int)(3.75f + row * 97.5f + dy));
 
-        private static Color CellMiddleLeft(Bitmap bitmap, int row, int column) =>
-            bitmap.GetPixel((int)(5 + column * 97.5f + 15), (int)(3.75f + row * 97.5f + 48));
+        private static Color CellCorner(Bitmap bitmap, int row, int column) => At(bitmap, row, column, 6, 6);
+
+        private static Color CellMiddleLeft(Bitmap bitmap, int row, int column) => At(bitmap, row, column, 15, 48);
 
         private static ILayoutRenderer RegisteredRenderer()
         {
@@ -163,6 +164,26 @@ namespace NormeRex.Tests
                 AssertColor(Color.Blue, CellMiddleLeft(bitmap, 1, 2));
                 AssertColor(Color.White, CellCorner(bitmap, 2, 2));
                 AssertColor(Color.Red, CellMiddleLeft(bitmap, 2, 2));
+            }
+        }
+
+        [Fact]
+        public void KineticWellsAreChartsInTheirSampleColourAndFlaggedWellsAreCrossedOut()
+        {
+            var plate = new LayoutDetails.Layout(Types, 3, 2, new[]
+            {
+                new LayoutDetails.Container(Enumerable.Range(1, 6).Select(g => new LayoutDetails.SampleInfo(g % 2 == 0 ? 2 : 3, g))),
+            });
+            var readings = Enumerable.Range(0, 6).Select(i => new Position1D<double>(new[] { 1.0, 2.0, 3.0 }) { IsFlagged = i == 4 });
+            var settings = RenderSettings.KineticMatrix(plate, new Matrix1D<double>(readings), 0, Style(PositionType.Square));
+
+            using (var bitmap = RegisteredRenderer().GenerateBitmap(settings))
+            {
+                // the chart (5 px in from the cell) is filled in the sample colour; its curve rises to the top right
+                AssertColor(Color.Blue, At(bitmap, 1, 1, 12, 12));
+                AssertColor(Color.Red, At(bitmap, 1, 2, 12, 12));
+                AssertColor(Color.DarkOrange, At(bitmap, 2, 2, 20, 20));
+                AssertColor(Color.Red, At(bitmap, 2, 3, 12, 12));
             }
         }
 
