@@ -10,7 +10,9 @@ namespace NormeRex.PlugIns.Validation
     {
         None,
         General,
-        Warning
+        Warning,
+        // A missing content item (the sample table columns editor's transform content column, 112)
+        Content
     }
 
 

@@ -1,6 +1,5 @@
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Tools;
-using NormeRex.Lib.Data;
 using NormeRex.PlugIns.PropertyGrid;
 using NormeRex.PlugIns.Validation;
 using System.ComponentModel;

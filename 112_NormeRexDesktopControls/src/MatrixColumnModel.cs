@@ -16,13 +16,13 @@ namespace NormeRex.Desktop.Controls
         /// first entry is the default.
         /// </summary>
         private static readonly Selectable<XYDataDisplayType>[] _xyDisplayTypes = {
-            new Selectable<XYDataDisplayType>(XYDataDisplayType.Thumb, "Thumb"),
+            new Selectable<XYDataDisplayType>(XYDataDisplayType.ThumbPlot, "Thumb"),
             new Selectable<XYDataDisplayType>(XYDataDisplayType.YOnly, "Y Values"),
             new Selectable<XYDataDisplayType>(XYDataDisplayType.XYPairs, "X and Y Values"),
             new Selectable<XYDataDisplayType>(XYDataDisplayType.YOnlyIndexed, "Index and Y Values")};
 
         private static readonly Selectable<ScanDataDisplayType>[] _scanDisplayTypes = {
-            new Selectable<ScanDataDisplayType>(ScanDataDisplayType.Thumb, "Thumb"),
+            new Selectable<ScanDataDisplayType>(ScanDataDisplayType.ThumbPlot, "Thumb"),
             new Selectable<ScanDataDisplayType>(ScanDataDisplayType.Plurals, "Values List"),
             new Selectable<ScanDataDisplayType>(ScanDataDisplayType.Lined, "Values Arranged")};
 

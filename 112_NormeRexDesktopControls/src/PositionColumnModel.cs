@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Linq;
+using NormeRex.Common;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns.PropertyGrid;
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using GalaSoft.MvvmLight.CommandWpf;
+using NormeRex.Common;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.PropertyGrid;
@@ -300,7 +301,7 @@ namespace NormeRex.Desktop.Controls
         private static ValidationResult ValidateAny(IEnumerable<IDataModel> models, string modelName) =>
             models.Any()
                 ? null
-                : ValidationResult.Failed("At least one " + modelName + " must be defined.", ErrorType.Error);
+                : ValidationResult.Failed("At least one " + modelName + " must be defined.", ErrorType.General);
 
         private readonly ObservableCollection<QualificationTargetType> _targetTypes = new ObservableCollection<QualificationTargetType>();
         private readonly ObservableCollection<QualificationReferenceModel> _references = new ObservableCollection<QualificationReferenceModel>();

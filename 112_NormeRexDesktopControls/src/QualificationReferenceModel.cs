@@ -127,7 +127,7 @@ namespace NormeRex.Desktop.Controls
         public override ValidationResult Validate() =>
             IsValidVariable(Id)
                 ? ValidationResult.Success()
-                : ValidationResult.Failed("Please specify a valid reference name.", ErrorType.Error);
+                : ValidationResult.Failed("Please specify a valid reference name.", ErrorType.General);
 
         /// <summary>
         /// ContainerSpecified is set only for a container above 0. A value of 0 is therefore left

@@ -157,12 +157,12 @@ namespace NormeRex.Desktop.Controls
         {
             if(string.IsNullOrEmpty(Condition))
             {
-                return ValidationResult.Failed("Please specify a condition for the rule.", ErrorType.Error);
+                return ValidationResult.Failed("Please specify a condition for the rule.", ErrorType.General);
             }
 
             if(string.IsNullOrEmpty(Label))
             {
-                return ValidationResult.Failed("Please specify a label for the rule.", ErrorType.Error);
+                return ValidationResult.Failed("Please specify a label for the rule.", ErrorType.General);
             }
 
             return ValidationResult.Success();

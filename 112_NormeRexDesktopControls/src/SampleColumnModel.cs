@@ -15,7 +15,7 @@ namespace NormeRex.Desktop.Controls
         private static readonly ISelectableValue<SampleGroupNumbers>[] _groupNumbersOptions =
         {
            new Selectable<SampleGroupNumbers>(SampleGroupNumbers.IgnoreGroups),
-           new Selectable<SampleGroupNumbers>(SampleGroupNumbers.UseGroups),
+           new Selectable<SampleGroupNumbers>(SampleGroupNumbers.Include),
            new Selectable<SampleGroupNumbers>(SampleGroupNumbers.UseGroupsUnlessFewerThanTwo, "Exclude For Types With One Group")
         };
 

@@ -39,7 +39,7 @@ namespace NormeRex.Desktop.Controls
 
             try
             {
-                var a = Assembly.GetAssembly(typeof(BooleanToVisibilityConverter));
+                var a = Assembly.GetAssembly(typeof(BooleanOppositeConverter));
                 return new BitmapImage(new Uri("pack://application:,,,/" + a.GetName().Name + ";component/Assets/Images/" + imageName + ".png"));
             }
             catch (Exception)

@@ -27,7 +27,7 @@ namespace NormeRex.Desktop.Controls
         private IEnumerable<ISelectableValue> EnumerateColumnContentItems()
         {
             // Only column-type content items are listed; the transform itself is not filtered.
-            bool Filter(Transform t, TransformContentItem tci) => tci.Type == TransformContentItemType.Column;
+            bool Filter(Transform t, TransformContentItem tci) => tci.Type == TransformContentItemType.SampleTableColumn;
 
             return this.Context.Mta.EnumerateTransformContentItems(Filter, (t, tci) =>
             {

@@ -3,10 +3,10 @@ namespace NormeRex.Desktop.Controls
     using System;
     using GalaSoft.MvvmLight;
     using GalaSoft.MvvmLight.CommandWpf;
+    using NormeRex.Common;
     using NormeRex.Data.Xml;
     using NormeRex.PlugIns;
     using NormeRex.PlugIns.PropertyGrid;
-    using NormeRex.PlugIns.Transforms;
     using NormeRex.PlugIns.Validation;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
@@ -151,6 +151,9 @@ namespace NormeRex.Desktop.Controls
             // taken out of the freshly rebuilt list.
             SelectedColumn = null;
             _columns.Clear();
+            // The former columns' results go with them, so a reloaded editor reports only its own columns.
+            ColumnStateMap.Clear();
+            RefreshValidationError();
 
             if (columns is null) { return; }
             foreach (var column in columns)
@@ -243,7 +246,7 @@ namespace NormeRex.Desktop.Controls
         private bool GetIsQualificationColumnAvailable(IProtocolContext context)
         {
             return context.MatrixCollection.Any(x => x.Type == MatrixType.DataMatrix)
-                || context.MatrixCollection.Any(x => x.FieldType == MatrixFieldType.Number);
+                || context.MatrixCollection.Any(x => x.FieldType == MatrixFieldType.Numeric);
         }
 
         private bool GetIsTransformContentColumnAvailable(IProtocolContext context) => new TransformContentEnumerator(context).EnumerateColumns().Any();

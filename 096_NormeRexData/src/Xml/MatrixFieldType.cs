@@ -24,5 +24,8 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks>The main (measured) field of a matrix, which a script's expressions are evaluated on.</remarks>
         Main,
+        
+        /// <remarks>An endpoint field (one value a well), read by the qualification references of 112.</remarks>
+        Endpoint,
     }
 }

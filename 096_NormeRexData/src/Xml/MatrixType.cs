@@ -39,5 +39,17 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         Plate,
+        
+        /// <remarks>What the sample table columns editor (112) takes a matrix it cannot find for.</remarks>
+        FullMicroscopy,
+        
+        /// <remarks>A primary (measured) matrix, offered to a qualification reference (112).</remarks>
+        Primary,
+        
+        /// <remarks>An imported matrix, offered to a qualification reference when its field type is Endpoint (112).</remarks>
+        Imported,
+        
+        /// <remarks>A data matrix, which makes a qualification column available (112).</remarks>
+        DataMatrix,
     }
 }

@@ -9,5 +9,11 @@ namespace NormeRex.Data.Xml
 	{
 		/// <remarks/>
 		Include,
+		
+		/// <remarks>Group numbers left out of the sample column (112).</remarks>
+		IgnoreGroups,
+		
+		/// <remarks>Group numbers left out for sample types with one group (112).</remarks>
+		UseGroupsUnlessFewerThanTwo,
 	}
 }

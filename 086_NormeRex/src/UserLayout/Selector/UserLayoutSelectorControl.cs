@@ -12,7 +12,7 @@ namespace NormeRex.UserLayout.Selector
     using System.Windows.Media;
     using LayoutRendering;
     using PlugIns.LayoutRendering;
-    using Types;
+    using Common;
     using UserLayout = NormeRex.Data.Layout.LayoutDetails.BaseLayout;
 
     /// <summary>
@@ -96,13 +96,13 @@ namespace NormeRex.UserLayout.Selector
             PositionTypeProperty = DependencyProperty.Register("PositionType",
                                                                typeof (PositionType),
                                                                typeof (UserLayoutSelectorControl),
-                                                               new FrameworkPropertyMetadata(PositionType.Absolute,
+                                                               new FrameworkPropertyMetadata(PositionType.Circle,
                                                                    FrameworkPropertyMetadataOptions.None,
                                                                    OnPropertyChanged));
             FactorDisplayProperty = DependencyProperty.Register("FactorDisplay",
                                                                typeof (FactorDisplay),
                                                                typeof (UserLayoutSelectorControl),
-                                                               new FrameworkPropertyMetadata(FactorDisplay.ContrastedDistinctColor,
+                                                               new FrameworkPropertyMetadata(FactorDisplay.BracketedRatio,
                                                                    FrameworkPropertyMetadataOptions.None,
                                                                    OnPropertyChanged));
             // The default of 0 is passed unchanged to each item's render settings.

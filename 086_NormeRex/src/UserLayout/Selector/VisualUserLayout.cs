@@ -220,7 +220,7 @@ namespace NormeRex.UserLayout.Selector
 
         bool CheckPreviewIconVisibility()
         {
-            var layout = UserLayout as Layout;
+            var layout = UserLayout as Data.Layout.LayoutDetails.Layout;
             // The icon stands in for inline previews. It is hidden when every layout already shows
             // previews and for rack layouts, which never get any.
             if (layout == null || PreviewMode == PreviewMode.All)
@@ -233,7 +233,7 @@ namespace NormeRex.UserLayout.Selector
 
         RenderSettings CreateRenderSettings(int containerIndex, RenderStyle style)
         {
-            var layout = UserLayout as Layout;
+            var layout = UserLayout as Data.Layout.LayoutDetails.Layout;
             // Anything that is not a Layout is cast to RackLayout, so any other BaseLayout type
             // throws an InvalidCastException here.
             return layout == null ?
@@ -291,7 +291,7 @@ namespace NormeRex.UserLayout.Selector
 
         IEnumerable<ImageSource> DrawLayoutPreviewImages(int imageHeight, int imageWidth)
         {
-            var layout = UserLayout as Layout;
+            var layout = UserLayout as Data.Layout.LayoutDetails.Layout;
             // Only Layout has containers to preview. A null result tells the binding there are no
             // previews, which differs from an empty list.
             if (layout == null || imageHeight <= 0 || imageWidth <= 0)
@@ -315,7 +315,7 @@ namespace NormeRex.UserLayout.Selector
                 GetPreviewImages(layout, maxImageWidth, maxImageHeight) : previewImages;
         }
 
-        IReadOnlyList<ImageSource> GetPreviewImages(Layout layout, int imageWidth, int imageHeight)
+        IReadOnlyList<ImageSource> GetPreviewImages(Data.Layout.LayoutDetails.Layout layout, int imageWidth, int imageHeight)
         {
             // One style is shared by all containers so that each preview uses the same size, font
             // minimum and trimming.

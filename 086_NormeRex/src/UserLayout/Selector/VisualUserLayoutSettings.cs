@@ -20,7 +20,7 @@ namespace NormeRex.UserLayout.Selector
         /// These defaults take effect when a caller leaves the property unset: labels with
         /// formatted factors, and previews only for layouts with several containers.
         /// </summary>
-        FactorDisplay factorDisplay = FactorDisplay.FormatFactorAndDisplayLabel;
+        FactorDisplay factorDisplay = FactorDisplay.BracketedRatio;
         PreviewMode previewMode = PreviewMode.MultiOnly;
         /// <summary>
         /// Starts empty rather than null, so Caption reads as empty until a caller sets it.
