@@ -14,6 +14,7 @@ namespace NormeRex.Tests
     using NormeRex.PlugIns;
     using NormeRex.PlugIns.LayoutRendering;
     using NormeRex.PlugIns.PropertyGrid;
+    using NormeRex.PlugIns.Validation;
     using NormeRex.UserLayout.Selector;
     using Xunit;
     using Layout = NormeRex.Data.Layout.LayoutDetails.Layout;
@@ -95,6 +96,25 @@ namespace NormeRex.Tests
             var written = editor.GetData().Cast<MatrixColumn>().ToArray();
             Assert.Equal(new[] { 2, 1 }, written.Select(c => c.Container));
             Assert.All(written, c => Assert.True(c.ContainerSpecified));
+        }
+
+        [Fact]
+        public void AQualificationReferenceMustBeNamedAsAVariableAndKeepsItsContainer()
+        {
+            var context = new ProtocolContext(true, new Facade("m1", "OD"));
+            var modelType = typeof(IColumnEditorContext).Assembly.GetType("NormeRex.Desktop.Controls.QualificationReferenceModel", true);
+            ValidationResult Validate(object model) => (ValidationResult)modelType.GetMethod("Validate").Invoke(model, null);
+
+            var named = Activator.CreateInstance(modelType, new QualificationColumnReference { Id = "od_1.a", Container = 2 }, context);
+            var misnamed = Activator.CreateInstance(modelType, new QualificationColumnReference { Id = "1a" }, context);
+
+            Assert.True(Validate(named).IsSuccess);
+            var written = (QualificationColumnReference)modelType.GetMethod("GetDataModel").Invoke(named, null);
+            Assert.Equal(2, written.Container);
+            Assert.True(written.ContainerSpecified);
+            var error = Validate(misnamed);
+            Assert.False(error.IsSuccess);
+            Assert.Equal("Please specify a valid reference name.", error.ErrorMessage.ToString());
         }
 
         [Fact]
