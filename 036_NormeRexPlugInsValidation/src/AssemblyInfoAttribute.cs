@@ -12,7 +12,9 @@ namespace NormeRex.PlugIns.Validation
         General,
         Warning,
         Operational,
-        Product
+        Product,
+        // A missing content item (the sample table columns editor's transform content column, 112)
+        Content
     }
 
 

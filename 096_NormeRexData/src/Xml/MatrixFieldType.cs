@@ -30,5 +30,7 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks>Field data based on the plate map (the layout's positions).</remarks>
         PlateMap,
+        /// <remarks>An endpoint field (one value a well), read by the qualification references of 112.</remarks>
+        Endpoint,
     }
 }
