@@ -220,10 +220,10 @@ namespace Security.Common.Support
                 new[]
                 {
                     new ValidationRule(
-                        validator: () => !Str.E(UserName),
-                        errorMessageProvider: () => "The username is empty. Please enter a username."),
+                        () => !Str.E(UserName),
+                        () => "The username is empty. Please enter a username."),
                     new ValidationRule(
-                        validator: () =>
+                        () =>
                         {
                             // The name, combined with DefaultDomain, must resolve to both a
                             // non-empty user name and a non-empty domain.
@@ -232,7 +232,7 @@ namespace Security.Common.Support
                             return !Str.E(identity.UserName) &&
                                    !Str.E(identity.Domain);
                         },
-                        errorMessageProvider: () =>
+                        () =>
                             "The username contains invalid characters, their combination, or both. Please enter your username again."
                     )
                 }
@@ -242,8 +242,8 @@ namespace Security.Common.Support
                 new[]
                 {
                     new ValidationRule(
-                        validator: () => !Str.E(Password),
-                        errorMessageProvider: () => "The password is empty. Please enter a password.")
+                        () => !Str.E(Password),
+                        () => "The password is empty. Please enter a password.")
                 }
             );
         }
@@ -262,7 +262,7 @@ namespace Security.Common.Support
             // Passes DefaultDomain rather than the displayed Domain.
             var credentials = new UserCredentials(this.UserName, this.Password, this.DefaultDomain);
 
-            Log.Debug("AuthDialog validates credentials: `" + credentials.GetIdentityName() + "`.",
+            Log.Debug("AuthDialog validates credentials: `" + credentials.Identity + "`.",
                 null);
 
             var result = Validator?.Invoke(credentials) ?? AuthenticationResult.Success(credentials);

@@ -26,7 +26,7 @@ namespace Security.Common.Support
             this.DataContext = context;
             // The window subscribes to the context's close request and unsubscribes itself in the
             // handler, so the context does not keep a closed window alive.
-            context.CloseRequested += this.OnCloseRequested;
+            context.Completed += this.OnCloseRequested;
             this.InitializeComponent();
         }
 
@@ -43,7 +43,7 @@ namespace Security.Common.Support
 
         private void OnCloseRequested()
         {
-            this.Context.CloseRequested -= this.OnCloseRequested;
+            this.Context.Completed -= this.OnCloseRequested;
             this.Close();
         }
 

@@ -86,7 +86,7 @@ namespace NormeRex.Security.Common.UI.Helpers
 
             var authenticationContext = new AuthenticationContext(Log, validator);
 
-            authenticationContext.ApplyConfiguration(config);
+            authenticationContext.ApplyConfig(config);
 
             // Create the conventional authentication window that uses the context.
             _currentAuthenticationWindow = new LoginWindow(authenticationContext); 
@@ -176,5 +176,10 @@ namespace NormeRex.Security.Common.UI.Helpers
         /// Signature used by BeginInvoke to pass the validator and config to DisplayLogInDialog.
         /// </summary>
         private delegate void DisplayDialogHandler(AuthenticationValidator validator, AuthenticationDialogConfig config);
+
+        /// <summary>
+        /// Whether a log-in window is open: from its display until it is closed.
+        /// </summary>
+        public bool IsDialogDisplayed => _currentAuthenticationWindow != null;
     }
 }
