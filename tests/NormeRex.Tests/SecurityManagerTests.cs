@@ -105,6 +105,7 @@ namespace NormeRex.Tests
         private SecurityManager Create()
         {
             var context = new ApplicationContextFactory(new ApplicationConfiguration("Analysis"), () => true).Create();
+            container.RegisterInstance(context);
             manager = container.Resolve<SecurityManagerFactory>().Create(context);
             return manager;
         }
@@ -154,6 +155,23 @@ namespace NormeRex.Tests
             Module.Typed = ("anna", "secret");
             Assert.False(await securityManager.LogIn());
             Assert.False(securityManager.CanUserPerformOperation("Protocol", "Delete"));
+        }
+
+        [Fact]
+        public async Task OperationsAreAuditedUnderTheLoggedInUserOnly()
+        {
+            var securityManager = Create();
+            Assert.Throws<SecurityManagerException>(() => securityManager.AddAuditTrailEntryOperationUnsafe("OperationApproved", "Operation: Protocol Delete"));
+
+            Module.Typed = ("anna", "secret");
+            await securityManager.LogIn();
+            securityManager.AddAuditTrailEntryOperation("OperationApproved", "Operation: Protocol Delete");
+
+            var entries = container.Resolve<IAuditTrail>().EnumerateRecords(r => true).Select(r => r.ToCSV()).ToList();
+            Assert.Equal(3, entries.Count);
+            Assert.EndsWith(",anna,u1,Authentication,User anna was logged in.", entries[0]);
+            Assert.EndsWith(",anna,u1,Launch Application,Analysis application launched.", entries[1]);
+            Assert.EndsWith(",anna,u1,OperationApproved,Operation: Protocol Delete", entries[2]);
         }
 
         [Fact]
