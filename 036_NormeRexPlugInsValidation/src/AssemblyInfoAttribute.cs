@@ -12,7 +12,8 @@ namespace NormeRex.PlugIns.Validation
         General,
         Warning,
         Operational,
-        Product
+        Product,
+        VisibleInErrorProviderOnly
     }
 
 

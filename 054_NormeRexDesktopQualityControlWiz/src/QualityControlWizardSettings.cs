@@ -25,5 +25,10 @@ namespace NormeRex.Desktop.QualityControl.Wizard
         public QualityControlDataSource DataSource => _dataSource;
 
         public IQualityMeasurement Current => _current;
+
+        /// <summary>
+        /// The analysis opens the wizard on its open protocol's measurement; the Explorer's QC file editor has none.
+        /// </summary>
+        public bool IsExternalQCEditor => _current != null;
     }
 }

@@ -286,9 +286,9 @@ namespace NormeRex.Desktop.QualityControl.Wizard.ViewModels
             ReportConverter.Convert(
                 reportFilePath,
                 workbookFilePath,
-                FileSaveFormat.Excel2007,
-                ConverterEngineType.IndividualManualEngine,
-                TargetType.SummaryOnly);
+                FileSaveFormat.Xlsx,
+                ConverterEngineType.Excel,
+                TargetType.Export);
         }
 
         /// <summary>
@@ -296,7 +296,7 @@ namespace NormeRex.Desktop.QualityControl.Wizard.ViewModels
         /// reports folder. Paths.GenerateUnique is asked for a unique path, so a second report on
         /// the same day gets a distinct name.
         /// </summary>
-        private static string GetReportFilePath()
+        private string GetReportFilePath()
         {
             return Paths.GenerateUnique(AssayData.ReportsFolderPath, $"QC Report {DateTime.Now.Date:yyyy.MM.dd}", ".xlsx", true);
         }

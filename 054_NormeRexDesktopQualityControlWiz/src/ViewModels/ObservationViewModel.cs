@@ -21,7 +21,7 @@ namespace NormeRex.Desktop.QualityControl.Wizard.ViewModels
 		{
 			// Works on a clone so edits never touch the caller's settings until they are read
 			// back.
-			Observation = ModelSerializer.Clone(observation, includeState: false);
+			Observation = ModelSerializer.Clone(observation);
 			_assayMatrices = assayMatrices;
 
 			// Rules are registered before the properties are filled, so the initial values are

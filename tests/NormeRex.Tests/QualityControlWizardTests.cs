@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Threading;
+using NormeRex.Data.Xml;
+using NormeRex.Desktop.QualityControl;
+using NormeRex.Desktop.QualityControl.Wizard;
+using NormeRex.Desktop.QualityControl.Wizard.ViewModels;
+using NormeRex.Macro;
+using NormeRex.Macro.Desktop;
+using NormeRex.PlugIns;
+using Xunit;
+
+namespace NormeRex.Tests
+{
+    using QualityControl = NormeRex.Data.Xml.QualityControl;
+
+    // Issue 14 (qc): 054's QC wizard beneath its screens: the QC settings it starts from (its data source), the
+    // observation it produces, and 172's macros replacer that expands the settings before the QC report runs.
+    public class QualityControlWizardTests
+    {
+        public QualityControlWizardTests()
+        {
+            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+        }
+
+        [Fact]
+        public void MacrosReplacerExpandsTheFolderAsAPathAndTheTextWithTheCommonMacros()
+        {
+            var resultsFolder = Path.Combine(Path.GetTempPath(), "qc-results");
+            var source = new MacroSource(resultsFolder);
+            // A new check set on the results folder, as the Explorer starts the wizard.
+            var settings = new QualityControl { Files = QualityControlDataSource.FromFolder(Path.Combine("{ResultsFolder}", "QC"), "[[[Lot]]]*").ToSettings() };
+            settings.Observations = new[] { new ObservationSettings { Target = "{Lot}", SheetName = "QC {Lot}/{User}", SpecifiedSD = null } };
+
+            new QualityControlMacrosReplacer(source).ApplyMacros(settings);
+
+            Assert.Equal(Path.Combine(resultsFolder, "QC"), settings.Files.Folder);
+            Assert.Equal("L42*", settings.Files.Search);
+            Assert.Equal("L42", settings.Observations[0].Target);
+            Assert.Equal("QC L42/ana", settings.Observations[0].SheetName);
+            Assert.Null(settings.Observations[0].SpecifiedSD);
+            // The folder is asked for with the path context only: the lot (metadata) is not among its macros.
+            settings.Files.Folder = "{Lot}";
+            new QualityControlMacrosReplacer(source).ApplyMacros(settings);
+            Assert.Equal("{Lot}", settings.Files.Folder);
+        }
+
+        [Fact]
+        public void ObservationStepProducesTheObservationWithTheLimitOfItsChart()
+        {
+            var container = new DependencyContainer();
+            container.RegisterInstance<NormeRex.PlugIns.Logging.ILog>(new NormeRex.Desktop.Logging.Log());
+            var saved = new ObservationSettings { Name = "Blank", Expression = "mean(x)", Matrix = "Raw", Output = ObservationOutput.LeveyJennings, SDLimits = 2, SDLimitsSpecified = true, ChartTitle = "Blank" };
+
+            var observation = new ObservationViewModel(container, saved);
+
+            Assert.Equal(2.0, observation.SelectedStandardDeviationLimit.Value);
+            Assert.False(observation.HasErrors);
+            // A CUSUM chart takes the free limit, not the picked one; the caller's settings stay as they were.
+            observation.SelectedOutputType = ObservationOutput.Cusum;
+            observation.Limits = 2.5;
+            var produced = observation.GetObservationModel();
+            Assert.Equal(ObservationOutput.Cusum, produced.Output);
+            Assert.Equal(2.5, produced.SDLimits);
+            Assert.Equal("Raw", produced.Matrix);
+            Assert.Equal(ObservationOutput.LeveyJennings, saved.Output);
+            observation.Expression = "";
+            Assert.Equal("* Please provide a valid observation expression.", observation["Expression"]);
+        }
+
+        [Fact]
+        public void ExistingQcFileKeepsItsFilesAndAFolderlessOneTakesTheDataSourceFolder()
+        {
+            var source = QualityControlDataSource.FromFolder("results", "run*");
+            var listed = new QualityControlFiles { File = new[] { new QualityControlFile { Path = "a.assay-results" } } };
+            var own = new QualityControlFiles { Folder = "mine", Search = "*.assay-results" };
+
+            source.SetFolderIfEmpty(listed);
+            source.SetFolderIfEmpty(own);
+
+            Assert.Equal("results", listed.Folder);
+            Assert.Equal("run*", listed.Search);
+            Assert.Equal("*.assay-results", own.Search);
+            // Opened from the analysis with no file of its own: the protocol's settings, saved under the default name.
+            var context = QualityControlWizardContext.CreateExistingInternal(new QualityControl { Files = own }, null);
+            Assert.True(context.IsQCTempPath);
+            Assert.False(QualityControlWizardContext.CreateExistingExternal(new QualityControl { Files = own }, "a.qc.xml", null).IsQCTempPath);
+            Assert.Empty(QualityControlDataSource.FromFiles(null).ToSettings().File);
+        }
+
+        private class MacroSource : IRootMacroSource
+        {
+            private readonly string resultsFolder;
+
+            public MacroSource(string resultsFolder)
+            {
+                this.resultsFolder = resultsFolder;
+            }
+
+            public IMacroBundle GetMacros(MacroContext context)
+            {
+                var macros = new List<IMacro>();
+                if ((context.Types & MacroContextTypes.ResultsPackagePath) != 0)
+                {
+                    macros.Add(new FixedMacro("ResultsFolder", "Results folder", resultsFolder, isPath: true));
+                }
+                if ((context.Types & MacroContextTypes.Metadata) != 0)
+                {
+                    macros.Add(new FixedMacro("Lot", "Lot", "L42"));
+                }
+                if ((context.Types & MacroContextTypes.Application) != 0)
+                {
+                    macros.Add(new FixedMacro("User", "User", "ana"));
+                }
+                return new FixedMacroBundle(context.Style, macros);
+            }
+        }
+    }
+}
