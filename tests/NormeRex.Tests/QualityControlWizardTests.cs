@@ -1,15 +1,18 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Globalization;
 using System.IO;
 using System.Threading;
 using NormeRex.Data.Xml;
+using NormeRex.Desktop.Dialogs;
 using NormeRex.Desktop.QualityControl;
 using NormeRex.Desktop.QualityControl.Wizard;
 using NormeRex.Desktop.QualityControl.Wizard.ViewModels;
 using NormeRex.Macro;
 using NormeRex.Macro.Desktop;
 using NormeRex.PlugIns;
+using NormeRex.PlugIns.IO;
 using Xunit;
 
 namespace NormeRex.Tests
@@ -88,6 +91,66 @@ namespace NormeRex.Tests
             Assert.True(context.IsQCTempPath);
             Assert.False(QualityControlWizardContext.CreateExistingExternal(new QualityControl { Files = own }, "a.qc.xml", null).IsQCTempPath);
             Assert.Empty(QualityControlDataSource.FromFiles(null).ToSettings().File);
+        }
+
+        [Fact]
+        public void FilesStepValidatesTheFolderOrTheListOfFilesOfItsMode()
+        {
+            var missing = Path.Combine(Path.GetTempPath(), "qc-" + Guid.NewGuid().ToString("N"));
+            var context = QualityControlWizardContext.CreateNew(new QualityControl { Files = QualityControlDataSource.FromFolder(missing, "*.assay-results").ToSettings() });
+            var step = new DataSpecificationStepViewModel(StepContainer(context));
+
+            Assert.True(step.IsIncludeFolder);
+            Assert.Equal("- Specified folder does not exist. Please provide a valid path.", step["FolderPath"]);
+            // A folder written with macros is not looked for on disk.
+            step.FolderPath = Path.Combine("<ResultsFolder>", "QC");
+            Assert.Null(step["FolderPath"]);
+            step.SearchPattern = "";
+            Assert.Equal("* Search pattern is empty. Please provide valid search pattern.", step["SearchPattern"]);
+            // Specific files: the folder and pattern no longer count, the list must hold files of one format.
+            step.IsIncludeSpecificFiles = true;
+            Assert.Null(step["SearchPattern"]);
+            Assert.Equal("* Files list is empty, please provide valid paths to files.", step["Files"]);
+            step.Files = new ObservableCollection<string> { "run1.assay-results", "run2.xml" };
+            Assert.Equal("* All files must be of the same format.", step["Files"]);
+        }
+
+        [Fact]
+        public void FinishStepAsksForAnAbsoluteQcFileOnlyWhenSaving()
+        {
+            var context = QualityControlWizardContext.CreateExistingExternal(new QualityControl { Files = new QualityControlFiles() }, "control.xml", null);
+            var step = new FinishStepViewModel(StepContainer(context));
+
+            // An external QC file is saved back to its path by default.
+            Assert.True(step.SaveToFile);
+            Assert.Equal("* Please specify a file with '.qc.xml' extension.", step["QCFilePath"]);
+            step.QCFilePath = "control.qc.xml";
+            Assert.Equal("Relative path is not allowed.", step["QCFilePath"]);
+            step.SaveToFile = false;
+            Assert.Null(step["QCFilePath"]);
+            Assert.False(step.IsAddToReportAvailable);
+        }
+
+        private static IDependencyContainer StepContainer(QualityControlWizardContext context)
+        {
+            var container = new DependencyContainer();
+            container.RegisterInstance<NormeRex.PlugIns.Logging.ILog>(new NormeRex.Desktop.Logging.Log());
+            container.RegisterInstance<IWizardStepFactory>(new StepFactory());
+            container.RegisterInstance<IProtectedFileOperations>(FileOperations.Default);
+            container.RegisterInstance<IRootMacroSource>(new MacroSource(Path.GetTempPath()));
+            container.RegisterInstance(context);
+            return container;
+        }
+
+        // The steps tested create no further steps.
+        private class StepFactory : IWizardStepFactory
+        {
+            public T Create<T>() where T : IWizardStep => throw new NotSupportedException();
+            public T Create<T>(Action<T> initializer) where T : IWizardStep => throw new NotSupportedException();
+            public T Create<T>(Func<T> factory) where T : IWizardStep => throw new NotSupportedException();
+            public IProgressStep CreateProgress(WizardOperationProcessor processor) => throw new NotSupportedException();
+            public IFailureStep CreateFailure(ErrorDetails errorDetails) => throw new NotSupportedException();
+            public IWarningStep CreateWarning(RichTextMessage message, Func<IWizardStep> nextStepFunc) => throw new NotSupportedException();
         }
 
         private class MacroSource : IRootMacroSource
