@@ -14,7 +14,8 @@ namespace NormeRex.PlugIns.Validation
         Operational,
         Product,
         // A missing content item (the sample table columns editor's transform content column, 112)
-        Content
+        Content,
+        VisibleInErrorProviderOnly
     }
 
 
