@@ -9,5 +9,11 @@ namespace NormeRex.Data.Xml {
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlRootAttribute("Curve")]
     public partial class Curve {
+        
+        /// <summary>
+        /// The settings of the transform the curve was fitted by (its units read by the interpolation
+        /// transform's output matrix).
+        /// </summary>
+        public CurveTransformSettings TransformSettings { get; set; }
     }
 }
