@@ -600,5 +600,21 @@ namespace NormeRex.Data
                 Precision = 6
             };
         }
+
+        /// <summary>
+        /// The zero-based indices of the containers the analysis runs on: those of its ContainerSubset
+        /// (1-based, "1,3") that the data has, or every container when it names none.
+        /// </summary>
+        public static IReadOnlyList<int> GetContainerSubset(this MatrixTransformAnalysis mta, int numContainers)
+        {
+            if (string.IsNullOrEmpty(mta.ContainerSubset))
+                return Enumerable.Range(0, numContainers).ToArray();
+
+            return CsvFormatter.ReadCsvToInts(mta.ContainerSubset, System.Globalization.CultureInfo.InvariantCulture)
+                .Select(u => u - 1)
+                .Where(z => z >= 0 && z < numContainers)
+                .Distinct()
+                .ToArray();
+        }
     }
 }

@@ -34,5 +34,8 @@ namespace NormeRex.Data.Xml
 		/// <summary>The flagged points, one entry for each container, matrix and position.</summary>
 		[XmlArrayItem("Position", IsNullable = false)]
 		public AssayRunDetailsAssayUserDataPosition[] FlaggedPoints { get; set; }
+		[XmlArrayItem("Container", IsNullable = false)]
+		public AssayRunDetailsAssayUserDataContainer[] ContainerIDs { get; set; }
+		public AssayRunDetailsAssayUserDataRunNotes RunNotes { get; set; }
 	}
 }

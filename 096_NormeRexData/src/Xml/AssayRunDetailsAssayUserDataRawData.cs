@@ -23,5 +23,9 @@ namespace NormeRex.Data.Xml
 		/// <remarks/>
 		[XmlAttribute]
 		public int NumPlates { get; set; }
+		[XmlArrayItem("Data", IsNullable = false)]
+		public MetaDataData[] Meta { get; set; }
+		[XmlArrayItem("Data", IsNullable = false)]
+		public MetaDataData[] CertificationMetaData { get; set; }
 	}
 }

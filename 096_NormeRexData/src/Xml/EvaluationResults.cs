@@ -46,5 +46,17 @@ namespace NormeRex.Data.Xml {
                 propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
             }
         }
+        
+        /// <summary>
+        /// The protocol the results were evaluated with.
+        /// </summary>
+        [System.Xml.Serialization.XmlElementAttribute("assay")]
+        public assay Assay { get; set; }
+        
+        /// <summary>
+        /// The measurements evaluated, as pad text (PMC).
+        /// </summary>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public string RawData { get; set; }
     }
 }

@@ -185,5 +185,15 @@ namespace NormeRex.Data.Xml {
                 propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
             }
         }
+        
+        /// <summary>
+        /// The time unit the X axis is shown in (an output matrix takes its transform's).
+        /// </summary>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public MatrixXAxisTimeViewType XAxisTimeViewType { get; set; }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool XAxisTimeViewTypeSpecified { get; set; }
     }
 }

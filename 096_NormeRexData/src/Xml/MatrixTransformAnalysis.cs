@@ -76,5 +76,11 @@ namespace NormeRex.Data.Xml {
                 this.macrosField = value;
             }
         }
+        
+        /// <summary>
+        /// The containers analysed, 1-based and comma separated ("1,3"); none: all.
+        /// </summary>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string ContainerSubset { get; set; }
     }
 }

@@ -46,5 +46,11 @@ namespace NormeRex.Data.Xml
         protected void RaisePropertyChanged(string propertyName) {
             this.PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
         }
+        
+        /// <summary>
+        /// Whether the value is an expression evaluated when the macro is expanded (otherwise plain text).
+        /// </summary>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool Evaluate { get; set; }
     }
 }

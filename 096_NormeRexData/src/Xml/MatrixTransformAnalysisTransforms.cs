@@ -25,5 +25,11 @@ namespace NormeRex.Data.Xml {
                 this.transformField = value;
             }
         }
+        
+        /// <summary>
+        /// The label a flagged (failed) value shows.
+        /// </summary>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string FlagLabel { get; set; }
     }
 }

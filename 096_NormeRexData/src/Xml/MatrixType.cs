@@ -51,5 +51,14 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         Calibration,
+        
+        /// <remarks/>
+        Cojoined2DMatrix,
+        
+        /// <remarks/>
+        Independent2DMatrix,
+        
+        /// <remarks/>
+        Vector,
     }
 }

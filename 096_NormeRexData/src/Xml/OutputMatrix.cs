@@ -45,5 +45,11 @@ namespace NormeRex.Data.Xml {
                 propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
             }
         }
+        
+        /// <summary>
+        /// The label a flagged value of this output shows; none: the transforms' FlagLabel.
+        /// </summary>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string FlagLabel { get; set; }
     }
 }

@@ -73,5 +73,11 @@ namespace NormeRex.Data.Xml {
                 propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
             }
         }
+        
+        /// <summary>
+        /// The units of the raw matrix's values.
+        /// </summary>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string XAxisUnits { get; set; }
     }
 }

@@ -12,5 +12,11 @@ namespace NormeRex.Data.Xml {
         
         public TransformSettingsStandardCurveFitFromLibrary() {
         }
+        
+        /// <summary>
+        /// The library curve file (".curve") the transform interpolates on.
+        /// </summary>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string CurveFilePath { get; set; }
     }
 }

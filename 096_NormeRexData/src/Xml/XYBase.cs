@@ -17,5 +17,15 @@ namespace NormeRex.Data.Xml {
                 propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
             }
         }
+        
+        /// <summary>
+        /// The time unit the transform's X axis is shown in.
+        /// </summary>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public XAxisTimeViewType XAxisTimeViewType { get; set; }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool XAxisTimeViewTypeSpecified { get; set; }
     }
 }

@@ -7,5 +7,9 @@ namespace NormeRex.Data.Xml
 	[Serializable, XmlType(AnonymousType = true)]
 	public class assaySection
 	{
+		[XmlAttribute]
+		public assaySectionID id { get; set; }
+		[XmlElement("ParamEntry")]
+		public assaySectionParamEntry[] ParamEntry { get; set; }
 	}
 }

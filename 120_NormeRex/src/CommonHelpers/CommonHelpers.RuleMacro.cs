@@ -20,7 +20,7 @@ namespace CommonHelpers
         /// Both arguments are required.
         /// </summary>
         public MatrixTransformMacro(MatrixTransformAnalysisMacro macro, NormeRex.Macro.Desktop.Bundles.MtaMacroBundleBase bundle)
-        : base(macro.Name)
+        : base(macro.Name, null)
         {
             this.model = macro != null ? macro : throw new ArgumentNullException("macro");
             this.bundle = bundle != null ? bundle : throw new ArgumentNullException("bundle");

@@ -25,7 +25,7 @@ namespace CommonHelpers
     /// calls it.
     /// </summary>
     public ExpressionMacro(string key, string expression, Func<IContextualEvaluator> evaluatorProvider) 
-      : base(key)
+      : base(key, null)
     {
       this.expression = expression;
       if (evaluatorProvider == null) throw new ArgumentNullException("evaluatorProvider");

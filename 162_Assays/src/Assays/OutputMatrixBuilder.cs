@@ -56,7 +56,7 @@ namespace Assays
 			{
 				Type = GetMatrixType(),
 				XAxisTimeViewTypeSpecified = transformView != null,
-				XAxisTimeViewType = transformView.GetValueOrDefault(),
+				XAxisTimeViewType = (MatrixXAxisTimeViewType)Enum.Parse(typeof(MatrixXAxisTimeViewType), transformView.GetValueOrDefault().ToString()),
 				Axes = BuildAxes().ToArray()
 			};
 
@@ -131,7 +131,7 @@ namespace Assays
 
 		private IEnumerable<(int Index, string Units)> GetRandomCurveUnits()
 		{
-			if (Transform.ClassName != ClassName.Random)
+			if (Transform.ClassName != ClassName.StandardCurveFit)
 				return Enumerable.Empty<(int Index, string Units)>();
 
 			return GetRandomCurveUnitsCore();
@@ -165,7 +165,7 @@ namespace Assays
 
 		private string GetUnits()
 		{
-			return Transform.ClassName == ClassName.Interpolation ? GetUnitsFromInterpolationTransform() : 
+			return Transform.ClassName == ClassName.StandardCurveFitFromLibrary ? GetUnitsFromInterpolationTransform() : 
 				(Transform.Settings == null ? StringHolder.CurrentString : Transform.Settings.Units);
 		}
 

@@ -53,7 +53,7 @@ namespace Assays
 			return Matrix?.Clone() ?? new Matrix
 			{
 				Type = Raw.Type.ToAssayMatrixType(),
-				FieldType = Raw.FieldType
+				FieldType = Raw.FieldType.ToAssayMatrixFieldType()
 			};
 		}
 	}

@@ -139,7 +139,7 @@ namespace NormeRex.Analysis.Context
             // processing with an exception.
             for (var i = 0; i < layout.Containers.Count; i++)
             {
-                if (!layout.ValidateLayoutGroupNumbering(i))
+                if (!LayoutDetailsFiltration.ValidateLayoutGroupNumbering(layout, i))
                 {
                     throw new InvalidLayoutException();
                 }
