@@ -117,6 +117,24 @@ namespace NormeRex.Tests
             Assert.StartsWith("The data analysis could not be completed because there is a configuration error in the Factor macro:", error.Message);
         }
 
+        [Fact]
+        public void ContainerSubsetAndLayoutNumberingAreApplied()
+        {
+            var assay = Assay();
+            var mta = assay.GetMTAConfiguration();
+            mta.ContainerSubset = "2";
+            assay.SetMTAConfiguration(mta);
+            var twoPlates = new Containers<double>(new[] { Plate(1, 2, 3, 4, 5, 6)[0], Plate(7, 8, 9, 10, 11, 12)[0] });
+
+            // Only the second container (1-based "2") is analysed.
+            Assert.Equal(new[] { 1 }, new ProcessorDataFactory().Create(assay, Run(), twoPlates, null).ActiveContainerIndices);
+
+            // Samples numbered 1 and 3 (no group 2) are refused.
+            var gap = Run();
+            gap.Assay.UserData.Layout.UserLayout = ModelSerializer.DeserializeString<UserLayoutType>(PlateLayout.Replace("Id=\"3\" TypeId=\"3\" Group=\"2\"", "Id=\"3\" TypeId=\"3\" Group=\"3\""));
+            Assert.Throws<InvalidLayoutException>(() => new ProcessorDataFactory().Create(Assay(), gap, Plate(1, 2, 3, 4, 5, 6), null));
+        }
+
         /// <summary>
         /// A protocol on the plate: one endpoint measurement, a parameter of its own and one of its transform, and a
         /// transform scaling the raw matrix whose units name the macros.
