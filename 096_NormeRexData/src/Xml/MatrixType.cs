@@ -62,5 +62,14 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks>A data matrix, which makes a qualification column available (112).</remarks>
         DataMatrix,
+        
+        /// <remarks/>
+        Cojoined2DMatrix,
+        
+        /// <remarks/>
+        Independent2DMatrix,
+        
+        /// <remarks/>
+        Vector,
     }
 }
