@@ -11,5 +11,20 @@ namespace NormeRex.Data.Xml
 	{
 		/// <remarks/>
 		public AssayRunDetailsAssay Assay { get; set; }
+
+		/// <summary>Where and how the run was written: date, time and decimal separator.</summary>
+		public AssayRunDetailsSystem System { get; set; }
+
+		/// <summary>The run's raw data as parsed containers; kept with the record, not written to the file.</summary>
+		[XmlIgnore]
+		public global::NormeRex.Data.Pmc.Containers<double> Containers { get; set; }
+
+		/// <summary>The run's layout; kept with the record, not written to the file.</summary>
+		[XmlIgnore]
+		public global::NormeRex.Data.Layout.LayoutDetails.BaseLayout Layout { get; set; }
+
+		/// <summary>The run's field data as parsed containers; kept with the record, not written to the file.</summary>
+		[XmlIgnore]
+		public global::NormeRex.Data.Pmc.FieldContainers FieldContainers { get; set; }
 	}
 }

@@ -18,5 +18,17 @@ namespace NormeRex.Data.Xml
 		/// <remarks/>
 		[XmlAttribute]
 		public bool IsMultiple { get; set; }
+
+		/// <summary>How the layout is held: as a stored layout, the default, or text.</summary>
+		[XmlAttribute]
+		public AssayRunDetailsAssayUserDataLayoutType Type { get; set; }
+
+		/// <summary>Whether IsMultiple is written; true unless set otherwise, so IsMultiple is written as before.</summary>
+		[XmlIgnore]
+		public bool IsMultipleSpecified { get; set; } = true;
+
+		/// <remarks/>
+		[XmlAttribute]
+		public string UsersLayoutId { get; set; }
 	}
 }

@@ -683,5 +683,10 @@ namespace NormeRex.Data.Xml
 
 
         #endregion
+
+        /// <summary>
+        /// A new layout with nothing in it, for a run whose layout is held as text (Data).
+        /// </summary>
+        public static UserLayoutType Empty => new UserLayoutType();
     }
 }

@@ -9,5 +9,8 @@ namespace NormeRex.Data.Xml
 	{
 		/// <summary>Placeholder: no caller names a value of this attribute yet, and XmlSerializer needs an enum to have at least one member.</summary>
 		Default,
+
+		/// <summary>The suite's own PDF report engine, used when the assay names none.</summary>
+		NormeRex,
 	}
 }

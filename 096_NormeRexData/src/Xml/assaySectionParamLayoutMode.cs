@@ -9,5 +9,8 @@ namespace NormeRex.Data.Xml
 	{
 		/// <summary>Placeholder: no caller names a value of this attribute yet, and XmlSerializer needs an enum to have at least one member.</summary>
 		Default,
+
+		/// <summary>Each position has its own value (the stored default values are read).</summary>
+		Individuell,
 	}
 }

@@ -46,7 +46,7 @@ namespace NormeRex.Data.Assays
         public static AssayConfiguration Create(ConfigParameters parameters, SupportedMeasurements measurements)
         {
             // Both overloads build the layout the same way, with 0 as the second argument.
-            var baseLayout = LayoutDetailsFactory.ToLayoutDetailsBase(parameters.LayoutDetails.GetUserLayout(), 0);
+            var baseLayout = LayoutDetailsFactory.ToLayoutDetailsBase(parameters.LayoutDetails.GetUserLayout(0), 0);
             var containers = string.IsNullOrEmpty(parameters.DefaultRawData) ? throw new ArgumentNullException(nameof(ConfigParameters.DefaultRawData)) : parameters.DefaultRawData.Parse(measurements, baseLayout);
 
             return new AssayConfiguration(parameters, measurements, baseLayout, containers, CreateRunDetails(measurements, containers));
@@ -58,7 +58,7 @@ namespace NormeRex.Data.Assays
         /// </summary>
         public static AssayConfiguration Create(ConfigParameters parameters, SupportedMeasurements measurements, Containers<double> containers, string rawData)
         {
-            var baseLayout = LayoutDetailsFactory.ToLayoutDetailsBase(parameters.LayoutDetails.GetUserLayout(), 0);
+            var baseLayout = LayoutDetailsFactory.ToLayoutDetailsBase(parameters.LayoutDetails.GetUserLayout(0), 0);
 
             return new AssayConfiguration(parameters, measurements, baseLayout, containers, CreateRunDetails(measurements, containers, rawData));
         }
@@ -90,7 +90,7 @@ namespace NormeRex.Data.Assays
         {
             // Field data is optional; empty settings give null, and parsing is sized by the
             // plate's position count.
-            return string.IsNullOrEmpty(Parameters.DefaultFieldData) ? null : Parameters.DefaultFieldData.Parse(Measurements, Containers.NumPositions);
+            return string.IsNullOrEmpty(Parameters.DefaultFieldData) ? null : PmcFieldDataParser.Parse(Parameters.DefaultFieldData, Measurements, Containers.NumPositions);
         }
     }
 }

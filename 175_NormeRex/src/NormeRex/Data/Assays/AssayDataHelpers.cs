@@ -97,7 +97,7 @@ namespace NormeRex.Data.Assays
         AutoPrint = root.autoPrintSpecified && root.autoPrint,
         HasSampleIds = !root.sampleIDsSpecified || root.sampleIDs,
         SampleIdsTypes = root.sampleIdTypes,
-        References = root.ResourceReferences != null ? root.ResourceReferences : new assayResourceReference[0]
+        References = root.ResourceReferences != null ? root.ResourceReferences : new ResourceReferencesReference[0]
       };
       return configParameters;
     }

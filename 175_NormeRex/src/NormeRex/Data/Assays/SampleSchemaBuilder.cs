@@ -47,9 +47,9 @@ namespace NormeRex.Data.Assays
         public SampleSchema Build(ISampleDataContext context)
         {
             Context = context ?? throw new ArgumentNullException(nameof(context));
-            // Only CountForEachSubset gives one entry per container and type. Every other rule
+            // Only the sample-ids rule (counted for each subset) gives one entry per container and type. Every other rule
             // falls back to totals.
-            if (SampleSpecs.Rule != SampleTypeRule.CountForEachSubset)
+            if (SampleSpecs.Rule != SampleTypeRule.SampleIds)
             {
                 return BuildForMeasurementSeries();
             }
@@ -71,12 +71,12 @@ namespace NormeRex.Data.Assays
         {
             switch (SampleSpecs.CountMeaning)
             {
-                case LayoutRowCountMeaning.Subset:
+                case LayoutRowCountMeaning.LayoutMaxReplicates:
                     return CountByForEachSubset();
-                case LayoutRowCountMeaning.AcrossContainers:
+                case LayoutRowCountMeaning.LayoutGroups:
                     return CountByForEachContainer();
                 default:
-                    // A CountMeaning other than Subset or AcrossContainers has no counting
+                    // A CountMeaning other than max replicates (one subset) or layout groups (across containers) has no counting
                     // strategy and is rejected.
                     throw new ArgumentOutOfRangeException();
             }

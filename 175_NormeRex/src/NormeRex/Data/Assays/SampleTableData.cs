@@ -28,5 +28,19 @@ namespace NormeRex.Data.Assays
         public string Name { get => name; }
 
         public string Color { get => color; }
+
+        /// <summary>
+        /// The values in the schema's order, with how many columns they fill and the index of the
+        /// sample to go on from; no name or color.
+        /// </summary>
+        internal SampleTableData(string[] orderedValues, int columnCount, int sampleIndex) : this(orderedValues, null, null)
+        {
+            ColumnCount = columnCount;
+            SampleIndex = sampleIndex;
+        }
+
+        public int ColumnCount { get; }
+
+        public int SampleIndex { get; }
     }
 }

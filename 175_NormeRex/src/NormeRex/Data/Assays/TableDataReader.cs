@@ -49,7 +49,7 @@ namespace NormeRex.Data.Assays
             {
                 // Each CSV entry must be an invariant-culture integer from 0 to 255. A single bad
                 // entry fails the whole reader.
-                return tr.ReadCsvToStrings().Select(ParseTransNum).ToArray();
+                return CsvFormatter.ReadCsvToStrings(tr).Select(ParseTransNum).ToArray();
             }
             // With no trans numbers, any lookup by TransNum fails in GetIndex.
             return Array.Empty<byte>();
@@ -57,7 +57,7 @@ namespace NormeRex.Data.Assays
 
         public string[] Read(Data.ITransformParameterHeader p)
         {
-            return ReadRaw(p).UnescapeAndReadCsvToStrings();
+            return CsvFormatter.UnescapeAndReadCsvToStrings(ReadRaw(p));
         }
 
         private byte ParseTransNum(string value)
@@ -88,7 +88,7 @@ namespace NormeRex.Data.Assays
         private string ReadByItemId(string id)
         {
             // Missing properties or a missing id give an empty string, not an error.
-            return UserData.Properties?.FirstOrDefault(item => StringEquality.AreEqual(item.Id, id))?.Value ?? "";
+            return UserData.Properties?.FirstOrDefault(item => global::Shared.StringEquality.AreEqual(item.Id, id))?.Value ?? "";
         }
 
         private int GetIndex(byte num)

@@ -1,0 +1,24 @@
+using System;
+using System.Xml.Serialization;
+
+namespace NormeRex.Data.Xml
+{
+	/// <summary>
+	/// When the run details were written and the decimal separator their numbers were written with.
+	/// </summary>
+	[Serializable, XmlType(AnonymousType = true)]
+	public class AssayRunDetailsSystem
+	{
+		/// <summary>The date, dd/MM/yyyy.</summary>
+		[XmlAttribute]
+		public string Date { get; set; }
+
+		/// <summary>The time, HH:mm.</summary>
+		[XmlAttribute]
+		public string Time { get; set; }
+
+		/// <remarks/>
+		[XmlAttribute]
+		public string DecimalSeparator { get; set; }
+	}
+}
