@@ -74,5 +74,14 @@ namespace NormeRex.Data
         {
             return s != null && s.EndsWith(suffix, StringComparison.Ordinal) ? s : s + suffix;
         }
+
+        /// <summary>
+        /// Keeps at most the first maxLength characters: "MyLongProtocolName".ReduceTo(8) gives
+        /// "MyLongPr"; a shorter string or null is returned as it is.
+        /// </summary>
+        public static string ReduceTo(this string s, int maxLength)
+        {
+            return s != null && s.Length > maxLength ? s.Substring(0, maxLength) : s;
+        }
     }
 }

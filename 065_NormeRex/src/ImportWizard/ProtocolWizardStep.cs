@@ -111,7 +111,7 @@ namespace ImportWizard
 		public ProtocolWizardSettings Settings => wizardSettings;
 		public ExportSettings Builder => builder;
 
-		public override DataType TargetDataType => DataType.Absorbance;
+		public override DataType TargetDataType => DataType.Measurements;
 
 		public int Width
 		{
@@ -418,7 +418,7 @@ namespace ImportWizard
 
 			ParamTableDetails paramTableDetails = ParamTableDetails.CreateSampleIds(Builder.SampleIdType);
 
-			return new TransformParametersBuilder(assayConfiguration).Build(paramTableDetails);
+			return new TransformParametersBuilder(assayConfiguration).Build(new ITransformParameterHeader[] { paramTableDetails });
 		}
 
 		AssayConfiguration CreateConfiguration(assay assay, string containersFile, string fieldContainersFile)
@@ -588,8 +588,8 @@ namespace ImportWizard
 
 			// Containers are formatted against the matrices of the built assay, not against the
 			// wizard's Measurements.
-			SupportedMeasurements measurements = new SupportedMeasurements(a, containersType.Standard);
-			string source = Builder.Containers.Format(measurements, false, ExportType.NormeRexCsv, false);
+			SupportedMeasurements measurements = new SupportedMeasurements(a);
+			string source = Builder.Containers.Format(measurements, false, ExportType.PreciseInvariant, false);
 
 			if (!String.IsNullOrEmpty(path))
 			{
@@ -610,7 +610,7 @@ namespace ImportWizard
 
 			string path = PrepareFilePath(tempPath, Builder.DefaultFieldDataPath);
 
-			SupportedMeasurements measurements = new SupportedMeasurements(a, containersType.Standard);
+			SupportedMeasurements measurements = new SupportedMeasurements(a);
 			string source = Builder.FieldContainers.Format(measurements, false);
 
 			if (!String.IsNullOrEmpty(path))
@@ -702,7 +702,7 @@ namespace ImportWizard
 				// Settings are only changed here. SaveSettings persists them.
 				Settings.ContainerType = Builder.IsRack
 					? ContainerType.Rack
-					: ContainerType.Plate;
+					: ContainerType.Microplate;
 			}
 			catch (Exception e)
 			{

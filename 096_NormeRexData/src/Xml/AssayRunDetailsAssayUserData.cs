@@ -34,5 +34,9 @@ namespace NormeRex.Data.Xml
 		/// <summary>The flagged points, one entry for each container, matrix and position.</summary>
 		[XmlArrayItem("Position", IsNullable = false)]
 		public AssayRunDetailsAssayUserDataPosition[] FlaggedPoints { get; set; }
+
+		/// <summary>The identifiers of the run's containers (plates or racks), one for each.</summary>
+		[XmlArrayItem("Container", IsNullable = false)]
+		public AssayRunDetailsAssayUserDataContainer[] ContainerIDs { get; set; }
 	}
 }

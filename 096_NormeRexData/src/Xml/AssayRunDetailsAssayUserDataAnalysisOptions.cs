@@ -7,5 +7,12 @@ namespace NormeRex.Data.Xml
 	[Serializable, XmlType(AnonymousType = true)]
 	public class AssayRunDetailsAssayUserDataAnalysisOptions
 	{
+		/// <summary>Whether the measurement file was imported as a certified file.</summary>
+		[XmlAttribute]
+		public bool IsImportFileCertified { get; set; }
+
+		/// <remarks/>
+		[XmlIgnore]
+		public bool IsImportFileCertifiedSpecified { get; set; }
 	}
 }

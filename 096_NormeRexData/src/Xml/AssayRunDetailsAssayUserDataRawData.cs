@@ -23,5 +23,13 @@ namespace NormeRex.Data.Xml
 		/// <remarks/>
 		[XmlAttribute]
 		public int NumPlates { get; set; }
+
+		/// <summary>The metadata the import read with the raw data.</summary>
+		[XmlArrayItem("Data", IsNullable = false)]
+		public MetaDataData[] Meta { get; set; }
+
+		/// <summary>The metadata of the imported file's certification.</summary>
+		[XmlArrayItem("Data", IsNullable = false)]
+		public MetaDataData[] CertificationMetaData { get; set; }
 	}
 }

@@ -1,0 +1,19 @@
+using System;
+using System.Xml.Serialization;
+
+namespace NormeRex.Data.Xml
+{
+	/// <summary>
+	/// A protocol's import configuration: the method its measurement files are imported with and,
+	/// for a script import, the script's file.
+	/// </summary>
+	[Serializable, XmlType(AnonymousType = true), XmlRoot(Namespace = "", IsNullable = false)]
+	public class Import
+	{
+		/// <remarks/>
+		public ImportMethod Method { get; set; }
+
+		/// <summary>The import script's file, a path within the protocol package for a script import.</summary>
+		public string ScriptFilePath { get; set; }
+	}
+}
