@@ -21,6 +21,8 @@ namespace NormeRex.Data.Helpers
                     return 1/60d;
                 case MatrixXAxisTimeViewType.Hours:
                     return 1/3600d;
+                case MatrixXAxisTimeViewType.Days:
+                    return 1/86400d;
                 default:
                     throw new ArgumentOutOfRangeException("type", type, "Unknown MatrixXAxisTimeViewType");
             }
