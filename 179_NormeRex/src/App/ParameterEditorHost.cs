@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using GalaSoft.MvvmLight;
 using NormeRex;
+using NormeRex.Common;
 using NormeRex.Desktop.Controls.CommandLine;
 using NormeRex.PlugIns;
 

@@ -164,9 +164,9 @@ namespace NormeRex.Desktop.Controls.CommandLine
             // parameters is lost each time the property is set from outside.
             this.ViewModel = new ParameterEditorHost(
                 container: this.Container,
-                parameters: this.AnalysisLaunchParameters,
-                allowsToEditProtocolFilePath: this.CanEditProtocolPath,
-                isImportRawVisible: this.IsImportRawEditorVisible);
+                launchParameters: this.AnalysisLaunchParameters,
+                isDesigner: this.CanEditProtocolPath,
+                isForBatch: this.IsImportRawEditorVisible);
 
             this.ViewModel.VisibilityChanged += this.OnViewModelParametersUpdated;
             this.ContentGrid.DataContext = this.ViewModel;

@@ -7,6 +7,7 @@ using NormeRex.PlugIns.Desktop;
 using NormeRex.PlugIns.Reporting;
 using NormeRex.PlugIns.Validation;
 using NormeRex.Desktop.Security;
+using ReportFormat = NormeRex.PlugIns.Reporting.ReportFormat;
 
 namespace NormeRex.Desktop.Controls.CommandLine
 {
@@ -48,7 +49,7 @@ namespace NormeRex.Desktop.Controls.CommandLine
             var rules = new IValidationRule[]
             {
                 new ValidationRule(
-                    predicate: () =>
+                    condition: () =>
                         !this.IsIncluded
                         || this.Parameters.IsContainerIDsImportSet
                         || this.Parameters.IsTweaksImportSet
@@ -56,7 +57,7 @@ namespace NormeRex.Desktop.Controls.CommandLine
                         || this.Parameters.IsSampleIDsImportSet
                         || this.Parameters.ReportFormat != ReportFormat.None
                         || this.Parameters.Calculate,
-                    message: () => "* Please specify operation such as import, analyse and export."),
+                    errorMessageCallback: () => "* Please specify operation such as import, analyse and export."),
             };
             this.AddRule(expression, rules);
         }

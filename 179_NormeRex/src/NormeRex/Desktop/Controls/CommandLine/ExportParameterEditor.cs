@@ -11,6 +11,7 @@ using NormeRex.PlugIns.Desktop;
 using NormeRex.PlugIns.Reporting;
 using NormeRex.PlugIns.Validation;
 using NormeRex.Types;
+using ReportFormat = NormeRex.PlugIns.Reporting.ReportFormat;
 
 namespace NormeRex.Desktop.Controls.CommandLine
 {
@@ -44,7 +45,7 @@ namespace NormeRex.Desktop.Controls.CommandLine
             this.IsEnabled = this.Parameters.Calculate;
 
             // With no report format, defaults are taken from the first entries of the lists
-            // (".xml" and "EXCEL"), and the export stays unincluded.
+            // (".xml" and "XLSX"), and the export stays unincluded.
             if (parameters.ReportFormat == ReportFormat.None)
             {
                 this._exportXsltExtension = this.ExportXsltExtensionsList.FirstOrDefault();
@@ -68,11 +69,11 @@ namespace NormeRex.Desktop.Controls.CommandLine
             var rules = new IValidationRule[]
             {
                 new ValidationRule(
-                    predicate: () => !this.IsIncluded || !this.IsXsltExportReport || !String.IsNullOrEmpty(this.XsltFilePath),
-                    message: () => "* Please select an XSLT file to export report with."),
+                    condition: () => !this.IsIncluded || !this.IsXsltExportReport || !String.IsNullOrEmpty(this.XsltFilePath),
+                    errorMessageCallback: () => "* Please select an XSLT file to export report with."),
                 new ValidationRule(
-                    predicate: () => !this.IsIncluded || !this.IsXsltExportReport || File.Exists(this.XsltFilePath),
-                    message: () => "* Please select a valid XSLT file to export report with.")
+                    condition: () => !this.IsIncluded || !this.IsXsltExportReport || File.Exists(this.XsltFilePath),
+                    errorMessageCallback: () => "* Please select a valid XSLT file to export report with.")
             };
             this.AddRule(expression, rules);
         }
@@ -117,7 +118,7 @@ namespace NormeRex.Desktop.Controls.CommandLine
                     return;
                 }
 
-                // The parse ignores case, so "EXCEL" maps back to ReportFormat.Excel; a name
+                // The parse ignores case, so "XLSX" maps back to ReportFormat.XLSX; a name
                 // outside the enum throws.
                 this.Parameters.ReportFormat = (ReportFormat)Enum.Parse(typeof(ReportFormat), value, true);
                 this.RaisePropertyChanged(nameof(this.IsXsltExportReport));
@@ -154,8 +155,8 @@ namespace NormeRex.Desktop.Controls.CommandLine
         /// </summary>
         private static IReadOnlyList<string> CreateExportReportFileTypes() => new string[]
         {
-            string.Format("{0}", ReportFormat.Excel).ToUpper(),
-            string.Format("{0}", ReportFormat.Word).ToUpper(),
+            string.Format("{0}", ReportFormat.XLSX).ToUpper(),
+            string.Format("{0}", ReportFormat.DOCX).ToUpper(),
             string.Format("{0}", ReportFormat.PDF).ToUpper(),
             string.Format("{0}", ReportFormat.XSLT).ToUpper(),
         };
@@ -174,8 +175,8 @@ namespace NormeRex.Desktop.Controls.CommandLine
         private void OnBrowse()
         {
             if (this.FileDialog.TryOpenFile(
-                initialFolder: this.AssayData.XsltFolderPath,
-                fileName: out string fileName,
+                rootFolder: this.AssayData.XsltFolderPath,
+                filePath: out string fileName,
                 owner: this.MainWindow.Self,
                 filter: "XSLT|*.xslt",
                 string.Empty))

@@ -5,7 +5,6 @@ using NormeRex.PlugIns;
 using NormeRex.PlugIns.Packages;
 using NormeRex.PlugIns.Validation;
 
-using static NormeRex.Desktop.Controls.CommandLine.FileDialog;
 
 
 namespace NormeRex.Desktop.Controls.CommandLine
@@ -94,7 +93,7 @@ namespace NormeRex.Desktop.Controls.CommandLine
         {
             // Only the text file filter is offered here, but a path typed by hand is still checked
             // only for existence.
-            if (TryOpenMeasurementsFile(out var result, MainWindow.Self, "Txt files (*.txt)|*.txt", string.Empty))
+            if (FileDialog.TryOpenMeasurementsFile(out string result, MainWindow.Self, "Txt files (*.txt)|*.txt", string.Empty))
             {
                 ImportedContainerIDsPath = result;
             }
@@ -143,7 +142,7 @@ namespace NormeRex.Desktop.Controls.CommandLine
         {
             // The handling value counts only when its Specified flag is set; otherwise the default
             // label is used.
-            if (assay.containerSampleHandlingSpecified && assay.containerSampleHandling == assayContainerSampleHandling.AnalyteNames)
+            if (assay.containerSampleHandlingSpecified && assay.containerSampleHandling == assayContainerSampleHandling.ByPlex)
                 return "Analyte Names";
 
             return "Container IDs";

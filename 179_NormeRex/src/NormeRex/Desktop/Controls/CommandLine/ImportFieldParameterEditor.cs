@@ -4,7 +4,6 @@ using GalaSoft.MvvmLight.Command;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Validation;
 
-using static NormeRex.Desktop.Controls.CommandLine.FileDialog;
 
 
 namespace NormeRex.Desktop.Controls.CommandLine
@@ -91,7 +90,7 @@ namespace NormeRex.Desktop.Controls.CommandLine
 
         private void ExecuteBrowseCommand()
         {
-            if (TryOpenMeasurementsFile(out var result, MainWindow.Self, "Txt files (*.txt)|*.txt", string.Empty))
+            if (FileDialog.TryOpenMeasurementsFile(out string result, MainWindow.Self, "Txt files (*.txt)|*.txt", string.Empty))
             {
                 ImportedFieldDataFilePath = result;
             }

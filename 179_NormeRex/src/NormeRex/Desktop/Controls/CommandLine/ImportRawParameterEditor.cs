@@ -3,7 +3,6 @@ using GalaSoft.MvvmLight.CommandWpf;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Validation;
 
-using static NormeRex.Desktop.Controls.CommandLine.FileDialog;
 
 
 namespace NormeRex.Desktop.Controls.CommandLine
@@ -65,7 +64,7 @@ namespace NormeRex.Desktop.Controls.CommandLine
         private void ExecuteBrowseCommand()
         {
             // Unlike the other import editors, any file type is offered here.
-            if (TryOpenMeasurementsFile(out var result, MainWindow.Self, "All files (*.*)|*.*", string.Empty))
+            if (FileDialog.TryOpenMeasurementsFile(out string result, MainWindow.Self, "All files (*.*)|*.*", string.Empty))
             {
                 ImportedRawDataPath = result;
             }

@@ -3,7 +3,6 @@ using GalaSoft.MvvmLight.CommandWpf;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Validation;
 
-using static NormeRex.Desktop.Controls.CommandLine.FileDialog;
 
 
 namespace NormeRex.Desktop.Controls.CommandLine
@@ -64,7 +63,7 @@ namespace NormeRex.Desktop.Controls.CommandLine
 
         private void ExecuteBrowseCommand()
         {
-            if (TryOpenMeasurementsFile(out var result, MainWindow.Self, "Txt files (*.txt)|*.txt", string.Empty))
+            if (FileDialog.TryOpenMeasurementsFile(out string result, MainWindow.Self, "Txt files (*.txt)|*.txt", string.Empty))
             {
                 ImportedSampleIDsPath = result;
             }
