@@ -36,8 +36,8 @@ public static class SecurityContainerExtensions
         container.RegisterSingleton<IProtectedFolder, IProtectedManagerFolder>();
         container.RegisterSingleton<IFileSystemVisitor, FileProtectorFactory>();
         container.RegisterSecurityConfigurationManagement();
-        container.RegisterSingleton<WindowsUsers>();
-        container.RegisterSingleton<IWinUsers, WindowsUsers>();
+        container.RegisterSingleton<ActiveDirectory.WinUsers>();
+        container.RegisterSingleton<IWinUsers, ActiveDirectory.WinUsers>();
         container.RegisterSingleton<IWindowsAccounts, WindowsAccounts>();
         container.RegisterSingleton<ISystemContext, WindowsSystemContext>();
         container.RegisterSingleton<IAuthenticationDialog, AuthenticationDialog>();

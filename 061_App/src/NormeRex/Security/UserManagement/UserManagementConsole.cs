@@ -6,6 +6,7 @@ using GalaSoft.MvvmLight.Threading;
 using NormeRex.Common;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Desktop;
+using NormeRex.PlugIns.Interfaces.Security;
 using NormeRex.Security.Data.Interfaces;
 using NormeRex.Security.Data.Models;
 
@@ -49,6 +50,7 @@ namespace NormeRex.Security.UserManagement
                 {
                     UserManagementWindow userManagementWindow = Container.Resolve<UserManagementWindow>();
                     userManagementWindow.Owner = ownerWindowHandle as Window;
+                    RegisterWindow(userManagementWindow);
                     return userManagementWindow.ShowDialog();
                 });
 
@@ -73,10 +75,48 @@ namespace NormeRex.Security.UserManagement
                         ChangePasswordWindow changePasswordWindow =
                             container.Resolve<ChangePasswordWindow>();
                         changePasswordWindow.Owner = ownerWindowHandle as Window;
+                        RegisterWindow(changePasswordWindow);
                         return changePasswordWindow.ShowDialog();
                     });
                 // A null dialog result counts as false.
                 return result.GetValueOrDefault();
+            }
+        }
+        #endregion
+        #region IUserSessionConsole Implementation
+
+        public event Action<IUserSessionConsole> Closed;
+
+        /// <summary>
+        /// Each open window is closed on its own dispatcher.
+        /// </summary>
+        public void Close()
+        {
+            foreach (Window window in _openedWindows.ToArray())
+            {
+                Window localWindow = window;
+                window.Dispatcher.BeginInvoke(new Action(localWindow.Close));
+            }
+            _openedWindows.Clear();
+        }
+
+        private readonly List<Window> _openedWindows = new List<Window>();
+
+        private void RegisterWindow(Window window)
+        {
+            window.Closed += OnWindowClosed;
+            _openedWindows.Add(window);
+        }
+
+        /// <summary>
+        /// Closed is raised once no window the console opened remains open.
+        /// </summary>
+        private void OnWindowClosed(object sender, EventArgs e)
+        {
+            _openedWindows.Remove((Window)sender);
+            if (_openedWindows.Count == 0)
+            {
+                Closed?.Invoke(this);
             }
         }
         #endregion
