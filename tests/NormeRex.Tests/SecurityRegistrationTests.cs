@@ -66,5 +66,44 @@ namespace NormeRex.Tests
             // Read with extended data: the folder's user list is carried with the configuration
             Assert.NotNull(read.Extended.Users);
         }
+
+        private sealed class Options : ISecurityOptions
+        {
+            public int FailedLoginAttemptsCount { get; set; }
+            public int SessionDuration { get; set; }
+            public int PasswordHistoryCount { get; set; }
+            public int PasswordAging { get; set; }
+            public int PasswordMinLength { get; set; }
+            public bool EncryptPassword { get; set; }
+            public string EncryptionKey { get; set; }
+            public bool SynchronizeMultipleProcesses { get; set; }
+            public string AuthenticationControllerAssemblyName { get; set; }
+            public bool RefreshUsersOnAppLaunch { get; set; }
+            public bool RefreshUsersOnSMLaunch { get; set; }
+        }
+
+        /// <summary>
+        /// 061's security options screen (SecurityOptionsWindow on SecuritySettingsViewModel, internal): the options as
+        /// loaded are saved back with a disabled feature as 0, a short session shown and saved as 300 seconds and no
+        /// encryption key while encryption is off.
+        /// </summary>
+        [Fact]
+        public void SecurityOptionsAreSavedAsTheOptionsScreenShowsThem()
+        {
+            var type = typeof(ConfigurationFilesReader).Assembly.GetType("App.Archiving.SecuritySettingsViewModel", true);
+            var stored = new Options { FailedLoginAttemptsCount = 0, SessionDuration = 10, PasswordHistoryCount = 4, PasswordAging = 90, PasswordMinLength = 8, EncryptPassword = false, EncryptionKey = "key", RefreshUsersOnAppLaunch = true };
+            var viewModel = Activator.CreateInstance(type, stored, true, false);
+
+            var saved = (ISecurityOptions)type.GetMethod("ToSecurityOptions").Invoke(viewModel, null);
+
+            Assert.Equal(0, saved.FailedLoginAttemptsCount);
+            Assert.Equal(300, saved.SessionDuration);
+            Assert.Equal(90, saved.PasswordAging);
+            Assert.Equal(4, saved.PasswordHistoryCount);
+            Assert.Equal(8, saved.PasswordMinLength);
+            Assert.Equal(string.Empty, saved.EncryptionKey);
+            Assert.True(saved.RefreshUsersOnAppLaunch);
+            Assert.Equal("NormeRex.Security.Plugins.Access", saved.AuthenticationControllerAssemblyName);
+        }
     }
 }
