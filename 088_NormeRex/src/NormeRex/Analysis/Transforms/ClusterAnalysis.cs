@@ -142,7 +142,7 @@ namespace NormeRex.Analysis.Transforms
 
 		private Matrix<double> CreateData(IList<ClusterPoint> data)
 		{
-			var tableData = Matrix.Create<double>(data.Count, 2);
+			var tableData = Extreme.Mathematics.Matrix.Create<double>(data.Count, 2);
 			for (var i = 0; i < tableData.RowCount; i++)
 			{
 				tableData[i, 0] = data[i].X;
