@@ -6,6 +6,7 @@ namespace NormeRex.Tests
     using System.Globalization;
     using System.Linq;
     using NormeRex.Analysis.Transforms;
+    using NormeRex.Analysis.Transforms.XYZInputTransforms;
     using NormeRex.Data;
     using NormeRex.Data.Analysis;
     using NormeRex.Data.Layout;
@@ -19,7 +20,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// 088's ExpressionByPosition (the Position Expression transform) and ClusterAnalysis run as the engine runs them:
+    /// 088's ExpressionByPosition (the Position Expression transform), ClusterAnalysis and the scan (XYZ) reductions run as the engine runs them:
     /// catalogue entry (TransformData.xml), Init, Execute, the output matrix added to the plate's container; then their rules.
     /// </summary>
     public class PositionAndClusterTransformsTests
@@ -101,6 +102,71 @@ namespace NormeRex.Tests
             Assert.Equal(2, run.Containers[0].Count);
         }
 
+        [Fact]
+        public void ScanReductionAverageAveragesTheZOfThePointsWithinTheRange()
+        {
+            // Each position: three points at x = 1, 2, 3; z = 10, 20, 30 plus the position number.
+            var run = new Run(Scan());
+
+            var transform = new XYZReductionGroupStat<TransformSettingsScanReductionAverage>(XYZGroupStatType.Average,
+                Protocol(ClassName.ScanReductionAverage, new TransformSettingsScanReductionAverage { XMin = "2" }, "A"), run);
+            transform.Init(0, 0, null);
+            transform.Execute();
+
+            var output = Assert.IsType<Matrix1D<double>>(run.Containers[0][1]);
+            Assert.Equal(26.0, output[0][0].Value);
+            Assert.Equal(31.0, output[5][0].Value);
+            Assert.Contains(run.Logger.Lines, l => l.StartsWith("2 of 3 in range. XMin: 2, XMax: NoValue"));
+        }
+
+        [Fact]
+        public void ScanReductionPeakGivesTheChosenCoordinateOfTheLowestPoint()
+        {
+            var run = new Run(Scan());
+            var settings = new TransformSettingsScanReductionPeak
+            {
+                Peak = ReductionPeaks.Min, PeakSpecified = true, Result = ReductionPeakResult.X, ResultSpecified = true,
+            };
+
+            var transform = new XYZReductionPeak(Protocol(ClassName.ScanReductionPeak, settings, "A"), run);
+            transform.Init(0, 0, null);
+            transform.Execute();
+
+            var output = Assert.IsType<Matrix1D<double>>(run.Containers[0][1]);
+            Assert.Equal(1.0, output[0][0].Value);
+            Assert.Equal(1.0, output[3][0].Value);
+        }
+
+        [Fact]
+        public void AScanReductionCarriesAFlaggedPositionAndLeavesAPositionWithNoPointInRangeEmpty()
+        {
+            var scan = Scan();
+            scan[1].IsFlagged = true;
+            var run = new Run(scan);
+
+            // No point has y above 0.5 but positions 3 and 4 (zero-based 2 and 3), whose points all lie at y = 1.
+            var transform = new XYZReductionGroupStat<TransformSettingsScanReductionCount>(XYZGroupStatType.Count,
+                Protocol(ClassName.ScanReductionCount, new TransformSettingsScanReductionCount { YMin = "0.5" }, "A"), run);
+            transform.Init(0, 0, null);
+            transform.Execute();
+
+            var output = Assert.IsType<Matrix1D<double>>(run.Containers[0][1]);
+            Assert.True(output[1].IsFlagged);
+            Assert.Equal(3.0, output[2][0].Value);
+            Assert.False(output[0].HasPoints && output[0][0].HasValue);
+            Assert.Contains(run.Logger.Lines, l => l == "Position is empty. No used input points in the specified range.");
+            Assert.Contains(run.Logger.Lines, l => l == "The position is flagged based on the input.");
+        }
+
+        private static Matrix3D<double> Scan()
+        {
+            // Six positions of three points; positions 3 and 4 at y = 1, the others at y = 0.
+            return new Matrix3D<double>(
+                Enumerable.Range(1, 6).Select(p => new Position3D<double>(new[] { 1.0, 2.0, 3.0 }.Select(x =>
+                    new Point3D<double>(x, p == 3 || p == 4 ? 1.0 : 0.0, 10 * x + p)))),
+                3, 2);
+        }
+
         private static Matrix1D<double> Endpoint(params double[] values)
         {
             return new Matrix1D<double>(values.Select(v => new Position1D<double>(v)));
@@ -144,9 +210,10 @@ namespace NormeRex.Tests
                 var ids = new[] { "A", "B" }.Take(inputs.Length).ToArray();
                 LayoutDetails = (LayoutDetails.Layout)ModelSerializer.DeserializeString<UserLayoutType>(PlateLayout).ToLayoutDetailsBase();
                 Containers = new Containers<double>(new Container<double>(inputs), ids);
-                facades.AddRange(ids.Select((id, i) => new Facade(i, id)));
-                facades.Add(new Facade(ids.Length, "Out"));
-                measurements = new SupportedMeasurements(ids.Select(id => new NormeRex.Data.Xml.Matrix { Id = id, Type = MatrixType.Endpoint }).ToArray(), 3, 2);
+                var types = inputs.Select(m => m is Matrix3D<double> ? MatrixType.Scan : MatrixType.Endpoint).ToArray();
+                facades.AddRange(ids.Select((id, i) => new Facade(i, id, types[i])));
+                facades.Add(new Facade(ids.Length, "Out", MatrixType.Endpoint));
+                measurements = new SupportedMeasurements(ids.Select((id, i) => new NormeRex.Data.Xml.Matrix { Id = id, Type = types[i] }).ToArray(), 3, 2);
             }
 
             public Logger Logger { get; } = new Logger();
@@ -268,16 +335,17 @@ namespace NormeRex.Tests
 
         private sealed class Facade : IMatrixFacade
         {
-            public Facade(int zIndex, string id)
+            public Facade(int zIndex, string id, MatrixType type)
             {
                 ZIndex = zIndex;
                 Id = id;
+                Type = type;
             }
 
             public int ZIndex { get; }
             public string Id { get; }
             public string Name => Id;
-            public MatrixType Type => MatrixType.Endpoint;
+            public MatrixType Type { get; }
             public MatrixFieldType FieldType => default(MatrixFieldType);
             public bool IsRaw => Id != "Out";
             public MatrixNumericalFormatting NumericalFormatting => null;

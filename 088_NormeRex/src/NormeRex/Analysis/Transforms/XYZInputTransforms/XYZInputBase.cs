@@ -21,6 +21,12 @@ namespace NormeRex.Analysis.Transforms.XYZInputTransforms
 
         protected abstract IMatrix<double> GetCalculatedMatrix(Matrix3D<double> matrix);
 
+        protected override bool ValidateSettings(out string errorMessage)
+        {
+            TransformSettings = Transform.Settings?.Item as T;
+            return ValidateTransformSettings(out errorMessage);
+        }
+
         protected XYZInputBase(Transform transform, ITransformContext transformContext)
             : base(transform, transformContext)
         {
@@ -74,7 +80,7 @@ namespace NormeRex.Analysis.Transforms.XYZInputTransforms
             CurrentLog.Write(
                 $"{validDataPoints.Count} of {matrix[zPositionIndex].NumPoints} in range. " +
                 $"XMin: {XMin?.ToString() ?? "NoValue"}, XMax: {XMax?.ToString() ?? "NoValue"} and YMin: {YMin?.ToString() ?? "NoValue"}, YMax: {YMax?.ToString() ?? "NoValue"}",
-                CalculationLogLevel.Trace);
+                CalculationLogLevel.Detailed);
 
             return validDataPoints;
         }

@@ -36,10 +36,10 @@ namespace NormeRex.Analysis.Transforms.XYZInputTransforms
                 {
                     // An empty input leaves the output position empty. A flagged input position
                     // carries its flag to the output without calculating.
-                    case PositionDataState.Empty:
+                    case PositionDataState.NotMeasured:
                         CurrentLog.Write("The output position is empty based on the input.");
                         continue;
-                    case PositionDataState.FlaggedPosition:
+                    case PositionDataState.Flagged:
                         output[position].IsFlagged = true;
                         CurrentLog.Write("The position is flagged based on the input.");
                         continue;

@@ -17,7 +17,7 @@ namespace NormeRex.Analysis.Transforms.XYZInputTransforms
         protected override double CalcData(IReadOnlyList<XYZDataPoint> dataPoints)
         {
             var data = dataPoints.Where(x => x.IsUsed && !x.IsFlagged).ToList();
-            var peakDataPoint = ReductionPeaks == ReductionPeaks.Maximum ? PeakMaximum(data) : PeakMinimum(data);
+            var peakDataPoint = ReductionPeaks == ReductionPeaks.Max ? PeakMaximum(data) : PeakMinimum(data);
 
             switch (ReductionPeakResult)
             {
@@ -73,7 +73,7 @@ namespace NormeRex.Analysis.Transforms.XYZInputTransforms
         private ReductionPeaks GetReductionPeaks()
         {
             if (!TransformSettings.PeakSpecified)
-                return ReductionPeaks.Maximum;
+                return ReductionPeaks.Max;
 
             return TransformSettings.Peak;
         }
