@@ -20,7 +20,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// 088's ExpressionByPosition (the Position Expression transform), ClusterAnalysis and the scan (XYZ) reductions run as the engine runs them:
+    /// 088's ExpressionByPosition (the Position Expression transform), ClusterAnalysis, the scan (XYZ) reductions and blank correction run as the engine runs them:
     /// catalogue entry (TransformData.xml), Init, Execute, the output matrix added to the plate's container; then their rules.
     /// </summary>
     public class PositionAndClusterTransformsTests
@@ -156,6 +156,23 @@ namespace NormeRex.Tests
             Assert.False(output[0].HasPoints && output[0][0].HasValue);
             Assert.Contains(run.Logger.Lines, l => l == "Position is empty. No used input points in the specified range.");
             Assert.Contains(run.Logger.Lines, l => l == "The position is flagged based on the input.");
+        }
+
+        [Fact]
+        public void ScanBlankCorrectionSubtractsTheAverageOfTheBlanksFromEachPoint()
+        {
+            // The blanks: the samples of group 1 (positions 1 and 2, z 11, 21, 31 and 12, 22, 32: average 21.5).
+            var run = new Run(Scan());
+            var settings = new TransformSettingsScanBlankCorrection { BlankType = 3, BlankTypeSpecified = true, BlankGroup = "1" };
+
+            var transform = new XYZBlankCorrection(Protocol(ClassName.ScanBlankCorrection, settings, "A"), run);
+            transform.Init(0, 0, null);
+            transform.Execute();
+
+            var output = Assert.IsType<Matrix3D<double>>(run.Containers[0][1]);
+            Assert.Equal(-8.5, output[2][0].Z, 10);
+            Assert.Equal(14.5, output[5][2].Z, 10);
+            Assert.Equal(3.0, output[5][2].X);
         }
 
         private static Matrix3D<double> Scan()

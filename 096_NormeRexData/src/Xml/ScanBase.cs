@@ -60,4 +60,19 @@ namespace NormeRex.Data.Xml {
         [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool ResultSpecified { get; set; }
     }
+
+    public partial class TransformSettingsScanBlankCorrection : ScanBase {
+
+        /// <summary> The sample type of the blanks. </summary>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public byte BlankType { get; set; }
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool BlankTypeSpecified { get; set; }
+
+        /// <summary> The group (an expression of groups) of the blanks. </summary>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string BlankGroup { get; set; }
+    }
 }
