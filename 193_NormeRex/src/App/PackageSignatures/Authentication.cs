@@ -1,4 +1,3 @@
-using NormeRex.Desktop.Controls.SplashScreen;
 using NormeRex.Desktop.Security;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Logging;

@@ -22,7 +22,7 @@ namespace App.PackageSignatures
             // The approval of the protocol is checked only after the user holds the launch
             // permission; failing either blocks the launch.
             return EnhancedSecurity.CanPerformOperation(Operations.LaunchProtocol, true, true) ? 
-                ElectronicSignatures.ValidateProtocolApproval(path) : 
+                ElectronicSignatures.ValidateProtocolApproval(path, true) : 
                 false;
         }
 

@@ -8,6 +8,7 @@ namespace App.PackageSignatures
     using GalaSoft.MvvmLight.CommandWpf;
     using GalaSoft.MvvmLight.Threading;
     using NormeRex;
+    using NormeRex.Common;
     using NormeRex.PlugIns;
     using NormeRex.PlugIns.Configuration;
     using NormeRex.PlugIns.Launcher;

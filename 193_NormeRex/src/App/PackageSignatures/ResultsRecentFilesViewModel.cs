@@ -13,7 +13,7 @@ namespace App.PackageSignatures
     {
         public ResultsRecentFilesViewModel(IDependencyContainer container):base(container){}
 
-        protected override ItemType Type => ItemType.Result;
+        protected override ItemType Type => ItemType.Results;
 
         public override string Title => "Results";
 

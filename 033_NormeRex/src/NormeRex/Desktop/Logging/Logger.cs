@@ -15,5 +15,13 @@ namespace NormeRex.Desktop.Logging
 		{
 			Log.Debug($"[{processId}] {message}");
 		}
+
+		/// <summary>
+		/// The sources named before the message of an entry.
+		/// </summary>
+		public static class Categories
+		{
+			public const string Application = "Application";
+		}
 	}
 }

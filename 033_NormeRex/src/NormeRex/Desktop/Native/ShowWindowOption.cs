@@ -9,5 +9,7 @@ namespace NormeRex.Desktop.Native
 		Hide = 0,
 		Show = 5,
 		Restore = 9,
+		SW_RESTORE = 9,
+		SW_SHOWMAXIMIZED = 3,
 	}
 }

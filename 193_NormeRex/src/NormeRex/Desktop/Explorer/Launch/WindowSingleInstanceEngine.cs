@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Threading;
+using NormeRex.Desktop.Logging;
 using NormeRex.Desktop.Native;
 using NormeRex.PlugIns.Configuration;
 using NormeRex.PlugIns.Logging;
