@@ -1,7 +1,6 @@
 using NormeRex.Desktop.Dialogs;
 using NormeRex.Desktop.ProtocolWizard;
 using NormeRex.Desktop.ProtocolWizard.ViewModels;
-using NormeRex.Desktop.Validation;
 using NormeRex.Desktop.Wizard.Steps;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Licensing;

@@ -1,5 +1,4 @@
 using NormeRex.Data;
-using NormeRex.Data.Calculations;
 using NormeRex.Data.Import;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Wizard.Steps;

@@ -64,5 +64,14 @@ namespace ImportWizard
         {
             return null;
         }
+
+        public string GetProtocolName()
+        {
+            return null;
+        }
+
+        public string MainResultsFilename => null;
+
+        public string MainResultsPath => null;
     }
 }

@@ -4,18 +4,15 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using GalaSoft.MvvmLight.CommandWpf;
-using NormeRex.Controls.Resources;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Dialogs;
 using NormeRex.Desktop.ProtocolWizard;
-using NormeRex.Desktop.ProtocolWizard.Metadata;
 using NormeRex.Desktop.ProtocolWizard.ViewModels;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.DataImport;
 using NormeRex.PlugIns.ImportMethod;
 using NormeRex.PlugIns.Licensing;
 using NormeRex.PlugIns.Validation;
-using NormeRex.RichText;
 
 namespace ImportWizard
 {

@@ -2,7 +2,6 @@ using NormeRex.PlugIns;
 using NormeRex.PlugIns.Interfaces;
 using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Xml;
-using NormeRex.PlugIns.DI;
 using NormeRex.UserLayout.Selector;
 
 namespace NormeRex.Desktop.Wizard.Steps  {

@@ -1,10 +1,6 @@
 using System;
 using System.Diagnostics;
-using NormeRex.Data.Model;
-using NormeRex.Data.Reporting;
 using NormeRex.Data.Xml;
-using NormeRex.DataAccess;
-using NormeRex.Desktop.Controls.FileSelect.ViewModels;
 using NormeRex.Macro.Desktop;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Configuration;
