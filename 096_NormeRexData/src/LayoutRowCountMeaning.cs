@@ -14,5 +14,10 @@ namespace NormeRex.Data
         /// The maximum number of replicates in the calculation layout. The value is zero when the layout is empty.
         /// </summary>
         LayoutMaxReplicates = 1,
+
+        /// <summary>
+        /// The number of rows the transforms read (counted as the layout groups are).
+        /// </summary>
+        Transforms = 2,
     }
 }

@@ -11,5 +11,7 @@ namespace NormeRex.Data.Xml
 		public assaySectionID id { get; set; }
 		[XmlElement("ParamEntry")]
 		public assaySectionParamEntry[] ParamEntry { get; set; }
+		/// <remarks/>
+		public assaySectionParamTable ParamTable { get; set; }
 	}
 }

@@ -24,5 +24,8 @@ namespace NormeRex.Data.Xml
 
 		/// <remarks/>
 		ResultContribution,
+
+		/// <remarks/>
+		Static,
 	}
 }

@@ -354,8 +354,7 @@ namespace NormeRex.Desktop.QuickProtocolEditor.Core
                         matrix.Name);
                 }
 
-                containers = rawRawData.Parse(Measurements, baseLayout,
-                    reportIssues: false);
+                containers = rawRawData.Parse(Measurements, baseLayout);
             }
             catch (Exception ex)
             {
@@ -551,7 +550,7 @@ namespace NormeRex.Desktop.QuickProtocolEditor.Core
             // name.
             using (new ProcessWideMutex(-1, Path.GetFileName(destFilePath)))
             {
-                ProtectedFileOperations.Copy(sourceFilePath, destFilePath, overwrite);
+                ProtectedFileOperations.Copy(sourceFilePath, destFilePath, overwrite, cleanAttributes: true);
             }
         }
 

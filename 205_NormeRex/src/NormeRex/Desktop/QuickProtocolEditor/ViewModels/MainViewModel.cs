@@ -401,7 +401,7 @@ namespace NormeRex.Desktop.QuickProtocolEditor.ViewModels
             var assayUserData = new List<AssayRunDetailsAssayUserDataItem>();
             // Copies the existing properties into a list so that new ids can be appended. The
             // whole array is written back afterwards and existing entries keep their order.
-            QuickProtocolEditorDataHub.RunDetails.Assay.UserData.Properties.ForEach(assayUserData.Add);
+            Array.ForEach(QuickProtocolEditorDataHub.RunDetails.Assay.UserData.Properties, assayUserData.Add);
             foreach (var scfSection in QuickProtocolEditorDataHub.ScfSections)
             {
                 var targetMtaValue = GetXpathValue(xdoc, nsm, scfSection.ParamTable.MtaXPath);
