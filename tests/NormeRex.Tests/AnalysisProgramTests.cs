@@ -8,14 +8,21 @@ namespace NormeRex.Tests
     using System.Runtime.Remoting.Messaging;
     using System.Runtime.Remoting.Proxies;
     using NormeRex.CommandLine.Desktop;
+    using NormeRex.Data;
+    using NormeRex.Data.Xml;
+    using NormeRex.Desktop.DataImport;
+    using NormeRex.Desktop.IO;
+    using NormeRex.Desktop.Logging;
     using NormeRex.Desktop.Analysis.LaunchRoutine;
     using NormeRex.PlugIns;
+    using NormeRex.PlugIns.DataImport;
     using NormeRex.PlugIns.Packages;
     using ReportFormat = NormeRex.PlugIns.Reporting.ReportFormat;
     using Xunit;
 
     /// <summary>
-    /// The Analysis program (028) beneath its screens: the launch routine's automation commands on the parsed command line.
+    /// The Analysis program (028) beneath its screens: the launch routine's automation commands on the parsed command line,
+    /// and the command line's import of the files it names.
     /// </summary>
     public class AnalysisProgramTests
     {
@@ -57,6 +64,64 @@ namespace NormeRex.Tests
 
             Assert.False(launch.Print);
             Assert.Equal(ReportFormat.None, launch.ReportFormat);
+        }
+
+        [Fact]
+        public void CommandLineImportFindsTheProtocolsTargetForEachFileGivenAndResolvesItsFile()
+        {
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            try
+            {
+                var rawFile = Path.Combine(folder, "plate1.csv");
+                File.WriteAllText(rawFile, "A1,0.25\nA2,0.5\n");
+                var launch = new AnalysisArgumentsOperations().Parse(new[] { "/import-raw:" + rawFile, "/import-sampleids:" + Path.Combine(folder, "ids.csv"), "/calc" });
+
+                // The protocol made for it has a measurements section with its import configuration, and no Sample IDs.
+                var measurements = Fake<IImportTarget>(("get_ImportTargetName", _ => "Measurements"), ("get_DataType", _ => DataType.Measurements), ("get_KnownType", _ => ImportTargetKnownType.Measurements));
+                var importConfig = new Import { ScriptFilePath = "import.cs" };
+                var protocol = Fake<IImportConfigProvider>(
+                    ("GetAllImportTargets", _ => new[] { measurements }),
+                    ("IsMeasurementsImportAllowed", _ => true),
+                    ("GetImportConfigByTargetName", a => (string)a[0] == "Measurements" ? importConfig : null));
+                var log = new Log();
+
+                var setouts = ((ISetoutsCollection)Create("ImportWizard.ImportTargetsTask", launch, protocol, log)).Enumerate().ToList();
+
+                Assert.Equal(2, setouts.Count);
+                Assert.True(setouts[0].IsValid);
+                Assert.Same(measurements, setouts[0].ImportTarget);
+                Assert.Same(importConfig, setouts[0].ImportConfig);
+                Assert.True(setouts[0].TryAllOnError);
+                Assert.False(setouts[1].IsValid);
+                Assert.Equal("Unable to import Sample IDs data, the protocol does not support this data type.", setouts[1].ErrorMessage);
+
+                var resolver = Create("ImportWizard.CommandLineImporter", launch, new DiskFileSystem(log), log);
+                var args = new object[] { setouts[0], null };
+                Assert.True((bool)resolver.GetType().GetMethod("TryResolveSource").Invoke(resolver, args));
+                Assert.Equal(rawFile, ((ImportSource)args[1]).File.Path);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void CommandLineMeasurementsImportIsNotAttemptedWhenTheLicenceForbidsEditing()
+        {
+            var launch = new AnalysisArgumentsOperations().Parse(new[] { "/import-raw:plate1.csv" });
+            var measurements = Fake<IImportTarget>(("get_DataType", _ => DataType.Measurements));
+            var protocol = Fake<IImportConfigProvider>(("GetAllImportTargets", _ => new[] { measurements }), ("IsMeasurementsImportAllowed", _ => false));
+
+            var setouts = ((ISetoutsCollection)Create("ImportWizard.ImportTargetsTask", launch, protocol, new Log())).Enumerate();
+
+            Assert.Empty(setouts);
+        }
+
+        /// <summary>An internal class of the Analysis program's command line path, made by its public constructor.</summary>
+        private static object Create(string typeName, params object[] args)
+        {
+            return Activator.CreateInstance(typeof(ImportSetout).Assembly.GetType(typeName, true), args);
         }
 
         private static IDependencyContainer Container(AnalysisArgumentsOperations operations, bool openedAsProtocol, string[] stored)

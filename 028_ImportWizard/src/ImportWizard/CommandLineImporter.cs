@@ -57,13 +57,13 @@ namespace ImportWizard
         {
             switch (knownType)
             {
-                case ImportTargetKnownType.RawData:
+                case ImportTargetKnownType.Measurements:
                     return new System.ValueTuple<bool, string>(Parameters.IsRawDataImportSet, Parameters.RawDataFilePath);
                 case ImportTargetKnownType.FieldData:
                     return new System.ValueTuple<bool, string>(Parameters.IsFieldDataImportSet, Parameters.FieldDataFilePath);
-                case ImportTargetKnownType.SampleIds:
+                case ImportTargetKnownType.SampleIDs:
                     return new System.ValueTuple<bool, string>(Parameters.IsSampleIDsImportSet, Parameters.SampleIDsFilePath);
-                case ImportTargetKnownType.ContainerIdsBackingMeasurement:
+                case ImportTargetKnownType.ContainerIDs:
                     return new System.ValueTuple<bool, string>(Parameters.IsContainerIDsImportSet, Parameters.ContainerIDsFilePath);
                 default:
                     return new System.ValueTuple<bool, string>(false, null);

@@ -1219,7 +1219,6 @@ namespace Microsoft.Office.Interop.Word
     /// to the interop assembly's own type. If either string changes, the declaration no longer
     /// matches, and casting a Word application object to it fails.
     /// </summary>
-    [global::System.Runtime.InteropServices.ComImport]
     [global::System.Runtime.InteropServices.ComEventInterface(
         typeof(global::Microsoft.Office.Interop.Word.ApplicationEvents4),
         typeof(global::Microsoft.Office.Interop.Word.ApplicationEvents4))]

@@ -27,7 +27,7 @@ namespace ImportWizard
         /// </summary>
         public bool HasError
         {
-            get { return string.IsNullOrEmpty(RichTextMessageToTextConverter.ToText(ErrorMessage)); }
+            get { return string.IsNullOrEmpty((string)ErrorMessage); }
         }
 
         /// <summary>

@@ -1,12 +1,9 @@
 using NormeRex.Common;
 using NormeRex.Data;
 using NormeRex.Data.Import;
-using NormeRex.Data.Measurements;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Controls;
 using NormeRex.Desktop.DataImport;
-using NormeRex.Desktop.DataImportPresentation.Servies;
-using NormeRex.Desktop.Workflow;
 using NormeRex.PlugIns.DataImport;
 using NormeRex.PlugIns.ImportMethod;
 using NormeRex.PlugIns.Logging;
@@ -150,7 +147,7 @@ namespace ImportWizard
             Log.Error(setout.ErrorMessage, LastExceptionHolder.LastException);
             // A new Guid per message means each invalid setout gets its own persistent error
             // instead of replacing an earlier one.
-            SaamProvider.Display(Guid.NewGuid(), SaamMessageType.Error, persist: true, modal: false, setout.ErrorMessage);
+            SaamProvider.Display(Guid.NewGuid(), SaamMessageType.Error, true, false, setout.ErrorMessage);
         }
     }
 }

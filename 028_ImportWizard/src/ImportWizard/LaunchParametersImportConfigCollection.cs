@@ -197,7 +197,7 @@ namespace ImportWizard
         /// <summary>
         /// Matched by data type rather than by name, taking the first target of that type.
         /// </summary>
-        protected override NormeRex.Desktop.DataImport.IImportTarget CreateImportTarget() => FindImportTarget(NormeRex.Data.Import.DataType.Measurements);
+        protected override NormeRex.Desktop.DataImport.IImportTarget CreateImportTarget() => FindImportTarget(NormeRex.Data.DataType.Measurements);
 
         protected override string GetErrorMessage() => "Unable to import measurements data for a protocol without a measurements section.";
     }

@@ -60,7 +60,7 @@ namespace ImportWizard
             return ImportOutcome.CreateFailure(GetErrorMessage());
         }
 
-        protected NormeRex.Desktop.DataImport.IImportTarget FindImportTarget(NormeRex.Data.Import.DataType dataType)
+        protected NormeRex.Desktop.DataImport.IImportTarget FindImportTarget(NormeRex.Data.DataType dataType)
         {
             return ImportConfigProvider.GetAllImportTargets().FirstOrDefault(target => target.DataType == dataType);
         }

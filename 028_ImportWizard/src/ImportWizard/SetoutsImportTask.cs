@@ -75,7 +75,7 @@ namespace ImportWizard
         /// </summary>
         protected override void PrepareTarget(IImportTarget target)
         {
-            if (target.KnownType == ImportTargetKnownType.Plate)
+            if (target.KnownType == ImportTargetKnownType.Measurements)
             {
                 NotificationScreen.UpdateMessage("Reading raw data...");
             }

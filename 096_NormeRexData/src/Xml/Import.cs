@@ -15,5 +15,8 @@ namespace NormeRex.Data.Xml
 
 		/// <summary>The import script's file, a path within the protocol package for a script import.</summary>
 		public string ScriptFilePath { get; set; }
+
+		/// <summary>Where the measurement file to import is found; null when the configuration names none.</summary>
+		public ImportData Data { get; set; }
 	}
 }

@@ -13,5 +13,13 @@ namespace NormeRex.Data.Xml
 		public assaySectionParamEntry[] ParamEntry { get; set; }
 		/// <remarks/>
 		public assaySectionParamTable ParamTable { get; set; }
+		/// <summary>How the section is shown and edited.</summary>
+		[XmlAttribute]
+		public assaySectionType type { get; set; }
+		/// <summary>The name the user gave the section.</summary>
+		[XmlAttribute]
+		public string customName { get; set; }
+		/// <summary>The instructions shown with the section.</summary>
+		public string instruction { get; set; }
 	}
 }

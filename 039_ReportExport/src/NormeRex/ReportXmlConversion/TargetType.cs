@@ -13,6 +13,11 @@ namespace NormeRex.ReportXmlConversion
         /// <summary>
         /// When converting XML, create a view that can be used for previewing the content.
         /// </summary>
-        Preview
+        Preview,
+
+        /// <summary>
+        /// No target chosen (an export request's default).
+        /// </summary>
+        Invalid
     }
 }

@@ -1,0 +1,36 @@
+namespace ImportWizard
+{
+    /// <summary>
+    /// The view model of a plain configuration section (the one the section view model factory makes for a
+    /// <c>PlainConfigSection</c>; the results section is one). Its members stand with the section view models,
+    /// which are not built yet.
+    /// </summary>
+    internal class Container2
+    {
+    }
+
+    /// <summary>
+    /// The view model of a measurements section, whose import targets are shown on tabs (the measurements
+    /// management control's data context). Its members stand with the section view models, which are not built yet.
+    /// </summary>
+    internal class ITabbedImportTarget
+    {
+    }
+
+    /// <summary>
+    /// What a container parameters section's view model is, beside its section: the calibration curve it edits.
+    /// </summary>
+    internal interface CalibrationCurve
+    {
+    }
+
+    /// <summary>
+    /// An item offered in a wizard's list: the text shown and the value it stands for.
+    /// </summary>
+    internal class Box<T>
+    {
+        public string Description { get; set; }
+
+        public T TargetObject { get; set; }
+    }
+}
