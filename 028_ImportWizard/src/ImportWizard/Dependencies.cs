@@ -114,7 +114,7 @@ namespace ImportWizard
 
 namespace ImportWizard
 {
-    sealed class MetaDataArrayHolder
+    sealed partial class MetaDataArrayHolder
     {
         internal static NormeRex.Data.Xml.MetaDataData[] Value;
 

@@ -22,7 +22,7 @@ namespace ImportWizard
 	/// Holder of the base metadata the rack step restores when stepping back; never assigned, so
 	/// the context's metadata is cleared, as the layout step does.
 	/// </summary>
-	internal sealed class MetaDataArrayHolder
+	internal sealed partial class MetaDataArrayHolder
 	{
 		internal static NormeRex.PlugIns.ImportMethod.MetaData[] MetaDataArray;
 	}
