@@ -29,7 +29,7 @@ namespace NormeRex.Desktop.LayoutEditor.Client
         public App()
         {
             Container = new NormeRexDesktopContainer();
-            Container.RegisterInstance(new ApplicationConfiguration(ApplicationName, prependApplicationName: false));
+            Container.RegisterInstance(new ApplicationConfiguration(ApplicationName, false));
             LogInitializer  = Container.Resolve<ILogInitializer>();
             EnhancedSecurity = Container.Resolve<ISecurityManagerClient>();
             FileOperations = Container.Resolve<IProtectedFileOperations>();

@@ -10,7 +10,7 @@ using NormeRex.PlugIns;
 using NormeRex.PlugIns.Configuration;
 
 namespace App {
-    internal partial class NivoApplication : System.Windows.Application {
+    public partial class NivoApplication : System.Windows.Application {
         #region Fields
 
         private readonly NormeRex.PlugIns.IDependencyContainer container = new NormeRexDesktopContainer();

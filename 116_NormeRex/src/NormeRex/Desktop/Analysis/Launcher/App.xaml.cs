@@ -58,7 +58,7 @@ namespace NormeRex.Desktop.Analysis.Launcher
 
             // The path is resolved before sign-in so the view model receives it even though the
             // file is only read later.
-            var launchParameters = new AnalysisLaunchParameters { AssayPackageFilePath = GetFromFilePath(e) };
+            var launchParameters = new NormeRex.PlugIns.AnalysisLaunchParameters { AssayPackageFilePath = GetFromFilePath(e) };
             
             var securityManager = Container.Resolve<ISecurityManagerClient>();
             // Sign-in is only required when the security manager reports it is enabled.
@@ -93,7 +93,7 @@ namespace NormeRex.Desktop.Analysis.Launcher
             // rather than a reflection or dependency wrapper.
             var exception = GetInnerException(e.Exception);
 
-            var result = MessageBox.Show("An internal error occurred while processing the operation. Please contact support for more information:\n" + exception.Message, ApplicationCaption, MessageBoxButton.OK, MessageBoxImage.Hand);
+            var result = System.Windows.MessageBox.Show("An internal error occurred while processing the operation. Please contact support for more information:\n" + exception.Message, ApplicationCaption, MessageBoxButton.OK, MessageBoxImage.Hand);
             // Marking the exception handled stops the default crash dialog; the application still
             // closes right after the message.
             e.Handled = true;

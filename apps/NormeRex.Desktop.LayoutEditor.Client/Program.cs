@@ -1,0 +1,18 @@
+using System;
+
+namespace NormeRex.Desktop.LayoutEditor.Client
+{
+    /// <summary>
+    /// The Layout Editor client's start (164): runs the program's App (built in the library).
+    /// </summary>
+    internal static class Program
+    {
+        [STAThread]
+        private static void Main()
+        {
+            var app = new App();
+            app.InitializeComponent();
+            app.Run();
+        }
+    }
+}
