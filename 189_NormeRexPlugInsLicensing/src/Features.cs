@@ -83,6 +83,11 @@ namespace NormeRex.PlugIns.Licensing
         /// <summary>
         /// Applications with a theme of their own (a protocol's logo).
         /// </summary>
-        ThemeableApplications = 16384
+        ThemeableApplications = 16384,
+
+        /// <summary>
+        /// Data certification by the desktop's RSA certificate (the Certificate Validator).
+        /// </summary>
+        DesktopRsa = 32768
     }
 }

@@ -3,7 +3,6 @@ using CertificateValidation;
 using NormeRex.DataCertification;
 using NormeRex.Desktop.DataCertification.Validator.ViewModels;
 using NormeRex.Desktop.Shared;
-using NormeRex.Desktop.Shared.Enums;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Licensing;
 
@@ -30,8 +29,7 @@ namespace NormeRex.Desktop.DataCertification.Validator
         {
             // A failed licence check shows its own messages, so startup only has to shut down
             // here.
-            if (!_licenseValidator.ValidateWithMessages(NormeRexModule.PlateReader,
-                RoleType.DataCertification.GetDescription()))
+            if (!_licenseValidator.ValidateWithMessages())
             {
                 Shutdown();
                 return;
