@@ -5,7 +5,7 @@ namespace Charting {
         public static System.Windows.FrameworkElement CreateMarkerShape(NormeRex.Data.Xml.Marker marker, double height, System.Windows.Media.Brush colour) {
             System.Windows.FrameworkElement mark = null;
             switch (marker) {
-                case NormeRex.Data.Xml.Marker.CIRCLE:
+                case NormeRex.Data.Xml.Marker.Circle:
                     mark = new System.Windows.Shapes.Ellipse {
                         Width = height,
                         Height = height,
@@ -13,7 +13,7 @@ namespace Charting {
                         IsHitTestVisible = false
                     };
                     break;
-                case NormeRex.Data.Xml.Marker.TRIANGLERIGHT:
+                case NormeRex.Data.Xml.Marker.Triangle:
                     mark = new System.Windows.Shapes.Polygon {
                         Fill = colour,
                         IsHitTestVisible = false,
@@ -25,7 +25,7 @@ namespace Charting {
                         Stretch = System.Windows.Media.Stretch.Fill
                     };
                     break;
-                case NormeRex.Data.Xml.Marker.DIAMOND:
+                case NormeRex.Data.Xml.Marker.Diamond:
                     mark = new System.Windows.Shapes.Polygon {
                         Fill = colour,
                         IsHitTestVisible = false,
@@ -39,7 +39,7 @@ namespace Charting {
                         SnapsToDevicePixels = true
                     };
                     break;
-                case NormeRex.Data.Xml.Marker.SQUARE:
+                case NormeRex.Data.Xml.Marker.Square:
                     mark = new System.Windows.Shapes.Polygon {
                         Fill = colour,
                         IsHitTestVisible = false,

@@ -3,6 +3,7 @@ using System.Linq;
 using NormeRex.Data.Xml;
 using SciChart.Charting.Model.DataSeries;
 using SciChart.Charting.Visuals.Axes;
+using SciChart.Charting.Visuals.Axes.LogarithmicAxis;
 using SciChart.Charting.Visuals.RenderableSeries;
 using SciChart.Core.Extensions;
 using SciChart.Data.Model;
@@ -50,7 +51,7 @@ namespace Charting { internal class AnalysisSeries : FastLineRenderableSeries {
 		// resamples it instead of stretching old points.
 		DataSeries.Clear();
 
-		if (XAxis as LogarithmicAxis != null) {
+		if (XAxis as LogarithmicNumericAxis != null) {
 			LogarithmicFunction();
 		}
 		else {
@@ -60,7 +61,7 @@ namespace Charting { internal class AnalysisSeries : FastLineRenderableSeries {
 		base.InternalDraw(renderContext, renderPassData);
 
 		if (ErrorBarPoints != null) {
-			ErrorBarRenderer.DrawErrorBars(renderContext, ErrorBarPoints, XAxis, YAxis, Stroke);
+			ErrorBarRenderer.Draw(renderContext, ErrorBarPoints, XAxis, YAxis, Stroke);
 		}
 	}
 
@@ -87,7 +88,7 @@ namespace Charting { internal class AnalysisSeries : FastLineRenderableSeries {
 	private void AppendLastYValueToXAxisVisibleRangeThreshold(XyDataSeries<Double, Double> dataSeries) {
 		// Only a logarithmic Y axis gets points inserted where the curve crosses its limits. A NaN
 		// crossing fails both range checks and is skipped.
-		if (YAxis as LogarithmicAxis != null) {
+		if (YAxis as LogarithmicNumericAxis != null) {
 			Double minYValueFromMinXVisibleRangeThreshold = GetXValueFromYValue(YAxis.VisibleRange.Min.ToDouble());
 
 			if (minYValueFromMinXVisibleRangeThreshold >= XAxis.VisibleRange.Min.ToDouble()) {

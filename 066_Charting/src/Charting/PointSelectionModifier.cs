@@ -19,7 +19,6 @@ using SciChart.Core.Extensions;
 using NormeRex.Desktop.AnalysisControls.UserControls;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.AnalysisControl;
-using NormeRex.PlugIns.DI;
 
 namespace Charting
 {

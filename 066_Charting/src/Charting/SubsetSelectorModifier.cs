@@ -59,14 +59,14 @@ namespace Charting
         {
             string tagNames =
                 this.subsetSelectors.Where(
-                        selector => selector.c5b2e064439249252b72acce07ad5e95b(this.currentSelector))
+                        selector => selector.Contains(this.currentSelector))
                     .Select(selector => selector.Tag?.Name)
                     .Aggregate((left, right) => left + ", " + right);
 
             NormeRex.Desktop.AnalysisControls.KineticSubsetSelectorType selectorType =
-                this.subsetSelectors.FirstOrDefault(selector => selector.c5b2e064439249252b72acce07ad5e95b(this.currentSelector)).LowerBorder == this.currentSelector
-                    ? NormeRex.Desktop.AnalysisControls.KineticSubsetSelectorType.SubtractedFromPrevious
-                    : NormeRex.Desktop.AnalysisControls.KineticSubsetSelectorType.AddedToPrevious;
+                this.subsetSelectors.FirstOrDefault(selector => selector.Contains(this.currentSelector)).LowerBorder == this.currentSelector
+                    ? NormeRex.Desktop.AnalysisControls.KineticSubsetSelectorType.LowBorder
+                    : NormeRex.Desktop.AnalysisControls.KineticSubsetSelectorType.HighBorder;
 
             NormeRex.Desktop.AnalysisControls.CustomEventArgs.SelectorPositionChangedEventArgs args = new NormeRex.Desktop.AnalysisControls.CustomEventArgs.SelectorPositionChangedEventArgs(
                 NormeRex.Desktop.AnalysisControls.AnalysisControl.SelectorPositionChangedEvent, DoubleUnbox.Unbox(this.currentSelector.DataSeries.XValues[0]), selectorType, tagNames);
@@ -168,7 +168,7 @@ namespace Charting
             // Only pairs that hold the line now being dragged get their highlighted range
             // refreshed here.
             foreach (var selector in this.subsetSelectors.Where(
-                         candidate => candidate.c5b2e064439249252b72acce07ad5e95b(this.currentSelector)))
+                         candidate => candidate.Contains(this.currentSelector)))
             {
                 this.UpdateFlaggedSeriesRange(selector);
             }
@@ -239,7 +239,7 @@ namespace Charting
                 return;
 
             BorderConstraintTracker subsetSelector = this.subsetSelectors.FirstOrDefault(
-                selector => selector.c5b2e064439249252b72acce07ad5e95b(this.currentSelector));
+                selector => selector.Contains(this.currentSelector));
 
             if (subsetSelector == null)
             {
@@ -259,7 +259,7 @@ namespace Charting
             this.accumulatedOffset += offset;
 
             foreach (var selector in this.subsetSelectors.Where(
-                         candidate => candidate.c5b2e064439249252b72acce07ad5e95b(this.currentSelector)))
+                         candidate => candidate.Contains(this.currentSelector)))
             {
                 this.UpdateFlaggedSeriesRange(selector);
             }
@@ -367,7 +367,7 @@ namespace Charting
             this.lastMousePoint = mousePoint;
 
             foreach (var selector in this.subsetSelectors.Where(
-                         candidate => candidate.c5b2e064439249252b72acce07ad5e95b(this.currentSelector)))
+                         candidate => candidate.Contains(this.currentSelector)))
             {
                 this.UpdateFlaggedSeriesRange(selector);
             }
@@ -389,7 +389,7 @@ namespace Charting
             }
 
             foreach (var selector in this.subsetSelectors.Where(
-                         candidate => candidate.c5b2e064439249252b72acce07ad5e95b(this.currentSelector)))
+                         candidate => candidate.Contains(this.currentSelector)))
             {
                 this.UpdateFlaggedSeriesRange(selector);
             }
@@ -421,7 +421,7 @@ namespace Charting
         {
             return
                 this.subsetSelectors.Any(
-                    selector => selector.c5b2e064439249252b72acce07ad5e95b(series));
+                    selector => selector.Contains(series));
         }
 
         /// <summary>
@@ -512,7 +512,7 @@ namespace Charting
             }
 
             foreach (var selector in
-                this.subsetSelectors.Where(candidate => candidate.c5b2e064439249252b72acce07ad5e95b(series)))
+                this.subsetSelectors.Where(candidate => candidate.Contains(series)))
             {
                 double lowerX = DoubleUnbox.Unbox(selector.LowerBorder.DataSeries.XValues[0]);
                 double upperX = DoubleUnbox.Unbox(selector.UpperBorder.DataSeries.XValues[0]);

@@ -29,5 +29,11 @@ namespace NormeRex.Data.Pmc
 			// ReSharper disable once HeapView.ObjectAllocation.Evident
 			return reference.IsPosition ? new FlagReference(reference.Container, reference.Matrix, reference.Position, flagState) : new FlagReference(reference.Container, reference.Matrix, reference.Position, reference.Point, flagState);
 		}
+
+		/// <summary>The id of the flagged element (a point's id on the chart), for a point flag.</summary>
+		public string PmcElementId { get; set; }
+
+		/// <summary>The vertical value (Y) at which a position flag flags the points of the chart's series.</summary>
+		public double Vertical { get; set; }
 	}
 }

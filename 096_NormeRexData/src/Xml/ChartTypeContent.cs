@@ -10,5 +10,12 @@ namespace NormeRex.Data.Xml {
         
         public ChartTypeContent() {
         }
+        
+        /// <remarks/>
+        public Report Report { get; set; }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string Tag { get; set; }
     }
 }

@@ -325,5 +325,9 @@ namespace NormeRex.Data.Xml
         {
             return (ChartTypeDataSeries)this.MemberwiseClone();
         }
+
+        /// <summary>The area the series fills (any text turns the fill on; the chart control draws no fill of its own).</summary>
+        [XmlAttribute()]
+        public string SeriesFillArea { get; set; }
     }
 }

@@ -10,5 +10,17 @@ namespace NormeRex.Data.Xml {
         
         public ChartTypeDataSeriesErrorBars() {
         }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public double X { get; set; }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public double Y { get; set; }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public double Error { get; set; }
     }
 }

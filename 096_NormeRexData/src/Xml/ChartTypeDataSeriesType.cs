@@ -31,5 +31,26 @@ namespace NormeRex.Data.Xml
 
         /// <remarks/>
         SinglePointAxisMarker,
+
+        /// <remarks/>
+        Curve,
+
+        /// <remarks/>
+        Band,
+
+        /// <remarks/>
+        Break,
+
+        /// <remarks/>
+        FillPoint,
+
+        /// <remarks/>
+        FillLine,
+
+        /// <remarks/>
+        Span,
+
+        /// <remarks/>
+        colorPlotPoint,
     }
 }

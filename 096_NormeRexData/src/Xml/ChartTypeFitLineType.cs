@@ -16,5 +16,11 @@ namespace NormeRex.Data.Xml
 
         /// <remarks/>
         Defined,
+
+        /// <remarks/>
+        Curve,
+
+        /// <remarks/>
+        Spline,
     }
 }

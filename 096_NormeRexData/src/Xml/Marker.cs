@@ -19,5 +19,8 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         Cross,
+        
+        /// <remarks/>
+        Diamond,
     }
 }

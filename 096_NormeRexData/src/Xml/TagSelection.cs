@@ -7,5 +7,11 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         Multi,
+        
+        /// <remarks/>
+        Normal,
+        
+        /// <remarks/>
+        Single,
     }
 }

@@ -2,20 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Charting
-{
-    internal static class BuildInfo
-    {
-        public static readonly DateTime ReleaseDate = new DateTime(2024, 06, 27);
-    }
-}
-namespace Charting
-{
-    internal class AssemblyInfoAttribute : Attribute
-    {
-        public AssemblyInfoAttribute(string str) { }
-    }
-}
+// Other copy built: Charting.BuildInfo stands in 068 (Charting/BuildInfo.cs) and Charting.AssemblyInfoAttribute in 270;
+// this file's copies (used nowhere) are dropped.
 namespace Charting
 {
     using NormeRex.Data.Pmc;
@@ -171,7 +159,7 @@ namespace Charting
             string positionId = Layout.GetPositionId((uint)(positionIndex + 1));
             // Every series starts hidden, and ChartBuilder shows only the first one. In a preview
             // layout the tag is just the position id. Otherwise it is "sampleName,positionId".
-            ChartTypeDataSeries series = new ChartTypeDataSeries { Point = points, Type = ChartTypeDataSeriesType.Position, Hidden = true, HiddenSpecified = true, Name = ChartHelpers.GenerateSeriesName(PointType.tba, positionIndex + 1, 1, TextHolder.Text), Tags = IsPreviewLayout ? positionId : GetSampleName(sampleInfo) + "," + positionId, MatrixIndex = matrixIndex + 1, MatrixIndexSpecified = true, ContainerIndex = containerIndex + 1, ContainerIndexSpecified = true };
+            ChartTypeDataSeries series = new ChartTypeDataSeries { Point = points, Type = ChartTypeDataSeriesType.General, Hidden = true, HiddenSpecified = true, Name = ChartHelpers.GenerateSeriesName(PointType.Input, positionIndex + 1, 1, TextHolder.Text), Tags = IsPreviewLayout ? positionId : GetSampleName(sampleInfo) + "," + positionId, MatrixIndex = matrixIndex + 1, MatrixIndexSpecified = true, ContainerIndex = containerIndex + 1, ContainerIndexSpecified = true };
             return series;
         }
         private IEnumerable<ChartTypeDataSeriesPoint> GetPoints(IPosition position)

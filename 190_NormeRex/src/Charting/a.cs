@@ -11,10 +11,7 @@ namespace Charting
 }
 namespace Charting
 {
-    internal sealed class EditorHolder
-    {
-        internal static NormeRex.Desktop.MeasurementsEditor.MeasurementsEditor Editor;
-    }
+    // The editor's holder (EditorHolder, of 190's MeasurementsEditor, which is not in: README) is dropped; nothing reads it.
     internal sealed class TextHolder
     {
         internal static string Text;

@@ -4,6 +4,8 @@ namespace SciChart.Charting.Visuals.Axes
 {
     using System;
     using System.Collections.ObjectModel;
+    using SciChart.Charting.Numerics.CoordinateCalculators;
+    using SciChart.Charting.Visuals;
     using SciChart.Data.Model;
 
     public interface IAxis
@@ -15,10 +17,44 @@ namespace SciChart.Charting.Visuals.Axes
         void AnimateVisibleRangeTo(IRange range, TimeSpan duration);
 
         void ZoomBy(double minFraction, double maxFraction);
+
+        ISciChartSurface ParentSurface { get; set; }
+
+        IRange DataRange { get; }
+
+        ICoordinateCalculator<double> GetCurrentCoordinateCalculator();
+
+        double GetCoordinate(IComparable value);
+
+        event EventHandler<VisibleRangeChangedEventArgs> VisibleRangeChanged;
+
+        SciChart.Charting.Visuals.Axes.LabelProviders.NumericLabelProvider LabelProvider { get; set; }
+
+        string AxisTitle { get; set; }
+    }
+
+    public class VisibleRangeChangedEventArgs : EventArgs
+    {
+        public VisibleRangeChangedEventArgs(IRange oldRange, IRange newRange)
+        {
+            OldVisibleRange = oldRange;
+            NewVisibleRange = newRange;
+        }
+
+        public IRange OldVisibleRange { get; }
+
+        public IRange NewVisibleRange { get; }
     }
 
     public class AxisCollection : ObservableCollection<IAxis>
     {
+        public void ForEach(Action<IAxis> action)
+        {
+            foreach (var axis in this)
+            {
+                action(axis);
+            }
+        }
     }
 }
 

@@ -20,5 +20,7 @@ namespace SciChart.Charting.Numerics.CoordinateCalculators
         where T : IComparable
     {
         double GetCoordinate(T dataValue);
+
+        T GetDataValue(double pixelCoordinate);
     }
 }

@@ -38,6 +38,14 @@ namespace SciChart.Charting.Model.DataSeries
 
         public string SeriesName { get; set; }
 
+        public bool AcceptsUnsortedData { get; set; }
+
+        /// <summary>Suspends the updates of the series' chart until the returned object is disposed (the stand-in draws nothing).</summary>
+        public IDisposable SuspendUpdates()
+        {
+            return new Suspension();
+        }
+
         public void Clear()
         {
             xValues.Clear();
@@ -49,6 +57,13 @@ namespace SciChart.Charting.Model.DataSeries
             xValues.Add(x);
             yValues.Add(y);
         }
+
+        private sealed class Suspension : IDisposable
+        {
+            public void Dispose()
+            {
+            }
+        }
     }
 
     public class XyDataSeries<TX, TY> : DataSeries<TX, TY>
@@ -58,6 +73,24 @@ namespace SciChart.Charting.Model.DataSeries
         public void Append(TX x, TY y)
         {
             AppendPoint(x, y);
+        }
+
+        public void Append(IEnumerable<TX> x, IEnumerable<TY> y)
+        {
+            using (var xs = x.GetEnumerator())
+            using (var ys = y.GetEnumerator())
+            {
+                while (xs.MoveNext() && ys.MoveNext())
+                {
+                    AppendPoint(xs.Current, ys.Current);
+                }
+            }
+        }
+
+        public void Insert(int index, TX x, TY y)
+        {
+            ((List<TX>)XValues).Insert(index, x);
+            ((List<TY>)YValues).Insert(index, y);
         }
     }
 }

@@ -31,6 +31,26 @@ namespace SciChart.Charting.ChartModifiers
         public virtual void OnModifierDoubleClick(ModifierMouseArgs e)
         {
         }
+
+        public virtual void OnModifierMouseDown(ModifierMouseArgs e)
+        {
+        }
+
+        public virtual void OnModifierMouseMove(ModifierMouseArgs e)
+        {
+        }
+
+        public virtual void OnModifierMouseUp(ModifierMouseArgs e)
+        {
+        }
+
+        /// <summary>The layer over the chart where modifiers put their shapes.</summary>
+        public ChartModifierSurface ModifierSurface { get; } = new ChartModifierSurface();
+    }
+
+    public class ChartModifierSurface
+    {
+        public System.Collections.ObjectModel.ObservableCollection<System.Windows.UIElement> Children { get; } = new System.Collections.ObjectModel.ObservableCollection<System.Windows.UIElement>();
     }
 
     public class MouseWheelZoomModifier : ChartModifierBase

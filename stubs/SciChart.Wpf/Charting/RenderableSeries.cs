@@ -16,6 +16,8 @@ namespace SciChart.Charting.Visuals.PointMarkers
 
         Color Fill { get; set; }
 
+        double Height { get; set; }
+
         void Draw(IRenderContext2D context, IEnumerable<Point> centers);
     }
 }
@@ -42,7 +44,7 @@ namespace SciChart.Charting.Visuals.RenderableSeries
         bool IsVerticalChart { get; }
     }
 
-    public abstract class BaseRenderableSeries : ContentControl
+    public abstract class BaseRenderableSeries : ContentControl, IRenderableSeries
     {
         public IDataSeries DataSeries { get; set; }
 
@@ -65,6 +67,82 @@ namespace SciChart.Charting.Visuals.RenderableSeries
         {
             return PointMarker;
         }
+
+        public bool AntiAliasing { get; set; }
+
+        public double[] StrokeDashArray { get; set; }
+
+        public bool IsSelected { get; set; }
+
+        /// <summary>The surface the series is shown on (set when the surface takes the series; null before).</summary>
+        public SciChart.Charting.Visuals.ISciChartSurface ParentSurface { get; set; }
+
+        public SciChart.Charting.Visuals.ISciChartSurface GetParentSurface()
+        {
+            return ParentSurface;
+        }
+
+        protected virtual void InternalDraw(IRenderContext2D renderContext, IRenderPassData renderPassData)
+        {
+        }
+
+        protected void OnInvalidateParentSurface()
+        {
+        }
+
+        /// <summary>Whether the series draws point markers (it has one).</summary>
+        public bool ContainsMarkers => PointMarker != null;
+
+        /// <summary>
+        /// The nearest data point to a pixel point: hit when it lies within the radius (half the marker's size, at
+        /// least 5 pixels) of that point.
+        /// </summary>
+        public virtual HitTestInfo HitTest(System.Windows.Point rawPoint, double hitTestRadius = 0, bool interpolate = false)
+        {
+            var result = new HitTestInfo { DataSeriesIndex = -1 };
+            if (DataSeries == null || XAxis == null || YAxis == null)
+            {
+                return result;
+            }
+
+            var radius = hitTestRadius > 0 ? hitTestRadius : System.Math.Max(5, (PointMarker as System.Windows.FrameworkElement)?.Height / 2 ?? 0);
+            var xCalc = XAxis.GetCurrentCoordinateCalculator();
+            var yCalc = YAxis.GetCurrentCoordinateCalculator();
+            var best = double.MaxValue;
+            for (int i = 0; i < DataSeries.Count; i++)
+            {
+                var point = new System.Windows.Point(
+                    xCalc.GetCoordinate(System.Convert.ToDouble(DataSeries.XValues[i])),
+                    yCalc.GetCoordinate(System.Convert.ToDouble(DataSeries.YValues[i])));
+                var distance = (point - rawPoint).Length;
+                if (distance < best)
+                {
+                    best = distance;
+                    result.DataSeriesIndex = i;
+                    result.HitTestPoint = point;
+                    result.IsHit = distance <= radius;
+                }
+            }
+
+            if (interpolate && !result.IsHit)
+            {
+                // Between points: a hit when the pixel point lies within the radius of the line joining two neighbours.
+                for (int i = 1; i < DataSeries.Count; i++)
+                {
+                    var a = new System.Windows.Point(xCalc.GetCoordinate(System.Convert.ToDouble(DataSeries.XValues[i - 1])), yCalc.GetCoordinate(System.Convert.ToDouble(DataSeries.YValues[i - 1])));
+                    var b = new System.Windows.Point(xCalc.GetCoordinate(System.Convert.ToDouble(DataSeries.XValues[i])), yCalc.GetCoordinate(System.Convert.ToDouble(DataSeries.YValues[i])));
+                    var segment = b - a;
+                    var t = segment.LengthSquared > 0 ? System.Math.Max(0, System.Math.Min(1, ((rawPoint - a) * segment) / segment.LengthSquared)) : 0;
+                    if ((rawPoint - (a + segment * t)).Length <= radius)
+                    {
+                        result.IsHit = true;
+                        break;
+                    }
+                }
+            }
+
+            return result;
+        }
     }
 
     public abstract class CustomRenderableSeries : BaseRenderableSeries
@@ -77,9 +155,26 @@ namespace SciChart.Charting.Visuals.RenderableSeries
 
 namespace SciChart.Charting.Visuals.Annotations
 {
+    using System;
     using System.Windows.Controls;
 
-    public abstract class AnnotationBase : ContentControl
+    public abstract class AnnotationBase : ContentControl, IAnnotation
     {
+        public IComparable X1 { get; set; }
+
+        public IComparable Y1 { get; set; }
+
+        public bool IsHidden { get; set; }
+
+        public AnnotationCoordinateMode CoordinateMode { get; set; }
+
+        public AnnotationCanvas AnnotationCanvas { get; set; }
+
+        public VerticalAnchorPoint VerticalAnchorPoint { get; set; }
+
+        public HorizontalAnchorPoint HorizontalAnchorPoint { get; set; }
+
+        /// <summary>The surface the annotation is on (set when the surface takes it; null before).</summary>
+        public SciChart.Charting.Visuals.ISciChartSurface ParentSurface { get; set; }
     }
 }

@@ -12,5 +12,11 @@ namespace SciChart.Charting.Visuals
         AxisCollection YAxes { get; }
 
         IDisposable SuspendUpdates();
+
+        System.Collections.ObjectModel.ObservableCollection<SciChart.Charting.Visuals.RenderableSeries.IRenderableSeries> RenderableSeries { get; }
+
+        SciChart.Charting.Visuals.Annotations.AnnotationCollection Annotations { get; }
+
+        object GridLinesPanel { get; }
     }
 }

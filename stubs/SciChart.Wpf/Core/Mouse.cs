@@ -17,5 +17,17 @@ namespace SciChart.Core.Utility.Mouse
         public int Delta { get; set; }
 
         public bool Handled { get; set; }
+
+        public System.Windows.Point MousePoint { get; set; }
+
+        public MouseButtons MouseButtons { get; set; }
+    }
+
+    public enum MouseButtons
+    {
+        None,
+        Left,
+        Middle,
+        Right
     }
 }

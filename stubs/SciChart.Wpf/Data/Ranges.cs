@@ -8,6 +8,10 @@ namespace SciChart.Data.Model
         IComparable Min { get; set; }
 
         IComparable Max { get; set; }
+
+        IComparable Diff { get; }
+
+        bool IsDefined { get; }
     }
 }
 

@@ -15,5 +15,15 @@ namespace SciChart.Drawing.Common
         IPen2D CreatePen(Color color, bool antiAliasing, float strokeThickness, double opacity, double[] strokeDashArray, PenLineCap strokeEndLineCap);
 
         void DrawLine(IPen2D pen, Point pt1, Point pt2);
+
+        void DrawLines(IPen2D pen, System.Collections.Generic.IEnumerable<Point> points);
+
+        void Clear();
+
+        ISprite2D CreateSprite(FrameworkElement element);
+
+        void DrawSprite(ISprite2D sprite, Rect sourceRect, Point destination);
+
+        void DrawSprites(ISprite2D sprite, System.Collections.Generic.IEnumerable<Rect> destinations);
     }
 }

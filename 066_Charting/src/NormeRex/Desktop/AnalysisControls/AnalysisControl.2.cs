@@ -202,10 +202,10 @@ namespace NormeRex.Desktop.AnalysisControls
                 {
                     // Axis Item0 drives the series selector and Item1 the axis selector; other
                     // axis ids get no selector.
-                    case ChartTypeAxisID.Item0:
+                    case ChartTypeAxisID.X:
                         ConfigureUnitsSelector(SeriesComboBox, axis);
                         break;
-                    case ChartTypeAxisID.Item1:
+                    case ChartTypeAxisID.Y:
                         ConfigureUnitsSelector(AxisComboBox, axis);
                         break;
                 }
@@ -338,11 +338,11 @@ namespace NormeRex.Desktop.AnalysisControls
         {
             switch (fontWeight)
             {
-                case SciChartFontWeight.light:
+                case SciChartFontWeight.Light:
                     // OpenType weights cover 1 to 999, so light and bold map to the extremes and
                     // anything else to normal weight 400.
                     return System.Windows.FontWeight.FromOpenTypeWeight(1);
-                case SciChartFontWeight.bold:
+                case SciChartFontWeight.Bold:
                     return System.Windows.FontWeight.FromOpenTypeWeight(999);
                 default:
                     return System.Windows.FontWeight.FromOpenTypeWeight(400);

@@ -264,7 +264,7 @@ namespace NormeRex.Desktop.AnalysisControls
             try
             {
                 FlaggablePoints.Clear();
-                var mainPanelSeries = ChartSurface.RenderableSeries.Where(s => !(s is ThresholdRenderableSeries));
+                var mainPanelSeries = ChartSurface.RenderableSeries.Where(s => !(s is ReferenceLineSeries));
 
                 foreach (var renderableSeries in mainPanelSeries.OfType<IFlaggableChartSeries>())
                 {

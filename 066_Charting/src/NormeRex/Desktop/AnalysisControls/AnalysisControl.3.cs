@@ -21,7 +21,7 @@ namespace NormeRex.Desktop.AnalysisControls {
         {
             // Log axes drop points at or below zero, and ignore configured bounds that are not
             // positive, because such values have no logarithm.
-            var isLinear = axis.Type == ChartTypeAxisType.Linear;
+            var isLinear = axis.Type == ChartTypeAxisType.Lin;
             // The bounds start inverted so that the first accepted value sets both. If no point is
             // accepted and no bound is configured, they stay at Double.MaxValue and
             // Double.MinValue when passed to ShiftLogRange.
@@ -218,7 +218,7 @@ namespace NormeRex.Desktop.AnalysisControls {
                     RenderFitLineSeries(series, fitLine, multipleSeries, customSeriesInfo, seriesIsVisible);
                     break;
 
-                case ChartTypeDataSeriesType.Line:
+                case ChartTypeDataSeriesType.General:
                     RenderLineSeries(series, multipleSeries, seriesPointsInformation, seriesIsVisible, customSeriesInfo);
                     break;
 
@@ -235,7 +235,7 @@ namespace NormeRex.Desktop.AnalysisControls {
                     break;
                 }
 
-                case ChartTypeDataSeriesType.Raw:
+                case ChartTypeDataSeriesType.InputPoints:
                     RenderPointMarkers(series, seriesPointsInformation, customSeriesInfo);
                     break;
 
@@ -258,7 +258,7 @@ namespace NormeRex.Desktop.AnalysisControls {
                 var appearanceWrapper = CreateSeriesAppearance(series);
                 // Raw points are drawn through the line-series path. The third-to-last argument,
                 // passed as false, differs from the true used by the line and band paths.
-                AddRenderLineSeries(seriesPointsInformation, appearanceWrapper, seriesColours, null, false
+                AddRenderLineSeries(seriesPointsInformation, appearanceWrapper, seriesColours, series, false
                     , seriesHide, customSeriesInfo);
             }));
         }
@@ -326,10 +326,10 @@ namespace NormeRex.Desktop.AnalysisControls {
                 wrapper.MarkerColor = DefaultMarkerColor;
                 // A Raw series with no appearance gets a marker size of 5. Every other series type
                 // gets DefaultPointMarkerSize.
-                wrapper.MarkerSize = series.Type == ChartTypeDataSeriesType.Raw
+                wrapper.MarkerSize = series.Type == ChartTypeDataSeriesType.InputPoints
                     ? 5
                     : DefaultPointMarkerSize;
-                wrapper.MarkerType = Marker.Ellipse;
+                wrapper.MarkerType = Marker.Circle;
             }
             else
             {

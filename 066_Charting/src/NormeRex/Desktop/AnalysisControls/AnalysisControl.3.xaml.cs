@@ -166,7 +166,7 @@ namespace NormeRex.Desktop.AnalysisControls
                         if (cursorSeries.Count == 2)
                         {
                             this.Owner.SelectFitLineSeries(cursorSeries, tagValue, out ErrorBarSeries firstSeries, out ErrorBarSeries secondSeries);
-                            this.Owner.DataSelector.AddFitLines(firstSeries, secondSeries, tagValue);
+                            this.Owner.DataSelector.AddSubsetSelector(firstSeries, secondSeries, tagValue);
                         }
                     }
                 }
@@ -174,7 +174,7 @@ namespace NormeRex.Desktop.AnalysisControls
                 // A default selector is created only if none exists yet, so repeated loads do not
                 // stack selectors. NaN left or right bounds in the setup fall back to the current
                 // X axis range.
-                if (!this.Owner.DataSelector.HasSelector())
+                if (!this.Owner.DataSelector.HasSelectors())
                 {
                     this.Owner.GetXAxisRange(out double minX, out double maxX, null);
                     double left = !double.IsNaN(this.ChartConfig.KineticSubsetSelectorLeft) ? this.ChartConfig.KineticSubsetSelectorLeft : minX;
@@ -182,7 +182,7 @@ namespace NormeRex.Desktop.AnalysisControls
                     // An unparsable colour string makes ConvertFromString throw rather than return
                     // null. The DefaultLineColor fallback covers only a null result.
                     var selectorColor = (Color)(ColorConverter.ConvertFromString(this.ChartConfig.KineticSubsetSelectorColour) ?? (object)this.Owner.DefaultLineColor);
-                    this.Owner.DataSelector.CreateSelector(
+                    this.Owner.DataSelector.AddSelectorPair(
                         left,
                         right,
                         minX,
@@ -226,7 +226,7 @@ namespace NormeRex.Desktop.AnalysisControls
                     // shown.
                     if (this.ChartConfig.Description.Any(DelegateCache.Shared.HasTag))
                     {
-                        if (this.Owner.TagSelection == NormeRex.Data.Xml.TagSelection.Multiple)
+                        if (this.Owner.TagSelection == NormeRex.Data.Xml.TagSelection.Multi)
                         {
                             // Tagged descriptions support single tag selection only, so multiple
                             // selection throws here.
@@ -315,7 +315,7 @@ namespace NormeRex.Desktop.AnalysisControls
                 foreach (ChartTypeAxis axisElement in this.ChartConfig.Axis)
                 {
                     NumericAxis axis;
-                    if (axisElement.Type != ChartTypeAxisType.Logarithmic)
+                    if (axisElement.Type != ChartTypeAxisType.Log)
                     {
                         axis = new SelectorHost();
                     }
@@ -421,7 +421,7 @@ namespace NormeRex.Desktop.AnalysisControls
             {
                 // Line, Curve and Band series keep NaN and infinite points, which still reach
                 // Append. Every other series type silently skips them.
-                if (this.Series.Type != ChartTypeDataSeriesType.Line &&
+                if (this.Series.Type != ChartTypeDataSeriesType.General &&
                     this.Series.Type != ChartTypeDataSeriesType.Curve &&
                     this.Series.Type != ChartTypeDataSeriesType.Band)
                 {

@@ -126,7 +126,7 @@ namespace NormeRex.Desktop.AnalysisControls
             // flag.Position is zero-based, while the generated series name uses a one-based
             // position.
             string dataSeriesName =
-                ChartHelpers.GenerateSeriesName(PointType.DataPoint, flag.Position + 1, 1, StringHolder.Text);
+                ChartHelpers.GenerateSeriesName(PointType.Input, flag.Position + 1, 1, StringHolder.Text);
 
             IEnumerable<FlaggedLineRenderableSeries> series =
                 ChartSurface.RenderableSeries.OfType<FlaggedLineRenderableSeries>()
@@ -220,7 +220,7 @@ namespace NormeRex.Desktop.AnalysisControls
             // ChartSurface.Annotations inside the loop. Enumerating the live collection while
             // removing would throw.
             foreach (CustomMarker customMarker in (from CustomMarker customMarker in ChartSurface.Annotations.OfType<CustomMarker>()
-                                                  where customMarker.IsBorderline
+                                                  where customMarker.IsFlagged
                                                   select customMarker).ToList())
             {
                 // Markers are matched to points by Id, not by coordinates.

@@ -1,13 +1,10 @@
 using NormeRex.Desktop.AnalysisControls.CustomEventArgs;
-using NormeRex.Desktop.AnalysisControls.PlotModifiers;
 using NormeRex.Desktop.AnalysisControls.Tags;
 using NormeRex.Desktop.AnalysisControls.UserControls;
 using NormeRex.Desktop.Controls;
-using NormeRex.Desktop.Resources;
-using NormeRex.Management;
 using SciChart.Charting.Visuals.Axes;
 using SciChart.Charting.Visuals.Axes.LabelProviders;
-using SciChart.Charting.Visuals.Renderableseries;
+using SciChart.Charting.Visuals.RenderableSeries;
 using SciChart.Data.Model;
 using System;
 using System.Collections.Generic;
@@ -26,13 +23,8 @@ using SciChart.Charting.ChartModifiers;
 using Charting;
 using NormeRex.Common;
 using NormeRex.Data.Xml;
-using NormeRex.Desktop.Controls.Factories;
-using NormeRex.Desktop.Controls.Interfaces;
-using NormeRex.Desktop.Controls.ValueConverters;
 using NormeRex.PlugIns;
-using NormeRex.PlugIns.DI.UXContracts;
 using SciChart.Drawing.Common;
-using SeriesType = NormeRex.Data.Xml.SeriesType;
 
 
 namespace NormeRex.Desktop.AnalysisControls
@@ -63,7 +55,7 @@ namespace NormeRex.Desktop.AnalysisControls
         private const double DefaultPointMarkerSize = 10;
         private const double DefaultKineticMarkerSize = 5;
 
-        private const Marker DefaultMarkerType = Marker.Ellipse;
+        private const Marker DefaultMarkerType = Marker.Circle;
 
         private AnnotationSurface AnnotationOverlay;
         private Button ResetZoomButton;

@@ -133,7 +133,7 @@ namespace NormeRex.Desktop.AnalysisControls
                 }
             }
 
-            if (this.TagSelection == TagSelection.MultiSelect)
+            if (this.TagSelection == TagSelection.Multi)
             {
                 this.UpdateTagsSelectionState();
             }
@@ -168,7 +168,7 @@ namespace NormeRex.Desktop.AnalysisControls
         {
             // Single-select mode has no select-all state to track, and an empty key has none to
             // compute.
-            if (this.CurrentTagKey == null || !this.CurrentTagKey.Values.Any() || this.TagSelection == TagSelection.SingleSelect)
+            if (this.CurrentTagKey == null || !this.CurrentTagKey.Values.Any() || this.TagSelection == TagSelection.Single)
             {
                 return;
             }
@@ -202,7 +202,7 @@ namespace NormeRex.Desktop.AnalysisControls
             {
                 this.ApplyTagValueVisibility(tagValue);
 
-                if (this.TagSelection == TagSelection.SingleSelect)
+                if (this.TagSelection == TagSelection.Single)
                 {
                     // In single-select mode, checking one value hides all the others under the
                     // current key, including the unnamed value.
@@ -215,7 +215,7 @@ namespace NormeRex.Desktop.AnalysisControls
             }
             else
             {
-                if (this.TagSelection == TagSelection.SingleSelect)
+                if (this.TagSelection == TagSelection.Single)
                 {
                     // In single-select mode the last visible named value cannot be unchecked,
                     // because it is switched back on. Its series are not touched, since they were
@@ -252,7 +252,7 @@ namespace NormeRex.Desktop.AnalysisControls
 
             // The description panel follows the visible tag only in single-select mode while the
             // panel is in tag-selection mode. Hiding a tag leaves the panel as it is.
-            if (this.TagSelection == TagSelection.SingleSelect && this.DescriptionPanel.Mode == DescriptionMode.TagSelection)
+            if (this.TagSelection == TagSelection.Single && this.DescriptionPanel.Mode == DescriptionMode.TagSelection)
             {
                 if (tagValue.IsVisible)
                 {

@@ -45,11 +45,11 @@ namespace NormeRex.Desktop.AnalysisControls
                     StrokeDashArray = wrapper.LineDashArray,
                     IsVisible = !Series.Hidden,
                     DataSeries = DataSeries,
-                    A = Series.Equation.a,
-                    B = Series.Equation.b,
-                    C = Series.Equation.c,
-                    D = Series.Equation.d,
-                    M = Series.Equation.m,
+                    Bottom = Series.Equation.CoefficientA,
+                    Slope = Series.Equation.CoefficientB,
+                    Inflection = Series.Equation.Intercept,
+                    Top = Series.Equation.CoefficientD,
+                    Factor = Series.Equation.Slope,
                     CalculatedType = Series.Equation.Type
                 };
 

@@ -12,14 +12,12 @@ using NormeRex.Data;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Controls;
-using NormeRex.Desktop.Controls.ContainerIds;
-using NormeRex.Desktop.Controls.TextView;
 using NormeRex.Desktop.LayoutGrid;
 using NormeRex.Desktop.LayoutGrid.LayoutGridManagement.Models;
 
 namespace NormeRex.Desktop.MeasurementsEditor
 {
-    public partial class MeasurementsEditor : DiCustomControl, Charting.IEditorView, IDisposable
+    public partial class MeasurementsEditor : DiCustomControl, Charting.IContainerSelector, IDisposable
     {
         // Private methods
         void BindChartTemplateParts()

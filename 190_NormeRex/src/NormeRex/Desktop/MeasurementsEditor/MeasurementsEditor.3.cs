@@ -15,8 +15,6 @@ using NormeRex.Data.Xml;
 using NormeRex.Desktop.AnalysisControls;
 using NormeRex.Desktop.AnalysisControls.CustomEventArgs;
 using NormeRex.Desktop.Controls;
-using NormeRex.Desktop.Controls.ContainerIds;
-using NormeRex.Desktop.Controls.DI;
 using NormeRex.Desktop.LayoutGrid;
 using NormeRex.PlugIns.Configuration;
 using NormeRex.PlugIns.Interfaces.Analysis;
@@ -24,7 +22,7 @@ using SpreadsheetGear;
 
 namespace NormeRex.Desktop.MeasurementsEditor
 {
-    public partial class MeasurementsEditor : DiCustomControl, Charting.IEditorView, IDisposable
+    public partial class MeasurementsEditor : DiCustomControl, Charting.IContainerSelector, IDisposable
     {
         #region tab controls
 

@@ -7,7 +7,6 @@ using System.Windows.Controls.Primitives;
 using Charting;
 using NormeRex.Common.Desktop;
 using NormeRex.Desktop.Controls;
-using Syncfusion.Windows.Controls.Scroll;
 
 namespace NormeRex.Desktop.MeasurementsEditor
 {

@@ -16,7 +16,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
   /// <summary>
   /// Represents the measurement data editors.
   /// </summary>
-  public partial class MeasurementsEditor : DiCustomControl, Charting.IEditorView, IDisposable
+  public partial class MeasurementsEditor : DiCustomControl, Charting.IContainerSelector, IDisposable
   {
     #region PropertyChangedCallback Methods
     private static async void OnFieldDataReadOnlyChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)

@@ -5,7 +5,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
     using System.Threading.Tasks;
     using System.Windows;
 
-    public partial class MeasurementsEditor : NormeRex.Desktop.Controls.DiCustomControl, Charting.IEditorView, IDisposable
+    public partial class MeasurementsEditor : NormeRex.Desktop.Controls.DiCustomControl, Charting.IContainerSelector, IDisposable
     {
         #region "Initialization"
         /// <summary>

@@ -12,7 +12,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
     /// <summary>
     /// Represents MeasurementsEditor Custom Control
     /// </summary>
-    public partial class MeasurementsEditor : DiCustomControl, Charting.IEditorView, IDisposable
+    public partial class MeasurementsEditor : DiCustomControl, Charting.IContainerSelector, IDisposable
     {
         #region non-public methods
 

@@ -13,7 +13,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
 	[System.Windows.TemplatePart(Name = "DataFieldEditor",Type=typeof(Syncfusion.Windows.Controls.Grid.GridControl))]
 	[System.Windows.TemplatePart(Name = "MultipleContainerViewPanel",Type=typeof(Syncfusion.Windows.Tools.Controls.TabControlExt))]
 	[System.Windows.TemplatePart(Name = "MetaViewScrollViewer",Type=typeof(System.Windows.Controls.ScrollViewer))]
-	public partial class MeasurementsEditor : NormeRex.Desktop.Controls.DiCustomControl, Charting.IEditorView, System.IDisposable {
+	public partial class MeasurementsEditor : NormeRex.Desktop.Controls.DiCustomControl, Charting.IContainerSelector, System.IDisposable {
 		private const string MeasurementsErrorMessage = "Pad View: Measurements data could not be resolved.";
 		private const string LayoutErrorMessage = "Pad View: Layout is not yet initialized.";
 		private const string FieldDataErrorMessage = "Field data for \"{0}\" must be numeric.";
@@ -26,7 +26,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
 		private bool isSyncingTabs;
 		private bool isLayoutChanging;
 		private bool isPadViewLoaded;
-		private readonly Charting.EditorBinder editorBinder;
+		private readonly Charting.ContainerCollection editorBinder;
 		private bool isDisposed;
 		public static readonly System.Windows.DependencyProperty IsPreviewLayoutProperty;
 		public static readonly System.Windows.DependencyProperty DisplaySingleMatrixHeaderProperty;
@@ -85,7 +85,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
 		private int fieldPlateIndex;
 		private System.Windows.Controls.ComboBox metaSelector;
 		private int metaIndex;
-		private NormeRex.Common.IndexedItem selectedContainerItem;
+		private NormeRex.IndexedItem selectedContainerItem;
 		private System.Windows.Controls.ScrollViewer metaScrollViewer;
 		private Syncfusion.Windows.Controls.Grid.GridControl kineticGrid;
 		private Syncfusion.Windows.Tools.Controls.TabItemExt padTabItem;
@@ -307,7 +307,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
 		private readonly Dictionary<int, bool> rowVisibility = new Dictionary<int, bool>();
 		private readonly System.Globalization.CultureInfo cultureInfo = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.CurrentCulture.Clone();
 		public MeasurementsEditor() {
-			editorBinder = new Charting.EditorBinder(this);
+			editorBinder = new Charting.ContainerCollection(this);
 			this.Unloaded += OnUnloaded;
 			delayEngine.Elapsed += OnPadTextChanged;
 			autoRefreshTimer = new System.Windows.Threading.DispatcherTimer(

@@ -43,8 +43,8 @@ namespace NormeRex.Desktop.MeasurementsEditor
         /// The DataContext's notifier is used when the DataContext provides one; otherwise the
         /// control falls back to its own notifier.
         /// </summary>
-        private IProgressNotification ProgressNotification
-            => (DataContext as IHasProgressNotification)?.ProgressNotification ?? progressNotifier;
+        private NormeRex.Common.Desktop.IProgressNotification ProgressNotification
+            => (DataContext as NormeRex.Common.Desktop.IHasProgressNotification)?.ProgressNotification ?? progressNotifier;
 
         /// <summary>
         /// The pad view is read-only when either the whole editor or just the pad data is

@@ -13,7 +13,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
     using NormeRex.Desktop.LayoutGrid;
     using Syncfusion.Windows.Tools.Controls;
 
-    public partial class MeasurementsEditor : NormeRex.Desktop.Controls.DiCustomControl, Charting.IEditorView, IDisposable
+    public partial class MeasurementsEditor : NormeRex.Desktop.Controls.DiCustomControl, Charting.IContainerSelector, IDisposable
     {
         /// <summary>
         /// Unsubscribing from the old executor keeps a replaced executor from still committing
@@ -92,32 +92,8 @@ namespace NormeRex.Desktop.MeasurementsEditor
             }
         }
 
-        /// <summary>
-        /// Template parts are looked up in a fixed order. Endpoint setup runs first, as the
-        /// existing comment explains. The field-data tab is bound before the pad and plate tabs.
-        /// The layout or chain data is displayed only after every part is bound, because the
-        /// display reads the toggles and grids set up here.
-        /// </summary>
-        public override async void OnApplyTemplate()
-        {
-            base.OnApplyTemplate();
-
-            this.RegisterClipboardCommands();
-
-            //Endpoints item has to be retrieved before the DataField: this will trigger the PlateChanged event which in turns
-            //call the correct conversion method between chain dictionary and layout data source
-            this.InitializeEndpointControl();
-
-            this.BindFieldDataTab();
-
-            this.BindTabControl();
-
-            this.BindPadView();
-
-            this.BindPlateTab();
-
-            await DisplayLayoutOrChainData();
-        }
+        // The template is applied in MeasurementsEditor.5.cs (OnApplyTemplate binds every part, the chart's too); this
+        // piece's OnApplyTemplate, of another version (it called InitializeEndpointControl, which stands nowhere), is dropped.
 
         private void CommitDataFieldEdit()
         {

@@ -21,6 +21,9 @@ namespace NormeRex.Desktop.AnalysisControls.UserControls
 
         public event Action VisibilityChanged;
 
+        /// <summary>No legend entry: a series built with it is drawn without one (the builders skip a null entry).</summary>
+        public static CustomSeriesInfo Empty => null;
+
         public CustomSeriesInfo(string name)
         {
             this.Name = name;

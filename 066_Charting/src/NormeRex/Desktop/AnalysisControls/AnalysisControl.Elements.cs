@@ -1,0 +1,28 @@
+using System.Windows.Controls;
+using Charting;
+using NormeRex.Desktop.AnalysisControls.UserControls;
+using SciChart.Charting.ChartModifiers;
+using SciChart.Charting.Visuals;
+
+namespace NormeRex.Desktop.AnalysisControls
+{
+    /// <summary>
+    /// The named elements of analysiscontrol.xaml, which the connector (AnalysisControl.2.xaml.cs, IComponentConnector.Connect)
+    /// sets; the XAML itself stands nowhere in the repository (README).
+    /// </summary>
+    public partial class AnalysisControl
+    {
+        internal ColumnDefinition LayoutColumn;
+        internal SciChartSurface ChartSurface;
+        internal LegendModifier ChartLegend;
+        internal SubsetSelectorModifier DataSelector;
+        internal PointSelectionModifier ChartSettings;
+        internal AnnotationCollection2 chartModifier;
+        internal ComboBox SeriesComboBox;
+        internal ComboBox AxisComboBox;
+        internal ListBox CurveListBox;
+        internal DescriptionPanel DescriptionPanel;
+        internal Border ChartBorder;
+        internal ListView SeriesListView;
+    }
+}
