@@ -13,7 +13,7 @@ namespace NormeRex.Tests
     /// <summary>
     /// The logic beneath the Analysis program's chart control (066's AnalysisControl, issue 13; WPF, which Mono cannot
     /// load): the series the measurements chart is built from (190's ChartBuilder and ChartSeriesBuilder, one series a
-    /// used layout position, read by the chart control as General series of Input points). The builders are internal,
+    /// used layout position, read by the chart control as flaggable series of input points). The builders are internal,
     /// so the tests reach them by name.
     /// </summary>
     public class AnalysisChartTests
@@ -66,7 +66,7 @@ namespace NormeRex.Tests
             Assert.Equal(2, chart.Series.Length);
             var first = chart.Series[0];
             Assert.Equal(new[] { 1.0, 2.0, 3.0 }, first.Point.Select(p => p.Y));
-            Assert.Equal(ChartTypeDataSeriesType.General, first.Type);
+            Assert.Equal(ChartTypeDataSeriesType.InputPoints, first.Type);
             Assert.Equal(1, first.ContainerIndex);
             Assert.Equal(1, first.MatrixIndex);
             Assert.EndsWith("," + layout.GetPositionId(1u), first.Tags);

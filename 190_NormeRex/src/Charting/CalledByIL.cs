@@ -159,7 +159,7 @@ namespace Charting
             string positionId = Layout.GetPositionId((uint)(positionIndex + 1));
             // Every series starts hidden, and ChartBuilder shows only the first one. In a preview
             // layout the tag is just the position id. Otherwise it is "sampleName,positionId".
-            ChartTypeDataSeries series = new ChartTypeDataSeries { Point = points, Type = ChartTypeDataSeriesType.General, Hidden = true, HiddenSpecified = true, Name = ChartHelpers.GenerateSeriesName(PointType.Input, positionIndex + 1, 1, TextHolder.Text), Tags = IsPreviewLayout ? positionId : GetSampleName(sampleInfo) + "," + positionId, MatrixIndex = matrixIndex + 1, MatrixIndexSpecified = true, ContainerIndex = containerIndex + 1, ContainerIndexSpecified = true };
+            ChartTypeDataSeries series = new ChartTypeDataSeries { Point = points, Type = ChartTypeDataSeriesType.InputPoints, Hidden = true, HiddenSpecified = true, Name = ChartHelpers.GenerateSeriesName(PointType.Input, positionIndex + 1, 1, TextHolder.Text), Tags = IsPreviewLayout ? positionId : GetSampleName(sampleInfo) + "," + positionId, MatrixIndex = matrixIndex + 1, MatrixIndexSpecified = true, ContainerIndex = containerIndex + 1, ContainerIndexSpecified = true };
             return series;
         }
         private IEnumerable<ChartTypeDataSeriesPoint> GetPoints(IPosition position)
