@@ -1,4 +1,3 @@
-using Manta2Integration.Export;
 
 namespace AssayPlugIns.Utility.Kinetic {
     /// <summary>

@@ -1,0 +1,95 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace AssayRun
+{
+    /// <summary>
+    /// The result of one sample group: its endpoint (the group's value or label) and, where the
+    /// group was read in several wells, one result a replicate with the wells' positions and the
+    /// container (plate) they are on.
+    /// </summary>
+    public class ResultEndpointGroup
+    {
+        static readonly List<ResultEndpoint> NoReplicates = new List<ResultEndpoint>();
+
+        public ResultEndpointGroup(string label)
+            : this(new ResultEndpoint(label))
+        {
+        }
+
+        public ResultEndpointGroup(string label, string colour)
+            : this(new ResultEndpoint(label) { Colour = colour })
+        {
+        }
+
+        public ResultEndpointGroup(double value, NumberFormattingOptions numberFormattingOptions)
+            : this(new ResultEndpoint(value, numberFormattingOptions))
+        {
+        }
+
+        public ResultEndpointGroup(double value, NumberFormattingOptions numberFormattingOptions, string backColour, string colour)
+            : this(new ResultEndpoint(value, numberFormattingOptions) { BackColour = backColour, Colour = colour })
+        {
+        }
+
+        /// <summary>
+        /// A group read in several wells: replicate values (NaN for a flagged well) in the order of
+        /// the positions.
+        /// </summary>
+        public ResultEndpointGroup(double endpoint, double[] replicates, int[] positions, int container, NumberFormattingOptions numberFormattingOptions)
+            : this(new ResultEndpoint(endpoint, numberFormattingOptions))
+        {
+            this.Replicates = replicates.Select(x => new ResultEndpoint(x, numberFormattingOptions)).ToList();
+            this.Positions = positions;
+            this.Container = container;
+        }
+
+        ResultEndpointGroup(ResultEndpoint endpoint)
+        {
+            this.Endpoint = endpoint;
+            this.Replicates = NoReplicates;
+        }
+
+        public ResultEndpoint Endpoint { get; private set; }
+
+        public bool HasEndpoint => this.Endpoint.HasValue;
+
+        public List<ResultEndpoint> Replicates { get; private set; }
+
+        public bool HasReplicates => this.Replicates.Count > 0;
+
+        /// <summary>
+        /// The replicates' positions (zero-based wells), or null for a group with no wells.
+        /// </summary>
+        public int[] Positions { get; private set; }
+
+        public int Container { get; private set; }
+
+        public IEnumerable<double> ReplicatesNotFlaggedValues => this.Replicates.Where(x => x.HasValue).Select(x => x.Value);
+
+        public static ResultEndpointGroup CreateNA()
+        {
+            return new ResultEndpointGroup(ResultEndpoint.CreateNA());
+        }
+
+        public static ResultEndpointGroup CreateFlagged()
+        {
+            return new ResultEndpointGroup(ResultEndpoint.CreateFlagged());
+        }
+
+        public static ResultEndpointGroup CreateEmptyResult()
+        {
+            return new ResultEndpointGroup("");
+        }
+
+        public static ResultEndpointGroup CreateLabel(string label)
+        {
+            return new ResultEndpointGroup(label);
+        }
+
+        public static ResultEndpointGroup CreateLabel(string label, string colour)
+        {
+            return new ResultEndpointGroup(label, colour);
+        }
+    }
+}
