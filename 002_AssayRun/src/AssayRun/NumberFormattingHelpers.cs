@@ -33,13 +33,5 @@ namespace AssayRun
                     return SignificantFigures(value, numberFormattingOptions.Places);
             }
         }
-
-        /// <summary>
-        /// The value as it is reported: formatted, then read back.
-        /// </summary>
-        public static double FormatToDouble(double value, NumberFormattingOptions numberFormattingOptions)
-        {
-            return double.Parse(Format(value, numberFormattingOptions));
-        }
     }
 }

@@ -33,11 +33,6 @@ namespace AssayRun
             return new NumberFormattingOptions(FormatMethod.DecimalPlaces, decimalPlaces);
         }
 
-        public static NumberFormattingOptions ZeroDecimalPlaces()
-        {
-            return DecimalPlaces(0);
-        }
-
         public static NumberFormattingOptions Exponent(int decimalPlaces)
         {
             return new NumberFormattingOptions(FormatMethod.Exponent, decimalPlaces);

@@ -45,19 +45,9 @@ namespace AssayRun
             }
         }
 
-        public static ResultEndpoint CreateNA()
-        {
-            return new ResultEndpoint(NATEXT);
-        }
-
         public static ResultEndpoint CreateFlagged()
         {
             return new ResultEndpoint(FLAGGEDTEXT);
-        }
-
-        public override string ToString()
-        {
-            return this.ReportedResult;
         }
     }
 }

@@ -12,26 +12,6 @@ namespace AssayRun
     {
         static readonly List<ResultEndpoint> NoReplicates = new List<ResultEndpoint>();
 
-        public ResultEndpointGroup(string label)
-            : this(new ResultEndpoint(label))
-        {
-        }
-
-        public ResultEndpointGroup(string label, string colour)
-            : this(new ResultEndpoint(label) { Colour = colour })
-        {
-        }
-
-        public ResultEndpointGroup(double value, NumberFormattingOptions numberFormattingOptions)
-            : this(new ResultEndpoint(value, numberFormattingOptions))
-        {
-        }
-
-        public ResultEndpointGroup(double value, NumberFormattingOptions numberFormattingOptions, string backColour, string colour)
-            : this(new ResultEndpoint(value, numberFormattingOptions) { BackColour = backColour, Colour = colour })
-        {
-        }
-
         /// <summary>
         /// A group read in several wells: replicate values (NaN for a flagged well) in the order of
         /// the positions.
@@ -52,8 +32,6 @@ namespace AssayRun
 
         public ResultEndpoint Endpoint { get; private set; }
 
-        public bool HasEndpoint => this.Endpoint.HasValue;
-
         public List<ResultEndpoint> Replicates { get; private set; }
 
         public bool HasReplicates => this.Replicates.Count > 0;
@@ -67,29 +45,9 @@ namespace AssayRun
 
         public IEnumerable<double> ReplicatesNotFlaggedValues => this.Replicates.Where(x => x.HasValue).Select(x => x.Value);
 
-        public static ResultEndpointGroup CreateNA()
-        {
-            return new ResultEndpointGroup(ResultEndpoint.CreateNA());
-        }
-
         public static ResultEndpointGroup CreateFlagged()
         {
             return new ResultEndpointGroup(ResultEndpoint.CreateFlagged());
-        }
-
-        public static ResultEndpointGroup CreateEmptyResult()
-        {
-            return new ResultEndpointGroup("");
-        }
-
-        public static ResultEndpointGroup CreateLabel(string label)
-        {
-            return new ResultEndpointGroup(label);
-        }
-
-        public static ResultEndpointGroup CreateLabel(string label, string colour)
-        {
-            return new ResultEndpointGroup(label, colour);
         }
     }
 }
