@@ -42,7 +42,7 @@ namespace ImportWizard
             // Layout and supported measurements are read once, when the step is built, and are not
             // refreshed if the builder changes later.
             _layout = Context.Builder.Layout;
-            _measurements = Context.GetSupportedMeasurements();
+            _measurements = Context.BuildSupportedMeasurements();
 
             // Containers stays null unless the builder has measurements; HasMultiplePlates then
             // reads false through the null-conditional.
@@ -211,11 +211,11 @@ namespace ImportWizard
                 // listed gets the example-data text.
                 switch (Context.DataOrigin)
                 {
-                    case DataOrigin.FromImport:
+                    case DataOrigin.Import:
                         return "Review the imported data:";
                     case DataOrigin.Manual:
                         return "Provide your measurement data following the format illustrated by the example data.";
-                    case DataOrigin.Example:
+                    case DataOrigin.Generated:
                     default:
                         return "Review the example measurement data and make any changes that you require:";
                 }

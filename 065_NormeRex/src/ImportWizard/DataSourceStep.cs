@@ -170,9 +170,9 @@ namespace ImportWizard
 
             // Import wins over manual input; with neither selected the origin is example data,
             // which also covers NoData.
-            Context.DataOrigin = MeasurementsImport ? DataOrigin.FromImport :
+            Context.DataOrigin = MeasurementsImport ? DataOrigin.Import :
                                             DirectInput ? DataOrigin.Manual :
-                                            /* else */    DataOrigin.Example;
+                                            /* else */    DataOrigin.Generated;
 
             RaiseNavigatingTo(CreateNextStep());
         }

@@ -81,7 +81,7 @@ namespace ImportWizard
                 return StepFactory.CreateFailure(Context.GetUnsupportedMeasurementsError());
             }
 
-            if (!Context.HasRackDimensions)
+            if (!Context.HasWidth)
             {
                 return StepFactory.Create<RackDimensionsViewModel>();
             }

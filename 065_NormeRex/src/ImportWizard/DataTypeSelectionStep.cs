@@ -26,8 +26,8 @@ namespace ImportWizard
                 return;
             }
             dataTypeSelection = new DataTypeSelectionViewModel(
-                shouldListImportAsOneOption: false, 
-                detectionTechnologies: Context.Settings.DetectionTechnologies
+                isExcelSupportedOnly: false, 
+                technologies: Context.Settings.DetectionTechnologies
                 );
 
             IsNextButtonAvailable = true;
@@ -87,7 +87,7 @@ namespace ImportWizard
                 return StepFactory.CreateFailure(Context.GetUnsupportedMeasurementsError());
             }
 
-            if (!Context.HasRackDimensions)
+            if (!Context.HasWidth)
             {
                 return StepFactory.Create<RackDimensionsViewModel>();
             }

@@ -130,7 +130,7 @@ namespace ImportWizard
             IsNextButtonAvailable = true;
 
             // Meta data
-            meta = Context.FilteredMeta;
+            meta = Context.MetaData;
 
             // Determines, whether tab with measurement file source selection should be available above the grid.
             isSourceTabAllowed = HasImportSource && Context.FileSelection.IsSingle;
@@ -142,8 +142,8 @@ namespace ImportWizard
             // the folder poll branch.
             if (IsAutoImportConfigurationAvailable)
                 autoImportConfiguration = new AutoImportConfigurationViewModel(
-                    shouldConfigureSourceDirectoryMonitor: true, 
-                    shouldConfigureSourceDirectory: false);
+                    isMeasurementsImport: true, 
+                    shouldKeepExistingConfiguration: false);
         }
 
         #endregion
@@ -165,7 +165,7 @@ namespace ImportWizard
                 // Compatibility is checked inside a progress step so the plugin call does not run
                 // directly on navigation.
                 RaiseNavigatingTo(StepFactory.CreateProgress(
-                    operation: ValidateFolderPollIntegration
+                    processor: ValidateFolderPollIntegration
                 ));
                 return;
             }
@@ -210,7 +210,7 @@ namespace ImportWizard
                 Log.Error($"FolderPoll integration validation failed unexpectedly.", e);
 
                 errorDetails = new ErrorDetails(
-                    message: RichTextCast.CastToRichTextMessage(e.Message)
+                    message: e.Message
                 );
                 return null;
             }

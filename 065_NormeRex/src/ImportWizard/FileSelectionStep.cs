@@ -33,7 +33,7 @@ namespace ImportWizard
             // defined by DataFilesSelectorViewModel.
             _selector = new DataFilesSelectorViewModel(container, 
                                                       true, 
-                                                      NormeRex.Data.Import.DataType.PMC, 
+                                                      NormeRex.Data.DataType.Measurements, 
                                                       false);
         }
 
@@ -116,7 +116,7 @@ namespace ImportWizard
 
         private IWizardStep ImportData()
         {
-            var result = ImportRoutine.Run();
+            var result = ImportRoutine.Import();
             return CreateNextStep(result,
                                   ProceedAfterLayoutDetermination);
         }
@@ -132,7 +132,7 @@ namespace ImportWizard
                 case InterruptedImportResult _:
                     // An interrupted import returns the step that is current now instead of moving
                     // on.
-                    return CurrentStepHolder.CurrentStep;
+                    return this;
 
                 case DimensionsRequiredImportResult _:
                     return CreateUserInputRequest();
@@ -143,7 +143,7 @@ namespace ImportWizard
                     return StepFactory.Create<ImportScriptSelectionStep>(vm => vm.LoadImportScripts(ambiguous.ImportScriptFilePaths));
 
                 case MisInvalidConfigurationImportResult _:
-                case CustomImportErrorMessageImportResult _:
+                case CustomImportErrorMessageResult _:
                     return StepFactory.CreateFailure(new ErrorDetails(result.ErrorMessage));
 
                 case IncompatibleFileForRestrictedImportResult _:

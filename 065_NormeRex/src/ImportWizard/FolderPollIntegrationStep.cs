@@ -35,9 +35,9 @@ namespace ImportWizard
             _folderPollIntegration = Container.Resolve<FolderPollIntegrationViewModel>();
             FolderPollIntegration.InitPollingTemplate(importFilePath);
 
-            // This marks the context as externally configured. ProtocolSummaryStep compares
-            // against this same value to decide whether folder polling was set up.
-            Context.ExternalConfigurationSource = ProtocolWizardContext.ExternallyDefinedConfiguration;
+            // No configuration until the step is left forward. ProtocolSummaryStep reads a
+            // configuration in the context as folder polling set up.
+            Context.ExternalConfigurationSource = null;
 
             IsBackButtonAvailable = true;
             IsFinishButtonAvailable = false;
@@ -55,9 +55,7 @@ namespace ImportWizard
         /// </summary>
         protected override void DoMoveNext()
         {
-            // This replaces the marker with the real settings. As a result, the summary's equality
-            // check against ExternallyDefinedConfiguration only holds while the marker is still in
-            // place.
+            // The real settings, which the summary shows.
             Context.ExternalConfigurationSource = FolderPollIntegration.GetSettings();
 
             RaiseNavigatingTo(Container.Resolve<ProtocolNameStep>());

@@ -91,7 +91,7 @@ namespace ImportWizard
             // is marked as neither fallback nor pending.
             ResetForPackageImport();
 
-            var result = ImportRoutine.ExecuteImport(SelectedScript.GetImportConfiguration());
+            var result = ImportRoutine.Import(SelectedScript.GetImportConfiguration());
 
             return CreateNextStep(result, HandlePackageExecutionResult);
         }

@@ -57,7 +57,7 @@ namespace ImportWizard
         {
             LogConfiguration();
 
-            var result = ImportManager.Import(Context.FileSelection, settings, DataType.Auto);
+            var result = ImportManager.Import(Context.FileSelection, settings, DataType.Measurements);
 
             return CheckData(result);
         }

@@ -9,7 +9,6 @@ using NormeRex.Data.Layout;
 using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Dialogs;
-using NormeRex.Desktop.MeasurementsEditor;
 using NormeRex.Desktop.Notifications;
 using NormeRex.Desktop.ProtocolWizard;
 using NormeRex.Desktop.Security;
@@ -202,7 +201,7 @@ namespace ImportWizard
 		{
 			switch (Context.DataOrigin)
 			{
-				case DataOrigin.ExcelFile:
+				case DataOrigin.Import:
 					return CreateNextStepForDataOrigin();
 				case DataOrigin.Manual:
 					return Container.Resolve<DataReviewStep>();
@@ -215,7 +214,7 @@ namespace ImportWizard
 		{
 			// The example measurements step is shown only when a plate matrix exists and the
 			// selected layout places a negative or positive control in at least one position.
-			return Context.Builder.Matrices.Any(matrix => matrix.Type == MatrixType.Plate) && HasUsedSpecialSampleTypes() ?
+			return Context.Builder.MeasurementMatrices.Any(matrix => matrix.Type == MatrixType.Plate) && HasUsedSpecialSampleTypes() ?
 					Container.Resolve<ExampleMeasurementsStepViewModel>() as IWizardStep :
 					Container.Resolve<DataReviewStep>();
 		}
@@ -234,7 +233,7 @@ namespace ImportWizard
 
 		private IWizardStep ImportData()
 		{
-			var importResult = ImportRoutine.ImportData();
+			var importResult = ImportRoutine.Import();
 			if (importResult.Success)
 				return StepFactory.Create<ExternalImportStep>();
 			return StepFactory.CreateFailure(new ErrorDetails(importResult.ErrorMessage));
@@ -285,7 +284,7 @@ namespace ImportWizard
 			_layouts.Clear();
 			_fileNames.Clear();
 			var userLayouts = FileOperations.Execute(LayoutFileOperations.ImportUserLayouts, AssayData.LayoutsFolderPath);
-		    var layoutType = IsRack ? LayoutType.Rack : LayoutType.Standard;
+		    var layoutType = IsRack ? LayoutType.Rack : LayoutType.Plate;
 			Dictionary<UserLayoutType, string> userLayoutsOfTypes = UserLayoutHelpers.GetUserLayoutsOfTypes(userLayouts, layoutType);
             if (IsRack)
             {
@@ -336,7 +335,7 @@ namespace ImportWizard
 				Columns = 2,
 				Rows = 3,
 				SizingMethod = ItemSizingMethod.FillWidth,
-				PositionType = PositionType.Plate,
+				PositionType = PositionType.Circle,
 				ItemCaptions = null,
 				UsePositionHeaders = true,
 				ItemsBorder = 5,

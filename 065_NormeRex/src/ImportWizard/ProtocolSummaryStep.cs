@@ -37,18 +37,18 @@ namespace ImportWizard
             if (IsContainerDisposed)
                 return;
 
-            _measurements = Context.Builder.Measurements;
+            _measurements = Context.Measurements;
             _dataSource = GetDataSourceDescription();
 
-            _dataDescription = GetProtocolDescription();
+            _dataDescription = Context.Builder.Description;
 
-            _layoutDimensions = $"{Context.Builder.LayoutColumnsCount} x {Context.Builder.LayoutRowsCount}";
+            _layoutDimensions = $"{Context.Builder.Layout.Width} x {Context.Builder.Layout.Height}";
             // Both limit flags are computed once when the step is built. They do not update if the
             // builder's matrices change later.
-            _numericalMatrixNumberExceedsLimit = NumberOfMatrices > NormeRex.Data.Constants.MaxNumericalMatrices;
-            _fieldMatrixNumberExceedsLimit = NumberOfFieldMatrices > NormeRex.Data.Constants.MaxFieldMatrices;
+            _numericalMatrixNumberExceedsLimit = Context.IsNumericalMatrixLimitExceeded();
+            _fieldMatrixNumberExceedsLimit = Context.IsFieldMatrixLimitExceeded();
 
-            _isProFeatureAvailable = LicenseValidator.ValidateLocked();
+            _isProFeatureAvailable = LicenseValidator.HasFeature(NormeRex.PlugIns.Licensing.Features.Pro);
 
             UpgradeLicenseCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(ExecuteDisplayUpgradePage, CanExecuteDisplayUpgradePage);
             ShowMeasurementsHelpCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(ExecuteShowMeasurementsHelp);
@@ -57,11 +57,10 @@ namespace ImportWizard
             IsFinishButtonAvailable = true;
             IsCancelButtonAvailable = false;
 
-            // This is true only while the context still holds the marker set by
-            // FolderPollIntegrationStep.
-            _hasFolderPollIntegration = Context.ExternalConfigurationSource == ProtocolWizardContext.ExternallyDefinedConfiguration;
-            // The trigger captions are read even when no folder polling was configured.
-            _folderPollIntegrationActions = FolderPollIntegration.GetFormattedTriggerSummaryCaptions();
+            // True when FolderPollIntegrationStep left its folder poll configuration in the context.
+            _hasFolderPollIntegration = Context.ExternalConfigurationSource != null;
+            // The actions the folder poll launch performs; none when no folder polling was configured.
+            _folderPollIntegrationActions = Context.ExternalConfigurationSource?.GetActionsDescriptions() ?? new string[0];
         }
 
         /// <summary>
@@ -263,12 +262,12 @@ namespace ImportWizard
                 EnhancedSecurity.AddAuditTrailEntryOperation(Operations.NewProtocol, "New protocol file created: " + protocolFilePath);
 
                 PopupNotificationService.Show($"{Path.GetFileNameWithoutExtension(protocolFilePath)} has been saved to the Protocols folder", "Protocol Created",
-                NormeRex.PlugIns.Notifications.NotificationType.Success, ApplicationIconSource);
+                NormeRex.PlugIns.Notifications.NotificationType.Success, null);
             }
             catch (Exception ex)
             {
                 Log.Error($"Failed to create a protocol file.", ex);
-                MessageBoxManager.Show("Unable to create a protocol with the given configuration. Please see detailed information in a log file.", MainWindow.Title, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error, null, ApplicationIconSource);
+                MessageBoxManager.Show("Unable to create a protocol with the given configuration. Please see detailed information in a log file.", MainWindow.Title, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error, null, null);
                 // After a creation failure the wizard stays open, and the polling plugin is never
                 // configured.
                 return;
@@ -292,7 +291,7 @@ namespace ImportWizard
             catch (Exception ex)
             {
                 PopupNotificationService.Show(ex.Message, "Folder Poll Integration error",
-                  NormeRex.PlugIns.Notifications.NotificationType.Error, ApplicationIconSource);
+                  NormeRex.PlugIns.Notifications.NotificationType.Error, null);
                 // If folder poll setup fails, the wizard does not close, even though the protocol
                 // was already created.
                 return;

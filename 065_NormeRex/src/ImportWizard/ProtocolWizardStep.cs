@@ -30,7 +30,7 @@ using Features = NormeRex.PlugIns.Licensing.Features;
 
 namespace ImportWizard
 {
-	internal class ProtocolWizardStep : ImportWizardContextBase
+	internal partial class ProtocolWizardStep : ImportWizardContextBase
 	{
 		const int DefaultMatrixCountLimit = 10;
 		const int DefaultFieldMatrixCountLimit = 5;

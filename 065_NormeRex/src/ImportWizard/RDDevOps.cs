@@ -15,6 +15,7 @@ using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Dialogs;
 using NormeRex.Desktop.DataImport;
+using NormeRex.Desktop.ProtocolWizard;
 using NormeRex.Desktop.ProtocolWizard.Views;
 using NormeRex.Desktop.ProtocolWizard.ViewModels;
 using NormeRex.Desktop.Security;
@@ -98,7 +99,7 @@ namespace ImportWizard {
             }
 
             _showUpgradeLicensePageCommand = new(UpgradeLicense);
-            _isRackLicenseActive = LicenseValidator.HasFeature(Features.ROBOTICS_HMDATASTUDIO);
+            _isRackLicenseActive = LicenseValidator.HasFeature(Features.RackLayouts);
             // This is captured once at construction, so later changes to Builder.IsRack do not
             // affect this step.
             _isRackWizard = Context.Builder.IsRack;
@@ -218,7 +219,7 @@ namespace ImportWizard {
             // A requested name locks the name field. Otherwise the default comes from the imported
             // file name, or from the custom naming when the data is not from an external file.
             if (string.IsNullOrEmpty(Context.RequestedProtocolName)) {
-                var name = Context.DataOrigin == DataOrigin.ExternalFile
+                var name = Context.DataOrigin == DataOrigin.Import
                     ? SysPath.GetFileNameWithoutExtension(Context.FileSelection.GetFirstOrSingle().Path)
                     : CustomProtocolNames.GetCustomProtocolName(Context);
                 _name = name;

@@ -67,7 +67,7 @@ namespace ImportWizard
             SelectedLayoutDimensions = ((_layoutDimensions.FirstOrDefault((LayoutDimensionsDescription description) => description.Width == 12 && description.Height == 8)) ?? _layoutDimensions.FirstOrDefault());
             // Racks are offered only when the license has the container feature, plex containers
             // are off, and at most one file is selected. Zero files count as allowed.
-            IsRackFeatureAvailable = (LicenseValidator.HasFeature(Features.ContainerButton) && !Context.Builder.UsePlexContainers && (Context.FileSelection?.EnumerateFiles().Count() ?? 0) <= 1);
+            IsRackFeatureAvailable = (LicenseValidator.HasFeature(Features.RackLayouts) && !Context.Builder.UsePlexContainers && (Context.FileSelection?.EnumerateFiles().Count() ?? 0) <= 1);
             if (IsRackFeatureAvailable)
             {
                 // When racks are available, microplate is chosen only if the settings explicitly
@@ -423,7 +423,7 @@ namespace ImportWizard
         {
             // The import runs once. The pending flag is cleared right after, so going forward
             // again does not repeat the import.
-            global::NormeRex.PlugIns.ImportMethod.IImportResult importResult = ImportRoutine.c4a01811cc1a4b7d689c16d31a207afcf();
+            global::NormeRex.PlugIns.ImportMethod.IImportResult importResult = ImportRoutine.Import();
             Context.IsImportPending = false;
             // A successful result goes to the layout step. A failed result of the
             // invalid-configuration type goes to the failure step. Any other failure, or a null

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using NormeRex;
+using NormeRex.Common;
 using NormeRex.Data.Layout;
 using NormeRex.Desktop;
 using NormeRex.Desktop.Dialogs;

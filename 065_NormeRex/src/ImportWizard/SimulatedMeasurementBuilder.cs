@@ -88,7 +88,7 @@ namespace ImportWizard
             .SelectMany(containerIndex => this.viewModel.Builder.Measurements
                .Select(item => item.Matrix)
                .Select((matrix, index) => new { type = matrix.Type, index })
-               .Where(matrix => matrix.type == MatrixType.Standard)
+               .Where(matrix => matrix.type == MatrixType.Endpoint)
                .Select(matrix => Tuple.Create(containerIndex, matrix.index)))
             .ToDictionary(k => k, v => source.ToDictionary(kv => kv.Key, kv => kv.Value));
       }
@@ -126,16 +126,16 @@ namespace ImportWizard
 
          switch (matrix.Type)
          {
-            case MatrixType.Standard:
+            case MatrixType.Endpoint:
                return this.CreateSingleStandardMeasurementMatrix(containerIndex, matrixIndex, minMax);
-            case MatrixType.Timecorse:
+            case MatrixType.Kinetics:
                // When the axis type is unspecified or set to Index, only the values are kept as a
                // multi-point series, and the generated times are discarded.
                var isPointInTimePreferred = !matrix.XAxisTypeSpecified || matrix.XAxisType == AxisType.Index;
                return this.CreateSingleKineticsMeasurementMatrix(containerIndex, minMax, isPointInTimePreferred);
-            case MatrixType.EndpointMulti:
+            case MatrixType.Scan:
                return this.CreateEndpointMultiMeasurementMatrix(containerIndex, minMax);
-            case MatrixType.Fluorescence:
+            case MatrixType.Spectral:
                return this.CreateSingleSpectrumMeasurementMatrix(containerIndex, minMax, technology.Precision);
             default:
                throw new NotSupportedException($"The {matrix.Type} matrix type is not currently supported.");
@@ -504,7 +504,7 @@ namespace ImportWizard
 
       public FieldContainers CreateFieldContainers(int? positionCount = null)
       {
-         if (!this.viewModel.Builder.HasFieldData)
+         if (!this.viewModel.Builder.HasFieldDataMatrices)
          {
             return null;
          }

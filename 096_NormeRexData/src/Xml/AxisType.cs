@@ -23,5 +23,8 @@ namespace NormeRex.Data.Xml
 
 		/// <remarks/>
 		Window,
+
+		/// <remarks/>
+		Index,
 	}
 }

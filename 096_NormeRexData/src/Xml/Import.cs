@@ -15,5 +15,20 @@ namespace NormeRex.Data.Xml
 
 		/// <summary>The import script's file, a path within the protocol package for a script import.</summary>
 		public string ScriptFilePath { get; set; }
+
+		/// <summary>The description of the import method the files were imported with.</summary>
+		public string Description { get; set; }
+
+		/// <summary>The implementation (the import method's own name) the files were imported with.</summary>
+		public string Implementation { get; set; }
+
+		/// <remarks/>
+		public CellsReferences CellsReferences { get; set; }
+
+		/// <remarks/>
+		public ImportParseSettings ParseSettings { get; set; }
+
+		/// <remarks/>
+		public ImportMeta[] CellsMeta { get; set; }
 	}
 }

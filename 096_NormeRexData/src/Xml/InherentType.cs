@@ -32,5 +32,14 @@ namespace NormeRex.Data.Xml
 
 		/// <remarks/>
 		QCBlankControl,
+
+		/// <remarks/>
+		Zero,
+
+		/// <remarks/>
+		NegativeControl,
+
+		/// <remarks/>
+		PositiveControl,
 	}
 }

@@ -18,5 +18,8 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         All,
+        
+        /// <remarks/>
+        Assay,
     }
 }

@@ -71,5 +71,14 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         Vector,
+
+        /// <remarks/>
+        Numeric,
+
+        /// <remarks/>
+        Image,
+
+        /// <remarks/>
+        Manual,
     }
 }

@@ -31,5 +31,9 @@ namespace NormeRex.Data.Xml
 		/// <remarks/>
 		[XmlIgnore]
 		public bool ContainerTypeSpecified { get; set; }
+
+		/// <summary>The layout dimensions the wizard offers as presets (custom ones are added to them).</summary>
+		[XmlArrayItem("Dimension", IsNullable = false)]
+		public ProtocolWizardSettingsDimension[] LayoutDimensions { get; set; }
 	}
 }

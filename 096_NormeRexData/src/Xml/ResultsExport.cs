@@ -16,5 +16,10 @@ namespace NormeRex.Data.Xml {
         /// Where the exported results go (folder and file name, with macros).
         /// </summary>
         public FilePath Destination { get; set; }
+
+        /// <summary>
+        /// The kind of file the results are exported to (its extension).
+        /// </summary>
+        public ResultsExportTargetType TargetType { get; set; }
     }
 }

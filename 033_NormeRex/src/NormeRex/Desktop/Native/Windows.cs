@@ -51,5 +51,21 @@ namespace NormeRex.Desktop.Native
 		{
 			return SetWindowPos(hWnd, new IntPtr((int)zOrder), 0, 0, 0, 0, SetWindowPosFlags.SWP_NOSIZE | SetWindowPosFlags.SWP_NOMOVE);
 		}
+
+		/// <summary>
+		/// Topmost first, then restored if minimized and moved to the foreground, then back to
+		/// non-topmost, so the window comes to the front without staying above other applications.
+		/// </summary>
+		public static void BringDialogToFront(Window window)
+		{
+			IntPtr handle = new WindowInteropHelper(window).EnsureHandle();
+			SetWindowZOrder(handle, SetWindowPosZOrderOptions.Topmost);
+			if (IsIconic(handle) != 0)
+			{
+				ShowWindow(handle, ShowWindowOption.Restore);
+			}
+			SetForegroundWindow(handle);
+			SetWindowZOrder(handle, SetWindowPosZOrderOptions.NoTopmost);
+		}
 	}
 }

@@ -40,7 +40,7 @@ namespace NormeRex.Desktop.Wizard.Steps
             _settings = CommonSettings.ProtocolWizardSettings;
             _matrixTypes = new[]
             {
-                new MatrixTypeViewModel(MatrixType.Numeric), new MatrixTypeViewModel(MatrixType.Kinetic), new MatrixTypeViewModel(MatrixType.Spectral), new MatrixTypeViewModel(MatrixType.Image), new MatrixTypeViewModel(MatrixType.Manual),
+                new MatrixTypeViewModel(MatrixType.Numeric), new MatrixTypeViewModel(MatrixType.Kinetics), new MatrixTypeViewModel(MatrixType.Spectral), new MatrixTypeViewModel(MatrixType.Image), new MatrixTypeViewModel(MatrixType.Manual),
             };
             _defaultDetectionTechnology = defaultDetectionTechnology;
             _matrixDetailsEditor = new MatrixDetailsEditorViewModel(container);
@@ -87,7 +87,7 @@ namespace NormeRex.Desktop.Wizard.Steps
         /// Computed on demand; UpdateEnabledOptions raises its change notification after every add,
         /// remove or move.
         /// </summary>
-        public bool KineticTimeStampsOptionEnabled => _matrices.Any(m => m.Matrix.Type == MatrixType.Kinetic);
+        public bool KineticTimeStampsOptionEnabled => _matrices.Any(m => m.Matrix.Type == MatrixType.Kinetics);
 
         public bool SpectralWavelengthOptionEnabled => _matrices.Any(m => m.Matrix.Type == MatrixType.Spectral);
 

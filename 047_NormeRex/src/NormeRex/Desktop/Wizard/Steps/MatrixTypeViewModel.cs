@@ -32,7 +32,7 @@ namespace NormeRex.Desktop.Wizard.Steps
         {
             // FieldData gets a spaced label. Every other type shows as its enum name followed by
             // "Measurements", for example "Standard Measurements".
-            return type == MatrixType.FieldData ? "Field Data" : string.Format("{0} Measurements", type);
+            return type == MatrixType.Field ? "Field Data" : string.Format("{0} Measurements", type);
         }
     }
 }

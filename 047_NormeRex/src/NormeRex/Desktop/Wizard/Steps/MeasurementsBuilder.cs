@@ -11,7 +11,7 @@ namespace NormeRex.Desktop.Wizard.Steps
     /// Creates new measurement definitions and attaches detection technology, units and number
     /// formatting to existing ones for the protocol wizard.
     /// </summary>
-    public static class MeasurementsBuilder
+    public static partial class MeasurementsBuilder
     {
         /// <summary>
         /// Id and display number are counted independently: Id counts all field or all numeric

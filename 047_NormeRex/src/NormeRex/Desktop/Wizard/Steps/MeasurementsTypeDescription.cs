@@ -20,6 +20,14 @@ namespace NormeRex.Desktop.Wizard.Steps
             this.measurements = measurements;
         }
 
+        /// <summary>
+        /// A type with no predefined measurements.
+        /// </summary>
+        public MeasurementsTypeDescription(string description)
+            : this(description, null)
+        {
+        }
+
         public string Description
         {
             get => description;
