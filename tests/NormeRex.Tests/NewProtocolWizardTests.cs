@@ -9,6 +9,7 @@ namespace NormeRex.Tests
     using System.Xml.Serialization;
     using NormeRex.Data;
     using NormeRex.Data.Import;
+    using NormeRex.Data.Layout;
     using NormeRex.Data.Pmc;
     using NormeRex.Data.Xml;
     using NormeRex.Desktop.IO;
@@ -151,6 +152,43 @@ namespace NormeRex.Tests
 
             // The combination entry has no measurements of its own: the grid step defines them
             Assert.Null(MeasurementsBuilder.Build(other.MeasurementTypes.Last(), absorbance).Single().Matrix);
+        }
+
+        [Fact]
+        public void ExampleDataForAProtocolWithoutFilesKeepsTheGivenCalibratorsAndLeavesUnusedWellsEmpty()
+        {
+            // The wizard's "example data" origin: measurements made up for the chosen layout, for an endpoint and a kinetic reading
+            var standard = new SampleType { Id = 10, Name = "Std", InherentType = InherentType.Calibrator, InherentTypeSpecified = true };
+            var unknown = new SampleType { Id = 11, Name = "Unknown", InherentType = InherentType.Unknown, InherentTypeSpecified = true };
+            var unused = new SampleType { Id = LayoutDetails.UnusedType, Name = "Unused" };
+            var std1 = new LayoutDetails.SampleInfo(10, 1);
+            var std2 = new LayoutDetails.SampleInfo(10, 2);
+            var wells = new[] { std1, std1, std2, new LayoutDetails.SampleInfo(11, 1), new LayoutDetails.SampleInfo(LayoutDetails.UnusedType, 1), new LayoutDetails.SampleInfo(LayoutDetails.UnusedType, 1) };
+            var step = Step(Write("none.txt", ""));
+            StepType.GetField("wizardSettings", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(step, new ProtocolWizardSettings());
+            Set(step, "ExampleMeasurements", new Dictionary<LayoutDetails.SampleInfo, double> { [std1] = 2.0, [std2] = 4.0 });
+            var builder = Get<object>(step, "Builder");
+            var technology = new ProtocolWizardSettingsTechnology { Name = "Absorbance (OD)", Min = 0, Max = 5, Precision = 3 };
+            Set(builder, "Layout", new LayoutDetails.Layout(new[] { unused, standard, unknown }, 3, 2, new[] { new LayoutDetails.Container(wells) }));
+            Set(builder, "Measurements", new[]
+            {
+                new MatrixWithDetectionTechnology { Matrix = new Matrix { Id = "Raw1", Name = "OD", Type = MatrixType.Endpoint }, Technology = technology },
+                new MatrixWithDetectionTechnology { Matrix = new Matrix { Id = "Raw2", Type = MatrixType.Kinetics, XAxisTypeSpecified = true, XAxisType = AxisType.Time }, Technology = technology },
+            });
+            var simulator = Library.GetType("ImportWizard.SimulatedMeasurementBuilder", true);
+
+            var containers = (Containers<double>)simulator.GetMethod("CreateContainers")
+                .Invoke(Activator.CreateInstance(simulator, step, new TestLog()), null);
+
+            var container = containers.Single();
+            Assert.Equal(new[] { "OD", "Raw2" }, containers.NamesOfMatrices);
+            var endpoint = container[0].AsEnumerable().Select(p => ((Point1D<double>)p.AsEnumerable().Single()).Value).ToArray();
+            Assert.Equal(2.0, endpoint[0]);
+            Assert.InRange(endpoint[1], 1.9, 2.1); // a replicate: within 5% of the first
+            Assert.Equal(4.0, endpoint[2]);
+            Assert.Equal(new[] { 0.0, 0.0 }, endpoint.Skip(4));
+            var kinetics = container[1].AsEnumerable().Select(p => p.NumPoints).ToArray();
+            Assert.Equal(new[] { 10, 10, 10, 10, 0, 0 }, kinetics); // ten readings a used well, none in an unused one
         }
 
         private string Write(string name, string text)
