@@ -22,5 +22,14 @@ namespace NormeRex.Security.Data.Models
                 return string.Equals(first.UserId, second.UserId, StringComparison.OrdinalIgnoreCase);
             return AreIdentityNameEqual(first.UserName, second.UserName);
         }
+
+        /// <summary> The same account id where both have one, else the same identity name. </summary>
+        public static bool IsSameUser(Interfaces.ISecurityIdentity first, Interfaces.ISecurityIdentity second)
+        {
+            if (first == null || second == null) return first == second;
+            if (!string.IsNullOrEmpty(first.Id) && !string.IsNullOrEmpty(second.Id))
+                return string.Equals(first.Id, second.Id, StringComparison.OrdinalIgnoreCase);
+            return AreIdentityNameEqual(Identity.GetIdentityName(first.Name, first.Domain), Identity.GetIdentityName(second.Name, second.Domain));
+        }
     }
 }

@@ -78,7 +78,7 @@ namespace ActiveDirectory
                    ? new PrincipalContext(ContextType.Machine)
                    : new PrincipalContext(ContextType.Domain, credentials.Domain))
             {
-                return ctx.ValidateCredentials(credentials.Name, credentials.Password);
+                return ctx.ValidateCredentials(credentials.UserName, credentials.Password);
             }
         }
 

@@ -129,8 +129,8 @@ namespace ActiveDirectory
 			var providerPath = GetDomainContextProviderPath(domain);
 			// Credentials are used only when the name passes the Str.E check; otherwise the entry
 			// binds as the current process identity.
-			if (!Str.E(credentials?.Name))
-				return new DirectoryEntry(providerPath, credentials?.GetIdentityName(), credentials?.Password);
+			if (!Str.E(credentials?.UserName))
+				return new DirectoryEntry(providerPath, credentials?.Identity, credentials?.Password);
 			return new DirectoryEntry(providerPath);
 		}
 

@@ -27,7 +27,7 @@ internal class LocalGroupFunctions : AccountFunctionsBase
       string name,
       UserCredentials? using_user = null)
     {
-        Log.Debug("GroupPrincipalFunctions.GetUsersOfLocalGroup(" + name + ", " + using_user?.GetIdentityName() + ")");
+        Log.Debug("GroupPrincipalFunctions.GetUsersOfLocalGroup(" + name + ", " + using_user?.Identity + ")");
         using var principalContext = CreateLocalContext(using_user);
         using var groupPrincipal = FindLocalGroupWithoutLogging(principalContext, name);
         // A missing group yields the empty result with canViewMembership false, so callers cannot
@@ -56,7 +56,7 @@ internal class LocalGroupFunctions : AccountFunctionsBase
     private static IdentitySearchResult EmptyResult() => new(
       Array.Empty<ISecurityIdentity>(),
       isComplete: false,
-      canViewMembership: false);
+      isSuccess: false);
 
     private IEnumerable<ISecurityIdentity> GetUsersFromGroupMembers(
         GroupMemberReader reader)

@@ -76,7 +76,7 @@ namespace Reporting
 		{
 			// Every type other than the audit log gets the login view model, so the two views must
 			// match the column layout chosen below.
-			return Configuration.ConsoleType != LogConsoleType.AuditLog
+			return Configuration.ConsoleType != LogConsoleType.AuditTrail
 				? (object)container.Resolve<LoginLogProvider>()
 				: container.Resolve<AuditTrailReport>();
 		}
@@ -85,14 +85,14 @@ namespace Reporting
 		{
 			switch (type)
 			{
-				case LogConsoleType.AuditLog:
+				case LogConsoleType.AuditTrail:
 					SecondaryColumn.IsHidden       = true;
 					TertiaryColumn.IsHidden    = true;
 					// Only the time stamp column is measured for row height; every other mapping
 					// name goes into the excluded list.
 					m_CellSizingOptions.ExcludeColumns = GetColumnMappingNames(PrimaryColumn.HeaderText).ToList();
 					break;
-				case LogConsoleType.FreeForm:
+				case LogConsoleType.LoginLog:
 					PrimaryColumn.IsHidden = true;
 					// Only the details column is measured for row height; every other mapping name
 					// goes into the excluded list.

@@ -10,6 +10,7 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using NormeRex;
 using NormeRex.Data.Xml;
+using NormeRex.Common;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.IO;
 using NormeRex.PlugIns.Logging;
@@ -97,7 +98,7 @@ namespace Reporting
 
       // Initialize model
 
-      mTitle = LogConsoleType.GetUserFriendlyNameFromEnumValue();
+      mTitle = ModelExtensions.GetUserFriendlyNameFromEnumValue(LogConsoleType);
 
       FilterOptions = container.Resolve<FilterOptionsViewModel<TViewModel>>();
       // Uses UTC, so the default range covers the last seven days of UTC time, ending now.
@@ -352,7 +353,7 @@ namespace Reporting
     {
       // Audit consoles serialize PlainDataRecord rows and all other consoles serialize
       // ResultRecord rows.
-      if (LogConsoleType == LogConsoleType.Audit)
+      if (LogConsoleType == LogConsoleType.AuditTrail)
         return ExportCsv<PlainDataRecord>(isFiltered, filePath);
 
       return ExportCsv<ResultRecord>(isFiltered, filePath);
@@ -406,7 +407,7 @@ namespace Reporting
 
       // Prints the operations currently bound to the view, so only filtered records are printed.
       printDialog.PrintDocument(mPrintTableBuilder.CreatePaginator(Operations), Title);
-      mConfiguration.AddAuditEntry("Security Logs Print", LogConsoleType.EnumToSentenceString() + " log was printed.");
+      mConfiguration.AddAuditEntry("Security Logs Print", ModelExtensions.EnumToSentenceString(LogConsoleType) + " log was printed.");
     }
 
     #endregion Commands

@@ -31,7 +31,7 @@ namespace Reporting
 
 		#endregion
 
-		protected override LogConsoleType LogConsoleType => LogConsoleType.AboutToLog;
+		protected override LogConsoleType LogConsoleType => LogConsoleType.LoginLog;
 		protected override ReportTableBuilder<LoginLogViewModel> CreateItemCollection ()
 		{
 			return new AuditLogExporter();

@@ -6,6 +6,7 @@ namespace Reporting
     using System.Windows.Documents;
     using System.Windows.Media;
     using NormeRex;
+    using NormeRex.Common;
 
     /// <summary>
     /// A builder that creates a paginated flow document table from a collection of items.

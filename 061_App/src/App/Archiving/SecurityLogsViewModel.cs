@@ -45,7 +45,7 @@ namespace App.Archiving
             logsConsole = Container.Resolve<SecurityManagementLogsConsole>();
             // The role is read once here, so a change to the user's level does not reach this view
             // model until it is rebuilt.
-            canArchiveLogs = CurrentUserSettings.Level == UserLevel.Administrator;
+            canArchiveLogs = CurrentUserSettings.Level == UserLevel.SystemAdministrator;
         }
 
         private ILogInLog LogInLog { get { return logInLog; } }

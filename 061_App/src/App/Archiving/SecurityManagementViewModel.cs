@@ -46,7 +46,7 @@ namespace App.Archiving
 
             // Only administrators may manage groups, and option management is granted on exactly
             // the same condition.
-            canManageGroups = CurrentUserSettings.Level == NormeRex.Security.Data.Models.UserLevel.Administrator;
+            canManageGroups = CurrentUserSettings.Level == NormeRex.Security.Data.Models.UserLevel.SystemAdministrator;
             canManageOptions = CanManageGroups;
             // Built once at construction, so the greeting does not change while this screen stays
             // open.

@@ -123,7 +123,7 @@ namespace App.Archiving
             // One context is reused for every property check; the indexer sets MemberName before
             // each TryValidateProperty call.
             _usedNamesValidationContext = new ValidationContext(this, null, null);
-            _availableLevels = new ObservableCollection<UserLevel> { UserLevel.User, UserLevel.Advanced };
+            _availableLevels = new ObservableCollection<UserLevel> { UserLevel.User, UserLevel.UserAdministrator };
 
             if (IsEditorSystemAdministrator)
                 _availableLevels.Add(UserLevel.SystemAdministrator);
@@ -594,13 +594,13 @@ namespace App.Archiving
 
         private void ShowSuccessMessage()
         {
-            UserNameNotificationType = NotificationPanelType.CheckMark;
+            UserNameNotificationType = NotificationPanelType.Success;
             UserNameNotificationText = "Windows user account exists.";
         }
 
         private void ShowErrorMessage(string message)
         {
-            UserNameNotificationType = NotificationPanelType.Exclamation;
+            UserNameNotificationType = NotificationPanelType.Warning;
             UserNameNotificationText = message;
         }
 

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using GalaSoft.MvvmLight.CommandWpf;
 using NormeRex;
+using NormeRex.Common;
 using NormeRex.PlugIns;
 using NormeRex.Security.Data.Models;
 using NormeRex.Security.SecurityManagement.Transactions;
@@ -172,7 +173,7 @@ namespace App.Archiving
         /// </summary>
         private bool IsActiveAdministrator(UserViewModel user)
         {
-            return user.Level == UserLevel.Administrator && user.IsEnabled && !user.IsLocked;
+            return user.Level == UserLevel.SystemAdministrator && user.IsEnabled && !user.IsLocked;
         }
 
         private bool CanAddUser()

@@ -12,7 +12,7 @@ using NormeRex.Security.Data.Models;
 
 namespace NormeRex.Security.UserManagement
 {
-    public class UserManagementConsole : IUserManagementConsole, IUserSessionConsole
+    public class UserManagementConsole : Data.Interfaces.IUserManagementConsole, IUserSessionConsole
     {
         #region Fields
         private readonly IDependencyContainer _container;

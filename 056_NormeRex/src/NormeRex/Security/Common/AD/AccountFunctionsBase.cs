@@ -51,7 +51,7 @@ namespace NormeRex.Security.Common.AD
         /// </summary>
         /// <param name="credentials">Данные для доступа к каталогу.</param>
         /// <returns>Контекст доступа.</returns>
-        protected PrincipalContext CreateLocalContext(UserCredentials? credentials)
+        protected PrincipalContext CreateLocalContext(UserCredentials? credentials = null)
         {
             return CreateContext(null, credentials);
         }
@@ -81,7 +81,7 @@ namespace NormeRex.Security.Common.AD
             // context then connects as the current process account.
             return new PrincipalContext(
                 context, server, null,
-                credentials?.GetIdentityName(), credentials?.Password);
+                credentials?.Identity, credentials?.Password);
         }
         /// <summary>
         /// Обертывает принципипала в интерфейс идентификатора безопасности.

@@ -37,5 +37,12 @@ namespace NormeRex.Security.Common.AD
 
         [DllImport("netapi32.dll", CharSet = CharSet.Unicode)]
         internal static extern ChangePasswordErrorCode NetUserChangePassword(string domainname, string username, string oldpassword, string newpassword);
+
+        /// <summary> The userAccountControl flags of a directory account's UserFlags property. </summary>
+        [Flags]
+        internal enum UserFlags
+        {
+            AccountDisable = 0x0002
+        }
     }
 }

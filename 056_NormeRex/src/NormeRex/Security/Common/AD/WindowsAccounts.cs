@@ -157,7 +157,7 @@ namespace NormeRex.Security.Common.AD
             Log.Trace(
                 "WindowsAccounts.GetUsersOfLocalGroup("
                     + groupName + ", "
-                    + (credentials == null ? null : credentials.Value.GetIdentityName())
+                    + (credentials == null ? null : credentials.Value.Identity)
                     + ")");
 
 
