@@ -48,9 +48,8 @@ namespace Reporting
         /// <returns>A <see cref="Task" /> for retrieving the underlying audit trail.</returns>
         protected override async Task<AuditTrail> GetSecurityLogAsync()
         {
-            // The audit trail is already loaded, so this wraps it in a completed task with no
-            // asynchronous work.
-            return await Task.FromResult(SecurityLog);
+            // Read from the console's log in the background, as the login log view reads its log.
+            return await LoadSecurityLogAsync<AuditTrail>();
         }
 
         /// <summary>
