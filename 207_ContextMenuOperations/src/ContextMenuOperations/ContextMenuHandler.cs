@@ -13,7 +13,7 @@ namespace ContextMenuOperations
     /// Entry point for one context-menu invocation; disposing it releases the security client and
     /// the container.
     /// </summary>
-    internal class ContextMenuHandler : IDisposable
+    public class ContextMenuHandler : IDisposable
     {
         private readonly IDependencyContainer _container;
         private readonly ISecurityManagerClient _security;

@@ -19,9 +19,8 @@ namespace ContextMenuOperations
         {
 
             // Registered before the security types so those registrations can resolve the
-            // configuration; contextMenuMode is false here even though this container serves the
-            // context menu operations.
-            this.RegisterInstance(new ApplicationConfiguration("NormeRex Security Context Menu Operations", contextMenuMode: false));
+            // configuration; anonymous mode is off for the context menu operations.
+            this.RegisterInstance(new ApplicationConfiguration("NormeRex Security Context Menu Operations", isAnonymousAllowed: false));
 
             this.RegisterSingleton<UserMessenger>();
 
