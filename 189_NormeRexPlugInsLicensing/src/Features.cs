@@ -83,6 +83,16 @@ namespace NormeRex.PlugIns.Licensing
         /// <summary>
         /// Applications with a theme of their own (a protocol's logo).
         /// </summary>
-        ThemeableApplications = 16384
+        ThemeableApplications = 16384,
+
+        /// <summary>
+        /// Research (classification) training.
+        /// </summary>
+        Research = 32768,
+
+        /// <summary>
+        /// The Explorer application.
+        /// </summary>
+        MEVAApp = 65536
     }
 }

@@ -28,6 +28,9 @@ namespace LogicNP.FileViewControl
         public string DisplayName => System.IO.Path.GetFileName(Path);
 
         public bool IsFolder() => Directory.Exists(Path);
+
+        /// <summary> The text of the item's column: its name in column 0. </summary>
+        public string GetColumnText(object column, int columnIndex) => columnIndex == 0 ? DisplayName : string.Empty;
     }
 
     public class FileViewEventArgs : EventArgs
@@ -117,6 +120,62 @@ namespace LogicNP.FileViewControl
 
         public string GetColumnName(object item, int columnIndex) => columnIndex == 0 ? "Name" : "Column" + columnIndex;
 
-        public void SetColumnWidth(string columnName, int columnIndex, int width) => columnWidths[columnName] = width;
+        public void SetColumnWidth(string columnName, int columnIndex, int width) => columnWidths[columnName ?? GetColumnName(null, columnIndex)] = width;
+
+        /// <summary> The width set for the column (by its name, or its index when no name is given), 0 if none was set. </summary>
+        public int GetColumnWidth(string columnName, int columnIndex)
+        {
+            columnWidths.TryGetValue(columnName ?? GetColumnName(null, columnIndex), out var width);
+            return width;
+        }
+
+        /// <summary> The files and folders of the current folder that match FilePattern. </summary>
+        public IList Items => Directory.Exists(currentFolder)
+            ? Directory.EnumerateFileSystemEntries(currentFolder, FilePattern).Select(p => new ListItem(p)).ToList()
+            : new List<ListItem>();
+
+        /// <summary> The shell's window control that the view hosts; the stand-in hosts none. </summary>
+        public System.ComponentModel.ISynchronizeInvoke InnerControl => null;
+
+        /// <summary> Cut and copy put the selected files on the clipboard (as the shell does). </summary>
+        public void ExecuteCmdForAllSelected(ShellCommands command)
+        {
+            if ((command == ShellCommands.Cut || command == ShellCommands.Copy) && selectedItems.Count > 0)
+            {
+                var files = new System.Collections.Specialized.StringCollection();
+                files.AddRange(selectedItems.Select(item => item.Path).ToArray());
+                System.Windows.Clipboard.SetFileDropList(files);
+            }
+        }
+
+        /// <summary> Paste copies the clipboard's files into the current folder. </summary>
+        public void ExecuteCmdForFolder(ShellCommands command)
+        {
+            if (command != ShellCommands.Paste || !System.Windows.Clipboard.ContainsFileDropList() || !Directory.Exists(currentFolder))
+                return;
+            foreach (string file in System.Windows.Clipboard.GetFileDropList())
+            {
+                if (File.Exists(file))
+                    File.Copy(file, Path.Combine(currentFolder, Path.GetFileName(file)), false);
+            }
+        }
+
+        /// <summary> The listing is read from disk each time, so there is nothing to refresh. </summary>
+        public void RefreshView()
+        {
+        }
+
+        public void Dispose()
+        {
+            selectedItems.Clear();
+        }
+    }
+
+    /// <summary> The shell commands the view runs on its items. </summary>
+    public enum ShellCommands
+    {
+        Cut,
+        Copy,
+        Paste,
     }
 }

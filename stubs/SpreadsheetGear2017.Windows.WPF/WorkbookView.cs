@@ -99,6 +99,26 @@ namespace SpreadsheetGear.Windows.Controls
             activeWorkbook = null;
         }
 
+        /// <summary>Copies the text of the selected cells to the clipboard (rows by lines, cells by tabs).</summary>
+        public void Copy()
+        {
+            var range = RangeSelection;
+            if (range == null)
+                return;
+            var text = new System.Text.StringBuilder();
+            for (int row = 0; row < range.RowCount; row++)
+            {
+                for (int column = 0; column < range.ColumnCount; column++)
+                {
+                    if (column > 0)
+                        text.Append('\t');
+                    text.Append(range[row, column].Text);
+                }
+                text.AppendLine();
+            }
+            System.Windows.Clipboard.SetText(text.ToString());
+        }
+
         protected virtual void OnShapeSelectionChanged(ShapeSelectionChangedEventArgs e) => ShapeSelectionChanged?.Invoke(this, e);
         protected virtual void OnActiveTabChanged(ActiveTabChangedEventArgs e) => ActiveTabChanged?.Invoke(this, e);
         protected virtual void OnShowError(ShowErrorEventArgs e) => ShowError?.Invoke(this, e);

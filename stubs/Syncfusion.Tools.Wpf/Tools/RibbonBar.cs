@@ -4,7 +4,7 @@ namespace Syncfusion.Windows.Tools.Controls
 {
     using System.Windows.Controls;
 
-    public class RibbonBar : ItemsControl
+    public partial class RibbonBar : ItemsControl
     {
         public void Dispose()
         {

@@ -4,7 +4,7 @@ namespace Syncfusion.Windows.Tools.Controls
 {
     using System.Windows.Controls;
 
-    public class RibbonButton : Button
+    public partial class RibbonButton : Button
     {
         public void Dispose()
         {

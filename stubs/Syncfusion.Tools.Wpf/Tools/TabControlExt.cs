@@ -4,7 +4,7 @@ namespace Syncfusion.Windows.Tools.Controls
 {
     using System.Windows.Controls;
 
-    public class TabControlExt : TabControl
+    public partial class TabControlExt : TabControl
     {
         private bool reverting;
 

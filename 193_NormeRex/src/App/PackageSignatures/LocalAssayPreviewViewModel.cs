@@ -3,7 +3,6 @@ using NormeRex.Desktop.Explorer.ViewModels;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Configuration;
 using NormeRex.PlugIns.IO;
-using Syncfusion.UI.Xaml.Controls;
 
 namespace App.PackageSignatures
 {

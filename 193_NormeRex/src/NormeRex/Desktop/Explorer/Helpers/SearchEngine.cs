@@ -206,16 +206,21 @@ namespace NormeRex.Desktop.Explorer.Helpers
     {
         private readonly bool result;
         private readonly IEnumerable<AssayProtocolsAssay> protocols;
-        /// <summary>
-        /// Only the private setter writes this field, and nothing in this class calls it, so
-        /// ErrorMessage stays null.
-        /// </summary>
         private string errorMessage;
 
         public SearchResult(bool result, IEnumerable<AssayProtocolsAssay> protocols)
         {
             this.result = result;
             this.protocols = protocols;
+        }
+
+        /// <summary>
+        /// A search that found no protocols, with the reason (such as an empty query).
+        /// </summary>
+        public SearchResult(bool result, string errorMessage)
+        {
+            this.result = result;
+            this.ErrorMessage = errorMessage;
         }
 
         public bool Result => result;

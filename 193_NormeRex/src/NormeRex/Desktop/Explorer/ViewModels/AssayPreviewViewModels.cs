@@ -17,7 +17,6 @@ namespace NormeRex.Desktop.Explorer.ViewModels
     using NormeRex.PlugIns.LayoutRendering;
     using NormeRex.PlugIns.Notifications;
     using System.Windows.Media;
-    using NormeRex.Desktop.Controls.Overview;
     using System.Collections.Generic;
     using System.Windows.Threading;
 

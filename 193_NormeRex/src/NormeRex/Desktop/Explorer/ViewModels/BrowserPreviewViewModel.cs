@@ -1,6 +1,6 @@
 using System;
 using GalaSoft.MvvmLight.Command;
-using NormeRex.Desktop.QualityControl.Entities;
+using JetBrains.Annotations;
 using NormeRex.PlugIns;
 
 namespace NormeRex.Desktop.Explorer.ViewModels

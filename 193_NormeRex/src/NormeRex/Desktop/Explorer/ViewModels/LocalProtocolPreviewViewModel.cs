@@ -40,7 +40,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
             // evaluated.
             using (var sandbox = PackageFactory.Create(assayProtocolFilePath))
             {
-                var protocol = sandbox.Package.Protocol();
+                var protocol = sandbox.Package as NormeRex.PlugIns.Packages.IAssayPackageProtocol;
 
                 if (protocol == null)
                 {
@@ -108,7 +108,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
         {
             // Signed means signatures are enabled and the state is Approved. The summary is left
             // untouched otherwise, so an earlier summary text stays when approval is lost.
-            IsPackageSigned = UseElectronicSignatures && packageSignatureStatus.State == SignaturesState.Approved;
+            IsPackageSigned = UseElectronicSignatures && packageSignatureStatus.State == SignaturesState.Valid;
             if (!IsPackageSigned)
             {
                 return;
@@ -145,7 +145,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
 
             // The permission check runs first, then approval. A failure at either step returns
             // silently with nothing started.
-            if (!ElectronicSignatures.ValidateProtocolApproval(_assayProtocolFilePath))
+            if (!ElectronicSignatures.ValidateProtocolApproval(_assayProtocolFilePath, true))
             {
                 return;
             }

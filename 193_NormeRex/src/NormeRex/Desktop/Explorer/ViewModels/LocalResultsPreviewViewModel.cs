@@ -129,7 +129,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
         {
             using (var sandbox = PackageFactory.Create(_assayResultsFilePath))
             {
-                var results = sandbox.Package.Results();
+                var results = sandbox.Package as IAssayPackageResults;
                 if (results == null)
                 {
                     return;
@@ -167,7 +167,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
 
                 using (var assayProtocolPackage = AssayPackageManager.UnPack(assayProtocolFilePath))
                 {
-                    var protocol = assayProtocolPackage.Protocol();
+                    var protocol = assayProtocolPackage as IAssayPackageProtocol;
 
                     if (protocol == null)
                     {
@@ -193,7 +193,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
             // Without electronic signatures the package always shows as unsigned, whatever the
             // checker reports. ApprovalStatus is only written when signed, so a package that loses
             // approval keeps its previous summary text.
-            IsPackageSigned = UseElectronicSignatures && packageSignatureStatus.State == SignaturesState.Approved;
+            IsPackageSigned = UseElectronicSignatures && packageSignatureStatus.State == SignaturesState.Valid;
             if (!IsPackageSigned)
             {
                 return;
@@ -251,7 +251,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
         {
             using (var sandbox = PackageFactory.Create(_assayResultsFilePath))
             {
-                var results = sandbox.Package.Results();
+                var results = sandbox.Package as IAssayPackageResults;
                 // The empty-string fallback makes File.Exists return false, so a missing Latest
                 // version ends the work without producing a PDF.
                 var reportAbsoluteFilePath = results?.Latest?.ReportFilePath ?? "";
@@ -265,7 +265,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
 
                 using (var assayProtocolPackage = AssayPackageManager.UnPack(assayProtocolAbsoluteFilePath))
                 {
-                    var protocol = assayProtocolPackage.Protocol();
+                    var protocol = assayProtocolPackage as IAssayPackageProtocol;
 
                     if (protocol == null)
                     {

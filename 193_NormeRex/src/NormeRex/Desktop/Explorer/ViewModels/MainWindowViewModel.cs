@@ -36,6 +36,10 @@ using NormeRex.Security.Data.Helpers;
 using NormeRex.Security.Data.Models;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
+using LicenseManagementViewModel = NormeRex.Desktop.Controls.LicenseManagementViewModel;
+using LicenseUpdatedEventArgs = NormeRex.Desktop.Controls.LicenseUpdatedEventArgs;
+using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
+using BuildInfo = App.PackageSignatures.BuildInfo;
 
 #endregion
 
@@ -151,7 +155,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
                                    (EnhancedSecurity.CanPerformOperation(Operations.Edit) &&
                                     EnhancedSecurity.GetResolvedRootFolder() == Groups.c_AdminGroupName);
             bool hasSecurityFeature = LicenseValidator.HasFeature(Features.EnhancedSecurity);
-            isSecurityConfigurationVisible = hasSecurityFeature && IsSecurityEnabled && EnhancedSecurity.UserType == UserLevel.Admin;
+            isSecurityConfigurationVisible = hasSecurityFeature && IsSecurityEnabled && EnhancedSecurity.UserType == UserLevel.SystemAdministrator;
             isSecurityConfigurationSummaryVisible = hasSecurityFeature && IsSecurityEnabled;
             isSecurityManagerVisible = hasSecurityFeature && IsSecurityEnabled && EnhancedSecurity.CanDisplayUserManagementConsole();
             // The "enable security" option is shown whenever the feature is unlicensed or security
@@ -318,7 +322,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
         {
             // This formats the release date as two-digit year, month and day in parentheses, for
             // example "(yyMMdd)" gives six digits such as "(990102)".
-            get { return $"({ApplicationInformation.ReleaseDate:yyMMdd})"; }
+            get { return $"({BuildInfo.BuildDate:yyMMdd})"; }
         }
 
         /// <summary>
@@ -718,7 +722,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
                      var result = MessageBoxManager.Show("License is deactivated and the application will be terminated. "
                          + "You will be prompted to activate a new license on the next app start.",
                          "License Deactivated",
-                         MessageBoxButton.OK, MessageBoxImage.Warning, MainWindow.Self, false);
+                         MessageBoxButton.OK, MessageBoxImage.Warning, MainWindow.Self);
 
                      Application.Current.Shutdown();
                      return;
@@ -756,8 +760,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
                     (
                         "Search query cannot be empty.",
                         "NormeRex",
-                        NotificationType.Warning,
-                        false
+                        NotificationType.Warning
                     );
 
                 return new SearchResult(true, "Empty Query");
@@ -907,7 +910,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
                 return;
 
             // Protocols has nothing to do with the file explorer, we are using the wizard
-            var wizardResult = ProtocolWizardDialog.Show(null, "");
+            var wizardResult = ProtocolWizardDialog.Show(null, new string[0]);
             // A cancelled wizard, or one finished without asking for a launch, ends here with
             // nothing launched.
             if (!wizardResult.IsSuccess || !wizardResult.ShouldLaunchProtocol)
@@ -916,7 +919,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
             // Launching needs both the launch permission and protocol approval through electronic
             // signatures. If either fails, the method stops silently.
             if (!EnhancedSecurity.CanPerformOperation(Operations.LaunchProtocol, true, true)) return;
-            if (!ElectronicSignatures.ValidateProtocolApproval(wizardResult.ProtocolPath)) return;
+            if (!ElectronicSignatures.ValidateProtocolApproval(wizardResult.ProtocolPath, true)) return;
 
             PackageEditors.LaunchAssayPackage(wizardResult.ProtocolPath, wizardResult.LaunchArgs);
         }
@@ -1165,7 +1168,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
                 return;
 
             Log.Debug("ES Validate System Secured.");
-            SaamProvider.Display(KnownNotifications.ESSystemNotSecured, SaamMessageType.Info, true, true,
+            SaamProvider.Display(KnownNotifications.ESSystemNotSecured, SaamMessageType.Information, true, true,
                 $"Enhanced Security is enabled but the system is not currently secured because you are logged in to Windows with an administrator account. (Log in to Windows with {additionalSecurityInformation} to secure the system.)");
         }
 

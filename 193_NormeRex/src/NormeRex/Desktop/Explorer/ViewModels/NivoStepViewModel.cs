@@ -27,6 +27,8 @@ public class NivoStepViewModel : PageStepViewModel
 
   public MainWindowViewModel Configuration => this._configuration;
 
+  public override object Nivo => this.Configuration;
+
   public GridLength ColumnWidth
   {
     // Falls back to 320 pixels when no width has been stored yet.

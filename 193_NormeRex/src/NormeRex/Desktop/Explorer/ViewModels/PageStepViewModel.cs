@@ -26,5 +26,15 @@ namespace NormeRex.Desktop.Explorer.ViewModels
         public override void ApplyConfiguration(object configuration)
         {
         }
+
+        /// <summary>
+        /// The page's quantification manager, where it has one (none of the Explorer's pages has).
+        /// </summary>
+        public virtual object QuantificationManager => null;
+
+        /// <summary>
+        /// The instrument launcher's view model, on the Nivo page only.
+        /// </summary>
+        public virtual object Nivo => null;
     }
 }

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using GalaSoft.MvvmLight.Command;
-using NormeRex.Desktop.QualityControl.Entities;
+using JetBrains.Annotations;
 using NormeRex.Desktop.Security;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.IO;
@@ -106,7 +106,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
                 if (!Security.CanPerformOperation(Operations.LaunchProtocol))
                     return;
 
-                if (!ElectronicSignatures.ValidateProtocolApproval(GetAssayPackagePath()))
+                if (!ElectronicSignatures.ValidateProtocolApproval(GetAssayPackagePath(), true))
                     return;
 
                 PackageEditors.LaunchAssayPackage(GetAssayPackagePath());
@@ -189,7 +189,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
                 string assayFile = Path.GetFileName(assayFilePath);
                 if (!skipNotification)
                     PopupNotificationService.Show(assayFile + " has been saved to the Protocols Folder.",
-                                                  "Download Complete", NotificationType.Information, "Explorer");
+                                                  "Download Complete", NotificationType.Information);
 
                 IsShowDownloadButtons = false;
 
@@ -205,7 +205,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
                 Log.Error("Failed to download an assay protocol " + _assayProtocolsAssay.Id, ex);
                 if (!skipNotification)
                     PopupNotificationService.Show("Unable to download an assay protocol " + _assayProtocolsAssay.DisplayName, 
-                                                  "NormeRex", NotificationType.Error, "Explorer");
+                                                  "NormeRex", NotificationType.Error);
 
                 return string.Empty;
             }
@@ -242,7 +242,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
                 if (!Security.CanPerformOperation(Operations.LaunchProtocol))
                     return;
 
-                if (!ElectronicSignatures.ValidateProtocolApproval(assayFilePath))
+                if (!ElectronicSignatures.ValidateProtocolApproval(assayFilePath, true))
                     return;
 
                 PackageEditors.LaunchAssayPackage(assayFilePath);

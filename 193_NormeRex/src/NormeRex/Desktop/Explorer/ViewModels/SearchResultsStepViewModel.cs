@@ -122,7 +122,16 @@ namespace NormeRex.Desktop.Explorer.ViewModels
         /// <summary>
         /// Gets the currently selected search result.
         /// </summary>
-        public RemoteProtocolPreviewViewModel SelectedResult { get { return _selectedResult; } }
+        public RemoteProtocolPreviewViewModel SelectedResult
+        {
+            get { return _selectedResult; }
+            private set
+            {
+                _selectedResult = value;
+                IsResultSelected = value != null;
+                RaisePropertyChanged("SelectedResult");
+            }
+        }
 
         /// <summary>
         /// Gets whether there currently is a selected search result.

@@ -281,7 +281,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
             yield return new HyperLinkItemViewModel(Container, "https://www.vendor.example/video/desktop-enhanced-security-introduction", "Enhanced Security");
             // This entry appears only when the license includes the feature, so the list length
             // depends on licensing.
-            if (LicenseFeatures.HasFeature(NormeRex.PlugIns.Licensing.Features.RackLayoutEditor))
+            if (LicenseFeatures.HasFeature(NormeRex.PlugIns.Licensing.Features.RackLayouts))
             {
                 yield return new HyperLinkItemViewModel(Container, "https://www.vendor.example/video/desktop-rack-layout-editor", "Rack Layout Editor");    
             }
@@ -307,12 +307,12 @@ namespace NormeRex.Desktop.Explorer.ViewModels
             {
                 // The security check comes before the approval check, and both must pass before
                 // launch. The check is made without writing events.
-                if (!EnhancedSecurity.CanPerformOperation(Operations.LaunchProtocol, writeEvents: false))
+                if (!EnhancedSecurity.CanPerformOperation(Operations.LaunchProtocol, addToAuditTrail: false))
                 {
                     return;
                 }
 
-                if (!ElectronicSignatures.ValidateProtocolApproval(result.ProtocolPath))
+                if (!ElectronicSignatures.ValidateProtocolApproval(result.ProtocolPath, true))
                 {
                     return;
                 }    

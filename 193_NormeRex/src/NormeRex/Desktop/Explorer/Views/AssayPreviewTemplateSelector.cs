@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
-using NormeRex.PlugIns.Desktop.Explorer.ExplorerContent;
+using App.PackageSignatures;
+using NormeRex.Desktop.Explorer.ViewModels;
 
 namespace NormeRex.Desktop.Explorer.Views
 {
@@ -22,14 +23,14 @@ namespace NormeRex.Desktop.Explorer.Views
         /// </summary>
         public override DataTemplate SelectTemplate(object item, DependencyObject container)
         {
-            if (item as BrowserPreviewWrapper != null) return BrowserPreviewTemplate;
-            if (item as RemoteProtocolPreviewWrapper != null) return RemoteProtocolPreviewTemplate;
-            if (item as LocalProtocolPreviewWrapper != null) return LocalProtocolPreviewTemplate;
-            if (item as LocalResultsPreviewWrapper != null) return LocalResultsPreviewTemplate;
-            if (item as PdfReportPreviewWrapper != null) return PdfReportPreviewTemplate;
-            if (item as XlsxReportPreviewWrapper != null) return XlsxReportPreviewTemplate;
-            if (item as SampleLayoutPreviewWrapper != null) return SampleLayoutPreviewTemplate;
-            if (item as SimpleTextPreviewWrapper != null) return SimpleTextPreviewTemplate;
+            if (item as BrowserPreviewViewModel != null) return BrowserPreviewTemplate;
+            if (item as RemoteProtocolPreviewViewModel != null) return RemoteProtocolPreviewTemplate;
+            if (item as LocalProtocolPreviewViewModel != null) return LocalProtocolPreviewTemplate;
+            if (item as LocalResultsPreviewViewModel != null) return LocalResultsPreviewTemplate;
+            if (item as PdfReportPreviewViewModel != null) return PdfReportPreviewTemplate;
+            if (item as XlsxReportPreviewViewModel != null) return XlsxReportPreviewTemplate;
+            if (item as SampleLayoutPreviewViewModel != null) return SampleLayoutPreviewTemplate;
+            if (item as LocalAssayPreviewViewModel != null) return SimpleTextPreviewTemplate;
             return EmptyPreviewTemplate;
         }
     }

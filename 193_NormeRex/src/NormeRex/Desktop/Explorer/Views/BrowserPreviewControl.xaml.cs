@@ -13,9 +13,9 @@ namespace NormeRex.Desktop.Explorer.Views
         private void BrowserPreviewControl_OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             // Ignores data contexts of other types, leaving the previous page shown.
-            if (e.NewValue as NormeRex.PlugIns.Desktop.Explorer.ExplorerContent.BrowserPreviewWrapper != null)
+            if (e.NewValue as NormeRex.Desktop.Explorer.ViewModels.BrowserPreviewViewModel != null)
             {
-                this.Browser.Source = ((NormeRex.PlugIns.Desktop.Explorer.ExplorerContent.BrowserPreviewWrapper)e.NewValue).URI;
+                this.Browser.Source = ((NormeRex.Desktop.Explorer.ViewModels.BrowserPreviewViewModel)e.NewValue).URI;
             }
         }
     }

@@ -1,4 +1,3 @@
-using NormeRex.Desktop.Controls.SplashScreen;
 using System.Windows.Controls;
 
 namespace NormeRex.Desktop.Explorer.Views
