@@ -39,7 +39,7 @@ using GalaSoft.MvvmLight.Command;
 using LicenseManagementViewModel = NormeRex.Desktop.Controls.LicenseManagementViewModel;
 using LicenseUpdatedEventArgs = NormeRex.Desktop.Controls.LicenseUpdatedEventArgs;
 using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
-using BuildInfo = App.PackageSignatures.BuildInfo;
+using ExplorerBuildInfo = App.PackageSignatures.BuildInfo;
 
 #endregion
 
@@ -322,7 +322,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
         {
             // This formats the release date as two-digit year, month and day in parentheses, for
             // example "(yyMMdd)" gives six digits such as "(990102)".
-            get { return $"({BuildInfo.BuildDate:yyMMdd})"; }
+            get { return $"({ExplorerBuildInfo.BuildDate:yyMMdd})"; }
         }
 
         /// <summary>
