@@ -28,6 +28,7 @@ using NormeRex.PlugIns.Licensing;
 using NormeRex.PlugIns.Logging;
 using NormeRex.PlugIns.Notifications;
 using NormeRex.PlugIns.Saam;
+using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
 using Syncfusion.Windows.Tools.Controls;
 using Application = System.Windows.Application;
 using Control = System.Windows.Controls.Control;
@@ -364,14 +365,14 @@ namespace NormeRex.Desktop.Explorer.Views
                 {
                     tab.Content = Container.Resolve<NivoPageControl>();
                 }
-                else if(step is ResultsExplorerStepViewModel)
+                else if(step is FolderStepViewModel)
                 {
                     // The results explorer tab starts as an empty Border. Its FileExplorer is
                     // attached only while the tab is selected; see
                     // TabControl_OnSelectedIndexChanged.
                     tab.Content = new Border { BorderThickness = new Thickness(0) };
                 }
-                else if(step is SaamStepViewModel)
+                else if(step is SearchResultsStepViewModel)
                 {
                     tab.Content = new SearchResultsControl();
                 }
@@ -551,7 +552,7 @@ namespace NormeRex.Desktop.Explorer.Views
 
                 PopupNotificationService.Show("Launching " + friendlyName + "...",
                     "NormeRex Desktop",
-                    NotificationType.Info);
+                    NotificationType.Information);
 	        }
 	        catch (Exception ex)
 	        {
@@ -706,14 +707,14 @@ namespace NormeRex.Desktop.Explorer.Views
 					control.IsHitTestVisible = tabItemExt == newContent;
 			}
 
-			if (oldContent?.DataContext as ResultsExplorerStepViewModel != null)
+			if (oldContent?.DataContext as FolderStepViewModel != null)
 			{
 				((Border)oldContent.Content).Child = null;
 			}
 
-			if (newContent?.DataContext as ResultsExplorerStepViewModel != null)
+			if (newContent?.DataContext as FolderStepViewModel != null)
 			{
-				((Border)newContent.Content).Child = (UIElement)((ResultsExplorerStepViewModel)newContent.DataContext).FileExplorer;
+				((Border)newContent.Content).Child = (UIElement)((FolderStepViewModel)newContent.DataContext).FileExplorer;
 			}
 		}
 
@@ -730,13 +731,13 @@ namespace NormeRex.Desktop.Explorer.Views
 		/// </summary>
 		private void ClearHistoryRibbonButton_OnClick(object sender, RoutedEventArgs e)
 		{
-			RecentItems.Clear(ItemType.File);
-			RecentItems.Clear(ItemType.Folder);
+			RecentItems.Clear(ItemType.Protocol);
+			RecentItems.Clear(ItemType.Results);
 
 			// ReSharper disable once UnusedVariable
 			var note = PopupNotificationService.Show("List of recently used files is empty.", 
 				"File History Cleared",
-				NotificationType.Info);
+				NotificationType.Information);
 		}
 
         /// <summary>
@@ -915,7 +916,7 @@ namespace NormeRex.Desktop.Explorer.Views
 		/// </summary>
 		private void EnableSecurityRibbonButton_OnClick(object sender, RoutedEventArgs e)
 		{
-			if (!LicenseFeatures.HasFeature(Features.Security))
+			if (!LicenseFeatures.HasFeature(Features.EnhancedSecurity))
 			{
 				SecurityLicenseValidation.NotifyEnhancedSecurityNotLicensed();
 				return;
@@ -924,7 +925,7 @@ namespace NormeRex.Desktop.Explorer.Views
 			// ReSharper disable once UnusedVariable
 			var note = PopupNotificationService.Show("Launching Security Setup Wizard", 
 				"Launching Security", 
-				NotificationType.Info);
+				NotificationType.Information);
 
 			var dummyResult = SecurityConfigurator.LaunchSecuritySetup(false, false);
 		}
@@ -934,7 +935,7 @@ namespace NormeRex.Desktop.Explorer.Views
 			// ReSharper disable once UnusedVariable
 			var note = PopupNotificationService.Show("Launching Security Setup Wizard",
 				"Launching Security",
-				NotificationType.Info);
+				NotificationType.Information);
 
 			var dummyResult = SecurityConfigurator.LaunchSecuritySetup(false, false);
 		}
@@ -944,7 +945,7 @@ namespace NormeRex.Desktop.Explorer.Views
 			// ReSharper disable once UnusedVariable
 			var note = PopupNotificationService.Show("Launching Configuration Summary",
 				"Launching Summary",
-				NotificationType.Info);
+				NotificationType.Information);
 
 			SecurityConfigurator.LaunchSecurityConfigurationSummary(false, false);
 		}
@@ -955,7 +956,7 @@ namespace NormeRex.Desktop.Explorer.Views
 			// ReSharper disable once UnusedVariable
 			var note = PopupNotificationService.Show("Launching Security Management",
 				"Launching Security",
-				NotificationType.Info);
+				NotificationType.Information);
 
 			SecurityConfigurator.LaunchSecurityManagement(false, false, "/sn");
 		}
