@@ -88,6 +88,16 @@ namespace NormeRex.PlugIns.Licensing
         /// <summary>
         /// Data certification by the desktop's RSA certificate (the Certificate Validator).
         /// </summary>
-        DesktopRsa = 32768
+        DesktopRsa = 32768,
+
+        /// <summary>
+        /// Research (classification) training.
+        /// </summary>
+        Research = 65536,
+
+        /// <summary>
+        /// The Explorer application.
+        /// </summary>
+        MEVAApp = 131072
     }
 }
