@@ -14,14 +14,16 @@ using NormeRex.PlugIns;
 using NormeRex.PlugIns.Expressions;
 using NormeRex.PlugIns.Interfaces.Desktop;
 using NormeRex.PlugIns.Logging;
-using NormeRex.PlugIns.Transforms;
 using NormeRex.Analysis.Context;
 using Resources.Pristima2;
 using AssayRunDetails = NormeRex.Data.Xml.AssayRunDetails;
 using PristimaSettings = NormeRex.Data.Xml.Pristima;
+using NumericalFormatting = NormeRex.Data.Xml.NumericalFormatting;
 
 namespace NormeRex.ExportMethods.Pristima
 {
+    using Layout = NormeRex.Data.Layout.LayoutDetails.Layout;
+
     public class Pristima : ICustomExportReportMTA, IExportReportSettings
     {
         #region Constants
@@ -252,7 +254,7 @@ namespace NormeRex.ExportMethods.Pristima
 
                 bool perSampleHandling = assay.containerSampleHandlingSpecified &&
                                                 assay.containerSampleHandling ==
-                                                assayContainerSampleHandling.Sample;
+                                                assayContainerSampleHandling.ByPlex;
                      
                 // Without user-supplied container IDs the name falls back to "Plate n" or, when
                 // sample handling is per sample, "Analyte n", with n one-based; with IDs present,
@@ -434,7 +436,7 @@ namespace NormeRex.ExportMethods.Pristima
                 for (int j = 0; j < sampleTypePerPlate; j++)
                 {
                     concentrationsList.Add(startConcentration);
-                    startConcentration = multiplexSettings.Operation == MultiplexSettingsOperation.Multiply
+                    startConcentration = multiplexSettings.Operation == PlexesOperation.Multiply
                         ? startConcentration*multiplexSettings.Factor
                         : startConcentration/multiplexSettings.Factor;
                 }
@@ -610,7 +612,7 @@ namespace NormeRex.ExportMethods.Pristima
 
             try
             {
-                errorMsg = evaluator.Evaluate(expression, ref tovResult);
+                errorMsg = evaluator.Evaluate(expression, out tovResult);
             }
             catch (Exception ex)
             {

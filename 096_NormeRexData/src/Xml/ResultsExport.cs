@@ -16,5 +16,16 @@ namespace NormeRex.Data.Xml {
         /// Where the exported results go (folder and file name, with macros).
         /// </summary>
         public FilePath Destination { get; set; }
+
+        /// <summary>
+        /// What the results are exported as (a converted report, its XML, an XSL transformation of it, a plug-in).
+        /// </summary>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public ResultsExportTargetType TargetType { get; set; }
+
+        /// <summary>
+        /// The XSL transformation's options, for the XSLT target.
+        /// </summary>
+        public ResultsExportXsltOptions XsltOptions { get; set; }
     }
 }

@@ -43,6 +43,16 @@ namespace NormeRex.AnalysisPlugins.PlateQC
             return true;
         }
 
+        public bool BuildHtmlReport(string filePathOutput, string htmlHeaderAdditions)
+        {
+            throw new System.NotSupportedException();
+        }
+
+        public bool Import(string uploadedFileName, string uniqueUploadedFilePath, out string html)
+        {
+            throw new System.NotSupportedException();
+        }
+
         /// <summary>
         /// This plug-in produces no analysis controls, so every id gives false.
         /// </summary>

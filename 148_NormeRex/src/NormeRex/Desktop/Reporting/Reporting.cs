@@ -4,10 +4,8 @@ namespace NormeRex.Desktop.Reporting
 	using System.IO;
 
 	using NormeRex.Common;
-	using NormeRex.Common.Extensions;
 	using NormeRex.Data;
 	using NormeRex.Data.Xml;
-	using NormeRex.Data.Xml.Extensions;
 	using NormeRex.Desktop.Security;
 	using NormeRex.Macro.Desktop;
 	using NormeRex.PlugIns.Configuration;
@@ -16,7 +14,7 @@ namespace NormeRex.Desktop.Reporting
 	using NormeRex.ReportXmlConversion;
 	using NormeRex.ReportXmlConversion.Helpers;
 
-	using Support;
+	using global::Support;
 
 	/// <summary>
 	/// Represents <see cref="Reporting"/>.
@@ -96,7 +94,7 @@ namespace NormeRex.Desktop.Reporting
 		/// Path of the result file. In general it's <paramref name="targetFilePath"/>,
 		/// but if it is not given, a path is generated in the sandbox.
 		/// </returns>
-		public string ConvertXmlReport(IAssayPackageProtocol protocol, string xmlFilePath, FileSaveFormat format, string targetFilePath = null, TargetType targetType = TargetType.Report, SaamNotificationHandler notificationHandler = null)
+		public string ConvertXmlReport(IAssayPackageProtocol protocol, string xmlFilePath, FileSaveFormat format, string targetFilePath = null, TargetType targetType = TargetType.Export, SaamNotificationHandler notificationHandler = null)
 		{
 			ReportConversionParameters parameters = this.CreateReportConversionParameters(protocol, xmlFilePath, format, targetFilePath, targetType, notificationHandler);
 			return this.CreateXmlReport(parameters);
@@ -200,21 +198,21 @@ namespace NormeRex.Desktop.Reporting
 			// through unchanged.
 			switch (parameters.Format)
 			{
-				case FileSaveFormat.XLS:
-				case FileSaveFormat.XLSX:
+				case FileSaveFormat.Excel97To2003:
+				case FileSaveFormat.Xlsx:
 					// Besides the password, the user must also hold the protect operation for the
 					// format, or the output stays unprotected.
 					if (this.Security.CanPerformOperation(Operations.ExportDataXLSXProtect, false, false))
 					{
-						report.Protect = Protect.Yes;
+						report.Protect = Protect.All;
 						report.ProtectSpecified = true;
 						report.ProtectionPassword = password;
 					}
 
 					break;
 
-				case FileSaveFormat.DOCX:
-				case FileSaveFormat.DOC:
+				case FileSaveFormat.Docx:
+				case FileSaveFormat.Doc:
 					if (this.Security.CanPerformOperation(Operations.ExportDataDOCXProtect, false, false))
 					{
 						// Word output takes a configured protection level, while spreadsheets are
@@ -228,7 +226,7 @@ namespace NormeRex.Desktop.Reporting
 			}
 		}
 
-		private ReportConversionParameters CreateReportConversionParameters(IAssayPackageProtocol protocol, string xmlFilePath, FileSaveFormat format, string targetFilePath = null, TargetType targetType = TargetType.Report, SaamNotificationHandler notificationHandler = null)
+		private ReportConversionParameters CreateReportConversionParameters(IAssayPackageProtocol protocol, string xmlFilePath, FileSaveFormat format, string targetFilePath = null, TargetType targetType = TargetType.Export, SaamNotificationHandler notificationHandler = null)
 		{
 			if (protocol == null)
 			{
@@ -236,7 +234,7 @@ namespace NormeRex.Desktop.Reporting
 			}
 
 			// A missing or unparsable pdfReportingEngine attribute leaves the enum at its default
-			// value, which GetReportingEngineType maps to ReportViewer.
+			// value, which GetReportingEngineType maps to the converter's own choice (Default).
 			System.Enum.TryParse(protocol.AssayXml?.DocumentElement?.Attributes["pdfReportingEngine"]?.Value, out assayPdfReportingEngine pdfReportingEngine);
 			ConverterEngineType engineType = pdfReportingEngine.GetReportingEngineType();
 
@@ -245,7 +243,7 @@ namespace NormeRex.Desktop.Reporting
 				XmlReportPath = xmlFilePath,
 				OutputFilePath = targetFilePath,
 				Format = format,
-				EngineType = format == FileSaveFormat.PDF ? engineType : XmlConverterExtensions.ConvertToEngineType(format),
+				EngineType = format == FileSaveFormat.Pdf ? engineType : XmlConverterExtensions.ConvertToEngineType(format),
 				TargetType = targetType,
 				TemplateFileDocxPath = this.GetTemplatePath(protocol),
 				NotificationHandler = notificationHandler,

@@ -20,23 +20,21 @@ namespace NormeRex.Desktop.Reporting
 		/// <exception cref="System.ArgumentOutOfRangeException">reportFormat</exception>
 		public static ResultsExportTargetType Convert(this ReportFormat reportFormat)
 		{
-			// Browser maps to PDF and Rtf to DOCX, so these names do not match the output formats
-			// one to one.
 			switch (reportFormat)
 			{
-				case ReportFormat.Browser:
+				case ReportFormat.PDF:
 					return ResultsExportTargetType.PDF;
 
-				case ReportFormat.Excel2007:
+				case ReportFormat.XLSX:
 					return ResultsExportTargetType.XlsxWorkbook;
 
-				case ReportFormat.Rtf:
+				case ReportFormat.DOCX:
 					return ResultsExportTargetType.DOCX;
 
-				case ReportFormat.Xml:
+				case ReportFormat.XML:
 					return ResultsExportTargetType.XML;
 
-				case ReportFormat.XslTransform:
+				case ReportFormat.XSLT:
 					return ResultsExportTargetType.XSLT;
 			}
 
@@ -93,26 +91,26 @@ namespace NormeRex.Desktop.Reporting
 		/// <returns>ReportConversion file save format.</returns>
 		public static FileSaveFormat GetExportResultsSaveFormat(this ResultsExport configuration)
 		{
-			// XML, XSLT and PlugIn are not produced by the report converter, so they map to Other.
+			// XML, XSLT and PlugIn are not produced by the report converter, so they map to Unknown.
 			switch (configuration.TargetType)
 			{
 				case ResultsExportTargetType.PDF:
-					return FileSaveFormat.PDF;
+					return FileSaveFormat.Pdf;
 
 				case ResultsExportTargetType.XlsWorkbook:
-					return FileSaveFormat.XLS;
+					return FileSaveFormat.Excel97To2003;
 
 				case ResultsExportTargetType.XlsxWorkbook:
-					return FileSaveFormat.XLSX;
+					return FileSaveFormat.Xlsx;
 
 				case ResultsExportTargetType.DOC:
-					return FileSaveFormat.DOC;
+					return FileSaveFormat.Doc;
 
 				case ResultsExportTargetType.DOCX:
-					return FileSaveFormat.DOCX;
+					return FileSaveFormat.Docx;
 			}
 
-			return FileSaveFormat.Other;
+			return FileSaveFormat.Unknown;
 		}
 
 		/// <summary>
@@ -163,19 +161,19 @@ namespace NormeRex.Desktop.Reporting
 			// The format-to-operation choices here must match Convert, for example Rtf to DOCX.
 			switch (format)
 			{
-				case ReportFormat.Browser:
+				case ReportFormat.PDF:
 					return Operations.ExportDataPDF;
 
-				case ReportFormat.Excel2007:
+				case ReportFormat.XLSX:
 					return Operations.ExportDataXLSX;
 
-				case ReportFormat.Rtf:
+				case ReportFormat.DOCX:
 					return Operations.ExportDataDOCX;
 
-				case ReportFormat.Xml:
+				case ReportFormat.XML:
 					return Operations.ExportDataXML;
 
-				case ReportFormat.XslTransform:
+				case ReportFormat.XSLT:
 					return Operations.ExportDataXSLT;
 			}
 
@@ -192,13 +190,13 @@ namespace NormeRex.Desktop.Reporting
 			// Only PDF, XLSX and DOCX have an operation here; XLS, DOC and Other return null.
 			switch (format)
 			{
-				case FileSaveFormat.PDF:
+				case FileSaveFormat.Pdf:
 					return Operations.ExportDataPDF;
 
-				case FileSaveFormat.XLSX:
+				case FileSaveFormat.Xlsx:
 					return Operations.ExportDataXLSX;
 
-				case FileSaveFormat.DOCX:
+				case FileSaveFormat.Docx:
 					return Operations.ExportDataDOCX;
 			}
 
@@ -221,21 +219,21 @@ namespace NormeRex.Desktop.Reporting
 		}
 
 		/// <summary>
-		/// Any engine value not listed, including the default of a failed parse, falls back to
-		/// ReportViewer.
+		/// The PDF engines named in the assay (print document, iTextSharp form, MigraDoc) stand nowhere in the
+		/// report conversion: each, and any value not listed, leaves the engine to the converter (Default).
 		/// </summary>
 		public static ConverterEngineType GetReportingEngineType(this assayPdfReportingEngine engine)
 		{
 			switch(engine)
 			{
 				case assayPdfReportingEngine.ReportViewerPrintDocument:
-					return ConverterEngineType.ReportViewer;
+					return ConverterEngineType.Default;
 				case assayPdfReportingEngine.ItextSharpXfaForm:
-					return ConverterEngineType.Itextsharp;
+					return ConverterEngineType.Default;
 				case assayPdfReportingEngine.MigraDoc:
-					return ConverterEngineType.MigraDoc;
+					return ConverterEngineType.Default;
 				default:
-					return ConverterEngineType.ReportViewer;
+					return ConverterEngineType.Default;
 			}
 			
 		}

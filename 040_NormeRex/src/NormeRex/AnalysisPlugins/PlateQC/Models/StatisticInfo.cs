@@ -6,6 +6,8 @@ using NormeRex.Data.Pmc;
 
 namespace NormeRex.AnalysisPlugins.PlateQC.Models
 {
+    using Layout = NormeRex.Data.Layout.LayoutDetails.Layout;
+
     public class StatisticInfo
     {
         /// <summary>

@@ -1,0 +1,27 @@
+namespace NormeRex.Data.Xml {
+    
+    /// <summary>
+    /// What exported results are written as (148's ReportingExtensions maps each to its file extension,
+    /// report conversion format and security operation).
+    /// </summary>
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]
+    public enum ResultsExportTargetType {
+        
+        PDF,
+        
+        XlsWorkbook,
+        
+        XlsxWorkbook,
+        
+        DOC,
+        
+        DOCX,
+        
+        XML,
+        
+        XSLT,
+        
+        PlugIn,
+    }
+}
