@@ -6,8 +6,10 @@ using NormeRex.Data;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Reporting;
 using PristimaExport = NormeRex.ExportMethods.Pristima.Pristima;
+using NormeRex.Desktop.QualityControl;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Logging;
+using NormeRex.QualityControl;
 using NormeRex.ReportXmlConversion;
 using Xunit;
 
@@ -15,7 +17,7 @@ namespace NormeRex.Tests
 {
     // Issue 6 (rep): the desktop's report export (148): a saved report exported through an XSL transformation (Reporting's
     // XslTransformExport runs 148's XsltExporter, internal, reached here by its name), and the export configuration's rules;
-    // the Pristima export method (192) writing its results file from a calculated analysis.
+    // the Pristima export method (192) writing its results file from a calculated analysis; the QC analysis' CUSUM chart (024).
     public class ReportPartsTests : IDisposable
     {
         private const string TextIdsStylesheet =
@@ -121,6 +123,42 @@ namespace NormeRex.Tests
             Assert.Throws<ArgumentException>(() => export.ApplySettings("<Other />"));
         }
 
+        [Fact]
+        public void CusumChartOfTheQcObservationsHoldsTheTabularSumsAndTheirLimits()
+        {
+            var runs = new[] { 9.0, 11, 9, 11 }.Select((value, i) =>
+                new ResultsQualityMeasurement(null, null, WriteQcReport("run" + i, value), "Run" + i, new DateTime(2026, 1, i + 1), new assay()));
+            var current = ResultsQualityMeasurement.CreateCurrent(null, null, WriteQcReport("current", 10), "Run5.assay-results", new assay());
+            var observation = new ObservationSettings
+            {
+                Name = "Control",
+                Expression = "/Report/Value",
+                IsExpressionXPath = true,
+                Output = ObservationOutput.Cusum,
+                SDLimits = 3,
+                SDLimitsSpecified = true,
+            };
+            var settings = new NormeRex.Data.Xml.QualityControl { Files = new QualityControlFiles(), Observations = new[] { observation } };
+
+            var result = new QualityControlAnalysis(new QcRuns(runs), log).PerformAnalysis(settings, new QcConfiguration(false), current);
+
+            Assert.True(result.IsSuccess, result.ErrorMessage);
+            var chart = result.GenerateMergedReport().Items.OfType<ReportChart>().Single();
+            Assert.Equal("CUSUM", chart.Title);
+            // Mean 10, SD 1: the slack is 0.5, each sum is clamped at zero; the limits are 3 SD about zero.
+            Assert.Equal(new[] { 0, 0.5, 0, 0.5, 0 }, chart.Data.Single(d => d.Name == "C +").Point.Select(p => p.Y));
+            Assert.Equal(new[] { -0.5, 0, -0.5, 0, 0 }, chart.Data.Single(d => d.Name == "C -").Point.Select(p => p.Y));
+            Assert.All(chart.Data.Single(d => d.Name == "Upper CUSUM").Point, p => Assert.Equal(3, p.Y));
+            Assert.All(chart.Data.Single(d => d.Name == "Lower CUSUM").Point, p => Assert.Equal(-3, p.Y));
+        }
+
+        private string WriteQcReport(string name, double value)
+        {
+            var path = Path.Combine(_root, name + ".report.xml");
+            File.WriteAllText(path, "<Report><Value>" + value.ToString(System.Globalization.CultureInfo.InvariantCulture) + "</Value></Report>");
+            return path;
+        }
+
         private MTAExportReportData PristimaData(ClassName fitClass)
         {
             var assay = new assay
@@ -210,6 +248,18 @@ namespace NormeRex.Tests
             var result = (bool)type.GetMethod("TryExport").Invoke(exporter, args);
             error = (string)args[0];
             return result;
+        }
+
+        private sealed class QcRuns : IQualityMeasurementProvider
+        {
+            private readonly System.Collections.Generic.IEnumerable<IQualityMeasurement> runs;
+
+            public QcRuns(System.Collections.Generic.IEnumerable<IQualityMeasurement> runs)
+            {
+                this.runs = runs;
+            }
+
+            public System.Collections.Generic.IEnumerable<IQualityMeasurement> GetMeasurements(NormeRex.Data.Xml.QualityControl qualityControl) => runs;
         }
 
         private sealed class TestLog : ILog

@@ -187,7 +187,7 @@ namespace NormeRex.Desktop.Reporting
 		/// <returns>Operation representing the security operation to be used.</returns>
 		public static Operation GetOperation(this FileSaveFormat format)
 		{
-			// Only PDF, XLSX and DOCX have an operation here; XLS, DOC and Other return null.
+			// Only PDF, XLSX and DOCX have an operation here; XLS, DOC and the rest return null.
 			switch (format)
 			{
 				case FileSaveFormat.Pdf:
