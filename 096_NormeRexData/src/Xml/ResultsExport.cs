@@ -18,8 +18,14 @@ namespace NormeRex.Data.Xml {
         public FilePath Destination { get; set; }
 
         /// <summary>
-        /// The kind of file the results are exported to (its extension).
+        /// What the results are exported as (a converted report, its XML, an XSL transformation of it, a plug-in).
         /// </summary>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
         public ResultsExportTargetType TargetType { get; set; }
+
+        /// <summary>
+        /// The XSL transformation's options, for the XSLT target.
+        /// </summary>
+        public ResultsExportXsltOptions XsltOptions { get; set; }
     }
 }

@@ -1,22 +1,27 @@
 namespace NormeRex.Data.Xml {
     
     /// <summary>
-    /// The kinds of file a protocol's results can be exported to.
+    /// What exported results are written as (148's ReportingExtensions maps each to its file extension,
+    /// report conversion format and security operation).
     /// </summary>
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]
     public enum ResultsExportTargetType {
         
-        /// <remarks/>
-        Pdf,
+        PDF,
         
-        /// <remarks/>
-        Xls,
+        XlsWorkbook,
         
-        /// <remarks/>
-        Xlsx,
+        XlsxWorkbook,
         
-        /// <remarks/>
-        Xml,
+        DOC,
+        
+        DOCX,
+        
+        XML,
+        
+        XSLT,
+        
+        PlugIn,
     }
 }

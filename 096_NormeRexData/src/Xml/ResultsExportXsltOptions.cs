@@ -1,13 +1,19 @@
-using System;
-using System.Xml.Serialization;
-
-namespace NormeRex.Data.Xml
-{
-	/// <summary>
-	/// The XSLT export's options of a results export configuration (where its style sheet is found).
-	/// </summary>
-	[Serializable, XmlType(AnonymousType = true)]
-	public class ResultsExportXsltOptions
-	{
-	}
+namespace NormeRex.Data.Xml {
+    
+    /// <summary>
+    /// Options of an export through an XSL transformation.
+    /// </summary>
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]
+    public class ResultsExportXsltOptions {
+        
+        public ResultsExportXsltOptions() {
+        }
+        
+        /// <summary>
+        /// Extension of the transformed file, with its leading dot (".xml" when none is set).
+        /// </summary>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string XsltExtention { get; set; }
+    }
 }

@@ -263,13 +263,13 @@ namespace NormeRex.Desktop.Wizard.Steps
 
             switch (Configuration.TargetType)
             {
-                case ResultsExportTargetType.Pdf:
+                case ResultsExportTargetType.PDF:
                     return ".pdf";
-                case ResultsExportTargetType.Xls:
+                case ResultsExportTargetType.XlsWorkbook:
                     return ".xls";
-                case ResultsExportTargetType.Xlsx:
+                case ResultsExportTargetType.XlsxWorkbook:
                     return ".xlsx";
-                case ResultsExportTargetType.Xml:
+                case ResultsExportTargetType.XML:
                     return ".xml";
                 default:
                     return string.Empty;
