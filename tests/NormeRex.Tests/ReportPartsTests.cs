@@ -241,7 +241,7 @@ namespace NormeRex.Tests
 
         private static bool Export(string reportPath, string outputPath, string stylesheetPath, Encoding defaultEncoding, out string error)
         {
-            var type = typeof(Reporting).Assembly.GetType("Support.XsltExporter", true);
+            var type = typeof(NormeRex.Desktop.Reporting.Reporting).Assembly.GetType("Support.XsltExporter", true);
             var exporter = Activator.CreateInstance(type, reportPath, outputPath, stylesheetPath);
             type.GetProperty("DefaultEncoding").SetValue(exporter, defaultEncoding);
             var args = new object[] { null };
