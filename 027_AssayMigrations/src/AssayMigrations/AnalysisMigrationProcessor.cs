@@ -43,7 +43,7 @@ namespace AssayMigrations
             // receives the assay configuration.
             return new IFileMigrator[]
             {
-                new AssayDataMigrator(assayData),
+                new ResultsExportXsltMigrator(assayData),
                 new ReportFileMigrator(),
                 new AnalysisControlFileMigrator(),
                 new CurveFileMigrator(),

@@ -55,7 +55,7 @@ namespace AssayMigrations
             var xsltOptions = resultsExport.XsltOptions;
             // Only built-in stylesheets are refreshed; exports using any other stylesheet location
             // are left alone.
-            if (xsltOptions == null || xsltOptions.XsltLocation != XsltLocation.Preconfigured)
+            if (xsltOptions == null || xsltOptions.XsltLocation != ResultsExportXsltOptionsXsltLocation.XsltFolder)
                 return;
 
             string resultsExportXsltFile = GetNewXsltFilePath(filePath);

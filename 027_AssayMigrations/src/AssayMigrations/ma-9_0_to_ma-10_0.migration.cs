@@ -123,7 +123,7 @@ namespace AssayMigrations
                     yield return new Matrix
                     {
                         Id = "Raw1",
-                        Type = MatrixType.Numeric
+                        Type = MatrixType.Endpoint
                     };
                     break;
                 case (assaySectionRawDataEditBoxRegExpTemplate)4:
@@ -141,12 +141,12 @@ namespace AssayMigrations
                     yield return new Matrix
                     {
                         Id = "Raw1",
-                        Type = MatrixType.Numeric
+                        Type = MatrixType.Endpoint
                     };
                     yield return new Matrix
                     {
                         Id = "Raw2",
-                        Type = MatrixType.Numeric
+                        Type = MatrixType.Endpoint
                     };
                     break;
             }

@@ -14,5 +14,9 @@ namespace NormeRex.Data.Xml
 		/// numbered 0 holds the sample names.</summary>
 		[XmlAttribute]
 		public string ArrayTransNums { get; set; }
+
+		/// <summary>The file name of the protocol the run was calculated with, as it was opened.</summary>
+		[XmlAttribute]
+		public string ProtocolOriginalFileName { get; set; }
 	}
 }

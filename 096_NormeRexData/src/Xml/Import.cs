@@ -18,5 +18,8 @@ namespace NormeRex.Data.Xml
 
 		/// <summary>Where the measurement file to import is found; null when the configuration names none.</summary>
 		public ImportData Data { get; set; }
+
+		/// <summary>The import method's implementation (its class name).</summary>
+		public string Implementation { get; set; }
 	}
 }

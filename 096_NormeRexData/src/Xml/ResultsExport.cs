@@ -16,5 +16,10 @@ namespace NormeRex.Data.Xml {
         /// Where the exported results go (folder and file name, with macros).
         /// </summary>
         public FilePath Destination { get; set; }
+        
+        /// <summary>
+        /// The XSLT export's options; null for other exports.
+        /// </summary>
+        public ResultsExportXsltOptions XsltOptions { get; set; }
     }
 }

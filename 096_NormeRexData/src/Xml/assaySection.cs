@@ -21,5 +21,7 @@ namespace NormeRex.Data.Xml
 		public string customName { get; set; }
 		/// <summary>The instructions shown with the section.</summary>
 		public string instruction { get; set; }
+		/// <summary>The raw data edit box of a raw data section.</summary>
+		public assaySectionRawDataEditBox RawDataEditBox { get; set; }
 	}
 }
