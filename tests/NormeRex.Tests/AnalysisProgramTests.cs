@@ -118,6 +118,50 @@ namespace NormeRex.Tests
             Assert.Empty(setouts);
         }
 
+        [Fact]
+        public void AnOlderProtocolIsMigratedWhenOpenedAndItsPackageFileIsLeftAsItWas()
+        {
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            try
+            {
+                // A 9.5 protocol whose measurements are not named yet.
+                var content = Directory.CreateDirectory(Path.Combine(folder, "content")).FullName;
+                File.WriteAllText(Path.Combine(content, "Elisa.assay.xml"),
+                    "<assay version=\"9.5\"><Measurements><Matrix Type=\"Endpoint\" /><Matrix Type=\"Field\" /><Matrix Id=\"OD\" Type=\"Endpoint\" /></Measurements></assay>");
+                var log = new Log();
+                var fileStorage = new FileStorage(log);
+                var sandbox = (NormeRex.PlugIns.IO.ISandbox)Activator.CreateInstance(typeof(FileStorage).Assembly.GetType("NormeRex.Desktop.IO.Sandbox", true), fileStorage, log, Path.Combine(folder, "sandbox"));
+                var packages = new NormeRex.Packages.AssayPackageManager(fileStorage, sandbox, log);
+                var protocolFile = Path.Combine(folder, "Elisa.assay-protocol");
+                packages.Pack(content, protocolFile);
+                var packed = File.ReadAllBytes(protocolFile);
+
+                var container = new DependencyContainer();
+                container.RegisterInstance<NormeRex.PlugIns.Logging.ILog>(log);
+                container.RegisterInstance<NormeRex.PlugIns.IO.IFileStorage>(fileStorage);
+                container.RegisterInstance(sandbox);
+                container.RegisterInstance<IAssayPackageManager>(packages);
+                container.RegisterInstance((NormeRex.PlugIns.IO.IProtectedFileOperations)Activator.CreateInstance(typeof(NormeRex.PlugIns.IO.IProtectedFileOperations).Assembly.GetType("NormeRex.PlugIns.IO.TransparentFileOperations", true), true));
+                container.RegisterInstance<NormeRex.PlugIns.IO.IFileSystem>(new DiskFileSystem(log));
+                container.RegisterInstance(Fake<NormeRex.PlugIns.Configuration.IRecentItems>());
+                container.RegisterInstance(Fake<NormeRex.PlugIns.Configuration.IAssayData>());
+                container.RegisterFactory<NormeRex.Desktop.Security.ISecurityManagerClient>(_ => null);
+
+                using (var opened = new NormeRex.Desktop.Analysis.Package.PackageContent(container, protocolFile))
+                {
+                    Assert.True(opened.IsOpenedAsProtocol);
+                    var assay = NormeRex.Data.ModelSerializer.DeserializeFile<assay>(opened.Protocol.AssayXmlFilePath);
+                    Assert.Equal(new[] { "Raw1", "OD", "Field1" }, assay.Measurements.Select(m => m.Id).ToArray());
+                }
+
+                Assert.Equal(packed, File.ReadAllBytes(protocolFile));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
         /// <summary>An internal class of the Analysis program's command line path, made by its public constructor.</summary>
         private static object Create(string typeName, params object[] args)
         {
