@@ -118,6 +118,30 @@ namespace NormeRex.Tests
             Assert.Empty(setouts);
         }
 
+        [Theory]
+        [InlineData("B", true)]
+        [InlineData("C", false)]
+        public void CommandLineFieldDataGoesToTheFieldMatrixOfTheIndexGivenInLetters(string index, bool found)
+        {
+            var launch = new AnalysisArgumentsOperations().Parse(new[] { "/import-field:" + index + ":fields.csv" });
+            // The protocol has field matrices 1 and 2 ("B" is the second).
+            var fields = new[] { "Field Data 1", "Field Data 2" }.Select(name => Fake<IImportTarget>(("get_ImportTargetName", _ => name), ("get_KnownType", _ => ImportTargetKnownType.FieldData))).ToArray();
+            var protocol = Fake<IImportConfigProvider>(("GetAllImportTargets", _ => fields));
+
+            var setout = ((ISetoutsCollection)Create("ImportWizard.ImportTargetsTask", launch, protocol, new Log())).Enumerate().Single();
+
+            Assert.Equal(found, setout.IsValid);
+            if (found)
+            {
+                Assert.Same(fields[1], setout.ImportTarget);
+                Assert.False(setout.TryAllOnError);
+            }
+            else
+            {
+                Assert.Equal("Unable to import Field data, there is no field matrix with index C", setout.ErrorMessage);
+            }
+        }
+
         [Fact]
         public void AnOlderProtocolIsMigratedWhenOpenedAndItsPackageFileIsLeftAsItWas()
         {
