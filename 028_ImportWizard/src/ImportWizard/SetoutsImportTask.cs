@@ -89,9 +89,9 @@ namespace ImportWizard
         {
             Log.Debug($"Perform package background instructions:", null);
             Log.Debug($"Import-raw value: \"{LaunchParameters.RawDataFilePath}\"", null);
-            Log.Debug($"Import-sampleids value: \"{LaunchParameters.RawDataFilePath}\"", null);
-            Log.Debug($"Import-containerids value: \"{LaunchParameters.RawDataFilePath}\"", null);
-            Log.Debug($"Import-field value: \"{LaunchParameters.RawDataFilePath}\"", null);
+            Log.Debug($"Import-sampleids value: \"{LaunchParameters.SampleIDsFilePath}\"", null);
+            Log.Debug($"Import-containerids value: \"{LaunchParameters.ContainerIDsFilePath}\"", null);
+            Log.Debug($"Import-field value: \"{LaunchParameters.FieldDataFilePath}\"", null);
         }
     }
 }
