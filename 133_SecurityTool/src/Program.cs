@@ -1,5 +1,6 @@
 using NormeRex;
 using NormeRex.PlugIns;
+using NormeRex.PlugIns.Licensing;
 using System;
 using System.Linq;
 using PlugIns = NormeRex.PlugIns;

@@ -141,7 +141,7 @@ namespace NormeRex.Desktop.QuickProtocolEditor.Core
 		{
 			Logger.Debug($"{DateTime.Now.TimeOfDay}: Validating Enhanced Security configuration.");
 
-			if (!SecurityConfigurator.Init())
+			if (!SecurityConfigurator.Init(null))
 			{
 				Logger.Error("Security configuration is not valid.");
 				return false;
@@ -171,7 +171,7 @@ namespace NormeRex.Desktop.QuickProtocolEditor.Core
 			Logger.Debug($"{DateTime.Now.TimeOfDay}: Validating Launch Authorizations.");
 			// When this returns false it may already have shown its own message box, so the user
 			// can see two refusals.
-			if (SecurityManagerClient.CanPerformOperation(Operations.EditWithQuickProtocolEditor, showMessageBox: true, logToAuditTrail: false)) return true;
+			if (SecurityManagerClient.CanPerformOperation(Operations.EditWithQuickProtocolEditor, addToAuditTrail: false, showNotifications: true)) return true;
 			var message = "You do not have permission to perform this operation" + Environment.NewLine + "(" + Operations.EditWithQuickProtocolEditor.Def + " " + Operations.EditWithQuickProtocolEditor.Op + ").";
 			_splashController.Close();
 			Logger.Error(message);
