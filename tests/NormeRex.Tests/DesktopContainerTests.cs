@@ -18,7 +18,7 @@ namespace NormeRex.Tests
     /// <summary>
     /// The desktop shared services of NormeRex.Common.Desktop (146) as the Analysis program uses them: its command line
     /// (the launch parameters the launcher writes and the program reads back), the recent files list it writes on each
-    /// save, and the sample layout files. 048's NormeRexDesktopContainer is not in yet (README).
+    /// save, and the sample layout files. 048's NormeRexDesktopContainer is tested in DesktopContainerProgramsTests.
     /// </summary>
     public class DesktopContainerTests : IDisposable
     {

@@ -29,8 +29,8 @@ namespace NormeRex.Tests
 
     /// <summary>
     /// The desktop programs' jobs beneath their screens (issue 15). Their Apps start on 048's NormeRexDesktopContainer,
-    /// which is not in yet: each test begins where the App goes on once its licence check has passed, with the
-    /// registrations the App and that container make for the job.
+    /// whose WPF-bound services do not load under Mono: each test begins where the App goes on once its licence check
+    /// has passed, with the registrations the App and that container make for the job.
     /// </summary>
     [Collection("log4net")]
     public class DesktopProgramsTests : IDisposable
