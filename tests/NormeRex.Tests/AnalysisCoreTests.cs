@@ -1,8 +1,22 @@
 namespace NormeRex.Tests
 {
+    using System;
     using System.Collections.Generic;
+    using System.Linq;
+    using System.Reflection;
+    using System.Runtime.Remoting.Messaging;
+    using System.Runtime.Remoting.Proxies;
+    using NormeRex.Analysis.Context;
+    using NormeRex.Analysis.Transforms;
+    using NormeRex.Analysis.Transforms.XYZInputTransforms;
+    using NormeRex.Data;
+    using NormeRex.Data.Analysis;
+    using NormeRex.Data.Pmc;
     using NormeRex.Data.Xml;
+    using NormeRex.Desktop.CalculationLogging;
     using NormeRex.PlugIns;
+    using NormeRex.PlugIns.Fitting;
+    using NormeRex.PlugIns.TransformReportItemGeneration;
     using Xunit;
 
     public class AnalysisCoreTests
@@ -14,6 +28,136 @@ namespace NormeRex.Tests
             Assert.Equal("1/x\u00b2", CurveFitWeightMethod.OneOverXSquared.GetWeightsMethodFriendlyName());
             Assert.Equal(string.Empty, CurveFitWeightMethod.None.GetWeightsMethodFriendlyName());
             Assert.Throws<KeyNotFoundException>(() => CurveFitWeightMethod.Response.GetWeightsMethodFriendlyName());
+        }
+
+        // A 3 x 2 plate, all six positions samples (type 3).
+        private const string PlateLayout =
+            "<UserLayoutType><LayoutDimensions Width=\"3\" Height=\"2\" />" +
+            "<SampleTypes><SampleType Id=\"1\" Name=\"Unused\" /><SampleType Id=\"3\" Name=\"Sample\" /></SampleTypes>" +
+            "<SingleLayoutLight NumPositions=\"6\"><LayoutPositions>" +
+            "<LayoutPos Id=\"1\" TypeId=\"3\" Group=\"1\" /><LayoutPos Id=\"2\" TypeId=\"3\" Group=\"1\" /><LayoutPos Id=\"3\" TypeId=\"3\" Group=\"2\" />" +
+            "<LayoutPos Id=\"4\" TypeId=\"3\" Group=\"2\" /><LayoutPos Id=\"5\" TypeId=\"3\" Group=\"3\" /><LayoutPos Id=\"6\" TypeId=\"3\" Group=\"3\" />" +
+            "</LayoutPositions></SingleLayoutLight></UserLayoutType>";
+
+        // The Auto Flag transform of a protocol, run on the plate as the engine runs it (the run's processor data and
+        // analysis context built by 222's factories): the readings for which the expression is true are flagged, kept.
+        [Fact]
+        public void AutoFlagFlagsTheReadingsForWhichTheExpressionIsTrue()
+        {
+            var transform = Transform(ClassName.AutoFlag, new TransformSettingsAutoFlag { Value = "x > 25" });
+            var plate = new Matrix1D<double>(new[] { 10.0, 20, 30, 40, 50, 60 }.Select(v => new Position1D<double>(v)));
+
+            var output = Assert.IsType<Matrix1D<double>>(Execute(transform, plate));
+
+            Assert.Equal(new[] { false, false, true, true, true, true }, Enumerable.Range(0, 6).Select(i => output[i][0].IsFlagged));
+            Assert.Equal(new[] { 10.0, 20, 30, 40, 50, 60 }, Enumerable.Range(0, 6).Select(i => output[i][0].Value));
+        }
+
+        // A reading the expression cannot be evaluated on is flagged (the transform goes on); no expression stops the transform.
+        [Fact]
+        public void AutoFlagFlagsWhatItCannotEvaluateAndRefusesNoExpression()
+        {
+            var plate = new Matrix1D<double>(new[] { 10.0, 20, 30, 40, 50, 60 }.Select(v => new Position1D<double>(v)));
+
+            var bad = Transform(ClassName.AutoFlag, new TransformSettingsAutoFlag { Value = "x >" });
+            var output = Assert.IsType<Matrix1D<double>>(Execute(bad, plate));
+            Assert.All(Enumerable.Range(0, 6), i => Assert.True(output[i][0].IsFlagged));
+
+            var none = Transform(ClassName.AutoFlag, new TransformSettingsAutoFlag());
+            Assert.Throws<InvalidTransformConfigurationException>(() => Execute(none, plate));
+        }
+
+        // 088's XYZFlag: the scan points flagged by an expression of x, y and z; an empty point counts as flagged
+        // (with the flags cascading, it comes out flagged without being evaluated).
+        [Fact]
+        public void ScanFlagFlagsThePointsOnXYAndZAndAnEmptyPoint()
+        {
+            var transform = Transform(ClassName.ScanFlag, new TransformSettingsScanFlag { Value = "x >= 2 && z > 26" });
+            // Six positions of three points at x = 1, 2, 3, z = 10 x + the position number; the first point of the last position empty.
+            var scan = new Matrix3D<double>(Enumerable.Range(1, 6).Select(p => new Position3D<double>(new[] { 1.0, 2.0, 3.0 }.Select(x =>
+                p == 6 && x == 1 ? Point3D<double>.CreateEmpty(x, 0) : new Point3D<double>(x, 0, 10 * x + p)))), 3, 2);
+
+            var output = Assert.IsType<Matrix3D<double>>(Execute(transform, scan));
+
+            // Position 1: z = 11, 21, 31, only the third is flagged; position 6: empty, 26, 36: the empty point and the 36.
+            Assert.Equal(new[] { false, false, true }, Enumerable.Range(0, 3).Select(i => output[0][i].IsFlagged));
+            Assert.Equal(new[] { true, false, true }, Enumerable.Range(0, 3).Select(i => output[5][i].IsFlagged));
+            Assert.Equal(31.0, output[0][2].Z);
+        }
+
+        /// <summary>
+        /// The transform on the run's one plate: the protocol's assay and the run made here, the processor data and the
+        /// analysis context built by 222's factories, the run's calculation log by 022's service; the output matrix.
+        /// </summary>
+        private static IMatrix<double> Execute(Transform transform, IMatrix<double> plate)
+        {
+            var scan = transform.ClassName == ClassName.ScanFlag;
+            var assay = new assay
+            {
+                Layouts = new assayLayouts { Width = 3, Height = 2 },
+                Measurements = new[] { new Matrix { Id = "Raw", Name = "Reading", Type = scan ? MatrixType.Scan : MatrixType.Endpoint } },
+                sections = new assaySection[0],
+            };
+            assay.SetMTAConfiguration(new MatrixTransformAnalysis
+            {
+                Raw = new[] { new RawMatrix { Id = "Raw1", Type = scan ? RawMatrixType.Scan : RawMatrixType.Endpoint } },
+                Transforms = new MatrixTransformAnalysisTransforms { Transform = new[] { transform } },
+            });
+            var run = new AssayRunDetails
+            {
+                Assay = new AssayRunDetailsAssay
+                {
+                    UserData = new AssayRunDetailsAssayUserData
+                    {
+                        Layout = new AssayRunDetailsAssayUserDataLayout { UserLayout = ModelSerializer.DeserializeString<UserLayoutType>(PlateLayout) },
+                    },
+                },
+            };
+            var data = new ProcessorDataFactory().Create(assay, run, new Containers<double>(new Container<double>(new[] { plate })), null);
+            using (var context = (IDisposable)new AnalysisContextFactory().Build(data))
+            {
+                var transformContext = new TransformContext(Fake<IAnalysisDependencies>(), Fake<ITransformCurveFitFactory>(),
+                    Fake<ITransformReportItemGeneratorFactory>(), Fake<IReportConverter>(), new CalculationLogService().Start(),
+                    (IAnalysisContext)context, Fake<IGeneratorContext>());
+                // Created as 068's TransformFactory creates them.
+                var protocolTransform = data.MatrixTransformAnalysis.Transforms.Transform[0];
+                TransformBase evaluator = scan ? (TransformBase)new XYZFlag(protocolTransform, transformContext) : new AutoFlag(protocolTransform, transformContext);
+                evaluator.Init(0, 0, null);
+                evaluator.Execute();
+                return data.GetMatrix("Out", 0);
+            }
+        }
+
+        /// <summary> The transform as a protocol holds it: the raw matrix in, on the samples, flags cascading. </summary>
+        private static Transform Transform(ClassName className, object item)
+        {
+            var settings = ModelSerializer.DeserializeString<TransformSettings>("<TransformSettings Types=\"3\" FlagCascade=\"true\" />");
+            settings.Item = item;
+            return new Transform
+            {
+                ClassName = className,
+                Matrices = new TransformMatrices { Input = new[] { new InputMatrix { Id = "Raw1" } }, Output = new[] { new OutputMatrix { Id = "Out" } } },
+                Settings = settings,
+            };
+        }
+
+        private static T Fake<T>()
+        {
+            return (T)new FakeProxy(typeof(T)).GetTransparentProxy();
+        }
+
+        /// <summary> A service the flag transforms do not call: every member answers its default. </summary>
+        private class FakeProxy : RealProxy
+        {
+            public FakeProxy(Type type) : base(type) { }
+
+            public override IMessage Invoke(IMessage message)
+            {
+                var call = (IMethodCallMessage)message;
+                var method = (MethodInfo)call.MethodBase;
+                var result = method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+                return new ReturnMessage(result, call.Args, call.ArgCount, call.LogicalCallContext, call);
+            }
         }
     }
 }

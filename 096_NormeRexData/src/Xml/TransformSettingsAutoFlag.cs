@@ -12,5 +12,18 @@ namespace NormeRex.Data.Xml {
         
         public TransformSettingsAutoFlag() {
         }
+        
+        private string valueField;
+        
+        /// <remarks>The expression the Auto Flag transform evaluates at each point (x the value); a true (non-zero) result flags the point.</remarks>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string Value {
+            get {
+                return this.valueField;
+            }
+            set {
+                this.valueField = value;
+            }
+        }
     }
 }

@@ -12,5 +12,18 @@ namespace NormeRex.Data.Xml {
         
         public TransformSettingsScanFlag() {
         }
+        
+        private string valueField;
+        
+        /// <remarks>The expression the Scan Flag transform evaluates at each scan point (x, y, z); a true (non-zero) result flags the point.</remarks>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string Value {
+            get {
+                return this.valueField;
+            }
+            set {
+                this.valueField = value;
+            }
+        }
     }
 }
