@@ -15,6 +15,13 @@ namespace NormeRex.Data.Analysis
         }
 
         /// <summary>
+        /// An error with no details in the calculation log (068's processor: invalid field data).
+        /// </summary>
+        public CommonConfigurationException(string message) : this(message, false)
+        {
+        }
+
+        /// <summary>
         /// Whether the calculation log holds details of the error (the message then offers to open it).
         /// </summary>
         public bool HasLogs { get; }

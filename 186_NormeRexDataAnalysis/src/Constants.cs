@@ -60,5 +60,10 @@ namespace NormeRex.Data.Analysis
                 public const string CoefficientErrorsColumnHeader = "+/- Error";
             }
         }
+
+        /// <summary>
+        /// Written where a name or id is missing (068's report element generation log).
+        /// </summary>
+        public const string NotAvailable = "N/A";
     }
 }

@@ -7,6 +7,9 @@ namespace NormeRex.Tests
     using System.Runtime.Remoting.Messaging;
     using System.Runtime.Remoting.Proxies;
     using NormeRex.Analysis.Context;
+    using NormeRex.Analysis.Core;
+    using NormeRex.Analysis.Core.Generators;
+    using NormeRex.Analysis.Core.Generators.GeneratorBases;
     using NormeRex.Analysis.Transforms;
     using NormeRex.Analysis.Transforms.XYZInputTransforms;
     using NormeRex.Data;
@@ -85,11 +88,82 @@ namespace NormeRex.Tests
             Assert.Equal(31.0, output[0][2].Z);
         }
 
+        // 068's evaluation results of a run (what the analysis saves for later evaluation): the flags of the calculated
+        // matrices (1-based container, matrix, position and point numbers), the measurements as pad text, the protocol.
+        [Fact]
+        public void EvaluationResultsHoldTheRunsFlagsDataAndProtocol()
+        {
+            var transform = Transform(ClassName.AutoFlag, new TransformSettingsAutoFlag { Value = "x > 45" });
+            var plate = new Matrix1D<double>(new[] { 10.0, 20, 30, 40, 50, 60 }.Select(v => new Position1D<double>(v)));
+            var data = Run(transform, plate, out var context);
+
+            var results = EvaluationResultsHelper.GetEvaluationResults(data, context.TransformOutputs);
+
+            Assert.Equal(new[] { 5, 6 }, results.Flagged.Points.Select(p => p.PosId));
+            Assert.All(results.Flagged.Points, p => Assert.Equal((2, true, "1"), (p.Matrix, p.MatrixSpecified, p.Points)));
+            Assert.Empty(results.Flagged.Positions);
+            Assert.Contains("60", results.RawData);
+            Assert.Same(data.Assay, results.Assay);
+            Assert.Empty(results.UncalculatedExpressions);
+        }
+
+        // A transform the protocol leaves out (Include false) is not run: its input stands in for its output, under the input's name.
+        [Fact]
+        public void ATransformLeftOutPassesItsInputOn()
+        {
+            var transform = Transform(ClassName.AutoFlag, new TransformSettingsAutoFlag { Value = "x > 25" });
+            transform.Include = false;
+            var plate = new Matrix1D<double>(new[] { 10.0, 20, 30, 40, 50, 60 }.Select(v => new Position1D<double>(v)));
+
+            var data = Run(transform, plate, out var context);
+
+            Assert.Same(plate, data.GetMatrix("Out", 0));
+            Assert.Equal(data.MatricesInfo["Raw1"].GetName(0), data.MatricesInfo["Out"].GetName(0));
+            Assert.True(data.MatricesInfo["Out"].IsExcluded(0));
+        }
+
+        // 068's report generator: a report with no items says it is empty, and takes the protocol's font, print scaling
+        // and the Word template references to remove.
+        [Fact]
+        public void AnEmptyReportSaysSoAndTakesTheProtocolsPrintSettings()
+        {
+            var transform = Transform(ClassName.AutoFlag, new TransformSettingsAutoFlag { Value = "x > 25" });
+            var plate = new Matrix1D<double>(new[] { 10.0, 20, 30, 40, 50, 60 }.Select(v => new Position1D<double>(v)));
+            var data = Run(transform, plate, out _);
+            data.MatrixTransformAnalysis.Report = new MatrixTransformAnalysisReport
+            {
+                FontName = "Arial", FontSize = 9, SheetPrintScaling = SheetPrintScaling.Width, WordTemplateRemoveReferences = "A,B,,A",
+            };
+
+            var report = new AnalysisReportGenerator(data, new NoReportItems(), NormeRex.Data.ReportConverter.ReportConverter.Instance).GenerateReport().Report;
+
+            var text = Assert.IsType<ReportText>(Assert.Single(report.Items));
+            Assert.Equal(new[] { "(The report is empty.)" }, text.Text);
+            Assert.Equal(("Arial", 9.0, true), (report.FontName, report.FontSize, report.FontSizeSpecified));
+            Assert.Equal((SheetPrintScaling.Width, true), (report.SheetPrintScaling, report.SheetPrintScalingSpecified));
+            Assert.Equal("A,B", report.WordTemplateRemoveReferences);
+            Assert.False(report.WordTemplateRemoveUnusedReferencesSpecified);
+        }
+
+        /// <summary> A protocol whose report has no items. </summary>
+        private sealed class NoReportItems : IReportGeneratorFactory
+        {
+            public IEnumerable<ReportItemGeneratorBase> Create() => Enumerable.Empty<ReportItemGeneratorBase>();
+        }
+
+        /// <summary> The output matrix of the transform run on the plate (see Run). </summary>
+        private static IMatrix<double> Execute(Transform transform, IMatrix<double> plate)
+        {
+            var data = Run(transform, plate, out var context);
+            ((IDisposable)context).Dispose();
+            return data.GetMatrix("Out", 0);
+        }
+
         /// <summary>
         /// The transform on the run's one plate: the protocol's assay and the run made here, the processor data and the
-        /// analysis context built by 222's factories, the run's calculation log by 022's service; the output matrix.
+        /// analysis context built by 222's factories, the run's calculation log by 022's service.
         /// </summary>
-        private static IMatrix<double> Execute(Transform transform, IMatrix<double> plate)
+        private static IProcessorData Run(Transform transform, IMatrix<double> plate, out IAnalysisContext analysisContext)
         {
             var scan = transform.ClassName == ClassName.ScanFlag;
             var assay = new assay
@@ -114,18 +188,26 @@ namespace NormeRex.Tests
                 },
             };
             var data = new ProcessorDataFactory().Create(assay, run, new Containers<double>(new Container<double>(new[] { plate })), null);
-            using (var context = (IDisposable)new AnalysisContextFactory().Build(data))
+            var context = new AnalysisContextFactory().Build(data);
+            var logger = new CalculationLogService().Start();
+            var protocolTransform = data.MatrixTransformAnalysis.Transforms.Transform[0];
+            // A transform the protocol leaves out is not run: 068's inclusion copies its input instead.
+            var inclusion = new TransformInclusionFactory(context, logger).Create(protocolTransform, 0, 0);
+            if (!inclusion.IsIncluded())
             {
-                var transformContext = new TransformContext(Fake<IAnalysisDependencies>(), Fake<ITransformCurveFitFactory>(),
-                    Fake<ITransformReportItemGeneratorFactory>(), Fake<IReportConverter>(), new CalculationLogService().Start(),
-                    (IAnalysisContext)context, Fake<IGeneratorContext>());
-                // Created as 068's TransformFactory creates them.
-                var protocolTransform = data.MatrixTransformAnalysis.Transforms.Transform[0];
-                TransformBase evaluator = scan ? (TransformBase)new XYZFlag(protocolTransform, transformContext) : new AutoFlag(protocolTransform, transformContext);
-                evaluator.Init(0, 0, null);
-                evaluator.Execute();
-                return data.GetMatrix("Out", 0);
+                inclusion.CopyMatrix();
+                analysisContext = context;
+                return data;
             }
+
+            var transformContext = new TransformContext(Fake<IAnalysisDependencies>(), Fake<ITransformCurveFitFactory>(),
+                Fake<ITransformReportItemGeneratorFactory>(), Fake<IReportConverter>(), logger, context, Fake<IGeneratorContext>());
+            // Created as 068's TransformFactory creates them.
+            TransformBase evaluator = scan ? (TransformBase)new XYZFlag(protocolTransform, transformContext) : new AutoFlag(protocolTransform, transformContext);
+            evaluator.Init(0, 0, null);
+            evaluator.Execute();
+            analysisContext = context;
+            return data;
         }
 
         /// <summary> The transform as a protocol holds it: the raw matrix in, on the samples, flags cascading. </summary>

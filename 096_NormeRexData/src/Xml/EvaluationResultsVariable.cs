@@ -59,5 +59,9 @@ namespace NormeRex.Data.Xml {
                 propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
             }
         }
+        
+        /// <remarks>The one-based index of the matrix the variable was calculated on (068's EvaluationResultsHelper).</remarks>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public int MatrixIndex { get; set; }
     }
 }

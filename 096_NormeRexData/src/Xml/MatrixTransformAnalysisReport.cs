@@ -37,5 +37,25 @@ namespace NormeRex.Data.Xml {
                 this.itemsField = value;
             }
         }
+        
+        /// <remarks>The report's print scaling, sheet order, font and Word template settings, which 068's report generator
+        /// copies onto the report it makes (028's analysis routine sets the font).</remarks>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public SheetPrintScaling SheetPrintScaling { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string SheetOrdering { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool WordTemplateRemoveUnusedReferences { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string WordTemplateRemoveReferences { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string FontName { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public double FontSize { get; set; }
     }
 }

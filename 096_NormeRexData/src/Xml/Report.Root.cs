@@ -152,6 +152,9 @@ namespace NormeRex.Data.Xml {
         [System.Xml.Serialization.XmlAttributeAttribute()]
         public string WatermarkFontName { get; set; }
         
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool WordTemplateRemoveUnusedReferencesSpecified { get; set; }
+        
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
         
         protected void RaisePropertyChanged(string propertyName) {

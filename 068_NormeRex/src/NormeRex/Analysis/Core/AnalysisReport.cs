@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using NormeRex.Analysis.Transforms;
 using NormeRex.PlugIns.CalculationLogging;
-using MTSampleTable = NormeRex.Data.Xml.SampleTable;
 using NormeRex.Data.Analysis;
 
 namespace NormeRex.Analysis.Core

@@ -93,7 +93,7 @@ namespace NormeRex.Analysis.Core
             Report report = ConvertReport(reportElements);
 
             // Extract images from report and convert them to report images
-            IEnumerable<ReportImage> reportImages = reportElements.OfType<ImageData>().Select(x => x.Image);
+            IEnumerable<NormeRex.Data.Report.ReportImage> reportImages = reportElements.OfType<ImageData>().Select(x => x.Image);
 
             return new AnalysisReport(report, reportImages.ToArray(), ExtractControlCharts(reportElements).ToArray());
         }
@@ -133,10 +133,10 @@ namespace NormeRex.Analysis.Core
         {
             // When no report settings exist, scaling falls back to fitting everything on one page.
             report.SheetPrintScaling = MatrixTransformAnalysis.Report?.SheetPrintScaling ??
-                                       SheetPrintScaling.SinglePageScaledToFitOnOnePage;
+                                       SheetPrintScaling.WidthAndHeight;
             // The specified flag is set only for a non-default scaling, so the default value is
             // left unmarked.
-            if (report.SheetPrintScaling != SheetPrintScaling.SinglePageScaledToFitOnOnePage)
+            if (report.SheetPrintScaling != SheetPrintScaling.WidthAndHeight)
             {
                 report.SheetPrintScalingSpecified = true;
             }
@@ -215,7 +215,7 @@ namespace NormeRex.Analysis.Core
         {
             foreach (var item in reportElements)
             {
-                BoundAnalysisControlContainerElement boundElement = item.ToBoundAnalysisControlContainerElement();
+                var boundElement = item as ReportContents.AnalysisControlContent;
                 if (boundElement == null)
                 {
                     continue;

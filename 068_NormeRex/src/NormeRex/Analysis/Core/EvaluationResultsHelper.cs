@@ -46,14 +46,14 @@ namespace NormeRex.Analysis.Core {
             // The false argument is passed through to Format unchanged; the containers here are
             // the same ones scanned for flags.
             var containers = calculatedContainers.Format(processorData.GetCalculatedMeasurements(), false);
-            // The assay is cast to the XML model type before serialization, so a different runtime
-            // type throws InvalidCastException.
-            var serializedAssay = ModelSerializer.SerializeToString((assay) processorData.Assay);
+            // The assay is cast to the XML model type, so a different runtime type throws
+            // InvalidCastException.
+            var resultsAssay = (assay) processorData.Assay;
 
             return new EvaluationResults {
                 Flagged = flagged,
-                Containers = containers,
-                Assay = serializedAssay,
+                RawData = containers,
+                Assay = resultsAssay,
                 TransformOutputVariables = variables,
                 TransformOutputValues = values,
                 UncalculatedExpressions = expressions

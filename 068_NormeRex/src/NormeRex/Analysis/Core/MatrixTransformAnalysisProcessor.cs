@@ -22,6 +22,8 @@ using NormeRex.PlugIns.Scripting;
 using NormeRex.PlugIns.CalculationLogging;
 using NormeRex.PlugIns.TransformDataCaching;
 using Xml = NormeRex.Data.Xml;
+using TransformReportContent = NormeRex.Analysis.Core.TransformContentGeneration.TransformReportContent;
+using static MoreLinq.Extensions.DistinctByExtension;
 
 namespace NormeRex.Analysis.Core
 {

@@ -178,7 +178,7 @@ namespace NormeRex.Analysis.Core.Generators.GeneratorBases
 		{
 			// The id falls back to a placeholder so that the start message can be written before
 			// ReportItem is used.
-			var reportItemId = ReportItem?.Id ?? Constants.NotAvailable;
+			var reportItemId = ReportItem?.Id ?? NormeRex.Data.Analysis.Constants.NotAvailable;
 			// The container index is logged one-based, so index 0 appears as 1. The returned
 			// logger becomes the parent of every later message for this element.
 			Logger = GeneratorContext.Logger.Write($"Starting report \"{reportItemId}\" element generation. Container index: {zContainerNum + 1}", CalculationLogLevel.Summary);

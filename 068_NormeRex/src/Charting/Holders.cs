@@ -1,0 +1,18 @@
+using System.Globalization;
+
+namespace Charting
+{
+    /// <summary>
+    /// Shared slots the analysis core and its report generators read: the text put where a value is missing (units,
+    /// font name, sheet order; empty) and the culture CSV lists are read and written with (unset: the invariant culture).
+    /// </summary>
+    internal sealed class TextValueHolder
+    {
+        internal static readonly string TextValue = string.Empty;
+    }
+
+    internal sealed class CultureHolder
+    {
+        internal static CultureInfo Culture;
+    }
+}
