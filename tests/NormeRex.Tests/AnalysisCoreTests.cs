@@ -7,6 +7,7 @@ namespace NormeRex.Tests
     using System.Runtime.Remoting.Messaging;
     using System.Runtime.Remoting.Proxies;
     using NormeRex.Analysis.Context;
+    using NormeRex.Analysis.SampleTable;
     using NormeRex.Analysis.Core;
     using NormeRex.Analysis.Core.Generators;
     using NormeRex.Analysis.Core.Generators.GeneratorBases;
@@ -143,6 +144,38 @@ namespace NormeRex.Tests
             Assert.Equal((SheetPrintScaling.Width, true), (report.SheetPrintScaling, report.SheetPrintScalingSpecified));
             Assert.Equal("A,B", report.WordTemplateRemoveReferences);
             Assert.False(report.WordTemplateRemoveUnusedReferencesSpecified);
+        }
+
+        // 071's row background of the sample table: a sample passes when its %CV is under the precision limit and its
+        // accuracy (average / expected * 100) strictly within the accuracy limit around 100; pass green, fail red, none uncoloured.
+        [Fact]
+        public void SampleRowsAreColouredByPrecisionAndAccuracy()
+        {
+            var values = new Dictionary<string, ISampleValues>
+            {
+                ["CV"] = new SampleValues(100, 95, 105),
+                ["Acc"] = new SampleValues(100, 95, 105),
+                ["Edge"] = new SampleValues(100, 115, 125),
+            };
+            RowBackgroundStrategy.SampleEvaluationFunc read = (sample, matrixId) => values[matrixId];
+
+            Assert.Equal("#EBF1DE", RowBackgroundStrategy.PrecisionAndAccuracy(new RangeLimitSettings("CV", 10), new RangeLimitSettings("Acc", 15)).GetRowBackground(null, read));
+            // %CV 7.07 is not under 5.
+            Assert.Equal("#F2DCDB", RowBackgroundStrategy.PrecisionAndAccuracy(new RangeLimitSettings("CV", 5), new RangeLimitSettings("Acc", 15)).GetRowBackground(null, read));
+            // An accuracy of 120 is outside the limit of 15.
+            Assert.Equal("#F2DCDB", RowBackgroundStrategy.Accuracy(new RangeLimitSettings("Edge", 15)).GetRowBackground(null, read));
+            Assert.Equal(string.Empty, RowBackgroundStrategy.None.GetRowBackground(null, read));
+        }
+
+        /// <summary> A sample's readings and its expected value. </summary>
+        private sealed class SampleValues : List<IPositionValue>, ISampleValues
+        {
+            public SampleValues(double parameter, params double[] readings) : base(readings.Select(r => (IPositionValue)PositionValue.FromFixedValue(r)))
+            {
+                Parameter = parameter;
+            }
+
+            public double Parameter { get; }
         }
 
         /// <summary> A protocol whose report has no items. </summary>

@@ -5,6 +5,7 @@ using NormeRex.Analysis.Transforms;
 using NormeRex.Data;
 using NormeRex.Data.Report;
 using NormeRex.Data.Xml;
+using NumericalFormatting = NormeRex.Data.Xml.NumericalFormatting;
 using NormeRex.PlugIns;
 using NormeRex.Analysis.CellEvaluation;
 using NormeRex.Analysis.SampleTable;

@@ -5,6 +5,7 @@ using NormeRex.Analysis.SampleTable;
 using NormeRex.Data;
 using NormeRex.Data.Report;
 using NormeRex.Data.Xml;
+using NumericalFormatting = NormeRex.Data.Xml.NumericalFormatting;
 using NormeRex.PlugIns;
 
 namespace Generated

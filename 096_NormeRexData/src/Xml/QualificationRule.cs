@@ -6,43 +6,12 @@ namespace NormeRex.Data.Xml {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis")]
-    public class QualificationRule {
+    public class QualificationRule : Rule {
         
         public QualificationRule() {
         }
 
-        // The rule's members, as the sample table columns editor (112) and the qualification column's rules (071) read them.
-
-        /// <remarks/>
-        [System.Xml.Serialization.XmlAttributeAttribute()]
-        public string Condition { get; set; }
-
-        /// <remarks/>
-        [System.Xml.Serialization.XmlAttributeAttribute()]
-        public string Label { get; set; }
-
-        /// <remarks/>
-        [System.Xml.Serialization.XmlAttributeAttribute()]
-        public string BackColour { get; set; }
-
-        /// <remarks/>
-        [System.Xml.Serialization.XmlAttributeAttribute()]
-        public string ForeColour { get; set; }
-
-        /// <remarks/>
-        [System.Xml.Serialization.XmlAttributeAttribute()]
-        public bool HighlightTableRow { get; set; }
-
-        /// <remarks/>
-        [System.Xml.Serialization.XmlIgnoreAttribute()]
-        public bool HighlightTableRowSpecified { get; set; }
-
-        /// <remarks/>
-        [System.Xml.Serialization.XmlAttributeAttribute()]
-        public RuleSymbol Symbol { get; set; }
-
-        /// <remarks/>
-        [System.Xml.Serialization.XmlIgnoreAttribute()]
-        public bool SymbolSpecified { get; set; }
+        // The rule's members (condition, label, colours, row highlight, symbol), which the sample table columns editor
+        // (112) and the qualification column's rules (071's RuleEvaluatorBase<TRule> where TRule : Rule) read, are Rule's.
     }
 }

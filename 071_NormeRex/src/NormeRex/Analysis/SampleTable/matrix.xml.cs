@@ -3,6 +3,7 @@ using NormeRex.Data;
 using NormeRex.Data.Helpers;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
+using NumericalFormatting = NormeRex.Data.Xml.NumericalFormatting;
 
 namespace NormeRex.Analysis.SampleTable
 {
