@@ -30,11 +30,8 @@ namespace NormeRex.Data.Xml
 
 		/// <remarks/>
 		public ImportMeta[] CellsMeta { get; set; }
-<<<<<<< HEAD
 
 		/// <summary>Where the measurement file to import is found; null when the configuration names none.</summary>
 		public ImportData Data { get; set; }
-=======
->>>>>>> pw3
 	}
 }
