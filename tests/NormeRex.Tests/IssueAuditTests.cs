@@ -1,12 +1,18 @@
 using System;
 using System.IO;
 using System.Linq;
+using NormeRex.Data;
+using NormeRex.Data.Import;
+using NormeRex.Data.Xml;
 using NormeRex.Desktop;
 using NormeRex.Desktop.Configuration;
+using NormeRex.Desktop.DataImport;
 using NormeRex.Factory;
 using PlugInFactory = NormeRex.Factory.PlugInFactory;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Configuration;
+using NormeRex.PlugIns.ImportMethod;
+using NormeRex.PlugIns.IO;
 using NormeRex.PlugIns.Licensing;
 using NormeRex.PlugIns.Logging;
 using Xunit;
@@ -16,7 +22,8 @@ namespace NormeRex.Tests
     /// <summary>
     /// Audit of issues 8, 12 and 13: the jobs that had no test yet. Issue 8: the desktop's assay data (211's AssayData,
     /// registered by 048's container as IAssayData) resolving the data folders under the data root that the admin data
-    /// provider (032's AssayDataProvider, made by 211's factory) keeps.
+    /// provider (032's AssayDataProvider, made by 211's factory) keeps; a raw list file read by 163's raw importer
+    /// (beneath the Direct method, 078, found by 131's ImportMethodProvider in the ImportMethods folder).
     /// </summary>
     public class IssueAuditTests : IDisposable
     {
@@ -63,6 +70,92 @@ namespace NormeRex.Tests
                 Assert.Equal("*.assay-results;*.ars", data.GetFileFilter(Path.Combine(root, "Results", "Run 1.ars")));
                 Assert.Equal("*.*", data.GetFileFilter(Path.Combine(_dir, "elsewhere.txt")));
             }
+        }
+
+        /// <summary>
+        /// The ImportMethods folder as shipped: an assembly of the built-in Direct method (the library's class, as the
+        /// library itself holds WPF types that Mono cannot load), found and created by the provider.
+        /// </summary>
+        private IImportMethod FindDirect()
+        {
+            var storage = new MemoryStorage();
+            ((IPrimitiveLocation)storage.Machine.MAD).SetString("InstallLocation", Path.Combine(_dir, "install"));
+            var locations = new MADLocations(storage);
+            Directory.CreateDirectory(locations.ImportMethodsFolderPath);
+            var library = typeof(NormeRex.ImportMethods.Direct.Direct).Assembly.Location;
+            var compilation = Microsoft.CodeAnalysis.CSharp.CSharpCompilation.Create(
+                "BuiltIn" + Guid.NewGuid().ToString("N"),
+                new[] { Microsoft.CodeAnalysis.CSharp.CSharpSyntaxTree.ParseText("namespace BuiltIn { public class Direct : NormeRex.ImportMethods.Direct.Direct { } }") },
+                new[] { typeof(object).Assembly.Location, library }.Select(r => Microsoft.CodeAnalysis.MetadataReference.CreateFromFile(r)),
+                new Microsoft.CodeAnalysis.CSharp.CSharpCompilationOptions(Microsoft.CodeAnalysis.OutputKind.DynamicallyLinkedLibrary));
+            using (var stream = File.Create(Path.Combine(locations.ImportMethodsFolderPath, "BuiltIn.dll")))
+                Assert.True(compilation.Emit(stream).Success);
+            var log = new ProxyLog();
+            var provider = new ImportMethodProvider(locations, new ProxyFactory(log), new PlugInFactory(), log);
+            return provider.Create(provider[Data.Xml.ImportMethod.Direct]);
+        }
+
+        [Fact]
+        public void Raw_list_file_is_read_with_its_list_settings_and_a_list_that_is_no_number_list_is_refused()
+        {
+            var direct = FindDirect();
+            var path = Path.Combine(_dir, "doses.csv");
+            File.WriteAllLines(path, new[] { "Well;Dose;Note", "A1;0.5;x", "A2;;y", "A3;12.5;z" });
+            var settings = ImportMethodSettings.DirectCsv(new ImportListParseSettings { SplitBy = ";", Columns = new[] { 1 }, SkipRows = 1 });
+
+            var result = direct.Import(new TestFile(path), new TestContext(settings, DataType.ListNumeric));
+
+            Assert.True(result.Success, result.ErrorMessage?.ToString());
+            Assert.Equal(Data.Xml.ImportMethod.Direct, result.ImportedMethod);
+            // The header skipped, the dose column kept, a blank read as zero
+            Assert.Equal(new[] { "0.5", "0", "12.5" }, result.ListData);
+            Assert.Equal(string.Join(Environment.NewLine, "0.5", "", "12.5"), result.RawData);
+
+            // Without the list settings each whole line is a value: the header and the notes are no numbers
+            var refused = Assert.Throws<InvalidListNumericException>(() => direct.Import(new TestFile(path), new TestContext(ImportMethodSettings.Default, DataType.ListNumeric)));
+            Assert.Equal("The file does not contain a valid data for type ListNumeric. The raw data should contain numerical values on separate lines.", refused.Message);
+        }
+
+        private class TestFile : IImportFile
+        {
+            public TestFile(string path) => Path = path;
+            public string Path { get; }
+            public string MainFileName => System.IO.Path.GetFileName(Path);
+            public DateTime CreatedDate => File.GetCreationTime(Path);
+            public DateTime ModifiedDate => File.GetLastWriteTime(Path);
+            public bool Exists => File.Exists(Path);
+            public Stream OpenRead() => File.OpenRead(Path);
+            public IFile WriteTo(IFolder folder) => throw new NotSupportedException();
+        }
+
+        private class TestContext : IImportContext
+        {
+            public TestContext(ImportMethodSettings settings, DataType dataType)
+            {
+                Settings = settings;
+                DataType = dataType;
+            }
+            public DataType DataType { get; }
+            public SupportedMeasurements Measurements => null;
+            public NormeRex.Data.Layout.LayoutDetails.BaseLayout Layout => null;
+            public ImportMethodSettings Settings { get; }
+            public ImportConfig ImportConfig => null;
+            public IPrimitiveStorage Storage => null;
+            public ILog Log { get; } = new TestLog();
+        }
+
+        /// <summary>
+        /// Passed to the loader in the proxy's domain, so it is called back across domains.
+        /// </summary>
+        private class ProxyLog : MarshalByRefObject, ILog
+        {
+            public void SetApplicationName(string applicationName = null) { }
+            public void Trace(string message, Exception exception = null) { }
+            public void Debug(string message, Exception exception = null) { }
+            public void Info(string message, Exception exception = null) { }
+            public void Warn(string message, Exception exception = null) { }
+            public void Error(string message, Exception exception = null) { }
+            public void Fatal(string message, Exception exception = null) { }
         }
 
         private sealed class NoFeatures : ILicenseFeatures
