@@ -303,7 +303,7 @@ namespace App.PackageSignatures
             // Topmost is set before Show and cleared after the maximize call, so the freshly shown
             // window comes up in front of other applications without staying pinned on top
             // afterwards.
-            NormeRex.Desktop.Native.Windows.ShowWindow(mainWindow.Handle, ShowWindowOption.Maximize);
+            NormeRex.Desktop.Native.Windows.ShowWindow(mainWindow.Handle, ShowWindowOption.SW_SHOWMAXIMIZED);
             mainWindow.Topmost = false;
             // The shutdown mode is switched only once the main window exists. While the splash
             // screen and licence or sign-in dialogs open and close during start-up, closing one of

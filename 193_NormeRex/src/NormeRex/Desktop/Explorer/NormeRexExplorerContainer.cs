@@ -1,5 +1,7 @@
 namespace NormeRex.Desktop.Explorer
 {
+   using NormeRex.PlugIns;
+
    /// <summary>
    /// Registers every service, view model and view of the explorer on top of the shared desktop
    /// container, so a resolve of the application or main window finds its whole graph here.
