@@ -4,7 +4,6 @@ using System.Windows.Threading;
 using BuildMetadata;
 using GalaSoft.MvvmLight.Ioc;
 using NormeRex.Desktop.Security.ConfigurationSummary.ViewModels;
-using NormeRex.Desktop.Security.Common;
 using NormeRex.Desktop.Shared;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Licensing;
@@ -101,7 +100,7 @@ namespace NormeRex.Desktop.Security.ConfigurationSummary
         private void App_OnDispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
         {
             Log.Fatal("Dispatcher unhandled exception occurred.", e.Exception);
-            var result = MessageBox.Show(
+            var result = System.Windows.MessageBox.Show(
                 "Internal error occurred that prevents this application from functioning normally. Additional information is available in log files. The application will now close.",
                 "Application Error", MessageBoxButton.OK, MessageBoxImage.Hand);
 
