@@ -1,7 +1,6 @@
 using NormeRex.Data;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Analysis.Models;
-using NormeRex.PlugIns.Expressions.Formatting;
 
 namespace ImportWizard
 {

@@ -1,5 +1,4 @@
 using NormeRex.Desktop.Analysis.Models;
-using NormeRex.PlugIns.Expressions.Formatting;
 
 namespace ImportWizard
 {

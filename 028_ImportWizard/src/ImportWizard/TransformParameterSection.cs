@@ -2,7 +2,7 @@ using NormeRex.Data;
 using NormeRex.Data.Assays;
 using NormeRex.Data.Import;
 using NormeRex.Data.Xml;
-using NormeRex.Desktop.Analysis.Annotations;
+using JetBrains.Annotations;
 using NormeRex.Desktop.Analysis.Models;
 using NormeRex.Desktop.DataImport;
 using NormeRex.PlugIns.DataImport;

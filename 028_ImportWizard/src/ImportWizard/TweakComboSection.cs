@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Analysis.Models;
-using NormeRex.Exceptions;
 
 namespace ImportWizard
 {

@@ -23,5 +23,17 @@ namespace NormeRex.Data.Xml
 		public string instruction { get; set; }
 		/// <summary>The raw data edit box of a raw data section.</summary>
 		public assaySectionRawDataEditBox RawDataEditBox { get; set; }
+		/// <remarks/>
+		[XmlIgnore]
+		public bool typeSpecified { get; set; }
+		/// <summary>A layout parameter of a transform section.</summary>
+		public assaySectionParamLayout ParamLayout { get; set; }
+		/// <summary>The option combos of a transform section (each option a set of tweaks of the protocol).</summary>
+		[XmlElement("TweakCombo")]
+		public assaySectionTweakCombo[] TweakCombo { get; set; }
+		/// <summary>The expression by sample group settings of a transform section.</summary>
+		public assaySectionExpressionBySampleGroup ExpressionBySampleGroup { get; set; }
+		/// <summary>The dose-response curves settings of a transform section.</summary>
+		public assaySectionDoseResponseCurves DoseResponseCurves { get; set; }
 	}
 }

@@ -9,5 +9,23 @@ namespace NormeRex.Data.Xml
 	{
 		/// <summary>The protocol's parameters (scalar values expressions read by name).</summary>
 		Parameter,
+		/// <summary>The sample IDs table (028's wizard builds it from defaults, named "Sample IDs").</summary>
+		InputSampleIDs,
+		/// <summary>The measurements summary (028's wizard builds it from defaults, named "Results").</summary>
+		InputMeasurements,
+		/// <summary>The plug-in's measurements (the import targets of the measurements).</summary>
+		PluginMeasurement,
+		/// <summary>The rack layout.</summary>
+		InputRack,
+		/// <summary>The protocol's overview (name, text, logo, links).</summary>
+		Overview,
+		/// <summary>A transform's parameters (table, entries, layout, option combos, expression by sample group or dose-response curves).</summary>
+		Transform,
+		/// <summary>The signal measurement (the results section).</summary>
+		SignalMeasurement,
+		/// <summary>The sample IDs.</summary>
+		IDs,
+		/// <summary>The blank plate read for recovery (its table's import target is the blank).</summary>
+		dataImportFromPlateReader_blankPlateForRecovery,
 	}
 }

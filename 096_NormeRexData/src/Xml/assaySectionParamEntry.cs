@@ -16,5 +16,17 @@ namespace NormeRex.Data.Xml
 		public byte TransNum { get; set; }
 		[XmlIgnore]
 		public bool TransNumSpecified { get; set; }
+		[XmlIgnore]
+		public bool DataSpecified { get; set; }
+		/// <summary>The name shown for the parameter.</summary>
+		[XmlAttribute]
+		public string NameTitle { get; set; }
+		[XmlAttribute]
+		public bool ReadOnly { get; set; }
+		[XmlIgnore]
+		public bool ReadOnlySpecified { get; set; }
+		/// <summary>The XPath of the value in the protocol's analysis (MTA) that the parameter sets.</summary>
+		[XmlAttribute]
+		public string MtaXPath { get; set; }
 	}
 }

@@ -12,5 +12,8 @@ namespace NormeRex.Data.Xml
 
 		/// <summary>Each position has its own value (the stored default values are read).</summary>
 		Individuell,
+
+		/// <summary>The layout's values are edited in a grid (the mode of a layout section that names none).</summary>
+		DataGrid,
 	}
 }
