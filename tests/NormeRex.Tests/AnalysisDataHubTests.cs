@@ -8,7 +8,8 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The Analysis program's (028) section model beneath the data hub: the sections read from a protocol's assay sections.
+    /// The Analysis program's (028) pieces beneath the data hub: the sections read from a protocol's assay sections and the
+    /// hub's sample table store.
     /// </summary>
     public class AnalysisDataHubTests
     {
@@ -40,6 +41,24 @@ namespace NormeRex.Tests
             var layoutSection = Create("ImportWizard.RacksLayoutSection", section, isRacks);
 
             Assert.Equal(expected, layoutSection.CustomName);
+        }
+
+        [Fact]
+        public void SampleTableKeepsEachSpecimensFirstLengthAndAnsweringUnknownSpecimensEmpty()
+        {
+            var store = Activator.CreateInstance(typeof(ConfigSectionBase).Assembly.GetType("ImportWizard.SampleTableStore", true), true);
+            var setData = store.GetType().GetMethod("SetData", new[] { typeof(string), typeof(string[]) });
+            var record = store.GetType().GetProperty("Item");
+
+            setData.Invoke(store, new object[] { "S1", new[] { "a", "b", "c", "d" } });
+            setData.Invoke(store, new object[] { "S1", new[] { "x", "y" } });
+            var known = (TableDataRecord)record.GetValue(store, new object[] { "S1" });
+            var unknown = (TableDataRecord)record.GetValue(store, new object[] { "S2" });
+
+            Assert.Equal(new[] { "x", "y", "", "" }, known.Data);
+            Assert.Equal(0, unknown.NumRows);
+            Assert.Equal("White", unknown.LayoutAssociatedColor);
+            Assert.Equal("", unknown.LayoutAssociatedName);
         }
 
         static ConfigSectionBase Create(string typeName, params object[] args)
