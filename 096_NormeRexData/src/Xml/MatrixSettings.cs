@@ -88,5 +88,9 @@ namespace NormeRex.Data.Xml {
                 this.unitsField = value;
             }
         }
+        
+        /// <remarks>The matrix's sample report label rules (147's cell evaluators label the sample table's cells by them).</remarks>
+        [System.Xml.Serialization.XmlArrayItemAttribute("Rule", IsNullable=false)]
+        public SampleReportLabelRule[] SampleReportLabel { get; set; }
     }
 }

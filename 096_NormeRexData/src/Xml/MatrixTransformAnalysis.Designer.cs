@@ -104,6 +104,9 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks>The replicates as the run's constants give them (the protocol wizard's choice).</remarks>
         RuntimeConstants,
+        
+        /// <remarks>The distinct values of the replicates in one list (non-numeric field matrices; 147's cell evaluators).</remarks>
+        Distinct,
     }
 
     /// <remarks/>

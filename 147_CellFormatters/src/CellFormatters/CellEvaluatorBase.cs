@@ -25,7 +25,7 @@ namespace CellFormatters
         private readonly Int32 zContainerIndex;
         public abstract Cell FormatSample(SampleInfo sampleInfo);
         public abstract NormeRex.Data.Report.Rep FormatPosition(Int32 zPositionIndex);
-        private readonly MatrixNumericalFormatting thumbPlotFormatting = new MatrixNumericalFormatting { Type = MatrixNumericalFormattingType.ThumbnailPlotType };
+        private readonly MatrixNumericalFormatting thumbPlotFormatting = new MatrixNumericalFormatting { Type = MatrixNumericalFormattingType.All };
 
         protected CellEvaluatorBase(ICellEvaluatorContext context, IMatrixFacade matrix, Int32 zContainerIndex)
         {

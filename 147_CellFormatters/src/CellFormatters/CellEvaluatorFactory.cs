@@ -5,6 +5,7 @@ namespace CellFormatters
     using NormeRex.Data.Xml;
     using NormeRex.Analysis.CellEvaluation;
     using NormeRex.PlugIns;
+    using SampleTableReplicates = NormeRex.Data.Xml.MatrixTransformAnalysisMatrixReportContentsSampleTableReplicates;
 
     internal class CellEvaluatorFactory
     {
@@ -40,15 +41,16 @@ namespace CellFormatters
                     {
                         case MatrixFieldType.Numeric:
                             return this.CreateEndpointEvaluator(matrix, zContainerIndex, sampleTableReplicates);
-                        case MatrixFieldType.NonNumeric:
+                        case MatrixFieldType.String:
+                        case MatrixFieldType.Text:
                             return this.CreateFieldEvaluator(matrix, zContainerIndex, sampleTableReplicates);
                     }
                     break;
-                case MatrixType.Scan:
-                case MatrixType.Well:
-                case MatrixType.XY:
+                case MatrixType.Kinetics:
+                case MatrixType.Spectral:
+                case MatrixType.ZFocusScan:
                     return this.CreateXYEvaluator(matrix, zContainerIndex, sampleTableReplicates);
-                case MatrixType.ScanL1WL2WArray:
+                case MatrixType.Scan:
                     return this.CreateArrayEvaluator(matrix, zContainerIndex, sampleTableReplicates);
             }
             throw new ArgumentOutOfRangeException();
@@ -58,13 +60,13 @@ namespace CellFormatters
         {
             switch (sampleTableReplicates)
             {
-                case SampleTableReplicates.PoolRepsWithNoSpread:
+                case SampleTableReplicates.Average:
                     return new SampleGroupCellEvaluator(this.Context, matrix, zContainerIndex);
-                case SampleTableReplicates.ListAll:
+                case SampleTableReplicates.List:
                     return new DefaultCellEvaluator(this.Context, matrix, zContainerIndex);
-                case SampleTableReplicates.ListAllInSeparateRows:
+                case SampleTableReplicates.First:
                     return new FlaggedCellFormatter(this.Context, matrix, zContainerIndex);
-                case SampleTableReplicates.PoolRepsWithStandardError:
+                case SampleTableReplicates.VerifyAllEqual:
                     return new TransformingCellEvaluator(this.Context, matrix, zContainerIndex);
             }
             // This path serves only Endpoint and numeric Field matrices, so any type other than
@@ -73,20 +75,20 @@ namespace CellFormatters
         }
 
         /// <summary>
-        /// Non-numeric fields have no option for pooling without spread. PoolRepsWithNoSpread is
+        /// Non-numeric fields have no option for pooling without spread. Average is
         /// therefore rejected here, even though endpoints accept it.
         /// </summary>
         private CellEvaluatorBase CreateFieldEvaluator(IMatrixFacade matrix, Int32 zContainerIndex, SampleTableReplicates sampleTableReplicates)
         {
             switch (sampleTableReplicates)
             {
-                case SampleTableReplicates.ListAll:
+                case SampleTableReplicates.List:
                     return new PlainCellEvaluator(this.Context, matrix, zContainerIndex);
-                case SampleTableReplicates.ListAllInSeparateRows:
+                case SampleTableReplicates.First:
                     return new EmptyCellFormatter(this.Context, matrix, zContainerIndex);
-                case SampleTableReplicates.PoolRepsWithStandardError:
+                case SampleTableReplicates.VerifyAllEqual:
                     return new RowCellEvaluator(this.Context, matrix, zContainerIndex);
-                case SampleTableReplicates.PoolRepsWithPredictionInterval:
+                case SampleTableReplicates.Distinct:
                     return new DistinctValueCellEvaluator(this.Context, matrix, zContainerIndex);
             }
             throw new NotSupportedException(this.GetUnsupportedMessage(matrix, sampleTableReplicates, "Field"));
@@ -98,13 +100,13 @@ namespace CellFormatters
         /// </summary>
         private CellEvaluatorBase CreateXYEvaluator(IMatrixFacade matrix, Int32 zContainerIndex, SampleTableReplicates sampleTableReplicates)
         {
-            if (sampleTableReplicates != SampleTableReplicates.ListAll)
+            if (sampleTableReplicates != SampleTableReplicates.List)
             {
-                if (sampleTableReplicates == SampleTableReplicates.ListAllInSeparateRows)
+                if (sampleTableReplicates == SampleTableReplicates.First)
                 {
                     return new ConsistencyCheckedCellFormatter(this.Context, matrix, zContainerIndex);
                 }
-                // Only PoolRepsWithNoSpread gets a hint, which points the user to an XY Replicates
+                // Only Average gets a hint, which points the user to an XY Replicates
                 // Average transform; other settings get an empty suffix.
                 throw new NotSupportedException(this.GetUnsupportedMessage(matrix, sampleTableReplicates, "XY") + AddHintIfNecessary(sampleTableReplicates));
             }
@@ -117,9 +119,9 @@ namespace CellFormatters
         /// </summary>
         private CellEvaluatorBase CreateArrayEvaluator(IMatrixFacade matrix, Int32 zContainerIndex, SampleTableReplicates sampleTableReplicates)
         {
-            if (sampleTableReplicates != SampleTableReplicates.ListAll)
+            if (sampleTableReplicates != SampleTableReplicates.List)
             {
-                if (sampleTableReplicates == SampleTableReplicates.ListAllInSeparateRows)
+                if (sampleTableReplicates == SampleTableReplicates.First)
                 {
                     return new DuplicateCheckedCellFormatter(this.Context, matrix, zContainerIndex);
                 }
@@ -142,7 +144,7 @@ namespace CellFormatters
 
         private static String AddHintIfNecessary(SampleTableReplicates sampleTableReplicates)
         {
-            if (sampleTableReplicates == SampleTableReplicates.PoolRepsWithNoSpread)
+            if (sampleTableReplicates == SampleTableReplicates.Average)
             {
                 return " Please change this setting and instead create an XY Replicates Average transform to compute replicate averages.";
             }

@@ -208,10 +208,10 @@ namespace CellFormatters
 			string matrixName = Matrix.GetName(ZContainerIndex) ?? Matrix.Id;
 
 			SaamService?.ShowSaam(
-				new PluginSaamMessageInfo(
+				new NormeRex.PlugIns.Saam.PluginSaamMessageInfo(
 					MtaKnownNotifications.ReplicatesValuesNotEqual,
 					$"There are sample replicates belonging to the same sample group that contain different {matrixName} values; " +
-					"these inconsistencies are highlighted in red in the report's sample table."));
+					"these inconsistencies are highlighted in red in the report's sample table.", NormeRex.PlugIns.Saam.SaamMessageType.Warning));
 
 			return cell;
 		}

@@ -8,6 +8,7 @@ using NormeRex.Data.Pmc;
 using NormeRex.Data.Report;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
+using CultureDefaults = Charting.CultureHolder;
 
 namespace CellFormatters
 {
@@ -183,23 +184,23 @@ namespace CellFormatters
         {
             switch (Context.ScanDataDisplayType)
             {
-                case ScanDataDisplayType.HeatMap:
+                case ScanDataDisplayType.ThumbPlot:
                 {
                     return CreateHeatmapCell(entries);
                 }
-                case ScanDataDisplayType.TableValue:
+                case ScanDataDisplayType.Plurals:
                 {
-                    return new Cell { Type = RepDataType.XYRepContent, Reps = entries.Select(CreateXYRep).ToList() };
+                    return new Cell { Type = RepDataType.ListXY, Reps = entries.Select(CreateXYRep).ToList() };
                 }
-                case ScanDataDisplayType.EventGraph:
+                case ScanDataDisplayType.Spectrum:
                 {
-                    return new Cell { Type = RepDataType.XYRepContent, Reps = entries.Select(CreateEventGraphRep).ToList() };
+                    return new Cell { Type = RepDataType.ListXY, Reps = entries.Select(CreateEventGraphRep).ToList() };
                 }
                 default:
                 {
                     // Any display type not handled above fails the whole cell rather than falling
                     // back to a default layout.
-                    throw new ArgumentOutOfRangeException("ScanDataDisplayType", Context.ScanDataDisplayType, TextDefaults.DefaultText);
+                    throw new ArgumentOutOfRangeException("ScanDataDisplayType", Context.ScanDataDisplayType, Charting.TextValueHolder.TextValue);
                 }
             }
         }

@@ -8,6 +8,7 @@ using NormeRex.Data.Pmc;
 using NormeRex.Data.Report;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
+using CultureDefaults = Charting.CultureHolder;
 
 namespace CellFormatters
 {
@@ -52,26 +53,26 @@ namespace CellFormatters
 
 		private Cell FormatPositions(IEnumerable<Position2D<double>> positions)
 		{
-			// The XYValues layout uses single-string reps. The other layouts use point-list reps
+			// The ThumbPlot layout uses single-string reps. The other layouts use point-list reps
 			// with X and Y formatted separately.
-			List<Rep> reps = DataDisplayType == XYDataDisplayType.XYValues
+			List<Rep> reps = DataDisplayType == XYDataDisplayType.ThumbPlot
 				? positions.Select(FormatPosition).ToList()
 				: positions.Select(FormatPositionPoints).ToList();
 			switch (DataDisplayType)
 			{
-				case XYDataDisplayType.XYValues:
-					return new Cell {Type = RepDataType.XYPairList, Reps = reps};
-				case XYDataDisplayType.XYLists:
-					return new Cell {Type = RepDataType.XYValueList, Reps = reps};
-				case XYDataDisplayType.YValuesXIndex:
-					return new Cell {Type = RepDataType.IndexedValueList, Reps = reps};
-				case XYDataDisplayType.YValuesXMask:
-					return new Cell {Type = RepDataType.MaskedValueList, Reps = reps};
+				case XYDataDisplayType.ThumbPlot:
+					return new Cell {Type = RepDataType.ThumbPlot, Reps = reps};
+				case XYDataDisplayType.XYPairs:
+					return new Cell {Type = RepDataType.ListXY, Reps = reps};
+				case XYDataDisplayType.YOnlyIndexed:
+					return new Cell {Type = RepDataType.ListIndexY, Reps = reps};
+				case XYDataDisplayType.YOnly:
+					return new Cell {Type = RepDataType.ListY, Reps = reps};
 				default:
 					// Any display type not listed here throws ArgumentOutOfRangeException, so an
 					// unhandled value fails instead of producing an untyped cell.
 					throw new ArgumentOutOfRangeException(
-						nameof(MTATableXyData), DataDisplayType,
+						nameof(XYDataDisplayType), DataDisplayType,
 						@"Unknown enum type"
 					);
 			}

@@ -10,6 +10,7 @@ using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
+using CultureDefaults = Charting.CultureHolder;
 using NormeRex.PlugIns.CalculationLogging;
 using NormeRex.PlugIns.Expressions;
 
