@@ -20,6 +20,11 @@ namespace NormeRex.Tests
     using NormeRex.Desktop.CalculationLogging;
     using NormeRex.PlugIns;
     using NormeRex.PlugIns.CalculationLogging;
+    using NormeRex.PlugIns.Expressions;
+    using NormeRex.PlugIns.Scripting;
+    using NormeRex.Data.Helpers;
+    using NormeRex.Data.Layout;
+    using NormeRex.Data.Report;
     using NormeRex.PlugIns.Fitting;
     using NormeRex.PlugIns.TransformDataCaching;
     using NormeRex.PlugIns.TransformReportItemGeneration;
@@ -46,7 +51,7 @@ namespace NormeRex.Tests
         [Fact]
         public void TheProcessorRunsTheProtocolsTransformsAndWritesItsResults()
         {
-            var processor = Processor(null, out var data);
+            var processor = Processor(null, null, out var data);
 
             var result = processor.Process();
 
@@ -67,7 +72,7 @@ namespace NormeRex.Tests
                 new MatrixTransformAnalysisMacro { Name = "Dose", Value = "1" },
                 new MatrixTransformAnalysisMacro { Name = "Dose", Value = "2" },
             };
-            var processor = Processor(macros, out var data);
+            var processor = Processor(macros, null, out var data);
 
             var error = Assert.Throws<InvalidMacrosConfigurationException>(() => processor.Process());
 
@@ -75,12 +80,27 @@ namespace NormeRex.Tests
             Assert.Single(data.Containers[0]);
         }
 
+        // The protocol's start-up script reads a sample's cell through the processor's evaluator facade (147's cell
+        // evaluators): with the sample table's replicates to be verified equal, the group's two readings are listed (in the
+        // matrix's default formatting, four decimals) and, as they differ, the cell is marked red.
+        [Fact]
+        public void TheStartUpScriptReadsASamplesCellAndDifferingReplicatesAreMarked()
+        {
+            var script = new CellReadingScript();
+            var processor = Processor(null, script, out _);
+
+            processor.Process();
+
+            Assert.Equal(new[] { "10.0000", "20.0000" }, script.Cell.Reps.Select(r => r.Value));
+            Assert.Equal("Red", script.Cell.CellBackgroundColor);
+        }
+
         /// <summary>
         /// The processor on the run's one plate: the protocol's assay (one Auto Flag transform, flagging readings over 45)
         /// and the run made here, the processor data and analysis context built by 222's factories, 068's transform
         /// inclusion, the run's calculation log by 022's service.
         /// </summary>
-        private static MatrixTransformAnalysisProcessor Processor(MatrixTransformAnalysisMacro[] macros, out IProcessorData data)
+        private static MatrixTransformAnalysisProcessor Processor(MatrixTransformAnalysisMacro[] macros, CellReadingScript script, out IProcessorData data)
         {
             var settings = ModelSerializer.DeserializeString<TransformSettings>("<TransformSettings Types=\"3\" FlagCascade=\"true\" />");
             settings.Item = new TransformSettingsAutoFlag { Value = "x > 45" };
@@ -102,6 +122,14 @@ namespace NormeRex.Tests
                 Transforms = new MatrixTransformAnalysisTransforms { Transform = new[] { transform } },
                 Macros = macros,
                 Report = new MatrixTransformAnalysisReport { FontName = "Arial", FontSize = 9 },
+                Matrices = new[]
+                {
+                    new MatrixSettings
+                    {
+                        Id = "Raw1",
+                        ReportContents = new MatrixReportContents { SampleTableReplicates = MatrixTransformAnalysisMatrixReportContentsSampleTableReplicates.VerifyAllEqual },
+                    },
+                },
             });
             var run = new AssayRunDetails
             {
@@ -117,12 +145,43 @@ namespace NormeRex.Tests
             data = new ProcessorDataFactory().Create(assay, run, new Containers<double>(new Container<double>(new[] { plate })), null);
             var context = new AnalysisContextFactory().Build(data);
             var logger = new CalculationLogService().Start();
-            var generatorContext = Fake<IGeneratorContext>();
+            var generatorContext = new GeneratorContext(context, logger, (IAnalysisDependencies)new FakeProxy(typeof(IAnalysisDependencies), script).GetTransparentProxy());
             var transformContext = new TransformContext(Fake<IAnalysisDependencies>(), Fake<ITransformCurveFitFactory>(),
                 Fake<ITransformReportItemGeneratorFactory>(), Fake<IReportConverter>(), logger, context, generatorContext);
-            return new MatrixTransformAnalysisProcessor(logger, Fake<IAnalysisDependencies>(), context, generatorContext,
+            return new MatrixTransformAnalysisProcessor(logger, generatorContext.AnalysisDependencies, context, generatorContext,
                 new AutoFlagFactory(transformContext), new TransformInclusionFactory(context, logger), new NoTransformReports(),
                 new NoReportItems(), NormeRex.Data.ReportConverter.ReportConverter.Instance, new AnalysisSessionData());
+        }
+
+        /// <summary> The run's generator context: its analysis context and log; no notices are shown. </summary>
+        private sealed class GeneratorContext : IGeneratorContext
+        {
+            public GeneratorContext(IAnalysisContext analysisContext, ICalculationLogger logger, IAnalysisDependencies dependencies)
+            {
+                AnalysisContext = analysisContext;
+                Logger = logger;
+                AnalysisDependencies = dependencies;
+            }
+
+            public IAnalysisDependencies AnalysisDependencies { get; }
+            public IAnalysisSaamService SaamService => null;
+            public IAnalysisContext AnalysisContext { get; }
+            public ICalculationLogger Logger { get; }
+            public SampleIdsDataCollection SampleIdsDataCollection => null;
+        }
+
+        /// <summary> A start-up script that reads the cell of the first sample group of the raw matrix. </summary>
+        private sealed class CellReadingScript : ICalculationStartedScript
+        {
+            public Cell Cell { get; private set; }
+
+            public bool CanExecute() => true;
+
+            public CustomFunctionDefinition[] Execute(IProcessorData processorData, IEvaluatorFacade evaluatorFacade, ICalculationLoggerBase logNode)
+            {
+                Cell = evaluatorFacade.CalculateCellValue(new LayoutDetails.SampleInfo(3, 1), 0, processorData.MatricesInfo["Raw1"]);
+                return new CustomFunctionDefinition[0];
+            }
         }
 
         /// <summary> Creates the Auto Flag transform as 068's TransformFactory does (created, then Init). </summary>
@@ -160,16 +219,23 @@ namespace NormeRex.Tests
             return (T)new FakeProxy(typeof(T)).GetTransparentProxy();
         }
 
-        /// <summary> A service the run does not call (no start-up script, no curve fits): every member answers its default. </summary>
+        /// <summary> A service the run does not call (no curve fits): every member answers its default, or the answer given of its type. </summary>
         private class FakeProxy : RealProxy
         {
-            public FakeProxy(Type type) : base(type) { }
+            private readonly object answer;
+
+            public FakeProxy(Type type, object answer = null) : base(type)
+            {
+                this.answer = answer;
+            }
 
             public override IMessage Invoke(IMessage message)
             {
                 var call = (IMethodCallMessage)message;
                 var method = (MethodInfo)call.MethodBase;
                 var result = method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+                if (answer != null && method.ReturnType.IsInstanceOfType(answer))
+                    result = answer;
                 return new ReturnMessage(result, call.Args, call.ArgCount, call.LogicalCallContext, call);
             }
         }
