@@ -1,0 +1,168 @@
+namespace NormeRex.Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Diagnostics;
+    using System.IO;
+    using System.Linq;
+    using System.Threading;
+    using NormeRex.Common.Desktop.Configuration;
+    using NormeRex.Desktop.AdminDataProvider;
+    using NormeRex.Desktop.Launcher;
+    using NormeRex.Desktop.Logging;
+    using NormeRex.PlugIns.Configuration;
+    using NormeRex.PlugIns.Launcher;
+    using NormeRex.PlugIns.Notifications;
+    using Xunit;
+
+    /// <summary>
+    /// Audit of issue 11 (helper "aud2"): the jobs that had no test yet. 124's admin data provider gives 146's AdminData
+    /// the data root and its folders; 198's PackageEditors (048's container registers them) start the Quick Protocol
+    /// Editor and the Analysis Launcher with the quoted package path.
+    /// </summary>
+    [Collection("log4net")]
+    public class IssueAudit2Tests : IDisposable
+    {
+        private readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "NormeRexAudit2" + Guid.NewGuid().ToString("N"))).FullName;
+        private readonly Log log = new Log();
+
+        public void Dispose()
+        {
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void AdminDataProviderKeepsTheDataRootAndGivesItsFoldersAndFilters()
+        {
+            var root = Path.Combine(folder, "Data");
+            var registry = Path.Combine(folder, "registry");
+            var previous = Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH");
+            // 124's provider keeps the data root in the user's registry: Mono keeps it in MONO_REGISTRY_PATH, read
+            // once a domain first uses the registry, so the provider runs in a domain of its own
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", registry);
+            var domain = AppDomain.CreateDomain("admin data", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                var folders = (AdminFolders)domain.CreateInstanceAndUnwrap(typeof(AdminFolders).Assembly.FullName, typeof(AdminFolders).FullName);
+                var found = folders.Initialize(root);
+
+                Assert.Equal(root, found[0]);
+                Assert.Equal(Path.Combine(root, "Measurements"), found[1]);
+                Assert.Equal(Path.Combine(root, "Layouts"), found[2]);
+                Assert.Equal("*.assay-protocol;*.apr", found[3]);
+                Assert.Equal("*.*", found[4]);
+                foreach (var name in new[] { "Protocols", "Measurements", "Results", "Layouts", "Reports", "XSLT", "Tweaks", "QC", "Curves", "Scripts" })
+                    Assert.True(Directory.Exists(Path.Combine(root, name)), name);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", previous);
+            }
+        }
+
+        /// <summary> 146's AdminData over 124's provider, as the desktop programs make it from their configuration. </summary>
+        public class AdminFolders : MarshalByRefObject
+        {
+            public string[] Initialize(string root)
+            {
+                var adminData = new AdminData(new AdminDataProviderSimple());
+                adminData.DataRootFilePath = root;
+                adminData.InitializeDataRootFolder(root, feature => false);
+
+                // A new provider reads the data root the first one stored
+                var again = new AdminData(new AdminDataProviderSimple());
+                return new[]
+                {
+                    again.DataRootFilePath,
+                    again.MeasurementsFolderPath,
+                    again.LayoutsFolderPath,
+                    again.GetFileFilter(Path.Combine(root, "Protocols", "assay.assay-protocol")),
+                    again.GetFileFilter(Path.Combine(root, "Measurements", "plate.csv")),
+                };
+            }
+        }
+
+        [Fact]
+        public void PackageEditorsStartTheProtocolEditorAndTheLauncherWithTheQuotedPackagePath()
+        {
+            if (Environment.OSVersion.Platform != PlatformID.Unix)
+                return;
+            var editorOutput = Path.Combine(folder, "editor.txt");
+            var launcherOutput = Path.Combine(folder, "launcher.txt");
+            var locations = new DesktopLocations(Program("editor.sh", editorOutput), Program("launcher.sh", launcherOutput));
+            var package = Path.Combine(folder, "My Assay.assay-protocol");
+            File.WriteAllText(package, "<assay/>");
+            var notifications = new Notifications();
+            IPackageEditors editors = new PackageEditors(notifications, locations, log);
+
+            editors.OpenProtocolEditor(package);
+            editors.OpenLauncher(package);
+
+            Assert.Equal(package + "|", WaitFor(editorOutput));
+            Assert.Equal(package + "|", WaitFor(launcherOutput));
+            Assert.Equal(new[] { "Opening" }, notifications.Shown);
+
+            // A program that cannot be started is told with its name
+            editors = new PackageEditors(notifications, new DesktopLocations(Path.Combine(folder, "none"), Path.Combine(folder, "none")), log);
+            editors.OpenLauncher(package);
+            Assert.StartsWith("NormeRex Desktop Analysis Launcher could not be started", notifications.Shown.Last());
+        }
+
+        private string Program(string name, string output)
+        {
+            var program = Path.Combine(folder, name);
+            File.WriteAllText(program, "#!/bin/sh\nprintf '%s|' \"$@\" > \"" + output + "\"\n");
+            Process.Start("chmod", "+x \"" + program + "\"").WaitForExit();
+            return program;
+        }
+
+        private static string WaitFor(string output)
+        {
+            for (var i = 0; i < 100 && !(File.Exists(output) && File.ReadAllText(output).Length > 0); i++)
+                Thread.Sleep(100);
+            return File.ReadAllText(output);
+        }
+
+        private sealed class Notifications : INotificationService
+        {
+            public List<string> Shown { get; } = new List<string>();
+            public NotificationOptions DefaultOptions { get; } = new NotificationOptions();
+            public IDisposable Show(string content, string header = "NormeRex", NotificationType type = NotificationType.Information, NotificationOptions overrideOptions = null)
+            {
+                Shown.Add(content);
+                return new MemoryStream();
+            }
+            public INotificationController ShowPuppet(string content, string header = "NormeRex", NotificationType type = NotificationType.Information, NotificationOptions overrideOptions = null) => throw new NotSupportedException();
+            public void Dispose() { }
+        }
+
+        private sealed class DesktopLocations : INormeRexDesktopLocations
+        {
+            public DesktopLocations(string protocolEditor, string analysisLauncher)
+            {
+                ProtocolEditorAppPath = protocolEditor;
+                AnalysisLauncherAppPath = analysisLauncher;
+            }
+            public string ProtocolEditorAppPath { get; }
+            public string AnalysisLauncherAppPath { get; }
+            public string AnalysisAppPath => null;
+            public string InstallationFolder => Path.GetDirectoryName(ProtocolEditorAppPath);
+            public string LocalAppData => InstallationFolder;
+            public string CommonAppData => InstallationFolder;
+            public string AssayDataConfigFilePath => null;
+            public string ExplorerAppPath => null;
+            public string LayoutEditorAppPath => null;
+            public string SecurityBackupAppPath => null;
+            public string SecurityWizardAppPath => null;
+            public string SecuritySummaryAppPath => null;
+            public string SecurityManagementAppPath => null;
+            public string ExportMethodsFolderPath => null;
+            public string ImportMethodsFolderPath => null;
+            public string PrecannedDataFolder => null;
+            public string WocFolder => null;
+            public string HelpFolder => null;
+            public string PluginsFolder => null;
+        }
+    }
+}
