@@ -13,12 +13,15 @@ namespace NormeRex.Tests
     using NormeRex.PlugIns.Configuration;
     using NormeRex.PlugIns.Launcher;
     using NormeRex.PlugIns.Notifications;
+    using MisNet;
     using Xunit;
 
     /// <summary>
     /// Audit of issue 11 (helper "aud2"): the jobs that had no test yet. 124's admin data provider gives 146's AdminData
     /// the data root and its folders; 198's PackageEditors (048's container registers them) start the Quick Protocol
-    /// Editor and the Analysis Launcher with the quoted package path.
+    /// Editor and the Analysis Launcher with the quoted package path; 236's EnSight XML reader (the plug-in 235's
+    /// MisNetManager loads for the legacy software) reads an endpoint export into the legacy readings, and 237's reader
+    /// an EnSight 2.0 export.
     /// </summary>
     [Collection("log4net")]
     public class IssueAudit2Tests : IDisposable
@@ -107,6 +110,67 @@ namespace NormeRex.Tests
             editors = new PackageEditors(notifications, new DesktopLocations(Path.Combine(folder, "none"), Path.Combine(folder, "none")), log);
             editors.OpenLauncher(package);
             Assert.StartsWith("NormeRex Desktop Analysis Launcher could not be started", notifications.Shown.Last());
+        }
+
+        private static string EnSightPoint(int n, string well, string element, string value) =>
+            $"<dp{n} wellId=\"{well}\" plateNr=\"1\" plateBC=\"BC-9 \" plateIteration=\"1\" iteration=\"1\" time=\"0\"><{element} isPrimaryResult=\"true\">{value}</{element}></dp{n}>";
+
+        [Fact]
+        public void EnSightXmlEndpointExportIsReadIntoTheLegacyReadings()
+        {
+            var file = Path.Combine(folder, "screen.xml");
+            File.WriteAllText(file, "<export><protocol id=\"7\" revision=\"2\" name=\"Viability\" owner=\"ann\">"
+                + "<plateType name=\"96 Standard\" /><plateMap wellsX=\"12\" wellsY=\"8\" /></protocol>"
+                + "<screen number=\"3\"><measurementData>"
+                + "<operationData operationName=\"Abs\" technologyAbreviation=\"ABS\">" + EnSightPoint(1, "A1", "absorbance", "0.25") + EnSightPoint(2, "B2", "absorbance", "1.5") + "</operationData>"
+                + "<operationData operationName=\"Glow\" technologyAbreviation=\"LUM\">" + EnSightPoint(1, "A1", "luminescence", "300") + "</operationData>"
+                + "</measurementData></screen></export>");
+            var importer = new MisNetEnSightXml.ImportStandard();
+
+            Assert.True(importer.IsCompatible(file, "<ImportScript />", out ImportInfo info));
+            Assert.True(info.IsReadingTypeEndpoint);
+            Assert.Equal(1, info.NumPlates);
+            Assert.Equal(12, info.PlateWidth);
+            Assert.Equal(2, info.NumMatrices);
+
+            // Import takes the legacy readings collection (its interface is an embedded type of the library)
+            var readings = new MCREADINGSLib.Readings();
+            var arguments = new object[] { readings, file, "<ImportScript />", null };
+            Assert.True((bool)typeof(MisNetEnSightXml.ImportStandard).GetMethods().Single(m => m.Name == "Import" && m.GetParameters().Length == 4).Invoke(importer, arguments));
+            Assert.Equal(new[] { "Abs", "Glow" }, (string[])arguments[3]);
+            Assert.Equal(new[] { "0:0:0.25", "0:13:1.5", "1:0:300" },
+                ((System.Collections.IEnumerable)(object)readings).Cast<MCREADINGSLib.SingleReadData>().Select(r => $"{r.Matrix}:{r.ID}:{r.Reading.ToString(System.Globalization.CultureInfo.InvariantCulture)}"));
+            Assert.Equal("P7V2S3", importer.AdditionalParams.Single(p => p.ShortName == "ScreenID").Value);
+            Assert.Equal("BC-9", importer.AdditionalParams.Single(p => p.ShortName == "PlateBarCode").Value);
+
+            // A file without a plate map is no EnSight export
+            File.WriteAllText(file, "<export><protocol /></export>");
+            Assert.False(new MisNetEnSightXml.ImportStandard().IsCompatible(file, "<ImportScript />", out info));
+            Assert.Null(info);
+        }
+
+        [Fact]
+        public void EnSight20XmlEndpointExportIsReadIntoTheLegacyReadings()
+        {
+            var file = Path.Combine(folder, "screen20.xml");
+            File.WriteAllText(file, "<export version=\"2.0.0\"><protocol guid=\"p-2\" name=\"Viability\" owner=\"ann\">"
+                + "<plateType name=\"96 Standard\" /><plateMap wellsX=\"12\" wellsY=\"8\" /><screen guid=\"s-1\"><measurementData>"
+                + "<operationData operationName=\"Abs\" technologyAbreviation=\"ABS\">" + EnSightPoint(1, "A1", "absorbance", "0.25") + EnSightPoint(2, "B2", "absorbance", "1.5") + "</operationData>"
+                + "<operationData operationName=\"Glow\" technologyAbreviation=\"LUM\">" + EnSightPoint(1, "A1", "luminescence", "300") + "</operationData>"
+                + "</measurementData></screen></protocol></export>");
+            var importer = new MisNetEnSightXml20.ImportStandard();
+
+            Assert.True(importer.IsCompatible(file, "<ImportScript />", out ImportInfo info));
+            Assert.True(info.IsReadingTypeEndpoint);
+            Assert.Equal(1, info.NumPlates);
+            Assert.Equal(2, info.NumMatrices);
+
+            var readings = new MCREADINGSLib.Readings();
+            var arguments = new object[] { readings, file, "<ImportScript />", null };
+            Assert.True((bool)typeof(MisNetEnSightXml20.ImportStandard).GetMethods().Single(m => m.Name == "Import" && m.GetParameters().Length == 4).Invoke(importer, arguments));
+            Assert.Equal(new[] { "Abs", "Glow" }, (string[])arguments[3]);
+            Assert.Equal(new[] { "0:0:0.25", "0:13:1.5", "1:0:300" },
+                ((System.Collections.IEnumerable)(object)readings).Cast<MCREADINGSLib.SingleReadData>().Select(r => $"{r.Matrix}:{r.ID}:{r.Reading.ToString(System.Globalization.CultureInfo.InvariantCulture)}"));
         }
 
         private string Program(string name, string output)
