@@ -93,7 +93,7 @@ namespace NormeRex.Analysis.Core.Transforms
                     transform = new Percentage(transformSettings, Context);
                     break;
 
-                case ClassName.SubtractMatrix:
+                case ClassName.MatrixDifference:
                     transform = new MatrixDifference(transformSettings, Context);
                     break;
                     
@@ -113,6 +113,8 @@ namespace NormeRex.Analysis.Core.Transforms
                     transform = new ClusterAnalysis(transformSettings, Context);
                     break;
 
+                // Not built: GroupStatTransform stands nowhere (issue 4, tf; README row for 068 Core).
+#if GROUP_STAT_TRANSFORM
                 case ClassName.GroupCount:
                     // The group statistics also share one class and differ only in the
                     // GroupStatType passed first.
@@ -138,6 +140,7 @@ namespace NormeRex.Analysis.Core.Transforms
                 case ClassName.GroupMode:
                     transform = new GroupStatTransform(GroupStatType.Mode, transformSettings, Context);
                     break;                
+#endif
 
                 case ClassName.AutoFlag:
                     transform = new AutoFlag(transformSettings, Context);
@@ -147,51 +150,56 @@ namespace NormeRex.Analysis.Core.Transforms
                     transform = new DilutionFactors(transformSettings, Context);
                     break;
 
-                case ClassName.BlankSubtraction:
+                case ClassName.BlankCorrection:
                     // BlankSubtraction maps to a class named BlankCorrection, and several other
                     // cases below map to classes named differently from their ClassName, so a
                     // search by class name alone does not find the case that creates them.
                     transform = new BlankCorrection(transformSettings, Context);
                     break;
 
-                case ClassName.SampleTypeConcentration:
+                case ClassName.ExpressionBySampleType:
                     transform = new ExpressionBySampleType(transformSettings, Context);
                     break;
 
-                case ClassName.StandardCurve:
+                case ClassName.StandardCurveFit:
                     // StandardCurveFit is likewise fixed by alias to the StandardCurveFitTransform
                     // namespace.
                     transform = new StandardCurveFit(transformSettings, Context);
                     break;
 
+                // Not built: StandardCurveFitFromLibraryTransform is Charting's, out (issue 4, tf; README row for 068 Core).
+#if STANDARD_CURVE_FROM_LIBRARY
                 case ClassName.StandardCurveFromLibrary:
                     transform = new StandardCurveFitFromLibraryTransform(transformSettings, Context);
                     break;
+#endif
 
                 case ClassName.GeneralCurveFit:
                     transform = new GeneralCurveFit(transformSettings, Context);
                     break;
 
-                case ClassName.DoseResponseCurve:
+                case ClassName.DoseResponseCurves:
                     transform = new DoseResponseCurves(transformSettings, Context);
                     break;
 
-                case ClassName.ReplicateOutlier:
+                case ClassName.ReplicateOutlierRemoval:
                     transform = new ReplicateOutlierRemoval(transformSettings, Context);
                     break;
 
-                case ClassName.PositionConcentration:
+                case ClassName.PositionExpression:
                     transform = new ExpressionByPosition(transformSettings, Context);
                     break;
 
-                case ClassName.GroupConcentration:
+                case ClassName.ExpressionBySampleGroup:
                     transform = new ExpressionBySampleGroup(transformSettings, Context);
                     break;
 
-                case ClassName.ReplicateConcentration:
+                case ClassName.ExpressionBySampleReplicates:
                     transform = new ExpressionBySampleReplicates(transformSettings, Context);
                     break;
 
+                // Not built: the XY transforms are Charting's and Core's XYInputTransforms, out (issue 4, tf; README row for 068 Core).
+#if XY_INPUT_TRANSFORMS
                 case ClassName.XYOutlierRemovalTransform:
                     transform = new OutlierRemovalTransform(transformSettings, Context);
                     break;
@@ -277,39 +285,40 @@ namespace NormeRex.Analysis.Core.Transforms
                 case ClassName.XYReductionXBetweenYTransform:
                     transform = new XBetweenYReductionTransform(transformSettings, Context);
                     break;
+#endif
 
-                case ClassName.XYZFlagTransform:
+                case ClassName.ScanFlag:
                     transform = new XYZFlag(transformSettings, Context);
                     break;
 
-                case ClassName.XYZBlankCorrectionTransform:
+                case ClassName.ScanBlankCorrection:
                     transform = new XYZBlankCorrection(transformSettings, Context);
                     break;
 
-                case ClassName.XYZScanReductionAverageTransform:
+                case ClassName.ScanReductionAverage:
                     // The scan reductions share one generic class; the type argument picks the
                     // settings type and the XYZGroupStatType picks the statistic, so the two must
                     // stay matched, for example Median with TransformSettingsScanReductionMedian.
                     transform = new XYZReductionGroupStat<TransformSettingsScanReductionAverage>(XYZGroupStatType.Average, transformSettings, Context);
                     break;
 
-                case ClassName.XYZScanReductionMedianTransform:
+                case ClassName.ScanReductionMedian:
                     transform = new XYZReductionGroupStat<TransformSettingsScanReductionMedian>(XYZGroupStatType.Median, transformSettings, Context);
                     break;
 
-                case ClassName.XYZScanReductionCountTransform:
+                case ClassName.ScanReductionCount:
                     transform = new XYZReductionGroupStat<TransformSettingsScanReductionCount>(XYZGroupStatType.Count, transformSettings, Context);
                     break;
 
-                case ClassName.XYZScanReductionPercentageCVTransform:
-                    transform = new XYZReductionGroupStat<TransformSettingsScanReductionPercentageCV>(XYZGroupStatType.CV, transformSettings, Context);
+                case ClassName.ScanReductionPercentageCV:
+                    transform = new XYZReductionGroupStat<TransformSettingsScanReductionPercentageCV>(XYZGroupStatType.PercentageCV, transformSettings, Context);
                     break;
 
-                case ClassName.XYZScanReductionStandardDeviationTransform:
-                    transform = new XYZReductionGroupStat<TransformSettingsScanReductionStandardDeviation>(XYZGroupStatType.StDev, transformSettings, Context);
+                case ClassName.ScanReductionStandardDeviation:
+                    transform = new XYZReductionGroupStat<TransformSettingsScanReductionStandardDeviation>(XYZGroupStatType.StandardDeviation, transformSettings, Context);
                     break;
 
-                case ClassName.XYZReductionPeakTransform:
+                case ClassName.ScanReductionPeak:
                     transform = new XYZReductionPeak(transformSettings, Context);
                     break;
 
