@@ -44,14 +44,14 @@ namespace NormeRex.Desktop.Security
         /// </summary>
         public static readonly Dictionary<LoggingMethod, ModuleAddress> LoginLoggingPlugins = new Dictionary<LoggingMethod, ModuleAddress>()
         {
-            {LoggingMethod.SQLite,  new ModuleAddress("NormeRex.Security.Logs.SQLite",  "NormeRex.Security.Logs.SQLite.LogInLogSQLiteLogProvider")},
-            {LoggingMethod.Xml,     new ModuleAddress("NormeRex.Security.LoginLog",     "NormeRex.Security.LoginLog.SimpleXmlLogInLog")}
+            {LoggingMethod.SQLite,  new ModuleAddress("NormeRex",  "NormeRex.Security.Logs.SQLite.LogInLogSQLiteLogProvider")},
+            {LoggingMethod.Xml,     new ModuleAddress("NormeRex",     "NormeRex.Security.LoginLog.SimpleXmlLogInLog")}
         };
 
         public static readonly Dictionary<LoggingMethod, ModuleAddress> AuditLoggingPlugins = new Dictionary<LoggingMethod, ModuleAddress>()
         {
-            {LoggingMethod.SQLite,  new ModuleAddress("NormeRex.Security.Logs.SQLite", "NormeRex.Security.Logs.SQLite.AuditTrailSQLiteLogProvider")},
-            {LoggingMethod.Xml,     new ModuleAddress("NormeRex.Security.AuditTrail", "NormeRex.Security.AuditTrail.SimplXmlAuditTrail")}
+            {LoggingMethod.SQLite,  new ModuleAddress("NormeRex", "NormeRex.Security.Logs.SQLite.AuditTrailSQLiteLogProvider")},
+            {LoggingMethod.Xml,     new ModuleAddress("NormeRex", "NormeRex.Security.AuditTrail.SimplXmlAuditTrail")}
         };
 
         /// <summary>Gets default file name by logging method</summary>
