@@ -1,5 +1,3 @@
-using System;
-
 namespace ContextMenuOperations
 {
     /// <summary> Joins two texts. </summary>
@@ -12,11 +10,5 @@ namespace ContextMenuOperations
     internal static class StringConcatenator
     {
         public static string ConcatThree(string first, string second, string third) => string.Concat(first, second, third);
-    }
-
-    /// <summary> The number of elements of an array (a null array throws). </summary>
-    internal static class ArrayLengthHelper
-    {
-        public static int GetLength(Array values) => values.Length;
     }
 }
