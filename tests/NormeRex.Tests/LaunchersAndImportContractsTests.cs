@@ -88,6 +88,31 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void FolderPollConfigurationIsMadeByItsConfiguratorAndWrittenByItsManager()
+        {
+            // Folder Poll's installation: its configurator and manager (stand-ins) and the common library it ships.
+            var folder = NewFolder();
+            var bin = AppDomain.CurrentDomain.BaseDirectory;
+            File.Copy(Path.Combine(bin, "FolderPoll.Core.dll"), Path.Combine(folder, "FolderPoll.Core.dll"));
+            File.Copy(Path.Combine(bin, "FolderPoll.Manager.exe"), Path.Combine(folder, "FolderPoll.Manager.exe"));
+            File.Copy(Path.Combine(bin, "NormeRex.dll"), Path.Combine(folder, "NormeRex.Common.dll"));
+            var log = new Log();
+            IConfigurableProcess process = new FolderPollProcess(new FolderPollFolder(folder), new ProxyFactory(log), new PlugInFactory(), log);
+
+            Assert.True(process.ValidateCompatibility().IsValid);
+            var configuration = new FolderPollConfiguration(new WatchedFolder(Path.Combine(folder, "in"), true, "*.csv"),
+                new ProcessToLaunch("Analysis.exe", "My Assay.assay-protocol", "/calculate", true));
+            Assert.True(process.Configure(configuration, false).Result.IsValid);
+
+            var written = System.Xml.Linq.XDocument.Load(Path.Combine(folder, "FolderPoll.config")).Root;
+            var watch = written.Elements("Watch").Single(w => (string)w.Attribute("Folder") == Path.Combine(folder, "in"));
+            Assert.Equal("*.csv", (string)watch.Attribute("Filter"));
+            Assert.Equal("/calculate", (string)watch.Element("Process").Attribute("Parameters"));
+            // Without the application opened afterwards, the manager is asked to start the service.
+            Assert.Equal("true", (string)written.Attribute("Started"));
+        }
+
+        [Fact]
         public void PackageEditorsLaunchTheAnalysisProgramWithTheQuotedPackagePath()
         {
             if (Environment.OSVersion.Platform != PlatformID.Unix)
@@ -147,7 +172,7 @@ namespace NormeRex.Tests
         {
         }
 
-        private class FolderPollFolder : IFolderPollLocations
+        private class FolderPollFolder : MarshalByRefObject, IFolderPollLocations
         {
             public FolderPollFolder(string folder) { InstallationFolder = folder; }
             public string InstallationFolder { get; }
