@@ -18,7 +18,7 @@ namespace BuildInfo
 
         private readonly NotificationKind notificationKind;
 
-        private readonly EventType scriptType = EventType.CurveFitNormalization;
+        private readonly EventType scriptType = EventType.CalculationStarted;
 
         private string MessageFormat
         {
@@ -122,10 +122,10 @@ namespace BuildInfo
             // The logger is optional; the notification below is always shown regardless.
             if (currentLogger != null)
             {
-                currentLogger.Write(message, CalculationLogLevel.Errors);
+                currentLogger.Write(message, CalculationLogLevel.Error);
             }
 
-            SaamService.ShowSaam(new PluginSaamMessageInfo(Notification, message, SaamMessageType.Error, false, false, ""));
+            SaamService.ShowSaam(new NormeRex.PlugIns.Saam.PluginSaamMessageInfo(Notification, message, NormeRex.PlugIns.Saam.SaamMessageType.Error, false, false, ""));
         }
     }
 }

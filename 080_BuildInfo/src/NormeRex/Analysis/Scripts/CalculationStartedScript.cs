@@ -115,7 +115,7 @@ namespace NormeRex.Analysis.Scripts
         private string GetContentFolder(IProcessorData processorData)
         {
             // With no ContentFolder extension, scripts see an empty content folder.
-            return processorData.Extensions.GetValueOrDefault("ContentFolder", string.Empty);
+            return processorData.Extensions.TryGetValue("ContentFolder", out var contentFolder) ? contentFolder : string.Empty;
         }
 
         private ScriptExecutionResults ExecuteScript(EventParametersBase eventData)
