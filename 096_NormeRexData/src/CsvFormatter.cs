@@ -185,6 +185,12 @@ namespace NormeRex.Data
 		#endregion
 
 		//---------------------------------------------------------------------
+
+		/// <summary>
+		/// The culture 109's series panels write their stored lists with: the invariant one, so items are joined by
+		/// a bare "," with "." decimals, whatever the user's culture.
+		/// </summary>
+		public static readonly CultureInfo Trimmed = CultureInfo.InvariantCulture;
 	}
 
 	//-------------------------------------------------------------------------

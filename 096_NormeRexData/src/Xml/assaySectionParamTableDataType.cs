@@ -27,5 +27,8 @@ namespace NormeRex.Data.Xml
 
 		/// <remarks/>
 		Static,
+
+		/// <remarks>A dose table whose series editor offers the dose replicate options (053's table editor).</remarks>
+		DoseReplicateSampleTableData,
 	}
 }

@@ -6,5 +6,8 @@ namespace BuildInfo
     internal sealed class CultureHolder
     {
         internal static readonly CultureInfo InvariantCulture = CultureInfo.InvariantCulture;
+
+        /// <summary>The culture 053's series editor tests a name for a list with; unset (null): the invariant culture.</summary>
+        internal static CultureInfo Culture;
     }
 }

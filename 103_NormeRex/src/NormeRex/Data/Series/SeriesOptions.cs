@@ -4,6 +4,12 @@ namespace NormeRex.Data.Series
     {
         Sequence,
         Values,
+        // The left column as 053's editor extensions and 109's expression panel set it: a list the name parsed as
+        // (Special), the name as entered (Manual), the sample group names (Text); like Values, the editor splits
+        // the data into one label a row
+        Special,
+        Manual,
+        Text,
     }
 
     public enum NumberFormatting

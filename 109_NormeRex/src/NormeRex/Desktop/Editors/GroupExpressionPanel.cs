@@ -117,7 +117,7 @@ namespace NormeRex.Desktop.Editors
 
         private string SerializeBoundItems(string[] data)
         {
-            return Serializer.Serialize(data).ToArray().SerializeItems("Expression");
+            return MtaSerializer.SerializeItems(Serializer.Serialize(data).ToArray(), "Expression");
         }
 
         protected override void SetSummary()
@@ -149,7 +149,7 @@ namespace NormeRex.Desktop.Editors
 
         private TransformSettingsExpressionBySampleGroupExpression[] ParseBoundValue(string value)
         {
-            return value.DeserializeItems<TransformSettingsExpressionBySampleGroupExpression>();
+            return MtaSerializer.DeserializeItems<TransformSettingsExpressionBySampleGroupExpression>(value);
         }
 
         private string GetBoundValue()

@@ -66,7 +66,7 @@ namespace NormeRex.Desktop.Editors
             return;
          }
 
-         IEnumerable<string> sampleData = _tableEditor.GetRightColumnData();
+         string[] sampleData = _tableEditor.GetRightColumnData();
          SampleDataSource.Value = SerializeSampleData(sampleData);
          UnitsSource.Value = GetBindingUnitsValue();
       }

@@ -205,7 +205,7 @@ namespace NormeRex.Desktop.Editors
             var data = _tableEditor.GetRightColumnData().ConvertToCsv(CsvFormatter.Trimmed);
 
             // Remember to translate the invariant culture format back to the current culture at runtime.
-            _container.Summary = string.IsNullOrEmpty(data) ? "N/A" : data.ConvertDoublesCsvCulture(CultureInfo.InvariantCulture, CultureInfo.CurrentCulture);
+            _container.Summary = string.IsNullOrEmpty(data) ? "N/A" : CsvFormatter.ConvertDoublesCsvCulture(data, CultureInfo.InvariantCulture, CultureInfo.CurrentCulture);
         }
 
         #endregion
