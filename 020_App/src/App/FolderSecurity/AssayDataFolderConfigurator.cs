@@ -110,7 +110,7 @@ namespace App.FolderSecurity
 
         private void ImpersonateAndSetupProtectedAssayDataFolder()
         {
-            Impersonation.Impersonate(AssayDataFolder.GetValidCustomCredentials(),
+            Impersonation.Impersonate(AssayDataFolder.CreateImpersonationAccount(),
                 SetupAssayDataFolderLocation);
         }
 

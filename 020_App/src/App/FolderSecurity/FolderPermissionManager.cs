@@ -170,7 +170,7 @@ namespace App.FolderSecurity
         /// </summary>
         private void SetRoutineAccountAccess(ISession protector, Authentication authentication)
         {
-            if (authentication.Method != AuthenticationMethod.Routine)
+            if (authentication.Method != AuthenticationMethod.MAD)
             {
                 return;
             }
@@ -271,7 +271,7 @@ namespace App.FolderSecurity
             Log.Debug($"FolderPermissions.GetIdentity({username})");
             ISecurityIdentity identity = Accounts.FindIdentity(
                 username,
-                default(NormeRex.Security.Data.Models.UserCredentials?));
+                default(NormeRex.Security.Common.UserCredentials?));
             Log.Debug("Found identity " + identity?.Id + ";" + identity?.Name + ";" + identity?.Domain);
             return identity;
         }

@@ -44,7 +44,7 @@ namespace App.FolderSecurity
         public void ConfigureAuthenticationGroup(SecurityConfiguration securityConfiguration)
         {
             // short circuit unless the configuration is set to use local groups.
-            if (securityConfiguration.Authentication.Method != AuthenticationMethod.Local)
+            if (securityConfiguration.Authentication.Method != AuthenticationMethod.MAD)
             {
                 // Any other authentication method leaves the local group and its members
                 // untouched.

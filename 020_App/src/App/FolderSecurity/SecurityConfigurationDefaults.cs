@@ -34,7 +34,7 @@ namespace App.FolderSecurity
 
         private void FinishMandatoryServicesConfiguration()
         {
-            if (Configuration.Authentication.Method == AuthenticationMethod.UserList)
+            if (Configuration.Authentication.Method == AuthenticationMethod.DelegatedAuthentication)
                 ResetMandatoryService();
         }
 
@@ -64,7 +64,7 @@ namespace App.FolderSecurity
             if (Configuration.Logs.Method != default(LoggingMethod))
                 return;
 
-            Configuration.Logs.Method = LoggingMethod.ToCustomFolder;
+            Configuration.Logs.Method = LoggingMethod.Xml;
             Configuration.Logs.CustomAuditTrailMasterFileName = string.Empty;
             Configuration.Logs.CustomLoginLogMasterFileName = string.Empty;
         }

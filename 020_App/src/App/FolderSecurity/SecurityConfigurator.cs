@@ -71,16 +71,16 @@ namespace App.FolderSecurity
             try
             {
                 CleanUp();
-                folderBackup.CreateBackup();
+                folderBackup.Backup();
                 CreateConfigFilesOrRemoveFolder();
             }
             catch (System.Exception ex)
             {
                 log.Error("Failed to complete ES configuration. Restoring the configuration from backup.", ex);
 
-                if (folderBackup.HasBackup())
+                if (folderBackup.HasBackupFiles())
                 {
-                    folderBackup.RestoreAndDelete();
+                    folderBackup.Restore();
                 }
 
                 throw;

@@ -54,5 +54,8 @@ namespace NormeRex.Desktop.Security
         {
             get { return this.ManagerAccountPassword == EnhancedSecuritySettings.AccountSecurityDataPassword; }
         }
+
+        /// <summary> The local group the internal accounts are members of. </summary>
+        public string GroupName { get; set; } = EnhancedSecuritySettings.GroupNormeRexInternalSecurityUsers;
     }
 }

@@ -119,5 +119,8 @@ namespace NormeRex.Desktop.Security
         {
             return new ImpersonationAccount(this.InternalAccounts.ManagerAccountUsername, this.InternalAccounts.ManagerAccountPassword);
         }
+
+        /// <summary> On disabling: true removes the security manager folder and the stored settings, false keeps them. </summary>
+        public bool DeleteExistingDataOnDisable { get; set; }
     }
 }

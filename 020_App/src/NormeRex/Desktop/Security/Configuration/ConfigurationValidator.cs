@@ -128,7 +128,7 @@ namespace NormeRex.Desktop.Security.Configuration
         private void ValidateAuthenticationRoutineAccount()
         {
             AuthenticationMethod method = Configuration.Authentication.Method;
-            bool isNormeRexAuthenticationMethod = (method == AuthenticationMethod.NormeRex);
+            bool isNormeRexAuthenticationMethod = (method == AuthenticationMethod.MAD);
 
             if (!isNormeRexAuthenticationMethod)
             {
@@ -260,6 +260,23 @@ namespace NormeRex.Desktop.Security.Configuration
             }
 
             return false;
+        }
+
+        /// <summary>
+        /// An administrator left empty is skipped (the list is checked as a whole afterwards); a
+        /// named one must be an existing account.
+        /// </summary>
+        private void ValidateLogin(string login)
+        {
+            if (Str.E(login))
+            {
+                return;
+            }
+
+            if (Accounts.FindIdentity(login) is null)
+            {
+                throw new ArgumentException($"Administrator {login} does not exist.");
+            }
         }
     }
 }

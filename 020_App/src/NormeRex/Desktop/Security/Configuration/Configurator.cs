@@ -84,7 +84,7 @@ namespace NormeRex.Desktop.Security.Configuration
         {
             // The sync service runs only under NormeRex authentication with protection enabled. In
             // every other case it stays stopped.
-            bool isEnabled = (Configuration.Authentication.Method == AuthenticationMethod.NormeRex) &&
+            bool isEnabled = (Configuration.Authentication.Method == AuthenticationMethod.MAD) &&
                              (Configuration.Enable);
 
             if (isEnabled)
@@ -127,8 +127,8 @@ namespace NormeRex.Desktop.Security.Configuration
         private void Enable()
         {
             ConfigurationValidator.Validate(Configuration);
-            SecurityIdentityConfigurator.ConfigureAdministratorAccounts(Configuration);
-            SecurityIdentityConfigurator.ConfigureAuthenticationRoutineAccount(Configuration);
+            SecurityIdentityConfigurator.ConfigureAuthenticationGroup(Configuration);
+            SecurityIdentityConfigurator.SetupInternalUsers(Configuration);
             ConfigureFolders();
             WriteAppSettings();
             SecureFileOperations.SetupSecureFileOperations();

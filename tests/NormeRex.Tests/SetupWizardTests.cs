@@ -1,0 +1,188 @@
+namespace NormeRex.Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Linq;
+    using System.Reflection;
+    using System.Runtime.Remoting.Messaging;
+    using System.Runtime.Remoting.Proxies;
+    using NormeRex.Desktop.IO;
+    using NormeRex.Desktop.Logging;
+    using NormeRex.Desktop.Security;
+    using NormeRex.Desktop.Security.Configuration;
+    using NormeRex.Desktop.Shared;
+    using NormeRex.PlugIns;
+    using NormeRex.PlugIns.Configuration;
+    using NormeRex.PlugIns.IO;
+    using NormeRex.Security.Data.Interfaces;
+    using Xunit;
+
+    /// <summary>
+    /// The Security Setup Wizard (200) beneath its screens (issue 16): its "/disable" command line (CommandLineConfigurator
+    /// over 020's Configurator, resolved from the wizard's container: 048's NormeRexDesktopContainer with 020's
+    /// RegisterSecurityTypes) and the manager folder's configurator beneath it, on a temporary manager folder. The product's
+    /// registry settings (073's Registry) cannot be made here, and the Windows accounts and the folders' access rules are
+    /// Windows' own: they stand in. The wizard's classes are internal to the library: reached by their names.
+    /// </summary>
+    [Collection("log4net")]
+    public class SetupWizardTests : IDisposable
+    {
+        private static readonly Assembly Library = typeof(Configurator).Assembly;
+
+        private readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "NormeRexSetupWizard" + Guid.NewGuid().ToString("N"))).FullName;
+        private readonly string managerFolder;
+        private readonly StandIn registry = new StandIn(typeof(IRegistrySettings));
+
+        public SetupWizardTests()
+        {
+            managerFolder = Directory.CreateDirectory(Path.Combine(folder, "Manager")).FullName;
+            File.WriteAllText(Path.Combine(managerFolder, "Users.xml"), "<Users />");
+            Directory.CreateDirectory(Path.Combine(managerFolder, "Logs"));
+            File.WriteAllText(Path.Combine(managerFolder, "Logs", "AuditTrailMasterFile.xml"), "<AuditTrail />");
+            registry.Values["IsEnabled"] = true;
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(folder, true);
+        }
+
+        /// <summary> The wizard's container with the manager folder, registry, accounts, access rules and assay data standing in. </summary>
+        private IDependencyContainer Container()
+        {
+            var container = new NormeRexDesktopContainer().RegisterSecurityTypes();
+            container.RegisterInstance((IRegistrySettings)registry.GetTransparentProxy());
+            container.RegisterInstance(StandIn.Of<IWindowsAccounts>());
+            container.RegisterInstance(StandIn.Of<IFileSystem>());
+            // The desktop's assay data (its class names WPF types, which Mono cannot load)
+            container.RegisterInstance(StandIn.Of<IAssayData>());
+            var visitor = Library.GetType("App.FolderSecurity.IFileSystemVisitor", true);
+            container.RegisterInstance(visitor, new StandIn(visitor).GetTransparentProxy());
+            container.RegisterInstance<IConfigurationLocation>(new ManagerLocation(new DiskFileSystem(new Log()).GetFolder(managerFolder)));
+            return container;
+        }
+
+        private static object Resolve(IDependencyContainer container, string typeName)
+        {
+            var resolve = typeof(IDependencyContainer).GetMethod(nameof(IDependencyContainer.Resolve), Type.EmptyTypes);
+            return resolve.MakeGenericMethod(Library.GetType(typeName, true)).Invoke(container, null);
+        }
+
+        private static Exception Call(object target, string method, params object[] args)
+        {
+            try
+            {
+                target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(target, args);
+                return null;
+            }
+            catch (TargetInvocationException exception)
+            {
+                return exception.InnerException;
+            }
+        }
+
+        private string[] ManagerFiles()
+        {
+            return Directory.GetFiles(managerFolder, "*", SearchOption.AllDirectories).Select(f => f.Substring(managerFolder.Length)).OrderBy(f => f).ToArray();
+        }
+
+
+        [Fact]
+        public void DisableStopsTheSyncServiceBeforeAnyChange()
+        {
+            using (var container = (IDisposable)Container())
+            {
+                var commandLine = Resolve((IDependencyContainer)container, "SecuritySetup.CommandLineConfigurator");
+
+                // As the launcher hands the wizard's arguments on. Mono has no service manager, so the sync service
+                // cannot be stopped: the configurator stops there, with nothing disabled yet.
+                var error = Call(commandLine, "DisableIfRequested", (object)new[] { "/DISABLE" });
+
+                Assert.Equal("Failed to stop the authentication service. Try doing it manually or contact support.", error?.Message);
+                Assert.Equal(true, registry.Values["IsEnabled"]);
+                Assert.Equal(2, ManagerFiles().Length);
+            }
+        }
+
+        [Fact]
+        public void DisableWithDeletingTheDataRemovesTheManagerFolder()
+        {
+            using (var container = (IDisposable)Container())
+            {
+                var managerConfigurator = Resolve((IDependencyContainer)container, "App.FolderSecurity.SecurityConfigurator");
+
+                var error = Call(managerConfigurator, "Configure", new SecurityConfiguration { Enable = false, DeleteExistingDataOnDisable = true });
+
+                Assert.Null(error);
+                Assert.False(Directory.Exists(managerFolder));
+            }
+        }
+
+        [Fact]
+        public void ManagerFolderIsRestoredFromItsBackupWhenEnablingFails()
+        {
+            File.WriteAllText(Path.Combine(managerFolder, "Users.xml"), "<Users LocalSysAdmin=\"PC\\anna\" />");
+            using (var container = (IDisposable)Container())
+            {
+                var managerConfigurator = Resolve((IDependencyContainer)container, "App.FolderSecurity.SecurityConfigurator");
+                var configuration = new SecurityConfiguration { Enable = true };
+                // No authentication module stands for the delegated (user list) method: writing the new files fails
+                configuration.Authentication.Method = AuthenticationMethod.DelegatedAuthentication;
+
+                var error = Call(managerConfigurator, "Configure", configuration);
+
+                Assert.NotNull(error);
+                Assert.Equal(new[] { "/Logs/AuditTrailMasterFile.xml", "/Users.xml" }, ManagerFiles().Select(f => f.Replace('\\', '/')));
+                Assert.Equal("<Users LocalSysAdmin=\"PC\\anna\" />", File.ReadAllText(Path.Combine(managerFolder, "Users.xml")));
+            }
+        }
+
+        private sealed class ManagerLocation : IConfigurationLocation
+        {
+            public ManagerLocation(IFolder folder)
+            {
+                ManagerFolder = folder;
+            }
+
+            public IFolder ManagerFolder { get; }
+        }
+
+        /// <summary>
+        /// Stands in for an interface: a property keeps what is set, a call answering an interface answers a stand-in of
+        /// it (an empty sequence for an enumerable), any other call the default value.
+        /// </summary>
+        private sealed class StandIn : RealProxy
+        {
+            public readonly Dictionary<string, object> Values = new Dictionary<string, object>();
+
+            public StandIn(Type type) : base(type)
+            {
+            }
+
+            public static T Of<T>()
+            {
+                return (T)new StandIn(typeof(T)).GetTransparentProxy();
+            }
+
+            public override IMessage Invoke(IMessage message)
+            {
+                var call = (IMethodCallMessage)message;
+                var method = (MethodInfo)call.MethodBase;
+                var type = method.ReturnType;
+                object result = null;
+                if (method.Name.StartsWith("set_"))
+                    Values[method.Name.Substring(4)] = call.Args[0];
+                else if (method.Name.StartsWith("get_") && Values.TryGetValue(method.Name.Substring(4), out var value))
+                    result = value;
+                else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(IEnumerable<>))
+                    result = Array.CreateInstance(type.GetGenericArguments()[0], 0);
+                else if (type.IsInterface)
+                    result = new StandIn(type).GetTransparentProxy();
+                else if (type.IsValueType && type != typeof(void))
+                    result = Activator.CreateInstance(type);
+                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+            }
+        }
+    }
+}
