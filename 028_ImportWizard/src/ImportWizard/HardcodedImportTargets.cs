@@ -24,7 +24,7 @@ namespace ImportWizard
     /// which all report 0.
     /// </summary>
     private readonly int priority = -1;
-    private readonly ImportTargetKnownType importTargetKnownType = ImportTargetKnownType.ContainerIds;
+    private readonly ImportTargetKnownType importTargetKnownType = ImportTargetKnownType.ContainerIDs;
 
     public ContainerIdsImportTarget(SupportedMeasurements measurements)
     {
@@ -40,7 +40,7 @@ namespace ImportWizard
       defaultValueBase
         = string.Concat(ContainerNamingHelper.GetContainerName(measurements.UsePlexContainers, false),
                         " ");
-      dataType = DataType.IntegerArrayList;
+      dataType = DataType.ListNumeric;
     }
 
     public string ImportTargetName
@@ -92,7 +92,7 @@ namespace ImportWizard
 
     public string ImportTargetName { get { return "Field Data"; } }
 
-    public DataType DataType { get { return DataType.IntegerArrayList; } }
+    public DataType DataType { get { return DataType.ListNumeric; } }
 
     public int Priority { get { return 0; } }
 
@@ -129,13 +129,13 @@ namespace ImportWizard
 
     public string ImportTargetName { get { return importTargetName; } }
 
-    public DataType DataType { get { return DataType.TabDelim; } }
+    public DataType DataType { get { return DataType.Measurements; } }
 
     public SupportedMeasurements Measurements { get; }
 
     public int Priority { get { return 0; } }
 
-    public ImportTargetKnownType KnownType { get { return ImportTargetKnownType.None; } }
+    public ImportTargetKnownType KnownType { get { return ImportTargetKnownType.Measurements; } }
   }
 
 
@@ -163,7 +163,7 @@ namespace ImportWizard
                            ? name
                            : formattedName;
 
-      DataType = DataType.ParamTable;
+      DataType = DataType.SingleNumeric;
       Measurements = null;
     }
 
@@ -175,7 +175,7 @@ namespace ImportWizard
 
     public int Priority { get { return 0; } }
 
-    public ImportTargetKnownType KnownType { get { return ImportTargetKnownType.ParamEntry; } }
+    public ImportTargetKnownType KnownType { get { return ImportTargetKnownType.Entry; } }
 
     public ParamEntryDetails Entry { get; }
   }

@@ -38,13 +38,13 @@ namespace ImportWizard
 
         public string ImportTargetName => CustomName;
 
-        public DataType DataType => NormeRex.Data.Import.DataType.Metadata;
+        public DataType DataType => DataType.ListText;
 
         public SupportedMeasurements Measurements => measurements;
 
         public int Priority => priority;
 
-        public ImportTargetKnownType KnownType => ImportTargetKnownType.Tertiary;
+        public ImportTargetKnownType KnownType => ImportTargetKnownType.LayoutOfParameters;
 
 
         public string Data => data;

@@ -28,14 +28,16 @@ namespace ImportWizard
             _details = details;
 
             _importTargetName = baseSection.customName;
-            // Labels when the table's right column holds labels; every other column type maps to
-            // Dsr.
+            // A text list when the table's right column holds labels (strings); every other column
+            // type maps to a numeric list.
             _dataType = DataTypeFromParamTableDetails(details);
             _measurements = PlateDataConstants.SupportedMeasurements;
-            var knownKnownType = ImportTargetKnownType.Unknown;
-            // Only the blank-plate-for-recovery section is marked Blank; every other section stays
-            // Unknown.
+            var knownKnownType = ImportTargetKnownType.Other;
+            // Only the blank-plate-for-recovery section is marked Blank, and the sample IDs table
+            // SampleIDs (the kind the command line's sample IDs import resolves its file by); every
+            // other section stays Other.
             if (Id == assaySectionID.dataImportFromPlateReader_blankPlateForRecovery) knownKnownType = ImportTargetKnownType.Blank;
+            if (Id == assaySectionID.InputSampleIDs) knownKnownType = ImportTargetKnownType.SampleIDs;
             _knownType = knownKnownType;
         }
 
@@ -56,7 +58,7 @@ namespace ImportWizard
 
         private DataType DataTypeFromParamTableDetails(ParamTableDetails details)
         {
-            var dataType = details.GetRightColumnType() == Series.RightColumnType.Labels ? DataType.Labels : DataType.Dsr;
+            var dataType = details.GetRightColumnType() == NormeRex.Data.Series.RightColumnType.String ? DataType.ListText : DataType.ListNumeric;
             return dataType;
         }
 

@@ -13,6 +13,8 @@ namespace NormeRex.PlugIns.DataImport
         Entry,
         ListOfParameters,
         LayoutOfParameters,
-        Other
+        Other,
+        /// <summary>The blank plate read for recovery (028's parameter table section of that id).</summary>
+        Blank
     }
 }

@@ -23,11 +23,11 @@ namespace NormeRex.Desktop.Analysis
 			_importTargetName = ImportTargetNaming.CreateIndexed(baseTarget.ImportTargetName, $"{index + 1}");
 			_baseTarget = baseTarget;
 			_index = index;
-			// Index must be within FieldMatrices, otherwise construction throws; binary fields map
-			// to ListBinary and all others to ListCharacter.
-			_dataType = Measurements.FieldMatrices[index].FieldType == MatrixFieldType.Binary
-				? DataType.ListBinary
-				: DataType.ListCharacter;
+			// Index must be within FieldMatrices, otherwise construction throws; numeric fields map
+			// to ListNumeric and all others to ListText.
+			_dataType = Measurements.FieldMatrices[index].FieldType == MatrixFieldType.Numeric
+				? DataType.ListNumeric
+				: DataType.ListText;
 		}
 
 		public string ElementName => Measurements.FieldMatrices[Index].Name;
