@@ -29,13 +29,14 @@ namespace NormeRex.Tests
         public void AProtocolIsLoadedIntoItsSectionsAndTheCommandLineFindsItsImportTargets()
         {
             // A 3 x 2 plate of one endpoint and one numeric field matrix, with a measurements section, a dilution entry, a
-            // standards table and an overview; its sample IDs table is made by the loader.
+            // standards table, a layout of volumes and an overview; its sample IDs table is made by the loader.
             var assay = Assay();
             assay.sections = new[]
             {
                 new assaySection { id = assaySectionID.PluginMeasurement, customName = "Absorbance" },
                 new assaySection { id = assaySectionID.Transform, customName = "Dilution", ParamEntry = new[] { new assaySectionParamEntry { id = "D", NameTitle = "dilution", Data = 2, DataSpecified = true } } },
                 new assaySection { id = assaySectionID.Transform, customName = "Standards", ParamTable = new assaySectionParamTable { id = "S", Names = "S1,S2", Data = "1,2" } },
+                new assaySection { id = assaySectionID.Transform, customName = "Volumes", ParamLayout = new assaySectionParamLayout { id = "V", DefaultValues = "10,20" } },
                 new assaySection { id = assaySectionID.Overview },
             };
 
@@ -45,16 +46,16 @@ namespace NormeRex.Tests
                 loader.GetType().GetMethod("LoadFromProtocol").Invoke(loader, null);
                 var sections = ((IEnumerable<ConfigSectionBase>)loader.GetType().GetMethod("EnumerateSections").Invoke(loader, null)).ToList();
 
-                Assert.Equal(new[] { "MeasurementSection", "ParamEntrySection", "TransformParameterSection", "OverviewSection", "TransformParameterSection" },
+                Assert.Equal(new[] { "MeasurementSection", "ParamEntrySection", "TransformParameterSection", "LayoutImportTarget", "OverviewSection", "TransformParameterSection" },
                     sections.Select(s => s.GetType().Name));
-                Assert.Equal(assaySectionID.InputSampleIDs, sections[4].Id);
+                Assert.Equal(assaySectionID.InputSampleIDs, sections[5].Id);
 
                 // The targets as the program lists them: the data hub takes each section that is a target and the targets
                 // of each that is a collection; the import configuration provider puts a collection's targets in its place.
                 var targets = sections.SelectMany(s => s is IImportTarget t ? new[] { t } : s is IImportTargetCollection c ? c.Targets : Enumerable.Empty<IImportTarget>())
                     .SelectMany(t => t is IImportTargetCollection c ? c.Targets : new[] { t }).ToList();
-                Assert.Equal(new[] { "Absorbance", "Plate IDs", "Field Data 1", "Dilution", "Standards", "Sample IDs" }, targets.Select(t => t.ImportTargetName));
-                Assert.Equal(new[] { "Measurements Measurements", "ListNumeric ContainerIDs", "ListNumeric FieldData", "SingleNumeric Entry", "ListNumeric Other", "ListText SampleIDs" },
+                Assert.Equal(new[] { "Absorbance", "Plate IDs", "Field Data 1", "Dilution", "Standards", "Volumes", "Sample IDs" }, targets.Select(t => t.ImportTargetName));
+                Assert.Equal(new[] { "Measurements Measurements", "ListNumeric ContainerIDs", "ListNumeric FieldData", "SingleNumeric Entry", "ListNumeric Other", "ListText LayoutOfParameters", "ListText SampleIDs" },
                     targets.Select(t => t.DataType + " " + t.KnownType));
 
                 var files = new[] { "plate.csv", "ids.csv", "plates.csv", "fields.csv" }.Select(f => Path.Combine(folder, f)).ToArray();
