@@ -4,6 +4,7 @@ using System.Linq;
 using NormeRex.Data;
 using NormeRex.PlugIns.DI;
 using NormeRex.PlugIns.Logging;
+using NormeRex.Security.Common;
 using NormeRex.Security.Data.Helpers;
 using NormeRex.Security.Data.Interfaces;
 using NormeRex.Security.Data.Models;
@@ -19,7 +20,7 @@ namespace Support
         {
         }
 
-        IEnumerable<string> Groups => (Config?.WindowsGroup).ReadCsvToStrings();
+        IEnumerable<string> Groups => CsvFormatter.ReadCsvToStrings(Config?.WindowsGroup);
 
         protected override UsersInternalBuildResult BuildUsers()
         {
@@ -49,7 +50,7 @@ namespace Support
                     newUser = user;
                 }
                 // Identities without extended properties are flagged as contextless.
-                yield return new UserBuildResult(newUser, updated, isContextless: ! identity.HasExtendedProps); 
+                yield return new UserBuildResult(newUser, updated, isLimited: ! identity.HasExtendedProps); 
             }
         }
 

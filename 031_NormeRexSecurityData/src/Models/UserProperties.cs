@@ -20,7 +20,7 @@ namespace NormeRex.Security.Data.Models
 
         public bool IsDisabled { get; private set; }
 
-        public bool IsVirtual => false;
+        public bool IsVirtual { get; private set; }
 
         public static UserProperties Limited(string id, string name, string domain)
         {
@@ -30,6 +30,18 @@ namespace NormeRex.Security.Data.Models
         public override string ToString()
         {
             return string.Concat(Domain, ";", Name, ";", Id);
+        }
+
+        /// <summary> An account known with its directory properties (206's UserBuilder: a disabled user reported as such). </summary>
+        public static UserProperties Complete(string id, string name, string domain, string displayName, bool isDisabled)
+        {
+            return new UserProperties { Id = id, Name = name, Domain = domain, DisplayName = displayName, HasExtendedProps = true, IsDisabled = isDisabled };
+        }
+
+        /// <summary> An identity with no system account behind it and no domain (026's autologin account). </summary>
+        public static UserProperties Virtual(string id, string name, string displayName)
+        {
+            return new UserProperties { Id = id, Name = name, DisplayName = displayName, HasExtendedProps = true, IsVirtual = true };
         }
     }
 }

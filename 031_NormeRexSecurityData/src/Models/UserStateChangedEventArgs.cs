@@ -18,5 +18,11 @@ namespace NormeRex.Security.Data.Models
         public string UserId { get; private set; }
         public SessionChangedState State { get; private set; }
         public string ErrorMessage { get; private set; }
+
+        /// <summary> The state of a session as 206's SimpleXmlAuthentication sets it. </summary>
+        public UserStateChangedEventArgs(NormeRex.Security.XmlAuthentication.SyncServiceClients.UserSessionState state)
+            : this(state.IdentityName, state.UserId, state.State, state.ErrorMessage)
+        {
+        }
     }
 }

@@ -32,5 +32,9 @@ namespace NormeRex.Security.Data.Models
         /// <summary> Comma separated identity names of the local system administrators. </summary>
         [XmlAttribute]
         public string LocalSysAdmin { get; set; }
+
+        /// <summary> The authorisation group a new user who is not a system administrator gets (206's users gateway). </summary>
+        [XmlAttribute]
+        public string DefaultAuthorisationGroup { get; set; }
     }
 }

@@ -8,26 +8,10 @@ using NormeRex.Security.XmlAuthentication;
 // ReSharper disable once CheckNamespace
 namespace Helpers
 {
-    internal static class BuildInfo
-    {
-        public static readonly System.DateTime BuildDate
-            = new System.DateTime(2024, 6, 27);
-    }
+    // Other copy built: Helpers.BuildInfo and Helpers.AssemblyInfoAttribute stand in 079 (Helpers/BuildInfo.cs,
+    // Helpers/AssemblyInfoAttribute.cs); this file's copies (used nowhere) are dropped.
 
     #region		local types implementations
-
-    internal class AssemblyInfoAttribute
-        : System.Attribute
-    {
-        #region		construction and destruction
-
-        public AssemblyInfoAttribute(string str)
-        {
-
-        }
-
-        #endregion	construction and destruction
-    }
 
     #region		local classes implementations
 
@@ -156,7 +140,7 @@ namespace Helpers
             // ReSharper disable once SuspiciousTypeConversion.Global
             this.Log.Trace(
                 $"{this.GetType()}.{nameof(this.FetchCurrentUser)}",
-                ExceptionHolder.Last
+                NullExceptionHolder.Value
                 );
 
             var id = this.Accounts.GetCurrentUser();
@@ -217,7 +201,7 @@ namespace Helpers
             // ReSharper disable once SuspiciousTypeConversion.Global
             this.Log.Trace(
                 $"{this.GetType()}.{nameof(this.FetchUserPrivate)}({id})",
-                ExceptionHolder.Last
+                NullExceptionHolder.Value
                 );
 
             if (id == null)
@@ -268,7 +252,7 @@ namespace Helpers
             // temporary or missing id, which is bound to the current identity instead.
             return isEmpty
                 ? isRoot
-                    ? IdentityHolder.Current
+                    ? this.Accounts.GetCurrentUser()
                     : this.Accounts.FindIdentityById(u.UserId, this.UserDomainName, this.Credentials)
                 : this.FindIdentity(name);
         }
@@ -286,7 +270,7 @@ namespace Helpers
             
             this.Log.Trace(
                 $"{this.GetType()}.{nameof(this.IsUserCompatible)}: {u.UserName};{u.UserId} compatibility: {isCompatible}.",
-                ExceptionHolder.Last
+                NullExceptionHolder.Value
                 );
             
             return isCompatible;
@@ -362,7 +346,7 @@ namespace Helpers
         {
             // Administrators default to the Administrator role and everyone else to User.
             return isSysAdmin
-                ? UserLevel.Administrator
+                ? UserLevel.SystemAdministrator
                 : UserLevel.User;
         }
 

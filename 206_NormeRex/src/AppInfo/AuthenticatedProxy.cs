@@ -8,6 +8,7 @@ using System.Security;
 using System.ServiceModel;
 using System.Threading.Tasks;
 using System.Runtime.CompilerServices;
+using Helpers;
 
 namespace AppInfo
 {
@@ -49,7 +50,7 @@ namespace AppInfo
             // InvokeVoid does not take this lock.
             lock ((object)Client)
             {
-                Log.Trace("Invoke service method `" + methodName + "`", NullExceptionHolder.NullException);
+                Log.Trace("Invoke service method `" + methodName + "`", NullExceptionHolder.Value);
 
                 // Availability failures are never thrown here; the caller gets default(TResult),
                 // such as null or 0, and cannot tell it from a real result.
@@ -82,7 +83,7 @@ namespace AppInfo
         [HandleProcessCorruptedStateExceptions]
         public void InvokeVoid(Action<TAuthenticationSvc> action, bool throwOnFailure = false, [CallerMemberName]string methodName = "")
         {
-            Log.Trace("Invoke service method `" + methodName + "`", NullExceptionHolder.NullException);
+            Log.Trace("Invoke service method `" + methodName + "`", NullExceptionHolder.Value);
 
             // With throwOnFailure false, an unavailable service is skipped silently, and the
             // action never runs.
@@ -106,7 +107,7 @@ namespace AppInfo
                 return true;
             }
 
-            Log.Trace("Unable to communicate, default value is returned.", NullExceptionHolder.NullException);
+            Log.Trace("Unable to communicate, default value is returned.", NullExceptionHolder.Value);
 
             if (throwOnFailure)
             {
@@ -134,10 +135,10 @@ namespace AppInfo
                 case CommunicationState.Faulted:
                 case CommunicationState.Closing:
                 case CommunicationState.Closed:
-                    Log.Debug("Unable to communicate, default value is returned.", NullExceptionHolder.NullException);
+                    Log.Debug("Unable to communicate, default value is returned.", NullExceptionHolder.Value);
                     if (throwOnFailure)
                     {
-                        Log.Debug("Will throw AuthenticationServiceCallException.", NullExceptionHolder.NullException);
+                        Log.Debug("Will throw AuthenticationServiceCallException.", NullExceptionHolder.Value);
                         throw new AuthenticationServiceCallException("Authentication Synchronization Service is unavailable.");
                     }
                     return false;
@@ -152,22 +153,22 @@ namespace AppInfo
         {
             try
             {
-                Log.Trace("Invoking method " + methodName, NullExceptionHolder.NullException);
+                Log.Trace("Invoking method " + methodName, NullExceptionHolder.Value);
 
                 method();
 
-                Log.Trace("Method " + methodName + " invocation was successful.", NullExceptionHolder.NullException);
+                Log.Trace("Method " + methodName + " invocation was successful.", NullExceptionHolder.Value);
             }
             catch (AuthenticationServiceCallException)
             {
-                Log.Trace("Method " + methodName + " failed.", NullExceptionHolder.NullException);
+                Log.Trace("Method " + methodName + " failed.", NullExceptionHolder.Value);
                 // Already the service-unavailable error, so it is rethrown as is rather than
                 // wrapped a second time.
                 throw;
             }
             catch (Exception ex)
             {
-                Log.Trace("Method " + methodName + " failed.", NullExceptionHolder.NullException);
+                Log.Trace("Method " + methodName + " failed.", NullExceptionHolder.Value);
                 // Any other failure, including corrupted-state exceptions let through by the
                 // attribute on the callers, becomes one service-unavailable error with the
                 // original as the inner exception.

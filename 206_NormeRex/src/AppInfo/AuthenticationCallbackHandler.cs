@@ -64,24 +64,24 @@ namespace AppInfo
                 {
                     switch (state)
                     {
-                        case SessionChangedState.ImpersonationStarted:
-                        case SessionChangedState.ImpersonationFromCertificateStarted:
+                        case SessionChangedState.LoggedInToSession:
+                        case SessionChangedState.SessionResumed:
                             _authentication.NotifyUserLoggedIn(userName, userId);
                             // Login waiters are released both on sign-in and on
                             // ImpersonationEnded, while certificate sign-out and timeout release
                             // logout waiters instead.
                             _loginCompletion?.TrySetResult(null);
                             break;
-                        case SessionChangedState.ImpersonationEnded:
+                        case SessionChangedState.LogInFailed:
                             _authentication.NotifyLoggedOut();
                             _loginCompletion?.TrySetResult(null);
                             break;
-                        case SessionChangedState.ImpersonationFromCertificateEnded:
-                        case SessionChangedState.SessionTimedOut:
+                        case SessionChangedState.SessionUnauthenticated:
+                        case SessionChangedState.ReAuthentication:
                             _authentication.NotifyLoggedOut();
                             _logoutCompletion?.TrySetResult(null);
                             break;
-                        case SessionChangedState.ServiceDisconnect:
+                        case SessionChangedState.SessionAutoLogOutTimeOut:
                             // A disconnect only marks suspension; no waiter is released here.
                             _authentication.NotifySuspensionChanged(true);
                             break;

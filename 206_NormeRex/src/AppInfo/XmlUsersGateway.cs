@@ -1,5 +1,6 @@
 using System.Linq;
 using NormeRex.PlugIns.Logging;
+using NormeRex.Security.Common;
 using NormeRex.Security.Data.Interfaces;
 using NormeRex.Security.Data.Models;
 using NormeRex.Security.XmlAuthentication;

@@ -7,11 +7,9 @@
   using NormeRex.Security.Data.Helpers;
   using NormeRex.Security.Data.Interfaces;
   using NormeRex.Security.Data.Models;
-  using NormeRex.Security.Data.Xml;
   using NormeRex.Security.XmlAuthentication;
   using NormeRex.PlugIns;
   using NormeRex.Data;
-  using NormeRex.PlugIns.Extensions;
   using NormeRex.PlugIns.Logging;
   using Support;
   
@@ -95,7 +93,7 @@
   
       protected override AuthenticationResult ValidateUserCredentials(UserCredentials? credentials)
       {
-        Log.Debug($@"{GetType()}.{nameof(ValidateUserCredentials)}({credentials?.GetIdentityName()})");
+        Log.Debug($@"{GetType()}.{nameof(ValidateUserCredentials)}({credentials?.Identity})");
   
         // A null credential counts as empty, so the call to GetValueOrDefault below always
         // operates on a value that is present.
@@ -130,7 +128,7 @@
           return AuthenticationResult.InputInvalid(credentials, r.ErrorMessage);
         }
   
-        var identityName = credentials.GetIdentityName();
+        var identityName = credentials.Identity;
   
         // The expiration flag is recorded before the domain check returns, so an expired domain
         // account is still marked as needing a change. SetUserPassword clears the flag after a
@@ -165,11 +163,11 @@
 
       private AuthenticationResult validateIdentity(UserCredentials credentials, bool autoSuccessfull = false)
       {
-        Log.Debug($@"{GetType()}.{"ValidateIdentity"}({credentials.GetIdentityName()})");
+        Log.Debug($@"{GetType()}.{"ValidateIdentity"}({credentials.Identity})");
 
         // When autoSuccessfull is true, no credentials are passed to FetchUser. The autologin path
         // sets it to false, so its credentials with a null password are passed through.
-        var user = UsersGateway.FetchUser(credentials.GetIdentityName(), autoSuccessfull ? default(UserCredentials?) : credentials);
+        var user = UsersGateway.FetchUser(credentials.Identity, autoSuccessfull ? default(UserCredentials?) : credentials);
 
         // The checks run in a fixed order: a missing user first, then a disabled account, then a
         // locked one. A user who is both disabled and locked therefore gets only the disabled
@@ -192,14 +190,14 @@
 
       private bool isAutologinUser(UserCredentials credentials)
       {
-        return Str.Cmpi(credentials.GetIdentityName(), UsernameAutologin);
+        return Str.Cmpi(credentials.Identity, UsernameAutologin);
       }
 
       private LogonResult authenticateUser(UserCredentials credentials)
       {
-        Log.Debug($@"{GetType()}.{"Authenticate"}({credentials.Name};{credentials.Domain})");
+        Log.Debug($@"{GetType()}.{"Authenticate"}({credentials.UserName};{credentials.Domain})");
 
-        var result = AccountAuthentication.AuthenticateUser(credentials.Domain, credentials.Name, credentials.Password);
+        var result = AccountAuthentication.AuthenticateUser(credentials.Domain, credentials.UserName, credentials.Password);
 
         Log.Debug($@"<-{result}");
 

@@ -35,15 +35,15 @@ namespace NormeRex.Desktop.Security
             {
                 {AuthenticationMethod.Windows, 
                     new ModuleAddress(
-                    "NormeRex.Security.WindowsAuthentication",
+                    "NormeRex",
                     "NormeRex.Security.WindowsAuthentication.WindowsAuthentication")},
                 {AuthenticationMethod.MAD, 
-                    new ModuleAddress("NormeRex.Security.WindowsGroupAuthentication", 
+                    new ModuleAddress("NormeRex", 
                     "NormeRex.Security.WindowsGroupAuthentication.WindowsGroupAuthentication")}
             };
 
         public static readonly ModuleAddress DelegatedAuthenticationPlugin = 
-            new ModuleAddress("NormeRex.Security.XmlAuthentication",
+            new ModuleAddress("NormeRex",
                 "NormeRex.Security.XmlAuthentication.DelegatedAuthentication");
     }
 }

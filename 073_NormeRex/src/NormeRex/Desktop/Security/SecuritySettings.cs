@@ -30,13 +30,13 @@ namespace NormeRex.Desktop.Security
         /// </summary>
         public static readonly Dictionary<AuthenticationMethod, ModuleAddress> AuthenticationPlugins = new Dictionary<AuthenticationMethod, ModuleAddress>()
         {
-            {AuthenticationMethod.Windows,  new ModuleAddress("NormeRex.Security.WindowsAuthentication", "NormeRex.Security.WindowsAuthentication.WindowsAuthentication")},
-            {AuthenticationMethod.MAD,      new ModuleAddress("NormeRex.Security.WindowsGroupAuthentication", "NormeRex.Security.WindowsGroupAuthentication.WindowsGroupAuthentication")}
+            {AuthenticationMethod.Windows,  new ModuleAddress("NormeRex", "NormeRex.Security.WindowsAuthentication.WindowsAuthentication")},
+            {AuthenticationMethod.MAD,      new ModuleAddress("NormeRex", "NormeRex.Security.WindowsGroupAuthentication.WindowsGroupAuthentication")}
         };
         /// <summary>
         /// "XML user authentication"
         /// </summary>
-        public static readonly ModuleAddress DelegatedAuthenticationPlugin = new ModuleAddress("NormeRex.Security.XmlAuthentication", "NormeRex.Security.XmlAuthentication.DelegatedAuthentication");
+        public static readonly ModuleAddress DelegatedAuthenticationPlugin = new ModuleAddress("NormeRex", "NormeRex.Security.XmlAuthentication.DelegatedAuthentication");
                                                                             
         /// <summary>
         /// The login log and the audit trail keep separate plugin tables. The SQLite entries share

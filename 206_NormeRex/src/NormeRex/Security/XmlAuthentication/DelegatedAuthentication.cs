@@ -407,7 +407,7 @@ namespace NormeRex.Security.XmlAuthentication
             // here are not reported to the caller.
             var reference = ShortGuid.NewGuid();
             var resetTask = _authenticationServiceClient.InvokeVoidAsync(
-                _ => _.ClientReset(_sessionId, reference),
+                _ => _.ClientReset(_sessionId, reference.ToString()),
                 false, "ResetLogOutTimeOutTimer");  // Fire & forget.
         }
 
@@ -571,7 +571,7 @@ namespace NormeRex.Security.XmlAuthentication
                     _keepAlive.Enabled = false;
                     var reference = ShortGuid.NewGuid();
                     _authenticationServiceClient.InvokeVoid(
-                        _ => _.ClientPing(_sessionId, reference),
+                        _ => _.ClientPing(_sessionId, reference.ToString()),
                         true, "Ping");
                     _keepAlive.Enabled = true;
                     return;

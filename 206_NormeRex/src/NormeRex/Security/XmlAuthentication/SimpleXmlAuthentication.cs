@@ -9,18 +9,14 @@ using System.ServiceModel;
 using System.Threading;
 using System.Threading.Tasks;
 using AppInfo;
-using NormeRex.Exceptions;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Configuration;
-using NormeRex.PlugIns.DI;
 using NormeRex.PlugIns.Logging;
 using NormeRex.Security.Common;
 using NormeRex.Security.Common.Exceptions;
 using System.Linq;
 using System.Timers;
 using System.Windows.Threading;
-using NormeRex.PlugIns.Data;
-using NormeRex.Types;
 
 namespace NormeRex.Security.XmlAuthentication
 {
@@ -38,6 +34,10 @@ namespace NormeRex.Security.XmlAuthentication
 
 		// Instance Scope Variables
 		internal ServiceHostHandle ServiceHost;
+		// The session mode (110's Windows log-in) and the authentication mode (026's Windows-group log-in) the derived
+		// modules set; nothing reads them
+		protected SessionMode sessionMode;
+		protected AuthenticationMode Mode { get; set; }
 		private readonly System.Timers.Timer _keepAliveTimer;
 
 		private readonly IWindowsAccounts _windowsAccounts;
@@ -307,7 +307,7 @@ namespace NormeRex.Security.XmlAuthentication
 		private async Task<bool> LoggingInAsync(bool isAnonymousLogin)
 		{
 			var state = await LoginAsync(isAnonymousLogin);
-			var isSuccess = state.State == SessionChangedState.LoggedIn || state.State == SessionChangedState.Resumed;
+			var isSuccess = state.State == SessionChangedState.LoggedInToSession || state.State == SessionChangedState.SessionResumed;
 			return isSuccess;
 		}
 
@@ -334,7 +334,7 @@ namespace NormeRex.Security.XmlAuthentication
 			if (IsLoggedIn && !IsSuspended)
 			{
 				// Do nothing, as the application was monitoring session changes.
-				var userSessionState = BuildUserSessionState(SessionChangedState.LoggedIn);
+				var userSessionState = BuildUserSessionState(SessionChangedState.LoggedInToSession);
 				SetUserSessionState(userSessionState);
 				return userSessionState;
 			}
@@ -381,13 +381,13 @@ namespace NormeRex.Security.XmlAuthentication
 				return;
 			}
 
-			Log.Info(AuthDialogTitle + " operation for " + result.Credentials?.GetIdentityName() + " completed successfully.");
+			Log.Info(AuthDialogTitle + " operation for " + result.Credentials?.Identity + " completed successfully.");
 		}
 
 		private void LogAuthenticationResult(AuthenticationResult result)
 		{
 			Log.Trace("StoreAuthenticationResult(" + $"{result?.IsSuccess}|" + result?.ErrorMessage +
-					  "|" + result?.Credentials.GetValueOrDefault().GetIdentityName());
+					  "|" + result?.Credentials.GetValueOrDefault().Identity);
 		}
 
 		private UserSessionState BuildNonManagedSession(AuthenticationResult result, bool isAnonymousLogin)
@@ -395,7 +395,7 @@ namespace NormeRex.Security.XmlAuthentication
 			LogAuthenticationResult(result);
 			var isSuccess = result?.IsSuccess ?? false;
 			var isAuthenticationOperationCanceled = result?.Credentials?.IsEmpty ?? true;
-			var identityName = result?.Credentials?.GetIdentityName() ?? String.Empty;
+			var identityName = result?.Credentials?.Identity ?? String.Empty;
 			// While suspended, the session keeps the identity that was already logged in.
 			// Otherwise the user id is looked up by name and may be null.
 			var userSessionState = new UserSessionState(
@@ -424,11 +424,11 @@ namespace NormeRex.Security.XmlAuthentication
 		{
 			return isSuccess
 				? isSuspended
-					? SessionChangedState.Resumed
-					: SessionChangedState.LoggedIn
+					? SessionChangedState.SessionResumed
+					: SessionChangedState.LoggedInToSession
 				: isSuspended
-					? SessionChangedState.LoggedOut
-					: SessionChangedState.NotLoggedIn;
+					? SessionChangedState.SessionUnauthenticated
+					: SessionChangedState.LogInFailed;
 		}
 
 		private AuthenticationResult ValidateUserAccountConstraints(AuthenticationResult result)
@@ -438,7 +438,7 @@ namespace NormeRex.Security.XmlAuthentication
 				return result;
 			}
 
-			var identityName = result.Credentials.HasValue ? result.Credentials.Value.GetIdentityName() : String.Empty;
+			var identityName = result.Credentials.HasValue ? result.Credentials.Value.Identity : String.Empty;
 			var user = UsersGateway.GetUserByName(identityName);
 
 			// A failed policy check turns the result into null. BuildNonManagedSession then treats
@@ -467,7 +467,7 @@ namespace NormeRex.Security.XmlAuthentication
 			if (IsSuspended)
 			{
 				// While suspended, only the identity that was logged in can resume the session.
-				if (!UserComparer.AreIdentityNameEqual(LoggedInIdentityName, credentials.GetIdentityName()))
+				if (!UserComparer.AreIdentityNameEqual(LoggedInIdentityName, credentials.Identity))
 				{
 					return AuthenticationResult.StateInvalid(result.Credentials, IncorrectCredentialsMessage);
 				}
@@ -479,10 +479,10 @@ namespace NormeRex.Security.XmlAuthentication
 		private bool ValidateCredentialsConstraints(UserCredentials credentials)
 		{
 			// The anonymous account can be logged in only internally by the app process.
-			if (IsAutologinAllowed && Str.Cmpi(AnonymousUserName, credentials.Name))
+			if (IsAutologinAllowed && Str.Cmpi(AnonymousUserName, credentials.UserName))
 				return true;
 
-			if (UsersGateway.IsSysAdmin(credentials.GetIdentityName()))
+			if (UsersGateway.IsSysAdmin(credentials.Identity))
 				return true;
 
 			return credentials.IsLocal
@@ -540,7 +540,7 @@ namespace NormeRex.Security.XmlAuthentication
 		///     Gets the console access level.
 		/// </summary>
 		/// <value>The console access level of security.</value>
-		public virtual SecurityLevels ConsoleAccess => SecurityLevels.A;
+		public virtual SecurityLevels ConsoleAccess => SecurityLevels.SecurityAdministrator;
 
 		/// <summary>
 		///     Gets a value indicating whether this instance is local user management.
@@ -636,7 +636,7 @@ namespace NormeRex.Security.XmlAuthentication
 				{
 					if (isOperationCanceled)
 					{
-						onReloaded?.Invoke(new DataLoadSummary(isSuccess: false, isLimited: false));
+						onReloaded?.Invoke(new DataLoadSummary(success: false, hasLimitedAccess: false));
 						return;
 					}
 
@@ -696,7 +696,7 @@ namespace NormeRex.Security.XmlAuthentication
 		/// </returns>
 		private AuthenticationResult ValidateAnyCredentials(UserCredentials? credentials)
 		{
-			Log.Debug($"ValidateAnyCredentials({credentials?.GetIdentityName()}).");
+			Log.Debug($"ValidateAnyCredentials({credentials?.Identity}).");
 			// Any Windows account that validates is accepted here, even one that is not in the
 			// user store.
 			if (credentials is not { IsEmpty: false })
@@ -717,7 +717,7 @@ namespace NormeRex.Security.XmlAuthentication
 		private DataLoadSummary LoadUserData(UserCredentials? credentials = default)
 		{
 			Log.Debug("LoadUserData started.");
-			Log.Debug($"Credentials: `{credentials?.GetIdentityName()}`.");
+			Log.Debug($"Credentials: `{credentials?.Identity}`.");
 			var buildResult = UsersGateway.Build(credentials);
 			if (buildResult.IsSuccess)
 			{
@@ -756,7 +756,7 @@ namespace NormeRex.Security.XmlAuthentication
 		{
 			var userSettings = GetUserSettings(userId);
 			// Login attempts of admin-level users are not recorded.
-			if (userSettings is { Level: UserLevel.Admin })
+			if (userSettings is { Level: UserLevel.SystemAdministrator })
 				return;
 
 			var user = UsersGateway.GetUserById(userId);
@@ -978,19 +978,19 @@ namespace NormeRex.Security.XmlAuthentication
 
 			// Handle interactive control requests immediately.
 			// These messages are responded through desktop GUI.
-			if (handle == ControlHandle.Kill)
+			if (handle == ControlHandle.LogOutSession)
 			{
 				_ = LogOut();
 				return;
 			}
 
-			if (handle == ControlHandle.Disable)
+			if (handle == ControlHandle.SessionTimeOutAutoLogOut)
 			{
-				SetUserSessionState(BuildUserSessionState(SessionChangedState.Disabled));
+				SetUserSessionState(BuildUserSessionState(SessionChangedState.ReAuthentication));
 				return;
 			}
 
-			if (handle == ControlHandle.Revoke)
+			if (handle == ControlHandle.RequestResumeUserSessionOnTimeOut)
 			{
 				// Revoke marks the session suspended. The login below therefore shows the resume
 				// dialog and accepts only the identity that was logged in.
@@ -999,7 +999,7 @@ namespace NormeRex.Security.XmlAuthentication
 
 			// Only Resume passes true, which LogIn handles as an autologin. Every other handle
 			// that reaches this point, including Revoke, opens the interactive dialog.
-			var dod21CompatibleAlias = handle == ControlHandle.Resume;
+			var dod21CompatibleAlias = handle == ControlHandle.LogInAnonymousSession;
 			Log.Trace($"{GetType()}.{nameof(ControlRequestedImpl)} -> {nameof(LoginAsync)}({dod21CompatibleAlias})");
 			var refLockAsync =
 				_dispatcher.BeginInvoke(new Func<Task<bool>>(() => LogIn(dod21CompatibleAlias, false)));
@@ -1020,18 +1020,18 @@ namespace NormeRex.Security.XmlAuthentication
 			// case.
 			switch (userSessionState.State)
 			{
-				case SessionChangedState.NotLoggedIn:
-				case SessionChangedState.LoggedOut:
-				case SessionChangedState.Disabled:
+				case SessionChangedState.LogInFailed:
+				case SessionChangedState.SessionUnauthenticated:
+				case SessionChangedState.ReAuthentication:
 					ClearLoggedInUser();
 					IsSuspended = false;
 					break;
-				case SessionChangedState.LoggedIn:
-				case SessionChangedState.Resumed:
+				case SessionChangedState.LoggedInToSession:
+				case SessionChangedState.SessionResumed:
 					SetLoggedInUser(userSessionState.IdentityName, userSessionState.UserId);
 					IsSuspended = false;
 					break;
-				case SessionChangedState.Suspended:
+				case SessionChangedState.SessionSuspended:
 					IsSuspended = true;
 					break;
 			}
@@ -1066,7 +1066,7 @@ namespace NormeRex.Security.XmlAuthentication
 				return;
 
 			var eventArgs =
-				new UserStateChangedEventArgs(BuildUserSessionState(SessionChangedState.Suspended));
+				new UserStateChangedEventArgs(BuildUserSessionState(SessionChangedState.SessionSuspended));
 			RaiseUserStateChanged(eventArgs);
 		}
 
@@ -1259,7 +1259,7 @@ namespace NormeRex.Security.XmlAuthentication
 			{
 				Log.Warn("Duplicate LogOut call, the flow might be unstable.");
 			}
-			SetUserSessionState(BuildUserSessionState(SessionChangedState.LoggedOut));
+			SetUserSessionState(BuildUserSessionState(SessionChangedState.SessionUnauthenticated));
 			return true;
 		}
 
@@ -1293,7 +1293,7 @@ namespace NormeRex.Security.XmlAuthentication
 
 			var cred = credentials.Value;
 			// Check if user exists
-			var identityName = cred.GetIdentityName();
+			var identityName = cred.Identity;
 			var user = UsersGateway.GetUserByName(identityName);
 
 			if (user == null)

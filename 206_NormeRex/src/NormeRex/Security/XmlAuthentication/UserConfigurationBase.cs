@@ -206,8 +206,8 @@ namespace NormeRex.Security.XmlAuthentication
         protected virtual UserLevel GetDefaultLevel( bool isSysAdmin )
         {
             return ( isSysAdmin )
-                ? UserLevel.Admin
-                : UserLevel.Read;
+                ? UserLevel.SystemAdministrator
+                : UserLevel.User;
         }
 
         /// <summary>
