@@ -184,6 +184,18 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public async Task WindowsLogInTakesTheCurrentWindowsAccountWithoutADialog()
+        {
+            var securityManager = Create(AuthenticationMethod.Windows);
+
+            Assert.True(await securityManager.LogIn());
+            Assert.Equal("anna", securityManager.LoggedInUserName);
+            Assert.Equal(AnnaId, securityManager.LoggedInUserId);
+            Assert.Empty(dialog.Errors);
+            Assert.True(securityManager.CanUserPerformOperation("Protocol", "Delete"));
+        }
+
+        [Fact]
         public async Task WindowsGroupLogInRefusesAUserTheUsersFileHoldsLocked()
         {
             var users = gateway.ReadUsersConfiguration();

@@ -93,7 +93,7 @@
   
       protected override AuthenticationResult ValidateUserCredentials(UserCredentials? credentials)
       {
-        Log.Debug($@"{GetType()}.{nameof(ValidateUserCredentials)}({credentials?.Identity})");
+        Log.Debug($@"{GetType()}.{nameof(ValidateUserCredentials)}({credentials?.GetIdentityName()})");
   
         // A null credential counts as empty, so the call to GetValueOrDefault below always
         // operates on a value that is present.
@@ -128,7 +128,7 @@
           return AuthenticationResult.InputInvalid(credentials, r.ErrorMessage);
         }
   
-        var identityName = credentials.Identity;
+        var identityName = credentials.GetIdentityName();
   
         // The expiration flag is recorded before the domain check returns, so an expired domain
         // account is still marked as needing a change. SetUserPassword clears the flag after a
@@ -163,11 +163,11 @@
 
       private AuthenticationResult validateIdentity(UserCredentials credentials, bool autoSuccessfull = false)
       {
-        Log.Debug($@"{GetType()}.{"ValidateIdentity"}({credentials.Identity})");
+        Log.Debug($@"{GetType()}.{"ValidateIdentity"}({credentials.GetIdentityName()})");
 
         // When autoSuccessfull is true, no credentials are passed to FetchUser. The autologin path
         // sets it to false, so its credentials with a null password are passed through.
-        var user = UsersGateway.FetchUser(credentials.Identity, autoSuccessfull ? default(UserCredentials?) : credentials);
+        var user = UsersGateway.FetchUser(credentials.GetIdentityName(), autoSuccessfull ? default(UserCredentials?) : credentials);
 
         // The checks run in a fixed order: a missing user first, then a disabled account, then a
         // locked one. A user who is both disabled and locked therefore gets only the disabled
@@ -190,7 +190,7 @@
 
       private bool isAutologinUser(UserCredentials credentials)
       {
-        return Str.Cmpi(credentials.Identity, UsernameAutologin);
+        return Str.Cmpi(credentials.GetIdentityName(), UsernameAutologin);
       }
 
       private LogonResult authenticateUser(UserCredentials credentials)

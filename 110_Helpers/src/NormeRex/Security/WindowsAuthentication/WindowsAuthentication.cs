@@ -60,7 +60,7 @@ namespace NormeRex.Security.WindowsAuthentication
             {
                 // A null credential becomes an empty identity name, which leads to the common
                 // error when no user is found.
-                var identityName = credentials?.Identity ?? string.Empty;
+                var identityName = credentials?.GetIdentityName() ?? string.Empty;
 
                 var user = this.UsersGateway.FetchUser(identityName, credentials);
 

@@ -381,13 +381,13 @@ namespace NormeRex.Security.XmlAuthentication
 				return;
 			}
 
-			Log.Info(AuthDialogTitle + " operation for " + result.Credentials?.Identity + " completed successfully.");
+			Log.Info(AuthDialogTitle + " operation for " + result.Credentials?.GetIdentityName() + " completed successfully.");
 		}
 
 		private void LogAuthenticationResult(AuthenticationResult result)
 		{
 			Log.Trace("StoreAuthenticationResult(" + $"{result?.IsSuccess}|" + result?.ErrorMessage +
-					  "|" + result?.Credentials.GetValueOrDefault().Identity);
+					  "|" + result?.Credentials.GetValueOrDefault().GetIdentityName());
 		}
 
 		private UserSessionState BuildNonManagedSession(AuthenticationResult result, bool isAnonymousLogin)
@@ -395,7 +395,7 @@ namespace NormeRex.Security.XmlAuthentication
 			LogAuthenticationResult(result);
 			var isSuccess = result?.IsSuccess ?? false;
 			var isAuthenticationOperationCanceled = result?.Credentials?.IsEmpty ?? true;
-			var identityName = result?.Credentials?.Identity ?? String.Empty;
+			var identityName = result?.Credentials?.GetIdentityName() ?? String.Empty;
 			// While suspended, the session keeps the identity that was already logged in.
 			// Otherwise the user id is looked up by name and may be null.
 			var userSessionState = new UserSessionState(
@@ -438,7 +438,7 @@ namespace NormeRex.Security.XmlAuthentication
 				return result;
 			}
 
-			var identityName = result.Credentials.HasValue ? result.Credentials.Value.Identity : String.Empty;
+			var identityName = result.Credentials.HasValue ? result.Credentials.Value.GetIdentityName() : String.Empty;
 			var user = UsersGateway.GetUserByName(identityName);
 
 			// A failed policy check turns the result into null. BuildNonManagedSession then treats
@@ -467,7 +467,7 @@ namespace NormeRex.Security.XmlAuthentication
 			if (IsSuspended)
 			{
 				// While suspended, only the identity that was logged in can resume the session.
-				if (!UserComparer.AreIdentityNameEqual(LoggedInIdentityName, credentials.Identity))
+				if (!UserComparer.AreIdentityNameEqual(LoggedInIdentityName, credentials.GetIdentityName()))
 				{
 					return AuthenticationResult.StateInvalid(result.Credentials, IncorrectCredentialsMessage);
 				}
@@ -482,7 +482,7 @@ namespace NormeRex.Security.XmlAuthentication
 			if (IsAutologinAllowed && Str.Cmpi(AnonymousUserName, credentials.UserName))
 				return true;
 
-			if (UsersGateway.IsSysAdmin(credentials.Identity))
+			if (UsersGateway.IsSysAdmin(credentials.GetIdentityName()))
 				return true;
 
 			return credentials.IsLocal
@@ -696,7 +696,7 @@ namespace NormeRex.Security.XmlAuthentication
 		/// </returns>
 		private AuthenticationResult ValidateAnyCredentials(UserCredentials? credentials)
 		{
-			Log.Debug($"ValidateAnyCredentials({credentials?.Identity}).");
+			Log.Debug($"ValidateAnyCredentials({credentials?.GetIdentityName()}).");
 			// Any Windows account that validates is accepted here, even one that is not in the
 			// user store.
 			if (credentials is not { IsEmpty: false })
@@ -717,7 +717,7 @@ namespace NormeRex.Security.XmlAuthentication
 		private DataLoadSummary LoadUserData(UserCredentials? credentials = default)
 		{
 			Log.Debug("LoadUserData started.");
-			Log.Debug($"Credentials: `{credentials?.Identity}`.");
+			Log.Debug($"Credentials: `{credentials?.GetIdentityName()}`.");
 			var buildResult = UsersGateway.Build(credentials);
 			if (buildResult.IsSuccess)
 			{
@@ -1293,7 +1293,7 @@ namespace NormeRex.Security.XmlAuthentication
 
 			var cred = credentials.Value;
 			// Check if user exists
-			var identityName = cred.Identity;
+			var identityName = cred.GetIdentityName();
 			var user = UsersGateway.GetUserByName(identityName);
 
 			if (user == null)
