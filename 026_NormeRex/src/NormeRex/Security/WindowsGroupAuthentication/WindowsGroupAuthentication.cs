@@ -7,11 +7,9 @@
   using NormeRex.Security.Data.Helpers;
   using NormeRex.Security.Data.Interfaces;
   using NormeRex.Security.Data.Models;
-  using NormeRex.Security.Data.Xml;
   using NormeRex.Security.XmlAuthentication;
   using NormeRex.PlugIns;
   using NormeRex.Data;
-  using NormeRex.PlugIns.Extensions;
   using NormeRex.PlugIns.Logging;
   using Support;
   
@@ -197,9 +195,9 @@
 
       private LogonResult authenticateUser(UserCredentials credentials)
       {
-        Log.Debug($@"{GetType()}.{"Authenticate"}({credentials.Name};{credentials.Domain})");
+        Log.Debug($@"{GetType()}.{"Authenticate"}({credentials.UserName};{credentials.Domain})");
 
-        var result = AccountAuthentication.AuthenticateUser(credentials.Domain, credentials.Name, credentials.Password);
+        var result = AccountAuthentication.AuthenticateUser(credentials.Domain, credentials.UserName, credentials.Password);
 
         Log.Debug($@"<-{result}");
 
