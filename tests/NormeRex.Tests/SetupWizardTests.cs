@@ -138,6 +138,48 @@ namespace NormeRex.Tests
             }
         }
 
+        private string[] Summary(SecurityConfiguration configuration, bool protectedFolderExists)
+        {
+            var protectedFolder = ProtectedFolder.Create(new DiskFileSystem(new Log()).GetFolder(protectedFolderExists ? managerFolder : Path.Combine(folder, "None")));
+            var builder = Activator.CreateInstance(Library.GetType("SecuritySetup.SecuritySummaryBuilder", true), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { protectedFolder }, null);
+            return (string[])builder.GetType().GetMethod("GetSummaryLines").Invoke(builder, new object[] { configuration });
+        }
+
+        [Fact]
+        public void SummaryOfTheNormeRexLogInListsTheRoutineAccountAndUserGroup()
+        {
+            var configuration = new SecurityConfiguration { Enable = true };
+            configuration.Administrators.Primary = @"PC\anna";
+            configuration.Authentication.Method = AuthenticationMethod.MAD;
+            configuration.Authentication.RoutineAccount = "LabUser";
+            configuration.Authentication.Group = "Lab Users";
+            configuration.Authentication.Context = AuthenticationContext.All;
+            configuration.Authentication.DomainName = "LAB";
+            configuration.DataCertification.Method = NormeRex.PlugIns.Interfaces.DataCertificationMethod.SHA256;
+
+            Assert.Equal(new[]
+            {
+                "Enhanced Security: On",
+                @"Administrator: PC\anna",
+                "Authentication Method: NormeRex Desktop Log In",
+                "Windows Log In Account: LabUser",
+                @"Assay Data Folder: User's own folder (My Documents\NormeRex)",
+                "Authentication Context: Local Machine, Domain: LAB",
+                "User Group: Lab Users",
+                "Approved Import Folder: No",
+                "Enable Electronic Signatures: No",
+                "Data Certification Method: SHA256 Hash",
+            }, Summary(configuration, protectedFolderExists: false));
+        }
+
+        [Fact]
+        public void SummaryOfDisablingSaysWhetherTheConfigurationFilesAreKept()
+        {
+            var configuration = new SecurityConfiguration { Enable = false, DeleteExistingDataOnDisable = true };
+
+            Assert.Equal(new[] { "Enhanced Security: Off", "Keep Configuration Files: No" }, Summary(configuration, protectedFolderExists: true));
+        }
+
         private sealed class ManagerLocation : IConfigurationLocation
         {
             public ManagerLocation(IFolder folder)

@@ -1,5 +1,4 @@
 using NormeRex.Desktop.Security.SetupWizard.ViewModels;
-using NormeRex.Exceptions.Security;
 using NormeRex.PlugIns;
 using NormeRex.Security.Data.Helpers;
 using NormeRex.Security.Data.Models;

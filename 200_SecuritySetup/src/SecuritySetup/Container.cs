@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 
 using NormeRex.Common;
 using NormeRex.Desktop.Security;
-using NormeRex.Desktop.Security.Common.Constants;
 using NormeRex.Desktop.Security.SetupWizard;
 using NormeRex.Desktop.Shared;
 using NormeRex.PlugIns.Desktop;

@@ -105,6 +105,6 @@ namespace SecuritySetup
             => this.Imported?.Logs.HasLogs() == true || this.Current?.Logs.HasLogs() == true;
 
         public bool LogsToSecondaryMethod()
-            => this.Configuration.Logs.Method == LoggingMethod.Configured;
+            => this.Configuration.Logs.Method == LoggingMethod.Xml;
     }
 }

@@ -82,13 +82,13 @@ yield return GetSecondaryAdministratorLine();
 yield return GetAuthenticationMethodLine();
 // The Windows log-in account line only appears for impersonation; the user group line below has
 // the same condition.
-if (Configuration.Authentication.Method == NormeRex.Desktop.Security.AuthenticationMethod.Impersonation)
+if (Configuration.Authentication.Method == NormeRex.Desktop.Security.AuthenticationMethod.MAD)
 {
 yield return GetRoutineAccountLine();
 }
 yield return GetDataFolderLine();
 yield return GetAuthenticationContextLine();
-if (Configuration.Authentication.Method == NormeRex.Desktop.Security.AuthenticationMethod.Impersonation) {
+if (Configuration.Authentication.Method == NormeRex.Desktop.Security.AuthenticationMethod.MAD) {
 yield return GetUserGroupLine();
 }
 yield return GetApprovedImportLine();
@@ -153,7 +153,7 @@ private IEnumerable<string> GetAuthenticationContexts()
 AuthenticationContext context = Configuration.Authentication.Context;
 // Both flags may be set, giving "Local Machine, Domain: name"; with neither, the line ends after
 // the colon.
-if (context.HasFlag(AuthenticationContext.LocalMachine))
+if (context.HasFlag(AuthenticationContext.Local))
 {
 yield return "Local Machine";
 }

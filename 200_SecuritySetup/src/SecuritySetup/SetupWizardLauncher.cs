@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 
 using NormeRex.Common;
-using NormeRex.Desktop.Security.Common.Constants;
 using NormeRex.Desktop.Shared;
 using NormeRex.PlugIns.Licensing;
 using NormeRex.PlugIns.Logging;

@@ -1,13 +1,8 @@
 using System.Windows;
 using NormeRex.Desktop.Dialogs;
-using NormeRex.Desktop.Dialogs.IO;
-using NormeRex.Desktop.Dialogs.Paths;
 using NormeRex.Desktop.Security;
-using NormeRex.Desktop.Security.Common;
 using NormeRex.PlugIns;
 using NormeRex.Security.Data.Helpers;
-using NormeRex.Security.DataAccess;
-using NormeRex.Security.Providers;
 
 namespace SecuritySetup
 {

@@ -79,5 +79,14 @@ namespace NormeRex.Desktop.Security
             target.LoginLog = this.LoginLog;
             target.AuditTrail = this.AuditTrail;
         }
+
+        /// <summary> The logs of a new configuration: the default method, default master files and no records. </summary>
+        public static Logs Default => new Logs();
+
+        /// <summary> True when login log or audit trail records are carried. </summary>
+        public bool HasLogs()
+        {
+            return this.HasLoginLogs() || this.HasAuditTrail();
+        }
     }
 }

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Threading;
 using NormeRex.Desktop.Dialogs;
 using NormeRex.Desktop.Shared;
-using NormeRex.Exceptions;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Desktop;
 using NormeRex.PlugIns.Logging;
