@@ -180,6 +180,29 @@ namespace NormeRex.Tests
             Assert.Equal(new[] { "Enhanced Security: Off", "Keep Configuration Files: No" }, Summary(configuration, protectedFolderExists: true));
         }
 
+        [Fact]
+        public void WizardStateTakesTheChosenSourcesIntoTheConfigurationBeingBuilt()
+        {
+            var state = Activator.CreateInstance(Library.GetType("SecuritySetup.SecurityConfigurationState", true), true);
+            var imported = new SecurityConfiguration { Enable = true };
+            imported.Authentication.Method = AuthenticationMethod.MAD;
+            imported.Authentication.RoutineAccount = "LabUser";
+            imported.Logs.Method = NormeRex.Security.Data.Models.LoggingMethod.SQLite;
+            state.GetType().GetProperty("Imported").SetValue(state, imported);
+            var wizardStep = Library.GetType("SecuritySetup.WizardStep", true);
+
+            // As the restore step does with a backup read (Final), then the logs step choosing no logs (Initial)
+            Assert.Null(Call(state, "ApplyConfigurationSource", Enum.Parse(wizardStep, "Final")));
+            Assert.Null(Call(state, "ApplyLogsSource", Enum.Parse(wizardStep, "Initial")));
+            // No current configuration was read: choosing it fails
+            Assert.IsType<ArgumentException>(Call(state, "ApplyConfigurationSource", Enum.Parse(wizardStep, "Middle")));
+
+            var configuration = (SecurityConfiguration)state.GetType().GetProperty("Configuration").GetValue(state);
+            Assert.Equal("LabUser", configuration.Authentication.RoutineAccount);
+            Assert.Equal(NormeRex.Security.Data.Models.LoggingMethod.Xml, configuration.Logs.Method);
+            Assert.False((bool)state.GetType().GetMethod("HasAnyLogs").Invoke(state, null));
+        }
+
         private sealed class ManagerLocation : IConfigurationLocation
         {
             public ManagerLocation(IFolder folder)

@@ -55,7 +55,7 @@ namespace SecuritySetup
 
         protected override void DoMoveNext()
         {
-            var loggingMethod = isSqliteMethodSelected ? SQLite : Xml;
+            var loggingMethod = isSqliteMethodSelected ? LoggingMethod.SQLite : Xml;
 
             // Custom master file names are cleared only when the method changes, since names kept
             // for the old format would not fit the new one.

@@ -88,5 +88,12 @@ namespace NormeRex.Desktop.Security
         {
             return this.HasLoginLogs() || this.HasAuditTrail();
         }
+
+        /// <summary> Copies the login log and audit trail records (not the method or file names) to the target. </summary>
+        public void CopyDataTo(Logs target)
+        {
+            target.LoginLog = this.LoginLog;
+            target.AuditTrail = this.AuditTrail;
+        }
     }
 }
