@@ -138,6 +138,71 @@ namespace NormeRex.Tests
             }
         }
 
+        private string[] Summary(SecurityConfiguration configuration, bool protectedFolderExists)
+        {
+            var protectedFolder = ProtectedFolder.Create(new DiskFileSystem(new Log()).GetFolder(protectedFolderExists ? managerFolder : Path.Combine(folder, "None")));
+            var builder = Activator.CreateInstance(Library.GetType("SecuritySetup.SecuritySummaryBuilder", true), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { protectedFolder }, null);
+            return (string[])builder.GetType().GetMethod("GetSummaryLines").Invoke(builder, new object[] { configuration });
+        }
+
+        [Fact]
+        public void SummaryOfTheNormeRexLogInListsTheRoutineAccountAndUserGroup()
+        {
+            var configuration = new SecurityConfiguration { Enable = true };
+            configuration.Administrators.Primary = @"PC\anna";
+            configuration.Authentication.Method = AuthenticationMethod.MAD;
+            configuration.Authentication.RoutineAccount = "LabUser";
+            configuration.Authentication.Group = "Lab Users";
+            configuration.Authentication.Context = AuthenticationContext.All;
+            configuration.Authentication.DomainName = "LAB";
+            configuration.DataCertification.Method = NormeRex.PlugIns.Interfaces.DataCertificationMethod.SHA256;
+
+            Assert.Equal(new[]
+            {
+                "Enhanced Security: On",
+                @"Administrator: PC\anna",
+                "Authentication Method: NormeRex Desktop Log In",
+                "Windows Log In Account: LabUser",
+                @"Assay Data Folder: User's own folder (My Documents\NormeRex)",
+                "Authentication Context: Local Machine, Domain: LAB",
+                "User Group: Lab Users",
+                "Approved Import Folder: No",
+                "Enable Electronic Signatures: No",
+                "Data Certification Method: SHA256 Hash",
+            }, Summary(configuration, protectedFolderExists: false));
+        }
+
+        [Fact]
+        public void SummaryOfDisablingSaysWhetherTheConfigurationFilesAreKept()
+        {
+            var configuration = new SecurityConfiguration { Enable = false, DeleteExistingDataOnDisable = true };
+
+            Assert.Equal(new[] { "Enhanced Security: Off", "Keep Configuration Files: No" }, Summary(configuration, protectedFolderExists: true));
+        }
+
+        [Fact]
+        public void WizardStateTakesTheChosenSourcesIntoTheConfigurationBeingBuilt()
+        {
+            var state = Activator.CreateInstance(Library.GetType("SecuritySetup.SecurityConfigurationState", true), true);
+            var imported = new SecurityConfiguration { Enable = true };
+            imported.Authentication.Method = AuthenticationMethod.MAD;
+            imported.Authentication.RoutineAccount = "LabUser";
+            imported.Logs.Method = NormeRex.Security.Data.Models.LoggingMethod.SQLite;
+            state.GetType().GetProperty("Imported").SetValue(state, imported);
+            var wizardStep = Library.GetType("SecuritySetup.WizardStep", true);
+
+            // As the restore step does with a backup read (Final), then the logs step choosing no logs (Initial)
+            Assert.Null(Call(state, "ApplyConfigurationSource", Enum.Parse(wizardStep, "Final")));
+            Assert.Null(Call(state, "ApplyLogsSource", Enum.Parse(wizardStep, "Initial")));
+            // No current configuration was read: choosing it fails
+            Assert.IsType<ArgumentException>(Call(state, "ApplyConfigurationSource", Enum.Parse(wizardStep, "Middle")));
+
+            var configuration = (SecurityConfiguration)state.GetType().GetProperty("Configuration").GetValue(state);
+            Assert.Equal("LabUser", configuration.Authentication.RoutineAccount);
+            Assert.Equal(NormeRex.Security.Data.Models.LoggingMethod.Xml, configuration.Logs.Method);
+            Assert.False((bool)state.GetType().GetMethod("HasAnyLogs").Invoke(state, null));
+        }
+
         private sealed class ManagerLocation : IConfigurationLocation
         {
             public ManagerLocation(IFolder folder)
