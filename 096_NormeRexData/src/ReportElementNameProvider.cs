@@ -41,7 +41,7 @@ namespace NormeRex.Data
                 case MatrixTableReport _:
                     reportName = "Matrix Table";
                     break;
-                case MatrixTransformAnalysisReportMeasurementMetaData _:
+                case MeasurementMetaDataReport _:
                     reportName = "Measurement Meta Data";
                     break;
                 case NotesReport _:
@@ -70,7 +70,7 @@ namespace NormeRex.Data
                     break;
                 // The name shown for this type is "Electronic Signature(s)", which differs from
                 // the type name.
-                case MatrixTransformAnalysisReportElectronicSignature _:
+                case ElectronicSignatureReport _:
                     reportName = "Electronic Signature(s)";
                     break;
                 case TransformContentReport _:
@@ -79,7 +79,7 @@ namespace NormeRex.Data
                 case ScriptReport _:
                     reportName = "Script";
                     break;
-                case MatrixTransformAnalysisReportQCResults _:
+                case QCResultsReport _:
                     reportName = "QC Results";
                     break;
                 case XmlReport _:

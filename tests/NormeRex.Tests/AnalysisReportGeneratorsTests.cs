@@ -94,6 +94,35 @@ namespace NormeRex.Tests
             Assert.Contains("Compilation failed:", message.Message);
         }
 
+        // The protocol's report items are made by 068's ReportGeneratorFactory, each by its generator, once a plate: the
+        // text with the plate's number put in for its macro.
+        [Fact]
+        public void TheReportGeneratorFactoryMakesTheProtocolsReportItems()
+        {
+            var items = new ReportItemBase[] { new TextReport { Title = "Readings", Text = "Plate {PlateNum} read", SheetName = "Run" } };
+            var processor = Processor("x > 45", null, items, out _);
+
+            var result = processor.Process();
+
+            var texts = result.Report.Items.Cast<ReportText>().ToArray();
+            Assert.Equal(new[] { "Readings:", "Plate 1 read" }, texts.Select(t => string.Join("", t.Text)));
+            Assert.Equal(new[] { true, false }, texts.Select(t => t.Bold));
+        }
+
+        // With the electronic signatures switched off (enhanced security off), the signatures table is a red notice saying so.
+        [Fact]
+        public void TheElectronicSignaturesTableSaysWhenEnhancedSecurityIsOff()
+        {
+            var processor = Processor("x > 45", null, new ReportItemBase[] { new ElectronicSignatureReport() }, out var data);
+            data.Extensions["ElectronicSignaturesDisableReason"] = "EnhancedSecurityDisabled";
+
+            var result = processor.Process();
+
+            var text = result.Report.Items.Cast<ReportText>().Last();
+            Assert.Equal("Enhanced Security feature is not enabled.", string.Join("", text.Text));
+            Assert.Equal("Red", text.Colour);
+        }
+
         /// <summary>
         /// 080's script as 072's dependencies create it: on the plug-in's container, the protocol's script folder holding
         /// the CalculationStarted script given.
@@ -117,7 +146,7 @@ namespace NormeRex.Tests
         /// and the run made here, the processor data and analysis context built by 222's factories, 068's transform
         /// inclusion, the run's calculation log by 022's service.
         /// </summary>
-        private static MatrixTransformAnalysisProcessor Processor(string flagExpression, ICalculationStartedScript script, Func<IGeneratorContext, IReportGeneratorFactory> reportItems, out IProcessorData data)
+        private static MatrixTransformAnalysisProcessor Processor(string flagExpression, ICalculationStartedScript script, ReportItemBase[] reportItems, out IProcessorData data)
         {
             var settings = ModelSerializer.DeserializeString<TransformSettings>("<TransformSettings Types=\"3\" FlagCascade=\"true\" />");
             settings.Item = new TransformSettingsAutoFlag { Value = flagExpression };
@@ -137,7 +166,7 @@ namespace NormeRex.Tests
             {
                 Raw = new[] { new RawMatrix { Id = "Raw1", Type = RawMatrixType.Endpoint } },
                 Transforms = new MatrixTransformAnalysisTransforms { Transform = new[] { transform } },
-                Report = new MatrixTransformAnalysisReport { FontName = "Arial", FontSize = 9 },
+                Report = new MatrixTransformAnalysisReport { FontName = "Arial", FontSize = 9, Items = reportItems },
             });
             var run = new AssayRunDetails
             {
@@ -158,7 +187,9 @@ namespace NormeRex.Tests
                 Fake<ITransformReportItemGeneratorFactory>(), Fake<IReportConverter>(), logger, context, generatorContext);
             return new MatrixTransformAnalysisProcessor(logger, generatorContext.AnalysisDependencies, context, generatorContext,
                 new AutoFlagFactory(transformContext), new TransformInclusionFactory(context, logger), new NoTransformReports(),
-                reportItems?.Invoke(generatorContext) ?? new NoReportItems(), NormeRex.Data.ReportConverter.ReportConverter.Instance, new AnalysisSessionData());
+                reportItems == null ? (IReportGeneratorFactory)new NoReportItems() : new ReportGeneratorFactory(new AnalysisSessionData(), generatorContext,
+                    Fake<ITransformCurveFitFactory>(), NormeRex.Data.ReportConverter.ReportConverter.Instance),
+                NormeRex.Data.ReportConverter.ReportConverter.Instance, new AnalysisSessionData());
         }
 
         /// <summary> The run's generator context: its analysis context and log. </summary>

@@ -9,5 +9,14 @@ namespace NormeRex.Data.Xml
 	{
 		/// <remarks/>
 		Custom,
+
+		/// <remarks>The preset image sizes Charting's ReportHelpers reads (an image with no size given is Medium).</remarks>
+		Large,
+
+		/// <remarks/>
+		Medium,
+
+		/// <remarks/>
+		Small,
 	}
 }

@@ -23,12 +23,14 @@ namespace NormeRex.Data.Xml {
         [System.Xml.Serialization.XmlElementAttribute("EvaluationsTable", typeof(EvaluationsTableReport))]
         [System.Xml.Serialization.XmlElementAttribute("Notes", typeof(NotesReport))]
         [System.Xml.Serialization.XmlElementAttribute("Histogram", typeof(HistogramReport))]
-        [System.Xml.Serialization.XmlElementAttribute("MeasurementMetaData", typeof(MatrixTransformAnalysisReportMeasurementMetaData))]
+        [System.Xml.Serialization.XmlElementAttribute("MeasurementMetaData", typeof(MeasurementMetaDataReport))]
         [System.Xml.Serialization.XmlElementAttribute("Text", typeof(TextReport))]
         [System.Xml.Serialization.XmlElementAttribute("TransformContent", typeof(TransformContentReport))]
         [System.Xml.Serialization.XmlElementAttribute("ScatterPlotXY", typeof(ScatterPlotXYReport))]
         [System.Xml.Serialization.XmlElementAttribute("Script", typeof(ScriptReport))]
         [System.Xml.Serialization.XmlElementAttribute("CurveOverlay", typeof(CurveOverlayReport))]
+        [System.Xml.Serialization.XmlElementAttribute("ElectronicSignature", typeof(ElectronicSignatureReport))]
+        [System.Xml.Serialization.XmlElementAttribute("QCResults", typeof(QCResultsReport))]
         public ReportItemBase[] Items {
             get {
                 return this.itemsField;

@@ -8,9 +8,9 @@ namespace NormeRex.Data.Xml {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
-    public class MatrixTransformAnalysisReportElectronicSignature : ReportItemBase {
+    public class ElectronicSignatureReport : ReportItemBase {
         
-        public MatrixTransformAnalysisReportElectronicSignature() {
+        public ElectronicSignatureReport() {
         }
     }
 }

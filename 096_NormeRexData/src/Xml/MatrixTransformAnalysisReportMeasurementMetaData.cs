@@ -8,9 +8,9 @@ namespace NormeRex.Data.Xml {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
-    public class MatrixTransformAnalysisReportMeasurementMetaData : ReportItemBase {
+    public class MeasurementMetaDataReport : ReportItemBase {
         
-        public MatrixTransformAnalysisReportMeasurementMetaData() {
+        public MeasurementMetaDataReport() {
         }
     }
 }

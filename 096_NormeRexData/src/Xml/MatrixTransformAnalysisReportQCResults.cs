@@ -8,9 +8,9 @@ namespace NormeRex.Data.Xml {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
-    public class MatrixTransformAnalysisReportQCResults : ReportItemBase {
+    public class QCResultsReport : ReportItemBase {
         
-        public MatrixTransformAnalysisReportQCResults() {
+        public QCResultsReport() {
         }
     }
 }

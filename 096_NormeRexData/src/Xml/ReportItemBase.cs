@@ -116,7 +116,7 @@ namespace NormeRex.Data.Xml {
             if (this.ContainerInclusionSpecified && this.ContainerInclusion != ContainerInclusionType.Default) {
                 return this.ContainerInclusion;
             }
-            if (this is ReportTextItemBase || this is MatrixTransformAnalysisReportMeasurementMetaData || this is MatrixTransformAnalysisReportQCResults) {
+            if (this is ReportTextItemBase || this is MeasurementMetaDataReport || this is QCResultsReport) {
                 return ContainerInclusionType.First;
             }
             if (this is LayoutReport || this is MatrixTransformAnalysisReportLayout) {

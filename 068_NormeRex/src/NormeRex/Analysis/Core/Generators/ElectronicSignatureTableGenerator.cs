@@ -9,6 +9,7 @@ using System.Linq;
 using System.Collections.Generic;
 using NormeRex.Analysis.Core.Helpers;
 using NormeRex.PlugIns.CalculationLogging;
+using NormeRex.Security.Data.Models;
 
 namespace NormeRex.Analysis.Core.Generators
 {
@@ -16,7 +17,7 @@ namespace NormeRex.Analysis.Core.Generators
 	{
 		public ElectronicSignatureTableGenerator(IGeneratorContext generatorContext, ElectronicSignatureReport reportItem) : base(generatorContext, reportItem, false)
 		{
-			reportItem.CheckArgumentNotNull("reportItem");
+			if (reportItem == null) throw new ArgumentNullException("reportItem");
 			this.m_repItem = reportItem;
 		}
 

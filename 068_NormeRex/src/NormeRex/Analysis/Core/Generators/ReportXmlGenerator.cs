@@ -8,6 +8,7 @@ using NormeRex.PlugIns.CalculationLogging;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using ReportXmlParser = Charting.ReportXmlParser;
 
 namespace NormeRex.Analysis.Core.Generators
 {

@@ -220,7 +220,7 @@ namespace NormeRex.Analysis.Core.Generators
 		}
 
 
-		private IEnumerable<TransformReportItemGeneration.LinkedTransformReportContent> GetLinkedContent(int zPlateIndex)
+		private IEnumerable<LinkedTransformReportContent> GetLinkedContent(int zPlateIndex)
 		{
 			foreach (var reportContent in _reportTransformContent.Content)
 			{
@@ -230,7 +230,7 @@ namespace NormeRex.Analysis.Core.Generators
 
 				if (foundReportContent != null)
 				{
-					yield return new TransformReportItemGeneration.LinkedTransformReportContent(foundReportContent, reportContent);
+					yield return new LinkedTransformReportContent(foundReportContent, reportContent);
 				}
 			}
 		}

@@ -23,7 +23,7 @@ namespace NormeRex.Analysis.Core.Helpers
         /// zContainerNum is zero-based. The number written into the text is one-based, so 0 becomes
         /// "1".
         /// </summary>
-        public static string ApplyMacros(string value, int zContainerNum)
+        public static string ApplyMacros(this string value, int zContainerNum)
         {
             return ApplyMacros(value, (zContainerNum + 1).ToString(), GetContainerName(zContainerNum));
         }

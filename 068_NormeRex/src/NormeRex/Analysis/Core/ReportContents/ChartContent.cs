@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using NormeRex.Analysis.Core.Helpers;
 using NormeRex.Data.Roslyn;
 using NormeRex.Data.Xml;
+using CustomizableChartType = NormeRex.Data.CustomizableChartType;
 using NormeRex.PlugIns;
 
 namespace NormeRex.Analysis.Core.ReportContents

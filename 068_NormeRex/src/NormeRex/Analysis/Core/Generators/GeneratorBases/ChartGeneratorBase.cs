@@ -5,6 +5,7 @@ using System.Linq;
 
 using NormeRex.Data.Report;
 using NormeRex.Data.Xml;
+using CustomizableChartType = NormeRex.Data.CustomizableChartType;
 using NormeRex.PlugIns;
 
 using ReportElementMacrosHelper = NormeRex.Analysis.Core.Helpers.ReportElementMacrosHelper;

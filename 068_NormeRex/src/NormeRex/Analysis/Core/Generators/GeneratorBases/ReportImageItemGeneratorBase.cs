@@ -8,6 +8,7 @@ using NormeRex.PlugIns;
 using NormeRex.PlugIns.LayoutRendering;
 using NormeRex.Data.Report;
 using NormeRex.Data.Xml;
+using ReportImage = NormeRex.Data.Report.ReportImage;
 
 namespace NormeRex.Analysis.Core.Generators.GeneratorBases
 {

@@ -6,6 +6,8 @@ using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.CalculationLogging;
 
+using EvaluationTable = NormeRex.Analysis.Core.ReportContents.EvaluationTable;
+
 namespace NormeRex.Analysis.Core.Generators.TransformContentGenerators
 {
     /// <summary>

@@ -3,6 +3,7 @@ using NormeRex.Analysis.Core.ReportContents;
 using NormeRex.Data;
 using NormeRex.Data.Report;
 using NormeRex.Data.Xml;
+using NumericalFormatting = NormeRex.Data.Xml.NumericalFormatting;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.CalculationLogging;
 using System.Collections.Generic;

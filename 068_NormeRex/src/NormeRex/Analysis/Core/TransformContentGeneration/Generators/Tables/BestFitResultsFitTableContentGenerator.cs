@@ -8,6 +8,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+using BestFitSearch = NormeRex.Data.Xml.BestFitSearch;
+
 namespace NormeRex.Analysis.Core.TransformContentGeneration.Generators.Tables
 {
     /// <summary>

@@ -1,6 +1,7 @@
 using static NormeRex.Analysis.Core.ReportContents.SampleContent;
 using NormeRex.Data;
 using NormeRex.Data.Xml;
+using NumericalFormatting = NormeRex.Data.Xml.NumericalFormatting;
 using NormeRex.PlugIns.CalculationLogging;
 using NormeRex.PlugIns.Expressions;
 using NormeRex.PlugIns.TransformDataCaching;
