@@ -13,7 +13,7 @@ namespace NormeRex.Tests
     using NormeRex.Analysis.Core.Generators.GeneratorBases;
     using NormeRex.Analysis.Core.TransformContentGeneration;
     using NormeRex.Analysis.Core.Transforms;
-    using NormeRex.Analysis.Scripts;
+    using NormeRex.AnalysisPlugins.MatrixTransform;
     using NormeRex.Analysis.Transforms;
     using NormeRex.Data;
     using NormeRex.Data.Analysis;
@@ -38,7 +38,8 @@ namespace NormeRex.Tests
 
     /// <summary>
     /// Issue 4 (gen068): what 068's MatrixTransformAnalysisProcessor reaches beyond its transforms: the protocol's
-    /// calculation-started script (080's CalculationStartedScript, run by 153's script executor) and the report.
+    /// calculation-started script (080's CalculationStartedScript, created by 072's AnalysisDependencies, run by 153's script
+    /// executor) and the report (068's ReportGeneratorFactory).
     /// </summary>
     public class AnalysisReportGeneratorsTests : IDisposable
     {
@@ -69,8 +70,8 @@ namespace NormeRex.Tests
         public void TheCalculationStartedScriptsFunctionIsCalledByTheTransforms()
         {
             var saam = new Saam();
-            var script = CalculationStartedScript("AddFunction(\"limit\", a => \"35\", false);", saam);
-            var processor = Processor("x > limit(0)", script, null, out var data);
+            var dependencies = Dependencies("AddFunction(\"limit\", a => \"35\", false);", saam);
+            var processor = Processor("x > limit(0)", dependencies, null, out var data);
 
             var result = processor.Process();
 
@@ -83,8 +84,8 @@ namespace NormeRex.Tests
         public void ACalculationStartedScriptThatDoesNotCompileIsReported()
         {
             var saam = new Saam();
-            var script = CalculationStartedScript("AddFunction(\"limit\", a => \"45\"", saam);
-            var processor = Processor("x > 45", script, null, out _);
+            var dependencies = Dependencies("AddFunction(\"limit\", a => \"45\"", saam);
+            var processor = Processor("x > 45", dependencies, null, out _);
 
             processor.Process();
 
@@ -124,10 +125,10 @@ namespace NormeRex.Tests
         }
 
         /// <summary>
-        /// 080's script as 072's dependencies create it: on the plug-in's container, the protocol's script folder holding
-        /// the CalculationStarted script given.
+        /// 072's analysis dependencies on the plug-in's container (the protocol's script folder holding the CalculationStarted
+        /// script given): they create 080's calculation-started script.
         /// </summary>
-        private ICalculationStartedScript CalculationStartedScript(string code, IAnalysisSaamService saam)
+        private IAnalysisDependencies Dependencies(string code, IAnalysisSaamService saam)
         {
             var scriptPath = Path.Combine(root, "CalculationStarted.script.xml");
             File.WriteAllText(scriptPath, "<Script xmlns:b=\"http://schemas.example/ScriptBase\"><b:Code>" + code + "</b:Code></Script>");
@@ -138,7 +139,8 @@ namespace NormeRex.Tests
             container.RegisterInstance<IAssayData>(Fake<IAssayData>());
             container.RegisterInstance(new AnalysisLaunchParameters());
             container.RegisterInstance<IAnalysisSaamService>(saam);
-            return new CalculationStartedScript(container);
+            container.RegisterInstance<ICurveLibrary>(Fake<ICurveLibrary>());
+            return new AnalysisDependencies(container);
         }
 
         /// <summary>
@@ -146,7 +148,7 @@ namespace NormeRex.Tests
         /// and the run made here, the processor data and analysis context built by 222's factories, 068's transform
         /// inclusion, the run's calculation log by 022's service.
         /// </summary>
-        private static MatrixTransformAnalysisProcessor Processor(string flagExpression, ICalculationStartedScript script, ReportItemBase[] reportItems, out IProcessorData data)
+        private static MatrixTransformAnalysisProcessor Processor(string flagExpression, IAnalysisDependencies dependencies, ReportItemBase[] reportItems, out IProcessorData data)
         {
             var settings = ModelSerializer.DeserializeString<TransformSettings>("<TransformSettings Types=\"3\" FlagCascade=\"true\" />");
             settings.Item = new TransformSettingsAutoFlag { Value = flagExpression };
@@ -182,7 +184,7 @@ namespace NormeRex.Tests
             data = new ProcessorDataFactory().Create(assay, run, new Containers<double>(new Container<double>(new[] { plate })), null);
             var context = new AnalysisContextFactory().Build(data);
             var logger = new CalculationLogService().Start();
-            var generatorContext = new GeneratorContext(context, logger, (IAnalysisDependencies)new FakeProxy(typeof(IAnalysisDependencies), script).GetTransparentProxy());
+            var generatorContext = new GeneratorContext(context, logger, dependencies ?? Fake<IAnalysisDependencies>());
             var transformContext = new TransformContext(Fake<IAnalysisDependencies>(), Fake<ITransformCurveFitFactory>(),
                 Fake<ITransformReportItemGeneratorFactory>(), Fake<IReportConverter>(), logger, context, generatorContext);
             return new MatrixTransformAnalysisProcessor(logger, generatorContext.AnalysisDependencies, context, generatorContext,

@@ -109,5 +109,13 @@ namespace NormeRex
         {
             return NormeRex.Common.FilePathHelper.TryValidateFilePath(path, relativePathAllowed, networkPathAllowed, out errorMessage);
         }
+
+        /// <summary>
+        /// The files in the folder whose names match any of the patterns ("*.dll", ...), each once.
+        /// </summary>
+        public static System.Collections.Generic.IEnumerable<string> EnumerateFiles(string folder, string[] searchPatterns, SearchOption searchOption)
+        {
+            return System.Linq.Enumerable.Distinct(System.Linq.Enumerable.SelectMany(searchPatterns, pattern => Directory.EnumerateFiles(folder, pattern, searchOption)));
+        }
     }
 }

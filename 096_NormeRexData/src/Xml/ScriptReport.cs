@@ -12,5 +12,20 @@ namespace NormeRex.Data.Xml {
         
         public ScriptReport() {
         }
+
+        /// <remarks>The report script's code and the assemblies and namespaces it uses, as a script (Script) has them
+        /// (080's default report script runs them).</remarks>
+        [System.Xml.Serialization.XmlArrayAttribute(Namespace="http://schemas.example/ScriptBase")]
+        [System.Xml.Serialization.XmlArrayItemAttribute("Assembly", IsNullable=false)]
+        public NormeRex.Data.Xml.Script.ScriptAssembly[] Assemblies { get; set; }
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlArrayAttribute(Namespace="http://schemas.example/ScriptBase")]
+        [System.Xml.Serialization.XmlArrayItemAttribute("Namespace", IsNullable=false)]
+        public NormeRex.Data.Xml.Script.ScriptNamespace[] Namespaces { get; set; }
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://schemas.example/ScriptBase")]
+        public string Code { get; set; }
     }
 }

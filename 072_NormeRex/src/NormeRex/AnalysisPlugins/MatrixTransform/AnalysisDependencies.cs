@@ -5,6 +5,7 @@ namespace NormeRex.AnalysisPlugins.MatrixTransform
     using PlugIns;
     using PlugIns.CalculationLogging;
     using PlugIns.LayoutRendering;
+    using LayoutRendering;
     using PlugIns.Logging;
     using PlugIns.Scripting;
 

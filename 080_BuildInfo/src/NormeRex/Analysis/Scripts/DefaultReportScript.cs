@@ -15,6 +15,9 @@ using NormeRex.PlugIns.Interfaces;
 using NormeRex.PlugIns.Logging;
 using NormeRex.PlugIns.Configuration;
 using NormeRex.Scripting;
+using PluginSaamMessageInfo = NormeRex.PlugIns.Saam.PluginSaamMessageInfo;
+using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
+using ScriptAssembly = NormeRex.Data.Xml.Script.ScriptAssembly;
 
 
 namespace NormeRex.Analysis.Scripts
@@ -91,7 +94,7 @@ namespace NormeRex.Analysis.Scripts
         {
             IProcessorData processorData = parameters.Data;
             // With no ContentFolder extension, the protocol gets an empty folder path.
-            string contentFolder = processorData.Extensions.GetValueOrDefault("ContentFolder", string.Empty);
+            string contentFolder = processorData.Extensions.TryGetValue("ContentFolder", out var folder) ? folder : string.Empty;
             return new ReportScriptEventModelParameters(
                     processorData,
                     parameters.EvaluatorFacade,
