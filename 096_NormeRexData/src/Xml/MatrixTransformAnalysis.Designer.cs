@@ -27,6 +27,9 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks>A numeric matrix of no other kind (the protocol wizard's fallback).</remarks>
         Numeric,
+        
+        /// <remarks>A dynamic range matrix of a reading (173's plug-in input storage counts the raw matrices without them).</remarks>
+        DynamicRange,
     }
 
     /// <remarks/>

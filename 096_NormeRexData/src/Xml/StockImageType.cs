@@ -58,5 +58,8 @@ namespace NormeRex.Data.Xml {
         TriangleUp,
         
         TriangleDown,
+        
+        /// <remarks>No image (the plate QC report's rows without a pass or fail mark).</remarks>
+        NoImage,
     }
 }

@@ -27,5 +27,7 @@ namespace NormeRex.Data.Xml
 		IDs,
 		/// <summary>The blank plate read for recovery (its table's import target is the blank).</summary>
 		dataImportFromPlateReader_blankPlateForRecovery,
+		/// <summary>The plate QC limits (PlatePcv, PercentDifference) the plate QC plug-in (040) reads.</summary>
+		THRESHOLD,
 	}
 }

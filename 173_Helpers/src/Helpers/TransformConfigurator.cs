@@ -130,7 +130,7 @@ namespace Helpers
             // Only ParamEntry sections take part in the mapping.
             var assaySectionIDFilter = new[]
             {
-                assaySectionID.ParamEntry,
+                assaySectionID.Transform,
             };
 
             var sections = Assay.sections
@@ -217,7 +217,7 @@ namespace Helpers
         {
             var assaySectionIDFilter = new[]
             {
-                assaySectionID.ParamEntry
+                assaySectionID.Transform
             };
 
             var sections = Assay.sections
@@ -288,7 +288,7 @@ namespace Helpers
                     if (!assayTransformsMap.ContainsKey(arrayTransNum))
                     {
                         // A transform number with no section entry gets an entry with no XPath and
-                        // no data type, so later it can only fill a ReplicateGroupTransform
+                        // no data type, so later it can only fill a Factor transform's
                         // factor.
                         assayTransformsMap.Add(arrayTransNum, new TransformEntry(arrayTransNum, null, null));
                     }
@@ -304,27 +304,27 @@ namespace Helpers
         {
             switch (transform.ClassName)
             {
-                case ClassName.ReplicateGroupTransform:
+                case ClassName.Factor:
                 {
                     return new TransformSettingsFactor
                     {
                         Value = assayTransformsMap.Value,
                     };
                 }
-                case ClassName.StandardCurveFitTransform:
+                case ClassName.StandardCurveFit:
                 {
                     // Multiplex assays are rejected before any settings are read.
                     if (Assay.containerSampleHandlingSpecified &&
-                        Assay.containerSampleHandling == assayContainerSampleHandling.Multiplex)
+                        Assay.containerSampleHandling == assayContainerSampleHandling.ByPlex)
                     {
                         throw new NotSupportedException(
                             $"Can not apply concentration settings from the section to StandardCurveFit transform because it is not applicable for Multiplex assay");
                     }
 
                     var standardCurveFitSettings = (StandardCurveFitSettings)transform.Settings?.Item;
-                    // Concentrations are replaced only when the table data is JSON. Otherwise the
+                    // Concentrations are replaced only when the table holds standard concentrations. Otherwise the
                     // current settings are returned unchanged.
-                    if (assayTransformsMap.DataType != assaySectionParamTableDataType.Json)
+                    if (assayTransformsMap.DataType != assaySectionParamTableDataType.StandardConcs)
                     {
                         return standardCurveFitSettings;
                     }
@@ -333,7 +333,7 @@ namespace Helpers
                     {
                         // A copy is changed instead of the original, so the shared settings object
                         // from the configuration is not altered.
-                        var newStandardCurveFitSettings = standardCurveFitSettings.CopyReflectionObject();
+                        var newStandardCurveFitSettings = ModelExtensions.CopyReflectionObject(standardCurveFitSettings);
                         newStandardCurveFitSettings.Concentrations = assayTransformsMap.Value;
                         return newStandardCurveFitSettings;
                     }
@@ -341,12 +341,12 @@ namespace Helpers
                     // so null is returned and the settings stay as they are.
                     break;
                 }
-                case ClassName.DilutionSeriesTransform:
+                case ClassName.DilutionFactors:
                 {
                     var transformSettingsDilutionFactors = (TransformSettingsDilutionFactors)transform.Settings?.Item;
-                    // Dilution factors are replaced only for comma-separated table data, and the
+                    // Dilution factors are replaced only for a dilution factors table, and the
                     // existing dilution Types are kept.
-                    if (assayTransformsMap.DataType != assaySectionParamTableDataType.CommaSeparatedValues)
+                    if (assayTransformsMap.DataType != assaySectionParamTableDataType.DilutionFactors)
                     {
                         return transformSettingsDilutionFactors;
                     }

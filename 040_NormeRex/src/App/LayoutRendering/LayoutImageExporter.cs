@@ -9,7 +9,7 @@ using System.Linq;
 namespace App.LayoutRendering
 {
 	/// <summary>
-	/// Renders one matrix as a rank-scaled heatmap and writes it as both PNG and EMF files next to
+	/// Renders one matrix as a heatmap scaled from its lowest to its highest value and writes it as both PNG and EMF files next to
 	/// the report.
 	/// </summary>
 	internal class LayoutImageExporter
@@ -129,9 +129,9 @@ namespace App.LayoutRendering
 			NormeRex.Data.HeatmapSettings.HeatmapScaleSettings heatmapScaleSettings = new NormeRex.Data.HeatmapSettings.HeatmapScaleSettings
 			{
 				AutoScale = true,
-				Function = NormeRex.Data.Xml.MatrixViewHeatMapScaleFunction.Rank
+				Function = NormeRex.Data.Xml.MatrixViewHeatMapScaleFunction.Linear
 			};
-			// AdjustSettings runs after AutoScale and Rank are set, so the scale is fitted to this
+			// AdjustSettings runs after AutoScale and the scale function are set, so the scale is fitted to this
 			// matrix's data.
 			heatmapScaleSettings.AdjustSettings(data, Layout, containerIndex, false);
 			return heatmapScaleSettings;

@@ -17,6 +17,9 @@ using NormeRex.PlugIns.LayoutRendering;
 
 namespace App.LayoutRendering
 {
+    using CultureInfoHolder = NormeRex.Analysis.Expressions.CultureInfoHolder;
+    using NormeRexMeasurementsConstants = NormeRex.Data.Helpers.NormeRexMeasurementsConstants;
+
     class PlateQcReportBuilder
     {
         private readonly PluginsInputStorage _pluginsInputStorage;
@@ -113,7 +116,7 @@ namespace App.LayoutRendering
         private StockImageType getConforms(double pcv, double setPlatePcv)
         {
             // A CV equal to the limit still passes; only a strictly greater CV is red.
-            return pcv > setPlatePcv ? StockImageType.red : StockImageType.Pass_Green;
+            return pcv > setPlatePcv ? StockImageType.Cross16 : StockImageType.Tick16;
         }
 
         /// <summary>
@@ -157,7 +160,7 @@ namespace App.LayoutRendering
             // of the threshold section is reloaded, and a run value overrides the stored one when
             // its TransNum appears in ArrayTransNums. The run value is taken from the same index
             // in TableData.
-            if (PluginsInputStorage.AssayRunDetails.Assay.UserData.TableData.Any())
+            if (PluginsInputStorage.AssayRunDetails.Assay.UserData.TableData?.Any() == true)
             {
                 container.Clear();
                 var ids = sections.First().ParamEntry.Select(x => x.TransNum).ToList();
@@ -194,8 +197,8 @@ namespace App.LayoutRendering
             List<int> flagged = statisticInfo.GetFlaggedPositions(zContainerNum + 1, zMatrixNum + 1);
             int containerIndex = Layout.GetContainerIndexByPlateIndex(zContainerNum);
             Container container = Layout.GetCorrespondingContainer(zContainerNum);
-            int lowestGroup = container.LowestGroupNum(MeasurementType.Plate);
-            int highestGroup = container.HighestGroupNum(MeasurementType.Plate);
+            int lowestGroup = container.LowestGroupNum(NormeRexMeasurementsConstants.UnknownSampleId);
+            int highestGroup = container.HighestGroupNum(NormeRexMeasurementsConstants.UnknownSampleId);
 
             // Only plate-type groups between the lowest and highest group numbers are visited.
             // Flagged groups are skipped, so they get no row in the table.
@@ -206,8 +209,8 @@ namespace App.LayoutRendering
                     // Group numbers start at 1, and the values list is 0-based.
                     var value = values[i - 1];
                     var position = statisticInfo.Layout
-                        .PositionIds(containerIndex, new SampleInfo(MeasurementType.Plate, i, null)).First();
-                    var sampleName = statisticInfo.Layout.SampleName(new SampleInfo(MeasurementType.Plate, i, null));
+                        .PositionIds(containerIndex, new SampleInfo(NormeRexMeasurementsConstants.UnknownSampleId, i, null)).First();
+                    var sampleName = statisticInfo.Layout.SampleName(new SampleInfo(NormeRexMeasurementsConstants.UnknownSampleId, i, null));
                     // The sample name must start with the name of some sample type. The first type
                     // that matches gives the colour, and First throws if none matches.
                     var color = statisticInfo.Layout.SampleTypes.First(x => sampleName.StartsWith(x.Name)).Colour;
@@ -317,10 +320,10 @@ namespace App.LayoutRendering
             var ratio = mean / value;
             if (ratio > min && ratio < max)
             {
-                return StockImageType.Pass_Green;
+                return StockImageType.Tick16;
             }
 
-            return StockImageType.red;
+            return StockImageType.Cross16;
         }
     }
 }

@@ -155,9 +155,9 @@ namespace NormeRex.AnalysisPlugins.PlateQC
 		{
 			return new GroupTable
 			{
-				AutoFit = AutoFitBehavior.Window,
+				AutoFit = AutoFitBehavior.AutoFitToWindow,
 				AutoFitSpecified = true,
-				GroupSeparatorStyle = LineStyle.Thin,
+				GroupSeparatorStyle = LineStyle.Solid,
 				GroupSeparatorStyleSpecified = true,
 				RepOrientation = RepOrientation.Horizontal,
 				RepOrientationSpecified = true,
@@ -211,9 +211,9 @@ namespace NormeRex.AnalysisPlugins.PlateQC
 		{
 			return new GroupTable
 			{
-				AutoFit = AutoFitBehavior.Window,
+				AutoFit = AutoFitBehavior.AutoFitToWindow,
 				AutoFitSpecified = true,
-				GroupSeparatorStyle = LineStyle.Thin,
+				GroupSeparatorStyle = LineStyle.Solid,
 				GroupSeparatorStyleSpecified = true,
 				RepOrientation = RepOrientation.Horizontal,
 				RepOrientationSpecified = true,
@@ -273,9 +273,9 @@ namespace NormeRex.AnalysisPlugins.PlateQC
 		{
 			return new GroupTable
 			{
-				AutoFit = AutoFitBehavior.Window,
+				AutoFit = AutoFitBehavior.AutoFitToWindow,
 				AutoFitSpecified = true,
-				GroupSeparatorStyle = LineStyle.Thin,
+				GroupSeparatorStyle = LineStyle.Solid,
 				GroupSeparatorStyleSpecified = true,
 				RepOrientation = RepOrientation.Horizontal,
 				RepOrientationSpecified = true,
@@ -335,9 +335,9 @@ namespace NormeRex.AnalysisPlugins.PlateQC
 		{
 			return new GroupTable
 			{
-				AutoFit = AutoFitBehavior.Window,
+				AutoFit = AutoFitBehavior.AutoFitToWindow,
 				AutoFitSpecified = true,
-				GroupSeparatorStyle = LineStyle.Thin,
+				GroupSeparatorStyle = LineStyle.Solid,
 				GroupSeparatorStyleSpecified = true,
 				RepOrientation = RepOrientation.Horizontal,
 				RepOrientationSpecified = true,
@@ -457,9 +457,9 @@ namespace NormeRex.AnalysisPlugins.PlateQC
 				CreateTitle("Thresholds", sheetName, "ThresholdsTableTitleText"),
 				new GroupTable
 				{
-					AutoFit = AutoFitBehavior.Window,
+					AutoFit = AutoFitBehavior.AutoFitToWindow,
 					AutoFitSpecified = true,
-					GroupSeparatorStyle = LineStyle.Thin,
+					GroupSeparatorStyle = LineStyle.Solid,
 					GroupSeparatorStyleSpecified = true,
 					RepOrientation = RepOrientation.Horizontal,
 					RepOrientationSpecified = true,

@@ -11,6 +11,7 @@ using NormeRex.LayoutRendering;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.IO;
 using NormeRex.PlugIns.Logging;
+using ReportImage = NormeRex.Data.Report.ReportImage;
 
 namespace NormeRex.Analysis.Serialization
 {
@@ -245,7 +246,7 @@ namespace NormeRex.Analysis.Serialization
             {
                 d++;
 
-                var chartName = ChartHelpers.GenerateChartName(string.Format("Chart{0}", d), e.UTransformNumber, e.UContainerIndex);
+                var chartName = ChartHelpers.GenerateChartName(string.Format("Chart{0}", d), e.TransformNum, e.ContainerNum);
                 var filePath = GetChartFilePath(saveTarget, chartName);
 
                 ContentSaver.Save(e.AnalysisControl, filePath);
@@ -259,14 +260,14 @@ namespace NormeRex.Analysis.Serialization
         }
 
         /// <summary>
-        /// If CalculationsLog is not specified, the level defaults to Low. An unknown enum value
+        /// If CalculationsLog is not specified, the level defaults to Low (the Summary level). An unknown enum value
         /// throws.
         /// </summary>
         private CalculationLogLevel GetCalculationLogLevel()
         {
             if (!MTA.CalculationsLogSpecified)
             {
-                return CalculationLogLevel.Low;
+                return CalculationLogLevel.Summary;
             }
 
             switch (MTA.CalculationsLog)
@@ -274,9 +275,9 @@ namespace NormeRex.Analysis.Serialization
                 case MatrixTransformAnalysisCalculationsLog.None:
                     return CalculationLogLevel.None;
                 case MatrixTransformAnalysisCalculationsLog.All:
-                    return CalculationLogLevel.All;
+                    return CalculationLogLevel.Detailed;
                 case MatrixTransformAnalysisCalculationsLog.Low:
-                    return CalculationLogLevel.Low;
+                    return CalculationLogLevel.Summary;
                 default:
                     throw new ArgumentOutOfRangeException();
             }

@@ -15,12 +15,13 @@ namespace NormeRex.AnalysisPlugins.PlateQC.Models
         }
 
         /// <summary>
-        /// StockImage keeps its enum default when this overload is used.
+        /// StockImage is NoImage (no pass or fail mark) when this overload is used.
         /// </summary>
         public SequenceStats(string mean, string coeffOfVariation)
         {
             Mean = mean;
             Pcv = coeffOfVariation;
+            StockImage = StockImageType.NoImage;
         }
         
         /// <summary>
