@@ -48,8 +48,8 @@ namespace NormeRex.Tests
         }
 
         // One plate read 100 in five wells and 130 in B3, the plug-in loaded as the analysis loads the protocol's plug-in:
-        // it reads the protocol and the run, works out the plate's statistics and renders the plate's heat map beside the
-        // report (B3, the highest reading, red; the others, the lowest, green). The heat map's vector copy (EMF) is sized
+        // it reads the protocol (its limits section) and the run (layout and readings) and renders the plate's heat map
+        // beside the report (B3, the highest reading, red; the others, the lowest, green). The heat map's vector copy (EMF) is sized
         // by the Windows screen's scaling (gdi32's GetDeviceCaps), which Mono does not have: here the run stops there.
         [Fact]
         public void ThePlateQcPlugInRendersThePlatesHeatMap()
@@ -77,7 +77,7 @@ namespace NormeRex.Tests
             Assert.True(red > 100);
         }
 
-        // The statistics report: a reading's notes, limits and tables on its plate's sheet, a row marked pass or fail in
+        // The statistics report: a reading's limits and tables on its plate's sheet, a row marked pass or fail in
         // the table's colour and a row without a mark (no wells to count) yellow, the excluded wells in lines of at most 40
         // characters, and the heat map; a reading without statistics is left out.
         [Fact]
