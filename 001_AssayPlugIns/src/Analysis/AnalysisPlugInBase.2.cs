@@ -3,11 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.XPath;
 using AssayRun;
-using AssayRun.LayoutDetails;
+using static AssayRun.LayoutDetails;
+using AssayRunDetailsAssayUserDataLayoutType = NormeRex.Data.Xml.AssayRunDetailsAssayUserDataLayoutType;
 using AssayRun.Utility;
 using AssayPlugIns.Utility;
 using XmlToExcel;
 using System.Text.RegularExpressions;
+using static MoreLinq.Extensions.GroupAdjacentExtension;
 
 namespace AssayPlugIns.Analysis
 {
@@ -610,7 +612,7 @@ namespace AssayPlugIns.Analysis
                 yield return this.SampleTypes.First(x => x.Id == 6464);
                 yield return this.SampleTypes.First(x => x.Id == 5);
                 yield return this.SampleTypes.First(x => x.Id == 3);
-                yield return this.SampleTypes.First(x => x.Id == 1);
+                // Unused (1) is not listed here: this is the list without the unused type (it has no groups)
                 yield return this.SampleTypes.First(x => x.Id == 2);
                 yield return this.SampleTypes.First(x => x.Id == 4);
                 yield return this.SampleTypes.First(x => x.Id == 10);

@@ -8,11 +8,12 @@ using NormeRex.PlugIns;
 using NormeRex.PlugIns.Interfaces;
 using AssayPlugIns.Utility;
 using AssayPlugIns.Utility.LinqExtensions;
+using NumberFormattingHelpers = AssayRun.NumberFormattingHelpers;
+using StringHelpers = AssayPlugIns.Utility.StringHelpers;
 using System.Xml.Linq;
 using PlugInSettings;
-using AssayPlugIns.Plate;
 using AssayPlugIns.ReportElements;
-using AssayPlugIns.Interpolation;
+using IAnalysisPlugIn = NormeRex.PlugIns.Interfaces.IAnalysisPlugIn;
 
 namespace AssayPlugIns.Analysis
 {
@@ -733,6 +734,10 @@ namespace AssayPlugIns.Analysis
                 Matrix inputMatrix = matrixInput;
                 Matrix outputMatrix = matrixOutput;
 
+                // Each value less the correction, over the first group less the correction (as a
+                // percentage where asked for).
+                Tuple<double, string> processResultPosition(double x) => CalculateNormalisation(quantitativeNormalise.Percentage, x - correctionValue, group1 - correctionValue);
+
                 PopulateMatrixAsSimpleTransformWithReplicates(
                     inputMatrix,
                     outputMatrix,
@@ -963,6 +968,18 @@ namespace AssayPlugIns.Analysis
             {
                 // probably not needed cover for a rogue warning which asks for a multidil type group table
                 typesToEvaluate = typesToEvaluate.Select(a=>a*1000).Distinct().ToArray();
+            }
+
+            // A group of the types evaluated takes the label of each warning its value meets; other
+            // groups get no text.
+            ResultEndpointGroup processWarningsResultPerGroup(SampleType sampleType, int groupNum, ResultEndpointGroup input)
+            {
+                if (!typesToEvaluate.Contains(sampleType.Id) || !input.HasEndpoint)
+                    return new ResultEndpointGroup("");
+                var labels = quantitativeSettings.GroupTable.Warnings.Warning
+                    .Where(warning => EvaluateBoolean(input.Endpoint.Value, EnumHelpers.GetXmlEnumAttributeName(typeof(ComparisonOp), warning.Op), warning.Value))
+                    .Select(warning => warning.Label);
+                return new ResultEndpointGroup(string.Join(", ", labels));
             }
 
             PopulateMatrixAsSimpleTransformWithoutReplicates(

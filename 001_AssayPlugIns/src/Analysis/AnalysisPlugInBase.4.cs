@@ -3,16 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
-using AssayPlugIns.LCMS;
 using AssayRun;
-using NormeRex.PlugIns.Enums;
 using NormeRex.PlugIns.Interfaces;
 using QuavaRia;
-using QuavaRia.Enum;
-using MantaResultsExport;
-using AssayPlugIns.Utility.IO;
-using AssayPlugIns.Utility.Text;
-using AssayPlugIns.Utility.Xml;
+using IAnalysisPlugIn = NormeRex.PlugIns.Interfaces.IAnalysisPlugIn;
 using AssayPlugIns.Utility.LinqExtensions;
 
 namespace AssayPlugIns.Analysis {

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using AssayRun;
 using NormeRex.PlugIns.Interfaces;
+using IAnalysisPlugIn = NormeRex.PlugIns.Interfaces.IAnalysisPlugIn;
+using IAnalysisAdvice = NormeRex.PlugIns.Interfaces.IAnalysisAdvice;
 
 namespace AssayPlugIns.Analysis
 {
@@ -186,7 +188,7 @@ namespace AssayPlugIns.Analysis
                         plateNum
                     );
 
-                    var retVal = GetMultiDilutionFactorsForGroup
+                    var retVal = GetMultiDilutionRatiosForGroup
                     (
                         positions,
                         layoutOriginal,
@@ -214,7 +216,7 @@ namespace AssayPlugIns.Analysis
         /// <param name="layoutOriginal">the original layout of the plate</param>
         /// <param name="dilutionGroups">the dilution factor of each type</param>
         /// <returns>the dilution ratio of each position</returns>
-        protected IEnumerable<string> GetMultiDilutionFactorsForGroup
+        protected IEnumerable<string> GetMultiDilutionRatiosForGroup
         (
             IEnumerable<int> positions,
             List<LayoutDetails.Position> layoutOriginal,

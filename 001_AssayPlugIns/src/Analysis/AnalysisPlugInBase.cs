@@ -8,8 +8,7 @@ using Manta2Integration;
 
 using AssayRun;
 using AssayRun.Utility;
-using AssayRun.AnalysisUtility;
-using AssayRun.LayoutDetails;
+using static AssayRun.LayoutDetails;
 
 using NormeRex.PlugIns.Interfaces;
 using QuavaRia;
@@ -18,6 +17,12 @@ using NormeRex.PlugIns;
 using XmlToExcel;
 using AssayPlugIns.Utility;
 using AssayPlugIns.Utility.LinqExtensions;
+using IAnalysisPlugIn = NormeRex.PlugIns.Interfaces.IAnalysisPlugIn;
+using IAnalysisAdvice = NormeRex.PlugIns.Interfaces.IAnalysisAdvice;
+using AssayRunDetails = NormeRex.Data.Xml.AssayRunDetails;
+using FileHelpers = AssayPlugIns.Utility.FileHelpers;
+using StringHelpers = AssayPlugIns.Utility.StringHelpers;
+using AssayRunDetailsAssayUserDataAnalysisOptions = NormeRex.Data.Xml.AssayRunDetailsAssayUserDataAnalysisOptions;
 
 namespace AssayPlugIns.Analysis
 {
@@ -211,7 +216,7 @@ namespace AssayPlugIns.Analysis
             // The HTML is written only when Calculate produced a document. On failure no HTML file
             // is created and false is returned.
             if (success)
-                XmlToExcelManager.Convert(xmlFilePath, filePathOutput, FileSaveFormat.FilteredHtml);
+                XmlToExcelManager.Convert(xmlFilePath, filePathOutput, FileSaveFormat.Html);
 
             return success;
         }
@@ -244,6 +249,7 @@ namespace AssayPlugIns.Analysis
             return false;
         }
 
+#if MANTA_REPORT // the legacy software's report path: 051's MantaAutomate and MREPORTLib's ReportBuilder are not in (README)
         protected bool BuildReportFromMantaApr(string filePathApr, string filePathRawData, string filePathOutput, bool setupProtocol)
         {
             MantaAutomate mantaAutomate;
@@ -291,6 +297,7 @@ namespace AssayPlugIns.Analysis
             reportBuilder.ReportHelpLinkUrl = "";
             reportBuilder.ReportHelpLinkText = "";
         }
+#endif
 
         protected string CreateTempFilePath(string filePathReportOutput, string suffix)
         {
@@ -439,7 +446,7 @@ namespace AssayPlugIns.Analysis
             }
             else
             {
-                string flagStr = this.AssayRunDetails.Assay.UserData.Flagged.Positions;
+                string flagStr = this.AssayRunDetails.Assay.UserData.Flagged.FirstOrDefault()?.Value;
                 if (!string.IsNullOrEmpty(flagStr))
                 {
                     int[] flagged = flagStr.SplitCsvAsInt();

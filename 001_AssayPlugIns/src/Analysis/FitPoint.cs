@@ -21,6 +21,14 @@ namespace AssayPlugIns.Analysis
             get { return _label; }
         }
 
+        /// <summary>
+        /// The point's label, shown as its tooltip on the chart.
+        /// </summary>
+        public String Tooltip
+        {
+            get { return _label; }
+        }
+
         public String Id
         {
             get { return _id; }

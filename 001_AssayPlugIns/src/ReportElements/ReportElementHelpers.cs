@@ -421,5 +421,28 @@ namespace AssayPlugIns.ReportElements
                                 new XElement("Point", new XAttribute("X", x1), new XAttribute("Y", y1)),
                                 new XElement("Point", new XAttribute("X", x2), new XAttribute("Y", y2)));
         }
+    
+        /// <summary>
+        /// A title cell of an HTML-like table (tr/td rows), spanning numColumns columns and rowSpan rows.
+        /// </summary>
+        public static XElement CreateXmlCellForTableTitle(string tag, int numColumns, int rowSpan, string text)
+        {
+            return new XElement(tag,
+                                numColumns > 1 ? new XAttribute("colspan", numColumns) : null,
+                                rowSpan > 1 ? new XAttribute("rowspan", rowSpan) : null,
+                                new XAttribute("class", "title"),
+                                text);
+        }
+
+        /// <summary>
+        /// A cell of an HTML-like table holding a result as reported, with its colours.
+        /// </summary>
+        public static XElement CreateXmlCellForResultEndpoint(string tag, ResultEndpoint resultEndpoint)
+        {
+            return new XElement(tag,
+                                string.IsNullOrEmpty(resultEndpoint.BackColour) ? null : new XAttribute("BackColour", resultEndpoint.BackColour),
+                                string.IsNullOrEmpty(resultEndpoint.Colour) ? null : new XAttribute("ForeColour", resultEndpoint.Colour),
+                                resultEndpoint.ReportedResult);
+        }
     }
 }

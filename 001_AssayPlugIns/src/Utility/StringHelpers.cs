@@ -418,7 +418,7 @@ namespace AssayPlugIns.Utility
             return SplitCsvAsString(csv, true).Select(item => long.Parse(item)).ToArray();
         }
 
-        public static int[] SplitCsvAsInt(string csv)
+        public static int[] SplitCsvAsInt(this string csv)
         {
             return SplitCsvAsString(csv, true).Select(item => int.Parse(item)).ToArray();
         }
@@ -428,7 +428,7 @@ namespace AssayPlugIns.Utility
             return SplitCsvAsString(csv, true).Select(item => double.Parse(item)).ToArray();
         }
 
-        public static string[] SplitCsvAsString(string csv, bool removeSpace)
+        public static string[] SplitCsvAsString(this string csv, bool removeSpace)
         {
             if (removeSpace)
                 csv = csv.Replace(" ", "");

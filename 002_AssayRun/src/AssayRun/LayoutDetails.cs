@@ -21,8 +21,21 @@ namespace AssayRun
 				this.Group = group;
 			}
 
+			/// <summary>
+			/// The position's row and column (zero-based) in a layout whose grid is known (a user
+			/// layout); 0 in a CSV layout, whose positions stand in grid order already.
+			/// </summary>
+			public Position(int type, int group, int row, int column)
+				: this(type, group)
+			{
+				this.Row = row;
+				this.Column = column;
+			}
+
 			public int Type { get; private set; }
 			public int Group { get; private set; }
+			public int Row { get; private set; }
+			public int Column { get; private set; }
 		}
 
 		public class PlatePositions
@@ -132,7 +145,7 @@ namespace AssayRun
 		/// <summary>
 		/// Also true when no position is used and the type is absent, as both counts are 0.
 		/// </summary>
-		public static bool IsTypeOnlyTypeUsed(List<PlatePositions> platePositions, int type, int plateNum)
+		public static bool IsTypeOnlyTypeUsed(this List<PlatePositions> platePositions, int type, int plateNum)
 		{
 			var numPositionsOfType = LayoutDetails.GetNumPositionsOfType(platePositions, type, plateNum);
 			var numPositionsUsed = LayoutDetails.GetNumPositionsUsed(platePositions, plateNum);
@@ -155,7 +168,7 @@ namespace AssayRun
 			return GetNumReplicatesOfGroup(lPlates, type, group, plateNum);
 		}
 
-		public static int GetNumReplicatesOfGroup(List<PlatePositions> platePositions, int type, int group, int plateNum)
+		public static int GetNumReplicatesOfGroup(this List<PlatePositions> platePositions, int type, int group, int plateNum)
 		{
 			var list = platePositions.GetPositionsForPlate(plateNum);
 
@@ -166,7 +179,7 @@ namespace AssayRun
 		/// True when each group of the type occupies exactly one position, and also when the type
 		/// is absent. Throws for UnusedType through GetNumGroupsOfType.
 		/// </summary>
-		public static bool AreAllGroupsOfTypeSinglet(List<PlatePositions> platePositions, int type, int plateNum)
+		public static bool AreAllGroupsOfTypeSinglet(this List<PlatePositions> platePositions, int type, int plateNum)
 		{
 			var numGroups = GetNumGroupsOfType(platePositions, type, plateNum);
 			var numReplicates = GetNumPositionsOfType(platePositions, type, plateNum);
@@ -174,7 +187,7 @@ namespace AssayRun
 			return (numGroups == numReplicates);
 		}
 
-		public static IEnumerable<int> GetPositionsOfGroup(List<LayoutDetails.PlatePositions> platePositions, int type, int group, int plateNum)
+		public static IEnumerable<int> GetPositionsOfGroup(this List<LayoutDetails.PlatePositions> platePositions, int type, int group, int plateNum)
 		{
 			var positions = platePositions.GetPositionsForPlate(plateNum);
 
@@ -222,7 +235,7 @@ namespace AssayRun
 			return GetNumGroupsOfType(lPlates, type, plateNum);
 		}
 
-		public static int GetNumGroupsOfType(List<PlatePositions> platePositions, int type, int plateNum)
+		public static int GetNumGroupsOfType(this List<PlatePositions> platePositions, int type, int plateNum)
 		{
 			if (type == LayoutDetails.UnusedType)
 				throw new ArgumentException("type cannot be unused");
@@ -378,7 +391,7 @@ namespace AssayRun
 			if (layoutPositions.Length != userLayout.LayoutDimensions.Height * userLayout.LayoutDimensions.Width)
 				throw new System.InvalidProgramException("Current implementation assumes a LayoutPos for every position");
 
-			var positions = layoutPositions.Select(pos => new Position(pos.TypeId, pos.Group));
+			var positions = layoutPositions.Select((pos, i) => new Position(pos.TypeId, pos.Group, i / userLayout.LayoutDimensions.Width, i % userLayout.LayoutDimensions.Width));
 			var platePositions = new PlatePositions(positions.ToList<Position>(), plateNum);
 			return platePositions;
 		}
@@ -392,7 +405,7 @@ namespace AssayRun
 			// A full list is taken in array order and its Ids are ignored.
 			if (layoutPositions.Length == numPositionsTotal)
 			{
-				var positions = layoutPositions.Select(pos => new Position(pos.TypeId, pos.Group));
+				var positions = layoutPositions.Select((pos, i) => new Position(pos.TypeId, pos.Group, i / userLayout.LayoutDimensions.Width, i % userLayout.LayoutDimensions.Width));
 				return new PlatePositions(positions.ToList<Position>(), plateNum);
 			}
 			else
@@ -402,11 +415,11 @@ namespace AssayRun
 				// entry.
 				var positions = new Position[numPositionsTotal];
 				for (int i = 0; i < numPositionsTotal; i++)
-					positions[i] = new Position(LayoutDetails.UnusedType, 0);
+					positions[i] = new Position(LayoutDetails.UnusedType, 0, i / userLayout.LayoutDimensions.Width, i % userLayout.LayoutDimensions.Width);
 
 				foreach (var pos in layoutPositions)
 				{
-					positions[pos.Id - 1] = new Position(pos.TypeId, pos.Group);
+					positions[pos.Id - 1] = new Position(pos.TypeId, pos.Group, (pos.Id - 1) / userLayout.LayoutDimensions.Width, (pos.Id - 1) % userLayout.LayoutDimensions.Width);
 				}
 
 				return new PlatePositions(positions.ToList<Position>(), plateNum);

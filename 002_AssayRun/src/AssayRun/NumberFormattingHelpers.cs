@@ -33,5 +33,15 @@ namespace AssayRun
                     return SignificantFigures(value, numberFormattingOptions.Places);
             }
         }
+
+        /// <summary>
+        /// The number as written by its formatting options, read back (rounded to the figures or places).
+        /// </summary>
+        public static double FormatToDouble(double value, NumberFormattingOptions numberFormattingOptions)
+        {
+            if (double.IsNaN(value) || double.IsInfinity(value))
+                return value;
+            return double.Parse(Format(value, numberFormattingOptions), NumberStyles.Float, CultureInfo.CurrentCulture);
+        }
     }
 }

@@ -27,7 +27,10 @@ namespace AssayRun
 
         public bool HasValue => this.value.HasValue;
 
-        public double Value => this.value.Value;
+        /// <summary>
+        /// NaN when the result is a text (NA, flagged, a label).
+        /// </summary>
+        public double Value => this.value ?? double.NaN;
 
         public NumberFormattingOptions NumberFormattingOptions { get; private set; }
 
@@ -43,6 +46,16 @@ namespace AssayRun
                     return NumberFormattingHelpers.Format(this.value.Value, this.NumberFormattingOptions ?? NumberFormattingOptions.SigFigs(4));
                 return this.label ?? NATEXT;
             }
+        }
+
+        public static ResultEndpoint CreateNA()
+        {
+            return new ResultEndpoint(NATEXT);
+        }
+
+        public bool IsNA()
+        {
+            return !this.HasValue && this.ReportedResult == NATEXT;
         }
 
         public static ResultEndpoint CreateFlagged()

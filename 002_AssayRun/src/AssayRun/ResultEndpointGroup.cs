@@ -24,6 +24,33 @@ namespace AssayRun
             this.Container = container;
         }
 
+        /// <summary>
+        /// A group's single value, with no replicates.
+        /// </summary>
+        public ResultEndpointGroup(double endpoint, NumberFormattingOptions numberFormattingOptions)
+            : this(new ResultEndpoint(endpoint, numberFormattingOptions))
+        {
+        }
+
+        /// <summary>
+        /// A group reported as a text (a label), with no value and no replicates.
+        /// </summary>
+        public ResultEndpointGroup(string label)
+            : this(new ResultEndpoint(label))
+        {
+        }
+
+        /// <summary>
+        /// A group of replicates (in the order of the positions) with its endpoint already made.
+        /// </summary>
+        public ResultEndpointGroup(ResultEndpoint endpoint, List<ResultEndpoint> replicates, int[] positions, int container)
+            : this(endpoint)
+        {
+            this.Replicates = replicates;
+            this.Positions = positions;
+            this.Container = container;
+        }
+
         ResultEndpointGroup(ResultEndpoint endpoint)
         {
             this.Endpoint = endpoint;
@@ -37,6 +64,11 @@ namespace AssayRun
         public bool HasReplicates => this.Replicates.Count > 0;
 
         /// <summary>
+        /// The group has a value to report (not NA, flagged or a label).
+        /// </summary>
+        public bool HasEndpoint => this.Endpoint.HasValue;
+
+        /// <summary>
         /// The replicates' positions (zero-based wells), or null for a group with no wells.
         /// </summary>
         public int[] Positions { get; private set; }
@@ -44,6 +76,11 @@ namespace AssayRun
         public int Container { get; private set; }
 
         public IEnumerable<double> ReplicatesNotFlaggedValues => this.Replicates.Where(x => x.HasValue).Select(x => x.Value);
+
+        public static ResultEndpointGroup CreateNA()
+        {
+            return new ResultEndpointGroup(ResultEndpoint.CreateNA());
+        }
 
         public static ResultEndpointGroup CreateFlagged()
         {

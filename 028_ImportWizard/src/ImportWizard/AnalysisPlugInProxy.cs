@@ -10,6 +10,12 @@ namespace ImportWizard
     using NormeRex.PlugIns.Interfaces;
     using NormeRex.PlugIns.Logging;
     using NormeRex.PlugIns.Saam;
+    using IAnalysisPlugIn = NormeRex.PlugIns.Interfaces.IAnalysisPlugIn;
+    using IAnalysisAdvice = NormeRex.PlugIns.Interfaces.IAnalysisAdvice;
+    using PluginSaamMessageInfo = NormeRex.PlugIns.Saam.PluginSaamMessageInfo;
+    using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
+    using StringConcatenator = BuildInfo.StringConcatenator;
+    using NormeRex.Common;
 
     /// <summary>
     /// Deriving from MarshalByRefObject means callers in another AppDomain reach this object

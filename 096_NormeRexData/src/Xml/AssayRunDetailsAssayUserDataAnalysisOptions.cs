@@ -14,5 +14,12 @@ namespace NormeRex.Data.Xml
 		/// <remarks/>
 		[XmlIgnore]
 		public bool IsImportFileCertifiedSpecified { get; set; }
+
+		/// <summary>Whether the legacy analysis plug-ins add warnings for unknown samples (001's AnalysisPlugInBase).</summary>
+		[XmlAttribute]
+		public bool IncludeUnknownSampleWarnings { get; set; }
+
+		[XmlIgnore]
+		public bool IncludeUnknownSampleWarningsSpecified { get; set; }
 	}
 }

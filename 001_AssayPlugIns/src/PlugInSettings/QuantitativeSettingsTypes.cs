@@ -1,0 +1,213 @@
+using System.Xml.Serialization;
+
+namespace PlugInSettings {
+    // The enums and element classes QuantitativeSettings.cs names and does not declare, written from
+    // the analysis plug-ins that read them (001's Analysis, Utility/PluginSettingsHelpers.cs).
+
+    /// <summary>
+    /// How a column's numbers are written: significant figures, decimal places or exponent form,
+    /// with the number of figures or places at the end of the name (see AnalysisPlugInBase.GetNumberFormatting).
+    /// </summary>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex/plugins")]
+    public enum NumericalFormatMethod {
+        SigFigs2,
+        SigFigs3,
+        SigFigs4,
+        SigFigs5,
+        SigFigs6,
+        DecimalPlaces0,
+        DecimalPlaces1,
+        DecimalPlaces2,
+        DecimalPlaces3,
+        DecimalPlaces4,
+        DecimalPlaces5,
+        DecimalPlaces6,
+        Exponent1,
+        Exponent2,
+        Exponent3,
+        Exponent4,
+    }
+
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex/plugins")]
+    public enum QuantitativeTableReplicateOrientation {
+        Horizontal,
+        Vertical,
+        OneGroupPerRow,
+    }
+
+    /// <summary>
+    /// The operator of a validation rule, written in the settings as its symbol (the report shows
+    /// the symbol, AnalysisPlugInBase.GetBooleanGroupExpressionOp).
+    /// </summary>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex/plugins")]
+    public enum ComparisonOp {
+        [XmlEnum("<")]
+        LessThan,
+        [XmlEnum("<=")]
+        LessThanOrEqual,
+        [XmlEnum(">")]
+        GreaterThan,
+        [XmlEnum(">=")]
+        GreaterThanOrEqual,
+        [XmlEnum("=")]
+        Equal,
+        [XmlEnum("!=")]
+        NotEqual,
+    }
+
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex/plugins")]
+    public enum InterpretationExpressionOP {
+        [XmlEnum("<")]
+        LessThan,
+        [XmlEnum("<=")]
+        LessThanOrEqual,
+        [XmlEnum(">")]
+        GreaterThan,
+        [XmlEnum(">=")]
+        GreaterThanOrEqual,
+        [XmlEnum("=")]
+        Equal,
+        [XmlEnum("!=")]
+        NotEqual,
+    }
+
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex/plugins")]
+    public enum BooleanGroupExpressionLeftEvaluationType {
+        Average,
+        EachReplicateReportOne,
+        NumNotFlaggedReplicates,
+    }
+
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex/plugins")]
+    public enum ValidationTableType {
+        Full,
+        Simple,
+        None,
+    }
+
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex/plugins")]
+    public enum ValidationAdviceType {
+        Warning,
+        Error,
+    }
+
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex/plugins")]
+    public enum QuantitativeNormaliseType {
+        Absolute,
+        SingleGroupWithCorrection,
+        Normalise,
+    }
+
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex/plugins")]
+    public enum QuantitativeLDLMethod {
+        Raw,
+        Concentration,
+        InterpolatedRaw,
+        RawAndConcentration,
+        RawAndInterpolated,
+    }
+
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex/plugins")]
+    public enum FitMethod {
+        LinearRegression,
+        PointToPoint,
+        CubicSpline,
+        CubicRegression,
+        [XmlEnum("4PL")]
+        Item4PL,
+        [XmlEnum("5PL")]
+        Item5PL,
+        FallingExponential,
+        MichaelisMenten,
+    }
+
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex/plugins")]
+    public enum WeightMethod {
+        None,
+        [XmlEnum("1/X")]
+        Item1OverX,
+        [XmlEnum("1/X^2")]
+        Item1OverXSquared,
+        [XmlEnum("1/Y")]
+        Item1OverY,
+        [XmlEnum("1/Y^2")]
+        Item1OverYSquared,
+        [XmlEnum("X^2")]
+        XSquared,
+        [XmlEnum("Y^2")]
+        YSquared,
+        [XmlEnum("X*10")]
+        XTimes10,
+        [XmlEnum("Y*10")]
+        YTimes10,
+    }
+
+    /// <summary>
+    /// Whether the fit's starting parameters are estimated from the data (MantaFit.InitialEstimateMethod).
+    /// </summary>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex/plugins")]
+    public enum QuantitativeFitParameterEstimates {
+        Default,
+        Method1,
+    }
+
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex/plugins")]
+    public enum AxesAxisID {
+        X,
+        Y,
+    }
+
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex/plugins")]
+    public enum AxesAxisType {
+        Lin,
+        Log,
+    }
+
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex/plugins")]
+    public class QuantitativeCurveDataTable {
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public NumericalFormatMethod NumericalFormattingPercentRecovery { get; set; }
+
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool NumericalFormattingPercentRecoverySpecified { get; set; }
+    }
+
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex/plugins")]
+    public class QuantitativeGroupTable {
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string TableTitle { get; set; }
+
+        public QuantitativeGroupTableWarnings Warnings { get; set; }
+    }
+
+    /// <summary>
+    /// The warnings column of the group table: the rules tested on the groups of the sample types
+    /// listed (comma separated), each on the data matrix it names.
+    /// </summary>
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex/plugins")]
+    public class QuantitativeGroupTableWarnings {
+        [System.Xml.Serialization.XmlElementAttribute("Warning")]
+        public QuantitativeGroupTableWarningsWarning[] Warning { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string SampleTypes { get; set; }
+    }
+
+    /// <summary>
+    /// One warning: a group whose value meets "Op Value" is labelled with Label.
+    /// </summary>
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex/plugins")]
+    public class QuantitativeGroupTableWarningsWarning {
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string Data { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public ComparisonOp Op { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public double Value { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string Label { get; set; }
+    }
+}

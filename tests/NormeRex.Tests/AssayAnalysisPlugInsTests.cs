@@ -1,0 +1,165 @@
+namespace NormeRex.Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Globalization;
+    using System.IO;
+    using System.Linq;
+    using System.Reflection;
+    using System.Runtime.Remoting.Messaging;
+    using System.Runtime.Remoting.Proxies;
+    using System.Text;
+    using System.Xml.Linq;
+    using NormeRex.PlugIns;
+    using NormeRex.PlugIns.Configuration;
+    using NormeRex.PlugIns.Logging;
+    using Xunit;
+
+    /// <summary>
+    /// 001's analysis plug-ins as the Analysis program runs them: 028's AnalysisPlugInProxy creates the
+    /// plug-in by assembly and class name through the plug-in factory, gives it the protocol and the
+    /// run details file, builds the report and logs the plug-in's advice.
+    /// </summary>
+    public class AssayAnalysisPlugInsTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "AssayAnalysisPlugInsTests_" + Guid.NewGuid().ToString("N"));
+        private readonly List<string> loggedErrors = new List<string>();
+
+        public AssayAnalysisPlugInsTests()
+        {
+            Directory.CreateDirectory(folder);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(folder, true);
+        }
+
+        // A 3 x 2 plate: two blanks, the standard, three unknowns; the standard's concentration is 10.
+        private const string Layout = "3,1,3,1,2,1,5,1,5,2,5,3";
+        private const string Readings = "0.05 0.05 1.05\n0.55 0.30 0.80";
+
+        [Fact]
+        public void SingleStandardWorksOutTheUnknownsFromTheBlankCorrectedStandard()
+        {
+            var report = RunSingleStandard(flagged: null, out bool built);
+
+            Assert.True(built);
+            // Blank 0.05, standard 1.05 - 0.05 = 1.0 for 10 ng/mL: an unknown of 0.30 - 0.05 = 0.25 is 2.5 ng/mL.
+            Assert.Equal(5.0, ConcentrationOf(report, "Unknown1"), 6);
+            Assert.Equal(2.5, ConcentrationOf(report, "Unknown2"), 6);
+            Assert.Equal(7.5, ConcentrationOf(report, "Unknown3"), 6);
+            var header = report.Descendants("GroupTable").Single().Element("Header").Elements("Col").Select(x => x.Value).ToList();
+            Assert.Contains("Raw", header);
+            Assert.Contains("Raw\n(Corrected)", header);
+            Assert.Equal("Conc. (ng/mL)", header.Last());
+            Assert.Empty(loggedErrors);
+        }
+
+        [Fact]
+        public void SingleStandardGivesNoReportAndAdvisesWhenItsStandardIsFlagged()
+        {
+            var report = RunSingleStandard(flagged: "3", out bool built);
+
+            Assert.False(built);
+            Assert.Null(report);
+            var advice = Assert.Single(loggedErrors);
+            Assert.StartsWith("Plugin Advice Tip (Warning): The analysis could not be performed.", advice);
+            Assert.Contains("standard positions have been flagged", advice);
+        }
+
+        private XDocument RunSingleStandard(string flagged, out bool built)
+        {
+            var runDetailsPath = Path.Combine(folder, "run.assayRunDetails.xml");
+            File.WriteAllText(runDetailsPath, RunDetailsXml(flagged));
+            var reportPath = Path.Combine(folder, "run.Report.xml");
+
+            var container = new DependencyContainer();
+            container.RegisterInstance(Fake<INormeRexDesktopLocations>(("get_PluginsFolder", _ => folder)));
+            container.RegisterInstance<IPlugInFactory>(new NormeRex.Factory.PlugInFactory());
+            container.RegisterInstance(Fake<ILog>(("Error", args => { loggedErrors.Add((string)args[0]); return null; })));
+            container.RegisterInstance(Fake<IAnalysisSaamService>());
+
+            var proxyType = typeof(AssayPlugIns.Analysis.AnalysisPlugInBase).Assembly.GetType("ImportWizard.AnalysisPlugInProxy", true);
+            var proxy = Activator.CreateInstance(proxyType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { container }, CultureInfo.InvariantCulture);
+            Invoke(proxy, "InitializePlugIn", typeof(AssayPlugIns.Analysis.AnalysisPlugInBase).Assembly.Location, "AssayPlugIns.SingleStandard");
+            Invoke(proxy, "ConfigureAssay", AssayXml(), runDetailsPath, new Dictionary<string, string>());
+            built = (bool)Invoke(proxy, "BuildReport", reportPath);
+            if (!built)
+                Invoke(proxy, "LogAdvice");
+            return File.Exists(reportPath) ? XDocument.Load(reportPath) : null;
+        }
+
+        private static double ConcentrationOf(XDocument report, string sampleName)
+        {
+            var row = report.Descendants("GroupTable").Single().Elements("Row")
+                .Single(r => r.Elements("Col").Any(c => c.Value == sampleName));
+            return double.Parse(row.Elements("Col").Last().Value, CultureInfo.CurrentCulture);
+        }
+
+        private static object Invoke(object target, string method, params object[] args)
+        {
+            try
+            {
+                return target.GetType().GetMethod(method).Invoke(target, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                throw e.InnerException;
+            }
+        }
+
+        private static string RunDetailsXml(string flagged)
+        {
+            return $@"<AssayRunDetails>
+  <Assay ArrayTransNums='1'>
+    <UserData>
+      <RawData IsGridMode='true' NumPlates='1'><Contents>{Readings}</Contents></RawData>
+      <Layout IsMultiple='false' Type='Default'><Data>{Layout}</Data></Layout>
+      <TableData>10</TableData>
+      {(flagged == null ? "" : $"<Flagged><Positions>{flagged}</Positions></Flagged>")}
+    </UserData>
+  </Assay>
+</AssayRunDetails>";
+        }
+
+        /// <summary>
+        /// The protocol's layout lists every sample type the plug-ins order their groups by.
+        /// </summary>
+        private static string AssayXml()
+        {
+            var ids = Enumerable.Range(0, 20).Select(i => i * 100).Concat(new[] { 6464, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15 });
+            var names = new Dictionary<int, string> { { 1, "Unused" }, { 2, "Standard" }, { 3, "Blank" }, { 4, "Control" }, { 5, "Unknown" } };
+            var types = new StringBuilder();
+            foreach (var id in ids)
+                types.AppendFormat("<SampleType Id='{0}' Name='{1}' Colour='White' />", id, names.TryGetValue(id, out var name) ? name : "Type" + id);
+            return $"<assay><Layouts Width='3' Height='2'><SampleTypes>{types}</SampleTypes></Layouts><PlugIn Type='SingleStandard' /></assay>";
+        }
+
+        private static T Fake<T>(params (string Method, Func<object[], object> Answer)[] answers)
+        {
+            return (T)new FakeProxy(typeof(T), answers.ToDictionary(a => a.Method, a => a.Answer)).GetTransparentProxy();
+        }
+
+        private class FakeProxy : RealProxy
+        {
+            private readonly Dictionary<string, Func<object[], object>> answers;
+
+            public FakeProxy(Type type, Dictionary<string, Func<object[], object>> answers) : base(type)
+            {
+                this.answers = answers;
+            }
+
+            public override IMessage Invoke(IMessage message)
+            {
+                var call = (IMethodCallMessage)message;
+                var method = (MethodInfo)call.MethodBase;
+                var args = call.Args.ToArray();
+                var result = answers.TryGetValue(method.Name, out var answer)
+                    ? answer(args)
+                    : method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+                return new ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
+            }
+        }
+    }
+}
