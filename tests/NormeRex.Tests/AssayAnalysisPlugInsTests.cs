@@ -68,10 +68,31 @@ namespace NormeRex.Tests
             Assert.Contains("standard positions have been flagged", advice);
         }
 
+        [Fact]
+        public void KineticLysisChartsEachWellWithTheEndOfItsLagPhase()
+        {
+            // Two wells read over 8 cycles (each cycle the whole 2 x 1 layout): the first rises and falls back, the second keeps rising.
+            var cycles = new[] { "0.1 0.1", "0.1 0.2", "0.2 0.3", "0.6 0.4", "1.0 0.5", "1.0 0.6", "0.5 0.7", "0.1 0.8" };
+            var runDetails = RunDetailsXml(null, string.Join("\n", cycles), "5,1,5,2", "");
+            var report = RunPlugIn("AssayPlugIns.KineticLysis", AssayXml(2, 1, "KineticLysis"), runDetails, out bool built);
+
+            Assert.True(built);
+            var charts = report.Root.Elements("Chart").ToList();
+            Assert.Equal(2, charts.Count);
+            var texts = report.Root.Elements("Text").Select(t => t.Value).ToList();
+            Assert.Contains("Crossing point was reached at X = 8", texts);
+            Assert.Contains("Crossing point was not reached", texts);
+        }
+
         private XDocument RunSingleStandard(string flagged, out bool built)
         {
+            return RunPlugIn("AssayPlugIns.SingleStandard", AssayXml(3, 2, "SingleStandard"), RunDetailsXml(flagged, Readings, Layout, "<TableData>10</TableData>"), out built);
+        }
+
+        private XDocument RunPlugIn(string className, string assayXml, string runDetailsXml, out bool built)
+        {
             var runDetailsPath = Path.Combine(folder, "run.assayRunDetails.xml");
-            File.WriteAllText(runDetailsPath, RunDetailsXml(flagged));
+            File.WriteAllText(runDetailsPath, runDetailsXml);
             var reportPath = Path.Combine(folder, "run.Report.xml");
 
             var container = new DependencyContainer();
@@ -82,8 +103,8 @@ namespace NormeRex.Tests
 
             var proxyType = typeof(AssayPlugIns.Analysis.AnalysisPlugInBase).Assembly.GetType("ImportWizard.AnalysisPlugInProxy", true);
             var proxy = Activator.CreateInstance(proxyType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { container }, CultureInfo.InvariantCulture);
-            Invoke(proxy, "InitializePlugIn", typeof(AssayPlugIns.Analysis.AnalysisPlugInBase).Assembly.Location, "AssayPlugIns.SingleStandard");
-            Invoke(proxy, "ConfigureAssay", AssayXml(), runDetailsPath, new Dictionary<string, string>());
+            Invoke(proxy, "InitializePlugIn", typeof(AssayPlugIns.Analysis.AnalysisPlugInBase).Assembly.Location, className);
+            Invoke(proxy, "ConfigureAssay", assayXml, runDetailsPath, new Dictionary<string, string>());
             built = (bool)Invoke(proxy, "BuildReport", reportPath);
             if (!built)
                 Invoke(proxy, "LogAdvice");
@@ -109,14 +130,14 @@ namespace NormeRex.Tests
             }
         }
 
-        private static string RunDetailsXml(string flagged)
+        private static string RunDetailsXml(string flagged, string readings, string layout, string tableData)
         {
             return $@"<AssayRunDetails>
   <Assay ArrayTransNums='1'>
     <UserData>
-      <RawData IsGridMode='true' NumPlates='1'><Contents>{Readings}</Contents></RawData>
-      <Layout IsMultiple='false' Type='Default'><Data>{Layout}</Data></Layout>
-      <TableData>10</TableData>
+      <RawData IsGridMode='true' NumPlates='1'><Contents>{readings}</Contents></RawData>
+      <Layout IsMultiple='false' Type='Default'><Data>{layout}</Data></Layout>
+      {tableData}
       {(flagged == null ? "" : $"<Flagged><Positions>{flagged}</Positions></Flagged>")}
     </UserData>
   </Assay>
@@ -126,14 +147,14 @@ namespace NormeRex.Tests
         /// <summary>
         /// The protocol's layout lists every sample type the plug-ins order their groups by.
         /// </summary>
-        private static string AssayXml()
+        private static string AssayXml(int width, int height, string plugIn)
         {
             var ids = Enumerable.Range(0, 20).Select(i => i * 100).Concat(new[] { 6464, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15 });
             var names = new Dictionary<int, string> { { 1, "Unused" }, { 2, "Standard" }, { 3, "Blank" }, { 4, "Control" }, { 5, "Unknown" } };
             var types = new StringBuilder();
             foreach (var id in ids)
                 types.AppendFormat("<SampleType Id='{0}' Name='{1}' Colour='White' />", id, names.TryGetValue(id, out var name) ? name : "Type" + id);
-            return $"<assay><Layouts Width='3' Height='2'><SampleTypes>{types}</SampleTypes></Layouts><PlugIn Type='SingleStandard' /></assay>";
+            return $"<assay><Layouts Width='{width}' Height='{height}'><SampleTypes>{types}</SampleTypes></Layouts><PlugIn Type='{plugIn}' /></assay>";
         }
 
         private static T Fake<T>(params (string Method, Func<object[], object> Answer)[] answers)

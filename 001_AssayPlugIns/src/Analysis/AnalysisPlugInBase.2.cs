@@ -501,6 +501,9 @@ namespace AssayPlugIns.Analysis
 
         protected int GetNumGroupsOfType(int type, int plateNum)
         {
+            // Unused positions make no sample group (the layout's count refuses the unused type).
+            if (type == LayoutDetails.UnusedType)
+                return 0;
             return this.LayoutListPlatePositionsForReport.GetNumGroupsOfType(type, plateNum);
         }
 
@@ -612,7 +615,7 @@ namespace AssayPlugIns.Analysis
                 yield return this.SampleTypes.First(x => x.Id == 6464);
                 yield return this.SampleTypes.First(x => x.Id == 5);
                 yield return this.SampleTypes.First(x => x.Id == 3);
-                // Unused (1) is not listed here: this is the list without the unused type (it has no groups)
+                yield return this.SampleTypes.First(x => x.Id == 1);
                 yield return this.SampleTypes.First(x => x.Id == 2);
                 yield return this.SampleTypes.First(x => x.Id == 4);
                 yield return this.SampleTypes.First(x => x.Id == 10);

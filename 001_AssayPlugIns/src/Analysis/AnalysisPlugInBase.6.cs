@@ -54,8 +54,12 @@ namespace AssayPlugIns.Analysis
 
         /// <summary>
         /// The analysis itself: the report document, or null when it could not be made (the advice says why).
+        /// A plug-in that builds its reports itself (through the interface) has no calculation here.
         /// </summary>
-        protected abstract XDocument Calculate();
+        protected virtual XDocument Calculate()
+        {
+            return null;
+        }
 
         public virtual bool Import(string uploadedFileName, string uniqueUploadedFilePath, out string html)
         {
@@ -394,17 +398,28 @@ namespace AssayPlugIns.Analysis
 
         #region Containers and positions
 
-        protected string GetContainerReferenceForUserRaw(int container)
+        public static string GetContainerReferenceForUserRaw(int container)
         {
             return string.Format("Layout {0}", container + 1);
         }
 
         /// <summary>
-        /// "on Layout n" when the run has several plates; nothing with one.
+        /// The container (zero-based) as the user knows it, for a text: "(Layout n)".
         /// </summary>
-        protected string GetContainerReferenceForUser(int plateNum)
+        public static string GetContainerReferenceForUser(int plateNum)
         {
-            return GetNumPlates() > 1 ? "on " + GetContainerReferenceForUserRaw(plateNum) : "";
+            return string.Format("({0})", GetContainerReferenceForUserRaw(plateNum));
+        }
+
+        /// <summary>
+        /// The sample name of the group at a position (zero-based) of the plate; "" for an unused position.
+        /// </summary>
+        protected string GetSampleIdForPos(int position, int plateNum)
+        {
+            var layoutPosition = this.LayoutListPlatePositionsForReport.GetPositionsForPlate(plateNum)[position];
+            if (layoutPosition.Type == LayoutDetails.UnusedType)
+                return "";
+            return GetSampleName(layoutPosition.Type, layoutPosition.Group, plateNum);
         }
 
         /// <summary>

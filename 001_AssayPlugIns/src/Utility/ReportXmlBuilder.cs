@@ -9,7 +9,15 @@ namespace AssayPlugIns.Utility
     {
         public static XElement CreateDataPointElement(double x, double y)
         {
-            return new XElement("Point", new XAttribute("X", x), new XAttribute("Y", y));
+            return new XElement("Point", new XAttribute("X", FormatDataPointValue(x)), new XAttribute("Y", FormatDataPointValue(y)));
+        }
+
+        /// <summary>
+        /// A data point's value as the report writes it: round-trip, in the invariant culture.
+        /// </summary>
+        public static string FormatDataPointValue(double value)
+        {
+            return value.ToString("R", System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 }

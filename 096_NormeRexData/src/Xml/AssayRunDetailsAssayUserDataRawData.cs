@@ -27,5 +27,9 @@ namespace NormeRex.Data.Xml
 		public MetaDataData[] Meta { get; set; }
 		[XmlArrayItem("Data", IsNullable = false)]
 		public MetaDataData[] CertificationMetaData { get; set; }
+
+		/// <summary>The raw data file of the run, relative to the system's Root (the legacy plug-ins' run details, 230).</summary>
+		[XmlAttribute]
+		public string RawDataFilePath { get; set; }
 	}
 }

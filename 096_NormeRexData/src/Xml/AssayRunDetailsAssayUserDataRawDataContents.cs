@@ -12,5 +12,9 @@ namespace NormeRex.Data.Xml
 		/// <remarks/>
 		[XmlText]
 		public string Value { get; set; }
+
+		/// <summary>The file the readings were uploaded from (the legacy plug-ins' run details).</summary>
+		[XmlAttribute]
+		public string UploadedFilePath { get; set; }
 	}
 }

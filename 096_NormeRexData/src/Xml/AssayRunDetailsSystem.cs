@@ -20,5 +20,9 @@ namespace NormeRex.Data.Xml
 		/// <remarks/>
 		[XmlAttribute]
 		public string DecimalSeparator { get; set; }
+
+		/// <summary>The folder the run's relative file paths start from (the legacy plug-ins' run details, 230).</summary>
+		[XmlAttribute]
+		public string Root { get; set; }
 	}
 }
