@@ -3,11 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.XPath;
 using AssayRun;
-using AssayRun.LayoutDetails;
+using static AssayRun.LayoutDetails;
+using AssayRunDetailsAssayUserDataLayoutType = NormeRex.Data.Xml.AssayRunDetailsAssayUserDataLayoutType;
 using AssayRun.Utility;
 using AssayPlugIns.Utility;
 using XmlToExcel;
 using System.Text.RegularExpressions;
+using static MoreLinq.Extensions.GroupAdjacentExtension;
 
 namespace AssayPlugIns.Analysis
 {
@@ -499,6 +501,9 @@ namespace AssayPlugIns.Analysis
 
         protected int GetNumGroupsOfType(int type, int plateNum)
         {
+            // Unused positions make no sample group (the layout's count refuses the unused type).
+            if (type == LayoutDetails.UnusedType)
+                return 0;
             return this.LayoutListPlatePositionsForReport.GetNumGroupsOfType(type, plateNum);
         }
 
