@@ -45,7 +45,7 @@ namespace ImportWizard
         private readonly ILog _log;
         private readonly IAnalysisSaamService _analysisSaamService;
 
-        private IAnalysisPlugIn _analysisPlugIn;
+        private NormeRex.PlugIns.Interfaces.IAnalysisPlugIn _analysisPlugIn;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="AnalysisPlugInProxy"/> class.
@@ -225,7 +225,7 @@ namespace ImportWizard
         /// <param name="plugInId">The plug in id.</param>
         /// <param name="plugInFileName">Name of the plug in file.</param>
         /// <returns>Created instance of IAnalysisPlugIn.</returns>
-        private IAnalysisPlugIn CreateAndInitializePlugInInstance(string plugInId, string plugInFileName)
+        private NormeRex.PlugIns.Interfaces.IAnalysisPlugIn CreateAndInitializePlugInInstance(string plugInId, string plugInFileName)
         {
             // The loading message is written before the arguments are checked, so it also appears
             // for a blank id.
@@ -241,7 +241,7 @@ namespace ImportWizard
 
             try
             {
-                var plugin = PlugInFactory.LoadAndCreatePlugIn<IAnalysisPlugIn>(
+                var plugin = PlugInFactory.LoadAndCreatePlugIn<NormeRex.PlugIns.Interfaces.IAnalysisPlugIn>(
                     FullyQualifyPlugInFilename(plugInId), plugInFileName);
                 Log.Debug(LogPluginLoaded);
                 return plugin;

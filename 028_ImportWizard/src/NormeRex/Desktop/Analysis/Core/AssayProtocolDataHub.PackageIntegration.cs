@@ -302,7 +302,7 @@ namespace NormeRex.Desktop.Analysis.Core
             return assay;
         }
 
-        private void ProcessTransformParameters(Layout layoutDetails, Containers<double> measurements)
+        private void ProcessTransformParameters(NormeRex.Data.Layout.LayoutDetails.Layout layoutDetails, Containers<double> measurements)
         {
             // The table data builder is ensured before the loop, because each header's table is
             // loaded before its parameter is updated.
@@ -389,7 +389,7 @@ namespace NormeRex.Desktop.Analysis.Core
 
         private ISaamProvider SaamProvider { get { return Container.Resolve<ISaamProvider>(); } }
 
-        private ILocalSettingsProvider LocalSettings { get { return Container.Resolve<ILocalSettingsProvider>(); } }
+        private NormeRex.PlugIns.Configuration.ILocalSettingsProvider LocalSettings { get { return Container.Resolve<NormeRex.PlugIns.Configuration.ILocalSettingsProvider>(); } }
 
         private IMessageBoxManager MessageBoxManager { get { return Container.Resolve<IMessageBoxManager>(); } }
 

@@ -3,34 +3,21 @@ using System.Linq;
 using System.Windows;
 
 using ImportWizard;
-using NormeRex.Analysis.ContextMenus;
 using NormeRex.Data;
-using NormeRex.Data.CalibratedValue;
-using NormeRex.Data.EditingContext;
-using NormeRex.Data.Exceptions;
-using NormeRex.Data.Extensions;
 using NormeRex.Data.Import;
 using NormeRex.Data.Layout;
 using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Rack;
-using NormeRex.Data.Serialization;
 using NormeRex.Data.Xml;
-using NormeRex.Desktop.Analysis.Messages.ImportHistory;
-using NormeRex.Desktop.Analysis.Messages.SelectionMode;
-using NormeRex.Desktop.Analysis.Messages.ViewUpdates;
 using NormeRex.Desktop.Analysis.Models;
-using NormeRex.Desktop.Analysis.Sql;
-using NormeRex.Desktop.Controls.Workspace;
 using NormeRex.Macro;
 using NormeRex.Macro.Desktop;
-using NormeRex.Macro.Desktop.Extensions;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Configuration;
 using NormeRex.PlugIns.ImportMethod;
 using NormeRex.PlugIns.IO;
 using NormeRex.PlugIns.Logging;
-using NormeRex.Rack.Desktop.MessageHandlers;
 using System.Collections.Generic;
 using NormeRex.Desktop.Security;
 
@@ -174,7 +161,7 @@ namespace NormeRex.Desktop.Analysis.Core
 		/// <summary>
 		/// Gets the current use layout.
 		/// </summary>
-		public Layout CurrentLayout => _baseLayout.ToLayoutSequence(ActiveContainerCollection.NumPositions);
+		public NormeRex.Data.Layout.LayoutDetails.Layout CurrentLayout => _baseLayout.ToLayoutSequence(ActiveContainerCollection.NumPositions);
 
 		public BaseLayout CurrentBaseLayout => _baseLayout;
 

@@ -5,13 +5,10 @@ using System.IO;
 using System.Linq;
 using NormeRex.Common.Desktop;
 using NormeRex.Data;
-using NormeRex.Data.AppSettings;
 using NormeRex.Data.Layout;
 using static NormeRex.Data.Layout.LayoutDetails;
-using NormeRex.Data.Layout.WorkingVolumes;
-using NormeRex.Data.ModelProviding;
 using NormeRex.Data.Xml;
-using NormeRex.Desktop.Analysis.Annotations;
+using JetBrains.Annotations;
 using NormeRex.PlugIns.Configuration;
 using NormeRex.PlugIns.IO;
 
@@ -83,10 +80,10 @@ namespace NormeRex.Desktop.Analysis.Models
             // The cast matches the conversion chosen by the same RackMode flag in Initialize.
             return config.RackMode
                 ? IsValidLayout((RackLayout)layout, config)
-                : IsValidLayout((Layout)layout, config);
+                : IsValidLayout((NormeRex.Data.Layout.LayoutDetails.Layout)layout, config);
         }
 
-        private static bool IsValidLayout(Layout layout, ConfigParameters config)
+        private static bool IsValidLayout(NormeRex.Data.Layout.LayoutDetails.Layout layout, ConfigParameters config)
         {
             // A layout with several containers is rejected unless multiple-container mode is
             // allowed.
