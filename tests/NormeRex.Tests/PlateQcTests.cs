@@ -2,7 +2,6 @@ namespace NormeRex.Tests
 {
     using System;
     using System.Collections.Generic;
-    using System.Drawing;
     using System.IO;
     using System.Linq;
     using NormeRex.Analysis.Serialization;
@@ -24,7 +23,7 @@ namespace NormeRex.Tests
     /// file and asked for its XML report (App.LayoutRendering.PlateQcReportBuilder over 173's PluginsInputStorage); and
     /// 173's storage mapping a run's table onto the protocol's analysis (TransformConfigurator) and its result saver.
     /// </summary>
-    public class PlateQcTests : IClassFixture<XDisplayFixture>, IDisposable
+    public class PlateQcTests : IDisposable
     {
         private readonly string _root = Path.Combine(Path.GetTempPath(), "plateqc-" + Guid.NewGuid().ToString("N"));
 
@@ -47,34 +46,25 @@ namespace NormeRex.Tests
             if (Directory.Exists(_root)) Directory.Delete(_root, true);
         }
 
-        // One plate read 100 in five wells and 130 in B3, the plug-in loaded as the analysis loads the protocol's plug-in:
-        // it reads the protocol (its limits section) and the run (layout and readings) and renders the plate's heat map
-        // beside the report (B3, the highest reading, red; the others, the lowest, green). The heat map's vector copy (EMF) is sized
-        // by the Windows screen's scaling (gdi32's GetDeviceCaps), which Mono does not have: here the run stops there.
+        // The plug-in loaded as the analysis loads the protocol's plug-in (by assembly path and class name), given a protocol
+        // without its limits section and a run (layout and readings): it reads both, and the report builder refuses the
+        // protocol before any statistics are reported. (A full run renders the plate's heat map, which needs an X display
+        // under Mono, and its vector copy, which needs Windows' gdi32: see the README, 040's row.)
         [Fact]
-        public void ThePlateQcPlugInRendersThePlatesHeatMap()
+        public void ThePlateQcPlugInRefusesAProtocolWithoutItsLimits()
         {
             var plugIn = new PlugInFactory().LoadAndCreatePlugIn<IAnalysisPlugIn>(typeof(LiquidHandling).Assembly.Location,
                 "NormeRex.AnalysisPlugins.PlateQC.LiquidHandling");
-            plugIn.StoreAssayXml(PlateQcAssay().SerializeToString());
+            var assay = PlateQcAssay();
+            assay.sections = new assaySection[0];
+            plugIn.StoreAssayXml(assay.SerializeToString());
             plugIn.LoadRunDetails(RunDetailsFile(Run(null, null)));
             var reportPath = Path.Combine(_root, "plate.report.xml");
 
-            Assert.Throws<EntryPointNotFoundException>(() => plugIn.BuildXmlReport(reportPath));
+            var error = Assert.Throws<ArgumentNullException>(() => plugIn.BuildXmlReport(reportPath));
 
-            int red = 0, green = 0;
-            using (var heatmap = new Bitmap(Path.Combine(_root, "plate.report-img00.png")))
-            {
-                for (var x = 0; x < heatmap.Width; x++)
-                for (var y = 0; y < heatmap.Height; y++)
-                {
-                    var colour = heatmap.GetPixel(x, y).ToArgb();
-                    if (colour == Color.Red.ToArgb()) red++;
-                    if (colour == Color.Green.ToArgb()) green++;
-                }
-            }
-            Assert.InRange(green, 4 * red, 6 * red);
-            Assert.True(red > 100);
+            Assert.Equal("Cannot find section with \"THRESHOLD\" Id in *.assay.xml file.", error.ParamName);
+            Assert.False(File.Exists(reportPath));
         }
 
         // The statistics report: a reading's limits and tables on its plate's sheet, a row marked pass or fail in
