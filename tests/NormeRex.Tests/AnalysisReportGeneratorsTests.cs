@@ -110,6 +110,21 @@ namespace NormeRex.Tests
             Assert.Equal(new[] { true, false }, texts.Select(t => t.Bold));
         }
 
+        // A report script item is run by 080's default report script (072's dependencies); what the script writes is read as
+        // report XML, and output that is not XML is refused: the item is the error, with what the parser found.
+        [Fact]
+        public void AReportScriptsOutputThatIsNotXmlIsRefused()
+        {
+            var items = new ReportItemBase[] { new ScriptReport { Id = "S", Code = "Out.WriteXml(\"<Text>Checked\");" } };
+            var processor = Processor("x > 45", Dependencies(null, new Saam()), items, out _);
+
+            var result = processor.Process();
+
+            var text = Assert.IsType<ReportText>(Assert.Single(result.Report.Items));
+            Assert.Equal("{S - Report.xml document is invalid: The 'Text' start tag on line 2 position 2 does not match the end tag of 'Report'}",
+                string.Join("", text.Text));
+        }
+
         // With the electronic signatures switched off (enhanced security off), the signatures table is a red notice saying so.
         [Fact]
         public void TheElectronicSignaturesTableSaysWhenEnhancedSecurityIsOff()
@@ -131,10 +146,11 @@ namespace NormeRex.Tests
         private IAnalysisDependencies Dependencies(string code, IAnalysisSaamService saam)
         {
             var scriptPath = Path.Combine(root, "CalculationStarted.script.xml");
-            File.WriteAllText(scriptPath, "<Script xmlns:b=\"http://schemas.example/ScriptBase\"><b:Code>" + code + "</b:Code></Script>");
+            if (code != null)
+                File.WriteAllText(scriptPath, "<Script xmlns:b=\"http://schemas.example/ScriptBase\"><b:Code>" + code + "</b:Code></Script>");
             var container = new DependencyContainer();
             container.RegisterInstance<IScriptFolderData>(new ScriptFolder(scriptPath));
-            container.RegisterInstance<INormeRexDesktopLocations>(Fake<INormeRexDesktopLocations>());
+            container.RegisterInstance((INormeRexDesktopLocations)new FakeProxy(typeof(INormeRexDesktopLocations), root).GetTransparentProxy());
             container.RegisterInstance<ILog>(new Log());
             container.RegisterInstance<IAssayData>(Fake<IAssayData>());
             container.RegisterInstance(new AnalysisLaunchParameters());
@@ -229,7 +245,7 @@ namespace NormeRex.Tests
             public string[] GlobalScriptFilePaths => new string[0];
             public string LocalEventScriptsFolder => null;
             public string GlobalEventScriptsFolder => null;
-            public string LocalAssembliesFolder => null;
+            public string LocalAssembliesFolder => Path.GetDirectoryName(ScriptFilePaths[0]);
             public string ScriptLogsFile => null;
             public event EventHandler PathsUpdated;
         }

@@ -154,11 +154,9 @@ namespace NormeRex.Analysis.Core.Generators
             var xmlReport = reportItem as XmlReport;
             if (xmlReport != null)
                 return new ReportXmlGenerator(GeneratorContext, xmlReport);
-#if GENERATORS_OF_ANOTHER_MODEL_VERSION
             var scriptReport = reportItem as ScriptReport;
             if (scriptReport != null)
                 return new ScriptGenerator(GeneratorContext, scriptReport);
-#endif
 #if GENERATORS_OF_ANOTHER_MODEL_VERSION
             var transformsConfigurationReport = reportItem as TransformsConfigurationReport;
             if (transformsConfigurationReport != null)

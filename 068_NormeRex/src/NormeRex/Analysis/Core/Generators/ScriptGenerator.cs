@@ -67,18 +67,18 @@ namespace NormeRex.Analysis.Core.Generators
                 // element is left out of the report and is not shown as an error.
                 if (paprmsr.ReportXmlNodes is null || !paprmsr.ReportXmlNodes.Any())   // if script result is empty, return no table
                 {
-                    var loggerScriptEmptyResult = loggerStartScript.Write("Executed report script did not return any report items. Report element is excluded from the report", CalculationLogLevel.Info);
+                    var loggerScriptEmptyResult = loggerStartScript.Write("Executed report script did not return any report items. Report element is excluded from the report", CalculationLogLevel.Detailed);
                     yield break;
                 }
             }
-            var loggerScriptSuccess = loggerStartScript.Write("Script parsed successfully", CalculationLogLevel.Info);
+            var loggerScriptSuccess = loggerStartScript.Write("Script parsed successfully", CalculationLogLevel.Detailed);
 
             // create the table for the report
             var scriptData = CreateScriptTableData();
             // This has to run before the count is logged, because the count reports how many
             // elements were converted.
             ConvertXmlNodesToTableCells(paprmsr, scriptData);
-            var loggerScriptGeneration = loggerStartScript.Write($"Generated {scriptData.ReportElements.Count} report element{(scriptData.ReportElements.Count == 1 ? "" : "s")}.", CalculationLogLevel.Info);
+            var loggerScriptGeneration = loggerStartScript.Write($"Generated {scriptData.ReportElements.Count} report element{(scriptData.ReportElements.Count == 1 ? "" : "s")}.", CalculationLogLevel.Detailed);
             // Return the created tables
             yield return scriptData;
         }
@@ -101,9 +101,9 @@ namespace NormeRex.Analysis.Core.Generators
             {
                 // Each XML string is parsed and validated before it is added. Macros are applied
                 // only to elements that passed.
-                if (ReportElementXmlHelper.TryParseAndValidateAll(xmlString, out var errorMessage, out var reportElements))
+                if (global::Charting.ReportXmlParser.TryParseReport(xmlString, out var errorMessage, out var reportElements))
                 {
-                    ReportElementMacrosHelper.ApplyMacros(reportElements, _reportItem.Id, _reportItem.SheetName);
+                    global::Charting.ReportHelpers.ApplyIdPrefix(reportElements, _reportItem.Id, _reportItem.SheetName);
                     scriptData.ReportElements.AddRange(reportElements);
                 }
                 else
