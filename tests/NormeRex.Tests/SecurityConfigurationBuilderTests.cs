@@ -233,15 +233,19 @@ namespace NormeRex.Tests
         }
 
         [Fact]
-        public void FolderWithoutItsUsersFileIsNotBuilt()
+        public void FolderWithoutItsUsersFileIsBuiltFromTheDefaultUsersFile()
         {
-            // Without the stored users file the builder falls back to the embedded default files, which stand
-            // nowhere in this build: the build fails rather than yielding a configuration without administrators
+            // Without the stored users file the builder falls back to the embedded default Users.xml (170's Assets):
+            // no administrators, the default group, local accounts
             WriteRegistry(new SecurityConfiguration());
             gateway.WriteSystemConfiguration(SystemConfiguration("AuthenticationClass", GroupAuthenticationClass));
 
-            var error = Assert.Throws<ArgumentNullException>(() => Builder().Build(false));
-            Assert.Equal("users", error.ParamName);
+            var read = Builder().Build(false);
+
+            Assert.Equal(AuthenticationMethod.MAD, read.Authentication.Method);
+            Assert.Equal(string.Empty, read.Administrators.Primary);
+            Assert.Equal(SecuritySettings.DefaultUsersGroupName, read.Authentication.Group);
+            Assert.Equal(AuthenticationContext.Local, read.Authentication.Context);
         }
     }
 }
