@@ -736,7 +736,8 @@ namespace AssayPlugIns.Analysis
 
                 // Each value less the correction, over the first group less the correction (as a
                 // percentage where asked for).
-                Tuple<double, string> processResultPosition(double x) => CalculateNormalisation(quantitativeNormalise.Percentage, x - correctionValue, group1 - correctionValue);
+                ResultEndpoint processResultPosition(SampleType sampleType, int groupNum, ResultEndpoint input) =>
+                    PerformOperationOnReplicate(input, x => CalculateNormalisation(quantitativeNormalise.Percentage, x - correctionValue, group1 - correctionValue), matrixOutput.NumberFormattingOptions);
 
                 PopulateMatrixAsSimpleTransformWithReplicates(
                     inputMatrix,

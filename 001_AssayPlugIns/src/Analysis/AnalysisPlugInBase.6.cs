@@ -48,9 +48,9 @@ namespace AssayPlugIns.Analysis
         protected delegate ResultEndpointGroup ProcessGroupWithInputAndFormatting(int sampleType, int groupNum, ResultEndpointGroup input, NumberFormattingOptions numberFormattingOptions);
 
         /// <summary>
-        /// A result worked out from one value (a replicate or a group's value): a value, or NaN with a text.
+        /// A replicate's result worked out from the input replicate of its sample group.
         /// </summary>
-        protected delegate Tuple<double, string> ProcessPositionWithInput(double input);
+        protected delegate ResultEndpoint ProcessPositionWithInput(SampleType sampleType, int groupNum, ResultEndpoint input);
 
         /// <summary>
         /// The analysis itself: the report document, or null when it could not be made (the advice says why).
@@ -269,7 +269,8 @@ namespace AssayPlugIns.Analysis
             matrixOutput.NumberFormattingOptions = NumberFormattingOptions.SigFigs(3);
             var matrixRaw = new Matrix(matrixOutput.NumColumns) { NumberFormattingOptions = matrixOutput.NumberFormattingOptions };
             PopulateRawDataEndpointMatrix(matrixRaw, plateNum);
-            PopulateMatrixAsSimpleTransformWithReplicates(matrixRaw, matrixOutput, x => CreateTupleForValidResult(x - blankAverage), plateNum);
+            PopulateMatrixAsSimpleTransformWithReplicates(matrixRaw, matrixOutput,
+                (sampleType, groupNum, input) => PerformOperationOnReplicate(input, x => CreateTupleForValidResult(x - blankAverage), matrixOutput.NumberFormattingOptions), plateNum);
             return matrixOutput;
         }
 
@@ -293,20 +294,32 @@ namespace AssayPlugIns.Analysis
         }
 
         /// <summary>
-        /// Each replicate and the group's value worked out from the input's; a group without
-        /// replicates stays as it is (flagged, NA).
+        /// A replicate's result from its value; a replicate with no value (flagged, NA) stays as it is.
+        /// </summary>
+        protected static ResultEndpoint PerformOperationOnReplicate(ResultEndpoint replicate, Func<double, Tuple<double, string>> operation, NumberFormattingOptions numberFormattingOptions)
+        {
+            if (!replicate.HasValue)
+                return replicate;
+            return CreateResultEndpoint(operation(replicate.Value), numberFormattingOptions);
+        }
+
+        /// <summary>
+        /// Each replicate worked out from the input's replicate of the same sample group, the group's
+        /// value the mean of the results; a group without replicates (flagged) stays as it is.
         /// </summary>
         protected void PopulateMatrixAsSimpleTransformWithReplicates(Matrix input, Matrix output, ProcessPositionWithInput process, int plateNum = 0)
         {
             output.Clear();
-            foreach (var group in input)
+            int index = 0;
+            foreach (var sampleGroup in GetSampleGroups(plateNum))
             {
+                var group = input[index++];
                 if (!group.HasReplicates)
                 {
-                    output.Add(group.HasEndpoint ? new ResultEndpointGroup(CreateResultEndpoint(process(group.Endpoint.Value), output.NumberFormattingOptions), new List<ResultEndpoint>(), group.Positions, group.Container) : group);
+                    output.Add(group);
                     continue;
                 }
-                var replicates = group.Replicates.Select(rep => CreateResultEndpoint(process(rep.Value), output.NumberFormattingOptions)).ToList();
+                var replicates = group.Replicates.Select(rep => process(sampleGroup.Item1, sampleGroup.Item2, rep)).ToList();
                 var values = replicates.Where(x => x.HasValue).Select(x => x.Value).ToArray();
                 var endpoint = values.Length == 0 ? ResultEndpoint.CreateNA() : new ResultEndpoint(values.Average(), output.NumberFormattingOptions);
                 output.Add(new ResultEndpointGroup(endpoint, replicates, group.Positions, group.Container));
