@@ -69,6 +69,31 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void SingleStandardReportsNAForAGroupWhoseOnlyWellWasNotRead()
+        {
+            var report = RunPlugIn("AssayPlugIns.SingleStandard", AssayXml(3, 2, "SingleStandard"),
+                RunDetailsXml(null, "0.05 0.05 1.05\n0.55 - 0.80", Layout, "<TableData>10</TableData>"), out bool built);
+
+            Assert.True(built);
+            Assert.Equal(5.0, ConcentrationOf(report, "Unknown1"), 6);
+            var unread = report.Descendants("GroupTable").Single().Elements("Row").Single(r => r.Elements("Col").Any(c => c.Value == "Unknown2"));
+            Assert.Equal("NA", unread.Elements("Col").Last().Value);
+        }
+
+        [Fact]
+        public void KineticChartsChartTheFirstWellOverItsCycles()
+        {
+            var runDetails = RunDetailsXml(null, "0.1 0.9\n0.2 0.8\n0.4 0.7", "5,1,5,2", "");
+            var report = RunPlugIn("AssayPlugIns.KineticCharts", AssayXml(2, 1, "KineticCharts"), runDetails, out bool built);
+
+            Assert.True(built);
+            var chart = Assert.Single(report.Root.Elements("Chart"));
+            Assert.Equal("Position 1", chart.Attribute("Title").Value);
+            var ys = chart.Descendants("Point").Select(p => double.Parse(p.Attribute("Y").Value, CultureInfo.InvariantCulture)).ToArray();
+            Assert.Equal(new[] { 0.1, 0.2, 0.4 }, ys);
+        }
+
+        [Fact]
         public void KineticLysisChartsEachWellWithTheEndOfItsLagPhase()
         {
             // Two wells read over 8 cycles (each cycle the whole 2 x 1 layout): the first rises and falls back, the second keeps rising.
