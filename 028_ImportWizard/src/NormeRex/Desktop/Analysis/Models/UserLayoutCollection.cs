@@ -60,7 +60,7 @@ namespace NormeRex.Desktop.Analysis.Models
             var filePathsAndLayouts = FileOperations.Execute(LayoutFileOperations.ImportUserLayouts, directoryPath);
             // Only layouts of the current mode's type are loaded; rack mode also decides which
             // conversion and validation run below.
-            var layoutType = _configParameters.RackMode ? LayoutType.RackLayout : LayoutType.Layout;
+            var layoutType = _configParameters.RackMode ? LayoutType.Rack : LayoutType.Plate;
             var userLayouts = filePathsAndLayouts.GetUserLayoutsOfTypes(layoutType);
             foreach (var userLayout in userLayouts)
             {
