@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using NormeRex.Data;
+using NormeRex.Data.Layout;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns.Configuration;
 using NormeRex.PlugIns.PropertyGrid;
@@ -25,7 +26,7 @@ namespace NormeRex.MatrixTransform.EditorControl
         {
             return new TransformSettingsDilutionFactors
             {
-                Types = SampleTypes.Contains((int)SampleType.Unknown)
+                Types = SampleTypes.Contains((int)KnownSampleTypes.Unknown)
                     ? "5"
                     : string.Empty,
             };
@@ -43,7 +44,7 @@ namespace NormeRex.MatrixTransform.EditorControl
                     new TransformContentItem
                     {
                         Name = "Factor",
-                        Type = TransformContentItemType.Parameter
+                        Type = TransformContentItemType.SampleTableColumn
                     }
                 }
             };

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using NormeRex.Data;
 using NormeRex.Data.MatrixTransform;
+using NormeRex.Data.Layout;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns.Configuration;
 using NormeRex.PlugIns.PropertyGrid;
@@ -13,7 +14,7 @@ namespace NormeRex.MatrixTransform.EditorControl
     internal class DoseResponseCurvesTransformGenerator : TransformGeneratorBase
     {
         public DoseResponseCurvesTransformGenerator(IReadOnlyList<int> sampleTypes, IExternalContext externalContext, SupportedMeasurements supporterMeasurements, ICommonSettings pws)
-            : base(sampleTypes, externalContext, supporterMeasurements, pws, ClassName.DoseResponseCurvesTransform)
+            : base(sampleTypes, externalContext, supporterMeasurements, pws, ClassName.DoseResponseCurves)
         {
         }
 
@@ -25,8 +26,8 @@ namespace NormeRex.MatrixTransform.EditorControl
         {
             return new DoseResponseCurvesSettings
             {
-                FitMethod = FitMethod.Logistic4PLRegression,
-                Type = $"{TransformInformationHelper.GetLayoutSampleTypeValueOrDefault(SampleTypes, (int)SampleType.Unknown)}",
+                FitMethod = FitMethod.Item4PL,
+                Type = $"{TransformInformationHelper.GetLayoutSampleTypeValueOrDefault(SampleTypes, (int)KnownSampleTypes.Unknown)}",
                 Doses = CommonSettings.DefaultConcentrations,
                 ResponseForDoseCalculation = "1",
                 TableSampleIcons = TableSampleIcons.Colors

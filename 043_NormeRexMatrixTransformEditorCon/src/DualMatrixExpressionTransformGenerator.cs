@@ -19,7 +19,7 @@ namespace NormeRex.MatrixTransform.EditorControl
         protected override object CreateTransformSettingsItem()
         {
             // "x - y" subtracts the second matrix from the first as a working starting point.
-            return new TransformSettingsDualMatrixExpression { Value = "x - y" };
+            return new TransformSettingsDualMatrixExpression { Expression = "x - y" };
         }
     }
 }

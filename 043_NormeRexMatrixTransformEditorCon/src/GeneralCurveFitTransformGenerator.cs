@@ -26,10 +26,10 @@ namespace NormeRex.MatrixTransform.EditorControl
         {
             return new GeneralCurveFitSettings
             {
-                FitMethod = FitMethod.Logistic4PLRegression,
+                FitMethod = FitMethod.Item4PL,
                 XAxisTitle = "X",
                 YAxisTitle = "Y",
-                CalculateFrom = CurveFitCalculateFrom.Y,
+                CalculateFrom = CurveFitCalculateFrom.Average,
                 Calibrators = new[]
                 {
                     new GeneralCurveFitCalibratorsData
@@ -139,7 +139,7 @@ namespace NormeRex.MatrixTransform.EditorControl
                 FactorSpecified = true,
                 Factor = CommonSettings.DefaultFactor,
                 OperationSpecified = true,
-                Operation = MultiplexSettingsOperation.divide,
+                Operation = PlexesOperation.Divide,
                 Container = Enumerable.Repeat(0, GetCurrentNumberOfContainers())
                     .Select(_ => new MultiplexSettingsContainer
                     {

@@ -18,7 +18,7 @@ namespace NormeRex.MatrixTransform.EditorControl
         protected override object CreateTransformSettingsItem()
         {
             // "x" passes values through unchanged as the starting expression.
-            return new TransformSettingsMatrixExpression { Value = "x" };
+            return new TransformSettingsMatrixExpression { Expression = "x" };
         }
     }
 }

@@ -21,7 +21,7 @@ namespace NormeRex.MatrixTransform.EditorControl
       {
          // Only these two report kinds are referenced from matrix report contents, so any other
          // kind needs no change.
-         if ( !( reportItem is SamplesTableReport || reportItem is MatrixDataReport ) )
+         if ( !( reportItem is SampleTableReport || reportItem is MatrixTableReport ) )
          {
             return;
          }
@@ -32,7 +32,7 @@ namespace NormeRex.MatrixTransform.EditorControl
             {
                // Samples tables are listed in SampleTableIds; matrix data reports in
                // MatrixTableIds.
-               if ( reportItem is SamplesTableReport )
+               if ( reportItem is SampleTableReport )
                {
                   matrix.ReportContents.SampleTableIds = UpdateTableIdsCsv( matrix.ReportContents.SampleTableIds, oldReportId, newReportId );
                }

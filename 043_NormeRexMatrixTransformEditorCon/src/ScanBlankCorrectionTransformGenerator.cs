@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using NormeRex.Data;
+using NormeRex.Data.Layout;
 using NormeRex.Data.MatrixTransform;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns.Configuration;
@@ -27,7 +28,7 @@ namespace NormeRex.MatrixTransform.EditorControl
             return new TransformSettingsScanBlankCorrection
             {
                 BlankGroup = "1",
-                BlankType = (byte)TransformInformationHelper.GetLayoutSampleTypeValueOrDefault(SampleTypes, (int)SampleType.Blank),
+                BlankType = (byte)TransformInformationHelper.GetLayoutSampleTypeValueOrDefault(SampleTypes, (int)KnownSampleTypes.Blank),
                 BlankTypeSpecified = true,
             };
         }

@@ -101,7 +101,7 @@ namespace NormeRex.MatrixTransform.EditorControl
                 FactorSpecified = true,
                 Factor = CommonSettings.DefaultFactor,
                 OperationSpecified = true,
-                Operation = MultiplexSettingsOperation.divide,
+                Operation = PlexesOperation.Divide,
                 Container = Enumerable.Repeat(0, GetCurrentNumberOfContainers())
                     .Select(_ => new MultiplexSettingsContainer
                     {

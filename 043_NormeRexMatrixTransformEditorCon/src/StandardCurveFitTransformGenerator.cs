@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using NormeRex.Data;
 using NormeRex.Data.MatrixTransform;
+using NormeRex.Data.Layout;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns.Configuration;
 using NormeRex.PlugIns.PropertyGrid;
@@ -22,12 +23,12 @@ namespace NormeRex.MatrixTransform.EditorControl
         {
             return new StandardCurveFitSettings
             {
-                FitMethod = FitMethod.Logistic4PLRegression,
-                StandardType = TransformInformationHelper.GetLayoutSampleTypeValueOrDefault(SampleTypes, (int)SampleType.Standard),
+                FitMethod = FitMethod.Item4PL,
+                StandardType = TransformInformationHelper.GetLayoutSampleTypeValueOrDefault(SampleTypes, (int)KnownSampleTypes.Standard),
                 Concentrations = CommonSettings.DefaultConcentrations,
                 XAxisTitle = "Concentration",
                 Item = SupportedMeasurements.UsePlexContainers ? GeneratePlexConcentrations() : null,
-                CalculateFrom = CurveFitCalculateFrom.Y,
+                CalculateFrom = CurveFitCalculateFrom.Average,
                 BestFitSearch = CommonSettings.BestFitSearch,
                 OutOfRange = TransformGenerationUtility.GetDefaultOutOfRangeSettings()
             };
@@ -108,7 +109,7 @@ namespace NormeRex.MatrixTransform.EditorControl
                 FactorSpecified = true,
                 Factor = CommonSettings.DefaultFactor,
                 OperationSpecified = true,
-                Operation = MultiplexSettingsOperation.divide,
+                Operation = PlexesOperation.Divide,
                 Container = Enumerable.Repeat(0, GetCurrentNumberOfContainers())
                     .Select(_ => new MultiplexSettingsContainer
                     {

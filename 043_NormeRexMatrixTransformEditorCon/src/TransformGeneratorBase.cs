@@ -51,8 +51,8 @@ namespace NormeRex.MatrixTransform.EditorControl
             ClassName = TransformClassName,
             Matrices = new TransformMatrices()
             {
-               Input = new int[transform.InputMatrixTypes.Count],
-               Output = new int[transform.OutputMatrixTypes.Count]
+               Input = new InputMatrix[transform.InputMatrixTypes.Count],
+               Output = new OutputMatrix[transform.OutputMatrixTypes.Count]
             },
             Settings = new TransformSettings()
             { 

@@ -22,7 +22,7 @@ namespace NormeRex.MatrixTransform.EditorControl
       {
          return new TransformSettingsXYReductionFitParameter()
          {
-            Parameter = "R2"
+            Parameter = CurveParameter.R2
          };
       }
    }

@@ -2,9 +2,15 @@ namespace NormeRex.Tests
 {
     using System;
     using System.Collections.Generic;
+    using System.ComponentModel;
+    using System.Linq;
     using System.Reflection;
+    using NormeRex.Data;
     using NormeRex.Data.Xml;
+    using NormeRex.Data.Xml.ScriptEditorConfiguration;
     using NormeRex.MatrixTransform.EditorControl.Helpers;
+    using NormeRex.PlugIns.Configuration;
+    using NormeRex.PlugIns.PropertyGrid;
     using Xunit;
 
     /// <summary>
@@ -99,6 +105,113 @@ namespace NormeRex.Tests
             TransformsSettingsHelper.GetPercentageValues(new Dictionary<int, int> { { 25, 2 }, { 24, 0 } }, out p0, out p100);
             Assert.Equal("NSB1", p0);
             Assert.Equal("100", p100);
+        }
+
+        private static readonly Assembly Editor = typeof(TransformsSettingsHelper).Assembly;
+
+        private static object New(string type, params object[] args) =>
+            Activator.CreateInstance(Editor.GetType("NormeRex.MatrixTransform.EditorControl." + type, true),
+                BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, args, null);
+
+        private static object Call(object target, string method, params object[] args) =>
+            target.GetType().GetMethod(method).Invoke(target, args);
+
+        /// <summary>
+        /// The hub's AddTransform, as far as the model goes: the factory's generator makes the transform, the collection
+        /// builder chooses its inputs and places it, and the matrix settings factory makes its outputs' settings.
+        /// </summary>
+        private static Transform AddTransform(MatrixTransformAnalysis model, object factory, ClassName className, int position)
+        {
+            var transform = (Transform)Call(factory, "Create", className);
+            Call(New("AnalysisExtensions.TransformCollectionBuilder", model), "Insert", transform, position);
+            var matrices = ((IEnumerable<MatrixSettings>)Call(New("MatrixSettingsFactory", model), "Create", transform)).ToArray();
+            Call(New("AnalysisExtensions.MatrixCollectionBuilder", model), "Insert", matrices, position);
+            return transform;
+        }
+
+        private static object Factory(params int[] layoutSampleTypes) =>
+            New("TransformFactory", (IReadOnlyList<int>)layoutSampleTypes, new Context(),
+                new SupportedMeasurements(new Matrix[0], 12, 8), new Settings());
+
+        private static MatrixTransformAnalysis Protocol() => new MatrixTransformAnalysis
+        {
+            Raw = new[] { new RawMatrix { Id = "Raw1", Name = "Raw1", Type = RawMatrixType.Endpoint } },
+            Matrices = new[] { new MatrixSettings { Id = "Raw1", ReportContents = new MatrixReportContents { SampleTableReplicates = MatrixTransformAnalysisMatrixReportContentsSampleTableReplicates.Average } } }
+        };
+
+        [Fact]
+        public void TheGeneratorsBuildATransformChainIntoTheProtocol()
+        {
+            var model = Protocol();
+            var factory = Factory(2, 3, 5);
+
+            var blank = AddTransform(model, factory, ClassName.BlankCorrection, 0);
+            var expression = AddTransform(model, factory, ClassName.MatrixExpression, 1);
+            // A transform put in between: the following transform's input is routed onto its output.
+            var factor = AddTransform(model, factory, ClassName.Factor, 1);
+
+            Assert.Equal(new[] { blank, factor, expression }, model.Transforms.Transform);
+            Assert.Equal("Raw1", blank.Matrices.Input.Single().Id);
+            Assert.Equal(blank.Matrices.Output.Single().Id, factor.Matrices.Input.Single().Id);
+            Assert.Equal(factor.Matrices.Output.Single().Id, expression.Matrices.Input.Single().Id);
+
+            // The generators' defaults: the layout's blank type, the expression passing values through.
+            Assert.Equal((byte)3, ((TransformSettingsBlankCorrection)blank.Settings.Item).BlankType);
+            Assert.Equal("x", ((TransformSettingsMatrixExpression)expression.Settings.Item).Expression);
+
+            // The outputs' settings follow the raw matrix in chain order, each taking its input's replicates setting.
+            Assert.Equal(new[] { "Raw1", blank.Matrices.Output[0].Id, factor.Matrices.Output[0].Id, expression.Matrices.Output[0].Id },
+                model.Matrices.Select(m => m.Id));
+            Assert.All(model.Matrices.Skip(1), m => Assert.Equal(MatrixTransformAnalysisMatrixReportContentsSampleTableReplicates.Average, m.ReportContents.SampleTableReplicates));
+        }
+
+        [Fact]
+        public void ATransformWithoutASuitableInputMatrixIsRefused()
+        {
+            // Only an endpoint matrix stands before it: a scan transform has nothing to read.
+            var model = Protocol();
+            var error = Assert.Throws<TargetInvocationException>(() => AddTransform(model, Factory(2, 3, 5), ClassName.ScanBlankCorrection, 0));
+            Assert.IsType<InvalidOperationException>(error.InnerException);
+            Assert.Null(model.Transforms);
+        }
+
+        [Fact]
+        public void AnEvaluationTableComesAndGoesWithItsReportEntry()
+        {
+            var model = Protocol();
+            var edits = Editor.GetType("NormeRex.MatrixTransform.EditorControl.AnalysisExtensions.MatrixTransformAnalysisExtensions", true);
+            edits.GetMethod("AddEvaluationTable").Invoke(null, new object[] { model, "Raw1", assayLayoutsType.Plate, false });
+            edits.GetMethod("AddEvaluationTable").Invoke(null, new object[] { model, "Raw1", assayLayoutsType.Plate, false });
+
+            Assert.Equal(model.EvaluationTables.Select(t => t.Id), model.Report.Items.Select(r => r.Id));
+            Assert.Equal(2, model.EvaluationTables.Select(t => t.Id).Distinct().Count());
+            Assert.Equal("Evaluation #1", model.EvaluationTables[0].Evaluation.Single().Description);
+            Assert.True(((EvaluationsTableReport)model.Report.Items[0]).Include);
+
+            var second = model.EvaluationTables[1].Id;
+            edits.GetMethod("RemoveEvaluationTableAt").Invoke(null, new object[] { model, 0 });
+            Assert.Equal(second, model.EvaluationTables.Single().Id);
+            Assert.Equal(second, model.Report.Items.Single().Id);
+        }
+
+        private sealed class Context : IExternalContext
+        {
+            public event EventHandler<PropertyChangedEventArgs> PropertyChanged { add { } remove { } }
+
+            public T Resolve<T>() => default(T);
+        }
+
+        private sealed class Settings : ICommonSettings
+        {
+            public string DefaultConcentrations => "1,10,100";
+            public double DefaultStartConcentration => 100;
+            public double DefaultFactor => 10;
+            public double ImportFileSizeLimitMB => 10;
+            public ScriptEditorConfiguration ScriptEditorConfiguration => null;
+            public BestFitSearch BestFitSearch => null;
+            public ProtocolWizardSettings ProtocolWizardSettings => null;
+            public ImportConfig ImportConfig => null;
+            public void Save(ProtocolWizardSettings settings, bool suppressErrors = false) { }
         }
     }
 }

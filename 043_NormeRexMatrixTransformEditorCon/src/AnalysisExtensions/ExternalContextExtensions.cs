@@ -45,10 +45,10 @@ namespace NormeRex.MatrixTransform.EditorControl.AnalysisExtensions
 				dynamic transformSettings = transform.Settings.Item;
 				// Time and kinetic matrices plot against sample index; all others plot against
 				// sample value.
-				if ( matrix.XAxisType == AxisType.Time || matrix.Type == MatrixType.KineticLegacy || matrix.Type == MatrixType.KineticFull )
-					transformSettings.XAxisData = XYReductionAxisDataType.SampleIndex; // not used for time, kinetic
+				if ( matrix.XAxisType == AxisType.Time || matrix.Type == MatrixType.Kinetics )
+					transformSettings.XAxisData = XYReductionAxisDataType.Index; // not used for time, kinetic
 				else
-					transformSettings.XAxisData = XYReductionAxisDataType.SampleValue;
+					transformSettings.XAxisData = XYReductionAxisDataType.Value;
 				transformSettings.XAxisDataSpecified = true; // "fake" flag set
 			}
 			catch ( Exception ex )
@@ -97,7 +97,7 @@ namespace NormeRex.MatrixTransform.EditorControl.AnalysisExtensions
 			dynamic externalContextDynamic = externalContext;
 			try
 			{
-				Layout layoutFromProject = externalContextDynamic?.Layout;
+				LayoutDetails.Layout layoutFromProject = externalContextDynamic?.Layout;
 				// A null Layout throws here; the exception is written out and rethrown to the
 				// caller.
 				return layoutFromProject
@@ -117,7 +117,7 @@ namespace NormeRex.MatrixTransform.EditorControl.AnalysisExtensions
 			dynamic externalContextDynamic = externalContext;
 			try
 			{
-				Layout layoutFromProject = externalContextDynamic?.Layout;
+				LayoutDetails.Layout layoutFromProject = externalContextDynamic?.Layout;
 
 				var usedTypeIds = layoutFromProject.UsedSampleTypeIds.ToList();
 				var result = new Dictionary<int, int>();

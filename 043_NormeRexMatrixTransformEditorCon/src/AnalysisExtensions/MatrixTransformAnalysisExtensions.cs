@@ -13,7 +13,12 @@ namespace NormeRex.MatrixTransform.EditorControl.AnalysisExtensions
         /// Transform classes listed here are treated as fixed by the editor.
         /// </summary>
         public static readonly IReadOnlyList<ClassName> NonChangeableTransforms =
+#if OTHER_MODEL_VERSION_CLASS_NAMES
             new[] { ClassName.ErrorTransformationGeneration, ClassName.ReportContentGeneration };
+#else
+            // Another model version's two generation transforms; the model's ClassName has neither.
+            new ClassName[0];
+#endif
 
         /// <summary>
         /// True only when the transform has report content with at least one item.
@@ -131,7 +136,7 @@ namespace NormeRex.MatrixTransform.EditorControl.AnalysisExtensions
             // The description is built from the current count, which is null when the array does
             // not exist yet, so each new item is numbered after the existing ones.
             var evaluation = MatrixTransformAnalysisFactory.CreateEvaluation(
-                evaluationItemDescription.GenerateTableItemDescription(evaluationTable.Evaluation?.Length), matrixId);
+                TransformInformationHelper.GenerateTableItemDescription(evaluationItemDescription, evaluationTable.Evaluation?.Length), matrixId);
             evaluationTable.Evaluation = evaluationTable.Evaluation.Add(evaluation);
         }
 
@@ -167,7 +172,7 @@ namespace NormeRex.MatrixTransform.EditorControl.AnalysisExtensions
         {
             const string conditionItemDescription = "Condition";
             var condition = MatrixTransformAnalysisFactory.CreateCondition<ValidationTableCondition>(
-                conditionItemDescription.GenerateTableItemDescription(validationTable.Condition?.Length), matrixId);
+                TransformInformationHelper.GenerateTableItemDescription(conditionItemDescription, validationTable.Condition?.Length), matrixId);
             validationTable.Condition = validationTable.Condition.Add(condition);
         }
 
@@ -203,7 +208,7 @@ namespace NormeRex.MatrixTransform.EditorControl.AnalysisExtensions
         {
             const string adviceConditionItemDescription = "Condition";
             var condition = MatrixTransformAnalysisFactory.CreateCondition<AdviceTableCondition>(
-                adviceConditionItemDescription.GenerateTableItemDescription(adviceTable.Condition?.Length), matrixId);
+                TransformInformationHelper.GenerateTableItemDescription(adviceConditionItemDescription, adviceTable.Condition?.Length), matrixId);
             // Advice conditions start with an empty message rather than whatever the factory
             // leaves there.
             condition.Message = string.Empty;
@@ -244,7 +249,7 @@ namespace NormeRex.MatrixTransform.EditorControl.AnalysisExtensions
             string defaultXYMatrix = null)
             where T : ReportItemBase, new()
         {
-            var id = model.GenerateReportId<T>();
+            var id = TransformInformationHelper.GenerateReportId<T>(model.GetReportsOfType<ReportItemBase>().Select(r => r.Id).ToList());
             var reportConfiguration = new ReportItemConfiguration(
                 id, model, mode, isMultiplex, defaultEndpointMatrix, defaultXYMatrix);
             var reportBuilder = ReportItemBuilderFactory.Create<T>(reportConfiguration);
@@ -276,7 +281,7 @@ namespace NormeRex.MatrixTransform.EditorControl.AnalysisExtensions
             // returns null once the item is no longer in Items.
             model.Report.Items = model.Report.Items.RemoveAt(index);
             var matrixReportContentCorrector = new MatrixReportContentCorrector(model);
-            matrixReportContentCorrector.Correct(itemBase, reportId);
+            matrixReportContentCorrector.Correct(itemBase, reportId, null);
         }
 
         public static int MoveReport(this MatrixTransformAnalysis model, int oldIndex, int newIndex) =>

@@ -1,7 +1,7 @@
 using System;
 using NormeRex.Data.Report;
 using NormeRex.Data.Xml;
-using NormeRex.PlugIns.Transforms.AnalysisExtensions;
+using SampleTableReplicates = NormeRex.Data.Xml.MatrixTransformAnalysisMatrixReportContentsSampleTableReplicates;
 using NormeRex.Types;
 
 namespace NormeRex.MatrixTransform.EditorControl.AnalysisExtensions
@@ -16,6 +16,10 @@ namespace NormeRex.MatrixTransform.EditorControl.AnalysisExtensions
 		{
 			switch (className)
 			{
+				// The matrix, unique and consolidation classes below are another model version's (the model's
+				// ClassName has none of them); their cases wait in this block, never compiled, and every
+				// transform takes the default.
+#if OTHER_MODEL_VERSION_CLASS_NAMES
 				case ClassName.EvalMatrix:
 				case ClassName.ItemReps:
 				case ClassName.ItemMatrix:
@@ -38,10 +42,11 @@ namespace NormeRex.MatrixTransform.EditorControl.AnalysisExtensions
 					{
 						SampleTableReplicates = SampleTableReplicates.Neither
 					};
+#endif
 				default:
 					return new MatrixReportContents
 					{
-						SampleTableReplicates = SampleTableReplicates.Separate
+						SampleTableReplicates = SampleTableReplicates.List
 					};
 			}
 		}

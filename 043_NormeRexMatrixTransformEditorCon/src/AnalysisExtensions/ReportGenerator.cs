@@ -25,7 +25,7 @@ namespace NormeRex.MatrixTransform.EditorControl.AnalysisExtensions
 			var defaultCurve = new CurveOverlayReportCurve { Name = "Curve 1" };
 			// Finds the first transform that draws curves; -1 when there are no transforms or none
 			// of either overlay kind.
-			var transformNum = Model.Transforms?.Transform?.IndexWhere(t => t.ClassName == ClassName.CURVE_OVERLAY || t.ClassName == ClassName.DOSE_RESPONSE_OVERLAY) ?? -1;
+			var transformNum = Model.Transforms?.Transform == null ? -1 : EnumerableExtensions.IndexWhere(Model.Transforms.Transform, t => t.ClassName == ClassName.CurveOverlay || t.ClassName == ClassName.DoseResponseCurves);
 			if (transformNum > -1)
 			{
 				// The stored transform number is one-based, so the first matching transform at
@@ -239,8 +239,8 @@ namespace NormeRex.MatrixTransform.EditorControl.AnalysisExtensions
 			ContainerInclusionType containerInclusion = reportItem.GetContainerInclusion(true);
 			return containerInclusion switch
 			{
-				ContainerInclusionType.Description => "Information",
-				ContainerInclusionType.Analyte     => "{AnalyteName}",
+				ContainerInclusionType.First       => "Information",
+				ContainerInclusionType.All         => "{AnalyteName}",
 				_                                  => "{TransformName}"
 			};
 		}

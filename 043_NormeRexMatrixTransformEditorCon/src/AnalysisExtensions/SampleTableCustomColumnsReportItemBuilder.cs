@@ -20,7 +20,7 @@ namespace NormeRex.MatrixTransform.EditorControl.AnalysisExtensions
                 new SampleColumn(),
                 new PositionColumn
                 {
-                    Type = Mode == assayLayoutsType.DoseResponse ? PositionColumnType.Column : PositionColumnType.Alphanumeric
+                    Type = Mode == assayLayoutsType.CrossTab ? PositionColumnType.Column : PositionColumnType.Reference
                 }
             };
         }

@@ -14,7 +14,7 @@ namespace NormeRex.MatrixTransform.EditorControl.AnalysisExtensions
 
             // Only dose-response layouts change the defaults: sample numbers are shown and
             // positions hidden; other modes keep what the base set.
-            if (Mode != assayLayoutsType.DoseResponse) return;
+            if (Mode != assayLayoutsType.CrossTab) return;
 
             sampleTableReport.IncludeSampleNumbers = true;
             sampleTableReport.IncludePositions     = false;

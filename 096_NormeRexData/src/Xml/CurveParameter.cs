@@ -5,7 +5,10 @@ namespace NormeRex.Data.Xml {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
     [System.SerializableAttribute()]
     public enum CurveParameter {
-        /// <summary>No caller names a value yet; XmlSerializer needs one.</summary>
+        /// <summary>The default; XmlSerializer needs one.</summary>
         Default,
+
+        /// <summary>The fit's coefficient of determination (the transform editor's default fit parameter).</summary>
+        R2,
     }
 }

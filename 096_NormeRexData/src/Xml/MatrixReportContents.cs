@@ -107,5 +107,9 @@ namespace NormeRex.Data.Xml {
         /// <remarks>How a sample table shows the matrix's replicates (written by the protocol wizard).</remarks>
         [System.Xml.Serialization.XmlAttributeAttribute()]
         public MatrixTransformAnalysisMatrixReportContentsSampleTableReplicates SampleTableReplicates { get; set; }
+
+        /// <remarks>The ids of the matrix tables the matrix is listed in, comma separated (as SampleTableIds).</remarks>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string MatrixTableIds { get; set; }
     }
 }

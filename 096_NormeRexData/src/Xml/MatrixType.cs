@@ -80,5 +80,14 @@ namespace NormeRex.Data.Xml {
 
         /// <remarks/>
         Manual,
+
+        /// <remarks>No matrix selected (the transform editor's axis options leave it alone).</remarks>
+        NotUsed,
+
+        /// <remarks>A matrix derived by a transform, not measured.</remarks>
+        Derived,
+
+        /// <remarks>An endpoint matrix of one container; routed as an endpoint.</remarks>
+        EndpointContainer,
     }
 }

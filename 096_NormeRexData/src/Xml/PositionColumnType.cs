@@ -8,5 +8,8 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         Reference,
+        
+        /// <remarks>The position's column number (cross-tab layouts).</remarks>
+        Column,
     }
 }

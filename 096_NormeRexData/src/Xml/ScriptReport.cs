@@ -12,5 +12,9 @@ namespace NormeRex.Data.Xml {
         
         public ScriptReport() {
         }
+        
+        /// <remarks>The report script's code.</remarks>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public string Code { get; set; }
     }
 }

@@ -8,5 +8,8 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         SampleType,
+
+        /// <remarks>Samples shown by colour (the transform editor's default for a dose response table).</remarks>
+        Colors,
     }
 }

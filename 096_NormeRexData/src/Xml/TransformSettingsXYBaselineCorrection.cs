@@ -82,6 +82,22 @@
                     this.hasErrorValueFieldSpecified = value;
                 }
             }
+
+            /// <remarks>How the baseline is found.</remarks>
+            [System.Xml.Serialization.XmlElementAttribute(Order=4)]
+            public TransformSettingsXYBaselineCorrectionMethod Method { get; set; }
+
+            /// <remarks>Method is set.</remarks>
+            [System.Xml.Serialization.XmlIgnoreAttribute()]
+            public bool MethodSpecified { get; set; }
+
+            /// <remarks>The number of points (or the polynomial order) the method uses.</remarks>
+            [System.Xml.Serialization.XmlElementAttribute(Order=5)]
+            public int N { get; set; }
+
+            /// <remarks>N is set.</remarks>
+            [System.Xml.Serialization.XmlIgnoreAttribute()]
+            public bool NSpecified { get; set; }
         }
     }
 

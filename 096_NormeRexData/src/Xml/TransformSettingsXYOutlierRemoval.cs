@@ -99,6 +99,18 @@
                     this.hasErrorValueFieldSpecified = value;
                 }
             }
+
+            /// <remarks>The number of points each local regression takes.</remarks>
+            [System.Xml.Serialization.XmlElementAttribute(Order=4)]
+            public int NumRegressionPoints { get; set; }
+
+            /// <remarks>NumRegressionPoints is set.</remarks>
+            [System.Xml.Serialization.XmlIgnoreAttribute()]
+            public bool NumRegressionPointsSpecified { get; set; }
+
+            /// <remarks>The distance from the regression beyond which a point is an outlier (an expression).</remarks>
+            [System.Xml.Serialization.XmlElementAttribute(Order=5)]
+            public string Threshold { get; set; }
         }
     }
 

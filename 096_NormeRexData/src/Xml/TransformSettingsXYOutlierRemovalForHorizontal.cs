@@ -68,6 +68,18 @@
                     this.hasErrorValueFieldSpecified = value;
                 }
             }
+
+            /// <remarks>The most points removed from one curve.</remarks>
+            [System.Xml.Serialization.XmlElementAttribute(Order=3)]
+            public int OutliersToRemove { get; set; }
+
+            /// <remarks>OutliersToRemove is set.</remarks>
+            [System.Xml.Serialization.XmlIgnoreAttribute()]
+            public bool OutliersToRemoveSpecified { get; set; }
+
+            /// <remarks>The %CV above which points are removed (an expression).</remarks>
+            [System.Xml.Serialization.XmlElementAttribute(Order=4)]
+            public string PCVThreshold { get; set; }
         }
     }
 

@@ -81,6 +81,10 @@
                     this.hasErrorValueFieldSpecified = value;
                 }
             }
+
+            /// <remarks>The cursor (an expression) the reduction reads at.</remarks>
+            [System.Xml.Serialization.XmlElementAttribute(Order=4)]
+            public string Cursor { get; set; }
         }
     }
 

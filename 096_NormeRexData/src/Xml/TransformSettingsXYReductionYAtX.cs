@@ -12,5 +12,9 @@ namespace NormeRex.Data.Xml {
         
         public TransformSettingsXYReductionYAtX() {
         }
+
+        /// <remarks>The cursor (an expression) the reduction reads at.</remarks>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public string Cursor { get; set; }
     }
 }

@@ -1,0 +1,12 @@
+namespace NormeRex.Data.Xml {
+    
+    
+    /// <remarks>How an XY baseline correction finds the baseline (written from the transform editor, its caller).</remarks>
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
+    public enum TransformSettingsXYBaselineCorrectionMethod {
+        
+        /// <remarks>A polynomial of order N fitted to the curve.</remarks>
+        Polynomial,
+    }
+}
