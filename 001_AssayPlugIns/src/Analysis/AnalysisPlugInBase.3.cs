@@ -152,7 +152,7 @@ namespace AssayPlugIns.Analysis
             ReportResults validationReportResults,
             string rawText, int plateNum)
         {
-            List<bool> evaluationResults = null;
+            List<bool> evaluationResults = new List<bool>();
 
             #region Result 0 - raw data matrix
 
@@ -184,19 +184,15 @@ namespace AssayPlugIns.Analysis
             PopulateMatrixByGroup(matrixValidation, new ProcessGroup((type, groupNum) =>
             {
                 Tuple<string, bool> result = EvaluateExpressionsForGroup(matrixRaw, validationSettings, type, groupNum, plateNum);
-                // evaluationResults is still null while this delegate runs in the validation pass;
-                // it is only assigned a new list after that pass, so Add here depends on the
-                // delegate running later.
+                // One bool a replicate, in group and replicate order.
                 evaluationResults.Add(result.Item2);
                 return Tuple.Create(double.NaN, result.Item1);
             }), plateNum);
 
             #endregion Validation
 
-            // Created after the validation pass has set up its delegate. Every bool added is read
-            // back in group and replicate order by the pairing loop below, so the count must match
-            // the total replicate count.
-            evaluationResults = new List<bool>();
+            // Every bool added is read back in group and replicate order by the pairing loop below,
+            // so the count must match the total replicate count.
 
             #region Result
 

@@ -327,19 +327,18 @@ namespace AssayPlugIns.Analysis
         }
 
         /// <summary>
-        /// A result a replicate of each sample group. The results are worked out when the matrix is
-        /// first read, not here (the validation's results are counted after its rules are set up).
+        /// A result a replicate of each sample group (the group's result is its first replicate's).
         /// </summary>
         protected void PopulateMatrixByGroup(Matrix matrix, ProcessGroup process, int plateNum)
         {
-            var numberFormattingOptions = matrix.NumberFormattingOptions;
-            matrix.Populate(GetSampleGroups(plateNum).ToList().Select(sampleGroup =>
+            matrix.Clear();
+            foreach (var sampleGroup in GetSampleGroups(plateNum))
             {
                 var positions = GetAllPositionIdsForGroup(sampleGroup.Item1, sampleGroup.Item2, plateNum);
-                var replicates = positions.Select(pos => CreateResultEndpoint(process(sampleGroup.Item1.Id, sampleGroup.Item2), numberFormattingOptions)).ToList();
+                var replicates = positions.Select(pos => CreateResultEndpoint(process(sampleGroup.Item1.Id, sampleGroup.Item2), matrix.NumberFormattingOptions)).ToList();
                 var endpoint = replicates.Count > 0 ? replicates[0] : ResultEndpoint.CreateNA();
-                return new ResultEndpointGroup(endpoint, replicates, positions, plateNum);
-            }));
+                matrix.Add(new ResultEndpointGroup(endpoint, replicates, positions, plateNum));
+            }
         }
 
         /// <summary>

@@ -12,7 +12,6 @@ namespace AssayRun
     public class Matrix : IEnumerable<ResultEndpointGroup>
     {
         readonly List<ResultEndpointGroup> groups = new List<ResultEndpointGroup>();
-        IEnumerable<ResultEndpointGroup> deferred;
 
         /// <summary>
         /// numColumns is the plate layout's width: a position's column is the position modulo it.
@@ -47,46 +46,22 @@ namespace AssayRun
 
         public int NumColumns { get; private set; }
 
-        public int Count => this.Groups.Count;
+        public int Count => this.groups.Count;
 
         public ResultEndpointGroup this[int index]
         {
-            get { return this.Groups[index]; }
-            set { this.Groups[index] = value; }
+            get { return this.groups[index]; }
+            set { this.groups[index] = value; }
         }
 
         public void Add(ResultEndpointGroup group)
         {
-            this.Groups.Add(group);
+            this.groups.Add(group);
         }
 
         public void Clear()
         {
-            this.deferred = null;
             this.groups.Clear();
-        }
-
-        /// <summary>
-        /// Fills the matrix with groups worked out only when the matrix is first read.
-        /// </summary>
-        public void Populate(IEnumerable<ResultEndpointGroup> groupsWorkedOutWhenRead)
-        {
-            this.groups.Clear();
-            this.deferred = groupsWorkedOutWhenRead;
-        }
-
-        List<ResultEndpointGroup> Groups
-        {
-            get
-            {
-                if (this.deferred != null)
-                {
-                    var toAdd = this.deferred;
-                    this.deferred = null;
-                    this.groups.AddRange(toAdd);
-                }
-                return this.groups;
-            }
         }
 
         /// <summary>
@@ -95,7 +70,7 @@ namespace AssayRun
         /// </summary>
         public ResultEndpoint GetEndpointFromPosition(int position)
         {
-            foreach (var group in this.Groups)
+            foreach (var group in this.groups)
             {
                 if (group.Positions == null)
                     continue;
@@ -114,14 +89,14 @@ namespace AssayRun
         {
             get
             {
-                var rows = this.Groups.Select(g => new Column(null, new[] { g.Endpoint }.Concat(g.Replicates).ToList())).ToList();
+                var rows = this.groups.Select(g => new Column(null, new[] { g.Endpoint }.Concat(g.Replicates).ToList())).ToList();
                 return new List<Column> { new Column(rows, new List<ResultEndpoint>()) };
             }
         }
 
         public IEnumerator<ResultEndpointGroup> GetEnumerator()
         {
-            return this.Groups.GetEnumerator();
+            return this.groups.GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
