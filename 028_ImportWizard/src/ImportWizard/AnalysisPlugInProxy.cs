@@ -10,6 +10,7 @@ namespace ImportWizard
     using NormeRex.PlugIns.Interfaces;
     using NormeRex.PlugIns.Logging;
     using NormeRex.PlugIns.Saam;
+    using NormeRex.Common;
 
     /// <summary>
     /// Deriving from MarshalByRefObject means callers in another AppDomain reach this object
@@ -180,8 +181,8 @@ namespace ImportWizard
                     throw;
                 }
 
-                AnalysisSaamService?.ShowSaam(new PluginSaamMessageInfo(MtaKnownNotifications.CalculationErrorsOccurred,
-                    String.Format(NotificationCalculationErrorsOccurred, ex.Message), SaamMessageType.Error));
+                AnalysisSaamService?.ShowSaam(new NormeRex.PlugIns.Saam.PluginSaamMessageInfo(MtaKnownNotifications.CalculationErrorsOccurred,
+                    String.Format(NotificationCalculationErrorsOccurred, ex.Message), NormeRex.PlugIns.Saam.SaamMessageType.Error));
                 // A bare throw keeps the original stack trace, so callers see the plug-in's
                 // failure point.
                 throw;
@@ -195,7 +196,7 @@ namespace ImportWizard
         {
             // There is no CheckPluginInstance here, so a missing plug-in casts to null and the
             // method returns without logging.
-            var analysisAdvice = _analysisPlugIn as IAnalysisAdvice;
+            var analysisAdvice = _analysisPlugIn as NormeRex.PlugIns.Interfaces.IAnalysisAdvice;
             if (analysisAdvice == null)
             {
                 return;
