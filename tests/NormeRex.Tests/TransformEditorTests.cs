@@ -194,6 +194,29 @@ namespace NormeRex.Tests
             Assert.Equal(second, model.Report.Items.Single().Id);
         }
 
+        [Fact]
+        public void AnInsertedTransformShiftsTheOutputVariablesLaterStepsName()
+        {
+            var expression = new TransformSettingsMatrixExpression { Expression = "tov1.Out + tov3.Out" };
+            var evaluation = new EvaluationTableEvaluation { Expression = "TOV2.Out * 2" };
+            var model = Protocol();
+            model.Transforms = new MatrixTransformAnalysisTransforms
+            {
+                Transform = new[] { new Transform(), new Transform(), new Transform { Settings = new TransformSettings { Item = expression } } }
+            };
+            model.EvaluationTables = new[] { new EvaluationTable { Evaluation = new[] { evaluation } } };
+            var corrector = New("TransformOutputVariableCorrector", model);
+
+            // A transform inserted at index 1: steps after it move up by one, earlier ones stay.
+            Call(corrector, "Correct", 1, true);
+            Assert.Equal("tov1.Out + tov4.Out", expression.Expression);
+            Assert.Equal("tov3.Out * 2", evaluation.Expression);
+
+            Call(corrector, "Correct", 1, false);
+            Assert.Equal("tov1.Out + tov3.Out", expression.Expression);
+            Assert.Equal("tov2.Out * 2", evaluation.Expression);
+        }
+
         private sealed class Context : IExternalContext
         {
             public event EventHandler<PropertyChangedEventArgs> PropertyChanged { add { } remove { } }

@@ -1290,7 +1290,7 @@ namespace NormeRex.Data.Xml {
 	[System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
 	[System.Diagnostics.DebuggerStepThroughAttribute()]
 	[System.ComponentModel.DesignerCategoryAttribute("code")]
-	public class CurveEvaluation : IEvaluation {
+	public class CurveEvaluation : IEvaluation, IHasExpression {
 		
 		private CurveEvaluationType typeField;
 		

@@ -1,0 +1,13 @@
+namespace NormeRex.Data.Xml {
+    /// <summary>
+    /// A model element holding an expression that may name transform outputs (written from its caller, 043's
+    /// TransformOutputVariableCorrector, which renumbers those names when a transform is added or removed).
+    /// </summary>
+    public interface IHasExpression {
+        string Expression { get; set; }
+    }
+
+    public partial class TransformSettingsMatrixExpression : IHasExpression { }
+
+    public partial class TransformSettingsDualMatrixExpression : IHasExpression { }
+}
