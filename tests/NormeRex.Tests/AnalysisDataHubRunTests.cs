@@ -13,6 +13,8 @@ namespace NormeRex.Tests
     using NormeRex.Desktop.Analysis.Models;
     using NormeRex.Desktop.IO;
     using NormeRex.Desktop.Logging;
+    using NormeRex.Macro;
+    using NormeRex.Macro.Desktop;
     using NormeRex.PlugIns;
     using NormeRex.PlugIns.Notifications;
     using NormeRex.PlugIns.Packages;
@@ -22,7 +24,8 @@ namespace NormeRex.Tests
     /// <summary>
     /// The Analysis program's (028) data hub and what it stands on. The hub itself is not in yet (README, 028's data hub
     /// row). The calculation runner asks the protocol version guard first: a protocol made by a newer version of the
-    /// program is not calculated. The hub's configuration auditor (ConfigurationAuditor) is: when the protocol is saved it takes the matrix transform
+    /// program is not calculated; once the report is built, the protocol's report extras give it its header and footer.
+    /// The hub's configuration auditor (ConfigurationAuditor) is: when the protocol is saved it takes the matrix transform
     /// configuration out of the assay XML read at the snapshot and of the saved one, and writes their difference to the
     /// audit trail. The auditor resolves the security client, whose interface names WPF types, so the comparison it makes
     /// is run here as it makes it.
@@ -68,6 +71,36 @@ namespace NormeRex.Tests
                 "Calculation Canceled: Incorrect version installed.",
                 "Warning: This protocol cannot be calculated because it was created with a newer version of the software than the currently installed version. Please upgrade to the newest version of the software to safely work with this file.",
             }, shown);
+        }
+
+        [Fact]
+        public void TheCalculatedReportTakesTheHeaderOfTheProtocolsReportExtrasWithItsMacrosReplaced()
+        {
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            try
+            {
+                var extrasPath = Path.Combine(folder, "extras.report.xml");
+                ModelSerializer.SerializeToFile(new Report { Items = new BaseReportElement[] { new ReportHeader { Text = new[] { "Protocol [[[Protocol]]]" } } } }, extrasPath);
+                var reportPath = Path.Combine(folder, "report.xml");
+                ModelSerializer.SerializeToFile(new Report { Items = new BaseReportElement[] { new ReportFooter { Text = new[] { "Page 1" } } } }, reportPath);
+
+                var protocol = Fake<IAssayPackageProtocol>(("get_ReportExtrasPath", _ => extrasPath));
+                var package = Fake<IAssayPackageContent>(("get_Protocol", _ => protocol));
+                var customizer = Create("ImportWizard.ReportHeaderFooterCustomizer", package, new ProtocolMacros(), new Log());
+                customizer.GetType().GetMethod("Customize").Invoke(customizer, new object[] { reportPath });
+
+                var items = ModelSerializer.DeserializeFile<Report>(reportPath).Items;
+                Assert.Equal(new[] { "ReportFooter: Page 1", "ReportHeader: Protocol Elisa" }, items.Select(i => i.GetType().Name + ": " + string.Join(" ", i.Text)));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        private class ProtocolMacros : IRootMacroSource
+        {
+            public IMacroBundle GetMacros(MacroContext context) => new FixedMacroBundle(context.Style, new FixedMacro("Protocol", "Protocol", "Elisa"));
         }
 
         /// <summary>The guard's calculation check on a protocol package of that version, as the calculation runner makes it.</summary>

@@ -86,6 +86,21 @@ namespace ImportWizard
         }
 
         /// <summary>
+        /// Takes the extras' first element of type T, with the macros in its text replaced, into the report. Extras
+        /// without such an element leave the report as it is.
+        /// </summary>
+        private static void ApplyReportExtra<T>(Report extras, NormeRex.Macro.IMacroBundle macros, Report report) where T : BaseReportElement
+        {
+            var element = extras.Items?.OfType<T>().FirstOrDefault();
+            if (element == null)
+                return;
+
+            if (element.Text != null)
+                element.Text = element.Text.Select(text => NormeRex.Macro.MacroReplacementExtensions.Replace(macros, text)).ToArray();
+            ReplaceOrAppendElement<T>(report, element);
+        }
+
+        /// <summary>
         /// Replaces the first item of type T with the element. If there is no such item, the
         /// element is appended at the end. For example, three items with no header become four
         /// items, with the new header at index 3.
