@@ -39,18 +39,18 @@ namespace SecuritySetup
     {
         public string GetUserName()
         {
-            Logger.Trace($"CurrentUserProvider.GetUserName()", Constants.Loggers.SetupWizardClassLogger);
+            Logger.Trace($"CurrentUserProvider.GetUserName()");
             var u = GetInfo(WtsInfoClass.UserName);
-            Logger.Trace($"CurrentUserProvider.GetUserName returned {u}", Constants.Loggers.SetupWizardClassLogger);
+            Logger.Trace($"CurrentUserProvider.GetUserName returned {u}");
 
             return u;
         }
 
         public string GetDomainName()
         {
-            Logger.Trace($"CurrentUserProvider.GetDomainName()", Constants.Loggers.SetupWizardClassLogger);
+            Logger.Trace($"CurrentUserProvider.GetDomainName()");
             var d = GetInfo(WtsInfoClass.DomainName);
-            Logger.Trace($"CurrentUserProvider.GetDomainName returned {d}", Constants.Loggers.SetupWizardClassLogger);
+            Logger.Trace($"CurrentUserProvider.GetDomainName returned {d}");
             return d;
         }
 
@@ -62,7 +62,7 @@ namespace SecuritySetup
         {
             using var query = new WtsSessionQuery(wtsInfoClass);
             var r = query.IsValid ? query.GetQueryResult() : "";
-            Logger.Trace($"{nameof(CurrentUserProvider)}.{nameof(this.GetInfo)}({wtsInfoClass})=>{r}", Constants.Loggers.SetupWizardClassLogger);
+            Logger.Trace($"{nameof(CurrentUserProvider)}.{nameof(this.GetInfo)}({wtsInfoClass})=>{r}");
             return r;
         }
 
@@ -90,12 +90,12 @@ namespace SecuritySetup
                 // Uses the session of the current process, so a wizard started in a remote session
                 // reports that session's user.
                 var sessionId = System.Diagnostics.Process.GetCurrentProcess().SessionId;
-                Logger.Trace($"WtsQuery({nameof(sessionId)}: {sessionId})", Constants.Loggers.SetupWizardClassLogger);
+                Logger.Trace($"WtsQuery({nameof(sessionId)}: {sessionId})");
 
                 // A byte count of 1 or less is treated as no result, which covers an empty name
                 // holding only its terminator.
                 this.queryResults = WtsQuerySessionInformation(IntPtr.Zero, sessionId, wtsInfoClass, out this.ptr, out var valueLength) && valueLength > 1;
-                Logger.Trace($"WtsQuery. {nameof(IsValid)}: {this.IsValid}; LastError: {Marshal.GetLastWin32Error()}", Constants.Loggers.SetupWizardClassLogger);
+                Logger.Trace($"WtsQuery. {nameof(IsValid)}: {this.IsValid}; LastError: {Marshal.GetLastWin32Error()}");
             }
 
             public bool IsValid => this.queryResults;

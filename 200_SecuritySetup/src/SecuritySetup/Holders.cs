@@ -20,4 +20,30 @@ namespace SecuritySetup
     {
         internal static NormeRex.PlugIns.Notifications.NotificationOptions NotificationOptions;
     }
+    /// <summary> The exception the App's debug lines carry (none). </summary>
+    internal sealed class LastErrorHolder
+    {
+        internal static System.Exception LastError;
+    }
+
+    /// <summary> The App's error handler's type tests: each gives the exception as its type, or null when it is of another. </summary>
+    internal static class UserMessageExceptionCaster
+    {
+        internal static NormeRex.ApplicationUserMessageException AsUserMessageException(System.Exception exception) => exception as NormeRex.ApplicationUserMessageException;
+    }
+
+    internal static class InvocationExceptionCaster
+    {
+        internal static System.Reflection.TargetInvocationException TryCast(System.Exception exception) => exception as System.Reflection.TargetInvocationException;
+    }
+
+    internal static class MissingDependencyCaster
+    {
+        internal static NormeRex.MissingDependencyException TryCast(System.Exception exception) => exception as NormeRex.MissingDependencyException;
+    }
+    /// <summary> The configuration RestoreBackupStep gives back as the imported one when the user goes back (none). </summary>
+    internal sealed class SecurityConfigHolder
+    {
+        internal static NormeRex.Desktop.Security.SecurityConfiguration SecurityConfig;
+    }
 }

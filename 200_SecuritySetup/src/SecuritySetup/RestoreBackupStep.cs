@@ -181,7 +181,7 @@ namespace SecuritySetup
 
         private bool IsLocalUserImport() => IsUserImport(AuthenticationContext.Local);
 
-        private bool IsDomainUserImport() => IsUserImport(AuthenticationContext.ActiveDirectory);
+        private bool IsDomainUserImport() => IsUserImport(AuthenticationContext.Domain);
 
         /// <summary>
         /// Context is a flag set, so a backup holding both local and domain authentication turns on
@@ -255,7 +255,7 @@ namespace SecuritySetup
             if (IsImport && ImportedConfiguration != null)
             {
                 Context.Imported = ImportedConfiguration;
-                Context.SetStep(WizardStep.Final);
+                Context.ApplyConfigurationSource(WizardStep.Final);
                 Context.IsReviewEnabled = IsReviewEnabled;
 
                 // Restoring from a backup turns security on regardless of what the backup leaves
@@ -264,7 +264,7 @@ namespace SecuritySetup
             }
             else
             {
-                Context.SetStep(WizardStep.Middle);
+                Context.ApplyConfigurationSource(WizardStep.Middle);
             }
 
             RaiseNavigatingTo(CreateNextStep());

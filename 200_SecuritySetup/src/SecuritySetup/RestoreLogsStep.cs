@@ -166,7 +166,7 @@ namespace SecuritySetup
             RaiseNavigatingTo(GetNextStep());
         }
 
-        private void ApplyLogsSource() => Context.SetLogsSource(GetLogsSource());
+        private void ApplyLogsSource() => Context.ApplyLogsSource(GetLogsSource());
 
         /// <summary>
         /// The backup wins if several flags are set, then current logs; with neither set the source

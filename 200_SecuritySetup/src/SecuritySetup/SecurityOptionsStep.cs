@@ -47,7 +47,7 @@ namespace SecuritySetup
                 // The sandbox is disposed after reading, so the context must keep only what the
                 // reader returned, not the sandbox.
                 Context.Current = ConfigurationReader.Read(sandbox);
-                Context.SetRestoreState(WizardStep.Middle);
+                Context.ApplyConfigurationSource(WizardStep.Middle);
             }
         }
 

@@ -39,7 +39,7 @@ NormeRex.Desktop.Dialogs.WizardViewModel viewModel = Container.Resolve<NormeRex.
 viewModel.Init(Container.Resolve<SecurityOptionsStep>());
 
 window.DataContext = viewModel;
-Container.Resolve<App>().MainWindow = window; return window;
+Container.Resolve<NormeRex.Desktop.Security.SetupWizard.App>().MainWindow = window; return window;
 }
 }
 }

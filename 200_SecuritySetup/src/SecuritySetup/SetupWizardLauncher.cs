@@ -73,11 +73,11 @@ namespace SecuritySetup
                 return;
             }
 
-            this.Log.Debug("Validating license.", Constants.Loggers.SecuritySetupWizardLogger);
+            this.Log.Debug("Validating license.");
 
             // General licence validation happens before command-line handling, so "/disable" also
             // needs a valid licence.
-            if (!this.LicenseValidator.ValidateWithMessages(Constants.Loggers.SecuritySetupWizardLogger))
+            if (!this.LicenseValidator.ValidateWithMessages())
             {
                 return;
             }
@@ -127,9 +127,9 @@ namespace SecuritySetup
         /// <returns></returns>
         private bool ValidateElevated2()
         {
-            this.Log.Debug("ValidateElevated call.", Constants.Loggers.SecuritySetupWizardLogger);
+            this.Log.Debug("ValidateElevated call.");
 
-            this.Log.Debug("Using WinIdentity information (elevated or split tokens).", Constants.Loggers.SecuritySetupWizardLogger);
+            this.Log.Debug("Using WinIdentity information (elevated or split tokens).");
 
             return WinIdentity.IsWinAdmin();
         }
@@ -142,7 +142,7 @@ namespace SecuritySetup
                 return false;
             }
 
-            this.Log.Debug($"Processing command line arguments: '{string.Join(" ", args)}'.", Constants.Loggers.SecuritySetupWizardLogger);
+            this.Log.Debug($"Processing command line arguments: '{string.Join(" ", args)}'.");
 
             this.CommandLineConfigurator.DisableIfRequested(args);
 
@@ -151,7 +151,7 @@ namespace SecuritySetup
 
         private bool ValidateLicense()
         {
-            if (!this.LicenseValidator.HasFeature(Features.Security))
+            if (!this.LicenseValidator.HasFeature(Features.EnhancedSecurity))
             {
                 this.LicenseValidation.NotifyEnhancedSecurityNotLicensed();
                 return false;

@@ -192,7 +192,7 @@ namespace SecuritySetup
 
             // With the default folder selected, the path is not checked.
             return !UseDefaultUsersFolder
-                ? !string.IsNullOrWhiteSpace(SharedFolder) && NormeRex.Paths.TryValidate(SharedFolder, false, true, ref error)
+                ? !string.IsNullOrWhiteSpace(SharedFolder) && NormeRex.Paths.TryValidate(SharedFolder, false, true, out error)
                 : true;
         }
 
