@@ -109,6 +109,42 @@ namespace NormeRex.Tests
             Assert.Contains("Crossing point was not reached", texts);
         }
 
+        [Fact]
+        public void GfrFitsTheLogOfThePlasmaCountsOverTimeByLinearRegression()
+        {
+            // Background 100 CPM; the blood samples fall by e^-0.01 a minute from 20000 CPM (background subtracted) at 120
+            // minutes after the injection: ln(%) = ln(100) + 1.2 - 0.01 t, so the intercept is 100 e^1.2 = 332.0 %.
+            var counts = "Background CPM: 100\nStandard CPM: 10100\nPatientSample1: CPM 20100 Time 120\n" +
+                         "PatientSample2: CPM 11076.2327 Time 180\nPatientSample3: CPM 6123.7884 Time 240";
+            var parameters = new[] { "170", "70", "40", "12.5", "10.5", "0900", "1", "3", "2", "500", "1" };
+            var runDetails = $@"<AssayRunDetails>
+  <Assay ArrayTransNums='{string.Join(",", Enumerable.Range(1, parameters.Length))}'>
+    <UserData>
+      <RawData IsGridMode='false' NumPlates='1'><Contents>{counts}</Contents></RawData>
+      <Layout IsMultiple='false' Type='Default'><Data>5,1</Data></Layout>
+      {string.Concat(parameters.Select(p => "<TableData>" + p + "</TableData>"))}
+    </UserData>
+  </Assay>
+</AssayRunDetails>";
+
+            var report = RunPlugIn("AssayPlugIns.Gfr", AssayXml(1, 1, "Gfr"), runDetails, out bool built);
+
+            Assert.True(built);
+            // The fit line is drawn from the regression at 0 and at the last sample, taken back from ln(%).
+            var line = report.Descendants("Series").Single(x => x.Attribute("Name").Value == "Linear Regression").Elements("Point")
+                .Select(p => double.Parse(p.Attribute("Y").Value, CultureInfo.InvariantCulture)).ToArray();
+            Assert.Equal(332.018, line[0], 2);
+            Assert.Equal(30.119, line[1], 2);
+            var results = report.Descendants("GroupTable").First(t => t.Element("Header").Elements("Col").First().Value == "Results")
+                .Elements("Row").ToDictionary(r => r.Elements("Col").First().Value, r => r.Elements("Col").Last().Value);
+            Assert.Equal(0.01, double.Parse(results["Slope constant"], CultureInfo.CurrentCulture), 6);
+            Assert.Equal("1", results["R²"]);
+            // Decimal places are pushed away from zero: 332.02 is written 332.1, ln 2 / 0.01 = 69.31 is written 69.4.
+            Assert.Equal("332.1", results["Intercept (%)"]);
+            Assert.Equal("69.4", results["Slope half-time (mins)"]);
+            Assert.Empty(loggedErrors);
+        }
+
         private XDocument RunSingleStandard(string flagged, out bool built)
         {
             return RunPlugIn("AssayPlugIns.SingleStandard", AssayXml(3, 2, "SingleStandard"), RunDetailsXml(flagged, Readings, Layout, "<TableData>10</TableData>"), out built);
