@@ -15,4 +15,13 @@ namespace Charting
     {
         internal static CultureInfo Culture;
     }
+
+    /// <summary>
+    /// The report generator a transform step gets when it has no dedicated report or no usable data (unset: none, and the
+    /// processor writes no summary report for the step).
+    /// </summary>
+    internal sealed class TransformReportGeneratorHolder
+    {
+        internal static NormeRex.Analysis.Core.TransformContentGeneration.ITransformReportGenerator TransformReportGenerator;
+    }
 }

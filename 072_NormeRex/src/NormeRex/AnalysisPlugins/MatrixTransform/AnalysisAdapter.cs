@@ -94,7 +94,7 @@ namespace NormeRex.AnalysisPlugins.MatrixTransform
                 var resultSaver = new AnalysisResultSaver(processorData.MatrixTransformAnalysis, ContentSaver, AnalysisDependencies.Log, AnalysisAutomationParameters);
                 // All four outputs are requested; true is returned only after Save returns without
                 // throwing.
-                resultSaver.Save(analysisResult, filePathOutput, SaveOutputOption.AnalysisXML | SaveOutputOption.ResultsXML | SaveOutputOption.SummaryCSV | SaveOutputOption.DetailsCSV);
+                resultSaver.Save(analysisResult, filePathOutput, SaveOutputOption.Report | SaveOutputOption.EvaluationResult | SaveOutputOption.CalculatedMatrices | SaveOutputOption.CalculationLog);
                 return true;
             }
         }

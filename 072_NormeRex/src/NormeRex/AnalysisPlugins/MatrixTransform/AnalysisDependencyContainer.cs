@@ -6,6 +6,7 @@ namespace NormeRex.AnalysisPlugins.MatrixTransform
     using Analysis.Core.Transforms;
     using Analysis.Core.TransformContentGeneration;
     using Analysis.Fitting;
+    using Analysis.Reports;
     using Analysis.Transforms;
     using PlugIns.CalculationLogging;
     using Data.Analysis;
@@ -26,6 +27,8 @@ namespace NormeRex.AnalysisPlugins.MatrixTransform
             RegisterInstance(analysisDependencies);
             // The log may be null here, since it comes from an optional resolve.
             RegisterInstance(analysisDependencies.Log);
+            // The generator context takes the notices service the dependencies hold (optional too).
+            RegisterInstance(analysisDependencies.SaamService);
             RegisterInstance(processorData);
             RegisterInstance(logger);
 
@@ -43,7 +46,7 @@ namespace NormeRex.AnalysisPlugins.MatrixTransform
             RegisterSingleton<IReportGeneratorFactory, ReportGeneratorFactory>();
             RegisterSingleton<ITransformReportItemGeneratorFactory, TransformReportItemGeneratorFactory>();
             RegisterSingleton<IFontSource, SystemFontSource>();
-            RegisterSingleton<IReportConverter, ReportConverter>();
+            RegisterFactory<IReportConverter>(x => Data.ReportConverter.ReportConverter.Instance);
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Helpers;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Interfaces;
+using IAnalysisPlugIn = NormeRex.PlugIns.Interfaces.IAnalysisPlugIn;
 
 namespace NormeRex.AnalysisPlugins.MatrixTransform
 {

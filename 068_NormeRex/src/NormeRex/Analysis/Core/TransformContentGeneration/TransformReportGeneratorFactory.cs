@@ -66,6 +66,7 @@ namespace NormeRex.Analysis.Core.TransformContentGeneration
             // fall to the default case when their cache is absent or empty.
             switch (transformClassName)
             {
+#if GENERATORS_OF_ANOTHER_MODEL_VERSION
                 case ClassName.StandardCurveFit when HasCurveFitData(zTransformIndex):
                     return CreateStandardCurveFitReportGenerator(zTransformIndex);
                 case ClassName.ClusterAnalysis:
@@ -74,6 +75,7 @@ namespace NormeRex.Analysis.Core.TransformContentGeneration
                     return CreateGeneralCurveFitReportGenerator(zTransformIndex);
                 case ClassName.DoseResponseCurves when HasCurveFitData(zTransformIndex):
                     return CreateDoseResponseCurveReportGenerator(zTransformIndex);
+#endif
                 default:
                     return TransformReportGeneratorHolder.TransformReportGenerator;
             }
@@ -89,6 +91,7 @@ namespace NormeRex.Analysis.Core.TransformContentGeneration
                    && AnalysisSessionData[zTransformIndex].Any();
         }
 
+#if GENERATORS_OF_ANOTHER_MODEL_VERSION
         private ITransformReportGenerator CreateClusterAnalysisReportGenerator(int zTransformIndex)
         {
             return new ClusterAnalysisReport(
@@ -123,5 +126,6 @@ namespace NormeRex.Analysis.Core.TransformContentGeneration
             return new TransformReportGenerator<TSettings>(
                 generatorContext, analysisSessionData, zTransformIndex, reportConverter);
         }
+#endif
     }
 }

@@ -1,0 +1,214 @@
+namespace NormeRex.Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Globalization;
+    using System.IO;
+    using System.Linq;
+    using System.Reflection;
+    using System.Runtime.Remoting.Messaging;
+    using System.Runtime.Remoting.Proxies;
+    using NormeRex.AnalysisPlugins.MatrixTransform;
+    using NormeRex.Data;
+    using NormeRex.Data.Xml;
+    using NormeRex.Desktop.IO;
+    using NormeRex.Macro.Desktop;
+    using NormeRex.Scripting.Events;
+    using NormeRex.PlugIns;
+    using NormeRex.PlugIns.Configuration;
+    using NormeRex.PlugIns.Interfaces;
+    using NormeRex.PlugIns.IO;
+    using NormeRex.PlugIns.Logging;
+    using Xunit;
+
+    /// <summary>
+    /// Issue 4 (trg068): 072's MatrixTransform analysis plug-in as the Analysis program runs it: 028's AnalysisPlugInProxy
+    /// creates it by assembly and class name through 182's plug-in factory, gives it the protocol and the run details file
+    /// and a child of its container, and asks for its report; the plug-in reads the run (173's PluginsInputStorage), runs
+    /// 068's processor in its per-run container (AnalysisDependencyContainer) and saves the results (173's saver).
+    /// </summary>
+    public class MatrixTransformPlugInTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "MatrixTransformPlugInTests_" + Guid.NewGuid().ToString("N"));
+        private readonly List<string> errors = new List<string>();
+
+        // A 3 x 2 plate, all six positions samples (type 3), two replicates a group.
+        private const string PlateLayout =
+            "<UserLayoutType><LayoutDimensions Width=\"3\" Height=\"2\" />" +
+            "<SampleTypes><SampleType Id=\"1\" Name=\"Unused\" Colour=\"White\" /><SampleType Id=\"3\" Name=\"Sample\" Colour=\"Blue\" /></SampleTypes>" +
+            "<SingleLayoutLight NumPositions=\"6\"><LayoutPositions>" +
+            "<LayoutPos Id=\"1\" TypeId=\"3\" Group=\"1\" /><LayoutPos Id=\"2\" TypeId=\"3\" Group=\"1\" /><LayoutPos Id=\"3\" TypeId=\"3\" Group=\"2\" />" +
+            "<LayoutPos Id=\"4\" TypeId=\"3\" Group=\"2\" /><LayoutPos Id=\"5\" TypeId=\"3\" Group=\"3\" /><LayoutPos Id=\"6\" TypeId=\"3\" Group=\"3\" />" +
+            "</LayoutPositions></SingleLayoutLight></UserLayoutType>";
+
+        public MatrixTransformPlugInTests()
+        {
+            Directory.CreateDirectory(folder);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(folder, true);
+        }
+
+        // A protocol with one Auto Flag transform (readings over 45) on a plate read 10 to 60: the plug-in builds its report
+        // and saves the run's results beside it: the report (no report items: it says it is empty), the flagged positions in the evaluation results, the readings in the
+        // calculated matrices.
+        [Fact]
+        public void ThePlugInRunsTheProtocolOnThePlatesReadingsAndSavesItsResults()
+        {
+            var reportPath = Path.Combine(folder, "run1.report.xml");
+
+            var built = RunPlugIn(Assay(), RunDetailsFile("Plate 1\nReading\n10 20 30\n40 50 60\n"), reportPath);
+
+            Assert.Empty(errors);
+            Assert.True(built);
+            var text = Assert.IsType<ReportText>(Assert.Single(reportPath.DeserializeFile<Report>().Items));
+            Assert.Equal(new[] { "(The report is empty.)" }, text.Text);
+            var results = Path.Combine(folder, "run1.evaluationresult.xml").DeserializeFile<EvaluationResults>();
+            Assert.Equal(new[] { 5, 6 }, results.Flagged.Points.Select(p => p.PosId));
+            Assert.Contains("60", File.ReadAllText(Path.Combine(folder, "run1.matrix.txt")));
+        }
+
+        // Two macros of one name stop the run: the plug-in builds no report and the notice names the macros' error; the
+        // log holds the processor's message.
+        [Fact]
+        public void ThePlugInShowsTheMacrosErrorAndBuildsNoReport()
+        {
+            var reportPath = Path.Combine(folder, "run1.report.xml");
+            var macros = new[]
+            {
+                new MatrixTransformAnalysisMacro { Name = "Dose", Value = "1" },
+                new MatrixTransformAnalysisMacro { Name = "Dose", Value = "2" },
+            };
+
+            var built = RunPlugIn(Assay(macros), RunDetailsFile("Plate 1\nReading\n10 20 30\n40 50 60\n"), reportPath);
+
+            Assert.False(built);
+            Assert.False(File.Exists(reportPath));
+            Assert.Equal(2, errors.Count);
+            Assert.StartsWith("Notice: The data analysis could not be completed because there is a configuration error in the Macros.", errors[0]);
+            Assert.EndsWith("All macros names should be unique.", errors[0]);
+            Assert.Equal("All macros names should be unique.", errors[1]);
+        }
+
+        /// <summary>
+        /// The plug-in loaded and run through the proxy, as the Analysis program does; its container holds the services
+        /// the program registers (content saver, macro source, script folders, protocol data, log, notices) and a curve library.
+        /// </summary>
+        private bool RunPlugIn(string assayXml, string runDetailsPath, string reportPath)
+        {
+            var container = new DependencyContainer();
+            container.RegisterInstance(Fake<INormeRexDesktopLocations>(("get_PluginsFolder", _ => folder)));
+            container.RegisterInstance<IPlugInFactory>(new NormeRex.Factory.PlugInFactory());
+            container.RegisterInstance<IContentSaver>(new FileContentSaver());
+            container.RegisterInstance(Fake<IRootMacroSource>());
+            container.RegisterInstance<IScriptFolderData>(new ScriptFolderData(folder, folder, folder, Path.Combine(folder, "scripts.log")));
+            container.RegisterInstance(Fake<IAssayData>());
+            container.RegisterInstance(Fake<ICurveLibrary>());
+            container.RegisterInstance(Fake<ILog>(("Error", args => { errors.Add((string)args[0]); return null; })));
+            container.RegisterInstance(Fake<IAnalysisSaamService>(("ShowSaam", args => { errors.Add(Describe(args[0])); return null; })));
+
+            var proxyType = typeof(MatrixTransform).Assembly.GetType("ImportWizard.AnalysisPlugInProxy", true);
+            var proxy = Activator.CreateInstance(proxyType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { container }, CultureInfo.InvariantCulture);
+            Invoke(proxy, "InitializePlugIn", typeof(MatrixTransform).Assembly.Location, typeof(MatrixTransform).FullName);
+            Invoke(proxy, "ConfigureAssay", assayXml, runDetailsPath, new Dictionary<string, string>());
+            return (bool)Invoke(proxy, "BuildReport", reportPath);
+        }
+
+        /// <summary> The protocol: one endpoint reading, one Auto Flag transform flagging readings over 45, the macros given. </summary>
+        private static string Assay(MatrixTransformAnalysisMacro[] macros = null)
+        {
+            var settings = ModelSerializer.DeserializeString<TransformSettings>("<TransformSettings Types=\"3\" FlagCascade=\"true\" />");
+            settings.Item = new TransformSettingsAutoFlag { Value = "x > 45" };
+            var assay = new assay
+            {
+                Layouts = new assayLayouts { Width = 3, Height = 2 },
+                Measurements = new[] { new Matrix { Id = "Raw", Name = "Reading", Type = MatrixType.Endpoint } },
+                sections = new assaySection[0],
+            };
+            assay.SetMTAConfiguration(new MatrixTransformAnalysis
+            {
+                Raw = new[] { new RawMatrix { Id = "Raw1", Type = RawMatrixType.Endpoint } },
+                Transforms = new MatrixTransformAnalysisTransforms
+                {
+                    Transform = new[]
+                    {
+                        new Transform
+                        {
+                            ClassName = ClassName.AutoFlag,
+                            Matrices = new TransformMatrices { Input = new[] { new InputMatrix { Id = "Raw1" } }, Output = new[] { new OutputMatrix { Id = "Out" } } },
+                            Settings = settings,
+                        },
+                    },
+                },
+                Macros = macros,
+                Report = new MatrixTransformAnalysisReport { FontName = "Arial", FontSize = 9 },
+            });
+            return assay.SerializeToString();
+        }
+
+        /// <summary> The run details written as the analysis writes them for the plug-in (a *.assayRunDetails.xml file). </summary>
+        private string RunDetailsFile(string readings)
+        {
+            var run = new AssayRunDetails
+            {
+                Assay = new AssayRunDetailsAssay
+                {
+                    UserData = new AssayRunDetailsAssayUserData
+                    {
+                        Layout = new AssayRunDetailsAssayUserDataLayout { UserLayout = ModelSerializer.DeserializeString<UserLayoutType>(PlateLayout) },
+                        RawData = new AssayRunDetailsAssayUserDataRawData { Contents = new AssayRunDetailsAssayUserDataRawDataContents { Value = readings } },
+                    },
+                },
+            };
+            var path = Path.Combine(folder, "run1.assayRunDetails.xml");
+            ModelSerializer.SerializeToFile(run, path);
+            return path;
+        }
+
+        private static string Describe(object notice)
+        {
+            var message = notice?.GetType().GetProperty("Message")?.GetValue(notice);
+            return "Notice: " + (message ?? notice);
+        }
+
+        private static object Invoke(object target, string method, params object[] args)
+        {
+            try
+            {
+                return target.GetType().GetMethod(method).Invoke(target, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                throw e.InnerException;
+            }
+        }
+
+        private static T Fake<T>(params (string Method, Func<object[], object> Answer)[] answers)
+        {
+            return (T)new FakeProxy(typeof(T), answers.ToDictionary(a => a.Method, a => a.Answer)).GetTransparentProxy();
+        }
+
+        private class FakeProxy : RealProxy
+        {
+            private readonly Dictionary<string, Func<object[], object>> answers;
+
+            public FakeProxy(Type type, Dictionary<string, Func<object[], object>> answers) : base(type)
+            {
+                this.answers = answers;
+            }
+
+            public override IMessage Invoke(IMessage message)
+            {
+                var call = (IMethodCallMessage)message;
+                var method = (MethodInfo)call.MethodBase;
+                var args = call.Args.ToArray();
+                var result = answers.TryGetValue(method.Name, out var answer)
+                    ? answer(args)
+                    : method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+                return new ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
+            }
+        }
+    }
+}
