@@ -12,7 +12,6 @@ using NormeRex.Data.Helpers;
 using NormeRex.Data.MatrixTransform;
 using NormeRex.Data.Xml;
 using NormeRex.MatrixTransform.EditorControl.AnalysisExtensions;
-using NormeRex.MatrixTransform.EditorControl.Factories;
 using NormeRex.MatrixTransform.EditorControl.Helpers;
 using NormeRex.MatrixTransform.EditorControl.Models;
 using NormeRex.PlugIns;
@@ -20,7 +19,9 @@ using NormeRex.PlugIns.Configuration;
 using NormeRex.PlugIns.Notifications;
 using NormeRex.PlugIns.PropertyGrid;
 using NormeRex.PlugIns.Saam;
-using TransformReportContentCorrector = NormeRex.MatrixTransform.EditorControl.AnalysisExtensions.TransformReportContentCorrector;
+using TransformReportContentCorrector = NormeRex.MatrixTransform.EditorControl.TransformReportContentCorrector;
+using MatrixCollectionBuilder = NormeRex.MatrixTransform.EditorControl.AnalysisExtensions.MatrixCollectionBuilder;
+using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
 
 namespace NormeRex.MatrixTransform.EditorControl
 {
@@ -552,8 +553,12 @@ namespace NormeRex.MatrixTransform.EditorControl
 
             switch (transform.ClassName)
             {
-                case ClassName.CurveFit:
+                // The other model version's CurveFit is the model's GeneralCurveFit (as in 068's
+                // TransformReportGeneratorFactory); its WLFit has no counterpart in the model.
+                case ClassName.GeneralCurveFit:
+#if WL_FIT_OF_ANOTHER_MODEL_VERSION
                 case ClassName.WLFit:
+#endif
                     var settings = transform.Settings.Item as CurveFitSettingsBase;
                     if (settings != null)
                     {
@@ -699,7 +704,7 @@ namespace NormeRex.MatrixTransform.EditorControl
             }
 
             MatrixCollection =
-                (IMatrixCollection)new Analysis.Matrices.MatrixCollectionBuilder(SupportedMeasurements,
+                (IMatrixCollection)new NormeRex.Analysis.Matrices.MatrixCollectionBuilder(SupportedMeasurements,
                     Model, MatrixNames)
                 .Build();
 
@@ -796,7 +801,7 @@ namespace NormeRex.MatrixTransform.EditorControl
 
         private void InitializeTransformDefaultParameters(Transform transform)
         {
-            if (transform.ClassName == ClassName.CurveFit)
+            if (transform.ClassName == ClassName.GeneralCurveFit)
             {
                 ((CurveFitSettingsBase)transform.Settings.Item).YAxisTitle =
                     Model.GetMatrixName(transform.Matrices.Input[0].Id);
@@ -1341,7 +1346,7 @@ namespace NormeRex.MatrixTransform.EditorControl
 
             // Removal goes by index, one item at a time, through RemoveReport, which writes the
             // XML and raises ReportRemoved for each.
-            Model.Report.Items.IndexesWhere(x => x is T).ForEach(RemoveReport);
+            global::NormeRex.Data.Helpers.EnumerableExtensions.IndexesWhere(Model.Report.Items, x => x is T).ForEach(RemoveReport);
         }
 
         public void MoveReport(int oldIndex, ListItemMoveDirection moveDirection)
@@ -1565,7 +1570,7 @@ namespace NormeRex.MatrixTransform.EditorControl
             {
                 RaiseReportIdUpdated(lastSelectedReportIndex, newId);
 
-                if (oldReportItem is EvaluationTableReport)
+                if (oldReportItem is EvaluationsTableReport)
                 {
                     // The matching table is renamed along with its report so the report and the
                     // table keep the same id.
@@ -1575,7 +1580,7 @@ namespace NormeRex.MatrixTransform.EditorControl
                         RaiseEvaluationTableUpdated(evaluationTableIndex, newId);
                     }
                 }
-                else if (oldReportItem is ValidationTableReport)
+                else if (oldReportItem is ValidationsTableReport)
                 {
                     var validationTableIndex = GetUpdatedTableIndex(Model.ValidationTables, oldId, newId);
                     if (validationTableIndex > -1)
@@ -1614,7 +1619,7 @@ namespace NormeRex.MatrixTransform.EditorControl
             {
                 if (selectedReportIndexes.Length > 1)
                 {
-                    IsMultipleItemsUpdated = TryCopyItemContent(oldModel.Report.Items, Model.Report.Items, lastSelectedReportIndex,
+                    IsMultipleItemsUpdated = TryCopyItemContent<object>(oldModel.Report.Items, Model.Report.Items, lastSelectedReportIndex,
                         selectedReportIndexes, bindingsDocument);
                 }
             }
@@ -1698,7 +1703,7 @@ namespace NormeRex.MatrixTransform.EditorControl
                 {
                     // Supported measurements fall back to the raw matrices of the freshly parsed
                     // model; this assumes parsing produced a model, otherwise Model is null here.
-                    SupportedMeasurements = new SupportedMeasurements(Model.GetRawMatrices());
+                    SupportedMeasurements = new SupportedMeasurements(Model.GetRawMatrices(), 0, 0);
                 }
             }
 
@@ -1902,7 +1907,7 @@ namespace NormeRex.MatrixTransform.EditorControl
 
         public void ApplySupportedMeasurements(SupportedMeasurements measurements)
         {
-            SupportedMeasurements = measurements ?? new SupportedMeasurements(Model.GetRawMatrices());
+            SupportedMeasurements = measurements ?? new SupportedMeasurements(Model.GetRawMatrices(), 0, 0);
             InitializeMatrixCollection();
         }
 

@@ -8,7 +8,9 @@ namespace NormeRex.Tests
     using NormeRex.Data;
     using NormeRex.Data.Xml;
     using NormeRex.Data.Xml.ScriptEditorConfiguration;
+    using NormeRex.MatrixTransform.EditorControl;
     using NormeRex.MatrixTransform.EditorControl.Helpers;
+    using NormeRex.PlugIns.Saam;
     using NormeRex.PlugIns.Configuration;
     using NormeRex.PlugIns.PropertyGrid;
     using Xunit;
@@ -217,11 +219,78 @@ namespace NormeRex.Tests
             Assert.Equal("tov2.Out * 2", evaluation.Expression);
         }
 
+        /// <summary>
+        /// The hub as the editor gets it from the protocol's container. Its ApplyConfigXml checks the XML against the
+        /// embedded MatrixTransform schemas, which the repository does not hold (no .xsd stands in it), so the protocol's
+        /// analysis is handed to the hub's own Model setter (which builds its correctors and matrix collection).
+        /// </summary>
+        private static TransformsDataHub Hub(MatrixTransformAnalysis model)
+        {
+            var container = new DependencyContainer();
+            container.RegisterInstance<ICommonSettings>(new Settings());
+            container.RegisterInstance<ISaamProvider>(new Saam());
+            var hub = new TransformsDataHub(container);
+            hub.ApplyExternalContext(new Context());
+            hub.ApplySupportedMeasurements(new SupportedMeasurements(model.GetRawMatrices(), 12, 8));
+            typeof(TransformsDataHub).GetProperty("Model").SetValue(hub, model);
+            return hub;
+        }
+
+        [Fact]
+        public void TheHubAddsAndRemovesATransformOnTheProtocolsAnalysis()
+        {
+            var hub = Hub(Protocol());
+            var added = new List<Transform>();
+            var removed = new List<int>();
+            hub.TransformAdded += (s, e) => added.Add(e.AddedItem);
+            hub.TransformRemoved += (s, e) => removed.Add(e.ZIndex);
+
+            hub.AddTransform(ClassName.MatrixExpression, 0);
+            var transform = hub.Transforms.Single();
+            Assert.Equal(new[] { transform }, added);
+            Assert.Equal("Raw1", transform.Matrices.Input.Single().Id);
+            Assert.Contains(hub.Matrices, m => m.Id == transform.Matrices.Output[0].Id);
+            // The protocol's XML is written anew after the edit.
+            Assert.Contains("MatrixExpression", hub.ConfigXml);
+
+            hub.RemoveTransform(0);
+            Assert.Equal(new[] { 0 }, removed);
+            Assert.Null(hub.Transforms);
+            Assert.Equal(new[] { "Raw1" }, hub.Matrices.Select(m => m.Id));
+            Assert.DoesNotContain("MatrixExpression", hub.ConfigXml);
+        }
+
+        [Fact]
+        public void TheHubRefusesToRemoveATransformWhoseOutputIsRead()
+        {
+            var hub = Hub(Protocol());
+            hub.AddTransform(ClassName.BlankCorrection, 0);
+            hub.AddTransform(ClassName.MatrixExpression, 1);
+
+            Assert.Throws<InvalidOperationException>(() => hub.RemoveTransform(0));
+            Assert.Equal(2, hub.Transforms.Count());
+
+            hub.RemoveTransform(1);
+            hub.RemoveTransform(0);
+            Assert.Null(hub.Transforms);
+        }
+
         private sealed class Context : IExternalContext
         {
             public event EventHandler<PropertyChangedEventArgs> PropertyChanged { add { } remove { } }
 
             public T Resolve<T>() => default(T);
+        }
+
+        private sealed class Saam : ISaamProvider
+        {
+            public void BindHost(ISaamHostControl saamHostControl) { }
+            public void UnBindHost(ISaamHostControl saamHostControl = null) { }
+            public void Display(NotificationKind kind, SaamMessageType type, bool canClose, bool canSuppress, string message, params LinkAction[] linkActions) { }
+            public void Display(Guid id, SaamMessageType type, bool canClose, bool canSuppress, string message, params LinkAction[] linkActions) { }
+            public void Remove(NotificationKind notificationKind) { }
+            public void Remove(Guid id) { }
+            public void RemoveGroup(string groupName) { }
         }
 
         private sealed class Settings : ICommonSettings

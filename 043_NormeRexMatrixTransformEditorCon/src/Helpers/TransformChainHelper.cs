@@ -46,9 +46,12 @@ namespace NormeRex.MatrixTransform.EditorControl.Helpers
                                 m => m.Id == x.Matrices.Input.First().Id);
 
                         if (firstMatrix != null &&
-                            (firstMatrix.Type == MatrixType.Standard ||
+                            (firstMatrix.Type == MatrixType.Endpoint ||
+#if X_AXIS_TYPES_OF_ANOTHER_MODEL_VERSION
+                             // The other model version's Text matrix type has no counterpart in the model.
                              firstMatrix.Type == MatrixType.Text ||
-                             firstMatrix.FieldType == MatrixFieldType.DoubleType))
+#endif
+                             firstMatrix.FieldType == MatrixFieldType.Numeric))
                         {
                             return false;
                         }
@@ -92,11 +95,17 @@ namespace NormeRex.MatrixTransform.EditorControl.Helpers
                     // Numeric x-axis definitions, cage matrices and CSV matrices get double-typed
                     // x data; every other matrix uses well positions.
                     XYReductionAxisDataType axisDataType =
+#if X_AXIS_TYPES_OF_ANOTHER_MODEL_VERSION
+                        // The other model version's numeric x-axis and cage/CSV matrix types have no
+                        // counterpart in the model, so every matrix here uses well positions.
                         inputMatrix.GetDefinition().XAxisType == AxisType.Numeric ||
                         inputMatrix.Type == MatrixType.Cages ||
                         inputMatrix.Type == MatrixType.MatrixCsv
-                            ? XYReductionAxisDataType.DoubleType
-                            : XYReductionAxisDataType.WellType;
+#else
+                        false
+#endif
+                            ? XYReductionAxisDataType.Value
+                            : XYReductionAxisDataType.Index;
 
                     item.XAxisData = axisDataType;
                 }
