@@ -8,9 +8,14 @@ namespace NormeRex.Tests
     using System.Reflection;
     using System.Runtime.Remoting.Messaging;
     using System.Runtime.Remoting.Proxies;
+    using NormeRex.Analysis.Context;
+    using NormeRex.Analysis.Core.ReportContents;
+    using NormeRex.Analysis.Serialization;
     using NormeRex.AnalysisPlugins.MatrixTransform;
     using NormeRex.Data;
+    using NormeRex.Data.Report;
     using NormeRex.Data.Xml;
+    using NormeRex.Desktop.CalculationLogging;
     using NormeRex.Desktop.IO;
     using NormeRex.Macro.Desktop;
     using NormeRex.Scripting.Events;
@@ -19,6 +24,7 @@ namespace NormeRex.Tests
     using NormeRex.PlugIns.Interfaces;
     using NormeRex.PlugIns.IO;
     using NormeRex.PlugIns.Logging;
+    using NormeRex.PlugIns.TransformReportItemGeneration;
     using Xunit;
 
     /// <summary>
@@ -90,6 +96,34 @@ namespace NormeRex.Tests
             Assert.StartsWith("Notice: The data analysis could not be completed because there is a configuration error in the Macros.", errors[0]);
             Assert.EndsWith("All macros names should be unique.", errors[0]);
             Assert.Equal("All macros names should be unique.", errors[1]);
+        }
+
+        // The per-run container's report item generator factory (as a transform describes its analysis control) converts an
+        // evaluation table into its report table under its own ID with its rows, and a chart element into its chart; a
+        // content it has no generator for gives nothing.
+        [Fact]
+        public void TheRunsContentConverterGivesEvaluationTablesAndChartsTheirTables()
+        {
+            var storage = new PluginsInputStorage(Assay(), RunDetailsFile("Plate 1\nReading\n10 20 30\n40 50 60\n"));
+            var data = new ProcessorDataFactory(Fake<IRootMacroSource>()).Create(storage.Assay, storage.AssayRunDetails, storage.Containers, storage.FieldContainers, false);
+            var dependencies = Fake<IAnalysisDependencies>(("get_Log", _ => Fake<ILog>()), ("get_SaamService", _ => Fake<IAnalysisSaamService>()));
+            var evaluations = new NormeRex.Analysis.Core.ReportContents.EvaluationTable { ID = "Fit1" };
+            evaluations.TableData.Rows.Add(new EvaluationTableData.Row { Description = "Slope", Expression = "a", Result = "2" });
+            var chart = new ReportElementWithIdContent { ID = "Chart1", ReportElement = new ReportChart { Id = "Chart1" } };
+
+            using (var container = new AnalysisDependencyContainer(dependencies, data, new CalculationLogService().Start()))
+            {
+                var tables = container.Resolve<ITransformReportItemGeneratorFactory>()
+                    .ConvertTransformContent(new IReportContent[] { evaluations, chart, new SampleContent("Samples") }, new CalculationLogService().Start()).ToList();
+
+                Assert.Equal(2, tables.Count);
+                var table = Assert.IsType<EvaluationTableData>(tables[0]);
+                Assert.Equal("Fit1", table.Id);
+                Assert.Equal("2", Assert.Single(table.Rows).Result);
+                var element = Assert.IsType<ReportElementData>(tables[1]);
+                Assert.IsType<ReportChart>(element.ReportElement);
+                Assert.Equal("Chart1", element.Id);
+            }
         }
 
         /// <summary>

@@ -12,6 +12,7 @@ using NormeRex.PlugIns.CalculationLogging;
 using NormeRex.PlugIns.Expressions;
 
 using EvaluationTableData = NormeRex.Data.Report.EvaluationTableData;
+using EvaluationTable = NormeRex.Analysis.Core.ReportContents.EvaluationTable;
 
 namespace Charting
 {
