@@ -13,6 +13,7 @@ namespace NormeRex.Tests
     using NormeRex.Analysis.Serialization;
     using NormeRex.AnalysisPlugins.MatrixTransform;
     using NormeRex.Data;
+    using NormeRex.Data.Layout;
     using NormeRex.Data.Report;
     using NormeRex.Data.Xml;
     using NormeRex.Desktop.CalculationLogging;
@@ -99,10 +100,10 @@ namespace NormeRex.Tests
         }
 
         // The per-run container's report item generator factory (as a transform describes its analysis control) converts an
-        // evaluation table into its report table under its own ID with its rows, and a chart element into its chart; a
-        // content it has no generator for gives nothing.
+        // evaluation table into its report table under its own ID with its rows, a chart element into its chart and a sample
+        // content into its sample table (the groups named from the layout, an empty value flagged).
         [Fact]
-        public void TheRunsContentConverterGivesEvaluationTablesAndChartsTheirTables()
+        public void TheRunsContentConverterGivesEvaluationTablesChartsAndSamplesTheirTables()
         {
             var storage = new PluginsInputStorage(Assay(), RunDetailsFile("Plate 1\nReading\n10 20 30\n40 50 60\n"));
             var data = new ProcessorDataFactory(Fake<IRootMacroSource>()).Create(storage.Assay, storage.AssayRunDetails, storage.Containers, storage.FieldContainers, false);
@@ -110,19 +111,27 @@ namespace NormeRex.Tests
             var evaluations = new NormeRex.Analysis.Core.ReportContents.EvaluationTable { ID = "Fit1" };
             evaluations.TableData.Rows.Add(new EvaluationTableData.Row { Description = "Slope", Expression = "a", Result = "2" });
             var chart = new ReportElementWithIdContent { ID = "Chart1", ReportElement = new ReportChart { Id = "Chart1" } };
+            var samples = new SampleContent("Samples");
+            samples.Headers.Add(new SampleContent.SampleContentHeader("Conc", "Conc."));
+            samples[new LayoutDetails.SampleInfo(3, 2)].Columns.Add(new SampleContent.SampleContentColumn("Conc", "12.5"));
+            samples[new LayoutDetails.SampleInfo(3, 3)].Columns.Add(new SampleContent.SampleContentColumn("Conc", ""));
 
             using (var container = new AnalysisDependencyContainer(dependencies, data, new CalculationLogService().Start()))
             {
                 var tables = container.Resolve<ITransformReportItemGeneratorFactory>()
-                    .ConvertTransformContent(new IReportContent[] { evaluations, chart, new SampleContent("Samples") }, new CalculationLogService().Start()).ToList();
+                    .ConvertTransformContent(new IReportContent[] { evaluations, chart, samples }, new CalculationLogService().Start()).ToList();
 
-                Assert.Equal(2, tables.Count);
+                Assert.Equal(3, tables.Count);
                 var table = Assert.IsType<EvaluationTableData>(tables[0]);
                 Assert.Equal("Fit1", table.Id);
                 Assert.Equal("2", Assert.Single(table.Rows).Result);
                 var element = Assert.IsType<ReportElementData>(tables[1]);
                 Assert.IsType<ReportChart>(element.ReportElement);
                 Assert.Equal("Chart1", element.Id);
+                var sampleTable = Assert.IsType<SampleTableData>(tables[2]);
+                Assert.Equal(new[] { "Sample", "Conc." }, sampleTable.ColumnHeaders.Select(h => h.HeaderName));
+                Assert.Equal(new[] { "12.5", "Flagged" }, sampleTable.Rows.Select(r => r.Cells[1].Reps.Single().Value));
+                Assert.Equal(new[] { "Sample2", "Sample3" }, sampleTable.Rows.Select(r => r.Cells[0].Reps.Single().Value));
             }
         }
 

@@ -6,12 +6,10 @@ using System.Linq;
 using NormeRex.Data;
 using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Report;
-using NormeRex.Data.Utility;
 using NormeRex.Data.Xml;
 
 using NormeRex.Analysis.Core;
 using NormeRex.Analysis.Core.ReportContents;
-using NormeRex.Analysis.Core.ReportTransformations;
 
 namespace Charting
 {
@@ -35,7 +33,7 @@ namespace Charting
                 if (ReportTransformContent.Setting != null)
                 {
                     // Hide header columns.
-                    foreach (TransformContentReportContentSetting setting in ReportTransformContent.Setting)
+                    foreach (MatrixTransformAnalysisReportTransformContentContentSetting setting in ReportTransformContent.Setting)
                     {
                         // Only a setting that parses as false hides a column, so "true" or
                         // unparseable values leave it as it is. The change is made on the shared
@@ -160,7 +158,7 @@ namespace Charting
                     repValue = "{" + repValue + "}";
                     // An error value ignores the column's own colours and always uses the red
                     // style.
-                    repStyle = new ReplicateStyle("Red", 0);
+                    repStyle = new ReplicateStyle("Red", null);
                 }
                 else
                 {

@@ -78,18 +78,20 @@ namespace NormeRex.Analysis.Core.Generators
             if (reportContent.GetSampleTransformId() != null)
                 return new SampleTableReportGenerator(AnalysisSessionData, GeneratorContext, logger,
                     linkedReportContent.ReportSettings, zContainerNum);
-            else if (reportContent is SampleContent sampleContent)
+            else
+#endif
+            if (reportContent is SampleContent sampleContent)
                 return new SampleTableGenerator(GeneratorContext, logger, linkedReportContent.ReportSettings,
                     sampleContent, zContainerNum);
+#if GENERATORS_OF_ANOTHER_MODEL_VERSION
             else if (reportContent is SimpleCurveFitTable simpleCalibrationCurveFitTable)
                 return new CurveFitTableGenerator(GeneratorContext, logger, linkedReportContent.ReportSettings,
                     simpleCalibrationCurveFitTable, zContainerNum);
             else if (reportContent is ChartContent chartContent)
                 return new ChartSeriesTableGenerator(GeneratorContext, logger, linkedReportContent.ReportSettings,
                     chartContent, zContainerNum);
-            else
 #endif
-            if (reportContent is EvaluationTable evaluationTable)
+            else if (reportContent is EvaluationTable evaluationTable)
                 return new EvaluationTableReport(GeneratorContext, logger, linkedReportContent.ReportSettings,
                     evaluationTable, zContainerNum);
             else if (reportContent is ReportElementWithIdContent commonElementContent)
