@@ -8,9 +8,15 @@ namespace NormeRex.Tests
     using System.Reflection;
     using System.Runtime.Remoting.Messaging;
     using System.Runtime.Remoting.Proxies;
+    using NormeRex.Analysis.Context;
+    using NormeRex.Analysis.Core.ReportContents;
+    using NormeRex.Analysis.Serialization;
     using NormeRex.AnalysisPlugins.MatrixTransform;
     using NormeRex.Data;
+    using NormeRex.Data.Layout;
+    using NormeRex.Data.Report;
     using NormeRex.Data.Xml;
+    using NormeRex.Desktop.CalculationLogging;
     using NormeRex.Desktop.IO;
     using NormeRex.Macro.Desktop;
     using NormeRex.Scripting.Events;
@@ -19,6 +25,7 @@ namespace NormeRex.Tests
     using NormeRex.PlugIns.Interfaces;
     using NormeRex.PlugIns.IO;
     using NormeRex.PlugIns.Logging;
+    using NormeRex.PlugIns.TransformReportItemGeneration;
     using Xunit;
 
     /// <summary>
@@ -90,6 +97,42 @@ namespace NormeRex.Tests
             Assert.StartsWith("Notice: The data analysis could not be completed because there is a configuration error in the Macros.", errors[0]);
             Assert.EndsWith("All macros names should be unique.", errors[0]);
             Assert.Equal("All macros names should be unique.", errors[1]);
+        }
+
+        // The per-run container's report item generator factory (as a transform describes its analysis control) converts an
+        // evaluation table into its report table under its own ID with its rows, a chart element into its chart and a sample
+        // content into its sample table (the groups named from the layout, an empty value flagged).
+        [Fact]
+        public void TheRunsContentConverterGivesEvaluationTablesChartsAndSamplesTheirTables()
+        {
+            var storage = new PluginsInputStorage(Assay(), RunDetailsFile("Plate 1\nReading\n10 20 30\n40 50 60\n"));
+            var data = new ProcessorDataFactory(Fake<IRootMacroSource>()).Create(storage.Assay, storage.AssayRunDetails, storage.Containers, storage.FieldContainers, false);
+            var dependencies = Fake<IAnalysisDependencies>(("get_Log", _ => Fake<ILog>()), ("get_SaamService", _ => Fake<IAnalysisSaamService>()));
+            var evaluations = new NormeRex.Analysis.Core.ReportContents.EvaluationTable { ID = "Fit1" };
+            evaluations.TableData.Rows.Add(new EvaluationTableData.Row { Description = "Slope", Expression = "a", Result = "2" });
+            var chart = new ReportElementWithIdContent { ID = "Chart1", ReportElement = new ReportChart { Id = "Chart1" } };
+            var samples = new SampleContent("Samples");
+            samples.Headers.Add(new SampleContent.SampleContentHeader("Conc", "Conc."));
+            samples[new LayoutDetails.SampleInfo(3, 2)].Columns.Add(new SampleContent.SampleContentColumn("Conc", "12.5"));
+            samples[new LayoutDetails.SampleInfo(3, 3)].Columns.Add(new SampleContent.SampleContentColumn("Conc", ""));
+
+            using (var container = new AnalysisDependencyContainer(dependencies, data, new CalculationLogService().Start()))
+            {
+                var tables = container.Resolve<ITransformReportItemGeneratorFactory>()
+                    .ConvertTransformContent(new IReportContent[] { evaluations, chart, samples }, new CalculationLogService().Start()).ToList();
+
+                Assert.Equal(3, tables.Count);
+                var table = Assert.IsType<EvaluationTableData>(tables[0]);
+                Assert.Equal("Fit1", table.Id);
+                Assert.Equal("2", Assert.Single(table.Rows).Result);
+                var element = Assert.IsType<ReportElementData>(tables[1]);
+                Assert.IsType<ReportChart>(element.ReportElement);
+                Assert.Equal("Chart1", element.Id);
+                var sampleTable = Assert.IsType<SampleTableData>(tables[2]);
+                Assert.Equal(new[] { "Sample", "Conc." }, sampleTable.ColumnHeaders.Select(h => h.HeaderName));
+                Assert.Equal(new[] { "12.5", "Flagged" }, sampleTable.Rows.Select(r => r.Cells[1].Reps.Single().Value));
+                Assert.Equal(new[] { "Sample2", "Sample3" }, sampleTable.Rows.Select(r => r.Cells[0].Reps.Single().Value));
+            }
         }
 
         /// <summary>
