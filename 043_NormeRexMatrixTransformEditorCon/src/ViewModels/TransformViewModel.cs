@@ -161,8 +161,7 @@ namespace NormeRex.MatrixTransform.EditorControl.ViewModels
             {
                 var exceptionMessage = "Failed to retrieve help topic for " + Name + " transform.";
                 Logger.Error(exceptionMessage, e);
-                NotificationService.Show(exceptionMessage, "Help Topic", NotificationType.Warning,
-                    "Ok");
+                NotificationService.Show(exceptionMessage, "Help Topic", NotificationType.Warning);
             }
 
             // Runs even when the lookup failed, and then asks for the empty topic.
