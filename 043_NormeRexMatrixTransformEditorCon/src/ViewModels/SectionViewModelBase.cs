@@ -1,6 +1,5 @@
 using NormeRex.MatrixTransform.EditorControl.Helpers;
 using NormeRex.PlugIns;
-using NormeRex.PlugIns.Transforms;
 
 namespace NormeRex.MatrixTransform.EditorControl.ViewModels
 {
