@@ -462,7 +462,9 @@ namespace NormeRex.Data.Xml
 
             var changedPropertyNodes = new List<ChangedPropertyNode>();
 
-            var objectType = typeof(T);
+            // The run-time type of the new object, as the recursion below uses: items held under an abstract base
+            // (the report's ReportItemBase items) are compared by their own properties.
+            var objectType = newObject.GetType();
             // A missing old object is compared as a new T(). Every listed property of the new
             // object that differs from its default is then reported.
             if (oldObject == null) oldObject = new T();
