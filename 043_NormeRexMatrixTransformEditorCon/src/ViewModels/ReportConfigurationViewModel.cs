@@ -101,7 +101,7 @@ namespace NormeRex.MatrixTransform.EditorControl.ViewModels
 			{
 				try
 				{
-					var commonProperties = MultipleSelectionMatrixHelper.GetItemCommonProperties(Hub.Model.Report.Items, bindingsDocument, SelectedIndexes);
+					var commonProperties = MultipleSelectionMatrixHelper.GetItemCommonProperties<object>(Hub.Model.Report.Items, bindingsDocument, SelectedIndexes);
 					BindingsUpdateHelper.UpdateBindingsPropertiesStyles(bindingsDocument, commonProperties);
 				}
 				catch (Exception exception)
@@ -244,9 +244,9 @@ namespace NormeRex.MatrixTransform.EditorControl.ViewModels
 			// Builds the collection element name from the type, e.g. "Advice Table" becomes
 			// "mta:AdviceTables".
 			var reportTableTypeName = $"mta:{SelectedReportTypeName.Replace("s ", "").Replace(" ", "")}s";
-			var numberOfReportTable = transformAnalysisModel
-				.XPathSelectElements($"/mta:MatrixTransformAnalysis/{reportTableTypeName}/mta:Table", ns)
-				.IndexWhere(t => string.Equals(t.Attribute("Id")?.Value, idValue));
+			var numberOfReportTable = EnumerableExtensions.IndexWhere(transformAnalysisModel
+				.XPathSelectElements($"/mta:MatrixTransformAnalysis/{reportTableTypeName}/mta:Table", ns),
+				t => string.Equals(t.Attribute("Id")?.Value, idValue));
 			if (numberOfReportTable < 0)
 				return;
 
