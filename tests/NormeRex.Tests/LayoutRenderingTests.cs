@@ -39,11 +39,16 @@ namespace NormeRex.Tests
             _server.BeginOutputReadLine();
             for (var i = 0; i < 100 && !File.Exists($"/tmp/.X11-unix/X{number}"); i++) { Thread.Sleep(50); }
             Environment.SetEnvironmentVariable("DISPLAY", $":{number}");
+            // System.Drawing keeps its display connection: the server stays until the test process ends
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => Stop();
         }
 
         public void Dispose()
         {
-            if (_server == null) { return; }
+        }
+
+        private void Stop()
+        {
             // SIGTERM lets the server remove its lock and socket files
             if (!_server.HasExited) { Process.Start("kill", $"-TERM {_server.Id}")?.WaitForExit(); }
             if (!_server.WaitForExit(5000)) { _server.Kill(); }
