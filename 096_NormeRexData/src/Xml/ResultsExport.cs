@@ -27,5 +27,17 @@ namespace NormeRex.Data.Xml {
         /// The XSL transformation's options, for the XSLT target.
         /// </summary>
         public ResultsExportXsltOptions XsltOptions { get; set; }
+
+        /// <summary>
+        /// Whether a number is appended to the exported file's name, so that an existing file is kept.
+        /// </summary>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool AppendNumberToFileName { get; set; }
+
+        /// <summary>
+        /// Whether the exported file is opened once it is written.
+        /// </summary>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool OpenReport { get; set; }
     }
 }

@@ -177,7 +177,7 @@ namespace NormeRex.Desktop.Analysis.Core
 
         private ExportOutcome GetExportInformation(ExportRequest exportSetout)
         {
-            return Context.Resolve(exportSetout).ExportReport(exportSetout);
+            return Context.Resolve(exportSetout).Convert(exportSetout);
         }
 
         /// <summary>
@@ -234,7 +234,7 @@ namespace NormeRex.Desktop.Analysis.Core
             }
             // The notification type is switched to failure before it is completed with the
             // message.
-            notification?.WithController(controller => controller.ChangeType(NotificationType.Failure));
+            notification?.WithController(controller => controller.ChangeType(NotificationType.Error));
             notification?.WithController(Update);
         }
 
