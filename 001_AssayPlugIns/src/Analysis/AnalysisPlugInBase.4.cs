@@ -201,7 +201,7 @@ namespace AssayPlugIns.Analysis {
             }   
 		}
 
-		protected static IEnumerable<ResultEndpointGroup> GetResults(IEnumerable<ResultEndpointGroup> multiplePlateGroupResults, int row)
+		public static IEnumerable<ResultEndpointGroup> GetResults(IEnumerable<ResultEndpointGroup> multiplePlateGroupResults, int row)
 		{
 			// ElementAt re-enumerates the source for each index, so a lazily built sequence is
 			// evaluated many times.

@@ -38,6 +38,25 @@ namespace AssayPlugIns.Analysis
         public readonly double fixedMaxY;
 
         /// <summary>
+        /// The points of the other samples worked out on the curve, which MantaFitPlugInBase adds to the analysis
+        /// control's chart (BuildNonStandardPointsSeriesForAnalysisControl): whether they are added, shown when above
+        /// zero, and how (written from that caller; no settings set them, so they are shown).
+        /// </summary>
+        public bool addPointsOnCurveSeriesOnChart = true;
+        public int showPointsOnCurveSeriesOnChart = 1;
+        public readonly Behaviour behaviour = new Behaviour();
+
+        public class Behaviour
+        {
+            /// <summary>
+            /// Only the points of samples not in error on their plate.
+            /// </summary>
+            public bool onlyPassingSamplePoints;
+            public int nonStandardPointSeriesShapeWidth = 7;
+            public int nonStandardPointSeriesShapeHeight = 7;
+        }
+
+        /// <summary>
         /// Both auto range flags default to true, so fixed bounds take effect only when the caller
         /// also passes false for that axis. Each of the four bounds is optional on its own.
         /// </summary>

@@ -252,13 +252,13 @@ namespace AssayPlugIns.Analysis
             {
                 // Averaging takes the x-ordered points, so the averaged list comes out in
                 // ascending x.
-                averagedList = AverageReplicates(orderedPoints).ToList();
+                averagedList = GetAverageFitToSinglePlatePoints(orderedPoints).ToList();
             }
 
 
 
             // An empty weight name means an unweighted fit, passed as a null weight function.
-            MantaFit mantaFit = new MantaFit(fitToAverage ? averagedList : ps, string.IsNullOrEmpty(weightMethod) ? (FitLibrary.ColumnFittingAWF)null : PluginSettingsHelpers.GetWeightFunctionFromName(weightMethod))
+            MantaFit mantaFit = new MantaFit(fitToAverage ? averagedList : ps, string.IsNullOrEmpty(weightMethod) ? (AssayPlugIns.Analysis.MantaFit.SetWeight)null : PluginSettingsHelpers.GetWeightFunctionFromName(weightMethod))
             {
                 LogDataX = logDataX,
                 LogDataY = logDataY,
@@ -786,7 +786,7 @@ namespace AssayPlugIns.Analysis
                 int numPlates;
                 AnalysisPlugInBase.GetNumPlatesNumGroups(mantaFitResult.yValuesAll, out numPlates, out numGroups); //magic to ensure label matches with group after replicate averaging in separate_labels, separate_plates modes
 
-                groupsWithPositions = GetReplicatePositionsWithLayoutFromYValuesAverage(mantaFitResult.yValuesAll, layoutWidth, numPlates).ToList();
+                groupsWithPositions = GetAverageReplicatePositionIds(mantaFitResult.yValuesAll, layoutWidth, numPlates).ToList();
             }
             else
             {
@@ -924,7 +924,7 @@ namespace AssayPlugIns.Analysis
                 yield break;
             }
 
-            IEnumerable<MantaFitResult.PointOnCurve> pointOnCurves = mantaFitResult.pointsOnCurveForChartSeries;
+            IEnumerable<MantaFitResult.PointOnCurve> pointOnCurves = mantaFitResult.pointsOnCurve;
 
 
             if ((pointOnCurves != null) && (chartSettings != null) && chartSettings.addPointsOnCurveSeriesOnChart &&

@@ -220,6 +220,14 @@ namespace AssayPlugIns.Analysis
                 this.groupNumber = groupNumber;
                 this.fitPoint = fitPoint;
             }
+
+            /// <summary>
+            /// 1 when the sample's value could not be worked out on its plate (no number on the curve), else 0.
+            /// </summary>
+            public int IsInErrorAtPlateLevel()
+            {
+                return double.IsNaN(fitPoint.X) || double.IsNaN(fitPoint.Y) ? 1 : 0;
+            }
         }
     }
 }

@@ -206,6 +206,33 @@ namespace AssayPlugIns.ReportElements
                 result.linePoints);
         }
 
+        /// <summary>
+        /// A series of scatter points (the point elements given), written from MantaFitPlugInBase's points on curve:
+        /// its marker, the marker's colour (its name, and its HTML colour for the analysis control) and size, a line
+        /// between the points when asked, hidden in the report when asked.
+        /// </summary>
+        public static XElement CreateScatterChartSeries(MantaFitResult mantaFitResult, string title, string marker, string markerColour,
+            IEnumerable<XElement> points, bool hidden, int lineWidth, int markerWidth, int markerHeight, int markerBorderWidth,
+            string markerColourHtml, bool showLine, bool smooth, string colourSettingsId)
+        {
+            return new XElement("Series",
+                new XAttribute("Name", title),
+                new XAttribute("Type", "InputPoints"),
+                new XElement("Appearance",
+                    new XAttribute("Marker", marker),
+                    new XAttribute("MarkerColour", markerColour),
+                    new XAttribute("MarkerColourHtml", markerColourHtml),
+                    new XAttribute("MarkerWidth", markerWidth),
+                    new XAttribute("MarkerHeight", markerHeight),
+                    new XAttribute("MarkerBorderWidth", markerBorderWidth),
+                    new XAttribute("LineShow", showLine ? "true" : "false"),
+                    showLine ? new XAttribute("LineWidth", lineWidth) : null,
+                    smooth ? new XAttribute("Smooth", "true") : null,
+                    new XAttribute("ColourSettings", colourSettingsId)),
+                hidden ? new XAttribute(ReportElementHelpers.XNamespaceExr + "Hidden", "true") : null,
+                points);
+        }
+
         public static XElement NewXElementAxis(string id, bool isAxisLog, string title)
         {
             return new XElement("Axis",

@@ -114,7 +114,7 @@ namespace AssayPlugIns.ReportElements
 		{
 			var standardErrorYValuesForRow = mantaFitResult.GetStandardErrorYValuesForRow(row);
 			// A missing standard error for the row yields no column at all rather than an NA cell.
-			return standardErrorYValuesForRow == null ? null : ReportElementHelpers.NewCol(standardErrorYValuesForRow.Value.ReportedResult);
+			return standardErrorYValuesForRow == null ? null : ReportElementHelpers.NewCol(standardErrorYValuesForRow.ReportedResult);
 		}
 
 		private static XElement GetYValuesUsedInFitAverage(MantaFitResult mantaFitResult, int row)
@@ -134,7 +134,7 @@ namespace AssayPlugIns.ReportElements
 				return EndpointDataTable.CreateResultEndpointGroupColReportedResult(mantaFitResult.yValuesAll[row]);
 			}
 
-			var multipleGroupResultsForRow = AnalysisPlugInBase.GetMultipleGroupResultsForRow(mantaFitResult.yValuesAll, row);
+			var multipleGroupResultsForRow = AnalysisPlugInBase.GetResults(mantaFitResult.yValuesAll, row);
 
 			if (!multipleGroupResultsForRow.Any())
 			{
@@ -143,7 +143,7 @@ namespace AssayPlugIns.ReportElements
 
 			// Pools the included values of all groups and takes one mean, e.g. groups {1,2} and
 			// {3} give 2, not the mean of the group means (1.75).
-			var averageOfMultipleGroups = AnalysisPlugInBase.GetIncludedValuesForMultipleGroupResults(multipleGroupResultsForRow).Average();
+			var averageOfMultipleGroups = AnalysisPlugInBase.GetResults(multipleGroupResultsForRow).Average();
 			return ReportElementHelpers.NewCol(averageOfMultipleGroups, multipleGroupResultsForRow.First().Endpoint.NumberFormattingOptions);
 		}
 
@@ -260,7 +260,7 @@ namespace AssayPlugIns.ReportElements
 				yield return data[row];
 				yield break;
 			}
-			foreach (var resultEndpointGroup in AnalysisPlugInBase.GetMultipleGroupResultsForRow(data, row))
+			foreach (var resultEndpointGroup in AnalysisPlugInBase.GetResults(data, row))
 			{
 				yield return resultEndpointGroup;
 			}

@@ -200,6 +200,20 @@ namespace AssayPlugIns.ReportElements
         /// bool.ToString gives "True" or "False", so it is lowered to match the "true"/"false" used
         /// elsewhere in the report XML.
         /// </summary>
+        /// <summary>
+        /// An attribute in the namespace of the prefix given ("ss": the spreadsheet's, else the report renderer's).
+        /// </summary>
+        public static XAttribute NewAttribute(string namespacePrefix, string attributeName, string value)
+        {
+            XNamespace ns = namespacePrefix == "ss" ? "urn:schemas-microsoft-com:office:spreadsheet" : exr;
+            return new XAttribute(ns + attributeName, value);
+        }
+
+        public static XElement NewElement(XNamespace xNamespace, string name, params object[] content)
+        {
+            return new XElement(xNamespace + name, content);
+        }
+
         public static XAttribute NewAttribute(string attributeName, bool value)
         {
             return new XAttribute(attributeName, value.ToString().ToLower());
