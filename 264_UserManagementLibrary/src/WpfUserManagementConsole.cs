@@ -13,7 +13,7 @@ namespace UserManagementLibrary
 	/// <summary>
 	/// Tracks every window it opens and raises Closed once the last of them has closed.
 	/// </summary>
-	public class WpfUserManagementConsole : IUserManagementConsole, IUserSessionConsole
+	public partial class WpfUserManagementConsole : IUserManagementConsole, IUserSessionConsole
 	{
 		public void Display(object ownerWindowHandle, ManagementConsoleConfiguration configuration, IAuthorisation authorisation, ILogInLog logInLog, IAuditTrail auditTrail, Func<IEnumerable<IUserSettings>, string> usersValidator, Func<IEnumerable<AuthorisationGroup>, string> groupsValidator, string loggedInLastSummary)
 		{
@@ -34,7 +34,7 @@ namespace UserManagementLibrary
 				((Dispatcher) dispatcher).Invoke(new Action(() =>
 				{
 					var transactionUserManagement = new Transactions.TransactionUserManagement(configuration.UserManagement, usersValidator);
-					var transactionGroupManagement = new Transactions.TransactionGroupManagement(authorisation, groupsValidator);
+					var transactionGroupManagement = new NormeRex.Security.UserManagement.Transactions.TransactionGroupManagement(authorisation, groupsValidator);
 
 					dialog.ViewModel.Initialise(transactionUserManagement, transactionGroupManagement, configuration.SecurityOptionsManagement, logInLog,
 						auditTrail, configuration.UserName, loggedInLastSummary, configuration.ResetTimeOutAction);

@@ -2,11 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Common.Helpers;
+using NormeRex.Security.Common;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using NormeRex.PlugIns.Interfaces.Export;
 using NormeRex.PlugIns.Interfaces.Security;
+using NormeRex.Security.UserManagement.Transactions;
+using NormeRex.Security.UserManagement.ViewModels;
 using UserManagementLibrary.Transactions;
 using WpfAuditTrailConsole;
 using WpfLoginLogConsole;
@@ -160,7 +161,7 @@ namespace UserManagementLibrary.ViewModels
             _groupManagementWindow = new GroupManagementWindow();
             // The window is kept in a field so CloseDependentWindows can close it; it is not
             // cleared after the dialog returns, so the IsLoaded check there matters.
-            _groupManagementWindow.DataContext = new GroupManagementWindowViewModel(_groupManagement, _resetTimeOutAction);
+            _groupManagementWindow.DataContext = new GroupManagementWindowViewModel(_groupManagement, _resetTimeOutAction, null);
             _groupManagementWindow.ShowDialog();
         }
 
@@ -311,7 +312,7 @@ namespace UserManagementLibrary.ViewModels
                 throw new ArgumentException("The given user does not exist.");
             }
             _currentUserSettings = currentUserSettings;
-            IsUserSystemAdministrator = _currentUserSettings.Level == UserLevel.Admin;
+            IsUserSystemAdministrator = _currentUserSettings.Level == UserLevel.SystemAdministrator;
             OSManagedSecurity = _userManagement.OSManagedSecurity;
             var securityOptions = _securityOptionsManagement.GetOptions();
             // Clearing lets Initialise be called again to reload the list without duplicates.

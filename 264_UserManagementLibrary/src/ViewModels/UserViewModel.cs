@@ -10,6 +10,7 @@ using System.Text.RegularExpressions;
 using NormeRex.PlugIns.Interfaces.Security;
 
 using GalaSoft.MvvmLight;
+using NormeRex.Security.UserManagement.ViewModels;
 
 using UserManagementLibrary.Helpers;
 
@@ -177,7 +178,7 @@ namespace UserManagementLibrary.ViewModels
 			}
 		}
 
-		UserLevel _level = UserLevel.Standard;
+		UserLevel _level = UserLevel.User;
 		public UserLevel Level
 		{
 			get => _level;
@@ -232,7 +233,7 @@ namespace UserManagementLibrary.ViewModels
 			_validationContext = new ValidationContext(this, null, null);
 
 			// SystemAdministrator is offered only when the editor is a system administrator.
-			_availableLevels = new ObservableCollection<UserLevel> { UserLevel.Standard, UserLevel.Supervisor };
+			_availableLevels = new ObservableCollection<UserLevel> { UserLevel.User, UserLevel.UserAdministrator };
 			if (isEditorSystemAdministrator)
 			{
 				_availableLevels.Add(UserLevel.SystemAdministrator);
@@ -309,7 +310,8 @@ namespace UserManagementLibrary.ViewModels
 				LastPasswordChange = userSettings.LastPasswordChange;
 			}
 			LastLoginAttempt = userSettings.LastLoginAttempt;
-			LastLoginAttemptSuccessful = userSettings.LastLoginAttemptSuccessful;
+			// The current settings hold no success flag of the last attempt: only a view model given carries one
+			LastLoginAttemptSuccessful = userSettings is UserViewModel userViewModel && userViewModel.LastLoginAttemptSuccessful;
 		}
 
 		int GetSelectedGroupIdOrDefault(IUserSettings userSettings)

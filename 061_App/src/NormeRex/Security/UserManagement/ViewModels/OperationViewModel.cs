@@ -10,6 +10,8 @@ namespace NormeRex.Security.UserManagement.ViewModels
     public class OperationViewModel : ViewModelBase, IOperation
     {
         private readonly AuthorisationOperation _authorisationOperation;
+        // The operation of a group of the plug-in contracts (the older group window's groups), when made from one
+        private readonly NormeRex.PlugIns.Interfaces.Security.AuthorisationOperation _groupOperation;
 
         private readonly string _id;
         private readonly string _name;
@@ -24,6 +26,15 @@ namespace NormeRex.Security.UserManagement.ViewModels
             _description = authorisationOperation.Description;
             // Assigning through the property from the initial false raises a change notification
             // only when the model value is true.
+            Value = authorisationOperation.Value;
+        }
+
+        public OperationViewModel(NormeRex.PlugIns.Interfaces.Security.AuthorisationOperation authorisationOperation)
+        {
+            _groupOperation = authorisationOperation;
+            _id = authorisationOperation.Id;
+            _name = authorisationOperation.Name;
+            _description = authorisationOperation.Description;
             Value = authorisationOperation.Value;
         }
 
@@ -48,13 +59,18 @@ namespace NormeRex.Security.UserManagement.ViewModels
 
         public void CommitChanges()
         {
+            if (_groupOperation != null)
+            {
+                _groupOperation.Value = Value;
+                return;
+            }
             _authorisationOperation.Value = Value;
         }
 
         public void ResetChanges()
         {
             // Reverting goes through the setter so bound controls refresh.
-            Value = _authorisationOperation.Value;
+            Value = _groupOperation != null ? _groupOperation.Value : _authorisationOperation.Value;
         }
     }
 }
