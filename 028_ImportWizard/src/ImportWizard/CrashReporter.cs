@@ -1,8 +1,10 @@
 using System;
 using System.Windows;
 using NormeRex.Desktop.Analysis;
-using NormeRex.Desktop.Security.Common;
-using NormeRex.Exceptions;
+using NormeRex.Desktop.Security;
+using NormeRex.Security.Common.Exceptions;
+using NormeRex;
+using NormeRex.Desktop.Analysis.Models;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Desktop;
 using NormeRex.PlugIns.Logging;
@@ -73,7 +75,7 @@ namespace ImportWizard
 			// else falls through to the full exception text.
 			if (exception is AssayPackageIOException || exception is AssayDataInvalidException ||
 				exception is AnalysisInitializationException || exception is NotImplementedException ||
-				exception is UserMessageException || exception is SecurityManagerLoadException)
+				exception is ApplicationUserMessageException || exception is SecurityManagerLoadException)
 			{
 				return exception.Message;
 			}

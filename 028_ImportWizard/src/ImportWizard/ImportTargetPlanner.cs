@@ -45,12 +45,12 @@ namespace ImportWizard
         {
             switch (importTarget.KnownType)
             {
-                case ImportTargetKnownType.SampleIDsMapping:
+                case ImportTargetKnownType.SampleIDs:
                     if (LaunchParameters.IsSampleIDsImportSet)
                         return false;
                     break;
 
-                case ImportTargetKnownType.ContainerIDsMapping:
+                case ImportTargetKnownType.ContainerIDs:
                     if (LaunchParameters.IsContainerIDsImportSet)
                         return false;
                     break;

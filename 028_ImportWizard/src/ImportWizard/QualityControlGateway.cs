@@ -9,6 +9,7 @@ using NormeRex.Desktop.Analysis.Package;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.IO;
 using NormeRex.PlugIns.Packages;
+using XmlSchemaValidator = NormeRex.Data.XmlValidation.XmlSchemaValidator;
 
 namespace ImportWizard
 {
@@ -78,7 +79,7 @@ namespace ImportWizard
             if (!Exists()) return null;
             // Returns null when the settings file is absent, so subscribers see null both for
             // "never set" and after Remove.
-            return ModelSerializer.DeserializeString<QualityControl>(FileStorage.ReadAllText(QualityControlFilePath), withoutHeader:true);
+            return ModelSerializer.DeserializeString<QualityControl>(FileStorage.ReadAllText(QualityControlFilePath));
         }
 
         public void Set(QualityControl qualityControl)
