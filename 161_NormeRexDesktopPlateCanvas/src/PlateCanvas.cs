@@ -39,7 +39,7 @@ namespace NormeRex.Desktop.PlateCanvas
 
         #region Dependency Properties
         public static readonly DependencyProperty LayoutProperty =
-                DependencyProperty.Register("Layout", typeof(Layout), typeof(PlateCanvas),
+                DependencyProperty.Register("Layout", typeof(LayoutDetails.Layout), typeof(PlateCanvas),
                 new PropertyMetadata(null, OnLayoutPropertyChanged));
 
         public static readonly DependencyProperty MeasurementsProperty =
@@ -88,11 +88,11 @@ namespace NormeRex.Desktop.PlateCanvas
 
         public static readonly DependencyProperty ScalingTypeProperty =
                 DependencyProperty.Register("ScalingType", typeof(KineticScalingType), typeof(PlateCanvas),
-                new PropertyMetadata(KineticScalingType.Absolute, OnScalingTypePropertyChanged));
+                new PropertyMetadata(KineticScalingType.Plate, OnScalingTypePropertyChanged));
 
         public static readonly DependencyProperty NumberFormattingProperty =
                 DependencyProperty.Register("NumberFormatting", typeof(MatrixNumericalFormatting), typeof(PlateCanvas),
-                new PropertyMetadata(new MatrixNumericalFormatting { Precision = 6, Type = MatrixNumericalFormattingType.Fixed }, OnNumberFormattingPropertyChanged));
+                new PropertyMetadata(new MatrixNumericalFormatting { Precision = 6, Type = MatrixNumericalFormattingType.DecimalPlaces }, OnNumberFormattingPropertyChanged));
 
         public static readonly RoutedEvent MouseOverCanvasEvent = EventManager.RegisterRoutedEvent("MouseOverCanvas", RoutingStrategy.Direct, typeof(MouseOverCanvasEventHandler), typeof(PlateCanvas));
         public static readonly RoutedEvent MouseLeftButtonClickEvent = EventManager.RegisterRoutedEvent("MouseLeftButtonClick", RoutingStrategy.Direct, typeof(MouseOverCanvasEventHandler), typeof(PlateCanvas));
@@ -159,9 +159,9 @@ namespace NormeRex.Desktop.PlateCanvas
             @this.Redraw(redrawHeaders: true, redrawContents: true);
         }
 
-        public Layout Layout
+        public LayoutDetails.Layout Layout
         {
-            get { return (Layout)this.GetValue(LayoutProperty); }
+            get { return (LayoutDetails.Layout)this.GetValue(LayoutProperty); }
             set { this.SetValue(LayoutProperty, value); }
         }
 
@@ -563,7 +563,7 @@ namespace NormeRex.Desktop.PlateCanvas
                 this.mouseLeftButtonDown = false;
                 this.ResolveMousePosition(p, out LocationType lt, out int cellIndex);
 
-                if (lt == LocationType.Matrix)
+                if (lt == LocationType.Position)
                 {
                     if (cellIndex == this.lastShownCell)
                     {
@@ -624,7 +624,7 @@ namespace NormeRex.Desktop.PlateCanvas
         /// </summary>
         private void ResolveMousePosition(Point position, out LocationType locationType, out int index)
         {
-            locationType = LocationType.NotFound;
+            locationType = LocationType.NotOnPlate;
             index = -1;
 
             if (null == this.Layout)
@@ -639,7 +639,7 @@ namespace NormeRex.Desktop.PlateCanvas
             {
                 if (position.Y > vOffset)
                 {
-                    locationType = LocationType.Matrix;
+                    locationType = LocationType.Position;
 
                     // Clamping keeps points past the last row or column on the edge well instead
                     // of an index beyond the layout. With headers on and 100-unit cells, Y = 250
@@ -650,12 +650,12 @@ namespace NormeRex.Desktop.PlateCanvas
                 }
                 else
                 {
-                    locationType = LocationType.Column;
+                    locationType = LocationType.ColHeader;
                 }
             }
             else
             {
-                locationType = LocationType.Row;
+                locationType = LocationType.RowHeader;
             }
         }
 
@@ -829,14 +829,14 @@ namespace NormeRex.Desktop.PlateCanvas
 
             // Extremes are found once for the whole matrix, so all kinetic curves and heatmaps
             // share one absolute scale unless per-well scaling replaces it later.
-            if (redrawContents && CellContentType.NA != cellType)
+            if (redrawContents && CellContentType.Endpoint != cellType)
             {
                 MatrixHelpers.ResolveMatrixExtremes(matrix, out absoluteMin, out absoluteMax, false);
             }
 
             // The NA font size is one value for the whole plate, taken from the widest formatted
             // value, so every well's text uses the same size.
-            if (CellContentType.NA == cellType)
+            if (CellContentType.Endpoint == cellType)
             {
                 this.CalculateFontSizeForNA(matrix as Matrix1D<double>);
             }
@@ -866,7 +866,7 @@ namespace NormeRex.Desktop.PlateCanvas
 
                         switch (cellType)
                         {
-                            case CellContentType.NA:
+                            case CellContentType.Endpoint:
                                 this.layRedrawCellContentNA(i, j, (matrix as Matrix1D<double>)?.ElementAtOrDefault(ndx));
                                 break;
                             case CellContentType.Kinetic:
@@ -913,10 +913,10 @@ namespace NormeRex.Desktop.PlateCanvas
         {
             switch (type)
             {
-                case CellContentType.NA:
+                case CellContentType.Endpoint:
                     return PlateControlPosShape.Circle;
                 default:
-                    return PlateControlPosShape.Canvas;
+                    return PlateControlPosShape.Square;
             }
         }
 
@@ -1131,7 +1131,7 @@ namespace NormeRex.Desktop.PlateCanvas
             this.activeWells[ndx] = true;
             Point3D<double>[] points = ticket.Where(c => !c.IsFlagged && c.HasValue).ToArray();
 
-            if (this.ScalingType == KineticScalingType.NonZero && points.Length > 0)
+            if (this.ScalingType == KineticScalingType.Position && points.Length > 0)
             {
                 // Resolve local min max, will exclude flagged well content.
                 min = points.Min(c => c.Z);

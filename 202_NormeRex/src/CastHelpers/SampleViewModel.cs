@@ -33,13 +33,21 @@ namespace NormeRex.Desktop.RackLayoutEditor.Control.ViewModels
         public SampleTypeViewModel Type
         {
             get => type;
-            set => type = value;
+            set
+            {
+                type = value;
+                RaisePropertyChanged(() => Type);
+            }
         }
 
         public int Group
         {
             get => group;
-            set => group = value;
+            set
+            {
+                group = value;
+                RaisePropertyChanged(() => Group);
+            }
         }
 
         public int Replicates

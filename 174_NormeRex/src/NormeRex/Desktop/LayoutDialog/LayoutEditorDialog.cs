@@ -45,11 +45,29 @@ namespace NormeRex.Desktop.LayoutDialog
         }
 
         /// <summary>
-        /// Racks are edited by the rack layout editor, which is not in this build (see the README).
+        /// Edits a rack layout in the rack layout editor (202): saved when the editor saves a layout that passes the rack
+        /// checks, cancelled when the window is closed without; with <paramref name="addToAuditTrail"/> a save is written
+        /// to the audit trail. The saved layout is handed back as a rack layout (its sequence, padded to whole rows).
         /// </summary>
         public LayoutEditorDialogResult ShowRack(UserLayoutType layoutToEdit, assayLayouts config, bool addToAuditTrail)
         {
-            throw new NotSupportedException("The rack layout editor is not available.");
+            if (layoutToEdit == null)
+            {
+                throw new ArgumentNullException(nameof(layoutToEdit), "A rack layout to edit is needed.");
+            }
+
+            var savedLayout = RackLayoutEditorWindow.ShowEditor(container, layoutToEdit);
+            if (savedLayout == null)
+            {
+                return LayoutEditorDialogResult.Cancelled();
+            }
+
+            if (addToAuditTrail)
+            {
+                container.Resolve<ISecurityManagerClient>().AddAuditTrailEntryOperation(Operations.EditLayout, "The layout was edited and saved.");
+            }
+
+            return LayoutEditorDialogResult.Saved(savedLayout.ToLayoutDetailsRack());
         }
 
         /// <summary>

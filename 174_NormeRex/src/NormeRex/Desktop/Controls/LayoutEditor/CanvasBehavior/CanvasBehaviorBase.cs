@@ -25,7 +25,7 @@ namespace NormeRex.Desktop.Controls.LayoutEditor.CanvasBehavior
         private readonly FillEditSettingsViewModel fillEditSettings;
         private readonly UndoRedoStack<Data.Layout.LayoutDetails.Layout> undoRedoStack;
 
-        private PlateCanvas plateCanvas;
+        private PlateCanvasControl.PlateCanvas plateCanvas;
 
         protected CanvasBehaviorBase(IDependencyContainer container)
         {
@@ -45,14 +45,14 @@ namespace NormeRex.Desktop.Controls.LayoutEditor.CanvasBehavior
 
         protected UndoRedoStack<Data.Layout.LayoutDetails.Layout> UndoRedoStack { get { return undoRedoStack; } }
 
-        protected PlateCanvas PlateCanvas { get { return plateCanvas; } set { plateCanvas = value; } }
+        protected PlateCanvasControl.PlateCanvas PlateCanvas { get { return plateCanvas; } set { plateCanvas = value; } }
 
         /// <summary>
         /// Resolved on every access rather than cached, so each read goes back to the container.
         /// </summary>
         protected UserSettings UserSettings { get { return Container.Resolve<UserSettings>(); } }
 
-        public abstract void Register(PlateCanvas plateCanvas);
+        public abstract void Register(PlateCanvasControl.PlateCanvas plateCanvas);
         public abstract void UnRegister();
 
         /// <summary>

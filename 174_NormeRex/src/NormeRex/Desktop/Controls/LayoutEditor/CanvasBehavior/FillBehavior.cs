@@ -65,7 +65,7 @@ namespace NormeRex.Desktop.Controls.LayoutEditor.CanvasBehavior
             set => _backupPlate = value;
         }
 
-        public override void Register(PlateCanvas plateCanvas)
+        public override void Register(PlateCanvasControl.PlateCanvas plateCanvas)
         {
             PlateCanvas = plateCanvas;
             PlateCanvas.PlateCursor = NormeRex.Assets.Cursors.Paint;

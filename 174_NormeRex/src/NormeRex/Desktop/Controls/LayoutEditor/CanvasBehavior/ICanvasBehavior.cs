@@ -13,7 +13,7 @@ namespace NormeRex.Desktop.Controls.LayoutEditor.CanvasBehavior
         ///     Resets all the PlateCanvas Event actions to reference the behavior's PlateCanvas
         ///     event methods
         /// </summary>
-        void Register(PlateCanvas plateCanvas);
+        void Register(PlateCanvasControl.PlateCanvas plateCanvas);
 
         /// <summary>
         ///     Resets all the Plate Canvas Event Actions to null and removes all behavior code from the

@@ -24,7 +24,7 @@ namespace NormeRex.Desktop.Controls.LayoutEditor.CanvasBehavior
         /// <remarks>
         ///     Sets cursor to standard arrow
         /// </remarks>
-        public override void Register(PlateCanvas plateCanvas)
+        public override void Register(PlateCanvasControl.PlateCanvas plateCanvas)
         {
             // Links cannot be edited in this mode, so the plain arrow replaces any edit cursor a
             // previous behavior set.
