@@ -98,6 +98,11 @@ namespace NormeRex.PlugIns.Licensing
         /// <summary>
         /// The Explorer application.
         /// </summary>
-        MEVAApp = 131072
+        MEVAApp = 131072,
+
+        /// <summary>
+        /// Data certification with its method fixed (the Setup Wizard's ImportFolderStep; issue 16).
+        /// </summary>
+        DataCertification = 262144
     }
 }

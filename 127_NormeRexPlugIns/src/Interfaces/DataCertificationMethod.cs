@@ -12,6 +12,11 @@ namespace NormeRex.PlugIns.Interfaces
 		[Description("MD5 Hash Code (Nivo)")]
 		Nivo,
 		[Description("SHA256 Hash")]
-		SHA256
+		SHA256,
+		// The Setup Wizard's methods (200's CertificationMethodStep and ImportFolderStep; issue 16)
+		None,
+		Verified,
+		Checksum,
+		SinglePrint
 	}
 }

@@ -173,7 +173,7 @@ namespace SecuritySetup
                 SecondaryAdministrator.GetAccountName() : string.Empty;
 
             RaiseNavigatingTo(this.StepFactory
-                .Create<AuthenticationMethodStepViewModel>());
+                .Create<RoutineAccountStep>());
         }
 
         private bool ValidateAccount(out string message)

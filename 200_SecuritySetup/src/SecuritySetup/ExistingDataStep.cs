@@ -39,8 +39,8 @@ namespace SecuritySetup
             var state = this.CreateNextRestoreState();
             // Both the synchronous and asynchronous state get the same value so they cannot
             // disagree.
-            Context.SetState(state);
-            Context.SetAsyncState(state);
+            Context.ApplyAuthenticationOptions(state);
+            Context.ApplyLogsSource(state);
         }
 
         private WizardStep CreateNextRestoreState()
@@ -54,7 +54,7 @@ namespace SecuritySetup
 
         private NormeRex.Desktop.Dialogs.IWizardStep CreateNextStep()
         {
-            if (this.Context.ProtectFileExists())
+            if (this.Context.LogsToSecondaryMethod())
                 return base.StepFactory.Create<LoggingMethodStep>();
             else
                 return base.StepFactory.Create<ApplyConfigurationStepViewModel>();

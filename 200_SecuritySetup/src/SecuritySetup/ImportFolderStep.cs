@@ -115,10 +115,10 @@ internal class ImportFolderStep : ConfigurationStepViewModelBase
         Credentials.Domain = string.IsNullOrEmpty(Configuration.ApprovedImport.Domain) ? "." : Configuration.ApprovedImport.Domain;
         Credentials.SelectedLogonType = Configuration.ApprovedImport.LogonType;
 
-        // A stored logon type outside the enum is replaced with User.
+        // A stored logon type outside the enum is replaced with Interactive.
         if (!Enum.IsDefined(typeof(LogonType), Configuration.ApprovedImport.LogonType))
         {
-            Credentials.SelectedLogonType = LogonType.User;
+            Credentials.SelectedLogonType = LogonType.Interactive;
         }
     }
 
@@ -261,11 +261,11 @@ internal class ImportFolderStep : ConfigurationStepViewModelBase
         }
 
         approvedImport.UseImpersonation = UseImpersonation;
-        // Without impersonation, account fields are blanked and the logon type reset to User.
+        // Without impersonation, account fields are blanked and the logon type reset to Interactive.
         approvedImport.Username = UseImpersonation ? Credentials.Username : "";
         approvedImport.Password = UseImpersonation ? Credentials.Password : "";
         approvedImport.Domain = UseImpersonation ? Credentials.Domain : "";
-        approvedImport.LogonType = UseImpersonation ? Credentials.SelectedLogonType : LogonType.User;
+        approvedImport.LogonType = UseImpersonation ? Credentials.SelectedLogonType : LogonType.Interactive;
     }
 
     internal static string NormalizePath(string path)

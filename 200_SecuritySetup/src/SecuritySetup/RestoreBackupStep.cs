@@ -279,7 +279,7 @@ namespace SecuritySetup
             if (IsManual)
                 return StepFactory.Create<AdministratorAccountsStep>();
 
-            if (Context.IsMachineRestore())
+            if (Context.HasAnyLogs())
                 return StepFactory.Create<RestoreLogsStep>();
 
             return IsReviewEnabled ? StepFactory.Create<AdministratorAccountsStep>()

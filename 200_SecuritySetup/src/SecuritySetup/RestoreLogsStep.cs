@@ -187,7 +187,7 @@ namespace SecuritySetup
         {
             if (!Context.IsReviewEnabled)
             {
-                if (Context.CanSelectLoggingMethod())
+                if (Context.LogsToSecondaryMethod())
                 {
                     return StepFactory.Create<LoggingMethodStep>();
                 }

@@ -87,7 +87,7 @@ namespace SecuritySetup
             }
             else
             {
-                Configuration.Authentication.Method = AuthenticationMethod.Internal;
+                Configuration.Authentication.Method = AuthenticationMethod.MAD;
                 Configuration.Authentication.RoutineAccount = RoutineAccountName;
             }            
         }

@@ -233,7 +233,7 @@ namespace SecuritySetup
             {
                 // Internal authentication continues with user groups; every other method goes to
                 // the import folder step.
-                return Configuration.Authentication.Method != AuthenticationMethod.Internal ? StepFactory.Create<ImportFolderStep>() : (IWizardStep)StepFactory.Create<UserGroupStep>();
+                return Configuration.Authentication.Method != AuthenticationMethod.MAD ? StepFactory.Create<ImportFolderStep>() : (IWizardStep)StepFactory.Create<UserGroupStep>();
             }
         }
 

@@ -60,7 +60,7 @@ namespace SecuritySetup
             {
                 return StepFactory.Create<ExistingDataStep>();
             }
-            else if (Context.CanSelectLoggingMethod())
+            else if (Context.LogsToSecondaryMethod())
             {
                 return StepFactory.Create<LoggingMethodStep>();
             }

@@ -31,7 +31,7 @@ namespace SecuritySetup
             {
                 // A successful XML settings load leads to logging method setup; otherwise the
                 // wizard goes straight to applying the configuration.
-                return Context.LoadSettingsFromXmlFile() ? StepFactory.Create<LoggingMethodStep>() : StepFactory.Create<ApplyConfigurationStepViewModel>();
+                return Context.LogsToSecondaryMethod() ? StepFactory.Create<LoggingMethodStep>() : StepFactory.Create<ApplyConfigurationStepViewModel>();
             }
 
             return StepFactory.Create<ExistingDataStep>();
