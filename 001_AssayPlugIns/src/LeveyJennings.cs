@@ -6,6 +6,8 @@ using AssayPlugIns.Analysis;
 using AssayPlugIns.Plugins.LeveyJennings;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Interfaces;
+using IAnalysisPlugIn = NormeRex.PlugIns.Interfaces.IAnalysisPlugIn;
+using IAnalysisAdvice = NormeRex.PlugIns.Interfaces.IAnalysisAdvice;
 
 #endregion
 

@@ -6,12 +6,13 @@ using Manta2Integration;
 using MCFITSLib;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Interfaces;
-using NormeRex.PlugIns.ReportElements;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using XmlToExcel;
+using IAnalysisPlugIn = NormeRex.PlugIns.Interfaces.IAnalysisPlugIn;
+using IAnalysisAdvice = NormeRex.PlugIns.Interfaces.IAnalysisAdvice;
 
 namespace AssayPlugIns
 {
@@ -116,7 +117,8 @@ namespace AssayPlugIns
 
 
                 // do for all but the blanks
-                int numGroups = LayoutDetails.GetNumGroupsOfType(LayoutListPlatePositionsForReport, type, 0);
+                // The base's count (of the same layout) gives the unused type no groups, where the layout's own refuses it.
+                int numGroups = GetNumGroupsOfType(type, 0);
 
                 if (!types.Contains(type))
                     continue;
@@ -347,11 +349,13 @@ namespace AssayPlugIns
         {
             bool ok;
 
+#if MANTA_REPORT // 051's Manta2Helpers is not in (README); its InitMCFits only shows the fits library in use (no side effects)
             Manta2Helpers.InitMCFits();
+#endif
 
-            // Creates the MCFITSLib cubic spline COM object from its class id after the library
-            // has been initialised on the line above.
-            MCCubicSpline s = (MCCubicSpline)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("579625C5-CF21-4472-8ECE-71D0B7742710")));
+            // Creates the MCFITSLib cubic spline as MantaFit does (there is no COM here to create it from its class id
+            // 579625C5-CF21-4472-8ECE-71D0B7742710: the class is the stand-in in stubs/MantaInterop).
+            MCCubicSpline s = new MCCubicSpline();
 
             // Points come from the Conc. and %IA columns and skip the first two rows.
             var concLogCalc = CreateDataPointsAsDoubleFromValue(results).Select(point => point.Item1);

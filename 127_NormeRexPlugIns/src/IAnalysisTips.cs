@@ -11,7 +11,9 @@ namespace NormeRex.PlugIns
         None = 0,
         Warning = 1,
         Error = 2,
-        Advert = 3
+        Advert = 3,
+        Success = 4,
+        Notice = 5
     }
 }
 

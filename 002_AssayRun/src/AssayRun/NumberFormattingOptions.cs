@@ -37,5 +37,10 @@ namespace AssayRun
         {
             return new NumberFormattingOptions(FormatMethod.Exponent, decimalPlaces);
         }
+
+        public static NumberFormattingOptions ZeroDecimalPlaces()
+        {
+            return DecimalPlaces(0);
+        }
     }
 }

@@ -51,7 +51,7 @@ namespace AssayRun
             this.Container = container;
         }
 
-        ResultEndpointGroup(ResultEndpoint endpoint)
+        public ResultEndpointGroup(ResultEndpoint endpoint)
         {
             this.Endpoint = endpoint;
             this.Replicates = NoReplicates;
@@ -85,6 +85,14 @@ namespace AssayRun
         public static ResultEndpointGroup CreateFlagged()
         {
             return new ResultEndpointGroup(ResultEndpoint.CreateFlagged());
+        }
+
+        /// <summary>
+        /// A group that could not be worked out, reported as the text telling why.
+        /// </summary>
+        public static ResultEndpointGroup CreateFlagged(string reason)
+        {
+            return new ResultEndpointGroup(new ResultEndpoint(reason));
         }
     }
 }
