@@ -314,7 +314,7 @@ namespace NormeRex.MatrixTransform.EditorControl
                 return null;
             }
             var licenseFeatures = container.Resolve<ILicenseFeatures>();
-            IsProLicenseAvailable = licenseFeatures.HasFeature(Features.ProMode);
+            IsProLicenseAvailable = licenseFeatures.HasFeature(Features.Pro);
 
             var newContainer = container.CreateChildContainer();
             // Registering the view model on a child container keeps one MainWindowViewModel per

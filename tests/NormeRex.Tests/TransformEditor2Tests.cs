@@ -1,6 +1,7 @@
 namespace NormeRex.Tests
 {
     using System;
+    using System.Collections;
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.Linq;
@@ -12,6 +13,7 @@ namespace NormeRex.Tests
     using NormeRex.PlugIns.Saam;
     using NormeRex.PlugIns.Configuration;
     using NormeRex.PlugIns.PropertyGrid;
+    using NormeRex.PlugIns.TransformDescriptionHelper;
     using Xunit;
 
     /// <summary>
@@ -110,6 +112,37 @@ namespace NormeRex.Tests
             Assert.False(TryParseReport("<Text Blinking=\"true\">Checked</Text>", out error, out items));
             Assert.Equal("The 'Blinking' attribute is not declared.", error);
             Assert.Null(items);
+        }
+
+        // The transform section describes each transform in its list by 099's description builder: the transform's class
+        // gives the text; a transform without settings has none.
+        [Fact]
+        public void TheTransformSectionDescribesATransformByItsClass()
+        {
+            var builder = new DescriptionBuilder(null);
+            var context = new DescriptionContext(new Dictionary<int, string> { { 3, "Sample" } }, new string[0]);
+            var transform = new Transform { ClassName = ClassName.Percentage, Settings = new TransformSettings { Item = new TransformSettingsPercentage() } };
+
+            Assert.Equal("Converts each value to a percentage relative to the P0 and P100 values.", builder.GetDescription(context, transform));
+            Assert.Null(builder.GetDescription(context, new Transform { ClassName = ClassName.Percentage }));
+            Assert.Throws<ArgumentNullException>(() => builder.GetDescription(null, transform));
+        }
+
+        // The matrix section groups its matrices under nodes labelled with their count, kept current as matrices come and go.
+        [Fact]
+        public void AMatrixGroupNodeCountsItsMatrices()
+        {
+            var type = typeof(TransformsDataHub).Assembly.GetType("NormeRex.MatrixTransform.EditorControl.ViewModels.MatrixNodeCollectionViewModel", true);
+            object Group(string name) => Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { name }, null);
+            var raw = Group("Raw");
+            var changed = new List<string>();
+            ((INotifyPropertyChanged)raw).PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+            var children = (IList)type.GetProperty("Children").GetValue(raw);
+
+            Assert.Equal("Raw (0)", type.GetProperty("Name").GetValue(raw));
+            children.Add(Group("Kinetic"));
+            Assert.Equal("Raw (1)", type.GetProperty("DisplayName").GetValue(raw));
+            Assert.Equal(new[] { "Name" }, changed);
         }
 
         private sealed class Context : IExternalContext

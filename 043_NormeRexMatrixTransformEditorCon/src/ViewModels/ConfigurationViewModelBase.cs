@@ -72,7 +72,7 @@ namespace NormeRex.MatrixTransform.EditorControl.ViewModels
         public abstract int SelectedTableIndex { get; set; }
         public abstract bool HasReadOnlyPermissions { get; }
         public bool IsTitleSpecified { get; set; }
-        public string SpecifiedTitle => FormatSpecifiedTitle();
+        public string SpecifiedTitle { get => FormatSpecifiedTitle(); set => _specifiedTitle = value; }
         public int[] SelectedIndexes { get; set; }
 
         public string Config

@@ -79,7 +79,7 @@ namespace NormeRex.MatrixTransform.EditorControl.ViewModels
                             .Evaluation[SelectedTableItemIndex]
                             .NumericalFormatting?.Type;
                     // Preview formatting needs a Precision of at least 1, and other types allow 0.
-                    var intMinImportance = numericalFormattingType == NumericalFormattingType.Preview
+                    var intMinImportance = numericalFormattingType == NumericalFormattingType.SignificantFigures
                         ? "1"
                         : DefaultIndexValue;
                     BindingsUpdateHelper.UpdatePropertyAttribute(document, "Numerical Formatting", "Precision", "Min", intMinImportance);

@@ -7,10 +7,11 @@ using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Threading;
 using NormeRex.Data.Xml;
 using NormeRex.MatrixTransform.EditorControl.Extensions;
+using NormeRex.Common;
 using NormeRex.MatrixTransform.EditorControl.Helpers;
 using NormeRex.MatrixTransform.EditorControl.Models;
 using NormeRex.PlugIns;
-using CollectionExtensions = NormeRex.MatrixTransform.EditorControl.Extensions.CollectionExtensions;
+using CollectionExtensions = NormeRex.Common.CollectionExtensions;
 using GalaSoft.MvvmLight;
 
 namespace NormeRex.MatrixTransform.EditorControl.ViewModels

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using NormeRex.Common;
 using NormeRex.PlugIns;
 
 namespace NormeRex.MatrixTransform.EditorControl.ViewModels

@@ -146,7 +146,7 @@ namespace NormeRex.MatrixTransform.EditorControl.ViewModels
             {
                 // Rewrites the "0" index placeholders in the bindings to the selected matrix
                 // position.
-                bindingDoc.UpdateBindingsIndexes("0", _selectedMatrixIndex);
+                BindingsUpdateHelper.UpdateBindingsIndexes(bindingDoc, "0", _selectedMatrixIndex);
                 //// create the properties collection based on the multiple item selection
                 if (SelectedIndexes?.Length > 1)
                 {
@@ -155,14 +155,14 @@ namespace NormeRex.MatrixTransform.EditorControl.ViewModels
                         // With several matrices selected, only the properties they share keep
                         // their styling; a failure is logged and reported, and the rest of the
                         // update still runs.
-                        var commonProperties = Hub.Matrices.ToArray().GetItemCommonProperties(bindingDoc, SelectedIndexes).ToArray();
-                        bindingDoc.UpdateBindingsPropertiesStyles(commonProperties);
+                        var commonProperties = MultipleSelectionMatrixHelper.GetItemCommonProperties(Hub.Matrices.ToArray(), bindingDoc, SelectedIndexes).ToArray();
+                        BindingsUpdateHelper.UpdateBindingsPropertiesStyles(bindingDoc, commonProperties);
                     }
                     catch (Exception ex)
                     {
                         Logger.Debug("An internal error occurred.", ex);
                         NotificationService.Show("An internal error occurred. See the application log for more details.", "NormeRex",
-                            NormeRex.PlugIns.Notifications.NotificationType.Error, NotificationService.TrayNotificationID);
+                            NormeRex.PlugIns.Notifications.NotificationType.Error);
                     }
                 }
 
@@ -184,7 +184,7 @@ namespace NormeRex.MatrixTransform.EditorControl.ViewModels
         private XDocument GetBindingsFile()
         {
             var bindingsFile = GetBindingsFileName();
-            var result = bindingsFile.LoadBindingsDocument();
+            var result = BindingsUpdateHelper.LoadBindingsDocument(bindingsFile);
             return result;
         }
 
@@ -193,22 +193,22 @@ namespace NormeRex.MatrixTransform.EditorControl.ViewModels
             string str;
             switch (MultiSelectionType)
             {
-                case MatrixGroupType.Endpoint:
+                case MatrixGroupType.SingleEndpoint:
                     str = "Endpoint";
                     break;
-                case MatrixGroupType.Kinetic:
+                case MatrixGroupType.SingleKineticOrScan:
                     str = "KineticOrScan";
                     break;
-                case MatrixGroupType.BinnedHistogram:
+                case MatrixGroupType.SingleFieldNumeric:
                     str = "FieldNumerical";
                     break;
-                case MatrixGroupType.GridString:
+                case MatrixGroupType.SingleFieldString:
                     str = "FieldString";
                     break;
                 case MatrixGroupType.MultipleEndpoint:
                     str = "Multiple Endpoint";
                     break;
-                case MatrixGroupType.MultipleNumerical:
+                case MatrixGroupType.MultipleNumeric:
                     str = "Multiple Numerical";
                     break;
                 case MatrixGroupType.MultipleField:
@@ -217,7 +217,7 @@ namespace NormeRex.MatrixTransform.EditorControl.ViewModels
                 default:
                     // The default case covers combined flags: any overlap with the Multiple*
                     // groups selects "Multiple Any", otherwise the name part is empty.
-                    str = (MultiSelectionType & (MatrixGroupType.MultipleEndpoint | MatrixGroupType.MultipleNumerical | MatrixGroupType.MultipleField)) > 0 ? "Multiple Any" : string.Empty;
+                    str = (MultiSelectionType & (MatrixGroupType.MultipleEndpoint | MatrixGroupType.MultipleNumeric | MatrixGroupType.MultipleField)) > 0 ? "Multiple Any" : string.Empty;
                     break;
             }
 
@@ -237,10 +237,10 @@ namespace NormeRex.MatrixTransform.EditorControl.ViewModels
             {
                 switch (type)
                 {
-                    case NumericalFormattingType.FirstNDecimals:
+                    case NumericalFormattingType.DecimalPlaces:
                         UpdateFormattingPrecisionMin(document, 0);
                         break;
-                    case NumericalFormattingType.SignificantDigits:
+                    case NumericalFormattingType.SignificantFigures:
                         UpdateFormattingPrecisionMin(document, 1);
                         break;
                     default:
@@ -256,7 +256,7 @@ namespace NormeRex.MatrixTransform.EditorControl.ViewModels
 
         private void UpdateFormattingPrecisionMin(XDocument document, int value)
         {
-            document.UpdatePropertyAttribute(
+            BindingsUpdateHelper.UpdatePropertyAttribute(document,
                 "Numerical Formatting",
                 "Precision",
                 "Min",

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Threading;
+using NormeRex.Common;
 using NormeRex.Data.Helpers;
 using NormeRex.Data.Xml;
 using NormeRex.MatrixTransform.EditorControl.AnalysisExtensions;
@@ -212,15 +213,15 @@ namespace NormeRex.MatrixTransform.EditorControl.ViewModels
 
             if (matrixIds.Count == 1)
             {
-                return TypeOrDefault(MatrixGroupType.Endpoint, HasEndpoint(matrixIds)) |
-                       TypeOrDefault(MatrixGroupType.Kinetic, HasKineticOrScan(matrixIds)) |
-                       TypeOrDefault(MatrixGroupType.NumericField, HasNumericField(matrixIds)) |
-                       TypeOrDefault(MatrixGroupType.StringField, HasStringField(matrixIds));
+                return TypeOrDefault(MatrixGroupType.SingleEndpoint, HasEndpoint(matrixIds)) |
+                       TypeOrDefault(MatrixGroupType.SingleKineticOrScan, HasKineticOrScan(matrixIds)) |
+                       TypeOrDefault(MatrixGroupType.SingleFieldNumeric, HasNumericField(matrixIds)) |
+                       TypeOrDefault(MatrixGroupType.SingleFieldString, HasStringField(matrixIds));
             }
 
-            return TypeOrDefault(MatrixGroupType.EndpointLike, HasEndpointLike(matrixIds)) |
-                   TypeOrDefault(MatrixGroupType.KineticLike, HasKineticOrScan(matrixIds)) |
-                   TypeOrDefault(MatrixGroupType.FieldLike, HasStringField(matrixIds));
+            return TypeOrDefault(MatrixGroupType.MultipleEndpoint, HasEndpointLike(matrixIds)) |
+                   TypeOrDefault(MatrixGroupType.MultipleKineticOrScan, HasKineticOrScan(matrixIds)) |
+                   TypeOrDefault(MatrixGroupType.MultipleField, HasStringField(matrixIds));
         }
 
         private void UpdateMatricesFromDataHubOnUI()

@@ -11,7 +11,6 @@ using NormeRex.Desktop.XmlEditor;
 using NormeRex.MatrixTransform.EditorControl.AnalysisExtensions;
 using NormeRex.MatrixTransform.EditorControl.Helpers;
 using NormeRex.MatrixTransform.EditorControl.Models;
-using NormeRex.MatrixTransform.EditorControl.Models.Analysis;
 using NormeRex.PlugIns;
 
 namespace NormeRex.MatrixTransform.EditorControl.ViewModels

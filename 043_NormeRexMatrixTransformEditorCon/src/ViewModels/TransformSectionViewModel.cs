@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows.Documents;
 using System.Windows.Input;
 using GalaSoft.MvvmLight;
+using NormeRex.Common;
 using NormeRex.Data;
 using NormeRex.Data.MatrixTransform;
 using NormeRex.Data.Xml;

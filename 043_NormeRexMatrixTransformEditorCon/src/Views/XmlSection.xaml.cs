@@ -1,5 +1,5 @@
 using System.Windows;
-using NormeRex.Common.Gui;
+using NormeRex.Desktop.MessageBox;
 using NormeRex.Desktop.Controls;
 using NormeRex.MatrixTransform.EditorControl.ViewModels;
 
@@ -46,7 +46,7 @@ namespace NormeRex.MatrixTransform.EditorControl.Views
                 return false;
             }
 
-			if (MessageBoxManager.Show(
+			if (new MessageBoxManager().Show(
 					"Do you want to apply these changes (if No is selected these changes will be lost)? ",
 					"Matrix Transform Editor", MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.Yes)
 			{

@@ -89,5 +89,8 @@ namespace NormeRex.Data.Xml {
 
         /// <remarks>An endpoint matrix of one container; routed as an endpoint.</remarks>
         EndpointContainer,
+
+        /// <remarks>An auxiliary matrix; the transform editor widens its relevant transforms list for one (043).</remarks>
+        Auxiliary,
     }
 }

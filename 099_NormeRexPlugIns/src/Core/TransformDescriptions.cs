@@ -6,6 +6,7 @@ using NormeRex.PlugIns;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using TransformDescriptionHelper = NormeRex.PlugIns.TransformDescriptionHelper;
 
 namespace Core
 {
@@ -35,6 +36,9 @@ namespace Core
 			};
 		}
 
+#if TRANSFORM_DESCRIPTIONS_OF_ANOTHER_MODEL_VERSION
+		// The describers read settings of another model version (its settings interfaces, FitMethod, AreaUnderCurveMethod,
+		// ReductionPeaks, MultiplexSettingsOperation and DoseResponseCurvesMatrixOutput values); nothing calls them here.
 		public static ItemDescription<T> DescribeFactor<T>(this ItemDescription<T> d) where T : TransformSettingsFactor
 		{
 			ItemSelector<T> grp = item => item.Value;
@@ -375,6 +379,8 @@ namespace Core
 				.ToDictionary(x => x.Item1, x => x.Item2);
 			return CollectionGroupingHelper.GroupValuesAndBuildDescription(dict, "x", d.Context.SampleNames.ToList(), "sample groups");
 		}
+
+#endif
 
 		public static DescriptionBase AddSampleTypes(this DescriptionBase d)
 		{

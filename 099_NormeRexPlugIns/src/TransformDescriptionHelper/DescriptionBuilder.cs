@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Core;
 using NormeRex.Data;
 using NormeRex.Data.MatrixTransform;
-using NormeRex.Data.MatrixTransform.Interface;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns.TransformDescriptionHelper;
 
@@ -73,6 +72,8 @@ namespace NormeRex.PlugIns.TransformDescriptionHelper
 		{
 			return new Dictionary<ClassName, DescriptionHandler>
 			       {
+#if TRANSFORM_DESCRIPTIONS_OF_ANOTHER_MODEL_VERSION
+			       // Another version's ClassName names and settings: every transform takes the generic description below.
 			       { ClassName.MatrixTransform_TransformSettingsFactors,
 			         _ => TransformDescriptions.DescribeFactor( _GetAttribute<TransformSettingsFactor>( _ ) ) },
 			       { ClassName.MatrixTransform_TransformSettingsDilutionFactors,
@@ -140,6 +141,7 @@ namespace NormeRex.PlugIns.TransformDescriptionHelper
 			         _ => TransformDescriptions.DescribeReplicateOutlierRemoval( _GetAttribute<IReplicateOutlierRemovalTransformSettings>( _ ) ) },
 			       { ClassName.MatrixTransform_TransformSettingsOutlierRemovalByReplicateCorrelation,
 			         _ => TransformDescriptions.DescribeReplicateOutlierRemoval( _GetAttribute<IReplicateOutlierRemovalTransformSettings>( _ ) ) }
+#endif
 			       };
 		}
 
