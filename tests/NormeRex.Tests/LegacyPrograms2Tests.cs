@@ -156,6 +156,21 @@ namespace NormeRex.Tests
         }
 
         /// <summary>
+        /// 016's readings (a driver found by its ProgID, which Mono cannot look up: no COM) need their settings and the
+        /// positions to read before any driver is looked for.
+        /// </summary>
+        [Fact]
+        public void ReadingsNeedTheirSettingsAndThePositionsToRead()
+        {
+            using (var reader = new NormeRex.Desktop.MantaIntegration.DataReader("Absent"))
+            {
+                var positions = new List<System.Collections.BitArray> { new System.Collections.BitArray(96, true) };
+                Assert.Equal("settings", Assert.Throws<ArgumentNullException>(() => reader.StartReadings(null, positions)).ParamName);
+                Assert.Equal("readPositions", Assert.Throws<ArgumentNullException>(() => reader.StartReadings(new byte[] { 1 }, null)).ParamName);
+            }
+        }
+
+        /// <summary>
         /// Runs a program's Main on this thread, closing each message box it shows (a WinForms timer of this thread ticks
         /// in the box's modal loop); gives the boxes shown as "caption|text".
         /// </summary>

@@ -16,6 +16,11 @@ namespace MHLDLib {
             [return: MarshalAs(UnmanagedType.Interface)]
             get;
         }
+
+        /// <summary>
+        /// A new reading configuration of the driver (its IReadConfigurationElementBase), as 016's processor creates it.
+        /// </summary>
+        object CreateNew();
     }
 
     /// <summary>
@@ -161,6 +166,18 @@ namespace MHLDLib {
                                  [Out()]
                                  [MarshalAs(UnmanagedType.BStr)]
                                  ref string bstrDiffInfo);
+
+        /// <summary>
+        /// The plate's width and height (positions across and down) of the configuration, as 016's run session reads them
+        /// to build the run's template.
+        /// </summary>
+        int PlateWidth {
+            get;
+        }
+
+        int PlateHeight {
+            get;
+        }
     }
 
     [ComImport()]

@@ -118,6 +118,11 @@ namespace TEMPLATESLib
 			[param: MarshalAs(UnmanagedType.IUnknown)]
 			set ;
 		}
+
+		/// <summary>
+		/// Adds a plate layout at the end (as 016's run session builds its template).
+		/// </summary>
+		void AddItem(object pItem);
 	}
 
 	/// <summary>
@@ -242,6 +247,29 @@ namespace TEMPLATESLib
 		int NumSampleIDs
 		{
 			[DispId(61)]
+			get ;
+		}
+
+		// Members 016's run session calls (the type library's declarations of them are not in the repo)
+
+		/// <summary>
+		/// Starts the template afresh with the given number of plate layouts to add.
+		/// </summary>
+		void Initialise(int lNumPlateLayouts);
+
+		/// <summary>
+		/// 0 when every position's well type is one of the selected types of the well types manager, 1 when one is hidden
+		/// (not selected), 2 when one is unknown; lBadPos names the position that failed.
+		/// </summary>
+		int CheckWellTypes(out int lBadPos);
+
+		/// <summary>
+		/// Sets the plate layouts to read from the sequence steps: each step's layouts, repeated by its count.
+		/// </summary>
+		int SetupPlateLayoutsToReadSimple();
+
+		SequenceSteps SequenceSteps
+		{
 			get ;
 		}
 	}

@@ -1,0 +1,19 @@
+namespace TEMPLATESLib
+{
+	/// <summary>
+	/// A template's sequence steps (ITemplate.SequenceSteps): each step names the plate layouts it reads and how often.
+	/// Written from 016's calls (the type library's declaration is not in the repo).
+	/// </summary>
+	public interface SequenceSteps
+	{
+		/// <summary>
+		/// Adds a step at the end and gives it (a SequenceStep).
+		/// </summary>
+		object Add();
+
+		int Count
+		{
+			get ;
+		}
+	}
+}
