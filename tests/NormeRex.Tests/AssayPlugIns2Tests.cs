@@ -92,6 +92,20 @@ namespace NormeRex.Tests
             Assert.Empty(loggedErrors);
         }
 
+        [Fact]
+        public void Sirt3AdvisesAndGivesNoReportWithoutAnUnknownAtConcentrationZero()
+        {
+            var layout = string.Join(",", Enumerable.Range(1, 3).Select(g => "3," + g).Concat(Enumerable.Range(1, 3).Select(g => "5," + g)));
+            var report = RunPlugIn("AssayPlugIns.Sirt3", AssayXml(3, 2, "Sirt3"),
+                RunDetailsXml("100 100 100\n1000 600 300", layout, "<TableData>1,10,100</TableData>"), out bool built);
+
+            Assert.False(built);
+            Assert.Null(report);
+            var advice = Assert.Single(loggedErrors);
+            Assert.StartsWith("Plugin Advice Tip (Error): The analysis could not be performed.", advice);
+            Assert.Contains("Inhibition Concentration of 0", advice);
+        }
+
         private static string Unknowns(int count)
         {
             return string.Join(",", Enumerable.Range(1, count).Select(g => "5," + g));
