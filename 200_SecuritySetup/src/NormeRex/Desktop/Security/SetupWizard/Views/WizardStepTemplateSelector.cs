@@ -43,25 +43,25 @@ namespace NormeRex.Desktop.Security.SetupWizard.Views
         /// </summary>
         public override DataTemplate SelectTemplate(object item, DependencyObject container)
         {
-            if (item is SecurityStatusStepViewModel) return SecurityStatusStepTemplate;
-            if (item is ConfigurationSourceStepViewModel) return ConfigurationSourceStepTemplate;
-            if (item is ImportLogsStepViewModel) return ImportLogsStepTemplate;
+            if (item is SecurityOptionsStep) return SecurityStatusStepTemplate;
+            if (item is RestoreBackupStep) return ConfigurationSourceStepTemplate;
+            if (item is RestoreLogsStep) return ImportLogsStepTemplate;
             if (item is AdministratorAccountsStep) return AdministratorStepTemplate;
-            if (item is AuthenticationMethodStepViewModel) return AuthenticationMethodStepTemplate;
-            if (item is AssayDataFolderStepViewModel) return AssayDataFolderStepTemplate;
-            if (item is MADAuthenticationContextStepViewModel) return MADAuthenticationContextStepTemplate;
-            if (item is WindowsAuthenticationContextStepViewModel) return WindowsAuthenticationContextStepTemplate;
-            if (item is GroupSecurityUsersStepViewModel) return GroupSecurityUsersStepTemplate;
-            if (item is AutoLoginAccountStepViewModel) return AutoLoginAccountStepTemplate;
-            if (item is ApprovedImportFolderStepViewModel) return ApprovedImportFolderStepTemplate;
-            if (item is ReportProtectionStepViewModel) return ReportProtectionStepTemplate;
-            if (item is ElectronicSignaturesStepViewModel) return ElectronicSignaturesStepTemplate;
-            if (item is AutoLoginSigningRightsWarningStepViewModel) return AutoLoginSigningRightsWarningStepTemplate;
-            if (item is ManagerDataContentStepViewModel) return ManagerDataContentStepTemplate;
-            if (item is SecuritySummaryStepViewModel) return SecuritySummaryStepTemplate;
-            if (item is DataCertificationStepViewModel) return DataCertificationStepTemplate;
-            if (item is LoggingMethodSelectionStepViewModel) return LoggingMethodSelectionStepTemplate;
-            if (item is ManageExistingConfigurationStepViewModel) return ManageExistingConfigurationStepTemplate;
+            if (item is RoutineAccountStep) return AuthenticationMethodStepTemplate;
+            if (item is SharedFolderStep) return AssayDataFolderStepTemplate;
+            if (item is SharedFolderStep2) return MADAuthenticationContextStepTemplate;
+            if (item is PrivateFolderStep) return WindowsAuthenticationContextStepTemplate;
+            if (item is UserGroupStep) return GroupSecurityUsersStepTemplate;
+            if (item is AutologinStep) return AutoLoginAccountStepTemplate;
+            if (item is ImportFolderStep) return ApprovedImportFolderStepTemplate;
+            if (item is ReportProtectionStep) return ReportProtectionStepTemplate;
+            if (item is SignaturesStep) return ElectronicSignaturesStepTemplate;
+            if (item is StorageLocationStepViewModel) return AutoLoginSigningRightsWarningStepTemplate;
+            if (item is ExistingDataStep) return ManagerDataContentStepTemplate;
+            if (item is ApplyConfigurationStepViewModel) return SecuritySummaryStepTemplate;
+            if (item is CertificationMethodStep) return DataCertificationStepTemplate;
+            if (item is LoggingMethodStep) return LoggingMethodSelectionStepTemplate;
+            if (item is ExistingDataStep2) return ManageExistingConfigurationStepTemplate;
 
             // Unlisted step types fall back to the default selection, which returns null and
             // leaves the step without a chosen template.
