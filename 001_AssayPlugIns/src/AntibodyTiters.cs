@@ -6,7 +6,6 @@ using System.Linq;
 
 using AssayRun;
 using AssayPlugIns.Analysis;
-using AssayPlugIns.Errors;
 using AssayPlugIns.ReportElements;
 using AssayPlugIns.Utility;
 

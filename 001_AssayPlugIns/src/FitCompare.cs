@@ -20,13 +20,13 @@ namespace AssayPlugIns
             var applyingBlankCorrection = IsBlankCorrectionApplicable(3, 1, out blankCorrectIfNonZeroThreshold, 0);
             var allSinglet = AreAllGroupsSinglet(0);
             var resultTablesCount = applyingBlankCorrection ? 3 : 2;
-            var orientation = ReportResults.Orientation.ReplicatesToRight;
+            var orientation = ReportResults.Orientation.Horizontal;
 
             // With only one replicate per group, replicates are laid out down the page instead of
             // to the right.
             if (allSinglet)
             {
-                orientation = ReportResults.Orientation.ReplicatesDown;
+                orientation = ReportResults.Orientation.Vertical;
             }
 
             var results = new ReportResults(resultTablesCount, allSinglet, LayoutWidth, LayoutHeight) { ReplicateOrienatation = orientation };

@@ -4,13 +4,14 @@ using System.Linq;
 using NormeRex.PlugIns.Interfaces;
 using System.Xml.Linq;
 using System.IO;
-using NormeRex.PlugIns.Utility;
 using AssayRun;
 using AssayPlugIns.ReportElements;
 using AssayPlugIns.Utility;
 using AssayPlugIns.Analysis;
 using AssayRun.Utility;
 using NormeRex.PlugIns;
+using IAnalysisPlugIn = NormeRex.PlugIns.Interfaces.IAnalysisPlugIn;
+using IAnalysisAdvice = NormeRex.PlugIns.Interfaces.IAnalysisAdvice;
 
 namespace AssayPlugIns
 {

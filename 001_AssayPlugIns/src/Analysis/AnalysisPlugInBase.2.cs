@@ -638,25 +638,29 @@ namespace AssayPlugIns.Analysis
             }
         }
 
+        // The assay's sample types, apart from the run's samples (sampleTypes, which SplitStringTableByTypeAndContainer
+        // fills and reads by their usage and container)
+        List<SampleType> assaySampleTypes;
+
         List<SampleType> SampleTypes
         {
             get
             {
-                if (sampleTypes == null)
+                if (assaySampleTypes == null)
                 {
                     SetupSampleTypes();
                 }
-                return sampleTypes;
+                return assaySampleTypes;
             }
         }
 
         private void SetupSampleTypes()
         {
             var xmlSampleTypes = this.XDocumentAssay.XPathSelectElements("//assay/Layouts/SampleTypes/*");
-            sampleTypes = new List<SampleType>();
+            assaySampleTypes = new List<SampleType>();
             foreach (var xtype in xmlSampleTypes)
             {
-                sampleTypes.Add(
+                assaySampleTypes.Add(
                     new SampleType()
                     {
                         Id = int.Parse(xtype.Attribute("Id").Value),
@@ -670,7 +674,7 @@ namespace AssayPlugIns.Analysis
             if (this.UsesMultiDilutionGroup)
             {
                 var xmlSampleType = this.XDocumentAssay.XPathSelectElement(xpathMultiDilutionGroup);
-                sampleTypes.Add(
+                assaySampleTypes.Add(
                     new SampleType()
                     {
                         Id = multiDilutionGroupedTypeId,

@@ -791,7 +791,9 @@ namespace AssayPlugIns.Analysis
             else
             {
                 numGroups = GetNumGroupsOfType(mantaFitResult.calibratorType, plateNumOfCurve);
-                groupsWithPositions = GetPositionsAsGroup(new List<int> { mantaFitResult.calibratorType }, layoutWidth, mantaFitResult.plateNumWithStandardOn).ToList();
+                // the wells of each calibrator group (the base's GetPositionsAsGroup, of another version, gives a multi-dilution layout's rows)
+                groupsWithPositions = Enumerable.Range(1, numGroups).Select(groupNum => LayoutDetails.GetPositionIdsOfGroup(LayoutListPlatePositionsForReport,
+                    mantaFitResult.calibratorType, groupNum, layoutWidth, mantaFitResult.plateNumWithStandardOn)).ToList();
 
                 // On a single plate, there must be exactly one input row and one back-fit row per
                 // calibrator group.

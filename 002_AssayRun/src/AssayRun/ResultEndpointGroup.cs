@@ -8,7 +8,7 @@ namespace AssayRun
     /// group was read in several wells, one result a replicate with the wells' positions and the
     /// container (plate) they are on.
     /// </summary>
-    public class ResultEndpointGroup
+    public partial class ResultEndpointGroup
     {
         static readonly List<ResultEndpoint> NoReplicates = new List<ResultEndpoint>();
 

@@ -1,0 +1,168 @@
+namespace NormeRex.Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Globalization;
+    using System.IO;
+    using System.Linq;
+    using System.Reflection;
+    using System.Runtime.Remoting.Messaging;
+    using System.Runtime.Remoting.Proxies;
+    using System.Text;
+    using System.Xml.Linq;
+    using NormeRex.PlugIns;
+    using NormeRex.PlugIns.Configuration;
+    using NormeRex.PlugIns.Logging;
+    using Xunit;
+
+    /// <summary>
+    /// 001's analysis plug-ins built on the fit plug-in base (MantaFitPlugInBase) as the Analysis program runs them:
+    /// 028's AnalysisPlugInProxy creates the plug-in by assembly and class name through the plug-in factory, gives it
+    /// the protocol and the run details file, builds the report and logs the plug-in's advice.
+    /// </summary>
+    public class AssayFitPlugInsTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "AssayFitPlugInsTests_" + Guid.NewGuid().ToString("N"));
+        private readonly List<string> loggedErrors = new List<string>();
+
+        public AssayFitPlugInsTests()
+        {
+            Directory.CreateDirectory(folder);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(folder, true);
+        }
+
+        private static double FourPL(double x)
+        {
+            // Bottom 0.1, top 2.1, mid-point 20, slope 1.5.
+            return 2.1 + (0.1 - 2.1) / (1 + Math.Pow(x / 20, 1.5));
+        }
+
+        [Fact]
+        public void FitCompareFitsTheStandardsByEachFourAndFiveParameterFitAndBacksTheirConcentrationsOut()
+        {
+            // Six standards (type 2) in duplicate, a row a replicate; their concentrations are the run's first table.
+            var concentrations = new[] { 1.0, 3, 10, 30, 100, 300 };
+            var layout = string.Join(",", Enumerable.Range(0, 2).SelectMany(_ => Enumerable.Range(1, 6).Select(g => "2," + g)));
+            var row = string.Join(" ", concentrations.Select(x => FourPL(x).ToString("R", CultureInfo.CurrentCulture)));
+            var runDetails = RunDetailsXml(row + "\n" + row, layout, "<TableData>" + string.Join(",", concentrations) + "</TableData>");
+
+            var report = RunPlugIn("AssayPlugIns.FitCompare", AssayXml(6, 2, "FitCompare"), runDetails, out bool built);
+
+            Assert.True(built);
+            var charts = report.Root.Elements("Chart").ToList();
+            Assert.Equal(new[] { "4PL", "4PL (1/x weighting)", "4PL (1/y weighting)", "5PL", "5PL (1/x weighting)", "5PL (1/y weighting)" },
+                charts.Select(c => c.Descendants("Series").First(s => s.Attribute("Type").Value == "FitLine").Attribute("Name").Value));
+            var parameterTables = Tables(report, "FitParametersTable");
+            Assert.Equal(6, parameterTables.Count);
+            // The unweighted 4PL finds the curve the standards were read on.
+            var parameters = parameterTables[0].Elements("Row").ToDictionary(r => r.Elements("Col").First().Value, r => r.Elements("Col").Last().Value);
+            Assert.Equal(20, double.Parse(parameters["c"], CultureInfo.CurrentCulture), 3);
+            Assert.Equal(1.5, double.Parse(parameters["b"], CultureInfo.CurrentCulture), 3);
+            // It goes through its standards: each backs out at its own concentration, a recovery of 100 %.
+            var table = Tables(report, "FitDataTable")[0];
+            var header = table.Element("Header").Elements("Col").Select(c => c.Value).ToList();
+            int recovery = header.IndexOf("Recovery\n%");
+            Assert.Equal(6, table.Elements("Row").Count());
+            var recoveries = table.Elements("Row").SelectMany(r => r.Elements("Col").ElementAt(recovery).Elements("Rep"))
+                .Select(rep => double.Parse(rep.Value, CultureInfo.CurrentCulture)).ToList();
+            Assert.Equal(12, recoveries.Count);
+            Assert.All(recoveries, x => Assert.Equal(100, x, 1));
+            Assert.Empty(loggedErrors);
+        }
+
+        private static List<XElement> Tables(XDocument report, string id)
+        {
+            return report.Root.Elements("GroupTable").Where(t => (string)t.Attribute("Id") == id).ToList();
+        }
+
+        private XDocument RunPlugIn(string className, string assayXml, string runDetailsXml, out bool built)
+        {
+            var runDetailsPath = Path.Combine(folder, "run.assayRunDetails.xml");
+            File.WriteAllText(runDetailsPath, runDetailsXml);
+            var reportPath = Path.Combine(folder, "run.Report.xml");
+
+            var container = new DependencyContainer();
+            container.RegisterInstance(Fake<INormeRexDesktopLocations>(("get_PluginsFolder", _ => folder)));
+            container.RegisterInstance<IPlugInFactory>(new NormeRex.Factory.PlugInFactory());
+            container.RegisterInstance(Fake<ILog>(("Error", args => { loggedErrors.Add((string)args[0]); return null; })));
+            container.RegisterInstance(Fake<IAnalysisSaamService>());
+
+            var proxyType = typeof(AssayPlugIns.Analysis.AnalysisPlugInBase).Assembly.GetType("ImportWizard.AnalysisPlugInProxy", true);
+            var proxy = Activator.CreateInstance(proxyType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { container }, CultureInfo.InvariantCulture);
+            Invoke(proxy, "InitializePlugIn", typeof(AssayPlugIns.Analysis.AnalysisPlugInBase).Assembly.Location, className);
+            Invoke(proxy, "ConfigureAssay", assayXml, runDetailsPath, new Dictionary<string, string>());
+            built = (bool)Invoke(proxy, "BuildReport", reportPath);
+            if (!built)
+                Invoke(proxy, "LogAdvice");
+            return File.Exists(reportPath) ? XDocument.Load(reportPath) : null;
+        }
+
+        private static object Invoke(object target, string method, params object[] args)
+        {
+            try
+            {
+                return target.GetType().GetMethod(method).Invoke(target, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                throw e.InnerException;
+            }
+        }
+
+        private static string RunDetailsXml(string readings, string layout, string tableData, string transNums = "1")
+        {
+            return $@"<AssayRunDetails>
+  <Assay ArrayTransNums='{transNums}'>
+    <UserData>
+      <RawData IsGridMode='true' NumPlates='1'><Contents>{readings}</Contents></RawData>
+      <Layout IsMultiple='false' Type='Default'><Data>{layout}</Data></Layout>
+      {tableData}
+    </UserData>
+  </Assay>
+</AssayRunDetails>";
+        }
+
+        /// <summary>
+        /// The protocol's layout lists every sample type the plug-ins order their groups by.
+        /// </summary>
+        private static string AssayXml(int width, int height, string plugIn)
+        {
+            var ids = Enumerable.Range(0, 20).Select(i => i * 100).Concat(new[] { 6464, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15 });
+            var names = new Dictionary<int, string> { { 1, "Unused" }, { 2, "Standard" }, { 3, "Blank" }, { 4, "Control" }, { 5, "Unknown" } };
+            var types = new StringBuilder();
+            foreach (var id in ids)
+                types.AppendFormat("<SampleType Id='{0}' Name='{1}' Colour='White' />", id, names.TryGetValue(id, out var name) ? name : "Type" + id);
+            return $"<assay><Layouts Width='{width}' Height='{height}'><SampleTypes>{types}</SampleTypes></Layouts><PlugIn Type='{plugIn}' /></assay>";
+        }
+
+        private static T Fake<T>(params (string Method, Func<object[], object> Answer)[] answers)
+        {
+            return (T)new FakeProxy(typeof(T), answers.ToDictionary(a => a.Method, a => a.Answer)).GetTransparentProxy();
+        }
+
+        private class FakeProxy : RealProxy
+        {
+            private readonly Dictionary<string, Func<object[], object>> answers;
+
+            public FakeProxy(Type type, Dictionary<string, Func<object[], object>> answers) : base(type)
+            {
+                this.answers = answers;
+            }
+
+            public override IMessage Invoke(IMessage message)
+            {
+                var call = (IMethodCallMessage)message;
+                var method = (MethodInfo)call.MethodBase;
+                var args = call.Args.ToArray();
+                var result = answers.TryGetValue(method.Name, out var answer)
+                    ? answer(args)
+                    : method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+                return new ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
+            }
+        }
+    }
+}
