@@ -12,5 +12,18 @@ namespace NormeRex.Data
         {
 
         }
+
+        /// <summary>The hub's form: the message with its severity (only errors are thrown).</summary>
+        public AssayDataInvalidException(string message, SeverityCode severity) : base(message)
+        {
+        }
+    }
+
+    /// <summary>
+    /// The severity of invalid assay data.
+    /// </summary>
+    public enum SeverityCode
+    {
+        Error
     }
 }

@@ -98,6 +98,21 @@ namespace NormeRex.PlugIns.Licensing
         /// <summary>
         /// The Explorer application.
         /// </summary>
-        MEVAApp = 131072
+        MEVAApp = 131072,
+
+        /// <summary>
+        /// Advanced analysis (the Analysis program's matrix transform analyses beyond the basic ones).
+        /// </summary>
+        AdvancedAnalysis = 262144,
+
+        /// <summary>
+        /// Custom (plug-in and XSLT) report exports.
+        /// </summary>
+        CustomExport = 524288,
+
+        /// <summary>
+        /// The basic matrix transform analysis.
+        /// </summary>
+        MatrixTransformAnalysisBasic = 1048576
     }
 }

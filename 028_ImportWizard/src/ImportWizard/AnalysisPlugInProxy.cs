@@ -14,7 +14,7 @@ namespace ImportWizard
     using IAnalysisAdvice = NormeRex.PlugIns.Interfaces.IAnalysisAdvice;
     using PluginSaamMessageInfo = NormeRex.PlugIns.Saam.PluginSaamMessageInfo;
     using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
-    using StringConcatenator = BuildInfo.StringConcatenator;
+    using StringConcatenator = global::BuildInfo.StringConcatenator;
     using NormeRex.Common;
 
     /// <summary>

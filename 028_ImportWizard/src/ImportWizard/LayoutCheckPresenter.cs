@@ -13,6 +13,7 @@ using NormeRex.PlugIns.Logging;
 using NormeRex.PlugIns.Notifications;
 using NormeRex.PlugIns.Packages;
 using NormeRex.PlugIns.Saam;
+using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
 using System;
 using System.Linq;
 using System.Collections.Generic;

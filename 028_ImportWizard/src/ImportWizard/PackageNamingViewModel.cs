@@ -24,7 +24,7 @@ namespace ImportWizard
         {
             // The warning flag is fixed at construction; licensing or QC changes made later are
             // not reflected until the view model is rebuilt.
-            _shouldDisplayWarning = licensing.HasFeature(Features.QualityControl) && qualityControl.Exists();
+            _shouldDisplayWarning = licensing.HasFeature(Features.QC) && qualityControl.Exists();
             _destination = destination;
             // Destination is set up for package naming before the browse command can run against
             // it.

@@ -122,7 +122,7 @@ namespace ImportWizard
 
 		private bool CheckFeature()
 		{
-			return Licensing.HasFeature(LicenseFeatures.QCAnalysis);
+			return Licensing.HasFeature(LicenseFeatures.QC);
 		}
 
 		public void Execute(ReportContext context)

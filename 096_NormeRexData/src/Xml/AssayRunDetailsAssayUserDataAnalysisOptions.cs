@@ -21,5 +21,19 @@ namespace NormeRex.Data.Xml
 
 		[XmlIgnore]
 		public bool IncludeUnknownSampleWarningsSpecified { get; set; }
+
+		/// <summary>Whether enhanced security was on when the run was made.</summary>
+		[XmlAttribute]
+		public bool IsEnhancedSecurityEnabled { get; set; }
+
+		[XmlIgnore]
+		public bool IsEnhancedSecurityEnabledSpecified { get; set; }
+
+		/// <summary>Whether importing a measurement required a certified file when the run was made.</summary>
+		[XmlAttribute]
+		public bool IsImportRequiredCertificate { get; set; }
+
+		[XmlIgnore]
+		public bool IsImportRequiredCertificateSpecified { get; set; }
 	}
 }

@@ -39,5 +39,11 @@ namespace NormeRex.Data.Xml {
         /// </summary>
         [System.Xml.Serialization.XmlAttributeAttribute()]
         public bool OpenReport { get; set; }
+
+        /// <summary>
+        /// Whether the export runs by itself each time the results are calculated.
+        /// </summary>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool ExportOnCalculation { get; set; }
     }
 }

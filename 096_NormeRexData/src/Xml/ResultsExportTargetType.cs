@@ -23,5 +23,8 @@ namespace NormeRex.Data.Xml {
         XSLT,
         
         PlugIn,
+        
+        /// <summary>A plain copy of the report to a file (the hub's one-off export).</summary>
+        File,
     }
 }

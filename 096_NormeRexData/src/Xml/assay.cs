@@ -1025,6 +1025,12 @@ namespace NormeRex.Data.Xml {
             }
         }
         
+        /// <summary>
+        /// The protocol's description, a line an item (the Analysis program's overview edits it).
+        /// </summary>
+        [System.Xml.Serialization.XmlArrayItemAttribute("line", IsNullable=false)]
+        public string[] description { get; set; }
+
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 
         protected void RaisePropertyChanged(string propertyName) {

@@ -16,6 +16,7 @@ using NormeRex.PlugIns.Logging;
 using NormeRex.PlugIns.Notifications;
 using NormeRex.PlugIns.Packages;
 using NormeRex.PlugIns.Saam;
+using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
 using NormeRex.Security.Common;
 using NormeRex.Security.Data.Interfaces;
 using System;
@@ -450,7 +451,7 @@ namespace NormeRex.Desktop.Analysis.Core
             // Checks scripts only when the protocol is MTA, the Pro feature is licensed and script
             // execution is denied. Without Pro, scripts have already been rejected by the license
             // check.
-            if (!isMta || !hasProFeature || Hub.Container.Resolve<Scripting.Events.EventScriptingManager>().CanExecuteScripts)
+            if (!isMta || !hasProFeature || Hub.Container.Resolve<global::NormeRex.Scripting.Events.EventScriptingManager>().CanExecuteScripts)
                 return true;
 
             var node = protocol.SelectNodes("/assay/PlugIn/mta:MatrixTransformAnalysis/mta:Report/mta:Script",

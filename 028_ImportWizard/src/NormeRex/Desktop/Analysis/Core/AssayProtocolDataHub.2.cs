@@ -245,7 +245,7 @@ namespace NormeRex.Desktop.Analysis.Core
       byte[] array = this.GetArrayTransNums(runDetails);
       if (!((IEnumerable<byte>) array).Contains<byte>(num))
       {
-        array = Enumerable.ToArray<byte>(Enumerable.Concat<byte>((IEnumerable<byte>) array, (IEnumerable<byte>) NormeRex.CollectionExtensions.AsArray<byte>(num)));
+        array = Enumerable.ToArray<byte>(Enumerable.Concat<byte>((IEnumerable<byte>) array, (IEnumerable<byte>) NormeRex.ObjectExtensions.AsArray<byte>(num)));
         this.SetArrayTransNums(runDetails, (IEnumerable<byte>) array);
       }
       // e.g. ArrayTransNums "4,7" and TransNum 7 gives index 1, so TableData[1] receives the data.
@@ -374,7 +374,7 @@ namespace NormeRex.Desktop.Analysis.Core
       layout.IsMultipleSpecified = true;
       layout.IsMultiple = this.Parameters.IsMultipleContainerModeAllowed;
       Tuple<NormeRex.Data.Layout.LayoutDetails.BaseLayout, IList<NormeRex.Data.Layout.LayoutDetails.BaseLayout>> assayConfigLayouts = this.Layout.GetAssayConfigLayouts();
-      UserLayoutType[] layoutSequence = LayoutDetailsExtensions.ToUserLayoutTypeSequence(c.eventArgs.Layout, c.eventArgs.Containers.NumPositions);
+      UserLayoutType layoutSequence = LayoutDetailsExtensions.ToUserLayoutTypeSequence(c.eventArgs.Layout, c.eventArgs.Containers.NumPositions);
       if (UserLayoutHelpers.BaseLayoutComparer.Equals(c.eventArgs.Layout, assayConfigLayouts.Item1))
       {
         layout.UsersLayoutId = "1";

@@ -228,7 +228,7 @@ namespace NormeRex.Desktop.Analysis.Core
 
             // The layout is rewritten only when the containers themselves changed; a change to
             // values alone leaves the stored layout as it is.
-            if (args.ContainerChange != ContainerChangeType.None)
+            if (args.ContainerChange != ContainerChange.Data)
             {
                 UserLayoutType userLayout = args.Layout.ToUserLayoutTypeSequence(args.Containers.NumPositions);
                 // Multiple layouts and rack mode keep the structured layout with empty CSV data.
@@ -250,7 +250,7 @@ namespace NormeRex.Desktop.Analysis.Core
             // the metadata already stored in place.
             if (args.Meta != null && args.Meta.Any())
             {
-                RunDetails.Assay.UserData.RawData.Meta = args.Meta.Select(meta => new MetaDataData() { Name = meta.Name, Value = meta.Value }).ToArray();
+                RunDetails.Assay.UserData.RawData.Meta = args.Meta.Select(meta => new MetaDataData() { LongName = meta.LongName, ShortName = meta.ShortName, Value = meta.Value }).ToArray();
             }
 
             // Transform parameters and heatmap settings are updated before the run is marked
@@ -258,7 +258,7 @@ namespace NormeRex.Desktop.Analysis.Core
             // them.
             ProcessTransformParameters(args.Layout.ToLayoutSequence(args.Containers.NumPositions), args.Containers);
             HeatmapSettings.AdjustSettings(Layout.CurrentLayout, args.Containers, -1, -1, false);
-            State.MarkModified(false, true, true);
+            State.MarkChanged(false, true, true);
             PushCurrentVersionSettings(false, false);
             IsMeasurementChanged = true;
         }
@@ -293,7 +293,7 @@ namespace NormeRex.Desktop.Analysis.Core
             AssayRunDetailsAssayUserDataFieldDataMatrix[] matrixNames = AssayDataHelpers.PackMatrixNames(args.Containers, Measurements);
             RunDetails.Assay.UserData.FieldData.MatrixNames = matrixNames;
             RunDetails.Assay.UserData.FieldData.Contents.Value = data;
-            State.MarkModified(false, true, true);
+            State.MarkChanged(false, true, true);
             PushCurrentVersionSettings(false, false);
         }
 
@@ -348,8 +348,8 @@ namespace NormeRex.Desktop.Analysis.Core
                 RunDetails.Assay.UserData = new AssayRunDetailsAssayUserData();
             }
 
-            RunDetails.Assay.UserData.ContainerIDs = ids.Select(id => new AssayRunDetailsAssayUserDataContainer() { ContainerID = id }).ToArray();
-            State.MarkModified(false, true, true);
+            RunDetails.Assay.UserData.ContainerIDs = ids.Select(id => new AssayRunDetailsAssayUserDataContainer() { Name = id }).ToArray();
+            State.MarkChanged(false, true, true);
             PushCurrentVersionSettings(false, false);
             // The event carries the IDs as read back through GetContainerIDs, not the raw input.
             RaiseContainerIdsChanged(GetContainerIDs());
@@ -358,7 +358,7 @@ namespace NormeRex.Desktop.Analysis.Core
         public void UpdateRunDetailsTweakSource(Dictionary<string, string> sources)
         {
             RunDetails.Assay.UserData.Tweaks = sources.Select(source => new AssayRunDetailsAssayUserDataSource() { Name = source.Key, Value = source.Value }).ToArray();
-            State.MarkModified(false, true, true);
+            State.MarkChanged(false, true, true);
             PushCurrentVersionSettings(false, false);
         }
 
@@ -385,7 +385,7 @@ namespace NormeRex.Desktop.Analysis.Core
 
             if (changed)
             {
-                OnMeasurementsChanged();
+                RaiseMatricesUnitsChanged();
             }
         }
 
@@ -418,7 +418,7 @@ namespace NormeRex.Desktop.Analysis.Core
             result.Assay.UserData.AnalysisOptions.IsImportRequiredCertificate = result.Assay.UserData.AnalysisOptions.IsImportRequiredCertificateSpecified = SecurityManager.CanPerformOperation(Operations.ImportMeasurementRequiresCertification);
             if (result.Assay.UserData.ContainerIDs == null)
             {
-                result.Assay.UserData.ContainerIDs = GetContainerIDs().Select(id => new AssayRunDetailsAssayUserDataContainer(){ ContainerID = id }).ToArray();
+                result.Assay.UserData.ContainerIDs = GetContainerIDs().Select(id => new AssayRunDetailsAssayUserDataContainer(){ Name = id }).ToArray();
             }
             return result;
         }
@@ -456,7 +456,7 @@ namespace NormeRex.Desktop.Analysis.Core
 
             RunDetails.Assay.UserData.AnalysisOptions.IsImportFileCertified = RunDetails.Assay.UserData.AnalysisOptions.IsImportFileCertifiedSpecified = isCertified;
             RunDetails.Assay.UserData.RawData.CertificationMetaData = certificationMetaData;
-            State.MarkModified(false, true, true);
+            State.MarkChanged(false, true, true);
             PushCurrentVersionSettings(false, false);
         }
 

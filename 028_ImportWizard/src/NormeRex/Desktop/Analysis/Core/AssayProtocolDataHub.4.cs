@@ -197,7 +197,7 @@ namespace NormeRex.Desktop.Analysis.Core
                 .Assay?
                 .UserData?
                 .ContainerIDs?
-                .Select(i => i.Value);
+                .Select(i => i.Name);
 
             // The saved IDs are resized to the active container count. Gaps are filled from the
             // pattern "<container name> {0}".
@@ -274,7 +274,7 @@ namespace NormeRex.Desktop.Analysis.Core
                        .ToDictionary(t => t.Code, t => t.Name) ??
                    configSections
                        .OfType<TweakComboSection>()
-                       .SelectMany(t => t.GetComboDetails())
+                       .SelectMany(t => t.Combos)
                        .ToDictionary(d => d.ComboId, d => d.Name);
         }
 

@@ -20,7 +20,7 @@ namespace NormeRex.Desktop.Analysis.Core
 {
     public sealed partial class AssayProtocolDataHub : MarshalByRefObject, IFlagging, ISections, IMatrixTransformAnalysisOperations, IAssayContent, IMeasurementsOperations, IDisposable
     {
-        internal HubState State => dataState;
+        internal HubState State => state;
 
         #region Public properties
 

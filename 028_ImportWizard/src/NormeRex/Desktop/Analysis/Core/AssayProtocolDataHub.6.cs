@@ -18,6 +18,7 @@ using NormeRex.PlugIns.Licensing;
 using NormeRex.PlugIns.Notifications;
 using NormeRex.PlugIns.Packages;
 using NormeRex.PlugIns.Saam;
+using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
 using NormeRex.PlugIns.Scripts;
 
 namespace NormeRex.Desktop.Analysis.Core
@@ -47,14 +48,14 @@ namespace NormeRex.Desktop.Analysis.Core
                     return false;
                 }
 
-                if (Measurements.IsRack && !LicenseValidator.HasFeature(Features.Racks))
+                if (Measurements.IsRack && !LicenseValidator.HasFeature(Features.RackLayouts))
                 {
                     return false;
                 }
 
                 // Editing is allowed when the protocol does not need the professional tier or when
                 // that feature is licensed.
-                return !Parameters.RequiesPro || LicenseValidator.HasFeature(Features.Professional);
+                return !Parameters.RequiesPro || LicenseValidator.HasFeature(Features.Pro);
             }
 
             return true;
@@ -100,7 +101,7 @@ namespace NormeRex.Desktop.Analysis.Core
         /// </summary>
         private void FinishTemplateEdit(object o)
         {
-            State.UpdateUnsavedChanges(false, true, true);
+            State.MarkChanged(false, true, true);
             Package.UpdateCurrentVersionFolder(RunDetails, true, true);
             InitializeCopyOfReportTemplate();
             SaamProvider.Remove(KnownNotifications.TemplateIsBeingEdited);
@@ -163,7 +164,7 @@ namespace NormeRex.Desktop.Analysis.Core
         {
             ModifyAndSaveConfig(a =>
             {
-                a.Name = name;
+                a.name = name;
                 a.description = description;
             });
 
@@ -177,7 +178,7 @@ namespace NormeRex.Desktop.Analysis.Core
             ModifyAndSaveConfig(a =>
             {
                 // Drops references that lack an alias or a name before storing them.
-                a.resourceReferencesProtocol = resourceReferencesProtocol.Where(r => !string.IsNullOrEmpty(r.Alias) && !string.IsNullOrEmpty(r.Name)).ToArray();
+                a.ResourceReferences = resourceReferencesProtocol.Where(r => !string.IsNullOrEmpty(r.Text) && !string.IsNullOrEmpty(r.Link)).ToArray();
             });
 
             SecurityManager.AddAuditTrailEntryOperation(Operations.EditReferences);
@@ -212,7 +213,7 @@ namespace NormeRex.Desktop.Analysis.Core
 
             if (showStartupWarningOnly)
             {
-                SaamProvider.Display(KnownNotifications.ProtocolCreatedInNewerVersion, SaamMessageType.Yellow, message:
+                SaamProvider.Display(KnownNotifications.ProtocolCreatedInNewerVersion, SaamMessageType.Warning, message:
                     $"This file was created with a newer version of NormeRex Desktop (v{pVersion}). The current installation is v{AppVersion}. " +
                     "Please upgrade to the newest version of the software to safely work with this file.");
             }
@@ -220,7 +221,7 @@ namespace NormeRex.Desktop.Analysis.Core
             {
                 Notify("Incorrect version installed.", "File Not Saved", NotificationType.Warning);
 
-                SaamProvider.Display(KnownNotifications.ProtocolCreatedInNewerVersion, SaamMessageType.Red, message:
+                SaamProvider.Display(KnownNotifications.ProtocolCreatedInNewerVersion, SaamMessageType.Error, message:
                     "This file cannot be saved because it was created with a newer version of the software than the currently installed version. " +
                     "Please upgrade to the newest version of the software to safely work with this file."
                 );
@@ -267,21 +268,21 @@ namespace NormeRex.Desktop.Analysis.Core
 
             // Only the first sample-ID header across all transform sections is used; with no such
             // header nothing is cleared.
-            var t = configSections.OfType<ITransformParameterSection>().SelectMany(s => s.Headers)
-                .FirstOrDefault(h => h.IsSampleIDsHeader);
+            var t = configSections.OfType<ITransformParameterSection>().SelectMany(s => s.GetParameters())
+                .FirstOrDefault(h => h.Id == KnownTableParameters.SampleIds);
 
             if (t == null)
             {
                 return;
             }
 
-            ClearSampleIDsResults(rd, t, "");
+            SetTableData(rd, t, "");
         }
 
         public void DisplayTempFolderIssueSaam()
         {
             var sandboxPath = Path.GetFileName(Container.Resolve<NormeRex.PlugIns.IO.ISandbox>().Root);
-            SaamProvider.Display(KnownNotifications.TemporaryFolderLocked, SaamMessageType.Yellow, true, message:
+            SaamProvider.Display(KnownNotifications.TemporaryFolderLocked, SaamMessageType.Warning, true, message:
                 $"Unable to write data to a temporary file (ID = {sandboxPath}). The directory was locked by another process. " +
                 "Please check other running processes and try again.");
         }
@@ -292,7 +293,7 @@ namespace NormeRex.Desktop.Analysis.Core
 
             var il = d?.XPathEvaluate("PlugIn/mta:MatrixTransformAnalysis/mta:Transforms/mta:Transform",
                  MTAHelper.GetNamespaceManager(null,
-                    MTAHelper.DefaultMatrixTransformAnalysisNamespaces))
+                    MTAHelper.DefaultMatrixTransformAnalysisNamespaces, false))
                 as IEnumerable<object>;
 
             // Returns an empty array when the config has no root or no matching transforms; a
@@ -332,7 +333,7 @@ namespace NormeRex.Desktop.Analysis.Core
         /// </summary>
         public void DeleteReportTemplateTemporaryFile(bool suppressInformationSaam = false)
         {
-            State.UpdateUnsavedChanges(false, true, true);
+            State.MarkChanged(false, true, true);
             if (Package.TryUpdateReportTemplateTemporaryFile())
             {
                 // Reverting to the Word engine ensures the report is rendered from the template
@@ -354,7 +355,7 @@ namespace NormeRex.Desktop.Analysis.Core
         {
             if (!silent)
             {
-                State.UpdateUnsavedChanges(false, true, true);
+                State.MarkChanged(false, true, true);
             }
             // Stops watching before the template file is rewritten, so the application's own write
             // does not trigger the change handler.
@@ -374,7 +375,7 @@ namespace NormeRex.Desktop.Analysis.Core
 
         private void ShowTemplateOpenedNotice()
         {
-            SaamProvider.Display(KnownNotifications.ReportTemplateUpdated, SaamMessageType.Green, true, true, message:
+            SaamProvider.Display(KnownNotifications.ReportTemplateUpdated, SaamMessageType.Information, true, true, message:
                 "If the Template is open in another application it may not refer to the latest version. Please close the application editing the Template and press Edit again if necessary.");
         }
 
@@ -412,7 +413,7 @@ namespace NormeRex.Desktop.Analysis.Core
 
         private void ShowTemplateLockedNotice(Action callback)
         {
-            SaamProvider.Display(KnownNotifications.ReportTemplateLocked, SaamMessageType.Yellow, false, false,
+            SaamProvider.Display(KnownNotifications.ReportTemplateLocked, SaamMessageType.Warning, false, false,
                 "The Template file is open in another application and cannot be changed. Please close the application editing the Template file and then <a>Reset Template</a>. (Otherwise the template being edited will be applied.)",
                 new[] {new LinkAction(link => callback())});
         }
@@ -427,7 +428,7 @@ namespace NormeRex.Desktop.Analysis.Core
         public void ResetPdfReportingEngine()
         {
             Assay.pdfReportingEngineSpecified = true;
-            Assay.pdfReportingEngine = assayPdfReportingEngine.WinWord;
+            Assay.pdfReportingEngine = assayPdfReportingEngine.Default;
             SaveAssayModel(Assay);
         }
 

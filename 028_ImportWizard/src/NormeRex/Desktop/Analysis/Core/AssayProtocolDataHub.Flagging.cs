@@ -69,7 +69,7 @@ namespace NormeRex.Desktop.Analysis.Core
 
             SetFlagged(flagReference);
             // keepFlags keeps the flag just set from being cleared by the package edit.
-            this.RaisePackageEdited(calculateResults: false, logEvent: false, keepFlags: true);
+            this.RaisePackageEdited(isCalculableChanges: false);
 
             return true;
         }
@@ -253,13 +253,13 @@ namespace NormeRex.Desktop.Analysis.Core
             // No recalculation is requested, because position flags change only the display and
             // layout.
             this.State.UpdateCalculationProgress(calculationRequired: false, displayUpdatesRequired: true, layoutUpdateRequired: true);
-            bool result = PushCurrentVersionSettings(updateLayout: false, updatePositions: false);
+            bool result = PushCurrentVersionSettings(false, false);
 
             // Flags are pushed to the layout after the settings are saved, so the layout reads the
             // stored state.
             Layout.PopulateFlaggedPositions(GetFlaggedPositions());
 
-            RaiseFlaggingCompleted(forceClearFlagView);
+            NotifyFlaggedDataUpdateUI(forceClearFlagView);
         }
 
         private void ClearAllFlags()
@@ -267,9 +267,9 @@ namespace NormeRex.Desktop.Analysis.Core
             // Point flags affect the calculated results, so a full recalculation is requested and
             // then run.
             this.State.UpdateCalculationProgress(calculationRequired: true, displayUpdatesRequired: true, layoutUpdateRequired: true);
-            bool result = PushCurrentVersionSettings(updateLayout: false, updatePositions: false);
+            bool result = PushCurrentVersionSettings(false, false);
 
-            RecalculateFromExpressionEvaluation();
+            RaisePackageRequiresCalculation();
         }
 
         private void RunOnUIThread(Action action)
@@ -450,7 +450,7 @@ namespace NormeRex.Desktop.Analysis.Core
             // so the stored key keeps its configured casing.
             var ies = this.Sections
                 .OfType<ParamEntrySection>()
-                .SelectMany(x => x.ParamEntries)
+                .SelectMany(x => x.Entries)
                 .FirstOrDefault(x => x.Id.Equals(id, StringComparison.InvariantCultureIgnoreCase));
 
             if (ies == null)
@@ -458,14 +458,14 @@ namespace NormeRex.Desktop.Analysis.Core
 
             this.headerDataById.SetData(ies.Id, new[] { value });
             var tableRecord = this.CreateSectionDataRecord(ies, value);
-            this.RaiseTransformParameterDataChanged(ies, tableRecord, sectionDataRecordChanged: false);
+            this.RaiseTransformParameterDataChanged(ies, tableRecord, false);
         }
         #endregion
 
         private void NotifySampleIdChanged(string sampleIdValue)
         {
             var refreshSampleIdDataGrid = this.CreateSectionDataRecord(this.SampleIdsHeader, sampleIdValue);
-            this.RefreshSampleIdsDataGrid(refreshSampleIdDataGrid, this.SampleIdsHeader, sectionDataRecordChanged: false);
+            this.RaiseTransformParameterDataChanged(this.SampleIdsHeader, refreshSampleIdDataGrid, false);
             this.RaiseSampleIdsUpdated();
         }
 

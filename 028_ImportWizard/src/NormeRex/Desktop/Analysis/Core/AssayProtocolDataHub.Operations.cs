@@ -112,11 +112,11 @@ namespace NormeRex.Desktop.Analysis.Core
             {
                 // User-change markers are suppressed only around the dirty-state reset and the
                 // reload, so parameters rewritten by the reload are not recorded as user edits.
-                State.SuppressMTAParametersUserChanges();
+                State.SuspendNotifications();
             }
 
             // The file is written first so that the reload below reads the updated XML.
-            State.SetProtocolDirty(false, true, true);
+            State.MarkChanged(false, true, true);
 
             // Reloading re-runs configuration and layout from the new file, so in-memory sections
             // match what was written.
@@ -124,7 +124,7 @@ namespace NormeRex.Desktop.Analysis.Core
 
             if (suppressUserChangeMarkers)
             {
-                State.ResumeMTAParametersUserChanges();
+                State.ResumeNotifications();
             }
         }
 
@@ -211,7 +211,7 @@ namespace NormeRex.Desktop.Analysis.Core
 
         private void ReleaseExampleMeasurementHandler(object sender, PlateAllChangeEventArgs e)
         {
-            SaamProvider.Remove(Saam.KnownNotifications.ExampleMeasurementDataUsed);
+            SaamProvider.Remove(KnownNotifications.ExampleMeasurementDataUsed);
             // The handler unsubscribes itself, so the example-data notification is removed only on
             // the first plate data change.
             layout.PlateDataContainerChanged -= ReleaseExampleMeasurementHandler;
@@ -221,10 +221,10 @@ namespace NormeRex.Desktop.Analysis.Core
         {
             // The pre-save event runs before the package is written and the post-save event after
             // the state is marked clean, so post-save scripts see a clean protocol.
-            RaiseSaveScriptEvent(EventType.ProtocolPreSave, protocolFilePath);
+            RaiseSaveScriptEvent(EventType.PreSave, protocolFilePath);
             Package.SaveAssayProtocolTo(protocolFilePath);
-            State.SetProtocolClean();
-            RaiseSaveScriptEvent(EventType.ProtocolPostSave, protocolFilePath);
+            State.ClearProtocolSpecificChanges();
+            RaiseSaveScriptEvent(EventType.Saved, protocolFilePath);
         }
 
         private bool CopyFileIfDifferent(string scriptLogFilePath, string updatedScriptsLogFilePath)
@@ -292,7 +292,7 @@ namespace NormeRex.Desktop.Analysis.Core
         public void Save(bool forceSaveChangesToProtocol = false)
         {
             var versionSettingsWasPushed = PushCurrentVersionSettings(true, false);
-            ProtocolOperations.OnUserMessageEvent();
+            ProtocolOperations.CompareAndAudit();
 
             // A package opened as a protocol may also hold results, so the protocol save is
             // attempted first and then results are saved as in the results-only case.
@@ -308,8 +308,8 @@ namespace NormeRex.Desktop.Analysis.Core
 
             // The current version is re-resolved after saving, because saving can add versions.
             UpdateCurrentResultsVersion();
-            RefreshResultsVersions();
-            this.State.Changed();
+            RaiseResultsVersionChanged();
+            this.State.RaiseStateChanged();
         }
 
         private void UpdateCurrentResultsVersion()
@@ -435,8 +435,8 @@ namespace NormeRex.Desktop.Analysis.Core
                                         : null)
                                     ?? Package.Results.Latest;
 
-            RefreshResultsVersions();
-            State.Changed();
+            RaiseResultsVersionChanged();
+            State.RaiseStateChanged();
             return true;
         }
 
@@ -459,7 +459,7 @@ namespace NormeRex.Desktop.Analysis.Core
 
             // The pre-save event fires after the audit entry and before the package is written, so
             // a script sees the target path before any results land there.
-            RaiseSaveScriptEvent(EventType.ResultsPreSave, savePath);
+            RaiseSaveScriptEvent(EventType.PreSaveImported, savePath);
             // The results file name is captured before SaveAssayResultsTo, which may change
             // OriginalResultsPath, so the script log copy uses the name the results had before
             // this save.
@@ -469,7 +469,7 @@ namespace NormeRex.Desktop.Analysis.Core
             // Saving Script Log Template
             RecordResultsSaveLog(removeScriptLog, assayResultsFilename);
 
-            RaiseSaveScriptEvent(EventType.ResultsPostSave, savePath);
+            RaiseSaveScriptEvent(EventType.SavedImported, savePath);
             return true;
         }
 

@@ -41,7 +41,7 @@ namespace NormeRex.Desktop.Analysis.Core
         {
             return Sections
                 .OfType<ITransformParameterSection>()
-                .SelectMany(section => section.GetTransformParameterHeaders())
+                .SelectMany(section => section.GetParameters())
                 .ToList();
         }
 
@@ -166,7 +166,7 @@ namespace NormeRex.Desktop.Analysis.Core
 
             // This returns null, not an empty list, when the user data, raw data or its Meta
             // collection is null.
-            return metaDatas?.Select(meta => new MetaData(metaData: meta)).ToList();
+            return metaDatas?.Select(meta => new MetaData(meta.LongName, meta.ShortName, meta.Value)).ToList();
         }
 
         private void LoadLayout(AssayRunDetailsAssayUserDataLayout layout, out BaseLayout blankLayoutDetails)
@@ -255,7 +255,7 @@ namespace NormeRex.Desktop.Analysis.Core
                 // short name, and its path and content come from the selected file.
                 var tweaks = Sections
                     .OfType<TweakComboSection>()
-                    .SelectMany(section => section.TweakComboDetailses)
+                    .SelectMany(section => section.Combos)
                     .Select(details =>
                         new AssayRunDetailsAssayUserDataSource
                         {
@@ -288,7 +288,7 @@ namespace NormeRex.Desktop.Analysis.Core
             var tweakParameterValuesBuilder = new TransformParametersBuilder(assayConfiguration);
 
             var transformParameterSections = Sections.OfType<ITransformParameterSection>();
-            var headers = transformParameterSections.SelectMany(section => section.GetTransformParameterHeaders());
+            var headers = transformParameterSections.SelectMany(section => section.GetParameters());
 
             var tweakParameterValues = tweakParameterValuesBuilder.Build(headers);
             return tweakParameterValues;
@@ -316,7 +316,7 @@ namespace NormeRex.Desktop.Analysis.Core
                 LoadParameterTable(header, jsonDataReader, readerContext);
                 // The lookup indexes headerDataById by header Id. Every header returned here is
                 // therefore expected to already have an entry.
-                UpdateTransformParameter(header, headerDataById[header.Id].Data, true);
+                WriteTransformParameterData(header, headerDataById[header.Id].Data, true);
             }
         }
 

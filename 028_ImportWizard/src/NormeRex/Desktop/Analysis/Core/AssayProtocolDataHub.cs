@@ -20,6 +20,7 @@ using NormeRex.PlugIns.Notifications;
 using NormeRex.PlugIns.Packages;
 using NormeRex.PlugIns.PropertyGrid;
 using NormeRex.PlugIns.Saam;
+using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
 using NormeRex.PlugIns.Scripts;
 
 namespace NormeRex.Desktop.Analysis.Core
@@ -195,7 +196,7 @@ namespace NormeRex.Desktop.Analysis.Core
 				ApplyRunDetails(RunDetails, false);
 				PushCurrentVersionSettings(false, false);
 			}
-			this.layout.UserLayoutChanged += _layoutManager_UserLayoutChanged;
+			this.layout.UserLayoutChanged += OnPlateLayoutChanged;
 			this.layout.PlateDataContainerChanged += OnPlateAllChanged;
 			this.layout.PlateDataContainerChanged += ReleaseExampleMeasurementHandler;
 			this.layout.PlateDataFieldContainerChange += OnPlateFieldContainerChanged;
@@ -203,8 +204,8 @@ namespace NormeRex.Desktop.Analysis.Core
 			Analysis.Initialize(Parameters.PluginAssembly, Parameters.PluginClass);
 			this.heatmapScaleSettings = new HeatmapScaleSettings()
 			{
-				Function = MatrixViewHeatMapScaleFunction.Minimum,
-				Type = ScaleType.O_n,
+				Function = MatrixViewHeatMapScaleFunction.Linear,
+				Type = NormeRex.Data.HeatmapSettings.ScaleType.GreenToRed,
 				AutoScale = true
 			};
 			// Heatmap settings are adjusted only after the run details and plug-in analysis are in
@@ -289,7 +290,7 @@ namespace NormeRex.Desktop.Analysis.Core
 		public void SetCalculatedState(bool isFirstResultsVersion)
 		{
 			this.State.SetCalculatedState();
-			this.State.ClearUnsavedChanges();
+			this.State.ClearChanges();
 			this.State.RaiseStateChanged();
 			if (!isFirstResultsVersion)
 			{
@@ -299,7 +300,7 @@ namespace NormeRex.Desktop.Analysis.Core
 			CurrentResultsVersion = latest;
 
 			UpdateH5ItemNames();
-			LoadReport(latest.ReportFilePath, latest.ReportSideFilePaths);
+			RaiseAnalysisReportUpdated(latest.ReportFilePath, latest.ReportSideFilePaths);
 			NotifyFlaggedDataUpdate();
 
 			// This reads CurrentResultsVersion, which was just set to Package.Results.Latest, so
@@ -353,7 +354,7 @@ namespace NormeRex.Desktop.Analysis.Core
 			{
 				return true;
 			}
-			ShowCustomExportNotLicensedMessage();
+			RaiseCustomExportRestricted();
 			return false;
 		}
 

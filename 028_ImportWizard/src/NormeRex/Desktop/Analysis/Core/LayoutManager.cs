@@ -244,8 +244,8 @@ namespace NormeRex.Desktop.Analysis.Core
 					$" to {layout.ConvertToSummaryData()}";
 
 					EnhancedSecurity.AddAuditTrailEntryOperation(
-						operationValue: "ChangeLayout"
-						, newValue: auditTMessage);
+						"ChangeLayout"
+						, auditTMessage);
 				}
 			}
 			// The field is set before listeners are notified, so handlers read the new layout
@@ -313,7 +313,7 @@ namespace NormeRex.Desktop.Analysis.Core
 			// Only a strip layout on its second or later load with a new position count is classed
 			// as Count or Height. A first load (old size -1), a cleared collection (new size -1),
 			// an unchanged size or any other layout type is reported as Data.
-			if (LayoutDetails.Type == LayoutType.Strip && oldSize != newSize &&
+			if (LayoutDetails.Type == LayoutType.Rack && oldSize != newSize &&
 				oldSize != -1 && newSize != -1)
 			{
 				// Rows are rounded up, so a partly filled last row still counts as a row. With a
@@ -376,7 +376,7 @@ namespace NormeRex.Desktop.Analysis.Core
 			{
 				throw new AssayDataInvalidException(
 					message: "AssayConfig Layouts element is missing or incorrect.",
-					traceValues:
+					innerException:
 					LastExceptionHolder.LastException);
 			}
 
@@ -385,7 +385,7 @@ namespace NormeRex.Desktop.Analysis.Core
 				assayConfigLayoutElements.Select
 				(selector: (userDefObject, index) =>
 					LayoutDetailsFactory.ToLayoutDetailsBase(
-						layout: LayoutDetails.GetUserLayout(index)))
+						LayoutDetails.GetUserLayout(index)))
 					.ToList();
 
 			// Alternatives are returned as an array, which can be empty when only a primary layout
