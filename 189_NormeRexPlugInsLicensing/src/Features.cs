@@ -103,6 +103,21 @@ namespace NormeRex.PlugIns.Licensing
         /// <summary>
         /// Data certification with its method fixed (the Setup Wizard's ImportFolderStep; issue 16).
         /// </summary>
-        DataCertification = 262144
+        DataCertification = 262144,
+
+        /// <summary>
+        /// Advanced analysis (the Analysis program's matrix transform analyses beyond the basic ones).
+        /// </summary>
+        AdvancedAnalysis = 524288,
+
+        /// <summary>
+        /// Custom (plug-in and XSLT) report exports.
+        /// </summary>
+        CustomExport = 1048576,
+
+        /// <summary>
+        /// The basic matrix transform analysis.
+        /// </summary>
+        MatrixTransformAnalysisBasic = 2097152
     }
 }
