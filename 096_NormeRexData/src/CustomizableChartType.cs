@@ -44,5 +44,37 @@ namespace NormeRex.Data
         /// A scatter plot chart.
         /// </summary>
         ScatterPlotXY,
+        /// <summary>
+        /// A flexible plot (the Excel chart editor, 097).
+        /// </summary>
+        FlexiPlot,
+        /// <summary>
+        /// A plot with one logarithmic axis (097).
+        /// </summary>
+        LogLinearPlot,
+        /// <summary>
+        /// A standard plot (097).
+        /// </summary>
+        StandardPlot,
+        /// <summary>
+        /// A pie chart (097).
+        /// </summary>
+        Pie,
+        /// <summary>
+        /// A chart whose type is not known (097 edits it as a RealTime chart).
+        /// </summary>
+        Unknown,
+        /// <summary>
+        /// A real-time chart (097).
+        /// </summary>
+        RealTime,
+        /// <summary>
+        /// No chart type given (097 edits it as an AnalyticalTool chart).
+        /// </summary>
+        None,
+        /// <summary>
+        /// A chart of an analytical tool (097).
+        /// </summary>
+        AnalyticalTool,
     }
 }

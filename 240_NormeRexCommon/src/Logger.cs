@@ -235,5 +235,21 @@ namespace NormeRex.Common
         {
             Write.Warn(message, exception);
         }
+
+        /// <summary>
+        /// An information entry marked with the area it comes from.
+        /// </summary>
+        public static void Info(string message, object source)
+        {
+            Write.Info($"[{source}] {message}");
+        }
+
+        /// <summary>
+        /// An error entry marked with the area it comes from.
+        /// </summary>
+        public static void Error(string message, object source)
+        {
+            Write.Error($"[{source}] {message}");
+        }
     }
 }

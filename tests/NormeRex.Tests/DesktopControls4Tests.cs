@@ -5,10 +5,12 @@ namespace NormeRex.Tests
     using System.Linq;
     using System.Reflection;
     using System.Runtime.ExceptionServices;
+    using System.Xml;
     using NormeRex.Data.Layout;
     using NormeRex.Data.Persistence;
     using NormeRex.Data.Pmc;
     using NormeRex.Data.Xml;
+    using NormeRex.Desktop.ExcelChartEditor;
     using NormeRex.Desktop.PlateCanvas;
     using NormeRex.Desktop.RackLayoutEditor.Exceptions;
     using Xunit;
@@ -16,7 +18,8 @@ namespace NormeRex.Tests
     /// <summary>
     /// Desktop controls, part 2 (issue 13): the rack layout editor's editing (202's <c>RackLayoutEditorSession</c>, which
     /// the rack layout editor control drives and the layout dialog's <c>ShowRack</c> opens for the Layout Editor program
-    /// and the wizard's layout step) and the plate canvas's XYZ well heat map (161). The control, its window and the
+    /// and the wizard's layout step), the plate canvas's XYZ well heat map (161) and the Excel chart editor's writing of a chart's
+    /// customization into the protocol (097). The control, its window and the
     /// canvas are WPF (which Mono cannot load); the session is internal, so it is reached by name.
     /// </summary>
     public class DesktopControls4Tests
@@ -139,6 +142,44 @@ namespace NormeRex.Tests
 
             var refused = Assert.Throws<InvalidRackException>(() => Call(session, "Save"));
             Assert.Equal("Groups must be contiguous", refused.Message);
+        }
+
+        private const string Protocol =
+            "<MatrixTransformAnalysis xmlns=\"http://www.normerex.com/matrixtransformanalysis\">" +
+            "<Transforms><Transform Id=\"T1\"><Settings><StandardCurveFit Name=\"Fit\" /></Settings>" +
+            "<ReportContent><Item Id=\"I7\" /></ReportContent></Transform></Transforms>" +
+            "<TransformContent Id=\"TC1\"><Content ItemId=\"I7\" /></TransformContent></MatrixTransformAnalysis>";
+
+        private static string Customization(bool showTitle) =>
+            $"<ChartCustomization xmlns=\"http://www.normerex.com/ChartCustomizations\"><ShowTitle>{(showTitle ? "true" : "false")}</ShowTitle></ChartCustomization>";
+
+        /// <summary>The customizations held by the transform's settings, as their ShowTitle values.</summary>
+        private static string[] Customizations(string protocol)
+        {
+            var document = new XmlDocument();
+            document.LoadXml(protocol);
+            return document.GetElementsByTagName("ChartCustomization").Cast<XmlElement>().Select(c => c.ParentNode.LocalName + ":" + c.InnerText).ToArray();
+        }
+
+        [Fact]
+        public void AChartsCustomizationIsWrittenIntoItsTransformsSettingsReplacedAndRemovedWhenCleared()
+        {
+            // A report chart of plate 1, part 2, shown from the transform content TC1's item I7 (the transform T1's report item).
+            const string chartId = "Plate1TC1I7_Part2";
+            var manager = new ReportChartManager(new DependencyContainer()) { CustomizationText = Customization(true) };
+
+            var customized = manager.UpdateXmlTransformWithCustomization(Protocol, chartId);
+            Assert.Equal(new[] { "StandardCurveFit:true" }, Customizations(customized));
+
+            manager.CustomizationText = Customization(false);
+            var changed = manager.UpdateXmlTransformWithCustomization(customized, chartId);
+            Assert.Equal(new[] { "StandardCurveFit:false" }, Customizations(changed));
+
+            manager.CustomizationText = string.Empty;
+            Assert.Empty(Customizations(manager.UpdateXmlTransformWithCustomization(changed, chartId)));
+
+            // A chart of no transform content leaves the protocol as it was.
+            Assert.Equal(Protocol, manager.UpdateXmlTransformWithCustomization(Protocol, "Plate1TC9I7"));
         }
 
         [Fact]

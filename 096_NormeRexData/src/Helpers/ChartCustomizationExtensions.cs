@@ -30,7 +30,7 @@ namespace NormeRex.Data.Helpers
         /// Expects chart.Axis to hold at least two entries: index 0 is copied as the horizontal (X)
         /// axis and index 1 as the vertical (Y) axis.
         /// </summary>
-        public static void FillCustomizationFromReportChart(ReportChart chart, ChartCustomization chartCustomization)
+        public static void FillCustomizationFromReportChart(this ReportChart chart, ChartCustomization chartCustomization)
         {
             FillGeneralSettings(chart, chartCustomization);
             FillAxisSettings(chart.Axis[0], chartCustomization, false);

@@ -78,7 +78,7 @@ namespace NormeRex.Data.ReportConverter {
         /// Restores chart defaults: 345pt height, auto width, axes crossing at the minimum value,
         /// and every flag unspecified. The chart needs at least two axes or the indexing throws.
         /// </summary>
-        public static void ResetCustomization(ReportChart chart) {
+        public static void ResetCustomization(this ReportChart chart) {
             chart.VerticalAxisCrosses = AxisCrosses.MinimumAxisValue;
             chart.VerticalAxisCrossesSpecified = false;
             chart.HorizontalAxisCrosses = AxisCrosses.MinimumAxisValue;
@@ -122,7 +122,7 @@ namespace NormeRex.Data.ReportConverter {
         /// leave the earlier value in place, but the crossing mode and its Specified flag are
         /// always copied.
         /// </summary>
-        public static void ApplyCustomizationToChart(ReportChart chart, ChartCustomization chartCustomization) {
+        public static void ApplyCustomizationToChart(this ReportChart chart, ChartCustomization chartCustomization) {
             double verticalAxisCrossesValue;
             if(TryParseDoubleInvariant(chartCustomization.VerticalAxisCrossesValue, out verticalAxisCrossesValue))
                 chart.VerticalAxisCrossesValue = verticalAxisCrossesValue;
@@ -165,7 +165,7 @@ namespace NormeRex.Data.ReportConverter {
         /// Unit values must parse and be greater than zero, so "0" or "-1" are ignored. Range min
         /// and max accept any parsed number, including min greater than max.
         /// </summary>
-        public static void ApplyCustomizationToAxis(IReportChartAxis result, ChartCustomization chartCustomization, CustomizableChartType? customizableChartType, bool isVertical) {
+        public static void ApplyCustomizationToAxis(this IReportChartAxis result, ChartCustomization chartCustomization, CustomizableChartType? customizableChartType, bool isVertical) {
             double majorUnits;
             if(TryParseDoubleInvariant(isVertical ? chartCustomization.YAxisMajorUnits : chartCustomization.XAxisMajorUnits, out majorUnits)
                && majorUnits > 0) {

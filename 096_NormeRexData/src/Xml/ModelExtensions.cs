@@ -37,7 +37,7 @@ namespace NormeRex.Data.Xml
         /// Checks, a specified properties of two objects are equal. If no props are given
         /// all props from the current object given are used.
         /// </summary>
-        public static bool AreEqual<T>(T current, T other, string[] include = null) where T : class
+        public static bool AreEqual<T>(this T current, T other, string[] include = null) where T : class
         {
             // Only properties declared on T itself are compared; inherited ones are ignored.
             var propertyNames = typeof(T).GetProperties(
@@ -201,7 +201,7 @@ namespace NormeRex.Data.Xml
             CopyPropertiesValues(source, dest);
         }
 
-        public static void CopyXmlSpecifiedProperties<T>(T source, T dest) where T : class
+        public static void CopyXmlSpecifiedProperties<T>(this T source, T dest) where T : class
         {
             // Properties come from dest's runtime type but are read from source, so both must be
             // of that type.

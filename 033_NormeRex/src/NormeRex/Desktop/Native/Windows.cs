@@ -67,5 +67,54 @@ namespace NormeRex.Desktop.Native
 			SetForegroundWindow(handle);
 			SetWindowZOrder(handle, SetWindowPosZOrderOptions.NoTopmost);
 		}
+
+		private const int AccentEnableBlurBehind = 3;
+		private const int WindowCompositionAccentPolicy = 19;
+
+		[StructLayout(LayoutKind.Sequential)]
+		private struct AccentPolicy
+		{
+			public int AccentState;
+			public int AccentFlags;
+			public int GradientColor;
+			public int AnimationId;
+		}
+
+		[StructLayout(LayoutKind.Sequential)]
+		private struct WindowCompositionAttributeData
+		{
+			public int Attribute;
+			public IntPtr Data;
+			public int SizeOfData;
+		}
+
+		[DllImport("user32.dll")]
+		private static extern int SetWindowCompositionAttribute(IntPtr hwnd, ref WindowCompositionAttributeData data);
+
+		/// <summary>
+		/// Blurs what lies behind the window (the accent policy of Windows 10's window composition), so that a window with
+		/// a see-through background shows the blurred screen beneath it.
+		/// </summary>
+		public static void BlurBackground(Window window)
+		{
+			var accent = new AccentPolicy { AccentState = AccentEnableBlurBehind };
+			var accentSize = Marshal.SizeOf(accent);
+			var accentPointer = Marshal.AllocHGlobal(accentSize);
+			try
+			{
+				Marshal.StructureToPtr(accent, accentPointer, false);
+				var data = new WindowCompositionAttributeData
+				{
+					Attribute = WindowCompositionAccentPolicy,
+					SizeOfData = accentSize,
+					Data = accentPointer
+				};
+				SetWindowCompositionAttribute(new WindowInteropHelper(window).EnsureHandle(), ref data);
+			}
+			finally
+			{
+				Marshal.FreeHGlobal(accentPointer);
+			}
+		}
 	}
 }

@@ -11,10 +11,10 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Xml.Serialization;
 using NormeRex.Common.Desktop.Converters;
+using NormeRex.Data;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.ExcelChartEditor.ViewModel;
 using NormeRex.Desktop.Tools.Converters;
-using NormeRex.Exceptions;
 using Brushes = System.Windows.Media.Brushes;
 using Binding = System.Windows.Data.Binding;
 using UserControl = System.Windows.Controls.UserControl;
@@ -312,11 +312,11 @@ namespace App.ExcelChartEditor.Support
         {
             foreach (var element in _options.Where(o => o.Tag != null && o.Tag.ToString().Equals("VerticalAxisCrossesValue")))
             {
-                element.Visibility = CustomizationParameters.VerticalAxisCrosses == CurveFitAxisCrosses.Custom ? Visibility.Visible : Visibility.Collapsed;
+                element.Visibility = CustomizationParameters.VerticalAxisCrosses == CurveFitAxisCrosses.AxisValue ? Visibility.Visible : Visibility.Collapsed;
             }
             foreach (var element in _options.Where(o => o.Tag != null && o.Tag.ToString().Equals("HorizontalAxisCrossesValue")))
             {
-                element.Visibility = CustomizationParameters.HorizontalAxisCrosses == CurveFitAxisCrosses.Custom ? Visibility.Visible : Visibility.Collapsed;
+                element.Visibility = CustomizationParameters.HorizontalAxisCrosses == CurveFitAxisCrosses.AxisValue ? Visibility.Visible : Visibility.Collapsed;
             }
         }
 

@@ -11,16 +11,14 @@ using NormeRex.Data.Xml;
 using NormeRex.Desktop.Controls;
 using NormeRex.Desktop.ExcelChartEditor.Helpers;
 using NormeRex.Desktop.ExcelChartEditor.ViewModel;
-using NormeRex.Desktop.Monitors;
 using NormeRex.Desktop.Native;
-using NormeRex.Exceptions;
 using NormeRex.PlugIns;
 using SpreadsheetGear;
 using SpreadsheetGear.Windows.Controls;
 
 // ReSharper disable once CheckNamespace
 namespace NormeRex.Desktop.ExcelChartEditor {
-  public partial class MainWindow : MonitoredWindow, ICanRequireSync {
+  public partial class MainWindow : Controls.MonitoredWindow, ICanRequireSync {
     #region Constants
     public const string ApplicationName = "Chart Appearance Editor";
     private const int CustomizationWidth = 370;
@@ -53,7 +51,7 @@ namespace NormeRex.Desktop.ExcelChartEditor {
     private MainWindow([NotNull] IDependencyContainer container, ReportChart reportChart, bool temporaryEditMode) : this(container) {
       Context.ReportChart = reportChart;
       if (temporaryEditMode) {
-        Context.UpdateCustomizationFromReport(false);
+        Context.UpdateCustomizationFromReport(false, null);
         Context.GenerateParametersControls(parametersGrid);
       }
     }
@@ -148,10 +146,10 @@ namespace NormeRex.Desktop.ExcelChartEditor {
       Context.OriginalWorksheetRange = usedRange;
 
       if (NormeRex.Common.Desktop.ApplicationHelpers.SystemInformation.IsWindows10()) {
-        Background = new SolidColorBrush {Color = Colors.White, Opacity = 0.01};
+        Background = new SolidColorBrush {Color = System.Windows.Media.Colors.White, Opacity = 0.01};
         Windows.BlurBackground(this);
       } else {
-        Background = new SolidColorBrush {Color = Colors.Gray, Opacity = 0.6};
+        Background = new SolidColorBrush {Color = System.Windows.Media.Colors.Gray, Opacity = 0.6};
       }
 
       SizeChanged += OnSizeChanged;

@@ -88,7 +88,7 @@ namespace NormeRex.Desktop.ExcelChartEditor.Helpers
             string pathSaveConvert = Path.Combine(Path.GetTempPath(), ReportFilename) + ".xlsx";
             // The converter reads the saved XML and writes the workbook that is then opened from
             // disk.
-            this.ReportConverter.Convert(textPath, pathSaveConvert, FileSaveFormat.Xlsx, ConverterEngineType.SpreadsheetGear, TargetType.Public);
+            this.ReportConverter.Convert(textPath, pathSaveConvert, FileSaveFormat.Xlsx, ConverterEngineType.Excel, TargetType.Preview);
 
             IWorkbook workbookChart = Factory.GetWorkbook(pathSaveConvert, CultureInfo.CurrentCulture);
             this.workbookView.ActiveWorkbook = workbookChart;

@@ -2,6 +2,7 @@ namespace NormeRex.Desktop.ExcelChartEditor.Helpers
 {
     using System;
 
+    using NormeRex.Data;
     using NormeRex.Data.Xml;
 
     /// <summary>

@@ -7,6 +7,7 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using NormeRex.Common;
 using NormeRex.Common.Desktop;
+using NormeRex.Data;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Tools;
 using NormeRex.PlugIns;

@@ -10,9 +10,9 @@ namespace NormeRex.Desktop.ExcelChartEditor.Helpers
     {
         private readonly string _chartId;
         private readonly string _chartText;
-        private readonly Data.Xml.CustomizableChartType _chartType;
+        private readonly Data.CustomizableChartType _chartType;
 
-        public ChartUpdatedEventArgs(string chartId, string chartText, Data.Xml.CustomizableChartType chartType)
+        public ChartUpdatedEventArgs(string chartId, string chartText, Data.CustomizableChartType chartType)
             :
             base()
         {
@@ -31,7 +31,7 @@ namespace NormeRex.Desktop.ExcelChartEditor.Helpers
             get { return _chartText; }
         }
 
-        public Data.Xml.CustomizableChartType ChartType
+        public Data.CustomizableChartType ChartType
         {
             get { return _chartType; }
         }

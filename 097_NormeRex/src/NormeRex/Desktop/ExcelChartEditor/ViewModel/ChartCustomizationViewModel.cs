@@ -300,8 +300,8 @@ namespace NormeRex.Desktop.ExcelChartEditor.ViewModel
         {
             // The crosses value is checked only when its crosses setting is Autozero; with any
             // other setting any text is accepted, because the value is used only in Autozero mode.
-            if (((checkHorizontalCrossesValue) && (this.HorizontalAxisCrosses == CurveFitAxisCrosses.Autozero)) ||
-                ((!checkHorizontalCrossesValue) && (this.VerticalAxisCrosses == CurveFitAxisCrosses.Autozero)))
+            if (((checkHorizontalCrossesValue) && (this.HorizontalAxisCrosses == CurveFitAxisCrosses.AxisValue)) ||
+                ((!checkHorizontalCrossesValue) && (this.VerticalAxisCrosses == CurveFitAxisCrosses.AxisValue)))
             {
                 string testValue = checkHorizontalCrossesValue ? this.HorizontalAxisCrossesValue : this.VerticalAxisCrossesValue;
                 // A blank crosses value is valid; any sign or zero is allowed, since positive
@@ -434,7 +434,7 @@ namespace NormeRex.Desktop.ExcelChartEditor.ViewModel
 
         /// <summary>
         /// Gets or sets the vertical axis crosses value.
-        /// This value is used only when <see cref="VerticalAxisCrosses"/> is set to <see cref="CurveFitAxisCrosses.Autozero"/>
+        /// This value is used only when <see cref="VerticalAxisCrosses"/> is set to <see cref="CurveFitAxisCrosses.AxisValue"/>
         /// </summary>
         /// <value>The value for the vertical axis where it meets the horizontal axis. Default is 0 (normal rectangular axis).</value>
         public string VerticalAxisCrossesValue
@@ -455,7 +455,7 @@ namespace NormeRex.Desktop.ExcelChartEditor.ViewModel
 
         /// <summary>
         /// Gets or sets the horizontal axis crosses value.
-        /// This value is used only when <see cref="HorizontalAxisCrosses"/> is set to <see cref="CurveFitAxisCrosses.Autozero"/>
+        /// This value is used only when <see cref="HorizontalAxisCrosses"/> is set to <see cref="CurveFitAxisCrosses.AxisValue"/>
         /// </summary>
         /// <value>The value for the horizontal axis where it meets the vertical axis. Default is 0.
         /// </value>

@@ -349,12 +349,12 @@ namespace NormeRex.Desktop.ExcelChartEditor.ViewModel
                 ConvertersHelper.ApplyCustomizationToChart(updatedReport, this.CustomizationParameters.ChartCustomization);
                 // Axis[0] is the X axis and Axis[1] the Y axis; only the Y axis gets log-axis
                 // defaults. The chart must have at least two axes or this throws.
-                ConvertersHelper.ApplyCustomizationToAxis(updatedReport.Axis[0], this.CustomizationParameters.ChartCustomization, updatedReport.CustomizableChartType);
+                ConvertersHelper.ApplyCustomizationToAxis(updatedReport.Axis[0], this.CustomizationParameters.ChartCustomization, updatedReport.CustomizableChartType, false);
                 ConvertersHelper.ApplyCustomizationToAxis(
                     updatedReport.Axis[1],
                     this.CustomizationParameters.ChartCustomization,
                     updatedReport.CustomizableChartType,
-                    shouldSetLogAxisDefaults: true);
+                    isVertical: true);
             }
 
             this.ChartType = updatedReport.CustomizableChartType;
