@@ -175,6 +175,38 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void RestoringABackupWithoutLogsOffersToKeepOrResetTheCurrentOnes()
+        {
+            var current = new SecurityConfiguration { Enable = true };
+            current.Logs.Method = LoggingMethod.SQLite;
+            current.Logs.AuditTrail = new AuditTrail { Entry = new[] { new AuditTrailEntry() } };
+            var imported = new SecurityConfiguration { Enable = true };
+            imported.Logs.Method = LoggingMethod.SQLite;
+            StateType.GetProperty("Current").SetValue(state, current);
+            StateType.GetProperty("Imported").SetValue(state, imported);
+            StateType.GetMethod("ApplyConfigurationSource").Invoke(state, new[] { Source("Final") });
+            // As the restore step asks before going on to this one
+            Assert.True((bool)StateType.GetMethod("HasAnyLogs").Invoke(state, null));
+
+            var step = Step(Container(), "RestoreLogsStep");
+
+            Assert.StartsWith("The backup file does not contain any Audit Trail or Login Log data", (string)Get(step, "ActionText"));
+            Assert.False((bool)Get(step, "CanUseImported"));
+            Assert.Equal("Keep current logs", Get(step, "UseCurrentDescription"));
+            Assert.Equal("Reset (replace current logs with empty logs)", Get(step, "LeaveEmptyDescription"));
+            step.MoveNext();
+            Assert.Empty(steps.Created);
+
+            // Reset: the new configuration starts with empty logs, kept as XML, whose method is then asked for
+            Set(step, "LeaveEmpty", true);
+            step.MoveNext();
+
+            Assert.False(Configuration.Logs.HasLogs());
+            Assert.Equal(LoggingMethod.Xml, Configuration.Logs.Method);
+            Assert.Equal(new[] { "LoggingMethodStep" }, steps.Created);
+        }
+
+        [Fact]
         public void SignaturesStepGoesOnByAutologinThenExistingDataThenLoggingMethod()
         {
             Configuration.Signatures.Enabled = true;
@@ -216,6 +248,23 @@ namespace NormeRex.Tests
             Assert.Equal("importer", Configuration.ApprovedImport.Username);
             // Without the licence's data certification feature the method is chosen in the next step
             Assert.Equal(new[] { "CertificationMethodStep" }, steps.Created);
+        }
+
+        [Fact]
+        public void CertificationMethodStepOffersTheWizardsMethodsAndStoresTheChosenOne()
+        {
+            Configuration.DataCertification.Method = NormeRex.PlugIns.Interfaces.DataCertificationMethod.SHA256;
+            var step = Step(Container(), "CertificationMethodStep");
+
+            var methods = ((System.Collections.IEnumerable)Get(step, "CertificationMethods")).Cast<object>().ToArray();
+            Assert.Equal(new[] { "None", "Verified", "Checksum" }, methods.Select(m => (string)Get(m, "Name")));
+            // A method the step does not offer: the first one is chosen
+            Assert.Same(methods[0], Get(step, "SelectedMethod"));
+            Set(step, "SelectedMethod", methods[2]);
+            step.MoveNext();
+
+            Assert.Equal(NormeRex.PlugIns.Interfaces.DataCertificationMethod.Checksum, Configuration.DataCertification.Method);
+            Assert.Equal(new[] { "ReportProtectionStep" }, steps.Created);
         }
 
         [Fact]
