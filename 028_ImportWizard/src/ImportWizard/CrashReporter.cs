@@ -5,6 +5,7 @@ using NormeRex.Desktop.Security;
 using NormeRex.Security.Common.Exceptions;
 using NormeRex;
 using NormeRex.Desktop.Analysis.Models;
+using NormeRex.Data;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Desktop;
 using NormeRex.PlugIns.Logging;
