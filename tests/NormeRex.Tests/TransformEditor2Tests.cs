@@ -114,6 +114,23 @@ namespace NormeRex.Tests
             Assert.Null(items);
         }
 
+        // The command line's protocol tweaks check the tweaked assay with 096's assay validator: its schema check comes first.
+        [Fact]
+        public void AnAssayIsCheckedAgainstTheSchemasBeforeItsLayouts()
+        {
+            var assay = new assay { Measurements = new[] { new Matrix { Id = "Raw", Name = "Reading", Type = MatrixType.Endpoint } }, sections = new assaySection[0] };
+            assay.SetMTAConfiguration(Protocol());
+            var xml = ModelSerializer.SerializeToString(assay);
+            var validator = new AssayXmlValidator();
+
+            Assert.False(validator.Validate(xml, out var error));
+            Assert.Equal("The Assay has no layout information available.", error);
+
+            Assert.False(validator.Validate(xml.Replace("<sections />", "<sections /><Bogus />"), out error));
+            Assert.StartsWith("The Assay xml has some unrecognized content. ", error);
+            Assert.Contains("Bogus", error);
+        }
+
         // The transform section describes each transform in its list by 099's description builder: the transform's class
         // gives the text; a transform without settings has none.
         [Fact]
