@@ -29,7 +29,7 @@ namespace MiraVia
                 this.setInnerValue(itemIndex, itemValue);
                 // Every change is reported under the single name IsUpdated, even when the new
                 // value equals the old one.
-                this.notifyPropertyChanged(nameof(PlateData.IsUpdated));
+                this.notifyPropertyChanged("IsUpdated");
             }
             else throw new System.ArgumentOutOfRangeException();
         }
@@ -44,7 +44,7 @@ namespace MiraVia
             // Unlike SetItem, removing an absent id throws instead of doing nothing.
             if (this.removeIfHas(id))
             {
-                this.notifyPropertyChanged(nameof(PlateData.IsUpdated));
+                this.notifyPropertyChanged("IsUpdated");
             }
             else throw new System.ArgumentOutOfRangeException();
         }

@@ -84,7 +84,7 @@ namespace MiraVia
 
             this.ItemsList.Add(newElement);
             // The change is reported even when no earlier item was replaced.
-            this.notifyPropertyChanged(nameof(PlateData.IsUpdated));
+            this.notifyPropertyChanged("IsUpdated");
         }
 
         /// <summary>
@@ -102,7 +102,7 @@ namespace MiraVia
             {
                 Id = id, Value = val
             });
-            this.notifyPropertyChanged(nameof(PlateData.IsUpdated));
+            this.notifyPropertyChanged("IsUpdated");
         }
 
         /// <summary>

@@ -1,4 +1,4 @@
-using MiraVia.Helpers;
+using NormeRex.Desktop.PlateControl.PlateControlData;
 using System;
 using System.ComponentModel;
 using System.Windows.Media;

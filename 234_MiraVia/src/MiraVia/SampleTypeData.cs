@@ -109,7 +109,7 @@ namespace MiraVia
 
             this.ItemsList.Add(newElement);
 
-            this.notifyPropertyChanged(nameof(PlateData.IsUpdated));
+            this.notifyPropertyChanged("IsUpdated");
         }
 
         /// <summary>
@@ -131,7 +131,7 @@ namespace MiraVia
                 Value = val
             });
 
-            this.notifyPropertyChanged(nameof(PlateData.IsUpdated));
+            this.notifyPropertyChanged("IsUpdated");
         }
 
         #endregion

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using System.Diagnostics;
-using WPFPlateControl;
 
 namespace MiraVia
 {
