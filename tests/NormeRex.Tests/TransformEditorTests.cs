@@ -220,9 +220,9 @@ namespace NormeRex.Tests
         }
 
         /// <summary>
-        /// The hub as the editor gets it from the protocol's container. Its ApplyConfigXml checks the XML against the
-        /// embedded MatrixTransform schemas, which the repository does not hold (no .xsd stands in it), so the protocol's
-        /// analysis is handed to the hub's own Model setter (which builds its correctors and matrix collection).
+        /// The hub as the editor gets it from the protocol's container, the protocol's analysis handed to the hub's own
+        /// Model setter (which builds its correctors and matrix collection; ApplyConfigXml's path through the schemas is
+        /// tested in TransformEditor2Tests).
         /// </summary>
         private static TransformsDataHub Hub(MatrixTransformAnalysis model)
         {
