@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using NormeRex.Common.Desktop;
 using NormeRex.Data;
+using NormeRex.Data.Layout;
 using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Desktop.Controls;
 using NormeRex.Desktop.Security;
@@ -191,7 +192,7 @@ namespace NormeRex.Desktop.Wizard.Steps
 
             // Starts as an unsaved result, so a failure while opening the editor falls through to
             // the save check and returns.
-            var editorResult = new LayoutEditorDialogResult();
+            var editorResult = LayoutEditorDialogResult.Cancelled();
 
             try
             {
@@ -220,7 +221,7 @@ namespace NormeRex.Desktop.Wizard.Steps
             catch (Exception ex)
             {
                 Log.Error("Failed to initialize a layout editor.", ex);
-                PopupNotificationService?.Show(ex.Message, "NormeRex", NotificationType.Error, ApplicationKeys.SHELL_NOTIFICATION_AREA);
+                PopupNotificationService?.Show(ex.Message, "NormeRex", NotificationType.Error);
             }
 
             // Only perform this action if the layout is saved
@@ -245,13 +246,13 @@ namespace NormeRex.Desktop.Wizard.Steps
             catch (Exception ex)
             {
                 Log.Error("ShowLayoutEditor", ex);
-                PopupNotificationService?.Show(ex.Message, "NormeRex", NotificationType.Error, ApplicationKeys.SHELL_NOTIFICATION_AREA);
+                PopupNotificationService?.Show(ex.Message, "NormeRex", NotificationType.Error);
             }
         }
 
         private bool HasMultiLayoutData(bool? multipleMode, BaseLayout targetLayout)
         {
-            var layout = targetLayout as Layout;
+            var layout = targetLayout as LayoutDetails.Layout;
 
             // Any one of the three is enough: the requested mode, a layout already marked
             // multiple, or multiple plate data in the view model.
@@ -272,7 +273,7 @@ namespace NormeRex.Desktop.Wizard.Steps
                 // this throws if Items is empty.
                 return targetLayout is RackLayout rackLayout? rackLayout.ToUserLayout() : (ViewModel.LayoutConfiguration.Items.First() as Data.Xml.ExtendedLayout).ToUserLayout(ViewModel.LayoutConfiguration.SampleTypes);
             }
-            var layout = targetLayout as Layout;
+            var layout = targetLayout as LayoutDetails.Layout;
 
             var targetLayoutWithMode = forceMultiple
                 ? layout?.RebuildForMultipleMode()
@@ -284,13 +285,12 @@ namespace NormeRex.Desktop.Wizard.Steps
 
         private bool HasCreateLayoutSecurity()
         {
-            // The security client may prompt for credentials and show its own dialog before
-            // answering.
-            return EnhancedSecurity.CanPerformOperation(Operations.CreateLayout, promptForCredentials: true, showDialog: true);
+            // The security client shows its own message when it refuses.
+            return EnhancedSecurity.CanPerformOperation(Operations.CreateLayout, showNotifications: true);
         }
         private bool HasEditLayoutSecurity()
         {
-            return EnhancedSecurity.CanPerformOperation(Operations.EditLayout, promptForCredentials: true, showDialog: true);
+            return EnhancedSecurity.CanPerformOperation(Operations.EditLayout, showNotifications: true);
         }
     }
 }
