@@ -214,6 +214,22 @@ namespace ImportWizard
         }
 
         /// <summary>
+        /// Whether InitializePlugIn loaded a plug-in.
+        /// </summary>
+        public bool IsLoaded()
+        {
+            return _analysisPlugIn != null;
+        }
+
+        /// <summary>
+        /// Whether the plug-in gives advice for the log (LogAdvice writes it).
+        /// </summary>
+        public bool VerifyIfLogIsSupported()
+        {
+            return _analysisPlugIn is IAnalysisAdvice;
+        }
+
+        /// <summary>
         /// Checks the plugin instance.
         /// If not loaded it throws an exception.
         /// </summary>

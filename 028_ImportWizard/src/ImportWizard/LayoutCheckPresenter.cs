@@ -371,7 +371,7 @@ namespace ImportWizard
             // IndexesWhere yields 0-based indexes. Adding 1 turns them into the same 1-based
             // position ids that the non-measured position lists use.
             return 
-                sampleInfo.IndexesWhere(x => x.IsUsed).Select(index => index + 1).ToArray();
+                NormeRex.Data.Helpers.EnumerableExtensions.IndexesWhere(sampleInfo, x => x.IsUsed).Select(index => index + 1).ToArray();
         }
 
 

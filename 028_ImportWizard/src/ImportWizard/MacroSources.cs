@@ -78,7 +78,7 @@ namespace ImportWizard
             this.analysisContextFactory = analysisContextFactory ?? throw new global::System.ArgumentNullException("analysisContextFactory");
             // Bundles are created on demand through the builder, so each request gets a new bundle
             // with the caller's key style.
-            this.TypesMap[MacroContextTypes.Units] = new BundleBuilder(this.CreateEvaluationBundle);
+            this.TypesMap[MacroContextTypes.Evaluation] = new BundleBuilder(this.CreateEvaluationBundle);
         }
         private AssayProtocolDataHub DataHub { get { return this.dataHub; } }
         private IProcessorDataFactory ProcessorDataFactory { get { return this.processorDataFactory; } }
@@ -105,7 +105,7 @@ namespace ImportWizard
         {
             this.dataHub = dataHub ?? throw new global::System.ArgumentNullException("dataHub");
             // Registered in the constructor so the map is complete before any lookup.
-            this.TypesMap[MacroContextTypes.Points] = new BundleBuilder(this.CreateMatrixTransformBundle);
+            this.TypesMap[MacroContextTypes.Mta] = new BundleBuilder(this.CreateMatrixTransformBundle);
         }
         private AssayProtocolDataHub DataHub { get { return this.dataHub; } }
         private IMacroBundle CreateMatrixTransformBundle(IMacroKeyStyle keyStyle)

@@ -401,8 +401,8 @@ namespace NormeRex.Desktop.Analysis.Core
             {
                 var msb = MessageBoxManager.Show(
                     "The Template file is still open in another application and cannot be changed. Please close the application editing the Template file and try to Reset Template again.",
-                    caption: "NormeRex Analysis",
-                    image: MessageBoxImage.Warning);
+                    title: "NormeRex Analysis",
+                    icon: MessageBoxImage.Warning);
                 return false;
             }
             SaamProvider.Remove(KnownNotifications.TemplateIsBeingEdited);

@@ -211,7 +211,7 @@ namespace NormeRex.Desktop.Analysis.Core
 
         private void ReleaseExampleMeasurementHandler(object sender, PlateAllChangeEventArgs e)
         {
-            SaamProvider.Remove(KnownNotifications.ExampleMeasurementDataUsed);
+            SaamProvider.Remove(NormeRex.PlugIns.Saam.KnownNotifications.ExampleMeasurementDataUsed);
             // The handler unsubscribes itself, so the example-data notification is removed only on
             // the first plate data change.
             layout.PlateDataContainerChanged -= ReleaseExampleMeasurementHandler;
