@@ -168,14 +168,15 @@ namespace NormeRex.Tests
                 gateway.Subscribe(watcher);
 
                 Assert.True(container.Resolve<IReadOnlyQCGateway>().Get().AddQCContentToReport);
-                // New settings are checked against the QC schemas, embedded resources the repository does not hold: here
-                // every settings are refused, and the stored ones stay.
-                Assert.Throws<System.Xml.Schema.XmlSchemaValidationException>(() => gateway.Set(new QualityControl()));
-                Assert.True(gateway.Get().AddQCContentToReport);
-                Assert.Equal(0, watcher.Changes);
+                // New settings pass the QC schemas (096's XSD, embedded) and are stored and sent to who watches them.
+                gateway.Set(new QualityControl { Observations = new[] { new ObservationSettings { Name = "Blank", Expression = "mean(Blank)", SDLimits = 2, SDLimitsSpecified = true, ChartCustomization = new ChartCustomization() } } });
+                Assert.False(gateway.Get().AddQCContentToReport);
+                Assert.Equal("Blank", gateway.Get().Observations.Single().Name);
+                Assert.Equal(1, watcher.Changes);
+                Assert.Equal("Blank", watcher.Last.Observations.Single().Name);
                 gateway.Remove();
                 Assert.False(gateway.Exists());
-                Assert.Equal(1, watcher.Changes);
+                Assert.Equal(2, watcher.Changes);
                 Assert.Null(watcher.Last);
                 package.Dispose();
             }

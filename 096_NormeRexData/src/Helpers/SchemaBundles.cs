@@ -3,10 +3,10 @@ namespace NormeRex.Data.Helpers
     public static class SchemaBundles
     {
         /// <summary>
-        /// The assembly name also starts each resource name, so the two must change together.
+        /// The resources keep the name of the former assembly NormeRex.Data; they are embedded in the one library, NormeRex.
         /// </summary>
-        private const string AssemblyName = "NormeRex.Data";
-        private const string XsdFilePath = AssemblyName + ".XSD";
+        private const string AssemblyName = "NormeRex";
+        private const string XsdFilePath = "NormeRex.Data" + ".XSD";
 
         public static string GetMtaSchemaBundle()
         {
