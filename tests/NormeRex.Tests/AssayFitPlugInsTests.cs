@@ -74,6 +74,32 @@ namespace NormeRex.Tests
             Assert.Empty(loggedErrors);
         }
 
+        [Fact]
+        public void PercentageGrowthInhibitionInterpolatesTheGrowthCurveOfEachCompoundAtFiftyZeroAndMinusFifty()
+        {
+            // The compound (type 5) along the first row at log10 concentrations -8 to -4; the control (type 4) and the
+            // time zero wells (type 27) below: control 1000, time zero 200, so the compound grows 90, 70, 30 % and kills
+            // 20, 80 % (below time zero).
+            var layout = string.Join(",", Enumerable.Repeat("5,1", 5).Concat(Enumerable.Repeat("4,1", 5)).Concat(Enumerable.Repeat("27,1", 5)));
+            var readings = "920 760 440 160 40\n1000 1000 1000 1000 1000\n200 200 200 200 200";
+            var runDetails = RunDetailsXml(readings, layout, "<TableData>-8,-7,-6,-5,-4</TableData>");
+
+            var report = RunPlugIn("AssayPlugIns.PercentageGrowthInhibition", AssayXml(5, 3, "PercentageGrowthInhibition"), runDetails, out bool built);
+
+            Assert.True(built);
+            var series = report.Root.Element("Chart").Descendants("Point").Select(p => double.Parse(p.Attribute("Y").Value, CultureInfo.InvariantCulture));
+            Assert.Equal(new[] { 90.0, 70, 30, -20, -80 }, series);
+            // Point to point: 50 % growth half way from -7 to -6, no growth at -5.4, half killed at -4.5.
+            var table = report.Root.Element("GroupTable");
+            var header = table.Element("Header").Elements("Col").Select(c => c.Value).ToList();
+            var row = table.Elements("Row").Single().Elements("Col").ToList();
+            double Molar(string column) => double.Parse(row[header.IndexOf(column)].Value, CultureInfo.CurrentCulture);
+            Assert.Equal(Math.Pow(10, -6.5), Molar("GI50"), 9);
+            Assert.Equal(Math.Pow(10, -5.4), Molar("TGI"), 8);
+            Assert.Equal(Math.Pow(10, -4.5), Molar("LC50"), 7);
+            Assert.Empty(loggedErrors);
+        }
+
         private static List<XElement> Tables(XDocument report, string id)
         {
             return report.Root.Elements("GroupTable").Where(t => (string)t.Attribute("Id") == id).ToList();
@@ -131,7 +157,7 @@ namespace NormeRex.Tests
         /// </summary>
         private static string AssayXml(int width, int height, string plugIn)
         {
-            var ids = Enumerable.Range(0, 20).Select(i => i * 100).Concat(new[] { 6464, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15 });
+            var ids = Enumerable.Range(0, 20).Select(i => i * 100).Concat(new[] { 6464, 27, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15 });
             var names = new Dictionary<int, string> { { 1, "Unused" }, { 2, "Standard" }, { 3, "Blank" }, { 4, "Control" }, { 5, "Unknown" } };
             var types = new StringBuilder();
             foreach (var id in ids)

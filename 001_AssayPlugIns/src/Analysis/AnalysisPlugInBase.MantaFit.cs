@@ -59,6 +59,24 @@ namespace AssayPlugIns.Analysis
         }
 
         /// <summary>
+        /// The points of a group whose replicates are read at the x values given, a replicate an x value in order
+        /// (a dose series along the group's wells); when asked, only the replicates with a value.
+        /// </summary>
+        protected IEnumerable<FitPoint> BuildPointsListFromGroup(Matrix matrix, int type, int groupNum, double[] xValues, int plateNum, bool onlyWithValue)
+        {
+            var group = GetResultForGroup(matrix, type, groupNum, plateNum);
+            string name = GetSampleName(type, groupNum, plateNum);
+            for (int i = 0; i < group.Replicates.Count && i < xValues.Length; i++)
+            {
+                var replicate = group.Replicates[i];
+                if (onlyWithValue && !replicate.HasValue)
+                    continue;
+                string id = group.Positions == null ? "" : group.Positions[i].ToString();
+                yield return new FitPoint(xValues[i], replicate.Value, string.Format("{0} ({1}, {2})", name, xValues[i], replicate.ReportedResult), id);
+            }
+        }
+
+        /// <summary>
         /// A point with a number on both axes can be fitted and drawn.
         /// </summary>
         protected static bool IsIncludedInFit(FitPoint point)
