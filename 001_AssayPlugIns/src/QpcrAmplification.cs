@@ -51,7 +51,7 @@ namespace AssayPlugIns
 
         public override bool Import(string uploadedFileName, string uniqueUploadedFilePath, out string html)
         {
-            string fileHeader = ImportHelpers.ReadFirstLineFromFile(uniqueUploadedFilePath);
+            string fileHeader = Utility.ImportHelpers.ReadFirstLineFromFile(uniqueUploadedFilePath);
             if (fileHeader != null)
                 html = string.Format("<div><b>File Header:</b>{0}</div>", fileHeader);
             else

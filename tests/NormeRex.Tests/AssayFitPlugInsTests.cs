@@ -100,6 +100,37 @@ namespace NormeRex.Tests
             Assert.Empty(loggedErrors);
         }
 
+        [Fact]
+        public void QpcrAmplificationTakesEachWellsCrossingPointAndReadsTheUnknownsQuantityOffTheStandardsLine()
+        {
+            // Eight wells: three standards of 10, 20 and 40 copies in duplicate, an unknown in duplicate. Each well reads 0
+            // up to its last cycle below the threshold (0.5) and 1 after it, so it crosses half a cycle on: standards at
+            // 20.5, 18.5 and 14.5 (cQ = 22.5 - 0.2 quantity), the unknown at 16.5, a quantity of 30.
+            var lastCyclesBelow = new[] { 20, 20, 18, 18, 14, 14, 16, 16 };
+            var file = new StringBuilder();
+            for (int line = 0; line < 8; line++)
+                file.Append("Header line " + line + "\r\n");
+            for (int well = 0; well < 8; well++)
+                file.Append("A" + (well + 1) + ",SYBR," + string.Join(",", Enumerable.Range(1, 25).Select(cycle => cycle <= lastCyclesBelow[well] ? "0" : "1")) + "\r\n");
+            var uploaded = Path.Combine(folder, "run.csv");
+            File.WriteAllText(uploaded, file.ToString());
+            var tables = "<TableData>10,20,40</TableData><TableData>3</TableData><TableData>5</TableData><TableData>0.5</TableData>";
+            var runDetails = RunDetailsXml("0 0 0 0 0 0 0 0", "2,1,2,1,2,2,2,2,2,3,2,3,5,1,5,1", tables, "100,101,102,103")
+                .Replace("<Contents>", "<Contents UploadedFilePath='" + uploaded + "'>");
+
+            var report = RunPlugIn("AssayPlugIns.QpcrAmplification", AssayXml(8, 1, "QpcrAmplification"), runDetails, out bool built);
+
+            Assert.True(built);
+            Assert.Equal(new[] { "Amplification Plot", "Baseline Corrected", "" }, report.Root.Elements("Chart").Select(c => c.Attribute("Title").Value));
+            var table = report.Root.Element("GroupTable");
+            var header = table.Element("Header").Elements("Col").Select(c => c.Value).ToList();
+            var unknown = table.Elements("Row").Single(r => r.Elements("Col").Any(c => c.Value == "Unknown")).Elements("Col").ToList();
+            Assert.Equal(16.5, double.Parse(unknown[header.IndexOf("cQ\n(Average)")].Value, CultureInfo.CurrentCulture), 6);
+            // Two decimal places, pushed away from zero.
+            Assert.Equal(30, double.Parse(unknown[header.IndexOf("Quantity\n(Average)")].Value, CultureInfo.CurrentCulture), 1);
+            Assert.Empty(loggedErrors);
+        }
+
         private static List<XElement> Tables(XDocument report, string id)
         {
             return report.Root.Elements("GroupTable").Where(t => (string)t.Attribute("Id") == id).ToList();

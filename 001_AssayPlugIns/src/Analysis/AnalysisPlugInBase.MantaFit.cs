@@ -77,6 +77,36 @@ namespace AssayPlugIns.Analysis
         }
 
         /// <summary>
+        /// The run's uploaded file (its raw data's contents), which a plug-in reading its own file format reads.
+        /// </summary>
+        protected string AssayRunDetailsUploadedFilePath
+        {
+            get
+            {
+                if (assayRunDetailsUploadedFilePath == null)
+                    assayRunDetailsUploadedFilePath = AssayRunDetails.Assay.UserData.RawData.Contents.UploadedFilePath;
+                return assayRunDetailsUploadedFilePath;
+            }
+        }
+
+        /// <summary>
+        /// A result a well of each sample group, worked out from the well's position (zero-based); the group's value
+        /// the mean of its wells' results that have a value.
+        /// </summary>
+        protected void PopulateMatrixByGroupByWell(Matrix matrix, Func<int, ResultEndpoint> process, int plateNum)
+        {
+            matrix.Clear();
+            foreach (var sampleGroup in GetSampleGroups(plateNum))
+            {
+                var positions = GetAllPositionIdsForGroup(sampleGroup.Item1, sampleGroup.Item2, plateNum);
+                var replicates = positions.Select(process).ToList();
+                var values = replicates.Where(x => x.HasValue).Select(x => x.Value).ToArray();
+                var endpoint = values.Length == 0 ? ResultEndpoint.CreateNA() : new ResultEndpoint(values.Average(), matrix.NumberFormattingOptions);
+                matrix.Add(new ResultEndpointGroup(endpoint, replicates, positions, plateNum));
+            }
+        }
+
+        /// <summary>
         /// A point with a number on both axes can be fitted and drawn.
         /// </summary>
         protected static bool IsIncludedInFit(FitPoint point)

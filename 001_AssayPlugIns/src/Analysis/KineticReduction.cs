@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using AssayPlugIns.Utility.LinqExtensions;
 using AssayRun;
-using NormeRex.PlugIns.Helpers;
+using NormeRex.Data.Helpers;
 
 namespace AssayPlugIns.Analysis
 {

@@ -4,7 +4,7 @@ namespace AssayRun
     /// One reported result: a number with the way it is written, or a text (a label, NA, a
     /// flagged well) with no number.
     /// </summary>
-    public class ResultEndpoint
+    public partial class ResultEndpoint
     {
         public const string NATEXT = "NA";
         public const string FLAGGEDTEXT = "Flagged";
