@@ -131,12 +131,29 @@ namespace NormeRex.Tests
             Assert.Empty(loggedErrors);
         }
 
+        [Fact]
+        public void FitCompareReportsNoFitAndAdvisesWhenTheStandardsHaveOneConcentration()
+        {
+            // One standard, read twice: a single concentration, no curve.
+            var runDetails = RunDetailsXml("0.5 0.6", "2,1,2,1", "<TableData>10</TableData>");
+
+            var report = RunPlugIn("AssayPlugIns.FitCompare", AssayXml(2, 1, "FitCompare"), runDetails, out bool built, logAdvice: true);
+
+            // The report is built: a text for each fit in place of its chart and tables, and an error advice each,
+            // naming the standards the fit needs (4 for a 4PL, 5 for a 5PL).
+            Assert.True(built);
+            Assert.Equal(Enumerable.Repeat("The curve fit could not be performed.", 6), report.Root.Elements().Select(e => e.Value));
+            Assert.Equal(6, loggedErrors.Count);
+            Assert.All(loggedErrors, e => Assert.StartsWith("Plugin Advice Tip (Error): The curve fit cannot be performed.", e));
+            Assert.Equal(3, loggedErrors.Count(e => e.Contains("less than 5 usable standards")));
+        }
+
         private static List<XElement> Tables(XDocument report, string id)
         {
             return report.Root.Elements("GroupTable").Where(t => (string)t.Attribute("Id") == id).ToList();
         }
 
-        private XDocument RunPlugIn(string className, string assayXml, string runDetailsXml, out bool built)
+        private XDocument RunPlugIn(string className, string assayXml, string runDetailsXml, out bool built, bool logAdvice = false)
         {
             var runDetailsPath = Path.Combine(folder, "run.assayRunDetails.xml");
             File.WriteAllText(runDetailsPath, runDetailsXml);
@@ -153,7 +170,7 @@ namespace NormeRex.Tests
             Invoke(proxy, "InitializePlugIn", typeof(AssayPlugIns.Analysis.AnalysisPlugInBase).Assembly.Location, className);
             Invoke(proxy, "ConfigureAssay", assayXml, runDetailsPath, new Dictionary<string, string>());
             built = (bool)Invoke(proxy, "BuildReport", reportPath);
-            if (!built)
+            if (!built || logAdvice)
                 Invoke(proxy, "LogAdvice");
             return File.Exists(reportPath) ? XDocument.Load(reportPath) : null;
         }
