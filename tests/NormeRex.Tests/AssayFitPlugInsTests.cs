@@ -74,12 +74,86 @@ namespace NormeRex.Tests
             Assert.Empty(loggedErrors);
         }
 
+        [Fact]
+        public void PercentageGrowthInhibitionInterpolatesTheGrowthCurveOfEachCompoundAtFiftyZeroAndMinusFifty()
+        {
+            // The compound (type 5) along the first row at log10 concentrations -8 to -4; the control (type 4) and the
+            // time zero wells (type 27) below: control 1000, time zero 200, so the compound grows 90, 70, 30 % and kills
+            // 20, 80 % (below time zero).
+            var layout = string.Join(",", Enumerable.Repeat("5,1", 5).Concat(Enumerable.Repeat("4,1", 5)).Concat(Enumerable.Repeat("27,1", 5)));
+            var readings = "920 760 440 160 40\n1000 1000 1000 1000 1000\n200 200 200 200 200";
+            var runDetails = RunDetailsXml(readings, layout, "<TableData>-8,-7,-6,-5,-4</TableData>");
+
+            var report = RunPlugIn("AssayPlugIns.PercentageGrowthInhibition", AssayXml(5, 3, "PercentageGrowthInhibition"), runDetails, out bool built);
+
+            Assert.True(built);
+            var series = report.Root.Element("Chart").Descendants("Point").Select(p => double.Parse(p.Attribute("Y").Value, CultureInfo.InvariantCulture));
+            Assert.Equal(new[] { 90.0, 70, 30, -20, -80 }, series);
+            // Point to point: 50 % growth half way from -7 to -6, no growth at -5.4, half killed at -4.5.
+            var table = report.Root.Element("GroupTable");
+            var header = table.Element("Header").Elements("Col").Select(c => c.Value).ToList();
+            var row = table.Elements("Row").Single().Elements("Col").ToList();
+            double Molar(string column) => double.Parse(row[header.IndexOf(column)].Value, CultureInfo.CurrentCulture);
+            Assert.Equal(Math.Pow(10, -6.5), Molar("GI50"), 9);
+            Assert.Equal(Math.Pow(10, -5.4), Molar("TGI"), 8);
+            Assert.Equal(Math.Pow(10, -4.5), Molar("LC50"), 7);
+            Assert.Empty(loggedErrors);
+        }
+
+        [Fact]
+        public void QpcrAmplificationTakesEachWellsCrossingPointAndReadsTheUnknownsQuantityOffTheStandardsLine()
+        {
+            // Eight wells: three standards of 10, 20 and 40 copies in duplicate, an unknown in duplicate. Each well reads 0
+            // up to its last cycle below the threshold (0.5) and 1 after it, so it crosses half a cycle on: standards at
+            // 20.5, 18.5 and 14.5 (cQ = 22.5 - 0.2 quantity), the unknown at 16.5, a quantity of 30.
+            var lastCyclesBelow = new[] { 20, 20, 18, 18, 14, 14, 16, 16 };
+            var file = new StringBuilder();
+            for (int line = 0; line < 8; line++)
+                file.Append("Header line " + line + "\r\n");
+            for (int well = 0; well < 8; well++)
+                file.Append("A" + (well + 1) + ",SYBR," + string.Join(",", Enumerable.Range(1, 25).Select(cycle => cycle <= lastCyclesBelow[well] ? "0" : "1")) + "\r\n");
+            var uploaded = Path.Combine(folder, "run.csv");
+            File.WriteAllText(uploaded, file.ToString());
+            var tables = "<TableData>10,20,40</TableData><TableData>3</TableData><TableData>5</TableData><TableData>0.5</TableData>";
+            var runDetails = RunDetailsXml("0 0 0 0 0 0 0 0", "2,1,2,1,2,2,2,2,2,3,2,3,5,1,5,1", tables, "100,101,102,103")
+                .Replace("<Contents>", "<Contents UploadedFilePath='" + uploaded + "'>");
+
+            var report = RunPlugIn("AssayPlugIns.QpcrAmplification", AssayXml(8, 1, "QpcrAmplification"), runDetails, out bool built);
+
+            Assert.True(built);
+            Assert.Equal(new[] { "Amplification Plot", "Baseline Corrected", "" }, report.Root.Elements("Chart").Select(c => c.Attribute("Title").Value));
+            var table = report.Root.Element("GroupTable");
+            var header = table.Element("Header").Elements("Col").Select(c => c.Value).ToList();
+            var unknown = table.Elements("Row").Single(r => r.Elements("Col").Any(c => c.Value == "Unknown")).Elements("Col").ToList();
+            Assert.Equal(16.5, double.Parse(unknown[header.IndexOf("cQ\n(Average)")].Value, CultureInfo.CurrentCulture), 6);
+            // Two decimal places, pushed away from zero.
+            Assert.Equal(30, double.Parse(unknown[header.IndexOf("Quantity\n(Average)")].Value, CultureInfo.CurrentCulture), 1);
+            Assert.Empty(loggedErrors);
+        }
+
+        [Fact]
+        public void FitCompareReportsNoFitAndAdvisesWhenTheStandardsHaveOneConcentration()
+        {
+            // One standard, read twice: a single concentration, no curve.
+            var runDetails = RunDetailsXml("0.5 0.6", "2,1,2,1", "<TableData>10</TableData>");
+
+            var report = RunPlugIn("AssayPlugIns.FitCompare", AssayXml(2, 1, "FitCompare"), runDetails, out bool built, logAdvice: true);
+
+            // The report is built: a text for each fit in place of its chart and tables, and an error advice each,
+            // naming the standards the fit needs (4 for a 4PL, 5 for a 5PL).
+            Assert.True(built);
+            Assert.Equal(Enumerable.Repeat("The curve fit could not be performed.", 6), report.Root.Elements().Select(e => e.Value));
+            Assert.Equal(6, loggedErrors.Count);
+            Assert.All(loggedErrors, e => Assert.StartsWith("Plugin Advice Tip (Error): The curve fit cannot be performed.", e));
+            Assert.Equal(3, loggedErrors.Count(e => e.Contains("less than 5 usable standards")));
+        }
+
         private static List<XElement> Tables(XDocument report, string id)
         {
             return report.Root.Elements("GroupTable").Where(t => (string)t.Attribute("Id") == id).ToList();
         }
 
-        private XDocument RunPlugIn(string className, string assayXml, string runDetailsXml, out bool built)
+        private XDocument RunPlugIn(string className, string assayXml, string runDetailsXml, out bool built, bool logAdvice = false)
         {
             var runDetailsPath = Path.Combine(folder, "run.assayRunDetails.xml");
             File.WriteAllText(runDetailsPath, runDetailsXml);
@@ -96,7 +170,7 @@ namespace NormeRex.Tests
             Invoke(proxy, "InitializePlugIn", typeof(AssayPlugIns.Analysis.AnalysisPlugInBase).Assembly.Location, className);
             Invoke(proxy, "ConfigureAssay", assayXml, runDetailsPath, new Dictionary<string, string>());
             built = (bool)Invoke(proxy, "BuildReport", reportPath);
-            if (!built)
+            if (!built || logAdvice)
                 Invoke(proxy, "LogAdvice");
             return File.Exists(reportPath) ? XDocument.Load(reportPath) : null;
         }
@@ -131,7 +205,7 @@ namespace NormeRex.Tests
         /// </summary>
         private static string AssayXml(int width, int height, string plugIn)
         {
-            var ids = Enumerable.Range(0, 20).Select(i => i * 100).Concat(new[] { 6464, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15 });
+            var ids = Enumerable.Range(0, 20).Select(i => i * 100).Concat(new[] { 6464, 27, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15 });
             var names = new Dictionary<int, string> { { 1, "Unused" }, { 2, "Standard" }, { 3, "Blank" }, { 4, "Control" }, { 5, "Unknown" } };
             var types = new StringBuilder();
             foreach (var id in ids)
