@@ -2,9 +2,12 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows;
+using NormeRex.Common;
 using NormeRex.Desktop.Security;
+using NormeRex.Desktop.Security.ContextMenu;
 using NormeRex.Desktop.Security.SecureFileOp;
 using NormeRex.PlugIns.Interfaces.Security;
+using NormeRex.PlugIns;
 using NormeRex.Security.Common;
 
 namespace CastHelpers {
@@ -156,7 +159,7 @@ namespace CastHelpers {
             }
             // Login.
             try {
-                if (!securityMan.LogIn()) {
+                if (!securityMan.LogIn().GetAwaiter().GetResult()) {
                     return false;
                 }
             }
@@ -170,7 +173,7 @@ namespace CastHelpers {
             }
             
             // Verify.
-            if (!securityMan.CanPerformOperation(op.Def, op.Op, true)) {
+            if (!securityMan.CanPerformOperation(op, true)) {
                 Exit("You do not have permission to perform this operation. Please contact your security administrator for further information.", "Information");
                 return false;
             }
@@ -203,7 +206,7 @@ namespace CastHelpers {
                 // Files under the protected data folder are read or written under the service
                 // account; the same wrapped function runs either way, so errors are logged and
                 // reported as false in both paths.
-                success = (bool)ImpersonationAssayData.Impersonate(func, "ProtectedDataUser", "<password>", new object[] { opParameter });
+                success = (bool)new ImpersonationAssayData(new ImpersonationAccount("ProtectedDataUser", "<password>")).Impersonate(func, opParameter);
             }
             // The audit entry is written only after a successful operation, so cancelled, refused
             // or failed attempts leave no entry from this method.
@@ -223,7 +226,7 @@ namespace CastHelpers {
         /// </summary>
         private static string UserDataFolder()
         {
-            string apmFolder = Registry.ProtectedDataFolder;
+            string apmFolder = securityMan.GetResolvedRootFolder() ?? EnhancedSecuritySettings.DefaultUsersDataFolder;
 
             if (!apmFolder.Equals("<UserDefault>", StringComparison.Ordinal))
             {

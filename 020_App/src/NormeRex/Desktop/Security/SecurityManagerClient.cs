@@ -56,6 +56,24 @@ namespace NormeRex.Desktop.Security
             SystemEvents.PowerModeChanged += OnPowerModeChanged;
         }
 
+        /// <summary>
+        /// A client on its own container, made as the context menu's container makes it (the security types on the
+        /// base container; the elevated one, whose features are all on, when secure). With checkSecuritySystemStatus
+        /// the security manager is loaded at once on this thread, so a system that cannot load is logged here.
+        /// </summary>
+        public static SecurityManagerClient CreateDefaultSecurityManagerClient(bool secure, bool checkSecuritySystemStatus)
+        {
+            var container = secure ? new global::NormeRex.Security.ElevatedContainer() : new global::NormeRex.Security.Container();
+            container.RegisterInstance(new ApplicationConfiguration());
+            container.RegisterSecurityTypes();
+            var client = new SecurityManagerClient(container);
+            if (checkSecuritySystemStatus)
+            {
+                client.Initialize(Dispatcher.CurrentDispatcher);
+            }
+            return client;
+        }
+
         private IDependencyContainer Container => _container;
 
         private SecurityManager SecurityManager
