@@ -37,7 +37,7 @@ namespace AssayPlugIns
                 // The imported data is saved to a temp file but only the in-memory document is
                 // used afterwards.
                 xDocMultiplex = RaybiotechImport.Import(AssayRunDetailsUploadedFilePath, RowStartText, ColumnNameToImport, blockArrayLayout);
-                tempXmlFilename = FileHelpers.CreateTempFilenameWithExtension("xml");
+                tempXmlFilename = AssayPlugIns.Utility.FileHelpers.CreateTempFilenameWithExtension("xml");
                 xDocMultiplex.Save(tempXmlFilename);
             }
             catch (RaybiotechImport.RaybiotechImportException e)
@@ -64,7 +64,7 @@ namespace AssayPlugIns
         
         public override bool Import(string uploadedFileName, string uniqueUploadedFilePath, out string html)
         {   
-            bool success = ImportHelpers.DoesFileContainsString(uniqueUploadedFilePath, ColumnNameToImport);
+            bool success = AssayPlugIns.Utility.ImportHelpers.DoesFileContainsString(uniqueUploadedFilePath, ColumnNameToImport);
 
             string message;
             if (!success)
@@ -99,7 +99,7 @@ namespace AssayPlugIns
 
         private MultiplexAnalyisResultsForAnalyte AnalyteAnalysis(int numSpotReplicates, string concUnits, string analyteName, List<List<double>> rawForAnalyte, double[] concs)
         {
-            ReportResults reportResults = new ReportResults(3, false, LayoutWidth, LayoutHeight) { ReplicateOrienatation = ReportResults.Orientation.WellsInGroupAreOrientedVertically, IncludePositions = false, HeaderRowHeight = 45};
+            ReportResults reportResults = new ReportResults(3, false, LayoutWidth, LayoutHeight) { ReplicateOrienatation = ReportResults.Orientation.Vertical, IncludePositions = false, HeaderRowHeight = 45};
             
             Matrix rawOutputMatrix = reportResults[0];
             rawOutputMatrix.NumberFormattingOptions = NumberFormattingOptions.DecimalPlaces(0);
@@ -119,7 +119,7 @@ namespace AssayPlugIns
             MantaFitResult mantaFitResult;
             // Raw values are fitted with a five-parameter logistic curve against the standard
             // concentrations, and concentrations are written into concOutputMatrix.
-            bool fitDone = this.MantaFit("5PL", null, rawOutputMatrix, rawOutputMatrix, concOutputMatrix, 2, reportResults.LayoutWidth, concs, FitData.BackgroundCorrectionBehaviour.DoNotAddBackground, 1, true, false, false, true, true, true, false, false, AssayPlugIns.Analysis.MantaFit.ParameterOptimisationInitialEstimateMethod.Default, true, 0, out mantaFitResult, 0, NumberFormattingOptions.SigFigs(4));
+            bool fitDone = this.MantaFit("5PL", null, rawOutputMatrix, rawOutputMatrix, concOutputMatrix, 2, reportResults.LayoutWidth, concs, -1, 1, true, false, false, true, true, true, false, false, AssayPlugIns.Analysis.MantaFit.ParameterOptimisationInitialEstimateMethod.Default, true, 0, out mantaFitResult, 0, NumberFormattingOptions.SigFigs(4));
             AssayPlugIns.Analysis.FitChartSettings chartSettings = new Analysis.FitChartSettings(analyteName, "5PL", "Concentration", true, "Measurement", true, double.NaN, double.NaN, double.NaN, double.NaN, false, false);
             
             Matrix sdOutputMatrix = reportResults[2];

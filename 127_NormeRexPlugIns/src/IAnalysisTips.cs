@@ -13,7 +13,8 @@ namespace NormeRex.PlugIns
         Error = 2,
         Advert = 3,
         Success = 4,
-        Notice = 5
+        Notice = 5,
+        AdviceFailure = 6
     }
 }
 

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.IO;
 using AssayPlugIns.Utility.LinqExtensions;
+using AssayRun.Utility;
 
 namespace AssayPlugIns.Plugins.Multiplex
 {

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using NormeRex.PlugIns;
 using AssayRun;
-using MantaResultsExport;
 using AssayPlugIns.Utility.LinqExtensions;
-using AssayPlugIns.XmlToExcelExport;
 using AssayPlugIns.ReportElements;
 
 namespace AssayPlugIns.Plugins.Multiplex

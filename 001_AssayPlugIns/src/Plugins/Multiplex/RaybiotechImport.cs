@@ -34,7 +34,7 @@ namespace AssayPlugIns.Plugins.Multiplex
             {
                 // Consumes the header lines up to rowStartText and returns the index of the column
                 // to import, leaving the reader positioned at the data rows.
-                int colImportIndex = ImportHelpers.InitImportAndDetermineDataColumn(sr, rowStartText, columnNameToImport);
+                int colImportIndex = AssayPlugIns.Utility.ImportHelpers.InitImportAndDetermineDataColumn(sr, rowStartText, columnNameToImport);
 
                 // Block, Column and Row are taken from the first three fields; the chosen value
                 // column comes from the header lookup.
@@ -46,7 +46,7 @@ namespace AssayPlugIns.Plugins.Multiplex
                     new Tuple<string,int>(columnNameToImport,colImportIndex) 
                 };
 
-                var imported = (from item in ImportHelpers.ImportColumns(sr, importColumns)
+                var imported = (from item in AssayPlugIns.Utility.ImportHelpers.ImportColumns(sr, importColumns)
                                select new { Block = (int)item[0], Column = (int)item[1], Row = (int)item[2], Value = item[3] }).ToArray();
 
                 int[] blocks = imported.Select(x => x.Block).ToArray();
