@@ -8,7 +8,8 @@ namespace NormeRex.PlugIns.Signatures
     {
         Save,
         Export,
-        Print
+        Print,
+        Calculate
     }
 
     public static class AuthoredOperationFormatting
@@ -20,7 +21,8 @@ namespace NormeRex.PlugIns.Signatures
                 case AuthoredOperation.Save: return "save";
                 case AuthoredOperation.Export: return "export";
                 case AuthoredOperation.Print: return "print";
-                // Values outside the three named members, such as an integer cast, yield an empty
+                case AuthoredOperation.Calculate: return "calculate";
+                // Values outside the named members, such as an integer cast, yield an empty
                 // string rather than throwing, so messages degrade instead of failing.
                 default: return "";
             }
@@ -33,6 +35,7 @@ namespace NormeRex.PlugIns.Signatures
                 case AuthoredOperation.Save: return "saved";
                 case AuthoredOperation.Export: return "exported";
                 case AuthoredOperation.Print: return "printed";
+                case AuthoredOperation.Calculate: return "calculated";
                 default: return "";
             }
         }
@@ -48,6 +51,7 @@ namespace NormeRex.PlugIns.Signatures
                 case AuthoredOperation.Save: return "saving";
                 case AuthoredOperation.Export: return "exporting";
                 case AuthoredOperation.Print: return "printing";
+                case AuthoredOperation.Calculate: return "calculating";
                 default: return "";
             }
         }

@@ -22,6 +22,7 @@ namespace ImportWizard
     using System.Threading;
     using System.Threading.Tasks;
     using NormeRex.PlugIns.Interfaces;
+    using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
 
     internal partial class CalculationRunner
     {
@@ -73,6 +74,8 @@ namespace ImportWizard
         private ISaamProvider SaamProvider => Container.Resolve<ISaamProvider>();
 
         private AssayProtocolDataHub DataHub => Container.Resolve<AssayProtocolDataHub>();
+
+        private bool HasCalculatedResults => Settings.Results?.Versions?.Any() == true;
 
         private QualityControlReporter QcReporter => Container.Resolve<QualityControlReporter>();
 
@@ -171,7 +174,7 @@ namespace ImportWizard
         {
             // Progress is shown and moved to the background before the work is queued. It is
             // disposed on the worker thread when the work ends, whether it succeeded or threw.
-            var progress = await ProgressNotification.RunAsync(moveToBackgroud: true);
+            var progress = await ProgressNotification.RunAsync(immediately: true);
             var completion = new TaskCompletionSource<TResult>();
             // The return value of QueueUserWorkItem is not checked. If queuing failed, the
             // completion would never be set.
@@ -309,8 +312,8 @@ namespace ImportWizard
             }
 
             DataHub.SetCalculatedState(isFirstCalculation);
-            DataHub.RefreshResults(!isRecalculation, fullyRestored: false);
-            DataHub.PerformAutomaticPrintOnCalculation(isFirstCalculation, calculationQuiet: false, !isRecalculation);
+            DataHub.RaiseResultsVersionChanged();
+            DataHub.PerformAutomaticPrintOnCalculation(isFirstCalculation, isCommandLineArgInvocation: false, !isRecalculation);
             return true;
         }
 
@@ -376,7 +379,7 @@ namespace ImportWizard
                 return true;
 
             Log.Error("'" + Settings.Protocol.AssayXmlFilePath + "' does not exist.", LastExceptionHolder.LastException);
-            SaamProvider.Display(KnownNotifications.ProtocolDataMissedError, SaamMessageType.Error, markAsSeen: true, fitToBrowser: false, "The local protocol data is missing or inaccessible. Please restart the application. See detailed information in logs.");
+            SaamProvider.Display(KnownNotifications.ProtocolDataMissedError, SaamMessageType.Error, true, false, "The local protocol data is missing or inaccessible. Please restart the application. See detailed information in logs.");
             return false;
         }
 
@@ -394,7 +397,7 @@ namespace ImportWizard
         private bool ResolveAuthorship(bool isRecalculation)
         {
             Log.Debug("Resolving results authorship permission.", LastExceptionHolder.LastException);
-            if (ElectronicSignatures.ResolveResultsAuthorshipPermission(Settings.GetResultsSignaturesPath(), AuthoredOperation.Calculate, checkSignatures: false, !isRecalculation).IsSigned)
+            if (ElectronicSignatures.ResolveResultsAuthorshipPermission(Settings.GetResultsSignaturesPath(), AuthoredOperation.Calculate, isDocumentReadOnly: false, !isRecalculation).IsSigned)
                 return true;
 
             DiscardResults();
@@ -408,7 +411,7 @@ namespace ImportWizard
 
             Settings.DeleteResultsPackage();
             DataHub.NotifyResultsFailedToSave();
-            SaamProvider.Display(KnownNotifications.SaveForbiddenOnCalculation, SaamMessageType.CompactWarning, markAsSeen: true, fitToBrowser: false, message);
+            SaamProvider.Display(KnownNotifications.SaveForbiddenOnCalculation, SaamMessageType.Warning, true, false, message);
         }
 
         private bool AppendCalculatedVersion(string filePath)

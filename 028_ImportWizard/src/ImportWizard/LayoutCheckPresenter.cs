@@ -631,7 +631,7 @@ namespace ImportWizard
                         // The replacement is an unused sample with group 0, so FixSampleGroups
                         // skips it and leaves it as it is.
                         sampleInfos[index] = 
-                            new SampleInfo(Layout.UnusedType, 0, null);
+                            new SampleInfo(LayoutDetails.UnusedType, 0, null);
                     }
                 }
 

@@ -16,6 +16,8 @@ namespace App.Auditing
             switch (operation)
             {
                 case AuthoredOperation.Save:
+                // a calculation's results are saved as their first version (CalculationRunner)
+                case AuthoredOperation.Calculate:
                     return Operations.ResultsAuthorshipForSaving;
 
                 case AuthoredOperation.Export:

@@ -196,7 +196,7 @@ namespace NormeRex.Desktop.Analysis.Core
             remove { refreshRequestedHandler -= value; }
         }
 
-        private void RaiseResultsVersionChanged()
+        internal void RaiseResultsVersionChanged()
         {
             refreshRequestedHandler?.Invoke();
         }

@@ -213,7 +213,7 @@ namespace NormeRex.Desktop.Analysis.Core
 
             if (showStartupWarningOnly)
             {
-                SaamProvider.Display(KnownNotifications.ProtocolCreatedInNewerVersion, SaamMessageType.Warning, message:
+                SaamProvider.Display(KnownNotifications.ProtocolCreatedInNewerVersion, SaamMessageType.Warning, true, false, message:
                     $"This file was created with a newer version of NormeRex Desktop (v{pVersion}). The current installation is v{AppVersion}. " +
                     "Please upgrade to the newest version of the software to safely work with this file.");
             }
@@ -221,7 +221,7 @@ namespace NormeRex.Desktop.Analysis.Core
             {
                 Notify("Incorrect version installed.", "File Not Saved", NotificationType.Warning);
 
-                SaamProvider.Display(KnownNotifications.ProtocolCreatedInNewerVersion, SaamMessageType.Error, message:
+                SaamProvider.Display(KnownNotifications.ProtocolCreatedInNewerVersion, SaamMessageType.Error, true, false, message:
                     "This file cannot be saved because it was created with a newer version of the software than the currently installed version. " +
                     "Please upgrade to the newest version of the software to safely work with this file."
                 );
@@ -282,7 +282,7 @@ namespace NormeRex.Desktop.Analysis.Core
         public void DisplayTempFolderIssueSaam()
         {
             var sandboxPath = Path.GetFileName(Container.Resolve<NormeRex.PlugIns.IO.ISandbox>().Root);
-            SaamProvider.Display(KnownNotifications.TemporaryFolderLocked, SaamMessageType.Warning, true, message:
+            SaamProvider.Display(KnownNotifications.TemporaryFolderLocked, SaamMessageType.Warning, true, false, message:
                 $"Unable to write data to a temporary file (ID = {sandboxPath}). The directory was locked by another process. " +
                 "Please check other running processes and try again.");
         }
