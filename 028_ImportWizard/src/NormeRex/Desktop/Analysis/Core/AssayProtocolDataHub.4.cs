@@ -6,6 +6,7 @@ using ImportWizard;
 using NormeRex.Data;
 using NormeRex.Data.Assays;
 using NormeRex.Data.Helpers;
+using NormeRex.Common;
 using NormeRex.Data.Layout;
 using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Persistence.Helpers;
