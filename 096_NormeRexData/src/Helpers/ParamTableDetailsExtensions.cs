@@ -189,5 +189,14 @@ namespace NormeRex.Data.Helpers
 		}
 
 		#endregion
+
+		/// <summary>
+		/// The sample types the table holds rows for: those given to a sample IDs table, else the
+		/// table's own type.
+		/// </summary>
+		public static int[] GetSampleIdsTypes(this ParamTableDetails details)
+		{
+			return details.TypeIds ?? new[] { details.TypeId };
+		}
 	}
 }

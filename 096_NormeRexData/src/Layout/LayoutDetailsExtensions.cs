@@ -1125,5 +1125,14 @@ namespace NormeRex.Data.Layout
 			// overload.
 			return EnumerableExtensions.IndexesWhere( sampleInfos, cd => cd.IsUsed ).Select( layout.GetPositionId ).ToArray();
 		}
+
+		/// <summary>
+		/// Two samples are the same when their type and group match (as SampleInfo's equality:
+		/// the dilution factor and a rack sample's dynamic flag take no part).
+		/// </summary>
+		public static bool SameSample(this LayoutDetails.ISampleInfo sample, LayoutDetails.ISampleInfo other)
+		{
+			return sample.TypeId == other.TypeId && sample.Group == other.Group;
+		}
 	}
 }

@@ -30,5 +30,8 @@ namespace NormeRex.Data.Xml
 
 		/// <remarks>A dose table whose series editor offers the dose replicate options (053's table editor).</remarks>
 		DoseReplicateSampleTableData,
+
+		/// <remarks>A table whose values follow the plate's shape, one per position (028's data hub).</remarks>
+		PlateShapeEnabled,
 	}
 }

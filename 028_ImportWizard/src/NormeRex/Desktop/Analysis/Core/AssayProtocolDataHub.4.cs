@@ -118,7 +118,7 @@ namespace NormeRex.Desktop.Analysis.Core
 
             var items = Layout.CurrentLayout.GetCorrespondingContainer(zContainerIndex)
                                        .IndexedPositions()
-                                       .GroupBy(p => new { Dim1Index = p.Dim1, Dim2Index = p.Dim2 })
+                                       .GroupBy(p => new { Dim1Index = p.TypeId, Dim2Index = p.Group })
                                        .FirstOrDefault(g => g.Any(p => p.Index == zPosition));
 
             // This is the position's index within its group of positions sharing Dim1 and Dim2. If

@@ -168,9 +168,9 @@ namespace NormeRex.Desktop.Analysis.Core
                 // edit.
                 ModifyAndSaveConfig(a =>
                 {
-                    var mta = ADXml.serializationHelpers.getMTAFrom(a);
+                    var mta = ADXml.AssayExtensions.GetMTAConfiguration(a);
                     modifier(mta);
-                    ADXml.serializationHelpers.setMTAInto(a, mta);
+                    ADXml.AssayExtensions.SetMTAConfiguration(a, mta);
                 });
             }
             catch (Exception ex)
