@@ -225,7 +225,7 @@ namespace NormeRex.Desktop.Analysis.Core
 
 			this.ProtocolOperationsPermissions.Refresh();
 
-			UpdateDirtyState();
+			State.RaiseStateChanged();
 
 			this.Log.Debug("AssayProtocolDataHub constructed.");
 		}
