@@ -153,6 +153,79 @@ namespace NormeRex.Tests
             return report.Root.Elements("GroupTable").Where(t => (string)t.Attribute("Id") == id).ToList();
         }
 
+        private static double Signal(double conc)
+        {
+            return 100 + 29900 / (1 + Math.Pow(50 / conc, 1.2));
+        }
+
+        /// <summary>
+        /// A slide of 16 arrays (blocks 1..16: the layout's Standard1..8 and Unknown1..8), each with IL6 spotted four
+        /// times; the standards are a threefold series from the protein's top concentration (1000).
+        /// </summary>
+        private string ScannerFile(Func<int, double> concOfBlock, int blocks = 16)
+        {
+            var text = new StringBuilder("ATF\t1.0\n\"Block\"\t\"Column\"\t\"Row\"\t\"F532 Median - B532\"\n");
+            for (int block = 1; block <= blocks; block++)
+                for (int row = 1; row <= 2; row++)
+                    for (int column = 1; column <= 2; column++)
+                        text.AppendFormat(CultureInfo.InvariantCulture, "{0}\t{1}\t{2}\t{3:R}\n", block, column, row, Signal(concOfBlock(block)) * (1 + 0.01 * (row - column)));
+            var path = Path.Combine(folder, "slide.txt");
+            File.WriteAllText(path, text.ToString().TrimEnd('\n'));
+            return path;
+        }
+
+        private string MultiplexRun(string uploadedPath)
+        {
+            var layout = string.Join(",", Enumerable.Range(1, 8).Select(g => "2," + g).Concat(Enumerable.Range(1, 8).Select(g => "5," + g)));
+            var readings = string.Join("\n", Enumerable.Range(0, 4).Select(_ => "0 0 0 0"));
+            return RunDetailsXml(readings, layout, "").Replace("<Contents>", $"<Contents UploadedFilePath='{uploadedPath}'>");
+        }
+
+        private static string MultiplexAssay()
+        {
+            var settings = "<Multiplex xmlns='http://www.normerex/plugins'>"
+                + "<BlockLayout Width='4' Height='4'>" + string.Join(",", Enumerable.Range(1, 16).Select(b => "Block " + b)) + "</BlockLayout>"
+                + "<ArrayLayout Width='2' Height='2'>IL6,IL6,IL6,IL6</ArrayLayout>"
+                + "<Proteins><Protein Name='IL6' Conc='1000' /></Proteins></Multiplex>";
+            return AssayXml(4, 4, "Multiplex").Replace("<PlugIn Type='Multiplex' />", "<PlugIn Type='Multiplex'>" + settings + "</PlugIn>");
+        }
+
+        [Fact]
+        public void MultiplexFitsEachAnalytesStandardSpotsAndReadsTheUnknownArraysConcentrations()
+        {
+            var unknowns = new[] { 500.0, 200, 100, 50, 20, 10, 5, 2 };
+            var path = ScannerFile(block => block <= 8 ? 1000 / Math.Pow(3, block - 1) : unknowns[block - 9]);
+
+            var report = RunPlugIn("AssayPlugIns.Multiplex", MultiplexAssay(), MultiplexRun(path), out bool built);
+
+            // A chart, the fit's parameters and data, and the group table of the unknown arrays (type 5): each array's
+            // four spots, their concentrations backed out of the 5PL fit of the standards, and the spots' SD.
+            Assert.True(built);
+            Assert.Equal(new[] { "Chart", "GroupTable", "GroupTable", "GroupTable" }, report.Root.Elements().Select(e => e.Name.LocalName));
+            Assert.Equal("IL6", (string)report.Root.Element("Chart").Attribute("Title"));
+            var rows = report.Root.Elements("GroupTable").Single(t => (string)t.Attribute("Id") == "GroupTable").Elements("Row").ToList();
+            Assert.Equal(Enumerable.Range(1, 8).Select(g => "Unknown" + g), rows.Select(r => r.Elements("Col").ElementAt(1).Value));
+            for (int i = 0; i < 8; i++)
+            {
+                var cols = rows[i].Elements("Col").ToList();
+                Assert.Equal(4, cols[4].Elements("Rep").Count());
+                Assert.InRange(double.Parse(cols[5].Value, CultureInfo.InvariantCulture), unknowns[i] * 0.98, unknowns[i] * 1.02);
+                Assert.True(double.Parse(cols[6].Value, CultureInfo.InvariantCulture) > 0);
+            }
+        }
+
+        [Fact]
+        public void MultiplexAdvisesAndBuildsNoReportWhenTheSlideHasFewerBlocksThanTheLayout()
+        {
+            var path = ScannerFile(block => 100, blocks: 15);
+
+            var report = RunPlugIn("AssayPlugIns.Multiplex", MultiplexAssay(), MultiplexRun(path), out bool built, logAdvice: true);
+
+            Assert.False(built);
+            Assert.Null(report);
+            Assert.Contains(loggedErrors, e => e.Contains("Imported data does not match layout and does not contain 16 blocks - it contains 15 blocks"));
+        }
+
         private XDocument RunPlugIn(string className, string assayXml, string runDetailsXml, out bool built, bool logAdvice = false)
         {
             var runDetailsPath = Path.Combine(folder, "run.assayRunDetails.xml");
