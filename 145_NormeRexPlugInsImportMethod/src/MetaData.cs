@@ -49,5 +49,10 @@ namespace NormeRex.PlugIns.ImportMethod
 			var hashValue = this.Value != null ? this.Value.GetHashCode() : 0;
 			return hashLongName ^ hashShortName ^ hashValue;
 		}
+
+		public MetaData(MetaDataName name, string value)
+			: this(name.LongName, name.ShortName, value)
+		{
+		}
 	}
 }

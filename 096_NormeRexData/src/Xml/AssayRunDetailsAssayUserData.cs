@@ -37,5 +37,21 @@ namespace NormeRex.Data.Xml
 		[XmlArrayItem("Container", IsNullable = false)]
 		public AssayRunDetailsAssayUserDataContainer[] ContainerIDs { get; set; }
 		public AssayRunDetailsAssayUserDataRunNotes RunNotes { get; set; }
+
+		/// <summary>The run's choice for each tweak combo of the protocol (the combo's id and the option chosen).</summary>
+		[XmlArrayItem("Source", IsNullable = false)]
+		public AssayRunDetailsAssayUserDataSource[] Tweaks { get; set; }
+
+		/// <summary>The run's assay and batch fields, given to the import methods as the run's metadata.</summary>
+		public string AssayX { get; set; }
+		public string AssayY { get; set; }
+		public string AssayZ { get; set; }
+		public string BatchCode { get; set; }
+		public string BatchExpirationDate { get; set; }
+		public string BatchLotNumber { get; set; }
+		public string BatchGroup { get; set; }
+		public string BatchName { get; set; }
+		public string BatchSource { get; set; }
+		public string StudyCode { get; set; }
 	}
 }

@@ -9,5 +9,12 @@ namespace NormeRex.Data.Xml
 	[Serializable, XmlType(AnonymousType = true)]
 	public class AssayRunDetailsAssayUserDataSource
 	{
+		/// <remarks>The tweak combo's id.</remarks>
+		[XmlAttribute]
+		public string Name { get; set; }
+
+		/// <remarks>The option chosen in the combo.</remarks>
+		[XmlAttribute]
+		public string Value { get; set; }
 	}
 }

@@ -163,8 +163,8 @@ namespace NormeRex.Desktop.Analysis.Core
         public IEnumerable<NormeRex.PlugIns.ImportMethod.MetaData> GetMetaData()
         {
             yield return new NormeRex.PlugIns.ImportMethod.MetaData(MetaDataNames.NumberOfContainers, Layout.ContainerCount.ToString());
-            // BaseName stands in when no first container ID is set.
-            yield return new NormeRex.PlugIns.ImportMethod.MetaData(MetaDataNames.FirstContainerID, Layout.FirstContainerId ?? Layout.BaseName);
+            // The first ID as GetContainerIDs gives it: the saved one, else the container name with its number.
+            yield return new NormeRex.PlugIns.ImportMethod.MetaData(MetaDataNames.FirstContainerID, GetContainerIDs().FirstOrDefault());
 
             yield return GetRunDetailsMetadata(x => x.Assay.UserData.AssayX,
                     x => new NormeRex.PlugIns.ImportMethod.MetaData(MetaDataNames.AssayX, x));
@@ -265,18 +265,19 @@ namespace NormeRex.Desktop.Analysis.Core
 
         public Dictionary<string, string> GetTweakSources()
         {
-            // Tweaks saved in the run details win over the config sections. An empty saved list
+            // Tweaks saved in the run details win over the config sections (each combo on its first
+            // option, as the combo starts). An empty saved list
             // still wins, since only null falls through. In either source a duplicate key makes
             // ToDictionary throw.
             return RunDetails?
                        .Assay?
                        .UserData?
                        .Tweaks?
-                       .ToDictionary(t => t.Code, t => t.Name) ??
+                       .ToDictionary(t => t.Name, t => t.Value) ??
                    configSections
                        .OfType<TweakComboSection>()
                        .SelectMany(t => t.Combos)
-                       .ToDictionary(d => d.ComboId, d => d.Name);
+                       .ToDictionary(d => d.Id, d => d.Options[0]);
         }
 
         public void ApplyRunDetails(AssayRunDetails runDetails, bool suppressPersistence = false)

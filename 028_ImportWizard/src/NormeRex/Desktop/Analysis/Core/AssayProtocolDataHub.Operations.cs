@@ -63,7 +63,7 @@ namespace NormeRex.Desktop.Analysis.Core
         public void ApplyRunDetailsTweaks(ref string assayXml)
         {
             // Merge and serialize protocol tweaks, if there are any. 
-            var tweakCombos = configSections.OfType<TweakComboSection>().SelectMany(tc => GetProtocolTweakComboDetails(tc)).ToList();
+            var tweakCombos = configSections.OfType<TweakComboSection>().SelectMany(tc => tc.Combos).ToList();
             // With no tweak combos the XML is left unchanged and tweak sources are never resolved.
             if (!tweakCombos.Any())
             {
@@ -99,7 +99,8 @@ namespace NormeRex.Desktop.Analysis.Core
                         )
                     .ToArray()
                 },
-                Tweak = tweakCombos.SelectMany(tc => new[] { tc.Tweak }).ToArray()
+                // Each combo gives the tweaks of the option its source names.
+                Tweak = tweakCombos.SelectMany(tc => tc.Tweaks[tweakSources[tc.Id]]).ToArray()
             };
             return tweak;
         }

@@ -251,21 +251,16 @@ namespace NormeRex.Desktop.Analysis.Core
                     headerDataById.SetUnescapedData(value.Key.Id, value.Value);
                 }
 
-                // Each tweak combo detail becomes one file source. Its cookie is the user scope
-                // short name, and its path and content come from the selected file.
+                // Each tweak combo detail becomes one source: the combo's Id and the option it
+                // starts on, its first (as the combo shows it and GetTweakSources reads it back).
                 var tweaks = Sections
                     .OfType<TweakComboSection>()
                     .SelectMany(section => section.Combos)
                     .Select(details =>
                         new AssayRunDetailsAssayUserDataSource
                         {
-                            Type = TweakType.file,
-                            Cookie = details.ShortNameForUserScope,
-                            File = new AssayRunDetailsAssayUserDataSourceFile
-                            {
-                                Path =  details.SelectedFileName,
-                                Content = details.SelectedFileContent
-                            }
+                            Name = details.Id,
+                            Value = details.Options[0]
                         })
                     .ToArray();
 
