@@ -163,7 +163,7 @@ namespace ImportWizard
         /// <summary>
         /// Gets the license details.
         /// </summary>
-        public LicenseManagementViewModel LicenseDetails
+        public NormeRex.Desktop.Controls.LicenseManagementViewModel LicenseDetails
         {
             get
             {

@@ -451,7 +451,7 @@ namespace ImportWizard
             }
         }
 
-        public LayoutItem ResultsSection
+        public Container2 ResultsSection
         {
             get { return activeLayout; }
             private set

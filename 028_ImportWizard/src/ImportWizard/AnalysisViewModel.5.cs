@@ -7,7 +7,6 @@ using NormeRex;
 using NormeRex.Desktop.Analysis.Core;
 using NormeRex.Desktop.Analysis.Helpers;
 using NormeRex.Desktop.Analysis.ViewModels;
-using NormeRex.Desktop.Analysis.XmlHelpers;
 using NormeRex.Desktop.Controls;
 using NormeRex.Desktop.DataImport;
 using NormeRex.Desktop.Dialogs;
@@ -29,7 +28,7 @@ namespace ImportWizard
             TransformEditorMatrixNames = e.Containers.CustomMatrixNames;
         }
 
-        private void OnLicenseUpdated(object sender, LicenseUpdatedEventArgs e)
+        private void OnLicenseUpdated(object sender, NormeRex.Desktop.Controls.LicenseUpdatedEventArgs e)
         {
             ShowLicenseExpiration();
         }

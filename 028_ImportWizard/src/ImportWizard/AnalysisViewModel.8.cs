@@ -546,7 +546,7 @@ namespace ImportWizard
         }
 
         [StructLayout(LayoutKind.Auto)]
-        private partial struct ConfirmNewResultsState : IAsyncStateMachine
+        private partial struct ConfirmNewResultsState
         {
             public int State;
             public AsyncTaskMethodBuilder<bool> Builder;

@@ -31,15 +31,15 @@ namespace ImportWizard
         private bool isReadyToCalculate;
         private bool isResultsSaved;
         private bool isEditedOverride;
-        private readonly System.Lazy<LicenseManagementViewModel> licenseViewModelLazy;
+        private readonly System.Lazy<NormeRex.Desktop.Controls.LicenseManagementViewModel> licenseViewModelLazy;
         private readonly bool isSecurityEnabled;
         private readonly SecurityManagerViewModel securityManager;
         private System.Windows.Media.ImageSource assayLogo;
         private readonly System.Collections.Generic.IReadOnlyList<NormeRex.Desktop.Controls.Ribbon.RibbonButtonViewModelBase> ribbonButtons;
-        private AssayVersionItem activeVersion;
-        private readonly ObservableCollection<AssayVersionItem> versions;
-        private AssayVersionItem latestVersion;
-        private AssayVersionItem selectedVersion;
+        private VersionItemViewModel activeVersion;
+        private readonly ObservableCollection<VersionItemViewModel> versions;
+        private VersionItemViewModel latestVersion;
+        private VersionItemViewModel selectedVersion;
         private bool isSaveEnabled;
         private bool isExportEnabled;
         private readonly FilePathViewModel protocolFile;
@@ -119,7 +119,7 @@ namespace ImportWizard
         {
             isMtaConfigValid = true;
             isReadyToCalculate = true;
-            versions = new ObservableCollection<AssayVersionItem>();
+            versions = new ObservableCollection<VersionItemViewModel>();
             protocolFile = new FilePathViewModel();
             resultsFile = new FilePathViewModel();
             sectionsById = new System.Collections.Generic.Dictionary<NormeRex.Data.Xml.assaySectionID, AssaySectionViewModel>();
@@ -145,7 +145,7 @@ namespace ImportWizard
             ScriptingModel.EventSelectionChanged += OnEventTypeChanged;
             // Lazy defers resolving the licence view model until Value is first read, so it is
             // never resolved if licence details are never shown.
-            licenseViewModelLazy = new System.Lazy<LicenseManagementViewModel>(container.Resolve<LicenseManagementViewModel>);
+            licenseViewModelLazy = new System.Lazy<NormeRex.Desktop.Controls.LicenseManagementViewModel>(container.Resolve<NormeRex.Desktop.Controls.LicenseManagementViewModel>);
             analysisSaamService = container.Resolve<NormeRex.PlugIns.IAnalysisSaamService>();
             propertyEditorContext = container.Resolve<NormeRex.Desktop.Analysis.PropertyEditorExternalContext>();
             logsPanel = container.Resolve<AnalysisLogsPanelViewModel>();

@@ -5,7 +5,6 @@ using NormeRex.Data.Xml;
 using NormeRex.Desktop.Analysis.Helpers;
 using NormeRex.Desktop.Analysis.Models;
 using NormeRex.Desktop.Analysis.ViewModels;
-using NormeRex.Desktop.Security.Common;
 using NormeRex.PlugIns;
 
 

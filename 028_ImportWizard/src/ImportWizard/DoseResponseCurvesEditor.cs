@@ -20,8 +20,6 @@ using NormeRex.Desktop.Analysis.Core;
 using NormeRex.Desktop.Analysis.Helpers;
 using NormeRex.Desktop.Analysis.ViewModels;
 using NormeRex.Desktop.Controls;
-using NormeRex.Desktop.Controls.SplashScreen;
-using NormeRex.Desktop.DataImport.PlugIns;
 using NormeRex.Desktop.LayoutGrid;
 using NormeRex.Desktop.LayoutGrid.Helpers;
 using NormeRex.PlugIns;

@@ -31,6 +31,8 @@ using NormeRex.PlugIns.Notifications;
 using NormeRex.PlugIns.Saam;
 using Syncfusion.Windows.Tools.Controls;
 using Application = System.Windows.Application;
+using IMessageBoxManager = NormeRex.PlugIns.Desktop.IMessageBoxManager;
+using IDiWindow = NormeRex.Desktop.Controls.IDiWindow;
 using Native = NormeRex.Desktop.Native;
 
 namespace ImportWizard

@@ -38,6 +38,7 @@ using NormeRex.PlugIns.Signatures;
 using NormeRex.Scripting.Events;
 using NormeRex.Scripting.Events.EventModelParameters;
 using ReportTargetType = NormeRex.ReportXmlConversion.TargetType;
+using ReportFormat = NormeRex.PlugIns.Reporting.ReportFormat;
 
 namespace ImportWizard
 {
@@ -233,9 +234,9 @@ namespace ImportWizard
         /// <summary>
         /// Reporting service.
         /// </summary>
-        private Reporting Reporting
+        private NormeRex.Desktop.Analysis.Core.Reporting Reporting
         {
-            get { return container.Resolve<Reporting>(); }
+            get { return container.Resolve<NormeRex.Desktop.Analysis.Core.Reporting>(); }
         }
 
         /// <summary>
@@ -971,7 +972,7 @@ namespace ImportWizard
             {
                 // For protocols, asking for a report format turns on calculation. Example:
                 // ReportFormat other than none with Calculate false gives Calculate true.
-                this.launchParams.Calculate = this.launchParams.Calculate || this.launchParams.ReportFormat != ReportFormat.none;
+                this.launchParams.Calculate = this.launchParams.Calculate || this.launchParams.ReportFormat != ReportFormat.None;
             }
 
             // For .assay-results files, the raw import and calc flags are cleared and each one
@@ -1462,7 +1463,7 @@ namespace ImportWizard
 
         private bool ShouldExportReport(bool suppressMessages)
         {
-            bool launchParamsContainCommandQuery = this.launchParams.ReportFormat != ReportFormat.none;
+            bool launchParamsContainCommandQuery = this.launchParams.ReportFormat != ReportFormat.None;
 
             // Either a command-line report format or PerformAllExistingExports is enough to go
             // ahead, subject to authorship.
@@ -1531,7 +1532,7 @@ namespace ImportWizard
         /// </summary>
         private void ExportAndOpenCalculatedReport(string reportXmlPath, bool suppressMessages)
         {
-            if (this.launchParams.ReportFormat == ReportFormat.none)
+            if (this.launchParams.ReportFormat == ReportFormat.None)
             {
                 return;
             }
@@ -1564,7 +1565,7 @@ namespace ImportWizard
 
             // Xml/Xslt report limitation:
 
-            if (this.launchParams.ReportFormat == ReportFormat.xml || this.launchParams.ReportFormat == ReportFormat.html)
+            if (this.launchParams.ReportFormat == ReportFormat.XML || this.launchParams.ReportFormat == ReportFormat.XSLT)
             {
                 // XML and HTML exports need the CustomExport license feature; the other formats
                 // skip this check.
@@ -1584,7 +1585,7 @@ namespace ImportWizard
             }
 
             #region Sanity assertions.
-            if (this.launchParams.ReportFormat == ReportFormat.none || string.IsNullOrEmpty(reportXmlPath))
+            if (this.launchParams.ReportFormat == ReportFormat.None || string.IsNullOrEmpty(reportXmlPath))
             {
                 this.Log.Error("ExportAndOpenCalculatedReport was called with invalid arguments: " + $"(format: {this.launchParams.ReportFormat}, xmlReportPath: {reportXmlPath})");
 

@@ -50,6 +50,15 @@ namespace Syncfusion.Windows.Tools.Controls
             IsBackStageVisible = false;
             BackStageClosed?.Invoke(this, EventArgs.Empty);
         }
+
+        /// <summary>The toolbar above the ribbon.</summary>
+        public QuickAccessToolBar QuickAccessToolBar { get; set; }
+
+        /// <summary>The groups of tabs shown only in a context.</summary>
+        public System.Collections.ObjectModel.ObservableCollection<ContextTabGroup> ContextTabGroups { get; } = new System.Collections.ObjectModel.ObservableCollection<ContextTabGroup>();
+
+        /// <summary>The tab shown.</summary>
+        public object SelectedItem { get; set; }
     }
 
     /// <summary>A tab of the ribbon; its bars are its items.</summary>

@@ -9,5 +9,8 @@ namespace Syncfusion.Windows.Tools.Controls
         public void Dispose()
         {
         }
+
+        /// <summary>The button's text.</summary>
+        public string Label { get; set; }
     }
 }

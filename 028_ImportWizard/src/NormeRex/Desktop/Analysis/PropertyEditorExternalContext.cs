@@ -5,7 +5,6 @@ using System.Linq;
 using NormeRex.Analysis.Matrices;
 using NormeRex.Data;
 using NormeRex.Data.Helpers;
-using NormeRex.Data.ImportForSheets;
 using NormeRex.Data.Layout;
 using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.MatrixTransform;
@@ -13,7 +12,6 @@ using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Analysis.Core;
 using NormeRex.Desktop.Analysis.Helpers;
-using NormeRex.Desktop.QualityControl.Annotations;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Configuration;
 using NormeRex.PlugIns.Interfaces;
@@ -22,6 +20,7 @@ using NormeRex.PlugIns.PropertyGrid;
 using NormeRex.PlugIns.SampleTableColumnExtraction;
 
 using FitParameter = NormeRex.CurveFits.Data.FitParameter;
+using ILocalSettingsProvider = NormeRex.PlugIns.Configuration.ILocalSettingsProvider;
 
 namespace NormeRex.Desktop.Analysis
 {
@@ -208,7 +207,7 @@ namespace NormeRex.Desktop.Analysis
             get { return _dataHub; }
         }
 
-        public Layout Layout => DataHub.Layout.CurrentLayout;
+        public NormeRex.Data.Layout.LayoutDetails.Layout Layout => DataHub.Layout.CurrentLayout;
 
         public Containers<double> Containers => DataHub.Layout.ActiveContainerCollection;
 

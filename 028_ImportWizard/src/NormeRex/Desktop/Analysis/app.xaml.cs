@@ -14,6 +14,7 @@ using NormeRex.PlugIns.Logging;
 using NormeRex.PlugIns.Notifications;
 using Patagames.Pdf.Net;
 using Syncfusion.Licensing;
+using Application = System.Windows.Application;
 
 namespace NormeRex.Desktop.Analysis
 {

@@ -6,7 +6,6 @@ using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Analysis.Package;
-using NormeRex.Desktop.Controls.SplashScreen;
 using NormeRex.Desktop.Security;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Configuration;
@@ -20,6 +19,9 @@ using NormeRex.Security.Common;
 using NormeRex.Types;
 using NormeRex.Desktop.Analysis.Core;
 
+
+using ILocalSettingsProvider = NormeRex.PlugIns.Configuration.ILocalSettingsProvider;
+using IMessageBoxManager = NormeRex.PlugIns.Desktop.IMessageBoxManager;
 
 namespace NormeRex.Desktop.Analysis.ViewModels
 {
@@ -76,7 +78,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
         /// Layout, Containers and ContainerCount read through the hub's layout each time, so they
         /// follow whatever layout is current.
         /// </summary>
-        protected Layout Layout => DataHub.Layout.CurrentLayout;
+        protected NormeRex.Data.Layout.LayoutDetails.Layout Layout => DataHub.Layout.CurrentLayout;
 
         protected Containers<Double> Containers => DataHub.Layout.ActiveContainerCollection;
 
