@@ -7,7 +7,6 @@ using AssayPlugIns.Analysis;
 using AssayPlugIns.ReportElements;
 using AssayPlugIns.Utility;
 using AssayRun;
-using ExcelResultsReportConfig;
 using NormeRex.PlugIns;
 
 namespace AssayPlugIns
@@ -177,7 +176,7 @@ namespace AssayPlugIns
                 // Relative Potency.
                 var numRows = NumCoeffs + 4; // Fit + Parameters + R2 + 1 'Pass/Fail' + 1 'Relative Potency' (Main result)
 
-                results[plateNum] = new ReportResults(numRows, AreAllGroupsSinglet(), LayoutWidth, LayoutHeight)
+                results[plateNum] = new ReportResults(numRows, AreAllGroupsSinglet(plateNum), LayoutWidth, LayoutHeight)
                 {
                     IncludePositions = false,
                     IncludeSampleIcon = true
@@ -648,7 +647,7 @@ namespace AssayPlugIns
                         }
                     }
                 }
-                matrix.Add(new ResultEndpointGroup(coeffVal, NumberFormattingOptions.SigFigs(4), null, colour));
+                matrix.Add(new ResultEndpointGroup(new ResultEndpoint(coeffVal, NumberFormattingOptions.SigFigs(4)) { Colour = colour }));
             }
             // Matrix layout per plate: 0 is the fit, 1..NumCoeffs hold the coefficients, and then
             // come R², Result and Relative Potency. For 4PL that means R² at 5, Result at 6 and
@@ -698,7 +697,7 @@ namespace AssayPlugIns
                 }
             }
                     
-            results[offset++].Add(new ResultEndpointGroup(explanation, explanationColour));
+            results[offset++].Add(ResultEndpointGroup.CreateLabel(explanation, explanationColour));
 
             // Relative Potency
             results[offset].Add(new ResultEndpointGroup(relativePotencyString));
@@ -748,8 +747,8 @@ namespace AssayPlugIns
                     // One marker and colour are taken per group and shared by its fit line and its
                     // input points.
                     ExcelChart.GetNextMarker(markers, out colour, out marker);
-                    var sampleId = GetSampleId(type, group);
-                    var equationName = MantaFit.ConvertMantaFitToEquationName(mantaFitResult.mantaFit);
+                    var sampleId = GetSampleId(type, group, mantaFitResult.plateNum, type);
+                    var equationName = Analysis.MantaFit.ConvertMantaFitToEquationName(mantaFitResult.mantaFit);
 
                     var appearance = new XElement("Appearance",
                                                   new XAttribute("LineColour", colour),
@@ -757,7 +756,7 @@ namespace AssayPlugIns
                                                   wasAccepted ? null : new XAttribute("LineWidth", "1"));
                     if (forAnalysisControl)
                     {
-                        yield return MantaFit.BuildCalculatedSeries(mantaFit, string.Format("{0} ({1})", equationName, sampleId), !wasAccepted, appearance);
+                        yield return Analysis.MantaFit.BuildCalculatedSeries(mantaFit, string.Format("{0} ({1})", equationName, sampleId), !wasAccepted, appearance);
                     }
                     else
                     {
@@ -765,7 +764,7 @@ namespace AssayPlugIns
                                                   new XAttribute("Name", equationName),
                                                   new XAttribute("Type", "FitLine"),
                                                   appearance,
-                                                  mantaFit.CreateFitLineDataPoints(minX, maxX));
+                                                  mantaFit.CreateFitLineDataPoints(minX, maxX, true));
                     }
 
                     var inputChartDataPoints = forAnalysisControl

@@ -14,7 +14,8 @@ namespace NormeRex.PlugIns
         Advert = 3,
         Success = 4,
         Notice = 5,
-        AdviceFailure = 6
+        AdviceFailure = 6,
+        Critical = 7
     }
 }
 

@@ -1,0 +1,15 @@
+namespace AssayRun
+{
+    // An empty cell of a results table, as the fit plug-ins of 001 (ParallelLine, AntibodyTiters) write for a
+    // parameter of a fit that failed: written from those callers.
+    public partial class ResultEndpointGroup
+    {
+        /// <summary>
+        /// A group reported as an empty text (no value, no replicates).
+        /// </summary>
+        public static ResultEndpointGroup CreateEmptyResult()
+        {
+            return new ResultEndpointGroup(string.Empty);
+        }
+    }
+}

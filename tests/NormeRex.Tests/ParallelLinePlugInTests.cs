@@ -1,0 +1,143 @@
+namespace NormeRex.Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Globalization;
+    using System.IO;
+    using System.Linq;
+    using System.Reflection;
+    using System.Runtime.Remoting.Messaging;
+    using System.Runtime.Remoting.Proxies;
+    using System.Xml.Linq;
+    using NormeRex.PlugIns;
+    using NormeRex.PlugIns.Configuration;
+    using NormeRex.PlugIns.Logging;
+    using Xunit;
+
+    /// <summary>
+    /// 001's ParallelLine plug-in (issue 17, pl001), run as the Analysis program runs it: 028's AnalysisPlugInProxy
+    /// creates the plug-in by its class name, gives it the protocol (with the plug-in's settings) and the run details
+    /// file, and builds the report.
+    /// </summary>
+    public class ParallelLinePlugInTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "ParallelLinePlugInTests_" + Guid.NewGuid().ToString("N"));
+        private readonly List<string> loggedErrors = new List<string>();
+
+        public ParallelLinePlugInTests()
+        {
+            Directory.CreateDirectory(folder);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(folder, true);
+        }
+
+        private static double Signal(double dose, double c)
+        {
+            return 2000 + (100 - 2000) / (1 + Math.Pow(dose / c, 1.5));
+        }
+
+        [Fact]
+        public void ParallelLineFitsTheSampleBesideTheStandardAndReportsItsRelativePotency()
+        {
+            // A 6 x 2 plate: the standard's six doses on row 1, the sample's on row 2; the sample's curve is the
+            // standard's moved to twice the dose (its c doubled), its a, b and d the same.
+            var doses = new[] { 1.0, 3, 9, 27, 81, 243 };
+            var readings = string.Join(" ", doses.Select(x => Signal(x, 10).ToString("R", CultureInfo.InvariantCulture)))
+                + "\n" + string.Join(" ", doses.Select(x => Signal(x, 20).ToString("R", CultureInfo.InvariantCulture)));
+            var layout = string.Join(",", Enumerable.Repeat("2,1", 6).Concat(Enumerable.Repeat("5,1", 6)));
+            var runDetails = $@"<AssayRunDetails>
+  <Assay ArrayTransNums='1,2,3'>
+    <UserData>
+      <RawData IsGridMode='true' NumPlates='1'><Contents>{readings}</Contents></RawData>
+      <Layout IsMultiple='false' Type='Default'><Data>{layout}</Data></Layout>
+      <TableData>1,3,9,27,81,243</TableData><TableData>Sample A</TableData><TableData>20</TableData>
+    </UserData>
+  </Assay>
+</AssayRunDetails>";
+            // The protocol's layout lists every sample type the plug-ins order their groups by.
+            var ids = Enumerable.Range(0, 20).Select(i => i * 100).Concat(new[] { 6464, 27, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15 });
+            var names = new Dictionary<int, string> { { 1, "Unused" }, { 2, "Standard" }, { 3, "Blank" }, { 4, "Control" }, { 5, "Unknown" } };
+            var types = string.Concat(ids.Select(id => $"<SampleType Id='{id}' Name='{(names.TryGetValue(id, out var name) ? name : "Type" + id)}' Colour='White' />"));
+            var assay = $"<assay><Layouts Width='6' Height='2'><SampleTypes>{types}</SampleTypes></Layouts>"
+                + "<PlugIn Type='ParallelLine'><ParallelLine xmlns='http://www.normerex/plugins'>"
+                + "<Acceptance PercentageRange='20'></Acceptance><Method Fit='4PL' /></ParallelLine></PlugIn></assay>";
+
+            var report = RunPlugIn("AssayPlugIns.ParallelLine", assay, runDetails, out bool built);
+
+            // The chart overlays the two fits (each with its points); the group table gives each fit's parameters
+            // and the sample's potency relative to the standard: 2, its curve at twice the dose, parallel (its a, b
+            // and d within 20% of the standard's), so it passes.
+            Assert.True(built);
+            Assert.Equal(new[] { "Chart", "Text", "GroupTable" }, report.Root.Elements().Select(e => e.Name.LocalName));
+            Assert.Equal(2, report.Root.Element("Chart").Element("Data").Elements("Series").Count(x => (string)x.Attribute("Type") == "FitLine"));
+            Assert.Equal("Acceptance Criteria Range: 20%", report.Root.Element("Text").Value);
+            var rows = report.Root.Element("GroupTable").Elements("Row").Select(r => r.Elements("Col").Select(c => c.Value).ToList()).ToList();
+            Assert.Equal(2, rows.Count);
+            Assert.Equal(new[] { "-", "2" }, rows.Select(r => r.Last()).OrderBy(x => x));
+            Assert.Contains(rows, r => r[7] == "PASS - IC50 = 20");
+        }
+
+        private XDocument RunPlugIn(string className, string assayXml, string runDetailsXml, out bool built, bool logAdvice = false)
+        {
+            var runDetailsPath = Path.Combine(folder, "run.assayRunDetails.xml");
+            File.WriteAllText(runDetailsPath, runDetailsXml);
+            var reportPath = Path.Combine(folder, "run.Report.xml");
+
+            var container = new DependencyContainer();
+            container.RegisterInstance(Fake<INormeRexDesktopLocations>(("get_PluginsFolder", _ => folder)));
+            container.RegisterInstance<IPlugInFactory>(new NormeRex.Factory.PlugInFactory());
+            container.RegisterInstance(Fake<ILog>(("Error", args => { loggedErrors.Add((string)args[0]); return null; })));
+            container.RegisterInstance(Fake<IAnalysisSaamService>());
+
+            var proxyType = typeof(AssayPlugIns.Analysis.AnalysisPlugInBase).Assembly.GetType("ImportWizard.AnalysisPlugInProxy", true);
+            var proxy = Activator.CreateInstance(proxyType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { container }, CultureInfo.InvariantCulture);
+            Invoke(proxy, "InitializePlugIn", typeof(AssayPlugIns.Analysis.AnalysisPlugInBase).Assembly.Location, className);
+            Invoke(proxy, "ConfigureAssay", assayXml, runDetailsPath, new Dictionary<string, string>());
+            built = (bool)Invoke(proxy, "BuildReport", reportPath);
+            if (!built || logAdvice)
+                Invoke(proxy, "LogAdvice");
+            return File.Exists(reportPath) ? XDocument.Load(reportPath) : null;
+        }
+
+        private static object Invoke(object target, string method, params object[] args)
+        {
+            try
+            {
+                return target.GetType().GetMethod(method).Invoke(target, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                throw e.InnerException;
+            }
+        }
+
+        private static T Fake<T>(params (string Method, Func<object[], object> Answer)[] answers)
+        {
+            return (T)new FakeProxy(typeof(T), answers.ToDictionary(a => a.Method, a => a.Answer)).GetTransparentProxy();
+        }
+
+        private class FakeProxy : RealProxy
+        {
+            private readonly Dictionary<string, Func<object[], object>> answers;
+
+            public FakeProxy(Type type, Dictionary<string, Func<object[], object>> answers) : base(type)
+            {
+                this.answers = answers;
+            }
+
+            public override IMessage Invoke(IMessage message)
+            {
+                var call = (IMethodCallMessage)message;
+                var method = (MethodInfo)call.MethodBase;
+                var args = call.Args.ToArray();
+                var result = answers.TryGetValue(method.Name, out var answer)
+                    ? answer(args)
+                    : method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+                return new ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
+            }
+        }
+    }
+}
