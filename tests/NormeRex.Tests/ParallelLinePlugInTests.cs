@@ -75,9 +75,10 @@ namespace NormeRex.Tests
             Assert.Equal(2, report.Root.Element("Chart").Element("Data").Elements("Series").Count(x => (string)x.Attribute("Type") == "FitLine"));
             Assert.Equal("Acceptance Criteria Range: 20%", report.Root.Element("Text").Value);
             var rows = report.Root.Element("GroupTable").Elements("Row").Select(r => r.Elements("Col").Select(c => c.Value).ToList()).ToList();
-            Assert.Equal(2, rows.Count);
-            Assert.Equal(new[] { "-", "2" }, rows.Select(r => r.Last()).OrderBy(x => x));
-            Assert.Contains(rows, r => r[7] == "PASS - IC50 = 20");
+            // A row a fit, named by its group: the standard's first (no potency of its own), then the sample's.
+            Assert.Equal(new[] { "Standard", "Unknown" }, rows.Select(r => r[1]));
+            Assert.Equal(new[] { "-", "2" }, rows.Select(r => r.Last()));
+            Assert.Equal("PASS - IC50 = 20", rows[1][7]);
         }
 
         private XDocument RunPlugIn(string className, string assayXml, string runDetailsXml, out bool built, bool logAdvice = false)

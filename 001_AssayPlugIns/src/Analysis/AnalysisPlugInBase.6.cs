@@ -575,13 +575,19 @@ namespace AssayPlugIns.Analysis
             double footnoteRowHeight = 0, AttributesForRow attributesForRow = null, bool includePCV = true, List<int> validationTypes = null)
         {
             var typesToShow = typesToIncludeInReport ?? validationTypes;
-            var lookUp = BuildIncludedRowToMatrixRowLookUp(typesToShow, plateNum);
-            var sampleGroups = GetSampleGroups(plateNum, typesToShow).ToArray();
+            // The groups of the types given stand type by type in the order the types are given (a plug-in fills
+            // its result rows so: ParallelLine the standard's before the samples'), each type's groups in number order.
+            var allGroups = GetSampleGroups(plateNum).ToList();
+            var sampleGroups = InTypeOrder(typesToShow, types => GetSampleGroups(plateNum, types)).ToArray();
+            var lookUp = sampleGroups.Select(g => allGroups.FindIndex(x => x.Item1.Id == g.Item1.Id && x.Item2 == g.Item2)).ToList();
+            // A matrix filled for all the plate's groups (the raw readings; the validation's matrices) is read at the
+            // group's place among them, one filled for the groups shown (a fit's results) at the row.
+            Func<Matrix, List<int>> lookUpOf = m => typesToIncludeInReport == null || (m.Count == allGroups.Count && m.Count != sampleGroups.Length) ? lookUp : null;
             var matrices = results.Matrices.Where(m => m.Include && !(m.ExcludeIfEmpty && m.All(g => !g.HasEndpoint))).ToArray();
             bool showReplicates = !results.AreAllGroupsSinglet;
-            var positions = results.IncludePositions ? GetPositionsAsCsvList(typesToShow, results, plateNum) : null;
+            var positions = results.IncludePositions ? InTypeOrder(typesToShow, types => GetPositionsAsCsvList(types, results, plateNum)).ToList() : null;
             var dilutionFactors = results.IncludeColumnForDilutionFactors && results.TransNumDilutionFactors != -1
-                ? GetDilutionFactorsAsString(plateNum, results.TransNumDilutionFactors, UNKNOWN, typesToShow).ToArray()
+                ? InTypeOrder(typesToShow, types => GetDilutionFactorsAsString(plateNum, results.TransNumDilutionFactors, UNKNOWN, types)).ToArray()
                 : null;
             bool dilutionColumn = dilutionFactors != null || results.IncludeEmptyColumnForDilutionFactors;
 
@@ -604,7 +610,7 @@ namespace AssayPlugIns.Analysis
                     ReportElementHelpers.NewColsSampleName(results.IncludeSampleIcon, GetSampleName(sampleGroup.Item1, sampleGroup.Item2, plateNum), ConvertHtmlColourStringToColourName(sampleGroup.Item1.Colour)),
                     positions == null ? null : ReportElementHelpers.NewCol(positions[row]),
                     dilutionColumn ? ReportElementHelpers.NewCol(dilutionFactors == null ? "" : dilutionFactors[row]) : null,
-                    matrices.Select(m => MatrixRowCols(GetResultEndpointGroup(m, lookUp?.ToList(), row), m, showReplicates, includePCV && matrices.First() == m, numberFormattingOptionsPCV))));
+                    matrices.Select(m => MatrixRowCols(GetResultEndpointGroup(m, lookUpOf(m), row), m, showReplicates, includePCV && matrices.First() == m, numberFormattingOptionsPCV))));
             }
 
             yield return new XElement("GroupTable",
@@ -617,6 +623,14 @@ namespace AssayPlugIns.Analysis
 
             if (!string.IsNullOrEmpty(footnote))
                 yield return ReportElementHelpers.NewTextElement("Footnote", footnote, 0, true, footnoteRowHeight, targetSheetName);
+        }
+
+        /// <summary>
+        /// What a method gives for the types given, type by type in their order (for all types when none are given).
+        /// </summary>
+        static IEnumerable<T> InTypeOrder<T>(List<int> types, Func<List<int>, IEnumerable<T>> ofTypes)
+        {
+            return types == null ? ofTypes(null) : types.Distinct().SelectMany(type => ofTypes(new List<int> { type }));
         }
 
         static IEnumerable<XElement> MatrixHeaderCols(Matrix matrix, bool showReplicates, bool includePCV)
