@@ -11,7 +11,10 @@ namespace Charting
 }
 namespace Charting
 {
-    // The editor's holder (EditorHolder, of 190's MeasurementsEditor, which is not in: README) is dropped; nothing reads it.
+    internal sealed class EditorHolder
+    {
+        internal static NormeRex.Desktop.MeasurementsEditor.MeasurementsEditor Editor;
+    }
     internal sealed class TextHolder
     {
         internal static string Text;

@@ -7,7 +7,7 @@ using NormeRex.Data.Xml;
 
 namespace NormeRex.Desktop.LayoutGrid.LayoutGridManagement.Models
 {
-    public static class GridContentSizeExtensions
+    public static partial class GridContentSizeExtensions
     {
         public static int CalcMatricesMaxWidth<T>(this IEnumerable<Matrix3D<T>> matrices)
         {

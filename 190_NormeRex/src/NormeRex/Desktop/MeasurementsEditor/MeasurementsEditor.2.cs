@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 
 using Syncfusion.Windows.Controls.Grid;
+using Syncfusion.Windows.Tools.Controls;
 
 using NormeRex.Common;
 using NormeRex.Data;
@@ -22,7 +23,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
         // Private methods
         void BindChartTemplateParts()
         {
-            fieldTabItem = GetTemplateChild("KineticGridTab") as TabItem;
+            fieldTabItem = GetTemplateChild("KineticGridTab") as TabItemExt;
 
             kineticViewPanel = GetTemplateChild("KineticViewPanel") as Panel;
 
@@ -65,7 +66,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
 
         void BindMetaTemplateParts()
         {
-            padTabItem = GetTemplateChild("MetaTab") as TabItem;
+            padTabItem = GetTemplateChild("MetaTab") as TabItemExt;
 
             UpdateMetaTabVisibility();
 
@@ -76,7 +77,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
 
         void BindSourceTemplateParts()
         {
-            chartTabItem = GetTemplateChild("SourceTab") as TabItem;
+            chartTabItem = GetTemplateChild("SourceTab") as TabItemExt;
 
             UpdateSourceTabVisibility();
 
@@ -106,7 +107,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
 
         void BindContainerIdsTemplateParts()
         {
-            sourceTabItem = GetTemplateChild("ContainerIDsTab") as TabItem;
+            sourceTabItem = GetTemplateChild("ContainerIDsTab") as TabItemExt;
 
             UpdateContainerIdsTabVisibility();
 

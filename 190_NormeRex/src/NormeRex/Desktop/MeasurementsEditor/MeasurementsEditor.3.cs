@@ -127,7 +127,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
                 // The workbook view is locked while its workbook and active sheet are replaced.
                 using (WorkbookLocker.Lock(workbookView))
                 {
-                    var workbookSet = Factory.GetWorkbook(MeasurementsSource, CultureInfo.CurrentCulture);
+                    var workbookSet = SpreadsheetGear.Factory.GetWorkbook(MeasurementsSource, CultureInfo.CurrentCulture);
                     // Sheet tabs are shown only when the workbook has more than one worksheet.
                     workbookSet.WindowInfo.DisplayWorkbookTabs = workbookSet.Worksheets.Count > 1;
                     workbookView.ActiveWorkbook = workbookSet;
@@ -172,7 +172,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
 
         private void InvokeChartRefresh()
         {
-            InvokeOnDispatcher(RefreshChart);
+            InvokeOnDispatcher(RunLoader);
         }
 
         private bool EnsureChartAdded()
@@ -196,7 +196,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
             if (chartControl != null)
                 return chartControl;
 
-            chartControl = Container.Resolve<AnalysisControl>();
+            chartControl = Container.Resolve<NormeRex.Desktop.AnalysisControls.AnalysisControl>();
             chartControl.Container = Container;
             chartControl.BorderThickness = new Thickness(1);
             chartControl.ShowPropertiesButtonVisibility = Visibility.Collapsed;
@@ -250,7 +250,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
             if (SelectedTabIndex != 3)
                 return;
             rowVisibility[3] = false;
-            await OnChartTabMatrixComboSelectionChanged();
+            OnMatrixComboSelectionChanged(sender, e);
         }
 
         private void UpdateContainerHeaders()
@@ -301,8 +301,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
             string format = ContainerNamingHelper.GetContainerName(isPlexContainer, isRack);
             // The ID list is resized to the container count, padding with the container name and a
             // number from the format string, so each container gets exactly one item.
-            return (ContainerIDs ?? Enumerable.Empty<string>())
-                .Resize(containersBase.NumContainers, string.Format("{0} {{1}}", format))
+            return CollectionExtensions.Resize(ContainerIDs ?? Enumerable.Empty<string>(), containersBase.NumContainers, string.Format("{0} {{1}}", format))
                 .Select((s, i) => new IndexedItem(i, s))
                 .ToList();
         }
@@ -370,7 +369,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
         {
             int selectedContainerIndex = containerIndex < 0 ? 0 : containerIndex;
             int selectedMatrixIndex = matrixIndex < 0 ? 0 : matrixIndex;
-            if (SupportedMeasurements.Matrices[selectedMatrixIndex].Type == MatrixType.Unsupported)
+            if (SupportedMeasurements.Matrices[selectedMatrixIndex].Type == MatrixType.NotUsed)
             {
                 throw new ArgumentException("Unsupported type of matrix");
             }
@@ -385,21 +384,21 @@ namespace NormeRex.Desktop.MeasurementsEditor
             var chartInfo = new ChartType
             {
                 Id = "Chart1",
-                Type = ChartTypeType.Scatter,
+                Type = ChartTypeType.ScatterXY,
                 LegendShow = false,
                 TagKey = IsPreviewLayout ? "Position" : "Group,Position",
-                TagSelection = TagSelection.Dynamic,
+                TagSelection = TagSelection.Multi,
                 Axis = new List<ChartTypeAxis>
                 {
                     new ChartTypeAxis
                     {
                         Id = ChartTypeAxisID.X,
-                        Type = ChartTypeAxisType.Primary,
+                        Type = ChartTypeAxisType.Lin,
                         Title = title,
                         NumberType =
-                            SupportedMeasurements.Matrices[selectedMatrixIndex]?.XAxisType == AxisType.Temporal
-                                ? ChartTypeAxisNumberType.Temporal
-                                : ChartTypeAxisNumberType.Numerical,
+                            SupportedMeasurements.Matrices[selectedMatrixIndex]?.XAxisType == AxisType.Time
+                                ? ChartTypeAxisNumberType.Time
+                                : ChartTypeAxisNumberType.Numeric,
                         NumberTypeSpecified = true,
                         TimeKineticScaleType = (TimeKineticScaleType) (matrixScale ?? MatrixXAxisTimeViewType.Seconds),
                         TimeKineticScaleTypeSpecified = true
@@ -407,17 +406,17 @@ namespace NormeRex.Desktop.MeasurementsEditor
                     new ChartTypeAxis
                     {
                         Id = ChartTypeAxisID.Y,
-                        Type = ChartTypeAxisType.Primary,
+                        Type = ChartTypeAxisType.Lin,
                         Title = yAxisTitle
                     }
                 }.ToArray(),
-                Data = GetChartDataProvider().GetChartData(selectedContainerIndex, selectedMatrixIndex)
+                Data = CreateViewModel().BuildChart(selectedContainerIndex, selectedMatrixIndex)
             };
             // The built chart info is only handed over on the dispatcher thread, so this method
             // may be called from a worker thread.
             Action updateChartCallback = () =>
             {
-                _mychartInfo = chartInfo;
+                chartControl?.InitializeFromChart(chartInfo);
             };
             InvokeOnDispatcher(updateChartCallback);
         }
@@ -479,7 +478,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
             matrices = null;
             try
             {
-                var dataPointReferences = sourceData.CreateDataPointReferences();
+                var dataPointReferences = PositionHelpers.CreateDataPointReferences(sourceData);
                 // The parser culture override is set only for this parse and always reset in the
                 // finally block, even when parsing throws.
                 PmcExtensions.SetParserLocalCultureOverride(cultureInfo);

@@ -15,26 +15,26 @@ namespace NormeRex.Desktop.MeasurementsEditor
         #region Managed Resources
         void SetVisualProperties()
         {
-            if (textBox != null)
+            if (padViewTextBox != null)
             {
-                textBox.IsReadOnly = PadViewIsReadOnly;
+                padViewTextBox.IsReadOnly = PadViewIsReadOnly;
             }
 
-            if (buttonsGrid != null)
+            if (padViewButtonsGrid != null)
             {
-                buttonsGrid.Visibility = PadViewIsReadOnly ? Visibility.Collapsed : Visibility.Visible;
+                padViewButtonsGrid.Visibility = PadViewIsReadOnly ? Visibility.Collapsed : Visibility.Visible;
             }
 
-            if (_layoutGridView != null)
-                _layoutGridView.IsEnabled = (!PadViewIsReadOnly && !IsReadOnly);
+            if (gridView != null)
+                gridView.IsEnabled = (!PadViewIsReadOnly && !IsReadOnly);
 
-            if (containerMetaDataView != null)
-                containerMetaDataView.IsEnabled = (!IsReadOnly && !IsFieldDataReadOnly);
+            if (dataFieldEditor != null)
+                dataFieldEditor.IsEnabled = (!IsReadOnly && !IsFieldDataReadOnly);
         }
 
         ChartBuilder CreateViewModel()
         {
-            return new ChartBuilder(new ChartSeriesBuilder(layoutSequence, IsPreviewLayout, Containers, SampleNames, Flags), Containers);
+            return new ChartBuilder(new ChartSeriesBuilder(layout, IsPreviewLayout, Containers, SampleNames, Flags), Containers);
         }
 
         void RunOnUiThread(Action action)
@@ -68,12 +68,12 @@ namespace NormeRex.Desktop.MeasurementsEditor
 
         async Task ReloadAsync()
         {
-            if (tabControl == null) return;
+            if (mainTabControl == null) return;
             // A hidden editor loads nothing and sets no flag, so the tab still loads once it
             // becomes visible.
             if (!IsVisibleInWindow()) return;
 
-            var selectedIndex = ((Selector)tabControl).SelectedIndex;
+            var selectedIndex = ((Selector)mainTabControl).SelectedIndex;
             // Each tab index loads once. A true entry means that tab is already filled, so
             // selecting it again does nothing until the entry is reset to false.
             if (rowVisibility.ContainsKey(selectedIndex) && rowVisibility[selectedIndex]) return;
@@ -86,18 +86,18 @@ namespace NormeRex.Desktop.MeasurementsEditor
                 case 1:
                     UpdateContainerVisibility();
                     UpdateFieldPanelVisibility();
-                    await InitializeAsync();
+                    await MeasurementsLayoutChanged();
                     break;
                 case 2:
                     UpdateContainerVisibility();
-                    await RedrawFieldLayoutAsync();
+                    await LayoutChanged();
                     break;
                 case 3:
                     UpdateContainerVisibility();
                     ReloadChartTabIfSelected();
                     break;
                 case 4:
-                    await ProcessAsync();
+                    await CacheMeta();
                     break;
                 case 5:
                     LoadMeasurementsSource();
@@ -140,11 +140,11 @@ namespace NormeRex.Desktop.MeasurementsEditor
 
         public void Dispose()
         {
-            DataContext = ObjectHolder.Value;
-            delayComputeOperationChart.Elapsed -= OnPadTextChanged;
-            _checkToSaveTimer.Stop();
-            tabControl?.Dispose();
-            ((VisualContainer)measurementsGrid)?.Dispose();
+            DataContext = ObjectHolder.Item;
+            delayEngine.Elapsed -= OnPadTextChanged;
+            autoRefreshTimer.Stop();
+            mainTabControl?.Dispose();
+            (kineticGrid as IDisposable)?.Dispose();
             if (chartControl != null)
             {
                 // Handlers are detached before disposal so the chart holds no references back to
@@ -153,15 +153,15 @@ namespace NormeRex.Desktop.MeasurementsEditor
                 chartControl.ScaleChanged -= OnChartScaleChanged;
                 chartControl.Dispose();
             }
-            if (sourceWorkbook != null)
+            if (workbookView != null)
             {
-                sourceWorkbook.ShowError -= SourceWorkbookOnShowError;
-                sourceWorkbook.ActiveTabChanged -= SourceWorkbookOnActiveTabChanged;
-                sourceWorkbook.Dispose();
+                workbookView.ShowError -= SourceWorkbookOnShowError;
+                workbookView.ActiveTabChanged -= SourceWorkbookOnActiveTabChanged;
+                workbookView.Dispose();
             }
-            ((IDisposable)_layoutGridView)?.Dispose();
-            ((IDisposable)containerMetaDataView)?.Dispose();
-            delayComputeOperationChart?.Dispose();
+            ((IDisposable)gridView)?.Dispose();
+            ((IDisposable)dataFieldEditor)?.Dispose();
+            delayEngine?.Dispose();
             GC.Collect();
         }
 

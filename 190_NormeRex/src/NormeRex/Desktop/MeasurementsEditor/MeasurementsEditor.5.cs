@@ -42,7 +42,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
       // Null containers give -1 positions to the layout sequence.
       self.layout = LayoutDetailsExtensions.ToLayoutSequence(self.Layout, (e.NewValue as Containers<double>)?.NumPositions ?? -1);
 
-      await self.InitializeAsync2();
+      await self.InitializeAsync();
       self.UpdateContainerVisibility();
     }
 
@@ -66,7 +66,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
     #region Template Methods
     public override async void OnApplyTemplate()
     {
-      BindGridViewTemplateParts();
+      base.OnApplyTemplate();
       RegisterClipboardCommands();
       BindTabControl();
       BindPadView();
@@ -79,8 +79,8 @@ namespace NormeRex.Desktop.MeasurementsEditor
 
       // Every template part is bound before initialization, which runs before
       // CompleteTemplateBinding.
-      await InitializeAsync2();
-      CompleteTemplateBinding();
+      await InitializeAsync();
+      SetVisualProperties();
     }
     #endregion
 
@@ -123,7 +123,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
         if (!matrixFilter(matrix.Type))
           continue;
 
-        var measuredVariableName = InfoConstants.Undefined;
+        var measuredVariableName = NormeRex.Data.Helpers.MatrixConstants.NotSpecifiedMatrixName;
         // When there are fewer names than matrices, the remaining items keep Undefined. A null
         // name entry falls through to the matrix name.
         if (containers.NamesOfMatrices.Count > index)

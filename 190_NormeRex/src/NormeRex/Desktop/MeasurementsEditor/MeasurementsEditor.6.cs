@@ -25,7 +25,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
             // Hides the cached sections tied to the old layout so InitializeAsync2 rebuilds them
             // instead of showing stale rows.
             editor.rowVisibility[1] = editor.rowVisibility[3] = editor.rowVisibility[2] = false;
-            await editor.InitializeAsync2();
+            await editor.InitializeAsync();
         }
 
         internal static async void OnLayoutDetailsPropertyChanged(DependencyObject oChanged, DependencyPropertyChangedEventArgs e)
@@ -89,7 +89,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
             await editor.ReloadAsync();
         }
 
-        private async void OnFieldsApply(object oSender)
+        private async void OnFieldTabPlateComboSelectionChanged(object oSender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
             if (isPreviewing)
                 return;
@@ -106,7 +106,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
             await ReloadAsync();
         }
 
-        private async void OnPlateApply(object oSender)
+        private async void OnPlateTabMatrixComboSelectionChanged(object oSender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
             if (isSelectionSyncing)
                 return;
@@ -121,7 +121,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
             await ReloadAsync();
         }
 
-        private async void OnLayoutDetailsApply(object oSender)
+        private async void OnPlateTabPlateComboSelectionChanged(object oSender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
             if (isChartRefreshing)
                 return;

@@ -16,7 +16,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
         {
             var editor = (MeasurementsEditor)control;
             editor.rowVisibility[6] = editor.rowVisibility[1] = false;
-            await editor.InitializeAsync2();
+            await editor.InitializeAsync();
             editor.UpdateContainerHeaders();
             editor.UpdateRowLabelText();
             editor.UpdateChartHeader();
@@ -61,7 +61,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
         {
             using (await ProgressNotification.RunAsync(true))
             {
-                RunOnDispatcher(RedrawFieldLayout);
+                RunOnUiThread(RedrawFieldLayout);
                 GC.Collect();
             }
         }
@@ -70,7 +70,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
         {
             using (await ProgressNotification.RunAsync(true))
             {
-                RunOnDispatcher(RedrawMeasurementsLayout);
+                RunOnUiThread(RedrawMeasurementsLayout);
                 GC.Collect();
             }
         }

@@ -31,7 +31,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
                     kineticGrid.UpdateMetaGrid(Meta);
                     // Null Meta yields null MetaCells; values become strings via interpolation,
                     // null values becoming empty.
-                    MetaCells = Meta?.Select(t => new Tuple<string, string>(t.Key, $"{t.Value}")).ToList();
+                    MetaCells = Meta?.Select(t => new Tuple<string, string>(t.LongName, $"{t.Value}")).ToList();
                 }
 
                 // Marks section 4 loaded only after the fill completes; a throw inside the block

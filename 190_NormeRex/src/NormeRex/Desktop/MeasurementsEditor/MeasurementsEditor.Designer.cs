@@ -142,7 +142,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
 				new System.Windows.PropertyMetadata(false));
 			SampleNamesProperty = System.Windows.DependencyProperty.Register(
 				"SampleNames", 
-				typeof(SampleDataCollection), 
+				typeof(NormeRex.Data.Assays.SampleDataCollection), 
 				typeof(MeasurementsEditor), 
 				new System.Windows.PropertyMetadata(null, OnSampleNamesChanged));
 			IsMultiplePlateAllowedProperty = System.Windows.DependencyProperty.Register(
@@ -154,42 +154,42 @@ namespace NormeRex.Desktop.MeasurementsEditor
 				"IsMultiplePlateView", 
 				typeof(bool), 
 				typeof(MeasurementsEditor), 
-				new System.Windows.PropertyMetadata(false, OnIsMultiplePlateViewChanged));
+				new System.Windows.PropertyMetadata(false, OnContainersPropertyChanged));
 			IsMultipleFieldPlateViewProperty = System.Windows.DependencyProperty.Register(
 				"IsMultipleFieldPlateView", 
 				typeof(bool), 
 				typeof(MeasurementsEditor), 
-				new System.Windows.PropertyMetadata(false, OnIsMultipleFieldPlateViewChanged));
+				new System.Windows.PropertyMetadata(false, OnLayoutDetailsPropertyChanged));
 			SupportedMeasurementsProperty = System.Windows.DependencyProperty.Register(
 				"SupportedMeasurements", 
-				typeof(IEnumerable<NormeRex.Data.Pmc.Measurement>), 
+				typeof(NormeRex.Data.SupportedMeasurements), 
 				typeof(MeasurementsEditor), 
-				new System.Windows.PropertyMetadata(null, OnSupportedMeasurementsChanged));
+				new System.Windows.PropertyMetadata(null, (d, e) => InitializeEditor(d)));
 			LayoutProperty = System.Windows.DependencyProperty.Register(
 				"Layout", 
 				typeof(NormeRex.Data.Layout.LayoutDetails.BaseLayout), 
 				typeof(MeasurementsEditor), 
-				new System.Windows.PropertyMetadata(null, OnLayoutPropertyChanged));
+				new System.Windows.PropertyMetadata(null, OnPlateLayoutPropertyChanged));
 			ContainersProperty = System.Windows.DependencyProperty.Register(
 				"Containers",
-				typeof(IReadOnlyList<NormeRex.Data.Pmc.Container>), 
+				typeof(NormeRex.Data.Pmc.Containers<double>), 
 				typeof(MeasurementsEditor), 
-				new System.Windows.PropertyMetadata(null, OnContainersPropertyChanged));
+				new System.Windows.PropertyMetadata(null, OnContainersChanged));
 			FieldContainersProperty = System.Windows.DependencyProperty.Register(
 				"FieldContainers",
-				typeof(IReadOnlyList<NormeRex.Data.Pmc.FieldContainer>), 
+				typeof(NormeRex.Data.Pmc.FieldContainers), 
 				typeof(MeasurementsEditor), 
-				new System.Windows.PropertyMetadata(null, OnFieldContainersPropertyChanged));
+				new System.Windows.PropertyMetadata(null, OnFieldContainersChanged));
 			SelectedFieldContainerIndexesProperty = System.Windows.DependencyProperty.Register(
 				"SelectedFieldContainerIndexes",
-				typeof(IReadOnlyList<int>), 
+				typeof(List<uint>), 
 				typeof(MeasurementsEditor), 
-				new System.Windows.PropertyMetadata(SelectedIndexChangedCallback));
+				new System.Windows.PropertyMetadata(OnWellMeasurementsPropertyChanged));
 			IsFieldDataReadOnlyProperty = System.Windows.DependencyProperty.Register(
 				"IsFieldDataReadOnly",
 				typeof(bool), 
 				typeof(MeasurementsEditor), 
-				new System.Windows.PropertyMetadata(false, IsFieldDataReadOnlyChangedCallback));
+				new System.Windows.PropertyMetadata(false, OnFieldDataReadOnlyChanged));
 			IsPadDataReadOnlyProperty = System.Windows.DependencyProperty.Register(
 				"IsPadDataReadOnly",
 				typeof(bool), 
@@ -226,9 +226,9 @@ namespace NormeRex.Desktop.MeasurementsEditor
 				typeof(MeasurementsEditor), 
 				new System.Windows.PropertyMetadata(-1, OnSelectedTabIndexPropertyChanged));
 			MetaProperty = System.Windows.DependencyProperty.Register("Meta", 
-				typeof(IEnumerable<MetaData>), 
+				typeof(IEnumerable<NormeRex.PlugIns.ImportMethod.MetaData>), 
 				typeof(MeasurementsEditor), 
-				new System.Windows.PropertyMetadata(null, MetaChangedCallback));
+				new System.Windows.PropertyMetadata(null, OnMetaChanged));
 			DataFontFamilyProperty = System.Windows.DependencyProperty.Register(
 				"DataFontFamily", 
 				typeof(System.Windows.Media.FontFamily), 
@@ -253,7 +253,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
 				"MeasurementsSource", 
 				typeof(string), 
 				typeof(MeasurementsEditor), 
-				new System.Windows.PropertyMetadata(string.Empty, OnMeasurementsSourcePropertyChanged));
+				new System.Windows.PropertyMetadata(string.Empty, OnWellMeasurementsResetPropertyChanged));
 			IsContainerIDsTabAllowedProperty = System.Windows.DependencyProperty.Register(
 				"IsContainerIDsTabAllowed", 
 				typeof(bool), 
@@ -281,7 +281,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
 				new System.Windows.PropertyMetadata(false, OnIsDataFieldTabAllowedPropertyChanged));
 			EndEventExecutorProperty = System.Windows.DependencyProperty.Register(
 				"EndEventExecutor", 
-				typeof(System.Action<NormeRex.Data.Pmc.FlagReference>),
+				typeof(NormeRex.Common.Desktop.ApplicationHelpers.InnerEventExecutor),
 				typeof(MeasurementsEditor),
 				new System.Windows.PropertyMetadata(null, EndEventExecutorChanged));
 			CellsProperty = System.Windows.DependencyProperty.Register(
@@ -296,7 +296,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
 				new System.Windows.PropertyMetadata(new List<System.Tuple<object, System.Drawing.Color, int, int, string, bool>>()));
 			MetaCellsProperty = System.Windows.DependencyProperty.Register(
 				"MetaCells",
-				typeof(IReadOnlyList<System.String>),
+				typeof(List<System.Tuple<string, string>>),
 				typeof(MeasurementsEditor),
 				new System.Windows.PropertyMetadata((object)null));
 			System.Windows.FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(typeof(MeasurementsEditor), new System.Windows.FrameworkPropertyMetadata(typeof(MeasurementsEditor)));
@@ -313,12 +313,12 @@ namespace NormeRex.Desktop.MeasurementsEditor
 			autoRefreshTimer = new System.Windows.Threading.DispatcherTimer(
 				System.TimeSpan.FromMilliseconds(200d),
 				System.Windows.Threading.DispatcherPriority.ContextIdle,
-				OnAutoRefreshElapsed,
+				OnAutoRefreshTimerTick,
 				Dispatcher);
 		}
 		private NormeRex.Data.Persistence.ExportType ExportType {
 			get {
-				return NormeRex.Data.Persistence.ExportType.Measurements;
+				return NormeRex.Data.Persistence.ExportType.LocalCultureFormatted;
 			}
 		}
 	}

@@ -166,7 +166,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
         }
 
         private static void IsPadDataReadOnlyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
-            => ((MeasurementsEditor)d).UpdatePadViewReadOnlyState();
+            => ((MeasurementsEditor)d).SetVisualProperties();
 
         public bool IsPadDataReadOnly
         {
@@ -199,7 +199,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
         }
 
         private static void IsReadOnlyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
-            => ((MeasurementsEditor)d).UpdatePadViewReadOnlyState();
+            => ((MeasurementsEditor)d).SetVisualProperties();
 
         public bool IsReadOnly
         {

@@ -294,7 +294,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
             // this.
             this.ModifyClickedToggleButton((ToggleButton)sender);
 
-            await this.DisplayLayoutOrChainData();
+            await this.ReloadAsync();
         }
 
         private async void PlateTabLayoutColoringButtonOnIsCheckChanged(object sender, RoutedEventArgs e)
@@ -304,7 +304,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
 
             this.ModifyClickedToggleButton(clickedToggleButton);
 
-            await this.DisplayLayoutOrChainData();
+            await this.ReloadAsync();
         }
 
         /// <summary>
@@ -413,14 +413,14 @@ namespace NormeRex.Desktop.MeasurementsEditor
         {
             this.ModifyClickedToggleButton((ToggleButton)sender);
 
-            await this.DisplayLayoutOrChainData();
+            await this.ReloadAsync();
         }
 
         private async void FieldTabLayoutColoringButtonOnIsCheckChanged(object sender, RoutedEventArgs e)
         {
             this.ModifyClickedToggleButton((ToggleButton)sender);
 
-            await this.DisplayLayoutOrChainData();
+            await this.ReloadAsync();
         }
     }
 }

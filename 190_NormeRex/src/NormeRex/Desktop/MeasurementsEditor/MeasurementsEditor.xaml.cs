@@ -96,7 +96,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
                 }
                 // Any exception here is logged and turned into an empty Pad View text rather than
                 // reaching the caller.
-                return Containers.Format(SupportedMeasurements, IsMultiplePlateView, ExportType1, false);
+                return Containers.Format(SupportedMeasurements, IsMultiplePlateView, ExportType, false);
             }
             catch (Exception e)
             {
@@ -237,7 +237,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
                 // plateSelectedIndex must be a valid index into Matrices when single matrix
                 // editing is on.
                 var matrix = SupportedMeasurements.Matrices[plateSelectedIndex];
-                if (matrix.Type == MatrixType.SingleCell)
+                if (matrix.Type == MatrixType.EndpointContainer)
                 {
                     return;
                 }
@@ -323,7 +323,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
             {
                 IsReadOnly = IsReadOnly,
                 ColorContentCells = isSyncingTabs,
-                LayoutGridMode = isRefreshing ? LayoutGridMode.OptionalDataSelection : LayoutGridMode.InterpretationFull
+                LayoutGridMode = isRefreshing ? LayoutGridMode.List : LayoutGridMode.Grid
             };
             // Matrix headers are shown when forced, when all matrices of a multi-matrix container
             // are shown together, or while refreshing.
@@ -337,7 +337,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
             {
                 IsReadOnly = IsReadOnly || IsFieldDataReadOnly,
                 ColorContentCells = isPadViewLoaded,
-                LayoutGridMode = isLayoutChanging ? LayoutGridMode.OptionalDataSelection : LayoutGridMode.InterpretationFull,
+                LayoutGridMode = isLayoutChanging ? LayoutGridMode.List : LayoutGridMode.Grid,
                 IncludeMatrixHeaders = true
             };
             return layoutGridStyle;
@@ -354,7 +354,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
             // layout remain.
             gridView.Reset();
             gridView.CellValueConverter = new NumericCellValidatorFormatter(
-                SupportedMeasurements.Matrices.Select(item => new MatrixNumericalFormatting(item)).ToArray());
+                SupportedMeasurements.Matrices.Select(item => item.NumericalFormatting).ToArray());
 
             int? selectedMatrixIndex = GetSelectedMatrixIndex();
             var layoutGridStyle = CreateDataStyle(selectedMatrixIndex);
@@ -396,7 +396,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
             }
         }
 
-        private IEnumerable<StringMatrixFormattingType> GetFieldStringFormatting() => SupportedMeasurements.FieldMatrices.Select(m => m.Value.FormatType);
+        private IEnumerable<StringMatrixFormattingType> GetFieldStringFormatting() => SupportedMeasurements.FieldMatrices.Select(m => m.FieldType == MatrixFieldType.Numeric ? StringMatrixFormattingType.Numeric : StringMatrixFormattingType.None);
 
         private void UpdateRowLabelText()
         {
