@@ -230,7 +230,7 @@ namespace AssayPlugIns
                 if (numReplicates == requiredNumReplicatesToPlotOnIndividualSample)
                 {
                     // A series for each sample group
-                    dataPoints = BuildPointsListFromGroup(matrix, (int)SampleGroupType.Concentration, id, transNumForDilutionValues);
+                    dataPoints = BuildPointsListFromGroup(matrix, (int)SampleGroupType.Concentration, id, concentrations, plateNum, true);
                 }
                 else
                 {
@@ -280,7 +280,7 @@ namespace AssayPlugIns
                 // share a colour.
                 ExcelChart.GetNextMarker(markers, out marker, out markerLegend);
 
-                string concentrationId = GetSampleId((int)SampleGroupType.Concentration, id);
+                string concentrationId = GetSampleId((int)SampleGroupType.Concentration, id, plateNum, (int)SampleGroupType.Concentration);
 
                 XElement processedDataAppearance = new XElement("Appearance", new XAttribute("LineColour", marker));
 

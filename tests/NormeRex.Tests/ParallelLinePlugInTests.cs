@@ -15,7 +15,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// 001's ParallelLine plug-in (issue 17, pl001), run as the Analysis program runs it: 028's AnalysisPlugInProxy
+    /// 001's ParallelLine (issue 17, pl001) and AntibodyTiters (pl002) plug-ins, run as the Analysis program runs them: 028's AnalysisPlugInProxy
     /// creates the plug-in by its class name, gives it the protocol (with the plug-in's settings) and the run details
     /// file, and builds the report.
     /// </summary>
@@ -79,6 +79,45 @@ namespace NormeRex.Tests
             Assert.Equal(new[] { "Standard", "Unknown" }, rows.Select(r => r[1]));
             Assert.Equal(new[] { "-", "2" }, rows.Select(r => r.Last()));
             Assert.Equal("PASS - IC50 = 20", rows[1][7]);
+        }
+
+        [Fact]
+        public void AntibodyTitersReadsEachSamplesTiterWhereItsDilutionLineMeetsTheCorrectedSecondaryAntibodyLevel()
+        {
+            // A 6 x 4 plate: the first sample's six dilutions on row 1, the second's in duplicate down rows 2 and 3
+            // (a dilution a column), on row 4 three background wells (50) and three of the secondary antibody and
+            // substrate only (450). The readings fall 800 a tenfold dilution, from 2800 and 3200 at a dilution of 1.
+            var dilutions = new[] { 100.0, 200, 400, 800, 1600, 3200 };
+            Func<double, string> row = top => string.Join(" ", dilutions.Select(x => (top - 800 * Math.Log10(x)).ToString("R", CultureInfo.InvariantCulture)));
+            var readings = row(2800) + "\n" + row(3200) + "\n" + row(3200) + "\n50 50 50 440 450 460";
+            var layout = string.Join(",", Enumerable.Repeat("5,1", 6).Concat(Enumerable.Repeat("5,2", 12))
+                .Concat(Enumerable.Repeat("3,1", 3)).Concat(Enumerable.Repeat("4,1", 3)));
+            var runDetails = $@"<AssayRunDetails>
+  <Assay ArrayTransNums='1,2,3'>
+    <UserData>
+      <RawData IsGridMode='true' NumPlates='1'><Contents>{readings}</Contents></RawData>
+      <Layout IsMultiple='false' Type='Default'><Data>{layout}</Data></Layout>
+      <TableData>{string.Join(",", dilutions)}</TableData><TableData>100</TableData><TableData>3200</TableData>
+    </UserData>
+  </Assay>
+</AssayRunDetails>";
+            var ids = Enumerable.Range(0, 20).Select(i => i * 100).Concat(new[] { 6464, 27, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15 });
+            var names = new Dictionary<int, string> { { 1, "Unused" }, { 2, "Standard" }, { 3, "Blank" }, { 4, "Control" }, { 5, "Unknown" } };
+            var types = string.Concat(ids.Select(id => $"<SampleType Id='{id}' Name='{(names.TryGetValue(id, out var name) ? name : "Type" + id)}' Colour='White' />"));
+            var assay = $"<assay><Layouts Width='6' Height='4'><SampleTypes>{types}</SampleTypes></Layouts></assay>";
+
+            var report = RunPlugIn("AssayPlugIns.AntibodyTiters", assay, runDetails, out bool built);
+
+            // The secondary antibody's level less the background is 400: the first sample's line meets it at a
+            // dilution of 1000, the second's (its duplicates read by their columns) at 10^3.5.
+            Assert.True(built);
+            Assert.Equal("Average Background: 50", report.Root.Elements("Text").First().Value);
+            Assert.Equal("Secondary Antibody Only Average (Corrected): 400", report.Root.Elements("Text").ElementAt(1).Value);
+            Assert.Equal(6, report.Root.Element("Chart").Element("Data").Elements("Series").Count());
+            var rows = report.Root.Element("GroupTable").Elements("Row").Select(r => r.Elements("Col").Select(c => c.Value).ToList()).ToList();
+            // A row a sample: its slope (with the %CV of its one value), intercept, R² and titer.
+            Assert.Equal(new[] { "Unknown1", "-800", "-", "2800", "1", "1000" }, rows[0]);
+            Assert.Equal(new[] { "Unknown2", "-800", "-", "3200", "1", "3162" }, rows[1]);
         }
 
         private XDocument RunPlugIn(string className, string assayXml, string runDetailsXml, out bool built, bool logAdvice = false)

@@ -267,10 +267,7 @@ namespace AssayPlugIns.Analysis
         {
             matrixOutput.Title = ReportElementHelpers.GetTextForRaw("", true);
             matrixOutput.NumberFormattingOptions = NumberFormattingOptions.SigFigs(3);
-            var matrixRaw = new Matrix(matrixOutput.NumColumns) { NumberFormattingOptions = matrixOutput.NumberFormattingOptions };
-            PopulateRawDataEndpointMatrix(matrixRaw, plateNum);
-            PopulateMatrixAsSimpleTransformWithReplicates(matrixRaw, matrixOutput,
-                (sampleType, groupNum, input) => PerformOperationOnReplicate(input, x => CreateTupleForValidResult(x - blankAverage), matrixOutput.NumberFormattingOptions), plateNum);
+            PopulateBackgroundCorrectedMatrix(matrixOutput, blankAverage, plateNum);
             return matrixOutput;
         }
 

@@ -18,6 +18,14 @@ namespace AssayRun
             return QuavaRia.NumberFormattingHelpers.SignificantFigures(value, sigFigures);
         }
 
+        /// <summary>
+        /// The number to the significant figures results take when they are given none (4, as a matrix's).
+        /// </summary>
+        public static string SignificantFigures(this double value)
+        {
+            return SignificantFigures(value, 4);
+        }
+
         public static string Format(double value, NumberFormattingOptions numberFormattingOptions)
         {
             if (double.IsNaN(value) || double.IsInfinity(value))
