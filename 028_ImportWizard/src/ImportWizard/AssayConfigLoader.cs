@@ -87,6 +87,16 @@ namespace ImportWizard
             OriginalProtocolVersion = Parameters.Version;
         }
 
+        /// <summary>
+        /// Reloads the in-memory objects from the protocol now in the package (after its XML was
+        /// rewritten); unlike LoadFromProtocol, OriginalProtocolVersion stays the version first
+        /// opened. The application version is the caller's; the protocol is read as it is.
+        /// </summary>
+        public void Configure(Version appVersion)
+        {
+            AssignLoadedXmlFields(Protocol.AssayXml.OuterXml);
+        }
+
         #endregion
 
         #region Sections

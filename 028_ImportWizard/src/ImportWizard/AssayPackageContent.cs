@@ -95,7 +95,7 @@ namespace ImportWizard
       results = package.Results?.Latest;
       // Reads ReportFilePath, which depends on results, so results must be assigned on the line
       // above first.
-      report = ModelSerializer.DeserializeFile<Report>(ReportFilePath, isHistorical: true);
+      report = ModelSerializer.DeserializeFile<Report>(ReportFilePath);
       resultsFilePath = package.GetResultsFilePath(true);
 
       assay = ModelSerializer.DeserializeString<assay>(package.Protocol.AssayXml.OuterXml);

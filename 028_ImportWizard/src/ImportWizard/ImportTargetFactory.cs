@@ -24,7 +24,7 @@ namespace ImportWizard
             // Indexes are positions in classNames, so its order must match the rows the targets
             // refer to.
             var sampleIndexes =
-                classNames.IndexesWhere(className => className == ClassName.Sample).ToArray();
+                EnumerableExtensions.IndexesWhere(classNames, className => className == ClassName.ExpressionBySampleGroup).ToArray();
             if (sampleIndexes.Any())
             {
                 targets.Add(new SampleGroupImportTargets(sampleIndexes));

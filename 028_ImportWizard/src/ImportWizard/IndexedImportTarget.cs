@@ -1,6 +1,5 @@
 using NormeRex.Data;
 using NormeRex.Data.Import;
-using NormeRex.Data.Measurements;
 using NormeRex.Desktop.DataImport;
 using NormeRex.PlugIns.DataImport;
 
@@ -10,7 +9,7 @@ namespace ImportWizard
 {
     /// <summary>
     /// Wraps a base target as one numbered element of a list, taking measurements, priority and
-    /// known type from the base and reporting its own data type as LIST.
+    /// known type from the base and reporting its own data type as a text list.
     /// </summary>
     internal class IndexedImportTarget : ISelectableImportTarget
     {
@@ -33,7 +32,7 @@ namespace ImportWizard
 
         public string ImportTargetName => _importTargetName;
 
-        public DataType DataType => DataType.LIST;
+        public DataType DataType => DataType.ListText;
 
         public SupportedMeasurements Measurements => BaseTarget.Measurements;
 

@@ -22,7 +22,7 @@ namespace ImportWizard
 
         public string ImportTargetName => "Expression By Sample Group";
         
-        public NormeRex.Data.Import.DataType DataType => NormeRex.Data.Import.DataType.Expression;
+        public NormeRex.Data.DataType DataType => NormeRex.Data.DataType.ListText;
 
         public int Priority => 0;
         
@@ -36,7 +36,7 @@ namespace ImportWizard
         {
             // Names are numbered from 1, e.g. the third group gets "3." followed by the
             // group-table display name.
-            var name = $"{order+1}. {NormeRex.Data.MatrixTransform.TransformsInformation.DictionaryInfo[NormeRex.Data.Xml.ClassName.T7_GroupTable].DisplayName}";
+            var name = $"{order+1}. {NormeRex.Data.MatrixTransform.TransformsInformation.DictionaryInfo[NormeRex.Data.Xml.ClassName.ExpressionBySampleGroup].DisplayName}";
             
             return new IndexedImportTarget(this, name, space);
         }

@@ -312,9 +312,8 @@ namespace NormeRex.Desktop.Analysis.Core
         private void RegisterServices()
         {
             Container.RegisterSingleton<ICustomGroupOperations, CustomGroupOperations>();
-            // The factory casts the container with "as", so it passes null to
-            // CachedAssayContentInfo when the container does not implement IAssayContent.
-            Container.RegisterFactory<NormeRex.PlugIns.IObservable<ICustomNames>>(c => new CachedAssayContentInfo(c as IAssayContent));
+            // The custom names are observed on the one custom group operations registered above.
+            Container.RegisterFactory<NormeRex.PlugIns.IObservable<ICustomNames>>(c => c.Resolve<ICustomGroupOperations>() as CustomGroupOperations);
             Container.RegisterSingleton<TransformsDataHub>();
             Container.RegisterSingleton<IMatrixTransformAnalysisEditor, TransformsDataHub>();
             // The QC gateway implementation is fixed when services are registered, from

@@ -296,9 +296,9 @@ namespace NormeRex.Desktop.Analysis.Core
                     MTAHelper.DefaultMatrixTransformAnalysisNamespaces, false))
                 as IEnumerable<object>;
 
-            // Returns an empty array when the config has no root or no matching transforms; a
-            // transform without a pluginClass attribute gives a ClassName built from null.
-            return il?.OfType<XElement>().Select(x => new ClassName(x.Attribute("pluginClass")?.Value)).ToArray() ?? new ClassName[]{};
+            // Returns an empty array when the config has no root or no matching transforms; each
+            // transform's ClassName attribute is read as the model's ClassName.
+            return il?.OfType<XElement>().Select(x => (ClassName)Enum.Parse(typeof(ClassName), x.Attribute("ClassName")?.Value)).ToArray() ?? new ClassName[]{};
         }
 
         public bool UpdateCurrentVersion(IAssayPackageResultsVersion newVersion, IAssayPackageResultsVersion currentVersion)

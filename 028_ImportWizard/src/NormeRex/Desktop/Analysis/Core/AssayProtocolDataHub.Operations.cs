@@ -190,16 +190,16 @@ namespace NormeRex.Desktop.Analysis.Core
             // reconfigures for the current app version.
             if (updateReason == UpdateReason.VersionChanged)
             {
-                AssayContent.ReConfigureForNewVersion();
+                AssayContent.LoadFromProtocol();
             }
             else
             {
                 AssayContent.Configure(AppVersion);
             }
             layout.ApplyConfiguration(Parameters);
-            // Configuration exceptions are refreshed last, after the layout has applied the new
+            // The XML source's listeners are told last, after the layout has applied the new
             // parameters.
-            SetConfigurationExceptionsWithCorrespondingVersions(updateReason);
+            RaiseXmlSourceUpdateRequired(updateReason);
         }
 
         /// <summary>

@@ -22,12 +22,11 @@ using NormeRex.PlugIns.Logging;
 using NormeRex.PlugIns.Notifications;
 using NormeRex.PlugIns.Packages;
 using NormeRex.PlugIns.Saam;
+using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
 using NormeRex.PlugIns.Signatures;
-using NormeRex.Utility;
 using Patagames.Pdf;
 using Patagames.Pdf.Net;
 using Patagames.Pdf.Net.Controls.Wpf;
-using Patagames.Pdf.Net.Wrappers;
 
 namespace NormeRex.Desktop.Analysis.Helpers
 {
@@ -185,7 +184,7 @@ namespace NormeRex.Desktop.Analysis.Helpers
                         // Force the Main window to get focus before initiating the dialog.
                         // This is used because initiating print operations directly from
                         // PlugIns is not recognized by Windows as being for a top-level window.
-                        Windows.SetForegroundWindow(Container.Resolve<MainWindow2>().Handle);
+                        Windows.SetForegroundWindow(new System.Windows.Interop.WindowInteropHelper(Container.Resolve<IMainWindow>().Self).Handle);
 
                         // PrintDocument runs while the main window is in the foreground, so any
                         // exception it throws ends up in NotifyPrintError and no audit entry is
@@ -195,7 +194,7 @@ namespace NormeRex.Desktop.Analysis.Helpers
 
                     // send dialog result to Audit Trail
                     var message = "The report for " + Document.Description + " has been sent to the printer.";
-                    Log.Debug(message, NormeRex.Log.System);
+                    Log.Debug(message);
                     SecurityManagerClient.AddAuditTrailEntryOperation("Print Operation", message);
 
                     // notify that printing succeeded
