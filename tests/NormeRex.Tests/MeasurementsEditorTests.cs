@@ -1,12 +1,18 @@
 namespace NormeRex.Tests
 {
+    using System;
+    using System.Collections.Generic;
     using System.Globalization;
     using System.Linq;
+    using System.Reflection;
+    using System.Runtime.Remoting.Messaging;
+    using System.Runtime.Remoting.Proxies;
     using NormeRex.Data;
     using NormeRex.Data.Layout;
     using NormeRex.Data.Persistence;
     using NormeRex.Data.Pmc;
     using NormeRex.Data.Xml;
+    using NormeRex.Desktop.Controls;
     using NormeRex.Desktop.LayoutGrid;
     using NormeRex.Desktop.LayoutGrid.LayoutGridManagement.Models;
     using Xunit;
@@ -14,7 +20,9 @@ namespace NormeRex.Tests
     /// <summary>
     /// The logic beneath 190's measurements editor (MeasurementsEditor, issue 13; WPF, which Mono cannot load): its pad
     /// view's text in the decimal separator chosen in the editor (the culture override it sets around formatting and
-    /// parsing), and the size of the plate grid it draws the selected container's matrices in (074's layout grid).
+    /// parsing), the size of the plate grid it draws the selected container's matrices in (074's layout grid), and the
+    /// container IDs tab's list (190's ContainerCollection over the editor as its IContainerSelector; both internal, so the
+    /// test reaches them by name and stands in for the editor with a proxy of the interface).
     /// </summary>
     public class MeasurementsEditorTests
     {
@@ -66,6 +74,63 @@ namespace NormeRex.Tests
             var endpoint = PmcExtensions.Parse("Absorbance\n1 2 3\n4 5 6", Endpoint(), (LayoutDetails.BaseLayout)null);
             var endpointSize = GridContentSizeExtensions.CreateContentSize<double>(endpoint, new LayoutVisualDataSelector<double>(endpoint).SelectData(0, null).ToArray(), 3, 2);
             Assert.Equal(new[] { 1, 6, 1, 1 }, new[] { endpointSize.MatricesCount, endpointSize.PositionsCount, endpointSize.PositionWidth, endpointSize.PositionHeight });
+        }
+
+        /// <summary>The editor's side of the container IDs tab: its IDs, its subset text and what the list selects back.</summary>
+        private sealed class EditorSide : RealProxy
+        {
+            public SupportedMeasurements Measurements;
+            public IEnumerable<string> ContainerIds;
+            public string ContainerSubset;
+
+            public EditorSide(Type selectorType) : base(selectorType)
+            {
+            }
+
+            public override IMessage Invoke(IMessage message)
+            {
+                var call = (IMethodCallMessage)message;
+                object result = null;
+                switch (call.MethodName)
+                {
+                    case "get_SupportedMeasurements": result = Measurements; break;
+                    case "get_ContainerIDs": result = ContainerIds; break;
+                    case "get_ContainerSubset": result = ContainerSubset; break;
+                    case "SelectContainers":
+                        ContainerIds = (IEnumerable<string>)call.Args[0];
+                        ContainerSubset = (string)call.Args[1];
+                        break;
+                }
+                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        [Fact]
+        public void ContainerIdsListFollowsTheSubsetAndWritesItBack()
+        {
+            var library = typeof(SupportedMeasurements).Assembly;
+            var editor = new EditorSide(library.GetType("Charting.IContainerSelector", true))
+            {
+                Measurements = Endpoint(),
+                ContainerIds = new[] { "P-001", null, "P-003" },
+                ContainerSubset = "1,3",
+            };
+            var list = (IContainerCollection)Activator.CreateInstance(library.GetType("Charting.ContainerCollection", true),
+                BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { editor.GetTransparentProxy() }, null);
+
+            // One entry a container ID; a container without an ID takes its name; the subset's 1-based positions are included
+            Assert.Equal(new[] { "Plate 1", "Plate 2", "Plate 3" }, list.Containers.Select(c => c.Name));
+            Assert.Equal(new[] { "P-001", "Plate 2", "P-003" }, list.Containers.Select(c => c.Value));
+            Assert.Equal(new[] { true, false, true }, list.Containers.Select(c => c.IsIncluded));
+
+            // Every container included: no subset; one left out: the positions of the others
+            list.Containers[1].IsIncluded = true;
+            list.RaiseDataChanged();
+            Assert.Null(editor.ContainerSubset);
+            Assert.Equal(new[] { "P-001", "Plate 2", "P-003" }, editor.ContainerIds);
+            list.Containers[0].IsIncluded = false;
+            list.RaiseDataChanged();
+            Assert.Equal("2,3", editor.ContainerSubset);
         }
     }
 }
