@@ -8,6 +8,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Xml.Linq;
+using AssayRunDetailsAssayUserDataLayout = NormeRex.Data.Xml.AssayRunDetailsAssayUserDataLayout;
+using AssayRunDetailsAssayUserDataLayoutType = NormeRex.Data.Xml.AssayRunDetailsAssayUserDataLayoutType;
+using UserLayoutTypeLayoutPositions = NormeRex.Data.Xml.UserLayoutTypeLayoutPositions;
 
 
 namespace AssayPlugIns
@@ -85,7 +88,7 @@ namespace AssayPlugIns
 
             BuildAnalysisControl = true;
 
-            Matrix matrixOutputMantaFits = new Matrix {NumberFormattingOptions = GetNumberFormattingForConc(quantitativeSettings)};
+            Matrix matrixOutputMantaFits = new Matrix(LayoutWidth) {NumberFormattingOptions = GetNumberFormattingForConc(quantitativeSettings)};
             List<MultiFitResult> multiFitResults = new List<MultiFitResult>();
 
             var standardsUsedAcrossPlates = false;
@@ -217,7 +220,7 @@ namespace AssayPlugIns
 
                     List<int> includedRows = QuantitativeBase.GetTypesToIncludeInReport(quantitativeSettings);
                     // only include replicates that are not calibrators when displaying calibrator curve fit points and fit data
-                    int[] matrixRowtoIncludedRowLookUp = BuildIncludedRowToMatrixRowLookUp(includedRows, curveSourcePlateNum);
+                    int[] matrixRowtoIncludedRowLookUp = BuildIncludedRowToMatrixRowLookUp(includedRows, curveSourcePlateNum)?.ToArray();
                     rowsOutsideCurveFitRange = ConvertMatrixRowsToIncludedRows(rowsOutsideCurveFitRange, matrixRowtoIncludedRowLookUp);
 
                     // only include replicates which have concentrations when displaying unknowns

@@ -592,7 +592,7 @@ namespace AssayPlugIns.Analysis
                 ReportElementHelpers.NewColAutoFit("Sample"),
                 results.IncludePositions ? ReportElementHelpers.CreateWellsColumn("Wells", true) : null,
                 dilutionColumn ? ReportElementHelpers.NewColAutoFit("Dilution") : null,
-                matrices.Select(m => MatrixHeaderCols(m, showReplicates, includePCV && matrices.First() == m)));
+                matrices.Select(m => MatrixHeaderCols(m, showReplicates, (includePCV && matrices.First() == m) || m.IncludePCV)));
 
             var rows = new List<XElement>();
             for (int row = 0; row < sampleGroups.Length; row++)
@@ -604,7 +604,7 @@ namespace AssayPlugIns.Analysis
                     ReportElementHelpers.NewColsSampleName(results.IncludeSampleIcon, GetSampleName(sampleGroup.Item1, sampleGroup.Item2, plateNum), ConvertHtmlColourStringToColourName(sampleGroup.Item1.Colour)),
                     positions == null ? null : ReportElementHelpers.NewCol(positions[row]),
                     dilutionColumn ? ReportElementHelpers.NewCol(dilutionFactors == null ? "" : dilutionFactors[row]) : null,
-                    matrices.Select(m => MatrixRowCols(GetResultEndpointGroup(m, lookUp?.ToList(), row), m, showReplicates, includePCV && matrices.First() == m, numberFormattingOptionsPCV))));
+                    matrices.Select(m => MatrixRowCols(GetResultEndpointGroup(m, lookUp?.ToList(), row), m, showReplicates, (includePCV && matrices.First() == m) || m.IncludePCV, numberFormattingOptionsPCV))));
             }
 
             yield return new XElement("GroupTable",

@@ -152,7 +152,7 @@ namespace AssayPlugIns.Analysis
             List<int> typesInReport = GetTypesToIncludeInReport(quantitativeSettings);
 
             // This maps included rows to matrix rows for the plate.
-            int[] includedRowToMatrixRowLookUp = BuildIncludedRowToMatrixRowLookUp(typesInReport, plateNum);
+            int[] includedRowToMatrixRowLookUp = BuildIncludedRowToMatrixRowLookUp(typesInReport, plateNum)?.ToArray();
 
             // The rows out of range are found in matrix-row numbering first. They are then mapped
             // to included-row numbering, because the highlighting checks work on group table rows.
@@ -620,15 +620,6 @@ namespace AssayPlugIns.Analysis
             for (int rowIndex = 0; rowIndex < results.Count; rowIndex++)
             {
                 // row 0 is the raw data, 1 may be the baseline corrected data
-                SampleType type = createReportForPlateParams.TypeByMatrixRow[rowIndex];
-                // Rows whose type id is 1 are left out of the layout matrix. Their positions stay
-                // null and show as "-".
-                if (type.Id == 1)
-                {
-                    // this is a control - these are not included in the Result Tables -> do NOT appear in matrix
-                    continue;
-                }
-
                 // the report matrix will show both the raw and baseline corrected along with any other intermidiate results
                 var matrix = results[rowIndex];
 
@@ -638,8 +629,19 @@ namespace AssayPlugIns.Analysis
                 // Each group.
                 for (int groupIndex = 0; groupIndex < matrix.NumGroups; groupIndex++)
                 {
-                    // The sample ids number groups from 1.
-                    string sampleId = GetSampleId(type.Id, type.Info.Group, plateNum, groupIndex + 1);
+                    // A matrix holds a group a sample group of the plate, in GetSampleGroups order.
+                    var sampleGroup = GetSampleGroups(plateNum).ElementAt(groupIndex);
+                    SampleType type = sampleGroup.Item1;
+                    // Rows whose type id is 1 are left out of the layout matrix. Their positions stay
+                    // null and show as "-".
+                    if (type.Id == 1)
+                    {
+                        // this is a control - these are not included in the Result Tables -> do NOT appear in matrix
+                        continue;
+                    }
+
+                    // The sample ids are those the layout matrix shows.
+                    string sampleId = GetSampleId(type.Id, sampleGroup.Item2, plateNum, 5);
 
                     // Each replicate.
                     for (int repIndex = 0; repIndex < matrix.NumReplicatesInGroup; ++repIndex)
@@ -663,7 +665,7 @@ namespace AssayPlugIns.Analysis
                         // Later rows overwrite earlier ones at the same position. The last matrix
                         // row that is not skipped wins. The text is the value under the matrix's
                         // title, to 3 significant figures.
-                        dataByPosition[positionIndex] = Tuple.Create(resultValue, results[matrix.Title][groupIndex, repIndex].MeanRFU.ToStringSigFig(3));
+                        dataByPosition[positionIndex] = Tuple.Create(resultValue, AssayRun.NumberFormattingHelpers.SignificantFigures(results[matrix.Title][groupIndex, repIndex].MeanRFU, 3));
                     }
                 }
             }
@@ -950,8 +952,7 @@ namespace AssayPlugIns.Analysis
                                                     settings.IncludePercentRecoverySpecified ? settings.IncludePercentRecovery : true,
                                                     settings.IncludePercentRecoveryAverageSpecified ? settings.IncludePercentRecoveryAverage : false,
                                                     numberFormattingPCV,
-                                                    targetSheetName,
-                                                    includeBlankRow: false);
+                                                    targetSheetName);
 
             // Null elements from the fit data table are dropped.
             foreach (XElement element in fitDateTable)
@@ -1679,7 +1680,7 @@ namespace AssayPlugIns.Analysis
             {
                 // IncludeTypes is a comma-separated list of type ids, for example "0,2" gives [0,
                 // 2].
-                typesInReport = StringHelpers.SplitCsvAsInt(quantitativeSettings.GroupTable.IncludeTypes).ToList();
+                typesInReport = AssayPlugIns.Utility.StringHelpers.SplitCsvAsInt(quantitativeSettings.GroupTable.IncludeTypes).ToList();
             }
             // A null return means no type filter applies.
             return typesInReport;
@@ -1959,9 +1960,9 @@ namespace AssayPlugIns.Analysis
             // Interpretation is optional.
             if (includeInterpretationResult)
             {
-                // Interpretation takes one or two slots. It returns the last slot it used, and the
-                // warnings step advances from there.
-                statOpOutputMatrixIndex = ApplyInterpretation(quantitativeSettings, includeInterpretationDescription, results, statOpOutputMatrixIndex, plateNum);
+                // Interpretation takes one or two slots. It returns the last slot it used; the
+                // warnings and the stat ops take the slots after it.
+                statOpOutputMatrixIndex = ApplyInterpretation(quantitativeSettings, includeInterpretationDescription, results, statOpOutputMatrixIndex, plateNum) + 1;
             }
 
             // Warnings are optional.
@@ -1983,12 +1984,12 @@ namespace AssayPlugIns.Analysis
             {
                 // The warnings matrix takes the next slot after the interpretation (or dilution)
                 // outputs.
-                statOpOutputMatrixIndex++;
                 // The warnings slot is reserved in the count.
                 warnings = results[statOpOutputMatrixIndex];
 
                 // Warnings are written into their own matrix.
                 ApplyWarningResult(quantitativeSettings,results, warnings, plateNum);
+                statOpOutputMatrixIndex++;
             }
 
             // This flag comes from the group table IncludeRawPCV setting, and false is used when

@@ -170,6 +170,78 @@ namespace PlugInSettings {
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool NumericalFormattingPercentRecoverySpecified { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string TableTitle { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool IncludeRaw { get; set; }
+
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool IncludeRawSpecified { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool IncludeRawAverage { get; set; }
+
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool IncludeRawAverageSpecified { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool IncludeRawPCV { get; set; }
+
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool IncludeRawPCVSpecified { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool IncludeNormalised { get; set; }
+
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool IncludeNormalisedSpecified { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool IncludeNormalisedAverage { get; set; }
+
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool IncludeNormalisedAverageSpecified { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool IncludeStandardError { get; set; }
+
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool IncludeStandardErrorSpecified { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool IncludeBackFitValues { get; set; }
+
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool IncludeBackFitValuesSpecified { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool IncludeBackFitAverage { get; set; }
+
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool IncludeBackFitAverageSpecified { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool IncludeBackFitPCV { get; set; }
+
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool IncludeBackFitPCVSpecified { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string BackFitText { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool IncludePercentRecovery { get; set; }
+
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool IncludePercentRecoverySpecified { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool IncludePercentRecoveryAverage { get; set; }
+
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool IncludePercentRecoveryAverageSpecified { get; set; }
     }
 
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex/plugins")]
@@ -178,6 +250,52 @@ namespace PlugInSettings {
         public string TableTitle { get; set; }
 
         public QuantitativeGroupTableWarnings Warnings { get; set; }
+
+        // Read by QuantitativeBase: the concentration column (its title, units, replicates and average, the factor
+        // the fitted concentrations are multiplied by), the raw column's average and %CV, the statistics of the
+        // groups, the sample types the table shows (comma separated ids; all when absent), a footnote and the
+        // alternative texts of the reported labels.
+        public QuantitativeGroupTableStatisticOperations StatisticOperations { get; set; }
+
+        public QuantitativeGroupTableFootnote Footnote { get; set; }
+
+        [System.Xml.Serialization.XmlElementAttribute("ConcentrationLabelAlternative")]
+        public QuantitativeGroupTableConcentrationLabelAlternative[] ConcentrationLabelAlternative { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string ConcentrationText { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string ConcentrationUnits { get; set; }
+
+        [System.ComponentModel.DefaultValueAttribute(true)]
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool IncludeConcentrationReplicates { get; set; } = true;
+
+        [System.ComponentModel.DefaultValueAttribute(true)]
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool IncludeConcentrationAverage { get; set; } = true;
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool IncludeRawAverage { get; set; }
+
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool IncludeRawAverageSpecified { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool IncludeRawPCV { get; set; }
+
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool IncludeRawPCVSpecified { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string IncludeTypes { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public double ConcentrationConversionFactor { get; set; }
+
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool ConcentrationConversionFactorSpecified { get; set; }
     }
 
     /// <summary>
@@ -209,5 +327,54 @@ namespace PlugInSettings {
 
         [System.Xml.Serialization.XmlAttributeAttribute()]
         public string Label { get; set; }
+    }
+
+    /// <summary>
+    /// The statistics of the group table, each of the groups' replicates (on unless set false).
+    /// </summary>
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex/plugins")]
+    public class QuantitativeGroupTableStatisticOperations {
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool CalculateSamplePercentageCV { get; set; }
+
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool CalculateSamplePercentageCVSpecified { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool CalculateSampleStandardDeviation { get; set; }
+
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool CalculateSampleStandardDeviationSpecified { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool CalculateSampleStandardError { get; set; }
+
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool CalculateSampleStandardErrorSpecified { get; set; }
+    }
+
+    /// <summary>
+    /// A note under the group table, in a row of the height given.
+    /// </summary>
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex/plugins")]
+    public class QuantitativeGroupTableFootnote {
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public double RowHeight { get; set; }
+
+        [System.Xml.Serialization.XmlTextAttribute()]
+        public string Value { get; set; }
+    }
+
+    /// <summary>
+    /// The text shown in place of a reported label (ReportedResult) of the group table.
+    /// </summary>
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex/plugins")]
+    public class QuantitativeGroupTableConcentrationLabelAlternative {
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string ReportedResult { get; set; }
+
+        [System.Xml.Serialization.XmlTextAttribute()]
+        public string Value { get; set; }
     }
 }

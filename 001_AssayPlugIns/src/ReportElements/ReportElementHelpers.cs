@@ -11,7 +11,7 @@ namespace AssayPlugIns.ReportElements
     /// ColumnWidth, RowHeight, MergeColumns and the row spacings go in the exr namespace, while Id,
     /// Bold, alignment and border attributes stay unqualified.
     /// </summary>
-    public static class ReportElementHelpers
+    public static partial class ReportElementHelpers
     {
         /// <summary>
         /// Default header text, used when the caller passes null or an empty string.

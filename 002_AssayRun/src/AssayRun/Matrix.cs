@@ -9,7 +9,7 @@ namespace AssayRun
     /// result group a sample group of the plate, in the order of the report's group table, with the
     /// way the column is titled and written.
     /// </summary>
-    public class Matrix : IEnumerable<ResultEndpointGroup>
+    public partial class Matrix : IEnumerable<ResultEndpointGroup>
     {
         readonly List<ResultEndpointGroup> groups = new List<ResultEndpointGroup>();
 

@@ -7,7 +7,7 @@ namespace AssayRun
     /// stand here so far (the report elements write them as attributes); the matrices of results
     /// come with the analysis plug-ins.
     /// </summary>
-    public class ReportResults
+    public partial class ReportResults
     {
         /// <summary>
         /// numMatrices result columns, each over a plate layout of layoutWidth x layoutHeight.
@@ -82,6 +82,7 @@ namespace AssayRun
             Horizontal,
             Vertical,
             OneGroupPerRow,
+            AlongMajor,
         }
 
         public enum SeparatorStyle

@@ -20,5 +20,11 @@ namespace NormeRex.Data.Xml
 
 		/// <remarks/>
 		TextualStringMatrix,
+
+		/// <remarks/>
+		Item3,
+
+		/// <remarks/>
+		Unknown,
 	}
 }

@@ -1,0 +1,11 @@
+namespace AssayRun
+{
+    // What 001's Quantitative plug-ins (Analysis/QuantitativeBase.cs) read of a group and no piece declares.
+    public partial class ResultEndpointGroup
+    {
+        /// <summary>
+        /// The group's value (the mean of its replicates' readings); NaN when it has none.
+        /// </summary>
+        public double MeanRFU => this.HasEndpoint ? this.Endpoint.Value : double.NaN;
+    }
+}

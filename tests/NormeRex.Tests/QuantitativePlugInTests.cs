@@ -1,0 +1,205 @@
+namespace NormeRex.Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Globalization;
+    using System.IO;
+    using System.Linq;
+    using System.Reflection;
+    using System.Runtime.Remoting.Messaging;
+    using System.Runtime.Remoting.Proxies;
+    using System.Text;
+    using System.Xml.Linq;
+    using NormeRex.PlugIns;
+    using NormeRex.PlugIns.Configuration;
+    using NormeRex.PlugIns.Logging;
+    using Xunit;
+
+    /// <summary>
+    /// 001's Quantitative plug-in of several plates (QuantitativeMulti, on QuantitativeBase) as the Analysis program runs
+    /// it: 028's AnalysisPlugInProxy creates it by assembly and class name, gives it the protocol (its Quantitative
+    /// settings) and the run details (a layout a plate, each naming the plate whose standards its curve is fitted to),
+    /// builds the report and logs the advice. The helpers are those of AssayFitPlugInsTests.
+    /// </summary>
+    public class QuantitativePlugInTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "QuantitativePlugInTests_" + Guid.NewGuid().ToString("N"));
+        private readonly List<string> loggedErrors = new List<string>();
+
+        public QuantitativePlugInTests()
+        {
+            Directory.CreateDirectory(folder);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(folder, true);
+        }
+
+        private static double FourPL(double x)
+        {
+            // Bottom 0.1, top 2.1, mid-point 20, slope 1.5.
+            return 2.1 + (0.1 - 2.1) / (1 + Math.Pow(x / 20, 1.5));
+        }
+
+        private static readonly double[] StandardConcs = { 1.0, 3, 10, 30, 100, 300 };
+
+        private static readonly double[] UnknownConcs = { 2.0, 5, 15, 40, 80, 200 };
+
+        /// <summary>
+        /// Two plates of six columns and two rows (a row a replicate): the standards on the first, the unknowns on the
+        /// second; both plates' curve is the first plate's standards (type 2).
+        /// </summary>
+        private static string RunDetails()
+        {
+            string Row(IEnumerable<double> concs) => string.Join(" ", concs.Select(x => FourPL(x).ToString("R", CultureInfo.InvariantCulture)));
+            string Plate(int type) => string.Join("", Enumerable.Range(0, 12).Select(i =>
+                string.Format("<LayoutPos Id='{0}' TypeId='{1}' Group='{2}' />", i + 1, type, i % 6 + 1)));
+            var readings = "Plate 1\n" + Row(StandardConcs) + "\n" + Row(StandardConcs) + "\nPlate 2\n" + Row(UnknownConcs) + "\n" + Row(UnknownConcs);
+            return $@"<AssayRunDetails>
+  <Assay ArrayTransNums='1'>
+    <UserData>
+      <RawData IsGridMode='true' NumPlates='2'><Contents>{readings}</Contents></RawData>
+      <Layout IsMultiple='true' Type='User'>
+        <UserLayout>
+          <LayoutDimensions Width='6' Height='2' />
+          <MultiLayout>
+            <LayoutPositions UseCurveContainer='1' UseCurveType='2'>{Plate(2)}</LayoutPositions>
+            <LayoutPositions UseCurveContainer='1' UseCurveType='2'>{Plate(5)}</LayoutPositions>
+          </MultiLayout>
+        </UserLayout>
+      </Layout>
+      <TableData>{string.Join(",", StandardConcs)}</TableData>
+    </UserData>
+  </Assay>
+</AssayRunDetails>";
+        }
+
+        /// <summary>
+        /// The protocol: its layout's sample types (every type the plug-ins order their groups by), the table of the standards' concentrations and the plug-in's settings.
+        /// </summary>
+        private static string AssayXml(string groupTable, string more = "")
+        {
+            var names = new Dictionary<int, string> { { 1, "Unused" }, { 2, "Standard" }, { 3, "Blank" }, { 4, "Control" }, { 5, "Unknown" } };
+            var ids = Enumerable.Range(0, 20).Select(i => i * 100).Concat(new[] { 6464, 27, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15 });
+            var types = string.Concat(ids.Select(id => string.Format("<SampleType Id='{0}' Name='{1}' Colour='White' />", id, names.TryGetValue(id, out var name) ? name : "Type" + id)));
+            var settings = "<Quantitative xmlns='http://www.normerex/plugins' RawText='OD' TableReplicateOrientation='Horizontal'>"
+                + "<Fit Method='4PL' CalculateConcentrationForEachReplicate='true' />"
+                + "<Axes><Axis Id='X' Type='Log' Title='Conc.' Units='ng/mL' /><Axis Id='Y' Type='Lin' Title='OD' /></Axes>"
+                + "<CurveDataTable />" + groupTable + more + "</Quantitative>";
+            return "<assay><Layouts Width='6' Height='2'><SampleTypes>" + types + "</SampleTypes></Layouts>"
+                + "<sections><section><ParamTable DataType='StandardConcs' TransNum='1' /></section></sections>"
+                + "<PlugIn Type='Quantitative'>" + settings + "</PlugIn></assay>";
+        }
+
+        /// <summary>
+        /// The group table's column of the heading given: its value in each row (a row a sample group).
+        /// </summary>
+        private static List<string> Column(XElement table, string heading)
+        {
+            var header = table.Element("Header").Elements("Col").Select(c => c.Value).ToList();
+            int index = header.IndexOf(heading);
+            Assert.True(index >= 0, heading + " is not a column of " + string.Join(" | ", header));
+            return table.Elements("Row").Select(r => r.Elements("Col").ElementAt(index).Value).ToList();
+        }
+
+        private const string GroupTable = "<GroupTable ConcentrationUnits='ng/mL'><StatisticOperations /></GroupTable>";
+
+        [Fact]
+        public void QuantitativeMultiReadsTheSecondPlatesUnknownsOffTheCurveOfTheFirstPlatesStandards()
+        {
+            var report = RunPlugIn("AssayPlugIns.QuantitativeMulti", AssayXml(GroupTable), RunDetails(), out bool built);
+
+            // The curve's sheet (its chart, parameters and data), then the second plate's group table: the first plate
+            // holds only standards and has none.
+            Assert.True(built);
+            Assert.Empty(loggedErrors);
+            Assert.Equal(new[] { "Chart1", "FitParametersTable", "FitDataTable", "GroupTable" }, report.Root.Elements().Select(e => (string)e.Attribute("Id")));
+            var exr = XNamespace.Get("http://www.normerex.com/ReportExcelRender");
+            Assert.Equal(new[] { "Curve", "Curve", "Curve", "Plate 2" }, report.Root.Elements().Select(e => (string)e.Attribute(exr + "SheetName")));
+            // The unknowns' concentrations are those they were read at, off the 4PL of the first plate's standards.
+            var table = report.Root.Elements("GroupTable").Single(t => (string)t.Attribute("Id") == "GroupTable");
+            Assert.Equal(Enumerable.Range(1, 6).Select(g => "Unknown" + g), Column(table, "Sample"));
+            var concs = Column(table, "Conc.\n(ng/mL)\n(Average)").Select(x => double.Parse(x, CultureInfo.CurrentCulture)).ToList();
+            for (int i = 0; i < UnknownConcs.Length; i++)
+                Assert.Equal(UnknownConcs[i], concs[i], 2);
+            Assert.All(Column(table, "%CV"), x => Assert.Equal(0, double.Parse(x, CultureInfo.CurrentCulture), 6));
+        }
+
+        [Fact]
+        public void QuantitativeInterpretationLabelsEachGroupByItsConcentrationBeforeTheStatisticsColumns()
+        {
+            // A group of 30 ng/mL or more is "High", else "Low"; its statistics follow in their own columns.
+            var interpretation = "<Interpretation DefaultLabel='Low' LabelTitle='Call'><Expression Op='&gt;=' Value='30' Label='High' /></Interpretation>";
+
+            var report = RunPlugIn("AssayPlugIns.QuantitativeMulti", AssayXml(GroupTable, interpretation), RunDetails(), out bool built);
+
+            Assert.True(built);
+            var table = report.Root.Elements("GroupTable").Single(t => (string)t.Attribute("Id") == "GroupTable");
+            var header = table.Element("Header").Elements("Col").Select(c => c.Value).ToList();
+            Assert.Equal(new[] { "Call", "%CV", "SD", "Std Err" }, header.Skip(header.Count - 4));
+            Assert.Equal(new[] { "Low", "Low", "Low", "High", "High", "High" }, Column(table, "Call"));
+        }
+
+        private XDocument RunPlugIn(string className, string assayXml, string runDetailsXml, out bool built, bool logAdvice = false)
+        {
+            var runDetailsPath = Path.Combine(folder, "run.assayRunDetails.xml");
+            File.WriteAllText(runDetailsPath, runDetailsXml);
+            var reportPath = Path.Combine(folder, "run.Report.xml");
+
+            var container = new DependencyContainer();
+            container.RegisterInstance(Fake<INormeRexDesktopLocations>(("get_PluginsFolder", _ => folder)));
+            container.RegisterInstance<IPlugInFactory>(new NormeRex.Factory.PlugInFactory());
+            container.RegisterInstance(Fake<ILog>(("Error", args => { loggedErrors.Add((string)args[0]); return null; })));
+            container.RegisterInstance(Fake<IAnalysisSaamService>());
+
+            var proxyType = typeof(AssayPlugIns.Analysis.AnalysisPlugInBase).Assembly.GetType("ImportWizard.AnalysisPlugInProxy", true);
+            var proxy = Activator.CreateInstance(proxyType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { container }, CultureInfo.InvariantCulture);
+            Invoke(proxy, "InitializePlugIn", typeof(AssayPlugIns.Analysis.AnalysisPlugInBase).Assembly.Location, className);
+            Invoke(proxy, "ConfigureAssay", assayXml, runDetailsPath, new Dictionary<string, string>());
+            built = (bool)Invoke(proxy, "BuildReport", reportPath);
+            if (!built || logAdvice)
+                Invoke(proxy, "LogAdvice");
+            return File.Exists(reportPath) ? XDocument.Load(reportPath) : null;
+        }
+
+        private static object Invoke(object target, string method, params object[] args)
+        {
+            try
+            {
+                return target.GetType().GetMethod(method).Invoke(target, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                throw;
+            }
+        }
+
+        private static T Fake<T>(params (string Method, Func<object[], object> Answer)[] answers)
+        {
+            return (T)new FakeProxy(typeof(T), answers.ToDictionary(a => a.Method, a => a.Answer)).GetTransparentProxy();
+        }
+
+        private class FakeProxy : RealProxy
+        {
+            private readonly Dictionary<string, Func<object[], object>> answers;
+
+            public FakeProxy(Type type, Dictionary<string, Func<object[], object>> answers) : base(type)
+            {
+                this.answers = answers;
+            }
+
+            public override IMessage Invoke(IMessage message)
+            {
+                var call = (IMethodCallMessage)message;
+                var method = (MethodInfo)call.MethodBase;
+                var args = call.Args.ToArray();
+                var result = answers.TryGetValue(method.Name, out var answer)
+                    ? answer(args)
+                    : method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+                return new ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
+            }
+        }
+    }
+}
