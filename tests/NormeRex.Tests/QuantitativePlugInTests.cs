@@ -141,6 +141,37 @@ namespace NormeRex.Tests
             Assert.Equal(new[] { "Low", "Low", "Low", "High", "High", "High" }, Column(table, "Call"));
         }
 
+        [Fact]
+        public void QuantitativeMultiAdvisesAndBuildsNoReportWhenALayoutUsesTheStandardsOfAPlateWithoutData()
+        {
+            // The second plate's curve is to come from a third plate, which the run has no readings of.
+            var runDetails = RunDetails().Replace("<LayoutPositions UseCurveContainer='1' UseCurveType='2'><LayoutPos Id='1' TypeId='5'", "<LayoutPositions UseCurveContainer='3' UseCurveType='2'><LayoutPos Id='1' TypeId='5'");
+
+            var report = RunPlugIn("AssayPlugIns.QuantitativeMulti", AssayXml(GroupTable), runDetails, out bool built, logAdvice: true);
+
+            // The advice speaks of plates, as the user knows them.
+            Assert.False(built);
+            Assert.Null(report);
+            Assert.Contains(loggedErrors, e => e.Contains("The layout for plate 2 is configured to use calibrators on plate 3, however no data has been provided for plate 3."));
+        }
+
+        [Fact]
+        public void QuantitativeMatrixSheetLaysEachPlatesSamplesAndTheirWellsLastResultsOutAsThePlate()
+        {
+            var settings = AssayXml(GroupTable).Replace("RawText='OD'", "RawText='OD' IncludeMatrixSheet='true'");
+
+            var report = RunPlugIn("AssayPlugIns.QuantitativeMulti", settings, RunDetails(), out bool built);
+
+            // A sheet a plate: the layout's samples by well, then each well's last result (the second plate's
+            // unknowns' concentrations), a row of the plate a row.
+            Assert.True(built);
+            var exr = XNamespace.Get("http://www.normerex.com/ReportExcelRender");
+            var matrices = report.Root.Elements("Matrix").Where(m => (string)m.Attribute(exr + "SheetName") == "Results by Layout - Plate 2").ToList();
+            Assert.Equal(new[] { "Matrix1", "Matrix2" }, matrices.Select(m => (string)m.Attribute("Id")));
+            Assert.All(matrices[0].Elements("Row"), row => Assert.Equal(Enumerable.Range(1, 6).Select(g => "Unknown" + g), row.Elements("Col").Select(c => c.Value)));
+            Assert.All(matrices[1].Elements("Row"), row => Assert.Equal(UnknownConcs, row.Elements("Col").Select(c => double.Parse(c.Value, CultureInfo.CurrentCulture))));
+        }
+
         private XDocument RunPlugIn(string className, string assayXml, string runDetailsXml, out bool built, bool logAdvice = false)
         {
             var runDetailsPath = Path.Combine(folder, "run.assayRunDetails.xml");
