@@ -595,7 +595,7 @@ namespace AssayPlugIns.Analysis
                 ReportElementHelpers.NewColAutoFit("Sample"),
                 results.IncludePositions ? ReportElementHelpers.CreateWellsColumn("Wells", true) : null,
                 dilutionColumn ? ReportElementHelpers.NewColAutoFit("Dilution") : null,
-                matrices.Select(m => MatrixHeaderCols(m, showReplicates, includePCV && matrices.First() == m)));
+                matrices.Select(m => MatrixHeaderCols(m, showReplicates, (includePCV && matrices.First() == m) || m.IncludePCV)));
 
             var rows = new List<XElement>();
             for (int row = 0; row < sampleGroups.Length; row++)
@@ -607,7 +607,7 @@ namespace AssayPlugIns.Analysis
                     ReportElementHelpers.NewColsSampleName(results.IncludeSampleIcon, GetSampleName(sampleGroup.Item1, sampleGroup.Item2, plateNum), ConvertHtmlColourStringToColourName(sampleGroup.Item1.Colour)),
                     positions == null ? null : ReportElementHelpers.NewCol(positions[row]),
                     dilutionColumn ? ReportElementHelpers.NewCol(dilutionFactors == null ? "" : dilutionFactors[row]) : null,
-                    matrices.Select(m => MatrixRowCols(GetResultEndpointGroup(m, lookUpOf(m), row), m, showReplicates, includePCV && matrices.First() == m, numberFormattingOptionsPCV))));
+                    matrices.Select(m => MatrixRowCols(GetResultEndpointGroup(m, lookUpOf(m), row), m, showReplicates, (includePCV && matrices.First() == m) || m.IncludePCV, numberFormattingOptionsPCV))));
             }
 
             yield return new XElement("GroupTable",
