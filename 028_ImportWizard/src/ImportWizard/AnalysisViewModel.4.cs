@@ -483,7 +483,7 @@ namespace ImportWizard
                 return;
             }
 
-            PackageSignatures.SignResults();
+            PackageSignatures.SetResultsMode();
 
             RefreshSignatureState();
         }
@@ -497,7 +497,7 @@ namespace ImportWizard
 
             // IsInProtocolMode is passed so the signing call can tell protocol mode from results
             // mode.
-            PackageSignatures.Sign(IsInProtocolMode);
+            PackageSignatures.SetProtocolMode(IsInProtocolMode);
             RefreshSignatureState();
         }
 

@@ -61,7 +61,7 @@ namespace ImportWizard
 			// Entering a transforms section requests a calculation and adopts its chart tab index;
 			// the branch returns, so the code below runs only when leaving a transforms section
 			// for a different kind.
-			var transformsSection = section as TransformsSectionViewModel;
+			var transformsSection = section as Container2;
 			if (transformsSection is not null)
 			{
 				RaiseCalculationRequested();
@@ -69,7 +69,7 @@ namespace ImportWizard
 				return;
 			}
 			
-			var previousTransformsSection = previousSection as TransformsSectionViewModel;
+			var previousTransformsSection = previousSection as Container2;
 			if (previousTransformsSection is not null)
 			{
 				RaiseResultsSignaturesChanged();

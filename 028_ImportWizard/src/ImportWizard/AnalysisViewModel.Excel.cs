@@ -12,7 +12,7 @@ using NormeRex.PlugIns.Notifications;
 using NormeRex.PlugIns.Saam;
 using NormeRex.PlugIns.Signatures;
 
-using static NormeRex.StringExtensions;
+using static NormeRex.TextCaseExtensions;
 
 namespace ImportWizard
 {

@@ -13,7 +13,7 @@ namespace ImportWizard
     /// View model for one per-well parameter section; keeps Containers in step with the stored
     /// transform parameter string, the current layout and the plate container count.
     /// </summary>
-    internal class ContainerParamSectionViewModel : ExportSettings, IModelProvider<LayoutImportTarget>, IConfigSection, NormeRex.Desktop.Analysis.Models.ITransformParameterSection, CalibrationCurve
+    internal class ContainerParamSectionViewModel : AssaySectionViewModel, IModelProvider<LayoutImportTarget>, IConfigSection, NormeRex.Desktop.Analysis.Models.ITransformParameterSection, CalibrationCurve
     {
         private readonly ObservableCollection<int> editableTypes = new ObservableCollection<int>();
 
@@ -167,9 +167,9 @@ namespace ImportWizard
             editableTypes.AddRange(types.Split(new[] {','}).Select(int.Parse));
         }
 
-        public override void Initialize()
+        public override void SubscribeToPermissions()
         {
-            base.Initialize();
+            base.SubscribeToPermissions();
 
             // Layout must be set before loading, since parsing and default building both read
             // Layout and SupportedMeasurements.
@@ -199,9 +199,9 @@ namespace ImportWizard
             DataHub.TransformParameterDataChanged += OnTransformParameterDataChanged;
         }
 
-        protected override bool IsLocked()
+        protected override bool ComputeReadOnly()
         {
-            return base.IsLocked() || !Permissions.CanModifyInputData;
+            return base.ComputeReadOnly() || !Permissions.CanModifyInputData;
         }
 
         private void OnTransformParameterDataChanged(object sender, NormeRex.Desktop.Analysis.Core.TransformParameterChangedEventArgs e)

@@ -569,7 +569,7 @@ namespace ImportWizard
         {
             UpdateSeriesEditor();
             _seriesTableEditor.FocusFirstCell();
-            UpdateFlashedPositions();
+            FlashSelectedPositions();
         }
 
         private void OnSeriesEditorUnloaded(object sender, RoutedEventArgs e)
@@ -582,7 +582,7 @@ namespace ImportWizard
             RequestFlashUpdate();
         }
 
-        public override void UpdateFlashedPositions()
+        public override void FlashSelectedPositions()
         {
             // With no dose rows nothing can be selected, so any flashed wells are cleared.
             if (!_seriesTableEditor.RightColumnData.Any())
@@ -781,7 +781,7 @@ namespace ImportWizard
             }
 
             _seriesTableEditor.FocusFirstCell();
-            UpdateFlashedPositions();
+            FlashSelectedPositions();
         }
 
         protected override void OnDeactivated()
@@ -796,14 +796,14 @@ namespace ImportWizard
             PlateControlPreviewer?.ClearFlashedPositions();
         }
 
-        protected override bool CanEditInput()
+        protected override bool ComputeReadOnly()
         {
-            return base.CanEditInput() || !Permissions.CanModifyInputData;
+            return base.ComputeReadOnly() || !Permissions.CanModifyInputData;
         }
 
-        protected override void OnReadOnlyChanged()
+        protected override void RefreshReadOnly()
         {
-            base.OnReadOnlyChanged();
+            base.RefreshReadOnly();
             _paramLayoutControl.IsReadOnly = IsReadOnly;
             _seriesTableEditor.IsReadOnly = IsReadOnly;
         }

@@ -478,16 +478,16 @@ namespace ImportWizard
 
         #endregion Sample Types Selector
 
-        protected override bool ComputeIsReadOnly()
+        protected override bool ComputeReadOnly()
         {
-            return base.ComputeIsReadOnly()
+            return base.ComputeReadOnly()
                 || !Permissions.CanModifyInputData
                 || !EnhancedSecurity.CanPerformOperation(Operations.EditTransforms, false, false);
         }
 
-        protected override void UpdateReadOnlyState()
+        protected override void RefreshReadOnly()
         {
-            base.UpdateReadOnlyState();
+            base.RefreshReadOnly();
             TableEditor.IsReadOnly = IsReadOnly;
         }
 

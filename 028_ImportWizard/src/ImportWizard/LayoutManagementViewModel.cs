@@ -25,7 +25,7 @@ namespace ImportWizard
 
     #endregion
 
-    internal class LayoutManagementViewModel : ExportSettings, IModelProvider<RacksLayoutSection>, IConfigSection, ILayoutManagementViewModel
+    internal class LayoutManagementSectionViewModel : AssaySectionViewModel, IModelProvider<RacksLayoutSection>, IConfigSection, ILayoutManagementViewModel
     {
         private readonly Lazy<UserLayoutSelectorControl> selector;
 
@@ -52,7 +52,7 @@ namespace ImportWizard
         private readonly ObservableCollection<BaseLayout> displayedLayouts =
             new ObservableCollection<BaseLayout>();
 
-        public LayoutManagementViewModel(IDependencyContainer container, RacksLayoutSection section)
+        public LayoutManagementSectionViewModel(IDependencyContainer container, RacksLayoutSection section)
             : base(container, section)
         {
             model = section;
@@ -200,7 +200,7 @@ namespace ImportWizard
             isRefreshingLayouts = false;
         }
 
-        ~LayoutManagementViewModel()
+        ~LayoutManagementSectionViewModel()
         {
             if (selector.IsValueCreated)
             {
@@ -335,9 +335,9 @@ namespace ImportWizard
             }
         }
 
-        public override void InitializeLayouts()
+        public override void SubscribeToPermissions()
         {
-            base.InitializeLayouts();
+            base.SubscribeToPermissions();
 
             // Removing before adding keeps one subscription when this runs more than once.
             DataHub.Layout.UserLayoutChanged -= OnUserLayoutChanged;
@@ -455,9 +455,9 @@ namespace ImportWizard
             RaisePropertyChanged(() => HasMultiplePlateData);
         }
 
-        protected override void OnLayoutShown()
+        protected override void OnActivated()
         {
-            base.OnLayoutShown();
+            base.OnActivated();
 
             SyncSelector();
         }

@@ -281,7 +281,7 @@ namespace ImportWizard
             return _clipboardCanCut;
         }
 
-        protected override void CutSelection()
+        protected override void Cut()
         {
             TableEditor.ExecuteClipboardCut();
             // Cutting or copying changes the clipboard contents, so whether Paste is available has
@@ -294,7 +294,7 @@ namespace ImportWizard
             return _clipboardCanCopy;
         }
 
-        protected override void CopySelection()
+        protected override void Copy()
         {
             TableEditor.ExecuteClipboardCopy();
             ClipboardPasteCommand.RaiseCanExecuteChanged();
@@ -307,7 +307,7 @@ namespace ImportWizard
             return Clipboard.ContainsText();
         }
 
-        protected override void PasteClipboard()
+        protected override void Paste()
         {
             TableEditor.ExecuteClipboardPaste();
         }
@@ -317,9 +317,9 @@ namespace ImportWizard
             _transformParamData = DataHub.GetTransformParameterDataByHeader(ParameterDetails);
         }
 
-        protected override bool CheckIsReadOnly()
+        protected override bool ComputeReadOnly()
         {
-            return base.CheckIsReadOnly() || ParameterDetails.IsReadOnly;
+            return base.ComputeReadOnly() || ParameterDetails.IsReadOnly;
         }
 
         /// <summary>
@@ -338,16 +338,16 @@ namespace ImportWizard
             }
         }
 
-        public override void OnActivate()
+        protected override void OnActivated()
         {
             // Handlers are removed before they are added so that activating again does not attach
             // them twice.
             DataHub.XmlSourceUpdateRequired -= XmlSourceUpdateRequiredHandler;
             DataHub.TransformParameterDataChanged -= TransformParameterDataChanged;
             DataHub.Layout.PlateDataContainerChanged -= PlateDataContainerChanged;
-            base.OnActivate();
+            base.OnActivated();
 
-            UpdateReadOnlyState();
+            RefreshReadOnly();
             DataHub.TransformParameterDataChanged += TransformParameterDataChanged;
             DataHub.XmlSourceUpdateRequired += XmlSourceUpdateRequiredHandler;
             DataHub.Layout.PlateDataContainerChanged += PlateDataContainerChanged;
@@ -362,9 +362,9 @@ namespace ImportWizard
             UpdateTransformParameterDataByParserPath(true);
         }
 
-        protected override void UpdateReadOnlyState()
+        protected override void RefreshReadOnly()
         {
-            base.UpdateReadOnlyState();
+            base.RefreshReadOnly();
             TableEditor.IsReadOnly = IsReadOnly;
         }
 

@@ -50,7 +50,7 @@ namespace ImportWizard
 
 			var racksLayout = section as RacksLayoutSection;
 			if (racksLayout != null)
-				return new LayoutManagementViewModel(Container, racksLayout);
+				return new LayoutManagementSectionViewModel(Container, racksLayout);
 
 			var paramTable = section as TransformParameterSection;
 			// Parameter table sections pick their editor by the table data type rather than by

@@ -5,7 +5,7 @@ namespace ImportWizard
     /// <c>PlainConfigSection</c>; the results section is one). Its members stand with the section view models,
     /// which are not built yet.
     /// </summary>
-    internal class Container2
+    internal partial class Container2
     {
     }
 
@@ -13,7 +13,7 @@ namespace ImportWizard
     /// The view model of a measurements section, whose import targets are shown on tabs (the measurements
     /// management control's data context). Its members stand with the section view models, which are not built yet.
     /// </summary>
-    internal class ITabbedImportTarget
+    internal partial class ITabbedImportTarget
     {
     }
 

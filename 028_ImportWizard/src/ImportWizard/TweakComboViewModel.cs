@@ -8,7 +8,7 @@ using NormeRex.PlugIns;
 
 namespace ImportWizard
 {
-	internal class TweakComboViewModel : ExportSettings, IModelProvider<TweakComboSection>, IConfigSection
+	internal class TweakComboViewModel : AssaySectionViewModel, IModelProvider<TweakComboSection>, IConfigSection
 	{
 		private bool	_ignoreUpdates;
 		private readonly TweakComboSection	_model;
@@ -35,9 +35,9 @@ namespace ImportWizard
 			get	{return _model;}
 		}
 
-		public override void SubscribeToTweakSources()
+		public override void SubscribeToPermissions()
 		{
-			base.SubscribeToTweakSources();
+			base.SubscribeToPermissions();
 			// Subscribe before the initial read so a change raised right after the snapshot is not
 			// missed.
 			DataHub.TweakSourcesChanged+=DataHub_TweakSourcesChanged;

@@ -17,7 +17,6 @@ using NormeRex.PlugIns.Configuration;
 using NormeRex.PlugIns.Interfaces;
 using NormeRex.PlugIns.Logging;
 using NormeRex.PlugIns.PropertyGrid;
-using NormeRex.PlugIns.SampleTableColumnExtraction;
 
 using FitParameter = NormeRex.CurveFits.Data.FitParameter;
 using ILocalSettingsProvider = NormeRex.PlugIns.Configuration.ILocalSettingsProvider;
@@ -698,7 +697,7 @@ namespace NormeRex.Desktop.Analysis
                 RaisePropertyChanged("XYPlotValidMatrices");
                 RaisePropertyChanged("MatrixCollection");
 
-                SampleTableColumnsMap columnsMap = new SampleTableColumnsExtractor(MatrixCollection, DataHub.Layout.ActiveFieldContainersCollection, Mta).GetColumns();
+                var columnsMap = new SampleTableColumnsExtractor(DataHub.Layout.ActiveFieldContainersCollection, true).GetSampleTableColumns(Mta);
                 SampleTableColumns = columnsMap.ToDictionary(pair => pair.Key, pair => pair.Value.Select(SelectableBuilder.SampleTableColumn).ToArray());
                 RaisePropertyChanged("SampleTableColumns");
 
