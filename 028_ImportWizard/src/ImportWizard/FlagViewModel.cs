@@ -125,7 +125,7 @@ namespace ImportWizard
                 MatrixId = GetMatrixId(dataPoint.Matrix, context),
                 PositionId = GetPositionId(dataPoint.Position, context),
                 PointId = dataPoint.IsPosition ? "-" : (dataPoint.Point + 1).ToString(),
-                FlagType = dataPoint.IsPosition ? CoordinateMode.PositionLevel : CoordinateMode.ItemLevel,
+                FlagType = dataPoint.IsPosition ? CoordinateMode.Position : CoordinateMode.Point,
                 Status = true
             };
 

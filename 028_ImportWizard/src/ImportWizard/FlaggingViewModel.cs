@@ -79,7 +79,7 @@ namespace ImportWizard
 			{
 				if (Permissions.CanModifyInputData)
 				{
-					return EnhancedSecurity.CanPerformOperation(Operations.FlagSample, logUnauthorizedAction: false, refreshPermissions: false);
+					return EnhancedSecurity.CanPerformOperation(Operations.FlagSample, addToAuditTrail: false, showNotifications: false);
 				}
 				return false;
 			}

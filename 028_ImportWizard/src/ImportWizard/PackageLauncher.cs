@@ -39,6 +39,7 @@ using NormeRex.Scripting.Events;
 using NormeRex.Scripting.Events.EventModelParameters;
 using ReportTargetType = NormeRex.ReportXmlConversion.TargetType;
 using ReportFormat = NormeRex.PlugIns.Reporting.ReportFormat;
+using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
 
 namespace ImportWizard
 {
@@ -671,9 +672,9 @@ namespace ImportWizard
 
             // The same PackageContent instance is also registered under the two types given by
             // these handles, so every consumer resolves one shared object.
-            this.container.RegisterInstance(Type.GetTypeFromHandle(AssayPackageContentTypeHandle.GetTypeHandle()), (object)packageContent);
+            this.container.RegisterInstance(typeof(IAssayPackageContent), (object)packageContent);
 
-            this.container.RegisterInstance(Type.GetTypeFromHandle(AssayPackageOperationsTypeHandle.GetAssayPackageOperationsTypeHandle()), (object)packageContent);
+            this.container.RegisterInstance(typeof(NormeRex.Desktop.Analysis.Package.IAssayPackageOperations), (object)packageContent);
 
             this.container.RegisterSingleton<IAutoCommandsGateway, AutoCommandsGateway>();
 
@@ -755,7 +756,7 @@ namespace ImportWizard
 
             this.Log.Error(message);
 
-            this.MessageBoxManager.Show(message, "NormeRex Analysis", MessageBoxButton.OK, MessageBoxImage.Exclamation, inOwner: this.NotificationScreen.Window);
+            this.MessageBoxManager.Show(message, "NormeRex Analysis", MessageBoxButton.OK, MessageBoxImage.Exclamation, owner: this.NotificationScreen.Window);
 
             return false;
         }
@@ -922,7 +923,7 @@ namespace ImportWizard
                 // hidden behind it.
                 this.NotificationScreen.Close();
 
-                this.MessageBoxManager.Show(message, "Forbidden Operation", MessageBoxButton.OK, MessageBoxImage.Hand, inOwner: null);
+                this.MessageBoxManager.Show(message, "Forbidden Operation", MessageBoxButton.OK, MessageBoxImage.Hand, owner: null);
 
                 return false;
             }
@@ -1133,7 +1134,7 @@ namespace ImportWizard
 
                     this.NotificationScreen.Close();
 
-                    this.MessageBoxManager.Show("You do not have permission to open an assay package located outside your NormeRex data root folder.", "Forbidden Operation", MessageBoxButton.OK, MessageBoxImage.Hand, inOwner: null);
+                    this.MessageBoxManager.Show("You do not have permission to open an assay package located outside your NormeRex data root folder.", "Forbidden Operation", MessageBoxButton.OK, MessageBoxImage.Hand, owner: null);
 
                     return false;
                 }
@@ -1259,7 +1260,7 @@ namespace ImportWizard
 
             this.RestoreMainWindowLayout();
 
-            this.SelectInitialSection();
+            this.SelectFinallyVisibleTab(null);
 
             // Waits until the dispatcher reaches ApplicationIdle, so layout and the initial
             // section are rendered before a long calculation blocks the UI thread.
@@ -1334,7 +1335,7 @@ namespace ImportWizard
                 // existing edits are not overwritten.
                 if (!this.ProtocolDataHub.State.HasChanges)
                 {
-                    this.ProtocolDataHub.PushCurrentVersionSettings(suppressMessages: false, markTransaction: true);
+                    this.ProtocolDataHub.PushCurrentVersionSettings(false, true);
                 }
 
                 if (this.launchParams.NoSaveProtocolOnCalc)
@@ -1703,7 +1704,7 @@ namespace ImportWizard
 
         private void DisplayFeatureValidationErrorNotification()
         {
-            var dialogResult = this.MessageBoxManager.Show("The protocol contains a custom export setting. Your software license does not support this feature. Upgrade your license to enable this feature.", "Export", MessageBoxButton.OKCancel, MessageBoxImage.None, inOwner: null);
+            var dialogResult = this.MessageBoxManager.Show("The protocol contains a custom export setting. Your software license does not support this feature. Upgrade your license to enable this feature.", "Export", MessageBoxButton.OKCancel, MessageBoxImage.None, owner: null);
 
             // Only OK opens the license page; Cancel just ends the export.
             if (dialogResult == MessageBoxResult.OK)
@@ -1749,7 +1750,7 @@ namespace ImportWizard
 
             // Exact, case-sensitive title match. When there is no "Report" section, index 0 is
             // selected, which assumes at least one section exists.
-            int index = this.VersionViewModel.Sections.IndexOf(iterator => iterator.Title == TAB_TITLE);
+            int index = NormeRex.Common.CollectionExtensions.IndexOf(this.VersionViewModel.Sections, iterator => iterator.CustomName == TAB_TITLE);
 
             this.VersionViewModel.SelectedSectionIndex = index == -1 ? DEFAULT_TAB_INDEX : index;
         }

@@ -88,13 +88,13 @@ namespace ImportWizard
 
 			switch (type.Value)
 			{
-				case assaySectionParamTableDataType.Calibrator:
+				case assaySectionParamTableDataType.StandardConcs:
 					return new CalibratorTableViewModel(Container, section);
-				case assaySectionParamTableDataType.Series:
+				case assaySectionParamTableDataType.DilutionFactors:
 					return new SeriesTableEditorViewModel(Container, section);
-				case assaySectionParamTableDataType.Sample:
+				case assaySectionParamTableDataType.DoseReplicateSampleTableData:
 					return new SampleTableViewModel(Container, section);
-				case assaySectionParamTableDataType.DoseGroup:
+				case assaySectionParamTableDataType.Dose:
 					return new DoseGroupViewModel(Container, section);
 				// A data type value with no case here also yields null, like an unknown section.
 				default:

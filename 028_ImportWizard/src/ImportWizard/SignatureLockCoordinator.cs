@@ -265,7 +265,7 @@ internal partial class SignatureLockCoordinator
 	private void unlockTargetFile()
 	{
 		// A missing file gets no unlock notice.
-		if (!fileExists(PackagePath))
+		if (!fileStorage.FileExists(PackagePath))
 		{
 			return;
 		}
@@ -275,7 +275,7 @@ internal partial class SignatureLockCoordinator
 		SaamProvider.Remove(NotificationKey);
 		// The unlock notice is informational; the lock notice is a warning, and the two are shown
 		// with different flags.
-		SaamProvider.Display(NotificationKey, SaamMessageType.Information, true, false, $"The {PackageName} file is unlocked for editing.");
+		SaamProvider.Display(NotificationKey, NormeRex.PlugIns.Saam.SaamMessageType.Information, true, false, $"The {PackageName} file is unlocked for editing.");
 	}
 
 	/// <summary>
@@ -284,7 +284,7 @@ internal partial class SignatureLockCoordinator
 	private void lockTargetFile()
 	{
 		// No lock notice is shown unless the locked file exists.
-		if (!lockedFileExists(PackagePath))
+		if (!fileStorage.FileExists(PackagePath) || !fileStorage.IsReadOnly(PackagePath))
 		{
 			return;
 		}
@@ -292,7 +292,7 @@ internal partial class SignatureLockCoordinator
 		// Remove notification since we're saving the package again
 		// Remove should be before Show as Show with the same key is asynchronous and no guarantee which thread is going to execute first
 		SaamProvider.Remove(NotificationKey);
-		SaamProvider.Display(NotificationKey, SaamMessageType.Warning, false, false, $"The {PackageName} file is now read-only. Changes cannot be saved to this file.");
+		SaamProvider.Display(NotificationKey, NormeRex.PlugIns.Saam.SaamMessageType.Warning, false, false, $"The {PackageName} file is now read-only. Changes cannot be saved to this file.");
 	}
 
 	private bool tryValidateProtocol()

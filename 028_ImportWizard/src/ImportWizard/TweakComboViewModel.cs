@@ -50,7 +50,7 @@ namespace ImportWizard
 			// Sends every combo's current choice, not just the changed one, keyed by Id; duplicate
 			// Ids would throw here.
 			DataHub.UpdateRunDetailsTweakSource(_combos.ToDictionary(i => i.Id, i => i.SelectedOption));
-			RaiseValueChanged(false);
+			RaiseDataChanged(false);
 		}
 
 		private void DataHub_TweakSourcesChanged(object sender, TweakSourcesChangedEventArgs e)

@@ -89,7 +89,7 @@ namespace ImportWizard
                            Caption,
                            buttons,
                            MessageBoxImage.Exclamation,
-                           TryCastToWindowCaster.TryCast(Owner));
+                           Owner as Window);
         }
 
         private string GetButtonsHint(MessageBoxButton buttons)

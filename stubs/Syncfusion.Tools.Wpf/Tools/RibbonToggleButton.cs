@@ -12,5 +12,12 @@ namespace Syncfusion.Windows.Tools.Controls
 
         /// <summary>The button's text.</summary>
         public string Label { get; set; }
+
+        /// <summary>Whether the button is pressed (a ribbon toggle button has no third state).</summary>
+        public new bool IsChecked
+        {
+            get { return base.IsChecked == true; }
+            set { base.IsChecked = value; }
+        }
     }
 }

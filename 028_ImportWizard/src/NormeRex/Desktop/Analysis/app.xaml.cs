@@ -188,7 +188,7 @@ namespace NormeRex.Desktop.Analysis
 		{
 			// Exceptions recognised as authentication service call errors return without setting
 			// Handled, so WPF treats them as unhandled.
-			if (AuthenticationServiceCallCast.AsAuthenticationServiceCallException(e.Exception) != null)
+			if (global::App.PackageSignatures.AuthenticationServiceCallExceptionCast.As(e.Exception) != null)
 			{
 				return;
 			}
@@ -209,7 +209,7 @@ namespace NormeRex.Desktop.Analysis
 			PopupNotificationService.Show(
 				"Critical error occurred in the application. Please contact support for more detail.",
 				"Critical Error",
-				NotificationType.Critical,
+				NotificationType.Error,
 				NotificationOptionsHolder.DefaultNotificationOptions);
 
 			Log.Fatal("Critical exception occurred in UI thread.", e.Exception);

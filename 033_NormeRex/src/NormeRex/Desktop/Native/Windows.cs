@@ -116,5 +116,26 @@ namespace NormeRex.Desktop.Native
 				Marshal.FreeHGlobal(accentPointer);
 			}
 		}
+
+		[DllImport("user32.dll")]
+		public static extern IntPtr GetForegroundWindow();
+
+		[DllImport("user32.dll", SetLastError = true)]
+		public static extern int GetWindowLong(IntPtr hWnd, int nIndex);
+
+		[DllImport("user32.dll", SetLastError = true)]
+		public static extern int SetWindowLong(IntPtr hWnd, int nIndex, int dwNewLong);
+
+		/// <summary>The index of a window's owner for Get/SetWindowLong.</summary>
+		private const int GWL_HWNDPARENT = -8;
+
+		/// <summary>
+		/// Makes a window of another thread (a popup running its own dispatcher) owned by the given window, so that it stays
+		/// above it and goes with it.
+		/// </summary>
+		public static void SetOwnerWindowMultithread(IntPtr windowHandle, IntPtr ownerHandle)
+		{
+			SetWindowLong(windowHandle, GWL_HWNDPARENT, ownerHandle.ToInt32());
+		}
 	}
 }
