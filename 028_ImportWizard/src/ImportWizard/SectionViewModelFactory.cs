@@ -50,7 +50,7 @@ namespace ImportWizard
 
 			var racksLayout = section as RacksLayoutSection;
 			if (racksLayout != null)
-				return new LayoutManagementViewModel(Container, racksLayout);
+				return new LayoutManagementSectionViewModel(Container, racksLayout);
 
 			var paramTable = section as TransformParameterSection;
 			// Parameter table sections pick their editor by the table data type rather than by
@@ -88,13 +88,13 @@ namespace ImportWizard
 
 			switch (type.Value)
 			{
-				case assaySectionParamTableDataType.Calibrator:
+				case assaySectionParamTableDataType.StandardConcs:
 					return new CalibratorTableViewModel(Container, section);
-				case assaySectionParamTableDataType.Series:
+				case assaySectionParamTableDataType.DilutionFactors:
 					return new SeriesTableEditorViewModel(Container, section);
-				case assaySectionParamTableDataType.Sample:
+				case assaySectionParamTableDataType.DoseReplicateSampleTableData:
 					return new SampleTableViewModel(Container, section);
-				case assaySectionParamTableDataType.DoseGroup:
+				case assaySectionParamTableDataType.Dose:
 					return new DoseGroupViewModel(Container, section);
 				// A data type value with no case here also yields null, like an unknown section.
 				default:
