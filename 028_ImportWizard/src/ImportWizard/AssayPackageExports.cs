@@ -62,5 +62,11 @@ namespace ImportWizard
             var path = PackageOperations.GetResultsFilePath(false);
             return !string.IsNullOrEmpty(path) ? path : Package.OriginalResultsPath;
         }
+
+        public string GetProtocolName() => GetProtocolFileNameBase();
+
+        public string MainResultsFilename => GetResultsFileNameBase();
+
+        public string MainResultsPath => GetResultsFilePathRaw();
     }
 }

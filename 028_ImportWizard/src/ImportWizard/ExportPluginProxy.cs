@@ -92,5 +92,25 @@ namespace ImportWizard
                        ? PlugInFactory.CreatePlugIn<TPlugIn>(assembly, plugInType.FullName, Log)
                        : PlugInFactory.CreatePlugIn<TPlugIn>(assembly, plugInType.FullName);
         }
+
+        /// <summary>
+        /// The settings and binding documents of a plug-in that has settings, for the protocol to keep; an MTA
+        /// plug-in asked for non-MTA results gives the error message instead.
+        /// </summary>
+        public NormeRex.Desktop.Analysis.Helpers.ExportPluginManager.ExportPluginSettings PrepareSettingsToSave(string assemblyPath, bool isMtaResult)
+        {
+            var mtaPlugIn = this.LoadPlugIn<ICustomExportReportMTA>(assemblyPath);
+            if (mtaPlugIn != null && !isMtaResult)
+            {
+                return new NormeRex.Desktop.Analysis.Helpers.ExportPluginManager.ExportPluginSettings { ErrorMessage = NonMtaNotSupportedMessage };
+            }
+
+            var settings = ExportReportSettingsCaster.AsExportReportSettings(mtaPlugIn as object ?? this.LoadPlugIn<IExportReportPlugin>(assemblyPath));
+            return new NormeRex.Desktop.Analysis.Helpers.ExportPluginManager.ExportPluginSettings
+            {
+                SettingsXml = settings?.SettingsXml,
+                BindingXml = settings?.BindingXml
+            };
+        }
     }
 }

@@ -67,13 +67,13 @@ namespace ImportWizard
             {
                 // A Pdf target only gets the namespace-stripping strategy. Whatever builds the PDF
                 // works from that XML afterwards.
-                case ResultsExportTargetType.Pdf:
+                case ResultsExportTargetType.PDF:
                     return NamespaceStrategy;
 
-                case ResultsExportTargetType.XslTransformedResults:
+                case ResultsExportTargetType.XSLT:
                     return XsltStrategy;
 
-                case ResultsExportTargetType.ExportPlugin:
+                case ResultsExportTargetType.PlugIn:
                     return PluginStrategy;
 
                 // Any target type not listed falls back to the plain XML converter, including

@@ -206,7 +206,7 @@ namespace ImportWizard
                     // Starts empty each time, so the previous choice is not reused; a cancelled
                     // dialog leaves it null.
                     string lastSelectedFile = null;
-                    FileDialog.TryOpenMeasurementsFile(ref lastSelectedFile, NotificationScreen.Window, null, "Please select worklist file for " + importTargetName);
+                    FileDialog.TryOpenMeasurementsFile(out lastSelectedFile, NotificationScreen.Window, null, "Please select worklist file for " + importTargetName);
                     return lastSelectedFile;
                 }
             });

@@ -49,7 +49,7 @@ namespace ImportWizard
         {
             string fileName = summary.SourceFile.Name;
             // Only cell-by-cell imports get the " (cells)" suffix, for example "data.csv (cells)".
-            string methodSuffix = ((summary.Method != ImportMethod.CellByCell) ? "" : " (cells)");
+            string methodSuffix = ((summary.Method != ImportMethod.Cells) ? "" : " (cells)");
             string sourceDescription = fileName + methodSuffix;
             string message = summary.Target.ImportTargetName + " imported from " + sourceDescription + ".";
             PopupNotificationService.Show(message, "Import", NotificationType.Information, NotificationOptionsHolder.DefaultNotificationOptions);
@@ -72,13 +72,13 @@ namespace ImportWizard
         {
             switch (summary.Target.KnownType)
             {
-                case ImportTargetKnownType.ContainerIds: return KnownNotifications.AutoImportContainerIDs;
-                case ImportTargetKnownType.SampleIds: return KnownNotifications.AutoImportSampleIDs;
+                case ImportTargetKnownType.ContainerIDs: return KnownNotifications.AutoImportContainerIDs;
+                case ImportTargetKnownType.SampleIDs: return KnownNotifications.AutoImportSampleIDs;
                 case ImportTargetKnownType.FieldData: return KnownNotifications.AutoImportFieldData;
                 case ImportTargetKnownType.Measurements: return KnownNotifications.AutoImportMeasurements;
-                case ImportTargetKnownType.ParamEditor: return KnownNotifications.AutoImportParamEntry;
-                case ImportTargetKnownType.ParamEntryGrid: return KnownNotifications.AutoImportParamLayout;
-                case ImportTargetKnownType.ParamEntryTable: return KnownNotifications.AutoImportParamTable;
+                case ImportTargetKnownType.Entry: return KnownNotifications.AutoImportParamEntry;
+                case ImportTargetKnownType.LayoutOfParameters: return KnownNotifications.AutoImportParamLayout;
+                case ImportTargetKnownType.ListOfParameters: return KnownNotifications.AutoImportParamTable;
                 default: return null;
             }
         }
@@ -88,7 +88,7 @@ namespace ImportWizard
             // Removing the previous notice of this kind first leaves at most one notice per kind,
             // showing the latest import.
             SaamProvider.Remove(kind);
-            SaamProvider.Display(kind, SaamMessageType.Info, persist: true, modal: true, message, new[]
+            SaamProvider.Display(kind, SaamMessageType.Information, true, true, message, new[]
             {
                 new LinkAction(OpenInExplorer)
             });
@@ -104,7 +104,7 @@ namespace ImportWizard
         {
             // Only measurements imported through the integrator interface are described without a
             // file link; every other case links SourceFile.
-            bool flag = summary.Method == ImportMethod.IntegratorInterface;
+            bool flag = summary.Method == ImportMethod.Event;
             if (summary.Target.KnownType == ImportTargetKnownType.Measurements && flag)
             {
                 return "using ImportMeasurements event";
@@ -147,9 +147,9 @@ namespace ImportWizard
 
         private void CheckFieldData(IImportSummary summary)
         {
-            // Field matrix checks apply only to MATRIX targets; any other comparison result shows
+            // Field matrix checks apply only to measurements targets; any other comparison result shows
             // no warning.
-            if (summary.Target.DataType != DataType.MATRIX)
+            if (summary.Target.DataType != DataType.Measurements)
             {
                 return;
             }
@@ -167,12 +167,12 @@ namespace ImportWizard
 
         private void ShowMissingFieldData()
         {
-            SaamProvider.Display(KnownNotifications.ImportMissingFieldData, SaamMessageType.Warning, persist: true, modal: true, "The imported measurements data does not contain Field matrices.");
+            SaamProvider.Display(KnownNotifications.ImportMissingFieldData, SaamMessageType.Warning, true, true, "The imported measurements data does not contain Field matrices.");
         }
 
         private void ShowExcessFieldData()
         {
-            SaamProvider.Display(KnownNotifications.ImportExcessFieldData, SaamMessageType.Warning, persist: true, modal: true, "The imported measurements data contains Field matrices that were ignored.");
+            SaamProvider.Display(KnownNotifications.ImportExcessFieldData, SaamMessageType.Warning, true, true, "The imported measurements data contains Field matrices that were ignored.");
         }
     }
 }

@@ -30,7 +30,7 @@ namespace ImportWizard
         /// </summary>
         public IImporter CreateImporter(NormeRex.Desktop.DataImport.ImportSetout setout)
         {
-            bool isMeasurements = setout.ImportTarget.DataType == NormeRex.Data.Import.DataType.Measurements;
+            bool isMeasurements = setout.ImportTarget.DataType == NormeRex.Data.DataType.Measurements;
             return isMeasurements ? SignatureImporter : StandardImporter;
         }
     }

@@ -31,7 +31,7 @@ namespace ImportWizard
 			}
 
 			Logger.Debug($"Applying imported data for {Target.ImportTargetName} section, data {importResult}:...");
-			DataHub.SetRawData(Target.Entry, importResult.ListData);
+			DataHub.WriteTransformParameterData(Target.Entry, importResult.ListData);
 		}
 	}
 }

@@ -1,26 +1,15 @@
 using NormeRex.Common;
 using NormeRex.Data.Analysis;
-using NormeRex.Data.Extensions;
 using NormeRex.Data.Import;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Analysis.Core;
 using NormeRex.Desktop.Analysis.Package;
 using NormeRex.Desktop.Controls;
-using NormeRex.Desktop.Controls.Wizard;
 using NormeRex.Desktop.DataImport;
-using NormeRex.Desktop.DataImportPresentation.Servies;
 using NormeRex.Desktop.Dialogs;
-using NormeRex.Desktop.Dialogs.Infrastructure;
 using NormeRex.Desktop.Performance;
-using NormeRex.Desktop.Performance.Analytics;
 using NormeRex.Desktop.QualityControl;
-using NormeRex.Desktop.QualityControl.Workflow;
-using NormeRex.Desktop.Saam.Services;
-using NormeRex.Desktop.Security.Common;
-using NormeRex.Desktop.Wizard.ApplyMetaData;
-using NormeRex.Desktop.Wizard.ExperimentConfig;
 using NormeRex.Desktop.Wizard.Steps;
-using NormeRex.Desktop.Workflow;
 using NormeRex.PlugIns.Configuration;
 using NormeRex.PlugIns.DataImport;
 using NormeRex.PlugIns.ImportMethod;
@@ -56,9 +45,9 @@ internal class MeasurementsImportStorage : ImportResultStorageBase<NamedImportTa
         // any hub data changes.
         DataHub.UpdateMatricesUnits(importResult.Measurements!.Matrices);
         NormeRex.PlugIns.ImportMethod.MetaData[] metaData = importResult.MetaData;
-        // Grid and field container refreshes are turned off here; field output is written
+        // Multiple container mode is not forced here; field output is written
         // separately below, and only when wanted.
-        DataHub.Layout.UpdatePlateContainer(importResult.ImportedData, refreshDataGridData: false, metaData, refreshFieldContainer: false);
+        DataHub.Layout.UpdatePlateContainer(importResult.ImportedData, false, metaData, false);
         DataHub.ReplaceRunDetailsFlagged(importResult.ImportedData);
         // Field output is written only when the target expects field matrices and the result
         // carries field data; otherwise any imported field data is ignored.

@@ -14,6 +14,7 @@ using NormeRex.PlugIns.DataImport;
 using NormeRex.PlugIns.ImportMethod;
 using NormeRex.PlugIns.Notifications;
 using NormeRex.PlugIns.Saam;
+using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
 
 namespace ImportWizard
 {
@@ -233,7 +234,7 @@ namespace ImportWizard
                 }
                 else if (result.Result is AmbiguousImportScriptImportResult)
                 {
-                    DisplayAmbiguousImportFailure(MakeImportFailureMessage(result));
+                    DisplayAndLogFailureMessage(MakeImportFailureMessage(result));
                     return false;
                 }
 

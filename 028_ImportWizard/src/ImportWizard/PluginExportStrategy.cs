@@ -9,6 +9,7 @@ using NormeRex.PlugIns.Interfaces.Desktop;
 using NormeRex.PlugIns.Logging;
 using NormeRex.PlugIns.Notifications;
 using NormeRex.PlugIns.Saam;
+using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
 
 namespace ImportWizard
 {

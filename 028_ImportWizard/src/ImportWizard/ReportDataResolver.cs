@@ -1,8 +1,6 @@
 using System;
-using NormeRex.Data.Analysis.Results;
 using NormeRex.Desktop.Analysis.Core;
 using NormeRex.Desktop.Analysis.Package;
-using NormeRex.Desktop.Common;
 using NormeRex.Desktop.Reporting;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Interfaces.Desktop;

@@ -10,6 +10,7 @@ using NormeRex.Desktop.Analysis.Views;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Packages;
 using NormeRex.PlugIns.Saam;
+using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
 using InterfaceProtocol = NormeRex.PlugIns.Packages.IAssayPackageProtocol;
 
 namespace ImportWizard

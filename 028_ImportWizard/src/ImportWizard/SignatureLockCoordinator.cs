@@ -10,6 +10,7 @@ using NormeRex.PlugIns.Logging;
 using NormeRex.PlugIns.Notifications;
 using NormeRex.PlugIns.Packages;
 using NormeRex.PlugIns.Saam;
+using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
 using NormeRex.PlugIns.Signatures;
 using static System.IO.Path;
 
@@ -416,6 +417,10 @@ internal partial class SignatureLockCoordinator
 	}
 
 	private bool isReadOnly(string path) => FileOperations.IsReadOnly(path);
+
+	private bool fileExists(string path) => FileOperations.FileExists(path);
+
+	private bool lockedFileExists(string path) => fileExists(path) && isReadOnly(path);
 
 	private bool writeSignaturesToResultsFile(IAssayPackageResults results)
 	{

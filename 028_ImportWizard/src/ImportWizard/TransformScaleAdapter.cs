@@ -29,7 +29,7 @@ namespace ImportWizard
             // Sets the Specified flag so the value is serialized and GetTransformScale reports it
             // instead of null.
             x.XAxisTimeViewTypeSpecified = true;
-            x.XAxisTimeViewType = scaleType;
+            x.XAxisTimeViewType = (XAxisTimeViewType)Enum.Parse(typeof(XAxisTimeViewType), scaleType.ToString());
         }
 
         public void SetMatrixScale(string matrixId, MatrixXAxisTimeViewType scaleType)
@@ -56,7 +56,7 @@ namespace ImportWizard
             // enum value.
             if (x?.XAxisTimeViewTypeSpecified != true)
                 return null;
-            return x.XAxisTimeViewType;
+            return (MatrixXAxisTimeViewType)Enum.Parse(typeof(MatrixXAxisTimeViewType), x.XAxisTimeViewType.ToString());
         }
 
         public MatrixXAxisTimeViewType? GetMatrixScale(string matrixId)

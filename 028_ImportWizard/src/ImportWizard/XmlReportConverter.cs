@@ -56,7 +56,7 @@ namespace ImportWizard
 		private void ReportConversionWarningSaam(string message, LinkActionBase[] links)
 		{
 			SaamProvider.Display(Saam.KnownNotifications.XmlConversionWarning,
-				Saam.SaamMessageType.Save, true, true, message, links.Select(LinkAction).ToArray());
+				Saam.SaamMessageType.Warning, true, true, message, links.Select(LinkAction).ToArray());
 		}
 	}
 }

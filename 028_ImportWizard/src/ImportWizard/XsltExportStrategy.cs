@@ -4,6 +4,7 @@ using NormeRex.Desktop.Reporting;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Notifications;
 using NormeRex.PlugIns.Saam;
+using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
 using Path = System.IO.Path;
 
 namespace ImportWizard
@@ -24,7 +25,7 @@ namespace ImportWizard
             string xslTransformationPath = GetXslTransformationPathFromConfiguration(args.Configuration, args.ConfigName, out string errorMessage);
             if (!String.IsNullOrEmpty(xslTransformationPath))
             {
-                bool success = ReportingCore.XslTransformExport(args.ReportFilePath, path, xslTransformationPath, ref errorMessage);
+                bool success = ReportingCore.XslTransformExport(args.ReportFilePath, path, xslTransformationPath, out errorMessage);
             }
 
             if (!String.IsNullOrEmpty(errorMessage))

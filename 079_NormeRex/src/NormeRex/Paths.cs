@@ -117,5 +117,18 @@ namespace NormeRex
         {
             return System.Linq.Enumerable.Distinct(System.Linq.Enumerable.SelectMany(searchPatterns, pattern => Directory.EnumerateFiles(folder, pattern, searchOption)));
         }
+
+        /// <summary>
+        /// A stored path split into its folder and file name (at the last separator, as the macros
+        /// (&lt;Name&gt;) it may hold are not path characters); whether it holds a macro, to be resolved first.
+        /// </summary>
+        public static bool ParseDynamicPath(string path, out string folder, out string fileName)
+        {
+            var value = path ?? string.Empty;
+            var separator = value.LastIndexOfAny(new[] { '\\', '/' });
+            folder = separator < 0 ? string.Empty : value.Substring(0, separator);
+            fileName = value.Substring(separator + 1);
+            return System.Text.RegularExpressions.Regex.IsMatch(value, @"<\w+>");
+        }
     }
 }

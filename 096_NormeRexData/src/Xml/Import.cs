@@ -33,5 +33,12 @@ namespace NormeRex.Data.Xml
 
 		/// <summary>Where the measurement file to import is found; null when the configuration names none.</summary>
 		public ImportData Data { get; set; }
+
+		/// <summary>The single cells reference of an older protocol (the file's name and the range), or a direct
+		/// list import's settings in their compact form (split|columns|join|skipRows); null when not given.</summary>
+		public string CellsReference { get; set; }
+
+		/// <summary>A direct list import's settings; null when not given.</summary>
+		public ImportListParseSettings ListParseSettings { get; set; }
 	}
 }

@@ -45,5 +45,10 @@ namespace NormeRex.Data.Xml {
         /// </summary>
         [System.Xml.Serialization.XmlAttributeAttribute()]
         public bool ExportOnCalculation { get; set; }
+
+        /// <summary>
+        /// The export plug-in's options (where the plug-in is found, its settings); null for other exports.
+        /// </summary>
+        public ResultsExportExportPluginOptions ExportPluginOptions { get; set; }
     }
 }

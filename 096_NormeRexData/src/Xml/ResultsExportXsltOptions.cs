@@ -18,6 +18,9 @@ namespace NormeRex.Data.Xml
 		/// <summary>Extension of the transformed file, with its leading dot (".xml" when none is set).</summary>
 		[XmlAttribute]
 		public string XsltExtention { get; set; }
+
+		/// <summary>The style sheet the user chose (for a custom location).</summary>
+		public string XsltCustomLocation { get; set; }
 	}
 
 	/// <summary>Where an XSLT export's style sheet is found.</summary>

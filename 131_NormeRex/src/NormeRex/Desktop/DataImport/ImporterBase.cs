@@ -82,9 +82,8 @@ namespace NormeRex.Desktop.DataImport
             using (var importSandbox = Sandbox.CreateNested("ImportContext"))
             {
                 var importConfiguration = CreateImportConfiguration(importSetout, importSandbox.Root);
-                // Global checks are always off here, and login is automatic when launched without
-                // an app window or with auto-login requested.
-                var result = ImportManager.Import(importSource, importConfiguration, importSetout.ImportTarget.DataType, doGlobalChecks: false, autoLogIn: LaunchParameters.NoAppWin || LaunchParameters.AutoLogin);
+                // The import manager built (191's contract) takes the source, configuration and data type only.
+                var result = ImportManager.Import(importSource, importConfiguration, importSetout.ImportTarget.DataType);
 
                 // Reports the protocol's configured path, not the sandbox copy, which is gone once
                 // the using block ends.
@@ -125,7 +124,7 @@ namespace NormeRex.Desktop.DataImport
             return new ImportConfiguration(
                 importMethod,
                 CreateImportMethodConfig(importSetout.ImportConfig, sandBoxRoot),
-                tryAllOnMismatch: importSetout.TryAllOnError);
+                tryAllOnError: importSetout.TryAllOnError);
         }
 
         private Data.Import.ImportMethodSettings CreateImportMethodConfig(Import importConfig, string sandBoxRoot)
@@ -137,20 +136,20 @@ namespace NormeRex.Desktop.DataImport
                     return Data.Import.ImportMethodSettings.Custom(importConfig.Implementation);
                 case ImportMethod.MIS:
                     return Data.Import.ImportMethodSettings.MIS(CreateMISConfig(importConfig, sandBoxRoot));
-                case ImportMethod.ParseCells:
+                case ImportMethod.Cells:
                     // The list of cell references takes precedence; the single legacy reference is
                     // used only when that list is absent.
                     if (importConfig.CellsReferences != null)
                         return Data.Import.ImportMethodSettings.Cells(importConfig.CellsReferences, importConfig.CellsMeta);
                     return Data.Import.ImportMethodSettings.CellsLegacy(ImportCellsHelper.RemoveFileName(importConfig.CellsReference), importConfig.CellsMeta);
-                case ImportMethod.ParseUsingSettings:
+                case ImportMethod.ParseCells:
                     if (importConfig.ParseSettings != null && importConfig.CellsReferences != null)
                         return Data.Import.ImportMethodSettings.ParseCells(importConfig.ParseSettings, importConfig.CellsReferences, importConfig.CellsMeta);
                     if (importConfig.ParseSettings != null)
                         return Data.Import.ImportMethodSettings.ParseCellsLegacy(importConfig.ParseSettings, ImportCellsHelper.RemoveFileName(importConfig.CellsReference), importConfig.CellsMeta);
                     // Without parse settings this method falls through to the default settings.
                     break;
-                case ImportMethod.DirectCsv:
+                case ImportMethod.Direct:
                     if (importConfig.ListParseSettings != null)
                         return Data.Import.ImportMethodSettings.DirectCsv(importConfig.ListParseSettings);
                     // A non-empty cell reference is read as compact list settings, in the form
@@ -166,7 +165,7 @@ namespace NormeRex.Desktop.DataImport
         private Data.Import.MISConfig CreateMISConfig(Import importConfig, string sandBoxRoot)
         {
             var scriptFilePath = CopyScriptAndItsDependencies(importConfig, sandBoxRoot);
-            return new Data.Import.MISConfig(scriptFilePath, outputTransformFile: false);
+            return new Data.Import.MISConfig(scriptFilePath);
         }
 
         private string CopyScriptAndItsDependencies(Import importConfig, string sandBoxRoot)

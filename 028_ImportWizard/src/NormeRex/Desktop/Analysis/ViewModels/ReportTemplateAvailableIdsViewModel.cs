@@ -25,8 +25,6 @@ using System.Windows;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using Aspose.Words;
-using Syncfusion.Linq;
-using ReportConverter = NormeRex.Analysis.Reports.ReportConverter;
 using ITransformCurveFit = NormeRex.PlugIns.Fitting.ITransformCurveFit;
 
 namespace NormeRex.Desktop.Analysis.ViewModels
@@ -35,7 +33,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
   {
     public ReportTemplateAvailableIdsViewModel(IDependencyContainer container)
     {
-      container.AssertNotNull(nameof(container));
+      if (container == null) throw new ArgumentNullException(nameof(container));
 
       _container = container;
       CopySelectedItemCommand = new RelayCommand<string>(OnCopySelectedItemRequested);
@@ -63,7 +61,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
     /// selection in place. A copy of the items is kept, so later changes to the control's list are
     /// not seen.
     /// </summary>
-    public System.Collections.IList SelectedItems { set { if (value == null) return; _selectedItems = value.ToList<ReportTemplateAvailableIdViewModel>(); RaisePropertyChanged(nameof(IsCopyAvailable)); RaisePropertyChanged(nameof(IsMultipleItemsSelected)); } }
+    public System.Collections.IList SelectedItems { set { if (value == null) return; _selectedItems = value.Cast<ReportTemplateAvailableIdViewModel>().ToList(); RaisePropertyChanged(nameof(IsCopyAvailable)); RaisePropertyChanged(nameof(IsMultipleItemsSelected)); } }
     public bool IsCopyAvailable => _selectedItems?.Any() ?? false;
     /// <summary>
     /// True only when at least two items are selected.
@@ -141,12 +139,12 @@ namespace NormeRex.Desktop.Analysis.ViewModels
     {
       var analysisContext = _analysisContextFactory.Build(processorData, null);
 
-      var generatorContext = new GeneratorContext(null, analysisContext, null);
+      var generatorContext = new GeneratorContext(analysisContext, null);
 
       // Empty generation must never fit curves, so any fit request throws NotSupportedException
       // instead of computing.
       var fitFactory = new NullTransformCurveFitFactory();
-      var generatorFactory = new ReportGeneratorFactory(new AnalysisSessionData(), generatorContext, fitFactory, new ReportConverter(new SystemFontSource(), _log));
+      var generatorFactory = new ReportGeneratorFactory(new AnalysisSessionData(), generatorContext, fitFactory, ReportConverter);
       var reportItemGenerators = generatorFactory.Create().ToArray();
       var docItems = GenerateEmptyWellViews(reportItemGenerators);
 
