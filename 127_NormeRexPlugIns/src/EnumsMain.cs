@@ -25,7 +25,9 @@ namespace NormeRex.PlugIns
         Xls,
         Doc,
         Htm,
-        Xlsx
+        Xlsx,
+        // the legacy software's report built to be embedded in a page (001's plug-ins' Manta report path)
+        ReportFormatEmbedded
     }
 
     /// <summary>

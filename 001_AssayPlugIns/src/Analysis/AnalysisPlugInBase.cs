@@ -271,6 +271,34 @@ namespace AssayPlugIns.Analysis
             BuildXml(xmlFilePathOutput, mantaAutomate, assayIdToProcess);
         }
 
+        /// <summary>
+        /// Calculates the run (the protocol set up first, or only the calculation) and builds the report of its results
+        /// as HTML to the output file; false when the report builder builds none.
+        /// </summary>
+        protected static bool BuildReportFromMantaApr(string filePathOutput, MantaAutomate mantaAutomate, MREPORTLib.ReportBuilder reportBuilder, bool setupProtocol)
+        {
+            if (setupProtocol)
+                mantaAutomate.SetupProtocolResultsAndCalculate();
+            else
+                mantaAutomate.Calculate();
+
+            mantaAutomate.OutputFilename = filePathOutput;
+            return mantaAutomate.BuildReportAsHtml(reportBuilder);
+        }
+
+        /// <summary>
+        /// Writes the results of the calculated run as results XML (the layout, the data by position and group, the
+        /// analysis) to the output file, its root naming the assay processed.
+        /// </summary>
+        protected static void BuildXml(string xmlFilePathOutput, MantaAutomate mantaAutomate, string assayIdToProcess)
+        {
+            mantaAutomate.BuildAssayResultsXml(xmlFilePathOutput);
+
+            XDocument xDoc = XDocument.Load(xmlFilePathOutput);
+            xDoc.Root.SetAttributeValue("AssayId", assayIdToProcess);
+            xDoc.Save(xmlFilePathOutput);
+        }
+
         protected static void PrepareForBuildReport(string filePathApr, string filePathRawData, string filePathOutput, out MantaAutomate mantaAutomate, out MREPORTLib.ReportBuilder reportBuilder)
         {
             mantaAutomate = new MantaAutomate
@@ -288,10 +316,9 @@ namespace AssayPlugIns.Analysis
             // to get the end of report link if not an Assay Spec Report
             mantaAutomate.ReportFormat = ReportFormat.ReportFormatEmbedded;
 
-            // Creates the report builder COM object by its class id. This throws if the class is
-            // not registered on the machine.
-            reportBuilder = (MREPORTLib.ReportBuilder)Activator.CreateInstance(
-                 Type.GetTypeFromCLSID(new Guid("7474AF46-215A-11D5-8498-0050DAE00239")));
+            // Creates the report builder (class id 7474AF46-215A-11D5-8498-0050DAE00239; no COM here:
+            // its stand-in is created).
+            reportBuilder = new MREPORTLib.ReportBuilder();
 
             reportBuilder.PreviewMode = true;
             reportBuilder.ReportHelpLinkUrl = "";

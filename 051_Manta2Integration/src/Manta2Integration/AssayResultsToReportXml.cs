@@ -1,6 +1,5 @@
 using System;
 using MADMINLib;
-using MAPLUGINSRVRLib;
 using MASSDATALib;
 using QuavaRia;
 using DLogs;

@@ -4,17 +4,11 @@ using System.Xml.XPath;
 using System.Windows;
 using System.Windows.Interop;
 using System.Drawing.Text;
-using DLogDefs;
 using MIMPORTSLib;
-using MIMPORTSLib.MIMPORTSLib_Helpers;
 using MATRIXDATALib;
 using MASSDATALib;
 using XmlToExcel;
-using XmlToExcel.Auxiliary;
 using HtmlConversion;
-using PDFLib;
-using MhDsLib;
-using ShouldDo;
 using QuavaRia;
 
 namespace Manta2Integration

@@ -3,15 +3,11 @@ using System.Net.Mail;
 using System.Collections;
 using System.Collections.Generic;
 using MASSDATALib;
-using DLogDefs;
-using MIMPORTSLib.MIMPORTSLib_Helpers;
 using MIMPORTSLib;
 using System.Web;
 using System.Linq;
-using TEMPLATESLib.TEMPLATESLib_Helpers;
 using MATRIXDATALib;
 using TEMPLATESLib;
-using MhDsLib;
 using MHLDLib;
 
 namespace Manta2Integration

@@ -548,7 +548,7 @@ namespace Manta2Integration
             // Transform collections are 1-based: targets run from 1 to Count inclusive.
             for (int target = 1; target <= transforms.Count; target++)
             {
-                ITransform transform = (ITransform)transforms.Item(target);
+                TRANSFORMSLib.ITransform transform = (TRANSFORMSLib.ITransform)transforms.Item(target);
                 if (transform is ITransformAnalysisControl)
                 {
                     EventLogger.WriteDebugInformation("Building Analysis Control for transform " + target);
@@ -598,7 +598,7 @@ namespace Manta2Integration
                             this.LogAndException("The TransNum target is outside the range of defined transforms.");
                         }
 
-                        ITransform transform = transformCollection.Item(target) as ITransform;
+                        TRANSFORMSLib.ITransform transform = transformCollection.Item(target) as TRANSFORMSLib.ITransform;
                         Debug.Assert(transform != null);
 
                         EventLogger.WriteDebugInformation("Setting up transform data for: " + transform.Name);
@@ -719,7 +719,7 @@ namespace Manta2Integration
             bool success = false;
             switch (ReportFormat)
             {
-                case ReportFormat.Html:
+                case ReportFormat.Htm:
                     EventLogger.WriteDebugInformation("BuildReportAsHtml");
                     success = BuildReportAsHtml(reportBuilder);
                     break;
@@ -1093,7 +1093,7 @@ namespace Manta2Integration
                     return "xlsx";
                 case ReportFormat.Doc:
                     return "doc";
-                case ReportFormat.Html:
+                case ReportFormat.Htm:
                     // Html maps to "htm". The reverse mapping accepts both "htm" and "html".
                     return "htm";
                 default:
@@ -1124,7 +1124,7 @@ namespace Manta2Integration
                     return ReportFormat.Doc;
                 case "html":
                 case "htm":
-                    return ReportFormat.Html;
+                    return ReportFormat.Htm;
                 default:
                     throw new ArgumentException("Invalid Extension");
             }
@@ -1233,7 +1233,7 @@ namespace Manta2Integration
 
             string reportXmlFilePath = Path.ChangeExtension(OutputFilename, "report.xml");
             BuildReportXml(reportXmlFilePath);
-            XmlToExcelManager.Convert(reportXmlFilePath, OutputFilename, FileSaveFormat.XHTML_1_0_TransitionalList);
+            XmlToExcelManager.Convert(reportXmlFilePath, OutputFilename, FileSaveFormat.Html);
         }
     }
 }

@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 using TEMPLATESLib;
 
 using QuavaRia;
-using ClientInterfaces;
 
 namespace Manta2Integration
 {

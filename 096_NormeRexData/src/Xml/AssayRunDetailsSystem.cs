@@ -24,5 +24,9 @@ namespace NormeRex.Data.Xml
 		/// <summary>The folder the run's relative file paths start from (the legacy plug-ins' run details, 230).</summary>
 		[XmlAttribute]
 		public string Root { get; set; }
+
+		/// <summary>The folder of the legacy software's protocols (.apr) a plug-in runs (001's Lorlemex).</summary>
+		[XmlAttribute]
+		public string AprFolder { get; set; }
 	}
 }

@@ -15,5 +15,10 @@ namespace TEMPLATESLib
 		{
 			get ;
 		}
+
+		/// <summary>
+		/// The steps in order (051's layout converters walk them).
+		/// </summary>
+		System.Collections.IEnumerator GetEnumerator();
 	}
 }

@@ -62,6 +62,13 @@ namespace TRANSFORMSLib
 			[param: In]
 			set;
 		}
+		// Members 051's Manta2 automation calls (issue 17): the transform's name, results, configuration text and table data
+		string Name { get; }
+		string Results { get; }
+		string ConfigurationText { get; }
+		void InitTableData(int lNumRows);
+		void SetTableData(int lzRow, string bstrRowData);
+		void StoreTableData();
 	}
 
 	/// <summary>
@@ -82,5 +89,8 @@ namespace TRANSFORMSLib
 		[return: MarshalAs(UnmanagedType.CustomMarshaler, 
 			 MarshalTypeRef=typeof(System.Runtime.InteropServices.CustomMarshalers.EnumeratorToEnumVariantMarshaler))]
 		new System.Collections.IEnumerator GetEnumerator();
+		// Members 051's Manta2 automation calls (issue 17): the number of transforms and a transform by its 1-based number
+		int Count { get; }
+		object Item(object ElementNo);
 	}
 }

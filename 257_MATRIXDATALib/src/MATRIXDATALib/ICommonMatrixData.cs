@@ -36,5 +36,8 @@ namespace MATRIXDATALib
             [return: MarshalAs(UnmanagedType.Struct)]
             get;
         }
+        // Members 051's Manta2 automation calls (issue 17): the matrix's name and the reading of a group by its 1-based index
+        string Name { get; }
+        double this[int lGroupIndex] { get; }
     }
 }

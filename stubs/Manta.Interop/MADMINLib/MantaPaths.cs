@@ -23,5 +23,20 @@ namespace MADMINLib
         {
             get { throw new COMException("The MAdmin.MantaPaths class is not registered.", REGDB_E_CLASSNOTREG); }
         }
+
+        public string InstalledDir
+        {
+            get { throw new COMException("The MAdmin.MantaPaths class is not registered.", REGDB_E_CLASSNOTREG); }
+        }
+
+        public string MRunResExe
+        {
+            get { throw new COMException("The MAdmin.MantaPaths class is not registered.", REGDB_E_CLASSNOTREG); }
+        }
+
+        public string TempDir
+        {
+            get { throw new COMException("The MAdmin.MantaPaths class is not registered.", REGDB_E_CLASSNOTREG); }
+        }
     }
 }

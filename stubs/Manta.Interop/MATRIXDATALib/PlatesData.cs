@@ -9,5 +9,18 @@ namespace MATRIXDATALib
     public class PlatesData
     {
         public object Plates { get; set; }
+
+        /// <summary>
+        /// The template (TEMPLATESLib.Template) the plates were read with (used by 051).
+        /// </summary>
+        public object Template { get; set; }
+
+        /// <summary>
+        /// Points the plates at another template.
+        /// </summary>
+        public void UpdateTemplate(object pTemplate)
+        {
+            Template = pTemplate;
+        }
     }
 }

@@ -143,6 +143,60 @@ namespace TEMPLATESLib
                 plateLayoutsToRead.AddItem(plateLayoutsToRead.Item(index % count + 1));
             }
         }
+
+        // Members 051's Manta2 automation calls (issue 17)
+        private readonly List<Tuple<int, int>> sampleIdGroups = new List<Tuple<int, int>>();
+
+        /// <summary>
+        /// Whether readings were made with the template (the automation resets it before its data are loaded).
+        /// </summary>
+        public bool ReadingsMade { get; set; }
+
+        /// <summary>
+        /// The default layouts to read of the sequence steps given (this template's): as SetupPlateLayoutsToReadSimple; the
+        /// number of plates they give comes back, no other template is made.
+        /// </summary>
+        public int SetupDefaultPlateLayoutsToRead(object pSequenceSteps, out object plateNumber, out object fabricatedTemplate)
+        {
+            int result = SetupPlateLayoutsToReadSimple();
+            plateNumber = plateLayoutsToRead.Count;
+            fabricatedTemplate = null;
+            return result;
+        }
+
+        /// <summary>
+        /// One empty sample ID for each group of the unknown well types (by the well types manager's inherent type) on the
+        /// layouts to read, numbered on from plate to plate.
+        /// </summary>
+        public void DefaultSampleIDs()
+        {
+            sampleIds.Clear();
+            sampleIdGroups.Clear();
+            var wellTypes = (WellTypesManager as WellTypesManager)?.WellTypes;
+            foreach (int wellType in ((SelectedWellTypes as IEnumerable) ?? new object[0]).Cast<object>().Select(Convert.ToInt32))
+            {
+                var type = wellTypes?.GetByIndex(wellType) as WellType;
+                if (type == null || type.InherentWellType != DAZ_IWELLTYPE.DAZ_IWELLTYPE_UNKNOWN)
+                {
+                    continue;
+                }
+                int groups = plateLayoutsToRead.Cast<IPlateLayout>().Sum(plateLayout => plateLayout[wellType]);
+                for (int group = 1; group <= groups; group++)
+                {
+                    sampleIds.Add("");
+                    sampleIdGroups.Add(Tuple.Create(wellType, group));
+                }
+            }
+        }
+
+        /// <summary>
+        /// The sample ID of a group of a well type (groups numbered on from plate to plate); empty when it has none.
+        /// </summary>
+        public string get_SampleIDByGroup(int lWellType, int lGroup)
+        {
+            int index = sampleIdGroups.IndexOf(Tuple.Create(lWellType, lGroup));
+            return index >= 0 && index < sampleIds.Count ? sampleIds[index] ?? "" : "";
+        }
     }
 
     /// <summary>
@@ -172,6 +226,11 @@ namespace TEMPLATESLib
         public void AddItem(object pItem)
         {
             items.Add(pItem);
+            var plateLayout = pItem as PlateLayout;
+            if (plateLayout != null && plateLayout.Template == null)
+            {
+                plateLayout.Template = Template;
+            }
         }
 
         internal void Clear()
@@ -242,6 +301,40 @@ namespace TEMPLATESLib
             return wells[lWellIndex - 1].WellGroup;
         }
 
+        // Members 051's Manta2 automation calls (issue 17)
+
+        /// <summary>
+        /// The template the layout belongs to (set when it is added to the template's layouts).
+        /// </summary>
+        public object Template { get; set; }
+
+        /// <summary>
+        /// The groups used on the layout (a well type and group number each), in the order of their first position.
+        /// </summary>
+        private List<WellTypeGroup> Groups
+        {
+            get
+            {
+                return wells.Where(w => w.WellGroup != 0).GroupBy(w => Tuple.Create(w.WellType, w.WellGroup))
+                    .Select(g => g.First()).ToList();
+            }
+        }
+
+        public int DetailNumGroups
+        {
+            get { return Groups.Count; }
+        }
+
+        public int get_DetailGroupNumber(int lGroupIndex)
+        {
+            return Groups[lGroupIndex - 1].WellGroup;
+        }
+
+        public int get_DetailGroupType(int lGroupIndex)
+        {
+            return Groups[lGroupIndex - 1].WellType;
+        }
+
         public IEnumerator GetEnumerator()
         {
             return wells.GetEnumerator();
@@ -261,7 +354,7 @@ namespace TEMPLATESLib
     /// <summary>
     /// One step of a template's sequence: the plate layouts it reads (their 1-based indexes) and how often.
     /// </summary>
-    public class SequenceStep
+    public class SequenceStep : ISequenceStep
     {
         public object PlateLayoutIndexes { get; set; }
 
@@ -299,9 +392,113 @@ namespace TEMPLATESLib
     }
 
     /// <summary>
-    /// The well types a template uses; the legacy software's manager of them is not here, so it holds none.
+    /// The well types a template uses; the legacy software's manager of them is not here, so it holds none until they are
+    /// added to its WellTypes.
     /// </summary>
     public class WellTypesManager
     {
+        // Members 051's Manta2 automation calls (issue 17)
+        private readonly WellTypes wellTypes = new WellTypes();
+
+        public WellTypes WellTypes
+        {
+            get { return wellTypes; }
+        }
+
+        /// <summary>
+        /// The name of the well type of the (global) index.
+        /// </summary>
+        [IndexerName("WellTypeName")]
+        public string this[int lWellTypeIndex]
+        {
+            get { return ((WellType)wellTypes.GetByIndex(lWellTypeIndex)).Name; }
+        }
+    }
+
+    /// <summary>
+    /// A sequence step: the plate layouts it reads (their 1-based indexes) and how often.
+    /// </summary>
+    public interface ISequenceStep
+    {
+        object PlateLayoutIndexes { get; set; }
+
+        int RepeatCount { get; set; }
+    }
+
+    /// <summary>
+    /// A well type: its (global) index, name, colour (an OLE colour), inherent type and population number.
+    /// </summary>
+    public interface IWellType
+    {
+        int Index { get; }
+
+        string Name { get; }
+
+        uint BackgroundColour { get; }
+
+        DAZ_IWELLTYPE InherentWellType { get; }
+
+        int PopulationNum { get; }
+    }
+
+    /// <summary>
+    /// The well types of a well types manager: by their 1-based position (Item) or their (global) index (GetByIndex).
+    /// </summary>
+    public interface IWellTypes : IEnumerable
+    {
+        int Count { get; }
+
+        object Item(object ElementNo);
+
+        object GetByIndex(int lIndex);
+    }
+
+    /// <summary>
+    /// One well type.
+    /// </summary>
+    public class WellType : IWellType
+    {
+        public int Index { get; set; }
+
+        public string Name { get; set; }
+
+        public uint BackgroundColour { get; set; }
+
+        public DAZ_IWELLTYPE InherentWellType { get; set; }
+
+        public int PopulationNum { get; set; }
+    }
+
+    /// <summary>
+    /// The well types of a manager, in the order they were added; an index no well type has gives none (null).
+    /// </summary>
+    public class WellTypes : IWellTypes
+    {
+        private readonly List<WellType> items = new List<WellType>();
+
+        public int Count
+        {
+            get { return items.Count; }
+        }
+
+        public object Item(object ElementNo)
+        {
+            return items[Convert.ToInt32(ElementNo) - 1];
+        }
+
+        public object GetByIndex(int lIndex)
+        {
+            return items.FirstOrDefault(wellType => wellType.Index == lIndex);
+        }
+
+        public void AddItem(object pItem)
+        {
+            items.Add((WellType)pItem);
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return items.GetEnumerator();
+        }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
-using WebDesktopCommon;
 
 namespace MantaNetPla.Utility.Manta
 {
@@ -276,7 +275,7 @@ namespace MantaNetPla.Utility.Manta
 			// Wells are one-based, from 1 to Count inclusive.
 			for (int iThisWell = 1; iThisWell <= plateLayout.Count; iThisWell++)
 			{
-				yield return plateLayout.DetailWellGroup[iThisWell];
+				yield return plateLayout.get_DetailWellGroup(iThisWell);
 			}
 		}
 
@@ -284,7 +283,7 @@ namespace MantaNetPla.Utility.Manta
 		{
 			for (int iThisWell = 1; iThisWell <= plateLayout.Count; iThisWell++)
 			{
-				yield return plateLayout.DetailWellType[iThisWell];
+				yield return plateLayout.get_DetailWellType(iThisWell);
 			}
 		}
 	}
