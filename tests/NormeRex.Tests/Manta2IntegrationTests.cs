@@ -134,6 +134,18 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void ImportFindsNoImporterWithoutTheLegacySoftware()
+        {
+            string raw = Path.Combine(folder, "raw.txt");
+            File.WriteAllText(raw, "1.5\t2.5");
+            var import = new Manta2Import(new[] { Path.Combine(folder, "reader.mis") }, raw);
+
+            var refused = Assert.Throws<QuavaRia.JalraliaException>(() => import.SearchAndImport(true));
+
+            Assert.Equal("Could not create Manta Importer (MImports.ImportScript)", refused.Message);
+        }
+
+        [Fact]
         public void LorlemexLooksForItsProtocolBeforeRunningIt()
         {
             var plugIn = (NormeRex.PlugIns.Interfaces.IAnalysisPlugIn)new AssayPlugIns.Lorlemex();

@@ -3,17 +3,10 @@ using System.Diagnostics;
 using System.Net.Mail;
 using System.IO;
 using System.Collections.Generic;
-using DLogDefs;
 using MIMPORTSLib;
-using MIMPORTSLib.MIMPORTSLib_Helpers;
 using MATRIXDATALib;
 using MASSDATALib;
 using XmlToExcel;
-using XmlToExcel.Auxiliary;
-using MyXmlToCsvConversions;
-using PDFLib;
-using MhDsLib;
-using ShouldDo;
 using QuavaRia;
 
 namespace Manta2Integration
