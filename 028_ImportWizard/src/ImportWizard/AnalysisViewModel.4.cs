@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Windows;
+using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
 
 #nullable enable
 

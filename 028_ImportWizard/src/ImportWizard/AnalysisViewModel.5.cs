@@ -16,6 +16,7 @@ using NormeRex.PlugIns.AnalysisControl;
 using NormeRex.PlugIns.Saam;
 using Clipboard = System.Windows.Clipboard;
 using Path = System.IO.Path;
+using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
 
 namespace ImportWizard
 {

@@ -13,6 +13,7 @@ using NormeRex.Scripting.Events.EventModelParameters;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
 
 namespace ImportWizard
 {
@@ -170,7 +171,7 @@ namespace ImportWizard
 
             SaamProvider.Display(
                 KnownNotifications.RecalculationRequired,
-                SaamMessageType.Info, true, true,
+                SaamMessageType.Information, true, true,
                 "Press <a>Calculate</a> to generate the results for the new settings.",
                 new LinkAction(CheckProtocolAsync)
             );

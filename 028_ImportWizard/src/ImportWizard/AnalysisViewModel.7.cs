@@ -18,6 +18,7 @@ using NormeRex.PlugIns.Desktop;
 using NormeRex.PlugIns.Interfaces;
 using NormeRex.PlugIns.Saam;
 using NormeRex.PlugIns.Signatures;
+using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
 
 #endregion
 
@@ -146,7 +147,7 @@ namespace ImportWizard
 
         Container2 CreateResultsSection()
         {
-	        return GetSection<Container2>(assaySectionID.assayResults);
+	        return GetSection<Container2>(assaySectionID.InputMeasurements);
         }
 
         TResult? GetSection<TResult>(assaySectionID id) where TResult : AssaySectionViewModel

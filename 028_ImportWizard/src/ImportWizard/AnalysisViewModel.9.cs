@@ -8,6 +8,7 @@ using NormeRex.Desktop.Dialogs;
 using NormeRex.Desktop.Security;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Saam;
+using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
 
 namespace ImportWizard
 {

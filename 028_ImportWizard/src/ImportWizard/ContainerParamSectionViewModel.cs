@@ -164,7 +164,7 @@ namespace ImportWizard
                 return;
             }
 
-            editableTypes.AddRange(types.Split(new[] {','}).Select(int.Parse));
+            NormeRex.Common.CollectionExtensions.AddRange(editableTypes, types.Split(new[] {','}).Select(int.Parse));
         }
 
         public override void SubscribeToPermissions()
@@ -277,7 +277,7 @@ namespace ImportWizard
 
             isWritingParameterData = false;
 
-            NotifyInputChanged(false);
+            RaiseDataChanged(false);
         }
 
         /// <summary>
@@ -360,7 +360,7 @@ namespace ImportWizard
         {
             var defaultValue = 0.0;
 
-            if (Model.Details.Mode == NormeRex.Data.Xml.assaySectionParamLayoutMode.single)
+            if (Model.Details.Mode == NormeRex.Data.Xml.assaySectionParamLayoutMode.Default)
             {
                 if (!string.IsNullOrEmpty(Model.Details.DefaultValues))
                 {

@@ -679,7 +679,7 @@ namespace ImportWizard
                     ErrorNotificationDescription = string.Format(MissingTransformFormat, _transNum);
                 }
                 _transformNames.Clear();
-                _transformNames.AddRange(GetTransformNames(transNumBasedOnToolType));
+                NormeRex.Common.CollectionExtensions.AddRange(_transformNames, GetTransformNames(transNumBasedOnToolType));
                 // The backing field is set directly so the setter does not reload settings while
                 // the names are being rebuilt; index is -1 when the requested transform is absent.
                 _selectedTransformIndex = index;
@@ -705,7 +705,7 @@ namespace ImportWizard
 
                 int previousIndex = SelectedTransformIndex;
                 _transformNames.Clear();
-                _transformNames.AddRange(GetTransformNames(_transformIndexes));
+                NormeRex.Common.CollectionExtensions.AddRange(_transformNames, GetTransformNames(_transformIndexes));
                 // Keeps the previous selection where it still fits: with three names and a
                 // previous index of 5 it becomes 2, an index of -1 becomes 0, and an empty list
                 // gives -1.

@@ -805,7 +805,7 @@ namespace ImportWizard
 		{
 			if (e.NewValue is bool isVisible && isVisible)
 			{
-				ViewModel.SuppressedNotificationsPage.Refresh();
+				ViewModel.SuppressedNotificationsPage.RaiseHasSuppressedNotificationsChanged();
 
 				return;
 			}

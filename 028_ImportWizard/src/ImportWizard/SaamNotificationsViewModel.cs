@@ -85,9 +85,9 @@ namespace ImportWizard
         private IEnumerable<NotificationKind> EnumerateKnownNotificationKinds()
         {
             var analysisNotifications = NotificationExtensions.GetKnownNotifications<NotificationKind>(
-                Type.GetTypeFromHandle(KnownNotificationsTypeHandleProvider.GetTypeHandle()));
+                typeof(KnownNotifications));
             var webNotifications = NotificationExtensions.GetKnownNotifications<NotificationKind>(
-                Type.GetTypeFromHandle(MtaKnownNotificationsTypeHandleProvider.GetTypeHandle()));
+                typeof(MtaKnownNotifications));
 
             // Analysis and web notification kinds are checked together; a kind in both sources
             // could appear twice.

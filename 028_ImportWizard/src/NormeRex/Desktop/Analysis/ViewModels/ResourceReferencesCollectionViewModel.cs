@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using GalaSoft.MvvmLight;
+using NormeRex.Common;
 using GalaSoft.MvvmLight.Command;
 using NormeRex.Data.Xml;
 using System;
