@@ -6,8 +6,6 @@ namespace NormeRex.Tests
     using System.IO;
     using System.Linq;
     using System.Reflection;
-    using System.Runtime.Remoting.Messaging;
-    using System.Runtime.Remoting.Proxies;
     using System.Text;
     using System.Xml.Linq;
     using NormeRex.PlugIns;
@@ -119,36 +117,7 @@ namespace NormeRex.Tests
 
         private XDocument RunPlugIn(string className, string assayXml, string runDetailsXml, out bool built)
         {
-            var runDetailsPath = Path.Combine(folder, "run.assayRunDetails.xml");
-            File.WriteAllText(runDetailsPath, runDetailsXml);
-            var reportPath = Path.Combine(folder, "run.Report.xml");
-
-            var container = new DependencyContainer();
-            container.RegisterInstance(Fake<INormeRexDesktopLocations>(("get_PluginsFolder", _ => folder)));
-            container.RegisterInstance<IPlugInFactory>(new NormeRex.Factory.PlugInFactory());
-            container.RegisterInstance(Fake<ILog>(("Error", args => { loggedErrors.Add((string)args[0]); return null; })));
-            container.RegisterInstance(Fake<IAnalysisSaamService>());
-
-            var proxyType = typeof(AssayPlugIns.Analysis.AnalysisPlugInBase).Assembly.GetType("ImportWizard.AnalysisPlugInProxy", true);
-            var proxy = Activator.CreateInstance(proxyType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { container }, CultureInfo.InvariantCulture);
-            Invoke(proxy, "InitializePlugIn", typeof(AssayPlugIns.Analysis.AnalysisPlugInBase).Assembly.Location, className);
-            Invoke(proxy, "ConfigureAssay", assayXml, runDetailsPath, new Dictionary<string, string>());
-            built = (bool)Invoke(proxy, "BuildReport", reportPath);
-            if (!built)
-                Invoke(proxy, "LogAdvice");
-            return File.Exists(reportPath) ? XDocument.Load(reportPath) : null;
-        }
-
-        private static object Invoke(object target, string method, params object[] args)
-        {
-            try
-            {
-                return target.GetType().GetMethod(method).Invoke(target, args);
-            }
-            catch (TargetInvocationException e)
-            {
-                throw e.InnerException;
-            }
+            return PlugInProxyRunner.Run(folder, loggedErrors, className, assayXml, runDetailsXml, out built);
         }
 
         private static string RunDetailsXml(string readings, string layout, string tableData)
@@ -175,32 +144,6 @@ namespace NormeRex.Tests
             foreach (var id in ids)
                 types.AppendFormat("<SampleType Id='{0}' Name='{1}' Colour='White' />", id, names.TryGetValue(id, out var name) ? name : "Type" + id);
             return $"<assay><Layouts Width='{width}' Height='{height}'><SampleTypes>{types}</SampleTypes></Layouts><PlugIn Type='{plugIn}' /></assay>";
-        }
-
-        private static T Fake<T>(params (string Method, Func<object[], object> Answer)[] answers)
-        {
-            return (T)new FakeProxy(typeof(T), answers.ToDictionary(a => a.Method, a => a.Answer)).GetTransparentProxy();
-        }
-
-        private class FakeProxy : RealProxy
-        {
-            private readonly Dictionary<string, Func<object[], object>> answers;
-
-            public FakeProxy(Type type, Dictionary<string, Func<object[], object>> answers) : base(type)
-            {
-                this.answers = answers;
-            }
-
-            public override IMessage Invoke(IMessage message)
-            {
-                var call = (IMethodCallMessage)message;
-                var method = (MethodInfo)call.MethodBase;
-                var args = call.Args.ToArray();
-                var result = answers.TryGetValue(method.Name, out var answer)
-                    ? answer(args)
-                    : method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
-                return new ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
-            }
         }
     }
 }
