@@ -62,7 +62,7 @@ namespace NormeRex.Desktop.Analysis
 				return;
 
 			m_processorData = processorDataFactory.Create(evaluationResults, assayRunDetails,
-				ConvertVariablesFromVectors(variables), useAdvancedFeatures: false);
+				ConvertVariablesFromVectors(variables));
 
 			var analysisOutputs = AnalysisOutputs.LoadFromEvaluationResults(evaluationResults);
 
@@ -72,7 +72,7 @@ namespace NormeRex.Desktop.Analysis
 			// so that conditions can call them.
 			RegisterCustomFunctions();
 
-			m_validator = new ConditionValidator(AnalysisContext.GetEvaluator(), CultureInfo.InvariantCulture);
+			m_validator = new ConditionValidator(AnalysisContext.GetEvaluator());
 			m_validationTableProcessor = new ValidationTableProcessor(ProcessorData, Validator);
 		}
 
@@ -100,9 +100,9 @@ namespace NormeRex.Desktop.Analysis
 				return null;
 
 			var generatorContext = new GeneratorContext(AnalysisContext, AnalysisSaamService);
-			var evaluatorFacade = new EvaluatorFacade(generatorContext, CultureInfo.InvariantCulture);
+			var evaluatorFacade = new EvaluatorFacade(generatorContext);
 
-			return CalculationStartedScript.Execute(ProcessorData, evaluatorFacade, CultureInfo.InvariantCulture);
+			return CalculationStartedScript.Execute(ProcessorData, evaluatorFacade, null);
 		}
 
 		private Dictionary<string, IEnumerable<double>> ConvertVariablesFromVectors(IEnumerable<VectorVariable> variables)
@@ -237,7 +237,7 @@ namespace NormeRex.Desktop.Analysis
 			paragraph.Text = new[] { errorMessage };
 			paragraph.Colour = "Red";
 			paragraph.Italics = paragraph.ItalicsSpecified = true;
-			paragraph.Style = ReportTextStyle.Emphasis;
+			paragraph.Style = ReportTextStyle.Error;
 			// The merge flags and their Specified companions are cleared so the error text is not
 			// written out with the placeholder's merge layout.
 			paragraph.MergeColumnsForSingleLine = paragraph.MergeColumnsForSingleLineSpecified
@@ -246,7 +246,7 @@ namespace NormeRex.Desktop.Analysis
 
 			paragraph.Link = null;
 			paragraph.LinkDisplayText = null;
-			paragraph.IconPosition = NormeRex.Data.Xml.IconPosition.None;
+			paragraph.IconPosition = default(NormeRex.Data.Xml.IconPosition);
 			paragraph.IconPositionSpecified = false;
 		}
 

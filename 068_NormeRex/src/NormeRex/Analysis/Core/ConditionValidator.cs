@@ -30,7 +30,7 @@ namespace NormeRex.Analysis.Core
         public ValidationTableData.Row CheckCondition(ITableCondition condition, string tableId, int zContainerNum, int zMatrixIndex)
         {
             var eval = Evaluator.ForContainer(zContainerNum)
-                .ForMatrix(zMatrixIndex, MatrixFieldType.Focus);
+                .ForMatrix(zMatrixIndex, MatrixFieldType.Main);
 
             // A matrix index of -1 means no single matrix is in focus, so every such condition is
             // evaluated once as a matrix expression, whatever its configured type.
@@ -39,7 +39,7 @@ namespace NormeRex.Analysis.Core
                 return CheckMatrixCondition(condition, tableId, eval);
             }
 
-            eval = eval.ForMatrix(zMatrixIndex, MatrixFieldType.Focus);
+            eval = eval.ForMatrix(zMatrixIndex, MatrixFieldType.Main);
 
             var sampleTypes = eval.Layout.ResolveSampleTypes(condition.Types).ToList();
 
@@ -48,11 +48,11 @@ namespace NormeRex.Analysis.Core
             if (!sampleTypes.Any())
             {
                 const string error = "Validation not evaluated for any sample types (None)";
-                Logger?.Write(error, CalculationLogLevel.Details);
+                Logger?.Write(error, CalculationLogLevel.Detailed);
                 return GetRow(condition, tableId, 0, error, "", new Rep[0]);
             }
 
-            Logger?.Write("Sample types used in validation: " + sampleTypes.Select(eval.Layout.SampleName).ConvertToCsv(), CalculationLogLevel.Verbose);
+            Logger?.Write("Sample types used in validation: " + sampleTypes.Select(eval.Layout.SampleName).ConvertToCsv(), CalculationLogLevel.Detailed);
 
             switch (condition.Type)
             {
@@ -88,7 +88,7 @@ namespace NormeRex.Analysis.Core
             {
                 var postedMessage = GetEvaluationAndValidationErrorMessage(tableId, condition.Description,
                     translatedExpression, errorMessage);
-                Logger?.Write(postedMessage, CalculationLogLevel.Details);
+                Logger?.Write(postedMessage, CalculationLogLevel.Detailed);
 
                 return new ValidationTableData.Row
                 {
@@ -104,11 +104,11 @@ namespace NormeRex.Analysis.Core
             // a fail, even when the result is nonzero. For example, 0.0004 fails and 0.002 passes.
             if (Math.Abs(result) < 0.001 || (failedSamples != null && failedSamples.Any()))
             {
-                Logger?.Write($"Condition '{translatedExpression}' failed for {elementName}", CalculationLogLevel.Verbose);
+                Logger?.Write($"Condition '{translatedExpression}' failed for {elementName}", CalculationLogLevel.Detailed);
 
                 return new ValidationTableData.Row
                 {
-                    Image = StockImageType.Alert,
+                    Image = StockImageType.Warning16,
                     Result = "Fail",
                     Description = condition.Description,
                     Expression = translatedExpression,
@@ -116,11 +116,11 @@ namespace NormeRex.Analysis.Core
                 };
             }
 
-            Logger?.Write($"Condition '{translatedExpression}' pass", CalculationLogLevel.Verbose);
+            Logger?.Write($"Condition '{translatedExpression}' pass", CalculationLogLevel.Detailed);
 
             return new ValidationTableData.Row
             {
-                Image = StockImageType.Success,
+                Image = StockImageType.Tick16,
                 Result = "Pass",
                 Description = condition.Description,
                 Expression = translatedExpression,

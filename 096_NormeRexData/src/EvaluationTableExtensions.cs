@@ -1,0 +1,21 @@
+using NormeRex.Data.Report;
+using NormeRex.Data.Xml;
+
+namespace NormeRex.Data
+{
+    /// <summary>
+    /// Written (issue 14, rpr028) from its callers (028's ReportPlaceholdersReplacer, 068's EvaluationTableGenerator):
+    /// the conditional formatting of an evaluation table's results column.
+    /// </summary>
+    public static class EvaluationTableExtensions
+    {
+        /// <summary>
+        /// The model's evaluation table keeps no conditional formatting settings, so the formatting given is not
+        /// specified, which the header cell takes as none.
+        /// </summary>
+        public static MatrixConditionalFormatting GetEvaluationTableConditionalFormatting(this EvaluationTable evaluationTable)
+        {
+            return new MatrixConditionalFormatting();
+        }
+    }
+}
