@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -58,7 +59,7 @@ namespace Manta2HTMLConverter
         /// </summary>
         static void WriteBlocks(XmlWriter xmlWriter, HtmlNode parent, Manta2ReportConversionOptions options)
         {
-            var inlines = parent.ChildNodes.Take(0).ToList();
+            var inlines = new List<HtmlNode>();
             foreach (HtmlNode node in parent.ChildNodes)
             {
                 if (IsSkipped(node))
@@ -103,7 +104,7 @@ namespace Manta2HTMLConverter
             }
         }
 
-        static void WriteParagraph(XmlWriter xmlWriter, System.Collections.Generic.List<HtmlNode> inlines, Manta2ReportConversionOptions options, int? headingFontSize)
+        static void WriteParagraph(XmlWriter xmlWriter, List<HtmlNode> inlines, Manta2ReportConversionOptions options, int? headingFontSize)
         {
             if (inlines.All(n => n.NodeType == HtmlNodeType.Text && string.IsNullOrWhiteSpace(HtmlEntity.DeEntitize(n.InnerText))))
                 return;

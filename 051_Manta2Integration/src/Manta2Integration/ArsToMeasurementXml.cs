@@ -11,7 +11,6 @@ using MANTAENUMSLib;
 using MATRIXDATALib;
 using QuavaRia;
 using TEMPLATESLib;
-using WellCalcData;
 using System.Diagnostics;
 
 namespace Manta2Integration

@@ -36,8 +36,15 @@ namespace MATRIXDATALib
             [return: MarshalAs(UnmanagedType.Struct)]
             get;
         }
-        // Members 051's Manta2 automation calls (issue 17): the matrix's name and the reading of a group by its 1-based index
-        string Name { get; }
-        double this[int lGroupIndex] { get; }
+        // Members 051's Manta2 automation calls (issue 17), as 051's copy declares them: the matrix's name, the mean reading of
+        // a group by its 1-based index, and the scan's width and height (points)
+        [DispId(7)]
+        string Name { get; set; }
+        [IndexerName("Mean")]
+        double this[int lGroupIndex] { [DispId(20)] get; }
+        [DispId(39)]
+        int ScanWidth { get; set; }
+        [DispId(40)]
+        int ScanHeight { get; set; }
     }
 }

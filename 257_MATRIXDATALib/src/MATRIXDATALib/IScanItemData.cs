@@ -1,0 +1,17 @@
+using System.Runtime.InteropServices;
+
+namespace MATRIXDATALib
+{
+    /// <summary>
+    /// One point of a scanned well (051's declaration, as a single file: 051's MATRIXDATALib.cs holds other copies of
+    /// types built here; read by 051's ArsToMeasurementXml).
+    /// </summary>
+    [ComImport]
+    [Guid("132CECC3-A0EA-4D97-AE2F-75F5129122E3")]
+    [TypeIdentifier]
+    public interface IScanItemData : IStatusesBase
+    {
+        [DispId(11)]
+        double Reading { [DispId(11)] get; [DispId(11)] [param: In] set; }
+    }
+}
