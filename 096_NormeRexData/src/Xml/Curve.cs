@@ -15,5 +15,15 @@ namespace NormeRex.Data.Xml {
         /// transform's output matrix).
         /// </summary>
         public CurveTransformSettings TransformSettings { get; set; }
+
+        /// <summary>
+        /// The curve's description, as given when it was saved to the library.
+        /// </summary>
+        public string Description { get; set; }
+
+        /// <summary>
+        /// The results file the curve was fitted in.
+        /// </summary>
+        public string CreatorFilePath { get; set; }
     }
 }

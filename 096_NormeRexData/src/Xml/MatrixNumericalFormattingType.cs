@@ -21,5 +21,8 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         Assay,
+        
+        /// <remarks/>
+        Automatic,
     }
 }

@@ -32,7 +32,7 @@ namespace NormeRex.Desktop.Analysis
                 // Returns at the first notice the package version already meets, so every later
                 // notice is skipped. Notices must therefore be listed newest first; an older one
                 // placed earlier would hide newer ones.
-                if (VersionComparer.IsAtLeast(PackageVersion, notifier.Version))
+                if (VersionAtMostComparer.IsAtMost(notifier.Version, PackageVersion))
                 {
                     return;
                 }
@@ -53,7 +53,7 @@ namespace NormeRex.Desktop.Analysis
         {
             // A missing Transforms or Transform collection counts as no scan flag expressions, so
             // no warning is shown.
-            bool ScanFlagExpressionUsesX = MatrixTransformAnalysis.Transforms?.Transform?.Any(t => t.ClassName == ClassName.ScanFlagExpressions) ?? false;
+            bool ScanFlagExpressionUsesX = MatrixTransformAnalysis.Transforms?.Transform?.Any(t => t.ClassName == ClassName.ScanFlag) ?? false;
 
             if (ScanFlagExpressionUsesX)
             {

@@ -116,5 +116,14 @@ namespace NormeRex.Desktop.Native
 				Marshal.FreeHGlobal(accentPointer);
 			}
 		}
+
+		[DllImport("user32.dll")]
+		public static extern IntPtr GetForegroundWindow();
+
+		[DllImport("user32.dll", SetLastError = true)]
+		public static extern int GetWindowLong(IntPtr hWnd, int nIndex);
+
+		[DllImport("user32.dll", SetLastError = true)]
+		public static extern int SetWindowLong(IntPtr hWnd, int nIndex, int dwNewLong);
 	}
 }

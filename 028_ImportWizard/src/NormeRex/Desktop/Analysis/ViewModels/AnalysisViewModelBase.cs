@@ -6,7 +6,6 @@ using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Analysis.Package;
-using NormeRex.Desktop.Controls.SplashScreen;
 using NormeRex.Desktop.Security;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Configuration;
@@ -23,6 +22,7 @@ using NormeRex.Desktop.Analysis.Core;
 
 namespace NormeRex.Desktop.Analysis.ViewModels
 {
+    using Layout = NormeRex.Data.Layout.LayoutDetails.Layout;
     /// <summary>
     /// Base for analysis screen view models; services are resolved from the container on every
     /// property access rather than cached.
@@ -48,7 +48,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
 
         public IDependencyContainer Container => container;
 
-        public ILocalSettingsProvider LocalSettingsProvider => Container.Resolve<ILocalSettingsProvider>();
+        public NormeRex.PlugIns.Configuration.ILocalSettingsProvider LocalSettingsProvider => Container.Resolve<NormeRex.PlugIns.Configuration.ILocalSettingsProvider>();
 
         protected ISecurityManagerClient EnhancedSecurity => Container.Resolve<ISecurityManagerClient>();
 
@@ -64,7 +64,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
 
         protected INotificationService PopupNotificationService => Container.Resolve<INotificationService>();
 
-        protected IMessageBoxManager MessageBoxManager => Container.Resolve<IMessageBoxManager>();
+        protected NormeRex.PlugIns.Desktop.IMessageBoxManager MessageBoxManager => Container.Resolve<NormeRex.PlugIns.Desktop.IMessageBoxManager>();
 
         public IProgressNotification ProgressNotification => Container.Resolve<IProgressNotification>();
 

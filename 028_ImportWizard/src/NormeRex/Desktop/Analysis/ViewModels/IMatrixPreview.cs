@@ -10,6 +10,7 @@ using NormeRex.Desktop.PlateControl.Enumerations;
 
 namespace NormeRex.Desktop.Analysis.ViewModels
 {
+    using Layout = NormeRex.Data.Layout.LayoutDetails.Layout;
     /// <summary>
     /// Draws one layout with its data on the plate control, with heatmap, flagging, flashing and 3D
     /// view.

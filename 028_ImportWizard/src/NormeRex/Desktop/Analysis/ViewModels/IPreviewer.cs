@@ -7,6 +7,7 @@ using NormeRex.Desktop.Analysis.Core;
 
 namespace NormeRex.Desktop.Analysis.ViewModels
 {
+    using Layout = NormeRex.Data.Layout.LayoutDetails.Layout;
     /// <summary>
     /// Drives the plate preview; flashing and flagging depend on the position indexes of the
     /// current layout being known.

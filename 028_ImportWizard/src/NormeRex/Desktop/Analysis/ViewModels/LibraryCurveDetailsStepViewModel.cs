@@ -28,7 +28,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
 			base.IsFinishButtonAvailable = true;
 			// Finish is created with canExecute false, so the command never enables itself, even
 			// though the button is shown.
-			base.FinishCommand = new RelayCommand(Finish, canExecute: false);
+			base.FinishCommand = new RelayCommand(Finish, canExecute: () => false);
 		}
 
 		public string Name

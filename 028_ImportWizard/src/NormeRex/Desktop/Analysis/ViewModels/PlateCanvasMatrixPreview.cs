@@ -19,6 +19,7 @@ using NormeRex.PlugIns.Logging;
 
 namespace NormeRex.Desktop.Analysis.ViewModels
 {
+    using Layout = NormeRex.Data.Layout.LayoutDetails.Layout;
 	public class PlateCanvasMatrixPreview : IMatrixPreview
 	{
 		private readonly ILog _log;

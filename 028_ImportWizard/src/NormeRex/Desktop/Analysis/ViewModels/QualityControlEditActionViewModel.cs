@@ -32,5 +32,13 @@ namespace NormeRex.Desktop.Analysis.ViewModels
             var qc = ProtocolQCGateway.Get();
             return QualityControlWizard.OpenExistingQualityControlWizard(qc, settings);
         }
+
+        /// <summary>
+        /// Offered while the protocol holds a QC setup (the Add drop-down is offered while it holds none).
+        /// </summary>
+        public override void OnChanged(NormeRex.Data.Xml.QualityControl value)
+        {
+            IsAvailable = value != null;
+        }
     }
 }

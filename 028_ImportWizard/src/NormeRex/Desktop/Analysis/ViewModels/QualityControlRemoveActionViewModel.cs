@@ -18,5 +18,13 @@ namespace NormeRex.Desktop.Analysis.ViewModels
             // Announces the edit so other views refresh after the setup is removed.
             DataHub.RaisePackageEdited(false, false, true);
         }
+
+        /// <summary>
+        /// Offered while the protocol holds a QC setup (the Add drop-down is offered while it holds none).
+        /// </summary>
+        public override void OnChanged(NormeRex.Data.Xml.QualityControl value)
+        {
+            IsAvailable = value != null;
+        }
     }
 }

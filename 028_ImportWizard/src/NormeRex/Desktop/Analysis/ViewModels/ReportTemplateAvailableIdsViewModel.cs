@@ -26,7 +26,6 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using Aspose.Words;
 using Syncfusion.Linq;
-using ReportConverter = NormeRex.Analysis.Reports.ReportConverter;
 using ITransformCurveFit = NormeRex.PlugIns.Fitting.ITransformCurveFit;
 
 namespace NormeRex.Desktop.Analysis.ViewModels
@@ -35,7 +34,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
   {
     public ReportTemplateAvailableIdsViewModel(IDependencyContainer container)
     {
-      container.AssertNotNull(nameof(container));
+      if (container == null) throw new System.ArgumentNullException(nameof(container));
 
       _container = container;
       CopySelectedItemCommand = new RelayCommand<string>(OnCopySelectedItemRequested);
@@ -141,12 +140,12 @@ namespace NormeRex.Desktop.Analysis.ViewModels
     {
       var analysisContext = _analysisContextFactory.Build(processorData, null);
 
-      var generatorContext = new GeneratorContext(null, analysisContext, null);
+      var generatorContext = new GeneratorContext(analysisContext, null);
 
       // Empty generation must never fit curves, so any fit request throws NotSupportedException
       // instead of computing.
       var fitFactory = new NullTransformCurveFitFactory();
-      var generatorFactory = new ReportGeneratorFactory(new AnalysisSessionData(), generatorContext, fitFactory, new ReportConverter(new SystemFontSource(), _log));
+      var generatorFactory = new ReportGeneratorFactory(new AnalysisSessionData(), generatorContext, fitFactory, NormeRex.Data.ReportConverter.ReportConverter.Instance);
       var reportItemGenerators = generatorFactory.Create().ToArray();
       var docItems = GenerateEmptyWellViews(reportItemGenerators);
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using GalaSoft.MvvmLight;
+using NormeRex.Common;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Security;
 using NormeRex.PlugIns;

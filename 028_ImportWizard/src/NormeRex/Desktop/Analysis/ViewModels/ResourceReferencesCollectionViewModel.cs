@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Linq;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
+using NormeRex.Common;
 using NormeRex.Data.Xml;
 using System;
 

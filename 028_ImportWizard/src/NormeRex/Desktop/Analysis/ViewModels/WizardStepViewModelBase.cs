@@ -71,7 +71,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
         /// </summary>
         protected Desktop.Analysis.Core.Reporting Reporting
         {
-            get { return Container.Resolve<Reporting>(); }
+            get { return Container.Resolve<Desktop.Analysis.Core.Reporting>(); }
         }
 
         protected IFileDialog FileDialog
