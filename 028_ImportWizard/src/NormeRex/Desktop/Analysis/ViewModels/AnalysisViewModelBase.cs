@@ -25,6 +25,7 @@ using IMessageBoxManager = NormeRex.PlugIns.Desktop.IMessageBoxManager;
 
 namespace NormeRex.Desktop.Analysis.ViewModels
 {
+    using Layout = NormeRex.Data.Layout.LayoutDetails.Layout;
     /// <summary>
     /// Base for analysis screen view models; services are resolved from the container on every
     /// property access rather than cached.
@@ -50,7 +51,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
 
         public IDependencyContainer Container => container;
 
-        public ILocalSettingsProvider LocalSettingsProvider => Container.Resolve<ILocalSettingsProvider>();
+        public NormeRex.PlugIns.Configuration.ILocalSettingsProvider LocalSettingsProvider => Container.Resolve<NormeRex.PlugIns.Configuration.ILocalSettingsProvider>();
 
         protected ISecurityManagerClient EnhancedSecurity => Container.Resolve<ISecurityManagerClient>();
 
@@ -66,7 +67,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
 
         protected INotificationService PopupNotificationService => Container.Resolve<INotificationService>();
 
-        protected IMessageBoxManager MessageBoxManager => Container.Resolve<IMessageBoxManager>();
+        protected NormeRex.PlugIns.Desktop.IMessageBoxManager MessageBoxManager => Container.Resolve<NormeRex.PlugIns.Desktop.IMessageBoxManager>();
 
         public IProgressNotification ProgressNotification => Container.Resolve<IProgressNotification>();
 
