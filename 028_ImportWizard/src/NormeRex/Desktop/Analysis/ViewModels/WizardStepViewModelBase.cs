@@ -67,11 +67,11 @@ namespace NormeRex.Desktop.Analysis.ViewModels
         }
 
         /// <summary>
-        /// Reporting is resolved by its short name through the Core namespace import.
+        /// Reporting is resolved by its Core name: the short name here is 148's namespace NormeRex.Desktop.Reporting.
         /// </summary>
         protected Desktop.Analysis.Core.Reporting Reporting
         {
-            get { return Container.Resolve<Reporting>(); }
+            get { return Container.Resolve<Desktop.Analysis.Core.Reporting>(); }
         }
 
         protected IFileDialog FileDialog
