@@ -156,6 +156,42 @@ namespace NormeRex.Tests
             Assert.Empty(Directory.GetFiles(folder));
         }
 
+        [Fact]
+        public void LorlemexWritesTheCurveSlopeAssaysCtValuesForItsFirstRunOfTheProtocol()
+        {
+            // The uploaded sheet: ten header lines, then a sample a line (';'-separated, decimal commas); the run's
+            // table 100 names the curve slope assay, table 101 the normal data's.
+            string sheet = Path.Combine(folder, "sheet.csv");
+            var lines = Enumerable.Range(1, 10).Select(i => "Header " + i).Concat(new[]
+            {
+                "S02;B;Unknown;1;Assay_7;FAM;24,1;1;Pos;0,2",
+                "S01;A;Unknown;1;Assay_7;FAM;23,5;1;Pos;0,2",
+                "S01;A;Unknown;1;Assay_9;FAM;30,0;1;Pos;0,2",
+            });
+            File.WriteAllText(sheet, string.Join("\r\n", lines));
+            string runDetails = Path.Combine(folder, "run.xml");
+            File.WriteAllText(runDetails, $"<AssayRunDetails><Assay ArrayTransNums='100,101'><UserData><RawData><Contents UploadedFilePath='{sheet}' /></RawData><TableData>7</TableData><TableData>9</TableData></UserData></Assay></AssayRunDetails>");
+            Directory.CreateDirectory(Path.Combine(folder, "TestApr"));
+            File.WriteAllBytes(Path.Combine(folder, "TestApr", "lorlemex103 laly.apr"), new byte[] { 0xD0, 0xCF, 0x11, 0xE0 });
+            var plugIn = (NormeRex.PlugIns.Interfaces.IAnalysisPlugIn)new AssayPlugIns.Lorlemex();
+            plugIn.LoadRunDetails(runDetails);
+
+            string currentDirectory = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(folder);
+            try
+            {
+                // The protocol is the legacy software's, which is not read here.
+                Assert.Throws<Manta2FileLoadException>(() => plugIn.BuildHtmlReport(Path.Combine(folder, "report.htm"), ""));
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(currentDirectory);
+            }
+
+            // Its first run's data: the curve slope assay's Ct values in sample order, with decimal points.
+            Assert.Equal("23.5 24.1 ", File.ReadAllText(Path.Combine(folder, "reportdataformanta.txt")));
+        }
+
         private static IEnumerable<string> Positions(XElement layout)
         {
             return layout.Elements("Pos").Select(p => string.Join(":", (string)p.Attribute("Id"), (string)p.Attribute("TypeId"), (string)p.Attribute("Group")));

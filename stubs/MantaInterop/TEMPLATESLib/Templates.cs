@@ -1,7 +1,8 @@
-// Stand-in for the COM classes Template, PlateLayout, WellTypeGroup, SequenceStep and WellTypesManager of the legacy
-// instrument software's type library TEMPLATESLib (no COM here): plain in-memory objects. It compiles into the library
-// (not into a stubs project), because it implements the type library's interfaces ITemplate, PlateLayouts, IPlateLayout
-// and SequenceSteps, whose one copy stands in the parts (230). Indexes are 1-based, as the COM collections' are.
+// Stand-in for the COM classes Template, PlateLayout, WellTypeGroup, SequenceStep, WellTypesManager, WellTypes and WellType
+// of the legacy instrument software's type library TEMPLATESLib (no COM here): plain in-memory objects. It compiles into the
+// library (not into a stubs project), because it implements the type library's interfaces ITemplate, PlateLayouts,
+// IPlateLayout and SequenceSteps, whose one copy stands in the parts (230); ISequenceStep, IWellTypes and IWellType, which
+// no part declares, are declared here. Indexes are 1-based, as the COM collections' are.
 using System;
 using System.Collections;
 using System.Collections.Generic;
