@@ -41,7 +41,7 @@ namespace ImportWizard
             try
             {
                 // Compares against the enum's name, as produced by "{0}" formatting.
-                if (fitMethod == string.Format("{0}", FitMethod.UserDefinedEquation))
+                if (fitMethod == string.Format("{0}", FitMethod.UserDefined))
                 {
                     // An empty equation, or one wholly of the form @[...], gives no coefficients.
                     if (string.IsNullOrEmpty(equation) ||
@@ -56,7 +56,7 @@ namespace ImportWizard
 
                 // Fitting the sample data fills FitParameters; exceptions from unrecognised names
                 // are caught below.
-                var curveFit = CurveFitFactory.Create(fitMethod, null, SampleData);
+                var curveFit = CurveFitFactory.Create(fitMethod, (string)null, SampleData);
                 curveFit.Fit();
                 return curveFit.FitParameters;
             } catch (Exception exception)
@@ -77,16 +77,16 @@ namespace ImportWizard
 
             switch (parsedFitMethod)
             {
-                case FitMethod.ThreePLItem:
-                case FitMethod.FourPLItem:
-                    // For example "FourPLItem" becomes "FourPL".
+                case FitMethod.Item4PL:
+                case FitMethod.Item5PL:
+                    // For example "Item4PL" becomes "4PL".
                     return fitMethodName.Replace("Item", "");
-                case FitMethod.LINEAR:
+                case FitMethod.CubicSplineNatural:
                 case FitMethod.PointToPoint:
-                case FitMethod.Spline:
-                case FitMethod.CubicSpline:
-                case FitMethod.AkimaSpline:
-                case FitMethod.SmoothingSpline:
+                case FitMethod.CubicSplineAkima:
+                case FitMethod.CubicSplineSmoothed:
+                case FitMethod.CubicSplineSmoothing:
+                case FitMethod.NaturalCubic:
                     // Null makes the caller return an empty parameter list for these methods.
                     return null;
                 default:

@@ -30,6 +30,9 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks>A dynamic range matrix of a reading (173's plug-in input storage counts the raw matrices without them).</remarks>
         DynamicRange,
+        
+        /// <remarks>A calculated matrix among the raw ones, which 028's protocol property editor context leaves out of its matrix list (it lists the transforms' outputs after the raw matrices).</remarks>
+        Calculated,
     }
 
     /// <remarks/>

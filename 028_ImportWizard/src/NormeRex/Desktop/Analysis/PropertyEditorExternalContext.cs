@@ -17,7 +17,6 @@ using NormeRex.PlugIns.Configuration;
 using NormeRex.PlugIns.Interfaces;
 using NormeRex.PlugIns.Logging;
 using NormeRex.PlugIns.PropertyGrid;
-using NormeRex.PlugIns.SampleTableColumnExtraction;
 
 using FitParameter = NormeRex.CurveFits.Data.FitParameter;
 using ILocalSettingsProvider = NormeRex.PlugIns.Configuration.ILocalSettingsProvider;
@@ -65,16 +64,12 @@ namespace NormeRex.Desktop.Analysis
 
 		static readonly ClassName[] AllowedTransforms = new ClassName[]
 		{
-			ClassName.TransformOutlierFreeMeanVer1,
-			ClassName.TransformDoubletMeanVer1, 
-			ClassName.TransformOutlierFreeInactivationVer1, 
-			ClassName.TransformExcludeExtremesVer1, 
-			ClassName.TransformDoubletInactivationVer1, 
-			ClassName.TransformPercentsOfUntreated, 
-			ClassName.TransformPercentsOfControl, 
-			ClassName.TransformMultiPointCompound, 
-			ClassName.TransformMultiPointControl, 
-			ClassName.TransformCalibratorVer1
+			// The other model version's curve transforms (outlier-free and doublet means, inactivations, exclude extremes,
+			// percents of untreated/control, multi-point compound/control, the calibrator) read as the model's fit transforms
+			ClassName.StandardCurveFit,
+			ClassName.StandardCurveFitFromLibrary,
+			ClassName.GeneralCurveFit,
+			ClassName.DoseResponseCurves
 		};
 
 		#endregion
@@ -83,7 +78,7 @@ namespace NormeRex.Desktop.Analysis
 
 		public PropertyEditorExternalContext(IDependencyContainer container)
 		{
-			_container = container.ThrowIfNull("container");
+			_container = container ?? throw new ArgumentNullException("container");
 			// Applicable to all objects
 			_assayData = Container.Resolve<IAssayData>();
 			_localSettingsProvider = Container.Resolve<ILocalSettingsProvider>();
@@ -409,7 +404,7 @@ namespace NormeRex.Desktop.Analysis
 
         public ISelectableValue[] GetFitParameters(string fitMethodString, string expressionString)
         {
-            var fitParameters = FitMethodHelper.GetOrderedParameterList(fitMethodString, expressionString);
+            var fitParameters = global::ImportWizard.CurveFitParameters.GetFitParameters(fitMethodString, expressionString);
             var selectableParameters = fitParameters.Select(fp => new Selectable(fp.Parameter, fp.Description)).ToArray();
 
             return selectableParameters;
@@ -463,7 +458,7 @@ namespace NormeRex.Desktop.Analysis
 
             // Calibrator transforms also expose each parameter per calibrator sample, in addition
             // to the plain parameter names.
-            if (transform.ClassName == ClassName.TransformCalibratorVer1)
+            if (transform.ClassName == ClassName.DoseResponseCurves)
             {
                 var calibratorSettings = transform.Settings.Item as DoseResponseCurvesSettings;
                 if (calibratorSettings != null)
@@ -478,7 +473,7 @@ namespace NormeRex.Desktop.Analysis
         IEnumerable<FitParameterLabel> GetFitParametersForFitSettings(IFitSettings fitSettings)
         {
                 var fitParameters =
-                    FitMethodHelper.GetOrderedParameterList(string.Format("{0}", fitSettings.FitMethod),
+                    global::ImportWizard.CurveFitParameters.GetFitParameters(string.Format("{0}", fitSettings.FitMethod),
                         fitSettings.Method?.Expression ?? "-")
                                .SelectMany(FitParameterLabel.EnumerateFitParameterLabels);
 
@@ -504,7 +499,7 @@ namespace NormeRex.Desktop.Analysis
             // The settings store the used sample type ids as a comma-separated list.
             var usedSampleTypes = settings.Type.ReadCsvToInts();
 
-            var typeNames = Layout.SampleGroups().Where(sg => usedSampleTypes.Contains(sg.TypeId)).Select(sg => Layout.GetSampleName(sg, 0, UsePlex) ?? "");
+            var typeNames = Layout.SampleGroups(0).Where(sg => usedSampleTypes.Contains(sg.TypeId)).Select(sg => Layout.GetSampleName(sg, 0, UsePlex, null) ?? "");
 
             // The leading null stands for the label without a sample name, so each parameter is
             // also listed once in plain form.
@@ -520,8 +515,8 @@ namespace NormeRex.Desktop.Analysis
         {
             // The axis label for X comes from the matrix type, then the X axis type if set; a
             // non-empty X axis title overrides both.
-            var matrixType = matrix.Type == MatrixType.Wavelength ?
-                    " (Wavelength)" : matrix.Type == MatrixType.Distance ?
+            var matrixType = matrix.Type == MatrixType.Spectral ?
+                    " (Wavelength)" : matrix.Type == MatrixType.ZFocusScan ?
                     " (Distance)" : matrix.XAxisTypeSpecified ? (string.Format(" ({0})", matrix.XAxisType)) : "";
 
             if (!string.IsNullOrEmpty(matrix.XAxisTitle))
@@ -537,7 +532,7 @@ namespace NormeRex.Desktop.Analysis
                 new SelectableItem("Y", "Y")
             };
             // Only spatial distribution matrices get a Z axis.
-            if ((matrix.Type == MatrixType.SpatialDistribution))
+            if ((matrix.Type == MatrixType.Scan))
                 xyz.Add(new SelectableItem("Z", "Z"));
 
             AxisOptions = xyz;
@@ -698,7 +693,7 @@ namespace NormeRex.Desktop.Analysis
                 RaisePropertyChanged("XYPlotValidMatrices");
                 RaisePropertyChanged("MatrixCollection");
 
-                SampleTableColumnsMap columnsMap = new SampleTableColumnsExtractor(MatrixCollection, DataHub.Layout.ActiveFieldContainersCollection, Mta).GetColumns();
+                var columnsMap = new SampleTableColumnsExtractor(DataHub.Layout.ActiveFieldContainersCollection, true).GetSampleTableColumns(Mta);
                 SampleTableColumns = columnsMap.ToDictionary(pair => pair.Key, pair => pair.Value.Select(SelectableBuilder.SampleTableColumn).ToArray());
                 RaisePropertyChanged("SampleTableColumns");
 
@@ -829,8 +824,8 @@ namespace NormeRex.Desktop.Analysis
 				for (int i = 0; i < outputMatrixTypes.Count; i++)
 				{
 					// Transform outputs carry no field type, so the predicate sees
-					// MatrixFieldType.None for them.
-					if (!predicate(outputMatrixTypes[i], MatrixFieldType.None)) continue;
+					// MatrixFieldType.NotDefined for them.
+					if (!predicate(outputMatrixTypes[i], MatrixFieldType.NotDefined)) continue;
 					var outputMatrix = transform.Matrices.Output[i];
 					yield return new SelectableItem(outputMatrix.Id, outputMatrix.Name);
 				}
@@ -842,7 +837,7 @@ namespace NormeRex.Desktop.Analysis
 			if (predicate == null) throw new ArgumentNullException("predicate");
 			foreach (var matrix in Mta.Raw)
 			{
-				if (!predicate(matrix.Type.ToAssayMatrixType(), matrix.FieldType))
+				if (!predicate(matrix.Type.ToAssayMatrixType(), matrix.FieldType.ToAssayMatrixFieldType()))
 					continue;
 				string id = matrix.Id;
 				// Display names come from MatrixCollection, so it must be built from the same Mta
@@ -861,7 +856,7 @@ namespace NormeRex.Desktop.Analysis
 			{
 				// The id is the position of the matching matrix settings in Mta.Matrices, turned
 				// into a string, rather than the output matrix id.
-				var matrixIndex = Mta.Matrices.IndexWhere(matrixSettings => matrixSettings.Id == outputId).ToString();
+				var matrixIndex = LINQWhereExtensions.IndexWhere(Mta.Matrices, matrixSettings => matrixSettings.Id == outputId).ToString();
 				var name = Mta.Transforms.Transform.SelectMany(tr => tr.Matrices.Output)
 					.FirstOrDefault(outMatrix => outMatrix.Id == outputId)?.Name;
 				yield return new SelectableItem(matrixIndex, name);
@@ -870,17 +865,17 @@ namespace NormeRex.Desktop.Analysis
 
 		internal static bool IsEndpointMatrix(MatrixType type, MatrixFieldType fieldType)
 		{
-			return type == MatrixType.Number || (type == MatrixType.String && fieldType == MatrixFieldType.Value);
+			return type == MatrixType.Endpoint || (type == MatrixType.Field && fieldType == MatrixFieldType.Numeric);
 		}
 
 		internal static bool IsCalculatedMatrix(MatrixType type, MatrixFieldType fieldType)
 		{
-			return type != MatrixType.Number && type != MatrixType.String && type != MatrixType.SpatialDistribution;
+			return type != MatrixType.Endpoint && type != MatrixType.Field && type != MatrixType.Scan;
 		}
 
 		internal static bool IsNumericFieldMatrix(MatrixType type, MatrixFieldType fieldType)
 		{
-			return fieldType != MatrixFieldType.None || (type != MatrixType.SpatialDistribution && type != MatrixType.String);
+			return fieldType != MatrixFieldType.NotDefined || (type != MatrixType.Scan && type != MatrixType.Field);
 		}
 
 		IEnumerable<ISelectableValue<int>> GetTransformCurvesAsync()
@@ -997,7 +992,7 @@ namespace NormeRex.Desktop.Analysis
 		    }
 		    else if ((posCol = pc as PositionColumn) != null)
 		    {
-			    result = posCol.Type == PositionColumnType.Index ? "Number" : "Positions";
+			    result = posCol.Type == PositionColumnType.Column ? "Number" : "Positions";
 		    }
 		    else if ((pc as QualificationColumn) != null)
 		    {
