@@ -125,5 +125,17 @@ namespace NormeRex.Desktop.Native
 
 		[DllImport("user32.dll", SetLastError = true)]
 		public static extern int SetWindowLong(IntPtr hWnd, int nIndex, int dwNewLong);
+
+		/// <summary>The index of a window's owner for Get/SetWindowLong.</summary>
+		private const int GWL_HWNDPARENT = -8;
+
+		/// <summary>
+		/// Makes a window of another thread (a popup running its own dispatcher) owned by the given window, so that it stays
+		/// above it and goes with it.
+		/// </summary>
+		public static void SetOwnerWindowMultithread(IntPtr windowHandle, IntPtr ownerHandle)
+		{
+			SetWindowLong(windowHandle, GWL_HWNDPARENT, ownerHandle.ToInt32());
+		}
 	}
 }

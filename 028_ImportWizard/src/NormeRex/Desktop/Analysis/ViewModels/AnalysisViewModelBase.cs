@@ -20,9 +20,11 @@ using NormeRex.Types;
 using NormeRex.Desktop.Analysis.Core;
 
 
+using ILocalSettingsProvider = NormeRex.PlugIns.Configuration.ILocalSettingsProvider;
+using IMessageBoxManager = NormeRex.PlugIns.Desktop.IMessageBoxManager;
+
 namespace NormeRex.Desktop.Analysis.ViewModels
 {
-    using Layout = NormeRex.Data.Layout.LayoutDetails.Layout;
     /// <summary>
     /// Base for analysis screen view models; services are resolved from the container on every
     /// property access rather than cached.
@@ -48,7 +50,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
 
         public IDependencyContainer Container => container;
 
-        public NormeRex.PlugIns.Configuration.ILocalSettingsProvider LocalSettingsProvider => Container.Resolve<NormeRex.PlugIns.Configuration.ILocalSettingsProvider>();
+        public ILocalSettingsProvider LocalSettingsProvider => Container.Resolve<ILocalSettingsProvider>();
 
         protected ISecurityManagerClient EnhancedSecurity => Container.Resolve<ISecurityManagerClient>();
 
@@ -64,7 +66,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
 
         protected INotificationService PopupNotificationService => Container.Resolve<INotificationService>();
 
-        protected NormeRex.PlugIns.Desktop.IMessageBoxManager MessageBoxManager => Container.Resolve<NormeRex.PlugIns.Desktop.IMessageBoxManager>();
+        protected IMessageBoxManager MessageBoxManager => Container.Resolve<IMessageBoxManager>();
 
         public IProgressNotification ProgressNotification => Container.Resolve<IProgressNotification>();
 
@@ -76,7 +78,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
         /// Layout, Containers and ContainerCount read through the hub's layout each time, so they
         /// follow whatever layout is current.
         /// </summary>
-        protected Layout Layout => DataHub.Layout.CurrentLayout;
+        protected NormeRex.Data.Layout.LayoutDetails.Layout Layout => DataHub.Layout.CurrentLayout;
 
         protected Containers<Double> Containers => DataHub.Layout.ActiveContainerCollection;
 

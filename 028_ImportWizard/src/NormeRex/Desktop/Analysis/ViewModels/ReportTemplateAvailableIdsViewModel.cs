@@ -25,7 +25,6 @@ using System.Windows;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using Aspose.Words;
-using Syncfusion.Linq;
 using ITransformCurveFit = NormeRex.PlugIns.Fitting.ITransformCurveFit;
 
 namespace NormeRex.Desktop.Analysis.ViewModels
@@ -34,7 +33,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
   {
     public ReportTemplateAvailableIdsViewModel(IDependencyContainer container)
     {
-      if (container == null) throw new System.ArgumentNullException(nameof(container));
+      if (container == null) throw new ArgumentNullException(nameof(container));
 
       _container = container;
       CopySelectedItemCommand = new RelayCommand<string>(OnCopySelectedItemRequested);
@@ -62,7 +61,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
     /// selection in place. A copy of the items is kept, so later changes to the control's list are
     /// not seen.
     /// </summary>
-    public System.Collections.IList SelectedItems { set { if (value == null) return; _selectedItems = value.ToList<ReportTemplateAvailableIdViewModel>(); RaisePropertyChanged(nameof(IsCopyAvailable)); RaisePropertyChanged(nameof(IsMultipleItemsSelected)); } }
+    public System.Collections.IList SelectedItems { set { if (value == null) return; _selectedItems = value.Cast<ReportTemplateAvailableIdViewModel>().ToList(); RaisePropertyChanged(nameof(IsCopyAvailable)); RaisePropertyChanged(nameof(IsMultipleItemsSelected)); } }
     public bool IsCopyAvailable => _selectedItems?.Any() ?? false;
     /// <summary>
     /// True only when at least two items are selected.
@@ -145,7 +144,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
       // Empty generation must never fit curves, so any fit request throws NotSupportedException
       // instead of computing.
       var fitFactory = new NullTransformCurveFitFactory();
-      var generatorFactory = new ReportGeneratorFactory(new AnalysisSessionData(), generatorContext, fitFactory, NormeRex.Data.ReportConverter.ReportConverter.Instance);
+      var generatorFactory = new ReportGeneratorFactory(new AnalysisSessionData(), generatorContext, fitFactory, ReportConverter);
       var reportItemGenerators = generatorFactory.Create().ToArray();
       var docItems = GenerateEmptyWellViews(reportItemGenerators);
 

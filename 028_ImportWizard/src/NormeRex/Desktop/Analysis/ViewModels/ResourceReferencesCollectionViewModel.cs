@@ -2,8 +2,8 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
 using NormeRex.Common;
+using GalaSoft.MvvmLight.Command;
 using NormeRex.Data.Xml;
 using System;
 
