@@ -4,6 +4,7 @@ using System.Linq;
 using GalaSoft.MvvmLight;
 using NormeRex.Common;
 using GalaSoft.MvvmLight.Command;
+using NormeRex.Common;
 using NormeRex.Data.Xml;
 using System;
 
