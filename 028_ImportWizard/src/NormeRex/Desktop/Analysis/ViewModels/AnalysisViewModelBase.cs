@@ -25,7 +25,6 @@ using IMessageBoxManager = NormeRex.PlugIns.Desktop.IMessageBoxManager;
 
 namespace NormeRex.Desktop.Analysis.ViewModels
 {
-    using Layout = NormeRex.Data.Layout.LayoutDetails.Layout;
     /// <summary>
     /// Base for analysis screen view models; services are resolved from the container on every
     /// property access rather than cached.
@@ -51,7 +50,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
 
         public IDependencyContainer Container => container;
 
-        public NormeRex.PlugIns.Configuration.ILocalSettingsProvider LocalSettingsProvider => Container.Resolve<NormeRex.PlugIns.Configuration.ILocalSettingsProvider>();
+        public ILocalSettingsProvider LocalSettingsProvider => Container.Resolve<ILocalSettingsProvider>();
 
         protected ISecurityManagerClient EnhancedSecurity => Container.Resolve<ISecurityManagerClient>();
 
@@ -67,7 +66,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
 
         protected INotificationService PopupNotificationService => Container.Resolve<INotificationService>();
 
-        protected NormeRex.PlugIns.Desktop.IMessageBoxManager MessageBoxManager => Container.Resolve<NormeRex.PlugIns.Desktop.IMessageBoxManager>();
+        protected IMessageBoxManager MessageBoxManager => Container.Resolve<IMessageBoxManager>();
 
         public IProgressNotification ProgressNotification => Container.Resolve<IProgressNotification>();
 
