@@ -38,7 +38,7 @@ namespace ImportWizard
             // The executor runs only when one is supplied and a script is registered for the
             // event, so a null executor is a no-op.
             if (executor != null && EventScriptingManager.EventExists(scriptEvent, null))
-                await RunGuardedAsync(async () => await executor.ExecuteAsync(scriptEvent));
+                await RunProgressNotificationAsync(new EventExecutionClosure { Executor = executor, EventKind = scriptEvent }.ExecuteAsync);
         }
         async void RollbackVersions() {
             // The first removed index is one past the selected version. For example, with 5
@@ -58,13 +58,13 @@ namespace ImportWizard
             ResultsSection?.ce7715b928741b1a35706fd26d4f2038b();
         }
         async Task ExecuteCloseEventAsync() {
-            await ExecuteScriptingEventAsync(EventType.OnClose, EventScriptingManager.PrepareExecutor<NormeRex.Scripting.Events.EventModelParameters.EventParametersBase>(EventType.OnClose));
+            await ExecuteScriptingEventAsync(EventType.PreExit, EventScriptingManager.PrepareExecutor<NormeRex.Scripting.Events.EventModelParameters.EventParametersBase>(EventType.PreExit));
         }
-        async Task InitializeAsync() {
+        internal async Task InitializeAsync() {
             // Nothing is saved unless the protocol version passes validation.
             if (DataHub.ValidateProtocolVersion())
                 try {
-                    await RunGuardedAsync(SaveChangesAsync);
+                    await RunProgressNotificationAsync(SaveChangesAsync);
                     UpdatePackagePersistence();
                     RaisePropertyChanged(() => Title);
                 }

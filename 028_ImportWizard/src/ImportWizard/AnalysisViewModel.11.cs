@@ -14,7 +14,7 @@ namespace ImportWizard
     internal sealed partial class AnalysisViewModel : ViewModelBase, NormeRex.PlugIns.IObserver<ICustomNames>, IDisposable
     {
         /// <summary>
-        /// Despite its name, this writes results via ExportResults; SaveProtocolToFile is its only
+        /// Despite its name, this writes the protocol via SaveProtocolAs; SaveProtocolToFile is its only
         /// shown caller. Its own catch handles export failures, so RunWithPathAsync sees only those
         /// from the version check or the progress window.
         /// </summary>
@@ -33,7 +33,7 @@ namespace ImportWizard
                 // property updates after the await run back on the calling context.
                 var packageName = await Task.Factory.StartNew(() =>
                 {
-                    DataHub.ExportResults(protocolFileName);
+                    DataHub.SaveProtocolAs(protocolFileName);
 
                     return Path.GetFileName(protocolFileName);
                 });
@@ -55,7 +55,7 @@ namespace ImportWizard
                 var backgroundNotification = PopupNotificationService.Show(
                     "Unable to save the protocol to a desired location.",
                     "Save Protocol",
-                    NotificationType.NotificationError);
+                    NotificationType.Error);
             }
         }
 
@@ -86,7 +86,7 @@ namespace ImportWizard
         }
 
         /// <summary>
-        /// Despite its name, this writes the protocol via ExportProtocol; SaveResultsToFile is its
+        /// Despite its name, this writes the results via SaveResultsAs; SaveResultsToFile is its
         /// only shown caller.
         /// </summary>
         private async Task LoadProtocolAsync(string protocolFileName)
@@ -96,8 +96,8 @@ namespace ImportWizard
                 return;
             }
 
-            //  Export the protocol to a file
-            await RunGuardedAsync(async () => await Task.Factory.StartNew(() => DataHub.ExportProtocol(protocolFileName)));
+            //  Save the results to a file
+            await RunProgressNotificationAsync(new ResultsContext { Owner11 = this, DestinationPath = protocolFileName }.SaveResultsAsync);
 
             UpdatePackagePersistence();
 
@@ -162,7 +162,7 @@ namespace ImportWizard
             var previousSection = selectedSection;
             selectedSection = section;
 
-            await Dispatcher.CurrentDispatcher.InvokeAsync(() => ApplySectionChange(previousSection, section));
+            await Dispatcher.CurrentDispatcher.InvokeAsync(() => new SelectedSectionClosure { Owner25 = this, PreviousSection = previousSection, NewSection = section }.ApplySectionChange());
 
             // A null section passes the reference check when a section was selected, so this line
             // dereferences null then.

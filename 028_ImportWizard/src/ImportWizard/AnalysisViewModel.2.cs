@@ -353,7 +353,7 @@ namespace ImportWizard
             {
                 // QC editing needs the QC plug-in license feature as well as the protocol QC
                 // permission.
-                if (this.LicenseValidator.HasFeature(Features.QCAnalysisPlugIn))
+                if (this.LicenseValidator.HasFeature(Features.QC))
                 {
                     return this.Security.CanPerformOperation(Operations.EditProtocolQC, false, false);
                 }
@@ -773,7 +773,7 @@ namespace ImportWizard
                 // The dirty flag is raised only for the duration of the config write, and the
                 // change is then marked as an edit.
                 this.isDirty = true;
-                this.DataHub.ModifyAndSaveConfig(config => config.autoprint = value);
+                this.DataHub.ModifyAndSaveConfig(new AutoPrintClosure { AutoPrint = value }.ApplyAutoPrint);
                 this.isDirty = false;
                 this.RaisePropertyChanged(() => this.IsAutoPrintEnabled);
                 this.MarkEdited();
@@ -787,7 +787,7 @@ namespace ImportWizard
                 // Reading the tip content also notifies SaveTipType, so the tip's icon refreshes
                 // whenever its text is re-read.
                 this.RaisePropertyChanged(() => this.SaveTipType);
-                return this.GetSaveTipContent();
+                return this.NotifySaamAboutProtocol();
             }
         }
         
@@ -955,7 +955,7 @@ namespace ImportWizard
                 this.RaisePropertyChanged(() => this.SaveSampleIDsToProtocol);
                 this.RaisePropertyChanged(() => this.SaveButtonIcon);
                 this.UpdatePackagePersistence();
-                this.DataHub.State.ReactOnChange(false, true, true);
+                this.DataHub.State.MarkChanged(false, true, true);
                 this.RaisePropertyChanged(() => this.SaveSampleIdsTipContent);
             }
         }

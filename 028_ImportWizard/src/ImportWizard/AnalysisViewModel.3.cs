@@ -430,7 +430,7 @@ namespace ImportWizard
             get { return selectedSection; }
             // Selection is delegated to SelectSectionAsync, so selectedSection may not hold the
             // new value yet when this setter returns.
-            private set { SelectSectionAsync(value); }
+            private set { SetSelectedSection(value); }
         }
 
         public int SelectedSectionIndex

@@ -542,30 +542,30 @@ namespace ImportWizard
 
         private void OnEventTypeChanged(object? sender, global::NormeRex.Data.Roslyn.EventType eventType)
         {
-            if (eventType == global::NormeRex.Data.Roslyn.EventType.SaveData)
+            if (eventType == global::NormeRex.Data.Roslyn.EventType.Custom)
             {
                 this.RaisePropertyChanged("CustomEventEnabled");
             }
         }
 
         /// <summary>
-        /// Only CalculateAssay, SaveResult and Purge scripts count as affecting calculation.
+        /// Only the scripts a calculation runs (PreCalculate, Calculated, CalculationStarted) count as affecting calculation.
         /// </summary>
         private void OnEventEdited(object? sender, NormeRex.Scripting.Ui.ViewModels.EventEditedEventArgs args)
         {
             bool affectsCalculation = args.EventType switch
             {
-                global::NormeRex.Data.Roslyn.EventType.CalculateAssay => true,
-                global::NormeRex.Data.Roslyn.EventType.SaveResult => true,
-                global::NormeRex.Data.Roslyn.EventType.Purge => true,
+                global::NormeRex.Data.Roslyn.EventType.PreCalculate => true,
+                global::NormeRex.Data.Roslyn.EventType.Calculated => true,
+                global::NormeRex.Data.Roslyn.EventType.CalculationStarted => true,
                 _ => false
             };
 
             // Plate editor events mark the package changed; other destinations only warn, and only
             // when calculation is affected.
-            if (args.EventDestinationType == global::NormeRex.Data.Roslyn.EventDestinationType.AssayPlateEditor)
+            if (args.EventDestinationType == global::NormeRex.Data.Roslyn.EventDestinationType.Local)
             {
-                DataHub.State.MarkAsChanged(false, true, affectsCalculation);
+                DataHub.State.MarkChanged(false, true, affectsCalculation);
                 // The edited flag passed is the inverse of affectsCalculation, so a
                 // calculation-affecting script change is not reported as a plain edit here.
                 NotifyEditedState(!affectsCalculation, true);
@@ -578,13 +578,13 @@ namespace ImportWizard
                     string separator = " ";
                     // The development hint is shown only while Calculate Always Enabled is off.
                     string hintText = !CalculateAlwaysEnabled ? "To test changes during script development, it is recommended to enable the Calculate Always Enabled feature under File | Developer | Developer Tools." : StringHolder.Value;
-                    string message = StringJoiner.Concatenate(impactText, separator, hintText);
+                    string message = string.Concat(impactText, separator, hintText);
                     SaamProvider.Display(NormeRex.PlugIns.Saam.KnownNotifications.GlobalEventScriptChanged, NormeRex.PlugIns.Saam.SaamMessageType.Warning, true, false, message);
                 }
             }
 
             // SaveData edits change whether the custom event is enabled, whatever the destination.
-            if (args.EventType == global::NormeRex.Data.Roslyn.EventType.SaveData)
+            if (args.EventType == global::NormeRex.Data.Roslyn.EventType.Custom)
             {
                 this.RaisePropertyChanged("CustomEventEnabled");
             }
@@ -710,8 +710,8 @@ namespace ImportWizard
             // Any type other than Info or Error is shown as a Warning.
             switch (messageClosure.PluginMessage.Type)
             {
-                case SaamMessageType.Info:
-                    messageType = SaamMessageType.Info;
+                case SaamMessageType.Information:
+                    messageType = SaamMessageType.Information;
                     break;
                 case SaamMessageType.Error:
                     messageType = SaamMessageType.Error;
@@ -753,8 +753,8 @@ namespace ImportWizard
             string logName = messageType == SaamMessageType.Error ? "Error" : "Calculation";
             // When no log view is requested the message ends in a trailing space, and the link
             // action is still attached.
-            string logViewText = messageClosure.PluginMessage.ShouldRaiseLogView ? StringJoiner.Concatenate("View the <a>", logName, " Log</a> for more details.") : "";
-            SaamProvider.Display(messageClosure.PluginMessage.MessageInfo, messageType, true, messageClosure.PluginMessage.CanSuppress, StringJoiner.Concatenate(messageClosure.PluginMessage.Message, " ", logViewText), new NormeRex.LinkAction[1] { new NormeRex.LinkAction(messageClosure.OnSaamError) });
+            string logViewText = messageClosure.PluginMessage.ShouldRaiseLogView ? string.Concat("View the <a>", logName, " Log</a> for more details.") : "";
+            SaamProvider.Display(messageClosure.PluginMessage.MessageInfo, messageType, true, messageClosure.PluginMessage.CanSuppress, string.Concat(messageClosure.PluginMessage.Message, " ", logViewText), new NormeRex.LinkAction[1] { new NormeRex.LinkAction(messageClosure.OnSaamError) });
         }
 
         private void ShowTransformProperty(int transformIndex, string propertyName)

@@ -156,7 +156,7 @@ namespace ImportWizard
                         if (tabbedTarget.SelectedTabIndex == 5)
                         {
                             var plateIDsTargetName = ImportTargetNaming.GetContainerIDsTargetName(DataHub.Measurements);
-                            return targets.Targets.FirstOrDefault(target => target.Name == plateIDsTargetName);
+                            return targets.Targets.FirstOrDefault(target => target.ImportTargetName == plateIDsTargetName);
                         }
                     }
 
@@ -190,12 +190,12 @@ namespace ImportWizard
 
         private void ShowSaveForbiddenProtocol()
         {
-            SaamProvider.Display(KnownNotifications.SaveForbiddenOnImport, SaamMessageType.Error, true, false, "You do not have permission to save changes to the protocol.");
+            SaamProvider.Display(KnownNotifications.SaveForbiddenOnImport, NormeRex.PlugIns.Saam.SaamMessageType.Error, true, false, "You do not have permission to save changes to the protocol.");
         }
 
         private void ShowSaveForbiddenResult()
         {
-            SaamProvider.Display(KnownNotifications.SaveForbiddenOnImport, SaamMessageType.Error, true, false, "You do not have permission to save changes to the result.");
+            SaamProvider.Display(KnownNotifications.SaveForbiddenOnImport, NormeRex.PlugIns.Saam.SaamMessageType.Error, true, false, "You do not have permission to save changes to the result.");
         }
 
         private void ShowExportWizard()
@@ -247,10 +247,10 @@ namespace ImportWizard
 
         private void OnReportUpdated(object sender, AnalysisReportUpdatedEventArgs e)
         {
-            // The report XML is set through the UI dispatcher because this event may arrive off
-            // the UI thread. The notifications below are raised at once and may run before the new
-            // ReportXml is in place.
-            DispatcherHelper.CheckBeginInvokeOnUI(() => ReportXml = new XmlString(e.Xml));
+            // The report is loaded (or detached) through the UI dispatcher because this event may
+            // arrive off the UI thread. The notifications below are raised at once and may run
+            // before the new report is in place.
+            DispatcherHelper.CheckBeginInvokeOnUI(new ReportUpdatedClosure { Owner9 = this, UpdateArgs = e }.ApplyReportUpdate);
 
             RaisePropertyChanged(() => SaveTipContent);
             RaisePropertyChanged(() => IsCalculateButtonEnabled);

@@ -173,7 +173,7 @@ namespace ImportWizard
                 KnownNotifications.RecalculationRequired,
                 SaamMessageType.Information, true, true,
                 "Press <a>Calculate</a> to generate the results for the new settings.",
-                new LinkAction(CheckProtocolAsync)
+                new LinkAction(link => CheckProtocol())
             );
         }
 
@@ -273,14 +273,14 @@ namespace ImportWizard
 
         private void RunCustomEvent()
         {
-            var executor = EventScriptingManager.PrepareExecutor<CustomEventParameters>(EventType.CustomEvent);
+            var executor = EventScriptingManager.PrepareExecutor<CustomEventParameters>(EventType.Custom);
             if (executor == null)
                 return;
 
             executor.Parameters.CalculateOperation = new CalculateOperation(Recalculate);
             executor.Parameters.MeasurementsOperations = DataHub;
             executor.Parameters.CustomGroupOperations = Container.Resolve<ICustomGroupOperations>();
-            DispatchScriptingEvent(EventType.CustomEvent, executor);
+            DispatchScriptingEvent(EventType.Custom, executor);
         }
     }
 }

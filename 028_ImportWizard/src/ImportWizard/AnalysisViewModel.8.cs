@@ -99,7 +99,7 @@ namespace ImportWizard
                     TaskAwaiter loadAwaiter;
                     if (state != 0)
                     {
-                        loadAwaiter = owner.LoadAllAsync().GetAwaiter();
+                        loadAwaiter = owner.ChangeVersion().GetAwaiter();
                         if (!loadAwaiter.IsCompleted)
                         {
                             State = state = 0;
@@ -250,7 +250,7 @@ namespace ImportWizard
             {
                 // Matching goes through StringEquality.IsStringEqual rather than ==, so it follows
                 // whatever comparison rules that helper applies.
-                return StringEquality.IsStringEqual(target.ImportTargetName, TargetName);
+                return Shared.StringEquality.AreEqual(target.ImportTargetName, TargetName);
             }
         }
 

@@ -24,7 +24,7 @@ namespace ImportWizard
 
             // Pending changes are confirmed before any calculation, so results are computed from
             // the confirmed state.
-            await ConfirmPendingChangesAsync();
+            await SavePendingChangesAsync();
 
             var importArgs = e as ImportWizardClosingEventArgs;
             if (importArgs == null || !importArgs.PerformCalculation)
@@ -39,7 +39,7 @@ namespace ImportWizard
                 return;
             }
 
-            await Calculator.Calculate(true);
+            await Calculator.CalculateAsync(true);
         }
 
         async void ExportFromResultsContext()
@@ -49,7 +49,7 @@ namespace ImportWizard
             if (!IsResultsContextVisible)
                 throw new InvalidOperationException("This feature is not available for protocols.");
 
-            if (await CanCloseAsync())
+            if (await ConfirmCalculateAsync(NormeRex.PlugIns.Signatures.AuthoredOperation.Export))
                 ShowExportWizard();
         }
 
@@ -59,7 +59,7 @@ namespace ImportWizard
             // declined.
             using (var container = Container.CreateChildContainer())
             {
-                if (!await ConfirmSaveAsync())
+                if (!await TryPromptForNewResultsProcessingAsync())
                     return;
 
                 RegisterDialogServices(container);
@@ -90,7 +90,7 @@ namespace ImportWizard
             // Applies edits in the open editor first so the calculation sees them.
             SelectedSection?.ApplyModifications(); //process current active editor
 
-            var calculated = await Calculator.Calculate(true);
+            var calculated = await Calculator.CalculateAsync(true);
             UpdatePackagePersistence();
             ((ObservableObject)this).RaisePropertyChanged(() => Title);
             return calculated;

@@ -48,7 +48,7 @@ namespace ImportWizard
                 return true;
             }
 
-            NotificationKind kind = authored == AuthoredOperation.PrintResults
+            NotificationKind kind = authored == AuthoredOperation.Print
                 ? KnownNotifications.PrintAborted
                 : KnownNotifications.ExportAborted;
 
@@ -120,7 +120,7 @@ namespace ImportWizard
                     // only the file name returns for the message.
                     string exportedProtocolName = await Task.Factory.StartNew(() =>
                     {
-                        FileHelper.CopyProtocolSpecific(DataHub.Context, fileName);
+                        DataHub.ExportProtocolTo(fileName);
 
                         return Path.GetFileName(fileName);
                     }).ConfigureAwait(true);
@@ -148,7 +148,7 @@ namespace ImportWizard
         {
             if (TryGetProtocolPath(out string path))
             {
-                await RunWithPathAsync(SaveResultsAsync, path);
+                await RunWithPathAsync(ExportProtocolAsync, path);
             }
         }
 

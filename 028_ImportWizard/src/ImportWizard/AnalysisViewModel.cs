@@ -157,18 +157,18 @@ namespace ImportWizard
             calculateCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(CopyVersionInfo, false);
             saveCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(CopyAssayName, false);
             saveProtocolAsCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(ShowSettingsDialog, false);
-            saveResultsAsCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(RunExportResults, false);
-            exportProtocolCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(RunImportWizard, false);
-            signProtocolCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(RunPreview, false);
-            signResultsCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(RunCalculate, false);
+            saveResultsAsCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(ExecuteSaveCommand, false);
+            exportProtocolCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(SaveResultsToFile, false);
+            signProtocolCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(SaveProtocolToFile, false);
+            signResultsCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(ExecuteSaveResults, false);
             exportReportCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(ShowFontPicker, false);
-            toggleLogsCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(RunOpenResults, false);
-            refreshCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(RunSaveProtocol, false);
+            toggleLogsCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(PurgeVersions, false);
+            refreshCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(RollbackVersions, false);
             switchToResultsCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(RunCustomEvent, false);
             switchToProtocolCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(OpenReport, false);
             closeCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(CopyReportPath, false);
             revertCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(ShowImportWizard, false);
-            openReportCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(SaveResultsAsync, false);
+            openReportCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(ExportFromResultsContext, false);
             // The second delegate is the CanExecute check. The command stays disabled whenever it
             // returns false, until CanExecute is re-queried.
             calculateSelectedCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(SignProtocol, new System.Func<bool>(IsElectronicSignaturesEnabled), false);
@@ -219,7 +219,7 @@ namespace ImportWizard
             ShowLicenseExpiration();
             LicenseDetails.LicenseUpdated += OnLicenseUpdated;
             FlagViewModel = container.Resolve<FlaggingViewModel>();
-            hasLicenseFeature = LicenseValidator.HasFeature(NormeRex.PlugIns.Licensing.Features.MultipleAssays);
+            hasLicenseFeature = LicenseValidator.HasFeature(NormeRex.PlugIns.Licensing.Features.Pro);
             // Scripts are viewable only when developer tools are visible and security grants
             // ViewScripts. It is evaluated once, so later permission changes do not update it.
             canViewScripts = IsDeveloperToolsVisible && Security.CanPerformOperation(NormeRex.Desktop.Security.Operations.ViewScripts, false, false);
@@ -323,7 +323,7 @@ namespace ImportWizard
 
                 if (version != null)
                 {
-                    return this.selectedVersion.Index == this.Versions.Count(DelegateCache.Instance.IsIncluded);
+                    return this.selectedVersion.Index == this.Versions.Count(v => v.Version != null);
                 }
 
                 return true;

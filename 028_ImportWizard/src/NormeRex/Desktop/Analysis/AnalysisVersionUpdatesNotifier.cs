@@ -53,7 +53,7 @@ namespace NormeRex.Desktop.Analysis
         {
             // A missing Transforms or Transform collection counts as no scan flag expressions, so
             // no warning is shown.
-            bool ScanFlagExpressionUsesX = MatrixTransformAnalysis.Transforms?.Transform?.Any(t => t.ClassName == ClassName.ScanFlagExpressions) ?? false;
+            bool ScanFlagExpressionUsesX = MatrixTransformAnalysis.Transforms?.Transform?.Any(t => t.ClassName == ClassName.ScanFlag) ?? false;
 
             if (ScanFlagExpressionUsesX)
             {
