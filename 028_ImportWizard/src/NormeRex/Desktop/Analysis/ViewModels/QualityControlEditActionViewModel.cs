@@ -24,14 +24,6 @@ namespace NormeRex.Desktop.Analysis.ViewModels
 
         }
 
-        /// <summary>
-        /// Offered only while the protocol has a QC setup (the drop-down offers adding when it has none).
-        /// </summary>
-        public override void OnChanged(NormeRex.Data.Xml.QualityControl value)
-        {
-            IsAvailable = value != null;
-        }
-
         private QualityControlWizardResult ShowWizard()
         {
             ((IAuthorizedOperations)Security).AddAuditTrailEntryOperation(Operations.EditProtocolQC);

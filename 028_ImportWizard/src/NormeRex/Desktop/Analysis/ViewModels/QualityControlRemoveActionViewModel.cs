@@ -12,14 +12,6 @@ namespace NormeRex.Desktop.Analysis.ViewModels
             IconSource = Actions.QcRemove;
         }
 
-        /// <summary>
-        /// Offered only while the protocol has a QC setup (the drop-down offers adding when it has none).
-        /// </summary>
-        public override void OnChanged(NormeRex.Data.Xml.QualityControl value)
-        {
-            IsAvailable = value != null;
-        }
-
         protected override void CommandExecute()
         {
             ProtocolQCGateway.Remove();
