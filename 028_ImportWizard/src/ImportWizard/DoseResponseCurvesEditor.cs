@@ -481,9 +481,9 @@ namespace ImportWizard
             // targets.
             DataHub.SaveUpdatedConfigFile(MatrixTransformXmlHelper.ReplaceMtaConfig(DataHub.ConfigXml, MtaConfig), false);
             _isSavingConfig = false;
-            // RaiseConfigChanged runs only after the flag is cleared, so any reload it causes is
+            // RaiseDataChanged runs only after the flag is cleared, so any reload it causes is
             // processed.
-            RaiseConfigChanged(false);
+            RaiseDataChanged(false);
         }
 
         private DoseResponseCurvesSettings[] GetMultipleTargetSettings()
@@ -596,7 +596,7 @@ namespace ImportWizard
 
             // Multiplex layouts use only container 0. Otherwise the container currently selected
             // on the plate is used.
-            int containerIndex = _isMultiplex ? 0 : SelectionContext.Value.SelectedContainerIndex;
+            int containerIndex = _isMultiplex ? 0 : PlateControlPreviewer?.SelectedContainerIndex ?? 0;
 
             // Within each group and type, the positions for the selected rows are taken in layout
             // order: Skip takes the first selected row and Take the replicate range. Index 0 is
@@ -639,7 +639,7 @@ namespace ImportWizard
         {
             // _commonDoses comes from the last GetDosesData call, so the uncommon doses are
             // computed from the doses that were shown in the layout control.
-            var uncommonDoses = _paramLayoutControl.GetUncommonDosesSettingsData(Layout, Containers, _editableTypes, CurrentDRCTransformSettings.UncommonDoses, _commonDoses);
+            var uncommonDoses = DRCUncommonDosesHelper.GetUncommonDosesSettingsData(_paramLayoutControl, Layout, Containers, _editableTypes, CurrentDRCTransformSettings.UncommonDoses, _commonDoses);
             CurrentDRCTransformSettings.UncommonDoses = uncommonDoses;
 
             CurrentDRCTransformSettings.Type = CsvFormatter.ConvertToCsv(CheckableSampleTypes.Where(item => item.IsSelected).Select(item => item.Value), CultureInfoHolder.Value);
@@ -661,14 +661,15 @@ namespace ImportWizard
             // reloading settings and editors.
             _isUpdatingTransforms = true;
             var all = DataHub.GetTransformClassNames();
-            var transNumBasedOnToolType = all?.IndexesWhere(className => className == ClassName.DoseResponseCurves).ToArray() ??
-                                          Array.Empty<int>();
+            var transNumBasedOnToolType = all != null
+                ? NormeRex.Data.Helpers.EnumerableExtensions.IndexesWhere(all, className => className == ClassName.DoseResponseCurves).ToArray()
+                : Array.Empty<int>();
 
             if (_transNum > 0)
             {
                 // _transNum is 1-based and the class-name indexes are 0-based, so _transNum 3
                 // matches the entry whose value is 2.
-                int index = transNumBasedOnToolType.IndexWhere(transformIndex => transformIndex + 1 == _transNum);
+                int index = NormeRex.Data.Helpers.EnumerableExtensions.IndexWhere(transNumBasedOnToolType, transformIndex => transformIndex + 1 == _transNum);
                 if (index != -1)
                 {
                     transNumBasedOnToolType = new[] {transNumBasedOnToolType[index]};

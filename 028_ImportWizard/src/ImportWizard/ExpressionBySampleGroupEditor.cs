@@ -264,7 +264,7 @@ namespace ImportWizard
             this.isDataSetting = true;
             var serializedData = Serializer.Deserialize(SelectedTransformSettings.Expression);
             editor.NumRows = serializedData.Length;
-            editor.LeftColumnType = LeftColumnType.Sample;
+            editor.LeftColumnType = LeftColumnType.Text;
             editor.LeftColumnColors = CsvFormatter.ConvertToCsv(Serializer.SampleColors);
             editor.LeftColumnData = CsvFormatter.ConvertToCsv(Serializer.SampleNames);
             editor.RightColumnData = serializedData;
@@ -384,7 +384,7 @@ namespace ImportWizard
             // 1.
             SelectedTransformIndex = TransNum <= 0
                 ? transforms.Any() ? 0 : -1
-                : transforms.IndexOf(t => t.Value == TransNum - 1);
+                : NormeRex.Common.CollectionExtensions.IndexOf(transforms, t => t.Value == TransNum - 1);
         }
 
         private IEnumerable<Selectable<int>> getTransformNumbersAndNames()
@@ -392,7 +392,9 @@ namespace ImportWizard
             var enabledTransforms = DataHub.GetTransformClassNames();
             // These are positions within the list of enabled transforms, so the indexes match the
             // ones used in MtaConfig.Transforms.
-            return enabledTransforms?.IndexesWhere(ci => ci == ClassName.ExpressionBySampleGroup).Select(createTransformNumberAndName);
+            return enabledTransforms == null
+                ? null
+                : NormeRex.Data.Helpers.EnumerableExtensions.IndexesWhere(enabledTransforms, ci => ci == ClassName.ExpressionBySampleGroup).Select(createTransformNumberAndName);
         }
 
         private Selectable<int> createTransformNumberAndName(int transIndex)

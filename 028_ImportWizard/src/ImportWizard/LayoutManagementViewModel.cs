@@ -141,7 +141,7 @@ namespace ImportWizard
             isUpdatingCurrentLayout = true;
             DataHub.Layout.UpdateCurrentLayout(SelectedLayout);
             isUpdatingCurrentLayout = false;
-            SetModified(false);
+            RaiseDataChanged(false);
         }
 
         /// <summary>

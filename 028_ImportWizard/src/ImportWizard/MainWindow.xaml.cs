@@ -13,6 +13,7 @@ using System.Windows.Threading;
 using NormeRex;
 using NormeRex.Common;
 using NormeRex.Common.Desktop;
+using NormeRex.Common.Desktop.ApplicationHelpers;
 using NormeRex.Data;
 using NormeRex.Desktop;
 using NormeRex.Desktop.Analysis.Core;
@@ -229,9 +230,11 @@ namespace ImportWizard
 
 		private void RegisterVisualOperationManager()
 		{
-			VisualOperationManager<IPopupController<GearsWindow>> gmManager = new VisualOperationManager<IPopupController<GearsWindow>>(
-				HandleTaskStartedAsync,
-				HandleTaskCompletedAsync);
+			VisualOperationManager<IPopupController<GearsWindow>> gmManager = new VisualOperationManager<IPopupController<GearsWindow>>();
+			// The manager calls its handlers from the thread pool and waits for them.
+			gmManager.RegisterHandlers(
+				() => HandleTaskStartedAsync().GetAwaiter().GetResult(),
+				popupController => HandleTaskCompletedAsync(popupController).GetAwaiter().GetResult());
 			Container.RegisterInstance(typeof(VisualOperationManager<IPopupController<GearsWindow>>), gmManager);
 		}
 
@@ -862,7 +865,7 @@ namespace ImportWizard
 		{
 			if (previewContentControl.Content == null)
 			{
-				previewContentControl.Content = (ViewModel.SelectedSection as ExportSettings)?.Previewer;
+				previewContentControl.Content = (ViewModel.SelectedSection as TransformEditorBase)?.Previewer;
 			}
 
 			if (showPreviewInContentHost)

@@ -1258,7 +1258,7 @@ namespace ImportWizard
             this.NotificationScreen.Close();
             #endregion
 
-            this.RestoreMainWindowLayout();
+            this.MainWindow.SyncPropertiesPanelState();
 
             this.SelectFinallyVisibleTab(null);
 
@@ -1617,8 +1617,6 @@ namespace ImportWizard
                 XsltOptions = new ResultsExportXsltOptions()
                 {
                     XsltLocation = ResultsExportXsltOptionsXsltLocation.DllSaveAsXmlInTemp,
-
-                    XsltLocationSpecified = true,
 
                     XsltCustomLocation = this.launchParams.XsltFilePath,
 

@@ -59,7 +59,7 @@ namespace ImportWizard
             TableEditor.RightColumnType = ParameterDetails.GetRightColumnType();
             TableEditor.EnableRepeat = ParameterDetails.GetEnableRepeat();
             TableEditor.LeftColumnData = ParameterDetails.BuildLeftColumnData();
-            TableEditor.LeftColumnType = LeftColumnType.Description;
+            TableEditor.LeftColumnType = LeftColumnType.Manual;
             TableEditor.SeriesOptions = ParameterDetails.GetSeriesOptions();
             TableEditor.NumberFormatting = ParameterDetails.GetNumberFormatting();
             TableEditor.NumberFormattingPrecision = ParameterDetails.GetNumberFormattingPrecision();
@@ -219,7 +219,7 @@ namespace ImportWizard
             {
                 // A layout name that contains a comma is treated as made of several parts, and the
                 // column is shown as Composite.
-                TableEditor.LeftColumnType = _transformParamData.LayoutAssociatedName.Split(',').Length > 1 ? LeftColumnType.Composite : LeftColumnType.Description;
+                TableEditor.LeftColumnType = _transformParamData.LayoutAssociatedName.Split(',').Length > 1 ? LeftColumnType.Special : LeftColumnType.Manual;
                 TableEditor.LeftColumnData = _transformParamData.LayoutAssociatedName;
             }
         }
@@ -454,7 +454,7 @@ namespace ImportWizard
 
             if (writeMyidToXml)
             {
-                string csvHeaders = CsvFormatter.ConvertToCsv(DataHub.GetTransformParameterDataByHeader(ParameterDetails).Data, ',');
+                string csvHeaders = CsvFormatter.ConvertToCsv(DataHub.GetTransformParameterDataByHeader(ParameterDetails).Data);
                 // These two flags are set around the write so that XmlSourceUpdateRequiredHandler
                 // ignores the update this write causes. They must be cleared afterwards, or later
                 // XML updates would be ignored too.
@@ -466,7 +466,7 @@ namespace ImportWizard
             }
             else if (DataHub.TryGetMtaxPathValue(ParameterDetails.MtaXPath, out string csvHeaders))
             {
-                var stringData = CsvFormatter.ReadCsvToStrings(csvHeaders, ',');
+                var stringData = CsvFormatter.ReadCsvToStrings(csvHeaders);
                 // While the XML values are written back into the run details,
                 // TransformParameterDataChanged must not repopulate the editor. The editor is
                 // refreshed once by the FilterPlates call below.
@@ -546,7 +546,7 @@ namespace ImportWizard
                 _ignoreTransformParameterData = true;
                 AssaySectionViewModel.Initialized = true;
                 DataHub.WriteRunDetailsTransformParameterData(ParameterDetails, rightColumnData, false);
-                string csvHeaders = CsvFormatter.EscapeAndConvertToCsv(rightColumnData, ',');
+                string csvHeaders = CsvFormatter.EscapeAndConvertToCsv(rightColumnData);
                 DataHub.UpdateMTAXPathValue(ParameterDetails.MtaXPath, csvHeaders, false);
                 _ignoreTransformParameterData = false;
                 AssaySectionViewModel.Initialized = false;

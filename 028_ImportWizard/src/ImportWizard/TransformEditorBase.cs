@@ -7,7 +7,7 @@ namespace ImportWizard
     /// Base of the section view models that edit a transform's input (the parameter tables, the dose-response curves and
     /// the expression by sample group editors): an analysis section over its configuration section.
     /// </summary>
-    internal class TransformEditorBase : AnalysisSection
+    internal partial class TransformEditorBase : AnalysisSection
     {
         protected TransformEditorBase(IDependencyContainer dependencyContainer, ConfigSectionBase configSection)
             : base(dependencyContainer, configSection)

@@ -62,7 +62,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
         /// ignoreVisibility applies the layout even when the plate is not visible; skipSameLayouts
         /// skips a layout equal to the current one.
         /// </summary>
-        void ApplyUserLayout(Layout userLayout, bool ignoreVisibility = false, bool skipSameLayouts = false,
+        void ApplyUserLayout(NormeRex.Data.Layout.LayoutDetails.Layout userLayout, bool ignoreVisibility = false, bool skipSameLayouts = false,
             bool useAnimation = false);
         void UpdatePlateControlViewMode(bool enable3DView, int rackMaximumSize);
         void ReInitialize(LayoutManager layoutManager);
