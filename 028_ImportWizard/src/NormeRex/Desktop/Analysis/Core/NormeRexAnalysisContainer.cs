@@ -38,23 +38,23 @@ namespace NormeRex.Desktop.Analysis.Core
             // (Issue 14: the registrations in ANALYSIS_WAITING blocks, a symbol never defined, are of classes not in the
             // build yet: they stand on the data hub AssayProtocolDataHub or the screens' view models, or read members of
             // another version (README, 028's rows))
-#if ANALYSIS_WAITING
             RegisterSingleton<PropertyEditorExternalContext>();
-            RegisterSingleton<IExternalContext, PropertyEditorExternalContext>();
+            RegisterSingleton<NormeRex.PlugIns.PropertyGrid.IExternalContext, PropertyEditorExternalContext>();
             RegisterSingleton<ILayoutContext, PropertyEditorExternalContext>();
             RegisterSingleton<IUserSettingsContext, PropertyEditorExternalContext>();
             RegisterSingleton<IProtocolContext, PropertyEditorExternalContext>();
 
+#if ANALYSIS_WAITING
             RegisterSingleton<AnalysisViewModel>();
+#endif
             RegisterSingleton<AnalysisRoutineWrapper>();
             RegisterSingleton<NormeRex.Desktop.Analysis.Core.Reporting>();
-#endif
             RegisterSingleton<WindowsSpaceAndPlaceSyncHelper>();
             RegisterSingleton<AssayConfigLoader>();
-#if ANALYSIS_WAITING
             RegisterSingleton<IAssayConfiguration, AssayConfigurationAdapter>();
             RegisterSingleton<ReportDataResolver>();
             RegisterSingleton<QualityControlReporter>();
+#if ANALYSIS_WAITING
             RegisterSingleton<SectionViewModelFactory>();
 #endif
             // Performance metrics go to the Null collector, so whatever PerformanceReporter
@@ -62,13 +62,12 @@ namespace NormeRex.Desktop.Analysis.Core
             RegisterSingleton<IPerformanceMetricCollector, NullPerformanceMetricCollector>();
             RegisterSingleton<PerformanceReporter>();
             RegisterSingleton<CrashReporter>();
-#if ANALYSIS_WAITING
             RegisterSingleton<IImportConfigProvider, ImportConfigProvider2>();
-            RegisterSingleton<IImportResultStorageFactory, CachingImportResultStorageFactory>();
-            RegisterSingleton<IAutomaticImportHandler, ImportIntegrityHandler>();
-#endif
-            RegisterSingleton<SetoutsImportTask>();
 #if ANALYSIS_WAITING
+            RegisterSingleton<IImportResultStorageFactory, CachingImportResultStorageFactory>();
+#endif
+            RegisterSingleton<IAutomaticImportHandler, ImportIntegrityHandler>();
+            RegisterSingleton<SetoutsImportTask>();
             RegisterSingleton<SetoutImporter>();
             RegisterSingleton<SignatureImportRunner>();
             RegisterSingleton<StandardImportRunner>();
@@ -80,41 +79,32 @@ namespace NormeRex.Desktop.Analysis.Core
             // Export strategy selection is reached through IResolver. The concrete XSLT, namespace
             // and plugin strategies are registered above it so the selector can resolve them.
             RegisterSingleton<IResolver, ExportStrategySelector>();
-#endif
             RegisterSingleton<ImportTargetsTask>();
             RegisterSingleton<ImportTargetPlanner>();
             RegisterSingleton<CommandLineImporter>();
-#if ANALYSIS_WAITING
             RegisterSingleton<FilePathResolver>();
             RegisterSingleton<ImportSummaryNotifier>();
-#endif
             RegisterSingleton<ImportResultSaver>();
 #if ANALYSIS_WAITING
             RegisterSingleton<UnsavedChangesPrompt>();
+#endif
             RegisterSingleton<IMetadataProvider, AssayProtocolMetadataProvider>();
             RegisterSingleton<IAssayPackageExports, AssayPackageExports>();
-#endif
             RegisterSingleton<IMacroReplacement, MacroReplacement>();
-#if ANALYSIS_WAITING
             RegisterSingleton<IRootMacroSource, AnalysisMacroSource>();
-#endif
             RegisterSingleton<IProtocolOperationsPermissions, ProtocolOperationsPermissions>();
             // One shared auditor keeps a single snapshot, so TakeSnapshot and CompareAndAudit act
             // on the same baseline no matter who calls them.
             RegisterSingleton<ConfigurationAuditor>();
             RegisterSingleton<PopupNotificationState>();
             RegisterSingleton<ISeriesFlagging, SeriesFlagger>();
-#if ANALYSIS_WAITING
             RegisterSingleton<ITransformScaleOperations, TransformScaleAdapter>();
-#endif
             // The gateway is registered separately as read-write and read-only. Both may or may
             // not be the same instance, depending on the container.
             RegisterSingleton<NormeRex.PlugIns.IQCGateway, QualityControlGateway>();
             RegisterSingleton<NormeRex.PlugIns.IReadOnlyQCGateway, QualityControlGateway>();
             RegisterSingleton<IContentSaver, FileContentSaver>();
-#if ANALYSIS_WAITING
             RegisterSingleton<SignatureLockCoordinator>();
-#endif
             RegisterSingleton<ProtocolTweaksService>();
             RegisterSingleton<IScriptImportSettingsProvider, PackageScriptImportSettingsProvider>();
         }
