@@ -681,12 +681,12 @@ namespace ImportWizard
         /// </summary>
         private void Update3DPlateView()
         {
-            var editor = activeSections.OfType<ExportSettings>().FirstOrDefault();
+            var editor = activeSections.OfType<TransformEditorBase>().FirstOrDefault();
 
             bool show3DView = Enable3DPlateView ? NormeRex.Data.SupportedMeasurementsExtensions.GetNumWells(DataHub.Measurements) <= (int)Selected3DView : false;
 
             // The value is worked out before the editor check, but nothing changes when no
-            // ExportSettings section is active.
+            // transform editor section is active.
             if (editor == null)
             {
                 return;
