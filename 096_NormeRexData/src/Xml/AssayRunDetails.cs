@@ -16,15 +16,15 @@ namespace NormeRex.Data.Xml
 		public AssayRunDetailsSystem System { get; set; }
 
 		/// <summary>The run's raw data as parsed containers; kept with the record, not written to the file.</summary>
-		[XmlIgnore]
+		[XmlIgnore, CopyIgnore]
 		public global::NormeRex.Data.Pmc.Containers<double> Containers { get; set; }
 
 		/// <summary>The run's layout; kept with the record, not written to the file.</summary>
-		[XmlIgnore]
+		[XmlIgnore, CopyIgnore]
 		public global::NormeRex.Data.Layout.LayoutDetails.BaseLayout Layout { get; set; }
 
 		/// <summary>The run's field data as parsed containers; kept with the record, not written to the file.</summary>
-		[XmlIgnore]
+		[XmlIgnore, CopyIgnore]
 		public global::NormeRex.Data.Pmc.FieldContainers FieldContainers { get; set; }
 	}
 }
