@@ -764,10 +764,10 @@ namespace ImportWizard
             if (PropertiesPanelVisible == false)
             {
                 PropertiesPanelVisible = true;
-                Owner.Update();
+                Owner.UpdateLayout();
             }
 
-            Owner.TransformationEditor.ActivateTransformProperty(transformIndex, propertyName);
+            Owner.matrixTransformEditor.ActivateTransformProperty(transformIndex, propertyName);
         }
     }
 }

@@ -167,6 +167,12 @@ namespace ImportWizard
 			TransformChartIndex = e.Transform;
 		}
 
+		/// <summary>A graph selected on the results makes its transform's chart (1-based, as the editor reads it) the current one.</summary>
+		void OnTransformChangedAsync(int transformId, int graphId)
+		{
+			TransformChartIndex = transformId;
+		}
+
 		void ShowLibraryCurveDetails(int transformID)
 		{
 			// The child container is disposed when this method returns, after the modal dialog has

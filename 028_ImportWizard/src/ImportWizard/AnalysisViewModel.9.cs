@@ -88,7 +88,7 @@ namespace ImportWizard
                 return false;
             }
             // Applies edits in the open editor first so the calculation sees them.
-            SelectedSection?.ApplyModifications(); //process current active editor
+            (SelectedSection as ParamTableViewModel)?.AcceptTableChanges(); //process current active editor
 
             var calculated = await Calculator.CalculateAsync(true);
             UpdatePackagePersistence();

@@ -442,9 +442,9 @@ namespace ImportWizard
                 return;
 
             _isMultiplex = DataHub.Layout.IsMultiplex;
-            // The DoseBy value Table shows the per-position layout control. Every other value
+            // The DoseBy value ByContainers shows the per-position layout control. Every other value
             // shows the series table editor.
-            bool isTableEditor = CurrentDRCTransformSettings.DoseBy == DoseResponseCurvesSettingsDoseBy.Table;
+            bool isTableEditor = CurrentDRCTransformSettings.DoseBy == DoseResponseCurvesSettingsDoseBy.ByContainers;
             if (isTableEditor)
             {
                 UpdateLayoutControl(CurrentDRCTransformSettings);

@@ -74,7 +74,7 @@ namespace ImportWizard
 
         private NormeRex.Data.MatrixTransform.EBSGSerializer Serializer { get; set; }
 
-        private NormeRex.Data.Xml.TransformSettingsExpressionBySampleGroup SelectedTransformSettings { get; set; }
+        private NormeRex.Data.Xml.MatrixTransformAnalysisTransformsTransformSettingsExpressionBySampleGroup SelectedTransformSettings { get; set; }
 
 
         public string Description { get { return EbsgModel.Description; } }
@@ -271,7 +271,7 @@ namespace ImportWizard
             this.isDataSetting = false;
         }
 
-        private TransformSettingsExpressionBySampleGroup fromMtaConfig()
+        private MatrixTransformAnalysisTransformsTransformSettingsExpressionBySampleGroup fromMtaConfig()
         {
             if (SelectedTransform == null)
                 return null;
@@ -280,7 +280,7 @@ namespace ImportWizard
             // or the transform at that index holds other settings.
             var result = MtaConfig?.Transforms?.Transform
                 ?.ElementAtOrDefault(SelectedTransform.Value)?
-                .Settings.Item as TransformSettingsExpressionBySampleGroup;
+                .Settings.Item as MatrixTransformAnalysisTransformsTransformSettingsExpressionBySampleGroup;
 
             return result;
         }

@@ -413,7 +413,7 @@ namespace ImportWizard
                 Columns = 2,
                 Rows = 3,
                 SizingMethod = ItemSizingMethod.Fill,
-                PositionType = PositionType.ListOfField,
+                PositionType = PositionType.Circle,
                 ItemCaptions = StringSequenceHolder.Value
             };
             control.UsePositionHeaders = !DataHub.Parameters.RackMode;

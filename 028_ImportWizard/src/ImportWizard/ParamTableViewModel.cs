@@ -417,7 +417,7 @@ namespace ImportWizard
         {
             // The plate selector applies only when rows are counted per container ID, the sample
             // type is not a calibrator or normalizer, and there is more than one container.
-            return ParameterDetails.CountMeaning == LayoutRowCountMeaning.ContainerIds &&
+            return ParameterDetails.CountMeaning == LayoutRowCountMeaning.LayoutGroups &&
                    !IsCalibratorOrNormalizer && ContainerCount > 1;
         }
 

@@ -96,7 +96,7 @@ namespace ImportWizard
             // Convert color back to old XAML style color keywords 
             foreach(var nst in newSampleTypes)
             {
-                nst.Colour = ColorsHelper.ConvertToBackwardCompatibleString(nst.Colour);
+                nst.Colour = NormeRex.Data.Helpers.ColorsHelper.ConvertToBackwardCompatibleString(nst.Colour);
             }
 
             // The configuration is written before the wizard settings, so a failure there leaves

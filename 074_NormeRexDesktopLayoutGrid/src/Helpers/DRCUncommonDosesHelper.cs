@@ -56,11 +56,11 @@ namespace NormeRex.Desktop.LayoutGrid.Helpers
                                                        || !tableEditor.IsAllPlatesMode
                                                        || commonContainerExists; //comparing All plates only if pmcscope
 
-                                                    //get pmc submatrix from default containers for layout
+                                                    //get pmc submatrix from default containers for layout (plate n, Num n, is default n-1)
                                                     var defaultMatrix =
                                                         (Matrix1D<double>)(allPlatesContainer
                                                             ? containersDefault.MergeContainers()[0]
-                                                            : containersDefault[i])
+                                                            : containersDefault[containerNumber - 1])
                                                            [0];
 
                                                     //container data, or the first plate's data for a new common container

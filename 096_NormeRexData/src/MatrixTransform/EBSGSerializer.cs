@@ -34,6 +34,7 @@ namespace NormeRex.Data.MatrixTransform
             // Type ids the layout does not define have no groups to name.
             foreach (var typeId in layout.ResolveSampleTypes(types).Where(layout.Types.ContainsKey))
             {
+                _typeIds.Add(typeId);
                 for (var zContainer = 0; zContainer < containerCount; zContainer++)
                 {
                     foreach (var sample in layout.GetCorrespondingContainer(zContainer).GetOrderedUniqueSamples(typeId))
@@ -97,5 +98,13 @@ namespace NormeRex.Data.MatrixTransform
 
             return SampleNames.Select(name => expressionsByName.TryGetValue(name, out var value) ? value : DefaultExpression).ToArray();
         }
+
+        private readonly List<int> _typeIds = new List<int>();
+
+        /// <summary>
+        /// The ids of the sample types whose groups are named (those given, or the layout's used types, that the layout
+        /// defines), in order.
+        /// </summary>
+        public IReadOnlyList<int> TypeIds => _typeIds;
     }
 }
