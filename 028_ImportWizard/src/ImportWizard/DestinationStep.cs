@@ -3,7 +3,6 @@ using NormeRex.Data;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Analysis.ViewModels;
 using NormeRex.Desktop.Dialogs;
-using NormeRex.Desktop.DialogsManager;
 using NormeRex.Desktop.Reporting;
 using NormeRex.Desktop.Security;
 using NormeRex.Desktop.Wizard.Steps;
@@ -58,9 +57,9 @@ namespace ImportWizard
             // summary.
             switch (exportContext.Configuration.TargetType)
             {
-                case ResultsExportTargetType.DataExchangeMatrix:
+                case ResultsExportTargetType.PlugIn:
                     return StepFactory.Create<ExportPluginViewModel>();
-                case ResultsExportTargetType.Custom:
+                case ResultsExportTargetType.XSLT:
                     if (!IsPreconfiguredXsltSelected())
                     {
                         return StepFactory.Create<ExtensionSelectionStep>();

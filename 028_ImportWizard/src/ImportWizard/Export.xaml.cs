@@ -13,7 +13,6 @@ using NormeRex.Desktop.Wizard.Steps;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.ImportMethod;
 using NormeRex.PlugIns.Logging;
-using AssayData = NormeRex.Data.AssayData;
 
 namespace ImportWizard
 {
@@ -64,7 +63,7 @@ namespace ImportWizard
 
 			// For other target types IsXsltInProtocol stays true, so the protocol source is
 			// preselected.
-			if (exportContext.Configuration.TargetType == ResultsExportTargetType.ResultsExportXslt)
+			if (exportContext.Configuration.TargetType == ResultsExportTargetType.XSLT)
 			{
 				IsXsltInProtocol = ProtocolContainsXlst && exportContext.Configuration.XsltOptions.XsltLocation == ResultsExportXsltOptionsXsltLocation.ResultsExportXsltInProtocol;
 			}
@@ -169,7 +168,7 @@ namespace ImportWizard
 			CopyTransformationToExporterCatalog(resultsExport);
 
 			var reportFilePath = Package.Results.Latest.ReportFilePath;
-			var parameters = new ExportRequest(resultsExport, exportContext.ConfigName, reportFilePath, false, false, NormeRex.ReportXmlConversion.TargetType.ResultsExport, false);
+			var parameters = new ExportRequest(resultsExport, exportContext.ConfigName, reportFilePath, false, false, NormeRex.ReportXmlConversion.TargetType.Export, false);
 			ExportOutcome result = Reporting.ExportReport(parameters);
 			if (result.HasError)
 				return result.OutputFilePath;
@@ -194,7 +193,7 @@ namespace ImportWizard
 		{
 			if (IsCustomLocation)
 			{
-				resultsExport.XsltOptions.XsltLocation = ResultsExportXsltOptionsXsltLocation.ResultsExportXsltCustom;
+				resultsExport.XsltOptions.XsltLocation = ResultsExportXsltOptionsXsltLocation.Custom;
 				resultsExport.XsltOptions.XsltCustomLocation = XsltCustomLocation;
 			}
 			else
@@ -209,11 +208,9 @@ namespace ImportWizard
 		/// </summary>
 		protected override void DoMoveNext()
 		{
-			exportContext.Configuration.XsltOptions.XsltLocationSpecified = true;
-
 			exportContext.Configuration.XsltOptions.XsltLocation = IsXsltInProtocol
 				? ResultsExportXsltOptionsXsltLocation.ResultsExportXsltInProtocol
-				: ResultsExportXsltOptionsXsltLocation.ResultsExportXsltCustom;
+				: ResultsExportXsltOptionsXsltLocation.Custom;
 
 			// An existing custom file marked for copying is recorded as in-protocol, overriding
 			// the choice above.

@@ -5,7 +5,6 @@ using NormeRex.PlugIns.Licensing;
 using NormeRex.QualityControl;
 using NormeRex.Desktop.Dialogs;
 using NormeRex.Desktop.Security;
-using NormeRex.Desktop.Utility;
 using NormeRex.Desktop.Wizard.Steps;
 using System;
 using System.Collections.Generic;
@@ -13,7 +12,6 @@ using System.Linq;
 using System.IO;
 using NormeRex.Common;
 using System.Windows;
-using NormeRex.Desktop.Common;
 
 namespace ImportWizard
 {
@@ -31,7 +29,7 @@ namespace ImportWizard
         {
             // The licence is read once, when the step is built. Running the upgrade command does
             // not refresh this value for the current step.
-            _isCustomExportAvailable = LicenseValidator.HasFeature(Features.CustomExports);
+            _isCustomExportAvailable = LicenseValidator.HasFeature(Features.CustomExport);
 
             _upgradeLicenseCommand = new RelayCommand(ExecuteUpgradeLicense);
 
@@ -84,8 +82,8 @@ namespace ImportWizard
             {
                 switch (exportContext.Configuration.TargetType)
                 {
-                    case ResultsExportTargetType.RawXml:
-                        item = ExportFormats.FirstOrDefault(exportOption => exportOption.TargetObject.TargetType == ResultsExportTargetType.RawXml);
+                    case ResultsExportTargetType.XML:
+                        item = ExportFormats.FirstOrDefault(exportOption => exportOption.TargetObject.TargetType == ResultsExportTargetType.XML);
                         break;
 
                     case ResultsExportTargetType.XSLT:
@@ -102,8 +100,8 @@ namespace ImportWizard
                             item = ExportFormats.FirstOrDefault(exportOption => exportOption.TargetObject.TargetType == ResultsExportTargetType.XSLT);
                         break;
 
-                    case ResultsExportTargetType.ExportPlugIn:
-                        item = ExportFormats.FirstOrDefault(exportOption => exportOption.TargetObject.TargetType == ResultsExportTargetType.ExportPlugIn);
+                    case ResultsExportTargetType.PlugIn:
+                        item = ExportFormats.FirstOrDefault(exportOption => exportOption.TargetObject.TargetType == ResultsExportTargetType.PlugIn);
                         break;
 
                 }
@@ -146,7 +144,7 @@ namespace ImportWizard
                     {
                         ExportOnCalculation = false,
                         OpenReport = false,
-                        TargetType = ResultsExportTargetType.RawXml
+                        TargetType = ResultsExportTargetType.XML
                     },
                     Description = "XML"
                 };
@@ -161,7 +159,7 @@ namespace ImportWizard
                     {
                         ExportOnCalculation = false,
                         OpenReport = false,
-                        TargetType = ResultsExportTargetType.ExportPlugIn
+                        TargetType = ResultsExportTargetType.PlugIn
                     },
                     Description = "Export Plug-In"
                 };
@@ -183,7 +181,7 @@ namespace ImportWizard
             };
 
             //add all configured custom XML transformations
-            var customExports = exportContext.Configuration.CustomExports;
+            var customExports = exportContext.Settings.CustomExports;
             if (customExports != null)
             {
                 // The counter is incremented before a missing file is skipped. Each id therefore
@@ -263,16 +261,16 @@ namespace ImportWizard
         /// <returns></returns>
         IWizardStep GetNextStep()
         {
-            ResultsExport selectedExport = ExportFormats.GetSelectedTarget();
+            ResultsExport selectedExport = ExportFormats.GetSelected();
             // If nothing is selected, the type is null and falls to the default case.
             ResultsExportTargetType? type = selectedExport?.TargetType;
             switch (type)
             {
-                case ResultsExportTargetType.RawXml:
+                case ResultsExportTargetType.XML:
                     {
                         return SetRawXmlExportWizardSettings();
                     }
-                case ResultsExportTargetType.ExportPlugIn:
+                case ResultsExportTargetType.PlugIn:
                     {
                         return SetExportPluginExportWizardSettings();
                     }
@@ -308,7 +306,6 @@ namespace ImportWizard
                 {
                     XsltExtention = selectedExport.XsltOptions.XsltExtention,
                     PreconfiguredOptionXSLTFileName = selectedExport.XsltOptions.XsltCustomLocation,
-                    XsltLocationSpecified = true,
                     XsltLocation = ResultsExportXsltOptionsXsltLocation.XsltFolder
                 };
             }
@@ -318,7 +315,7 @@ namespace ImportWizard
 
         private IWizardStep SetExportPluginExportWizardSettings()
         {
-            exportContext.Configuration.TargetType = ResultsExportTargetType.ExportPlugIn;
+            exportContext.Configuration.TargetType = ResultsExportTargetType.PlugIn;
             exportContext.Configuration.XsltOptions = null;
             // Only a custom plug-in path is cleared, so it must be chosen again on a later step.
             // Other plug-in location settings are kept.
@@ -331,7 +328,7 @@ namespace ImportWizard
 
         private IWizardStep SetRawXmlExportWizardSettings()
         {
-            exportContext.Configuration.TargetType = ResultsExportTargetType.RawXml;
+            exportContext.Configuration.TargetType = ResultsExportTargetType.XML;
             exportContext.Configuration.XsltOptions = null;
             exportContext.Configuration.ExportPluginOptions = null;
             return CreateDestinationStep();

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
-using NormeRex.Desktop.Controls.Base;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
-using NormeRex.PlugIns.PropertyEditor;
 
 namespace ImportWizard
 {

@@ -1,11 +1,9 @@
 using System;
-using NormeRex.Common.Desktop.ViewModelBase;
 using NormeRex.Data;
 using NormeRex.Data.Xml;
 using GalaSoft.MvvmLight.CommandWpf;
 using NormeRex.Desktop.Analysis.ViewModels;
 using NormeRex.Desktop.Dialogs;
-using NormeRex.Desktop.DialogsManager;
 using NormeRex.Desktop.Reporting;
 using NormeRex.Desktop.Wizard.Steps;
 using System.Linq;
@@ -59,10 +57,10 @@ using NormeRex.PlugIns.Desktop;
                     exportContext.Apply(new ExportConfiguration(exportConfig));
                 }
 
-                // Both branches take AppendNumberToFileName and CustomExports from the context
-                // settings, overriding any values the loaded configuration held.
+                // Both branches take AppendNumberToFileName from the context settings, overriding
+                // the value the loaded configuration held (the custom exports are read from the
+                // settings by the later steps).
                 exportContext.Configuration.AppendNumberToFileName = exportContext.Settings.AppendNumberToFileName;
-                exportContext.Configuration.CustomExports = exportContext.Settings.CustomExports;
 
                 FinishCommand = new RelayCommand(FinishExport, false);
             }
@@ -182,23 +180,23 @@ using NormeRex.PlugIns.Desktop;
                 Box<Stage2> format;
                 switch (exportContext.Configuration.TargetType)
                 {
-                    case ResultsExportTargetType.PdfDocument:
+                    case ResultsExportTargetType.PDF:
                         format = ExportFormats.FirstOrDefault(x =>
                             x.TargetObject == Stage2.Step0);
                         break;
-                    case ResultsExportTargetType.Spreadsheet:
+                    case ResultsExportTargetType.XlsWorkbook:
                         format =
                             ExportFormats.FirstOrDefault(x => x.TargetObject == Stage2.Step1);
                         break;
-                    case ResultsExportTargetType.OpenXmlSpreadsheet:
+                    case ResultsExportTargetType.XlsxWorkbook:
                         format =
                             ExportFormats.FirstOrDefault(x => x.TargetObject == Stage2.Step2);
                         break;
-                    case ResultsExportTargetType.LegacyWordDocument:
+                    case ResultsExportTargetType.DOC:
                         format =
                             ExportFormats.FirstOrDefault(x => x.TargetObject == Stage2.Step3);
                         break;
-                    case ResultsExportTargetType.OpenXmlWordDocument:
+                    case ResultsExportTargetType.DOCX:
                         format =
                             ExportFormats.FirstOrDefault(x => x.TargetObject == Stage2.Step4);
                         break;
@@ -238,19 +236,19 @@ using NormeRex.PlugIns.Desktop;
                 switch (ExportFormats.GetSelected())
                 {
                     case Stage2.Step0:
-                        targetType = ResultsExportTargetType.PdfDocument;
+                        targetType = ResultsExportTargetType.PDF;
                         break;
                     case Stage2.Step1:
-                        targetType = ResultsExportTargetType.Spreadsheet;
+                        targetType = ResultsExportTargetType.XlsWorkbook;
                         break;
                     case Stage2.Step2:
-                        targetType = ResultsExportTargetType.OpenXmlSpreadsheet;
+                        targetType = ResultsExportTargetType.XlsxWorkbook;
                         break;
                     case Stage2.Step3:
-                        targetType = ResultsExportTargetType.LegacyWordDocument;
+                        targetType = ResultsExportTargetType.DOC;
                         break;
                     case Stage2.Step4:
-                        targetType = ResultsExportTargetType.OpenXmlWordDocument;
+                        targetType = ResultsExportTargetType.DOCX;
                         break;
                     // Reached only for an unmapped selection. The current target type is then
                     // kept.

@@ -27,7 +27,7 @@ namespace ImportWizard
     /// <summary>
     /// An item offered in a wizard's list: the text shown and the value it stands for.
     /// </summary>
-    internal class Box<T>
+    internal partial class Box<T>
     {
         public string Description { get; set; }
 

@@ -15,7 +15,6 @@ using NormeRex.Desktop.Security;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Expressions;
 using NormeRex.PlugIns.Packages;
-using NormeRex.PlugIns.Transforms;
 using NormeRex.ReportXmlConversion;
 using NormeRex.Types;
 
@@ -142,9 +141,9 @@ namespace ImportWizard
             {
                 case ResultsExportTargetType.PDF:
                     return "PDF";
-                case ResultsExportTargetType.XLS:
+                case ResultsExportTargetType.XlsWorkbook:
                     return "Excel XLS (for Excel 97-2003)";
-                case ResultsExportTargetType.XLSX:
+                case ResultsExportTargetType.XlsxWorkbook:
                     return "Excel XLSX (for Excel 2007 and later)";
                 case ResultsExportTargetType.DOC:
                     return "Word DOC (for Word 97-2003)";
@@ -152,9 +151,9 @@ namespace ImportWizard
                     return "Word DOCX (for Word 2007 and later)";
                 case ResultsExportTargetType.XML:
                     return "XML";
-                case ResultsExportTargetType.XMLXSLT:
+                case ResultsExportTargetType.XSLT:
                     return GetXmlTransformTypeName(ec);
-                case ResultsExportTargetType.ExportPlugin:
+                case ResultsExportTargetType.PlugIn:
                     return GetPluginName(ec);
                 default:
                     // A target type not listed here throws, which stops the whole list from being
@@ -173,7 +172,7 @@ namespace ImportWizard
 
             string GetPrecofiguredXmLTransformName(ExportConfiguration ec)
             {
-                var exportListData = ec.ExportSettings?.CustomExports;
+                var exportListData = exportContext.Settings.CustomExports;
                 var exportConfigXsltFileName = ec.ExportSettings?.XsltOptions?.PreconfiguredOptionXSLTFileName;
                 if (!string.IsNullOrEmpty(exportConfigXsltFileName))
                 {
@@ -281,8 +280,8 @@ namespace ImportWizard
                     // when that export later fails.
                     EnhancedSecurity.AddAuditTrailEntryOperation(ec.ExportSettings.GetOperation());
 
-                    var options = new ExportRequest(ec.ExportSettings, ec.ConfigPath, reportPath, true, true, TargetType.HTML, false);
-                    var exportMessage = Reporting.PerformExport(options);
+                    var options = new ExportRequest(ec.ExportSettings, ec.ConfigPath, reportPath, true, true, TargetType.Export, false);
+                    var exportMessage = Reporting.ExportReport(options);
                     // Each pass replaces finalMessage, so only the last export attempted decides
                     // what is reported.
                     finalMessage = RichTextMessageToTextConverter.ToText(exportMessage.ErrorMessage);
