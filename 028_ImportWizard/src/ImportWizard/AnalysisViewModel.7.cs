@@ -138,7 +138,7 @@ namespace ImportWizard
             // is available at all.
             ResultsSection.AnalysisControlShowProperties = LocalSettingsProvider.ShowPropertiesPanel && PropertiesPanelAvailable;
             ResultsSection.AnalysisControlCanShowProperties = PropertiesPanelAvailable;
-            ResultsSection.GraphSelectedAction = OnTransformChangedAsync;
+            ResultsSection.GraphSelectedAction = SaveToLibrary;
             
             ResultsSection.LibraryLookupAction = ShowLibraryCurveDetails;
 			
@@ -165,12 +165,6 @@ namespace ImportWizard
 		void OnChartTabIndexChanged(object sender, ChartTabIndexChangedEventArgs e)
 		{
 			TransformChartIndex = e.Transform;
-		}
-
-		/// <summary>A graph selected on the results makes its transform's chart (1-based, as the editor reads it) the current one.</summary>
-		void OnTransformChangedAsync(int transformId, int graphId)
-		{
-			TransformChartIndex = transformId;
 		}
 
 		void ShowLibraryCurveDetails(int transformID)
