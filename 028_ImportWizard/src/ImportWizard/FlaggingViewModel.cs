@@ -16,7 +16,7 @@ using System.Linq;
 #nullable enable
 namespace ImportWizard
 {
-	internal class FlaggingViewModel : ViewModelBase
+	internal partial class FlaggingViewModel : ViewModelBase
 	{
 		private readonly ISecurityManagerClient enhancedSecurity;
 
@@ -98,6 +98,7 @@ namespace ImportWizard
 			this.dataHub.FlaggedPointChanged += OnFlaggedPointChanged;
 			this.dataHub.FlaggedPositionsChanged += OnFlaggedPositionsChanged;
 			this.dataHub.FlaggedDataUpdateRequired += OnFlaggedDataUpdateRequired;
+			SubscribeToEditorFlags();
 			// Detaching first keeps a single subscription on the permissions source.
 			Permissions.PermissionsChanged -= Permissions_PermissionsChanged;
 			Permissions.PermissionsChanged += Permissions_PermissionsChanged;
@@ -263,6 +264,7 @@ namespace ImportWizard
 				}
 			}
 			selfMadeChange = false;
+			RaisePlatesFlagsChanged();
 		}
 	}
 }

@@ -66,7 +66,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
             }
         }
 
-        async Task RedrawMeasurementsLayoutWithProgress()
+        internal async Task RedrawMeasurementsLayoutWithProgress()
         {
             using (await ProgressNotification.RunAsync(true))
             {
