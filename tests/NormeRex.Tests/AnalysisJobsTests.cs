@@ -1,0 +1,189 @@
+namespace NormeRex.Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Linq;
+    using System.Reflection;
+    using System.Runtime.Remoting.Messaging;
+    using System.Runtime.Remoting.Proxies;
+    using NormeRex.Data;
+    using NormeRex.Data.Pmc;
+    using NormeRex.Data.Xml;
+    using NormeRex.Desktop.Analysis.Package;
+    using NormeRex.Desktop.DataImport;
+    using NormeRex.Desktop.IO;
+    using NormeRex.Desktop.Logging;
+    using NormeRex.PlugIns;
+    using NormeRex.PlugIns.IO;
+    using NormeRex.PlugIns.Packages;
+    using Xunit;
+
+    /// <summary>
+    /// Jobs of the Analysis program (028, issue 14) beneath the data hub, through the classes the hub hands them to: the
+    /// flags the hub sets on the run details (AssayFlagsService), and the package's results versions and the run's notes
+    /// as the calculation and the hub's save of the version settings keep them in the opened package (PackageContent).
+    /// The hub itself is not made here (its construction stops at the protocol's analysis plug-in proxy, README), and
+    /// whatever writes to the audit trail goes through the security client, whose interface names WPF types.
+    /// </summary>
+    public class AnalysisJobsTests : IDisposable
+    {
+        private readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+
+        public void Dispose()
+        {
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void FlagsSetOnTheRunDetailsAreTheFlaggedPositionsAndPointsTheRecalculationReads()
+        {
+            var runDetails = new AssayRunDetails();
+            // As the hub's SetFlagged applies each reference.
+            var flags = Activator.CreateInstance(typeof(ImporterBase).Assembly.GetType("ImportWizard.AssayFlagsService", true), runDetails);
+            var apply = flags.GetType().GetMethod("ApplyFlag");
+            void Flag(FlagReference reference) => apply.Invoke(flags, new object[] { reference });
+
+            Flag(new FlagReference(1, 0, 4, true));
+            Flag(new FlagReference(0, 1, 2, 3, true));
+            Flag(new FlagReference(0, 1, 2, 3, true));
+            Flag(new FlagReference(1, 0, 6, true));
+            Flag(new FlagReference(1, 0, 4, false));
+
+            // The run details as the hub saves them in the current version folder and the analysis reads them back.
+            var saved = ModelSerializer.SerializeToString(runDetails).DeserializeString<AssayRunDetails>();
+            Assert.Equal(new[] { new DataPointReference(0, 1, 2, 3), new DataPointReference(1, 0, 6) }, saved.GetFlaggedPointsAndPositions().ToArray());
+            Assert.Equal(new[] { 7 }, saved.GetFlaggedPositions(2, 1));
+            Assert.Empty(saved.GetFlaggedPositions(1, 1));
+        }
+
+        [Fact]
+        public void EachCalculationAppendsAVersionAndSwitchingBackBringsTheEarlierVersionIntoTheCurrentFolder()
+        {
+            using (var package = OpenProtocol())
+            {
+                // The first calculation's results start unversioned, as CalculationRunner has the hub initialise them.
+                var runDetails = RunDetails("first");
+                package.InitResultsPackageForProtocol(runDetails);
+                Assert.True(package.Results.NUV.Exists);
+                Assert.Equal(0u, package.Results.NumberVersions);
+
+                package.AppendCalculatedVersion(Report("one"), null);
+                runDetails.Assay.UserData.RunNotes.Notes = "second";
+                package.UpdateCurrentVersionFolder(runDetails, true);
+                package.AppendCalculatedVersion(Report("two"), null);
+
+                Assert.False(package.Results.NUV.Exists);
+                Assert.Equal(2u, package.Results.NumberVersions);
+                Assert.Equal("two", File.ReadAllText(package.Results.Latest.ReportFilePath));
+                Assert.Equal(package.Results.Latest.AssayRunDetailsFilePath, package.GetActualRunDetailsPath());
+
+                // The package's steps of the hub's version switch (VersionSwitcher) to the first version.
+                var first = package.Results.Versions.First();
+                package.DeleteNUVFolder();
+                package.PopulateVersionFolder(package.CurrentVersionFolder, first);
+                package.LoadCurrentVersionProtocol();
+
+                Assert.Equal("first", Notes(Path.Combine(package.CurrentVersionFolder, "default.assayRunDetails.xml")));
+                Assert.True(File.Exists(Path.Combine(package.CurrentVersionFolder, "default.assay-protocol")));
+                Assert.Equal(package.CurrentVersionFolder, Path.GetDirectoryName(package.Protocol.SourceFilePath));
+            }
+        }
+
+        [Fact]
+        public void RunNotesSavedWithTheVersionSettingsGoIntoTheNextCalculatedVersionOnly()
+        {
+            using (var package = OpenProtocol())
+            {
+                var runDetails = RunDetails(null);
+                package.InitResultsPackageForProtocol(runDetails);
+                package.AppendCalculatedVersion(Report("one"), null);
+
+                // As the hub's UpdateRunDetailsNotes writes the notes and pushes the version settings (PersistVersionSettings).
+                runDetails.Assay.UserData.RunNotes = new AssayRunDetailsAssayUserDataRunNotes { Notes = "Plate 2 read twice" };
+                package.UpdateCurrentVersionFolder(runDetails, true);
+                Assert.Null(Notes(package.Results.Latest.AssayRunDetailsFilePath));
+
+                package.AppendCalculatedVersion(Report("two"), null);
+
+                var versions = package.Results.Versions.ToArray();
+                Assert.Null(Notes(versions[0].AssayRunDetailsFilePath));
+                Assert.Equal("Plate 2 read twice", Notes(versions[1].AssayRunDetailsFilePath));
+                Assert.Equal("Elisa.assay-protocol", versions[1].AssayRunDetailsFilePath.DeserializeFile<AssayRunDetails>().Assay.ProtocolOriginalFileName);
+            }
+        }
+
+        private static string Notes(string runDetailsFile)
+        {
+            return runDetailsFile.DeserializeFile<AssayRunDetails>().Assay.UserData.RunNotes?.Notes;
+        }
+
+        private static AssayRunDetails RunDetails(string notes)
+        {
+            return new AssayRunDetails
+            {
+                Assay = new AssayRunDetailsAssay
+                {
+                    ArrayTransNums = "",
+                    UserData = new AssayRunDetailsAssayUserData
+                    {
+                        RunNotes = notes == null ? null : new AssayRunDetailsAssayUserDataRunNotes { Notes = notes },
+                    },
+                },
+            };
+        }
+
+        private string Report(string text)
+        {
+            var path = Path.Combine(folder, "Elisa.report.xml");
+            File.WriteAllText(path, text);
+            return path;
+        }
+
+        /// <summary>A protocol package made for the test, opened as the program's launcher opens it.</summary>
+        private PackageContent OpenProtocol()
+        {
+            var content = Directory.CreateDirectory(Path.Combine(folder, "content")).FullName;
+            File.WriteAllText(Path.Combine(content, "Elisa.assay.xml"), "<assay version=\"9.5\"><Measurements><Matrix Type=\"Endpoint\" /></Measurements></assay>");
+            var log = new Log();
+            var fileStorage = new FileStorage(log);
+            var sandbox = (ISandbox)Activator.CreateInstance(typeof(FileStorage).Assembly.GetType("NormeRex.Desktop.IO.Sandbox", true), fileStorage, log, Path.Combine(folder, "sandbox"));
+            var packages = new NormeRex.Packages.AssayPackageManager(fileStorage, sandbox, log);
+            var protocolFile = Path.Combine(folder, "Elisa.assay-protocol");
+            packages.Pack(content, protocolFile);
+
+            var container = new DependencyContainer();
+            container.RegisterInstance<NormeRex.PlugIns.Logging.ILog>(log);
+            container.RegisterInstance<IFileStorage>(fileStorage);
+            container.RegisterInstance(sandbox);
+            container.RegisterInstance<IAssayPackageManager>(packages);
+            container.RegisterInstance((IProtectedFileOperations)Activator.CreateInstance(typeof(IProtectedFileOperations).Assembly.GetType("NormeRex.PlugIns.IO.TransparentFileOperations", true), true));
+            container.RegisterInstance<IFileSystem>(new DiskFileSystem(log));
+            container.RegisterInstance(Fake<NormeRex.PlugIns.Configuration.IRecentItems>());
+            container.RegisterInstance(Fake<NormeRex.PlugIns.Configuration.IAssayData>());
+            container.RegisterFactory<NormeRex.Desktop.Security.ISecurityManagerClient>(_ => null);
+            return new PackageContent(container, protocolFile);
+        }
+
+        /// <summary>A stand-in for the user's recent items and data folders: members answer their type's default.</summary>
+        private static T Fake<T>()
+        {
+            return (T)new FakeProxy(typeof(T)).GetTransparentProxy();
+        }
+
+        private class FakeProxy : RealProxy
+        {
+            public FakeProxy(Type type) : base(type)
+            {
+            }
+
+            public override IMessage Invoke(IMessage message)
+            {
+                var call = (IMethodCallMessage)message;
+                var type = ((MethodInfo)call.MethodBase).ReturnType;
+                var result = type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
+                return new ReturnMessage(result, call.Args, call.ArgCount, call.LogicalCallContext, call);
+            }
+        }
+    }
+}
