@@ -21,14 +21,17 @@ namespace NormeRex.Tests
 
     /// <summary>
     /// Jobs of the Analysis program (028, issue 14) beneath the data hub, through the classes the hub hands them to: the
-    /// flags the hub sets on the run details (AssayFlagsService), and the package's results versions and the run's notes
-    /// as the calculation and the hub's save of the version settings keep them in the opened package (PackageContent).
+    /// flags the hub sets on the run details (AssayFlagsService), a results package opened, and the package's results
+    /// versions and the run's notes as the calculation and the hub's save of the version settings keep them in the opened
+    /// package (PackageContent).
     /// The hub itself is not made here (its construction stops at the protocol's analysis plug-in proxy, README), and
     /// whatever writes to the audit trail goes through the security client, whose interface names WPF types.
     /// </summary>
     public class AnalysisJobsTests : IDisposable
     {
         private readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+
+        private ISandbox sandbox;
 
         public void Dispose()
         {
@@ -113,6 +116,31 @@ namespace NormeRex.Tests
             }
         }
 
+        [Fact]
+        public void AResultsPackageOpensWithItsVersionsAndTheProtocolOfItsUnsavedVersion()
+        {
+            var results = Directory.CreateDirectory(Path.Combine(folder, "results")).FullName;
+            foreach (var (version, name) in new[] { ("1", "Elisa"), ("2", "Elisa"), ("nuv", "Edited") })
+            {
+                var versionFolder = Directory.CreateDirectory(Path.Combine(results, version)).FullName;
+                Pack(Protocol(name), Path.Combine(versionFolder, "Elisa.assay-protocol"));
+                ModelSerializer.SerializeToFile(RunDetails(version), Path.Combine(versionFolder, "default.assayRunDetails.xml"));
+            }
+            var resultsFile = Path.Combine(folder, "Elisa.assay-results");
+            Pack(results, resultsFile);
+
+            using (var package = new PackageContent(Container(), resultsFile))
+            {
+                Assert.False(package.IsOpenedAsProtocol);
+                Assert.Equal(resultsFile, package.OriginalResultsPath);
+                Assert.Equal(2u, package.Results.NumberVersions);
+                // The unsaved version's protocol is the one worked on; the run details are the unsaved version's too.
+                Assert.Equal("Edited", package.Protocol.AssayXmlFilePath.DeserializeFile<assay>().name);
+                Assert.Equal("nuv", Notes(package.GetActualRunDetailsPath()));
+                Assert.Equal("Elisa.assay-protocol", package.ProtocolName);
+            }
+        }
+
         private static string Notes(string runDetailsFile)
         {
             return runDetailsFile.DeserializeFile<AssayRunDetails>().Assay.UserData.RunNotes?.Notes;
@@ -143,26 +171,47 @@ namespace NormeRex.Tests
         /// <summary>A protocol package made for the test, opened as the program's launcher opens it.</summary>
         private PackageContent OpenProtocol()
         {
-            var content = Directory.CreateDirectory(Path.Combine(folder, "content")).FullName;
-            File.WriteAllText(Path.Combine(content, "Elisa.assay.xml"), "<assay version=\"9.5\"><Measurements><Matrix Type=\"Endpoint\" /></Measurements></assay>");
+            var protocolFile = Path.Combine(folder, "Elisa.assay-protocol");
+            Pack(Protocol("Elisa"), protocolFile);
+            return new PackageContent(Container(), protocolFile);
+        }
+
+        private string Protocol(string name)
+        {
+            var content = Directory.CreateDirectory(Path.Combine(folder, name)).FullName;
+            File.WriteAllText(Path.Combine(content, "Elisa.assay.xml"), "<assay version=\"9.5\" name=\"" + name + "\"><Measurements><Matrix Type=\"Endpoint\" /></Measurements></assay>");
+            return content;
+        }
+
+        private void Pack(string content, string file)
+        {
+            var log = new Log();
+            new NormeRex.Packages.AssayPackageManager(new FileStorage(log), Sandbox(), log).Pack(content, file);
+        }
+
+        /// <summary>The one sandbox of the test (a sandbox let go deletes its folder).</summary>
+        private ISandbox Sandbox()
+        {
+            var log = new Log();
+            return sandbox ?? (sandbox = (ISandbox)Activator.CreateInstance(typeof(FileStorage).Assembly.GetType("NormeRex.Desktop.IO.Sandbox", true), new FileStorage(log), log, Path.Combine(folder, "sandbox")));
+        }
+
+        /// <summary>What the package content resolves, as the program's container holds it.</summary>
+        private IDependencyContainer Container()
+        {
             var log = new Log();
             var fileStorage = new FileStorage(log);
-            var sandbox = (ISandbox)Activator.CreateInstance(typeof(FileStorage).Assembly.GetType("NormeRex.Desktop.IO.Sandbox", true), fileStorage, log, Path.Combine(folder, "sandbox"));
-            var packages = new NormeRex.Packages.AssayPackageManager(fileStorage, sandbox, log);
-            var protocolFile = Path.Combine(folder, "Elisa.assay-protocol");
-            packages.Pack(content, protocolFile);
-
             var container = new DependencyContainer();
             container.RegisterInstance<NormeRex.PlugIns.Logging.ILog>(log);
             container.RegisterInstance<IFileStorage>(fileStorage);
-            container.RegisterInstance(sandbox);
-            container.RegisterInstance<IAssayPackageManager>(packages);
+            container.RegisterInstance(Sandbox());
+            container.RegisterInstance<IAssayPackageManager>(new NormeRex.Packages.AssayPackageManager(fileStorage, Sandbox(), log));
             container.RegisterInstance((IProtectedFileOperations)Activator.CreateInstance(typeof(IProtectedFileOperations).Assembly.GetType("NormeRex.PlugIns.IO.TransparentFileOperations", true), true));
             container.RegisterInstance<IFileSystem>(new DiskFileSystem(log));
             container.RegisterInstance(Fake<NormeRex.PlugIns.Configuration.IRecentItems>());
             container.RegisterInstance(Fake<NormeRex.PlugIns.Configuration.IAssayData>());
             container.RegisterFactory<NormeRex.Desktop.Security.ISecurityManagerClient>(_ => null);
-            return new PackageContent(container, protocolFile);
+            return container;
         }
 
         /// <summary>A stand-in for the user's recent items and data folders: members answer their type's default.</summary>
