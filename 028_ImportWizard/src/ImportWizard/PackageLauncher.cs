@@ -593,7 +593,9 @@ namespace ImportWizard
 
             try
             {
-                this.InitializeAssayData();
+                // The package's kind on the splash first, then its file name (as the launch began
+                // in the older Launch.Initialize)
+                this.DisplayPackageLoadMessage();
 
                 string fileName = Path.GetFileName(this.launchParams.AssayPackageFilePath);
 

@@ -231,9 +231,9 @@ namespace NormeRex.Desktop.Analysis
 		{
 			// These two are disposed only if registered, and before the container, because they
 			// may never have been added.
-			if (Container.IsRegistered<SessionResources>())
+			if (Container.IsRegistered<NormeRex.Desktop.Analysis.Package.PackageContent>())
 			{
-				Container.Resolve<SessionResources>().Dispose();
+				Container.Resolve<NormeRex.Desktop.Analysis.Package.PackageContent>().Dispose();
 			}
 
 			if (Container.IsRegistered<AssayProtocolDataHub>())

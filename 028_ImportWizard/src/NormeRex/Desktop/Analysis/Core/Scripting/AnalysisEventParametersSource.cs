@@ -109,7 +109,7 @@ namespace NormeRex.Desktop.Analysis.Core.Scripting
             var parameters = new T
             {
                 ScriptUi = new EventScriptUi(
-                    new AdviceMessageManager(this.SaamProvider),
+                    new NormeRex.Scripting.Events.AdviceMessageManager(this.SaamProvider),
                     this.Container.Resolve<ICustomGroupOperations>()),
                 AssayProtocolFilePath = this.Package.OriginalProtocolPath,
                 DataRootFolderPath = this.AssayData.DataRootFilePath,
@@ -140,8 +140,7 @@ namespace NormeRex.Desktop.Analysis.Core.Scripting
             // need a case before scripts can receive them.
             switch (eventType)
             {
-                case EventType.OnOpenWorkbook:
-                case EventType.BeforeOpenWorkbook:
+                case EventType.Loaded:
                 {
                     var results = this.Package.Results;
 
@@ -174,15 +173,18 @@ namespace NormeRex.Desktop.Analysis.Core.Scripting
                     break;
                 }
 
-                case EventType.BeforeDesignStudyPlate:
-                case EventType.AfterDesignStudyPlate:
-                case EventType.BeforeEvaluate:
-                case EventType.OnEvaluate:
-                case EventType.AfterEvaluate:
-                case EventType.AfterOpenWorkbook:
-                case EventType.TransformMatrix:
-                case EventType.BeforeClose:
-                case EventType.BeforeSaveWorkbook:
+                case EventType.PreCalculate:
+                case EventType.CalculationStarted:
+                case EventType.Calculated:
+                case EventType.PreRender:
+                case EventType.TransformData:
+                case EventType.ImportMeasurements:
+                case EventType.PreExit:
+                case EventType.PreSave:
+                case EventType.Saved:
+                case EventType.PreSaveImported:
+                case EventType.SavedImported:
+                case EventType.Custom:
                     this.SetProcessorData(parameters, runDetails);
                     break;
 
@@ -223,8 +225,7 @@ namespace NormeRex.Desktop.Analysis.Core.Scripting
             var outputs = new AnalysisOutputs();
             var analysisContext = this.AnalysisContextFactory.Build(processorData, outputs);
             return new NormeRex.Analysis.Core.Generators.EvaluatorFacade(
-                new GeneratorContext(null, analysisContext, Assembly.NormeRex_Desktop_Analysis),
-                Assembly.NormeRex_Desktop_Analysis);
+                new GeneratorContext(analysisContext, null));
         }
 
         private CurrentResultsData GetCurrentResultsData()
