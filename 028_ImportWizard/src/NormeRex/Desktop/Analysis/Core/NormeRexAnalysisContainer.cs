@@ -44,7 +44,7 @@ namespace NormeRex.Desktop.Analysis.Core
             RegisterSingleton<IUserSettingsContext, PropertyEditorExternalContext>();
             RegisterSingleton<IProtocolContext, PropertyEditorExternalContext>();
 
-#if ANALYSIS_WAITING
+#if ANALYSIS_WAITING || ANALYSIS_SCREENS
             RegisterSingleton<AnalysisViewModel>();
 #endif
             RegisterSingleton<AnalysisRoutineWrapper>();
@@ -54,7 +54,7 @@ namespace NormeRex.Desktop.Analysis.Core
             RegisterSingleton<IAssayConfiguration, AssayConfigurationAdapter>();
             RegisterSingleton<ReportDataResolver>();
             RegisterSingleton<QualityControlReporter>();
-#if ANALYSIS_WAITING
+#if ANALYSIS_WAITING || ANALYSIS_SCREENS
             RegisterSingleton<SectionViewModelFactory>();
 #endif
             // Performance metrics go to the Null collector, so whatever PerformanceReporter
@@ -85,7 +85,7 @@ namespace NormeRex.Desktop.Analysis.Core
             RegisterSingleton<FilePathResolver>();
             RegisterSingleton<ImportSummaryNotifier>();
             RegisterSingleton<ImportResultSaver>();
-#if ANALYSIS_WAITING
+#if ANALYSIS_WAITING || ANALYSIS_SCREENS
             RegisterSingleton<UnsavedChangesPrompt>();
 #endif
             RegisterSingleton<IMetadataProvider, AssayProtocolMetadataProvider>();
