@@ -118,6 +118,8 @@ namespace NormeRex.PlugIns.Licensing
         /// <summary>
         /// The basic matrix transform analysis.
         /// </summary>
-        MatrixTransformAnalysisBasic = 2097152
+        MatrixTransformAnalysisBasic = 2097152,
+
+        CanExportTransforms = 4194304
     }
 }

@@ -9,16 +9,14 @@ using NormeRex.Data.Assays;
 using NormeRex.Data.Helpers;
 using NormeRex.Data.Import;
 using NormeRex.Data.MatrixTransform;
+using NormeRex.Data.Series;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Analysis;
 using NormeRex.Desktop.Analysis.Models;
 using NormeRex.Desktop.Analysis.ViewModels;
-using NormeRex.Desktop.Controls.PropertyEditor.AutoLayouts;
 using NormeRex.Desktop.DataImport;
 using NormeRex.Desktop.Dialogs;
-using NormeRex.Desktop.Linq;
 using NormeRex.Desktop.Security;
-using NormeRex.Desktop.Security.Common;
 using NormeRex.Desktop.Wizard.Steps;
 using NormeRex.Macro;
 using NormeRex.Macro.Desktop;
@@ -29,7 +27,6 @@ using NormeRex.PlugIns.DataImport;
 using NormeRex.PlugIns.External;
 using NormeRex.PlugIns.IO;
 using NormeRex.XmlTweaks;
-using ExcelTransformation = NormeRex.Data.Xml.ExcelTransformation;
 using ImportMethod = NormeRex.Data.Xml.ImportMethod;
 
 namespace ImportWizard
@@ -46,6 +43,30 @@ namespace ImportWizard
 
         private readonly bool hasAvailableHistory;
         private readonly bool isExcel;
+
+        /// <summary>
+        /// Shows the imported data; Finish applies it (<see cref="HandlePerformCalculation"/>), Next configures
+        /// its automatic import: measurements through folder polling (the plug-in's history), other data through
+        /// the future import step.
+        /// </summary>
+        public AutoImportConfigurationStep(IDependencyContainer container) : base(container)
+        {
+            this.importPlugin = container.Resolve<IConfigurableProcess>();
+            this.isExcel = this.Context.IsExcelFileImport;
+            this.hasAvailableHistory = this.Context.IsTargetMeasurements;
+            if (this.IsAutoImportConfigurationAvailable)
+            {
+                this.AutoImportConfiguration = new AutoImportConfigurationViewModel(this.Context.IsTargetMeasurements, this.Context.KeepExistingConfiguration);
+                this.AutoImportConfiguration.ConfigurationChanged += this.LocalExcelSelectionChanged;
+            }
+            this.ImportedData = this.ImportedDataWrapper();
+
+            this.IsBackButtonAvailable = true;
+            this.IsNextButtonAvailable = true;
+            this.IsFinishButtonAvailable = true;
+            this.FinishCommand = new RelayCommand(this.HandlePerformCalculation);
+            this.LocalExcelSelectionChanged(this, EventArgs.Empty);
+        }
 
         private object importedData;
         public object ImportedData
@@ -97,16 +118,16 @@ namespace ImportWizard
 
             switch (processType)
             {
-                case DataType.Builtin:
+                case DataType.Measurements:
                     return this.DoDataContainerImport(measurements);
                 // These guarded cases must stay above the unguarded MatrixTransform and Matrix
                 // cases below, so that field-matrix targets take the field-matrix path rather than
                 // falling through to the type checks.
-                case DataType.MatrixTransform when this.Context.Target.KnownType == ImportTargetKnownType.FieldMatrix:
-                case DataType.Matrix when this.Context.Target.KnownType == ImportTargetKnownType.FieldMatrix:
+                case DataType.ListNumeric when this.Context.Target.KnownType == ImportTargetKnownType.FieldData:
+                case DataType.ListText when this.Context.Target.KnownType == ImportTargetKnownType.FieldData:
                     return this.DoFieldMatrixImport();
-                case DataType.MatrixTransform:
-                case DataType.Matrix:
+                case DataType.ListNumeric:
+                case DataType.ListText:
                     if (this.Context.Target is TransformParameterSection paramTableTarget)
                     {
                         return this.DoParamTableImport(paramTableTarget);
@@ -122,7 +143,7 @@ namespace ImportWizard
                     // A Matrix or MatrixTransform target that is none of the three handled target
                     // types leaves the switch, and the method returns null.
                     break;
-                case DataType.String:
+                case DataType.SingleNumeric:
                     return this.DoDefinedStringImport();
             }
 
@@ -133,7 +154,7 @@ namespace ImportWizard
         {
             // A source path is offered only for non-builtin import methods with a single selected
             // file. Otherwise the source is empty and the source tab is disabled.
-            bool allowSource = this.Context.Result.ImportedMethod != ImportMethod.Builtin && this.Context.FileSelection.IsSingle;
+            bool allowSource = this.Context.Result.ImportedMethod != ImportMethod.Default && this.Context.FileSelection.IsSingle;
             string source = allowSource ? this.Context.FileSelection.GetFirstOrSingle().Path : string.Empty;
             NormeRex.PlugIns.ImportMethod.MetaData[] metaData = this.Context.Result.MetaData;
             // Field data is passed only when the measurements define field matrices.
@@ -182,7 +203,7 @@ namespace ImportWizard
                 RightColumnData = data,
                 RightColumnType = RightColumnType.String,
                 EnableRepeat = false,
-                LeftColumnType = LeftColumnType.Numbers,
+                LeftColumnType = LeftColumnType.Sequence,
                 LeftColumnData = string.Empty,
                 NumRows = data.Length,
                 LeftColumnContainsIcons = false,
@@ -212,7 +233,7 @@ namespace ImportWizard
             target1.LeftColumnData = record.LayoutAssociatedName;
             // A single left-column CSV entry is shown as a numbers column, and several entries are
             // shown as strings.
-            target1.LeftColumnType = leftColumnDataArray.Length == 1 ? LeftColumnType.Numbers : LeftColumnType.String;
+            target1.LeftColumnType = leftColumnDataArray.Length == 1 ? LeftColumnType.Sequence : LeftColumnType.Values;
             target1.LeftColumnContainsIcons = true;
             target1.NumRows = data.Length;
             target1.SampleTypeColor = record.LayoutAssociatedColor;
@@ -236,7 +257,7 @@ namespace ImportWizard
                 RightColumnData = data,
                 RightColumnType = RightColumnType.String,
                 EnableRepeat = false,
-                LeftColumnType = LeftColumnType.Numbers,
+                LeftColumnType = LeftColumnType.Sequence,
                 LeftColumnData = string.Empty,
                 NumRows = data.Length,
                 LeftColumnContainsIcons = false,
@@ -246,7 +267,7 @@ namespace ImportWizard
 
         private object DoTransformSettingsExpressionBySampleGroup(IndexedImportTarget target)
         {
-            TransformSettingsExpressionBySampleGroup mtadata = this.GetTransformSettingsExpressionBySampleGroup(target.Index);
+            MatrixTransformAnalysisTransformsTransformSettingsExpressionBySampleGroup mtadata = this.GetTransformSettingsExpressionBySampleGroup(target.Index);
             EBSGSerializer config = CreateEBSGSerializer(mtadata.Types);
             // There is one row per sample name, and missing rows are filled with "x".
             string[] data = this.Context.Result.ListData.ToArray().ExecuteSmartDataResize("x", config.SampleNames.Count);
@@ -262,7 +283,7 @@ namespace ImportWizard
                 RightColumnData = data,
                 RightColumnType = RightColumnType.String,
                 EnableRepeat = false,
-                LeftColumnType = LeftColumnType.String,
+                LeftColumnType = LeftColumnType.Values,
                 LeftColumnData = CsvFormatter.ConvertToCsv(config.SampleNames),
                 SampleTypeColor = CsvFormatter.ConvertToCsv(config.SampleColors),
                 LeftColumnContainsIcons = true
@@ -270,14 +291,14 @@ namespace ImportWizard
             return target1;
         }
 
-        private TransformSettingsExpressionBySampleGroup GetTransformSettingsExpressionBySampleGroup(int index)
+        private MatrixTransformAnalysisTransformsTransformSettingsExpressionBySampleGroup GetTransformSettingsExpressionBySampleGroup(int index)
         {
             Transform[] sourceArray = this.DataHub.GetMTAConfig().Transforms.Transform;
 
             // The index counts only sample-group transforms, not all transforms. An index out of
             // range, or settings of another type, gives null.
-            return sourceArray.Where(t => t.ClassName == ClassName.NormeRex_Data_MatrixTransform_Transforms_TransformBySampleGroup)
-                .ElementAtOrDefault(index)?.Settings.Item as TransformSettingsExpressionBySampleGroup;
+            return sourceArray.Where(t => t.ClassName == ClassName.ExpressionBySampleGroup)
+                .ElementAtOrDefault(index)?.Settings.Item as MatrixTransformAnalysisTransformsTransformSettingsExpressionBySampleGroup;
         }
 
         private EBSGSerializer CreateEBSGSerializer(string types)
@@ -333,7 +354,7 @@ namespace ImportWizard
                 MetaDataData[] metaData = MetaDataArrayHolder.Value;
                 // Builtin targets read their signatures from the selected files, replacing the
                 // value held in MetaDataArrayHolder.
-                if (this.Context.Target.DataType == DataType.Builtin)
+                if (this.Context.Target.DataType == DataType.Measurements)
                 {
                     metaData = SignatureImporter.Import(this.Context.FileSelection);
                 }
@@ -341,8 +362,8 @@ namespace ImportWizard
                 // The steps run in order: save the results, publish the summary, then save the
                 // configuration. An exception at any point skips the rest and shows the failure
                 // step, so the package is marked edited only when all three succeed.
-                ResultSaver.SaveResult(this.Context.Target, this.Context.Result, metaData);
-                ImportNotifications.PublishMessages(this.Context.CreateImportSummary());
+                ResultSaver.SaveImportResult(this.Context.Target, this.Context.Result, metaData);
+                ImportNotifications.HandleImportSummary(this.Context.CreateImportSummary());
                 CreateOrEditImportScenario();
             }
             catch (Exception e)
@@ -354,7 +375,7 @@ namespace ImportWizard
             }
 
             this.DataHub.RaisePackageEdited();
-            this.RaiseClosing(new ImportWizardClosingEventArgs(result: true, performCalculation: this.PerformCalculation));
+            this.RaiseClosing(new ImportWizardClosingEventArgs(isSuccess: true, performCalculation: this.PerformCalculation));
         }
 
         private void CreateOrEditImportScenario()

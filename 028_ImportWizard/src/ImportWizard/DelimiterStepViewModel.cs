@@ -9,7 +9,7 @@ namespace ImportWizard
     using NormeRex.Desktop.Dialogs;
     using NormeRex.PlugIns;
 
-    internal class DelimiterStepViewModel : ImportStepBase
+    internal class DelimiterStepViewModel : AnalysisImportStepBase
     {
         private bool enableMultiColumnImport;
 

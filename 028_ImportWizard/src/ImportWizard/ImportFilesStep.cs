@@ -78,7 +78,7 @@ namespace ImportWizard
         {
             if (Selector.HasErrors)
                 return;
-            if (!Context.Target.DataType.IsList())
+            if (!DataTypeHelper.IsList(Context.Target.DataType))
                 return;
 
 
@@ -115,7 +115,7 @@ namespace ImportWizard
         private bool HasExistingConfiguration()
         {
             bool hasAccessToConfig = false;
-            if (Context.Target.DataType.IsList())
+            if (DataTypeHelper.IsList(Context.Target.DataType))
             {
                 // For list targets, predefined import settings take precedence over the saved file
                 // unless the context asks to keep the existing configuration.
@@ -153,7 +153,7 @@ namespace ImportWizard
             // Uses the progress step for non-list targets, for selections that cannot auto-import,
             // and when the saved configuration is chosen. Only a single CSV list import without
             // the saved configuration goes to the delimiter step.
-            if (!Context.Target.DataType.IsList() || (!_supportsAutomaticImport || Selector.UseExistingImportConfig))
+            if (!DataTypeHelper.IsList(Context.Target.DataType) || (!_supportsAutomaticImport || Selector.UseExistingImportConfig))
                 return StepFactory.CreateProgress(PerformImport);
 
             return StepFactory.Create<DelimiterStepViewModel>();
@@ -216,7 +216,7 @@ namespace ImportWizard
                 }
             }
 
-            var configuration = new ImportConfiguration();
+            var configuration = new ImportConfiguration(null, ImportMethodSettings.Default);
             var result = _importManager.Import(Context.FileSelection, configuration, Context.Target.DataType, useExistingConfiguration, false);
             return ResolveIntegrityStep(result, () => HandleNewlyImportedResult(result));
         }
@@ -230,7 +230,7 @@ namespace ImportWizard
             }
             if (result is AmbiguousImportScriptImportResult ambiguous)
             {
-                return StepFactory.Create<ImportScriptSelectionStep>(s => s.LoadImportScripts(ambiguous.ImportScriptFilePaths));
+                return StepFactory.Create<AnalysisImportScriptSelectionStep>(s => s.LoadImportScripts(ambiguous.ImportScriptFilePaths));
             }
             if (result is MeasurementsIncompatibleResult incompatible)
             {
@@ -242,7 +242,7 @@ namespace ImportWizard
             }
             // Incompatible and security-blocked results share the error style that hides the
             // online button and the fix prompt.
-            if (result is IncompatibleImportResult || result is SecurityBlockedImportResult)
+            if (result is IncompatibleFileForRestrictedImportResult || result is SecurityBlockedImportResult)
             {
                 return StepFactory.CreateFailure(CreateNotCompatibleMeasurementFactors(result));
             }
@@ -297,7 +297,7 @@ namespace ImportWizard
 
             // Non-measurement lists use the saved configuration only for a single CSV. Otherwise
             // this returns null and the caller runs a new import.
-            if (Context.Target.DataType.IsList() && _supportsAutomaticImport)
+            if (DataTypeHelper.IsList(Context.Target.DataType) && _supportsAutomaticImport)
             {
                 return ImportNonMeasurementsWithExistingConfig(config);
             }

@@ -85,7 +85,7 @@ namespace ImportWizard
 
             switch (ivType)
             {
-                case IntegrityValidationSummaryType.SignatureIssue:
+                case IntegrityValidationSummaryType.Warning:
                     // With enhanced security on, a signature issue is not shown as a warning and
                     // the wizard proceeds to the next step.
                     if (EnhancedSecurity.IsEnabled) break;
@@ -93,7 +93,7 @@ namespace ImportWizard
                     // is created only if the warning is passed.
                     return StepFactory.CreateWarning(IVErrorMessages.GetMessage(RichTextMessageToTextConverter.ToText(ivSummary.ErrorMessage)), createNextWizardStep);
 
-                case IntegrityValidationSummaryType.VerificationIssue:
+                case IntegrityValidationSummaryType.Error:
                     // A verification issue always ends in a failure step; the next step is never
                     // created.
                     return StepFactory.CreateFailure(CreateIntegrityFailureDetails(ivSummary));

@@ -306,16 +306,16 @@ namespace ImportWizard
             {
                 switch (import.Data.Origin)
                 {
-                    case ImportDataOrigin.PathList:
+                    case ImportDataOrigin.FullPath:
                         return import.Data.Path;
 
-                    case ImportDataOrigin.NewestInFolder:
+                    case ImportDataOrigin.FileName:
                         return "the newest file in the " + import.Data.Path;
 
-                    case ImportDataOrigin.UserSpecified:
+                    case ImportDataOrigin.DialogSelected:
                         return "the file specified by the user when the protocol is launched";
 
-                    case ImportDataOrigin.DynamicPath:
+                    case ImportDataOrigin.NamingPattern:
                         return GenerateDynamicPathOrigin(import.Data);
 
                     default:

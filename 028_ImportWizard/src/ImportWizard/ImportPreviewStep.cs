@@ -7,7 +7,7 @@ namespace ImportWizard
 	/// <summary>
 	/// Базовый класс, формирующий шаги для выбора колонок и/или разделителей для файла в предпросмотре
 	/// </summary>
-	class ImportPreviewStep : ImportStepBase
+	class ImportPreviewStep : AnalysisImportStepBase
 	{
 		private readonly NormeRex.Desktop.Wizard.Steps.PreviewBuilder previewBuilder;
 		private readonly ColumnSelectorViewModel importColumnSelector;

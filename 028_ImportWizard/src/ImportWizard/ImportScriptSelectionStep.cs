@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
+using NormeRex.Data;
 using NormeRex.Data.Import;
 using NormeRex.Data.Xml;
 using NormeRex.Desktop.Analysis.ViewModels;
@@ -17,10 +18,10 @@ namespace ImportWizard
 	/// Step where the user picks an import script; the chosen script's import may lead straight to
 	/// saving, to the cell settings, or to a failure step.
 	/// </summary>
-	internal class ImportScriptSelectionStep : ImportIntegrityStepViewModel
+	internal class AnalysisImportScriptSelectionStep : ImportIntegrityStepViewModel
 	{
 		private ImportScriptSelectionViewModel _importOptions;
-		public ImportScriptSelectionStep(IDependencyContainer container) : base(container)
+		public AnalysisImportScriptSelectionStep(IDependencyContainer container) : base(container)
 		{
 			IsNextButtonAvailable = true;
 			IsBackButtonAvailable = true;
@@ -89,7 +90,7 @@ namespace ImportWizard
 			}
 			// A failed ExcelAnalysis script falls back to manual cell parsing instead of showing
 			// an error.
-			if (ImportScriptSelectionViewModel.SelectedScript.ImportMethod == ImportMethod.ExcelAnalysis)
+			if (ImportScriptSelectionViewModel.SelectedScript.ImportMethod == ImportMethod.Direct)
 			{
 				return StepFactory.Create<ParseCellsSettingsStep>();
 			}

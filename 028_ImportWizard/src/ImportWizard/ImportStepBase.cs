@@ -9,9 +9,9 @@ namespace ImportWizard
 	/// <summary>
 	/// Предка для шагов, позволяющих выбрать действие импорта
 	/// </summary>
-	class ImportStepBase : ImportIntegrityStepViewModel
+	class AnalysisImportStepBase : ImportIntegrityStepViewModel
 	{
-		protected ImportStepBase(IDependencyContainer container) : base(container) { }
+		protected AnalysisImportStepBase(IDependencyContainer container) : base(container) { }
 
 		/// <summary>
 		/// Создание следующего шага в зависимости от успешности выполнения 
@@ -72,9 +72,9 @@ namespace ImportWizard
 			// Always a direct CSV import with errors not ignored, so any parse error fails the
 			// whole import.
 			return new NormeRex.PlugIns.DataImport.ImportConfiguration(
-				importMethod: NormeRex.Data.Xml.ImportMethod.DirectCsv,
+				importMethod: NormeRex.Data.Xml.ImportMethod.Direct,
 				settings: NormeRex.Data.Import.ImportMethodSettings.DirectCsv(Context.ListParseSettings),
-				ignoreErrors: false);
+				tryAllOnError: false);
 		}
 	}
 }

@@ -131,40 +131,40 @@
             /// </summary>
             public bool ShouldImportSpecificFile
             {
-                get { return this.importDataOrigin == ImportDataOrigin.Specific; }
+                get { return this.importDataOrigin == ImportDataOrigin.FullPath; }
                 set
                 {
-                    this.SetDataOrigin(value, ImportDataOrigin.Specific);
+                    this.SetDataOrigin(value, ImportDataOrigin.FullPath);
                     this.RaisePropertyChangedForRadioButtons();
                 }
             }
 
             public bool ShouldImportNewestFile
             {
-                get { return this.importDataOrigin == ImportDataOrigin.Newest; }
+                get { return this.importDataOrigin == ImportDataOrigin.FileName; }
                 set
                 {
-                    this.SetDataOrigin(value, ImportDataOrigin.Newest);
+                    this.SetDataOrigin(value, ImportDataOrigin.FileName);
                     this.RaisePropertyChangedForRadioButtons();
                 }
             }
 
             public bool ShouldPrompt
             {
-                get { return this.importDataOrigin == ImportDataOrigin.Prompt; }
+                get { return this.importDataOrigin == ImportDataOrigin.DialogSelected; }
                 set
                 {
-                    this.SetDataOrigin(value, ImportDataOrigin.Prompt);
+                    this.SetDataOrigin(value, ImportDataOrigin.DialogSelected);
                     this.RaisePropertyChangedForRadioButtons();
                 }
             }
 
             public bool ShouldImportDynamicFilePath
             {
-                get { return this.importDataOrigin == ImportDataOrigin.Path; }
+                get { return this.importDataOrigin == ImportDataOrigin.NamingPattern; }
                 set
                 {
-                    this.SetDataOrigin(value, ImportDataOrigin.Path);
+                    this.SetDataOrigin(value, ImportDataOrigin.NamingPattern);
                     this.RaisePropertyChangedForRadioButtons();
                 }
             }
@@ -187,7 +187,7 @@
             /// </summary>
             private void Initialize()
             {
-                this.importDataOrigin = ImportDataOrigin.Specific;
+                this.importDataOrigin = ImportDataOrigin.FullPath;
                 this.ImportType = this.Context.Target.ImportTargetName;
                 var file = this.Context.FileSelection.GetFirstOrSingle();
                 this.FutureFilePath = file.Path;
@@ -206,12 +206,12 @@
                                                 this.importDataOrigin;
                         switch (this.Context.PredefinedImportSettings?.Data?.Origin)
                         {
-                            case ImportDataOrigin.Specific:
+                            case ImportDataOrigin.FullPath:
                                 // A null stored path keeps the path taken from the selected file.
                                 this.FutureFilePath = this.Context.PredefinedImportSettings.Data.Path ??
                                                       this.FutureFilePath;
                                 break;
-                            case ImportDataOrigin.Path:
+                            case ImportDataOrigin.NamingPattern:
                                 // For a stored dynamic path, the macro selection is built from the
                                 // saved folder and file name. The method then returns so
                                 // HandleMacrosInFilename cannot replace that selection with one
@@ -222,9 +222,9 @@
                                     this.EnhancedSecurity.CanPerformOperation(Operations.ExportDataAnyFolder);
                                 this.FilePathMacroSelection = this.Container
                                     .Resolve<FilePathMacroSelectionViewModel>();
-                                this.FilePathMacroSelection.Init(canViewAnyFolder, folder, filename);
+                                this.FilePathMacroSelection.Init(canViewAnyFolder, folder, filename, false);
                                 return;
-                            case ImportDataOrigin.Newest:
+                            case ImportDataOrigin.FileName:
                                 this.FutureFolderPath = this.Context.PredefinedImportSettings.Data.Path ??
                                                         this.FutureFolderPath;
                                 break;
@@ -264,7 +264,7 @@
                     FileName = string.Format("{0}{1}", fileName, fileExtension)
                 };
                 this.FilePathMacroSelection = this.Container.Resolve<FilePathMacroSelectionViewModel>();
-                this.FilePathMacroSelection.Init(canViewAnyFolder, predefinedPath.Folder, predefinedPath.FileName);
+                this.FilePathMacroSelection.Init(canViewAnyFolder, predefinedPath.Folder, predefinedPath.FileName, false);
             }
 
             /// <summary>
@@ -273,7 +273,7 @@
             /// </summary>
             private IMacro GetMacroByName(string name)
             {
-                var macroContext = new MacroContext(MacroContextTypes.Import, KnownMacroStyles.TriBrackets);
+                var macroContext = new MacroContext(MacroContextTypes.ResultsExport, KnownMacroStyles.TriBrackets);
                 var macros = this.MacroSource.GetMacros(macroContext).Enumerate();
 
                 return macros.FirstOrDefault(m => m.Value.Equals(name));
@@ -285,7 +285,7 @@
             /// </summary>
             private void AddFilePathRules()
             {
-                this.AddRule(() => this.FutureFilePath, () => new List<Func<string>>
+                this.AddRule(() => this.FutureFilePath, new List<Func<string>>
                 {
                     () =>
                     {
@@ -299,7 +299,7 @@
                         return error;
                     }
                 });
-                this.AddRule(() => this.FutureFolderPath, () => new List<Func<string>>
+                this.AddRule(() => this.FutureFolderPath, new List<Func<string>>
                 {
                     () =>
                     {
@@ -315,7 +315,7 @@
                 });
                 // This rule reads FilePathMacroSelection, which Initialize always sets on every
                 // path before the user can choose the Path origin.
-                this.AddRule(() => this.FilePathMacroSelection, () => new List<Func<string>>
+                this.AddRule(() => this.FilePathMacroSelection, new List<Func<string>>
                 {
                     () =>
                     {
@@ -369,8 +369,8 @@
                     // The order within the try is: apply the results, notify about the imported
                     // paths, then raise the package-edited event. An exception at any point skips
                     // the steps after it.
-                    ResultSaver.Save(this.Context.Target, this.Context.Result);
-                    ImportNotifications.ImportSuccessfullyCompleted(this.Context.GetFilePaths());
+                    ResultSaver.SaveImportResult(this.Context.Target, this.Context.Result);
+                    ImportNotifications.HandleImportSummary(this.Context.CreateImportSummary());
                     DataHub.RaisePackageEdited(false, false, true);
 
                     return true;
@@ -394,13 +394,13 @@
                     var path = string.Empty;
                     switch (this.importDataOrigin)
                     {
-                        case ImportDataOrigin.Specific:
+                        case ImportDataOrigin.FullPath:
                             path = this.FutureFilePath;
                             break;
-                        case ImportDataOrigin.Newest:
+                        case ImportDataOrigin.FileName:
                             path = this.FutureFolderPath;
                             break;
-                        case ImportDataOrigin.Path:
+                        case ImportDataOrigin.NamingPattern:
                             // Combines the selection's folder and file name into one dynamic path;
                             // Initialize splits it again with ParseDynamicPath when the settings
                             // are restored.
@@ -409,7 +409,7 @@
                             break;
                     }
 
-                    this.Context.SetPredefinedSettings(this.importDataOrigin, path);
+                    this.Context.SaveImportConfiguration(this.importDataOrigin, path);
 
                     return true;
                 }

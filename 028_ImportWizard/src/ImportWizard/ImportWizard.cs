@@ -554,9 +554,10 @@ namespace ImportWizard
 
 		protected override void InitWorkbook()
 		{
-			// List targets select whole rows, and other targets select a rectangular range. This
-			// must be set before the file loads so the first selection follows the mode.
-			base.Workbook.SelectionMode = (Settings.TargetDataType.IsList() ? CellSelectionMode.Row : CellSelectionMode.Range);
+			// The selector has a range mode and a single-cell mode only: list targets select their cells
+			// as a range, as other targets do. This must be set before the file loads so the first
+			// selection follows the mode.
+			base.Workbook.SelectionMode = CellSelectionMode.Range;
 			base.Workbook.InitializeFromFile(Settings.SpreadsheetFile);
 		}
 
@@ -611,7 +612,7 @@ namespace ImportWizard
 				{
 					// An invalid-numeric failure gets its own message, which names the import
 					// target. Other failures show the importer's message as it stands.
-					if (InvalidNumericImportResultCaster.AsInvalidNumericImportResult(result) != null)
+					if (result is InvalidNumericImportResult)
 					{
 						return base.StepFactory.CreateFailure(CreateInvalidNumericError(result));
 					}

@@ -188,7 +188,7 @@ namespace ImportWizard
 				string assemblyPath = null;
 				// A satellite assembly, when one is resolved, is stored next to the script in the
 				// MIS folder.
-				if (ResolveMISSatelliteAssembly(scriptFilePath, ref assemblyPath))
+				if (ResolveMISSatelliteAssembly(scriptFilePath, out assemblyPath))
 				{
 					var assembly = File.ReadAllBytes(assemblyPath);
 					var assemblyPackagePath = Path.Combine("MIS", Path.GetFileName(assemblyPath));

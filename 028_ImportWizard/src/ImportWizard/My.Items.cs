@@ -9,7 +9,6 @@ namespace ImportWizard
     using NormeRex.Desktop.Analysis.ViewModels;
     using NormeRex.Desktop.Controls;
     using NormeRex.Desktop.Dialogs;
-    using NormeRex.Desktop.Security.Common;
     using NormeRex.PlugIns;
     using NormeRex.PlugIns.External;
     using System;
@@ -260,9 +259,9 @@ namespace ImportWizard
 
                 Log.Debug( "Applying imported data..." );
 
-                ResultSaver.c5cd1c613eae346b71ce687f97a9b6985( Context.Target, Context.Result );
+                ResultSaver.SaveImportResult( Context.Target, Context.Result );
 
-                ImportNotifications.c461b687741bc6965f0eca804d7af73e9( Context.CreateImportSummary() );
+                ImportNotifications.HandleImportSummary( Context.CreateImportSummary() );
 
                 DataHub.RaisePackageEdited( false, false, true );
             }
@@ -318,14 +317,14 @@ namespace ImportWizard
 
             switch( Context.Result.ImportedMethod )
             {
-                case ImportMethod.ScriptConstructed:
+                case ImportMethod.Custom:
 
                     future.Implementation = Context.Result.ImportedMethodImplementation;
 
                     break;
 
-                case ImportMethod.ScriptFile:
-                case ImportMethod.ExcelConversion:
+                case ImportMethod.MIS:
+                case ImportMethod.Script:
 
                     future.ScriptFilePath = Context.Result.ScriptFilePath;
 
@@ -333,8 +332,8 @@ namespace ImportWizard
 
                 // Both text-based methods store the cell range, the cell references and the parse
                 // settings so that later runs parse files the same way.
-                case ImportMethod.CsvFile:
-                case ImportMethod.CsvOrTxtFile:
+                case ImportMethod.Cells:
+                case ImportMethod.ParseCells:
 
                     future.CellsReference = Context.CellsRange;
                     future.CellsReferences = Context.CellsReferences;

@@ -27,10 +27,32 @@ namespace ImportWizard
     /// <summary>
     /// An item offered in a wizard's list: the text shown and the value it stands for.
     /// </summary>
-    internal class Box<T>
+    internal class Box<T> : System.ComponentModel.INotifyPropertyChanged
     {
         public string Description { get; set; }
 
         public T TargetObject { get; set; }
+
+        private bool _isSelected;
+
+        /// <summary>
+        /// Whether the item is the chosen one of its list; the list it is in (<see cref="ObservableList{T}"/>)
+        /// unselects the others when this turns true.
+        /// </summary>
+        public bool IsSelected
+        {
+            get { return _isSelected; }
+            set
+            {
+                if (_isSelected == value)
+                {
+                    return;
+                }
+                _isSelected = value;
+                PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(IsSelected)));
+            }
+        }
+
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
     }
 }

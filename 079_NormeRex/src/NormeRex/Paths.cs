@@ -130,5 +130,13 @@ namespace NormeRex
             fileName = value.Substring(separator + 1);
             return System.Text.RegularExpressions.Regex.IsMatch(value, @"<\w+>");
         }
+
+        /// <summary>
+        /// The dynamic path of a folder and a file name (macros kept), which <see cref="ParseDynamicPath"/> splits again.
+        /// </summary>
+        public static string CombineDynamicPath(string folder, string fileName)
+        {
+            return string.IsNullOrEmpty(folder) ? fileName : folder.TrimEnd('\\', '/') + "\\" + fileName;
+        }
     }
 }
