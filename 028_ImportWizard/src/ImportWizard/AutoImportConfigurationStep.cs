@@ -352,7 +352,7 @@ namespace ImportWizard
             try
             {
                 MetaDataData[] metaData = MetaDataArrayHolder.Value;
-                // Builtin targets read their signatures from the selected files, replacing the
+                // Measurements targets read their signatures from the selected files, replacing the
                 // value held in MetaDataArrayHolder.
                 if (this.Context.Target.DataType == DataType.Measurements)
                 {

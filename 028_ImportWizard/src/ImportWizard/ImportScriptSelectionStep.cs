@@ -88,7 +88,7 @@ namespace ImportWizard
 				Context.Result = result;
 				return StepFactory.Create<AutoImportConfigurationStep>();
 			}
-			// A failed ExcelAnalysis script falls back to manual cell parsing instead of showing
+			// A failed Direct-method script falls back to manual cell parsing instead of showing
 			// an error.
 			if (ImportScriptSelectionViewModel.SelectedScript.ImportMethod == ImportMethod.Direct)
 			{

@@ -201,7 +201,7 @@
                 {
                     if (this.Context.KeepExistingConfiguration)
                     {
-                        // If the stored origin is null, the Specific default set above is kept.
+                        // If the stored origin is null, the FullPath default set above is kept.
                         this.importDataOrigin = this.Context.PredefinedImportSettings?.Data?.Origin ??
                                                 this.importDataOrigin;
                         switch (this.Context.PredefinedImportSettings?.Data?.Origin)
@@ -232,7 +232,7 @@
                     }
                 }
 
-                // This runs for the Specific, Newest and Prompt origins and for the no-settings
+                // This runs for the FullPath, FileName and DialogSelected origins and for the no-settings
                 // case. If the file name matches a macro value, the origin is switched to Path,
                 // which overrides any origin restored above.
                 this.HandleMacrosInFilename(file.Path);
@@ -314,7 +314,7 @@
                     }
                 });
                 // This rule reads FilePathMacroSelection, which Initialize always sets on every
-                // path before the user can choose the Path origin.
+                // path before the user can choose the NamingPattern origin.
                 this.AddRule(() => this.FilePathMacroSelection, new List<Func<string>>
                 {
                     () =>
@@ -389,7 +389,7 @@
                 error = null;
                 try
                 {
-                    // For the Prompt origin no case matches, so an empty path is stored alongside
+                    // For the DialogSelected origin no case matches, so an empty path is stored alongside
                     // the origin.
                     var path = string.Empty;
                     switch (this.importDataOrigin)
