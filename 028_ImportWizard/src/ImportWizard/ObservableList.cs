@@ -1,18 +1,19 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
 
 namespace ImportWizard
 {
     /// <summary>
-    /// A wizard's list of choices (<see cref="Box{T}"/> items) of which one at most is chosen: choosing an item
-    /// unchooses the others. The list tells of items added or removed and of a new choice.
+    /// A wizard's list of items of which one is chosen (the import targets, the export formats). A group's
+    /// inner values are offered each as an item of its own, under the group's description.
     /// </summary>
-    internal class ObservableList<T> : ObservableCollection<Box<T>>
+    internal class ObservableList<T> : IEnumerable<Box<T>>
     {
+        private readonly List<Box<T>> _items = new List<Box<T>>();
+
         public ObservableList()
         {
         }
@@ -20,52 +21,98 @@ namespace ImportWizard
         public ObservableList(IEnumerable<Box<T>> items)
         {
             foreach (var item in items)
+            {
                 Add(item);
+            }
         }
 
-        /// <summary>Raised when items are added or removed and when another item is chosen.</summary>
-        public new event EventHandler<CollectionChangedArgs<T>> CollectionChanged;
-
-        /// <summary>Raised when another item is chosen.</summary>
+        /// <summary>
+        /// Raised when an item becomes the chosen one; its value is the new selection.
+        /// </summary>
         public event EventHandler<CollectionChangedArgs<T>> SelectionChanged;
 
-        /// <summary>The value of the item chosen; the default value when none is.</summary>
-        public T GetSelected()
+        /// <summary>
+        /// Raised when an item is added or becomes the chosen one.
+        /// </summary>
+        public event EventHandler<CollectionChangedArgs<T>> CollectionChanged;
+
+        public void Add(Box<T> item)
         {
-            var selected = this.FirstOrDefault(item => item.IsSelected);
-            return selected == null ? default(T) : selected.TargetObject;
+            var group = item as BoxGroup<T>;
+            if (group != null)
+            {
+                foreach (var inner in group.InnerTargets ?? Enumerable.Empty<T>())
+                {
+                    AddItem(new Box<T> { Description = group.Description, TargetObject = inner });
+                }
+            }
+            else
+            {
+                AddItem(item);
+            }
+            CollectionChanged?.Invoke(this, new CollectionChangedArgs<T>(GetSelected()));
         }
 
-        protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
+        /// <summary>
+        /// The chosen item's value, or the default when none is chosen.
+        /// </summary>
+        public T GetSelected()
         {
-            if (e.OldItems != null)
-                foreach (Box<T> item in e.OldItems)
-                    item.PropertyChanged -= OnItemPropertyChanged;
-            if (e.NewItems != null)
-                foreach (Box<T> item in e.NewItems)
-                    item.PropertyChanged += OnItemPropertyChanged;
+            var selected = _items.FirstOrDefault(item => item.IsSelected);
+            return selected != null ? selected.TargetObject : default(T);
+        }
 
-            base.OnCollectionChanged(e);
-            CollectionChanged?.Invoke(this, new CollectionChangedArgs<T>(GetSelected()));
+        public IEnumerator<Box<T>> GetEnumerator()
+        {
+            return _items.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+
+        private void AddItem(Box<T> item)
+        {
+            _items.Add(item);
+            item.PropertyChanged += OnItemPropertyChanged;
+            if (item.IsSelected)
+            {
+                Select(item);
+            }
         }
 
         private void OnItemPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            var item = (Box<T>)sender;
-            if (e.PropertyName != nameof(Box<T>.IsSelected) || !item.IsSelected)
-                return;
+            var item = (Box<T>) sender;
+            if (e.PropertyName == nameof(Box<T>.IsSelected) && item.IsSelected)
+            {
+                Select(item);
+            }
+        }
 
-            foreach (var other in this.Where(other => other != item))
+        private void Select(Box<T> item)
+        {
+            foreach (var other in _items.Where(other => other != item))
+            {
                 other.IsSelected = false;
-
+            }
             var args = new CollectionChangedArgs<T>(item.TargetObject);
-            CollectionChanged?.Invoke(this, args);
             SelectionChanged?.Invoke(this, args);
+            CollectionChanged?.Invoke(this, args);
         }
     }
 
     /// <summary>
-    /// What an <see cref="ObservableList{T}"/> tells of a change: the value chosen after it.
+    /// An item of a wizard's list that holds several values (an import target collection's inner targets).
+    /// </summary>
+    internal class BoxGroup<T> : Box<T>
+    {
+        public List<T> InnerTargets { get; set; }
+    }
+
+    /// <summary>
+    /// What changed in an <see cref="ObservableList{T}"/>: the value now chosen.
     /// </summary>
     internal class CollectionChangedArgs<T> : EventArgs
     {
@@ -75,27 +122,5 @@ namespace ImportWizard
         }
 
         public T NewSelection { get; }
-    }
-
-    /// <summary>
-    /// Whether the item is the one chosen in its list (a wizard's radio choice).
-    /// </summary>
-    internal partial class Box<T> : INotifyPropertyChanged
-    {
-        private bool isSelected;
-
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        public bool IsSelected
-        {
-            get { return isSelected; }
-            set
-            {
-                if (isSelected == value)
-                    return;
-                isSelected = value;
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsSelected)));
-            }
-        }
     }
 }
