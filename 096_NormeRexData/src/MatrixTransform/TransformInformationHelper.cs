@@ -143,7 +143,7 @@ namespace NormeRex.Data.MatrixTransform
                 },
                 {
                     ClassName.ExpressionBySampleGroup,
-                    new TransformInformation(typeof (TransformSettingsExpressionBySampleGroup))
+                    new TransformInformation(typeof (MatrixTransformAnalysisTransformsTransformSettingsExpressionBySampleGroup))
                 },
                 {
                     ClassName.ExpressionBySampleReplicates,

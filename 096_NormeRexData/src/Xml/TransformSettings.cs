@@ -27,7 +27,7 @@ namespace NormeRex.Data.Xml {
         [System.Xml.Serialization.XmlElementAttribute("AutoFlag", typeof(TransformSettingsAutoFlag))]
         [System.Xml.Serialization.XmlElementAttribute("Average", typeof(TransformSettingsAverage))]
         [System.Xml.Serialization.XmlElementAttribute("BlankCorrection", typeof(TransformSettingsBlankCorrection))]
-        [System.Xml.Serialization.XmlElementAttribute("DilutionFactors", typeof(MatrixTransformAnalysisTransformsTransformSettingsDilutionFactors))]
+        [System.Xml.Serialization.XmlElementAttribute("DilutionFactors", typeof(TransformSettingsDilutionFactors))]
         [System.Xml.Serialization.XmlElementAttribute("DoseResponseCurves", typeof(DoseResponseCurvesSettings))]
         [System.Xml.Serialization.XmlElementAttribute("DualMatrixExpression", typeof(TransformSettingsDualMatrixExpression))]
         [System.Xml.Serialization.XmlElementAttribute("ExpressionBySampleGroup", typeof(MatrixTransformAnalysisTransformsTransformSettingsExpressionBySampleGroup))]

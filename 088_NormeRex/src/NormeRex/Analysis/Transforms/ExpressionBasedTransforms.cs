@@ -35,11 +35,11 @@ namespace NormeRex.Analysis.Transforms
             return _expressionsByGroupName.ContainsKey(key) ? _expressionsByGroupName[key] : "x";
         }
 
-        protected override bool ValidateSettings(out string errorMessage) => ValidateSettingsOfType<TransformSettingsExpressionBySampleGroup>(out errorMessage);
+        protected override bool ValidateSettings(out string errorMessage) => ValidateSettingsOfType<MatrixTransformAnalysisTransformsTransformSettingsExpressionBySampleGroup>(out errorMessage);
 
         protected override void ApplyCustomSettings(IMatrix<double>[] inputMatrices)
         {
-            var settings = Transform.Settings?.Item as TransformSettingsExpressionBySampleGroup;
+            var settings = Transform.Settings?.Item as MatrixTransformAnalysisTransformsTransformSettingsExpressionBySampleGroup;
             if (settings?.Expression == null) return;
 
             // Entries with an empty value are skipped. When a group appears in several entries,
