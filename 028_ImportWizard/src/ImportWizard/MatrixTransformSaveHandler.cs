@@ -26,16 +26,16 @@ namespace ImportWizard
 
 		private MatrixTransformAnalysis MatrixTransform => DataHub.GetMTAConfig();
 
-		private TransformSettingsExpressionBySampleGroup Settings(MatrixTransformAnalysis analysis)
+		private MatrixTransformAnalysisTransformsTransformSettingsExpressionBySampleGroup Settings(MatrixTransformAnalysis analysis)
 		{
-			// Target.Index counts only entries whose class is Transform, not all items; any
+			// Target.Index counts only the expression-by-sample-group transforms, not all items; any
 			// missing level or a settings type mismatch yields null.
 			return analysis?.Transforms
-				?.Transform?.Where(t => t.ClassName == ClassName.Transform)
-				.ElementAtOrDefault(Target.Index)?.Settings?.Item as TransformSettingsExpressionBySampleGroup;
+				?.Transform?.Where(t => t.ClassName == ClassName.ExpressionBySampleGroup)
+				.ElementAtOrDefault(Target.Index)?.Settings?.Item as MatrixTransformAnalysisTransformsTransformSettingsExpressionBySampleGroup;
 		}
 
-		private EBSGSerializer MakeEBSGSerializer(TransformSettingsExpressionBySampleGroup settings)
+		private EBSGSerializer MakeEBSGSerializer(MatrixTransformAnalysisTransformsTransformSettingsExpressionBySampleGroup settings)
 		{
 			return new EBSGSerializer(Layout.CurrentLayout, Layout.ContainerCount, settings.Types);
 		}

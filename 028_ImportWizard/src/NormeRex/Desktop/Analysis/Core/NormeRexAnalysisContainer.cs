@@ -35,18 +35,13 @@ namespace NormeRex.Desktop.Analysis.Core
             // PropertyEditorExternalContext is registered under its own type and four interfaces.
             // Whether those registrations share one object depends on how the container treats
             // repeated singleton registrations of the same type.
-            // (Issue 14: the registrations in ANALYSIS_WAITING blocks, a symbol never defined, are of classes not in the
-            // build yet: they stand on the data hub AssayProtocolDataHub or the screens' view models, or read members of
-            // another version (README, 028's rows))
             RegisterSingleton<PropertyEditorExternalContext>();
             RegisterSingleton<NormeRex.PlugIns.PropertyGrid.IExternalContext, PropertyEditorExternalContext>();
             RegisterSingleton<ILayoutContext, PropertyEditorExternalContext>();
             RegisterSingleton<IUserSettingsContext, PropertyEditorExternalContext>();
             RegisterSingleton<IProtocolContext, PropertyEditorExternalContext>();
 
-#if ANALYSIS_WAITING || ANALYSIS_SCREENS
             RegisterSingleton<AnalysisViewModel>();
-#endif
             RegisterSingleton<AnalysisRoutineWrapper>();
             RegisterSingleton<NormeRex.Desktop.Analysis.Core.Reporting>();
             RegisterSingleton<WindowsSpaceAndPlaceSyncHelper>();
@@ -54,18 +49,14 @@ namespace NormeRex.Desktop.Analysis.Core
             RegisterSingleton<IAssayConfiguration, AssayConfigurationAdapter>();
             RegisterSingleton<ReportDataResolver>();
             RegisterSingleton<QualityControlReporter>();
-#if ANALYSIS_WAITING || ANALYSIS_SCREENS
             RegisterSingleton<SectionViewModelFactory>();
-#endif
             // Performance metrics go to the Null collector, so whatever PerformanceReporter
             // receives comes through that implementation.
             RegisterSingleton<IPerformanceMetricCollector, NullPerformanceMetricCollector>();
             RegisterSingleton<PerformanceReporter>();
             RegisterSingleton<CrashReporter>();
             RegisterSingleton<IImportConfigProvider, ImportConfigProvider2>();
-#if ANALYSIS_WAITING
             RegisterSingleton<IImportResultStorageFactory, CachingImportResultStorageFactory>();
-#endif
             RegisterSingleton<IAutomaticImportHandler, ImportIntegrityHandler>();
             RegisterSingleton<SetoutsImportTask>();
             RegisterSingleton<SetoutImporter>();
@@ -85,9 +76,7 @@ namespace NormeRex.Desktop.Analysis.Core
             RegisterSingleton<FilePathResolver>();
             RegisterSingleton<ImportSummaryNotifier>();
             RegisterSingleton<ImportResultSaver>();
-#if ANALYSIS_WAITING || ANALYSIS_SCREENS
             RegisterSingleton<UnsavedChangesPrompt>();
-#endif
             RegisterSingleton<IMetadataProvider, AssayProtocolMetadataProvider>();
             RegisterSingleton<IAssayPackageExports, AssayPackageExports>();
             RegisterSingleton<IMacroReplacement, MacroReplacement>();
