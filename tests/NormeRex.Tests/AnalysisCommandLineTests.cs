@@ -7,8 +7,10 @@ namespace NormeRex.Tests
     using System.Reflection;
     using System.Runtime.Remoting.Messaging;
     using System.Runtime.Remoting.Proxies;
+    using System.Xml.Linq;
     using NormeRex.Data;
     using NormeRex.Data.Xml;
+    using NormeRex.Desktop.Analysis.Core;
     using NormeRex.Desktop.DataImport;
     using NormeRex.Desktop.IO;
     using NormeRex.Desktop.Logging;
@@ -23,7 +25,10 @@ namespace NormeRex.Tests
     /// <summary>
     /// The Analysis program's (028) import of a protocol's measurement file as its import runners do it (issue 14, helper
     /// imp028): 131's ImporterBase, the base of the runners the command line's and the protocol's imports go through,
-    /// turns the protocol's import configuration into the import manager's configuration.
+    /// turns the protocol's import configuration into the import manager's configuration. The command line's
+    /// /import-raw, /calc and /export-report on a protocol made for it (issue 14, helper cli028b): the hub opens the
+    /// protocol with its analysis plug-in, the command line's file is found for its measurements, the plug-in calculates
+    /// and the runner stores the report the launch asks to export, as far as Mono loads the program's classes (README).
     /// </summary>
     public class AnalysisCommandLineTests : IDisposable
     {
@@ -73,6 +78,137 @@ namespace NormeRex.Tests
             // The copy lived only for the import.
             Assert.False(File.Exists(scriptRun));
             Assert.Equal(Path.Combine("Scripts", "import.qs"), ((ImportResult)result.Result).ScriptFilePath);
+        }
+
+        [Fact]
+        public void TheCommandLinesFileIsFoundAndTheProtocolsPlugInCalculatesTheReportTheRunnerStores()
+        {
+            var content = Directory.CreateDirectory(Path.Combine(folder, "content")).FullName;
+            var layout = new UserLayoutType
+            {
+                LayoutDimensions = new UserLayoutTypeLayoutDimensions { Width = 3, Height = 2 },
+                SampleTypes = new[] { new SampleType { Id = 1, Name = "Standard" }, new SampleType { Id = 5, Name = "Unknown" } },
+                SingleLayoutLight = new UserLayoutTypeSingleLayoutLight
+                {
+                    NumPositions = 6,
+                    LayoutPositions = Enumerable.Range(0, 6).Select(i => new UserLayoutTypeSingleLayoutLightLayoutPos { Id = i + 1, TypeId = i < 2 ? 1 : 5, Group = i % 2 + 1 }).ToArray(),
+                },
+            };
+            var assayXml = ModelSerializer.SerializeToString(new assay
+            {
+                name = "Elisa",
+                version = "10.0",
+                pluginAssembly = new Uri(typeof(AssayPlugIns.Analysis.AnalysisPlugInBase).Assembly.CodeBase).LocalPath,
+                pluginClass = "AssayPlugIns.KineticCharts",
+                Layouts = new assayLayouts { Width = 3, Height = 2, SampleTypes = layout.SampleTypes, Items = new object[] { layout } },
+                Measurements = new[] { new Matrix { Id = "Raw1", Name = "Absorbance", Type = MatrixType.Endpoint } },
+                sections = new[] { new assaySection { id = assaySectionID.PluginMeasurement, customName = "Absorbance" } },
+            });
+            // The protocol's example plate, which the package names on its layout.
+            File.WriteAllText(Path.Combine(content, "Elisa.assay.xml"), assayXml.Replace("<UserLayout>", "<UserLayout RawData=\"rawData/default.txt\">"));
+            Directory.CreateDirectory(Path.Combine(content, "rawData"));
+            File.WriteAllText(Path.Combine(content, "rawData", "default.txt"), "Plate 1\nAbsorbance\n0.1 0.2 0.3\n0.4 0.5 0.6\n");
+            var rawFile = Path.Combine(folder, "plate1.csv");
+            File.WriteAllText(rawFile, "0.1,0.2,0.3\n0.4,0.5,0.6\n");
+            using (var container = new NormeRex.Desktop.Analysis.Core.NormeRexAnalysisContainer())
+            {
+                // As the program's App registers the parsed launch.
+                var launch = container.Resolve<NormeRex.CommandLine.Desktop.AnalysisArgumentsOperations>().Parse(new[] { "/import-raw:" + rawFile, "/calc", "/export-report:xml" });
+                container.RegisterInstance(launch);
+                var log = new Log();
+                var fileStorage = new FileStorage(log);
+                var sandbox = (ISandbox)Activator.CreateInstance(typeof(FileStorage).Assembly.GetType("NormeRex.Desktop.IO.Sandbox", true), fileStorage, log, Path.Combine(folder, "sandbox"));
+                var packages = new NormeRex.Packages.AssayPackageManager(fileStorage, sandbox, log);
+                var protocolFile = Path.Combine(folder, "Elisa.assay-protocol");
+                packages.Pack(content, protocolFile);
+                // What the launcher's services resolve; the program's security client, recent items, assay data, context
+                // help and signatures operator name WPF types or take them, and cannot load here: the security client's
+                // operations answer as with Enhanced Security off, nothing is signed or locked.
+                container.RegisterInstance<NormeRex.PlugIns.Logging.ILog>(log);
+                container.RegisterInstance<IFileStorage>(fileStorage);
+                container.RegisterInstance(sandbox);
+                container.RegisterInstance<NormeRex.PlugIns.Packages.IAssayPackageManager>(packages);
+                container.RegisterInstance((IProtectedFileOperations)Activator.CreateInstance(typeof(IProtectedFileOperations).Assembly.GetType("NormeRex.PlugIns.IO.TransparentFileOperations", true), true));
+                container.RegisterInstance<IFileSystem>(new DiskFileSystem(log));
+                container.RegisterInstance(Fake<IRecentItems>());
+                container.RegisterInstance(Fake<IAssayData>(("get_ResultsFolderPath", _ => folder), ("get_ProtocolsFolderPath", _ => folder)));
+                container.RegisterInstance(Fake<NormeRex.PlugIns.Notifications.INotificationService>());
+                container.RegisterInstance(Fake<NormeRex.PlugIns.Saam.ISaamProvider>());
+                container.RegisterFactory<NormeRex.Desktop.Security.ISecurityManagerClient>(_ => null);
+                container.RegisterInstance(Fake<NormeRex.Desktop.Security.IAuthorizedOperations>(("CanPerformOperation", _ => true)));
+                container.RegisterInstance(Fake<NormeRex.PlugIns.Signatures.IElectronicSignatures>());
+                container.RegisterFactory<NormeRex.PlugIns.Desktop.IContextHelp>(_ => null);
+
+                // As PackageLauncher.InitializeLaunch opens the protocol and builds the data hub on it.
+                var package = new NormeRex.Desktop.Analysis.Package.PackageContent(container, protocolFile);
+                container.RegisterInstance(package);
+                container.RegisterInstance<NormeRex.PlugIns.Packages.IAssayPackageContent>(package);
+                container.RegisterInstance<NormeRex.Desktop.Analysis.Package.IAssayPackageOperations>(package);
+                var hub = (AssayProtocolDataHub)Activator.CreateInstance(typeof(AssayProtocolDataHub), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { container }, null);
+
+                // The command line's import: its file is found for the protocol's measurements. (SetoutsImportTask runs
+                // the import on the notification screen, and the import manager's scenarios ask through the main window
+                // and message boxes: their interfaces name WPF's Window.)
+                var setout = ((ISetoutsCollection)Resolve(container, "ImportWizard.ImportTargetsTask")).Enumerate().Single();
+                Assert.True(setout.IsValid, setout.ErrorMessage);
+                var args = new object[] { setout, null };
+                Assert.True((bool)Call(Resolve(container, "ImportWizard.CommandLineImporter"), "TryResolveSource", args));
+                Assert.Equal(rawFile, ((ImportSource)args[1]).File.Path);
+
+                // The calculation (CalculationRunner.Calculate) writes its audit entry, and the analysis routine reads
+                // the security settings it gives the plug-in, through the security client: run here as the routine runs
+                // it past its licence and permission checks, with Enhanced Security off. The protocol's plug-in, which
+                // the routine loaded in its own domain when the hub was made, calculates on the hub's run details.
+                hub.InitResultsPackage();
+                var runDetails = hub.GetRunDetails();
+                runDetails.Assay.UserData.AnalysisOptions.IsEnhancedSecurityEnabledSpecified = runDetails.Assay.UserData.AnalysisOptions.IsImportRequiredCertificateSpecified = true;
+                var runDetailsPath = sandbox.GeneratePath(".assayRunDetails.xml", "TryPerformAnalysis");
+                Assert.True(ModelSerializer.SerializeToFile(runDetails, runDetailsPath));
+                var reportPath = sandbox.GeneratePath(".report.xml", "Report");
+                using (var proxy = (IDisposable)Call(container.Resolve<AnalysisRoutineWrapper>(), "MakeAnalysisRoutineProxy"))
+                {
+                    var plugIn = proxy.GetType().GetProperty("Instance").GetValue(proxy);
+                    var parameters = new Dictionary<string, string> { { "ContentFolder", hub.ContentFolder }, { "ElectronicSignaturesDisableReason", "EnhancedSecurityDisabled" } };
+                    Call(plugIn, "ConfigureAssay", hub.ConfigXml, runDetailsPath, parameters);
+                    Assert.True((bool)Call(plugIn, "BuildReport", reportPath));
+                }
+#pragma warning disable CS0618
+                NormeRex.Data.Persistence.XmlMigrator.MigrateFile(reportPath);
+#pragma warning restore CS0618
+                // The runner stores the report as the results' first calculated version.
+                Assert.True((bool)Call(Resolve(container, "ImportWizard.CalculationRunner"), "StoreReport", reportPath));
+
+                // The report the launch asks to export: the chart of the first well over the protocol's plate. (Its
+                // conversion, 148's Reporting, takes the security client and the security configurator, which name WPF's
+                // Window.)
+                Assert.Equal(NormeRex.PlugIns.Reporting.ReportFormat.XML, launch.ReportFormat);
+                var report = XDocument.Load(package.Results.Latest.ReportFilePath);
+                var chart = report.Descendants().Single(e => e.Name.LocalName == "Chart");
+                Assert.Equal("Position 1", chart.Attribute("Title").Value);
+                Assert.Equal("0.1", chart.Descendants().Single(e => e.Name.LocalName == "Point").Attribute("Y").Value);
+                package.Dispose();
+            }
+        }
+
+        /// <summary>Calls a method of a class internal to the library (public or not), with its exception.</summary>
+        private static object Call(object target, string method, params object[] args)
+        {
+            try
+            {
+                return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(target, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                throw;
+            }
+        }
+
+        /// <summary>Resolves a class internal to the library by its name.</summary>
+        private static object Resolve(IDependencyContainer container, string typeName)
+        {
+            var type = typeof(ImporterBase).Assembly.GetType(typeName, true);
+            return typeof(IDependencyContainer).GetMethod("Resolve", Type.EmptyTypes).MakeGenericMethod(type).Invoke(container, null);
         }
 
         /// <summary>

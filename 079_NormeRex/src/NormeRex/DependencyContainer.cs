@@ -8,9 +8,11 @@ namespace NormeRex
     /// <summary>
     /// The container the programs derive their own from, over a Unity container. Each container
     /// registers itself as IDependencyContainer, so a service that takes the container gets the
-    /// one it is resolved from. A type that is not registered but can be built is built.
+    /// one it is resolved from. A type that is not registered but can be built is built. It is reached from the
+    /// plug-in proxies the proxy factory makes in their own application domain (028's analysis plug-in proxy is given
+    /// the container), so it is passed there by reference.
     /// </summary>
-    public class DependencyContainer : IDependencyContainer
+    public class DependencyContainer : MarshalByRefObject, IDependencyContainer
     {
         private readonly IUnityContainer container;
 

@@ -11,11 +11,13 @@ namespace NormeRex
     {
         /// <summary>
         /// A new file name (a GUID) with the given extension in the given folder; a null or empty
-        /// folder means the user's temporary folder.
+        /// folder means the user's temporary folder. The folder is made if missing (the sandbox's callers write to a
+        /// path generated in a subfolder straight away).
         /// </summary>
         public static string Generate(string extension, string directory)
         {
             var folder = string.IsNullOrEmpty(directory) ? Path.GetTempPath() : directory;
+            Directory.CreateDirectory(folder);
             return Path.Combine(folder, Guid.NewGuid().ToString("N") + extension);
         }
 

@@ -11,7 +11,7 @@ namespace NormeRex.Desktop.Analysis.Package
     {
         /// <summary>
         /// Throws when there is no results package (a package of another kind was loaded as results) or it holds no
-        /// results version.
+        /// results version, calculated or not yet versioned (the first calculation's results start in "nuv").
         /// </summary>
         public static void Validate(this IAssayPackageResults results)
         {
@@ -20,7 +20,7 @@ namespace NormeRex.Desktop.Analysis.Package
                 throw new ArgumentNullException(nameof(results));
             }
 
-            if (results.NumberVersions == 0 || results.Latest == null)
+            if ((results.NumberVersions == 0 || results.Latest == null) && !results.NUV.Exists)
             {
                 throw new AnalysisInitializationException("The results package holds no results version.");
             }
