@@ -157,7 +157,8 @@ namespace NormeRex.Tests
 
                 // The calculation (CalculationRunner.Calculate) writes its audit entry, and the analysis routine reads
                 // the security settings it gives the plug-in, through the security client: run here as the routine runs
-                // it past its licence and permission checks, with Enhanced Security off. The protocol's plug-in, which
+                // it past its licence and permission checks (which this one-plate protocol of a plug-in other than the matrix
+                // transform one passes whatever the licence holds), with Enhanced Security off. The protocol's plug-in, which
                 // the routine loaded in its own domain when the hub was made, calculates on the hub's run details.
                 hub.InitResultsPackage();
                 var runDetails = hub.GetRunDetails();
