@@ -43,6 +43,26 @@ namespace ImportWizard
         }
 
         /// <summary>
+        /// The editor is shown: its plate preview shows the hub's layout and containers (the plate control made on the
+        /// first showing), and the editor's selection is flashed on it.
+        /// </summary>
+        protected override void OnActivated()
+        {
+            base.OnActivated();
+
+            var layoutManager = DataHub.Layout;
+            // Without containers (no measurements yet) there is no plate to show.
+            if (Previewer == null || layoutManager.ActiveContainerCollection == null) return;
+
+            if (Previewer.PlateControl == null)
+                Previewer.InitializePlateControl(layoutManager);
+            Previewer.ApplyContainer(layoutManager.ActiveContainerCollection, layoutManager.IsInMultipleContainerMode, true);
+            Previewer.CanFlash = Previewer.CanFlag = true;
+            Previewer.ApplyUserLayout(layoutManager.CurrentLayout, true, true);
+            UpdateFlashing();
+        }
+
+        /// <summary>
         /// Flashes the selection on the plate when the editor may and is shown; otherwise clears what is flashed.
         /// </summary>
         protected void UpdateFlashing()

@@ -1,4 +1,5 @@
 using NormeRex.Desktop.Analysis.Models;
+using NormeRex.Desktop.Analysis.ViewModels;
 using NormeRex.PlugIns;
 
 namespace ImportWizard
@@ -12,6 +13,8 @@ namespace ImportWizard
         protected TransformEditorBase(IDependencyContainer dependencyContainer, ConfigSectionBase configSection)
             : base(dependencyContainer, configSection)
         {
+            // The one plate preview of the analysis (the container's), shown beside whichever editor is selected.
+            Previewer = dependencyContainer.Resolve<IPreviewer>();
         }
 
         /// <summary>

@@ -50,6 +50,7 @@ namespace NormeRex.Desktop.Analysis.Core
             RegisterSingleton<ReportDataResolver>();
             RegisterSingleton<QualityControlReporter>();
             RegisterSingleton<SectionViewModelFactory>();
+            RegisterSingleton<NormeRex.Desktop.Analysis.ViewModels.IPreviewer, NormeRex.Desktop.Analysis.ViewModels.AggregatePlatePreviewer>();
             // Performance metrics go to the Null collector, so whatever PerformanceReporter
             // receives comes through that implementation.
             RegisterSingleton<IPerformanceMetricCollector, NullPerformanceMetricCollector>();

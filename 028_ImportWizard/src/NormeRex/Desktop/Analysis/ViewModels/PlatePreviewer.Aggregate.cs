@@ -7,12 +7,11 @@ namespace NormeRex.Desktop.Analysis.ViewModels
     using NormeRex.Data;
     using NormeRex.Desktop.Analysis.Core;
     using NormeRex.Desktop.PlateControl.Enumerations;
-    using NormeRex.Exceptions;
     using NormeRex.Data.Layout;
     using static NormeRex.Data.Layout.LayoutDetails;
     using NormeRex.Data.Pmc;
     using NormeRex.Data.Xml;
-    using NormeRex.Data.Xml.UserLayoutHelpers;
+    using static NormeRex.Data.Xml.UserLayoutHelpers;
     using System.Windows;
 
     using GalaSoft.MvvmLight.Threading;
@@ -76,7 +75,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
 
                 if (plateCanvasPreviewControlSet)
                     this.PositionScaleSelected = InvokeInUIThread(
-                        () => _plateCanvasPreview.GetScalingType() == KineticScalingType.BaselineCorrected);
+                        () => _plateCanvasPreview.GetScalingType() == KineticScalingType.Position);
             }
 
             QueuePlateRedraw(true);
