@@ -56,9 +56,10 @@ namespace ImportWizard
 
             if (Previewer.PlateControl == null)
                 Previewer.InitializePlateControl(layoutManager);
-            Previewer.ApplyContainer(layoutManager.ActiveContainerCollection, layoutManager.IsInMultipleContainerMode, true);
             Previewer.CanFlash = Previewer.CanFlag = true;
+            // The layout first: the containers then drawn are scaled on it.
             Previewer.ApplyUserLayout(layoutManager.CurrentLayout, true, true);
+            Previewer.ApplyContainer(layoutManager.ActiveContainerCollection, layoutManager.IsInMultipleContainerMode);
             UpdateFlashing();
         }
 

@@ -70,7 +70,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
             get { return _selectedContainerIndex; }
             set
             {
-                if (Set(ref _selectedContainerIndex, value))
+                if (Set(ref _selectedContainerIndex, value) && PlateControl != null)
                     QueuePlateRedraw(false);
             }
         }
@@ -83,7 +83,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
             get { return _selectedMatrixIndex; }
             set
             {
-                if (Set(ref _selectedMatrixIndex, value))
+                if (Set(ref _selectedMatrixIndex, value) && PlateControl != null)
                     HandleUserPlateSelection();
             }
         }
@@ -134,7 +134,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
             get { return _isInHeatmapView; }
             set
             {
-                if (Set(ref _isInHeatmapView, value))
+                if (Set(ref _isInHeatmapView, value) && PlateControl != null)
                     QueuePlateRedraw(false);
             }
         }
@@ -176,6 +176,9 @@ namespace NormeRex.Desktop.Analysis.ViewModels
 
             if (_currentUserLayout != null && containers.NumContainers > 0 && containers.NumMatrices > 0)
                 _heatmapSettings.AdjustSettings(_currentUserLayout, containers, _selectedContainerIndex, _selectedMatrixIndex);
+
+            // Until the plate control is made (the first editor shown) the containers are only kept.
+            if (PlateControl == null) return;
 
             if (executeFromBackground)
                 InvokeInUIThread(() => QueuePlateRedraw(false), true);
@@ -294,6 +297,9 @@ namespace NormeRex.Desktop.Analysis.ViewModels
         /// </summary>
         private void ShowLayout(LayoutManager layoutManager)
         {
+            // Without containers there is no plate; until the plate control is made the editor shows the layout.
+            if (layoutManager.ActiveContainerCollection == null || PlateControl == null) return;
+
             var layout = layoutManager.CurrentLayout;
             CanFlash = CanFlag = layout != null;
             ApplyUserLayout(layout, false, true);
