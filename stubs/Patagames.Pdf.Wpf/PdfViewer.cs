@@ -25,6 +25,9 @@ namespace Patagames.Pdf.Net.Controls.Wpf
 
         public bool HasDocument => documentPath != null;
 
+        /// <summary> The document loaded; null when none is. </summary>
+        public Patagames.Pdf.Net.PdfDocument Document { get; private set; }
+
         public void InitializeComponent()
         {
         }
@@ -44,11 +47,14 @@ namespace Patagames.Pdf.Net.Controls.Wpf
 
             CloseDocument();
             documentPath = path;
+            Document = Patagames.Pdf.Net.PdfDocument.Load(path, password);
         }
 
         public void CloseDocument()
         {
             documentPath = null;
+            Document?.Dispose();
+            Document = null;
         }
     }
 }

@@ -21,7 +21,7 @@ namespace ImportWizard
         /// <summary>
         /// Prompts the user for confirmation before calculating the current protocol.
         /// </summary>
-        private async Task<bool> ConfirmCalculateAsync(AuthoredOperation authored)
+        internal async Task<bool> ConfirmCalculateAsync(AuthoredOperation authored)
         {
             // Skip the prompt when a saved results version is selected or nothing would change on
             // calculation; the operation proceeds.

@@ -56,7 +56,8 @@ namespace ImportWizard
                     return;
                 selectedChartTabIndex = value;
                 RaisePropertyChanged(() => SelectedChartTabIndex);
-                ChartTabIndexChanged?.Invoke(this, new ChartTabIndexChangedEventArgs(value));
+                RaisePropertyChanged(() => SelectedTabIndex);
+                ChartTabIndexChanged?.Invoke(this, new ChartTabIndexChangedEventArgs(TransformOfTab(value)));
             }
         }
 
@@ -66,6 +67,7 @@ namespace ImportWizard
             reportFilePath = content;
             reportSideFilePaths = matrices;
             isLatestVersion = isLatest;
+            CreateTabs();
             RaisePropertyChanged(() => ReportFilePath);
             RaisePropertyChanged(() => ReportSideFilePaths);
             RaisePropertyChanged(() => IsLatestVersion);

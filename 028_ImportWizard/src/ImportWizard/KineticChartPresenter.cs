@@ -10,8 +10,10 @@ using NormeRex.Data.Xml;
 using NormeRex.Desktop.Analysis.Core;
 using NormeRex.Desktop.AnalysisControls;
 using NormeRex.Desktop.AnalysisControls.CustomEventArgs;
+using AnalysisControl = NormeRex.Desktop.AnalysisControls.AnalysisControl;
 using NormeRex.PlugIns.Logging;
 using NormeRex.PlugIns.Saam;
+using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
 using NormeRex.PlugIns.Interfaces.Analysis;
 
 namespace ImportWizard
@@ -59,13 +61,13 @@ namespace ImportWizard
             var mtaTransformClassName = DataHub.GetMTATransformClassName(TransformIndex);
             if (mtaTransformClassName.HasValue)
             {
-                if (mtaTransformClassName.Value == ClassName.ClassCalcPhMRelativeKinetics || mtaTransformClassName.Value == ClassName.ClassCalcKRel) 
+                if (mtaTransformClassName.Value == ClassName.StandardCurveFit || mtaTransformClassName.Value == ClassName.GeneralCurveFit) 
                 {
                     Content.SaveToLibraryButtonVisibility = System.Windows.Visibility.Visible;
                 }
             }
 
-            if (mtaTransformClassName == ClassName.ClassCalcActualClassNotKnown)
+            if (mtaTransformClassName == ClassName.StandardCurveFitFromLibrary)
             {
                 Content.LibraryCurveDetailsButtonVisibility = System.Windows.Visibility.Visible;
             }            
@@ -414,10 +416,10 @@ namespace ImportWizard
 
             switch (selectorType)
             {
-                case KineticSubsetSelectorType.XMin:
+                case KineticSubsetSelectorType.LowBorder:
                     properties.XMin = valueAsString;
                     break;
-                case KineticSubsetSelectorType.XMax:
+                case KineticSubsetSelectorType.HighBorder:
                     properties.XMax = valueAsString;
                     break;
             }

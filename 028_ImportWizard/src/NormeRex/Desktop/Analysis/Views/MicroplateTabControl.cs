@@ -14,8 +14,8 @@ namespace NormeRex.Desktop.Analysis.Views
 			this.InitializeComponent();
 		}
 
-		private LayoutManagementViewModel ViewModel =>
-			this.DataContext as LayoutManagementViewModel;
+		private LayoutManagementSectionViewModel ViewModel =>
+			this.DataContext as LayoutManagementSectionViewModel;
 
 		private void OnSampleTypesButtonClick(object sender, RoutedEventArgs e)
 		{

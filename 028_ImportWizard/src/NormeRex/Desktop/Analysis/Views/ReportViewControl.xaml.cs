@@ -43,7 +43,7 @@ namespace NormeRex.Desktop.Analysis.Views
             async Task<bool> IsExportAllowed()
             {
                 var analysisViewModel = container.Resolve<AnalysisViewModel>();
-                return await analysisViewModel.ConfirmOperationAsync(AuthoredOperation.Export);
+                return await analysisViewModel.ConfirmCalculateAsync(AuthoredOperation.Export);
             }
 
             // The document is supplied through a lambda so the print helper always gets the
@@ -69,7 +69,7 @@ namespace NormeRex.Desktop.Analysis.Views
                 if (!initSucceeded)
                 {
                     // initializing of the report view failed
-                    IDisposable disposable = PopupNotificationService.Show("Unable to display the report in a spreadsheet view.", "Report Initialization", NotificationType.Exception, null);
+                    IDisposable disposable = PopupNotificationService.Show("Unable to display the report in a spreadsheet view.", "Report Initialization", NotificationType.Error, null);
                 }
             }
         }
@@ -90,7 +90,7 @@ namespace NormeRex.Desktop.Analysis.Views
                 if (!initSucceeded)
                 {
                     // initializing of the report view failed
-                    IDisposable disposable = PopupNotificationService.Show("Unable to display the report in a page view.", "Report Initialization", NotificationType.Exception, null);
+                    IDisposable disposable = PopupNotificationService.Show("Unable to display the report in a page view.", "Report Initialization", NotificationType.Error, null);
                 }
             }
         }
@@ -159,7 +159,7 @@ namespace NormeRex.Desktop.Analysis.Views
                         Log.Error($"Sheet report is not available at \"{SheetReportFilePath}\".");
                         return false;
                     }
-                    IWorkbook workbook = Factory.GetWorkbook(SheetReportFilePath, CultureInfo.CurrentCulture);
+                    IWorkbook workbook = SpreadsheetGear.Factory.GetWorkbook(SheetReportFilePath, CultureInfo.CurrentCulture);
                     WorksheetPosition reportPosition = null;
                     // The scroll position must be read from the workbook still shown, before it is
                     // replaced on the next line; reading it afterwards would return the new
@@ -254,12 +254,12 @@ namespace NormeRex.Desktop.Analysis.Views
 
         public void PrintPdf()
         {
-            pdfPrintHelper.PrintPdf(showDialog: true);
+            pdfPrintHelper.PrintPdf(true, false);
         }
 
         public void PrintPdfCustom()
         {
-            pdfPrintHelper.PrintPdf(showDialog: true, isCustomPrint: true);
+            pdfPrintHelper.PrintPdf(true, true);
         }
 
         public void PrintPreviewPdf()
