@@ -11,5 +11,7 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         y,
+        X,
+        Y,
     }
 }

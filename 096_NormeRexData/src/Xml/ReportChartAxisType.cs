@@ -13,5 +13,7 @@ namespace NormeRex.Data.Xml {
         Logarithmic,
         
         Category,
+        Lin,
+        Log,
     }
 }

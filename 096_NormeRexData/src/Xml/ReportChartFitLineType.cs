@@ -14,5 +14,7 @@ namespace NormeRex.Data.Xml {
         Spline,
         
         InvertedStep,
+        AutoSmooth,
+        Calculated,
     }
 }

@@ -19,5 +19,8 @@ namespace NormeRex.Data.Xml {
         Line,
         Scatter,
         FitLine,
+        InputPoints,
+        General,
+        Calculated,
     }
 }

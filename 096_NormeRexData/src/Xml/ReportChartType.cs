@@ -28,5 +28,6 @@ namespace NormeRex.Data.Xml {
         HTML,
         
         Area,
+        ScatterXY,
     }
 }
