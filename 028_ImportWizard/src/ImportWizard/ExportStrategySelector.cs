@@ -65,9 +65,10 @@ namespace ImportWizard
         {
             switch (args.Configuration.TargetType)
             {
-                // A Pdf target only gets the namespace-stripping strategy. Whatever builds the PDF
-                // works from that XML afterwards.
-                case ResultsExportTargetType.PDF:
+                // An XML target is the report's own XML with its default namespace removed (XML,
+                // like XSLT and plug-in exports, is not made by the report converter, which has no
+                // save format for it); a PDF is converted like the other document formats.
+                case ResultsExportTargetType.XML:
                     return NamespaceStrategy;
 
                 case ResultsExportTargetType.XSLT:
@@ -76,8 +77,8 @@ namespace ImportWizard
                 case ResultsExportTargetType.PlugIn:
                     return PluginStrategy;
 
-                // Any target type not listed falls back to the plain XML converter, including
-                // values added to the enum later.
+                // Any target type not listed (PDF, the workbooks and documents) falls back to the
+                // report converter, including values added to the enum later.
                 default:
                     return XmlStrategy;
             }

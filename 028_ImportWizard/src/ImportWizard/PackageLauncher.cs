@@ -1618,7 +1618,7 @@ namespace ImportWizard
 
                 XsltOptions = new ResultsExportXsltOptions()
                 {
-                    XsltLocation = ResultsExportXsltOptionsXsltLocation.DllSaveAsXmlInTemp,
+                    XsltLocation = ResultsExportXsltOptionsXsltLocation.Custom,
 
                     XsltCustomLocation = this.launchParams.XsltFilePath,
 
