@@ -418,13 +418,15 @@ namespace NormeRex.Desktop.Analysis.Core
 		}
 
 		/// <summary>
-		/// Both callbacks run on the UI thread; the flag-overted callback fires after the
-		/// data-update callback, and only when flagOverted is true.
+		/// All run on the UI thread: the flagged positions' listeners first (flagOverted is the
+		/// position path's forceClearFlagView), then the data-update callback; the flag-overted
+		/// callback fires after it, and only when flagOverted is true.
 		/// </summary>
 		private void NotifyFlaggedDataUpdateUI(bool flagOverted)
 		{
 			RunOnUIThread(() =>
 			{
+				flaggedPositionsChangedHandler?.Invoke(this, new FlaggedPositionsChangedEventArgs(flagOverted));
 				changedCallback?.Invoke();
 
 				if (flagOverted)
