@@ -685,8 +685,9 @@ namespace NormeRex.Data.Xml
         #endregion
 
         /// <summary>
-        /// A new layout with nothing in it, for a run whose layout is held as text (Data).
+        /// No stored layout, for a run whose layout is held as text (Data): the hub reads a stored layout first and
+        /// parses Data only without one (as its own writer leaves it, UserLayoutTypeHolder.Value).
         /// </summary>
-        public static UserLayoutType Empty => new UserLayoutType();
+        public static UserLayoutType Empty => null;
     }
 }

@@ -197,6 +197,7 @@ namespace NormeRex.Desktop.Analysis.Core
                 case AssayRunDetailsAssayUserDataLayoutType.Default:
                 case AssayRunDetailsAssayUserDataLayoutType.Alternate:
                 case AssayRunDetailsAssayUserDataLayoutType.User:
+                case AssayRunDetailsAssayUserDataLayoutType.TextualStringMatrix:
                 {
                     // Each of the three known types needs either an explicit user layout or
                     // non-empty layout data. The explicit user layout is used first, and the data

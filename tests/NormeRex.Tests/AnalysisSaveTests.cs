@@ -1,0 +1,156 @@
+namespace NormeRex.Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Linq;
+    using System.Reflection;
+    using System.Runtime.Remoting.Messaging;
+    using System.Runtime.Remoting.Proxies;
+    using NormeRex.Data;
+    using NormeRex.Data.Xml;
+    using NormeRex.Desktop.Analysis.Core;
+    using NormeRex.Desktop.Analysis.Package;
+    using NormeRex.Desktop.IO;
+    using NormeRex.Desktop.Logging;
+    using NormeRex.PlugIns;
+    using NormeRex.PlugIns.Configuration;
+    using NormeRex.PlugIns.IO;
+    using NormeRex.PlugIns.Packages;
+    using Xunit;
+
+    /// <summary>
+    /// Jobs of the Analysis program (028, issue 14, helper sav028) on the data hub made as AnalysisJobs2Tests makes it:
+    /// a protocol saved with the run details the hub builds for it (as the Protocol Wizard writes them) opened again.
+    /// </summary>
+    public class AnalysisSaveTests : IDisposable
+    {
+        private readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+
+        public void Dispose()
+        {
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void AProtocolWithTheRunDetailsItsBuilderWroteOpensInTheHubWithTheirLayout()
+        {
+            AssayRunDetails runDetails;
+            using (var first = OpenProtocol("new", null, out var package))
+            {
+                // A protocol without run details: the hub builds them (175's AssayRunDetailsBuilder, which the Protocol
+                // Wizard's CreateDefaultArd also writes a new protocol's default run details with).
+                runDetails = first.Resolve<AssayProtocolDataHub>().GetRunDetails();
+                package.Dispose();
+            }
+            Assert.Equal(AssayRunDetailsAssayUserDataLayoutType.TextualStringMatrix, runDetails.Assay.UserData.Layout.Type);
+            runDetails.Assay.UserData.Layout.Data = "5,1,5,2,5,3,5,1,5,2,5,3";
+
+            // The protocol saved with them, opened again: the hub reads their layout (LoadLayout).
+            using (var second = OpenProtocol("saved", runDetails, out var package))
+            {
+                Assert.Equal("5,1,5,2,5,3,5,1,5,2,5,3", second.Resolve<AssayProtocolDataHub>().Layout.CurrentLayout.ConvertToCsvData());
+                package.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// The protocol of the command-line test (one of 001's analysis plug-ins, KineticCharts, on a 3x2 layout) with the
+        /// default run details given (if any), opened as PackageLauncher.InitializeLaunch opens it and the data hub built on it.
+        /// </summary>
+        private IDependencyContainer OpenProtocol(string name, AssayRunDetails runDetails, out PackageContent package)
+        {
+            var content = Directory.CreateDirectory(Path.Combine(folder, name)).FullName;
+            var layout = new UserLayoutType
+            {
+                LayoutDimensions = new UserLayoutTypeLayoutDimensions { Width = 3, Height = 2 },
+                SampleTypes = new[] { new SampleType { Id = 5, Name = "Unknown" } },
+                SingleLayoutLight = new UserLayoutTypeSingleLayoutLight
+                {
+                    NumPositions = 6,
+                    LayoutPositions = Enumerable.Range(0, 6).Select(i => new UserLayoutTypeSingleLayoutLightLayoutPos { Id = i + 1, TypeId = 5, Group = 1 }).ToArray(),
+                },
+            };
+            var assayXml = ModelSerializer.SerializeToString(new assay
+            {
+                name = "Elisa",
+                version = "10.0",
+                pluginAssembly = new Uri(typeof(AssayPlugIns.Analysis.AnalysisPlugInBase).Assembly.CodeBase).LocalPath,
+                pluginClass = "AssayPlugIns.KineticCharts",
+                Layouts = new assayLayouts { Width = 3, Height = 2, SampleTypes = layout.SampleTypes, Items = new object[] { layout } },
+                Measurements = new[] { new Matrix { Id = "Raw1", Name = "Absorbance", Type = MatrixType.Endpoint } },
+                sections = new[] { new assaySection { id = assaySectionID.PluginMeasurement, customName = "Absorbance" } },
+            });
+            File.WriteAllText(Path.Combine(content, "Elisa.assay.xml"), assayXml.Replace("<UserLayout>", "<UserLayout RawData=\"rawData/default.txt\">"));
+            Directory.CreateDirectory(Path.Combine(content, "rawData"));
+            File.WriteAllText(Path.Combine(content, "rawData", "default.txt"), "Plate 1\nAbsorbance\n0.1 0.2 0.3\n0.4 0.5 0.6\n");
+            if (runDetails != null)
+            {
+                Assert.True(ModelSerializer.SerializeToFile(runDetails, Path.Combine(content, "default.assayRunDetails.xml")));
+            }
+
+            var container = new NormeRexAnalysisContainer();
+            // As the program's App registers the parsed launch (here, with nothing given).
+            container.RegisterInstance(container.Resolve<NormeRex.CommandLine.Desktop.AnalysisArgumentsOperations>().Parse(new string[0]));
+            var log = new Log();
+            var fileStorage = new FileStorage(log);
+            var sandbox = (ISandbox)Activator.CreateInstance(typeof(FileStorage).Assembly.GetType("NormeRex.Desktop.IO.Sandbox", true), fileStorage, log, Path.Combine(folder, name + "-sandbox"));
+            var packages = new NormeRex.Packages.AssayPackageManager(fileStorage, sandbox, log);
+            var protocolFile = Path.Combine(folder, name + ".assay-protocol");
+            packages.Pack(content, protocolFile);
+            // The launcher's services; those naming WPF types (the security client, the context help) resolve to
+            // nothing, the security operations answer as with Enhanced Security off.
+            container.RegisterInstance<NormeRex.PlugIns.Logging.ILog>(log);
+            container.RegisterInstance<IFileStorage>(fileStorage);
+            container.RegisterInstance(sandbox);
+            container.RegisterInstance<NormeRex.PlugIns.Packages.IAssayPackageManager>(packages);
+            container.RegisterInstance((IProtectedFileOperations)Activator.CreateInstance(typeof(IProtectedFileOperations).Assembly.GetType("NormeRex.PlugIns.IO.TransparentFileOperations", true), true));
+            container.RegisterInstance<IFileSystem>(new DiskFileSystem(log));
+            container.RegisterInstance(Fake<IRecentItems>());
+            container.RegisterInstance(Fake<IAssayData>(("get_ResultsFolderPath", _ => folder), ("get_ProtocolsFolderPath", _ => folder), ("get_CurvesFolderPath", _ => Path.Combine(folder, "Curves"))));
+            container.RegisterInstance(Fake<NormeRex.PlugIns.Notifications.INotificationService>());
+            container.RegisterInstance(Fake<NormeRex.PlugIns.Saam.ISaamProvider>());
+            container.RegisterFactory<NormeRex.Desktop.Security.ISecurityManagerClient>(_ => null);
+            container.RegisterInstance(Fake<NormeRex.Desktop.Security.IAuthorizedOperations>(("CanPerformOperation", _ => true)));
+            container.RegisterInstance(Fake<NormeRex.PlugIns.Signatures.IElectronicSignatures>());
+            container.RegisterFactory<NormeRex.PlugIns.Desktop.IContextHelp>(_ => null);
+            // The user name macros' source takes the security client: it is left out of the macros, as the root source
+            // leaves out a source that resolves to nothing.
+            container.RegisterFactory<NormeRex.Macro.Desktop.SecurityMacroSource>(_ => null);
+
+            package = new PackageContent(container, protocolFile);
+            container.RegisterInstance(package);
+            container.RegisterInstance<NormeRex.PlugIns.Packages.IAssayPackageContent>(package);
+            container.RegisterInstance<IAssayPackageOperations>(package);
+            Activator.CreateInstance(typeof(AssayProtocolDataHub), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { container }, null);
+            return container;
+        }
+
+        /// <summary>A stand-in for the launcher's services: members answer their type's default unless given.</summary>
+        private static T Fake<T>(params (string Method, Func<object[], object> Answer)[] answers)
+        {
+            return (T)new FakeProxy(typeof(T), answers.ToDictionary(a => a.Method, a => a.Answer)).GetTransparentProxy();
+        }
+
+        private class FakeProxy : RealProxy
+        {
+            private readonly Dictionary<string, Func<object[], object>> answers;
+
+            public FakeProxy(Type type, Dictionary<string, Func<object[], object>> answers) : base(type)
+            {
+                this.answers = answers;
+            }
+
+            public override IMessage Invoke(IMessage message)
+            {
+                var call = (IMethodCallMessage)message;
+                var method = (MethodInfo)call.MethodBase;
+                var args = call.Args.ToArray();
+                var result = answers.TryGetValue(method.Name, out var answer)
+                    ? answer(args)
+                    : method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+                return new ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
+            }
+        }
+    }
+}
