@@ -6,6 +6,7 @@ namespace NormeRex.Tests
     using System.Linq;
     using System.Runtime.Remoting.Messaging;
     using System.Runtime.Remoting.Proxies;
+    using System.Runtime.Serialization;
     using NormeRex.Data;
     using NormeRex.Data.Xml;
     using NormeRex.Desktop.Analysis.Core;
@@ -17,12 +18,17 @@ namespace NormeRex.Tests
     using NormeRex.PlugIns;
     using NormeRex.PlugIns.Configuration;
     using NormeRex.PlugIns.IO;
+    using NormeRex.PlugIns.DataImport;
+    using NormeRex.PlugIns.ImportMethod;
+    using NormeRex.Desktop.Wizard.Steps;
     using Xunit;
 
     /// <summary>
-    /// The export wizard's extension and XSLT steps (028's ExtensionSelectionStep and Export.xaml.cs' XsltExportStep, issue
-    /// 14, helper imv028), whose views the wizard window shows by their templates: what they offer, what the XSLT step
-    /// hands on and where its Next leads, on a protocol package opened as the program opens it. The steps' base takes the data hub, which
+    /// Steps of the Analysis program's wizards (028, issue 14, helper imv028), which the wizard window shows by their
+    /// templates, on a protocol package opened as the program opens it: the export wizard's extension and XSLT steps (what
+    /// they offer, what the XSLT step hands on and where its Next leads) and the import wizard's incompatible measurements
+    /// step (when it lets the user go on, and where). Steps whose Next goes through the steps' factory are not run: the
+    /// factory creates on WPF's dispatcher (Dispatcher.Invoke of a Func, which Mono's WindowsBase lacks). The steps' base takes the data hub, which
     /// these steps do not read: it resolves to nothing here.
     /// </summary>
     public class ImportWizardStepsTests : IDisposable
@@ -81,6 +87,49 @@ namespace NormeRex.Tests
 
                 Assert.Equal("ImportWizard.ExportSummaryStep", Next(xsltStep).GetType().FullName);
                 Assert.Equal(ResultsExportXsltOptionsXsltLocation.ResultsExportXsltInProtocol, context.Configuration.XsltOptions.XsltLocation);
+                package.Dispose();
+            }
+        }
+
+        [Fact]
+        public void AnIncompatibleMeasurementsFileLetsTheUserGoOnOnlyWhereTheImportAllowsItToTheParseSettingsForATextFile()
+        {
+            using (var container = OpenProtocol(false, out var package))
+            {
+                // The import wizard's context (as ShowImportWizard registers it) for a protocol's endpoint measurements
+                // target and a text file.
+                var endpoint = new SupportedMeasurements(new[] { new Matrix { Id = "Raw1", Name = "Absorbance", Type = MatrixType.Endpoint } }, 3, 2);
+                var target = Fake<NormeRex.Desktop.DataImport.IImportTarget>(("get_DataType", _ => DataType.Measurements), ("get_Measurements", _ => endpoint), ("get_ImportTargetName", _ => "Absorbance"));
+                var file = Path.Combine(folder, "plate.txt");
+                File.WriteAllText(file, "0.1 0.2 0.3\n0.4 0.5 0.6\n");
+                var log = container.Resolve<NormeRex.PlugIns.Logging.ILog>();
+                var contextType = typeof(PackageContent).Assembly.GetType("ImportWizard.ImportWizardContext", true);
+                var context = (ImportWizardContextBase)Activator.CreateInstance(contextType, package, Fake<NormeRex.PlugIns.Interfaces.IAssayConfiguration>(), Fake<NormeRex.PlugIns.DataImport.IImportManager>(), log);
+                contextType.GetProperty("Target").SetValue(context, target);
+                context.FileSelection = new ImportSource(new DiskFileSystem(log).GetFile(file));
+                container.RegisterInstance(contextType, context);
+                // The import steps' other services: the notifier on the launcher's fakes, the rest (each taking the security
+                // client, whose interface names WPF's Window) as instances not built, which these steps do not call.
+                container.RegisterInstance(Fake<NormeRex.PlugIns.Notifications.INotificationService>());
+                container.RegisterInstance(Fake<NormeRex.PlugIns.Saam.ISaamProvider>());
+                container.RegisterInstance(Fake<NormeRex.PlugIns.DataImport.IImportManager>());
+                container.RegisterInstance(Fake<NormeRex.PlugIns.DataImport.ISignatureImporter>());
+                container.RegisterInstance(typeof(NormeRex.Desktop.DataImport.IntegrityValidationErrorMessages), FormatterServices.GetUninitializedObject(typeof(NormeRex.Desktop.DataImport.IntegrityValidationErrorMessages)));
+                var saver = contextType.Assembly.GetType("ImportWizard.ImportResultSaver", true);
+                container.RegisterInstance(saver, FormatterServices.GetUninitializedObject(saver));
+
+                // A kinetic file: the import may go on (the plain cells can be read) or not.
+                var kinetic = new SupportedMeasurements(new[] { new Matrix { Id = "Raw1", Name = "Absorbance", Type = MatrixType.Kinetics } }, 3, 2);
+                var refused = Step("ImportWizard.IncompatibleMeasurementsStepViewModel", container);
+                refused.GetType().GetMethod("UpdateNotification").Invoke(refused, new object[] { new MeasurementsIncompatibleResult("", ImportMethod.Default, kinetic, "Raw", false) });
+                Assert.False(refused.IsNextButtonAvailable);
+                Assert.Null(Next(refused));
+
+                var allowed = Step("ImportWizard.IncompatibleMeasurementsStepViewModel", container);
+                allowed.GetType().GetMethod("UpdateNotification").Invoke(allowed, new object[] { new MeasurementsIncompatibleResult("", ImportMethod.Default, kinetic, "Raw", true) });
+                Assert.True(allowed.IsNextButtonAvailable);
+                Assert.EndsWith("specify how to import data from the selected measurement file.", Get<string>(allowed, "Notification"));
+                Assert.Equal("ImportWizard.ParseCellsSettingsStep", Next(allowed).GetType().FullName);
                 package.Dispose();
             }
         }
