@@ -84,6 +84,24 @@ namespace NormeRex.Tests
             }
         }
 
+        [Fact]
+        public void TheLogsAreOfferedForAPlugInThatKeepsCalculationLogsOnly()
+        {
+            // As the hub's analysis routine asks the protocol's plug-in when the hub is made (AnalysisViewModel and
+            // MainWindow2 show the Logs toggle by it): the matrix transform plug-in logs its calculations, 001's
+            // plug-ins give advice to the program's log instead.
+            using (var container = OpenProtocol(out var package, out var hub, typeof(NormeRex.AnalysisPlugins.MatrixTransform.MatrixTransform)))
+            {
+                Assert.True(hub.Analysis.IsLogSupported);
+                package.Dispose();
+            }
+            using (var container = OpenProtocol(out var package, out var hub))
+            {
+                Assert.False(hub.Analysis.IsLogSupported);
+                package.Dispose();
+            }
+        }
+
         /// <summary>The texts of the first tab (the calculation log at its Summary level).</summary>
         private static string[] Texts(ITabControlViewModel logs)
         {
@@ -91,12 +109,15 @@ namespace NormeRex.Tests
         }
 
         /// <summary>
-        /// The protocol of the command-line test (one of 001's analysis plug-ins, KineticCharts, on a 3x2 layout), opened as
-        /// PackageLauncher.InitializeLaunch opens it and the data hub built on it (as AnalysisJobs2Tests makes them).
+        /// The protocol of the command-line test (one of 001's analysis plug-ins, KineticCharts, unless another plug-in is
+        /// given, on a 3x2 layout), opened as PackageLauncher.InitializeLaunch opens it and the data hub built on it (as
+        /// AnalysisJobs2Tests makes them).
         /// </summary>
-        private IDependencyContainer OpenProtocol(out PackageContent package, out AssayProtocolDataHub hub)
+        private IDependencyContainer OpenProtocol(out PackageContent package, out AssayProtocolDataHub hub, Type plugIn = null)
         {
-            var content = Directory.CreateDirectory(Path.Combine(folder, "content")).FullName;
+            plugIn = plugIn ?? typeof(AssayPlugIns.Analysis.AnalysisPlugInBase).Assembly.GetType("AssayPlugIns.KineticCharts", true);
+            var root = Directory.CreateDirectory(Path.Combine(folder, plugIn.Name)).FullName;
+            var content = Directory.CreateDirectory(Path.Combine(root, "content")).FullName;
             var layout = new UserLayoutType
             {
                 LayoutDimensions = new UserLayoutTypeLayoutDimensions { Width = 3, Height = 2 },
@@ -111,8 +132,8 @@ namespace NormeRex.Tests
             {
                 name = "Elisa",
                 version = "10.0",
-                pluginAssembly = new Uri(typeof(AssayPlugIns.Analysis.AnalysisPlugInBase).Assembly.CodeBase).LocalPath,
-                pluginClass = "AssayPlugIns.KineticCharts",
+                pluginAssembly = new Uri(plugIn.Assembly.CodeBase).LocalPath,
+                pluginClass = plugIn.FullName,
                 Layouts = new assayLayouts { Width = 3, Height = 2, SampleTypes = layout.SampleTypes, Items = new object[] { layout } },
                 Measurements = new[] { new Matrix { Id = "Raw1", Name = "Absorbance", Type = MatrixType.Endpoint } },
                 sections = new[] { new assaySection { id = assaySectionID.PluginMeasurement, customName = "Absorbance" } },
@@ -126,9 +147,9 @@ namespace NormeRex.Tests
             container.RegisterInstance(container.Resolve<NormeRex.CommandLine.Desktop.AnalysisArgumentsOperations>().Parse(new string[0]));
             var log = new Log();
             var fileStorage = new FileStorage(log);
-            var sandbox = (ISandbox)Activator.CreateInstance(typeof(FileStorage).Assembly.GetType("NormeRex.Desktop.IO.Sandbox", true), fileStorage, log, Path.Combine(folder, "sandbox"));
+            var sandbox = (ISandbox)Activator.CreateInstance(typeof(FileStorage).Assembly.GetType("NormeRex.Desktop.IO.Sandbox", true), fileStorage, log, Path.Combine(root, "sandbox"));
             var packages = new NormeRex.Packages.AssayPackageManager(fileStorage, sandbox, log);
-            var protocolFile = Path.Combine(folder, "Elisa.assay-protocol");
+            var protocolFile = Path.Combine(root, "Elisa.assay-protocol");
             packages.Pack(content, protocolFile);
             // The launcher's services; those naming WPF types (the security client, the context help) resolve to
             // nothing, the security operations answer as with Enhanced Security off.

@@ -222,11 +222,11 @@ namespace ImportWizard
         }
 
         /// <summary>
-        /// Whether the plug-in gives advice for the log (LogAdvice writes it).
+        /// Whether the plug-in keeps calculation logs (on the log service the logs panel follows).
         /// </summary>
         public bool VerifyIfLogIsSupported()
         {
-            return _analysisPlugIn is IAnalysisAdvice;
+            return _analysisPlugIn is IHasCalculationLogs;
         }
 
         /// <summary>
