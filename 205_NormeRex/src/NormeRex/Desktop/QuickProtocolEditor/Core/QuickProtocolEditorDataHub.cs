@@ -283,6 +283,7 @@ namespace NormeRex.Desktop.QuickProtocolEditor.Core
                 case AssayRunDetailsAssayUserDataLayoutType.Default:
                 case AssayRunDetailsAssayUserDataLayoutType.Alternate:
                 case AssayRunDetailsAssayUserDataLayoutType.User:
+                case AssayRunDetailsAssayUserDataLayoutType.TextualStringMatrix:
                     {
                         if (userDataLayout.UserLayout == null &&
                             String.IsNullOrEmpty(userDataLayout.Data))
