@@ -21,7 +21,9 @@ namespace NormeRex.Tests
 
     /// <summary>
     /// Jobs of the Analysis program (028, issue 14, helper sav028) on the data hub made as AnalysisJobs2Tests makes it:
-    /// a protocol saved with the run details the hub builds for it (as the Protocol Wizard writes them) opened again.
+    /// a protocol saved with the run details the hub builds for it (as the Protocol Wizard writes them) opened again, and
+    /// a results version that cannot be restored rolled back (the hub's version switch; the switch that succeeds applies
+    /// the version's layout, whose audit entry goes through the security client, and is not run here, README).
     /// </summary>
     public class AnalysisSaveTests : IDisposable
     {
@@ -52,6 +54,43 @@ namespace NormeRex.Tests
                 Assert.Equal("5,1,5,2,5,3,5,1,5,2,5,3", second.Resolve<AssayProtocolDataHub>().Layout.CurrentLayout.ConvertToCsvData());
                 package.Dispose();
             }
+        }
+
+        [Fact]
+        public void AVersionWhoseProtocolCannotBeOpenedIsRolledBackToTheVersionShownBefore()
+        {
+            using (var container = OpenProtocol("versions", null, out var package))
+            {
+                var hub = container.Resolve<AssayProtocolDataHub>();
+                // Two calculated versions, whose run notes are "first" and "second", as the calculation appends them.
+                hub.UpdateRunDetailsNotes("first");
+                hub.InitResultsPackage();
+                package.AppendCalculatedVersion(Report("one"), null);
+                hub.UpdateRunDetailsNotes("second");
+                package.UpdateCurrentVersionFolder(hub.GetRunDetails(), true);
+                package.AppendCalculatedVersion(Report("two"), null);
+                var versions = package.Results.Versions.ToArray();
+                var shown = hub.CurrentResultsVersion;
+                // The first version's protocol is damaged in the results package.
+                File.WriteAllText(versions[0].AssayProtocolFilePath, "not a package");
+
+                // As the screen's ChangeVersion asks the hub for the version picked in its list (VersionSwitcher): its run
+                // details are brought into the current version folder, its protocol does not open, and the steps taken
+                // are run again with the version shown before.
+                Assert.False(hub.UpdateCurrentVersion(versions[0], versions[1]));
+
+                Assert.Same(shown, hub.CurrentResultsVersion);
+                Assert.Equal("second", Path.Combine(package.CurrentVersionFolder, "default.assayRunDetails.xml").DeserializeFile<AssayRunDetails>().Assay.UserData.RunNotes.Notes);
+                Assert.Equal(package.CurrentVersionFolder, Path.GetDirectoryName(package.Protocol.SourceFilePath));
+                package.Dispose();
+            }
+        }
+
+        private string Report(string text)
+        {
+            var path = Path.Combine(folder, "Elisa.report.xml");
+            File.WriteAllText(path, text);
+            return path;
         }
 
         /// <summary>
