@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using NormeRex.Desktop.ProtocolWizard.ViewModels;
 using GalaSoft.MvvmLight.Messaging;
-using NormeRex.ImportMethods.Interface;
 
 namespace NormeRex.Desktop.ProtocolWizard.Views
 {
