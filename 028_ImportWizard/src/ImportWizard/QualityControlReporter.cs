@@ -389,13 +389,8 @@ namespace ImportWizard
 		{
 			var placeholder = (BaseReportElementWithId)element;
 			var removed = elements.Remove(element);
-			// The inner pass rebuilds TargetReport.Items from the outer list's original contents,
-			// and the outer pass then writes its own list back, so removals made here are
-			// overwritten by the outer write.
-			ProcessElements(CreateIdMatcher(placeholder.Id), (item, list) =>
-				{
-					var itemRemoved = list.Remove(item);
-				});
+			// The content goes from the outer pass's list, the one written back to the report.
+			elements.RemoveAll(new Predicate<BaseReportElement>(CreateIdMatcher(placeholder.Id)));
 		}
 
 		/// <summary>

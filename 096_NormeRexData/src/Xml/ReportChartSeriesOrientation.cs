@@ -11,5 +11,6 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         Columns,
+        Horizontal,
     }
 }

@@ -162,6 +162,8 @@ namespace NormeRex.Desktop.Analysis.Core
 			// holds the state from before this hub applied anything.
 			ProtocolOperations.TakeSnapshot();
 			AssayContent.LoadFromProtocol();
+			// The hub's services (the QC gateway for this protocol's plug-in among them) once its configuration is read.
+			RegisterServices();
 
 			this.Log.Debug("Initializing sections...");
 			this.configSections = AssayContent.EnumerateSections().ToArray();
