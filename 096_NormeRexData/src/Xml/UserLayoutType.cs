@@ -35,5 +35,13 @@ namespace NormeRex.Data.Xml
 		/// <remarks/>
 		[XmlIgnore]
 		public bool TypeSpecified { get; set; }
+
+		/// <summary>The example plate's measurements file in the package (read by 055's package).</summary>
+		[XmlAttribute]
+		public string RawData { get; set; }
+
+		/// <summary>The example plate's field data file in the package.</summary>
+		[XmlAttribute]
+		public string FieldData { get; set; }
 	}
 }

@@ -17,7 +17,7 @@ namespace NormeRex.Data.Xml
 
 		/// <summary>Each item is a <see cref="SimpleLayout"/>, a <see cref="UserLayoutType"/> or an
 		/// <see cref="ExtendedLayout"/>.</summary>
-		[XmlElement("SimpleLayout", typeof(SimpleLayout))]
+		[XmlElement("Layout", typeof(SimpleLayout))]
 		[XmlElement("UserLayout", typeof(UserLayoutType))]
 		[XmlElement("ExtendedLayout", typeof(ExtendedLayout))]
 		public object[] Items { get; set; }
