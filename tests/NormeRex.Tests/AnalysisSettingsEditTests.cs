@@ -40,8 +40,9 @@ namespace NormeRex.Tests
         {
             using (var container = OpenProtocol(out var package, out var hub))
             {
-                // A sample table of the first transform, as a protocol's section gives it.
-                var details = ParamTableDetails.Parse("NameTitle=Sample;DataTitle=Level;RowCount=LayoutGroups");
+                // A sample table of the first transform, as a protocol's section gives it (the data type for which
+                // SectionViewModelFactory makes SampleTableViewModel).
+                var details = ParamTableDetails.Parse("NameTitle=Sample;DataTitle=Level;DataType=DoseReplicateSampleTableData;RowCount=LayoutGroups");
                 details.Id = "Levels";
                 details.TransNum = 1;
 
