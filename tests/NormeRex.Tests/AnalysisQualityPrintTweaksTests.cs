@@ -181,10 +181,11 @@ namespace NormeRex.Tests
         /// </summary>
         private static void Print(AssayProtocolDataHub hub, bool isCommandLine)
         {
-            // The print helper's print is an async void method: it is started without the test runner's
-            // synchronization context, which would wait for its end (never told, as it does not start).
+            // The print helper's print is an async void method: it is started on a context that drops what it is
+            // handed (the test runner's would wait for its end, never told as it does not start; with none, its
+            // failure to load WPF would be thrown on a pool thread and end the test process).
             var context = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(null);
+            SynchronizationContext.SetSynchronizationContext(new DroppingContext());
             try
             {
                 hub.PerformAutomaticPrintOnCalculation(true, isCommandLine, true);
@@ -195,6 +196,13 @@ namespace NormeRex.Tests
             finally
             {
                 SynchronizationContext.SetSynchronizationContext(context);
+            }
+        }
+
+        private class DroppingContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback callback, object state)
+            {
             }
         }
 
