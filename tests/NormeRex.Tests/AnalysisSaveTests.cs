@@ -22,6 +22,7 @@ namespace NormeRex.Tests
     /// <summary>
     /// Jobs of the Analysis program (028, issue 14, helper sav028) on the data hub made as AnalysisJobs2Tests makes it:
     /// a protocol saved with the run details the hub builds for it (as the Protocol Wizard writes them) opened again, and
+    /// the auto commands the Automation page stores marking the protocol as to be saved, and
     /// a results version that cannot be restored rolled back (the hub's version switch; the switch that succeeds applies
     /// the version's layout, whose audit entry goes through the security client, and is not run here, README).
     /// </summary>
@@ -52,6 +53,24 @@ namespace NormeRex.Tests
             using (var second = OpenProtocol("saved", runDetails, out var package))
             {
                 Assert.Equal("5,1,5,2,5,3,5,1,5,2,5,3", second.Resolve<AssayProtocolDataHub>().Layout.CurrentLayout.ConvertToCsvData());
+                package.Dispose();
+            }
+        }
+
+        [Fact]
+        public void AutoCommandsStoredInTheProtocolMarkItAsToBeSaved()
+        {
+            using (var container = OpenProtocol("automation", null, out var package))
+            {
+                Assert.True(package.IsProtocolPackagePersisted);
+                // As the Automation page stores the commands (AutoCommandsViewModel through the program's gateway).
+                var operations = new NormeRex.CommandLine.Desktop.AnalysisArgumentsOperations();
+                var gateway = (IAutoCommandsGateway)Activator.CreateInstance(
+                    typeof(AssayProtocolDataHub).Assembly.GetType("ImportWizard.AutoCommandsGateway", true), package, operations);
+                gateway.Set(operations.Parse(new[] { "/calc" }));
+
+                Assert.True(gateway.Get().Calculate);
+                Assert.False(package.IsProtocolPackagePersisted);
                 package.Dispose();
             }
         }

@@ -76,7 +76,10 @@ namespace ImportWizard
             var path = PathOf(fileName);
             if (path != null)
             {
-                File.WriteAllText(path, this.operations.Serialize(parameters ?? new AnalysisLaunchParameters()));
+                var text = this.operations.Serialize(parameters ?? new AnalysisLaunchParameters());
+                // Through the package's own writer where it has one, which marks the protocol as to be saved.
+                if (this.package is NormeRex.Desktop.Analysis.Package.IAssayPackageOperations packageOperations) packageOperations.AddOrUpdateProtocolContent(path, text);
+                else File.WriteAllText(path, text);
             }
         }
 
