@@ -17,6 +17,7 @@ namespace NormeRex.Tests
     using NormeRex.PlugIns.IO;
     using NormeRex.PlugIns.Signatures;
     using Xunit;
+    using static NormeRex.Tests.AnswerFakes;
 
     /// <summary>
     /// The Analysis program's (028) report export (issue 14, helper exs028): what the command line's
@@ -247,36 +248,6 @@ namespace NormeRex.Tests
         private static object Get(object target, string property)
         {
             return target.GetType().GetProperty(property).GetValue(target);
-        }
-
-        /// <summary>
-        /// A stand-in for the opened protocol's exports and the signatures operator: members answer their type's
-        /// default unless given.
-        /// </summary>
-        private static T Fake<T>(params (string Method, Func<object[], object> Answer)[] answers)
-        {
-            return (T)new FakeProxy(typeof(T), answers.ToDictionary(a => a.Method, a => a.Answer)).GetTransparentProxy();
-        }
-
-        private class FakeProxy : RealProxy
-        {
-            private readonly Dictionary<string, Func<object[], object>> answers;
-
-            public FakeProxy(Type type, Dictionary<string, Func<object[], object>> answers) : base(type)
-            {
-                this.answers = answers;
-            }
-
-            public override IMessage Invoke(IMessage message)
-            {
-                var call = (IMethodCallMessage)message;
-                var method = (MethodInfo)call.MethodBase;
-                var args = call.Args.ToArray();
-                var result = answers.TryGetValue(method.Name, out var answer)
-                    ? answer(args)
-                    : method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
-                return new ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
-            }
         }
     }
 }

@@ -11,6 +11,7 @@ namespace NormeRex.Tests
     using NormeRex.PlugIns;
     using NormeRex.PlugIns.Packages;
     using Xunit;
+    using static NormeRex.Tests.AnswerFakes;
 
     /// <summary>
     /// The jobs the Analysis main window's ribbon and backstage start (issue 14, qca028): the Automation page's switch
@@ -62,32 +63,6 @@ namespace NormeRex.Tests
             container.RegisterInstance(typeof(IAutoCommandsGateway), Activator.CreateInstance(gatewayType, package, new AnalysisArgumentsOperations()));
             container.RegisterInstance<IAssayPackageContent>(package);
             return container;
-        }
-
-        private static T Fake<T>(params (string Method, Func<object[], object> Answer)[] answers)
-        {
-            return (T)new FakeProxy(typeof(T), answers.ToDictionary(a => a.Method, a => a.Answer)).GetTransparentProxy();
-        }
-
-        private class FakeProxy : RealProxy
-        {
-            private readonly Dictionary<string, Func<object[], object>> answers;
-
-            public FakeProxy(Type type, Dictionary<string, Func<object[], object>> answers) : base(type)
-            {
-                this.answers = answers;
-            }
-
-            public override IMessage Invoke(IMessage message)
-            {
-                var call = (IMethodCallMessage)message;
-                var method = (System.Reflection.MethodInfo)call.MethodBase;
-                var args = call.Args.ToArray();
-                var result = answers.TryGetValue(method.Name, out var answer)
-                    ? answer(args)
-                    : method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
-                return new ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
-            }
         }
     }
 }

@@ -18,6 +18,7 @@ namespace NormeRex.Tests
     using NormeRex.PlugIns.IO;
     using NormeRex.PlugIns.Packages;
     using Xunit;
+    using static NormeRex.Tests.AnswerFakes;
 
     /// <summary>
     /// Jobs of the Analysis program (028, issue 14, helper sav028) on the data hub made as AnalysisJobs2Tests makes it:
@@ -182,33 +183,6 @@ namespace NormeRex.Tests
             container.RegisterInstance<IAssayPackageOperations>(package);
             Activator.CreateInstance(typeof(AssayProtocolDataHub), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { container }, null);
             return container;
-        }
-
-        /// <summary>A stand-in for the launcher's services: members answer their type's default unless given.</summary>
-        private static T Fake<T>(params (string Method, Func<object[], object> Answer)[] answers)
-        {
-            return (T)new FakeProxy(typeof(T), answers.ToDictionary(a => a.Method, a => a.Answer)).GetTransparentProxy();
-        }
-
-        private class FakeProxy : RealProxy
-        {
-            private readonly Dictionary<string, Func<object[], object>> answers;
-
-            public FakeProxy(Type type, Dictionary<string, Func<object[], object>> answers) : base(type)
-            {
-                this.answers = answers;
-            }
-
-            public override IMessage Invoke(IMessage message)
-            {
-                var call = (IMethodCallMessage)message;
-                var method = (MethodInfo)call.MethodBase;
-                var args = call.Args.ToArray();
-                var result = answers.TryGetValue(method.Name, out var answer)
-                    ? answer(args)
-                    : method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
-                return new ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
-            }
         }
     }
 }

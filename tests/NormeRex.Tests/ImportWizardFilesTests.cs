@@ -20,6 +20,7 @@ namespace NormeRex.Tests
     using NormeRex.PlugIns.DataImport;
     using NormeRex.PlugIns.IO;
     using Xunit;
+    using static NormeRex.Tests.AnswerFakes;
 
     /// <summary>
     /// The import wizard's files step (028's ImportFilesStep, issue 14, helper imf028), which the wizard window shows by a
@@ -137,33 +138,6 @@ namespace NormeRex.Tests
             container.RegisterInstance(package);
             container.RegisterInstance<NormeRex.PlugIns.Packages.IAssayPackageContent>(package);
             return container;
-        }
-
-        /// <summary>A stand-in for the program's services: members answer their type's default unless given.</summary>
-        private static T Fake<T>(params (string Method, Func<object[], object> Answer)[] answers)
-        {
-            return (T)new FakeProxy(typeof(T), answers.ToDictionary(a => a.Method, a => a.Answer)).GetTransparentProxy();
-        }
-
-        private class FakeProxy : RealProxy
-        {
-            private readonly Dictionary<string, Func<object[], object>> answers;
-
-            public FakeProxy(Type type, Dictionary<string, Func<object[], object>> answers) : base(type)
-            {
-                this.answers = answers;
-            }
-
-            public override IMessage Invoke(IMessage message)
-            {
-                var call = (IMethodCallMessage)message;
-                var method = (System.Reflection.MethodInfo)call.MethodBase;
-                var args = call.Args.ToArray();
-                var result = answers.TryGetValue(method.Name, out var answer)
-                    ? answer(args)
-                    : method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
-                return new ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
-            }
         }
     }
 }
