@@ -101,7 +101,7 @@ namespace NormeRex.PlugIns.Licensing
         MEVAApp = 131072,
 
         /// <summary>
-        /// Data certification with its method fixed (the Setup Wizard's ImportFolderStep; issue 16).
+        /// Data certification with its method fixed (the Setup Wizard's ImportFolderStep).
         /// </summary>
         DataCertification = 262144,
 

@@ -23,10 +23,10 @@ namespace NormeRex.Tests
     using ImportMethod = NormeRex.Data.Xml.ImportMethod;
 
     /// <summary>
-    /// The Analysis program's (028) import of a protocol's measurement file as its import runners do it (issue 14, helper
-    /// imp028): 131's ImporterBase, the base of the runners the command line's and the protocol's imports go through,
+    /// The Analysis program's (028) import of a protocol's measurement file as its import runners do it:
+    /// 131's ImporterBase, the base of the runners the command line's and the protocol's imports go through,
     /// turns the protocol's import configuration into the import manager's configuration. The command line's
-    /// /import-raw, /calc and /export-report on a protocol made for it (issue 14, helper cli028b): the hub opens the
+    /// /import-raw, /calc and /export-report on a protocol made for it: the hub opens the
     /// protocol with its analysis plug-in, the command line's file is found for its measurements, the plug-in calculates
     /// and the runner stores the report the launch asks to export, as far as Mono loads the program's classes (README).
     /// </summary>

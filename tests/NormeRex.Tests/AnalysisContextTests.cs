@@ -18,7 +18,7 @@ using Xunit;
 
 namespace NormeRex.Tests
 {
-    // Issue 4 (helper eng): what 048's desktop container registers of the analysis: 072's DiskCurveLibrary (ICurveLibrary),
+    // What 048's desktop container registers of the analysis: 072's DiskCurveLibrary (ICurveLibrary),
     // 222's ProcessorDataFactory (IProcessorDataFactory) and AnalysisContextFactory (IAnalysisContextFactory).
     public class AnalysisContextTests : IDisposable
     {

@@ -20,7 +20,7 @@ namespace NormeRex.Tests
     using static NormeRex.Tests.AnswerFakes;
 
     /// <summary>
-    /// The Analysis program's (028) report export (issue 14, helper exs028): what the command line's
+    /// The Analysis program's (028) report export: what the command line's
     /// /export-report: and /export-all ask of the export (028's PackageLauncher, on the program's container with the
     /// launch parsed as the App registers it), and the export plug-ins the plug-in strategy runs (the container's
     /// ExportPluginManager and the proxy it runs them through in their own application domain). The strategies

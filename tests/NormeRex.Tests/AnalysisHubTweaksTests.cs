@@ -7,7 +7,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The run details the Analysis program's data hub keeps (issue 14, hub4a): the run's choice for each tweak combo of
+    /// The run details the Analysis program's data hub keeps: the run's choice for each tweak combo of
     /// the protocol and the run's assay and batch fields it gives the import methods as metadata, written in the run's
     /// user data and checked against AssayRunDetails.xsd as the model's schema check does.
     /// </summary>

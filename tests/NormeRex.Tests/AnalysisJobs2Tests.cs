@@ -20,7 +20,7 @@ namespace NormeRex.Tests
     using static NormeRex.Tests.AnswerFakes;
 
     /// <summary>
-    /// Jobs of the Analysis program (028, issue 14, helper jobs14b) on the data hub made as the command-line test makes
+    /// Jobs of the Analysis program (028) on the data hub made as the command-line test makes
     /// it (AnalysisCommandLineTests): the results named by the protocol's results naming settings with the macros of the
     /// opened protocol, and a curve saved to the library. Saving the results or the protocol writes an audit entry through
     /// the security client, whose interface names WPF's Window, and is not run here (README).

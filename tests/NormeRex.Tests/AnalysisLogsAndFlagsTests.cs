@@ -23,7 +23,7 @@ namespace NormeRex.Tests
     using static NormeRex.Tests.AnswerFakes;
 
     /// <summary>
-    /// Calculation logs of the Analysis program (028, issue 14, helper lgf028) on the data hub made as the command-line test
+    /// Calculation logs of the Analysis program (028) on the data hub made as the command-line test
     /// makes it (AnalysisJobs2Tests): the logs panel of the main window's "Logs" toggle (045's AnalysisLogsPanelViewModel, as
     /// AnalysisViewModel resolves it) on the program's calculation log service (022, in 048's container) and the hub as the
     /// package's content (IAssayContent), and the plug-ins the toggle is offered for. The hub's flag events are not run here:

@@ -25,7 +25,7 @@ namespace NormeRex.Tests
     using static NormeRex.Tests.AnswerFakes;
 
     /// <summary>
-    /// Jobs of the Analysis program (028, issue 14, helper qcp028) on the data hub made as the command-line test makes it
+    /// Jobs of the Analysis program (028) on the data hub made as the command-line test makes it
     /// (AnalysisCommandLineTests): the protocol's QC settings run after a calculation and their report goes into the
     /// results' report (CalculationRunner's quality control step, QualityControlReporter); the command line's /print
     /// after the calculation; the command line's protocol tweaks.

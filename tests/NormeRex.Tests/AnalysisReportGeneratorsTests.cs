@@ -37,7 +37,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// Issue 4 (gen068): what 068's MatrixTransformAnalysisProcessor reaches beyond its transforms: the protocol's
+    /// What 068's MatrixTransformAnalysisProcessor reaches beyond its transforms: the protocol's
     /// calculation-started script (080's CalculationStartedScript, created by 072's AnalysisDependencies, run by 153's script
     /// executor) and the report (068's ReportGeneratorFactory).
     /// </summary>

@@ -14,7 +14,7 @@ namespace NormeRex.Tests
     using static NormeRex.Tests.AnswerFakes;
 
     /// <summary>
-    /// The jobs the Analysis main window's ribbon and backstage start (issue 14, qca028): the Automation page's switch
+    /// The jobs the Analysis main window's ribbon and backstage start: the Automation page's switch
     /// and launch parameters, on the program's own gateway storing them in the opened protocol.
     /// </summary>
     public class AnalysisRibbonTests

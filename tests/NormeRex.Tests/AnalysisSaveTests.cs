@@ -21,7 +21,7 @@ namespace NormeRex.Tests
     using static NormeRex.Tests.AnswerFakes;
 
     /// <summary>
-    /// Jobs of the Analysis program (028, issue 14, helper sav028) on the data hub made as AnalysisJobs2Tests makes it:
+    /// Jobs of the Analysis program (028) on the data hub made as AnalysisJobs2Tests makes it:
     /// a protocol saved with the run details the hub builds for it (as the Protocol Wizard writes them) opened again, and
     /// the auto commands the Automation page stores marking the protocol as to be saved, and
     /// a results version that cannot be restored rolled back (the hub's version switch; the switch that succeeds applies

@@ -8,7 +8,7 @@ using Xunit;
 namespace NormeRex.Tests
 {
     /// <summary>
-    /// Issue 14 (helper sec028b): the doses the Analysis program's dose response curves editor (028's
+    /// The doses the Analysis program's dose response curves editor (028's
     /// DoseResponseCurvesEditor, a WPF screen) shows in its dose grid for a transform doing its doses by containers:
     /// 074's DRCSerializer lays the common doses out on the chosen sample types' groups and puts the saved uncommon
     /// doses back in their positions.

@@ -20,7 +20,7 @@ namespace NormeRex.Tests
     using static NormeRex.Tests.AnswerFakes;
 
     /// <summary>
-    /// Issue 14 (helper ed028): the Analysis program's protocol settings edits, each from where its screen hands the edit
+    /// The Analysis program's protocol settings edits, each from where its screen hands the edit
     /// to the data hub (the protocol opened as AnalysisJobs2Tests opens it). The screens' own view models do not run under
     /// Mono (README): the sample table's (SampleTableViewModel) editor is 053's SeriesTableEditor, a WPF control; the
     /// sample types' (CheckableSampleTypeViewModel) holds a WPF brush and SampleTypeSelectionViewModel audits through the

@@ -9,7 +9,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The logic beneath the Analysis program's views (issue 14, vw028): the automation commands panel, the protocol
+    /// The logic beneath the Analysis program's views: the automation commands panel, the protocol
     /// overview editor and the resource references lists.
     /// </summary>
     public class AnalysisViewsTests

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace NormeRex.Tests
 {
-    // Issues 4/14 (175): the assay builders the New Protocol Wizard packs a protocol's default run details with:
+    // The assay builders the New Protocol Wizard packs a protocol's default run details with:
     // AssayConfiguration (pad text and layout), TransformParametersBuilder (the transforms' table values),
     // AssayRunDetailsBuilder (the run record) and the sample table builders, read back through TableDataReader.
     public class AssayBuildersTests

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace NormeRex.Tests
 {
-    // Issue 6 (055): results package contents packed and unpacked by the package manager.
+    // Results package contents packed and unpacked by the package manager.
     public class AssayPackagesTests : IDisposable
     {
         private readonly string _root = Path.Combine(Path.GetTempPath(), "pkg-" + Guid.NewGuid().ToString("N"));

@@ -6,7 +6,7 @@ using Xunit;
 namespace NormeRex.Tests
 {
     /// <summary>
-    /// Issue 17: the assay plug-ins' report elements on the AssayRun results model (the plug-ins
+    /// The assay plug-ins' report elements on the AssayRun results model (the plug-ins
     /// themselves are not in yet, see README).
     /// </summary>
     public class AssayPlugInTests

@@ -10,7 +10,7 @@ using Xunit;
 namespace NormeRex.Tests
 {
     /// <summary>
-    /// The legacy instrument software's integration (issue 17): its COM interfaces as the parts declare them, one copy each.
+    /// The legacy instrument software's integration: its COM interfaces as the parts declare them, one copy each.
     /// </summary>
     public class AssayPlugInsTests
     {

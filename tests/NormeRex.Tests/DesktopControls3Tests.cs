@@ -8,7 +8,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The rules beneath the macros editor (issue 12): its view model, which the editor control (WPF, which Mono
+    /// The rules beneath the macros editor: its view model, which the editor control (WPF, which Mono
     /// cannot load) loads from the configuration and mirrors the typed expression into. The view model is internal,
     /// so the tests reach it by name.
     /// </summary>

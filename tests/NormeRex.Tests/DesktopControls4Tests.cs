@@ -16,7 +16,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// Desktop controls, part 2 (issue 13): the rack layout editor's editing (202's <c>RackLayoutEditorSession</c>, which
+    /// Desktop controls, part 2: the rack layout editor's editing (202's <c>RackLayoutEditorSession</c>, which
     /// the rack layout editor control drives and the layout dialog's <c>ShowRack</c> opens for the Layout Editor program
     /// and the wizard's layout step), the plate canvas's XYZ well heat map (161) and the Excel chart editor's writing of a chart's
     /// customization into the protocol (097). The control, its window and the

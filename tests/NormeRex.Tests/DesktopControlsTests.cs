@@ -7,7 +7,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The rules beneath the desktop controls (issue 12): the property editor's bound properties, which read and
+    /// The rules beneath the desktop controls: the property editor's bound properties, which read and
     /// write the edited XML document, and its include-condition evaluator. The property editor's classes are
     /// internal and its control is WPF (which Mono cannot load), so the tests reach its own classes by name.
     /// </summary>

@@ -28,7 +28,7 @@ namespace NormeRex.Tests
     using ILog = NormeRex.PlugIns.Logging.ILog;
 
     /// <summary>
-    /// The desktop programs' jobs beneath their screens (issue 15). Their Apps start on 048's NormeRexDesktopContainer,
+    /// The desktop programs' jobs beneath their screens. Their Apps start on 048's NormeRexDesktopContainer,
     /// whose WPF-bound services do not load under Mono: each test begins where the App goes on once its licence check
     /// has passed, with the registrations the App and that container make for the job.
     /// </summary>

@@ -25,7 +25,7 @@ namespace NormeRex.Tests
 
     /// <summary>
     /// Electronic signatures beneath 077's signing dialogs (the desktop container's IElectronicSignatures) and 146's
-    /// common resource references (issues 16 and 14). The operator is made without its constructor: it takes a
+    /// common resource references. The operator is made without its constructor: it takes a
     /// message box manager, whose members name WPF types, which Mono cannot load (not even as a fake); every rule
     /// tested here runs without a message box. Its lock, approval and authorship readers cannot run under Mono: their
     /// lambdas share a compiler-made class with the view-signatures window's row lambda, whose type is of that window.

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace NormeRex.Tests
 {
-    // Issue 4, third group: the expression evaluator of the transforms (166) over the formula engine stand-in (NCalc).
+    // The expression evaluator of the transforms (166) over the formula engine stand-in (NCalc).
     public class EngineEvaluatorTests
     {
         public EngineEvaluatorTests()

@@ -21,7 +21,7 @@ using PlugInFactory = NormeRex.Factory.PlugInFactory;
 namespace NormeRex.Tests
 {
     /// <summary>
-    /// Issue 8: the Cells and ParseCells import methods (057) and the Event import method (187), found by 131's
+    /// The Cells and ParseCells import methods (057) and the Event import method (187), found by 131's
     /// ImportMethodProvider in the ImportMethods folder of the installation: a worksheet's cells imported, a
     /// delimited text file parsed into cells, and the files and data the methods refuse.
     /// </summary>

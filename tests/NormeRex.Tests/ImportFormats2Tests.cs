@@ -15,7 +15,7 @@ using static NormeRex.Data.Layout.LayoutDetails;
 namespace NormeRex.Tests
 {
     /// <summary>
-    /// Issue 9 (third batch): Intelliflex MedianCount and All, Kaleido 4.0 and EnSight 3.0 files imported through the
+    /// Intelliflex MedianCount and All, Kaleido 4.0 and EnSight 3.0 files imported through the
     /// Custom method, which loads the format's method from a plug-in assembly in its Custom folder (one assembly a
     /// method, chosen by the import settings as the program does).
     /// </summary>

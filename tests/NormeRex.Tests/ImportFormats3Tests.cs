@@ -14,7 +14,7 @@ using static NormeRex.Data.Layout.LayoutDetails;
 namespace NormeRex.Tests
 {
     /// <summary>
-    /// Issue 9 (fourth batch): Dalsalix xPONENT (084) and EnSight 2.0 (091 with 251) files imported through the Custom
+    /// Dalsalix xPONENT (084) and EnSight 2.0 (091 with 251) files imported through the Custom
     /// method, which loads the format's method from a plug-in assembly in its Custom folder (one assembly a method,
     /// chosen by the import settings as the program does). The three Wizard2Xml methods (069, 119, 177) are imported in
     /// ImportFormatsTests.

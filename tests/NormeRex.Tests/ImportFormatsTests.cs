@@ -15,7 +15,7 @@ using static NormeRex.Data.Layout.LayoutDetails;
 namespace NormeRex.Tests
 {
     /// <summary>
-    /// Issue 9: instrument formats imported through the Custom import method, which loads each format's method from a
+    /// Instrument formats imported through the Custom import method, which loads each format's method from a
     /// plug-in assembly in its Custom folder (one assembly a method, chosen by the import settings as the program does).
     /// </summary>
     public class ImportFormatsTests : IDisposable

@@ -15,7 +15,7 @@ using static NormeRex.Data.Layout.LayoutDetails;
 namespace NormeRex.Tests
 {
     /// <summary>
-    /// Issue 8: the Custom import method finds the custom methods (Msd.txt, Msd.csv) in the Custom folder beside
+    /// The Custom import method finds the custom methods (Msd.txt, Msd.csv) in the Custom folder beside
     /// the library, as the program lays them out, and imports through the one that accepts the file.
     /// </summary>
     public class ImportMethodsTests : IDisposable

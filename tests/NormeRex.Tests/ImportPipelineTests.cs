@@ -15,7 +15,7 @@ using Xunit;
 namespace NormeRex.Tests
 {
     /// <summary>
-    /// Issue 8: the import methods found by 131's ImportMethodProvider in the ImportMethods folder of the installation
+    /// The import methods found by 131's ImportMethodProvider in the ImportMethods folder of the installation
     /// (211's MADLocations), and the admin data provider made by 211's factory.
     /// </summary>
     public class ImportPipelineTests : IDisposable

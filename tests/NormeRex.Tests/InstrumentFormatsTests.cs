@@ -15,7 +15,7 @@ using static NormeRex.Data.Layout.LayoutDetails;
 namespace NormeRex.Tests
 {
     /// <summary>
-    /// Issue 9 (second batch): instrument files imported through the Custom method, which finds the format's
+    /// Instrument files imported through the Custom method, which finds the format's
     /// method in the Custom folder (a plug-in assembly of the format's class, as the formats were shipped).
     /// </summary>
     public class InstrumentFormatsTests : IDisposable

@@ -17,7 +17,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// Audit of issue 11 (helper "aud2"): the jobs that had no test yet. 124's admin data provider gives 146's AdminData
+    /// 124's admin data provider gives 146's AdminData
     /// the data root and its folders; 198's PackageEditors (048's container registers them) start the Quick Protocol
     /// Editor and the Analysis Launcher with the quoted package path; 236's EnSight XML reader (the plug-in 235's
     /// MisNetManager loads for the legacy software) reads an endpoint export into the legacy readings, and 237's reader

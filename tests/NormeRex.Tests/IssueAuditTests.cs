@@ -20,7 +20,7 @@ using Xunit;
 namespace NormeRex.Tests
 {
     /// <summary>
-    /// Audit of issues 8, 12 and 13: the jobs that had no test yet. Issue 8: the desktop's assay data (211's AssayData,
+    /// The desktop's assay data (211's AssayData,
     /// registered by 048's container as IAssayData) resolving the data folders under the data root that the admin data
     /// provider (032's AssayDataProvider, made by 211's factory) keeps; a raw list file read by 163's raw importer
     /// (beneath the Direct method, 078, found by 131's ImportMethodProvider in the ImportMethods folder).

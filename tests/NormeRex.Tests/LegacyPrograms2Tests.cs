@@ -54,7 +54,7 @@ namespace NormeRex.Tests
     }
 
     /// <summary>
-    /// The legacy programs of issue 17: SecureFileOp (261: the secure delete and duplicate of the legacy software's files)
+    /// The legacy programs: SecureFileOp (261: the secure delete and duplicate of the legacy software's files)
     /// and SecurityManager (263: log in, then 264's user management console), started from their own Mains under Mono.
     /// Both make 233's MantaSecurityManager, which Mono cannot make (WPF), and SecureFileOp first reads the legacy
     /// software's preferences, whose COM class is not registered here (stubs/Manta.Interop): each start ends in its error

@@ -29,7 +29,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// Issue 4 (trg068): 072's MatrixTransform analysis plug-in as the Analysis program runs it: 028's AnalysisPlugInProxy
+    /// 072's MatrixTransform analysis plug-in as the Analysis program runs it: 028's AnalysisPlugInProxy
     /// creates it by assembly and class name through 182's plug-in factory, gives it the protocol and the run details file
     /// and a child of its container, and asks for its report; the plug-in reads the run (173's PluginsInputStorage), runs
     /// 068's processor in its per-run container (AnalysisDependencyContainer) and saves the results (173's saver).

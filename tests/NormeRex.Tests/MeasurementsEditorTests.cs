@@ -18,7 +18,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The logic beneath 190's measurements editor (MeasurementsEditor, issue 13; WPF, which Mono cannot load): its pad
+    /// The logic beneath 190's measurements editor (MeasurementsEditor; WPF, which Mono cannot load): its pad
     /// view's text in the decimal separator chosen in the editor (the culture override it sets around formatting and
     /// parsing), the size of the plate grid it draws the selected container's matrices in (074's layout grid), and the
     /// container IDs tab's list (190's ContainerCollection over the editor as its IContainerSelector; both internal, so the

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace NormeRex.Tests
 {
-    // Issue 4 (176): protocol and results files written and read back by NormeRex.Data.Persistence's serializer;
+    // Protocol and results files written and read back by NormeRex.Data.Persistence's serializer;
     // an older report file migrated on load by its XmlMigrator.
     public class PersistenceTests : IDisposable
     {

@@ -8,7 +8,7 @@ using Xunit;
 namespace NormeRex.Tests
 {
     /// <summary>
-    /// Issue 13/14 (helper prv028): the positions a transform editor's selected table row flashes on the Analysis
+    /// The positions a transform editor's selected table row flashes on the Analysis
     /// program's plate preview (028's previewer over 098's plate control and 161's canvas, WPF): the row's group where
     /// the table counts layout groups, the row's replicate in each group where it counts replicates.
     /// </summary>

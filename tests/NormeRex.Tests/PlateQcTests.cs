@@ -18,7 +18,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// Issues 6 and 4 (stor173): 040's plate QC plug-in (LiquidHandling), loaded as the analysis plug-in proxy loads the
+    /// 040's plate QC plug-in (LiquidHandling), loaded as the analysis plug-in proxy loads the
     /// protocol's plug-in (182's PlugInFactory, by assembly path and class name), given the protocol and the run details
     /// file and asked for its XML report (App.LayoutRendering.PlateQcReportBuilder over 173's PluginsInputStorage); and
     /// 173's storage mapping a run's table onto the protocol's analysis (TransformConfigurator) and its result saver.

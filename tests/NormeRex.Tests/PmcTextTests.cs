@@ -23,7 +23,7 @@ using Xunit;
 
 namespace NormeRex.Tests
 {
-    // Issue 4 (176): pad text (the plate reader's text pasted into the pad) parsed by PmcExtensions.Parse into PMC
+    // Pad text (the plate reader's text pasted into the pad) parsed by PmcExtensions.Parse into PMC
     // containers and formatted back by PmcExtensions.Format; the waiters that read pad text through it.
     public class PmcTextTests : IDisposable
     {

@@ -8,8 +8,8 @@ namespace NormeRex.Tests
 
     /// <summary>
     /// The fit parameters the protocol property editor's context (028's PropertyEditorExternalContext, built with the data
-    /// hub's switch) offers for a transform's fit method, as its GetFitParameters and transform output variables read them
-    /// (issue 14, helper pee028): 028's CurveFitParameters, from the fit method's name as the context formats the model's
+    /// hub's switch) offers for a transform's fit method, as its GetFitParameters and transform output variables read them:
+    /// 028's CurveFitParameters, from the fit method's name as the context formats the model's
     /// FitMethod.
     /// </summary>
     public class PropertyEditorContextTests

@@ -18,7 +18,7 @@ namespace NormeRex.Tests
 {
     using QualityControl = NormeRex.Data.Xml.QualityControl;
 
-    // Issue 14 (qc): the QC settings (*.qc.xml), the results files they name, and the QC analysis (024) of results
+    // The QC settings (*.qc.xml), the results files they name, and the QC analysis (024) of results
     // reports as the Analysis program's reporter runs it (172's current results measurement, 024's rules and tables).
     public class QualityControlTests : IDisposable
     {

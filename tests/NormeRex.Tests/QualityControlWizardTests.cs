@@ -19,7 +19,7 @@ namespace NormeRex.Tests
 {
     using QualityControl = NormeRex.Data.Xml.QualityControl;
 
-    // Issue 14 (qc): 054's QC wizard beneath its screens: the QC settings it starts from (its data source), the
+    // 054's QC wizard beneath its screens: the QC settings it starts from (its data source), the
     // observation it produces, and 172's macros replacer that expands the settings before the QC report runs.
     public class QualityControlWizardTests
     {

@@ -15,7 +15,7 @@ using Xunit;
 
 namespace NormeRex.Tests
 {
-    // Issue 6 (rep): the desktop's report export (148): a saved report exported through an XSL transformation (Reporting's
+    // The desktop's report export (148): a saved report exported through an XSL transformation (Reporting's
     // XslTransformExport runs 148's XsltExporter, internal, reached here by its name), and the export configuration's rules;
     // the Pristima export method (192) writing its results file from a calculated analysis; the QC analysis' CUSUM chart (024).
     public class ReportPartsTests : IDisposable

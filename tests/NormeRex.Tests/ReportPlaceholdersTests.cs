@@ -19,7 +19,7 @@ using Xunit;
 
 namespace NormeRex.Tests
 {
-    // Issue 14 (helper rpr028): the QC report's placeholders (028's ReportPlaceholdersReplacer, which the QC reporter runs
+    // The QC report's placeholders (028's ReportPlaceholdersReplacer, which the QC reporter runs
     // on the latest results version) filled from the saved evaluation results, on 222's processor data and analysis
     // context, the conditions checked by 068's ConditionValidator.
     public class ReportPlaceholdersTests : IDisposable

@@ -20,7 +20,7 @@ namespace NormeRex.Tests
     using Layout = NormeRex.Data.Layout.LayoutDetails.Layout;
 
     /// <summary>
-    /// Issue 12: the sample table columns editor (112) beneath its popup (104), which loads the custom columns stored
+    /// The sample table columns editor (112) beneath its popup (104), which loads the custom columns stored
     /// in a transform's setting, reports their summary and validity to the property editor and writes them back; and
     /// the user layout selector's item settings (086), whose equality decides whether the selector redraws its items.
     /// The editor's model is internal and its control WPF (which Mono cannot load), so the model is made by name and

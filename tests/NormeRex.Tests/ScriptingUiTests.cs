@@ -51,7 +51,7 @@ namespace NormeRex.Tests
     }
 
     /// <summary>
-    /// Issue 6: the report XML of an analysis built from its report data (table data) by the report converter the
+    /// The report XML of an analysis built from its report data (table data) by the report converter the
     /// engine's report generators are given (IReportConverter; 096's converters, see README on 038).
     /// </summary>
     public class ReportBuildersTests

@@ -17,7 +17,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The jobs of two security programs beneath their screens (issue 16): the Configuration Summary's content (158, its
+    /// The jobs of two security programs beneath their screens: the Configuration Summary's content (158, its
     /// App's container: 048's NormeRexDesktopContainer with 020's RegisterSecurityTypes) and the Security Backup's
     /// export and archive (168, its DesktopContainer and ConfigurationBackupService, internal to its exe). The product's
     /// registry settings (073's Registry) cannot be made here (README), so the configuration and the registry settings

@@ -19,7 +19,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The Security Setup Wizard (200) beneath its screens (issue 16): its "/disable" command line (CommandLineConfigurator
+    /// The Security Setup Wizard (200) beneath its screens: its "/disable" command line (CommandLineConfigurator
     /// over 020's Configurator, resolved from the wizard's container: 048's NormeRexDesktopContainer with 020's
     /// RegisterSecurityTypes) and the manager folder's configurator beneath it, on a temporary manager folder. The product's
     /// registry settings (073's Registry) cannot be made here, and the Windows accounts and the folders' access rules are

@@ -14,7 +14,7 @@ using Xunit;
 namespace NormeRex.Tests
 {
     /// <summary>
-    /// The Excel import steps (047) and the workbook helper (146) beneath the SpreadsheetGear view (issues 13, 14):
+    /// The Excel import steps (047) and the workbook helper (146) beneath the SpreadsheetGear view:
     /// the logic that runs without WPF.
     /// </summary>
     public class SpreadsheetWorkbookStepsTests

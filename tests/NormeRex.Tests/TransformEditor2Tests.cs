@@ -17,7 +17,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// Issue 13 (ed043b): the model's XSD schemas (096, embedded as NormeRex.Data.XSD.*): the transform editor's data hub
+    /// The model's XSD schemas (096, embedded as NormeRex.Data.XSD.*): the transform editor's data hub
     /// loads a protocol's configuration through them, and a report XML item (068's parser) is checked against them.
     /// </summary>
     public class TransformEditor2Tests

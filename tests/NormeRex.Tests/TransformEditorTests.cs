@@ -16,7 +16,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The logic beneath the MatrixTransform editor control (043, issue 13): the array edits it makes on the protocol's
+    /// The logic beneath the MatrixTransform editor control (043): the array edits it makes on the protocol's
     /// MatrixTransform model, the XML fragments its property editors hold, and the percentage transform's reference
     /// labels. Its screens are WPF (which Mono cannot load); the array edits are internal, so the tests reach them by name.
     /// </summary>

@@ -14,7 +14,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The resources the Analysis program's jobs load (issue 14, res047): the New Protocol Wizard's data type
+    /// The resources the Analysis program's jobs load: the New Protocol Wizard's data type
     /// configuration step edits each matrix in a property editor whose bindings are 047's embedded Matrix.bindings.xml.
     /// </summary>
     public class WizardResourcesTests

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace NormeRex.Tests
 {
-    // Issue 6, part 270: the report XML to workbook conversion. XmlToExcelManager.Convert validates the file against two
+    // The report XML to workbook conversion. XmlToExcelManager.Convert validates the file against two
     // embedded schemas and the exporter reads its texts from an encoded resource, none of which is in the repository; so
     // these tests run the element renderers the loader and the exporter call for each report element (through their
     // InstanceRegistry), on a worksheet of the workbook stand-in, and read the saved .xlsx back.

@@ -7,7 +7,7 @@ using NormeRex.Desktop.Analysis.Helpers;
 namespace ImportWizard
 {
     /// <summary>
-    /// The members of the view model that its pieces call and none declares (issue 14): the starts
+    /// The members of the view model that its pieces call and none declares: the starts
     /// of the state machines written in AnalysisViewModel.8.cs, and what the main window asks of it.
     /// </summary>
     internal sealed partial class AnalysisViewModel : ViewModelBase, NormeRex.PlugIns.IObserver<ICustomNames>, IDisposable

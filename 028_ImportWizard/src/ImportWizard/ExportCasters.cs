@@ -8,7 +8,7 @@ namespace ImportWizard
     using NormeRex.PlugIns.Interfaces.Desktop;
     using NormeRex.ReportXmlConversion;
 
-    // Issue 14 (imp028): the conversions and casts that the export strategies, the export plug-in proxy and its
+    // The conversions and casts that the export strategies, the export plug-in proxy and its
     // manager call by these names, written from their calls (they stood nowhere).
 
     /// <summary>

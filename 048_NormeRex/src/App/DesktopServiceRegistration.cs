@@ -49,7 +49,7 @@ namespace App
 			container.RegisterSingleton<ApplicationContextFactory>();
 			container.RegisterFactory<IApplicationContext, ApplicationContextFactory>( factory => factory.Create(), FactoryLifetimes.Hierarchy );
 			container.RegisterSingleton<ISecurityManagerClient, SecurityManagerClient>();
-			// The client's parts the signatures operator and the import manager take (issue 14: nothing registered them).
+			// The client's parts the signatures operator and the import manager take (nothing registered them).
 			container.RegisterSingleton<IAuthorizedOperations, ISecurityManagerClient>();
 			container.RegisterSingleton<ISignaturesSettings, ISecurityManagerClient>();
 			container.RegisterSingleton<IAuthenticatedAccount, ISecurityManagerClient>();

@@ -13,7 +13,7 @@ namespace NormeRex.PlugIns.Interfaces
 		Nivo,
 		[Description("SHA256 Hash")]
 		SHA256,
-		// The Setup Wizard's methods (200's CertificationMethodStep and ImportFolderStep; issue 16)
+		// The Setup Wizard's methods (200's CertificationMethodStep and ImportFolderStep)
 		None,
 		Verified,
 		Checksum,

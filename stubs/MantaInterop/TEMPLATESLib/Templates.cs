@@ -145,7 +145,7 @@ namespace TEMPLATESLib
             }
         }
 
-        // Members 051's Manta2 automation calls (issue 17)
+        // Members 051's Manta2 automation calls
         private readonly List<Tuple<int, int>> sampleIdGroups = new List<Tuple<int, int>>();
 
         /// <summary>
@@ -302,7 +302,7 @@ namespace TEMPLATESLib
             return wells[lWellIndex - 1].WellGroup;
         }
 
-        // Members 051's Manta2 automation calls (issue 17)
+        // Members 051's Manta2 automation calls
 
         /// <summary>
         /// The template the layout belongs to (set when it is added to the template's layouts).
@@ -398,7 +398,7 @@ namespace TEMPLATESLib
     /// </summary>
     public class WellTypesManager
     {
-        // Members 051's Manta2 automation calls (issue 17)
+        // Members 051's Manta2 automation calls
         private readonly WellTypes wellTypes = new WellTypes();
 
         public WellTypes WellTypes

@@ -12,7 +12,7 @@ using static NormeRex.Data.Layout.LayoutDetails;
 namespace NormeRex.Analysis.Core
 {
     /// <summary>
-    /// Written (issue 14, rpr028): the replicate and per-sample checks <see cref="CheckCondition(ITableCondition, string, int, int)"/>
+    /// Written: the replicate and per-sample checks <see cref="CheckCondition(ITableCondition, string, int, int)"/>
     /// calls, made as the older table generator (MatrixTransform/Analysis/Generators/TableGenerators.cs) makes its
     /// group and position checks, on the validator's evaluator. Every sample that fails is listed in the row's
     /// failed samples, which <see cref="GetRow"/> reports as a fail.

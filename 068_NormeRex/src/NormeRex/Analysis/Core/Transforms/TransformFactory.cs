@@ -113,7 +113,7 @@ namespace NormeRex.Analysis.Core.Transforms
                     transform = new ClusterAnalysis(transformSettings, Context);
                     break;
 
-                // Not built: GroupStatTransform stands nowhere (issue 4, tf; README row for 068 Core).
+                // Not built: GroupStatTransform stands nowhere (README row for 068 Core).
 #if GROUP_STAT_TRANSFORM
                 case ClassName.GroupCount:
                     // The group statistics also share one class and differ only in the
@@ -167,7 +167,7 @@ namespace NormeRex.Analysis.Core.Transforms
                     transform = new StandardCurveFit(transformSettings, Context);
                     break;
 
-                // Not built: StandardCurveFitFromLibraryTransform is Charting's, out (issue 4, tf; README row for 068 Core).
+                // Not built: StandardCurveFitFromLibraryTransform is Charting's, out (README row for 068 Core).
 #if STANDARD_CURVE_FROM_LIBRARY
                 case ClassName.StandardCurveFromLibrary:
                     transform = new StandardCurveFitFromLibraryTransform(transformSettings, Context);
@@ -198,7 +198,7 @@ namespace NormeRex.Analysis.Core.Transforms
                     transform = new ExpressionBySampleReplicates(transformSettings, Context);
                     break;
 
-                // Not built: the XY transforms are Charting's and Core's XYInputTransforms, out (issue 4, tf; README row for 068 Core).
+                // Not built: the XY transforms are Charting's and Core's XYInputTransforms, out (README row for 068 Core).
 #if XY_INPUT_TRANSFORMS
                 case ClassName.XYOutlierRemovalTransform:
                     transform = new OutlierRemovalTransform(transformSettings, Context);

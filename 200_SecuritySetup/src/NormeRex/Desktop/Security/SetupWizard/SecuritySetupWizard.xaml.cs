@@ -5,7 +5,7 @@ using NormeRex.PlugIns.Desktop;
 namespace NormeRex.Desktop.Security.SetupWizard
 {
     /// <summary>
-    /// The wizard's window (written for SetupWindowFactory and the container, issue 16): it shows the wizard view model
+    /// The wizard's window (written for SetupWindowFactory and the container): it shows the wizard view model
     /// given as its DataContext and closes when the wizard does.
     /// </summary>
     public partial class SecuritySetupWizard : Window, IMainWindow
