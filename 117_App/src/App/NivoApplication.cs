@@ -27,14 +27,14 @@ namespace App {
 
         #region Event Handlers
         private void App_OnStartup(object sender, StartupEventArgs e) {
-            NormeRexDesktopContainer c = new NormeRexDesktopContainer();
+            var c = Container;
             c.RegisterSingleton<MainWindow2>();
 
             string nivoPagesZipURL =
                 "https://files.example/temp/Nivo/202/main.html";
 
-            // Settings and pages go into the field container, while the window, session and view
-            // model go into the local container c.
+            // Settings, pages, the window, the session and the view model go into the one container,
+            // from which the view model resolves the session.
             Container.RegisterInstance(GetSettings(e.Args));
             Container.RegisterInstance<INivoPages>(new NivoPages(nivoPagesZipURL));
             c.RegisterSingleton<Session>();

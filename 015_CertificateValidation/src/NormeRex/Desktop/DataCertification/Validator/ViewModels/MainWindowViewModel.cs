@@ -71,8 +71,8 @@ namespace NormeRex.Desktop.DataCertification.Validator.ViewModels
         }
 
         /// <summary>
-        /// This is the log's live observable collection, so messages added during validation appear
-        /// without a property change.
+        /// The log's messages; the view shows them as one text, so a change is raised whenever the
+        /// log is cleared or filled.
         /// </summary>
         public IEnumerable<string> ValidationOutput => DataCertificationLogger.Messages;
 
@@ -112,6 +112,7 @@ namespace NormeRex.Desktop.DataCertification.Validator.ViewModels
             // the new outcome.
             IsValidated = true;
             IsValid = certificationResult.IsValid;
+            RaisePropertyChanged(nameof(ValidationOutput));
         }
 
         private void OnBrowse()
@@ -137,6 +138,7 @@ namespace NormeRex.Desktop.DataCertification.Validator.ViewModels
         {
             IsValidated = false;
             DataCertificationLogger.Clear();
+            RaisePropertyChanged(nameof(ValidationOutput));
         }
 
         /// <summary>
