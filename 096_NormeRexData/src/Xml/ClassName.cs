@@ -209,15 +209,5 @@ namespace NormeRex.Data.Xml
 		/// Curve Overlay
 		/// </summary>
 		CurveOverlay,
-
-		/// <summary>
-		/// Quick protocol (QP) transform
-		/// </summary>
-		QP,
-
-		/// <summary>
-		/// X regression
-		/// </summary>
-		XRegression,
 	}
 }

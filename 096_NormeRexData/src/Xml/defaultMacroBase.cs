@@ -11,9 +11,9 @@ namespace NormeRex.Data.Xml
         public static class classes
         {
             /// <summary>
-            /// The X regression transform class.
+            /// The X regression transform class: the standard curve fit.
             /// </summary>
-            public const ClassName XRegression = ClassName.XRegression;
+            public const ClassName XRegression = ClassName.StandardCurveFit;
         }
     }
 }

@@ -444,6 +444,15 @@ namespace NormeRex.Desktop.Explorer.Views
             }
         }
 
+		/// <summary>
+		/// Opens the backstage's licence page, where the licence is activated, deactivated, updated
+		/// or upgraded.
+		/// </summary>
+		private void LicenseRibbonButton_OnClick(object sender, RoutedEventArgs e)
+		{
+			licenseTabItem.IsSelected = true;
+		}
+
 		private void HelpChmRibbonButton_OnClick(object sender, RoutedEventArgs e)
 		{
 			ContextHelp.ShowTopic(string.Empty, this);

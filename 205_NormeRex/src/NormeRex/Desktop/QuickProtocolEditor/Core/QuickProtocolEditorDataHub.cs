@@ -488,7 +488,7 @@ namespace NormeRex.Desktop.QuickProtocolEditor.Core
         {
             var mtaConfig = GetMtaConfig();
             
-            // A protocol is editable when it has an XRegression transform or at least one macro.
+            // A protocol is editable when it has a standard curve fit transform or at least one macro.
             return
                 (mtaConfig?.Transforms?.Transform?.Any(t => t.ClassName == defaultMacroBase.classes.XRegression) == true) ||
                 (mtaConfig?.Macros?.Any()) == true;

@@ -105,10 +105,10 @@ namespace NormeRex.Desktop.QuickProtocolEditor.Helpers
             for (int i = 0; i < mtaConfig.Transforms.Transform.Length; i++)
             {
                 Transform transform = mtaConfig.Transforms.Transform[i];
-                if (transform.ClassName == ClassName.QP)
+                if (transform.ClassName == ClassName.StandardCurveFit)
                 {
-                    // Keys are one-based positions among all transforms, not only QP ones. If only
-                    // the second transform is QP, the result is {2: transform}.
+                    // Keys are one-based positions among all transforms, not only standard curve
+                    // fits. If only the second transform is one, the result is {2: transform}.
                     stdCurves.Add(i + 1, transform);
                 }
             }

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using NormeRex.Desktop.QuickProtocolEditor.ViewModels;
@@ -14,7 +15,12 @@ namespace NormeRex.Desktop.QuickProtocolEditor.Views
         public MainWindow()
         {
             InitializeComponent();
-            DataContextChanged += (sender, args) => ShowConcentrations();
+            DataContextChanged += (sender, args) =>
+            {
+                if (args.OldValue is MainViewModel old) old.PropertyChanged -= OnViewModelPropertyChanged;
+                if (ViewModel != null) ViewModel.PropertyChanged += OnViewModelPropertyChanged;
+                ShowConcentrations();
+            };
         }
 
         private MainViewModel ViewModel => DataContext as MainViewModel;
@@ -22,6 +28,14 @@ namespace NormeRex.Desktop.QuickProtocolEditor.Views
         private void ShowConcentrations()
         {
             ConcentrationsBox.Text = string.Join(Environment.NewLine, ViewModel?.RightColumnData ?? Enumerable.Empty<string>());
+        }
+
+        /// <summary>
+        /// Another transform picked brings its own concentrations into the box.
+        /// </summary>
+        private void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(MainViewModel.SelectedScfTransform)) ShowConcentrations();
         }
 
         private void OnConcentrationsLostFocus(object sender, RoutedEventArgs e)
