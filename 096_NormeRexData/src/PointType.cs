@@ -19,5 +19,34 @@ namespace NormeRex.Data
         /// Represents uninitialized point, not used in calculation, neither contains any data.
         /// </summary>
         Unused = 2,
+
+        // The roles of the points of a transform's chart series (the series are named after them).
+        Normal,
+        Excluded,
+        Primary,
+        Secondary,
+        Unfit,
+        Mean,
+        Fitted,
+        Data,
+        Regression,
+        Extrapolation,
+        InputAll,
+        InputIncluded,
+        Output,
+        Highlight,
+        Positions,
+        SampleGroup,
+        UsedPoints,
+        CalculationApplied,
+        Fit,
+        OutputReduction,
+        OutputInputChartDataForReductionFunction,
+        CopyFit,
+        Y,
+        Copy,
+        Line,
+        Candidate,
+        Rejected,
     }
 }

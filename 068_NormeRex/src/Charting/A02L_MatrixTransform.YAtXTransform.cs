@@ -14,7 +14,7 @@ namespace Charting
     /// </summary>
     internal sealed class YAtXCursorTransform : XYReductionTransform2<TransformSettingsXYReductionYAtX>
     {
-        private TransformSettingsXYReductionYAtXCursorType CursorType { get; set; }
+        private MatrixTransformAnalysisTransformsTransformSettingsXYReductionYAtXCursorType CursorType { get; set; }
 
         public YAtXCursorTransform(Transform transform, ITransformContext context)
             : base(transform, context)
@@ -47,7 +47,7 @@ namespace Charting
                 // bracketed the cursor.
                 if (point.X == nullableX.Value)
                 {
-                    CurrentLog.Write(string.Format("The data point ({0}, {1}) falls exactly on the X cursor position({2})", point.X, point.Y, nullableX.Value), CalculationLogLevel.Info);
+                    CurrentLog.Write(string.Format("The data point ({0}, {1}) falls exactly on the X cursor position({2})", point.X, point.Y, nullableX.Value), CalculationLogLevel.Detailed);
                     SetInterpolation(inputs.AllDataPoints, inputs.UsedPoints, inputs.UnusedPoints, point, cursor, fieldIndex);
                     CreateLogForXYPoint(cursor, nullableX.Value, inputs.UnflaggedPoints[i].Y);
                     return inputs.UnflaggedPoints[i].Y;
@@ -93,7 +93,7 @@ namespace Charting
             CreateLogForXYPoint(cursor, nullableX.Value, y);
             CurrentLog.Write(string.Format("The cursor X {0} falls between the data points ({1}, {2}) and " + "({3}, {4}), the interpolated Y = {5}",
                 nullableX.Value, point1.X, point1.Y, point2.X, point2.Y, y),
-                CalculationLogLevel.Info);
+                CalculationLogLevel.Detailed);
             return y;
         }
 
@@ -131,14 +131,14 @@ namespace Charting
             {
                 // Relative to the first measured point, flagged or not. Example: cursor 5 with
                 // first X 2 gives X = 7.
-                case TransformSettingsXYReductionYAtXCursorType.FirstPosition:
-                    CurrentLog.Write(string.Format("Cursor = {0}, Offset = {1}, X = {2}", exoressionDbouleValue, firstPoint.X, exoressionDbouleValue + firstPoint.X), CalculationLogLevel.Info);
+                case MatrixTransformAnalysisTransformsTransformSettingsXYReductionYAtXCursorType.RelativeFromFirstMeasured:
+                    CurrentLog.Write(string.Format("Cursor = {0}, Offset = {1}, X = {2}", exoressionDbouleValue, firstPoint.X, exoressionDbouleValue + firstPoint.X), CalculationLogLevel.Detailed);
                     return exoressionDbouleValue + firstPoint.X;
 
                 // Relative to the first unflagged point, which can lie later than the first
                 // measured one.
-                case TransformSettingsXYReductionYAtXCursorType.FirstPositionInRange:
-                    CurrentLog.Write(string.Format("Cursor = {0}, Offset = {1}, X = {2}", exoressionDbouleValue, unflaggedPoints.First().X, exoressionDbouleValue + unflaggedPoints.First().X), CalculationLogLevel.Info);
+                case MatrixTransformAnalysisTransformsTransformSettingsXYReductionYAtXCursorType.RelativeFromFirstInRange:
+                    CurrentLog.Write(string.Format("Cursor = {0}, Offset = {1}, X = {2}", exoressionDbouleValue, unflaggedPoints.First().X, exoressionDbouleValue + unflaggedPoints.First().X), CalculationLogLevel.Detailed);
                     return exoressionDbouleValue + unflaggedPoints.First().X;
                 // Absolute and any other value use the expression result unchanged.
                 default:
@@ -160,12 +160,12 @@ namespace Charting
             return true;
         }
 
-        private TransformSettingsXYReductionYAtXCursorType GetCursorType()
+        private MatrixTransformAnalysisTransformsTransformSettingsXYReductionYAtXCursorType GetCursorType()
         {
             if (!TransformSettings.CursorTypeSpecified)
             {
                 //Default to "Absolute"
-                return TransformSettingsXYReductionYAtXCursorType.Absolute;
+                return MatrixTransformAnalysisTransformsTransformSettingsXYReductionYAtXCursorType.Absolute;
             }
 
             return TransformSettings.CursorType;
@@ -207,9 +207,9 @@ namespace Charting
         {
             switch (CursorType)
             {
-                case TransformSettingsXYReductionYAtXCursorType.FirstPosition:
+                case MatrixTransformAnalysisTransformsTransformSettingsXYReductionYAtXCursorType.RelativeFromFirstMeasured:
                     return "Relative From First Measured";
-                case TransformSettingsXYReductionYAtXCursorType.FirstPositionInRange:
+                case MatrixTransformAnalysisTransformsTransformSettingsXYReductionYAtXCursorType.RelativeFromFirstInRange:
                     return "Relative From First In Range";
                 default:
                     // Types other than the two relative ones show their enum name, such as

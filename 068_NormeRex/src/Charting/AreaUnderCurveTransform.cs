@@ -10,7 +10,7 @@ using NormeRex.PlugIns.CalculationLogging;
 // ReSharper disable once CheckNamespace
 namespace Charting
 {
-    internal sealed class AreaUnderCurveTransform : XYReductionTransform2<TransformSettingsXYReductionAreaUnderCurve>
+    internal sealed class AreaUnderCurveTransform : XYReductionTransform2<MatrixTransformAnalysisTransformsTransformSettingsXYReductionAreaUnderCurve>
     {
         public AreaUnderCurveTransform(Transform transformDetails, ITransformContext transformContext) : base(transformDetails, transformContext) {}
 
@@ -18,7 +18,7 @@ namespace Charting
         /// <summary>
         /// If no method is set in the settings, the trapezium sum is used.
         /// </summary>
-        private AreaUnderCurveMethod Method => TransformSettings.MethodSpecified ? TransformSettings.Method : AreaUnderCurveMethod.MethodAreasOfConnectingTrapezia;
+        private AreaUnderCurveMethod Method => TransformSettings.MethodSpecified ? TransformSettings.Method : AreaUnderCurveMethod.Trapezia;
 
         protected override double? CalculateArea(DataPointPartition xyDataPoints, string positionId)
         {
@@ -37,12 +37,12 @@ namespace Charting
         {
             switch (method)
             {
-                case AreaUnderCurveMethod.MethodAreasOfConnectingTrapezia:
+                case AreaUnderCurveMethod.Trapezia:
                     // Each neighbouring pair adds one trapezium, so one point gives 0 and no
                     // points makes Range throw on a count of -1. Points are summed in list order,
                     // so an X that goes down adds a negative width.
                     return Enumerable.Range(1, xyDataPoints.Count - 1).Sum(_ => TrapezoidArea(xyDataPoints[_ - 1], xyDataPoints[_]));
-                case AreaUnderCurveMethod.MethodPoint:
+                case AreaUnderCurveMethod.Sum:
                     return xyDataPoints.Sum(_ => _.Y);       //  Only the (previous smoothed) Y values.
             }
             // Any other method value gives 0 rather than an error.
@@ -60,8 +60,8 @@ namespace Charting
         private void LogCalibrationWriteText(
                 IReadOnlyList<XYDataPoint> rangeAllDataPoints, IReadOnlyList<XYDataPoint> rangeUnusedDataPoints, double? result, string positionId, int sampleIndex)
         {
-            AddFlaggableSeries(rangeAllDataPoints, positionId, LayoutPointId.Sample, sampleIndex, InputMatrix.ZIndex);
-            AddFlaggableSeries(rangeUnusedDataPoints, positionId, LayoutPointId.Blank, sampleIndex, InputMatrix.ZIndex);
+            AddFlaggableSeries(rangeAllDataPoints, positionId, PointType.Candidate, sampleIndex, InputMatrix.ZIndex);
+            AddFlaggableSeries(rangeUnusedDataPoints, positionId, PointType.Rejected, sampleIndex, InputMatrix.ZIndex);
 
             // A null result draws no text, only the series and range limits.
             if (result.HasValue)
@@ -85,7 +85,7 @@ namespace Charting
         /// This label must match the switch in CalcAreaUnderCurve, because it is used on both the
         /// chart and the analysis control.
         /// </summary>
-        private string CalculationFunctionText => $@"Sum of {(Method == AreaUnderCurveMethod.MethodAreasOfConnectingTrapezia ? @"trapezia areas" : @"Y values")}";
+        private string CalculationFunctionText => $@"Sum of {(Method == AreaUnderCurveMethod.Trapezia ? @"trapezia areas" : @"Y values")}";
         #endregion
     }
 }

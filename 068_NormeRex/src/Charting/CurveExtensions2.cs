@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using NormeRex.Data.Xml;
-using NormeRex.CurveFits.Data.CurveFitData;
+using static NormeRex.CurveFits.Data.CurveFitData;
 using Curve = NormeRex.Data.Xml.Curve;
 
 namespace Charting

@@ -54,7 +54,7 @@ namespace Charting
             // Each item is offered to every column in turn, so columns grow in step, one entry per
             // item, in the order GetItems yields them.
             foreach (var curCalculationInput in GetItems())
-                fitTableColumns.ForEach(tableColumn => tableColumn.Add(curCalculationInput));
+                Array.ForEach(fitTableColumns, tableColumn => tableColumn.Add(curCalculationInput));
 
             return CreateCurveFitTable(id, fitTableColumns);
         }

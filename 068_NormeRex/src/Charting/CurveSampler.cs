@@ -134,13 +134,13 @@ namespace Charting
         private int GetResolution(CurveFitBase curveFit)
         {
             int resolution;
-            if (CubicSplineCast.AsCubicSpline(curveFit) != null || curveFit is PointToPoint)
+            if (curveFit is NormeRex.CurveFits.Fits.CubicSpline.CubicSpline || curveFit is PointToPoint)
             {
                 // Spline and point-to-point curves get at least one sample per transformed data
                 // point, so 250 points give 250 samples.
                 resolution = Math.Max(DefaultResolution, curveFit.DataTransformed.Count);
             }
-            else if (LinearFitCast.AsLinearFit(curveFit) != null && !this.IsXLogarithmic && !this.IsYLogarithmic && curveFit.XTransform == LogTransform.LogType.None && curveFit.YTransform == LogTransform.LogType.None)
+            else if (curveFit is LinearRegression && !this.IsXLogarithmic && !this.IsYLogarithmic && curveFit.XTransform == LogTransform.LogType.None && curveFit.YTransform == LogTransform.LogType.None)
             {
                 // An untransformed straight line on linear axes is fully drawn by its two end
                 // points.

@@ -69,7 +69,7 @@ namespace Charting
 
         private ClassName TransformType
         {
-            get { return Curve.TransformSettings.TransformType ?? ClassName.Unknown; }
+            get { return Curve.TransformSettings.TransformType ?? ClassName.StandardCurveFit; }
         }
 
         private string TransformName
@@ -123,9 +123,9 @@ namespace Charting
 
         private IEnumerable<CurveFitData.CurveFitDataPoint> GetCurveFitDataPoints()
         {
-            // With a fit-to-standard mode set, averaged points are preferred; a null result falls
+            // Unless the replicates are asked for, averaged points are preferred; a null result falls
             // back to the individual points.
-            var standardSamplesData = this.Curve.TransformSettings.FitToStandard != CurveTransformSettingsFitToStandard.Unknown
+            var standardSamplesData = this.Curve.TransformSettings.FitToStandard != CurveTransformSettingsFitToStandard.Replicates
                 ? this.Curve.ToAverageCurveFitPoints() ?? this.Curve.ToCurveFitPoints()
                 : this.Curve.ToCurveFitPoints();
             // The check rejects an empty set only; a single point passes here.
@@ -148,25 +148,25 @@ namespace Charting
             // 1.0.
             if (!this.Curve.TransformSettings.WeightInfinityResolutionSpecified)
             {
-                return new Weights(this.Curve.TransformSettings.FactoryWeightMethod, InfinityWeightResolution.AssignOne, 1.0);
+                return new Weights(this.Curve.TransformSettings.FactoryWeightMethod, InfinityWeightResolution.None, 1.0);
             }
             else
             {
                 InfinityWeightResolution infinityWeightResolution =
-                    this.Curve.TransformSettings.WeightInfinityResolution == CurveTransformSettingsWeightInfinityResolution.AssignOne
-                    ? InfinityWeightResolution.AssignOne
-                    : InfinityWeightResolution.Replace;
+                    this.Curve.TransformSettings.WeightInfinityResolution == CurveTransformSettingsWeightInfinityResolution.Ignore
+                    ? InfinityWeightResolution.None
+                    : InfinityWeightResolution.MaxFiniteMultipliedByFactor;
 
                 // Replace is used only when its max factor is also specified; otherwise this falls
                 // through to the AssignOne default below.
-                if (infinityWeightResolution == InfinityWeightResolution.Replace)
+                if (infinityWeightResolution == InfinityWeightResolution.MaxFiniteMultipliedByFactor)
                 {
                     if (this.Curve.TransformSettings.WeightInfinityReplacementFiniteMaxFactorSpecified)
                     {
                         return new Weights(this.Curve.TransformSettings.FactoryWeightMethod, infinityWeightResolution, this.Curve.TransformSettings.WeightInfinityReplacementFiniteMaxFactor);
                     }
                 }
-                return new Weights(this.Curve.TransformSettings.FactoryWeightMethod, InfinityWeightResolution.AssignOne, 1.0);
+                return new Weights(this.Curve.TransformSettings.FactoryWeightMethod, InfinityWeightResolution.None, 1.0);
             }
         }
     }

@@ -153,17 +153,17 @@ namespace Charting
                         .Write($"Input '{InputMatrices[0].Name}' point {pointIndex + 1} with value y = {dataPoint.Y}, " +
                                $"Input '{InputMatrices[1].Name}' point {pointIndex + 1} with value y = {dataPoint2.Y}, " +
                                $"calculated '{Expression}' = {(string.IsNullOrEmpty(calculatedValue) ? value : (object)calculatedValue)}",
-                               CalculationLogLevel.Information);
+                               CalculationLogLevel.Detailed);
                 }
                 else
                 {
                     // A failed calculation flags the point in the output instead of writing a
                     // value.
                     output.FlagKineticPoint(index, pointIndex);
-                    CurrentLog.Write($"Point {pointIndex + 1} is flagged. {calculatedValue}", CalculationLogLevel.WarningVerbose);
+                    CurrentLog.Write($"Point {pointIndex + 1} is flagged. {calculatedValue}", CalculationLogLevel.Detailed);
                 }
             }
-            CurrentLog.Write($"Position calculated", CalculationLogLevel.Information);
+            CurrentLog.Write($"Position calculated", CalculationLogLevel.Detailed);
 
             // Layout positions are one-based, so matrix index 0 maps to position 1.
             var positionId = LayoutDetails.GetPositionId((uint)(index + 1));

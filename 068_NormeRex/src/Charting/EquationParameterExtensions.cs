@@ -42,33 +42,33 @@ namespace Charting
         /// </summary>
         public static void SetA(this DataSeries series, double value)
         {
-            series.Equation.a = value;
+            series.Equation.CoefficientA = value;
             // The Specified flag is set with each value so the XML serializer writes the element;
             // setting only the value would leave it out of the output.
-            series.Equation.aSpecified = true;
+            series.Equation.CoefficientASpecified = true;
         }
 
         public static void SetB(this DataSeries series, double value)
         {
-            series.Equation.b = value;
-            series.Equation.bSpecified = true;
+            series.Equation.CoefficientB = value;
+            series.Equation.CoefficientBSpecified = true;
         }
 
         public static void SetC(this DataSeries series, double value)
         {
-            series.Equation.c = value;
+            series.Equation.Intercept = value;
         }
 
         public static void SetD(this DataSeries series, double value)
         {
-            series.Equation.d = value;
-            series.Equation.dSpecified = true;
+            series.Equation.CoefficientD = value;
+            series.Equation.CoefficientDSpecified = true;
         }
 
         public static void SetM(this DataSeries series, double value)
         {
-            series.Equation.m = value;
-            series.Equation.mSpecified = true;
+            series.Equation.Slope = value;
+            series.Equation.SlopeSpecified = true;
         }
     }
 }

@@ -58,16 +58,16 @@ namespace Charting
                // normal calculated point.
                newCalculatedInputPoints.Add(new XYDataPoint(point.Index, point.X, newValue, true, false));
 
-               this.CurrentLog.Write($"Input point {point.Index} with value y = {point.Y}, " + $"calculated '{this.Expression}' = {(string.IsNullOrEmpty(expressionError) ? (object)newValue : expressionError)}", CalculationLogLevel.Info);
+               this.CurrentLog.Write($"Input point {point.Index} with value y = {point.Y}, " + $"calculated '{this.Expression}' = {(string.IsNullOrEmpty(expressionError) ? (object)newValue : expressionError)}", CalculationLogLevel.Detailed);
             }
             else
             {
                // There were errors
-               this.CurrentLog.Write($"Input point value y = {point.Y}, expression {this.Expression} could not be evaluated. " + $"The point {point.Index} is flagged. {expressionError}", CalculationLogLevel.Warning);
+               this.CurrentLog.Write($"Input point value y = {point.Y}, expression {this.Expression} could not be evaluated. " + $"The point {point.Index} is flagged. {expressionError}", CalculationLogLevel.Summary);
             }
          }
          // This is logged even when every point failed, before the early return.
-         this.CurrentLog.Write("Position calculated", CalculationLogLevel.Info);
+         this.CurrentLog.Write("Position calculated", CalculationLogLevel.Detailed);
 
          // When no point evaluated, no chart data is created for the position.
          if (newCalculatedInputPoints.Count <= 0)

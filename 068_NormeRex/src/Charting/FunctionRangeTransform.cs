@@ -34,7 +34,7 @@ namespace Charting
       // the result, even though they are still plotted below.
       var x = calculator(partition.UnflaggedPoints.Select(w => w.Y).ToArray());
 
-      CurrentLog.Write(String.Format("{0} = {1}", FunctionName, x), CalculationLogLevel.Info);
+      CurrentLog.Write(String.Format("{0} = {1}", FunctionName, x), CalculationLogLevel.Detailed);
 
       PlotResult(partition.UsedPoints, partition.UnusedPoints, x, position, valueIndex);
 
@@ -53,7 +53,7 @@ namespace Charting
 
       if (result.HasValue)
       {
-        AddTextContent(position, ThreeStringConcatenator.ConcatThreeStrings(FunctionName, " is ", FormatValueAsOutputMatrix(result.Value, YAxisUnits, CultureHolder.Culture)));
+        AddTextContent(position, CurveFitSupport.ThreeStringConcatenator.Concat(FunctionName, " is ", FormatValueAsOutputMatrix(result.Value, YAxisUnits, CultureHolder.Culture)));
 
         // Sorting by X makes First and Last the ends of the used range; an empty usedPoints list
         // throws here.

@@ -15,7 +15,7 @@ namespace Charting
     /// (based on %CV - used for horizontal timecourse experiments e.g. dilutions).
     /// </summary>
     internal sealed class HorizontalOutlierRemovalTransform :
-        OutlierRemovalTransformBase<TransformSettingsXYOutlierRemovalForHorizontal>
+        OutlierRemovalTransformBase<MatrixTransformAnalysisTransformsTransformSettingsXYOutlierRemovalForHorizontal>
     {
         #region Constants
 

@@ -14,15 +14,15 @@ namespace Charting
 	/// Reduces each XY curve to one value by fitting a straight line to every run of
 	/// NumRegressionPoints consecutive unflagged points, then keeping the steepest rise or fall.
 	/// </summary>
-	internal sealed class MaximumSlopeTransform : XYReductionTransform2<TransformSettingsXYReductionMaximumSlope>
+	internal sealed class MaximumSlopeTransform : XYReductionTransform2<MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlope>
 	{
 		public MaximumSlopeTransform(Transform transform, ITransformContext context) : base(transform, context)
 		{
 		}
 
-		private TransformSettingsXYReductionMaximumSlopeMaxIs SlopeIs { get; set; }
+		private MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeMaxIs SlopeIs { get; set; }
 
-		private TransformSettingsXYReductionMaximumSlopeResultIs ResultIs { get; set; }
+		private MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeResultIs ResultIs { get; set; }
 
 		private int NumRegressionPoints { get; set; }
 
@@ -60,24 +60,24 @@ namespace Charting
 			// position then gets no result and no chart series.
 			if(!segmentSource.Any())
 			{
-				this.CurrentLog.Write("No slopes found", CalculationLogLevel.Info);
+				this.CurrentLog.Write("No slopes found", CalculationLogLevel.Detailed);
 				return null;
 			}
 			var maxIs = this.SlopeIs;
-			if(maxIs == TransformSettingsXYReductionMaximumSlopeMaxIs.Auto)
+			if(maxIs == MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeMaxIs.Auto)
 			{
 				// Auto picks the direction from one fit over all unflagged points. A slope of
 				// exactly 0 counts as an increase.
-				maxIs = this.GetRegression(partition.UnflaggedPoints).Item1 >= 0 ? TransformSettingsXYReductionMaximumSlopeMaxIs.Increase : TransformSettingsXYReductionMaximumSlopeMaxIs.Decrease;
+				maxIs = this.GetRegression(partition.UnflaggedPoints).Item1 >= 0 ? MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeMaxIs.FastestIncrease : MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeMaxIs.FastestDecrease;
 			}
 			// OrderBy and OrderByDescending are stable, so when slopes tie, the earliest window
 			// wins.
-			var maxSlope = maxIs == TransformSettingsXYReductionMaximumSlopeMaxIs.Increase ? segmentSource.OrderByDescending(_ => _.Slope).First() : segmentSource.OrderBy(_ => _.Slope).First();
+			var maxSlope = maxIs == MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeMaxIs.FastestIncrease ? segmentSource.OrderByDescending(_ => _.Slope).First() : segmentSource.OrderBy(_ => _.Slope).First();
 			// Relative results are measured from the first unflagged point, not from the start of
 			// the chosen window.
 			var result = this.CalcResult(maxSlope, partition.UnflaggedPoints.First(), outputPositionDisplayName);
 			var slopesComparedCount = segmentSource.Count;
-			var log = this.CurrentLog.Write($"{slopesComparedCount} slopes compared. Maximum slope is {result}", CalculationLogLevel.Info);
+			var log = this.CurrentLog.Write($"{slopesComparedCount} slopes compared. Maximum slope is {result}", CalculationLogLevel.Detailed);
 			this.LogDataAndRegression(partition.UsedPoints, partition.UnusedPoints, maxSlope, outputPositionDisplayName, this.GetPositionNumber(outputPositionDisplayName));
 			return result;
 		}
@@ -120,35 +120,35 @@ namespace Charting
 			var maxIsPart = string.IsNullOrEmpty(maxIsStr) ? string.Empty : $" {maxIsStr}";
 			switch(this.ResultIs)
 			{
-				case TransformSettingsXYReductionMaximumSlopeResultIs.Slope:
+				case MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeResultIs.Slope:
 					var slope = (double)maxSlope.Slope;
-					this.CurrentLog.Write("Maximum slope is " + this.FormatValueAsOutputMatrix(slope, string.Empty), CalculationLogLevel.Info);
+					this.CurrentLog.Write("Maximum slope is " + this.FormatValueAsOutputMatrix(slope, string.Empty), CalculationLogLevel.Detailed);
 					this.AddTextContent(outputPositionDisplayName, "Maximum Slope" + maxIsPart + " occurs at (" + this.FormatValueAsDefault(centerX, this.XAxisUnits) + ", " + this.FormatValueAsDefault(centerY, this.YAxisUnits) + "), result is [[" + this.FormatValueAsOutputMatrix(slope, string.Empty) + "]]");
 					return slope;
-				case TransformSettingsXYReductionMaximumSlopeResultIs.XAtCenterAbsolute:
+				case MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeResultIs.XAtCentreAbsolute:
 					var xAtCenterAbsolute = (double)centerX;
-					this.CurrentLog.Write($"X at the centre of the determined maximum slope is {xAtCenterAbsolute}", CalculationLogLevel.Info);
+					this.CurrentLog.Write($"X at the centre of the determined maximum slope is {xAtCenterAbsolute}", CalculationLogLevel.Detailed);
 					this.AddTextContent(outputPositionDisplayName, "Maximum Slope" + maxIsPart + " occurs at (" + this.FormatValueAsDefault(centerX, this.XAxisUnits) + ", " + this.FormatValueAsDefault(centerY, this.YAxisUnits) + "), result is [[" + this.FormatValueAsOutputMatrix(xAtCenterAbsolute, string.Empty) + "]]");
 					return xAtCenterAbsolute;
-				case TransformSettingsXYReductionMaximumSlopeResultIs.YAtCenterAbsolute:
+				case MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeResultIs.YAtCentreAbsolute:
 					var yAtCenterAbsolute = (double)(centerX * maxSlope.Slope + maxSlope.Intercept);
-					this.CurrentLog.Write($"Y at the centre of the determined maximum slope is {yAtCenterAbsolute}", CalculationLogLevel.Info);
+					this.CurrentLog.Write($"Y at the centre of the determined maximum slope is {yAtCenterAbsolute}", CalculationLogLevel.Detailed);
 					this.AddTextContent(outputPositionDisplayName, "Maximum Slope" + maxIsPart + " occurs at (" + this.FormatValueAsDefault(centerX, this.XAxisUnits) + ", " + this.FormatValueAsDefault(centerY, this.YAxisUnits) + "), result is [[" + this.FormatValueAsOutputMatrix(yAtCenterAbsolute, string.Empty) + "]]");
 					return yAtCenterAbsolute;
-				case TransformSettingsXYReductionMaximumSlopeResultIs.XAtCenterRelative:
+				case MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeResultIs.XAtCentreRelative:
 					// Example: a window centre at 30 and a first unflagged point at X = 5 give 25.
 					var xAtCenterRelative = (double)(centerX - startPoint.X);
-					this.CurrentLog.Write($"X at the centre of the determined maximum slope relative to the first not-flagged data point >= XMin is {xAtCenterRelative}", CalculationLogLevel.Info);
+					this.CurrentLog.Write($"X at the centre of the determined maximum slope relative to the first not-flagged data point >= XMin is {xAtCenterRelative}", CalculationLogLevel.Detailed);
 					this.AddTextContent(outputPositionDisplayName, "Maximum Slope" + maxIsPart + " occurs at (" + this.FormatValueAsDefault(centerX, this.XAxisUnits) + ", " + this.FormatValueAsDefault(centerY, this.YAxisUnits) + "), result is [[" + this.FormatValueAsOutputMatrix(xAtCenterRelative, string.Empty) + "]]");
 					return xAtCenterRelative;
-				case TransformSettingsXYReductionMaximumSlopeResultIs.YAtCenterRelative:
+				case MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeResultIs.YAtCentreRelative:
 					var yAtCenterRelative = (double)(centerX * maxSlope.Slope + maxSlope.Intercept - startPoint.Y);
-					this.CurrentLog.Write($"Y at the centre of the determined maximum slope relative to the first not-flagged data point >= XMin is {yAtCenterRelative}", CalculationLogLevel.Info);
+					this.CurrentLog.Write($"Y at the centre of the determined maximum slope relative to the first not-flagged data point >= XMin is {yAtCenterRelative}", CalculationLogLevel.Detailed);
 					this.AddTextContent(outputPositionDisplayName, "Maximum Slope" + maxIsPart + " occurs at (" + this.FormatValueAsDefault(centerX, this.XAxisUnits) + ", " + this.FormatValueAsDefault(centerY, this.YAxisUnits) + "), result is [[" + this.FormatValueAsOutputMatrix(yAtCenterRelative, string.Empty) + "]]");
 					return yAtCenterRelative;
 				// Only this result depends on XForExtrapolation. The other result options ignore
 				// that setting.
-				case TransformSettingsXYReductionMaximumSlopeResultIs.ExtrapolatedY:
+				case MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeResultIs.ExtrapolatedY:
 					var extrapolationX = this.GetExtrapolationX(maxSlope);
 					if(!extrapolationX.HasValue)
 					{
@@ -157,7 +157,7 @@ namespace Charting
 						return default(double?);
 					}
 					var yForExtrapolation = (double)(extrapolationX.Value * maxSlope.Slope + maxSlope.Intercept);
-					this.CurrentLog.Write($"Value calculated from the determined maximum slope using the X value is {yForExtrapolation}", CalculationLogLevel.Info);
+					this.CurrentLog.Write($"Value calculated from the determined maximum slope using the X value is {yForExtrapolation}", CalculationLogLevel.Detailed);
 					this.AddTextContent(outputPositionDisplayName, "Maximum Slope" + maxIsPart + " occurs at (" + this.FormatValueAsDefault(centerX, this.XAxisUnits) + ", " + this.FormatValueAsDefault(centerY, this.YAxisUnits) + "), result is [[" + this.FormatValueAsOutputMatrix(yForExtrapolation, string.Empty) + "]]");
 					return yForExtrapolation;
 				default:
@@ -184,7 +184,7 @@ namespace Charting
 				this.XForExtrapolationErrorMessage(errorMessage);
 				return default(double?);
 			}
-			this.CurrentLog.Write($"X for extrapolation value is {this.XForExtrapolation} = {extrapolationX}", CalculationLogLevel.Info);
+			this.CurrentLog.Write($"X for extrapolation value is {this.XForExtrapolation} = {extrapolationX}", CalculationLogLevel.Detailed);
 			return extrapolationX;
 		}
 
@@ -195,12 +195,12 @@ namespace Charting
 
 		private void NoXForExtrapolationWarning(double defaultX)
 		{
-			var log = this.CurrentLog.Write($"XForExtrapolation setting is not specified. Used value is X at the centre of the determined maximum slope: {defaultX}", CalculationLogLevel.Verbose);
+			var log = this.CurrentLog.Write($"XForExtrapolation setting is not specified. Used value is X at the centre of the determined maximum slope: {defaultX}", CalculationLogLevel.Detailed);
 		}
 
 		private void XForExtrapolationErrorMessage(string errorMessage)
 		{
-			var log = this.CurrentLog.Write($"Unable to evaluate XForExtrapolation expression '{this.XForExtrapolation}': {errorMessage}. The output position is flagged.", CalculationLogLevel.Verbose);
+			var log = this.CurrentLog.Write($"Unable to evaluate XForExtrapolation expression '{this.XForExtrapolation}': {errorMessage}. The output position is flagged.", CalculationLogLevel.Detailed);
 		}
 
 		/// <summary>
@@ -216,20 +216,20 @@ namespace Charting
 			return true;
 		}
 
-		private TransformSettingsXYReductionMaximumSlopeMaxIs GetSlopeIs()
+		private MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeMaxIs GetSlopeIs()
 		{
 			if(!this.TransformSettings.MaxIsSpecified)
 			{
-				return TransformSettingsXYReductionMaximumSlopeMaxIs.Auto;
+				return MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeMaxIs.Auto;
 			}
 			return this.TransformSettings.MaxIs;
 		}
 
-		private TransformSettingsXYReductionMaximumSlopeResultIs GetResultIs()
+		private MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeResultIs GetResultIs()
 		{
 			if(!this.TransformSettings.ResultIsSpecified)
 			{
-				return TransformSettingsXYReductionMaximumSlopeResultIs.Slope;
+				return MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeResultIs.Slope;
 			}
 			return this.TransformSettings.ResultIs;
 		}
@@ -252,10 +252,10 @@ namespace Charting
 			// CalculateArea is not stored, so this returns empty.
 			switch(this.SlopeIs)
 			{
-				case TransformSettingsXYReductionMaximumSlopeMaxIs.Increase:
+				case MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeMaxIs.FastestIncrease:
 					maxIs = "Fastest increase";
 					break;
-				case TransformSettingsXYReductionMaximumSlopeMaxIs.Decrease:
+				case MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeMaxIs.FastestDecrease:
 					maxIs = "Fastest decrease";
 					break;
 				default:
@@ -270,22 +270,22 @@ namespace Charting
 			string resultIs;
 			switch(this.ResultIs)
 			{
-				case TransformSettingsXYReductionMaximumSlopeResultIs.Slope:
-					resultIs = TransformSettingsXYReductionMaximumSlopeResultIs.Slope.ToString();
+				case MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeResultIs.Slope:
+					resultIs = MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeResultIs.Slope.ToString();
 					break;
-				case TransformSettingsXYReductionMaximumSlopeResultIs.XAtCenterAbsolute:
+				case MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeResultIs.XAtCentreAbsolute:
 					resultIs = "X At Centre Absolute";
 					break;
-				case TransformSettingsXYReductionMaximumSlopeResultIs.YAtCenterAbsolute:
+				case MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeResultIs.YAtCentreAbsolute:
 					resultIs = "Y At Centre Absolute";
 					break;
-				case TransformSettingsXYReductionMaximumSlopeResultIs.XAtCenterRelative:
+				case MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeResultIs.XAtCentreRelative:
 					resultIs = "X At Centre Relative";
 					break;
-				case TransformSettingsXYReductionMaximumSlopeResultIs.YAtCenterRelative:
+				case MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeResultIs.YAtCentreRelative:
 					resultIs = "Y At Centre Relative";
 					break;
-				case TransformSettingsXYReductionMaximumSlopeResultIs.ExtrapolatedY:
+				case MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeResultIs.ExtrapolatedY:
 					resultIs = "Extrapolated Y";
 					break;
 				default:
@@ -309,7 +309,7 @@ namespace Charting
 			var resultIs = "Result is: " + this.GetDiplayResultIs();
 			yield return resultIs;
 			// XForExtrapolation is listed only when it affects the result.
-			if(this.ResultIs == TransformSettingsXYReductionMaximumSlopeResultIs.ExtrapolatedY)
+			if(this.ResultIs == MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeResultIs.ExtrapolatedY)
 			{
 				var xForExtrapolation = "X For Extrapolation: " + this.FormatSettingStringValue(this.TransformSettings.XForExtrapolation);
 				yield return xForExtrapolation;

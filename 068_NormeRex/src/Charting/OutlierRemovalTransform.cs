@@ -5,20 +5,18 @@ using NormeRex.Analysis.SampleTable;
 using NormeRex.Analysis.Transforms;
 using NormeRex.CurveFits;
 using NormeRex.CurveFits.Data;
-using NormeRex.CurveFits.Data.LogTransform;
+using static NormeRex.CurveFits.Data.LogTransform;
 using NormeRex.CurveFits.Fits;
 using NormeRex.Data;
-using NormeRex.Data.Expressions;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
-using NormeRex.PlugIns.Transforms;
 #pragma warning disable 1591
 // ReSharper disable all
 
 namespace Charting
 {
-  internal sealed class OutlierRemovalTransform : OutlierRemovalTransformBase<TransformSettingsXYOutlierRemoval>
+  internal sealed class OutlierRemovalTransform : OutlierRemovalTransformBase<MatrixTransformAnalysisTransformsTransformSettingsXYOutlierRemoval>
   {
     private const double DefaultThreshold = 15;
     private const int DefaultNumRegressionPoints = 3;
@@ -115,7 +113,7 @@ namespace Charting
     {
       slope = intercept = 0;
       var result =
-        new LinearRegression(new CurveFitData(source.Select(point => new CurveFitData.CurveFitDataPoint(point.X, point.Y))), WeightsHolder.Weights).Fit(LogType.None, LogType.None);
+        new LinearRegression(new CurveFitData(source.Select(point => new CurveFitData.CurveFitDataPoint(point.X, point.Y))), new Weights()).Fit(LogType.None, LogType.None);
       if (result.Success)
       {
         slope = result.Fit.FitParameters.ByParameter("m").Value;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using NormeRex.Analysis.Transforms;
 using NormeRex.CurveFits.Data;
-using NormeRex.CurveFits.Data.LogTransform;
+using static NormeRex.CurveFits.Data.LogTransform;
 using NormeRex.Data;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
@@ -17,7 +17,7 @@ namespace Charting
 
 		private ReductionPeaks reductionPeaks;
 
-		private TransformSettingsXYReductionPeakFitResult reductionPeakResult;
+		private MatrixTransformAnalysisTransformsTransformSettingsXYReductionPeakFitResult reductionPeakResult;
 
 		private double InterpolationIncrement
 		{
@@ -43,7 +43,7 @@ namespace Charting
 			}
 		}
 
-		private TransformSettingsXYReductionPeakFitResult ReductionPeakResult
+		private MatrixTransformAnalysisTransformsTransformSettingsXYReductionPeakFitResult ReductionPeakResult
 		{
 			get
 			{
@@ -80,7 +80,7 @@ namespace Charting
 					peakPoint.X,
 					peakPoint.Y,
 					value
-				}), CalculationLogLevel.Info);
+				}), CalculationLogLevel.Detailed);
 				this.AddPeakResultContent(partition, position, positionNumber, peakPoint, value);
 				result = new double?(value);
 			}
@@ -98,17 +98,17 @@ namespace Charting
 			}
 			catch (Exception ex)
 			{
-				this.CurrentLog.Write(ex.Message, CalculationLogLevel.Warning);
+				this.CurrentLog.Write(ex.Message, CalculationLogLevel.Summary);
 				return false;
 			}
 			if (curveFit.FittedResult.IsSuccess)
 			{
-				this.CurrentLog.Write("Fit is successful", CalculationLogLevel.Info);
+				this.CurrentLog.Write("Fit is successful", CalculationLogLevel.Detailed);
 				CurveFitHelper.LogFitData(this.CurrentLog, curveFit.FittedResult);
 			}
 			else
 			{
-				this.CurrentLog.Write(curveFit.FittedResult.ErrorMessage, CalculationLogLevel.Warning);
+				this.CurrentLog.Write(curveFit.FittedResult.ErrorMessage, CalculationLogLevel.Summary);
 				return false;
 			}
 			return true;
@@ -122,7 +122,7 @@ namespace Charting
 			// never widen it; Min and Max throw if there are no unflagged points.
 			double maxX = (XMax.HasValue && XMax.Value < dataMaxX) ? XMax.Value : dataMaxX;
 			double minX = (XMin.HasValue && XMin.Value > dataMinX) ? XMin.Value : dataMinX;
-			bool findMaximum = this.ReductionPeaks == ReductionPeaks.Maximum;
+			bool findMaximum = this.ReductionPeaks == ReductionPeaks.Max;
 			double peakX = 0.0;
 			// The search starts from the opposite extreme so the first successful prediction
 			// always replaces it; if no prediction succeeds the peak stays at X 0.0 with this
@@ -201,7 +201,7 @@ namespace Charting
 		{
 			double result;
 			// Any result setting other than ResultX reports the peak's Y.
-			if (this.ReductionPeakResult != TransformSettingsXYReductionPeakFitResult.ResultX)
+			if (this.ReductionPeakResult != MatrixTransformAnalysisTransformsTransformSettingsXYReductionPeakFitResult.X)
 			{
 				result = peakPoint.Y;
 			}
@@ -235,7 +235,7 @@ namespace Charting
 			}
 			else
 			{
-				this.CurrentLog.Write(string.Format("Cannot calculate Y from X={0}: {1}", x, predictResult.ErrorMessage), CalculationLogLevel.Warning);
+				this.CurrentLog.Write(string.Format("Cannot calculate Y from X={0}: {1}", x, predictResult.ErrorMessage), CalculationLogLevel.Summary);
 			}
 			double result;
 			if (!predictResult.Success)
@@ -306,22 +306,22 @@ namespace Charting
 			if (!base.TransformSettings.PeakSpecified)
 			{
 				// If the peak kind is not specified, the maximum is searched.
-				result = ReductionPeaks.Maximum;
+				result = ReductionPeaks.Max;
 			}
 			else
 			{
-				result = base.TransformSettings.Peak;
+				result = (ReductionPeaks)base.TransformSettings.Peak;
 			}
 			return result;
 		}
 
-		private TransformSettingsXYReductionPeakFitResult GetReductionPeakResult()
+		private MatrixTransformAnalysisTransformsTransformSettingsXYReductionPeakFitResult GetReductionPeakResult()
 		{
-			TransformSettingsXYReductionPeakFitResult result;
+			MatrixTransformAnalysisTransformsTransformSettingsXYReductionPeakFitResult result;
 			if (!base.TransformSettings.ResultSpecified)
 			{
 				// If the result kind is not specified, the peak's X is reported.
-				result = TransformSettingsXYReductionPeakFitResult.ResultX;
+				result = MatrixTransformAnalysisTransformsTransformSettingsXYReductionPeakFitResult.X;
 			}
 			else
 			{
@@ -335,9 +335,9 @@ namespace Charting
 			this.AddFlaggableSeries(partition.UsedPoints, position, PointType.Normal, positionNumber, base.InputMatrix.ZIndex);
 			this.AddFlaggableSeries(partition.UnusedPoints, position, PointType.Excluded, positionNumber, base.InputMatrix.ZIndex);
 			this.AddAnnotation(peakPoint, position, string.Format("Peak Fit ({0},{1})", Math.Round(peakPoint.X, 6), Math.Round(peakPoint.Y, 6)), PointType.Fitted);
-			string arg = (this.ReductionPeaks == ReductionPeaks.Maximum) ? "Maximum" : "Minimum";
+			string arg = (this.ReductionPeaks == ReductionPeaks.Max) ? "Maximum" : "Minimum";
 			// Units follow the reported coordinate, so an X result carries X-axis units.
-			string units = (this.ReductionPeakResult == TransformSettingsXYReductionPeakFitResult.ResultX) ? XAxisUnits : YAxisUnits;
+			string units = (this.ReductionPeakResult == MatrixTransformAnalysisTransformsTransformSettingsXYReductionPeakFitResult.X) ? XAxisUnits : YAxisUnits;
 			this.AddTextContent(position, string.Concat(new string[]
 			{
 				arg,

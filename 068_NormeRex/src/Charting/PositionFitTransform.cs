@@ -8,8 +8,8 @@ using NormeRex.PlugIns.Fitting;
 using System.Collections;
 using NormeRex.Analysis.Core.ReportContents;
 using NormeRex.Analysis.Transforms;
-using NormeRex.CurveFits.Data.CurveFitData;
-using NormeRex.CurveFits.Data.LogTransform;
+using static NormeRex.CurveFits.Data.CurveFitData;
+using static NormeRex.CurveFits.Data.LogTransform;
 using NormeRex.Data;
 using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.PlugIns;
@@ -128,7 +128,7 @@ namespace Charting
 
             try
             {
-                fit.Fit(LogType.Normal, LogType.Normal);
+                fit.Fit(LogType.None, LogType.None);
             }
             catch (Exception ex)
             {

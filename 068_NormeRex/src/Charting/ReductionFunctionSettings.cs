@@ -20,11 +20,11 @@ namespace Charting
         {
              { TransformFunction.Mean, (x => x.Average()) },
              { TransformFunction.Median, (x => x.Median()) },
-             { TransformFunction.Cv, x => x.SamplePercentageCV() },
-             { TransformFunction.Std, x => x.SampleStandardDeviation() },
+             { TransformFunction.PctCV, x => x.SamplePercentageCV() },
+             { TransformFunction.SD, x => x.SampleStandardDeviation() },
              { TransformFunction.Sum, x => x.Sum() },
-             { TransformFunction.Min, x => x.Min() },
-             { TransformFunction.Max, x => x.Max() }
+             { TransformFunction.Minimum, x => x.Min() },
+             { TransformFunction.Maximum, x => x.Max() }
         };
 
         readonly string functionName;
@@ -56,10 +56,10 @@ namespace Charting
             string name;
             switch (TransformSettings.Function)
             {
-                case TransformFunction.Std:
+                case TransformFunction.SD:
                     name = "Standard Deviation";
                     break;
-                case TransformFunction.Cv:
+                case TransformFunction.PctCV:
                     name = "%CV";
                     break;
                 default:

@@ -17,12 +17,12 @@ namespace Charting
     /// <summary>
     /// Reduction peak transformation
     /// </summary>
-    internal sealed class ReductionPeakTransform : XYReductionTransform2<TransformSettingsXYReductionPeak>
+    internal sealed class ReductionPeakTransform : XYReductionTransform2<MatrixTransformAnalysisTransformsTransformSettingsXYReductionPeak>
     {
         #region Members
 
         ReductionPeaks ReductionPeaks { get; set; }
-        TransformSettingsXYReductionPeakResult ReductionPeakResult { get; set; }
+        MatrixTransformAnalysisTransformsTransformSettingsXYReductionPeakResult ReductionPeakResult { get; set; }
 
         public ReductionPeakTransform(Transform transform, ITransformContext context)
             : base(transform, context)
@@ -37,7 +37,7 @@ namespace Charting
             var peakPoint = GetPoint(partition);
             var outputValue = GetProperty(peakPoint);
 
-            CurrentLog.Write(String.Format("Peak Point ({0}) found at ({1}, {2}) result = {3}.", this.ReductionPeaks, peakPoint.X, peakPoint.Y, outputValue), CalculationLogLevel.Detail);
+            CurrentLog.Write(String.Format("Peak Point ({0}) found at ({1}, {2}) result = {3}.", this.ReductionPeaks, peakPoint.X, peakPoint.Y, outputValue), CalculationLogLevel.Detailed);
 
             AssignTransformResult(partition, seriesName, seriesIndex, peakPoint, outputValue);
             return outputValue;
@@ -80,7 +80,7 @@ namespace Charting
         private Double GetProperty(XYDataPoint peakPoint)
         {
             // Any value other than Y reports X.
-            return ReductionPeakResult == TransformSettingsXYReductionPeakResult.Y ? peakPoint.Y : peakPoint.X;
+            return ReductionPeakResult == MatrixTransformAnalysisTransformsTransformSettingsXYReductionPeakResult.Y ? peakPoint.Y : peakPoint.X;
         }
 
         /// <summary>
@@ -115,12 +115,12 @@ namespace Charting
             }
         }
 
-        private TransformSettingsXYReductionPeakResult GetPeakResult()
+        private MatrixTransformAnalysisTransformsTransformSettingsXYReductionPeakResult GetPeakResult()
         {
             // When no result is specified, the X value of the peak is reported.
             if (!TransformSettings.ResultSpecified)
             {
-                return TransformSettingsXYReductionPeakResult.X;
+                return MatrixTransformAnalysisTransformsTransformSettingsXYReductionPeakResult.X;
             }
             else
             {
@@ -138,7 +138,7 @@ namespace Charting
 
             var peakText = this.ReductionPeaks == ReductionPeaks.Max ? "Maximum" : "Minimum";
             // The units follow the reported coordinate, so an X result uses the X axis units.
-            var outputUnits = this.ReductionPeakResult == TransformSettingsXYReductionPeakResult.X ? this.XAxisUnits : this.YAxisUnits;
+            var outputUnits = this.ReductionPeakResult == MatrixTransformAnalysisTransformsTransformSettingsXYReductionPeakResult.X ? this.XAxisUnits : this.YAxisUnits;
             // The X value uses the invariant list separator, while the result is formatted with
             // the current culture.
             AddTextContent(seriesName,

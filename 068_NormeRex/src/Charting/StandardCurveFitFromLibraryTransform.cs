@@ -6,7 +6,7 @@ using NormeRex.Analysis.Core.Helpers;
 using NormeRex.Analysis.Core.ReportContents;
 using NormeRex.Analysis.Transforms;
 using NormeRex.CurveFits.Data;
-using NormeRex.CurveFits.Data.CurveFitData;
+using static NormeRex.CurveFits.Data.CurveFitData;
 using NormeRex.Data;
 using NormeRex.Data.Analysis;
 using NormeRex.Data.Layout;
@@ -171,14 +171,14 @@ namespace Charting
 			CurveVariable[] outputVariables = CurveSetting.TransformOutputVariables;
 			if (outputVariables?.Any() == true)
 			{
-				ICalculationLoggerBase tovLog = base.TransformLogger.Write("TOVs", CalculationLogLevel.Verbose);
+				ICalculationLoggerBase tovLog = base.TransformLogger.Write("TOVs", CalculationLogLevel.Detailed);
 				CurveVariable[] variables = CurveSetting.TransformOutputVariables;
 				for (int i = 0; i < variables.Length; i++)
 				{
 					CurveVariable variable = variables[i];
 					AnalysisVariable analysisVariable = base.TovBuilder.Build(variable.ReferenceName, variable.Value, null);
 					base.AnalysisOutputs.AddVariable(analysisVariable);
-					ICalculationLoggerBase variableLog = tovLog.Write($"{analysisVariable.ReferenceName} = {analysisVariable.Value}", CalculationLogLevel.Verbose);
+					ICalculationLoggerBase variableLog = tovLog.Write($"{analysisVariable.ReferenceName} = {analysisVariable.Value}", CalculationLogLevel.Detailed);
 				}
 			}
 			base.AnalysisOutputs.TransformProperties.Add(CreateFitMethodProperty());
@@ -232,7 +232,7 @@ namespace Charting
 				List<string> validPositionIds = (from position in validPositions
 					select base.LayoutDetails.GetPositionId((uint)(position + 1))).ToList();
 				string positionsText = string.Join(", ", validPositionIds);
-				ICalculationLoggerBase positionsLog = base.CurrentLog.Write("Positions: " + positionsText, CalculationLogLevel.Verbose);
+				ICalculationLoggerBase positionsLog = base.CurrentLog.Write("Positions: " + positionsText, CalculationLogLevel.Detailed);
 
 				List<int> invalidPositions = (from position in allPositions
 					where !validPositions.Contains(position)
@@ -258,7 +258,7 @@ namespace Charting
 					if (CurveSetting.TransformSettings.CalculateFrom == CurveTransformSettingsCalculateFrom.Average)
 					{
 						List<double> values = MatrixHelpers.GetValuesByPositions(inputMatrix, validPositions, false).ToList();
-						ICalculationLoggerBase valuesLog = base.CurrentLog.Write("Values: " + string.Join(", ", values), CalculationLogLevel.Verbose);
+						ICalculationLoggerBase valuesLog = base.CurrentLog.Write("Values: " + string.Join(", ", values), CalculationLogLevel.Detailed);
 						// The values list can still be empty after the position filter, for
 						// example when the helper skips points without values; in that case the
 						// sample is left unset and neither counter changes.
@@ -268,12 +268,12 @@ namespace Charting
 							// curve, so replicates 0.40 and 0.60 are looked up once as 0.50 rather
 							// than averaging two concentrations.
 							double average = values.Average();
-							ICalculationLoggerBase averageLog = base.CurrentLog.Write($"Values average: {average}", CalculationLogLevel.Verbose);
+							ICalculationLoggerBase averageLog = base.CurrentLog.Write($"Values average: {average}", CalculationLogLevel.Detailed);
 							PredictResult predictResult = TransformCurveFit.CalculateX(average);
 							if (predictResult.Success)
 							{
 								anySucceeded = true;
-								ICalculationLoggerBase resultLog = base.CurrentLog.Write($"Result: {predictResult.Result}", CalculationLogLevel.Verbose);
+								ICalculationLoggerBase resultLog = base.CurrentLog.Write($"Result: {predictResult.Result}", CalculationLogLevel.Detailed);
 								// The single concentration from the average is written to every
 								// valid replicate position of the sample.
 								MatrixHelpers.SetValueByPositions(outputMatrix, validPositions, predictResult.Result, false, true);
@@ -284,7 +284,7 @@ namespace Charting
 								// On failure the output positions are left unset; only the flag
 								// labels below mark them, and only when the flag label is not
 								// blank.
-								ICalculationLoggerBase failureLog = base.CurrentLog.Write("Evaluation has failed. All sample replicates are flagged", CalculationLogLevel.Verbose);
+								ICalculationLoggerBase failureLog = base.CurrentLog.Write("Evaluation has failed. All sample replicates are flagged", CalculationLogLevel.Detailed);
 								string failureFlagLabel = ExpressionHelper.TranslateFromCurrentToInvariant(base.OutputMatrices.First().FlagLabel);
 								if (!string.IsNullOrWhiteSpace(failureFlagLabel))
 								{
@@ -308,13 +308,13 @@ namespace Charting
 							if (predictResult.Success)
 							{
 								anySucceeded = true;
-								ICalculationLoggerBase resultLog = base.CurrentLog.Write($"Position '{positionId}' input value = {inputValue}, calculated result = {predictResult.Result}", CalculationLogLevel.Verbose);
+								ICalculationLoggerBase resultLog = base.CurrentLog.Write($"Position '{positionId}' input value = {inputValue}, calculated result = {predictResult.Result}", CalculationLogLevel.Detailed);
 								outputMatrix[position] = new Position1D<double>(predictResult.Result);
 							}
 							else
 							{
 								anyFailed = true;
-								ICalculationLoggerBase failureLog = base.CurrentLog.Write("Position '" + positionId + "' calculation failed. Output position is flagged", CalculationLogLevel.Verbose);
+								ICalculationLoggerBase failureLog = base.CurrentLog.Write("Position '" + positionId + "' calculation failed. Output position is flagged", CalculationLogLevel.Detailed);
 								string failureFlagLabel = ExpressionHelper.TranslateFromCurrentToInvariant(base.OutputMatrices.First().FlagLabel);
 								if (!string.IsNullOrWhiteSpace(failureFlagLabel))
 								{
@@ -329,7 +329,7 @@ namespace Charting
 			// if every sample fails or every sample succeeds, no notice is raised.
 			if (anyFailed && anySucceeded)
 			{
-				ShowSaam(MtaKnownNotifications.StandardCurveFitSampleOutsideOfTheRange, "Some of the samples are outside of the quantification range of the curve (i.e. their concentrations cannot be calculated from the curve). These samples have been flagged.");
+				ShowSaam(MtaKnownNotifications.StandardCurveFitSampleOutsideOfTheRange, "Some of the samples are outside of the quantification range of the curve (i.e. their concentrations cannot be calculated from the curve). These samples have been flagged.", NormeRex.PlugIns.Saam.SaamMessageType.Warning);
 			}
 			// This runs last so that a flag on any input position, valid or not, is always carried
 			// to the same output position, even over a value calculated above.
@@ -639,11 +639,11 @@ namespace Charting
 			// linear Y axis.
 			if (!CurveSetting.TransformSettings.XAxisTypeSpecified)
 			{
-				CurveSetting.TransformSettings.XAxisType = CurveLibraryChartAxisType.StandardCurveChart;
+				CurveSetting.TransformSettings.XAxisType = CurveLibraryChartAxisType.Logarithmic;
 			}
 			if (!CurveSetting.TransformSettings.YAxisTypeSpecified)
 			{
-				CurveSetting.TransformSettings.YAxisType = CurveLibraryChartAxisType.LinearChart;
+				CurveSetting.TransformSettings.YAxisType = CurveLibraryChartAxisType.Linear;
 			}
 			return true;
 		}
@@ -690,7 +690,7 @@ namespace Charting
 			yield return weightMethodText;
 		}
 
-		private void AddSeries(ChartTypeDataSeriesPoint[] points, string colour, string name, Marker marker, bool isInputField = false, int matrixIndex = 1, int containerIndex = 1, ChartTypeDataSeriesType seriesType = ChartTypeDataSeriesType.Series, bool hidden = true, bool allowFlagging = true)
+		private void AddSeries(ChartTypeDataSeriesPoint[] points, string colour, string name, Marker marker, bool isInputField = false, int matrixIndex = 1, int containerIndex = 1, ChartTypeDataSeriesType seriesType = ChartTypeDataSeriesType.General, bool hidden = true, bool allowFlagging = true)
 		{
 			ChartTypeDataSeriesAppearance appearance = new()
 			{
@@ -728,17 +728,17 @@ namespace Charting
 			ChartType chart = new()
 			{
 				Id = id,
-				Type = ChartTypeType.XYSeries,
+				Type = ChartTypeType.ScatterXY,
 				LegendPosition = Position.Bottom,
 				LegendPositionSpecified = true,
 				FitLine = new ChartTypeFitLine
 				{
-					Type = ChartTypeFitLineType.StandardCurve
+					Type = ChartTypeFitLineType.Curve
 				},
 				Axis = new ChartTypeAxis[2]
 				{
-					CreateAxis(ChartTypeAxisID.XAxis, (CurveSetting.TransformSettings.XAxisType == CurveLibraryChartAxisType.LinearChart) ? ChartTypeAxisType.Linear : ChartTypeAxisType.StandardCurve, _xAxisTitle),
-					CreateAxis(ChartTypeAxisID.YAxis, (CurveSetting.TransformSettings.YAxisType == CurveLibraryChartAxisType.LinearChart) ? ChartTypeAxisType.Linear : ChartTypeAxisType.StandardCurve, _yAxisTitle)
+					CreateAxis(ChartTypeAxisID.X, (CurveSetting.TransformSettings.XAxisType == CurveLibraryChartAxisType.Linear) ? ChartTypeAxisType.Lin : ChartTypeAxisType.Log, _xAxisTitle),
+					CreateAxis(ChartTypeAxisID.Y, (CurveSetting.TransformSettings.YAxisType == CurveLibraryChartAxisType.Linear) ? ChartTypeAxisType.Lin : ChartTypeAxisType.Log, _yAxisTitle)
 				},
 				Data = new ChartTypeData
 				{
@@ -885,7 +885,7 @@ namespace Charting
 			}
 			List<ChartTypeContent> list = new List<ChartTypeContent>();
 			IEnumerable<IReportContent> source = from content in chartReportContent
-				where content.ReportElement is ReportText
+				where (content as ReportElementWithIdContent)?.ReportElement is ReportText
 				select content;
 			if (source.Any())
 			{
@@ -944,11 +944,11 @@ namespace Charting
 			{
 				// The library standards use container index 1 and cannot be flagged, since they
 				// are not plate readings.
-				AddSeries(standardPoints, standardColour, standardSampleName, Marker.Square, base.IsInputMatrixFieldType, base.InputMatrix.ZIndex + 1, 1, ChartTypeDataSeriesType.Series, hidden: false, allowFlagging: false);
+				AddSeries(standardPoints, standardColour, standardSampleName, Marker.Square, base.IsInputMatrixFieldType, base.InputMatrix.ZIndex + 1, 1, ChartTypeDataSeriesType.General, hidden: false, allowFlagging: false);
 			}
 			if (averageSeriesPoints.Any())
 			{
-				AddSeries(averageSeriesPoints, AverageSeriesColour, AverageSeriesName, Marker.Triange, base.IsInputMatrixFieldType, 1, 1, ChartTypeDataSeriesType.Series, hidden: false, allowFlagging: false);
+				AddSeries(averageSeriesPoints, AverageSeriesColour, AverageSeriesName, Marker.Triangle, base.IsInputMatrixFieldType, 1, 1, ChartTypeDataSeriesType.General, hidden: false, allowFlagging: false);
 			}
 		}
 	}

@@ -15,7 +15,7 @@ namespace Charting
     /// <summary>
     /// Baseline Correction
     /// </summary>
-    internal sealed class BaselineCorrectionTransform : XYPositionTransformBase2<TransformSettingsXYBaselineCorrection>
+    internal sealed class BaselineCorrectionTransform : XYPositionTransformBase2<MatrixTransformAnalysisTransformsTransformSettingsXYBaselineCorrection>
     {
 		public BaselineCorrectionTransform(Transform transform, ITransformContext context) : base(transform, context)
 		{
@@ -30,8 +30,8 @@ namespace Charting
 
 			List<XYDataPoint> xyDataPoints = null;
 			switch (TransformSettings.Method) {
-				case TransformSettingsXYBaselineCorrectionMethod.AverageBetweenX1AndX2:
-				case TransformSettingsXYBaselineCorrectionMethod.SubstractAverageOfNLowest:
+				case MatrixTransformAnalysisTransformsTransformSettingsXYBaselineCorrectionMethod.AverageBetweenX1AndX2:
+				case MatrixTransformAnalysisTransformsTransformSettingsXYBaselineCorrectionMethod.AverageOfNLowest:
 					// On failure the output position has already been flagged inside the helper,
 					// so nothing is charted for it.
 					if (!this.CalculateSubtractBackgroundMethod(availableDataPoints, positionalId, output,
@@ -39,7 +39,7 @@ namespace Charting
 						return;
 					}
 					break;
-				case TransformSettingsXYBaselineCorrectionMethod.ProportionalN1LowestAndN2Highest:
+				case MatrixTransformAnalysisTransformsTransformSettingsXYBaselineCorrectionMethod.ProportionalN1LowestAndN2Highest:
 					if (!this.CalculateProportionalN1LowestN2HighestMethod(availableDataPoints, positionalId, output,
 							outputDataPointIndex, out xyDataPoints)) {
 						return;
@@ -69,12 +69,12 @@ namespace Charting
 			xyDataPoints = new List<XYDataPoint>();
 
 			if (!averageOfNCalculated) {
-				CurrentLog.Write("Output matrix position point is flagged", CalculationLogLevel.Info);
+				CurrentLog.Write("Output matrix position point is flagged", CalculationLogLevel.Detailed);
 				output[outputDataPointIndex].IsFlagged = true;
 				return false;
 			}
 
-			CurrentLog.Write(string.Format("Lower background value = {0}, Highest = {1}", lowAverage, highAverage), CalculationLogLevel.Debug);
+			CurrentLog.Write(string.Format("Lower background value = {0}, Highest = {1}", lowAverage, highAverage), CalculationLogLevel.Detailed);
 
 			var largestGreyValue = highAverage - lowAverage;
 
@@ -94,7 +94,7 @@ namespace Charting
 				// addressed from zero.
 				output.UpdatePointInKineticPosition(outputDataPointIndex, dataPoint.Index - 1, dataPoint.X, outputValue);
 
-				CurrentLog.Write(string.Format("Input point {0} value '{1}', calculated {2}", dataPoint.Index, dataPoint.Y, outputValue), CalculationLogLevel.Debug);
+				CurrentLog.Write(string.Format("Input point {0} value '{1}', calculated {2}", dataPoint.Index, dataPoint.Y, outputValue), CalculationLogLevel.Detailed);
 			}
 			return true;
 		}
@@ -109,12 +109,12 @@ namespace Charting
 			xyDataPoints = new List<XYDataPoint>();
 
 			if (!averageOfBackgroundCalculated) {
-				CurrentLog.Write("Output matrix position point is flagged", CalculationLogLevel.Info);
+				CurrentLog.Write("Output matrix position point is flagged", CalculationLogLevel.Detailed);
 				output[outputDataPointIndex].IsFlagged = true;
 				return false;
 			}
 
-			CurrentLog.Write(string.Format("Background value: {0}", average), CalculationLogLevel.Debug);
+			CurrentLog.Write(string.Format("Background value: {0}", average), CalculationLogLevel.Detailed);
 
 			foreach (var dataPoint in availableDataPoints) {
 				// The result can be negative. Unlike the proportional method, no clamping is
@@ -125,7 +125,7 @@ namespace Charting
 
 				output.UpdatePointInKineticPosition(outputDataPointIndex, dataPoint.Index - 1, dataPoint.X, outputValue);
 
-				CurrentLog.Write(string.Format("Input point {0} with value '{1}', calculated {2} - {3} = {4}", dataPoint.Index, dataPoint.Y, dataPoint.Y, average, outputValue), CalculationLogLevel.Debug);
+				CurrentLog.Write(string.Format("Input point {0} with value '{1}', calculated {2} - {3} = {4}", dataPoint.Index, dataPoint.Y, dataPoint.Y, average, outputValue), CalculationLogLevel.Detailed);
 			}
 			return true;
 		}
@@ -139,9 +139,9 @@ namespace Charting
 		private bool CalculateBackgroundValue(IReadOnlyList<XYDataPoint> dataPoints, string outputPositionId, out double background)
 		{
 			switch (TransformSettings.Method) {
-				case TransformSettingsXYBaselineCorrectionMethod.AverageBetweenX1AndX2:
+				case MatrixTransformAnalysisTransformsTransformSettingsXYBaselineCorrectionMethod.AverageBetweenX1AndX2:
 					return CalculateBackgroundValueAverageBetweenX1AndX2(dataPoints, outputPositionId, out background);
-				case TransformSettingsXYBaselineCorrectionMethod.SubstractAverageOfNLowest:
+				case MatrixTransformAnalysisTransformsTransformSettingsXYBaselineCorrectionMethod.AverageOfNLowest:
 					return CalculateSubstractAverageOfNLowestMethod(dataPoints, outputPositionId, out background);
 			}
 			// Only the two subtraction methods compute a background. Any other method gives NaN
@@ -161,7 +161,7 @@ namespace Charting
 			// ValidateSettingsCore also checks these flags, but they are checked again here so
 			// that this method fails softly if it is called anyway.
 			if (!TransformSettings.N1Specified || !TransformSettings.N2Specified) {
-				CurrentLog.Write("Proportional N1 Lowest And N2 Highest method requires N1 and N2 value to be specified", CalculationLogLevel.Info);
+				CurrentLog.Write("Proportional N1 Lowest And N2 Highest method requires N1 and N2 value to be specified", CalculationLogLevel.Detailed);
 				return false;
 			}
 			int self1 = TransformSettings.N1;
@@ -170,7 +170,7 @@ namespace Charting
 			// Take would quietly return fewer points than asked for, so N1 or N2 above the count
 			// of usable points is rejected rather than averaged over fewer points.
 			if (self1 > dataPoints.Count || self2 > dataPoints.Count) {
-				CurrentLog.Write("N1 or N2 value is bigger than non flagged position data points", CalculationLogLevel.Info);
+				CurrentLog.Write("N1 or N2 value is bigger than non flagged position data points", CalculationLogLevel.Detailed);
 				return false;
 			}
 
@@ -182,7 +182,7 @@ namespace Charting
 			// Equal averages would make largestGreyValue zero, and the division would give NaN or
 			// infinity for every point, so the position is rejected instead.
 			if (lowAverage == highAverage) {
-				CurrentLog.Write("Average of the lowest values is equal to the average of the highest values", CalculationLogLevel.Info);
+				CurrentLog.Write("Average of the lowest values is equal to the average of the highest values", CalculationLogLevel.Detailed);
 				return false;
 			}
 
@@ -199,7 +199,7 @@ namespace Charting
 			background = double.NaN;
 
 			if (!TransformSettings.XIndex1Specified || !TransformSettings.XIndex2Specified) {
-				CurrentLog.Write("Average Between X1 And X2 method requires XIndex1 and XIndex2 values to be specified", CalculationLogLevel.Info);
+				CurrentLog.Write("Average Between X1 And X2 method requires XIndex1 and XIndex2 values to be specified", CalculationLogLevel.Detailed);
 				return false;
 			}
 
@@ -221,7 +221,7 @@ namespace Charting
             List<XYDataPoint> points = dataPoints.Where(x => x.Index >= x1 && x.Index <= x2).ToList();
 
 			if (points.Count == 0) {
-				CurrentLog.Write("There are no points between X1 and X2", CalculationLogLevel.Debug);
+				CurrentLog.Write("There are no points between X1 and X2", CalculationLogLevel.Detailed);
 				return false;
 			}
 
@@ -239,14 +239,14 @@ namespace Charting
 		{
 			background = double.NaN;
 			if (!TransformSettings.NSpecified) {
-				CurrentLog.Write("Average Of N Lowest method requires N value to be specified", CalculationLogLevel.Info);
+				CurrentLog.Write("Average Of N Lowest method requires N value to be specified", CalculationLogLevel.Detailed);
 				return false;
 			}
 			var averageOfN = TransformSettings.N;
 			// Rejects N larger than the usable point count for the same reason, because Take would
 			// silently return fewer points.
 			if (averageOfN > dataPoints.Count) {
-				CurrentLog.Write("N value is bigger than non flagged position data points", CalculationLogLevel.Info);
+				CurrentLog.Write("N value is bigger than non flagged position data points", CalculationLogLevel.Detailed);
 				return false;
 			}
 
@@ -265,11 +265,11 @@ namespace Charting
             // chosen method are missing.
             error = null;
 			switch (TransformSettings.Method) {
-				case TransformSettingsXYBaselineCorrectionMethod.AverageBetweenX1AndX2:
+				case MatrixTransformAnalysisTransformsTransformSettingsXYBaselineCorrectionMethod.AverageBetweenX1AndX2:
 					return TransformSettings.XIndex1Specified && TransformSettings.XIndex2Specified;
-				case TransformSettingsXYBaselineCorrectionMethod.SubstractAverageOfNLowest:
+				case MatrixTransformAnalysisTransformsTransformSettingsXYBaselineCorrectionMethod.AverageOfNLowest:
 					return TransformSettings.NSpecified;
-				case TransformSettingsXYBaselineCorrectionMethod.ProportionalN1LowestAndN2Highest:
+				case MatrixTransformAnalysisTransformsTransformSettingsXYBaselineCorrectionMethod.ProportionalN1LowestAndN2Highest:
 					return TransformSettings.N1Specified && TransformSettings.N2Specified;
 			}
 			// A method with no case here passes validation. ApplyReduction then produces no output

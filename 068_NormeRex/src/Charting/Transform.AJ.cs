@@ -71,7 +71,7 @@ namespace Charting
 						empty.AppendPointToKineticPosition(positionNdx);
 					}
 					ICalculationLoggerBase currentLog = base.CurrentLog;
-					currentLog.Write("Position calculated", CalculationLogLevel.Info);
+					currentLog.Write("Position calculated", CalculationLogLevel.Detailed);
 				}
 				return empty;
 			}
@@ -82,7 +82,7 @@ namespace Charting
 			int num = firstPoints.Count((XYDataPoint point) => point.IsUsed && !point.IsFlagged);
 			int num2 = secondPoints.Count((XYDataPoint point) => point.IsUsed && !point.IsFlagged);
 			NormeRex.PlugIns.CalculationLogging.ICalculationLoggerBase currentLog = base.CurrentLog;
-			currentLog.Write(StringConcatenator2.JoinNoteText($"Joined {num} point from '{base.InputMatrices[0].Name}' matrix and {num2} points ", $"from '{base.InputMatrices[1].Name}' matrix. Total points: {num + num2}"), CalculationLogLevel.Info);
+			currentLog.Write(StringConcatenator2.JoinNoteText($"Joined {num} point from '{base.InputMatrices[0].Name}' matrix and {num2} points ", $"from '{base.InputMatrices[1].Name}' matrix. Total points: {num + num2}"), CalculationLogLevel.Detailed);
 		}
 
 		private List<XYDataPoint> ShiftSecondSeries(List<XYDataPoint> firstPoints, List<XYDataPoint> secondPoints)
@@ -93,7 +93,7 @@ namespace Charting
 			{
 				switch (TransformSettings.CorrectSecondMatrixX)
 				{
-				case TransformSettingsXYJoinCorrectSecondMatrixX.Offset:
+				case MatrixTransformAnalysisTransformsTransformSettingsXYJoinCorrectSecondMatrixX.GapIsAverageInterval:
 				{
 					// The first series needs at least two points here, otherwise Average throws on
 					// an empty sequence; First and Last likewise throw when either series is

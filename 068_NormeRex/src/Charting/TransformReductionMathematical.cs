@@ -45,7 +45,7 @@ namespace Charting
             double? xyIntegral = CalculateArea(new DataPointPartition(allXYDataPoints), positionId);
             // The list slot at positionIndex takes the result, so CreateOutputMatrix must already
             // have sized the list for every position.
-            vectorMatrix.AsList[positionIndex] = ToPosition(xyIntegral);
+            ((Matrix1D<double>)vectorMatrix)[positionIndex] = ToPosition(xyIntegral);
         }
 
         /// <summary>
@@ -64,7 +64,7 @@ namespace Charting
         /// <summary>
         /// No results are excluded for these reductions.
         /// </summary>
-        protected override TransformSettingsExcludedResults GetExcludedResults() => TransformSettingsExcludedResults.ExcludeNone;
+        protected override TransformSettingsExcludedResults GetExcludedResults() => TransformSettingsExcludedResults.None;
 
         protected class DataPointPartition
         {

@@ -8,11 +8,10 @@ using NormeRex.Data;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.CalculationLogging;
-using NormeRex.PlugIns.Transforms;
 
 namespace Charting
 {
-	internal sealed class XAtYReductionTransform : XYReductionTransform2<TransformSettingsXYReductionXAtY>
+	internal sealed class XAtYReductionTransform : XYReductionTransform2<MatrixTransformAnalysisTransformsTransformSettingsXYReductionXAtY>
 	{
 		#region Constructors
 
@@ -25,8 +24,8 @@ namespace Charting
 
 		#region Propeties
 
-		private TransformSettingsXYReductionXAtYCursorType CursorType { get; set; }
-		private TransformSettingsXYReductionXAtYResultIs ResultIs { get; set; }
+		private MatrixTransformAnalysisTransformsTransformSettingsXYReductionXAtYCursorType CursorType { get; set; }
+		private MatrixTransformAnalysisTransformsTransformSettingsXYReductionXAtYResultIs ResultIs { get; set; }
 
 		#endregion
 
@@ -64,7 +63,7 @@ namespace Charting
 				// interpolation, so the earliest exact hit wins even if a crossing came before it.
 				if (dataAtPosition.Y == yCursorRaw.Value)
 				{
-					_ = CurrentLog.Write($"The data point ({dataAtPosition.X}, {dataAtPosition.Y}) falls exactly on the Y cursor position({yCursorRaw.Value})", CalculationLogLevel.Info);
+					_ = CurrentLog.Write($"The data point ({dataAtPosition.X}, {dataAtPosition.Y}) falls exactly on the Y cursor position({yCursorRaw.Value})", CalculationLogLevel.Detailed);
 
 					var xInterpolated = EvaluateXResult(
 						reductionParameters.UnflaggedPoints,
@@ -104,7 +103,7 @@ namespace Charting
 			// test does not hold for a recorded index.
 			if (firstMaxIndex == -1 || firstMaxIndex == reductionParameters.UnflaggedPoints.Count - 1)
 			{
-				_ = CurrentLog.Write($"The cursor Y {yCursorRaw.Value} is out of the range of the data points.", CalculationLogLevel.Warning);
+				_ = CurrentLog.Write($"The cursor Y {yCursorRaw.Value} is out of the range of the data points.", CalculationLogLevel.Summary);
 
 				WriteToOutputDebugIfEnabled(
 				  reductionParameters.AllDataPoints,
@@ -144,7 +143,7 @@ namespace Charting
 			WriteReductionMessage(reductionKindText, yCursorRaw.Value, xInterpolated1);
 
 			_ = CurrentLog.Write($"The cursor Y {yCursorRaw.Value} falls between the data points ({startPoint.X}, {startPoint.Y}) and "
-					+ $"({endPoint.X}, {endPoint.Y}), " + $"the interpolated X = {xInterpolated1}", CalculationLogLevel.Info);
+					+ $"({endPoint.X}, {endPoint.Y}), " + $"the interpolated X = {xInterpolated1}", CalculationLogLevel.Detailed);
 			return xInterpolated1;
 		}
 
@@ -160,18 +159,18 @@ namespace Charting
 
 			if (!string.IsNullOrEmpty(cursorErrorMessage))
 			{
-				_ = CurrentLog.Write(@"Unable to evaluate Cursor expression " + cursorExpression + ". " + cursorErrorMessage, CalculationLogLevel.Warning);
+				_ = CurrentLog.Write(@"Unable to evaluate Cursor expression " + cursorExpression + ". " + cursorErrorMessage, CalculationLogLevel.Summary);
 				return null;
 			}
 
 			switch (CursorType)
 			{
-				case TransformSettingsXYReductionXAtYCursorType.RelativeToPoint:
-					_ = CurrentLog.Write(string.Format("Cursor = {0}, Offset = {1}, Y = {2}", result, point.Y, result + point.Y), CalculationLogLevel.Info);
+				case MatrixTransformAnalysisTransformsTransformSettingsXYReductionXAtYCursorType.RelativeFromFirstMeasured:
+					_ = CurrentLog.Write(string.Format("Cursor = {0}, Offset = {1}, Y = {2}", result, point.Y, result + point.Y), CalculationLogLevel.Detailed);
 					return result + point.Y;
 
-				case TransformSettingsXYReductionXAtYCursorType.RelativeToFirstDataPointInRange:
-					_ = CurrentLog.Write(string.Format("Cursor = {0}, Offset = {1}, Y = {2}", result, computedDataPoints.First().Y, result + computedDataPoints.First().Y), CalculationLogLevel.Info);
+				case MatrixTransformAnalysisTransformsTransformSettingsXYReductionXAtYCursorType.RelativeFromFirstInRange:
+					_ = CurrentLog.Write(string.Format("Cursor = {0}, Offset = {1}, Y = {2}", result, computedDataPoints.First().Y, result + computedDataPoints.First().Y), CalculationLogLevel.Detailed);
 					// First() throws if the unflagged list is empty.
 					return result + computedDataPoints.First().Y;
 
@@ -188,12 +187,12 @@ namespace Charting
 		{
 			switch (ResultIs)
 			{
-				case TransformSettingsXYReductionXAtYResultIs.RelativeToPoint:
-					_ = CurrentLog.Write(string.Format("Result = {0}, Offset = {1}, X = {2}", resultRaw, point.X, resultRaw - point.X), CalculationLogLevel.Info);
+				case MatrixTransformAnalysisTransformsTransformSettingsXYReductionXAtYResultIs.RelativeFromFirstMeasured:
+					_ = CurrentLog.Write(string.Format("Result = {0}, Offset = {1}, X = {2}", resultRaw, point.X, resultRaw - point.X), CalculationLogLevel.Detailed);
 					return resultRaw - point.X;
 
-				case TransformSettingsXYReductionXAtYResultIs.RelativeToFirstDataPointInRange:
-					_ = CurrentLog.Write(string.Format("Result = {0}, Offset = {1}, X = {2}", resultRaw, computedDataPoints.First().X, resultRaw - computedDataPoints.First().X), CalculationLogLevel.Info);
+				case MatrixTransformAnalysisTransformsTransformSettingsXYReductionXAtYResultIs.RelativeFromFirstInRange:
+					_ = CurrentLog.Write(string.Format("Result = {0}, Offset = {1}, X = {2}", resultRaw, computedDataPoints.First().X, resultRaw - computedDataPoints.First().X), CalculationLogLevel.Detailed);
 					return resultRaw - computedDataPoints.First().X;
 
 				default:
@@ -222,9 +221,9 @@ namespace Charting
 			return true;
 		}
 
-		private TransformSettingsXYReductionXAtYCursorType GetCursorTypeOrDefault() => TransformSettings.CursorTypeSpecified ? TransformSettings.CursorType : TransformSettingsXYReductionXAtYCursorType.WorldCoordinate;
+		private MatrixTransformAnalysisTransformsTransformSettingsXYReductionXAtYCursorType GetCursorTypeOrDefault() => TransformSettings.CursorTypeSpecified ? TransformSettings.CursorType : MatrixTransformAnalysisTransformsTransformSettingsXYReductionXAtYCursorType.Absolute;
 
-		private TransformSettingsXYReductionXAtYResultIs GetResultIsOfDefault() => TransformSettings.ResultIsSpecified ? TransformSettings.ResultIs : TransformSettingsXYReductionXAtYResultIs.WorldCoordinate;
+		private MatrixTransformAnalysisTransformsTransformSettingsXYReductionXAtYResultIs GetResultIsOfDefault() => TransformSettings.ResultIsSpecified ? TransformSettings.ResultIs : MatrixTransformAnalysisTransformsTransformSettingsXYReductionXAtYResultIs.Absolute;
 
 		private void WriteReductionMessage(string whatExactlyIsReduction, double yValue, double? xResult) => AddTextContent(whatExactlyIsReduction, xResult.HasValue
 			? "Plot crosses y = " + FormatValueAsDefault(yValue, YAxisUnits) + " at " + FormatValueAsOutputMatrix(xResult.Value, XAxisUnits, CultureHolder.Culture)
@@ -268,15 +267,15 @@ namespace Charting
 		/// </summary>
 		private string GetCursorTypeAsString() => CursorType switch
 		{
-			TransformSettingsXYReductionXAtYCursorType.RelativeToPoint => "Relative From First Measured",
-			TransformSettingsXYReductionXAtYCursorType.RelativeToFirstDataPointInRange => "Relative From First In Range",
+			MatrixTransformAnalysisTransformsTransformSettingsXYReductionXAtYCursorType.RelativeFromFirstMeasured => "Relative From First Measured",
+			MatrixTransformAnalysisTransformsTransformSettingsXYReductionXAtYCursorType.RelativeFromFirstInRange => "Relative From First In Range",
 			_ => CursorType.ToString(),
 		};
 
 		private string GetResultIsAsString() => ResultIs switch
 		{
-			TransformSettingsXYReductionXAtYResultIs.RelativeToPoint => "Relative From First Measured",
-			TransformSettingsXYReductionXAtYResultIs.RelativeToFirstDataPointInRange => "Relative From First In Range",
+			MatrixTransformAnalysisTransformsTransformSettingsXYReductionXAtYResultIs.RelativeFromFirstMeasured => "Relative From First Measured",
+			MatrixTransformAnalysisTransformsTransformSettingsXYReductionXAtYResultIs.RelativeFromFirstInRange => "Relative From First In Range",
 			_ => ResultIs.ToString(),
 		};
 		#endregion

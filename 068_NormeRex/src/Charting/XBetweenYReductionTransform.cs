@@ -6,13 +6,12 @@ using NormeRex.Data;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.CalculationLogging;
-using NormeRex.PlugIns.Transforms;
 
 namespace Charting
 {
     internal sealed class XBetweenYReductionTransform : XYReductionTransform2<TransformSettingsXYReductionXBetweenY>
     {
-        private TransformSettingsXYReductionXBetweenYCursorType CursorType { get; set; }
+        private MatrixTransformAnalysisTransformsTransformSettingsXYReductionXBetweenYCursorType CursorType { get; set; }
 
         public XBetweenYReductionTransform(Transform transform, ITransformContext transformContext) : base(transform, transformContext)
         {
@@ -55,7 +54,7 @@ namespace Charting
                 if (point.Y == y)
                 {
                     CurrentLog.Write($@"The data point ({point.X}, {point.Y}) falls exactly on the Y cursor position({y})",
-                        CalculationLogLevel.Information);
+                        CalculationLogLevel.Detailed);
 
                     xPoints.Add(point.X);
                 }
@@ -107,7 +106,7 @@ namespace Charting
             if (xPoints.Count == 1)
             {
                 CurrentLog.Write($@"The cursor Y = {FormatValueAsDefault(y, "")} is only crossed once.",
-                    CalculationLogLevel.Information);
+                    CalculationLogLevel.Detailed);
 
                 AddTextContent(dependentColumnName, $@"The cursor Y = {FormatValueAsDefault(y, "")} is only crossed once.");
 
@@ -138,7 +137,7 @@ namespace Charting
             var difference = x2 - x1;
 
             CurrentLog.Write($@"Plot crosses y = {y} at X1 = {x1} and X2 = {x2}, difference = {difference}",
-                CalculationLogLevel.Information);
+                CalculationLogLevel.Detailed);
 
             AddTextContent(dependentColumnName, $@"Plot crosses y = {FormatValueAsDefault(y, YAxisUnits)} at X1 = {FormatValueAsInputMatrix(x1, XAxisUnits)} and X2 = {FormatValueAsInputMatrix(x2, XAxisUnits)}, difference = {FormatValueAsOutputMatrix(difference, XAxisUnits, CultureHolder.Culture)}");
 
@@ -183,20 +182,20 @@ namespace Charting
             // and uses the evaluated value as is.
             switch (CursorType)
             {
-                case TransformSettingsXYReductionXBetweenYCursorType.RelativeToFirstMeasured:
+                case MatrixTransformAnalysisTransformsTransformSettingsXYReductionXBetweenYCursorType.RelativeFromFirstMeasured:
                     CurrentLog.Write(
                         $@"Cursor = {yCursor}, Offset = {firstMeasured.Y}, Y = {yCursor + firstMeasured.Y}",
-                        CalculationLogLevel.Information
+                        CalculationLogLevel.Detailed
                     );
 
                     // The offset comes from the first point overall, including flagged ones.
                     return yCursor + firstMeasured.Y;
 
-                case TransformSettingsXYReductionXBetweenYCursorType.RelativeToFirstInRange:
+                case MatrixTransformAnalysisTransformsTransformSettingsXYReductionXBetweenYCursorType.RelativeFromFirstInRange:
 
                     CurrentLog.Write(
                         $@"Cursor = {yCursor}, Offset = {points.First().Y}, Y = {yCursor + points.First().Y}",
-                        CalculationLogLevel.Information
+                        CalculationLogLevel.Detailed
                     );
 
                     // The offset comes from the first unflagged point; First throws if there are
@@ -224,12 +223,12 @@ namespace Charting
             return true;
         }
 
-        private TransformSettingsXYReductionXBetweenYCursorType GetCursorType()
+        private MatrixTransformAnalysisTransformsTransformSettingsXYReductionXBetweenYCursorType GetCursorType()
         {
             // When the setting is left out, the level is treated as absolute.
             return TransformSettings.CursorTypeSpecified ?
                 TransformSettings.CursorType :
-                TransformSettingsXYReductionXBetweenYCursorType.Absolute;
+                MatrixTransformAnalysisTransformsTransformSettingsXYReductionXBetweenYCursorType.Absolute;
         }
 
         /// <summary>
@@ -329,8 +328,8 @@ namespace Charting
             // Absolute and any other value are shown by their enum name.
             return CursorType switch
             {
-                TransformSettingsXYReductionXBetweenYCursorType.RelativeToFirstMeasured => "Relative From First Measured",
-                TransformSettingsXYReductionXBetweenYCursorType.RelativeToFirstInRange => "Relative From First In Range",
+                MatrixTransformAnalysisTransformsTransformSettingsXYReductionXBetweenYCursorType.RelativeFromFirstMeasured => "Relative From First Measured",
+                MatrixTransformAnalysisTransformsTransformSettingsXYReductionXBetweenYCursorType.RelativeFromFirstInRange => "Relative From First In Range",
                 _ => CursorType.ToString()
             };
         }

@@ -51,7 +51,7 @@ namespace Charting
             var blankCalculationResult = this.Calculate(position);
             if (!blankCalculationResult.IsSuccess)
             {
-                var logWrite = this.CurrentLog.Write("Correction has failed. Output is flagged", CalculationLogLevel.Warning);
+                var logWrite = this.CurrentLog.Write("Correction has failed. Output is flagged", CalculationLogLevel.Summary);
                 // Without a blank the whole well is flagged and none of its points are corrected.
                 result[position].IsFlagged = true;    // flag the output matrix cell
 
@@ -60,7 +60,7 @@ namespace Charting
 
             var blankResultLog = this.CurrentLog.Write(
                 $"Successfully calculated {blankCalculationResult.Value.Count} blank correction values",
-                CalculationLogLevel.Information);
+                CalculationLogLevel.Detailed);
 
             foreach (var point in nonFlaggedPoints)
             {
@@ -116,7 +116,7 @@ namespace Charting
             this.CorrectionSettings
                 = new BlankCorrectionSettings<IMatrix<double>>(
                     inputMatrices[0],
-                    BlankCorrectionCalculationType.GroupAverage,
+                    BlankCorrectionCalculationType.PointByPointAverage,
                     (int)this.TransformSettings.BlankType,
                     this.TransformSettings.BlankGroup);
         }
@@ -134,7 +134,7 @@ namespace Charting
             }
             var logWrite = this.TransformLogger.Write(
                 failureExplanation,
-                CalculationLogLevel.Warning);
+                CalculationLogLevel.Summary);
             return false;
         }
 

@@ -35,6 +35,14 @@ namespace Charting
       }
 
       /// <summary>
+      /// The transform needs both inputs, so the single-matrix path is not supported.
+      /// </summary>
+      protected override IMatrix<double> TransformMatrix(IMatrix<double> matrix)
+      {
+         throw new System.NotSupportedException();
+      }
+
+      /// <summary>
       /// Produces one output matrix from two inputs: index 0 holds the input points and index 1 the
       /// Y range points. Callers must supply at least two matrices in that order.
       /// </summary>
@@ -71,11 +79,11 @@ namespace Charting
                }
                else
                {
-                  this.CurrentLog.Write("All input points are either flagged or out of range", CalculationLogLevel.Info);
+                  this.CurrentLog.Write("All input points are either flagged or out of range", CalculationLogLevel.Detailed);
                }
                // This is written whether or not a calculation ran, so every accepted position ends
                // its log with this line.
-               this.CurrentLog.Write("Position calculated", CalculationLogLevel.Info);
+               this.CurrentLog.Write("Position calculated", CalculationLogLevel.Detailed);
             }
          }
          // This runs after the loop so that it sees every position, including unused ones that

@@ -9,7 +9,6 @@ using NormeRex.Data.Pmc;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Fitting;
 using NormeRex.PlugIns.Saam;
-using NormeRex.PlugIns.Transforms;
 using NormeRex.Types;
 using NormeRex.Data.Xml;
 

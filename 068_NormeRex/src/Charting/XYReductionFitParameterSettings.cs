@@ -13,7 +13,7 @@ using NormeRex.PlugIns.CalculationLogging;
 namespace Charting
 {
     #region FIT PARAMETER
-    internal sealed class XYReductionFitParameterSettings : PositionFitTransform<TransformSettingsXYReductionFitParameter>
+    internal sealed class XYReductionFitParameterSettings : PositionFitTransform<MatrixTransformAnalysisTransformsTransformSettingsXYReductionFitParameter>
     {
         public XYReductionFitParameterSettings(Transform transform, ITransformContext context)
             : base(transform, context) { }
@@ -24,7 +24,7 @@ namespace Charting
         /// </summary>
         bool parameterNotFound;
 
-        #region Implemented abstract members of PositionFitTransform<TransformSettingsXYReductionFitParameter>
+        #region Implemented abstract members of PositionFitTransform<MatrixTransformAnalysisTransformsTransformSettingsXYReductionFitParameter>
         private string Parameter { get { return TransformSettings.Parameter; } }
         protected override FitMethod FitMethod
         {
@@ -43,7 +43,7 @@ namespace Charting
             if(fitResult.FitParameters == null || fitResult.GoodnessMeasures == null)
             {
                 if (!parameterNotFound)
-                    CurrentLog.Write(String.Format("{0} does not have parameters", this.FitMethod), CalculationLogLevel.Warning);
+                    CurrentLog.Write(String.Format("{0} does not have parameters", this.FitMethod), CalculationLogLevel.Summary);
 
                 parameterNotFound = true;
                 return;
@@ -60,7 +60,7 @@ namespace Charting
                 {
                     if (!parameterNotFound)
                         CurrentLog.Write(String.Format("{0} is not a parameter of the {1}, valid parameters are {2}", this.Parameter, this.FitMethod,
-                                                       RetrieveAvaliableStatistics(fitResult)), CalculationLogLevel.Warning);
+                                                       RetrieveAvaliableStatistics(fitResult)), CalculationLogLevel.Summary);
 
                     parameterNotFound = true;
                     return;
@@ -70,7 +70,7 @@ namespace Charting
             if (fitResult.FitParameters.ByParameter(this.Parameter) != null)
             {
                 var parameter = fitResult.FitParameters.ByParameter(this.Parameter);
-                CurrentLog.Write(string.Format("Parameter {0} ({1}) = {2} +/- {3}", this.Parameter, parameter.Description, parameter.Value, parameter.ErrorValue), CalculationLogLevel.Information);
+                CurrentLog.Write(string.Format("Parameter {0} ({1}) = {2} +/- {3}", this.Parameter, parameter.Description, parameter.Value, parameter.ErrorValue), CalculationLogLevel.Detailed);
                 // Writes into output slot 0 of this kinetic position, with the parameter value
                 // passed for both value arguments.
                 resultMatrix.UpdatePointInKineticPosition(kineticPosition, 0, parameter.Value, parameter.Value, false);
@@ -79,13 +79,13 @@ namespace Charting
             {
                 var statistic = CurveFitHelper.GoodnessParametersUserInputName[this.Parameter.ToLower()];
                 var goodness = fitResult.GoodnessMeasures.ByMeasure(statistic);
-                CurrentLog.Write(string.Format("Parameter {0} ({1}) = {2}", this.Parameter, goodness.ShortName, goodness.Value), CalculationLogLevel.Information);
+                CurrentLog.Write(string.Format("Parameter {0} ({1}) = {2}", this.Parameter, goodness.ShortName, goodness.Value), CalculationLogLevel.Detailed);
 
                 // A NaN goodness value is flagged instead of written, so it never reaches the
                 // result as a number.
                 if (double.IsNaN(goodness.Value))
                 {
-                    CurrentLog.Write("Parameter " + this.Parameter + " value is NaN. Output position is flagged", CalculationLogLevel.Warning);
+                    CurrentLog.Write("Parameter " + this.Parameter + " value is NaN. Output position is flagged", CalculationLogLevel.Summary);
 
                     resultMatrix.FlagKineticPoint(kineticPosition, 0);
                     return;

@@ -5,13 +5,9 @@ using System.Linq;
 using NormeRex.Data;
 using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
-using NormeRex.Data.PropertyContainers;
-using NormeRex.Data.Types;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.CalculationLogging;
-using NormeRex.PlugIns.Events;
-using NormeRex.PlugIns.LabCommands;
 using NormeRex.PlugIns.LayoutRendering;
 using NormeRex.Analysis.Transforms;
 
@@ -27,6 +23,19 @@ namespace Charting
 		private readonly List<ChartTypeDataSeries> dataSeries;
 		private readonly List<ChartTypeDataAnnotation> dataAnnotations;
 		private readonly List<ChartTypeContent> contents;
+
+		protected XYReductionTransform(Transform transform, ITransformContext context)
+			: base(transform, context)
+		{
+			transformSettings = transform.Settings?.Item as TSettings;
+			// The units are those of the first input matrix's X and Y axes, shown with the values
+			// in the chart texts.
+			xAxisUnits = InputMatrix.GetAxis(0)?.Units;
+			yAxisUnits = InputMatrix.GetAxis(1)?.Units;
+			dataSeries = new List<ChartTypeDataSeries>();
+			dataAnnotations = new List<ChartTypeDataAnnotation>();
+			contents = new List<ChartTypeContent>();
+		}
 
 		protected abstract IMatrix<double> TransformMatrix(IMatrix<double> matrix);
 
@@ -261,12 +270,12 @@ namespace Charting
 
 		private ChartTypeAxis CreateXAxis()
 		{
-			return CreateAxis(ChartTypeAxisID.XAxis, XAxisDataType);
+			return CreateAxis(ChartTypeAxisID.X, XAxisDataType);
 		}
 
 		private ChartTypeAxis CreateYAxis()
 		{
-			return CreateAxis(ChartTypeAxisID.YAxis, YAxisDataType);
+			return CreateAxis(ChartTypeAxisID.Y, YAxisDataType);
 		}
 
 		private ChartTypeAxis CreateAxis(ChartTypeAxisID axisId, XYReductionAxisDataType dataType)
@@ -274,7 +283,7 @@ namespace Charting
 			return new ChartTypeAxis()
 			{
 				Id = axisId,
-				Type = ChartTypeAxisType.Auto,
+				Type = ChartTypeAxisType.Lin,
 				Title = GetAxisTitle(dataType),
 				NumberType = GetAxisNumberType(dataType),
 				NumberTypeSpecified = true,
@@ -312,7 +321,7 @@ namespace Charting
 		private ChartTypeAxisNumberType GetAxisNumberType(XYReductionAxisDataType dataType)
 		{
 			if (dataType == XYReductionAxisDataType.XAxis)
-				return InputMatrices.First().GetAxis(0).Type == AxisType.Time ? ChartTypeAxisNumberType.DateTime : ChartTypeAxisNumberType.Numeric;
+				return InputMatrices.First().GetAxis(0).Type == AxisType.Time ? ChartTypeAxisNumberType.Time : ChartTypeAxisNumberType.Numeric;
 
 			return ChartTypeAxisNumberType.Numeric;
 		}
@@ -520,7 +529,7 @@ namespace Charting
 		{
 			// The position name is converted against the layout size, and 1 is taken off to make
 			// the number 0-based.
-			return positionName.ToPositionNum(LayoutDetails.Width, LayoutDetails.Height) - 1;
+			return PositionHelpers.ToPositionNum(positionName, LayoutDetails.Width, LayoutDetails.Height) - 1;
 		}
 
 		protected override IEnumerable<string> EnumerateTransformSettings()

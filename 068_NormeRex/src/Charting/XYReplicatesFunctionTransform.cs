@@ -21,28 +21,28 @@ namespace Charting
         /// since a sample spread of one value is undefined. For Y values 3, 1, 2: Average 2, Median
         /// 2, Sum 6, Minimum 1, Maximum 3.
         /// </summary>
-        private readonly Dictionary<TransformSettingsXYReplicatesFunctionFunction, Func<IReadOnlyList<XYDataPoint>, double?>> functionCalculator = new Dictionary<TransformSettingsXYReplicatesFunctionFunction, Func<IReadOnlyList<XYDataPoint>, double?>>
+        private readonly Dictionary<MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction, Func<IReadOnlyList<XYDataPoint>, double?>> functionCalculator = new Dictionary<MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction, Func<IReadOnlyList<XYDataPoint>, double?>>
         {
             {
-                TransformSettingsXYReplicatesFunctionFunction.Average, points => points.Count == 0 ? (double?)null : points.Select(point => point.Y).Average()
+                MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction.Average, points => points.Count == 0 ? (double?)null : points.Select(point => point.Y).Average()
             },
             {
-                TransformSettingsXYReplicatesFunctionFunction.Median, points => points.Count == 0 ? (double?)null : points.Select(point => point.Y).Median()
+                MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction.Median, points => points.Count == 0 ? (double?)null : points.Select(point => point.Y).Median()
             },
             {
-                TransformSettingsXYReplicatesFunctionFunction.StandardDeviation, points => points.Count < 2 ? (double?)null : points.SampleStandardDeviation(point => point.Y)
+                MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction.StandardDeviation, points => points.Count < 2 ? (double?)null : points.SampleStandardDeviation(point => point.Y)
             },
             {
-                TransformSettingsXYReplicatesFunctionFunction.SampleCV, points => points.Count < 2 ? (double?)null : points.Select(point => point.Y).SamplePercentageCV()
+                MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction.PercentageCV, points => points.Count < 2 ? (double?)null : points.Select(point => point.Y).SamplePercentageCV()
             },
             {
-                TransformSettingsXYReplicatesFunctionFunction.Sum, points => points.Count == 0 ? (double?)null : points.Sum(point => point.Y)
+                MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction.Sum, points => points.Count == 0 ? (double?)null : points.Sum(point => point.Y)
             },
             {
-                TransformSettingsXYReplicatesFunctionFunction.Minimum, points => points.Count == 0 ? (double?)null : points.OrderBy(point => point.Y).First().Y
+                MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction.Minimum, points => points.Count == 0 ? (double?)null : points.OrderBy(point => point.Y).First().Y
             },
             {
-                TransformSettingsXYReplicatesFunctionFunction.Maximum, points => points.Count == 0 ? (double?)null : points.OrderBy(point => point.Y).Last().Y
+                MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction.Maximum, points => points.Count == 0 ? (double?)null : points.OrderBy(point => point.Y).Last().Y
             }
         };
 
@@ -80,19 +80,19 @@ namespace Charting
         {
             switch (TransformSettings.Function)
             {
-                case TransformSettingsXYReplicatesFunctionFunction.Average:
+                case MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction.Average:
                     return "Average";
-                case TransformSettingsXYReplicatesFunctionFunction.Maximum:
+                case MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction.Maximum:
                     return "Maximum";
-                case TransformSettingsXYReplicatesFunctionFunction.Median:
+                case MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction.Median:
                     return "Median";
-                case TransformSettingsXYReplicatesFunctionFunction.Minimum:
+                case MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction.Minimum:
                     return "Minimum";
-                case TransformSettingsXYReplicatesFunctionFunction.SampleCV:
+                case MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction.PercentageCV:
                     return "%CV";
-                case TransformSettingsXYReplicatesFunctionFunction.StandardDeviation:
+                case MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction.StandardDeviation:
                     return "Standard Deviation";
-                case TransformSettingsXYReplicatesFunctionFunction.Sum:
+                case MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction.Sum:
                     return "Sum";
                 default:
                     throw new NotSupportedException(String.Format("Function {0} is not supported. XYReplicatesFunction transform.", TransformSettings.Function));

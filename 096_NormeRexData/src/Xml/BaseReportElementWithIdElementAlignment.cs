@@ -16,5 +16,7 @@ namespace NormeRex.Data.Xml
 		VerticalCenterLeft,
 		Left,
 		Right,
+		/// <summary>Centred.</summary>
+		Center,
 	}
 }

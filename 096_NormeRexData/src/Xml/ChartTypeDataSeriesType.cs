@@ -52,5 +52,23 @@ namespace NormeRex.Data.Xml
 
         /// <remarks/>
         colorPlotPoint,
+
+        /// <summary>A line through its points, without markers.</summary>
+        Line,
+
+        /// <summary>Markers only, no line (a table's points).</summary>
+        TableLackPoints,
+
+        /// <summary>A vertical line at its X.</summary>
+        VerticalLine,
+
+        /// <summary>A polynomial trend line.</summary>
+        Polynomial,
+
+        /// <summary>Markers joined by straight lines.</summary>
+        NoSmoothMarker,
+
+        /// <summary>A line without markers.</summary>
+        NoPoint,
     }
 }

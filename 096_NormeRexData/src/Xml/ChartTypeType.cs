@@ -14,5 +14,8 @@ namespace NormeRex.Data.Xml
         /// <remarks/>
         [XmlEnumAttribute("3DPlate")]
         Item3DPlate = 1,
+
+        /// <summary>A chart of each position of the plate, tagged by the position.</summary>
+        Map = 2,
     }
 }

@@ -219,5 +219,15 @@ namespace NormeRex.Data.Xml
 		/// X regression
 		/// </summary>
 		XRegression,
+
+		/// <summary>
+		/// Count of each sample group's valid values
+		/// </summary>
+		GroupCount,
+
+		/// <summary>
+		/// Mode (most frequent value) of each sample group
+		/// </summary>
+		GroupMode,
 	}
 }

@@ -25,5 +25,21 @@ namespace NormeRex.Data.Xml {
         /// The results file the curve was fitted in.
         /// </summary>
         public string CreatorFilePath { get; set; }
+
+        /// <summary>
+        /// The calibrators the curve was fitted to: each replicate's point and each calibrator's average.
+        /// </summary>
+        public CurveCalibrationData CalibrationData { get; set; }
+
+        /// <summary>
+        /// The transform output variables the fit gave, handed on by the library fit.
+        /// </summary>
+        [System.Xml.Serialization.XmlArrayItemAttribute("Variable")]
+        public CurveVariable[] TransformOutputVariables { get; set; }
+
+        /// <summary>
+        /// The report elements (chart, tables, equation) of the fit, shown again by the library fit.
+        /// </summary>
+        public Report ReportContent { get; set; }
     }
 }

@@ -104,5 +104,11 @@ namespace NormeRex.Data.Xml {
         SmoothedCubic,
         
         SmoothingCubic,
+
+        /// <summary>Two straight lines joined at a break point.</summary>
+        DoubleLinear,
+
+        /// <summary>Straight lines joined at several break points.</summary>
+        MultiLinear,
     }
 }

@@ -92,5 +92,11 @@ namespace NormeRex.Data.Xml {
 
         /// <remarks>An auxiliary matrix; the transform editor widens its relevant transforms list for one (043).</remarks>
         Auxiliary,
+
+        /// <remarks>One value for the whole container.</remarks>
+        Scalar,
+
+        /// <remarks>The assay's quality control data.</remarks>
+        AssayQCData,
     }
 }

@@ -7,7 +7,7 @@ namespace NormeRex.Data.Xml {
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class MatrixTransformAnalysisTransformsTransformSettingsXYBaselineCorrection : XYBase {
+    public class MatrixTransformAnalysisTransformsTransformSettingsXYBaselineCorrection : XYRangedBase {
         
         private MatrixTransformAnalysisTransformsTransformSettingsXYBaselineCorrectionMethod methodField;
         
@@ -344,14 +344,6 @@ this.RaisePropertyChanged("FitMethod");
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public class TransformSettingsXYJoin : XYBase, System.ComponentModel.INotifyPropertyChanged {
         
-        private XYReductionAxisDataType xAxisDataField;
-        
-        private bool xAxisDataFieldSpecified;
-        
-        private XYReductionAxisDataType yAxisDataField;
-        
-        private bool yAxisDataFieldSpecified;
-        
         private XAxisTimeViewType xAxisTimeViewTypeField;
         
         private bool xAxisTimeViewTypeFieldSpecified;
@@ -360,54 +352,6 @@ this.RaisePropertyChanged("FitMethod");
         
         private bool correctSecondMatrixXFieldSpecified;
 
-        /// <remarks/>
-        [System.Xml.Serialization.XmlAttributeAttribute()]
-        public XYReductionAxisDataType XAxisData {
-            get {
-                return this.xAxisDataField;
-            }
-            set {
-                this.xAxisDataField = value;
-this.RaisePropertyChanged("XAxisData");
-            }
-        }
-        
-        /// <remarks/>
-        [System.Xml.Serialization.XmlIgnoreAttribute()]
-        public bool XAxisDataSpecified {
-            get {
-                return this.xAxisDataFieldSpecified;
-            }
-            set {
-                this.xAxisDataFieldSpecified = value;
-this.RaisePropertyChanged("XAxisDataSpecified");
-            }
-        }
-        
-        /// <remarks/>
-        [System.Xml.Serialization.XmlAttributeAttribute()]
-        public XYReductionAxisDataType YAxisData {
-            get {
-                return this.yAxisDataField;
-            }
-            set {
-                this.yAxisDataField = value;
-this.RaisePropertyChanged("YAxisData");
-            }
-        }
-        
-        /// <remarks/>
-        [System.Xml.Serialization.XmlIgnoreAttribute()]
-        public bool YAxisDataSpecified {
-            get {
-                return this.yAxisDataFieldSpecified;
-            }
-            set {
-                this.yAxisDataFieldSpecified = value;
-this.RaisePropertyChanged("YAxisDataSpecified");
-            }
-        }
-        
         /// <remarks/>
         [System.Xml.Serialization.XmlAttributeAttribute()]
         public XAxisTimeViewType XAxisTimeViewType {
@@ -475,7 +419,7 @@ this.RaisePropertyChanged("CorrectSecondMatrixXSpecified");
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class MatrixTransformAnalysisTransformsTransformSettingsXYOutlierRemoval : XYBase {
+    public class MatrixTransformAnalysisTransformsTransformSettingsXYOutlierRemoval : XYRangedBase {
         
         private int numRegressionPointsField;
         
@@ -526,7 +470,7 @@ this.RaisePropertyChanged("Threshold");
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class MatrixTransformAnalysisTransformsTransformSettingsXYOutlierRemovalForHorizontal : XYBase {
+    public class MatrixTransformAnalysisTransformsTransformSettingsXYOutlierRemovalForHorizontal : XYRangedBase {
         
         private int outliersToRemoveField;
         
@@ -577,7 +521,7 @@ this.RaisePropertyChanged("PCVThreshold");
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class MatrixTransformAnalysisTransformsTransformSettingsXYReductionAreaUnderCurve : XYBase {
+    public class MatrixTransformAnalysisTransformsTransformSettingsXYReductionAreaUnderCurve : XYRangedBase {
         
         private AreaUnderCurveMethod methodField;
         
@@ -623,7 +567,7 @@ this.RaisePropertyChanged("MethodSpecified");
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class MatrixTransformAnalysisTransformsTransformSettingsXYReductionFitParameter : XYBase {
+    public class MatrixTransformAnalysisTransformsTransformSettingsXYReductionFitParameter : XYRangedBase {
         
         private FitMethod fitMethodField;
         
@@ -697,7 +641,7 @@ this.RaisePropertyChanged("FunctionSpecified");
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlope : XYBase {
+    public class MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlope : XYRangedBase {
         
         private int numRegressionPointsField;
         
@@ -804,7 +748,7 @@ this.RaisePropertyChanged("XForExtrapolation");
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class MatrixTransformAnalysisTransformsTransformSettingsXYReductionPeak : XYBase {
+    public class MatrixTransformAnalysisTransformsTransformSettingsXYReductionPeak : XYRangedBase {
         
         private MatrixTransformAnalysisTransformsTransformSettingsXYReductionPeakResult resultField;
         
@@ -1004,7 +948,7 @@ this.RaisePropertyChanged("PeakSpecified");
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class MatrixTransformAnalysisTransformsTransformSettingsXYReductionXAtY : XYBase {
+    public class MatrixTransformAnalysisTransformsTransformSettingsXYReductionXAtY : XYRangedBase {
         
         private string cursorField;
         

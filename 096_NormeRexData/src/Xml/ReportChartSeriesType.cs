@@ -22,5 +22,9 @@ namespace NormeRex.Data.Xml {
         InputPoints,
         General,
         Calculated,
+        /// <summary>A polynomial trend line through the points.</summary>
+        PolynomialTrendlinePoint,
+        /// <summary>Horizontal steps between the points, without markers.</summary>
+        StepHorizontalLineNoMarkerPoint,
     }
 }

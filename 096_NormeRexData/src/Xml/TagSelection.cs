@@ -13,5 +13,8 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         Single,
+
+        /// <summary>The last tag selected.</summary>
+        Last,
     }
 }

@@ -16,5 +16,13 @@ namespace NormeRex.Data.Xml {
         /// <remarks>The cursor (an expression) the reduction reads at.</remarks>
         [System.Xml.Serialization.XmlElementAttribute()]
         public string Cursor { get; set; }
+
+        /// <remarks>Whether the cursor is an absolute X or relative to the first point.</remarks>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public MatrixTransformAnalysisTransformsTransformSettingsXYReductionYAtXCursorType CursorType { get; set; }
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool CursorTypeSpecified { get; set; }
     }
 }

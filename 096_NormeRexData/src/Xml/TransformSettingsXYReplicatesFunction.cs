@@ -12,5 +12,9 @@ namespace NormeRex.Data.Xml {
         
         public TransformSettingsXYReplicatesFunction() {
         }
+
+        /// <remarks>The function of the replicates' points.</remarks>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction Function { get; set; }
     }
 }

@@ -27,5 +27,27 @@ namespace NormeRex.Data.Xml {
         /// <remarks/>
         [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool XAxisTimeViewTypeSpecified { get; set; }
+
+        /// <summary>
+        /// What the transform's X axis holds: the points' X values (by default), their Y values or their numbers.
+        /// </summary>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        [System.ComponentModel.DefaultValueAttribute(XYReductionAxisDataType.XAxis)]
+        public XYReductionAxisDataType XAxisData { get; set; } = XYReductionAxisDataType.XAxis;
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool XAxisDataSpecified { get; set; }
+
+        /// <summary>
+        /// What the transform's Y axis holds: the points' Y values (by default), their X values or their numbers.
+        /// </summary>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        [System.ComponentModel.DefaultValueAttribute(XYReductionAxisDataType.YAxis)]
+        public XYReductionAxisDataType YAxisData { get; set; } = XYReductionAxisDataType.YAxis;
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool YAxisDataSpecified { get; set; }
     }
 }

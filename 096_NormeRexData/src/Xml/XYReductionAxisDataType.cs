@@ -8,5 +8,9 @@ namespace NormeRex.Data.Xml {
     public enum XYReductionAxisDataType {
         Index,
         Value,
+        /// <summary>The points' X values.</summary>
+        XAxis,
+        /// <summary>The points' Y values.</summary>
+        YAxis,
     }
 }

@@ -9,5 +9,8 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         Left,
+
+        /// <summary>Where the chart puts it by default.</summary>
+        DefaultPosition,
     }
 }

@@ -15,5 +15,7 @@ namespace NormeRex.Analysis.Transforms
         StandardDeviation = 3,
         Variance = 4,
         StandardErrorOfMean = 5,
+        Count = 6,
+        Mode = 7,
     }
 }

@@ -111,7 +111,7 @@ namespace NormeRex.Data.Persistence
                 StandardSampleName = standardSampleName,
                 StandardSampleColour = calibratorSeriesColour,
                 FitConstraints = standardCurveFromSettings.FitConstraints,
-                TransformType = ClassName.StandardCurveFitSettings
+                TransformType = ClassName.StandardCurveFit
             };
             InitCalibratorPointsData(curve, calibratorSeries, averageSeries);
             return curve;
@@ -146,7 +146,7 @@ namespace NormeRex.Data.Persistence
                 FitMethodDisplayName = fitMethodDisplayName,
                 EquationInverse = equationInverse,
                 // Standard settings.
-                FitToStandard = CurveTransformSettingsFitToStandard.FitWithAllCalibrators,
+                FitToStandard = CurveTransformSettingsFitToStandard.Average,
                 WeightInfinityReplacementFiniteMaxFactorSpecified = generalCurveFitSettings.WeightInfinityReplacementFiniteMaxFactorSpecified,
                 WeightInfinityReplacementFiniteMaxFactor = generalCurveFitSettings.WeightInfinityReplacementFiniteMaxFactor,
                 WeightInfinityResolutionSpecified = generalCurveFitSettings.WeightInfinityResolutionSpecified,
@@ -165,7 +165,7 @@ namespace NormeRex.Data.Persistence
                 StandardSampleName = CurveExtensions.GeneralCurveFitCalibratorsSeriesName,
                 StandardSampleColour = calibratorSeriesColour,
                 FitConstraints = generalCurveFitSettings.FitConstraints,
-                TransformType = ClassName.GeneralCurveFitSettings
+                TransformType = ClassName.GeneralCurveFit
             };
             InitCalibratorPointsData(curve, calibratorSeries, averageSeries);
             return curve;
@@ -203,16 +203,16 @@ namespace NormeRex.Data.Persistence
             }
 
             /// <summary>
-            /// Only FitWithStandardOnly is kept as is. Every other value falls back to fitting with
-            /// all calibrators.
+            /// Only a fit to the replicate points is kept as is. Every other value falls back to the
+            /// calibrators' averages.
             /// </summary>
-            public static CurveTransformSettingsFitToStandard ToFitToStandard(StandardCurveFitSettingsFitToStandard fitToStandard)
+            public static CurveTransformSettingsFitToStandard ToFitToStandard(MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFitFitToStandard fitToStandard)
             {
-                if (fitToStandard != StandardCurveFitSettingsFitToStandard.FitWithStandardOnly)
+                if (fitToStandard != MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFitFitToStandard.Points)
                 {
-                    return CurveTransformSettingsFitToStandard.FitWithAllCalibrators;
+                    return CurveTransformSettingsFitToStandard.Average;
                 }
-                return CurveTransformSettingsFitToStandard.FitWithStandardOnly;
+                return CurveTransformSettingsFitToStandard.Replicates;
             }
 
             /// <summary>
@@ -220,7 +220,7 @@ namespace NormeRex.Data.Persistence
             /// </summary>
             public static CurveTransformSettingsWeightInfinityResolution ToWeightInfinityResolution(CurveFitWeightInfinityResolution resolution)
             {
-                if (resolution != CurveFitWeightInfinityResolution.ReplaceWithFiniteMax)
+                if (resolution != CurveFitWeightInfinityResolution.MaxFiniteMultipliedByFactor)
                 {
                     return CurveTransformSettingsWeightInfinityResolution.Ignore;
                 }
@@ -240,7 +240,7 @@ namespace NormeRex.Data.Persistence
             }
 
             /// <summary>
-            /// Log10, Log2 and Ln map one to one. Any other log type becomes None, meaning no
+            /// Log10, Log2 and LogN map one to one. Any other log type becomes None, meaning no
             /// transform.
             /// </summary>
             public static CurveLibraryFitLogType ToLibraryFitLogType(CurveFitLogType logType)
@@ -253,9 +253,9 @@ namespace NormeRex.Data.Persistence
                 {
                     return CurveLibraryFitLogType.Log2;
                 }
-                if (logType == CurveFitLogType.Ln)
+                if (logType == CurveFitLogType.LogN)
                 {
-                    return CurveLibraryFitLogType.Ln;
+                    return CurveLibraryFitLogType.LogN;
                 }
                 return CurveLibraryFitLogType.None;
             }

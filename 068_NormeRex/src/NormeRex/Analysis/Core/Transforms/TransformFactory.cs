@@ -113,34 +113,31 @@ namespace NormeRex.Analysis.Core.Transforms
                     transform = new ClusterAnalysis(transformSettings, Context);
                     break;
 
-                // Not built: GroupStatTransform stands nowhere (issue 4, tf; README row for 068 Core).
-#if GROUP_STAT_TRANSFORM
                 case ClassName.GroupCount:
                     // The group statistics also share one class and differ only in the
                     // GroupStatType passed first.
                     transform = new GroupStatTransform(GroupStatType.Count, transformSettings, Context);
                     break;
 
-                case ClassName.GroupAverage:
+                case ClassName.Average:
                     transform = new GroupStatTransform(GroupStatType.Average, transformSettings, Context);
                     break;
 
-                case ClassName.GroupCV:
-                    transform = new GroupStatTransform(GroupStatType.CV, transformSettings, Context);
+                case ClassName.PercentageCV:
+                    transform = new GroupStatTransform(GroupStatType.PercentageCV, transformSettings, Context);
                     break;
 
-                case ClassName.GroupMedian:
+                case ClassName.Median:
                     transform = new GroupStatTransform(GroupStatType.Median, transformSettings, Context);
                     break;
 
-                case ClassName.GroupStDev:
-                    transform = new GroupStatTransform(GroupStatType.StDev, transformSettings, Context);
+                case ClassName.StandardDeviation:
+                    transform = new GroupStatTransform(GroupStatType.StandardDeviation, transformSettings, Context);
                     break;
                     
                 case ClassName.GroupMode:
                     transform = new GroupStatTransform(GroupStatType.Mode, transformSettings, Context);
                     break;                
-#endif
 
                 case ClassName.AutoFlag:
                     transform = new AutoFlag(transformSettings, Context);
@@ -167,12 +164,9 @@ namespace NormeRex.Analysis.Core.Transforms
                     transform = new StandardCurveFit(transformSettings, Context);
                     break;
 
-                // Not built: StandardCurveFitFromLibraryTransform is Charting's, out (issue 4, tf; README row for 068 Core).
-#if STANDARD_CURVE_FROM_LIBRARY
-                case ClassName.StandardCurveFromLibrary:
+                case ClassName.StandardCurveFitFromLibrary:
                     transform = new StandardCurveFitFromLibraryTransform(transformSettings, Context);
                     break;
-#endif
 
                 case ClassName.GeneralCurveFit:
                     transform = new GeneralCurveFit(transformSettings, Context);
@@ -198,94 +192,91 @@ namespace NormeRex.Analysis.Core.Transforms
                     transform = new ExpressionBySampleReplicates(transformSettings, Context);
                     break;
 
-                // Not built: the XY transforms are Charting's and Core's XYInputTransforms, out (issue 4, tf; README row for 068 Core).
-#if XY_INPUT_TRANSFORMS
-                case ClassName.XYOutlierRemovalTransform:
+                case ClassName.XYOutlierRemoval:
                     transform = new OutlierRemovalTransform(transformSettings, Context);
                     break;
 
-                case ClassName.XYHorizontalOutlierRemovalTransform:
+                case ClassName.XYOutlierRemovalForHorizontal:
                     transform = new HorizontalOutlierRemovalTransform(transformSettings, Context);
                     break;
 
-                case ClassName.XYPositionJoinTransform:
+                case ClassName.XYJoin:
                     transform = new PositionJoinTransform(transformSettings, Context);
                     break;
 
-                case ClassName.XYBlankCorrectionTransform:
+                case ClassName.XYBlankCorrection:
                     transform = new XYBlankCorrectionTransform(transformSettings, Context);
                     break;
 
-                case ClassName.XYExpressionTransform:
+                case ClassName.XYExpression:
                     transform = new ExpressionTransform(transformSettings, Context);
                     break;
 
-                case ClassName.XYDualExpressionTransform:
+                case ClassName.XYDualExpression:
                     transform = new DualExpressionTransform(transformSettings, Context);
                     break;
 
-                case ClassName.XYReplicatesAverageTransform:
+                case ClassName.XYReplicatesAverage:
                     transform = new XYReplicatesAverageTransform(transformSettings, Context);
                     break;
 
-                case ClassName.XYReplicatesFunctionTransform:
+                case ClassName.XYReplicatesFunction:
                     transform = new XYReplicatesFunctionTransform(transformSettings, Context);
                     break;
 
-                case ClassName.XYFitTransform:
+                case ClassName.XYFit:
                     transform = new FitTransform(transformSettings, Context);
                     break;
 
-                case ClassName.XYBaselineCorrectionTransform:
+                case ClassName.XYBaselineCorrection:
                     transform = new BaselineCorrectionTransform(transformSettings, Context);
                     break;
 
-                case ClassName.XYReductionFitParameterTransform:
+                case ClassName.XYReductionFitParameter:
                     // This case and the next build classes whose names end in Settings, yet each
                     // is assigned as a TransformBase and initialised like the other transforms.
                     transform = new XYReductionFitParameterSettings(transformSettings, Context);
                     break;
 
-                case ClassName.XYReductionFunctionTransform:
+                case ClassName.XYReductionFunction:
                     transform = new ReductionFunctionSettings(transformSettings, Context);
                     break;
 
-                case ClassName.XYReductionAverageTransform:
+                case ClassName.XYReductionAverage:
                     transform = new AverageTransform(transformSettings, Context);
                     break;
 
-                case ClassName.XYReductionTotalTransform:
+                case ClassName.XYReductionTotal:
                     transform = new TotalTransform(transformSettings, Context);
                     break;
 
-                case ClassName.XYReductionAreaUnderCurveTransform:
+                case ClassName.XYReductionAreaUnderCurve:
                     transform = new AreaUnderCurveTransform(transformSettings, Context);
                     break;
 
-                case ClassName.XYReductionPeakTransform:
+                case ClassName.XYReductionPeak:
                     transform = new ReductionPeakTransform(transformSettings, Context);
                     break;
 
-                case ClassName.XYReductionPeakFitTransform:
+                case ClassName.XYReductionPeakFit:
                     transform = new PeakFitTransform(transformSettings, Context);
                     break;
 
-                case ClassName.XYReductionMaximumSlopeTransform:
+                case ClassName.XYReductionMaximumSlope:
                     transform = new MaximumSlopeTransform(transformSettings, Context);
                     break;
 
-                case ClassName.XYReductionYAtXTransform:
+                case ClassName.XYReductionYAtX:
                     transform = new YAtXCursorTransform(transformSettings, Context);
                     break;
 
-                case ClassName.XYReductionXAtYTransform:
+                case ClassName.XYReductionXAtY:
                     transform = new XAtYReductionTransform(transformSettings, Context);
                     break;
 
-                case ClassName.XYReductionXBetweenYTransform:
+                case ClassName.XYReductionXBetweenY:
                     transform = new XBetweenYReductionTransform(transformSettings, Context);
                     break;
-#endif
 
                 case ClassName.ScanFlag:
                     transform = new XYZFlag(transformSettings, Context);
