@@ -209,5 +209,15 @@ namespace NormeRex.Data.Xml
 		/// Curve Overlay
 		/// </summary>
 		CurveOverlay,
+
+		/// <summary>
+		/// Count of each sample group's valid values
+		/// </summary>
+		GroupCount,
+
+		/// <summary>
+		/// Mode (most frequent value) of each sample group
+		/// </summary>
+		GroupMode,
 	}
 }
