@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using NormeRex.Data.Xml;
 
 namespace NormeRex.Data.Analysis
@@ -39,6 +40,14 @@ namespace NormeRex.Data.Analysis
             }
 
             return outputs;
+        }
+
+        /// <summary>
+        /// Whether an expression reads quality control variables (named "QC."), which are known only once the QC results are.
+        /// </summary>
+        public static bool IsExpressionRequireQCVariables(string expression)
+        {
+            return expression != null && Regex.IsMatch(expression, @"(?<![\w.])QC\.");
         }
 
         public void AddVariable(AnalysisVariable variable)

@@ -5,6 +5,7 @@ using System.Text;
 using NormeRex.CurveFits;
 using NormeRex.Data;
 using NormeRex.Data.Xml;
+using NormeRex.Analysis.Core.Helpers;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Fitting;
 
@@ -175,15 +176,15 @@ namespace Charting
       // Only polynomial fits get the trendline type; every other method, and no method, is drawn
       // as a stepped line without markers.
       return FitProperties.FitMethod != null && FitProperties.FitMethod == FitMethod.Polynomial 
-          ? ReportChartSeriesType.PolynomialTrendlinePoint 
-          : ReportChartSeriesType.StepHorizontalLineNoMarkerPoint;
+          ? ReportChartSeriesType.FitLine 
+          : ReportChartSeriesType.Line;
     }
 
     private ChartTypeDataSeriesType getChartTypeDataSeriesType()
     {
       return FitProperties.FitMethod != null && FitProperties.FitMethod == FitMethod.Polynomial 
-          ? ChartTypeDataSeriesType.Polynomial 
-          : ChartTypeDataSeriesType.NoSmoothMarker;
+          ? ChartTypeDataSeriesType.FitLine 
+          : ChartTypeDataSeriesType.Curve;
     }
 
     private ChartTypeDataSeries createDataSeriesEquation( TransformCurveFitResult fittedResult, string name )
@@ -192,11 +193,11 @@ namespace Charting
 
       var chartTypeDataSeries = new ChartTypeDataSeries()
       {
-        Name = name, Type = ChartTypeDataSeriesType.NoPoint, Equation = new ChartTypeDataSeriesEquation() { Type = getFitMethodName() }
+        Name = name, Type = ChartTypeDataSeriesType.Calculated, Equation = new ChartTypeDataSeriesEquation() { Type = getFitMethodName() }
       };
       foreach( var param in fittedResult.FitParameters)
       {
-        EquationParameterExtensions.ApplyFitParameter( chartTypeDataSeries, param );
+        chartTypeDataSeries.ApplySeriesEquationParameters( param );
       }
 
       return chartTypeDataSeries;

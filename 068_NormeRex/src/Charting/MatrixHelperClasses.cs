@@ -1,6 +1,5 @@
 using NormeRex.Data.Pmc;
 using NormeRex.PlugIns.CalculationLogging;
-using NormeRex.Types.Colour;
 using System;
 
 namespace Charting
@@ -60,7 +59,7 @@ namespace Charting
     /// <summary>
     /// Class representing a single data point with its id, coordinates and colour.
     /// </summary>
-    class DataPoint
+    class ColouredDataPoint
     {
         #region public fields
 

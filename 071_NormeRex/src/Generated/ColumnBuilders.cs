@@ -29,7 +29,7 @@ namespace Generated
 
         protected override string DefaultColumnName
         {
-            get { return this.Column.Type == PositionColumnType.Number
+            get { return this.Column.Type == PositionColumnType.Column
                          ? "Number" : "Positions"; }
         }
 
@@ -84,10 +84,10 @@ namespace Generated
         {
             switch ( Column.Type )
             {
-                case PositionColumnType.Position:
+                case PositionColumnType.Reference:
                     return GeneratorContext.GetLayout().GetPositionId( zPositionIndex );
 
-                case PositionColumnType.Number:
+                case PositionColumnType.Column:
                     // Numbers are one-based: position index 0 prints as "1".
                     return string.Format( "{0}", zPositionIndex + 1 );
             }

@@ -123,15 +123,15 @@ namespace Generated
                     ? ConditionalFormatting.DataBar
                     : ConditionalFormatting.ColourScale,
                 ConditionalFormattingDataBarBorder =
-                    reportContents.ConditionalFormattingDataBarBorder == DataBarBorderType.None
+                    reportContents.ConditionalFormattingDataBarBorder == ConditionalFormattingDataBarBorder.None
                         ? ConditionalFormattingDataBarBorder.None
-                        : ConditionalFormattingDataBarBorder.Border,
+                        : ConditionalFormattingDataBarBorder.Solid,
                 ConditionalFormattingDataBarBorderColour =
                     reportContents.ConditionalFormattingDataBarBorderColour,
                 ConditionalFormattingDataBarBorderSpecified =
                     reportContents.ConditionalFormattingDataBarBorderSpecified,
                 ConditionalFormattingDataBarFill =
-                    reportContents.ConditionalFormattingDataBarFill == DataBarFillType.Gradient
+                    reportContents.ConditionalFormattingDataBarFill == ConditionalFormattingDataBarFill.Gradient
                         ? ConditionalFormattingDataBarFill.Gradient
                         : ConditionalFormattingDataBarFill.Solid,
                 ConditionalFormattingDataBarFillColour =

@@ -116,7 +116,7 @@ namespace Generated
         {
             switch (Column.Evaluate)
             {
-                case QualificationTargetType.AllInSample:
+                case QualificationTargetType.Average:
                     // All positions form a single group, so the sample gets one evaluation and
                     // replicates are averaged across the whole sample.
                     return GetPositions(sample).ToArray().AsArray();

@@ -102,7 +102,7 @@ namespace Generated
 
                 //true == use the container_id for non-replicates, the replicate_id should never be populated for samples
                 //this is a workaround and assumes that all sample items have been loaded (e.g. all sample groups exist)
-                case SampleGroupNumbers.NonReplicatesOnly:
+                case SampleGroupNumbers.UseGroupsUnlessFewerThanTwo:
 
                     //we do not want to use the container id in the following scenario:
                     //the current sample item is a non-replicate AND there are replicate groups present
@@ -111,11 +111,11 @@ namespace Generated
                     return !duplicateReplicateGroupsExist;
 
                 //never == never use the container add the container_id for this column
-                case SampleGroupNumbers.Never:
+                case SampleGroupNumbers.IgnoreGroups:
                     return false;
 
                 //all == always use the container_id for this column
-                case SampleGroupNumbers.All:
+                case SampleGroupNumbers.Include:
                     return true;
 
                 default:

@@ -15,5 +15,7 @@ namespace NormeRex.Data.Xml
 		None,
 		/// <remarks/>
 		DataBar,
+		/// <remarks/>
+		ColourScale,
 	}
 }

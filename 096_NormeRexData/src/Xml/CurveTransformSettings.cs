@@ -13,5 +13,23 @@ namespace NormeRex.Data.Xml {
         /// The units of the fitted values.
         /// </summary>
         public string Units { get; set; }
+
+        /// <summary>The fit method as the curve fit factory names it.</summary>
+        public string FactoryFitMethod { get; set; }
+
+        /// <summary>The weighting as the curve fit factory names it.</summary>
+        public string FactoryWeightMethod { get; set; }
+
+        /// <summary>The log transform of the X values.</summary>
+        public CurveLibraryFitLogType XTransform { get; set; }
+
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool XTransformSpecified { get; set; }
+
+        /// <summary>The log transform of the Y values.</summary>
+        public CurveLibraryFitLogType YTransform { get; set; }
+
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool YTransformSpecified { get; set; }
     }
 }

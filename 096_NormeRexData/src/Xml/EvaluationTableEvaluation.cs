@@ -79,6 +79,10 @@ namespace NormeRex.Data.Xml {
             }
         }
         
+        /// <remarks>The name the evaluation's result is published under as an analysis variable.</remarks>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string Name { get; set; }
+
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
         
         protected void RaisePropertyChanged(string propertyName) {

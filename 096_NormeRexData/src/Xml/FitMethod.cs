@@ -104,5 +104,14 @@ namespace NormeRex.Data.Xml {
         SmoothedCubic,
         
         SmoothingCubic,
+
+        /// <remarks>Two straight lines joined at a break point.</remarks>
+        DoubleLinear,
+
+        /// <remarks>Several straight line segments.</remarks>
+        MultiLinear,
+
+        /// <remarks>Four-parameter exponential decay with a Y0 offset.</remarks>
+        FourParameterExponentialDecayWithY0,
     }
 }

@@ -18,5 +18,11 @@ namespace NormeRex.Data.Xml
 
 		/// <remarks/>
 		Small,
+
+		/// <remarks>Sized from the content (no size given).</remarks>
+		Calculated,
+
+		/// <remarks>The view's default size.</remarks>
+		Default,
 	}
 }

@@ -32,5 +32,7 @@ namespace NormeRex.Data.Xml {
         PlateMap,
         /// <remarks>An endpoint field (one value a well), read by the qualification references of 112.</remarks>
         Endpoint,
+        /// <remarks>A hit caller's calls (text), in a look-up table matrix.</remarks>
+        HitCaller,
     }
 }

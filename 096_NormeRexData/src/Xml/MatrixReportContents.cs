@@ -111,5 +111,41 @@ namespace NormeRex.Data.Xml {
         /// <remarks>The ids of the matrix tables the matrix is listed in, comma separated (as SampleTableIds).</remarks>
         [System.Xml.Serialization.XmlAttributeAttribute()]
         public string MatrixTableIds { get; set; }
+
+        /// <remarks>The colour scale the matrix's values are shown with in matrix tables.</remarks>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        [System.ComponentModel.DefaultValueAttribute(MatrixTransformColourScale.None)]
+        public MatrixTransformColourScale ColourScales { get; set; }
+
+        /// <remarks>The conditional formatting of the matrix's sample table column.</remarks>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public ConditionalFormattingType ConditionalFormatting { get; set; }
+
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool ConditionalFormattingSpecified { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public ConditionalFormattingDataBarBorder ConditionalFormattingDataBarBorder { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string ConditionalFormattingDataBarBorderColour { get; set; }
+
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool ConditionalFormattingDataBarBorderSpecified { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public ConditionalFormattingDataBarFill ConditionalFormattingDataBarFill { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string ConditionalFormattingDataBarFillColour { get; set; }
+
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool ConditionalFormattingDataBarFillSpecified { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string ConditionalFormattingDataBarMax { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string ConditionalFormattingDataBarMin { get; set; }
     }
 }

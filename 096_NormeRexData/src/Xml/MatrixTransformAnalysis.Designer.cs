@@ -469,6 +469,9 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         Heatmap,
+    
+        /// <remarks>No colouring: the values as a plain table.</remarks>
+        NoColour,
     }
 
     /// <remarks/>

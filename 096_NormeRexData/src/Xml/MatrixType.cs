@@ -92,5 +92,23 @@ namespace NormeRex.Data.Xml {
 
         /// <remarks>An auxiliary matrix; the transform editor widens its relevant transforms list for one (043).</remarks>
         Auxiliary,
+
+        /// <remarks>A matrix of SAAM (suitability and acceptance) messages.</remarks>
+        Saam,
+
+        /// <remarks>A copy of another matrix.</remarks>
+        Copy,
+
+        /// <remarks>A heat map matrix.</remarks>
+        Heatmap,
+
+        /// <remarks>A kinetic heat map matrix.</remarks>
+        KineticHeatmap,
+
+        /// <remarks>A kinetic matrix with FCS data.</remarks>
+        KineticWithFCS,
+
+        /// <remarks>A look-up table matrix.</remarks>
+        LookUpTable,
     }
 }

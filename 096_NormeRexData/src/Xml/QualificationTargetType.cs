@@ -8,5 +8,8 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         Average,
+
+        /// <remarks>Each position of the sample evaluated on its own.</remarks>
+        EachSamplePosition,
     }
 }

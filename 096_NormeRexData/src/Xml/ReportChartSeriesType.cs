@@ -22,5 +22,8 @@ namespace NormeRex.Data.Xml {
         InputPoints,
         General,
         Calculated,
+    
+        /// <remarks>Columns (a histogram's bars).</remarks>
+        Column,
     }
 }

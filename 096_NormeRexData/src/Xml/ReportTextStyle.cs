@@ -34,5 +34,7 @@ namespace NormeRex.Data.Xml {
         InTableHeadingUnit,
         JavaScriptSource,
         OuterClassTaskSource,
+        Heading4,
+        Heading5,
     }
 }

@@ -21,5 +21,11 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         MaxRep,
+
+        /// <remarks>The thumb plots' axis scaled to the values' full range.</remarks>
+        Scale,
+
+        /// <remarks>The thumb plots' axis scaled to a percentile of the values.</remarks>
+        Percentile,
     }
 }

@@ -23,5 +23,34 @@ namespace NormeRex.Data.Xml {
         
         [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool ResultsColumnSpecified { get; set; }
+
+        /// <remarks>Whether the table shows the conditions' descriptions (shown unless given).</remarks>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool IncludeDescription { get; set; }
+
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool IncludeDescriptionSpecified { get; set; }
+
+        /// <remarks>Whether the table shows the conditions' expressions (shown unless given).</remarks>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool IncludeExpression { get; set; }
+
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool IncludeExpressionSpecified { get; set; }
+
+        /// <remarks>Whether the table shows its header row (shown unless given).</remarks>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool IncludeHeader { get; set; }
+
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool IncludeHeaderSpecified { get; set; }
+
+        /// <remarks>The description column's header text.</remarks>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string DescriptionText { get; set; }
+
+        /// <remarks>The results column's header text.</remarks>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string ResultsText { get; set; }
     }
 }

@@ -31,6 +31,8 @@ namespace NormeRex.PlugIns.LayoutRendering
     public enum PositionType
     {
         Square,
-        Circle
+        Circle,
+        /// <summary>Positions laid out by time point (kinetic data).</summary>
+        Timepoint
     }
 }

@@ -34,13 +34,13 @@ namespace NormeRex.Analysis.Core {
                 return content;
             }
 
-            var filterLogger = Logger.Write($"Data filter process by column '{GetFilterColumnName(content)}' started", CalculationLogLevel.Info);
+            var filterLogger = Logger.Write($"Data filter process by column '{GetFilterColumnName(content)}' started", CalculationLogLevel.Detailed);
             var headers = FilterColumns(content.Headers).ToArray();
             // Headers and rows are built separately: hiding the filter column only flags the
             // header and leaves row cells in place.
             var rows = FilterRows(content.Rows).ToArray();
             var filteredContent = new SampleTableContent(headers, rows);
-            filterLogger.Write($"Data filter process completed. {GetFilteredContentLogMessage(filteredContent)}", CalculationLogLevel.Info);
+            filterLogger.Write($"Data filter process completed. {GetFilteredContentLogMessage(filteredContent)}", CalculationLogLevel.Detailed);
 
             return filteredContent;
         }
@@ -170,7 +170,7 @@ namespace NormeRex.Analysis.Core {
             // For matrix columns the evaluator is scoped to that matrix's values before the cell
             // value is bound to "x".
             if (Columns[ZColumnToFilterIndex] is MatrixColumn mc) {
-                result = result.ForMatrix(Context.GetMatrices()[mc.MatrixId].ZIndex, MatrixFieldType.Value);
+                result = result.ForMatrix(Context.GetMatrices()[mc.MatrixId].ZIndex, MatrixFieldType.Numeric);
             }
 
             result = result.WithVar("x", xVariableValue, false);

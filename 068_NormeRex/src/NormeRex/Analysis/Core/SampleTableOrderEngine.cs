@@ -28,11 +28,11 @@ namespace NormeRex.Analysis.Core {
                 return content;
             }
 
-            var orderLogger = Logger.Write($"Data order process by column '{GetOrderColumnName(content)}' started", CalculationLogLevel.Info);
+            var orderLogger = Logger.Write($"Data order process by column '{GetOrderColumnName(content)}' started", CalculationLogLevel.Detailed);
             var rows = OrderRows(content.Rows).ToArray();
             // Headers are reused unchanged; only the row order differs.
             var filteredContent = new SampleTableContent(content.Headers, rows);
-            orderLogger.Write("Data order process completed.", CalculationLogLevel.Info);
+            orderLogger.Write("Data order process completed.", CalculationLogLevel.Detailed);
 
             return filteredContent;
         }

@@ -152,7 +152,7 @@ namespace NormeRex.Analysis.Core.Generators
                 {
                     UncalculatedExpression expr = UncalculatedExpression.ForEvaluation(valueIndex, expressionId, evaluator.UContainerIndex, evaluator.UMatrixIndex);
                     GeneratorContext.GetTransformOutputs().UncalculatedExpressions.Add(expr);
-                    ICalculationLoggerBase log = info.Write("Evaluation of '" + expression.Description + "' requires QC analysis and was not performed", CalculationLogLevel.Info);
+                    ICalculationLoggerBase log = info.Write("Evaluation of '" + expression.Description + "' requires QC analysis and was not performed", CalculationLogLevel.Detailed);
                     return GetResultsDataRow(expression, expr.Placeholder);
                 }
 
@@ -203,7 +203,7 @@ namespace NormeRex.Analysis.Core.Generators
             if (status)
             {
                 ICalculationLoggerBase log = logInformation.Write("Evaluation of '" + expression.Description + "' finished. Result = " + newValue,
-                    CalculationLogLevel.Info);
+                    CalculationLogLevel.Detailed);
             }
             else
             {
@@ -228,10 +228,8 @@ namespace NormeRex.Analysis.Core.Generators
             if (!status)
                 return rowResults;
 
-            // Binds the numeric result to "x" so label rules can refer to it. Setting
-            // errorForUnexpexted to false keeps the added variable from being reported as
-            // unexpected.
-            evaluator = evaluator.WithVar("x", result, errorForUnexpexted: false);
+            // Binds the numeric result to "x" so label rules can refer to it.
+            evaluator = evaluator.WithVar("x", result);
 
             var evaluate = MatrixTransformAnalysisExtensions.ExpandEvaluationLabels(expression, result, labels, evaluator.TryEvaluateInCurrentCulture);
 

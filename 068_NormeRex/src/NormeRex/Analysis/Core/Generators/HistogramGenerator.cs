@@ -59,7 +59,7 @@ namespace NormeRex.Analysis.Core.Generators
 				var matrixFacade = GeneratorContext.GetMatrices()[_reportHistogram.MatrixId];
 				var data = GeneratorContext.GetProcessorData().GetMatrix(matrixFacade, zContainerNum);
 
-				var matrix = data.AsMatrix1D();
+				var matrix = data.As1D();
 
 				var errorBars = GetErrorBars();
 
@@ -74,7 +74,7 @@ namespace NormeRex.Analysis.Core.Generators
 				// attached to the chart.
 				var customization = CurveFitHelper.UpdateCustomization(_reportHistogram.ChartCustomization, null);
 				var title = matrixFacade.GetTitle(zContainerNum);
-				var reportHistogram = CreateChartData(_reportHistogram, zContainerNum, NormeRex.Data.Xml.CustomizableChartType.Histogram, string.Empty, title);
+				var reportHistogram = CreateChartData(_reportHistogram, zContainerNum, NormeRex.Data.CustomizableChartType.Histogram, string.Empty, title);
 
 				// GenerateHistogramBars is lazy; bars are generated and logged only when ToArray()
 				// runs here, after the settings have been logged.
@@ -122,7 +122,7 @@ namespace NormeRex.Analysis.Core.Generators
 					Y = average
 				};
 
-				calculationLogger.Write(string.Format("Generated bar '{0}' with value '{1}'", sampleName, average), CalculationLogLevel.Verbose);
+				calculationLogger.Write(string.Format("Generated bar '{0}' with value '{1}'", sampleName, average), CalculationLogLevel.Detailed);
 				// The error bars are computed from the same well values that produced the average.
 				CurveFitHelper.AddPointErrorBars(transposedErrorBars, point, transposedAvg.Values);
 

@@ -50,7 +50,7 @@ namespace NormeRex.Analysis.Core.Generators
             var logger = LogSummary("Layout Settings");
 
             foreach (string setting in GetMessages())
-                logger.Write(setting, CalculationLogLevel.Basic);
+                logger.Write(setting, CalculationLogLevel.Summary);
         }
 
         private IEnumerable<string> GetMessages()

@@ -36,7 +36,7 @@ namespace NormeRex.Analysis.Core.Generators
             var matrices = GetMatricesForTable(_matrixTable.FieldData).Where(HasContent).ToArray();
             LogTableInfo(matrices);
 
-            if (_matrixTable.Arrangement == MatrixTableReportArrangement.AllOnOne)
+            if (_matrixTable.Arrangement == MatrixTableReportArrangement.Combined)
             {
                 var logger = LogSummary("Matrix table generation started");
                 var tableData = CreateTable(matrices, logger);
@@ -60,7 +60,7 @@ namespace NormeRex.Analysis.Core.Generators
 
         protected override IEnumerable<ITableData> GenerateEmptyPrivate(int zContainerNum)
         {
-            if (_matrixTable.Arrangement == MatrixTableReportArrangement.AllOnOne)
+            if (_matrixTable.Arrangement == MatrixTableReportArrangement.Combined)
             {
                 var tableId = GetReportItemId(zContainerNum);
                 var tableData = TableData.CreateEmpty<MatrixTableData>(tableId);
@@ -131,7 +131,7 @@ namespace NormeRex.Analysis.Core.Generators
             tableData.Keys = matrices.Count > 1 ? matrices.Select(m => m.GetName(this.ZContainerNum)).ToList() : null;
             tableData.IncludeThumbPlots = _matrixTable.IncludeThumbPlots;
 
-            if (_matrixTable.Arrangement == MatrixTableReportArrangement.AllOnOne)
+            if (_matrixTable.Arrangement == MatrixTableReportArrangement.Combined)
             {
                 tableData.Title = ReportElementMacrosHelper.ApplyMacros(_matrixTable.Title, ZContainerNum);
             }
@@ -204,12 +204,12 @@ namespace NormeRex.Analysis.Core.Generators
 
         private CellEvaluatorContext CreateCellEvaluatorContext(ICalculationLoggerBase logger)
         {
-            return new CellEvaluatorContext(GeneratorContext, logger, XYDataDisplayType.PositionNumber, ScanDataDisplayType.Plate);
+            return new CellEvaluatorContext(GeneratorContext, logger, XYDataDisplayType.ThumbPlot, ScanDataDisplayType.ThumbPlot);
         }
 
         private void FillColorScales(IReadOnlyList<IMatrixFacade> matrices, MatrixTableData tableData)
         {
-            if (_matrixTable.Arrangement == MatrixTableReportArrangement.OnePerMatrix)
+            if (_matrixTable.Arrangement == MatrixTableReportArrangement.Separate)
             {
                 // OnePerMatrix tables hold exactly one matrix, so its colour scales cover the
                 // whole table.

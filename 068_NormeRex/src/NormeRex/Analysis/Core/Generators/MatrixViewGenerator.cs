@@ -67,7 +67,7 @@ namespace NormeRex.Analysis.Core.Generators
 					return _reportMatrixView.Colouring != MatrixViewReportColouring.NoColour ? 
 						GenerateHeatmapSettings(data, containerIndex, style) : // Endpoint Heatmap
 						RenderSettings.EndpointMatrix(GeneratorContext.GetLayout(), data, containerIndex, style); // Endpoint standard table
-				case MatrixType.Kinetic:
+				case MatrixType.Kinetics:
 				case MatrixType.KineticHeatmap:
 				case MatrixType.KineticWithFCS:
 					// Kinetic data is positioned by time point. This changes the style shared from

@@ -65,65 +65,43 @@ namespace NormeRex.Analysis.Core.Generators
         /// </summary>
         private ReportItemGeneratorBase GenerateSampleTableColumn(ReportItemBase reportItem)
         {
-#if GENERATORS_OF_ANOTHER_MODEL_VERSION
             var sampleTableReport = reportItem as SampleTableReport;
             // Each type is tested with "as" in turn, and the first match wins. A subclass must
             // therefore be tested before its base type, or it will be built by the base type's
             // generator.
-            if (sampleTableReport != null) return new SampleTableBuilder(GeneratorContext, AnalysisSessionData, sampleTableReport);
-#endif
-#if GENERATORS_OF_ANOTHER_MODEL_VERSION
+            if (sampleTableReport != null) return new SampleTableGenerator(GeneratorContext, AnalysisSessionData, sampleTableReport);
             var sampleTableCustomColumnsReport = reportItem as SampleTableCustomColumnsReport;
             if (sampleTableCustomColumnsReport != null)
-                return new SampleTableCustomColumnsGenerator(GeneratorContext, AnalysisSessionData, sampleTableCustomColumnsReport);
-#endif
-#if GENERATORS_OF_ANOTHER_MODEL_VERSION
+                return new SampleTableCustomColumnsReportGenerator(GeneratorContext, AnalysisSessionData, sampleTableCustomColumnsReport);
             var matrixTableReport = reportItem as MatrixTableReport;
             if (matrixTableReport != null) return new MatrixTableGenerator(GeneratorContext, matrixTableReport);
-#endif
-#if GENERATORS_OF_ANOTHER_MODEL_VERSION
             var layoutReport = reportItem as LayoutReport;
             if (layoutReport != null)
                 return new LayoutGenerator(GeneratorContext, layoutReport);
-#endif
-#if GENERATORS_OF_ANOTHER_MODEL_VERSION
             var matrixViewReport = reportItem as MatrixViewReport;
             if (matrixViewReport != null)
                 return new MatrixViewGenerator(GeneratorContext, matrixViewReport);
-#endif
-#if GENERATORS_OF_ANOTHER_MODEL_VERSION
             var histogramReport = reportItem as HistogramReport;
             if (histogramReport != null)
                 return new HistogramGenerator(GeneratorContext, histogramReport);
-#endif
-#if GENERATORS_OF_ANOTHER_MODEL_VERSION
             var scatterPlotXYReport = reportItem as ScatterPlotXYReport;
             if (scatterPlotXYReport != null)
                 return new ScatterPlotXYGenerator(GeneratorContext, TransformCurveFitFactory, scatterPlotXYReport);
-#endif
-#if GENERATORS_OF_ANOTHER_MODEL_VERSION
             var xyPlotReport = reportItem as XYPlotReport;
             if (xyPlotReport != null)
                 return new XYPlotGenerator(GeneratorContext, xyPlotReport);
-#endif
-#if GENERATORS_OF_ANOTHER_MODEL_VERSION
             var validationsTableReport = reportItem as ValidationsTableReport;
             if (validationsTableReport != null)
                 return new ValidationTableGenerator(GeneratorContext, validationsTableReport);
-#endif
-#if GENERATORS_OF_ANOTHER_MODEL_VERSION
             var evaluationsTableReport = reportItem as EvaluationsTableReport;
             if (evaluationsTableReport != null)
                 return new EvaluationTableGenerator(GeneratorContext, evaluationsTableReport);
-#endif
             var notesReport = reportItem as NotesReport;
             if (notesReport != null)
                 return new NotesGenerator(GeneratorContext, notesReport);
-#if GENERATORS_OF_ANOTHER_MODEL_VERSION
             var importCertificationReport = reportItem as ImportCertificationReport;
             if (importCertificationReport != null)
                 return new ImportCertificationGenerator(GeneratorContext, importCertificationReport);
-#endif
             var electronicSignatureReport = reportItem as ElectronicSignatureReport;
             if (electronicSignatureReport != null)
                 return new ElectronicSignatureTableGenerator(GeneratorContext, electronicSignatureReport);
@@ -141,11 +119,9 @@ namespace NormeRex.Analysis.Core.Generators
             var qcResultsReport = reportItem as QCResultsReport;
             if (qcResultsReport != null)
                 return new QCResultsGenerator(GeneratorContext, qcResultsReport);
-#if GENERATORS_OF_ANOTHER_MODEL_VERSION
             var adviceTableReport = reportItem as AdviceTableReport;
             if (adviceTableReport != null)
                 return new AdviceTableGenerator(GeneratorContext, adviceTableReport);
-#endif
 #if GENERATORS_OF_ANOTHER_MODEL_VERSION
             var curveOverlayReport = reportItem as CurveOverlayReport;
             if (curveOverlayReport != null)
@@ -157,11 +133,9 @@ namespace NormeRex.Analysis.Core.Generators
             var scriptReport = reportItem as ScriptReport;
             if (scriptReport != null)
                 return new ScriptGenerator(GeneratorContext, scriptReport);
-#if GENERATORS_OF_ANOTHER_MODEL_VERSION
             var transformsConfigurationReport = reportItem as TransformsConfigurationReport;
             if (transformsConfigurationReport != null)
-                return new TransformConfigurationGenerator(GeneratorContext, transformsConfigurationReport);
-#endif
+                return new TransformsConfigurationGenerator(GeneratorContext, transformsConfigurationReport);
             // Returning null marks an unsupported item. Create filters it out instead of failing.
             return null;
         }

@@ -8,6 +8,7 @@ using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.TransformDataCaching;
+using SampleTableColumnPosition = NormeRex.Data.Xml.MatrixTransformAnalysisTransformsTransformReportContentItemSampleTableColumnPosition;
 
 namespace NormeRex.Analysis.Core.Generators
 {
@@ -35,7 +36,7 @@ namespace NormeRex.Analysis.Core.Generators
 
 			yield return CreateSampleColumn();
 
-			foreach (var c in ForPosition(tcColumns, SampleTableColumnPosition.NonSpecific))
+			foreach (var c in ForPosition(tcColumns, SampleTableColumnPosition.RightOfSample))
 				yield return c;
 
 			if (Report.IncludeSampleNumbers)
@@ -44,7 +45,7 @@ namespace NormeRex.Analysis.Core.Generators
 			if (Report.IncludePositions)
 				yield return CreatePositionReferenceColumn();
 
-			foreach (var c in ForPosition(tcColumns.ToArray(), SampleTableColumnPosition.BeforeMatrices))
+			foreach (var c in ForPosition(tcColumns.ToArray(), SampleTableColumnPosition.LeftMost))
 				yield return c;
 
 			foreach (var matrix in matrices)
@@ -59,7 +60,7 @@ namespace NormeRex.Analysis.Core.Generators
 					yield return tcm;
 			}
 
-			foreach (var c in ForPosition(tcColumns, SampleTableColumnPosition.AfterMatrices))
+			foreach (var c in ForPosition(tcColumns, SampleTableColumnPosition.RightMost))
 				yield return c;
 		}
 		protected override bool IsMatrixIncluded(IMatrixFacade matrix)
@@ -100,7 +101,7 @@ namespace NormeRex.Analysis.Core.Generators
 				.EnumerateTransformContentItems(
 					(t, tci) => matrices.Any(
 						x => x.Id == t.Matrices.Output.FirstOrDefault()?.Id
-						) && tci.Type == TransformContentItemType.Column,
+						) && tci.Type == TransformContentItemType.SampleTableColumn,
 					(t, tci) => {
 						var matrixId = t.Matrices.Output.FirstOrDefault()?.Id;
 						return new SampleColumnTransformContent {
@@ -122,7 +123,7 @@ namespace NormeRex.Analysis.Core.Generators
 		private SampleTableColumnBase After(IReadOnlyList<SampleColumnTransformContent> columns, string matrixId)
 		{
 			return columns
-				.Where(c => c.ColumnPosition == SampleTableColumnPosition.AfterMatrix && c.OutputMatrixId == matrixId)
+				.Where(c => c.ColumnPosition == SampleTableColumnPosition.AfterOutputMatrix && c.OutputMatrixId == matrixId)
 				.Select(c => new TransformContentColumn { TransformContentId = c.Id, HasContent = c.HasContent }).FirstOrDefault();
 		}
 
@@ -134,7 +135,7 @@ namespace NormeRex.Analysis.Core.Generators
 		private PositionColumn CreatePositionNumberColumn()
 		{
 			// Null or empty custom text falls back to the default header.
-			return new PositionColumn() { Name = string.IsNullOrEmpty(Report.SampleNumbersText) ? "Number" : Report.SampleNumbersText, Type = PositionColumnType.Number };
+			return new PositionColumn() { Name = string.IsNullOrEmpty(Report.SampleNumbersText) ? "Number" : Report.SampleNumbersText, Type = PositionColumnType.Column };
 		}
 
 		private PositionColumn CreatePositionReferenceColumn()
@@ -146,7 +147,7 @@ namespace NormeRex.Analysis.Core.Generators
 		{
 			// Text-only XY data with thumb plots explicitly turned off leaves a chart without
 			// data, which Excel cannot generate.
-			var excludeThumbPlots = Report.IncludeThumbPlotsSpecified && !Report.IncludeThumbPlots && Report.XYData == XYDataDisplayType.Text; // Excel will fail generating XY chart with no data
+			var excludeThumbPlots = Report.IncludeThumbPlotsSpecified && !Report.IncludeThumbPlots && Report.XYData == XYDataDisplayType.ThumbPlot; // Excel will fail generating XY chart with no data
 			return base.IsMatrixTypeIncluded(matrix) || !excludeThumbPlots;
 		}
 

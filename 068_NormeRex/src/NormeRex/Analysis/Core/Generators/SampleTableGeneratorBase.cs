@@ -104,7 +104,7 @@ namespace NormeRex.Analysis.Core.Generators
         private void ApplyRackRowOrderingIfShould(SampleTableColumnBase[] columns)
         {
             var rackTubePosition = columns.OfType<PositionColumn>()
-                .FirstOrDefault(c => c.Type == PositionColumnType.RackTubePosition);
+                .FirstOrDefault(c => c.Type == PositionColumnType.Reference);
 
             // Rack layouts with a rack tube position column are sorted by it unless the user has
             // turned ordering on. This changes the shared settings object, so later containers see
@@ -131,7 +131,7 @@ namespace NormeRex.Analysis.Core.Generators
                 Id = GetReportItemId(ZContainerNum),
                 Title = SampleTable.Title.ApplyMacros(ZContainerNum),
                 SheetName = SampleTable.SheetName.ApplyMacros(ZContainerNum),
-                RepOrientation = SampleTable.RepOrientation,
+                RepOrientation = (RepOrientation)SampleTable.RepOrientation,
                 ZContainerIndex = ZContainerNum,
                 IncludeHeader = SampleTable.IncludeHeader
             };

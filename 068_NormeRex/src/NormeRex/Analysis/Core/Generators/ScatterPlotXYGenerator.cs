@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using Charting;
 using NormeRex.Data;
+using NormeRex.Data.Pmc;
 using NormeRex.Data.Layout;
 using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.MatrixTransform;
@@ -15,6 +16,7 @@ using NormeRex.CurveFits.Data;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Fitting;
 using NormeRex.PlugIns.CalculationLogging;
+using DataPoint = Charting.ColouredDataPoint;
 
 namespace NormeRex.Analysis.Core.Generators
 {
@@ -156,14 +158,14 @@ namespace NormeRex.Analysis.Core.Generators
         private DataSeries GetInputMatrixData(string matrixId, int plateIndex)
         {
             var matrix = GeneratorContext.GetMatrices()[matrixId];
-            return new DataSeries(GeneratorContext.GetProcessorData().GetMatrix(matrix, plateIndex), matrix.GetName(plateIndex), matrix.GetUnits(plateIndex));
+            return new DataSeries(GeneratorContext.GetProcessorData().GetMatrix(matrix, plateIndex).As1D(), matrix.GetName(plateIndex), matrix.GetUnits(plateIndex));
         }
 
         private void LogReportElementSettings(string xMatrixName, string yMatrixName, string xAxisTitle, string yAxisTitle, int[] sampleTypeIds)
         {
             var loggerSummary = LogSummary("Scatter Plot XY Settings");
             foreach (var message in GetReportElementSettings(xMatrixName, yMatrixName, xAxisTitle, yAxisTitle, sampleTypeIds))
-                loggerSummary.Write(message, CalculationLogLevel.Normal);
+                loggerSummary.Write(message, CalculationLogLevel.Detailed);
         }
 
         private IEnumerable<string> GetReportElementSettings(string xMatrixName, string yMatrixName, string xAxisTitle, string yAxisTitle, IReadOnlyList<int> sampleTypeIds)
@@ -301,7 +303,7 @@ namespace NormeRex.Analysis.Core.Generators
 
         private CurveChartSeriesBuilder CreateSeriesSourceInfo(CurveFitProperties settings, string seriesName)
         {
-            var details = new ChartAxisTypeSettings { XAxisType = ChartAxisType.Default, YAxisType = ChartAxisType.Default };
+            var details = new ChartAxisTypeSettings { XAxisType = ChartAxisType.Linear, YAxisType = ChartAxisType.Linear };
 
             return new CurveChartSeriesBuilder(settings, new SegmentRange(), details, seriesName);
         }
@@ -514,11 +516,11 @@ namespace NormeRex.Analysis.Core.Generators
 
             data.XMin = extremesX.Min;
             data.XMinSpecified = true;
-            settingsLogger.Write($@"Min: {data.XMin}", CalculationLogLevel.Normal);
+            settingsLogger.Write($@"Min: {data.XMin}", CalculationLogLevel.Detailed);
 
             data.XMax = extremesX.Max;
             data.XMaxSpecified = true;
-            settingsLogger.Write($@"Max: {data.XMax}", CalculationLogLevel.Normal);
+            settingsLogger.Write($@"Max: {data.XMax}", CalculationLogLevel.Detailed);
         }
 
         #endregion
@@ -529,7 +531,7 @@ namespace NormeRex.Analysis.Core.Generators
         {
             // The report customization is updated and checked against this chart's series name
             // before it is attached to the chart.
-            var customization = report.ChartCustomization.UpdateCustomization(null, null);
+            var customization = CurveFitHelper.UpdateCustomization(report.ChartCustomization, null, null);
             customization.ValidateAsReportCustomization(SeriesName, report.Id);
 
             data.ChartCustomization = customization;

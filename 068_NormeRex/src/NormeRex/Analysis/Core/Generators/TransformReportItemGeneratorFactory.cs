@@ -81,7 +81,7 @@ namespace NormeRex.Analysis.Core.Generators
             else
 #endif
             if (reportContent is SampleContent sampleContent)
-                return new SampleTableGenerator(GeneratorContext, logger, linkedReportContent.ReportSettings,
+                return new Charting.SampleTableGenerator(GeneratorContext, logger, linkedReportContent.ReportSettings,
                     sampleContent, zContainerNum);
 #if GENERATORS_OF_ANOTHER_MODEL_VERSION
             else if (reportContent is SimpleCurveFitTable simpleCalibrationCurveFitTable)

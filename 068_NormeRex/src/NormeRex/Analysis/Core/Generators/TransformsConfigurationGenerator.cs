@@ -3,12 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using NormeRex.Analysis.Core.Generators.GeneratorBases;
 using NormeRex.Data;
+using NormeRex.Data.Layout;
 using NormeRex.Data.Helpers;
 using NormeRex.Data.MatrixTransform;
 using NormeRex.Data.Report;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.CalculationLogging;
+using TransformDescriptionHelper = NormeRex.PlugIns.TransformDescriptionHelper;
 
 namespace NormeRex.Analysis.Core.Generators
 {
@@ -106,10 +108,10 @@ namespace NormeRex.Analysis.Core.Generators
 
         private TransformDescriptionHelper.DescriptionContext GetDescriptionContext()
         {
-            // Only sample types whose id is above Blank are kept. With no layout the dictionary is
+            // Only sample types whose id is above Unused are kept. With no layout the dictionary is
             // null and is passed on as null.
             var sampleTypes = GeneratorContext.GetLayout()?.SampleTypes
-                .Where(st => st.Id > (int)StandardSampleType.Blank)
+                .Where(st => st.Id > KnownSampleTypes.Unused)
                 .ToDictionary(key => key.Id, value => value.Name);
 
             var sampleNames = ParamTableDetailsExtensions.BuildSampleNames(GeneratorContext.GetLayout(), GetContainerCount());

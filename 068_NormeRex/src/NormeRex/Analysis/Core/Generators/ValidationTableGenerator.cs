@@ -1,5 +1,6 @@
 namespace NormeRex.Analysis.Core.Generators
 {
+	using System;
 	using System.Collections.Generic;
 	using System.Linq;
 	using System.Runtime.CompilerServices;
@@ -42,7 +43,7 @@ namespace NormeRex.Analysis.Core.Generators
             ZContainerNum = zContainerNum;
 
             // Find the validation table to use
-            var currentValidationTable = GeneratorContext.GetConfig().ValidationTables?.FirstOrDefault(c => c.Id.EqualsCaseSensitive(_validationTable.Id));
+            var currentValidationTable = GeneratorContext.GetConfig().ValidationTables?.FirstOrDefault(c => string.Equals(c.Id, _validationTable.Id, StringComparison.Ordinal));
 
             // No validation criteria in config, nothing to create
             if (currentValidationTable == null)
@@ -117,7 +118,7 @@ namespace NormeRex.Analysis.Core.Generators
             var summary = LogSummary("Validation Table Settings");
             foreach (var setting in GetSettingStrings(validationTable))
             {
-                summary.Write(setting, CalculationLogLevel.Info);
+                summary.Write(setting, CalculationLogLevel.Detailed);
             }
         }
 

@@ -23,7 +23,7 @@ namespace NormeRex.Analysis.Core.Generators
         private readonly IMatrixFacade matrix;
         
         public XYPlotGenerator(IGeneratorContext generatorContext, XYPlotReport reportXYPlot)
-            : base(generatorContext, reportXYPlot, enableRepeats: false)
+            : base(generatorContext, reportXYPlot, evaluateIfExcluded: false)
         {
             var report = reportXYPlot;
             if (reportXYPlot == null)
@@ -139,9 +139,9 @@ namespace NormeRex.Analysis.Core.Generators
                 ChartTitle = ReportElementMacrosHelper.ApplyMacros(Report.Title, ZContainerNum),
                 SheetName = ReportElementMacrosHelper.ApplyMacros(Report.SheetName, ZContainerNum),
                 YMinSpecified = false,
-                XAxisType = ChartAxisType.Scalar,
+                XAxisType = ChartAxisType.Linear,
                 XAxisTitle = GetXAxisTitle(),
-                YAxisType = ChartAxisType.Scalar,
+                YAxisType = ChartAxisType.Linear,
                 YAxisTitle = GetYAxisTitle(),
                 ChartSeries = new List<ReportChartSeries>(),
                 CustomizableChartType = CustomizableChartType.XYPlot
@@ -194,7 +194,7 @@ namespace NormeRex.Analysis.Core.Generators
                 foreach (var namedItem in positionSeries)
                 {
                     var report = XYPlotGenerator.CreateSeries(namedItem.Name, namedItem.Item, colours[colourIndex++]);
-                    operation.Write("Chart series '" + report.Name + "' generated", CalculationLogLevel.Verbose);
+                    operation.Write("Chart series '" + report.Name + "' generated", CalculationLogLevel.Detailed);
                     yield return report;
                 }
             }

@@ -47,31 +47,31 @@ namespace NormeRex.Analysis.Core.Helpers
 		/// </summary>
 		public static void SetA(this ChartTypeDataSeries series, double a)
 		{
-			series.Equation.a = a;
-			series.Equation.aSpecified = true;
+			series.Equation.CoefficientA = a;
+			series.Equation.CoefficientASpecified = true;
 		}
 
 		public static void SetB(this ChartTypeDataSeries series, double b)
 		{
-			series.Equation.b = b;
-			series.Equation.bSpecified = true;
+			series.Equation.CoefficientB = b;
+			series.Equation.CoefficientBSpecified = true;
 		}
 
 		public static void SetC(this ChartTypeDataSeries series, double c)
 		{
-			series.Equation.c = c;
+			series.Equation.Intercept = c;
 		}
 
 		public static void SetD(this ChartTypeDataSeries series, double d)
 		{
-			series.Equation.d = d;
-			series.Equation.dSpecified = true;
+			series.Equation.CoefficientD = d;
+			series.Equation.CoefficientDSpecified = true;
 		}
 
 		public static void SetM(this ChartTypeDataSeries series, double m)
 		{
-			series.Equation.m = m;
-			series.Equation.mSpecified = true;
+			series.Equation.Slope = m;
+			series.Equation.SlopeSpecified = true;
 		}
 	}
 

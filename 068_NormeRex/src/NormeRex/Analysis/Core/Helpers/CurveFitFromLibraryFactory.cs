@@ -98,7 +98,7 @@ namespace NormeRex.Analysis.Core.Helpers
 		{
 			// Every later success or error line is written to this child logger, so it sits under
 			// this fitting entry.
-			var fittingLogger = Logger.Write($"{Curve.TransformSettings.FactoryFitMethod} fitting", CalculationLogLevel.Info);
+			var fittingLogger = Logger.Write($"{Curve.TransformSettings.FactoryFitMethod} fitting", CalculationLogLevel.Detailed);
 			var xLogType = Curve.TransformSettings.XTransformSpecified
 				? CurveFitHelper.GetLogType(Curve.TransformSettings.XTransform)
 				: LogTransform.LogType.Linear;
@@ -112,7 +112,7 @@ namespace NormeRex.Analysis.Core.Helpers
 				transformCurveFit.Fit(xLogType, yLogType);
 				if (transformCurveFit.FittedResult.IsSuccess)
 				{
-					fittingLogger.Write($"{Curve.TransformSettings.FactoryFitMethod} fitted successfully", CalculationLogLevel.Info);
+					fittingLogger.Write($"{Curve.TransformSettings.FactoryFitMethod} fitted successfully", CalculationLogLevel.Detailed);
 					fittingLogger.LogFitData(transformCurveFit.FittedResult);
 				}
 				else

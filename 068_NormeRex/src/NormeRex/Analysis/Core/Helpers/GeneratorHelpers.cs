@@ -67,14 +67,14 @@ namespace NormeRex.Analysis.Core.Helpers
 				? reportImage.Size
 				: LayoutSize.Medium;
 
-			var unit = SizeUnits.Pixel;
+			var unit = SizeUnits.px;
 			// The preset sizes share a height of 500 pixels, and only Custom overrides the height
 			// and unit.
 			float height = 500;
 			float width;
 			switch (layoutSize)
 			{
-				case LayoutSize.Larger:
+				case LayoutSize.Large:
 					width = 868;
 					break;
 				case LayoutSize.Medium:

@@ -188,7 +188,7 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
 
         private void ReportError(string message, NotificationKind kind)
         {
-            Logger.Write(message, CalculationLogLevel.Info);
+            Logger.Write(message, CalculationLogLevel.Detailed);
             // Notifications name the element by Id, so the user can find which overlay failed.
             var notification = string.Format(@"For Curve Overlay report element {0}: {1}", this.Report.Id, message);
             var messageInfo = new PluginSaamMessageInfo(kind, notification, SaamMessageType.Warning, showIcon: true, logResolution: true);

@@ -47,7 +47,7 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
             var transformRelatedTransform = GetCurveRelatedTransform(curveOverlayCurve);
             var transformName = $"{curveOverlayCurve.TransformNum}. {transformRelatedTransform?.ClassName}";
 
-            var curveLogger = Logger.Write(@"Adding curve from transform: " + transformName, CalculationLogLevel.Verbose);
+            var curveLogger = Logger.Write(@"Adding curve from transform: " + transformName, CalculationLogLevel.Detailed);
 
             if (!analysisControls.Any()) {
                 throw new Exception(@"The transform " + transformName + @" did not produce a chart to use series from.");
@@ -72,7 +72,7 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
                 throw new ArgumentNullException(nameof(curveOverlayCurve));
             }
 
-            var curveLogger = Logger.Write($"Creating curve from file: {curveOverlayCurve.FilePath}", CalculationLogLevel.Verbose);
+            var curveLogger = Logger.Write($"Creating curve from file: {curveOverlayCurve.FilePath}", CalculationLogLevel.Detailed);
 
             ICurveReference curveReference;
             // TryGetCurve reports failure through a non-empty returned message, not a boolean.
@@ -127,7 +127,7 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
             var transformCurveFit = factory.Create(curve, uContainerIndex - 1);
 
             var seriesData = new SeriesData(curveOverlayCurve, curve, transformCurveFit, ChartBounds, color, uContainerIndex);
-            logger.Write(@"Curve '" + curve.Name + @"' created", CalculationLogLevel.Verbose);
+            logger.Write(@"Curve '" + curve.Name + @"' created", CalculationLogLevel.Detailed);
             return seriesData;
         }
 

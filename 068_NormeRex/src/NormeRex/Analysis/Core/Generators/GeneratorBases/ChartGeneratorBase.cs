@@ -71,18 +71,18 @@ namespace NormeRex.Analysis.Core.Generators.GeneratorBases
 
 			// Only distribution and linear charts get an explicit chart type and X range flags.
 			// Any other custom type keeps the ChartData defaults for both.
-			if (chartType == CustomizableChartType.DistributionChart)
+			if (chartType == CustomizableChartType.Histogram)
 			{
 				// A distribution chart is drawn as a scatter diagram with no fixed X bounds.
 				chartData.XMinSpecified = chartData.XMaxSpecified = false;	// unspecify min and max in X column
-				chartData.Type = ReportChartType.ScatterDiagram;
+				chartData.Type = ReportChartType.ScatterXY;
 			}
-			else if (chartType == CustomizableChartType.Linear)
+			else if (chartType == CustomizableChartType.ScatterPlotXY)
 			{
 				// Linear charts mark X min and max as specified. The actual bounds are left to the
 				// caller to assign.
 				chartData.XMinSpecified = chartData.XMaxSpecified = true;
-				chartData.Type = ReportChartType.Standard;
+				chartData.Type = ReportChartType.Line;
 			}
 			return chartData;
 		}
@@ -101,8 +101,8 @@ namespace NormeRex.Analysis.Core.Generators.GeneratorBases
 			{
 				// Plain matrices always count as endpoint. An expression matrix counts only when
 				// its field type is numeric.
-				if (GeneratorContext.GetMatrices()[matrixId].Type == MatrixType.Matrix ||
-					((GeneratorContext.GetMatrices()[matrixId].Type == MatrixType.Expression) &&
+				if (GeneratorContext.GetMatrices()[matrixId].Type == MatrixType.Endpoint ||
+					((GeneratorContext.GetMatrices()[matrixId].Type == MatrixType.Field) &&
 					(GeneratorContext.GetMatrices()[matrixId].FieldType == MatrixFieldType.Numeric)))
 				{
 					return true;
@@ -113,7 +113,7 @@ namespace NormeRex.Analysis.Core.Generators.GeneratorBases
 			{
 				// The message depends only on whether any plain matrix exists. An existing numeric
 				// expression matrix alone still yields "There are no endpoint matrices available".
-				errorMessage = GeneratorContext.GetMatrices().Any(matrix => matrix.Type == MatrixType.Matrix)
+				errorMessage = GeneratorContext.GetMatrices().Any(matrix => matrix.Type == MatrixType.Endpoint)
 									   ? "The specified matrix does not exist"
 									   : "There are no endpoint matrices available";
 			}

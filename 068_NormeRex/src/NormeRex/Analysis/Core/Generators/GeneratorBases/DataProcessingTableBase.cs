@@ -42,11 +42,11 @@ namespace NormeRex.Analysis.Core.Generators.GeneratorBases
 			{
 				if (matrices.Contains(matrixId))
 				{
-					if (matrices[matrixId].Type != MatrixType.Matrix)
+					if (matrices[matrixId].Type != MatrixType.Endpoint)
 					{
 						// Apart from plain matrices, only numeric expression matrices are
 						// accepted. Every other type, such as kinetics, fails here.
-						return matrices[matrixId].Type == MatrixType.Expression && matrices[matrixId].FieldType == MatrixFieldType.Numeric;
+						return matrices[matrixId].Type == MatrixType.Field && matrices[matrixId].FieldType == MatrixFieldType.Numeric;
 					}
 					// Regular matrices are supported
 					return true;
@@ -75,7 +75,7 @@ namespace NormeRex.Analysis.Core.Generators.GeneratorBases
 			// unsupported input matrix.
 			if (!IsEvaluationInputMatrixValid(GeneratorContext.GetMatrices(), condition.MatrixId))
 			{
-				ICalculationLoggerBase w2 = log.Write($"Cannot perform {condition.Type} validation for Kinetics matrix '{condition.MatrixId}'", CalculationLogLevel.Warning);
+				ICalculationLoggerBase w2 = log.Write($"Cannot perform {condition.Type} validation for Kinetics matrix '{condition.MatrixId}'", CalculationLogLevel.Error);
 				return null;
 			}
 
@@ -101,13 +101,13 @@ namespace NormeRex.Analysis.Core.Generators.GeneratorBases
 				// values are available.
 				GeneratorContext.GetTransformOutputs().UncalculatedExpressions.Add(uncalculatedExpression);
 
-				ICalculationLoggerBase w2 = log.Write($"Validation expression {condition.Expression} contains QC references and will be evaluated later", CalculationLogLevel.Info);
+				ICalculationLoggerBase w2 = log.Write($"Validation expression {condition.Expression} contains QC references and will be evaluated later", CalculationLogLevel.Detailed);
 				// The row holds the placeholder text in place of a result until that later
 				// evaluation.
 				return validator.GetRow(condition, validationId, 0, uncalculatedExpression.Placeholder, "");
 			}
 			var row = validator.CheckCondition(condition, validationId, zContainerNum, zIndex);
-			ICalculationLoggerBase w = log.Write($@"{condition.Type} condition validation finished", CalculationLogLevel.Info);
+			ICalculationLoggerBase w = log.Write($@"{condition.Type} condition validation finished", CalculationLogLevel.Detailed);
 
 			return row;
 		}

@@ -32,7 +32,7 @@ namespace NormeRex.Analysis.Core.Generators.GeneratorBases
 
             LogSettings();
 
-            var image = CreateReportImage(zContainerNum);
+            var image = GenerateReportImage(zContainerNum);
 
             yield return new ImageData
             {
@@ -77,6 +77,19 @@ namespace NormeRex.Analysis.Core.Generators.GeneratorBases
         {
             errorMessage = null;
             return true;
+        }
+
+        private byte[] GeneratePngData(RenderSettings renderSettings)
+        {
+            return GenerateImageData(AnalysisDependencies.LayoutRenderer.WriteAsPng, renderSettings);
+        }
+
+        /// <summary>
+        /// The vector form of the image, as the layout renderer writes it (EMF).
+        /// </summary>
+        private byte[] GenerateSvgData(RenderSettings renderSettings)
+        {
+            return GenerateImageData(AnalysisDependencies.LayoutRenderer.WriteAsEmf, renderSettings);
         }
 
         private byte[] GenerateImageData(Action<Stream, RenderSettings> renderFunc, RenderSettings renderSettings)

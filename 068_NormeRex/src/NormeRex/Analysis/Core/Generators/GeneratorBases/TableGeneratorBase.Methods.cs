@@ -19,29 +19,29 @@ namespace NormeRex.Analysis.Core.Generators.GeneratorBases
 		{
 			// Unspecified auto-scale falls back to Scale for X and to Percentile for Y and Z, on
 			// both max and min.
-			tableData.ThumbAutoScaleMaxX = ThumbPlotItem.ThumbAutoScaleMaxXSpecified
+			tableData.ThumbAutoScaleMaxX = ToTableScale(ThumbPlotItem.ThumbAutoScaleMaxXSpecified
 				? ThumbPlotItem.ThumbAutoScaleMaxX
-				: ThumbAutoScaleType.Scale;
+				: ThumbAutoScaleType.Scale);
 
-			tableData.ThumbAutoScaleMaxY = ThumbPlotItem.ThumbAutoScaleMaxYSpecified
+			tableData.ThumbAutoScaleMaxY = ToTableScale(ThumbPlotItem.ThumbAutoScaleMaxYSpecified
 				? ThumbPlotItem.ThumbAutoScaleMaxY
-				: ThumbAutoScaleType.Percentile;
+				: ThumbAutoScaleType.Percentile);
 
-			tableData.ThumbAutoScaleMaxZ = ThumbPlotItem.ThumbAutoScaleMaxZSpecified
+			tableData.ThumbAutoScaleMaxZ = ToTableScale(ThumbPlotItem.ThumbAutoScaleMaxZSpecified
 				? ThumbPlotItem.ThumbAutoScaleMaxZ
-				: ThumbAutoScaleType.Percentile;
+				: ThumbAutoScaleType.Percentile);
 
-			tableData.ThumbAutoScaleMinX = ThumbPlotItem.ThumbAutoScaleMinXSpecified
+			tableData.ThumbAutoScaleMinX = ToTableScale(ThumbPlotItem.ThumbAutoScaleMinXSpecified
 				? ThumbPlotItem.ThumbAutoScaleMinX
-				: ThumbAutoScaleType.Scale;
+				: ThumbAutoScaleType.Scale);
 
-			tableData.ThumbAutoScaleMinY = ThumbPlotItem.ThumbAutoScaleMinYSpecified
+			tableData.ThumbAutoScaleMinY = ToTableScale(ThumbPlotItem.ThumbAutoScaleMinYSpecified
 				? ThumbPlotItem.ThumbAutoScaleMinY
-				: ThumbAutoScaleType.Percentile;
+				: ThumbAutoScaleType.Percentile);
 
-			tableData.ThumbAutoScaleMinZ = ThumbPlotItem.ThumbAutoScaleMinZSpecified
+			tableData.ThumbAutoScaleMinZ = ToTableScale(ThumbPlotItem.ThumbAutoScaleMinZSpecified
 				? ThumbPlotItem.ThumbAutoScaleMinZ
-				: ThumbAutoScaleType.Percentile;
+				: ThumbAutoScaleType.Percentile);
 
 			// Explicit scale limits stay null when not specified, so the auto-scale setting
 			// decides the range.
@@ -99,12 +99,20 @@ namespace NormeRex.Analysis.Core.Generators.GeneratorBases
 			}
 		}
 
+		/// <summary>
+		/// The item's auto-scale setting as the report table's setting of the same name.
+		/// </summary>
+		private static ThumbAutoScale ToTableScale(ThumbAutoScaleType scale)
+		{
+			return scale == ThumbAutoScaleType.Percentile ? ThumbAutoScale.Percentile : ThumbAutoScale.Scale;
+		}
+
 		protected IReadOnlyList<IMatrixFacade> GetMatricesForTable(FieldDataRelativePosition position)
 		{
 			IEnumerable<IMatrixFacade> matrices = EnumIncludedMatrices();
 
 			// Below orders by matrix type ascending, while any other position orders descending.
-			matrices = position == FieldDataRelativePosition.Below
+			matrices = position == FieldDataRelativePosition.After
 				? ReportHelpers.OrderByMatrixType(matrices)
 				: ReportHelpers.OrderByMatrixTypeDescending(matrices);
 
