@@ -110,5 +110,8 @@ namespace NormeRex.Data.Xml {
 
         /// <summary>Straight lines joined at several break points.</summary>
         MultiLinear,
+
+        /// <remarks>Four-parameter exponential decay with a Y0 offset.</remarks>
+        FourParameterExponentialDecayWithY0,
     }
 }

@@ -98,5 +98,23 @@ namespace NormeRex.Data.Xml {
 
         /// <remarks>The assay's quality control data.</remarks>
         AssayQCData,
+
+        /// <remarks>A matrix of SAAM (suitability and acceptance) messages.</remarks>
+        Saam,
+
+        /// <remarks>A copy of another matrix.</remarks>
+        Copy,
+
+        /// <remarks>A heat map matrix.</remarks>
+        Heatmap,
+
+        /// <remarks>A kinetic heat map matrix.</remarks>
+        KineticHeatmap,
+
+        /// <remarks>A kinetic matrix with FCS data.</remarks>
+        KineticWithFCS,
+
+        /// <remarks>A look-up table matrix.</remarks>
+        LookUpTable,
     }
 }

@@ -26,5 +26,8 @@ namespace NormeRex.Data.Xml {
         PolynomialTrendlinePoint,
         /// <summary>Horizontal steps between the points, without markers.</summary>
         StepHorizontalLineNoMarkerPoint,
+
+        /// <remarks>Columns (a histogram's bars).</remarks>
+        Column,
     }
 }
