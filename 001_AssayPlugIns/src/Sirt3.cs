@@ -349,9 +349,7 @@ namespace AssayPlugIns
         {
             bool ok;
 
-#if MANTA_REPORT // 051's Manta2Helpers is not in (README); its InitMCFits only shows the fits library in use (no side effects)
             Manta2Helpers.InitMCFits();
-#endif
 
             // Creates the MCFITSLib cubic spline as MantaFit does (there is no COM here to create it from its class id
             // 579625C5-CF21-4472-8ECE-71D0B7742710: the class is the stand-in in stubs/MantaInterop).

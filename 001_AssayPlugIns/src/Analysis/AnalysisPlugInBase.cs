@@ -249,7 +249,6 @@ namespace AssayPlugIns.Analysis
             return false;
         }
 
-#if MANTA_REPORT // the legacy software's report path: 051's MantaAutomate and MREPORTLib's ReportBuilder are not in (README)
         protected bool BuildReportFromMantaApr(string filePathApr, string filePathRawData, string filePathOutput, bool setupProtocol)
         {
             MantaAutomate mantaAutomate;
@@ -324,7 +323,6 @@ namespace AssayPlugIns.Analysis
             reportBuilder.ReportHelpLinkUrl = "";
             reportBuilder.ReportHelpLinkText = "";
         }
-#endif
 
         protected string CreateTempFilePath(string filePathReportOutput, string suffix)
         {
