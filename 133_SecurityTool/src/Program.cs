@@ -35,7 +35,7 @@ namespace SecurityTool
         static Program()
         {
 
-            container = new NormeRex.Desktop.Shared.NormeRexDesktopContainer();
+            container = NormeRex.Desktop.Security.SecurityContainerExtensions.RegisterSecurityTypes(new NormeRex.Desktop.Shared.NormeRexDesktopContainer());
             // The configuration is registered before any Resolve call, so the services resolved
             // next can depend on it.
             Container.RegisterInstance(PlugIns.Security.ApplicationConfiguration.CreateManagement(ApplicationName));

@@ -58,7 +58,7 @@ namespace NormeRex.Desktop.Security
 
         /// <summary>
         /// A client on its own container, made as the context menu's container makes it (the security types on the
-        /// base container; the elevated one, whose features are all on, when secure). With checkSecuritySystemStatus
+        /// base container with the desktop licence's check; the elevated one, whose features are all on, when secure). With checkSecuritySystemStatus
         /// the security manager is loaded at once on this thread, so a system that cannot load is logged here.
         /// </summary>
         public static SecurityManagerClient CreateDefaultSecurityManagerClient(bool secure, bool checkSecuritySystemStatus)
@@ -66,6 +66,17 @@ namespace NormeRex.Desktop.Security
             var container = secure ? new global::NormeRex.Security.ElevatedContainer() : new global::NormeRex.Security.Container();
             container.RegisterInstance(new ApplicationConfiguration());
             container.RegisterSecurityTypes();
+            if (!secure)
+            {
+                // The client's application context is licensed by the desktop licence's Enhanced Security feature,
+                // as the desktop's containers register it.
+                container.RegisterSingleton<global::NormeRex.PlugIns.Licensing.FeatureCollection>();
+                container.RegisterSingleton<global::NormeRex.Desktop.Licensing.IClientLicensingConfiguration, global::NormeRex.Desktop.Licensing.MADLicensingDefaultConfiguration>();
+                container.RegisterSingleton<global::NormeRex.Desktop.Licensing.IClientLicensingManagement, global::NormeRex.Desktop.Licensing.ClientLicensingManagement>();
+                container.RegisterSingleton<global::NormeRex.PlugIns.Saam.ISaamProvider, global::NormeRex.Desktop.Saam.SaamProvider>();
+                container.RegisterSingleton<global::NormeRex.PlugIns.Licensing.ILicenseFeatures, global::NormeRex.Desktop.Licensing.NormeRexDesktopLicenseOperator>();
+                container.RegisterInstance<IsFeatureEnabledDelegate>(() => container.Resolve<global::NormeRex.PlugIns.Licensing.ILicenseFeatures>().HasFeature(global::NormeRex.PlugIns.Licensing.Features.EnhancedSecurity));
+            }
             var client = new SecurityManagerClient(container);
             if (checkSecuritySystemStatus)
             {
