@@ -95,7 +95,7 @@ namespace Aspose.Cells
             return bands;
         }
 
-        private static void PaperInches(XLPaperSize size, out double width, out double height)
+        internal static void PaperInches(XLPaperSize size, out double width, out double height)
         {
             switch ((int)size)
             {

@@ -8,7 +8,7 @@ namespace Aspose.Cells
 {
     /// <summary>
     /// Saves a workbook: the Office Open XML formats through ClosedXML, Excel 97-2003 through
-    /// NPOI, delimited text and HTML from the cells' shown values.
+    /// NPOI, delimited text and HTML from the cells' shown values, PDF through PDFsharp.
     /// </summary>
     internal static class WorkbookWriter
     {
@@ -59,8 +59,11 @@ namespace Aspose.Cells
                 case SaveFormat.Excel97To2003:
                     XlsWriter.Write(workbook, stream);
                     break;
+                case SaveFormat.Pdf:
+                    PdfWriter.Write(workbook, stream);
+                    break;
                 default:
-                    throw new NotSupportedException($"Saving as {format} is not available in this stand-in of Aspose.Cells (it writes Xlsx, Xlsm, Xltx, Xltm, Excel97To2003, CSV, TabDelimited and Html).");
+                    throw new NotSupportedException($"Saving as {format} is not available in this stand-in of Aspose.Cells (it writes Xlsx, Xlsm, Xltx, Xltm, Excel97To2003, CSV, TabDelimited, Html and Pdf).");
             }
         }
 

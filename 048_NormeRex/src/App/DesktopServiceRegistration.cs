@@ -22,8 +22,13 @@ namespace App
 			return container;
 		}
 
+		/// <summary>
+		/// Context help for the program starting on this container: the topics are shown from the installation
+		/// folder's Help file.
+		/// </summary>
 		public static IDependencyContainer RegisterContextHelp( this IDependencyContainer container )
 		{
+			HelpContext.Instance.InjectContext( HelpContext.FromFile( System.IO.Path.Combine( NormeRex.Common.NormeRexDesktopVariables.InstallationFolder, "Help", "NormeRex Desktop User's Guide.chm" ) ) );
 			container.RegisterSingleton<IContextHelpFactory, FileHelpFactory>();
 			// Each resolve of IContextHelp asks the shared factory for a new instance, so the
 			// factory must be registered first.

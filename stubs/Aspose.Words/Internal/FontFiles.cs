@@ -1,5 +1,5 @@
 // Stand-in for the outside library Aspose.Words, handing the work on to OpenXml/PDFsharp (the Aspose.Slides
-// stand-in compiles this file too).
+// and Aspose.Cells stand-ins compile this file too).
 using System;
 using System.Collections.Generic;
 using System.IO;
