@@ -1,11 +1,11 @@
 using NormeRex.CurveFits.Data;
-using DataSeries = NormeRex.Data.Xml.ChartTypeDataSeries;
+using ChartDataSeries = NormeRex.Data.Xml.ChartTypeDataSeries;
 
 namespace Charting
 {
     internal static class EquationParameterExtensions
     {
-        public static void ApplyFitParameter(this DataSeries series, FitParameter fitParameter)
+        public static void ApplyFitParameter(this ChartDataSeries series, FitParameter fitParameter)
         {
             // A series without an equation is left untouched, so the setters below can dereference
             // Equation.
@@ -40,7 +40,7 @@ namespace Charting
         /// Each setter expects Equation to be non-null. Only ApplyFitParameter checks for null
         /// before calling them.
         /// </summary>
-        public static void SetA(this DataSeries series, double value)
+        public static void SetA(this ChartDataSeries series, double value)
         {
             series.Equation.CoefficientA = value;
             // The Specified flag is set with each value so the XML serializer writes the element;
@@ -48,24 +48,24 @@ namespace Charting
             series.Equation.CoefficientASpecified = true;
         }
 
-        public static void SetB(this DataSeries series, double value)
+        public static void SetB(this ChartDataSeries series, double value)
         {
             series.Equation.CoefficientB = value;
             series.Equation.CoefficientBSpecified = true;
         }
 
-        public static void SetC(this DataSeries series, double value)
+        public static void SetC(this ChartDataSeries series, double value)
         {
             series.Equation.Intercept = value;
         }
 
-        public static void SetD(this DataSeries series, double value)
+        public static void SetD(this ChartDataSeries series, double value)
         {
             series.Equation.CoefficientD = value;
             series.Equation.CoefficientDSpecified = true;
         }
 
-        public static void SetM(this DataSeries series, double value)
+        public static void SetM(this ChartDataSeries series, double value)
         {
             series.Equation.Slope = value;
             series.Equation.SlopeSpecified = true;
