@@ -239,9 +239,8 @@ namespace NormeRex.Common.Desktop
 				Header = "Copy"
 			};
 
-			// The relative URI is resolved against the caller's location, so the icon may not load
-			// from another base path.
-			var icon = new BitmapImage(new Uri("../Assets/Images/Copy16.png", UriKind.Relative));
+			// The icon is the library's resource, whichever program shows the menu.
+			var icon = new BitmapImage(new Uri("/NormeRex;component/Assets/Images/Copy16.png", UriKind.Relative));
 
 			copy.Icon = new Image
 			{

@@ -22,7 +22,7 @@ namespace NormeRex.Scripting.Ui {
                 return;
             }
             this.contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/NormeRex.Scripting.Ui;component/dialogbase.xaml", System.UriKind.Relative);
+            System.Uri resourceLocater = new System.Uri("/NormeRex;component/dialogbase.xaml", System.UriKind.Relative);
             System.Windows.Application.LoadComponent(this, resourceLocater);
         }
 

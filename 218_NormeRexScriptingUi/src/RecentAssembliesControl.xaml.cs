@@ -13,7 +13,7 @@ namespace NormeRex.Scripting.Ui {
                 return;
             }
             this.contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/NormeRex.Scripting.Ui;component/recentassembliescontrol.xaml", System.UriKind.Relative);
+            System.Uri resourceLocater = new System.Uri("/NormeRex;component/recentassembliescontrol.xaml", System.UriKind.Relative);
             System.Windows.Application.LoadComponent(this, resourceLocater);
         }
 

@@ -14,7 +14,7 @@ namespace App.Helpers
     /// </summary>
     internal class ImpersonationConfigurationViewModel : ViewModelBase
     {
-        private const string ImagePattern = "pack://application:,,,/NormeRex.Common.Desktop;component/Assets/Images/{0}.png";
+        private const string ImagePattern = "pack://application:,,,/NormeRex;component/Assets/Images/{0}.png";
         private static readonly string CheckImagePath = string.Format(ImagePattern, "check16");
         private static readonly string CancelImagePath = string.Format(ImagePattern, "CancelIcon");
 

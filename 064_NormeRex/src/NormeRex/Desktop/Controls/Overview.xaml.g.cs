@@ -39,7 +39,7 @@ namespace NormeRex.Desktop.Controls {
                 return;
             }
             _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/NormeRex.Desktop.Controls.Overview;component/overview.xaml", System.UriKind.Relative);
+            System.Uri resourceLocater = new System.Uri("/NormeRex;component/overview.xaml", System.UriKind.Relative);
             
             #line 1 "..\..\..\Source\NormeRex.Desktop.Controls.Overview\Overview.xaml"
             System.Windows.Application.LoadComponent(this, resourceLocater);

@@ -67,7 +67,7 @@ namespace NormeRex.Desktop.AnalysisControls
                 return;
             }
             initialized = true;
-            var resourceLocater = new System.Uri("/NormeRex.Desktop.AnalysisControls;component/analysiscontrol.xaml", System.UriKind.Relative);
+            var resourceLocater = new System.Uri("/NormeRex;component/analysiscontrol.xaml", System.UriKind.Relative);
             System.Windows.Application.LoadComponent(this, resourceLocater);
         }
 

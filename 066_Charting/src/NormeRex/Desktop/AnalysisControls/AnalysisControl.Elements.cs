@@ -7,8 +7,8 @@ using SciChart.Charting.Visuals;
 namespace NormeRex.Desktop.AnalysisControls
 {
     /// <summary>
-    /// The named elements of analysiscontrol.xaml, which the connector (AnalysisControl.2.xaml.cs, IComponentConnector.Connect)
-    /// sets; the XAML itself stands nowhere in the repository (README).
+    /// The named elements of AnalysisControl.xaml, which the connector (AnalysisControl.2.xaml.cs, IComponentConnector.Connect)
+    /// sets.
     /// </summary>
     public partial class AnalysisControl
     {

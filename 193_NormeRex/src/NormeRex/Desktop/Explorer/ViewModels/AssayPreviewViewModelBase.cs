@@ -241,7 +241,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
                 loadLogoImageThread.Start();
 
                 // This is what bindings show while the download runs, and for good if it fails.
-                return new BitmapImage(new Uri("../../Assets/Icons/placeholder.png", UriKind.Relative));
+                return new BitmapImage(new Uri("/NormeRex;component/Assets/Icons/placeholder.png", UriKind.Relative));
             });
         }
 
