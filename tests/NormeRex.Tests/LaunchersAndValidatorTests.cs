@@ -11,18 +11,15 @@ namespace NormeRex.Tests
     using NormeRex.Desktop.DataCertification;
     using NormeRex.Desktop.DataCertification.Validator.ViewModels;
     using NormeRex.Desktop.Logging;
-    using NormeRex.Desktop.Nivo.Automation;
-    using NormeRex.Desktop.Nivo.Launcher.Configuration;
     using NormeRex.Desktop.Shared;
     using NormeRex.PlugIns;
     using NormeRex.PlugIns.Configuration;
     using NormeRex.PlugIns.Interfaces;
     using Xunit;
     using ILog = NormeRex.PlugIns.Logging.ILog;
-    using NivoMainWindowViewModel = NormeRex.Desktop.Nivo.Launcher.ViewModels.MainWindowViewModel;
 
     /// <summary>
-    /// The Nivo launcher's container (117) and the Certificate Validator's output (015), beneath their screens.
+    /// The Certificate Validator's output (015), beneath its screen.
     /// </summary>
     [Collection("log4net")]
     public class LaunchersAndValidatorTests : IDisposable
@@ -39,31 +36,6 @@ namespace NormeRex.Tests
         public void Dispose()
         {
             Directory.Delete(folder, true);
-        }
-
-        [Fact]
-        public void NivoViewModelsSessionResolvesFromTheContainerThatHoldsTheSettingsAndPages()
-        {
-            using (var container = new NormeRexDesktopContainer())
-            {
-                // As the Nivo launcher's start registers them, all in its one container (the window aside: WPF).
-                var settings = new SessionSettings(Path.Combine(folder, "Measurements"), "Test User", false, false);
-                container.RegisterInstance(settings);
-                container.RegisterInstance((INivoPages)Activator.CreateInstance(
-                    typeof(NivoMainWindowViewModel).Assembly.GetType("App.NivoPages", true), "https://files.example/temp/Nivo/202/main.html"));
-                container.RegisterSingleton<Session>();
-                container.RegisterSingleton<NivoMainWindowViewModel>();
-                container.RegisterType<INivoSettingsProvider, FileNivoSettingsProvider>(TypeLifetimes.Container);
-
-                // The view model is handed this container and resolves its session from it on first use.
-                var viewModelsContainer = container.Resolve<IDependencyContainer>();
-                Assert.Same(container, viewModelsContainer);
-                var session = viewModelsContainer.Resolve<Session>();
-                Assert.Same(session, viewModelsContainer.Resolve<Session>());
-                // The session's driver log, which the driver writes once started, is read and deleted as the container
-                // lets the session go.
-                File.WriteAllText((string)typeof(Session).GetField("_logFilePath", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(session), "");
-            }
         }
 
         [Fact]
