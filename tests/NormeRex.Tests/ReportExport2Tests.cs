@@ -111,7 +111,8 @@ namespace NormeRex.Tests
         [Fact]
         public void ReportXmlBecomesAPdf()
         {
-            var output = Convert(FileSaveFormat.Pdf, "pdf", ConverterEngineType.Word);
+            // As the programs ask it: the engine is the converter's own choice for PDF.
+            var output = Convert(FileSaveFormat.Pdf, "pdf");
 
             var text = PdfText(output);
             Assert.Contains("Potency results", text);
@@ -120,7 +121,7 @@ namespace NormeRex.Tests
         }
 
         // The text shown on the PDF's pages: the strings of its Tj/TJ operators (the fonts are WinAnsi encoded).
-        private static string PdfText(string path)
+        internal static string PdfText(string path)
         {
             var text = new StringBuilder();
             using (var document = PdfReader.Open(path, PdfDocumentOpenMode.Import))

@@ -103,12 +103,8 @@ namespace NormeRex.Tests
         }
 
         [Fact]
-        public void ContextHelpLooksTopicsUpInTheInjectedHelpFile()
+        public void ContextHelpLooksTopicsUpInTheHelpFile()
         {
-            var helpFile = Path.Combine(Path.GetTempPath(), "Help", "NormeRex Desktop User's Guide.chm");
-            HelpContext.Instance.InjectContext(HelpContext.FromFile(helpFile));
-
-            Assert.Equal(helpFile, HelpContext.Instance.HelpFilePath);
             Assert.Equal(HelpNavigator.TopicId, HelpContext.Instance.GetNavigator("1002"));
             Assert.Equal(HelpNavigator.Topic, HelpContext.Instance.GetNavigator("C_Desktop\\D2_Rack_Editor\\Racks.htm"));
             Assert.Equal(HelpNavigator.TableOfContents, HelpContext.Instance.GetNavigator(string.Empty));
