@@ -32,7 +32,7 @@ namespace NormeRex.Tests
     /// </summary>
     public class AnalysisQualityPrintTweaksTests : IDisposable
     {
-        private readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+        internal readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
 
         public AnalysisQualityPrintTweaksTests()
         {
@@ -155,7 +155,7 @@ namespace NormeRex.Tests
         /// gateway for a protocol of a plug-in other than the matrix transform one keeps "add to report" in the settings
         /// it stores in the protocol (its audit entry goes through the security client): a rule on the first well.
         /// </summary>
-        private void StoreQcSettings(IDependencyContainer container)
+        internal void StoreQcSettings(IDependencyContainer container)
         {
             container.Resolve<IQCGateway>().Set(new QualityControl
             {
@@ -180,7 +180,7 @@ namespace NormeRex.Tests
         /// line's /print); the print itself (028's DocumentPrintHelper, its print job on WPF's document paginator) does
         /// not load under Mono.
         /// </summary>
-        private static void Print(AssayProtocolDataHub hub, bool isCommandLine)
+        internal static void Print(AssayProtocolDataHub hub, bool isCommandLine)
         {
             // The print helper's print is an async void method: it is started on a context that drops what it is
             // handed (the test runner's would wait for its end, never told as it does not start; with none, its
@@ -212,7 +212,7 @@ namespace NormeRex.Tests
         /// opened as PackageLauncher.InitializeLaunch opens it on the launch parsed from the arguments given, and the
         /// data hub built on it.
         /// </summary>
-        private IDependencyContainer OpenProtocol(string[] args, ILicenseFeatures licence, out PackageContent package, out AssayProtocolDataHub hub, List<string> popups = null, bool examplePlate = true)
+        internal IDependencyContainer OpenProtocol(string[] args, ILicenseFeatures licence, out PackageContent package, out AssayProtocolDataHub hub, List<string> popups = null, bool examplePlate = true, assayPlugIn plugIn = null)
         {
             var content = Directory.CreateDirectory(Path.Combine(folder, "content")).FullName;
             var layout = new UserLayoutType
@@ -234,6 +234,7 @@ namespace NormeRex.Tests
                 Layouts = new assayLayouts { Width = 3, Height = 2, SampleTypes = layout.SampleTypes, Items = new object[] { layout } },
                 Measurements = new[] { new Matrix { Id = "Raw1", Name = "Absorbance", Type = MatrixType.Endpoint } },
                 sections = new[] { new assaySection { id = assaySectionID.PluginMeasurement, customName = "Absorbance" } },
+                PlugIn = plugIn,
             });
             // The protocol's example plate, which the package names on its layout: an attribute the assay schema does not
             // declare, so the tweaks' check refuses a protocol having it; without it the hub is not built (the
@@ -287,7 +288,7 @@ namespace NormeRex.Tests
         /// The calculation as the command-line test runs it (the routine's steps past its licence and permission checks,
         /// with Enhanced Security off) and the report stored as the results' first calculated version.
         /// </summary>
-        private static void Calculate(IDependencyContainer container, AssayProtocolDataHub hub)
+        internal static void Calculate(IDependencyContainer container, AssayProtocolDataHub hub)
         {
             var sandbox = container.Resolve<ISandbox>();
             hub.InitResultsPackage();
@@ -310,7 +311,7 @@ namespace NormeRex.Tests
         }
 
         /// <summary>Calls a method of a class internal to the library (public or not), with its exception.</summary>
-        private static object Call(object target, string method, params object[] args)
+        internal static object Call(object target, string method, params object[] args)
         {
             try
             {
@@ -324,7 +325,7 @@ namespace NormeRex.Tests
         }
 
         /// <summary>Resolves a class internal to the library by its name.</summary>
-        private static object Resolve(IDependencyContainer container, string typeName)
+        internal static object Resolve(IDependencyContainer container, string typeName)
         {
             var type = typeof(ImporterBase).Assembly.GetType(typeName, true);
             return typeof(IDependencyContainer).GetMethod("Resolve", Type.EmptyTypes).MakeGenericMethod(type).Invoke(container, null);

@@ -314,6 +314,7 @@ namespace ImportWizard
             DataHub.SetCalculatedState(isFirstCalculation);
             DataHub.RaiseResultsVersionChanged();
             DataHub.PerformAutomaticPrintOnCalculation(isFirstCalculation, isCommandLineArgInvocation: false, !isRecalculation);
+            DataHub.PerformAutomaticExportOnCalculation(isFirstCalculation);
             return true;
         }
 

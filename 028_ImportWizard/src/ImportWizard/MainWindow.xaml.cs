@@ -1038,6 +1038,7 @@ namespace ImportWizard
 
 		private void EventScriptsRibbonButton_OnChecked(object sender, RoutedEventArgs e)
 		{
+			ViewModel.EventScriptEditorVisible = true;
 			OperationEvent();
 		}
 

@@ -1740,10 +1740,16 @@ namespace ImportWizard
         #region Additional instructions
 
         /// <summary>
-        /// Selects the report tab if present, otherwise the first tab.
+        /// Keeps the start tab the command line gives; otherwise selects the report tab if present, otherwise the
+        /// first tab.
         /// </summary>
         private void SelectFinallyVisibleTab(string source)
         {
+            if (this.launchParams.InitialTab.HasValue)
+            {
+                return;
+            }
+
             const int DEFAULT_TAB_INDEX = 0;
 
             const string TAB_TITLE = "Report";

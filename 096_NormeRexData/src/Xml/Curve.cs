@@ -25,5 +25,10 @@ namespace NormeRex.Data.Xml {
         /// The results file the curve was fitted in.
         /// </summary>
         public string CreatorFilePath { get; set; }
+
+        /// <summary>
+        /// The calibrators' points the curve was fitted to, and their averages.
+        /// </summary>
+        public CurveCalibrationData CalibrationData { get; set; }
     }
 }

@@ -13,5 +13,15 @@ namespace NormeRex.Data.Xml {
         /// The units of the fitted values.
         /// </summary>
         public string Units { get; set; }
+
+        /// <summary>
+        /// The fit method, by the curve fit factory's name.
+        /// </summary>
+        public string FactoryFitMethod { get; set; }
+
+        /// <summary>
+        /// The weighting, by the curve fit factory's name (empty for none).
+        /// </summary>
+        public string FactoryWeightMethod { get; set; }
     }
 }

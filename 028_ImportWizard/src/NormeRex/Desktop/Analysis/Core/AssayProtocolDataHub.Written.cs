@@ -106,17 +106,16 @@ namespace NormeRex.Desktop.Analysis.Core
         }
 
         /// <summary>
-        /// Prints the latest results' PDF report (the report's side file) on the default printer, with no
-        /// printer selection; notices are shown unless suppressed. Without a PDF report the print helper
-        /// tells that the document is not ready.
+        /// Prints the latest results' report, converted to PDF as the report view shows it, on the default
+        /// printer, with no printer selection; notices are shown unless suppressed.
         /// </summary>
         private void PerformPrintToPrinterOperation(bool suppressNotifications)
         {
             var latest = Package.Results.Latest;
-            var reportPdfPath = latest.ReportSideFilePaths.FirstOrDefault(path => string.Equals(Path.GetExtension(path), ".pdf", StringComparison.OrdinalIgnoreCase));
             var description = PrintableDocument.FormatDescription(GetOriginalPackageName(), latest.Version);
 
-            new DocumentPrintHelper(Container, () => new PrintableDocument(description, reportPdfPath == null ? null : PdfDocument.Load(reportPdfPath)), null)
+            new DocumentPrintHelper(Container, () => new PrintableDocument(description, PdfDocument.Load(Container.Resolve<NormeRex.Desktop.Reporting.Reporting>()
+                .ConvertXmlReport(Package.Protocol, latest.ReportFilePath, NormeRex.ReportXmlConversion.FileSaveFormat.Pdf))), null)
                 .PrintPdf(!suppressNotifications, false);
         }
     }

@@ -89,10 +89,9 @@ namespace NormeRex.Desktop.Analysis.Core
             RegisterSingleton<PopupNotificationState>();
             RegisterSingleton<ISeriesFlagging, SeriesFlagger>();
             RegisterSingleton<ITransformScaleOperations, TransformScaleAdapter>();
-            // The gateway is registered separately as read-write and read-only. Both may or may
-            // not be the same instance, depending on the container.
+            // The read-only gateway is the read-write one, so its listeners hear every change made.
             RegisterSingleton<NormeRex.PlugIns.IQCGateway, QualityControlGateway>();
-            RegisterSingleton<NormeRex.PlugIns.IReadOnlyQCGateway, QualityControlGateway>();
+            RegisterFactory<NormeRex.PlugIns.IReadOnlyQCGateway>(c => c.Resolve<NormeRex.PlugIns.IQCGateway>());
             RegisterSingleton<IContentSaver, FileContentSaver>();
             RegisterSingleton<SignatureLockCoordinator>();
             RegisterSingleton<ProtocolTweaksService>();

@@ -2,12 +2,14 @@ namespace NormeRex.Desktop.Analysis.ViewModels
 {
 	using System;
 	using System.IO;
+	using System.Linq;
 	using GalaSoft.MvvmLight.CommandWpf;
 	using NormeRex.Constants;
 	using NormeRex.Data;
 	using NormeRex.Data.Xml;
 	using NormeRex.Desktop.Dialogs;
 	using NormeRex.PlugIns;
+	using NormeRex.PlugIns.Fitting;
 
 	/// <summary>
 	/// The one step of the Save To Library wizard: the name and description of the curve saved. Finish writes the
@@ -17,6 +19,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
 	public class SaveToLibraryStepViewModel : WizardStepViewModelBase
 	{
 		private readonly int transformIndex;
+		private readonly int containerIndex;
 		private string name;
 		private string description;
 
@@ -26,6 +29,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
 			: base(container)
 		{
 			transformIndex = firstIndex;
+			containerIndex = lastIndex;
 			IsFinishButtonAvailable = true;
 			FinishCommand = new RelayCommand(Finish, () => !string.IsNullOrWhiteSpace(Name));
 		}
@@ -56,15 +60,50 @@ namespace NormeRex.Desktop.Analysis.ViewModels
 		}
 
 		/// <summary>
-		/// The curve file written: the transform's units, the description and the results file the curve was fitted in.
+		/// The curve file written: the transform's units, fit method and weighting (by the curve fit factory's names),
+		/// the description, the results file the curve was fitted in and the calibrators' points of the chart the save
+		/// was asked on.
 		/// </summary>
 		internal Curve CreateCurve()
 		{
+			var settings = DataHub.GetMTATransform(transformIndex)?.Settings;
+			var fit = settings?.Item as IFitSettings;
 			return new Curve
 			{
-				TransformSettings = new CurveTransformSettings { Units = DataHub.GetMTATransform(transformIndex)?.Settings?.Units },
+				TransformSettings = new CurveTransformSettings
+				{
+					Units = settings?.Units,
+					FactoryFitMethod = fit == null ? null : FitHelper.GetFitBaseQualifiedName(fit.FitMethod),
+					FactoryWeightMethod = fit == null ? null : FitHelper.GetWeightMethodString(fit.WeightMethod)
+				},
 				Description = Description,
-				CreatorFilePath = Package.GetResultsFilePath()
+				CreatorFilePath = Package.GetResultsFilePath(),
+				CalibrationData = CreateCalibrationData(settings?.Item)
+			};
+		}
+
+		/// <summary>
+		/// The points of the latest results' chart of the transform and container (its analysis control file): the
+		/// standard's series of a standard curve fit, the calibrators' of a general one, and the averages.
+		/// </summary>
+		private CurveCalibrationData CreateCalibrationData(object fitSettings)
+		{
+			var chartFile = Package.Results?.Latest?.ReportSideFilePaths.FirstOrDefault(path =>
+			{
+				if (!path.EndsWith(".analysiscontrol.xml", StringComparison.OrdinalIgnoreCase))
+					return false;
+				NormeRex.Data.Helpers.ChartHelpers.GetParametersFromChartFileName(Path.GetFileName(path), out int transform, out int container);
+				return transform == transformIndex && (container == containerIndex || container == -1);
+			});
+			var series = chartFile == null ? null : ModelSerializer.DeserializeFile<AnalysisControl>(chartFile)?.Chart?.Data?.Series;
+			var standard = fitSettings as StandardCurveFitSettings;
+			var calibratorsName = standard == null ? "Calibrators" : DataHub.Layout.LayoutDetails.SampleTypes.FirstOrDefault(type => type.Id == standard.StandardType)?.Name;
+			var calibrators = series?.FirstOrDefault(s => s.Name == calibratorsName);
+			var averages = standard == null ? calibrators : series?.FirstOrDefault(s => s.Name == "Average");
+			return new CurveCalibrationData
+			{
+				Points = calibrators?.Point?.Select(p => new CurveLibraryDataPoint { X = p.X, Y = p.Y }).ToArray() ?? new CurveLibraryDataPoint[0],
+				AveragePoints = averages?.Point?.Select(p => new CurveLibraryDataPoint { X = p.X, Y = p.Y, Error = p.Error, ErrorSpecified = p.Error != 0 }).ToArray() ?? new CurveLibraryDataPoint[0]
 			};
 		}
 
