@@ -6,10 +6,8 @@ namespace NormeRex.Tests
     using System.Linq;
     using NormeRex.Data;
     using NormeRex.Data.Xml;
-    using NormeRex.Desktop.Analysis.Core;
     using NormeRex.PlugIns;
     using NormeRex.PlugIns.Licensing;
-    using NormeRex.PlugIns.Signatures;
     using Xunit;
     using static NormeRex.Tests.AnswerFakes;
 
