@@ -314,9 +314,10 @@ namespace Charting
 		private string GetXAxisTitle() { var axis = InputMatrices.First().GetAxis(0); return axis == null ? null : axis.GetTitle(); }
 		/// <summary>
 		/// With more than one input matrix the Y title comes from the first output matrix, so
-		/// output matrices must already exist when axes are built.
+		/// output matrices must already exist when axes are built. A matrix without a second axis
+		/// (a kinetic reading's definition has its value axis only) gives no title, as the X axis does.
 		/// </summary>
-		private string GetYAxisTitle() { var matrix = InputMatrices.Count > 1 ? OutputMatrices.First() : InputMatrices.First(); return matrix.GetAxis(1).GetTitle(); }
+		private string GetYAxisTitle() { var matrix = InputMatrices.Count > 1 ? OutputMatrices.First() : InputMatrices.First(); var axis = matrix.GetAxis(1); return axis == null ? null : axis.GetTitle(); }
 
 		private ChartTypeAxisNumberType GetAxisNumberType(XYReductionAxisDataType dataType)
 		{

@@ -46,7 +46,7 @@ namespace Extreme.Mathematics.Evaluation
 
         /// <summary>
         /// The probability of an F statistic at least this large if the model explained nothing;
-        /// NaN when either degrees of freedom is not positive.
+        /// NaN when either degrees of freedom is not positive, 0 for a model without residual, 1 for one that explains nothing.
         /// </summary>
         public double PValue
         {
@@ -55,6 +55,17 @@ namespace Extreme.Mathematics.Evaluation
                 if (ParameterCount < 2 || DegreesOfFreedom < 1 || double.IsNaN(FStatistic))
                 {
                     return double.NaN;
+                }
+
+                // A model that explains every point (no residual) has an infinite F statistic; one
+                // that explains nothing can give a slightly negative one by rounding.
+                if (double.IsPositiveInfinity(FStatistic))
+                {
+                    return 0;
+                }
+                if (FStatistic < 0)
+                {
+                    return 1;
                 }
 
                 return 1 - FisherSnedecor.CDF(ParameterCount - 1, DegreesOfFreedom, FStatistic);

@@ -1,0 +1,275 @@
+namespace NormeRex.Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Globalization;
+    using System.IO;
+    using System.Linq;
+    using System.Reflection;
+    using NormeRex.Analysis.Serialization;
+    using NormeRex.AnalysisPlugins.MatrixTransform;
+    using NormeRex.Data;
+    using NormeRex.Data.Layout;
+    using NormeRex.Data.Persistence;
+    using NormeRex.Data.Pmc;
+    using NormeRex.Data.Xml;
+    using NormeRex.Desktop.IO;
+    using NormeRex.Macro.Desktop;
+    using NormeRex.PlugIns;
+    using NormeRex.PlugIns.Configuration;
+    using NormeRex.PlugIns.Interfaces;
+    using NormeRex.PlugIns.IO;
+    using NormeRex.PlugIns.Logging;
+    using NormeRex.PlugIns.Packages;
+    using NormeRex.Scripting.Events;
+    using Xunit;
+    using static NormeRex.Tests.AnswerFakes;
+
+    /// <summary>
+    /// 068's TransformFactory's XY transforms, group statistics and standard curve from the library, calculated by 072's
+    /// MatrixTransform plug-in as the Analysis program runs it (028's AnalysisPlugInProxy), on a 3 x 2 plate.
+    /// </summary>
+    public class XYTransformsTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "XYTransformsTests_" + Guid.NewGuid().ToString("N"));
+        private readonly List<string> errors = new List<string>();
+
+        public XYTransformsTests()
+        {
+            Directory.CreateDirectory(folder);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(folder, true);
+        }
+
+        // Each well's four kinetic readings (x;y, x the reading's time): the average of the readings, the steepest slope of two
+        // neighbouring readings (upwards where the readings rise, downwards where they fall) and the area under the curve
+        // (trapezia): 1 3 7 9 gives 5, 4 and 2 + 5 + 8 = 15; 10 8 4 2 gives 6, -4 and 9 + 6 + 3 = 18.
+        [Fact]
+        public void AKineticProtocolReducesEachWellsReadings()
+        {
+            var assay = Assay(MatrixType.Kinetics, RawMatrixType.Kinetics, "3",
+                Step(ClassName.XYReductionAverage, new TransformSettingsXYReductionAverage(), "Average"),
+                Step(ClassName.XYReductionMaximumSlope, new MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlope(), "Slope"),
+                Step(ClassName.XYReductionAreaUnderCurve, new MatrixTransformAnalysisTransformsTransformSettingsXYReductionAreaUnderCurve(), "Area"));
+
+            var matrices = Run(assay, SamplesLayout, "A1 1;1 2;3 3;7 4;9\nA2 1;10 2;8 3;4 4;2\nA3 1;0 2;1 3;3 4;4\nB1 1;2 2;2 3;2 4;2\nB2 1;2 2;2 3;2 4;2\nB3 1;2 2;2 3;2 4;2\n");
+
+            Assert.Empty(errors);
+            Assert.Equal(new double[] { 5, 6, 2, 2, 2, 2 }, matrices["Average"]);
+            Assert.Equal(new double[] { 4, -4, 2, 0, 0, 0 }, matrices["Slope"].Select(v => Math.Round(v, 9)));
+            Assert.Equal(new double[] { 15, 18, 6, 6, 6, 6 }, matrices["Area"].Select(v => Math.Round(v, 9)));
+        }
+
+        // The average and %CV of each sample group (A1 A2, A3 B1, B2 B3), given to each position of the group.
+        [Fact]
+        public void GroupStatisticsGiveEachSampleGroupsAverageAndCV()
+        {
+            var assay = Assay(MatrixType.Endpoint, RawMatrixType.Endpoint, "3",
+                Step(ClassName.Average, new TransformSettingsAverage(), "Average"),
+                Step(ClassName.PercentageCV, new TransformSettingsPercentageCV(), "CV"));
+
+            var matrices = Run(assay, SamplesLayout, "10 20 30\n40 50 60\n");
+
+            Assert.Empty(errors);
+            Assert.Equal(new double[] { 15, 15, 35, 35, 55, 55 }, matrices["Average"]);
+            var sd = Math.Sqrt(50);
+            Assert.Equal(new[] { 100 * sd / 15, 100 * sd / 15, 100 * sd / 35, 100 * sd / 35, 100 * sd / 55, 100 * sd / 55 }.Select(v => Math.Round(v, 4)),
+                matrices["CV"].Select(v => Math.Round(v, 4)));
+        }
+
+        // A standard curve fit's curve (standards 1, 2 and 4 read 3, 5 and 9: y = 2x + 1) saved to the library as the Save To
+        // Library step saves it (176's CurveExtensions, the curve file) is read by a protocol's standard curve from the
+        // library: the samples read 7, 11 and 3 are at 3, 5 and 1.
+        [Fact]
+        public void TheStandardCurveFromTheLibraryReadsTheSamplesConcentrations()
+        {
+            var standards = new[] { new ChartTypeDataSeriesPoint { X = 1, Y = 3 }, new ChartTypeDataSeriesPoint { X = 2, Y = 5 }, new ChartTypeDataSeriesPoint { X = 4, Y = 9 } };
+            var chart = new ChartType
+            {
+                Data = new ChartTypeData
+                {
+                    Series = new[]
+                    {
+                        new ChartTypeDataSeries { Name = "Average", Point = standards, Appearance = new ChartTypeDataSeriesAppearance() },
+                        new ChartTypeDataSeries { Name = "Standard", Point = standards, Appearance = new ChartTypeDataSeriesAppearance { MarkerColour = "Red" } },
+                    },
+                },
+            };
+            var fitted = new MatrixTransformAnalysis
+            {
+                Transforms = new MatrixTransformAnalysisTransforms
+                {
+                    Transform = new[] { new Transform { ClassName = ClassName.StandardCurveFit, Settings = new TransformSettings { Units = "ng", Item = new StandardCurveFitSettings { StandardType = 2 } } } },
+                },
+            };
+            var layout = new LayoutDetails.Layout(new[] { new SampleType { Id = 2, Name = "Standard" }, new SampleType { Id = 3, Name = "Sample" } }, 3, 2, new[]
+            {
+                new LayoutDetails.Container(new[]
+                {
+                    new LayoutDetails.SampleInfo(2, 1), new LayoutDetails.SampleInfo(2, 2), new LayoutDetails.SampleInfo(2, 3),
+                    new LayoutDetails.SampleInfo(3, 1), new LayoutDetails.SampleInfo(3, 2), new LayoutDetails.SampleInfo(3, 3),
+                }),
+            });
+            var curvePath = Path.Combine(folder, "Line.curve");
+            ModelSerializer.SerializeToFile(chart.CreateCurve(fitted, layout, 1, "LinearRegression", null, "Linear Regression", null), curvePath);
+            var assay = Assay(MatrixType.Endpoint, RawMatrixType.Endpoint, "3",
+                Step(ClassName.StandardCurveFitFromLibrary, new TransformSettingsStandardCurveFitFromLibrary { CurveFilePath = curvePath }, "Concentration"));
+
+            var matrices = Run(assay, StandardsLayout, "3 5 9\n7 11 3\n");
+
+            Assert.Empty(errors);
+            Assert.Equal(new[] { 3.0, 5, 1 }, matrices["Concentration"].Skip(3).Select(v => Math.Round(v, 6)));
+        }
+
+        // A Y at X step without its cursor: its own settings check refuses it and the calculation stops with its message.
+        [Fact]
+        public void AnXYStepWhoseSettingsItsValidationRefusesStopsTheCalculation()
+        {
+            var assay = Assay(MatrixType.Kinetics, RawMatrixType.Kinetics, "3",
+                Step(ClassName.XYReductionYAtX, new TransformSettingsXYReductionYAtX(), "Y"));
+
+            var reportPath = Path.Combine(folder, "run1.report.xml");
+            var built = RunPlugIn(assay, RunDetailsFile(SamplesLayout, "Plate 1\nReading\nA1 1;1 2;2\n"), reportPath);
+
+            Assert.False(built);
+            Assert.False(File.Exists(reportPath));
+            Assert.Contains(errors, e => e.Contains("Cursor settings required."));
+        }
+
+        private const string SamplesLayout =
+            "<UserLayoutType><LayoutDimensions Width=\"3\" Height=\"2\" />" +
+            "<SampleTypes><SampleType Id=\"1\" Name=\"Unused\" Colour=\"White\" /><SampleType Id=\"3\" Name=\"Sample\" Colour=\"Blue\" /></SampleTypes>" +
+            "<SingleLayoutLight NumPositions=\"6\"><LayoutPositions>" +
+            "<LayoutPos Id=\"1\" TypeId=\"3\" Group=\"1\" /><LayoutPos Id=\"2\" TypeId=\"3\" Group=\"1\" /><LayoutPos Id=\"3\" TypeId=\"3\" Group=\"2\" />" +
+            "<LayoutPos Id=\"4\" TypeId=\"3\" Group=\"2\" /><LayoutPos Id=\"5\" TypeId=\"3\" Group=\"3\" /><LayoutPos Id=\"6\" TypeId=\"3\" Group=\"3\" />" +
+            "</LayoutPositions></SingleLayoutLight></UserLayoutType>";
+
+        private const string StandardsLayout =
+            "<UserLayoutType><LayoutDimensions Width=\"3\" Height=\"2\" />" +
+            "<SampleTypes><SampleType Id=\"2\" Name=\"Standard\" Colour=\"Red\" /><SampleType Id=\"3\" Name=\"Sample\" Colour=\"Blue\" /></SampleTypes>" +
+            "<SingleLayoutLight NumPositions=\"6\"><LayoutPositions>" +
+            "<LayoutPos Id=\"1\" TypeId=\"2\" Group=\"1\" /><LayoutPos Id=\"2\" TypeId=\"2\" Group=\"2\" /><LayoutPos Id=\"3\" TypeId=\"2\" Group=\"3\" />" +
+            "<LayoutPos Id=\"4\" TypeId=\"3\" Group=\"1\" /><LayoutPos Id=\"5\" TypeId=\"3\" Group=\"2\" /><LayoutPos Id=\"6\" TypeId=\"3\" Group=\"3\" />" +
+            "</LayoutPositions></SingleLayoutLight></UserLayoutType>";
+
+        private static Transform Step(ClassName className, object item, string output)
+        {
+            var settings = ModelSerializer.DeserializeString<TransformSettings>("<TransformSettings Types=\"3\" FlagCascade=\"true\" />");
+            settings.Item = item;
+            return new Transform
+            {
+                ClassName = className,
+                Matrices = new TransformMatrices { Input = new[] { new InputMatrix { Id = "Raw1" } }, Output = new[] { new OutputMatrix { Id = output, Name = output } } },
+                Settings = settings,
+            };
+        }
+
+        /// <summary> The protocol: one reading of the type given, each step reading it. </summary>
+        private static string Assay(MatrixType type, RawMatrixType rawType, string types, params Transform[] steps)
+        {
+            var assay = new assay
+            {
+                Layouts = new assayLayouts { Width = 3, Height = 2 },
+                Measurements = new[] { new Matrix { Id = "Raw", Name = "Reading", Type = type } },
+                sections = new assaySection[0],
+            };
+            assay.SetMTAConfiguration(new MatrixTransformAnalysis
+            {
+                Raw = new[] { new RawMatrix { Id = "Raw1", Type = rawType } },
+                Transforms = new MatrixTransformAnalysisTransforms { Transform = steps },
+                Report = new MatrixTransformAnalysisReport { FontName = "Arial", FontSize = 9 },
+            });
+            return assay.SerializeToString();
+        }
+
+        /// <summary> Runs the protocol on the readings and reads back each calculated matrix's values by its name. </summary>
+        private Dictionary<string, double[]> Run(string assayXml, string layout, string readings)
+        {
+            var reportPath = Path.Combine(folder, "run1.report.xml");
+            Assert.True(RunPlugIn(assayXml, RunDetailsFile(layout, "Plate 1\nReading\n" + readings), reportPath), string.Join("\n", errors));
+            var text = File.ReadAllText(Path.Combine(folder, "run1.matrix.txt"));
+            return ReadMatrices(text);
+        }
+
+        /// <summary> The calculated matrices' file: each matrix's name, then its rows of values ("-" for none). </summary>
+        private static Dictionary<string, double[]> ReadMatrices(string text)
+        {
+            var result = new Dictionary<string, double[]>();
+            string name = null;
+            var values = new List<double>();
+            foreach (var line in text.Replace("\r\n", "\n").Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0))
+            {
+                var cells = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                if (cells.All(c => c == "-" || double.TryParse(c, NumberStyles.Float, CultureInfo.InvariantCulture, out _)))
+                {
+                    values.AddRange(cells.Select(c => c == "-" ? double.NaN : double.Parse(c, CultureInfo.InvariantCulture)));
+                    continue;
+                }
+                if (name != null)
+                {
+                    result[name] = values.ToArray();
+                }
+                name = line;
+                values = new List<double>();
+            }
+            if (name != null)
+            {
+                result[name] = values.ToArray();
+            }
+            return result;
+        }
+
+        private bool RunPlugIn(string assayXml, string runDetailsPath, string reportPath)
+        {
+            var container = new DependencyContainer();
+            container.RegisterInstance(Fake<INormeRexDesktopLocations>(("get_PluginsFolder", _ => folder)));
+            container.RegisterInstance<IPlugInFactory>(new NormeRex.Factory.PlugInFactory());
+            container.RegisterInstance<IContentSaver>(new FileContentSaver());
+            container.RegisterInstance(Fake<IRootMacroSource>());
+            container.RegisterInstance<IScriptFolderData>(new ScriptFolderData(folder, folder, folder, Path.Combine(folder, "scripts.log")));
+            container.RegisterInstance(Fake<IAssayData>());
+            container.RegisterInstance<ICurveLibrary>(new DiskCurveLibrary(Fake<IAssayPackageContent>()));
+            container.RegisterInstance(Fake<ILog>(("Error", args => { errors.Add((string)args[0]); return null; })));
+            container.RegisterInstance(Fake<IAnalysisSaamService>(("ShowSaam", args => { errors.Add("Notice: " + (args[0]?.GetType().GetProperty("Message")?.GetValue(args[0]) ?? args[0])); return null; })));
+
+            var proxyType = typeof(MatrixTransform).Assembly.GetType("ImportWizard.AnalysisPlugInProxy", true);
+            var proxy = Activator.CreateInstance(proxyType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { container }, CultureInfo.InvariantCulture);
+            Invoke(proxy, "InitializePlugIn", typeof(MatrixTransform).Assembly.Location, typeof(MatrixTransform).FullName);
+            Invoke(proxy, "ConfigureAssay", assayXml, runDetailsPath, new Dictionary<string, string>());
+            return (bool)Invoke(proxy, "BuildReport", reportPath);
+        }
+
+        private string RunDetailsFile(string layout, string readings)
+        {
+            var run = new AssayRunDetails
+            {
+                Assay = new AssayRunDetailsAssay
+                {
+                    UserData = new AssayRunDetailsAssayUserData
+                    {
+                        Layout = new AssayRunDetailsAssayUserDataLayout { UserLayout = ModelSerializer.DeserializeString<UserLayoutType>(layout) },
+                        RawData = new AssayRunDetailsAssayUserDataRawData { Contents = new AssayRunDetailsAssayUserDataRawDataContents { Value = readings } },
+                    },
+                },
+            };
+            var path = Path.Combine(folder, "run1.assayRunDetails.xml");
+            ModelSerializer.SerializeToFile(run, path);
+            return path;
+        }
+
+        private static object Invoke(object target, string method, params object[] args)
+        {
+            try
+            {
+                return target.GetType().GetMethod(method).Invoke(target, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                throw e.InnerException;
+            }
+        }
+    }
+}
