@@ -52,17 +52,11 @@ namespace NormeRex.MatrixTransform.EditorControl
       private NumericalFormatting GetOutputFormatting( ClassName className, int outputMatrixIndex )
       {
          return
-#if OTHER_MODEL_VERSION_CLASS_NAMES
             ( className == ClassName.ClassIndexFilter
               && outputMatrixIndex == 0
             )
                ? new NumericalFormatting { Type = NumericalFormattingType.General, Precision = 0 }
                : null;
-#else
-            // Another model version's class index filter; the model's ClassName has none, so no
-            // output is formatted here.
-            null;
-#endif
       }
 
       private MatrixSettings GetInputMatrixSettings( Transform transform, int outputMatrixIndex )

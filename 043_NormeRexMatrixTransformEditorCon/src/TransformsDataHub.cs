@@ -553,12 +553,8 @@ namespace NormeRex.MatrixTransform.EditorControl
 
             switch (transform.ClassName)
             {
-                // The other model version's CurveFit is the model's GeneralCurveFit (as in 068's
-                // TransformReportGeneratorFactory); its WLFit has no counterpart in the model.
                 case ClassName.GeneralCurveFit:
-#if WL_FIT_OF_ANOTHER_MODEL_VERSION
                 case ClassName.WLFit:
-#endif
                     var settings = transform.Settings.Item as CurveFitSettingsBase;
                     if (settings != null)
                     {

@@ -13,12 +13,7 @@ namespace NormeRex.MatrixTransform.EditorControl.AnalysisExtensions
         /// Transform classes listed here are treated as fixed by the editor.
         /// </summary>
         public static readonly IReadOnlyList<ClassName> NonChangeableTransforms =
-#if OTHER_MODEL_VERSION_CLASS_NAMES
             new[] { ClassName.ErrorTransformationGeneration, ClassName.ReportContentGeneration };
-#else
-            // Another model version's two generation transforms; the model's ClassName has neither.
-            new ClassName[0];
-#endif
 
         /// <summary>
         /// True only when the transform has report content with at least one item.

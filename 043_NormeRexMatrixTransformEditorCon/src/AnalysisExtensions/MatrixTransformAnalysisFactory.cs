@@ -16,10 +16,6 @@ namespace NormeRex.MatrixTransform.EditorControl.AnalysisExtensions
 		{
 			switch (className)
 			{
-				// The matrix, unique and consolidation classes below are another model version's (the model's
-				// ClassName has none of them); their cases wait in this block, never compiled, and every
-				// transform takes the default.
-#if OTHER_MODEL_VERSION_CLASS_NAMES
 				case ClassName.EvalMatrix:
 				case ClassName.ItemReps:
 				case ClassName.ItemMatrix:
@@ -42,7 +38,6 @@ namespace NormeRex.MatrixTransform.EditorControl.AnalysisExtensions
 					{
 						SampleTableReplicates = SampleTableReplicates.Neither
 					};
-#endif
 				default:
 					return new MatrixReportContents
 					{

@@ -47,10 +47,7 @@ namespace NormeRex.MatrixTransform.EditorControl.Helpers
 
                         if (firstMatrix != null &&
                             (firstMatrix.Type == MatrixType.Endpoint ||
-#if X_AXIS_TYPES_OF_ANOTHER_MODEL_VERSION
-                             // The other model version's Text matrix type has no counterpart in the model.
                              firstMatrix.Type == MatrixType.Text ||
-#endif
                              firstMatrix.FieldType == MatrixFieldType.Numeric))
                         {
                             return false;
@@ -95,15 +92,9 @@ namespace NormeRex.MatrixTransform.EditorControl.Helpers
                     // Numeric x-axis definitions, cage matrices and CSV matrices get double-typed
                     // x data; every other matrix uses well positions.
                     XYReductionAxisDataType axisDataType =
-#if X_AXIS_TYPES_OF_ANOTHER_MODEL_VERSION
-                        // The other model version's numeric x-axis and cage/CSV matrix types have no
-                        // counterpart in the model, so every matrix here uses well positions.
                         inputMatrix.GetDefinition().XAxisType == AxisType.Numeric ||
                         inputMatrix.Type == MatrixType.Cages ||
                         inputMatrix.Type == MatrixType.MatrixCsv
-#else
-                        false
-#endif
                             ? XYReductionAxisDataType.Value
                             : XYReductionAxisDataType.Index;
 

@@ -125,13 +125,10 @@ namespace NormeRex.MatrixTransform.EditorControl.ViewModels
 
             // Throws when the index is beyond the current transform list, so the index must match
             // Hub.Transforms.
-#if PLEX_TEMPLATE_OF_ANOTHER_MODEL_VERSION
-            // The other model version's plex template transform; the model's ClassName has none.
             if (Hub.Transforms.ToList()[_selectedTableIndex].ClassName == ClassName.PromeganPlexTemplate)
             {
                 return suffix;
             }
-#endif
             
             return string.Empty;
         }

@@ -26,5 +26,8 @@ namespace NormeRex.Data.Xml
 
 		/// <remarks/>
 		Index,
+
+		/// <remarks>Numeric x values.</remarks>
+		Numeric,
 	}
 }

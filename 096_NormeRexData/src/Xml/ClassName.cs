@@ -219,5 +219,34 @@ namespace NormeRex.Data.Xml
 		/// X regression
 		/// </summary>
 		XRegression,
+
+		/// <summary>Class index filter: its first output holds whole class indexes.</summary>
+		ClassIndexFilter,
+
+		/// <summary>Matrix transforms whose sample tables list both items and replicates.</summary>
+		EvalMatrix,
+		ItemReps,
+		ItemMatrix,
+		SampleMatrix,
+		PredMatrix,
+		File,
+		CurveMatrix,
+		SplitMatrix,
+		RunGradientMatrix,
+		MergeMatrix,
+
+		/// <summary>Unique matrix and replicate consolidation: their sample tables list neither.</summary>
+		UniqueMatrix,
+		ReplicateConsolidation,
+
+		/// <summary>Generation transforms the editor keeps fixed.</summary>
+		ErrorTransformationGeneration,
+		ReportContentGeneration,
+
+		/// <summary>Plex template (a multiplex protocol's template step).</summary>
+		PromeganPlexTemplate,
+
+		/// <summary>Wavelength fit, a curve fit over wavelengths.</summary>
+		WLFit,
 	}
 }

@@ -104,5 +104,17 @@ namespace NormeRex.Data.Xml {
         SmoothedCubic,
         
         SmoothingCubic,
+        
+        /// <remarks>Substrate depletion (the equation generator's).</remarks>
+        SubstrateDepletion,
+        
+        /// <remarks>Substrate depletion with Y0 fixed.</remarks>
+        SubstrateDepletionFixedY0,
+        
+        /// <remarks>Exponential growth.</remarks>
+        ExponentialGrowth,
+        
+        /// <remarks>Double power exponential.</remarks>
+        DoublePowerExponential,
     }
 }

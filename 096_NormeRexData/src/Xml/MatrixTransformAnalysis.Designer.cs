@@ -113,6 +113,12 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks>The distinct values of the replicates in one list (non-numeric field matrices; 147's cell evaluators).</remarks>
         Distinct,
+        
+        /// <remarks>Both the replicates and their group (the matrix transforms' outputs).</remarks>
+        Both,
+        
+        /// <remarks>Neither replicates nor groups (unique and consolidated outputs).</remarks>
+        Neither,
     }
 
     /// <remarks/>

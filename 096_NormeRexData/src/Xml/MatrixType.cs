@@ -92,5 +92,14 @@ namespace NormeRex.Data.Xml {
 
         /// <remarks>An auxiliary matrix; the transform editor widens its relevant transforms list for one (043).</remarks>
         Auxiliary,
+
+        /// <remarks>A text matrix; a transform reading one keeps its own x-axis setting.</remarks>
+        Text,
+
+        /// <remarks>A cage matrix; its x data are values.</remarks>
+        Cages,
+
+        /// <remarks>A matrix read from CSV; its x data are values.</remarks>
+        MatrixCsv,
     }
 }

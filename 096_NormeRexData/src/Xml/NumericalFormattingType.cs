@@ -18,5 +18,8 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         All,
+        
+        /// <remarks>General number format, its precision the decimal places at most.</remarks>
+        General,
     }
 }

@@ -76,6 +76,8 @@ namespace NormeRex.Data.Xml {
         [System.Xml.Serialization.XmlElementAttribute("XYReductionYAtX", typeof(TransformSettingsXYReductionYAtX))]
         [System.Xml.Serialization.XmlElementAttribute("XYReplicatesAverage", typeof(TransformSettingsXYReplicatesAverage))]
         [System.Xml.Serialization.XmlElementAttribute("XYReplicatesFunction", typeof(TransformSettingsXYReplicatesFunction))]
+        [System.Xml.Serialization.XmlElementAttribute("PromeganPlexTemplate", typeof(TransformSettingsPromeganPlexTemplate))]
+        [System.Xml.Serialization.XmlElementAttribute("WLFit", typeof(TransformSettingsWLFit))]
         public object Item {
             get {
                 return this.itemField;
