@@ -289,7 +289,7 @@ namespace Charting
 			(_ => 
 				new ReportChartSeriesPoint
 				{
-					X = NormeRex.Data.DoubleFormattingTypes.SignificantFigures (_.x, 10, DoubleFormattingTypes.InvariantCulture),
+					X = NormeRex.Data.DoubleFormattingTypes.SignificantFigures (_.x, 10, System.Globalization.CultureInfo.InvariantCulture),
 					Y = _.y
 				}
 			);

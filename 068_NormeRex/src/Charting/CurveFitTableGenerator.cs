@@ -4,11 +4,9 @@ using NormeRex.Analysis.SampleTable;
 using NormeRex.PlugIns.CalculationLogging;
 using NormeRex.Analysis.Core.ReportContents;
 using NormeRex.Data;
-using NormeRex.Data.DataSets;
-using NormeRex.Data.Language;
-using NormeRex.Data.Math;
 using NormeRex.Data.Report;
 using NormeRex.Data.Xml;
+using NumericalFormatting = NormeRex.Data.Xml.NumericalFormatting;
 using NormeRex.PlugIns;
 
 namespace Charting
@@ -27,7 +25,7 @@ namespace Charting
 
         protected override IEnumerable<ITableData> GenerateTableData(string transformContentId)
         {
-            var id = transformContentId.ApplyDefaultString(_table.ID);
+            var id = StringConcatenator2.JoinNoteText(transformContentId, _table.ID);
 
             var currSample = new SampleTableData
             {
@@ -97,7 +95,7 @@ namespace Charting
         {
             var numberFormatting = GetNumberFormatting(rowHeader, table);
 
-            return DoubleFormatting.Format(number, numberFormatting, DoubleFormatting.NumberFormatPrecisionDefault);
+            return DoubleFormatting.Format(number, numberFormatting);
         }
 
         private NumericalFormatting GetNumberFormatting(string rowHeader, SimpleCurveFitTable table)
@@ -116,7 +114,7 @@ namespace Charting
                         // configured precision.
                         if (table.ValueFormattingType == DECIMAL_PLACES_COLUMN_NAME)
                         {
-                            numberFormatting.Type = NumericalFormattingType.decimalPlaces;
+                            numberFormatting.Type = NumericalFormattingType.DecimalPlaces;
                         }
                         numberFormatting.Precision = table.ValueFormattingPrecision;
                     }                    
@@ -126,7 +124,7 @@ namespace Charting
                     {
                         if (table.ErrorFormattingType == DECIMAL_PLACES_COLUMN_NAME)
                         {
-                            numberFormatting.Type = NumericalFormattingType.decimalPlaces;
+                            numberFormatting.Type = NumericalFormattingType.DecimalPlaces;
                         }
                         numberFormatting.Precision = table.ErrorFormattingPrecision;
                     }

@@ -83,25 +83,21 @@ namespace NormeRex.Analysis.Core.Generators
             if (reportContent is SampleContent sampleContent)
                 return new SampleTableGenerator(GeneratorContext, logger, linkedReportContent.ReportSettings,
                     sampleContent, zContainerNum);
-#if GENERATORS_OF_ANOTHER_MODEL_VERSION
             else if (reportContent is SimpleCurveFitTable simpleCalibrationCurveFitTable)
                 return new CurveFitTableGenerator(GeneratorContext, logger, linkedReportContent.ReportSettings,
                     simpleCalibrationCurveFitTable, zContainerNum);
             else if (reportContent is ChartContent chartContent)
                 return new ChartSeriesTableGenerator(GeneratorContext, logger, linkedReportContent.ReportSettings,
                     chartContent, zContainerNum);
-#endif
             else if (reportContent is EvaluationTable evaluationTable)
                 return new EvaluationTableReport(GeneratorContext, logger, linkedReportContent.ReportSettings,
                     evaluationTable, zContainerNum);
             else if (reportContent is ReportElementWithIdContent commonElementContent)
                 return new ChartReportContent(GeneratorContext, logger, linkedReportContent.ReportSettings,
                     commonElementContent, zContainerNum);
-#if GENERATORS_OF_ANOTHER_MODEL_VERSION
             else if (reportContent is EquationContent equation)
                 return new EquationMathMlGenerator(GeneratorContext, logger, linkedReportContent.ReportSettings,
                     equation, zContainerNum);
-#endif
             else
                 return null;
         }
