@@ -113,5 +113,17 @@ namespace NormeRex.Data.Xml {
 
         /// <remarks>Four-parameter exponential decay with a Y0 offset.</remarks>
         FourParameterExponentialDecayWithY0,
+        
+        /// <remarks>Substrate depletion (the equation generator's).</remarks>
+        SubstrateDepletion,
+        
+        /// <remarks>Substrate depletion with Y0 fixed.</remarks>
+        SubstrateDepletionFixedY0,
+        
+        /// <remarks>Exponential growth.</remarks>
+        ExponentialGrowth,
+        
+        /// <remarks>Double power exponential.</remarks>
+        DoublePowerExponential,
     }
 }

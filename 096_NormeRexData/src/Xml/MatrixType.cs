@@ -116,5 +116,14 @@ namespace NormeRex.Data.Xml {
 
         /// <remarks>A look-up table matrix.</remarks>
         LookUpTable,
+
+        /// <remarks>A text matrix; a transform reading one keeps its own x-axis setting.</remarks>
+        Text,
+
+        /// <remarks>A cage matrix; its x data are values.</remarks>
+        Cages,
+
+        /// <remarks>A matrix read from CSV; its x data are values.</remarks>
+        MatrixCsv,
     }
 }
