@@ -144,6 +144,27 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void ThePristimaExportMethodIsFoundInTheExportMethodsFolderSignedWithTheKeyOfThePlugInInterfaces()
+        {
+            // The installation is the program's output folder, where the build lays out ExportMethods (the tests' output
+            // is laid out the same way)
+            var storage = new NormeRex.PlugIns.Configuration.MemoryStorage();
+            ((NormeRex.PlugIns.Configuration.IPrimitiveLocation)storage.Machine.MAD).SetString("InstallLocation", Path.GetDirectoryName(new Uri(typeof(AnalysisExportTests).Assembly.CodeBase).LocalPath));
+            var locations = new NormeRex.Desktop.Configuration.MADLocations(storage);
+            using (var container = new NormeRexAnalysisContainer())
+            {
+                // As PluginExportStrategy matches the configured plug-in to the folder's by its name
+                var manager = container.Resolve<ExportPluginManager>();
+                var pristima = Assert.Single(Directory.EnumerateFiles(locations.ExportMethodsFolderPath), p => manager.GetPluginName(p) == "Pristima");
+
+                // The token the manager's integrity check compares (its strong-name verification is Windows' own)
+                var token = (byte[])RunInProxy(container, "GetAssemblyPublicKeyToken", pristima);
+                Assert.Equal(8, token.Length);
+                Assert.Equal(typeof(IExportReportPlugin).Assembly.GetName().GetPublicKeyToken(), token);
+            }
+        }
+
+        [Fact]
         public void AnExportPlugInThatFailsTheIntegrityCheckIsNotRun()
         {
             // The plug-in made here is not strong-name signed with the key of the program's plug-in interfaces (and under
@@ -153,6 +174,7 @@ namespace NormeRex.Tests
             File.WriteAllText(report, "<Report />");
             using (var container = new NormeRexAnalysisContainer())
             {
+                Assert.Empty((byte[])RunInProxy(container, "GetAssemblyPublicKeyToken", plugIn));
                 var results = container.Resolve<ExportPluginManager>().ExecuteExportPlugin(plugIn, new PLAExportReportData(report, Path.Combine(folder, "plates")), false, null);
 
                 Assert.Null(results);

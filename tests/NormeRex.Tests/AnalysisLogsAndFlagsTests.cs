@@ -134,7 +134,7 @@ namespace NormeRex.Tests
             {
                 name = "Elisa",
                 version = "10.0",
-                pluginAssembly = new Uri(plugIn.Assembly.CodeBase).LocalPath,
+                pluginAssembly = plugIn.Namespace == "AssayPlugIns" ? "AssayPlugIns" : "MatrixTransform",
                 pluginClass = plugIn.FullName,
                 Layouts = new assayLayouts { Width = 3, Height = 2, SampleTypes = layout.SampleTypes, Items = new object[] { layout } },
                 Measurements = new[] { new Matrix { Id = "Raw1", Name = "Absorbance", Type = MatrixType.Endpoint } },

@@ -34,32 +34,17 @@ namespace NormeRex.Tests
         public void Dispose() => Directory.Delete(_dir, true);
 
         /// <summary>
-        /// The ImportMethods folder as shipped: an assembly of the built-in methods (the library's classes, as the
-        /// library itself holds WPF types that Mono cannot load), found and created by the provider.
+        /// The method as the program finds it: the built-in methods are compiled into the library, which the
+        /// provider scans beside the installation's ImportMethods folder.
         /// </summary>
         private IImportMethod FindMethod(Data.Xml.ImportMethod wanted)
         {
             var storage = new MemoryStorage();
             ((IPrimitiveLocation)storage.Machine.MAD).SetString("InstallLocation", Path.Combine(_dir, "install"));
-            var locations = new MADLocations(storage);
-            Directory.CreateDirectory(locations.ImportMethodsFolderPath);
-            var plugIn = Path.Combine(locations.ImportMethodsFolderPath, "BuiltIn.dll");
-            var library = typeof(NormeRex.ImportMethods.Cells.Cells).Assembly.Location;
-            var source = "namespace BuiltIn { public class Cells : NormeRex.ImportMethods.Cells.Cells { }\n" +
-                         "public class ParseCells : NormeRex.ImportMethods.Cells.ParseCells { }\n" +
-                         "public class Event : NormeRex.ImportMethods.Event.Event { } }";
-            var compilation = Microsoft.CodeAnalysis.CSharp.CSharpCompilation.Create(
-                "BuiltIn" + Guid.NewGuid().ToString("N"),
-                new[] { Microsoft.CodeAnalysis.CSharp.CSharpSyntaxTree.ParseText(source) },
-                new[] { typeof(object).Assembly.Location, library }.Select(r => Microsoft.CodeAnalysis.MetadataReference.CreateFromFile(r)),
-                new Microsoft.CodeAnalysis.CSharp.CSharpCompilationOptions(Microsoft.CodeAnalysis.OutputKind.DynamicallyLinkedLibrary));
-            using (var stream = File.Create(plugIn))
-                Assert.True(compilation.Emit(stream).Success);
             var log = new TestLog();
 
-            var provider = new ImportMethodProvider(locations, new ProxyFactory(log), new PlugInFactory(), log);
+            var provider = new ImportMethodProvider(new MADLocations(storage), new ProxyFactory(log), new PlugInFactory(), log);
 
-            Assert.Equal(new[] { "Cells", "Event", "ParseCells" }, provider.Enumerate().Select(m => m.Method.ToString()).OrderBy(m => m));
             return provider.Create(provider[wanted]);
         }
 

@@ -16,8 +16,8 @@ namespace NormeRex.Tests
 {
     /// <summary>
     /// Issue 9 (third batch): Intelliflex MedianCount and All, Kaleido 4.0 and EnSight 3.0 files imported through the
-    /// Custom method, which loads the format's method from a plug-in assembly in its Custom folder (one assembly a
-    /// method, chosen by the import settings as the program does).
+    /// Custom method, which finds the format's method under the file name the import settings give (the format as
+    /// shipped; the library holds it), as the program does.
     /// </summary>
     public class ImportFormats2Tests : IDisposable
     {
@@ -28,31 +28,10 @@ namespace NormeRex.Tests
         public void Dispose() => Directory.Delete(_dir, true);
 
         /// <summary>
-        /// Each method gets a plug-in assembly of its own in Custom/Formats2 (out of the folder's own scan, so the
-        /// tests of other methods do not see it).
+        /// The name a protocol gives the format's method: the file the format was shipped as ("Tecan.dll" for the methods of
+        /// NormeRex.ImportMethods.Custom.Tecan), under which the Custom method finds it in the library.
         /// </summary>
-        private static string PlugIn(Type method)
-        {
-            var library = method.Assembly.Location;
-            var key = Path.Combine("Formats2", method.Name + ".dll");
-            var path = Path.Combine(Path.GetDirectoryName(library), "Custom", key);
-            if (File.Exists(path))
-                return key;
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            var compilation = Microsoft.CodeAnalysis.CSharp.CSharpCompilation.Create(
-                method.Name + "." + Guid.NewGuid().ToString("N"),
-                new[] { Microsoft.CodeAnalysis.CSharp.CSharpSyntaxTree.ParseText($"public class {method.Name}PlugIn : {method.FullName} {{ }}") },
-                new[] { typeof(object).Assembly.Location, library }.Select(r => Microsoft.CodeAnalysis.MetadataReference.CreateFromFile(r)),
-                new Microsoft.CodeAnalysis.CSharp.CSharpCompilationOptions(Microsoft.CodeAnalysis.OutputKind.DynamicallyLinkedLibrary));
-            var temp = path + "." + Guid.NewGuid().ToString("N");
-            using (var stream = File.Create(temp))
-            {
-                var emitted = compilation.Emit(stream);
-                Assert.True(emitted.Success, string.Join("; ", emitted.Diagnostics));
-            }
-            try { File.Move(temp, path); } catch (IOException) { File.Delete(temp); }
-            return key;
-        }
+        private static string PlugIn(Type method) => method.Namespace.Substring("NormeRex.ImportMethods.Custom.".Length) + ".dll";
 
         /// <summary>A new protocol (no layout yet) takes the measurements that the file brings.</summary>
         private static IImportResult Import(Type method, string path, bool multiplex = false)

@@ -44,6 +44,7 @@ namespace NormeRex.Tests
         private readonly ValidationSettings _settings = new ValidationSettings();
         private readonly HashSet<Features> _features = new HashSet<Features>();
         private bool _hostOpen = true;
+        private SupportedMeasurements _measurements = Plate();
 
         public ImportManagerTests()
         {
@@ -63,7 +64,7 @@ namespace NormeRex.Tests
             _container.RegisterInstance<IImportValidationSettings>(_settings);
             _container.RegisterInstance(Fake<PlugIns.Interfaces.ICertificateValidator>(("ValidateFiles", _ => new string[0])));
             _container.RegisterInstance(Fake<ILicenseFeatures>(("HasFeature", a => a[0] is Features f && _features.Contains(f))));
-            _container.RegisterInstance(Fake<IAssayConfiguration>(("get_SupportedMeasurements", _ => Plate())));
+            _container.RegisterInstance(Fake<IAssayConfiguration>(("get_SupportedMeasurements", _ => _measurements)));
             _container.RegisterInstance(Fake<ICommonSettings>());
             _container.RegisterInstance(Fake<IHostState>(("get_IsOpen", _ => _hostOpen)));
             _container.RegisterInstance(Fake<IScriptImportSettingsProvider>());
@@ -101,26 +102,6 @@ namespace NormeRex.Tests
         }
 
         /// <summary>
-        /// The ImportMethods folder as shipped: an assembly of built-in methods (the library's Direct and Cells; the
-        /// library itself holds WPF types that Mono cannot load).
-        /// </summary>
-        private void LayOutImportMethods()
-        {
-            var folder = _container.Resolve<INormeRexDesktopLocations>().ImportMethodsFolderPath;
-            Directory.CreateDirectory(folder);
-            var library = typeof(NormeRex.ImportMethods.Direct.Direct).Assembly.Location;
-            var source = "namespace BuiltIn { public class Direct : NormeRex.ImportMethods.Direct.Direct { }\n" +
-                         "public class Cells : NormeRex.ImportMethods.Cells.Cells { } }";
-            var compilation = Microsoft.CodeAnalysis.CSharp.CSharpCompilation.Create(
-                "BuiltIn" + Guid.NewGuid().ToString("N"),
-                new[] { Microsoft.CodeAnalysis.CSharp.CSharpSyntaxTree.ParseText(source) },
-                new[] { typeof(object).Assembly.Location, library }.Select(r => Microsoft.CodeAnalysis.MetadataReference.CreateFromFile(r)),
-                new Microsoft.CodeAnalysis.CSharp.CSharpCompilationOptions(Microsoft.CodeAnalysis.OutputKind.DynamicallyLinkedLibrary));
-            using (var stream = File.Create(Path.Combine(folder, "BuiltIn.dll")))
-                Assert.True(compilation.Emit(stream).Success);
-        }
-
-        /// <summary>
         /// One endpoint read of a plate of 3 x 2 wells.
         /// </summary>
         private static SupportedMeasurements Plate()
@@ -148,9 +129,8 @@ namespace NormeRex.Tests
             => ((NormeRex.Data.Pmc.Point1D<double>)result.ImportedData[0][0][position][0]).Value;
 
         [Fact]
-        public void Plate_reader_text_file_is_imported_through_the_method_found_in_the_ImportMethods_folder()
+        public void Plate_reader_text_file_is_imported_through_the_built_in_method_the_program_finds()
         {
-            LayOutImportMethods();
             var source = ReaderFile();
 
             var result = Import(source, new ImportConfiguration(null, ImportMethodSettings.Default));
@@ -162,9 +142,44 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void Csv_plate_file_is_imported_through_the_built_in_method_the_program_finds()
+        {
+            var path = Path.Combine(_dir, "reader.csv");
+            File.WriteAllText(path, "0.125,0.25,0.5\r\n1,2,2.75\r\n");
+            var settings = ImportMethodSettings.DirectCsv(new NormeRex.Data.Xml.ImportListParseSettings { SplitBy = "," });
+
+            var result = Import(new ImportSource(new NormeRex.Desktop.IO.DiskFileSystem(new TestLog()).GetFile(path)), new ImportConfiguration(ImportMethod.Direct, settings));
+
+            Assert.True(result.Success, result.ErrorMessage?.ToString());
+            Assert.Equal(new[] { 0.125, 0.25, 0.5, 1, 2, 2.75 }, Enumerable.Range(0, 6).Select(p => Value(result, p)));
+        }
+
+        [Fact]
+        public void Instrument_format_file_is_imported_through_the_custom_method_under_the_name_the_protocol_gives()
+        {
+            _measurements = new SupportedMeasurements(new[] { new Matrix { Id = "Raw1", Type = MatrixType.Endpoint }, new Matrix { Id = "Raw2", Type = MatrixType.Endpoint } }, 12, 8, false, false);
+            var path = Path.Combine(_dir, "selvovan.csv");
+            IEnumerable<string> SelvovanPlate(string channel, double offset) => new[] { channel, "", "Row 1-12" }
+                .Concat("ABCDEFGH".Select(row => row + " " + string.Join(",", Enumerable.Range(1, 12).Select(c => (offset + (row - 'A') * 12 + c).ToString()))))
+                .Concat(new[] { "" });
+            File.WriteAllLines(path, new[] { "SELVOVAN", "Plate 1", "", "No. of Channels / Multichromatics: 2", "No. of Cycles: 1" }
+                .Concat(SelvovanPlate("Wavelength: 450nm", 0)).Concat(SelvovanPlate("Wavelength: 600nm", 1000)));
+            var source = new ImportSource(new NormeRex.Desktop.IO.DiskFileSystem(new TestLog()).GetFile(path));
+
+            var result = Import(source, new ImportConfiguration(ImportMethod.Custom, ImportMethodSettings.Custom("SELVOVAN.dll")));
+
+            Assert.True(result.Success, result.ErrorMessage?.ToString());
+            Assert.Equal(ImportMethod.Custom, result.ImportedMethod);
+            Assert.Equal(96, Value(result, 95));
+            Assert.Equal(1013, ((NormeRex.Data.Pmc.Point1D<double>)result.ImportedData[0][1][12][0]).Value);
+
+            // Another format's name: its method does not take the file
+            Assert.False(Import(source, new ImportConfiguration(ImportMethod.Custom, ImportMethodSettings.Custom("Tecan.dll"))).Success);
+        }
+
+        [Fact]
         public void A_configured_method_that_fails_is_followed_by_the_others_only_when_asked()
         {
-            LayOutImportMethods();
 
             var alone = Import(ReaderFile(), new ImportConfiguration(ImportMethod.Cells, ImportMethodSettings.Default));
             Assert.False(alone.Success);
@@ -178,7 +193,6 @@ namespace NormeRex.Tests
         [Fact]
         public void An_import_ends_without_its_result_once_the_host_is_closed()
         {
-            LayOutImportMethods();
             _hostOpen = false;
 
             var result = Import(ReaderFile(), new ImportConfiguration(null, ImportMethodSettings.Default));
@@ -189,12 +203,8 @@ namespace NormeRex.Tests
         }
 
         [Fact]
-        public void No_import_methods_and_a_missing_file_are_refused()
+        public void A_missing_file_is_refused()
         {
-            var none = Import(ReaderFile(), new ImportConfiguration(null, ImportMethodSettings.Default));
-            Assert.False(none.Success);
-            Assert.Equal("No compatible import methods were found.", none.ErrorMessage.ToString());
-
             var path = Path.Combine(_dir, "gone.txt");
             var missing = Import(new ImportSource(new NormeRex.Desktop.IO.DiskFileSystem(new TestLog()).GetFile(path)),
                 new ImportConfiguration(null, ImportMethodSettings.Default));
@@ -205,7 +215,6 @@ namespace NormeRex.Tests
         [Fact]
         public void With_enhanced_security_a_file_outside_the_approved_folder_is_blocked()
         {
-            LayOutImportMethods();
             _settings.HasSecurityFeature = true;
             _settings.ApprovedFolderPath = Path.Combine(_dir, "approved");
             _security.Allowed.Add(Operations.ImportFromApprovedFolder);
@@ -247,17 +256,16 @@ namespace NormeRex.Tests
         [Fact]
         public void Under_a_Nivo_GxP_licence_only_the_Nivo_plug_in_may_import_measurements()
         {
-            LayOutImportMethods();
             _features.Add(Features.NivoGxP);
 
             var direct = Import(ReaderFile(), new ImportConfiguration(ImportMethod.Direct, ImportMethodSettings.Default));
             Assert.IsType<IncompatibleFileForRestrictedImportResult>(direct);
             Assert.StartsWith("Your product is licensed for Nivo GxP", direct.ErrorMessage.ToString());
 
-            // No custom import method in the folder: nothing to import with
+            // Only the Victor Nivo format (VictorNivoXlsx.dll, in the library) is tried: a plate reader's text is not its workbook
             var any = Import(ReaderFile(), new ImportConfiguration(null, ImportMethodSettings.Default));
             Assert.False(any.Success);
-            Assert.Equal("Victor Nivo import plugin was not loaded.", any.ErrorMessage.ToString());
+            Assert.Equal("No compatible import methods were found.", any.ErrorMessage.ToString());
         }
 
         [Fact]

@@ -15,43 +15,14 @@ using static NormeRex.Data.Layout.LayoutDetails;
 namespace NormeRex.Tests
 {
     /// <summary>
-    /// Issue 8: the Custom import method finds the custom methods (Msd.txt, Msd.csv) in the Custom folder beside
-    /// the library, as the program lays them out, and imports through the one that accepts the file.
+    /// Issue 8: the Custom import method finds the custom methods (Msd.txt, Msd.csv) among the formats the program
+    /// ships (in the library), and imports through the one that accepts the file.
     /// </summary>
     public class ImportMethodsTests : IDisposable
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "nrx-import-" + Guid.NewGuid().ToString("N"));
 
-        public ImportMethodsTests()
-        {
-            Directory.CreateDirectory(_dir);
-            var library = typeof(NormeRex.ImportMethods.Custom.Custom).Assembly.Location;
-            var custom = Path.Combine(Path.GetDirectoryName(library), "Custom");
-            Directory.CreateDirectory(custom);
-            WritePlugIn(Path.Combine(custom, "Msd.dll"), library);
-        }
-
-        /// <summary>
-        /// The custom methods stand in the one library, whose WPF types Mono cannot load; the Custom folder gets a
-        /// plug-in assembly of its own (as Msd.txt and Msd.csv were shipped) whose classes are the library's methods.
-        /// </summary>
-        private static void WritePlugIn(string path, string library)
-        {
-            if (File.Exists(path))
-                return;
-            var source = "public class MsdTxtPlugIn : NormeRex.ImportMethods.Custom.Msd.txt.MsdTxt { }\n" +
-                         "public class MsdCsvPlugIn : NormeRex.ImportMethods.Custom.Msd.csv.MsdCsv { }";
-            var compilation = Microsoft.CodeAnalysis.CSharp.CSharpCompilation.Create(
-                "Msd." + Guid.NewGuid().ToString("N"),
-                new[] { Microsoft.CodeAnalysis.CSharp.CSharpSyntaxTree.ParseText(source) },
-                new[] { typeof(object).Assembly.Location, library }.Select(r => Microsoft.CodeAnalysis.MetadataReference.CreateFromFile(r)),
-                new Microsoft.CodeAnalysis.CSharp.CSharpCompilationOptions(Microsoft.CodeAnalysis.OutputKind.DynamicallyLinkedLibrary));
-            using (var stream = File.Create(path))
-            {
-                var emitted = compilation.Emit(stream);
-                Assert.True(emitted.Success, string.Join("; ", emitted.Diagnostics));
-            }
-        }
+        public ImportMethodsTests() => Directory.CreateDirectory(_dir);
 
         public void Dispose() => Directory.Delete(_dir, true);
 

@@ -36,24 +36,39 @@ namespace NormeRex.Tests
         }
 
         /// <summary>
-        /// An import method assembly as shipped: a concrete method (the library's Custom method) and an abstract one.
+        /// An import method from outside the program, as an installation may add one: a concrete method (of the MIS kind,
+        /// which the program does not ship) and an abstract one.
         /// </summary>
         private static void WritePlugIn(string path)
         {
             var library = typeof(NormeRex.ImportMethods.Custom.Custom).Assembly.Location;
-            var source = "namespace Shipped { public class CustomMethod : NormeRex.ImportMethods.Custom.Custom { }\n" +
-                         "public abstract class HalfMethod : NormeRex.ImportMethods.Custom.Custom { } }";
+            var source = "using System.Collections.Generic; using System.Globalization; using NormeRex.Data.Import; using NormeRex.Data.Xml;\n" +
+                         "using NormeRex.PlugIns.ImportMethod;\n" +
+                         "namespace Shipped { public class MisMethod : IImportMethod {\n" +
+                         "public ImportMethod Method => ImportMethod.MIS; public string Name => \"MIS\"; public bool IsFallback => false; public int Priority => 1;\n" +
+                         "public IImportResult Import(IImportFile file, IImportContext context) => null;\n" +
+                         "public IImportResult ImportMultipleFiles(IEnumerable<IImportFile> files, IImportContext context) => null;\n" +
+                         "public void SetSpecificCulture(CultureInfo cultureInfo) { } }\n" +
+                         "public abstract class HalfMethod : MisMethod { } }";
             var compilation = Microsoft.CodeAnalysis.CSharp.CSharpCompilation.Create(
                 Path.GetFileNameWithoutExtension(path),
                 new[] { Microsoft.CodeAnalysis.CSharp.CSharpSyntaxTree.ParseText(source) },
                 new[] { typeof(object).Assembly.Location, library }.Select(r => Microsoft.CodeAnalysis.MetadataReference.CreateFromFile(r)),
                 new Microsoft.CodeAnalysis.CSharp.CSharpCompilationOptions(Microsoft.CodeAnalysis.OutputKind.DynamicallyLinkedLibrary));
             using (var stream = File.Create(path))
-                Assert.True(compilation.Emit(stream).Success);
+            {
+                var emitted = compilation.Emit(stream);
+                Assert.True(emitted.Success, string.Join("; ", emitted.Diagnostics));
+            }
         }
 
+        /// <summary>
+        /// The built-in methods (Direct, Cells, ParseCells, Custom, Event), compiled into the library.
+        /// </summary>
+        private static readonly string[] BuiltIn = { "Cells", "Custom", "Direct", "Event", "ParseCells" };
+
         [Fact]
-        public void Import_methods_are_found_in_the_ImportMethods_folder_of_the_installation()
+        public void Import_methods_are_found_in_the_ImportMethods_folder_of_the_installation_beside_the_built_in_ones()
         {
             var locations = Locations();
             Directory.CreateDirectory(locations.ImportMethodsFolderPath);
@@ -64,28 +79,26 @@ namespace NormeRex.Tests
 
             var provider = new ImportMethodProvider(locations, new ProxyFactory(log), new PlugInFactory(), log);
 
-            var found = provider.Enumerate().ToList();
-            var method = Assert.Single(found);
-            Assert.Equal(NormeRex.Data.Xml.ImportMethod.Custom, method.Method);
-            Assert.Equal("Shipped.CustomMethod", method.TypeName);
+            Assert.Equal(BuiltIn.Concat(new[] { "MIS" }).OrderBy(m => m), provider.Enumerate().Select(m => m.Method.ToString()).OrderBy(m => m));
+            var method = provider[NormeRex.Data.Xml.ImportMethod.MIS];
+            Assert.Equal("Shipped.MisMethod", method.TypeName);
             Assert.Equal(plugIn, method.AssemblyPath);
-            Assert.Same(method, provider[NormeRex.Data.Xml.ImportMethod.Custom]);
-            Assert.Null(provider[NormeRex.Data.Xml.ImportMethod.Cells]);
+            Assert.Equal(typeof(NormeRex.ImportMethods.Custom.Custom).Assembly.Location, provider[NormeRex.Data.Xml.ImportMethod.Custom].AssemblyPath);
             Assert.Contains(log.Lines, l => l.Contains("Broken.dll") && l.Contains("could not be loaded"));
 
             var created = provider.Create(method);
-            Assert.Equal("Shipped.CustomMethod", created.GetType().FullName);
+            Assert.Equal("Shipped.MisMethod", created.GetType().FullName);
             Assert.NotSame(created, provider.Create(method));
         }
 
         [Fact]
-        public void No_ImportMethods_folder_gives_an_empty_provider()
+        public void Without_an_ImportMethods_folder_the_built_in_methods_are_found()
         {
             var log = new TestLog();
             var provider = new ImportMethodProvider(Locations(), new ProxyFactory(log), new PlugInFactory(), log);
 
-            Assert.True(provider.IsEmpty);
-            Assert.Empty(provider.Enumerate());
+            Assert.Equal(BuiltIn, provider.Enumerate().Select(m => m.Method.ToString()).OrderBy(m => m));
+            Assert.IsType<NormeRex.ImportMethods.Direct.Direct>(provider.Create(provider[NormeRex.Data.Xml.ImportMethod.Direct]));
         }
 
         [Fact]

@@ -16,38 +16,13 @@ namespace NormeRex.Tests
 {
     /// <summary>
     /// Issue 9 (second batch): instrument files imported through the Custom method, which finds the format's
-    /// method in the Custom folder (a plug-in assembly of the format's class, as the formats were shipped).
+    /// method among the formats the program ships (in the library).
     /// </summary>
     public class InstrumentFormatsTests : IDisposable
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "nrx-formats-" + Guid.NewGuid().ToString("N"));
 
-        public InstrumentFormatsTests()
-        {
-            Directory.CreateDirectory(_dir);
-            var library = typeof(NormeRex.ImportMethods.Custom.Custom).Assembly.Location;
-            var custom = Path.Combine(Path.GetDirectoryName(library), "Custom");
-            Directory.CreateDirectory(custom);
-            WritePlugIn(Path.Combine(custom, "Formats2.dll"), library,
-                "public class SelvovanPlugIn : NormeRex.ImportMethods.Custom.SELVOVAN.SELVOVAN { }\n" +
-                "public class TecanPlugIn : NormeRex.ImportMethods.Custom.Tecan.Tecan { }");
-        }
-
-        private static void WritePlugIn(string path, string library, string source)
-        {
-            if (File.Exists(path))
-                return;
-            var compilation = Microsoft.CodeAnalysis.CSharp.CSharpCompilation.Create(
-                "Formats2." + Guid.NewGuid().ToString("N"),
-                new[] { Microsoft.CodeAnalysis.CSharp.CSharpSyntaxTree.ParseText(source) },
-                new[] { typeof(object).Assembly.Location, library }.Select(r => Microsoft.CodeAnalysis.MetadataReference.CreateFromFile(r)),
-                new Microsoft.CodeAnalysis.CSharp.CSharpCompilationOptions(Microsoft.CodeAnalysis.OutputKind.DynamicallyLinkedLibrary));
-            using (var stream = File.Create(path))
-            {
-                var emitted = compilation.Emit(stream);
-                Assert.True(emitted.Success, string.Join("; ", emitted.Diagnostics));
-            }
-        }
+        public InstrumentFormatsTests() => Directory.CreateDirectory(_dir);
 
         public void Dispose() => Directory.Delete(_dir, true);
 

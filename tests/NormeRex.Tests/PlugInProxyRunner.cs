@@ -34,7 +34,7 @@ namespace NormeRex.Tests
 
             var proxyType = typeof(AssayPlugIns.Analysis.AnalysisPlugInBase).Assembly.GetType("ImportWizard.AnalysisPlugInProxy", true);
             var proxy = Activator.CreateInstance(proxyType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { container }, CultureInfo.InvariantCulture);
-            Invoke(proxy, "InitializePlugIn", typeof(AssayPlugIns.Analysis.AnalysisPlugInBase).Assembly.Location, className);
+            Invoke(proxy, "InitializePlugIn", "AssayPlugIns", className);
             Invoke(proxy, "ConfigureAssay", assayXml, runDetailsPath, new Dictionary<string, string>());
             built = (bool)Invoke(proxy, "BuildReport", reportPath);
             if (!built || logAdvice)

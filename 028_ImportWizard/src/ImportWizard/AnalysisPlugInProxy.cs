@@ -300,14 +300,16 @@ namespace ImportWizard
         /// <returns>string.</returns>
         private string FullyQualifyRelativePlugInFilename(string plugInFilename)
         {
-            // For "Foo", this first tries PluginsFolder\Foo.dll. If that file is missing, it
-            // returns PluginsFolder\Foo\Foo.dll without checking that it exists.
+            // For "Foo", this first tries PluginsFolder\Foo.dll, then PluginsFolder\Foo\Foo.dll. Where
+            // neither stands, the plug-in is one of those shipped with the program ("AssayPlugIns",
+            // "MatrixTransform"), which are compiled into this library.
             var pluginFileName = StringConcatenator.Concatenate(plugInFilename, ".dll");
             var dllPath = System.IO.Path.Combine(Locations.PluginsFolder, pluginFileName);
 
             if (!File.Exists(dllPath))
             {
-                return System.IO.Path.Combine(Locations.PluginsFolder, plugInFilename, pluginFileName);
+                dllPath = System.IO.Path.Combine(Locations.PluginsFolder, plugInFilename, pluginFileName);
+                return File.Exists(dllPath) ? dllPath : typeof(AnalysisPlugInProxy).Assembly.Location;
             }
 
             return dllPath;

@@ -84,10 +84,9 @@ namespace ImportSupport
 
 				// Only concrete types that implement IImportMethod are listed, because interfaces
 				// and abstract classes cannot be instantiated.
-				var types = assembly.GetTypes()
+				var types = assembly.GetTypesImplementing(MethodType)
 					.Where(
 						x =>
-							x.ImplementsInterface(MethodType) &&
 							!x.IsAbstract);
 
 				return types.Select(x => x.FullName);

@@ -25,5 +25,34 @@ namespace NormeRex.PlugIns
                               implemented.GetGenericTypeDefinition() ==
                               interfaceType);
     }
+
+    /// <summary>
+    /// The classes of the assembly that implement the interface. The one library holds the program's plug-ins beside its
+    /// screens, whose WPF types a runtime without WPF (Mono) cannot load: a type that cannot be loaded is passed over.
+    /// </summary>
+    public static Type[] GetTypesImplementing(this System.Reflection.Assembly assembly, Type interfaceType)
+    {
+      Type[] types;
+      try
+      {
+        types = assembly.GetTypes();
+      }
+      catch (System.Reflection.ReflectionTypeLoadException e)
+      {
+        types = e.Types.Where(type => type != null).ToArray();
+      }
+
+      return types.Where(type =>
+      {
+        try
+        {
+          return type.IsClass && type.ImplementsInterface(interfaceType);
+        }
+        catch (TypeLoadException)
+        {
+          return false;
+        }
+      }).ToArray();
+    }
   }
 }

@@ -85,8 +85,10 @@ namespace NormeRex.Desktop.DataImport
         {
             get
             {
-                // A missing folder yields no files, so the provider is empty rather than failing.
-                return Directory.Exists(Folder) ? Directory.GetFiles(Folder, "*.dll") : Array.Empty<string>();
+                // A missing folder yields no files of its own. The built-in methods (Direct, Cells, Custom, Event)
+                // are compiled into this library, which is scanned after the folder's files.
+                return (Directory.Exists(Folder) ? Directory.GetFiles(Folder, "*.dll") : Array.Empty<string>())
+                    .Append(typeof(ImportMethodProvider).Assembly.Location).ToArray();
             }
         }
 

@@ -14,11 +14,11 @@ internal class AssemblyFileRef : ICustomImportMethodRef
 
     public string ClassName { get; }
 
-    public AssemblyFileRef(string path, string className)
+    public AssemblyFileRef(string path, string className, string key = null)
     {
         Path = path;
         ClassName = className;
-        Key = System.IO.Path.GetFileName(path);
+        Key = key ?? System.IO.Path.GetFileName(path);
     }
 
     public override string ToString()

@@ -49,20 +49,34 @@ internal class CustomImportMethodCollection : ICustomImportMethodCollection
 
     public IEnumerable<ICustomImportMethodRef> Find(string key)
     {
-        // The key is joined to the folder as given; a missing file yields an empty result rather
-        // than an error.
+        // The key is joined to the folder as given. Without such a file the key is looked for among the
+        // formats compiled into this library; an unknown key yields an empty result rather than an error.
         var assemblyFilepath = Path.Combine(CustomMethodsFolder, key);
 
         return File.Exists(assemblyFilepath)
             ? GetMethods(assemblyFilepath)
-            : Enumerable.Empty<ICustomImportMethodRef>();
+            : GetMethods(LibraryFilepath).Where(m => string.Equals(m.Key, key.EndsWith(AssemblyExtension, StringComparison.OrdinalIgnoreCase) ? key : key + AssemblyExtension, StringComparison.OrdinalIgnoreCase));
     }
+
+    /// <summary>
+    /// The formats shipped with the program are compiled into this library.
+    /// </summary>
+    private static string LibraryFilepath => typeof(CustomImportMethodCollection).Assembly.Location;
+
+    /// <summary>
+    /// A format in this library is keyed by the file it was shipped as: "VictorNivoXlsx.dll" for the
+    /// methods of NormeRex.ImportMethods.Custom.VictorNivoXlsx, "Msd.txt.dll" for those of ...Custom.Msd.txt.
+    /// </summary>
+    private static string LibraryKey(Type type)
+        => type.Namespace.Substring(typeof(CustomImportMethodCollection).Namespace.Length + 1) + AssemblyExtension;
 
     public IEnumerable<ICustomImportMethodRef> Enumerate()
     {
-        // Only library files directly in the folder are scanned; a missing folder makes this call
-        // throw.
-        var assemblyPaths = Directory.GetFiles(CustomMethodsFolder, $"*{AssemblyExtension}", SearchOption.TopDirectoryOnly);
+        // Only library files directly in the folder are scanned, then the formats of this library.
+        var assemblyPaths = (Directory.Exists(CustomMethodsFolder)
+                ? Directory.GetFiles(CustomMethodsFolder, $"*{AssemblyExtension}", SearchOption.TopDirectoryOnly)
+                : new string[0])
+            .Append(LibraryFilepath);
 
         // One library may yield several references, one per class that implements the custom
         // interface.
@@ -71,18 +85,16 @@ internal class CustomImportMethodCollection : ICustomImportMethodCollection
 
     private IEnumerable<ICustomImportMethodRef> GetMethods(string path)
     {
-        // Loading happens when the sequence is enumerated, and GetTypes throws if any type in the
-        // file cannot be loaded.
+        // Types of the file that cannot be loaded are passed over.
         var assembly = Assembly.LoadFrom(path);
 
-        return assembly.GetTypes()
-            .Where(type => type.ImplementsInterface(InterfaceType))
+        return assembly.GetTypesImplementing(InterfaceType)
             .Select(m => new
             {
                 Type = m,
                 ClassName = m.FullName
             })
-            .Select(m => new AssemblyFileRef(path, m.ClassName));
+            .Select(m => new AssemblyFileRef(path, m.ClassName, path == LibraryFilepath ? LibraryKey(m.Type) : null));
     }
 
     public IImportMethodCustom Create(ICustomImportMethodRef reference)
