@@ -15,7 +15,7 @@ using static NormeRex.Data.Layout.LayoutDetails;
 namespace NormeRex.Tests
 {
     /// <summary>
-    /// Issue 9 (third batch): Intelliflex MedianCount and All, Kaleido 4.0 and EnSight 3.0 files imported through the
+    /// Intelliflex MedianCount and All, Kaleido 4.0 and EnSight 3.0 files imported through the
     /// Custom method, which finds the format's method under the file name the import settings give (the format as
     /// shipped; the library holds it), as the program does.
     /// </summary>
