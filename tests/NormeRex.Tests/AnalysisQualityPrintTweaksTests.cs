@@ -184,14 +184,15 @@ namespace NormeRex.Tests
         {
             // The print helper's print is an async void method: it is started on a context that drops what it is
             // handed (the test runner's would wait for its end, never told as it does not start; with none, its
-            // failure to load WPF would be thrown on a pool thread and end the test process).
+            // failure to load WPF would be thrown on a pool thread and end the test process); its print job, a WPF type,
+            // cannot be loaded by Mono.
             var context = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(new DroppingContext());
             try
             {
                 hub.PerformAutomaticPrintOnCalculation(true, isCommandLine, true);
             }
-            catch (TypeLoadException wpf) when (wpf.Message.Contains("PresentationCore"))
+            catch (TypeLoadException wpf) when (wpf.Message.Contains("PresentationCore") || wpf.Message.Contains("DocumentPrintHelper/PrintJob"))
             {
             }
             finally
