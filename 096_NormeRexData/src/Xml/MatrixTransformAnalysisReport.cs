@@ -31,6 +31,13 @@ namespace NormeRex.Data.Xml {
         [System.Xml.Serialization.XmlElementAttribute("CurveOverlay", typeof(CurveOverlayReport))]
         [System.Xml.Serialization.XmlElementAttribute("ElectronicSignature", typeof(ElectronicSignatureReport))]
         [System.Xml.Serialization.XmlElementAttribute("QCResults", typeof(QCResultsReport))]
+        [System.Xml.Serialization.XmlElementAttribute("SampleTableCustomColumns", typeof(SampleTableCustomColumnsReport))]
+        [System.Xml.Serialization.XmlElementAttribute("ValidationsTable", typeof(ValidationsTableReport))]
+        [System.Xml.Serialization.XmlElementAttribute("XYPlot", typeof(XYPlotReport))]
+        [System.Xml.Serialization.XmlElementAttribute("ImportCertification", typeof(ImportCertificationReport))]
+        [System.Xml.Serialization.XmlElementAttribute("AdviceTable", typeof(AdviceTableReport))]
+        [System.Xml.Serialization.XmlElementAttribute("TransformsConfiguration", typeof(TransformsConfigurationReport))]
+        [System.Xml.Serialization.XmlElementAttribute("Xml", typeof(XmlReport))]
         public ReportItemBase[] Items {
             get {
                 return this.itemsField;

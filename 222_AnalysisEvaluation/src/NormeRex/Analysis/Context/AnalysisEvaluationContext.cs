@@ -218,6 +218,17 @@ namespace NormeRex.Analysis.Context
             SampleIdsDataCollection = MakeSampleIdsDataCollection();
         }
 
+        /// <summary>
+        /// The context of a calculation: the report item generators read its dependencies (the layout renderer, the
+        /// curve library) and write their log under its logger.
+        /// </summary>
+        public GeneratorContext(IAnalysisContext analysisContext, IAnalysisSaamService saamService, IAnalysisDependencies analysisDependencies, ICalculationLogger logger)
+            : this(analysisContext, saamService)
+        {
+            AnalysisDependencies = analysisDependencies;
+            Logger = logger;
+        }
+
         public IAnalysisSaamService SaamService { get; }
         public IAnalysisContext AnalysisContext { get; }
         public IAnalysisDependencies AnalysisDependencies { get; }
