@@ -299,10 +299,10 @@ namespace NormeRex.Data
             Func<Transform, TransformContentItem, T> selector)
         {
             // The filter and selector get the owning transform along with each item, and only
-            // included transforms are visited.
+            // included transforms are visited; a transform without report contents has none.
             return (mta.Transforms?.Transform ?? Enumerable.Empty<Transform>())
                     .Where(e => e.Include)
-                    .SelectMany(e => e.ReportContent.Item.Where(ex => filter(e, ex)).Select(ex => selector(e, ex)));
+                    .SelectMany(e => (e.ReportContent?.Item ?? Enumerable.Empty<TransformContentItem>()).Where(ex => filter(e, ex)).Select(ex => selector(e, ex)));
         }
 
         /// <summary>
