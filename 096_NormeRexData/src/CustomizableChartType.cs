@@ -76,5 +76,8 @@ namespace NormeRex.Data
         /// A chart of an analytical tool (097).
         /// </summary>
         AnalyticalTool,
+
+        /// <summary>An XY scatter chart (a cluster analysis step's).</summary>
+        XYScatter,
     }
 }

@@ -6,6 +6,7 @@ namespace Charting {
   using NormeRex.Analysis.Core.TransformContentGeneration;
   using NormeRex.Data.Xml;
   using NormeRex.PlugIns;
+  using TransformReportContent = NormeRex.Analysis.Core.TransformContentGeneration.TransformReportContent;
   internal abstract partial class ChartReportGeneratorBase<TSettings> : ITransformReportGenerator {
     /// <summary>
     /// Required; the constructor throws on null, so members may use it without checks.
@@ -17,13 +18,13 @@ namespace Charting {
     protected TransformReportGenerator<TSettings> Context => context;
     protected virtual string DefaultXAxisTitle => "X";
     protected virtual string DefaultYAxisTitle => "Y";
-    protected virtual ChartAxisType DefaultXAxisType => ChartAxisType.Log;
+    protected virtual ChartAxisType DefaultXAxisType => ChartAxisType.Logarithmic;
     protected virtual ChartAxisType DefaultYAxisType => ChartAxisType.Linear;
     /// <summary>
     /// Content and controls are filtered before being copied into arrays, so the result does not
     /// change if the sources are enumerated again.
     /// </summary>
-    public TransformReportContent Generate(string analysisChartId) => new TransformReportContent(Context.ZTransformIndex, GetReportContents().Where(IsIncludedReportContent).ToArray(), CreateAnalysisControls(analysisChartId).Where(IsIncludedAnalysisControl).ToArray());
+    public TransformReportContent Generate(string analysisChartId) => new TransformReportContent(Context.ZTransformIndex, GetReportContents().Where(content => content != null).ToArray(), CreateAnalysisControls(analysisChartId).Where(control => control != null).ToArray());
     protected abstract IEnumerable<IReportContent> GetReportContents();
     protected ChartAxisTypeSettings CreateChartSettings(int plateIndex) {
       IMatrixFacade outputMatrix = Context.TransformMatrixData.OutputMatrix;
@@ -45,7 +46,7 @@ namespace Charting {
       if (!string.IsNullOrEmpty(settings.Units)) {
         // Only the X axis title gets the units, for example "X" with units "ng/mL" becomes "X
         // (ng/mL)".
-        settings.XAxisTitle = StringConcatenator.JoinLines(settings.XAxisTitle, " (", settings.Units, ")");
+        settings.XAxisTitle = string.Concat(settings.XAxisTitle, " (", settings.Units, ")");
       }
       // Macros run last so they also apply to the default titles and the units suffix.
       ApplyMacros(settings, plateIndex);

@@ -6,6 +6,7 @@ using NormeRex.Data.Analysis;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.CalculationLogging;
+using CustomizableChartType = NormeRex.Data.CustomizableChartType;
 
 namespace Charting
 {
@@ -148,16 +149,16 @@ namespace Charting
             // Null customization means nothing was set, so no checks run and no error is raised.
             // The index is 1-based so that error messages count transforms from 1.
             if (chartCustomization == null) return;
-            // Only a crossing mode of ValueY uses a typed value, so only then is it parsed, and
+            // Only a crossing mode of AxisValue uses a typed value, so only then is it parsed, and
             // the parse raises an error if the text is invalid. The parsed result itself is not
             // used.
-            if (chartCustomization.VerticalAxisCrosses == CurveFitAxisCrosses.ValueY)
+            if (chartCustomization.VerticalAxisCrosses == CurveFitAxisCrosses.AxisValue)
             {
                 double cusCrossValue = CurveFitHelper.TryParseTransformValue(
                     chartCustomization.VerticalAxisCrossesValue, Context.TransformDisplayName, index,
                     "'Y Crosses X at Value'");
             }
-            if (chartCustomization.HorizontalAxisCrosses == CurveFitAxisCrosses.ValueY)
+            if (chartCustomization.HorizontalAxisCrosses == CurveFitAxisCrosses.AxisValue)
             {
                 double cusCrossValue = CurveFitHelper.TryParseTransformValue(
                     chartCustomization.HorizontalAxisCrossesValue, Context.TransformDisplayName, index,

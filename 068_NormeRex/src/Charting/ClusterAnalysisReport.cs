@@ -1,20 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
-using NormeRex.Analysis.Core.Constants;
-using NormeRex.Analysis.Core.Elements;
 using NormeRex.Analysis.Core.Helpers;
-using NormeRex.Analysis.Core.Results;
-using NormeRex.Analysis.Plugins.Transforms.Infrastructure;
-using NormeRex.Analysis.Transforms.Services;
 using NormeRex.Data;
 using NormeRex.Data.Analysis;
-using NormeRex.Data.Analysis.Matrices;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
-using NormeRex.Types.ClusterAnalysis;
-using NormeRex.Types.Colors;
-using NormeRex.Types.Geometry;
 
 namespace Charting
 {

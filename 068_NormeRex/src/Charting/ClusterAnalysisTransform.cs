@@ -18,7 +18,7 @@ namespace Charting
             // map.
             reportGenerators = new Dictionary<TransformContentItemType, IReportContentGenerator>
             {
-                { TransformContentItemType.TransformReport, new ClusterAnalysisChart(transformReportGenerator, matrixCount, chartAxisTypeSettings) }
+                { TransformContentItemType.Chart, new ClusterAnalysisChart(transformReportGenerator, matrixCount, chartAxisTypeSettings) }
             };
         }
 

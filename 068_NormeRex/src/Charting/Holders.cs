@@ -24,4 +24,12 @@ namespace Charting
     {
         internal static NormeRex.Analysis.Core.TransformContentGeneration.ITransformReportGenerator TransformReportGenerator;
     }
+
+    /// <summary>
+    /// The logger a report generator writes to when its step's context has none (unset: none).
+    /// </summary>
+    internal sealed class CalculationLoggerHolder
+    {
+        internal static NormeRex.PlugIns.CalculationLogging.ICalculationLoggerBase CalculationLogger;
+    }
 }

@@ -36,7 +36,7 @@ namespace Charting
                 ? CalculationLoggerHolder.CalculationLogger
                 : context
                     .Logger
-                    .Write($"Preparing transform content for '{context.TransformDisplayName}'. Container index: {zContainerIndex + 1}", CalculationLogLevel.Debug);
+                    .Write($"Preparing transform content for '{context.TransformDisplayName}'. Container index: {zContainerIndex + 1}", CalculationLogLevel.Detailed);
         }
 
         protected TransformReportGenerator<TFitSettings> Context => _context;
@@ -75,7 +75,7 @@ namespace Charting
                     .ToArray();
 
                 if (reportContent.Any())
-                    reportContents.AddRange(reportContent.Where(rowContent => rowContent.Visible != false));
+                    reportContents.AddRange(reportContent);
             }
 
             LogPreparedContent(reportContents);
@@ -95,13 +95,13 @@ namespace Charting
 
         private void LogPreparedContent(IEnumerable<IReportContent> reportContent)
         {
-            var reportGenerationLogger = Logger.Write("Report content generation", CalculationLogLevel.Debug);
+            var reportGenerationLogger = Logger.Write("Report content generation", CalculationLogLevel.Detailed);
 
             // ReSharper disable once UnusedVariable
             foreach (var contentItem in reportContent)
             {
                 var logger =
-                    reportGenerationLogger.Write($"'{contentItem.ID}' generated", CalculationLogLevel.Debug);
+                    reportGenerationLogger.Write($"'{contentItem.ID}' generated", CalculationLogLevel.Detailed);
             }
         }
 

@@ -65,8 +65,8 @@ namespace Charting
         /// Direct cast; throws when the step's settings item is not a TSettings.
         /// </summary>
         public TSettings TransformSettings => (TSettings)AnalysisContext.ProcessorData.MatrixTransformAnalysis.Transforms.Transform[ZTransformIndex].Settings.Item;
-        public IChartSettings ChartSettings => ChartSettingsConverter.AsChartSettings(TransformSettings);
-        public IFitSettings FitSettings => FitSettingsConverter.AsFitSettings(CurrentTransform.Settings.Item);
+        public IChartSettings ChartSettings => (object)TransformSettings as IChartSettings;
+        public IFitSettings FitSettings => CurrentTransform.Settings.Item as IFitSettings;
         public TransformMatrixData TransformMatrixData => this.transformMatrixData;
         public TransformSampleColorCollection SampleColors => this.sampleColors.Value;
 
@@ -84,7 +84,7 @@ namespace Charting
         private TransformSampleColorCollection CreateSampleColors()
         {
             return new TransformSampleColorCollection(ProcessorData,
-                DoseResponseCurvesSettingsCast.AsDoseResponseCurvesSettings(TransformSettings));
+                (object)TransformSettings as DoseResponseCurvesSettings);
         }
 
         /// <summary>

@@ -18,5 +18,11 @@ namespace NormeRex.Data.Xml {
         Item2,
         
         Item3,
+        
+        /// <remarks>A series plotted against the chart's primary value axis.</remarks>
+        PrimaryValueAxis,
+        
+        /// <remarks>A series plotted against the chart's secondary value axis.</remarks>
+        SecondaryValueAxis,
     }
 }

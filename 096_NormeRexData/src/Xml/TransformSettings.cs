@@ -78,6 +78,7 @@ namespace NormeRex.Data.Xml {
         [System.Xml.Serialization.XmlElementAttribute("XYReplicatesFunction", typeof(TransformSettingsXYReplicatesFunction))]
         [System.Xml.Serialization.XmlElementAttribute("PromeganPlexTemplate", typeof(TransformSettingsPromeganPlexTemplate))]
         [System.Xml.Serialization.XmlElementAttribute("WLFit", typeof(TransformSettingsWLFit))]
+        [System.Xml.Serialization.XmlElementAttribute("ClusterAnalysis", typeof(TransformSettingsClusterAnalysis))]
         public object Item {
             get {
                 return this.itemField;

@@ -49,9 +49,9 @@ namespace NormeRex.Analysis.Core.Helpers
 
         public string GetTableColor(SampleInfo sampleInfo)
         {
-            // Only the ColoredIcons setting uses chart colors in tables; every other setting falls
+            // Only the Colors setting uses chart colors in tables; every other setting falls
             // back to the layout's own sample color.
-            return this.TransformSettings.TableSampleIcons != TableSampleIcons.ColoredIcons ? this.ProcessorData.LayoutDetails.GetSampleColor(sampleInfo) : this.GetChartColor(sampleInfo);
+            return this.TransformSettings.TableSampleIcons != TableSampleIcons.Colors ? this.ProcessorData.LayoutDetails.GetSampleColor(sampleInfo) : this.GetChartColor(sampleInfo);
         }
 
         private Dictionary<SampleInfo, string> GetSampleTypeColors()

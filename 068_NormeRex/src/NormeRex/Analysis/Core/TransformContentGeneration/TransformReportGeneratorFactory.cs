@@ -66,11 +66,11 @@ namespace NormeRex.Analysis.Core.TransformContentGeneration
             // fall to the default case when their cache is absent or empty.
             switch (transformClassName)
             {
+                case ClassName.ClusterAnalysis:
+                    return CreateClusterAnalysisReportGenerator(zTransformIndex);
 #if GENERATORS_OF_ANOTHER_MODEL_VERSION
                 case ClassName.StandardCurveFit when HasCurveFitData(zTransformIndex):
                     return CreateStandardCurveFitReportGenerator(zTransformIndex);
-                case ClassName.ClusterAnalysis:
-                    return CreateClusterAnalysisReportGenerator(zTransformIndex);
                 case ClassName.CurveFit when HasCurveFitData(zTransformIndex):
                     return CreateGeneralCurveFitReportGenerator(zTransformIndex);
                 case ClassName.DoseResponseCurves when HasCurveFitData(zTransformIndex):
@@ -91,12 +91,13 @@ namespace NormeRex.Analysis.Core.TransformContentGeneration
                    && AnalysisSessionData[zTransformIndex].Any();
         }
 
-#if GENERATORS_OF_ANOTHER_MODEL_VERSION
         private ITransformReportGenerator CreateClusterAnalysisReportGenerator(int zTransformIndex)
         {
             return new ClusterAnalysisReport(
                 CreateTransformContentGeneratorContext<TransformSettingsClusterAnalysis>(zTransformIndex));
         }
+
+#if GENERATORS_OF_ANOTHER_MODEL_VERSION
 
         private ITransformReportGenerator CreateStandardCurveFitReportGenerator(int zTransformIndex)
         {
@@ -115,6 +116,7 @@ namespace NormeRex.Analysis.Core.TransformContentGeneration
             return new DoseResponseReport(
                 CreateTransformContentGeneratorContext<DoseResponseCurvesSettings>(zTransformIndex));
         }
+#endif
 
         /// <summary>
         /// TSettings must match the runtime type of the step's settings item, or TransformSettings
@@ -126,6 +128,5 @@ namespace NormeRex.Analysis.Core.TransformContentGeneration
             return new TransformReportGenerator<TSettings>(
                 generatorContext, analysisSessionData, zTransformIndex, reportConverter);
         }
-#endif
     }
 }
