@@ -218,6 +218,16 @@ namespace NormeRex.Analysis.Context
             SampleIdsDataCollection = MakeSampleIdsDataCollection();
         }
 
+        /// <summary>
+        /// The run's context with its calculation logger and dependencies, which the report generators write to and read.
+        /// </summary>
+        public GeneratorContext(IAnalysisContext analysisContext, IAnalysisSaamService saamService, ICalculationLogger logger, IAnalysisDependencies analysisDependencies)
+            : this(analysisContext, saamService)
+        {
+            Logger = logger;
+            AnalysisDependencies = analysisDependencies;
+        }
+
         public IAnalysisSaamService SaamService { get; }
         public IAnalysisContext AnalysisContext { get; }
         public IAnalysisDependencies AnalysisDependencies { get; }

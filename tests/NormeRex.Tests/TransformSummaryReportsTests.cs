@@ -1,0 +1,209 @@
+namespace NormeRex.Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Globalization;
+    using System.IO;
+    using System.Linq;
+    using System.Text.RegularExpressions;
+    using System.Threading;
+    using NormeRex.Analysis.Context;
+    using NormeRex.Analysis.Core;
+    using NormeRex.Analysis.Core.Generators;
+    using NormeRex.Analysis.Serialization;
+    using NormeRex.AnalysisPlugins.MatrixTransform;
+    using NormeRex.Analysis.Core.ReportContents;
+    using NormeRex.CurveFits;
+    using NormeRex.CurveFits.Data;
+    using NormeRex.Data;
+    using NormeRex.Data.Layout;
+    using NormeRex.Data.Report;
+    using NormeRex.Data.Xml;
+    using NormeRex.Desktop.CalculationLogging;
+    using NormeRex.Macro.Desktop;
+    using NormeRex.PlugIns;
+    using NormeRex.PlugIns.Logging;
+    using NormeRex.PlugIns.CalculationLogging;
+    using NormeRex.PlugIns.Fitting;
+    using NormeRex.PlugIns.TransformDataCaching;
+    using NormeRex.Desktop.IO;
+    using NormeRex.Scripting.Events;
+    using NormeRex.PlugIns.Configuration;
+    using NormeRex.PlugIns.Interfaces;
+    using NormeRex.PlugIns.IO;
+    using NormeRex.PlugIns.TransformReportItemGeneration;
+    using Xunit;
+    using static AnswerFakes;
+
+    /// <summary>
+    /// Issue 30: 068's report item generator factory turns a fitted standard curve's equation (MathML with the fitted
+    /// coefficients) and its curve fit table into report data, the coefficients those of a 4PL fitted by 199's fits; a
+    /// cluster analysis step's summary report (068's transform report generator factory, as the processor runs it in 072's
+    /// per-run container) charts each cluster of positions.
+    /// </summary>
+    public class TransformSummaryReportsTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "TransformSummaryReportsTests_" + Guid.NewGuid().ToString("N"));
+
+        private static readonly double[] Concentrations = { 1, 3, 10, 30, 100, 300, 1000 };
+
+        public TransformSummaryReportsTests()
+        {
+            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+            Directory.CreateDirectory(folder);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(folder, true);
+        }
+
+        private static double FourPL(double x) => 0.1 + (2.0 - 0.1) / (1 + Math.Pow(x / 50.0, -1.2));
+
+        private static List<ITableData> Convert(params IReportContent[] contents)
+        {
+            ICalculationLoggerBase logger = null;
+            logger = Fake<ICalculationLoggerBase>(("Write", _ => logger));
+            var factory = new TransformReportItemGeneratorFactory(new AnalysisSessionData(), Fake<IGeneratorContext>());
+            return factory.ConvertTransformContent(contents, logger).ToList();
+        }
+
+        [Fact]
+        public void AStandardCurvesEquationAndCoefficientsTableCarryTheFittedCoefficients()
+        {
+            var standards = new CurveFitData(Concentrations.Select(x => new CurveFitData.CurveFitDataPoint(x, FourPL(x))));
+            var fit = CurveFitFactory.Create("4PL", "", standards);
+            Assert.True(fit.Fit().Success);
+            double Coefficient(string name) => fit.FitParameters.First(p => p.Parameter == name).Value;
+            Assert.Equal(50.0, Coefficient("c"), 2);
+
+            var result = TransformCurveFitResult.Success(fit.GoodnessMeasures, fit.FitParameters, standards);
+            var table = new SimpleCurveFitTable("Coefficients")
+            {
+                Headers = new List<string> { "Parameter", "Value" },
+                FormatParametersOrder = new List<string> { "Parameter", "Value" },
+            };
+            table.StringColumns["Parameter"] = fit.FitParameters.Select(p => p.Parameter).ToList();
+            table.DoublesColumns["Value"] = fit.FitParameters.Select(p => p.Value).ToList();
+
+            var data = Convert(new EquationContent("Equation", result, EquationType.FitEquationWithValues, FitMethod.Item4PL), table);
+
+            // y = d + (a - d) / (1 + (x / c)^b), the fitted values in the placeholders.
+            var equation = Assert.IsType<EquationData>(data[0]);
+            var values = Regex.Matches(equation.MathMLString, "<mi>([^<]+)</mi>").Cast<Match>().Select(m => m.Groups[1].Value)
+                .Where(v => double.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out _))
+                .Select(v => double.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+            Assert.Equal(new[] { "d", "a", "d", "c", "b" }.Select(Coefficient).ToArray(), values, new Near(1e-4));
+
+            var rows = Assert.IsType<SampleTableData>(data[1]);
+            Assert.Equal(new[] { "Parameter", "Value" }, rows.ColumnHeaders.Select(h => h.HeaderName));
+            Assert.Equal(fit.FitParameters.Select(p => p.Parameter), rows.Rows.Select(r => r.Cells[0].Reps[0].Value));
+            Assert.Equal(fit.FitParameters.Select(p => p.Value).ToArray(),
+                rows.Rows.Select(r => double.Parse(r.Cells[1].Reps[0].Value, CultureInfo.InvariantCulture)).ToArray(), new Near(1e-4));
+        }
+
+        [Fact]
+        public void AFitThatDidNotConvergeShowsNoEquation()
+        {
+            var data = Convert(new EquationContent("Equation", TransformCurveFitResult.Failed("no fit"), EquationType.FitEquationWithValues, FitMethod.Item4PL));
+
+            Assert.Empty(data);
+        }
+
+        [Fact]
+        public void AClusterAnalysisStepsSummaryReportChartsEachClusterOfPositions()
+        {
+            var storage = new PluginsInputStorage(ClusterAssay(), RunDetailsFile("Plate 1\nReading\n1 2 3\n40 50 60\n"));
+            var data = new ProcessorDataFactory(Fake<IRootMacroSource>()).Create(storage.Assay, storage.AssayRunDetails, storage.Containers, storage.FieldContainers, false);
+            var dependencies = Fake<IAnalysisDependencies>(("get_Log", _ => Fake<ILog>()), ("get_SaamService", _ => Fake<IAnalysisSaamService>()));
+
+            using (var container = new AnalysisDependencyContainer(dependencies, data, new CalculationLogService().Start()))
+            {
+                container.Resolve<MatrixTransformAnalysisProcessor>().Process();
+
+                var chart = Assert.Single(container.Resolve<AnalysisSessionData>().ReportContent.OfType<ChartContent>());
+                Assert.Equal("Clusters", chart.ID);
+                var groups = chart.Series.Where(s => s.Name.StartsWith("Group") && s.Point?.Length > 0).ToList();
+                Assert.Equal(new[] { "Group 1", "Group 2" }, groups.Select(g => g.Name));
+                Assert.Equal(new[] { 1.0, 2.0, 3.0 }, groups[0].Point.Select(p => double.Parse(p.X, CultureInfo.InvariantCulture)));
+                Assert.Equal(new[] { 40.0, 50.0, 60.0 }, groups[1].Point.Select(p => p.Y));
+                // Each position has its own series, named by its position.
+                Assert.Equal(new[] { "A1", "A2", "A3", "B1", "B2", "B3" }, chart.Series.Where(s => !s.Name.StartsWith("Group")).Select(s => s.Name));
+            }
+        }
+
+        /// <summary> One endpoint reading, one cluster analysis step of it against itself into two clusters, its chart asked for. </summary>
+        private static string ClusterAssay()
+        {
+            var assay = new assay
+            {
+                Layouts = new assayLayouts { Width = 3, Height = 2 },
+                Measurements = new[] { new NormeRex.Data.Xml.Matrix { Id = "Raw", Name = "Reading", Type = MatrixType.Endpoint } },
+                sections = new assaySection[0],
+            };
+            assay.SetMTAConfiguration(new MatrixTransformAnalysis
+            {
+                Raw = new[] { new RawMatrix { Id = "Raw1", Type = RawMatrixType.Endpoint } },
+                Transforms = new MatrixTransformAnalysisTransforms
+                {
+                    Transform = new[]
+                    {
+                        new Transform
+                        {
+                            ClassName = ClassName.ClusterAnalysis,
+                            Matrices = new TransformMatrices
+                            {
+                                Input = new[] { new InputMatrix { Id = "Raw1" }, new InputMatrix { Id = "Raw1" } },
+                                Output = new[] { new OutputMatrix { Id = "Cluster" } },
+                            },
+                            Settings = new TransformSettings { Item = new TransformSettingsClusterAnalysis { ClusterCount = "2" } },
+                            ReportContent = new NormeRex.Data.Xml.TransformReportContent { Item = new[] { new TransformContentItem { Id = "Clusters", Name = "Chart", Type = TransformContentItemType.Chart } } },
+                        },
+                    },
+                },
+                Report = new MatrixTransformAnalysisReport { FontName = "Arial", FontSize = 9 },
+            });
+            return assay.SerializeToString();
+        }
+
+        /// <summary> The run details as the analysis writes them for the plug-in: a 3 x 2 plate of samples, the readings. </summary>
+        private string RunDetailsFile(string readings)
+        {
+            const string layout =
+                "<UserLayoutType><LayoutDimensions Width=\"3\" Height=\"2\" />" +
+                "<SampleTypes><SampleType Id=\"1\" Name=\"Unused\" Colour=\"White\" /><SampleType Id=\"3\" Name=\"Sample\" Colour=\"Blue\" /></SampleTypes>" +
+                "<SingleLayoutLight NumPositions=\"6\"><LayoutPositions>" +
+                "<LayoutPos Id=\"1\" TypeId=\"3\" Group=\"1\" /><LayoutPos Id=\"2\" TypeId=\"3\" Group=\"2\" /><LayoutPos Id=\"3\" TypeId=\"3\" Group=\"3\" />" +
+                "<LayoutPos Id=\"4\" TypeId=\"3\" Group=\"4\" /><LayoutPos Id=\"5\" TypeId=\"3\" Group=\"5\" /><LayoutPos Id=\"6\" TypeId=\"3\" Group=\"6\" />" +
+                "</LayoutPositions></SingleLayoutLight></UserLayoutType>";
+            var run = new AssayRunDetails
+            {
+                Assay = new AssayRunDetailsAssay
+                {
+                    UserData = new AssayRunDetailsAssayUserData
+                    {
+                        Layout = new AssayRunDetailsAssayUserDataLayout { UserLayout = ModelSerializer.DeserializeString<UserLayoutType>(layout) },
+                        RawData = new AssayRunDetailsAssayUserDataRawData { Contents = new AssayRunDetailsAssayUserDataRawDataContents { Value = readings } },
+                    },
+                },
+            };
+            var path = Path.Combine(folder, "run1.assayRunDetails.xml");
+            ModelSerializer.SerializeToFile(run, path);
+            return path;
+        }
+
+        private sealed class Near : IEqualityComparer<double>
+        {
+            private readonly double relative;
+
+            public Near(double relative)
+            {
+                this.relative = relative;
+            }
+
+            public bool Equals(double x, double y) => Math.Abs(x - y) <= relative * Math.Max(1.0, Math.Abs(x));
+
+            public int GetHashCode(double obj) => 0;
+        }
+    }
+}
