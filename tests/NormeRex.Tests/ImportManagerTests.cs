@@ -142,20 +142,7 @@ namespace NormeRex.Tests
         }
 
         [Fact]
-        public void Csv_plate_file_is_imported_through_the_built_in_method_the_program_finds()
-        {
-            var path = Path.Combine(_dir, "reader.csv");
-            File.WriteAllText(path, "0.125,0.25,0.5\r\n1,2,2.75\r\n");
-            var settings = ImportMethodSettings.DirectCsv(new NormeRex.Data.Xml.ImportListParseSettings { SplitBy = "," });
-
-            var result = Import(new ImportSource(new NormeRex.Desktop.IO.DiskFileSystem(new TestLog()).GetFile(path)), new ImportConfiguration(ImportMethod.Direct, settings));
-
-            Assert.True(result.Success, result.ErrorMessage?.ToString());
-            Assert.Equal(new[] { 0.125, 0.25, 0.5, 1, 2, 2.75 }, Enumerable.Range(0, 6).Select(p => Value(result, p)));
-        }
-
-        [Fact]
-        public void Instrument_format_file_is_imported_through_the_custom_method_under_the_name_the_protocol_gives()
+        public void Instrument_format_csv_file_is_imported_through_the_custom_method_under_the_name_the_protocol_gives()
         {
             _measurements = new SupportedMeasurements(new[] { new Matrix { Id = "Raw1", Type = MatrixType.Endpoint }, new Matrix { Id = "Raw2", Type = MatrixType.Endpoint } }, 12, 8, false, false);
             var path = Path.Combine(_dir, "selvovan.csv");

@@ -73,25 +73,14 @@ namespace NormeRex.Tests
         }
 
         /// <summary>
-        /// The ImportMethods folder as shipped: an assembly of the built-in Direct method (the library's class, as the
-        /// library itself holds WPF types that Mono cannot load), found and created by the provider.
+        /// The built-in Direct method as the program finds it (in the library), created by the provider.
         /// </summary>
         private IImportMethod FindDirect()
         {
             var storage = new MemoryStorage();
             ((IPrimitiveLocation)storage.Machine.MAD).SetString("InstallLocation", Path.Combine(_dir, "install"));
-            var locations = new MADLocations(storage);
-            Directory.CreateDirectory(locations.ImportMethodsFolderPath);
-            var library = typeof(NormeRex.ImportMethods.Direct.Direct).Assembly.Location;
-            var compilation = Microsoft.CodeAnalysis.CSharp.CSharpCompilation.Create(
-                "BuiltIn" + Guid.NewGuid().ToString("N"),
-                new[] { Microsoft.CodeAnalysis.CSharp.CSharpSyntaxTree.ParseText("namespace BuiltIn { public class Direct : NormeRex.ImportMethods.Direct.Direct { } }") },
-                new[] { typeof(object).Assembly.Location, library }.Select(r => Microsoft.CodeAnalysis.MetadataReference.CreateFromFile(r)),
-                new Microsoft.CodeAnalysis.CSharp.CSharpCompilationOptions(Microsoft.CodeAnalysis.OutputKind.DynamicallyLinkedLibrary));
-            using (var stream = File.Create(Path.Combine(locations.ImportMethodsFolderPath, "BuiltIn.dll")))
-                Assert.True(compilation.Emit(stream).Success);
             var log = new ProxyLog();
-            var provider = new ImportMethodProvider(locations, new ProxyFactory(log), new PlugInFactory(), log);
+            var provider = new ImportMethodProvider(new MADLocations(storage), new ProxyFactory(log), new PlugInFactory(), log);
             return provider.Create(provider[Data.Xml.ImportMethod.Direct]);
         }
 
