@@ -24,6 +24,13 @@ namespace NormeRex.PlugIns
             { CurveFitWeightMethod.XSquared, HttpUtility.HtmlDecode($"x{Square}") },
             { CurveFitWeightMethod.YSquared, HttpUtility.HtmlDecode($"y{Square}") },
             { CurveFitWeightMethod.None, string.Empty },
+            // The same weightings under the names that FitHelper reads a curve's weighting by.
+            { CurveFitWeightMethod.OneOverConcentration, HttpUtility.HtmlDecode("1/x") },
+            { CurveFitWeightMethod.OneOverConcentrationSquared, HttpUtility.HtmlDecode($"1/x{Square}") },
+            { CurveFitWeightMethod.OneOverReading, HttpUtility.HtmlDecode("1/y") },
+            { CurveFitWeightMethod.OneOverReadingSquared, HttpUtility.HtmlDecode($"1/y{Square}") },
+            { CurveFitWeightMethod.ConcentrationSquared, HttpUtility.HtmlDecode($"x{Square}") },
+            { CurveFitWeightMethod.ReadingSquared, HttpUtility.HtmlDecode($"y{Square}") },
         };
 
         /// <summary>

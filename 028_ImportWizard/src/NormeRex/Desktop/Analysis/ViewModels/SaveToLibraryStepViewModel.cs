@@ -6,6 +6,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
 	using GalaSoft.MvvmLight.CommandWpf;
 	using NormeRex.Constants;
 	using NormeRex.Data;
+	using NormeRex.Data.Persistence;
 	using NormeRex.Data.Xml;
 	using NormeRex.Desktop.Dialogs;
 	using NormeRex.PlugIns;
@@ -60,34 +61,13 @@ namespace NormeRex.Desktop.Analysis.ViewModels
 		}
 
 		/// <summary>
-		/// The curve file written: the transform's units, fit method and weighting (by the curve fit factory's names),
-		/// the description, the results file the curve was fitted in and the calibrators' points of the chart the save
-		/// was asked on.
+		/// The curve file written: the curve of the transform's settings and the calibrators' points of the latest results'
+		/// chart of the transform and container (its analysis control file), with the transform's fit method and weighting
+		/// (by the curve fit factory's names), the description and the results file the curve was fitted in.
 		/// </summary>
 		internal Curve CreateCurve()
 		{
-			var settings = DataHub.GetMTATransform(transformIndex)?.Settings;
-			var fit = settings?.Item as IFitSettings;
-			return new Curve
-			{
-				TransformSettings = new CurveTransformSettings
-				{
-					Units = settings?.Units,
-					FactoryFitMethod = fit == null ? null : FitHelper.GetFitBaseQualifiedName(fit.FitMethod),
-					FactoryWeightMethod = fit == null ? null : FitHelper.GetWeightMethodString(fit.WeightMethod)
-				},
-				Description = Description,
-				CreatorFilePath = Package.GetResultsFilePath(),
-				CalibrationData = CreateCalibrationData(settings?.Item)
-			};
-		}
-
-		/// <summary>
-		/// The points of the latest results' chart of the transform and container (its analysis control file): the
-		/// standard's series of a standard curve fit, the calibrators' of a general one, and the averages.
-		/// </summary>
-		private CurveCalibrationData CreateCalibrationData(object fitSettings)
-		{
+			var fit = DataHub.GetMTATransform(transformIndex)?.Settings?.Item as IFitSettings;
 			var chartFile = Package.Results?.Latest?.ReportSideFilePaths.FirstOrDefault(path =>
 			{
 				if (!path.EndsWith(".analysiscontrol.xml", StringComparison.OrdinalIgnoreCase))
@@ -95,16 +75,12 @@ namespace NormeRex.Desktop.Analysis.ViewModels
 				NormeRex.Data.Helpers.ChartHelpers.GetParametersFromChartFileName(Path.GetFileName(path), out int transform, out int container);
 				return transform == transformIndex && (container == containerIndex || container == -1);
 			});
-			var series = chartFile == null ? null : ModelSerializer.DeserializeFile<AnalysisControl>(chartFile)?.Chart?.Data?.Series;
-			var standard = fitSettings as StandardCurveFitSettings;
-			var calibratorsName = standard == null ? "Calibrators" : DataHub.Layout.LayoutDetails.SampleTypes.FirstOrDefault(type => type.Id == standard.StandardType)?.Name;
-			var calibrators = series?.FirstOrDefault(s => s.Name == calibratorsName);
-			var averages = standard == null ? calibrators : series?.FirstOrDefault(s => s.Name == "Average");
-			return new CurveCalibrationData
-			{
-				Points = calibrators?.Point?.Select(p => new CurveLibraryDataPoint { X = p.X, Y = p.Y }).ToArray() ?? new CurveLibraryDataPoint[0],
-				AveragePoints = averages?.Point?.Select(p => new CurveLibraryDataPoint { X = p.X, Y = p.Y, Error = p.Error, ErrorSpecified = p.Error != 0 }).ToArray() ?? new CurveLibraryDataPoint[0]
-			};
+			var chart = chartFile == null ? null : ModelSerializer.DeserializeFile<AnalysisControl>(chartFile)?.Chart;
+			var curve = chart.CreateCurve(DataHub.GetMTAConfig(), DataHub.Layout.CurrentLayout, transformIndex,
+				fit == null ? null : FitHelper.GetFitBaseQualifiedName(fit.FitMethod), fit == null ? null : FitHelper.GetWeightMethodString(fit.WeightMethod), null, null);
+			curve.Description = Description;
+			curve.CreatorFilePath = Package.GetResultsFilePath();
+			return curve;
 		}
 
 		private void Finish()
