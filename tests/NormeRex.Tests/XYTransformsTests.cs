@@ -80,48 +80,67 @@ namespace NormeRex.Tests
                 matrices["CV"].Select(v => Math.Round(v, 4)));
         }
 
-        // A standard curve fit's curve (standards 1, 2 and 4 read 3, 5 and 9: y = 2x + 1) saved to the library as the Save To
-        // Library step saves it (176's CurveExtensions, the curve file) is read by a protocol's standard curve from the
-        // library: the samples read 7, 11 and 3 are at 3, 5 and 1.
+        // A standard curve fit protocol is calculated in the Analysis program, its chart of the standards (1, 2 and 4 read 3, 5
+        // and 9: y = 2x + 1) beside the results, and the Save To Library step saves its curve; a protocol's standard curve from
+        // the library reads that curve with its fit method: the samples read 7, 11 and 3 are at 3, 5 and 1.
         [Fact]
-        public void TheStandardCurveFromTheLibraryReadsTheSamplesConcentrations()
+        public void ACurveSavedToTheLibraryGivesTheSamplesConcentrationsByItsFitMethod()
         {
-            var standards = new[] { new ChartTypeDataSeriesPoint { X = 1, Y = 3 }, new ChartTypeDataSeriesPoint { X = 2, Y = 5 }, new ChartTypeDataSeriesPoint { X = 4, Y = 9 } };
-            var chart = new ChartType
-            {
-                Data = new ChartTypeData
-                {
-                    Series = new[]
-                    {
-                        new ChartTypeDataSeries { Name = "Average", Point = standards, Appearance = new ChartTypeDataSeriesAppearance() },
-                        new ChartTypeDataSeries { Name = "Standard", Point = standards, Appearance = new ChartTypeDataSeriesAppearance { MarkerColour = "Red" } },
-                    },
-                },
-            };
-            var fitted = new MatrixTransformAnalysis
+            var fitted = new System.Xml.XmlDocument();
+            fitted.LoadXml(ModelSerializer.SerializeToString(new MatrixTransformAnalysis
             {
                 Transforms = new MatrixTransformAnalysisTransforms
                 {
-                    Transform = new[] { new Transform { ClassName = ClassName.StandardCurveFit, Settings = new TransformSettings { Units = "ng", Item = new StandardCurveFitSettings { StandardType = 2 } } } },
+                    Transform = new[] { new Transform { ClassName = ClassName.StandardCurveFit, Settings = new TransformSettings { Units = "ng", Item = new StandardCurveFitSettings { FitMethod = FitMethod.LinearRegression, WeightMethod = CurveFitWeightMethod.OneOverReadingSquared, WeightMethodSpecified = true, StandardType = 5 } } } },
                 },
-            };
-            var layout = new LayoutDetails.Layout(new[] { new SampleType { Id = 2, Name = "Standard" }, new SampleType { Id = 3, Name = "Sample" } }, 3, 2, new[]
+            }));
+            using (var protocols = new AnalysisQualityPrintTweaksTests())
+            using (var container = protocols.OpenProtocol(new string[0], Fake<NormeRex.PlugIns.Licensing.ILicenseFeatures>(), out var package, out var hub, plugIn: new assayPlugIn { Type = assayPlugInType.MatrixTransformAnalysis, Any = fitted.DocumentElement }))
             {
-                new LayoutDetails.Container(new[]
+                container.RegisterInstance(Fake<IAssayData>(("get_ResultsFolderPath", _ => protocols.folder), ("get_CurvesFolderPath", _ => folder)));
+                AnalysisQualityPrintTweaksTests.Calculate(container, hub);
+                var standards = new[] { new ChartTypeDataSeriesPoint { X = 1, Y = 3 }, new ChartTypeDataSeriesPoint { X = 2, Y = 5 }, new ChartTypeDataSeriesPoint { X = 4, Y = 9 } };
+                var chart = new AnalysisControl
                 {
-                    new LayoutDetails.SampleInfo(2, 1), new LayoutDetails.SampleInfo(2, 2), new LayoutDetails.SampleInfo(2, 3),
-                    new LayoutDetails.SampleInfo(3, 1), new LayoutDetails.SampleInfo(3, 2), new LayoutDetails.SampleInfo(3, 3),
-                }),
-            });
-            var curvePath = Path.Combine(folder, "Line.curve");
-            ModelSerializer.SerializeToFile(chart.CreateCurve(fitted, layout, 1, "LinearRegression", null, "Linear Regression", null), curvePath);
+                    Chart = new ChartType
+                    {
+                        Data = new ChartTypeData
+                        {
+                            Series = new[]
+                            {
+                                new ChartTypeDataSeries { Name = "Unknown", Point = standards, Appearance = new ChartTypeDataSeriesAppearance { MarkerColour = "Red" } },
+                                new ChartTypeDataSeries { Name = "Average", Point = standards, Appearance = new ChartTypeDataSeriesAppearance() },
+                            },
+                        },
+                    },
+                };
+                Assert.True(ModelSerializer.SerializeToFile(chart, package.Results.Latest.ReportFilePath.Replace(".report.xml", ".Chart2_1_1.analysiscontrol.xml")));
+
+                // As the chart's Save To Library opens its step and its Finish saves the curve.
+                var step = new NormeRex.Desktop.Analysis.ViewModels.SaveToLibraryStepViewModel(container, 1, 1);
+                try
+                {
+                    step.Name = "Line";
+                }
+                catch (FileNotFoundException missing) when (missing.Message.Contains("PresentationCore"))
+                {
+                }
+
+                step.FinishCommand.Execute(null);
+                package.Dispose();
+            }
+
             var assay = Assay(MatrixType.Endpoint, RawMatrixType.Endpoint, "3",
-                Step(ClassName.StandardCurveFitFromLibrary, new TransformSettingsStandardCurveFitFromLibrary { CurveFilePath = curvePath }, "Concentration"));
+                Step(ClassName.StandardCurveFitFromLibrary, new TransformSettingsStandardCurveFitFromLibrary { CurveFilePath = Path.Combine(folder, "Line.curve.xml") }, "Concentration"));
 
             var matrices = Run(assay, StandardsLayout, "3 5 9\n7 11 3\n");
 
             Assert.Empty(errors);
             Assert.Equal(new[] { 3.0, 5, 1 }, matrices["Concentration"].Skip(3).Select(v => Math.Round(v, 6)));
+            // The transform's outputs as the results keep them: the curve's fit method and weighting.
+            var outputs = File.ReadAllText(Path.Combine(folder, "run1.evaluationresult.xml"));
+            Assert.Contains("Name=\"FitMethodStr\" Value=\"LinearRegression\"", outputs);
+            Assert.Contains("Name=\"WeightMethodStr\" Value=\"1/y2\"", outputs);
         }
 
         // A Y at X step without its cursor: its own settings check refuses it and the calculation stops with its message.
