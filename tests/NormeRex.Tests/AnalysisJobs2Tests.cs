@@ -22,7 +22,7 @@ namespace NormeRex.Tests
     /// <summary>
     /// Jobs of the Analysis program (028) on the data hub made as the command-line test makes
     /// it (AnalysisCommandLineTests): the results named by the protocol's results naming settings with the macros of the
-    /// opened protocol, and a curve saved to the library. Saving the results or the protocol writes an audit entry through
+    /// opened protocol. Saving the results or the protocol writes an audit entry through
     /// the security client, whose interface names WPF's Window, and is not run here (README).
     /// </summary>
     public class AnalysisJobs2Tests : IDisposable
@@ -46,31 +46,6 @@ namespace NormeRex.Tests
 
                 // The first free indexed name in the folder made (which the program ends with Windows' separator).
                 Assert.Equal(Path.Combine(folder, "Elisa runs", "Elisa results (1).assay-results"), path.Replace('\\', Path.DirectorySeparatorChar));
-                package.Dispose();
-            }
-        }
-
-        [Fact]
-        public void ACurveSavedToTheLibraryIsWrittenUnderItsNameWithTheResultsFileItWasFittedIn()
-        {
-            using (var container = OpenProtocol(new FilePath { Folder = "[[[MyResultsFolder]]]", FileName = "[[[ProtocolName]]] curves" }, out var package))
-            {
-                // As the chart's Save To Library opens its one step (AnalysisViewModel.SaveToLibrary) on the first transform.
-                var step = new NormeRex.Desktop.Analysis.ViewModels.SaveToLibraryStepViewModel(container, 1, 1) { Description = "Lot 7 standards" };
-                try
-                {
-                    step.Name = "Lot 7";
-                }
-                catch (FileNotFoundException missing) when (missing.Message.Contains("PresentationCore"))
-                {
-                    // The setter ends by refreshing the Finish button (WPF's CommandManager), which Mono does not have.
-                }
-
-                step.FinishCommand.Execute(null);
-
-                var curve = Path.Combine(folder, "Curves", "Lot 7.curve.xml").DeserializeFile<Curve>();
-                Assert.Equal("Lot 7 standards", curve.Description);
-                Assert.Equal(Path.Combine(folder, "Elisa curves (1).assay-results"), curve.CreatorFilePath.Replace('\\', Path.DirectorySeparatorChar));
                 package.Dispose();
             }
         }
@@ -125,7 +100,7 @@ namespace NormeRex.Tests
             container.RegisterInstance((IProtectedFileOperations)Activator.CreateInstance(typeof(IProtectedFileOperations).Assembly.GetType("NormeRex.PlugIns.IO.TransparentFileOperations", true), true));
             container.RegisterInstance<IFileSystem>(new DiskFileSystem(log));
             container.RegisterInstance(Fake<IRecentItems>());
-            container.RegisterInstance(Fake<IAssayData>(("get_ResultsFolderPath", _ => folder), ("get_ProtocolsFolderPath", _ => folder), ("get_CurvesFolderPath", _ => Path.Combine(folder, "Curves"))));
+            container.RegisterInstance(Fake<IAssayData>(("get_ResultsFolderPath", _ => folder), ("get_ProtocolsFolderPath", _ => folder)));
             container.RegisterInstance(Fake<NormeRex.PlugIns.Notifications.INotificationService>());
             container.RegisterInstance(Fake<NormeRex.PlugIns.Saam.ISaamProvider>());
             container.RegisterFactory<NormeRex.Desktop.Security.ISecurityManagerClient>(_ => null);

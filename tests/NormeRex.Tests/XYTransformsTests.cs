@@ -117,16 +117,20 @@ namespace NormeRex.Tests
                 Assert.True(ModelSerializer.SerializeToFile(chart, package.Results.Latest.ReportFilePath.Replace(".report.xml", ".Chart2_1_1.analysiscontrol.xml")));
 
                 // As the chart's Save To Library opens its step and its Finish saves the curve.
-                var step = new NormeRex.Desktop.Analysis.ViewModels.SaveToLibraryStepViewModel(container, 1, 1);
+                var step = new NormeRex.Desktop.Analysis.ViewModels.SaveToLibraryStepViewModel(container, 1, 1) { Description = "Lot 7 standards" };
                 try
                 {
                     step.Name = "Line";
                 }
                 catch (FileNotFoundException missing) when (missing.Message.Contains("PresentationCore"))
                 {
+                    // The setter ends by refreshing the Finish button (WPF's CommandManager), which Mono does not have.
                 }
 
                 step.FinishCommand.Execute(null);
+                var saved = ModelSerializer.DeserializeFile<Curve>(Path.Combine(folder, "Line.curve.xml"));
+                Assert.Equal("Lot 7 standards", saved.Description);
+                Assert.Equal(Path.Combine(protocols.folder, "Elisa results (1).assay-results"), saved.CreatorFilePath.Replace('\\', Path.DirectorySeparatorChar));
                 package.Dispose();
             }
 
