@@ -12,7 +12,7 @@ namespace NormeRex.Data.ReportConverter
 
         public ChartConverter(IUnityContainer container) : base(container)
         {
-            this.textConverter = container.Resolve<ReportDataConverterBase<TextData>>();
+            this.textConverter = (ReportDataConverterBase<TextData>)container.Resolve<IReportDataConverter<TextData>>();
         }
 
         private ReportDataConverterBase<TextData> TextConverter => this.textConverter;
