@@ -79,5 +79,8 @@ namespace NormeRex.Data
 
         /// <summary>An XY scatter chart (a cluster analysis step's).</summary>
         XYScatter,
+
+        /// <summary>A fitted curve with its evaluation points (a standard curve fit step's).</summary>
+        EvaluationPlot,
     }
 }

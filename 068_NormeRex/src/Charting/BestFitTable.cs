@@ -7,6 +7,7 @@ using NormeRex.CurveFits.Data;
 using NormeRex.Data;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns.Fitting;
+using BestFitSearch = NormeRex.Data.Xml.BestFitSearch;
 
 namespace Charting
 {

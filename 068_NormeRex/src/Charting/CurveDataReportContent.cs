@@ -163,9 +163,9 @@ namespace Charting
 		public static CurveDataReportContent CreateConcentrationContent(IProcessorData host,
 			IReadOnlyCollection<ISampleReference> sampleReferences, Transform transform, int zContainerIndex)
 		{
-			var settings = CurveFitSettingsProvider.Get(transform.Settings.Item);
+			var settings = (StandardCurveFitSettings)transform.Settings.Item;
 			var calculateFromReplicates = settings.CalculateFrom == CurveFitCalculateFrom.Replicates;
-			var includeInputAverage = settings.FitToStandard == StandardCurveFitSettingsFitToStandard.Average;
+			var includeInputAverage = settings.FitToStandard == MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFitFitToStandard.Average;
 
 			return new CurveDataReportContent(host, sampleReferences, transform, zContainerIndex)
 			{
@@ -179,7 +179,7 @@ namespace Charting
 		public static CurveDataReportContent CreateDoseContent(IProcessorData host,
 			IReadOnlyCollection<ISampleReference> sampleReferences, Transform transform, int zContainerIndex)
 		{
-			var iconType = TableSettingsProvider.Get(transform.Settings.Item).TableSampleIcons == TableSampleIcons.Automatic
+			var iconType = ((DoseResponseCurvesSettings)transform.Settings.Item).TableSampleIcons == TableSampleIcons.SampleType
 				? ShapeIconType.Automatic
 				: ShapeIconType.None;
 
@@ -194,7 +194,7 @@ namespace Charting
 
 		private RowBackgroundStrategy CreateBackgroundStrategy()
 		{
-			var limits = CurveLimitProvider.Get(Transform.Settings.Item);
+			var limits = Transform.Settings.Item as ICurveFitWithLimits;
 			if (limits == null)
 				return RowBackgroundStrategy.None;
 

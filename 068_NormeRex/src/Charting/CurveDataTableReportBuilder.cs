@@ -4,6 +4,7 @@ using NormeRex.Data;
 using NormeRex.Data.Analysis;
 using NormeRex.Data.Report;
 using NormeRex.Data.Xml;
+using NumericalFormatting = NormeRex.Data.Xml.NumericalFormatting;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.CalculationLogging;
 using System;

@@ -4,12 +4,13 @@ using System.Linq;
 using NormeRex.Analysis.Core.Generators;
 using NormeRex.Analysis.Core.Helpers;
 using NormeRex.Analysis.Core.ReportContents;
-using NormeRex.CurveFits.Data.CurveFitData;
+using static NormeRex.CurveFits.Data.CurveFitData;
 using NormeRex.Data;
 using NormeRex.Data.Layout;
 using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Report;
 using NormeRex.Data.Xml;
+using EvaluationTable = NormeRex.Analysis.Core.ReportContents.EvaluationTable;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.CalculationLogging;
 using NormeRex.PlugIns.Fitting;
@@ -88,20 +89,20 @@ namespace Charting
 			ChartType obj = new ChartType
 			{
 				Id = chartTypeId,
-				Type = ChartTypeType.REGULARSCATTERPLOT,
+				Type = ChartTypeType.ScatterXY,
 				LegendPosition = legendPosition,
 				LegendPositionSpecified = true,
 				FitLine = new ChartTypeFitLine
 				{
-					Type = ChartTypeFitLineType.FITEQ
+					Type = ChartTypeFitLineType.Calculated
 				}
 			};
 			ChartTypeAxis[] obj2 = new ChartTypeAxis[2]
 			{
-				CurveFitHelper.CreateChartTypeAxis((ChartAxisData.XAxisType == ChartAxisType.Linear) ? ChartTypeAxisType.LOWERLINEAR : ChartTypeAxisType.LOWERLOG, ChartType, ChartAxisData.XAxisTitle, chartCustomization, isYAxis: false, Context.TransformDisplayName, Context.ZTransformIndex + 1),
+				CurveFitHelper.CreateChartTypeAxis((ChartAxisData.XAxisType == ChartAxisType.Linear) ? ChartTypeAxisType.Lin : ChartTypeAxisType.Log, ChartType, ChartAxisData.XAxisTitle, chartCustomization, false, Context.TransformDisplayName, Context.ZTransformIndex + 1),
 				null
 			};
-			obj2[1] = CurveFitHelper.CreateChartTypeAxis((ChartAxisData.YAxisType == ChartAxisType.Linear) ? ChartTypeAxisType.LOWERLINEAR : ChartTypeAxisType.LOWERLOG, ChartType, ChartAxisData.YAxisTitle, chartCustomization, isYAxis: true, Context.TransformDisplayName, Context.ZTransformIndex + 1);
+			obj2[1] = CurveFitHelper.CreateChartTypeAxis((ChartAxisData.YAxisType == ChartAxisType.Linear) ? ChartTypeAxisType.Lin : ChartTypeAxisType.Log, ChartType, ChartAxisData.YAxisTitle, chartCustomization, true, Context.TransformDisplayName, Context.ZTransformIndex + 1);
 			obj.Axis = obj2;
 			obj.Data = new ChartTypeData
 			{
@@ -110,7 +111,7 @@ namespace Charting
 			obj.CustomizableChartType = ChartType;
 			// The customizable type is serialized only when it is set, so Unspecified is left out
 			// of the output.
-			obj.CustomizableChartTypeSpecified = ChartType != CustomizableChartType.Unspecified;
+			obj.CustomizableChartTypeSpecified = ChartType != CustomizableChartType.None;
 
 			ChartType chartType = obj;
 
@@ -128,13 +129,13 @@ namespace Charting
 					AllowFlagging = false,
 					AllowFlaggingSpecified = true,
 					Name = evaluationPoint.Name,
-					Type = ChartTypeDataSeriesType.SPECIFIEDPOINTS,
+					Type = ChartTypeDataSeriesType.InputPoints,
 					Hidden = false,
 					HiddenSpecified = true,
 
 					Appearance = new ChartTypeDataSeriesAppearance
 					{
-						Marker = Marker.TRIANGLEUP,
+						Marker = Marker.Triangle,
 						MarkerSpecified = true,
 						MarkerColour = "Blue",
 						LineColour = "Blue",
@@ -188,11 +189,11 @@ namespace Charting
 				string item2;
 				switch (curveEvaluationResult2.CurveEvaluation.Type)
 				{
-					case CurveEvaluationType.YFromX:
+					case CurveEvaluationType.CalcY:
 						item = "y";
 						item2 = "x";
 						break;
-					case CurveEvaluationType.XFromY:
+					case CurveEvaluationType.CalcX:
 						item = "x";
 						item2 = "y";
 						break;
@@ -214,7 +215,7 @@ namespace Charting
 				// coordinate, so the two are swapped to keep X and Y as chart coordinates. The
 				// label always shows the input value unformatted and the calculated value
 				// formatted, e.g. "x at (y = 0.5) = 12.3".
-				EvaluationPoint evaluationPoint = ((curveEvaluationResult2.CurveEvaluation.Type != CurveEvaluationType.XFromY) ? new EvaluationPoint(curveEvaluationResult2.InputValue, curveEvaluationResult2.CalculatedValue, $"{item} at ({item2} = {curveEvaluationResult2.InputValue}) = {item3}", string.IsNullOrEmpty(curveEvaluationResult2.CurveEvaluation.Name) ? "Calculated point" : curveEvaluationResult2.CurveEvaluation.Name) : new EvaluationPoint(curveEvaluationResult2.CalculatedValue, curveEvaluationResult2.InputValue, $"{item} at ({item2} = {curveEvaluationResult2.InputValue}) = {item3}", string.IsNullOrEmpty(curveEvaluationResult2.CurveEvaluation.Name) ? "Calculated point" : curveEvaluationResult2.CurveEvaluation.Name));
+				EvaluationPoint evaluationPoint = ((curveEvaluationResult2.CurveEvaluation.Type != CurveEvaluationType.CalcX) ? new EvaluationPoint(curveEvaluationResult2.InputValue, curveEvaluationResult2.CalculatedValue, $"{item} at ({item2} = {curveEvaluationResult2.InputValue}) = {item3}", string.IsNullOrEmpty(curveEvaluationResult2.CurveEvaluation.Name) ? "Calculated point" : curveEvaluationResult2.CurveEvaluation.Name) : new EvaluationPoint(curveEvaluationResult2.CalculatedValue, curveEvaluationResult2.InputValue, $"{item} at ({item2} = {curveEvaluationResult2.InputValue}) = {item3}", string.IsNullOrEmpty(curveEvaluationResult2.CurveEvaluation.Name) ? "Calculated point" : curveEvaluationResult2.CurveEvaluation.Name));
 
 				EvaluationPoint evaluationPoint2 = evaluationPoint;
 				// A successful evaluation is plotted only when its Plot flag is set and the
@@ -238,7 +239,7 @@ namespace Charting
 			string result;
 			switch (curveEvaluationResult.CurveEvaluation.Type)
 			{
-				case CurveEvaluationType.XFromY:
+				case CurveEvaluationType.CalcX:
 					// XFromY results and areas are formatted with the default format. YFromX
 					// results use the input matrix format, because the calculated value is a y in
 					// the measured units.
@@ -257,7 +258,7 @@ namespace Charting
 
 		private Report AddReport(ICalculationLoggerBase logger, IEnumerable<IReportContent> items)
 		{
-			ICalculationLoggerBase childLogger = logger.Write("Transform '" + Context.GetTransformLabel() + "' analysis control description elements generation", CalculationLogLevel.Verbose);
+			ICalculationLoggerBase childLogger = logger.Write("Transform '" + Context.GetTransformLabel() + "' analysis control description elements generation", CalculationLogLevel.Detailed);
 			TransformReportItemGeneratorFactory transformReportItemGeneratorFactory = new TransformReportItemGeneratorFactory(Context.AnalysisSessionData, Context.GeneratorContext);
 			IEnumerable<ITableData> tableDatas = transformReportItemGeneratorFactory.ConvertTransformContent(items, childLogger);
 			return Context.ReportConverter.Convert(tableDatas);
@@ -273,18 +274,18 @@ namespace Charting
 			// report item keeps its alignment.
 			for (int i = 1; i < list.Count; i++)
 			{
-				if (EquationContentCast.AsEquationContent(list[i]) == null && EquationContentCast.AsEquationContent(list[i - 1]) != null)
+				if (!(list[i] is EquationContent) && list[i - 1] is EquationContent)
 				{
 					SimpleCurveFitTable simpleCurveFitTable = list[i] as SimpleCurveFitTable;
 					if (simpleCurveFitTable != null)
 					{
-						simpleCurveFitTable.ElementAlignment = BaseReportElementWithIdElementAlignment.left;
+						simpleCurveFitTable.ElementAlignment = BaseReportElementWithIdElementAlignment.Left;
 					}
 
 					EvaluationTable evaluationTable = list[i] as EvaluationTable;
 					if (evaluationTable != null)
 					{
-						evaluationTable.ElementAlignment = BaseReportElementWithIdElementAlignment.left;
+						evaluationTable.ElementAlignment = BaseReportElementWithIdElementAlignment.Left;
 					}
 				}
 			}
@@ -350,14 +351,14 @@ namespace Charting
 		{
 			return new ReportChartSeries
 			{
-				Type = ReportChartSeriesType.POINTSANDLINES,
+				Type = ReportChartSeriesType.XY,
 				Hidden = true,
 				HiddenSpecified = true,
 				Name = seriesName,
 				Point = points,
 				Appearance = new ReportChartSeriesAppearance
 				{
-					Marker = ReportChartSeriesAppearanceMarker.CIRCLE,
+					Marker = ReportChartSeriesAppearanceMarker.Circle,
 					MarkerSpecified = true,
 					MarkerColour = pointColour
 				}
@@ -368,7 +369,7 @@ namespace Charting
 		{
 			ReportChartSeries reportChartSeries = new ReportChartSeries
 			{
-				Type = ReportChartSeriesType.POINTSANDLINES,
+				Type = ReportChartSeriesType.XY,
 				Hidden = true,
 				HiddenSpecified = true,
 				Name = seriesName

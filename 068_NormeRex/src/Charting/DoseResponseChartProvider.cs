@@ -8,7 +8,6 @@ using NormeRex.Data;
 using static NormeRex.Data.Layout.LayoutDetails;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
-using NormeRex.Data.XmlDefinitions;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.CalculationLogging;
 using NormeRex.PlugIns.Fitting;

@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using NormeRex.Analysis.Core.Helpers;
-using NormeRex.Analysis.Core.Results;
-using NormeRex.Analysis.Plugins.Transforms.Infrastructure;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
-using NormeRex.Types.Geometry;
 
 namespace Charting
 {

@@ -11,7 +11,6 @@ using NormeRex.PlugIns.CalculationLogging;
 using NormeRex.PlugIns.Expressions;
 using NormeRex.PlugIns.SampleData;
 using NormeRex.PlugIns.TransformDataCaching;
-using NormeRex.PlugIns.Transforms;
 using SampleInfo = NormeRex.Data.Layout.LayoutDetails.SampleInfo;
 using SampleTableRow = NormeRex.Analysis.Core.ReportContents.SampleContent.SampleTableRow;
 

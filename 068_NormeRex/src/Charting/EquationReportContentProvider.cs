@@ -1,5 +1,4 @@
 using NormeRex.Data;
-using NormeRex.Data.Analysis.Curve;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.CalculationLogging;

@@ -2,6 +2,8 @@ using NormeRex.Analysis.Core.Helpers;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Saam;
+using PluginSaamMessageInfo = NormeRex.PlugIns.Saam.PluginSaamMessageInfo;
+using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-using NormeRex.Analysis.Core.ReportContents.SampleContent;
+using static NormeRex.Analysis.Core.ReportContents.SampleContent;
 
 namespace Charting
 {

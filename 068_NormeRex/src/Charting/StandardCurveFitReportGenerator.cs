@@ -38,14 +38,14 @@ namespace Charting
             _reportGenerators = new Dictionary<TransformContentItemType, IReportContentGenerator>
             {
                 {
-                    TransformContentItemType.GCF,
+                    TransformContentItemType.Table,
                     new CurveFitReportSource(context, ZContainerIndex)
                 },
                 {
-                    TransformContentItemType.Transform,
+                    TransformContentItemType.Equation,
                     new EquationReportContentProvider(sessionData)
                 },
-                {TransformContentItemType.AnalysisChart, analysisChartGenerator}
+                {TransformContentItemType.Chart, analysisChartGenerator}
             };
 
             // Set once the dictionary exists so the chart builder sees every registered generator.

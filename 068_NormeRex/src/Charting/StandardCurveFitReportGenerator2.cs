@@ -3,7 +3,6 @@ namespace Charting {
   using System.Linq;
   using NormeRex.Analysis.Core.Helpers;
   using NormeRex.Analysis.Core.TransformContentGeneration;
-  using NormeRex.Analysis.SampleTable.ReportGenerators;
   using NormeRex.Data.Layout;
   using NormeRex.Data.Xml;
   using NormeRex.PlugIns;

@@ -1,6 +1,6 @@
 using NormeRex;
 using NormeRex.Analysis.Core.ReportContents;
-using NormeRex.CurveFits.Data.CurveFitData;
+using static NormeRex.CurveFits.Data.CurveFitData;
 using NormeRex.Data;
 using NormeRex.Data.Helpers;
 using NormeRex.Data.Layout;
@@ -69,10 +69,10 @@ namespace Charting
 
             plateName = this.GetPlateName(plateName);
 
-            var calcLog = log.Write("Analysis control " + plateName + " generation", CalculationLogLevel.Info);
+            var calcLog = log.Write("Analysis control " + plateName + " generation", CalculationLogLevel.Summary);
             var series = new CloneableList<ChartTypeDataSeries>
             {
-                this.CreateFitSeriesInfo().CreateChartSeries(curveFit, null, null)
+                this.CreateFitSeriesInfo().BuildTypedSeries(curveFit, null, null)
             };
 
             series.AddRange(this.GetCalibratorSeries());
@@ -91,7 +91,7 @@ namespace Charting
             var chartType = this.CreateChartType(plateName, Position.EvaluationPlot, series);
 
             chartType.Description = this.GetReportContents(calcLog)?.ToArray();
-            calcLog.Write("Analysis control " + plateName + " generated", CalculationLogLevel.Info);
+            calcLog.Write("Analysis control " + plateName + " generated", CalculationLogLevel.Summary);
 
             var control = new AnalysisControl
             {
@@ -261,7 +261,7 @@ namespace Charting
                     }
 
                     sampleGroup.ChartSampleGroups.Add(
-                        new ChartSeriesProcessor(
+                        new ReplicateSeriesGenerator(
                             this.Context.ProcessorData,
                             this.Context.TransformMatrixData,
                             list,
@@ -294,7 +294,7 @@ namespace Charting
             // replicates. When fitting to averages, the series is still built but kept hidden
             // unless averages are to be shown.
             if (plotCalibrators == PlotCalibrators.Averages
-                || ((this.Context.TransformSettings.FitToStandard == StandardCurveFitSettingsFitToStandard.Averages
+                || ((this.Context.TransformSettings.FitToStandard == MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFitFitToStandard.Average
                      || plotCalibrators == PlotCalibrators.Both) && !this.AllGroupsHaveTooFewReplicates()))
             {
                 // Only Averages and Both leave this series visible. Replicates and None still emit
@@ -485,7 +485,7 @@ namespace Charting
             var chartContent = this.CreateChartContent(contentItem.Id);
             chartContent.ChartCustomization = this.GetChartCustomization();
             chartContent.EvaluationPoints = this.EvaluationPoints.ToList();
-            chartContent.Series.Add(this.CreateFitSeriesInfo().CreateReportSeries(this.TransformData.First().TransformCurveFit, null, null));
+            chartContent.Series.Add(this.CreateFitSeriesInfo().BuildSeries(this.TransformData.First().TransformCurveFit, null, null));
             chartContent.Series.AddRange(this.GetReportSeries());
 
             var plotCalibrators = this.Context.TransformSettings.PlotCalibratorsSpecified
@@ -517,7 +517,7 @@ namespace Charting
 
         private ReportChartSeries CreateReplicatesReportSeries()
         {
-            var points = this.GetCurveFitPoints(StandardCurveFitSettingsFitToStandard.Replicates).ToList();
+            var points = this.GetCurveFitPoints(MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFitFitToStandard.Points).ToList();
 
             // Logarithmic axes cannot show zero or negative values, so those points are dropped
             // per axis.
@@ -528,7 +528,7 @@ namespace Charting
                 points);
         }
 
-        private IEnumerable<CurveFitDataPoint> GetCurveFitPoints(StandardCurveFitSettingsFitToStandard fitToStandard)
+        private IEnumerable<CurveFitDataPoint> GetCurveFitPoints(MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFitFitToStandard fitToStandard)
         {
             foreach (var group in this.GetCalibratorGroups())
             {
@@ -538,7 +538,7 @@ namespace Charting
                     continue;
                 }
 
-                if (fitToStandard == StandardCurveFitSettingsFitToStandard.Replicates)
+                if (fitToStandard == MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFitFitToStandard.Points)
                 {
                     foreach (var replicate in group.Data)
                     {
@@ -601,12 +601,12 @@ namespace Charting
 
         private void RemoveNonPositivePoints(List<CurveFitDataPoint> points)
         {
-            if (this.ChartAxisData.XAxisType == ChartAxisType.LogarithmicScale)
+            if (this.ChartAxisData.XAxisType == ChartAxisType.Logarithmic)
             {
                 points.RemoveAll(point => point.X <= 0);
             }
 
-            if (this.ChartAxisData.YAxisType == ChartAxisType.LogarithmicScale)
+            if (this.ChartAxisData.YAxisType == ChartAxisType.Logarithmic)
             {
                 points.RemoveAll(point => point.Y <= 0);
             }
@@ -651,7 +651,7 @@ namespace Charting
                 AllowFlagging = allowFlagging,
                 AllowFlaggingSpecified = !allowFlagging,
                 Name = name,
-                Type = ChartTypeDataSeriesType.Xy,
+                Type = ChartTypeDataSeriesType.InputPoints,
                 Hidden = hidden,
                 HiddenSpecified = true,
                 Appearance = appearance,
@@ -668,7 +668,7 @@ namespace Charting
         {
             return new ReportChartSeries
             {
-                Type = ReportChartSeriesType.Xy,
+                Type = ReportChartSeriesType.XY,
                 Hidden = true,
                 HiddenSpecified = true,
                 Name = AveragesChartSeriesName,
@@ -705,11 +705,11 @@ namespace Charting
         /// </summary>
         protected override SegmentRange CreateValueRange()
         {
-            var curvePoints = this.GetCurveFitPoints(StandardCurveFitSettingsFitToStandard.Replicates).ToArray();
+            var curvePoints = this.GetCurveFitPoints(MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFitFitToStandard.Points).ToArray();
 
             if (curvePoints.Any())
             {
-                var isLogarithmic = this.ChartAxisData.XAxisType == ChartAxisType.LogarithmicScale;
+                var isLogarithmic = this.ChartAxisData.XAxisType == ChartAxisType.Logarithmic;
                 var groupData = this.GetPointsOnCurveGroups()
                     .SelectMany(group => group.Data.Select(sampleData => sampleData.CalcValue))
                     .Where(value => !double.IsNaN(value))
@@ -760,7 +760,7 @@ namespace Charting
         private bool IsPlottable(SampleGroupInfo group)
         {
             // Non-positive concentrations are plotted only on a linear X axis.
-            return group.Parameter > 0 || this.ChartAxisData.XAxisType != ChartAxisType.LogarithmicScale;
+            return group.Parameter > 0 || this.ChartAxisData.XAxisType != ChartAxisType.Logarithmic;
         }
 
         /// <summary>

@@ -248,5 +248,8 @@ namespace NormeRex.Data.Xml
 
 		/// <summary>Wavelength fit, a curve fit over wavelengths.</summary>
 		WLFit,
+
+		/// <summary>A transform made of several transforms.</summary>
+		MultiTransform,
 	}
 }

@@ -14,5 +14,13 @@ namespace NormeRex.Data.Xml
 		CalcY,
 		/// <remarks/>
 		Parameter,
+		/// <remarks/>
+		AreaUnderCurve,
+		/// <remarks/>
+		SpecifiedXCoordinate,
+		/// <remarks/>
+		IntermediateResult,
+		/// <remarks/>
+		Subtraction,
 	}
 }

@@ -11,5 +11,9 @@ namespace NormeRex.Data.Xml {
         string Expression { get; }
         
         CurveEvaluationType Type { get; }
+        
+        string Description { get; }
+        
+        bool Plot { get; }
     }
 }

@@ -749,6 +749,22 @@ namespace NormeRex.Data.Xml {
 				return CurveEvaluationType.Parameter;
 			}
 		}
+		
+		private bool plotField;
+		
+		/// <remarks/>
+		[System.Xml.Serialization.XmlAttributeAttribute()]
+		public bool Plot
+		{
+			get
+			{
+				return this.plotField;
+			}
+			set
+			{
+				this.plotField = value;
+			}
+		}
 	}
 	
 	/// <remarks/>

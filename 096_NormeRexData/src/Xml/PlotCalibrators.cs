@@ -8,5 +8,14 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         Replicates,
+        
+        /// <remarks/>
+        Averages,
+        
+        /// <remarks/>
+        Both,
+        
+        /// <remarks/>
+        None,
     }
 }

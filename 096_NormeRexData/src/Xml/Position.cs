@@ -17,5 +17,8 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         Bottom,
+        
+        /// <remarks/>
+        EvaluationPlot,
     }
 }

@@ -244,6 +244,32 @@
                     this.errorBarsFieldSpecified = value;
                 }
             }
+            
+            private PlotCalibrators plotCalibratorsField;
+            
+            private bool plotCalibratorsFieldSpecified;
+            
+            /// <remarks/>
+            [System.Xml.Serialization.XmlAttributeAttribute()]
+            public PlotCalibrators PlotCalibrators {
+                get {
+                    return this.plotCalibratorsField;
+                }
+                set {
+                    this.plotCalibratorsField = value;
+                }
+            }
+            
+            /// <remarks/>
+            [System.Xml.Serialization.XmlIgnoreAttribute()]
+            public bool PlotCalibratorsSpecified {
+                get {
+                    return this.plotCalibratorsFieldSpecified;
+                }
+                set {
+                    this.plotCalibratorsFieldSpecified = value;
+                }
+            }
         }
     }
 

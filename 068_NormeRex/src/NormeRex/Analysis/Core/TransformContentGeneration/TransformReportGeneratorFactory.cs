@@ -68,9 +68,9 @@ namespace NormeRex.Analysis.Core.TransformContentGeneration
             {
                 case ClassName.ClusterAnalysis:
                     return CreateClusterAnalysisReportGenerator(zTransformIndex);
-#if GENERATORS_OF_ANOTHER_MODEL_VERSION
                 case ClassName.StandardCurveFit when HasCurveFitData(zTransformIndex):
                     return CreateStandardCurveFitReportGenerator(zTransformIndex);
+#if GENERATORS_OF_ANOTHER_MODEL_VERSION
                 case ClassName.CurveFit when HasCurveFitData(zTransformIndex):
                     return CreateGeneralCurveFitReportGenerator(zTransformIndex);
                 case ClassName.DoseResponseCurves when HasCurveFitData(zTransformIndex):
@@ -97,13 +97,12 @@ namespace NormeRex.Analysis.Core.TransformContentGeneration
                 CreateTransformContentGeneratorContext<TransformSettingsClusterAnalysis>(zTransformIndex));
         }
 
-#if GENERATORS_OF_ANOTHER_MODEL_VERSION
-
         private ITransformReportGenerator CreateStandardCurveFitReportGenerator(int zTransformIndex)
         {
             return new StandardCurveFitReportGenerator2(
                 CreateTransformContentGeneratorContext<StandardCurveFitSettings>(zTransformIndex));
         }
+#if GENERATORS_OF_ANOTHER_MODEL_VERSION
 
         private ITransformReportGenerator CreateGeneralCurveFitReportGenerator(int zTransformIndex)
         {
