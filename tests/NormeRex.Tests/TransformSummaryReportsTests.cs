@@ -39,7 +39,8 @@ namespace NormeRex.Tests
     /// Issue 30: 068's report item generator factory turns a fitted standard curve's equation (MathML with the fitted
     /// coefficients) and its curve fit table into report data, the coefficients those of a 4PL fitted by 199's fits; a
     /// cluster analysis step's summary report (068's transform report generator factory, as the processor runs it in 072's
-    /// per-run container) charts each cluster of positions.
+    /// per-run container) charts each cluster of positions; a standard curve fit step's summary report charts the standards
+    /// and the fitted curve, with its coefficients table and its equation.
     /// </summary>
     public class TransformSummaryReportsTests : IDisposable
     {
@@ -132,6 +133,112 @@ namespace NormeRex.Tests
             }
         }
 
+        [Fact]
+        public void AStandardCurveFitStepsSummaryReportChartsTheFittedCurveWithItsCoefficientsAndEquation()
+        {
+            // The standards A1-D1 and A2-C2 at the concentrations 1 to 1000, read on a 4PL; D2 a sample.
+            var readings = Concentrations.Select(FourPL).Concat(new[] { FourPL(20) }).Select(v => v.ToString("R", CultureInfo.InvariantCulture)).ToArray();
+            var storage = new PluginsInputStorage(StandardCurveAssay(), RunDetailsFile(
+                "Plate 1\nReading\n" + string.Join(" ", readings.Take(4)) + "\n" + string.Join(" ", readings.Skip(4)) + "\n", StandardCurveLayout));
+            var data = new ProcessorDataFactory(Fake<IRootMacroSource>()).Create(storage.Assay, storage.AssayRunDetails, storage.Containers, storage.FieldContainers, false);
+            var dependencies = Fake<IAnalysisDependencies>(("get_Log", _ => Fake<ILog>()), ("get_SaamService", _ => Fake<IAnalysisSaamService>()));
+
+            var standards = new CurveFitData(Concentrations.Select(x => new CurveFitData.CurveFitDataPoint(x, FourPL(x))));
+            var fit = CurveFitFactory.Create("4PL", "", standards);
+            Assert.True(fit.Fit().Success);
+
+            using (var container = new AnalysisDependencyContainer(dependencies, data, new CalculationLogService().Start()))
+            {
+                container.Resolve<MatrixTransformAnalysisProcessor>().Process();
+
+                var contents = container.Resolve<AnalysisSessionData>().ReportContent;
+                double Coefficient(string name) => fit.FitParameters.First(p => p.Parameter == name).Value;
+                double Fitted(double x) => Coefficient("d") + (Coefficient("a") - Coefficient("d")) / (1 + Math.Pow(x / Coefficient("c"), Coefficient("b")));
+
+                // The chart: the standards as read, and the fitted curve through them.
+                var chart = contents.OfType<ChartContent>().Single(c => c.ID == "Curve");
+                var standardsSeries = chart.Series.Single(s => s.Name == "Standard");
+                Assert.Equal(Concentrations, standardsSeries.Point.Select(p => double.Parse(p.X, CultureInfo.InvariantCulture)));
+                Assert.Equal(Concentrations.Select(FourPL).ToArray(), standardsSeries.Point.Select(p => p.Y).ToArray(), new Near(1e-6));
+                var curve = chart.Series.Single(s => s.Name == "4PL");
+                Assert.True(curve.Point.Length > 10);
+                Assert.All(curve.Point, p => Assert.Equal(Fitted(double.Parse(p.X, CultureInfo.InvariantCulture)), p.Y, new Near(1e-4)));
+
+                // The curve fit table: the coefficients of the 4PL fitted to the standards.
+                var table = contents.OfType<SimpleCurveFitTable>().Single(c => c.ID == "Coefficients");
+                Assert.Equal(new[] { "Coefficient", "Value" }, table.Headers.Take(2));
+                Assert.Equal(new[] { "a", "b", "c", "d" }, table.StringColumns["Coefficient"]);
+                Assert.Equal(new[] { "a", "b", "c", "d" }.Select(Coefficient).ToArray(), table.DoublesColumns["Value"].ToArray(), new Near(1e-6));
+                Assert.Equal(50.0, table.DoublesColumns["Value"][2], 3);
+
+                // The equation: the fitted 4PL's, with its values.
+                var equation = contents.OfType<EquationContent>().Single(c => c.ID == "Equation");
+                Assert.Equal(EquationType.FitEquationWithValues, equation.EquationType);
+                Assert.Equal(FitMethod.Item4PL, equation.Equation);
+                var mathMl = Assert.IsType<EquationData>(Assert.Single(Convert(equation))).MathMLString;
+                var values = Regex.Matches(mathMl, "<mi>([^<]+)</mi>").Cast<Match>().Select(m => m.Groups[1].Value)
+                    .Where(v => double.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out _))
+                    .Select(v => double.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+                Assert.Equal(new[] { "d", "a", "d", "c", "b" }.Select(Coefficient).ToArray(), values, new Near(1e-4));
+            }
+        }
+
+        /// <summary> One endpoint reading, a 4PL standard curve fit of it (standards of type 2), its chart, coefficients and equation asked for. </summary>
+        private static string StandardCurveAssay()
+        {
+            var assay = new assay
+            {
+                Layouts = new assayLayouts { Width = 4, Height = 2 },
+                Measurements = new[] { new NormeRex.Data.Xml.Matrix { Id = "Raw", Name = "Reading", Type = MatrixType.Endpoint } },
+                sections = new assaySection[0],
+            };
+            var settings = ModelSerializer.DeserializeString<TransformSettings>("<TransformSettings Types=\"3\" />");
+            settings.Item = new StandardCurveFitSettings
+            {
+                StandardType = 2,
+                Concentrations = string.Join(",", Concentrations),
+                FitMethod = FitMethod.Item4PL,
+                FitToStandard = MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFitFitToStandard.Points,
+                CalculateFrom = CurveFitCalculateFrom.Replicates,
+            };
+            assay.SetMTAConfiguration(new MatrixTransformAnalysis
+            {
+                Raw = new[] { new RawMatrix { Id = "Raw1", Type = RawMatrixType.Endpoint } },
+                Transforms = new MatrixTransformAnalysisTransforms
+                {
+                    Transform = new[]
+                    {
+                        new Transform
+                        {
+                            ClassName = ClassName.StandardCurveFit,
+                            Matrices = new TransformMatrices { Input = new[] { new InputMatrix { Id = "Raw1" } }, Output = new[] { new OutputMatrix { Id = "Conc" } } },
+                            Settings = settings,
+                            ReportContent = new NormeRex.Data.Xml.TransformReportContent
+                            {
+                                Item = new[]
+                                {
+                                    new TransformContentItem { Id = "Curve", Name = "Chart", Type = TransformContentItemType.Chart },
+                                    new TransformContentItem { Id = "Coefficients", Name = "CoefficientsTable", Type = TransformContentItemType.Table },
+                                    new TransformContentItem { Id = "Equation", Name = "FitEquationWithValues", Type = TransformContentItemType.Equation },
+                                },
+                            },
+                        },
+                    },
+                },
+                Report = new MatrixTransformAnalysisReport { FontName = "Arial", FontSize = 9 },
+            });
+            return assay.SerializeToString();
+        }
+
+        private const string StandardCurveLayout =
+            "<UserLayoutType><LayoutDimensions Width=\"4\" Height=\"2\" />" +
+            "<SampleTypes><SampleType Id=\"2\" Name=\"Standard\" Colour=\"Red\" /><SampleType Id=\"3\" Name=\"Sample\" Colour=\"Blue\" /></SampleTypes>" +
+            "<SingleLayoutLight NumPositions=\"8\"><LayoutPositions>" +
+            "<LayoutPos Id=\"1\" TypeId=\"2\" Group=\"1\" /><LayoutPos Id=\"2\" TypeId=\"2\" Group=\"2\" /><LayoutPos Id=\"3\" TypeId=\"2\" Group=\"3\" />" +
+            "<LayoutPos Id=\"4\" TypeId=\"2\" Group=\"4\" /><LayoutPos Id=\"5\" TypeId=\"2\" Group=\"5\" /><LayoutPos Id=\"6\" TypeId=\"2\" Group=\"6\" />" +
+            "<LayoutPos Id=\"7\" TypeId=\"2\" Group=\"7\" /><LayoutPos Id=\"8\" TypeId=\"3\" Group=\"1\" />" +
+            "</LayoutPositions></SingleLayoutLight></UserLayoutType>";
+
         /// <summary> One endpoint reading, one cluster analysis step of it against itself into two clusters, its chart asked for. </summary>
         private static string ClusterAssay()
         {
@@ -167,15 +274,16 @@ namespace NormeRex.Tests
         }
 
         /// <summary> The run details as the analysis writes them for the plug-in: a 3 x 2 plate of samples, the readings. </summary>
-        private string RunDetailsFile(string readings)
+        private const string ClusterLayout =
+            "<UserLayoutType><LayoutDimensions Width=\"3\" Height=\"2\" />" +
+            "<SampleTypes><SampleType Id=\"1\" Name=\"Unused\" Colour=\"White\" /><SampleType Id=\"3\" Name=\"Sample\" Colour=\"Blue\" /></SampleTypes>" +
+            "<SingleLayoutLight NumPositions=\"6\"><LayoutPositions>" +
+            "<LayoutPos Id=\"1\" TypeId=\"3\" Group=\"1\" /><LayoutPos Id=\"2\" TypeId=\"3\" Group=\"2\" /><LayoutPos Id=\"3\" TypeId=\"3\" Group=\"3\" />" +
+            "<LayoutPos Id=\"4\" TypeId=\"3\" Group=\"4\" /><LayoutPos Id=\"5\" TypeId=\"3\" Group=\"5\" /><LayoutPos Id=\"6\" TypeId=\"3\" Group=\"6\" />" +
+            "</LayoutPositions></SingleLayoutLight></UserLayoutType>";
+
+        private string RunDetailsFile(string readings, string layout = ClusterLayout)
         {
-            const string layout =
-                "<UserLayoutType><LayoutDimensions Width=\"3\" Height=\"2\" />" +
-                "<SampleTypes><SampleType Id=\"1\" Name=\"Unused\" Colour=\"White\" /><SampleType Id=\"3\" Name=\"Sample\" Colour=\"Blue\" /></SampleTypes>" +
-                "<SingleLayoutLight NumPositions=\"6\"><LayoutPositions>" +
-                "<LayoutPos Id=\"1\" TypeId=\"3\" Group=\"1\" /><LayoutPos Id=\"2\" TypeId=\"3\" Group=\"2\" /><LayoutPos Id=\"3\" TypeId=\"3\" Group=\"3\" />" +
-                "<LayoutPos Id=\"4\" TypeId=\"3\" Group=\"4\" /><LayoutPos Id=\"5\" TypeId=\"3\" Group=\"5\" /><LayoutPos Id=\"6\" TypeId=\"3\" Group=\"6\" />" +
-                "</LayoutPositions></SingleLayoutLight></UserLayoutType>";
             var run = new AssayRunDetails
             {
                 Assay = new AssayRunDetailsAssay

@@ -303,13 +303,13 @@ namespace Charting
 				{
 					Id = "FitEquationWithValues1",
 					Name = "FitEquationWithValues",
-					Type = TransformContentItemType.FitEquationWithMeasurementValues
+					Type = TransformContentItemType.Equation
 				},
 				new TransformContentItem
 				{
 					Id = "FitEquationInverseWithValues1",
 					Name = "FitEquationInverseWithValues",
-					Type = TransformContentItemType.FitEquationWithMeasurementValues
+					Type = TransformContentItemType.Equation
 				},
 				new TransformContentItem
 				{
@@ -339,7 +339,7 @@ namespace Charting
 			{
 				// Throws KeyNotFoundException if ReportGenerators has no generator for an item
 				// type. ReportGenerators must therefore be assigned, with the
-				// FitEquationWithMeasurementValues and Table types, before report contents are
+				// Equation and Table types, before report contents are
 				// collected.
 				IEnumerable<IReportContent> collection = ReportGenerators[transformContentItem.Type].GenerateReportContents(logger, transformContentItem);
 				list.AddRange(collection);

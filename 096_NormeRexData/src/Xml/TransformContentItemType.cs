@@ -27,8 +27,5 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks>A sample table column of the factor each sample was multiplied by (DilutionFactors).</remarks>
         FactorColumn,
-        
-        /// <remarks/>
-        FitEquationWithMeasurementValues,
     }
 }
