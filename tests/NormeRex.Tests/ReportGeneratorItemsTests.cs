@@ -70,7 +70,7 @@ namespace NormeRex.Tests
             Assert.Contains(20d, Numbers(report, "MT1"));
             Assert.Contains(60d, Numbers(report, "MT1"));
             Assert.Contains(42d, Numbers(report, "ET1"));
-            Assert.NotEmpty(Values(report, "ST1"));
+            Assert.True(Numbers(report, "ST1").Contains(30d), string.Join(" ", Values(report, "ST1")));
             Assert.NotEmpty(Values(report, "SP1"));
         }
 
@@ -165,7 +165,7 @@ namespace NormeRex.Tests
 
         /// <summary>
         /// The protocol: one endpoint reading, one Auto Flag transform flagging readings over 45, the two matrices' report
-        /// settings (as the protocol wizard writes them), an evaluation table (6 * 7) and the report items given.
+        /// settings (as the protocol wizard writes them; the readings' sample rows list each replicate), an evaluation table (6 * 7) and the report items given.
         /// </summary>
         private static string Assay(ReportItemBase[] items)
         {
@@ -182,7 +182,7 @@ namespace NormeRex.Tests
                 Raw = new[] { new RawMatrix { Id = "Raw1", Type = RawMatrixType.Endpoint } },
                 Matrices = new[]
                 {
-                    new MatrixSettings { Id = "Raw1", Name = "Reading", Type = RawMatrixType.Endpoint, ReportContents = new MatrixReportContents() },
+                    new MatrixSettings { Id = "Raw1", Name = "Reading", Type = RawMatrixType.Endpoint, ReportContents = new MatrixReportContents { SampleTableReplicates = MatrixTransformAnalysisMatrixReportContentsSampleTableReplicates.List } },
                     new MatrixSettings { Id = "Out", Name = "Flagged", Type = RawMatrixType.Endpoint, ReportContents = new MatrixReportContents() },
                 },
                 Transforms = new MatrixTransformAnalysisTransforms

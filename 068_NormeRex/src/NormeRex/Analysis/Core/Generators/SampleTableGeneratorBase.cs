@@ -133,7 +133,10 @@ namespace NormeRex.Analysis.Core.Generators
                 SheetName = SampleTable.SheetName.ApplyMacros(ZContainerNum),
                 RepOrientation = (RepOrientation)SampleTable.RepOrientation,
                 ZContainerIndex = ZContainerNum,
-                IncludeHeader = SampleTable.IncludeHeader
+                IncludeHeader = SampleTable.IncludeHeader,
+                // The sample and position columns stand among the table's own columns.
+                SampleColumnName = null,
+                PositionsColumnName = null
             };
 
         private SampleTableContent GetSampleTableContent(SampleTableColumnBase[] columns, string sampleTableDataId)
