@@ -40,7 +40,8 @@ namespace NormeRex.Tests
     /// coefficients) and its curve fit table into report data, the coefficients those of a 4PL fitted by 199's fits; a
     /// cluster analysis step's summary report (068's transform report generator factory, as the processor runs it in 072's
     /// per-run container) charts each cluster of positions; a standard curve fit step's summary report charts the standards
-    /// and the fitted curve, with its coefficients table and its equation.
+    /// and the fitted curve, with its coefficients table and its equation; a dose-response step's charts each sample group's
+    /// fitted curve.
     /// </summary>
     public class TransformSummaryReportsTests : IDisposable
     {
@@ -237,6 +238,79 @@ namespace NormeRex.Tests
             "<LayoutPos Id=\"1\" TypeId=\"2\" Group=\"1\" /><LayoutPos Id=\"2\" TypeId=\"2\" Group=\"2\" /><LayoutPos Id=\"3\" TypeId=\"2\" Group=\"3\" />" +
             "<LayoutPos Id=\"4\" TypeId=\"2\" Group=\"4\" /><LayoutPos Id=\"5\" TypeId=\"2\" Group=\"5\" /><LayoutPos Id=\"6\" TypeId=\"2\" Group=\"6\" />" +
             "<LayoutPos Id=\"7\" TypeId=\"2\" Group=\"7\" /><LayoutPos Id=\"8\" TypeId=\"3\" Group=\"1\" />" +
+            "</LayoutPositions></SingleLayoutLight></UserLayoutType>";
+
+        [Fact]
+        public void ADoseResponseStepsSummaryReportChartsEachSampleGroupsCurve()
+        {
+            // Group 1 on y = 10x + 5, group 2 on y = 20x, at the doses 1, 2 and 4.
+            var storage = new PluginsInputStorage(DoseResponseAssay(), RunDetailsFile("Plate 1\nReading\n15 25 45 0\n20 40 80 0\n", DoseLayout));
+            var data = new ProcessorDataFactory(Fake<IRootMacroSource>()).Create(storage.Assay, storage.AssayRunDetails, storage.Containers, storage.FieldContainers, false);
+            var dependencies = Fake<IAnalysisDependencies>(("get_Log", _ => Fake<ILog>()), ("get_SaamService", _ => Fake<IAnalysisSaamService>()));
+
+            using (var container = new AnalysisDependencyContainer(dependencies, data, new CalculationLogService().Start()))
+            {
+                container.Resolve<MatrixTransformAnalysisProcessor>().Process();
+
+                var chart = container.Resolve<AnalysisSessionData>().ReportContent.OfType<ChartContent>().Single(c => c.ID == "Curves");
+                double X(ReportChartSeriesPoint p) => double.Parse(p.X, CultureInfo.InvariantCulture);
+
+                // Each group's responses at its doses, and its fitted line through them.
+                Assert.Equal(new[] { 15.0, 25, 45 }, chart.Series.Single(s => s.Name == "Sample1").Point.Select(p => p.Y));
+                Assert.Equal(new[] { 20.0, 40, 80 }, chart.Series.Single(s => s.Name == "Sample2").Point.Select(p => p.Y));
+                var group1 = chart.Series.Single(s => s.Name == "Linear Regression(Sample1)");
+                var group2 = chart.Series.Single(s => s.Name == "Linear Regression(Sample2)");
+                Assert.Equal(new[] { 1.0, 4.0 }, new[] { X(group1.Point.First()), X(group1.Point.Last()) });
+                Assert.All(group1.Point, p => Assert.Equal(10 * X(p) + 5, p.Y, new Near(1e-5)));
+                Assert.All(group2.Point, p => Assert.Equal(20 * X(p), p.Y, new Near(1e-5)));
+            }
+        }
+
+        /// <summary> One endpoint reading, a dose-response step of it (a linear fit a sample group), its chart asked for. </summary>
+        private static string DoseResponseAssay()
+        {
+            var assay = new assay
+            {
+                Layouts = new assayLayouts { Width = 4, Height = 2 },
+                Measurements = new[] { new NormeRex.Data.Xml.Matrix { Id = "Raw", Name = "Reading", Type = MatrixType.Endpoint } },
+                sections = new assaySection[0],
+            };
+            var settings = ModelSerializer.DeserializeString<TransformSettings>("<TransformSettings Types=\"3\" />");
+            settings.Item = new DoseResponseCurvesSettings { Type = "3", Doses = "1,2,4", ResponseForDoseCalculation = "35", FitMethod = FitMethod.LinearRegression };
+            assay.SetMTAConfiguration(new MatrixTransformAnalysis
+            {
+                Raw = new[] { new RawMatrix { Id = "Raw1", Type = RawMatrixType.Endpoint } },
+                Transforms = new MatrixTransformAnalysisTransforms
+                {
+                    Transform = new[]
+                    {
+                        new Transform
+                        {
+                            ClassName = ClassName.DoseResponseCurves,
+                            Matrices = new TransformMatrices { Input = new[] { new InputMatrix { Id = "Raw1" } }, Output = new[] { new OutputMatrix { Id = "Dose" } } },
+                            Settings = settings,
+                            ReportContent = new NormeRex.Data.Xml.TransformReportContent
+                            {
+                                Item = new[]
+                                {
+                                    new TransformContentItem { Id = "Curves", Name = "Chart", Type = TransformContentItemType.Chart },
+                                },
+                            },
+                        },
+                    },
+                },
+                Report = new MatrixTransformAnalysisReport { FontName = "Arial", FontSize = 9 },
+            });
+            return assay.SerializeToString();
+        }
+
+        // A 4 x 2 plate: sample groups (type 3) at 1-3 and 5-7, one position a dose; 4 and 8 unused.
+        private const string DoseLayout =
+            "<UserLayoutType><LayoutDimensions Width=\"4\" Height=\"2\" />" +
+            "<SampleTypes><SampleType Id=\"1\" Name=\"Unused\" Colour=\"White\" /><SampleType Id=\"3\" Name=\"Sample\" Colour=\"Blue\" /></SampleTypes>" +
+            "<SingleLayoutLight NumPositions=\"6\"><LayoutPositions>" +
+            "<LayoutPos Id=\"1\" TypeId=\"3\" Group=\"1\" /><LayoutPos Id=\"2\" TypeId=\"3\" Group=\"1\" /><LayoutPos Id=\"3\" TypeId=\"3\" Group=\"1\" />" +
+            "<LayoutPos Id=\"5\" TypeId=\"3\" Group=\"2\" /><LayoutPos Id=\"6\" TypeId=\"3\" Group=\"2\" /><LayoutPos Id=\"7\" TypeId=\"3\" Group=\"2\" />" +
             "</LayoutPositions></SingleLayoutLight></UserLayoutType>";
 
         /// <summary> One endpoint reading, one cluster analysis step of it against itself into two clusters, its chart asked for. </summary>

@@ -33,7 +33,7 @@ internal class DoseResponseChartProvider : CurveFitChartBase<DoseResponseCurvesS
 	private bool ShowTiterLine {
 		get {
 			if (Context.TransformSettings.PlotResponseForDoseCalculationSpecified) {
-				if (Context.TransformSettings.MatrixOutput == DoseResponseCurvesMatrixOutput.Dose) {
+				if (Context.TransformSettings.MatrixOutput == DoseResponseCurvesMatrixOutput.Doses) {
 					return Context.TransformSettings.PlotResponseForDoseCalculation;
 				}
 			}
@@ -61,7 +61,7 @@ internal class DoseResponseChartProvider : CurveFitChartBase<DoseResponseCurvesS
 			return null;
 		}
 		title = GetControlTitle(title);
-		ICalculationLoggerBase controlLogger = logger.Write($"Analysis control {title} generation", CalculationLogLevel.Info);
+		ICalculationLoggerBase controlLogger = logger.Write($"Analysis control {title} generation", CalculationLogLevel.Summary);
 		CloneableList<ChartTypeDataSeries> series = new CloneableList<ChartTypeDataSeries>();
 		NormeRex.Data.Xml.ChartType chartType;
 		foreach (IGrouping<int, DrcTransformData> item in from c in TransformData.OfType<DrcTransformData>()
@@ -84,7 +84,7 @@ internal class DoseResponseChartProvider : CurveFitChartBase<DoseResponseCurvesS
 			return null;
 		}
 		chartType = CreateChartType(title, Position.None, series);
-		controlLogger.Write($"Analysis control {title} generated", CalculationLogLevel.Info);
+		controlLogger.Write($"Analysis control {title} generated", CalculationLogLevel.Summary);
 		return new AnalysisControl {
 			Chart = chartType
 		};
@@ -142,7 +142,7 @@ internal class DoseResponseChartProvider : CurveFitChartBase<DoseResponseCurvesS
 		// The sample name is URL-decoded for display; null becomes an empty name.
 		yield return new ChartTypeDataSeries {
 			Name = HttpUtility.UrlDecode(sampleName ?? ""),
-			Type = ChartTypeDataSeriesType.Points,
+			Type = ChartTypeDataSeriesType.InputPoints,
 			Hidden = true,
 			HiddenSpecified = true,
 			AllowFlagging = false,
@@ -261,13 +261,13 @@ internal class DoseResponseChartProvider : CurveFitChartBase<DoseResponseCurvesS
 			throw new ArgumentOutOfRangeException();
 		case PlotCalibrators.None:
 			break;
-		case PlotCalibrators.Individual:
+		case PlotCalibrators.Replicates:
 			yield return CreateCalibratorSeries(points, colour, sampleName);
 			break;
-		case PlotCalibrators.Average:
+		case PlotCalibrators.Averages:
 			yield return CreateAverageCalibratorSeries(points, colour, sampleName);
 			break;
-		case PlotCalibrators.IndividualAndAverage:
+		case PlotCalibrators.Both:
 			yield return CreateCalibratorSeries(points, colour, sampleName);
 			yield return CreateAverageCalibratorSeries(points, colour, sampleName);
 			break;
@@ -291,7 +291,7 @@ internal class DoseResponseChartProvider : CurveFitChartBase<DoseResponseCurvesS
 
 	private ReportChartSeries CreateCalibratorSeries(CurveFitDataPoint[] points, string colour, string sampleName) {
 		ReportChartSeries reportChartSeries = new ReportChartSeries {
-			Type = ReportChartSeriesType.Data,
+			Type = ReportChartSeriesType.InputPoints,
 			Hidden = true,
 			HiddenSpecified = true,
 			Name = StringHelpers.UnescapeDataString(sampleName ?? "")
@@ -317,7 +317,7 @@ internal class DoseResponseChartProvider : CurveFitChartBase<DoseResponseCurvesS
 		CurveFitDataPoint[] source = (from point in points
 			group point by point.X).Select((IGrouping<double, CurveFitDataPoint> pointGroup) => new CurveFitDataPoint(pointGroup.Key, pointGroup.Average((CurveFitDataPoint point) => point.Y))).ToArray();
 		return new ReportChartSeries {
-			Type = ReportChartSeriesType.Data,
+			Type = ReportChartSeriesType.InputPoints,
 			Hidden = true,
 			HiddenSpecified = true,
 			Name = $"Average({sampleName})",
@@ -344,7 +344,7 @@ internal class DoseResponseChartProvider : CurveFitChartBase<DoseResponseCurvesS
 			group t by t.X;
 		return new ReportChartSeries {
 			Name = $"{Context.TransformSettings.ErrorBars}ErrorBar",
-			Type = ReportChartSeriesType.Data,
+			Type = ReportChartSeriesType.InputPoints,
 			Hidden = true,
 			HiddenSpecified = true,
 			ShowLegend = false,
@@ -365,7 +365,7 @@ internal class DoseResponseChartProvider : CurveFitChartBase<DoseResponseCurvesS
 	private ChartTypeDataSeries CreateTiterChartSeries(double titer, string name) {
 		ChartTypeDataSeries chartTypeDataSeries = new ChartTypeDataSeries {
 			Name = name,
-			Type = ChartTypeDataSeriesType.Data,
+			Type = ChartTypeDataSeriesType.InputPoints,
 			Hidden = false,
 			HiddenSpecified = true
 		};

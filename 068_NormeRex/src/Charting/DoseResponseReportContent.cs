@@ -76,10 +76,10 @@ namespace Charting
             // is used and IncludeSampleIcons decides whether it shows.
             var sampleTable = new SampleContent(transformContentItem.Id)
             {
-                IncludeSampleIcons = Context.TransformSettings.TableSampleIcons != TableSampleIcons.None,
+                IncludeSampleIcons = Context.TransformSettings.TableSampleIcons != TableSampleIcons.NotShown,
 
-                SampleIconType = Context.TransformSettings.TableSampleIcons == TableSampleIcons.Shape
-                                     ? ShapeIconType.Oval
+                SampleIconType = Context.TransformSettings.TableSampleIcons == TableSampleIcons.ShowAsCircle
+                                     ? ShapeIconType.Ellipse
                                      : default(ShapeIconType)
             };
 
@@ -166,7 +166,7 @@ namespace Charting
             // Headers come from the first curve fit with a fitted result, taken across the whole
             // session and not only this z-index. Every sample is assumed to share that parameter
             // set, and rows whose ids are missing from it get padded.
-            var data = transformSession.Select(d => d.TransformCurveFit).FirstOrDefault(HasFittedResult);
+            var data = transformSession.Select(d => d.TransformCurveFit).FirstOrDefault(fit => fit?.FittedResult?.IsSuccess == true);
             TransformCurveFitResult result = data?.FittedResult;
             if (result != null)
             {

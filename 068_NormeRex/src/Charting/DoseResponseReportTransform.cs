@@ -59,7 +59,7 @@ namespace Charting
             var sampleContent = new SampleContent(content.Id)
             {
                 IncludeSampleIcons = Context.TransformSettings.TableSampleIcons != TableSampleIcons.NotShown,
-                SampleIconType     = Context.TransformSettings.TableSampleIcons == TableSampleIcons.ShowAsCircle ? ShapeIconType.ShapeCircle : ShapeIconType.ShapeNone
+                SampleIconType     = Context.TransformSettings.TableSampleIcons == TableSampleIcons.ShowAsCircle ? ShapeIconType.Circle : ShapeIconType.None
             };
 
             // Headers come from the settings' fit table, while columns come from each item's
@@ -122,7 +122,7 @@ namespace Charting
         private IContextualEvaluator GetCustomEvaluator(DrcTransformData transformData, SampleInfo sampleInfo)
         {
             var hasMultiplexContainers = Context.ProcessorData.Measurements.UsePlexContainers;
-            var sampleName             = Context.ProcessorData.LayoutDetails.GetSampleName((LayoutDetails.ISampleInfo) sampleInfo, transformData.ZContainerIndex, hasMultiplexContainers, StringListHolder.StringList);
+            var sampleName             = Context.ProcessorData.LayoutDetails.GetSampleName((LayoutDetails.ISampleInfo) sampleInfo, transformData.ZContainerIndex, hasMultiplexContainers, Context.ProcessorData.UnknownSampleNames);
             // With a single container the index is replaced by -1, and the variable filter below
             // uses that same value, so variables must carry -1 in that case.
             var z                      = Context.ProcessorData.Containers.Count > 1 ? transformData.ZContainerIndex : -1;

@@ -27,9 +27,9 @@ namespace Charting
         // StockImageType mapping for rule rows
         private readonly Dictionary<int, StockImageType> _stockImageTypeMapping = new Dictionary<int, StockImageType>
         {
-            { 1, StockImageType.redX },
-            { 2, StockImageType.check },
-            { 3, StockImageType.errorCircle }
+            { 1, StockImageType.Cross },
+            { 2, StockImageType.Tick },
+            { 3, StockImageType.Error }
         };
 
         // Ctor:
@@ -226,7 +226,7 @@ namespace Charting
                 if (!string.IsNullOrWhiteSpace(error))
                 {
                     // Log the evaluation error:
-                    Logger.Write("Cannot evaluate sample report label '" + label + "': " + error, CalculationLogLevel.Warning);
+                    Logger.Write("Cannot evaluate sample report label '" + label + "': " + error, CalculationLogLevel.Summary);
 
                     continue; // Avoid using malformed conditions:
                 }

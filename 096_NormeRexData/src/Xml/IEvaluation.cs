@@ -15,5 +15,9 @@ namespace NormeRex.Data.Xml {
         string Description { get; }
         
         bool Plot { get; }
+        
+        NumericalFormatting NumericalFormatting { get; }
+        
+        ReportLabelRule[] SampleReportLabel { get; }
     }
 }

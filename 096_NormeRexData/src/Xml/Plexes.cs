@@ -1405,6 +1405,37 @@ namespace NormeRex.Data.Xml {
 				this.plotFieldSpecified = value;
 			}
 		}
+		
+		private NumericalFormatting numericalFormattingField;
+		
+		private ReportLabelRule[] sampleReportLabelField;
+		
+		/// <remarks/>
+		public NumericalFormatting NumericalFormatting
+		{
+			get
+			{
+				return this.numericalFormattingField;
+			}
+			set
+			{
+				this.numericalFormattingField = value;
+			}
+		}
+		
+		/// <remarks/>
+		[System.Xml.Serialization.XmlArrayItemAttribute("Rule", IsNullable=false)]
+		public ReportLabelRule[] SampleReportLabel
+		{
+			get
+			{
+				return this.sampleReportLabelField;
+			}
+			set
+			{
+				this.sampleReportLabelField = value;
+			}
+		}
 	}
 	
 	/// <remarks/>

@@ -20,5 +20,8 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         EvaluationPlot,
+        
+        /// <remarks/>
+        None,
     }
 }

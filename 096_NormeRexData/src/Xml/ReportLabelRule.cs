@@ -6,7 +6,7 @@ namespace NormeRex.Data.Xml {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis")]
-    public class ReportLabelRule {
+    public class ReportLabelRule : Rule {
         
         public ReportLabelRule() {
         }

@@ -11,5 +11,11 @@ namespace NormeRex.Data.Xml {
 
         /// <remarks>Samples shown by colour (the transform editor's default for a dose response table).</remarks>
         Colors,
+
+        /// <remarks/>
+        NotShown,
+
+        /// <remarks/>
+        ShowAsCircle,
     }
 }

@@ -70,11 +70,11 @@ namespace NormeRex.Analysis.Core.TransformContentGeneration
                     return CreateClusterAnalysisReportGenerator(zTransformIndex);
                 case ClassName.StandardCurveFit when HasCurveFitData(zTransformIndex):
                     return CreateStandardCurveFitReportGenerator(zTransformIndex);
+                case ClassName.DoseResponseCurves when HasCurveFitData(zTransformIndex):
+                    return CreateDoseResponseCurveReportGenerator(zTransformIndex);
 #if GENERATORS_OF_ANOTHER_MODEL_VERSION
                 case ClassName.CurveFit when HasCurveFitData(zTransformIndex):
                     return CreateGeneralCurveFitReportGenerator(zTransformIndex);
-                case ClassName.DoseResponseCurves when HasCurveFitData(zTransformIndex):
-                    return CreateDoseResponseCurveReportGenerator(zTransformIndex);
 #endif
                 default:
                     return TransformReportGeneratorHolder.TransformReportGenerator;
@@ -109,13 +109,13 @@ namespace NormeRex.Analysis.Core.TransformContentGeneration
             return new GeneralCurveFitReportProvider(
                 CreateTransformContentGeneratorContext<GeneralCurveFitSettings>(zTransformIndex));
         }
+#endif
 
         private ITransformReportGenerator CreateDoseResponseCurveReportGenerator(int zTransformIndex)
         {
             return new DoseResponseReport(
                 CreateTransformContentGeneratorContext<DoseResponseCurvesSettings>(zTransformIndex));
         }
-#endif
 
         /// <summary>
         /// TSettings must match the runtime type of the step's settings item, or TransformSettings
