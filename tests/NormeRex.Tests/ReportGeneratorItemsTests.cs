@@ -74,12 +74,13 @@ namespace NormeRex.Tests
             Assert.NotEmpty(Values(report, "SP1"));
         }
 
-        // The stored report of a matrix table, exported through the report converter to a workbook, holds the readings.
+        // The stored report of a matrix table and a sample table, exported through the report converter to a workbook,
+        // holds the readings.
         [Fact]
-        public void TheExportedWorkbookHoldsTheMatrixTablesValues()
+        public void TheExportedWorkbookHoldsTheMatrixAndSampleTablesValues()
         {
             var reportPath = Path.Combine(folder, "run1.report.xml");
-            Assert.True(RunPlugIn(Assay(ReportItems().Take(1).ToArray()), reportPath));
+            Assert.True(RunPlugIn(Assay(ReportItems().Where(i => i is MatrixTableReport || i is SampleTableReport).ToArray()), reportPath));
             var output = Path.Combine(folder, "run1.xlsx");
 
             IXmlReportConverter converter = new XmlConverter(new Log());
@@ -91,6 +92,9 @@ namespace NormeRex.Tests
                 var cells = book.Worksheets.SelectMany(s => s.CellsUsed()).Select(c => c.GetString().Trim()).ToList();
                 Assert.Contains("40", cells);
                 Assert.Contains("50", cells);
+                var title = book.Worksheets.SelectMany(s => s.CellsUsed()).First(c => c.GetString().Trim() == "Samples");
+                var sampleCells = title.Worksheet.CellsUsed().Where(c => c.Address.RowNumber > title.Address.RowNumber).Select(c => c.GetString().Trim());
+                Assert.True(sampleCells.Any(v => double.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out var x) && x == 30), string.Join(" ", sampleCells));
             }
         }
 

@@ -26,6 +26,12 @@ namespace Aspose.Cells.Drawing
         Rectangle = 1,
         Oval = 9,
         Line = 2072,
+
+        // The report's shape icon types, which the exporter takes by name.
+        None = 0,
+        Circle = 3,
+        Ellipse = 4,
+        TickCrossBox = 5,
     }
 
     public enum MsoPresetTextEffect
