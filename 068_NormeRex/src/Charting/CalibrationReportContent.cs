@@ -50,9 +50,9 @@ namespace Charting
         private GroupTable ConvertGroupTable(IReadOnlyList<CalibratorCalculationResult> samples)
             =>
             new GroupTable {
-                GroupSeparatorStyle          = LineStyle.Dot,
+                GroupSeparatorStyle          = LineStyle.Dotted,
                 GroupSeparatorStyleSpecified = true,
-                AutoFit                      = AutoFitBehavior.ColumnAfterContent,
+                AutoFit                      = AutoFitBehavior.AutoFitToContents,
                 AutoFitSpecified             = true,
                 AutoFitColumns               = true,
                 RepOrientationSpecified      = true,

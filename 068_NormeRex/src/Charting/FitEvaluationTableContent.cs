@@ -41,7 +41,7 @@ namespace Charting
         /// <value>
         /// The type of the chart.
         /// </value>
-        protected override CustomizableChartType ChartType => CustomizableChartType.Scatter;
+        protected override CustomizableChartType ChartType => CustomizableChartType.GeneralCurveFit;
 
         /// <summary>
         /// Gets the input transforms.
@@ -70,11 +70,11 @@ namespace Charting
                 return null;
 
             //write log
-            var log = logger.Write("Analysis control " + controlId + " generation", CalculationLogLevel.Info);
+            var log = logger.Write("Analysis control " + controlId + " generation", CalculationLogLevel.Summary);
 
             var seriesList = new CloneableList<ChartTypeDataSeries>
                              {
-                                CreateFitSeriesInfo().CreateChartSeries(curveFitData, null, null),
+                                CreateFitSeriesInfo().BuildTypedSeries(curveFitData, null, null),
                                 GetCalibratorsChartSeries()
                              };
             seriesList.AddRange(GetSeries());
@@ -93,7 +93,7 @@ namespace Charting
             chart.Description = GetReportContents(log)?.ToArray();
 
 
-            log.Write("Analysis control " + controlId + " generated", CalculationLogLevel.Info);
+            log.Write("Analysis control " + controlId + " generated", CalculationLogLevel.Summary);
 
             return new AnalysisControl
             {
@@ -122,7 +122,7 @@ namespace Charting
             content.EvaluationPoints = EvaluationPoints.ToList();
 
             //fill series
-            content.Series.Add(CreateFitSeriesInfo().CreateReportSeries(LoadTransformData().FirstOrDefault().TransformCurveFit, null, null));
+            content.Series.Add(CreateFitSeriesInfo().BuildSeries(LoadTransformData().FirstOrDefault().TransformCurveFit, null, null));
 
             content.Series.AddRange(GetReportChartSeries());
 
@@ -264,7 +264,7 @@ namespace Charting
                 // holds, all of s.Data is passed on, flagged replicates included. In the other
                 // mode, each replicate is kept only if the replicate, its position and the
                 // position's first value are all unflagged.
-                if (Context.TransformSettings.CalculateFrom == CurveFitCalculateFrom.SamplesAverage)
+                if (Context.TransformSettings.CalculateFrom == CurveFitCalculateFrom.Average)
                 {
                     var pos = s.Data
                         .Select(x => Context.ProcessorData.Containers[x.ZContainerIndex][Context.TransformMatrixData.OutputMatrix.ZIndex][x.ZPositionIndex])
@@ -273,10 +273,10 @@ namespace Charting
                     var data = s.Data.Where(x => !x.IsFlagged).ToList();
                     if (pos.Any() && pos.First()[0].HasValue && !pos.First()[0].IsFlagged && data.Any())
                     {
-                        // PredictInput picks the axis. With X, the sample value is X and the
+                        // PredictInput picks the axis. With Concentration, the sample value is X and the
                         // output matrix value is Y. Otherwise the two are swapped, so the points
                         // sit against the curve in the same orientation as the fit.
-                        var avgPoints = Context.TransformSettings.PredictInput == GeneralCurveFitSettingsPredictInput.X
+                        var avgPoints = Context.TransformSettings.PredictInput == GeneralCurveFitSettingsPredictInput.Concentration
                             ? s.Data.Select(x => new ReplicateValue(x.ZPositionIndex, x.ZContainerIndex, x.Value,
                                 PointHelpers.GetValue<double>(Context.Containers[x.ZContainerIndex][Context.TransformMatrixData.OutputMatrix.ZIndex][x.ZPositionIndex][0])))
                             : s.Data.Select(x => new ReplicateValue(x.ZPositionIndex, x.ZContainerIndex,
@@ -293,13 +293,13 @@ namespace Charting
                     {
                         IPosition pos1 = Context.ProcessorData.Containers[inFo.ZContainerIndex][Context.TransformMatrixData.OutputMatrix.ZIndex][inFo.ZPositionIndex];
                         if (pos1.HasPoints && !pos1.IsFlagged && pos1[0].HasValue && !pos1[0].IsFlagged && !inFo.IsFlagged)
-                            chartSampleReplicates.Add(Context.TransformSettings.PredictInput == GeneralCurveFitSettingsPredictInput.X
+                            chartSampleReplicates.Add(Context.TransformSettings.PredictInput == GeneralCurveFitSettingsPredictInput.Concentration
                                                           ? new ReplicateValue(inFo.ZPositionIndex, inFo.ZContainerIndex, inFo.Value,
                                                               PointHelpers.GetValue<double>(pos1[0]))
                                                           : new ReplicateValue(inFo.ZPositionIndex, inFo.ZContainerIndex,
                                                               PointHelpers.GetValue<double>(pos1[0]), inFo.Value));
                     }
-                    group.ChartSampleGroups.Add(new ChartSeriesProcessor(Context.ProcessorData, Context.TransformMatrixData, chartSampleReplicates, name));
+                    group.ChartSampleGroups.Add(new ReplicateSeriesGenerator(Context.ProcessorData, Context.TransformMatrixData, chartSampleReplicates, name));
                 }
             }
             return series;
@@ -320,7 +320,7 @@ namespace Charting
                 AllowFlagging = false,
                 AllowFlaggingSpecified = true,
                 Name = name,
-                Type = ChartTypeDataSeriesType.Scatter,
+                Type = ChartTypeDataSeriesType.InputPoints,
                 Hidden = hide,
                 HiddenSpecified = true,
                 Point = point,
@@ -341,7 +341,7 @@ namespace Charting
                 AllowFlagging = false,
                 AllowFlaggingSpecified = true,
                 Name = name,
-                Type = ChartTypeDataSeriesType.Scatter,
+                Type = ChartTypeDataSeriesType.InputPoints,
                 Hidden = hide,
                 HiddenSpecified = true
 

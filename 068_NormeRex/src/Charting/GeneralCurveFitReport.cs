@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using NormeRex.Data.Xml;
+using NormeRex.PlugIns.TransformDataCaching;
 
 namespace Charting
 {
@@ -36,7 +37,7 @@ namespace Charting
 
             // Only the first session data entry is used; an empty sequence gives null and no
             // tables are registered.
-            var data = GcfTransformDataCast.AsGcfTransformData(context.TransformSessionData.FirstOrDefault());
+            var data = context.TransformSessionData.FirstOrDefault() as GcfTransformData;
             if (data == null)
             {
                 // Leaves the generator map null, so every table request for this transform yields

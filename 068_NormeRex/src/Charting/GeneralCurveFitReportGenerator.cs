@@ -36,14 +36,14 @@ namespace Charting
             _reportGenerators = new Dictionary<TransformContentItemType, IReportContentGenerator>
             {
                 {
-                    TransformContentItemType.GCF,
+                    TransformContentItemType.Table,
                     new GeneralCurveFitReport(context, ZContainerIndex)
                 },
                 {
-                    TransformContentItemType.Transform,
+                    TransformContentItemType.Equation,
                     new EquationReportContentProvider(zTransformData)
                 },
-                {TransformContentItemType.AnalysisChart, analysisChartGenerator}
+                {TransformContentItemType.Chart, analysisChartGenerator}
             };
 
             // Assigned after the dictionary is built so the chart generator can reach the other

@@ -72,10 +72,8 @@ namespace NormeRex.Analysis.Core.TransformContentGeneration
                     return CreateStandardCurveFitReportGenerator(zTransformIndex);
                 case ClassName.DoseResponseCurves when HasCurveFitData(zTransformIndex):
                     return CreateDoseResponseCurveReportGenerator(zTransformIndex);
-#if GENERATORS_OF_ANOTHER_MODEL_VERSION
-                case ClassName.CurveFit when HasCurveFitData(zTransformIndex):
+                case ClassName.GeneralCurveFit when HasCurveFitData(zTransformIndex):
                     return CreateGeneralCurveFitReportGenerator(zTransformIndex);
-#endif
                 default:
                     return TransformReportGeneratorHolder.TransformReportGenerator;
             }
@@ -102,14 +100,12 @@ namespace NormeRex.Analysis.Core.TransformContentGeneration
             return new StandardCurveFitReportGenerator2(
                 CreateTransformContentGeneratorContext<StandardCurveFitSettings>(zTransformIndex));
         }
-#if GENERATORS_OF_ANOTHER_MODEL_VERSION
 
         private ITransformReportGenerator CreateGeneralCurveFitReportGenerator(int zTransformIndex)
         {
             return new GeneralCurveFitReportProvider(
                 CreateTransformContentGeneratorContext<GeneralCurveFitSettings>(zTransformIndex));
         }
-#endif
 
         private ITransformReportGenerator CreateDoseResponseCurveReportGenerator(int zTransformIndex)
         {
