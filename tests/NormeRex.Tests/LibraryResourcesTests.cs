@@ -19,7 +19,7 @@ namespace NormeRex.Tests
     /// in the assembly's "&lt;name&gt;.g" resources, a page's ".xaml" read as its ".baml"), the images it reads from its
     /// manifest, and the default styles of the generic dictionary with the template parts their controls look up.
     /// WPF itself does not run here, so the URIs are those the code builds (021's ResourceLoader) or writes, read the
-    /// way WPF reads them; the "pack" scheme is registered as WPF's PackUriHelper registers it.
+    /// way WPF reads them; the "pack" scheme is registered by WPF's PackUriHelper.
     /// </summary>
     public class LibraryResourcesTests
     {
@@ -27,10 +27,9 @@ namespace NormeRex.Tests
 
         static LibraryResourcesTests()
         {
-            if (!UriParser.IsKnownScheme("pack"))
-            {
-                UriParser.Register(new GenericUriParser(GenericUriParserOptions.GenericAuthority), "pack", -1);
-            }
+            // The scheme is registered by WPF's PackUriHelper itself (its class constructor, as WPF and the OpenXml
+            // packages first use it), so that it stands once, with PackUriHelper's own parser, for every test after.
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(Type.GetType("System.IO.Packaging.PackUriHelper, WindowsBase", true).TypeHandle);
         }
 
         [Fact]
