@@ -29,7 +29,7 @@ namespace NormeRex.Tests
         {
             // The scheme is registered by WPF's PackUriHelper itself (its class constructor, as WPF and the OpenXml
             // packages first use it), so that it stands once, with PackUriHelper's own parser, for every test after.
-            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(Type.GetType("System.IO.Packaging.PackUriHelper, WindowsBase", true).TypeHandle);
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(Type.GetType("System.IO.Packaging.PackUriHelper, WindowsBase, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35", true).TypeHandle);
         }
 
         [Fact]
