@@ -108,11 +108,9 @@ namespace NormeRex.Analysis.Core.Generators
             var textReport = reportItem as TextReport;
             if (textReport != null)
                 return new TextGenerator(GeneratorContext, textReport);
-#if GENERATORS_OF_ANOTHER_MODEL_VERSION
             var transformContentReport = reportItem as TransformContentReport;
             if (transformContentReport != null)
                 return new TransformContentGenerator(GeneratorContext, AnalysisSessionData, transformContentReport);
-#endif
             var measurementsMetaDataReport = reportItem as MeasurementMetaDataReport;
             if (measurementsMetaDataReport != null)
                 return new MeasurementsMetaDataTableGenerator(GeneratorContext, measurementsMetaDataReport);

@@ -252,12 +252,12 @@ namespace NormeRex.Analysis.Core.Generators
 
 				if (item != null)
 				{
-					if (item.Type == TransformContentItemType.Xml)
+					if (item.Type == TransformContentItemType.SampleTableColumn)
 						continue;
 
 					// Only dose response curve transforms with settings give per-group
 					// placeholders; all others get a single header.
-					var equationPlotSettings = (transform.ClassName == ClassName.DoseResponseCurveSettings)
+					var equationPlotSettings = (transform.ClassName == ClassName.DoseResponseCurves)
 						? (transform.Settings == null ? null : transform.Settings.Item)
 						: null;
 					var doseResponseCurvesSettings = equationPlotSettings as DoseResponseCurvesSettings;
@@ -266,7 +266,7 @@ namespace NormeRex.Analysis.Core.Generators
 					{
 						switch (item.Type)
 						{
-							case TransformContentItemType.CSV:
+							case TransformContentItemType.Chart:
 								if (doseResponseCurvesSettings.PlotSeparateCharts)
 								{
 									// Parts are numbered from 1, e.g. three sample groups give ids
@@ -281,7 +281,7 @@ namespace NormeRex.Analysis.Core.Generators
 
 								break;
 
-							case TransformContentItemType.Lis:
+							case TransformContentItemType.Table:
 								// A single sample group falls through to one plain header instead
 								// of indexed tables.
 								if (item.Name.Equals("DoseResponseCurveDataTables") && GetExpectedTotalLayoutCount(doseResponseCurvesSettings.Type) > 1)
