@@ -1,0 +1,226 @@
+namespace NormeRex.Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Globalization;
+    using System.IO;
+    using System.Linq;
+    using System.Reflection;
+    using System.Xml.Linq;
+    using NormeRex.AnalysisPlugins.MatrixTransform;
+    using NormeRex.CurveFits;
+    using NormeRex.CurveFits.Data;
+    using NormeRex.Data;
+    using NormeRex.Data.Xml;
+    using NormeRex.Desktop.IO;
+    using NormeRex.Macro.Desktop;
+    using NormeRex.PlugIns;
+    using NormeRex.PlugIns.Configuration;
+    using NormeRex.PlugIns.Interfaces;
+    using NormeRex.PlugIns.IO;
+    using NormeRex.PlugIns.Logging;
+    using NormeRex.Scripting.Events;
+    using Xunit;
+    using static NormeRex.Tests.AnswerFakes;
+
+    /// <summary>
+    /// A transform contents report item (068's TransformContentGenerator): a protocol with a standard curve fit step, run
+    /// through 072's MatrixTransform plug-in loaded by 028's AnalysisPlugInProxy, whose report asks for the step's
+    /// coefficients table and chart; the stored report holds them with the fitted coefficients and the standards read.
+    /// </summary>
+    public class TransformContentReportTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "TransformContentReportTests_" + Guid.NewGuid().ToString("N"));
+        private readonly List<string> errors = new List<string>();
+
+        private static readonly double[] Concentrations = { 1, 3, 10, 30, 100, 300, 1000 };
+
+        // The standards (type 2) A1-D1 and A2-C2 at the concentrations, D2 a sample.
+        private const string Layout =
+            "<UserLayoutType><LayoutDimensions Width=\"4\" Height=\"2\" />" +
+            "<SampleTypes><SampleType Id=\"2\" Name=\"Standard\" Colour=\"Red\" /><SampleType Id=\"3\" Name=\"Sample\" Colour=\"Blue\" /></SampleTypes>" +
+            "<SingleLayoutLight NumPositions=\"8\"><LayoutPositions>" +
+            "<LayoutPos Id=\"1\" TypeId=\"2\" Group=\"1\" /><LayoutPos Id=\"2\" TypeId=\"2\" Group=\"2\" /><LayoutPos Id=\"3\" TypeId=\"2\" Group=\"3\" />" +
+            "<LayoutPos Id=\"4\" TypeId=\"2\" Group=\"4\" /><LayoutPos Id=\"5\" TypeId=\"2\" Group=\"5\" /><LayoutPos Id=\"6\" TypeId=\"2\" Group=\"6\" />" +
+            "<LayoutPos Id=\"7\" TypeId=\"2\" Group=\"7\" /><LayoutPos Id=\"8\" TypeId=\"3\" Group=\"1\" />" +
+            "</LayoutPositions></SingleLayoutLight></UserLayoutType>";
+
+        public TransformContentReportTests()
+        {
+            Directory.CreateDirectory(folder);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(folder, true);
+        }
+
+        private static double FourPL(double x) => 0.1 + (2.0 - 0.1) / (1 + Math.Pow(x / 50.0, -1.2));
+
+        [Fact]
+        public void TheStoredReportHoldsTheStepsCoefficientsTableAndChart()
+        {
+            var standards = new CurveFitData(Concentrations.Select(x => new CurveFitData.CurveFitDataPoint(x, FourPL(x))));
+            var fit = CurveFitFactory.Create("4PL", "", standards);
+            Assert.True(fit.Fit().Success);
+
+            var report = RunPlugIn(Assay(includeChart: true));
+
+            Assert.Equal("Standard curve", Element(report, "TC1Title").Value);
+            // The coefficients table: each coefficient's name and its fitted value.
+            var rows = Element(report, "TC1Coefficients").Elements(Ns + "Row").Select(r => r.Elements(Ns + "Col").Select(c => c.Value.Trim()).ToArray()).ToList();
+            Assert.Equal(new[] { "a", "b", "c", "d" }, rows.Select(r => r[0]));
+            foreach (var row in rows)
+                Assert.Equal(fit.FitParameters.First(p => p.Parameter == row[0]).Value, double.Parse(row[1], CultureInfo.InvariantCulture), 4);
+            Assert.Equal(50.0, double.Parse(rows[2][1], CultureInfo.InvariantCulture), 3);
+            // The chart: the standards as read.
+            var points = Element(report, "TC1Curve").Descendants(Ns + "Series").Single(s => (string)s.Attribute("Name") == "Standard").Elements(Ns + "Point").ToList();
+            Assert.Equal(Concentrations, points.Select(p => (double)p.Attribute("X")));
+            Assert.Equal(Concentrations.Select(FourPL).ToArray(), points.Select(p => (double)p.Attribute("Y")).ToArray(), new Near());
+        }
+
+        // A content the item leaves out (Include false) has no element in the report; the others stand.
+        [Fact]
+        public void AContentTheItemExcludesIsLeftOutOfTheReport()
+        {
+            var report = RunPlugIn(Assay(includeChart: false));
+
+            Assert.NotNull(Element(report, "TC1Coefficients"));
+            Assert.Null(Element(report, "TC1Curve"));
+        }
+
+        private static readonly XNamespace Ns = "http://www.normerex.com/ReportSchema";
+
+        private static XElement Element(XDocument report, string id) => report.Descendants().SingleOrDefault(e => (string)e.Attribute("Id") == id);
+
+        /// <summary>
+        /// The plug-in loaded and run through the proxy, as the Analysis program does (see ReportGeneratorItemsTests).
+        /// </summary>
+        private XDocument RunPlugIn(string assayXml)
+        {
+            var reportPath = Path.Combine(folder, "run1.report.xml");
+            var container = new DependencyContainer();
+            container.RegisterInstance(Fake<INormeRexDesktopLocations>(("get_PluginsFolder", _ => folder)));
+            container.RegisterInstance<IPlugInFactory>(new NormeRex.Factory.PlugInFactory());
+            container.RegisterInstance<IContentSaver>(new FileContentSaver());
+            container.RegisterInstance(Fake<IRootMacroSource>());
+            container.RegisterInstance<IScriptFolderData>(new ScriptFolderData(folder, folder, folder, Path.Combine(folder, "scripts.log")));
+            container.RegisterInstance(Fake<IAssayData>());
+            container.RegisterInstance(Fake<ICurveLibrary>());
+            container.RegisterInstance(Fake<ILog>(("Error", args => { errors.Add(string.Join(" ", args)); return null; })));
+            container.RegisterInstance(Fake<IAnalysisSaamService>(("ShowSaam", args => { errors.Add("Notice: " + args[0]?.GetType().GetProperty("Message")?.GetValue(args[0])); return null; })));
+
+            var proxyType = typeof(MatrixTransform).Assembly.GetType("ImportWizard.AnalysisPlugInProxy", true);
+            var proxy = Activator.CreateInstance(proxyType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { container }, CultureInfo.InvariantCulture);
+            Invoke(proxy, "InitializePlugIn", typeof(MatrixTransform).Assembly.Location, typeof(MatrixTransform).FullName);
+            Invoke(proxy, "ConfigureAssay", assayXml, RunDetailsFile(), new Dictionary<string, string>());
+            Assert.True((bool)Invoke(proxy, "BuildReport", reportPath));
+            Assert.True(errors.Count == 0, string.Join("\n", errors));
+            return XDocument.Load(reportPath);
+        }
+
+        /// <summary>
+        /// One endpoint reading, a 4PL standard curve fit of it (its chart and coefficients table), and a transform contents
+        /// report item asking for the table and, if told, the chart.
+        /// </summary>
+        private static string Assay(bool includeChart)
+        {
+            var assay = new assay
+            {
+                Layouts = new assayLayouts { Width = 4, Height = 2 },
+                Measurements = new[] { new Matrix { Id = "Raw", Name = "Reading", Type = MatrixType.Endpoint } },
+                sections = new assaySection[0],
+            };
+            var settings = ModelSerializer.DeserializeString<TransformSettings>("<TransformSettings Types=\"3\" />");
+            settings.Item = new StandardCurveFitSettings
+            {
+                StandardType = 2,
+                Concentrations = string.Join(",", Concentrations),
+                FitMethod = FitMethod.Item4PL,
+                FitToStandard = MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFitFitToStandard.Points,
+                CalculateFrom = CurveFitCalculateFrom.Replicates,
+            };
+            var contents = new TransformContentReport
+            {
+                Id = "TC1",
+                Title = "Standard curve",
+                Content = new[]
+                {
+                    new TransformContentReportContent { ItemId = "Coefficients", Include = true },
+                    new TransformContentReportContent { ItemId = "Curve", Include = includeChart },
+                },
+            };
+            assay.SetMTAConfiguration(new MatrixTransformAnalysis
+            {
+                Raw = new[] { new RawMatrix { Id = "Raw1", Type = RawMatrixType.Endpoint } },
+                Transforms = new MatrixTransformAnalysisTransforms
+                {
+                    Transform = new[]
+                    {
+                        new Transform
+                        {
+                            ClassName = ClassName.StandardCurveFit,
+                            Matrices = new TransformMatrices { Input = new[] { new InputMatrix { Id = "Raw1" } }, Output = new[] { new OutputMatrix { Id = "Conc" } } },
+                            Settings = settings,
+                            ReportContent = new NormeRex.Data.Xml.TransformReportContent
+                            {
+                                Item = new[]
+                                {
+                                    new TransformContentItem { Id = "Curve", Name = "Chart", Type = TransformContentItemType.Chart },
+                                    new TransformContentItem { Id = "Coefficients", Name = "CoefficientsTable", Type = TransformContentItemType.Table },
+                                },
+                            },
+                        },
+                    },
+                },
+                Report = new MatrixTransformAnalysisReport { FontName = "Arial", FontSize = 9, Items = new ReportItemBase[] { contents } },
+            });
+            return assay.SerializeToString();
+        }
+
+        /// <summary> The run details written as the analysis writes them for the plug-in (a *.assayRunDetails.xml file). </summary>
+        private string RunDetailsFile()
+        {
+            var readings = Concentrations.Select(FourPL).Concat(new[] { FourPL(20) }).Select(v => v.ToString("R", CultureInfo.InvariantCulture)).ToArray();
+            var run = new AssayRunDetails
+            {
+                Assay = new AssayRunDetailsAssay
+                {
+                    UserData = new AssayRunDetailsAssayUserData
+                    {
+                        Layout = new AssayRunDetailsAssayUserDataLayout { UserLayout = ModelSerializer.DeserializeString<UserLayoutType>(Layout) },
+                        RawData = new AssayRunDetailsAssayUserDataRawData
+                        {
+                            Contents = new AssayRunDetailsAssayUserDataRawDataContents
+                            {
+                                Value = "Plate 1\nReading\n" + string.Join(" ", readings.Take(4)) + "\n" + string.Join(" ", readings.Skip(4)) + "\n",
+                            },
+                        },
+                    },
+                },
+            };
+            var path = Path.Combine(folder, "run1.assayRunDetails.xml");
+            ModelSerializer.SerializeToFile(run, path);
+            return path;
+        }
+
+        private sealed class Near : IEqualityComparer<double>
+        {
+            public bool Equals(double x, double y) => Math.Abs(x - y) <= 1e-6 * Math.Max(1.0, Math.Abs(x));
+
+            public int GetHashCode(double obj) => 0;
+        }
+
+        private static object Invoke(object target, string method, params object[] args)
+        {
+            try
+            {
+                return target.GetType().GetMethod(method).Invoke(target, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                throw e.InnerException;
+            }
+        }
+    }
+}
