@@ -132,7 +132,8 @@ namespace NormeRex.Tests
         }
 
         // The transform section describes each transform in its list by 099's description builder: the transform's class
-        // gives the text; a transform without settings has none.
+        // gives the text, its settings fill it ("not specified" for the P0 and P100 they lack); a transform without
+        // settings has none.
         [Fact]
         public void TheTransformSectionDescribesATransformByItsClass()
         {
@@ -140,7 +141,7 @@ namespace NormeRex.Tests
             var context = new DescriptionContext(new Dictionary<int, string> { { 3, "Sample" } }, new string[0]);
             var transform = new Transform { ClassName = ClassName.Percentage, Settings = new TransformSettings { Item = new TransformSettingsPercentage() } };
 
-            Assert.Equal("Converts each value to a percentage relative to the P0 and P100 values.", builder.GetDescription(context, transform));
+            Assert.Equal("Converts each value to a percentage relative to P0 = (not specified P0) and P100 = (not specified P100).", builder.GetDescription(context, transform));
             Assert.Null(builder.GetDescription(context, new Transform { ClassName = ClassName.Percentage }));
             Assert.Throws<ArgumentNullException>(() => builder.GetDescription(null, transform));
         }

@@ -184,7 +184,7 @@ this.RaisePropertyChanged("N2Specified");
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class TransformSettingsXYBlankCorrection : XYRangedBase {
+    public class TransformSettingsXYBlankCorrection : XYRangedBase, NormeRex.Data.MatrixTransform.IBlankCorrectionTransformSettings {
         
         private byte blankTypeField;
         
@@ -235,7 +235,7 @@ this.RaisePropertyChanged("BlankGroup");
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class TransformSettingsXYDualExpression : XYRangedBase {
+    public class TransformSettingsXYDualExpression : XYRangedBase, NormeRex.Data.MatrixTransform.IXYExpressionTransformSettings {
         
         private string expressionField;
         
@@ -277,7 +277,7 @@ this.RaisePropertyChanged("ChartIncludeInput");
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class TransformSettingsXYExpression : XYRangedBase {
+    public class TransformSettingsXYExpression : XYRangedBase, NormeRex.Data.MatrixTransform.IXYExpressionTransformSettings {
         
         private string expressionField;
         
@@ -470,7 +470,7 @@ this.RaisePropertyChanged("Threshold");
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class MatrixTransformAnalysisTransformsTransformSettingsXYOutlierRemovalForHorizontal : XYRangedBase {
+    public class MatrixTransformAnalysisTransformsTransformSettingsXYOutlierRemovalForHorizontal : XYRangedBase, NormeRex.Data.MatrixTransform.IReplicateOutlierRemovalTransformSettings {
         
         private int outliersToRemoveField;
         
@@ -748,7 +748,7 @@ this.RaisePropertyChanged("XForExtrapolation");
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class MatrixTransformAnalysisTransformsTransformSettingsXYReductionPeak : XYRangedBase {
+    public class MatrixTransformAnalysisTransformsTransformSettingsXYReductionPeak : XYRangedBase, NormeRex.Data.MatrixTransform.IReductionPeakTransformSettings {
         
         private MatrixTransformAnalysisTransformsTransformSettingsXYReductionPeakResult resultField;
         
@@ -813,7 +813,7 @@ this.RaisePropertyChanged("PeakSpecified");
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class TransformSettingsXYReductionPeakFit : XYRangedBase {
+    public class TransformSettingsXYReductionPeakFit : XYRangedBase, NormeRex.Data.MatrixTransform.IReductionPeakTransformSettings {
         
         private string interpolationIncrementField;
         
@@ -931,6 +931,13 @@ this.RaisePropertyChanged("Peak");
 this.RaisePropertyChanged("PeakSpecified");
             }
         }
+        
+        /// <remarks>The peak kind, read as a reduction peak (Max or Min).</remarks>
+        ReductionPeaks NormeRex.Data.MatrixTransform.IReductionPeakTransformSettings.Peak {
+            get {
+                return (ReductionPeaks)this.Peak;
+            }
+        }
     }
     
     /// <remarks/>
@@ -948,7 +955,7 @@ this.RaisePropertyChanged("PeakSpecified");
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis", AnonymousType=true)]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    public class MatrixTransformAnalysisTransformsTransformSettingsXYReductionXAtY : XYRangedBase {
+    public class MatrixTransformAnalysisTransformsTransformSettingsXYReductionXAtY : XYRangedBase, NormeRex.Data.MatrixTransform.IXYReductionAtBasedTransformSettings {
         
         private string cursorField;
         

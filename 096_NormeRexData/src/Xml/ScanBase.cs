@@ -42,7 +42,7 @@ namespace NormeRex.Data.Xml {
     public partial class TransformSettingsScanReductionMedian : ScanBase { }
     public partial class TransformSettingsScanReductionStandardDeviation : ScanBase { }
 
-    public partial class TransformSettingsScanReductionPeak : ScanBase {
+    public partial class TransformSettingsScanReductionPeak : ScanBase, NormeRex.Data.MatrixTransform.IReductionPeakTransformSettings {
 
         /// <summary> The maximum or the minimum of Z. </summary>
         [System.Xml.Serialization.XmlAttributeAttribute()]
@@ -61,7 +61,7 @@ namespace NormeRex.Data.Xml {
         public bool ResultSpecified { get; set; }
     }
 
-    public partial class TransformSettingsScanBlankCorrection : ScanBase {
+    public partial class TransformSettingsScanBlankCorrection : ScanBase, NormeRex.Data.MatrixTransform.IBlankCorrectionTransformSettings {
 
         /// <summary> The sample type of the blanks. </summary>
         [System.Xml.Serialization.XmlAttributeAttribute()]

@@ -8,7 +8,7 @@ namespace NormeRex.Data.Xml {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
-    public class TransformSettingsAutoFlag {
+    public class TransformSettingsAutoFlag : NormeRex.Data.MatrixTransform.IExpressionTransformSettings {
         
         public TransformSettingsAutoFlag() {
         }

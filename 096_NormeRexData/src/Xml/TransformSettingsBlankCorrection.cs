@@ -8,7 +8,7 @@ namespace NormeRex.Data.Xml
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
-    public partial class TransformSettingsBlankCorrection : object, System.ComponentModel.INotifyPropertyChanged {
+    public partial class TransformSettingsBlankCorrection : object, System.ComponentModel.INotifyPropertyChanged, NormeRex.Data.MatrixTransform.IBlankCorrectionTransformSettings {
         
         private MatrixTransformAnalysisTransformsTransformSettingsBlankCorrectionPosition[] mappingField;
         

@@ -8,7 +8,7 @@ namespace NormeRex.Data.Xml
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
-    public partial class TransformSettingsExpressionBySampleReplicates : object, System.ComponentModel.INotifyPropertyChanged {
+    public partial class TransformSettingsExpressionBySampleReplicates : object, System.ComponentModel.INotifyPropertyChanged, NormeRex.Data.MatrixTransform.IExpressionTransformSettings {
         
         private string valueField;
 

@@ -15,7 +15,7 @@
         [System.Diagnostics.DebuggerStepThroughAttribute()]
         [System.ComponentModel.DesignerCategoryAttribute("code")]
         [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]
-        public partial class TransformSettingsMatrixExpression {
+        public partial class TransformSettingsMatrixExpression : NormeRex.Data.MatrixTransform.IExpressionTransformSettings {
             
             private string expressionField;
             
@@ -79,6 +79,13 @@
                 }
                 set {
                     this.hasErrorValueFieldSpecified = value;
+                }
+            }
+            
+            /// <remarks>The expression, read as the value of an expression transform's settings.</remarks>
+            string NormeRex.Data.MatrixTransform.IExpressionTransformSettings.Value {
+                get {
+                    return this.Expression;
                 }
             }
         }

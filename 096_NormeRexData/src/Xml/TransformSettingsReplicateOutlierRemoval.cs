@@ -8,7 +8,7 @@ namespace NormeRex.Data.Xml {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
-    public class TransformSettingsReplicateOutlierRemoval {
+    public class TransformSettingsReplicateOutlierRemoval : NormeRex.Data.MatrixTransform.IReplicateOutlierRemovalTransformSettings {
         
         public TransformSettingsReplicateOutlierRemoval() {
         }

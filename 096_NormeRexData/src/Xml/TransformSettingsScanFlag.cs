@@ -8,7 +8,7 @@ namespace NormeRex.Data.Xml {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
-    public class TransformSettingsScanFlag {
+    public class TransformSettingsScanFlag : NormeRex.Data.MatrixTransform.IExpressionTransformSettings {
         
         public TransformSettingsScanFlag() {
         }

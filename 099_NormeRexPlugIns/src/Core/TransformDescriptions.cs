@@ -36,9 +36,6 @@ namespace Core
 			};
 		}
 
-#if TRANSFORM_DESCRIPTIONS_OF_ANOTHER_MODEL_VERSION
-		// The describers read settings of another model version (its settings interfaces, FitMethod, AreaUnderCurveMethod,
-		// ReductionPeaks, MultiplexSettingsOperation and DoseResponseCurvesMatrixOutput values); nothing calls them here.
 		public static ItemDescription<T> DescribeFactor<T>(this ItemDescription<T> d) where T : TransformSettingsFactor
 		{
 			ItemSelector<T> grp = item => item.Value;
@@ -130,9 +127,9 @@ namespace Core
 			if (!multiplex.FactorSpecified)
 				return "concentrations specified by analyte";
 			// An unspecified operation counts as multiplication and shows "x". Only a specified
-			// operation other than Multiplication shows "÷". For example, factor 10 with division
+			// operation other than Multiply shows "÷". For example, factor 10 with division
 			// reads "with factor ÷ 10".
-			var operationString = multiplex.OperationSpecified && multiplex.Operation != MultiplexSettingsOperation.Multiplication ? "÷" : "x";
+			var operationString = multiplex.OperationSpecified && multiplex.Operation != PlexesOperation.Multiply ? "÷" : "x";
 			return string.Format("concentrations specified by analyte with factor {0} {1}", operationString, multiplex.Factor);
 		}
 
@@ -148,7 +145,7 @@ namespace Core
 			// The method's display name is used only for this fit method. For every other fit
 			// method an empty string is returned, so the caller's fallback description is used
 			// instead.
-			if (m.FitMethod != FitMethod.MarquardtanddraperwithReplicatecorrection)
+			if (m.FitMethod != FitMethod.Custom)
 				return string.Empty;
 			return m.Method?.DisplayName;
 		}
@@ -208,25 +205,25 @@ namespace Core
 
 		static string GetPeakDescription<T>(ItemDescription<T> d) where T : IReductionPeakTransformSettings
 		{
-			// An unspecified peak counts as ReductionPeaks.First.
-			return TransformInformationHelper.GetPeakDescription(d.Item.Peak.GetWithDefault(d.Item.PeakSpecified, ReductionPeaks.First));
+			// An unspecified peak counts as ReductionPeaks.Max.
+			return TransformInformationHelper.GetPeakDescription(d.Item.Peak.GetWithDefault(d.Item.PeakSpecified, ReductionPeaks.Max));
 		}
 
-		public static ItemDescription<T> DescribeAreaUnderCurve<T>(this ItemDescription<T> d) where T : TransformSettingsXYReductionAreaUnderCurve
+		public static ItemDescription<T> DescribeAreaUnderCurve<T>(this ItemDescription<T> d) where T : MatrixTransformAnalysisTransformsTransformSettingsXYReductionAreaUnderCurve
 		{
 			ItemSelector<ItemDescription<T>> method = GetMethodString<T>;
 			return ReplaceText(d, method, "{Method}");
 		}
 
-		static string GetMethodString<T>(ItemDescription<T> d) where T : TransformSettingsXYReductionAreaUnderCurve
+		static string GetMethodString<T>(ItemDescription<T> d) where T : MatrixTransformAnalysisTransformsTransformSettingsXYReductionAreaUnderCurve
 		{
-			// An unspecified method counts as Trapezoids. An enum value outside the two handled
+			// An unspecified method counts as Trapezia. An enum value outside the two handled
 			// cases reads "undefined".
-			switch (d.Item.MethodSpecified ? d.Item.Method : AreaUnderCurveMethod.Trapezoids)
+			switch (d.Item.MethodSpecified ? d.Item.Method : AreaUnderCurveMethod.Trapezia)
 			{
-				case AreaUnderCurveMethod.Trapezoids:
+				case AreaUnderCurveMethod.Trapezia:
 					return "trapezia";
-				case AreaUnderCurveMethod.Summation:
+				case AreaUnderCurveMethod.Sum:
 					return "summation";
 				default:
 					return "undefined";
@@ -234,14 +231,14 @@ namespace Core
 		}
 
 		public static ItemDescription<T> DescribeMaximumSlope<T>(this ItemDescription<T> d)
-			where T : TransformSettingsXYReductionMaximumSlope
+			where T : MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlope
 		{
 			ItemSelector<T> pointCount = GetRegressionPointCount<T>;
 			return ReplaceText(d, pointCount, "{Num Regression Points}");
 		}
 
 		static string GetRegressionPointCount<T>(T item)
-			where T : TransformSettingsXYReductionMaximumSlope
+			where T : MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlope
 		{
 			// An unspecified point count counts as 2.
 			var count = item.NumRegressionPoints.GetWithDefault(item.NumRegressionPointsSpecified, 2);
@@ -287,7 +284,7 @@ namespace Core
 			return d.AddFitMethod(d.Item.FitMethod);
 		}
 
-		public static ItemDescription<T> DescribeXYReductionFitParameter<T>(this ItemDescription<T> d) where T : TransformSettingsXYReductionFitParameter
+		public static ItemDescription<T> DescribeXYReductionFitParameter<T>(this ItemDescription<T> d) where T : MatrixTransformAnalysisTransformsTransformSettingsXYReductionFitParameter
 		{
 			ItemSelector<T> grp = item => item.Parameter;
 			var dParameter = WithFallback(grp, GetNotSpecifiedText("{Parameter}"));
@@ -300,7 +297,7 @@ namespace Core
 			var dResponse = WithFallback(grp, GetNotSpecifiedText("{Titer to Calculate}"));
 			d.AddSampleTypes(d.Item.Type, "{DoseResponseCurvesTypes}");
 			ItemSelector<T> output = GetOutputFactorDescription<T>;
-			// The {Output} text for All contains the "{Titer to Calculate}" placeholder. So
+			// The {Output} text for ComputedDoses contains the "{Titer to Calculate}" placeholder. So
 			// {Output} must be replaced before {Titer to Calculate}, or that inner placeholder
 			// stays in the text.
 			return ReplaceText(ReplaceText(d.AddFitMethod(d.Item.FitMethod, d.Item.Method), output, "{Output}"), dResponse, "{Titer to Calculate}");
@@ -308,8 +305,8 @@ namespace Core
 
 		static string GetOutputFactorDescription<T>(T item) where T : DoseResponseCurvesSettings
 		{
-			// Every MatrixOutput except All gives the doses note.
-			if (item.MatrixOutput != DoseResponseCurvesMatrixOutput.All)
+			// Every MatrixOutput except ComputedDoses gives the doses note.
+			if (item.MatrixOutput != DoseResponseCurvesMatrixOutput.ComputedDoses)
 				return "(the matrix output contains the specified doses)";
 			return "and calculates the dose that has a response of {Titer to Calculate} from the curve";
 		}
@@ -349,7 +346,7 @@ namespace Core
 			return d.Item.Expression.Where(x => x.Type != 0 && d.Context.SampleTypesInfo.ContainsKey(x.Type));
 		}
 
-		public static ItemDescription<T> DescribeExpressionBySampleGroup<T>(this ItemDescription<T> d) where T : TransformSettingsExpressionBySampleGroup
+		public static ItemDescription<T> DescribeExpressionBySampleGroup<T>(this ItemDescription<T> d) where T : MatrixTransformAnalysisTransformsTransformSettingsExpressionBySampleGroup
 		{
 			ItemSelector<ItemDescription<T>> groupExpressions = GetGroupExpressions<T>;
 			var dExpressions = WithFallback(groupExpressions, "\"x\" for all samples");
@@ -363,7 +360,7 @@ namespace Core
 			return ReplaceText(d, dClusterCount, "{ClusterCount}");
 		}
 
-		static string GetGroupExpressions<T>(ItemDescription<T> d) where T : TransformSettingsExpressionBySampleGroup
+		static string GetGroupExpressions<T>(ItemDescription<T> d) where T : MatrixTransformAnalysisTransformsTransformSettingsExpressionBySampleGroup
 		{
 			if (d.Item.Expression?.Any() != true)
 				return string.Empty;
@@ -379,8 +376,6 @@ namespace Core
 				.ToDictionary(x => x.Item1, x => x.Item2);
 			return CollectionGroupingHelper.GroupValuesAndBuildDescription(dict, "x", d.Context.SampleNames.ToList(), "sample groups");
 		}
-
-#endif
 
 		public static DescriptionBase AddSampleTypes(this DescriptionBase d)
 		{

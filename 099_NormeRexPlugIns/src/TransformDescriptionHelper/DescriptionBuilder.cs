@@ -64,84 +64,81 @@ namespace NormeRex.PlugIns.TransformDescriptionHelper
 
 		/// <summary>
 		/// Several step types share one handler when their settings implement a common interface;
-		/// for example, the five blank-correction-by-statistic types all use DescribeExpression. A
-		/// duplicate ClassName key in this initializer throws ArgumentException when the builder is
-		/// constructed.
+		/// for example, the five expression types (matrix, dual matrix, by sample replicates, auto
+		/// flag and scan flag) all use DescribeExpression. A duplicate ClassName key in this
+		/// initializer throws ArgumentException when the builder is constructed.
 		/// </summary>
 		private Dictionary<ClassName, DescriptionHandler> _GetReplacers()
 		{
 			return new Dictionary<ClassName, DescriptionHandler>
 			       {
-#if TRANSFORM_DESCRIPTIONS_OF_ANOTHER_MODEL_VERSION
-			       // Another version's ClassName names and settings: every transform takes the generic description below.
-			       { ClassName.MatrixTransform_TransformSettingsFactors,
+			       { ClassName.Factor,
 			         _ => TransformDescriptions.DescribeFactor( _GetAttribute<TransformSettingsFactor>( _ ) ) },
-			       { ClassName.MatrixTransform_TransformSettingsDilutionFactors,
+			       { ClassName.DilutionFactors,
 			         _ => TransformDescriptions.DescribeDilutionFactors( _GetAttribute<TransformSettingsDilutionFactors>( _ ) ) },
-			       { ClassName.MatrixTransform_StandardCurveFitSettings,
+			       { ClassName.StandardCurveFit,
 			         _ => TransformDescriptions.DescribeStandardCurveFit( _GetAttribute<StandardCurveFitSettings>( _ ) ) },
-			       { ClassName.MatrixTransform_TransformSettingsStandardCurveFitFromLibrary,
+			       { ClassName.StandardCurveFitFromLibrary,
 			         _ => TransformDescriptions.DescribeStandardCurveFromLibrary( _GetAttribute<TransformSettingsStandardCurveFitFromLibrary>( _ ), CurveLibrary ) },
-			       { ClassName.MatrixTransform_GeneralCurveFitSettings,
+			       { ClassName.GeneralCurveFit,
 			         _ => TransformDescriptions.DescribeGeneralCurveFit( _GetAttribute<GeneralCurveFitSettings>( _ ) ) },
-			       { ClassName.MatrixTransform_TransformSettingsXYReductionAreaUnderCurve,
-			         _ => TransformDescriptions.DescribeAreaUnderCurve( _GetAttribute<TransformSettingsXYReductionAreaUnderCurve>( _ ) ) },
-			       { ClassName.MatrixTransform_TransformSettingsXYReductionMaximumSlope,
-			         _ => TransformDescriptions.DescribeMaximumSlope( _GetAttribute<TransformSettingsXYReductionMaximumSlope>( _ ) ) },
-			       { ClassName.MatrixTransform_TransformSettingsPercentage,
+			       { ClassName.XYReductionAreaUnderCurve,
+			         _ => TransformDescriptions.DescribeAreaUnderCurve( _GetAttribute<MatrixTransformAnalysisTransformsTransformSettingsXYReductionAreaUnderCurve>( _ ) ) },
+			       { ClassName.XYReductionMaximumSlope,
+			         _ => TransformDescriptions.DescribeMaximumSlope( _GetAttribute<MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlope>( _ ) ) },
+			       { ClassName.Percentage,
 			         _ => TransformDescriptions.DescribePercentage( _GetAttribute<TransformSettingsPercentage>( _ ) ) },
-			       { ClassName.MatrixTransform_TransformSettingsXYFit,
+			       { ClassName.XYFit,
 			         _ => TransformDescriptions.DescribeXYFit( _GetAttribute<TransformSettingsXYFit>( _ ) ) },
-			       { ClassName.MatrixTransform_TransformSettingsXYReductionFitParameter,
-			         _ => TransformDescriptions.DescribeXYReductionFitParameter( _GetAttribute<TransformSettingsXYReductionFitParameter>( _ ) ) },
-			       { ClassName.MatrixTransform_DoseResponseCurvesSettings,
+			       { ClassName.XYReductionFitParameter,
+			         _ => TransformDescriptions.DescribeXYReductionFitParameter( _GetAttribute<MatrixTransformAnalysisTransformsTransformSettingsXYReductionFitParameter>( _ ) ) },
+			       { ClassName.DoseResponseCurves,
 			         _ => TransformDescriptions.DescribeDoseResponseCurves( _GetAttribute<DoseResponseCurvesSettings>( _ ) ) },
-			       { ClassName.MatrixTransform_TransformSettingsExpressionBySampleType,
+			       { ClassName.ExpressionBySampleType,
 			         _ => TransformDescriptions.DescribeExpressionBySampleType( _GetAttribute<TransformSettingsExpressionBySampleType>( _ ) ) },
-			       { ClassName.MatrixTransform_TransformSettingsExpressionBySampleGroup,
-			         _ => TransformDescriptions.DescribeExpressionBySampleGroup( _GetAttribute<TransformSettingsExpressionBySampleGroup>( _ ) ) },
-			       { ClassName.MatrixTransform_TransformSettingsClusterAnalysis,
+			       { ClassName.ExpressionBySampleGroup,
+			         _ => TransformDescriptions.DescribeExpressionBySampleGroup( _GetAttribute<MatrixTransformAnalysisTransformsTransformSettingsExpressionBySampleGroup>( _ ) ) },
+			       { ClassName.ClusterAnalysis,
 			         _ => TransformDescriptions.DescribeClusterAnalysis( _GetAttribute<TransformSettingsClusterAnalysis>( _ ) ) },
-			       { ClassName.MatrixTransform_TransformSettingsExpressionReplicateScatterPlot,
+			       { ClassName.XYExpression,
 			         _ => TransformDescriptions.DescribeXYExpression( _GetAttribute<IXYExpressionTransformSettings>( _ ), "y" ) },
-			       { ClassName.MatrixTransform_TransformSettingsExpressionReplicateYMinusXScatterPlot,
+			       { ClassName.XYDualExpression,
 			         _ => TransformDescriptions.DescribeXYExpression( _GetAttribute<IXYExpressionTransformSettings>( _ ), "x - y" ) },
-			       { ClassName.MatrixTransform_TransformSettingsExpressionBlankCorrectionByMean,
+			       { ClassName.MatrixExpression,
 			         _ => TransformDescriptions.DescribeExpression( _GetAttribute<IExpressionTransformSettings>( _ ) ) },
-			       { ClassName.MatrixTransform_TransformSettingsExpressionBlankCorrectionByLowerQuartile,
+			       { ClassName.DualMatrixExpression,
 			         _ => TransformDescriptions.DescribeExpression( _GetAttribute<IExpressionTransformSettings>( _ ) ) },
-			       { ClassName.MatrixTransform_TransformSettingsExpressionBlankCorrectionByMedian,
+			       { ClassName.ExpressionBySampleReplicates,
 			         _ => TransformDescriptions.DescribeExpression( _GetAttribute<IExpressionTransformSettings>( _ ) ) },
-			       { ClassName.MatrixTransform_TransformSettingsExpressionBlankCorrectionByUpperQuartile,
+			       { ClassName.AutoFlag,
 			         _ => TransformDescriptions.DescribeExpression( _GetAttribute<IExpressionTransformSettings>( _ ) ) },
-			       { ClassName.MatrixTransform_TransformSettingsExpressionBlankCorrectionByMeanConfidenceInterval,
+			       { ClassName.ScanFlag,
 			         _ => TransformDescriptions.DescribeExpression( _GetAttribute<IExpressionTransformSettings>( _ ) ) },
-			       { ClassName.MatrixTransform_TransformSettingsBlankCorrection,
+			       { ClassName.BlankCorrection,
 			         _ => TransformDescriptions.DescribeBlankCorrection( _GetAttribute<IBlankCorrectionTransformSettings>( _ ) ) },
-			       { ClassName.MatrixTransform_TransformSettingsExpressionNormalization,
+			       { ClassName.XYBlankCorrection,
 			         _ => TransformDescriptions.DescribeBlankCorrection( _GetAttribute<IBlankCorrectionTransformSettings>( _ ) ) },
-			       { ClassName.MatrixTransform_TransformSettingsExpressionNormalizationByMeanOfGroup,
+			       { ClassName.ScanBlankCorrection,
 			         _ => TransformDescriptions.DescribeBlankCorrection( _GetAttribute<IBlankCorrectionTransformSettings>( _ ) ) },
 
-			       { ClassName.MatrixTransform_TransformSettingsExpressionNormalizationReductionExpressionByMeanOfGroup,
+			       { ClassName.XYReductionPeak,
 			         _ => TransformDescriptions.WrapReductionPeak( _GetAttribute<IReductionPeakTransformSettings>( _ ) ) },
-			       { ClassName.MatrixTransform_TransformSettingsExpressionNormalizationByNormalizationSampleAndGroup,
+			       { ClassName.ScanReductionPeak,
 			         _ => TransformDescriptions.WrapReductionPeak( _GetAttribute<IReductionPeakTransformSettings>( _ ) ) },
 
-			       { ClassName.MatrixTransform_TransformSettingsXYReductionPeakFit,
+			       { ClassName.XYReductionPeakFit,
 			         _ => TransformDescriptions.DescribeXYReductionPeakFit( _GetAttribute<TransformSettingsXYReductionPeakFit>( _ ) ) },
-			       { ClassName.MatrixTransform_TransformSettingsXYReductionMaximum,
+			       { ClassName.XYReductionYAtX,
 			         _ => TransformDescriptions.DescribeCursor( _GetAttribute<IXYReductionAtBasedTransformSettings>( _ ) ) },
-			       { ClassName.MatrixTransform_TransformSettingsXYReductionMinimumTransformSettings,
+			       { ClassName.XYReductionXAtY,
 			         _ => TransformDescriptions.DescribeCursor( _GetAttribute<IXYReductionAtBasedTransformSettings>( _ ) ) },
-			       { ClassName.MatrixTransform_TransformSettingsXYReductionValueAt,
+			       { ClassName.XYReductionXBetweenY,
 			         _ => TransformDescriptions.DescribeCursor( _GetAttribute<IXYReductionAtBasedTransformSettings>( _ ) ) },
 
-			       { ClassName.MatrixTransform_TransformSettingsStandardDeviaionOutlierRemoval,
+			       { ClassName.ReplicateOutlierRemoval,
 			         _ => TransformDescriptions.DescribeReplicateOutlierRemoval( _GetAttribute<IReplicateOutlierRemovalTransformSettings>( _ ) ) },
-			       { ClassName.MatrixTransform_TransformSettingsOutlierRemovalByReplicateCorrelation,
+			       { ClassName.XYOutlierRemovalForHorizontal,
 			         _ => TransformDescriptions.DescribeReplicateOutlierRemoval( _GetAttribute<IReplicateOutlierRemovalTransformSettings>( _ ) ) }
-#endif
 			       };
 		}
 
