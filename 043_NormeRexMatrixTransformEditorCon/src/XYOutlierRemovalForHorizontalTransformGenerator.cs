@@ -20,7 +20,7 @@ namespace NormeRex.MatrixTransform.EditorControl
 
       protected override object? CreateTransformSettingsItem()
       {
-         return new TransformSettingsXYOutlierRemovalForHorizontal() 
+         return new MatrixTransformAnalysisTransformsTransformSettingsXYOutlierRemovalForHorizontal() 
          {
             OutliersToRemove = 1,
             OutliersToRemoveSpecified = true,

@@ -20,9 +20,9 @@ namespace NormeRex.MatrixTransform.EditorControl
 
       protected override object? CreateTransformSettingsItem()
       {
-         return new TransformSettingsXYReductionFitParameter()
+         return new MatrixTransformAnalysisTransformsTransformSettingsXYReductionFitParameter()
          {
-            Parameter = CurveParameter.R2
+            Parameter = "R2"
          };
       }
    }

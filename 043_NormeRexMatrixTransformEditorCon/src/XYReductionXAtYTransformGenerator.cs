@@ -21,7 +21,7 @@ namespace NormeRex.MatrixTransform.EditorControl
 
       protected override object? CreateTransformSettingsItem()
       {
-         return new TransformSettingsXYReductionXAtY() { Cursor = "1"  };
+         return new MatrixTransformAnalysisTransformsTransformSettingsXYReductionXAtY() { Cursor = "1"  };
       }
    }
 }

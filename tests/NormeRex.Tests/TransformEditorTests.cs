@@ -167,6 +167,20 @@ namespace NormeRex.Tests
             Assert.All(model.Matrices.Skip(1), m => Assert.Equal(MatrixTransformAnalysisMatrixReportContentsSampleTableReplicates.Average, m.ReportContents.SampleTableReplicates));
         }
 
+        // The transform section describes a step the editor makes by 099's description builder, from the settings the
+        // step's generator gives it: the X at Y reduction's cursor, the fit parameter reduction's parameter.
+        [Fact]
+        public void AnEditorMadeStepIsDescribedFromItsSettings()
+        {
+            var factory = Factory(2, 3, 5);
+            var builder = new NormeRex.PlugIns.TransformDescriptionHelper.DescriptionBuilder(null);
+            var context = new NormeRex.PlugIns.TransformDescriptionHelper.DescriptionContext(new Dictionary<int, string> { { 3, "Sample" } }, new string[0]);
+
+            Assert.Equal("The X at which the points of each position cross the cursor Y = 1, interpolated between them.",
+                builder.GetDescription(context, (Transform)Call(factory, "Create", ClassName.XYReductionXAtY)));
+            Assert.StartsWith("The parameter R2 of ", builder.GetDescription(context, (Transform)Call(factory, "Create", ClassName.XYReductionFitParameter)));
+        }
+
         [Fact]
         public void ATransformWithoutASuitableInputMatrixIsRefused()
         {
