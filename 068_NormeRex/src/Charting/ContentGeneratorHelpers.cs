@@ -4,7 +4,8 @@ namespace Charting
 {
     /// <summary>
     /// The small helpers the transform content generators call: an element's ID prefixed with its source's ID, a report
-    /// element taken as a chart (null when it is not one) and the plain comparison of a setting's property name.
+    /// element taken as a chart (null when it is not one), the plain comparison of a setting's property name and a sample
+    /// table's report content taken as a curve data table (null when it is not one).
     /// </summary>
     internal sealed class StringConcatenator2
     {
@@ -19,5 +20,10 @@ namespace Charting
     internal sealed class StringEquality
     {
         internal static bool TextEquals(string first, string second) => first == second;
+    }
+
+    internal sealed class ReportContentHelper
+    {
+        internal static CurveDataReportContent ToCurveDataReportContent(NormeRex.PlugIns.IReportContent content) => content as CurveDataReportContent;
     }
 }

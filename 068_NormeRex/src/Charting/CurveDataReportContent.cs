@@ -11,7 +11,7 @@ namespace Charting
 	/// <summary>
 	/// Report content describing the curve data of a concentration or dose transform.
 	/// </summary>
-	internal class CurveDataReportContent : IReportContent
+	internal class CurveDataReportContent : SampleTableReportContent, IReportContent
 	{
 		private const string InputsLabel = "Inputs";
 		private const string InputsMarker = "*";
@@ -32,6 +32,7 @@ namespace Charting
 
 		private CurveDataReportContent(IProcessorData host, IEnumerable<ISampleReference> sampleReferences,
 			Transform transform, int zContainerIndex)
+			: base(transform.Matrices.Output[0].Id)
 		{
 			_sampleReferences = sampleReferences.ToArray();
 			_transform = transform;

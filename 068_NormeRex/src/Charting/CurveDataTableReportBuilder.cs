@@ -45,7 +45,7 @@ internal class CurveDataTableReportBuilder
         // again.
         this.rawMatrixMatrixIdLazy = new Lazy<string>(() =>
         {
-            var rawMatrix = this.GeneratorContext.GetMatrices().FirstOrDefault(m => m.Type == MatrixType.Transform && m.IsRaw);
+            var rawMatrix = this.GeneratorContext.GetMatrices().FirstOrDefault(m => m.Type == MatrixType.Endpoint && m.IsRaw);
             if (rawMatrix is not null)
             {
                 return rawMatrix.Id;
@@ -97,7 +97,7 @@ internal class CurveDataTableReportBuilder
         var reportItem = new SampleTableData
         {
             Id = this.curveDataTable.ID,
-            RepOrientation = RepOrientation.Landscape,
+            RepOrientation = RepOrientation.Horizontal,
             Notes = this.curveDataTable.GetInputNotes().ToArray(),
         };
 
@@ -230,7 +230,7 @@ internal class CurveDataTableReportBuilder
         return new PositionColumn
         {
             Name = GetProperty("SampleNumbersText"),
-            Type = PositionColumnType.SampleNumber,
+            Type = PositionColumnType.Column,
         };
     }
 
@@ -280,7 +280,7 @@ internal class CurveDataTableReportBuilder
     {
         return new PositionColumn
         {
-            Type = PositionColumnType.Standard,
+            Type = PositionColumnType.Reference,
         };
     }
 

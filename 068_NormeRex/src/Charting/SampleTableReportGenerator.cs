@@ -65,7 +65,7 @@ namespace Charting
             string tableName = tableIndex > -1 ? string.Format("Table{0}", tableIndex) : "";
             // The new id joins the result name, the table's existing id and the position suffix,
             // which may be empty.
-            resultTable.Id = ThreeStringConcatenator.ConcatThreeStrings(resultName, resultTable.Id, tableName);
+            resultTable.Id = CurveFitSupport.ThreeStringConcatenator.Concat(resultName, resultTable.Id, tableName);
         }
 
         private SampleTableData CreateSampleTable(NormeRex.Analysis.SampleTable.ColumnBuilderContext context, TransformContentReportContent reportContent, CurveDataReportContent table)

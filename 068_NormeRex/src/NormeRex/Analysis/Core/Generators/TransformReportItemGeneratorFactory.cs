@@ -71,7 +71,6 @@ namespace NormeRex.Analysis.Core.Generators
         {
             var reportContent = linkedReportContent.ReportContent;
 
-#if GENERATORS_OF_ANOTHER_MODEL_VERSION
             // A sample transform id takes precedence over the content's type, so such content
             // always gets a SampleTableReportGenerator even if it is also, for example,
             // SampleContent.
@@ -79,7 +78,6 @@ namespace NormeRex.Analysis.Core.Generators
                 return new SampleTableReportGenerator(AnalysisSessionData, GeneratorContext, logger,
                     linkedReportContent.ReportSettings, zContainerNum);
             else
-#endif
             if (reportContent is SampleContent sampleContent)
                 return new Charting.SampleTableGenerator(GeneratorContext, logger, linkedReportContent.ReportSettings,
                     sampleContent, zContainerNum);
