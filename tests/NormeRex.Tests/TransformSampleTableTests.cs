@@ -1,41 +1,40 @@
 namespace NormeRex.Tests
 {
     using System;
+    using System.Collections.Generic;
     using System.Globalization;
     using System.IO;
     using System.Linq;
-    using System.Threading;
-    using NormeRex.Analysis.Context;
-    using NormeRex.Analysis.Core;
-    using NormeRex.Analysis.Serialization;
+    using System.Reflection;
+    using System.Xml.Linq;
     using NormeRex.AnalysisPlugins.MatrixTransform;
     using NormeRex.Data;
-    using NormeRex.Data.Report;
     using NormeRex.Data.Xml;
-    using NormeRex.Desktop.CalculationLogging;
+    using NormeRex.Desktop.IO;
     using NormeRex.Macro.Desktop;
     using NormeRex.PlugIns;
-    using NormeRex.PlugIns.CalculationLogging;
+    using NormeRex.PlugIns.Configuration;
     using NormeRex.PlugIns.Interfaces;
+    using NormeRex.PlugIns.IO;
     using NormeRex.PlugIns.Logging;
-    using NormeRex.PlugIns.TransformDataCaching;
-    using NormeRex.PlugIns.TransformReportItemGeneration;
+    using NormeRex.Scripting.Events;
     using Xunit;
-    using static AnswerFakes;
+    using static NormeRex.Tests.AnswerFakes;
 
     /// <summary>
-    /// A standard curve fit step's curve data table (068's report item generator factory, its sample table generator):
-    /// the protocol calculated in 072's per-run container, the step's stored report content turned into a sample table.
+    /// A standard curve fit step's curve data table in a transform contents report item (068's report item generator
+    /// factory, its sample table generator): the protocol run through 072's MatrixTransform plug-in loaded by 028's
+    /// AnalysisPlugInProxy; the stored report lists each standard with its reading and its calculated concentration.
     /// </summary>
     public class TransformSampleTableTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "TransformSampleTableTests_" + Guid.NewGuid().ToString("N"));
+        private readonly List<string> errors = new List<string>();
 
         private static readonly double[] Concentrations = { 1, 3, 10, 30, 100, 300, 1000 };
 
         public TransformSampleTableTests()
         {
-            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
             Directory.CreateDirectory(folder);
         }
 
@@ -49,35 +48,48 @@ namespace NormeRex.Tests
         // The standards A1-D1 and A2-C2 at the concentrations 1 to 1000, read on a 4PL: each row gives a standard's defined
         // concentration, its reading and the concentration calculated back from the fitted curve.
         [Fact]
-        public void AStandardCurveFitStepsCurveDataTableListsEachStandardWithItsCalculatedConcentration()
+        public void TheStoredReportListsEachStandardWithItsCalculatedConcentration()
         {
-            var readings = Concentrations.Select(FourPL).Concat(new[] { FourPL(20) }).Select(v => v.ToString("R", CultureInfo.InvariantCulture)).ToArray();
-            var storage = new PluginsInputStorage(Assay(), RunDetailsFile(
-                "Plate 1\nReading\n" + string.Join(" ", readings.Take(4)) + "\n" + string.Join(" ", readings.Skip(4)) + "\n"));
-            var data = new ProcessorDataFactory(Fake<IRootMacroSource>()).Create(storage.Assay, storage.AssayRunDetails, storage.Containers, storage.FieldContainers, false);
-            var dependencies = Fake<IAnalysisDependencies>(("get_Log", _ => Fake<ILog>()), ("get_SaamService", _ => Fake<IAnalysisSaamService>()));
-            ICalculationLoggerBase logger = null;
-            logger = Fake<ICalculationLoggerBase>(("Write", _ => logger));
+            var report = RunPlugIn();
 
-            using (var container = new AnalysisDependencyContainer(dependencies, data, new CalculationLogService().Start()))
-            {
-                container.Resolve<MatrixTransformAnalysisProcessor>().Process();
-
-                var content = container.Resolve<AnalysisSessionData>().ReportContent.Single(c => c.ID == "Calibrators");
-                var linked = new LinkedTransformReportContent(content, new TransformContentReportContent { Include = true, ItemId = "Calibrators" });
-                var generator = Assert.Single(container.Resolve<ITransformReportItemGeneratorFactory>().CreateTransformContentGenerators(new[] { linked }, 0, logger));
-                var table = Assert.IsType<SampleTableData>(Assert.Single(generator.Generate("TransformContent1")));
-
-                Assert.Equal("TransformContent1Calibrators", table.Id);
-                var headers = table.ColumnHeaders.Select(h => h.HeaderName.Replace(Environment.NewLine, " ")).ToList();
-                double[] Column(string header) => table.Rows.Select(r => double.Parse(r.Cells[headers.IndexOf(header)].Reps[0].Value, CultureInfo.InvariantCulture)).ToArray();
-                Assert.Equal(Concentrations, Column("Conc. (Defined)"));
-                Assert.Equal(Concentrations.Select(FourPL).ToArray(), Column("Reading"), new Near(1e-5));
-                Assert.Equal(Concentrations, Column("Conc (Calc.)"), new Near(1e-4));
-            }
+            XNamespace ns = "http://www.normerex.com/ReportSchema";
+            var table = report.Descendants().Single(e => (string)e.Attribute("Id") == "TC1Calibrators");
+            var headers = table.Element(ns + "Header").Elements(ns + "Col").Select(c => c.Value.Replace("\n", " ").Trim()).ToList();
+            Assert.Equal(new[] { "Calibrator", "Conc. (Defined)", "Reading", "Conc (Calc.)", "% Accuracy" }, headers);
+            double[] Column(string header) => table.Elements(ns + "Row")
+                .Select(r => double.Parse(r.Elements(ns + "Col").ElementAt(headers.IndexOf(header)).Value, CultureInfo.InvariantCulture)).ToArray();
+            Assert.Equal(Concentrations, Column("Conc. (Defined)"));
+            Assert.Equal(Concentrations.Select(FourPL).ToArray(), Column("Reading"), new Near(1e-5));
+            Assert.Equal(Concentrations, Column("Conc (Calc.)"), new Near(1e-4));
         }
 
-        /// <summary> One endpoint reading, a 4PL standard curve fit of it (standards of type 2, calculated back with the samples), its curve data table asked for. </summary>
+        /// <summary>
+        /// The plug-in loaded and run through the proxy, as the Analysis program does (see ReportGeneratorItemsTests).
+        /// </summary>
+        private XDocument RunPlugIn()
+        {
+            var reportPath = Path.Combine(folder, "run1.report.xml");
+            var container = new DependencyContainer();
+            container.RegisterInstance(Fake<INormeRexDesktopLocations>(("get_PluginsFolder", _ => folder)));
+            container.RegisterInstance<IPlugInFactory>(new NormeRex.Factory.PlugInFactory());
+            container.RegisterInstance<IContentSaver>(new FileContentSaver());
+            container.RegisterInstance(Fake<IRootMacroSource>());
+            container.RegisterInstance<IScriptFolderData>(new ScriptFolderData(folder, folder, folder, Path.Combine(folder, "scripts.log")));
+            container.RegisterInstance(Fake<IAssayData>());
+            container.RegisterInstance(Fake<ICurveLibrary>());
+            container.RegisterInstance(Fake<ILog>(("Error", args => { errors.Add(string.Join(" ", args)); return null; })));
+            container.RegisterInstance(Fake<IAnalysisSaamService>(("ShowSaam", args => { errors.Add("Notice: " + args[0]?.GetType().GetProperty("Message")?.GetValue(args[0])); return null; })));
+
+            var proxyType = typeof(MatrixTransform).Assembly.GetType("ImportWizard.AnalysisPlugInProxy", true);
+            var proxy = Activator.CreateInstance(proxyType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { container }, CultureInfo.InvariantCulture);
+            Invoke(proxy, "InitializePlugIn", typeof(MatrixTransform).Assembly.Location, typeof(MatrixTransform).FullName);
+            Invoke(proxy, "ConfigureAssay", Assay(), RunDetailsFile(), new Dictionary<string, string>());
+            Assert.True((bool)Invoke(proxy, "BuildReport", reportPath));
+            Assert.True(errors.Count == 0, string.Join("\n", errors));
+            return XDocument.Load(reportPath);
+        }
+
+        /// <summary> One endpoint reading, a 4PL standard curve fit of it (standards of type 2, calculated back with the samples), its curve data table asked for in a transform contents report item. </summary>
         private static string Assay()
         {
             var assay = new assay
@@ -112,14 +124,20 @@ namespace NormeRex.Tests
                         },
                     },
                 },
-                Report = new MatrixTransformAnalysisReport { FontName = "Arial", FontSize = 9 },
+                Report = new MatrixTransformAnalysisReport
+                {
+                    FontName = "Arial",
+                    FontSize = 9,
+                    Items = new ReportItemBase[] { new TransformContentReport { Id = "TC1", Content = new[] { new TransformContentReportContent { ItemId = "Calibrators", Include = true } } } },
+                },
             });
             return assay.SerializeToString();
         }
 
         /// <summary> The run details as the analysis writes them for the plug-in: the standards of type 2 at 1-7, a sample at 8. </summary>
-        private string RunDetailsFile(string readings)
+        private string RunDetailsFile()
         {
+            var readings = Concentrations.Select(FourPL).Concat(new[] { FourPL(20) }).Select(v => v.ToString("R", CultureInfo.InvariantCulture)).ToArray();
             const string Layout =
                 "<UserLayoutType><LayoutDimensions Width=\"4\" Height=\"2\" />" +
                 "<SampleTypes><SampleType Id=\"2\" Name=\"Standard\" Colour=\"Red\" /><SampleType Id=\"3\" Name=\"Sample\" Colour=\"Blue\" /></SampleTypes>" +
@@ -135,7 +153,13 @@ namespace NormeRex.Tests
                     UserData = new AssayRunDetailsAssayUserData
                     {
                         Layout = new AssayRunDetailsAssayUserDataLayout { UserLayout = ModelSerializer.DeserializeString<UserLayoutType>(Layout) },
-                        RawData = new AssayRunDetailsAssayUserDataRawData { Contents = new AssayRunDetailsAssayUserDataRawDataContents { Value = readings } },
+                        RawData = new AssayRunDetailsAssayUserDataRawData
+                        {
+                            Contents = new AssayRunDetailsAssayUserDataRawDataContents
+                            {
+                                Value = "Plate 1\nReading\n" + string.Join(" ", readings.Take(4)) + "\n" + string.Join(" ", readings.Skip(4)) + "\n",
+                            },
+                        },
                     },
                 },
             };
@@ -144,7 +168,7 @@ namespace NormeRex.Tests
             return path;
         }
 
-        private sealed class Near : System.Collections.Generic.IEqualityComparer<double>
+        private sealed class Near : IEqualityComparer<double>
         {
             private readonly double relative;
 
@@ -156,6 +180,18 @@ namespace NormeRex.Tests
             public bool Equals(double x, double y) => Math.Abs(x - y) <= relative * Math.Max(1.0, Math.Abs(x));
 
             public int GetHashCode(double obj) => 0;
+        }
+
+        private static object Invoke(object target, string method, params object[] args)
+        {
+            try
+            {
+                return target.GetType().GetMethod(method).Invoke(target, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                throw e.InnerException;
+            }
         }
     }
 }

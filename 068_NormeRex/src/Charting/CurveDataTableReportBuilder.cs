@@ -99,6 +99,9 @@ internal class CurveDataTableReportBuilder
             Id = this.curveDataTable.ID,
             RepOrientation = RepOrientation.Horizontal,
             Notes = this.curveDataTable.GetInputNotes().ToArray(),
+            // The calibrator and position columns stand among the table's own columns.
+            SampleColumnName = null,
+            PositionsColumnName = null,
         };
 
         // Column definitions are enumerated lazily inside Build, so a missing raw matrix surfaces
