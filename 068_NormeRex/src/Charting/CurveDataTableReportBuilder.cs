@@ -45,7 +45,7 @@ internal class CurveDataTableReportBuilder
         // again.
         this.rawMatrixMatrixIdLazy = new Lazy<string>(() =>
         {
-            var rawMatrix = this.GeneratorContext.GetMatrices().FirstOrDefault(m => m.Type == MatrixType.Transform && m.IsRaw);
+            var rawMatrix = this.GeneratorContext.GetMatrices().FirstOrDefault(m => m.Type == MatrixType.Endpoint && m.IsRaw);
             if (rawMatrix is not null)
             {
                 return rawMatrix.Id;
@@ -97,8 +97,11 @@ internal class CurveDataTableReportBuilder
         var reportItem = new SampleTableData
         {
             Id = this.curveDataTable.ID,
-            RepOrientation = RepOrientation.Landscape,
+            RepOrientation = RepOrientation.Horizontal,
             Notes = this.curveDataTable.GetInputNotes().ToArray(),
+            // The calibrator and position columns stand among the table's own columns.
+            SampleColumnName = null,
+            PositionsColumnName = null,
         };
 
         // Column definitions are enumerated lazily inside Build, so a missing raw matrix surfaces
@@ -230,7 +233,7 @@ internal class CurveDataTableReportBuilder
         return new PositionColumn
         {
             Name = GetProperty("SampleNumbersText"),
-            Type = PositionColumnType.SampleNumber,
+            Type = PositionColumnType.Column,
         };
     }
 
@@ -280,7 +283,7 @@ internal class CurveDataTableReportBuilder
     {
         return new PositionColumn
         {
-            Type = PositionColumnType.Standard,
+            Type = PositionColumnType.Reference,
         };
     }
 
