@@ -73,7 +73,7 @@ namespace Charting
         /// </summary>
         public EvaluationSeries EvaluateCurve(CurveEvaluation curveEvaluation, Dictionary<string, double> variables, CurveSeriesBuilder curveDetails)
         {
-            ICalculationLoggerBase calcLoggerExpr = Logger.Write("Evaluation of '" + curveEvaluation.Name + "' started", CalculationLogLevel.Detail);
+            ICalculationLoggerBase calcLoggerExpr = Logger.Write("Evaluation of '" + curveEvaluation.Name + "' started", CalculationLogLevel.Detailed);
 
             IContextualEvaluator evaluator = GeneratorContextBase.GetEvaluator().ForAllContainers();
             evaluator = variables.Aggregate(evaluator, (ev, vv) => ev.WithVar(vv.Key, vv.Value, false));
@@ -83,7 +83,7 @@ namespace Charting
 
             // Static evaluations store the raw expression value and never consult the curve fit or
             // produce a point.
-            if (curveEvaluation.Type == CurveEvaluationType.Static)
+            if (curveEvaluation.Type == CurveEvaluationType.Parameter)
             {
                 SetReferenceValue(variables, curveEvaluation, evalMessage, result, calcLoggerExpr);
 
@@ -92,16 +92,16 @@ namespace Charting
 
             // For XGivenY the expression supplies y and the curve gives x; any other type supplies
             // x and the curve gives y.
-            string descriptionYOrX = curveEvaluation.Type == CurveEvaluationType.XGivenY ? "y" : "x";
+            string descriptionYOrX = curveEvaluation.Type == CurveEvaluationType.CalcX ? "y" : "x";
             string descriptionOppositeYOrX = descriptionYOrX == "y" ? "x" : "y";
 
             if (string.IsNullOrEmpty(evalMessage))
             {
-                ICalculationLoggerBase calcLoggerExprValue = calcLoggerExpr.Write(string.Format("{0} = {1} = {2}", descriptionYOrX, curveEvaluation.Expression, result), CalculationLogLevel.Detail);
+                ICalculationLoggerBase calcLoggerExprValue = calcLoggerExpr.Write(string.Format("{0} = {1} = {2}", descriptionYOrX, curveEvaluation.Expression, result), CalculationLogLevel.Detailed);
             }
             else
             {
-                ICalculationLoggerBase calcLoggerExprValues = calcLoggerExpr.Write(descriptionYOrX + " = " + curveEvaluation.Expression + ": " + evalMessage, CalculationLogLevel.Trace);
+                ICalculationLoggerBase calcLoggerExprValues = calcLoggerExpr.Write(descriptionYOrX + " = " + curveEvaluation.Expression + ": " + evalMessage, CalculationLogLevel.Detailed);
             }
 
             // Stays 0 when evaluation or prediction fails, so the stored series value is 0 on
@@ -110,7 +110,7 @@ namespace Charting
 
             if (string.IsNullOrEmpty(evalMessage))
             {
-                PredictResult targetValueResult = curveEvaluation.Type == CurveEvaluationType.XGivenY ? curveDetails.TransformCurveFit.CalculateX(result) : curveDetails.TransformCurveFit.CalculateY(result);
+                PredictResult targetValueResult = curveEvaluation.Type == CurveEvaluationType.CalcX ? curveDetails.TransformCurveFit.CalculateX(result) : curveDetails.TransformCurveFit.CalculateY(result);
 
                 if (targetValueResult.Success)
                 {
@@ -135,14 +135,14 @@ namespace Charting
             {
                 if (curveEvaluation.Plot)
                 {
-                    ICalculationLoggerBase calcLoggerExprEvalay = calcLoggerExpr.Write(string.Format("{0} at ({1} = {2}) = {3}",  descriptionOppositeYOrX, descriptionYOrX, result, targetValueText), CalculationLogLevel.Detail);
+                    ICalculationLoggerBase calcLoggerExprEvalay = calcLoggerExpr.Write(string.Format("{0} at ({1} = {2}) = {3}",  descriptionOppositeYOrX, descriptionYOrX, result, targetValueText), CalculationLogLevel.Detailed);
 
                     string pointName = string.IsNullOrEmpty(curveEvaluation.Name) ? "Calculated point" : curveEvaluation.Name;
                     pointName = GetPointName(curveDetails, pointName);
 
                     // Points are always built as (x, y): for XGivenY the computed value is x and
                     // the expression value is y, otherwise the order is reversed.
-                    EvaluationPoint evaluationPoint = curveEvaluation.Type != CurveEvaluationType.XGivenY ? new EvaluationPoint(result, targetValue, string.Format("{0} at ({1} = {2}) = {3}", descriptionOppositeYOrX, descriptionYOrX, result, targetValueText), pointName) : new EvaluationPoint(targetValue, result, string.Format("{0} at ({1} = {2}) = {3}", descriptionOppositeYOrX, descriptionYOrX, result, targetValueText), pointName);
+                    EvaluationPoint evaluationPoint = curveEvaluation.Type != CurveEvaluationType.CalcX ? new EvaluationPoint(result, targetValue, string.Format("{0} at ({1} = {2}) = {3}", descriptionOppositeYOrX, descriptionYOrX, result, targetValueText), pointName) : new EvaluationPoint(targetValue, result, string.Format("{0} at ({1} = {2}) = {3}", descriptionOppositeYOrX, descriptionYOrX, result, targetValueText), pointName);
 
                     // Must run before the validator is created, since the validator takes the
                     // description at construction.
@@ -157,10 +157,10 @@ namespace Charting
             }
             else
             {
-                ICalculationLoggerBase calcLoggerError = calcLoggerExpr.Write(string.Format("{0} at ({1} = {2}): {3}", descriptionOppositeYOrX, descriptionYOrX, result, evalMessage), CalculationLogLevel.Trace);
+                ICalculationLoggerBase calcLoggerError = calcLoggerExpr.Write(string.Format("{0} at ({1} = {2}): {3}", descriptionOppositeYOrX, descriptionYOrX, result, evalMessage), CalculationLogLevel.Detailed);
             }
 
-            ICalculationLoggerBase calcLoggerComplete = calcLoggerExpr.Write("Evaluation completed", CalculationLogLevel.Detail);
+            ICalculationLoggerBase calcLoggerComplete = calcLoggerExpr.Write("Evaluation completed", CalculationLogLevel.Detailed);
 
             return new EvaluationSeries(curveEvaluation, curveDetails.CurveElement.Name, null, ChartBounds, targetValue, curveDetails.Color, evalMessage, false);
         }
@@ -176,7 +176,7 @@ namespace Charting
         {
             // The container suffix is added only when the curve's transform is specified and is
             // not of the NODotNodATNNoD class.
-            if (GeneratorContext.GetContainers().Count > 0 && curveDetails.OriginalCurve.TransformNumSpecified && GetCurveTransform(curveDetails.OriginalCurve).ClassName != ClassName.NODotNodATNNoD)
+            if (GeneratorContext.GetContainers().Count > 0 && curveDetails.OriginalCurve.TransformNumSpecified && GetCurveTransform(curveDetails.OriginalCurve).ClassName != ClassName.StandardCurveFitFromLibrary)
             {
                 return AppendContainerName(name, curveDetails.UContainerIndex);
             }
@@ -205,11 +205,11 @@ namespace Charting
                     }
                 }
 
-                ICalculationLoggerBase calcLoggerVal = calcLogger.Write(string.Format("Expression '{0}' = {1}", curveEvaluation.Expression, result), CalculationLogLevel.Detail);
+                ICalculationLoggerBase calcLoggerVal = calcLogger.Write(string.Format("Expression '{0}' = {1}", curveEvaluation.Expression, result), CalculationLogLevel.Detailed);
             }
             else
             {
-                ICalculationLoggerBase calcLoggerError = calcLogger.Write("Expression '" + curveEvaluation.Expression + "': " + evalMessage, CalculationLogLevel.Trace);
+                ICalculationLoggerBase calcLoggerError = calcLogger.Write("Expression '" + curveEvaluation.Expression + "': " + evalMessage, CalculationLogLevel.Detailed);
             }
         }
     }

@@ -66,7 +66,7 @@ namespace Charting
             // for example "3. " instead of failing.
             string transformString = string.Format("{0}. {1}", curveOverlayCurve.TransformNum, this.GetCurveTransform(curveOverlayCurve)?.ClassName);
 
-            ICalculationLoggerBase calculationLogger = this.Logger.Write("Adding curve from transform: " + transformString, CalculationLogLevel.Info);
+            ICalculationLoggerBase calculationLogger = this.Logger.Write("Adding curve from transform: " + transformString, CalculationLogLevel.Detailed);
             // This check and the null checks above run only when enumeration starts, not when
             // CreateCurves is called. Each call to the iterator writes the log line again.
             if (!analysisControls.Any())
@@ -109,7 +109,7 @@ namespace Charting
                 throw new ArgumentNullException("curveOverlayCurve");
             }
 
-            ICalculationLoggerBase calculationLogger = this.Logger.Write("Creating curve from file: " + curveOverlayCurve.FilePath, CalculationLogLevel.Info);
+            ICalculationLoggerBase calculationLogger = this.Logger.Write("Creating curve from file: " + curveOverlayCurve.FilePath, CalculationLogLevel.Detailed);
 
             // Get reference information from the curve file
             ICurveReference curveReference;
@@ -183,7 +183,7 @@ namespace Charting
             Transform transform = this.GetCurveTransform(curveOverlayCurve);
             // When the transform cannot be found, the transform is null and the name still gets
             // the container appended.
-            if ((transform != null) && (transform.ClassName == ClassName.FitCurveWithInverseTransformPlugIn))
+            if ((transform != null) && (transform.ClassName == ClassName.StandardCurveFitFromLibrary))
             {
                 // We don't want to output the system index for inverse curves
                 return curveOverlayCurve.Name;
@@ -212,7 +212,7 @@ namespace Charting
             // one-based index.
             CurveSeriesBuilder series = new CurveSeriesBuilder(curveOverlayCurve, curve, transformCurveFit, this.ChartBounds, color, systemIndex);
 
-            ICalculationLoggerBase createdLogger = calculationLogger.Write("Curve '" + curve.Name + "' created", CalculationLogLevel.Info);
+            ICalculationLoggerBase createdLogger = calculationLogger.Write("Curve '" + curve.Name + "' created", CalculationLogLevel.Detailed);
 
             return series;
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using NormeRex;
+using NormeRex.Common;
 using NormeRex.CurveFits.Data;
 using NormeRex.Data;
 using NormeRex.Data.Analysis;
@@ -13,6 +14,8 @@ using NormeRex.PlugIns;
 using NormeRex.PlugIns.CalculationLogging;
 using NormeRex.PlugIns.Fitting;
 using NormeRex.PlugIns.Saam;
+using PluginSaamMessageInfo = NormeRex.PlugIns.Saam.PluginSaamMessageInfo;
+using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
 
 namespace Charting
 {
@@ -259,7 +262,7 @@ namespace Charting
         }
         private void ShowWarning(string message, NotificationKind notificationKind)
         {
-            Logger.Write(message, CalculationLogLevel.Warning);
+            Logger.Write(message, CalculationLogLevel.Detailed);
             string text = string.Concat("For Curve Overlay report element ", Report.Id, ": ", message);
             PluginSaamMessageInfo messageInfo = new PluginSaamMessageInfo(notificationKind, text, SaamMessageType.Warning, true, true, "");
             SaamService.ShowSaam(messageInfo);
@@ -279,6 +282,11 @@ namespace Charting
             // A curve with neither a transform number nor a file path is reported through the same
             // "curve not found" warning path.
             throw new Exception("Transform number or Curve file path not specified.");
+        }
+        private static bool IsCurveIncluded(CurveSeriesBuilder curve)
+        {
+            // A container whose transform gave no fit yields no curve.
+            return curve != null;
         }
         private EvaluationTableData CreateEvaluationTable(IEnumerable<CurveSeriesBuilder> curves)
         {
@@ -313,13 +321,13 @@ namespace Charting
             Func<AnalysisControlChartData, bool> filter = data => true;
             // For this transform class only the first container is charted, whatever Container the
             // curve asks for.
-            if (transform != null && transform.ClassName == ClassName.HalfwayBelowOptionsPlus)
+            if (transform != null && transform.ClassName == ClassName.StandardCurveFitFromLibrary)
             {
-                filter = data => data.UContainerIndex == 1;
+                filter = data => data.ContainerNum == 1;
             }
             else if (curve.Container > -1)
             {
-                filter = data => data.UContainerIndex == curve.Container + 1;
+                filter = data => data.ContainerNum == curve.Container + 1;
             }
             return chartData.Where(filter).Select(data => data.AnalysisControl);
         }
@@ -385,8 +393,8 @@ namespace Charting
             ChartData chartData = new ChartData
             {
                 Id = Report.Id,
-                XAxisType = ((Report.XAxisType == ChartAxisType.Linear) ? ChartAxisType.Linear : ChartAxisType.Logarithm),
-                YAxisType = ((Report.YAxisType == ChartAxisType.Linear) ? ChartAxisType.Linear : ChartAxisType.Logarithm),
+                XAxisType = ((Report.XAxisType == ChartAxisType.Linear) ? ChartAxisType.Linear : ChartAxisType.Logarithmic),
+                YAxisType = ((Report.YAxisType == ChartAxisType.Linear) ? ChartAxisType.Linear : ChartAxisType.Logarithmic),
                 ChartTitle = title,
                 ChartSeries = series.GetClonedList(),
                 XMax = ChartBounds.XBounds.Max,
@@ -396,12 +404,12 @@ namespace Charting
                 YMin = AxisScaling.ExpandToTickBoundaries(ChartBounds.YBounds).Min,
                 XAxisTitle = xAxisTitle,
                 YAxisTitle = yAxisTitle,
-                Type = ReportChartType.ScatterChart,
+                Type = ReportChartType.ScatterXY,
                 SheetName = (string.IsNullOrEmpty(Report.SheetName) ? string.Empty : Report.SheetName),
-                CustomizableChartType = CustomizableChartType.Curve
+                CustomizableChartType = CustomizableChartType.CurveOverlay
             };
             CurveFitHelper.SetReportChartAxisLogValues(chartData, Report.XAxisLogBase, Report.YAxisLogBase, DefaultTitle, Report.Id);
-            ChartCustomization customization = CurveFitHelper.UpdateCustomization(Report.ChartCustomization, null, ProcessorDataHolder.ProcessorData);
+            ChartCustomization customization = CurveFitHelper.UpdateCustomization(Report.ChartCustomization, null, GeneratorContext.GetProcessorData());
             CurveFitHelper.ValidateAsReportCustomization(customization, DefaultTitle, Report.Id);
             chartData.ChartCustomization = customization;
             return chartData;
@@ -413,7 +421,7 @@ namespace Charting
             return new ChartType
             {
                 Id = title,
-                Type = ChartTypeType.Scatter,
+                Type = ChartTypeType.ScatterXY,
                 Title = title,
                 LegendShow = true,
                 LegendPosition = Position.Bottom,
@@ -427,7 +435,7 @@ namespace Charting
                     new ChartTypeAxis
                     {
                         Id = ChartTypeAxisID.X,
-                        Type = ((Report.XAxisType == ChartAxisType.Linear) ? ChartTypeAxisType.Linear : ChartTypeAxisType.Log),
+                        Type = ((Report.XAxisType == ChartAxisType.Linear) ? ChartTypeAxisType.Lin : ChartTypeAxisType.Log),
                         Title = xAxisTitle,
                         Min = ChartBounds.XBounds.Min,
                         MinSpecified = true,
@@ -436,8 +444,8 @@ namespace Charting
                     },
                     new ChartTypeAxis
                     {
-                        Id = ChartTypeAxisID.Y1,
-                        Type = ((Report.YAxisType == ChartAxisType.Linear) ? ChartTypeAxisType.Linear : ChartTypeAxisType.Log),
+                        Id = ChartTypeAxisID.Y,
+                        Type = ((Report.YAxisType == ChartAxisType.Linear) ? ChartTypeAxisType.Lin : ChartTypeAxisType.Log),
                         Title = yAxisTitle,
                         Min = ChartBounds.YBounds.Min,
                         MinSpecified = true,
@@ -488,7 +496,7 @@ namespace Charting
         /// </summary>
         private SegmentRange RoundDownMin(SegmentRange range, int precision)
         {
-            return new SegmentRange(DoubleFormattingTypes.RoundDown(range.Min, precision), range.Max);
+            return new SegmentRange(DoubleFormattingTypes.RoundDown((decimal)range.Min, precision), range.Max);
         }
         private void LogChartSettings(string title, string xAxisTitle, string yAxisTitle)
         {
@@ -515,10 +523,10 @@ namespace Charting
         private void LogSettings(string title, IEnumerable<string> lines)
         {
             // Setting lines are written under the returned section so they nest below the title.
-            ICalculationLoggerBase section = Logger.Write(title, CalculationLogLevel.Info);
+            ICalculationLoggerBase section = Logger.Write(title, CalculationLogLevel.Summary);
             foreach (string line in lines)
             {
-                section.Write(line, CalculationLogLevel.Info);
+                section.Write(line, CalculationLogLevel.Summary);
             }
         }
     }

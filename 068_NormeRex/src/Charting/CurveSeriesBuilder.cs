@@ -147,7 +147,7 @@ namespace Charting
                 // to supply the error bars.
                 ReportChartSeries calibrationSeries = new ReportChartSeries()
                 {
-                    Type = ReportChartSeriesType.UsedCalibrationData,
+                    Type = ReportChartSeriesType.InputPoints,
                     Hidden = true,
                     HiddenSpecified = true,
                     Point = CurveElement.CalibrationData.AveragePoints.Where(cp => cp.ErrorSpecified).Select(

@@ -84,7 +84,7 @@ namespace Charting
 				AllowFlagging = false,
 				AllowFlaggingSpecified = true,
 				Name = this.point.Name,
-				Type = NormeRex.Data.Xml.ChartTypeDataSeriesType.Point,
+				Type = NormeRex.Data.Xml.ChartTypeDataSeriesType.InputPoints,
 				Hidden = false,
 				HiddenSpecified = true,
 				Appearance = new NormeRex.Data.Xml.ChartTypeDataSeriesAppearance {

@@ -22,5 +22,9 @@ namespace NormeRex.Data.Xml {
         /// <remarks/>
         [System.Xml.Serialization.XmlAttributeAttribute()]
         public double Error { get; set; }
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool ErrorSpecified { get; set; }
     }
 }

@@ -22,5 +22,8 @@ namespace NormeRex.Data.Xml
 
         /// <remarks/>
         Spline,
+
+        /// <remarks/>
+        None,
     }
 }

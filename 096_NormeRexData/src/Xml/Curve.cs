@@ -41,5 +41,10 @@ namespace NormeRex.Data.Xml {
         /// The report elements (chart, tables, equation) of the fit, shown again by the library fit.
         /// </summary>
         public Report ReportContent { get; set; }
+
+        /// <summary>
+        /// The curve's name, shown as its series name where the curve is drawn.
+        /// </summary>
+        public string Name { get; set; }
     }
 }

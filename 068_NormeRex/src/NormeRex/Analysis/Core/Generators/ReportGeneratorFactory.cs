@@ -122,11 +122,9 @@ namespace NormeRex.Analysis.Core.Generators
             var adviceTableReport = reportItem as AdviceTableReport;
             if (adviceTableReport != null)
                 return new AdviceTableGenerator(GeneratorContext, adviceTableReport);
-#if GENERATORS_OF_ANOTHER_MODEL_VERSION
             var curveOverlayReport = reportItem as CurveOverlayReport;
             if (curveOverlayReport != null)
                 return new CurveOverlayGenerator(GeneratorContext, TransformCurveFitFactory, ReportConverter, curveOverlayReport);
-#endif
             var xmlReport = reportItem as XmlReport;
             if (xmlReport != null)
                 return new ReportXmlGenerator(GeneratorContext, xmlReport);
