@@ -1,0 +1,194 @@
+namespace NormeRex.Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Globalization;
+    using System.IO;
+    using System.Linq;
+    using System.Reflection;
+    using System.Xml.Linq;
+    using NormeRex.AnalysisPlugins.MatrixTransform;
+    using NormeRex.Data;
+    using NormeRex.Data.Xml;
+    using NormeRex.Desktop.IO;
+    using NormeRex.Macro.Desktop;
+    using NormeRex.PlugIns;
+    using NormeRex.PlugIns.Configuration;
+    using NormeRex.PlugIns.Interfaces;
+    using NormeRex.PlugIns.IO;
+    using NormeRex.PlugIns.Logging;
+    using NormeRex.Scripting.Events;
+    using Xunit;
+    using static NormeRex.Tests.AnswerFakes;
+
+    /// <summary>
+    /// A curve overlay report item (068's CurveOverlayGenerator and Charting's overlay builders) of a protocol with a
+    /// standard curve fit step, calculated through 072's MatrixTransform plug-in loaded by 028's AnalysisPlugInProxy:
+    /// the stored report holds the overlay chart with the fitted curve and its evaluation.
+    /// </summary>
+    public class CurveOverlayReportTests : IClassFixture<XDisplayFixture>, IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "CurveOverlayReportTests_" + Guid.NewGuid().ToString("N"));
+        private readonly List<string> errors = new List<string>();
+
+        private static readonly double[] Concentrations = { 1, 3, 10, 30, 100, 300, 1000 };
+
+        // A 4 x 2 plate: the seven standards (type 2) and one sample.
+        private const string Layout =
+            "<UserLayoutType><LayoutDimensions Width=\"4\" Height=\"2\" />" +
+            "<SampleTypes><SampleType Id=\"2\" Name=\"Standard\" Colour=\"Red\" /><SampleType Id=\"3\" Name=\"Sample\" Colour=\"Blue\" /></SampleTypes>" +
+            "<SingleLayoutLight NumPositions=\"8\"><LayoutPositions>" +
+            "<LayoutPos Id=\"1\" TypeId=\"2\" Group=\"1\" /><LayoutPos Id=\"2\" TypeId=\"2\" Group=\"2\" /><LayoutPos Id=\"3\" TypeId=\"2\" Group=\"3\" />" +
+            "<LayoutPos Id=\"4\" TypeId=\"2\" Group=\"4\" /><LayoutPos Id=\"5\" TypeId=\"2\" Group=\"5\" /><LayoutPos Id=\"6\" TypeId=\"2\" Group=\"6\" />" +
+            "<LayoutPos Id=\"7\" TypeId=\"2\" Group=\"7\" /><LayoutPos Id=\"8\" TypeId=\"3\" Group=\"1\" />" +
+            "</LayoutPositions></SingleLayoutLight></UserLayoutType>";
+
+        public CurveOverlayReportTests()
+        {
+            Directory.CreateDirectory(folder);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(folder, true);
+        }
+
+        private static double FourPL(double x) => 0.1 + (2.0 - 0.1) / (1 + Math.Pow(x / 50.0, -1.2));
+
+        // The overlay of the standard curve step's curve: its series follows the fitted 4PL, and its evaluation of y at
+        // x = 50 (the curve's midpoint) gives the fitted value there.
+        [Fact]
+        public void TheStoredReportHoldsTheOverlaidStandardCurveAndItsEvaluation()
+        {
+            var reportPath = Path.Combine(folder, "run1.report.xml");
+            var overlay = new CurveOverlayReport
+            {
+                Id = "CO1",
+                Title = "Overlay",
+                Curves = new[] { new CurveOverlayReportCurve { TransformNum = 1, TransformNumSpecified = true, Name = "Standards" } },
+                Evaluations = new[] { new CurveEvaluation { Type = CurveEvaluationType.CalcY, Expression = "50", Name = "Mid", Description = "y at 50", Plot = true, PlotSpecified = true } },
+            };
+
+            var built = RunPlugIn(Assay(overlay), reportPath);
+
+            Assert.True(errors.Count == 0, string.Join("\n", errors));
+            Assert.True(built);
+            var report = XDocument.Load(reportPath);
+            var chart = report.Descendants().First(e => e.Name.LocalName == "Chart" && (string)e.Attribute("Id") == "CO1");
+            var curve = Points(chart, "Standards");
+            Assert.True(curve.Count > 10);
+            Assert.All(curve, p => Assert.Equal(FourPL(p.X), p.Y, 3));
+            // The evaluated point, drawn with its guide lines to the axes.
+            var evaluated = Points(chart, "Mid")[1];
+            Assert.Equal(50, evaluated.X);
+            Assert.Equal(FourPL(50), evaluated.Y, 3);
+            Assert.Contains("1.05000", report.Descendants().Where(e => (string)e.Attribute("Id") == "EvaluationTableCO1").Select(e => e.Value).Single());
+        }
+
+        private static List<(double X, double Y)> Points(XElement chart, string series)
+        {
+            return chart.Descendants().Single(e => e.Name.LocalName == "Series" && (string)e.Attribute("Name") == series)
+                .Elements().Where(e => e.Name.LocalName == "Point")
+                .Select(p => (double.Parse((string)p.Attribute("X"), CultureInfo.InvariantCulture), double.Parse((string)p.Attribute("Y"), CultureInfo.InvariantCulture))).ToList();
+        }
+
+        /// <summary>
+        /// The plug-in loaded and run through the proxy, as the Analysis program does (see ReportGeneratorItemsTests).
+        /// </summary>
+        private bool RunPlugIn(string assayXml, string reportPath)
+        {
+            var container = new DependencyContainer();
+            container.RegisterInstance(Fake<INormeRexDesktopLocations>(("get_PluginsFolder", _ => folder)));
+            container.RegisterInstance<IPlugInFactory>(new NormeRex.Factory.PlugInFactory());
+            container.RegisterInstance<IContentSaver>(new FileContentSaver());
+            container.RegisterInstance(Fake<IRootMacroSource>());
+            container.RegisterInstance<IScriptFolderData>(new ScriptFolderData(folder, folder, folder, Path.Combine(folder, "scripts.log")));
+            container.RegisterInstance(Fake<IAssayData>());
+            container.RegisterInstance(Fake<ICurveLibrary>());
+            container.RegisterInstance(Fake<ILog>(("Error", args => { errors.Add(string.Join(" ", args)); return null; })));
+            container.RegisterInstance(Fake<IAnalysisSaamService>(("ShowSaam", args => { errors.Add("Notice: " + args[0]?.GetType().GetProperty("Message")?.GetValue(args[0])); return null; })));
+
+            var proxyType = typeof(MatrixTransform).Assembly.GetType("ImportWizard.AnalysisPlugInProxy", true);
+            var proxy = Activator.CreateInstance(proxyType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { container }, CultureInfo.InvariantCulture);
+            Invoke(proxy, "InitializePlugIn", typeof(MatrixTransform).Assembly.Location, typeof(MatrixTransform).FullName);
+            Invoke(proxy, "ConfigureAssay", assayXml, RunDetailsFile(), new Dictionary<string, string>());
+            return (bool)Invoke(proxy, "BuildReport", reportPath);
+        }
+
+        /// <summary> One endpoint reading, a 4PL standard curve fit of it (standards of type 2), and the report item given. </summary>
+        private static string Assay(ReportItemBase item)
+        {
+            var settings = ModelSerializer.DeserializeString<TransformSettings>("<TransformSettings Types=\"3\" />");
+            settings.Item = new StandardCurveFitSettings
+            {
+                StandardType = 2,
+                Concentrations = string.Join(",", Concentrations),
+                FitMethod = FitMethod.Item4PL,
+                FitToStandard = MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFitFitToStandard.Points,
+                CalculateFrom = CurveFitCalculateFrom.Replicates,
+            };
+            var assay = new assay
+            {
+                Layouts = new assayLayouts { Width = 4, Height = 2 },
+                Measurements = new[] { new Matrix { Id = "Raw", Name = "Reading", Type = MatrixType.Endpoint } },
+                sections = new assaySection[0],
+            };
+            assay.SetMTAConfiguration(new MatrixTransformAnalysis
+            {
+                Raw = new[] { new RawMatrix { Id = "Raw1", Type = RawMatrixType.Endpoint } },
+                Transforms = new MatrixTransformAnalysisTransforms
+                {
+                    Transform = new[]
+                    {
+                        new Transform
+                        {
+                            ClassName = ClassName.StandardCurveFit,
+                            Matrices = new TransformMatrices { Input = new[] { new InputMatrix { Id = "Raw1" } }, Output = new[] { new OutputMatrix { Id = "Conc" } } },
+                            Settings = settings,
+                        },
+                    },
+                },
+                Report = new MatrixTransformAnalysisReport { FontName = "Arial", FontSize = 9, Items = new[] { item } },
+            });
+            return assay.SerializeToString();
+        }
+
+        /// <summary> The run details as the analysis writes them for the plug-in: the standards read on the 4PL, the sample at 20. </summary>
+        private string RunDetailsFile()
+        {
+            var readings = Concentrations.Select(FourPL).Concat(new[] { FourPL(20) }).Select(v => v.ToString("R", CultureInfo.InvariantCulture)).ToArray();
+            var run = new AssayRunDetails
+            {
+                Assay = new AssayRunDetailsAssay
+                {
+                    UserData = new AssayRunDetailsAssayUserData
+                    {
+                        Layout = new AssayRunDetailsAssayUserDataLayout { UserLayout = ModelSerializer.DeserializeString<UserLayoutType>(Layout) },
+                        RawData = new AssayRunDetailsAssayUserDataRawData
+                        {
+                            Contents = new AssayRunDetailsAssayUserDataRawDataContents
+                            {
+                                Value = "Plate 1\nReading\n" + string.Join(" ", readings.Take(4)) + "\n" + string.Join(" ", readings.Skip(4)) + "\n",
+                            },
+                        },
+                    },
+                },
+            };
+            var path = Path.Combine(folder, "run1.assayRunDetails.xml");
+            ModelSerializer.SerializeToFile(run, path);
+            return path;
+        }
+
+        private static object Invoke(object target, string method, params object[] args)
+        {
+            try
+            {
+                return target.GetType().GetMethod(method).Invoke(target, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                throw e.InnerException;
+            }
+        }
+    }
+}
