@@ -85,6 +85,24 @@ namespace NormeRex.Tests
             Assert.Contains("1.05000", report.Descendants().Where(e => (string)e.Attribute("Id") == "EvaluationTableCO1").Select(e => e.Value).Single());
         }
 
+        // A curve of a container the run does not have is left out with a notice naming the element; with no curve left,
+        // the overlay is not in the report.
+        [Fact]
+        public void ACurveOfAContainerTheRunLacksIsLeftOutWithANotice()
+        {
+            var reportPath = Path.Combine(folder, "run1.report.xml");
+            var overlay = new CurveOverlayReport
+            {
+                Id = "CO1",
+                Curves = new[] { new CurveOverlayReportCurve { TransformNum = 1, TransformNumSpecified = true, Name = "Standards", Container = 3 } },
+            };
+
+            Assert.True(RunPlugIn(Assay(overlay), reportPath));
+
+            Assert.Contains("Notice: For Curve Overlay report element CO1: Curve container is out of valid containers range.", errors);
+            Assert.DoesNotContain(XDocument.Load(reportPath).Descendants(), e => (string)e.Attribute("Id") == "CO1");
+        }
+
         private static List<(double X, double Y)> Points(XElement chart, string series)
         {
             return chart.Descendants().Single(e => e.Name.LocalName == "Series" && (string)e.Attribute("Name") == series)

@@ -406,7 +406,7 @@ namespace Charting
                 YAxisTitle = yAxisTitle,
                 Type = ReportChartType.ScatterXY,
                 SheetName = (string.IsNullOrEmpty(Report.SheetName) ? string.Empty : Report.SheetName),
-                CustomizableChartType = CustomizableChartType.CurveOverlay
+                CustomizableChartType = CustomizableChartType.XYPlot
             };
             CurveFitHelper.SetReportChartAxisLogValues(chartData, Report.XAxisLogBase, Report.YAxisLogBase, DefaultTitle, Report.Id);
             ChartCustomization customization = CurveFitHelper.UpdateCustomization(Report.ChartCustomization, null, GeneratorContext.GetProcessorData());

@@ -178,10 +178,10 @@ namespace NormeRex.Analysis.Core.Fitting
 		}
 
 		private ReportChartSeriesType GetReportChartSeriesType()
-			=> FitProperties.FitMethod == FitMethod.P2P ? ReportChartSeriesType.PointToPoint : ReportChartSeriesType.FitLine;
+			=> FitProperties.FitMethod == FitMethod.PointToPoint ? ReportChartSeriesType.Line : ReportChartSeriesType.FitLine;
 
 		private ChartTypeDataSeriesType GetChartSeriesLineType()
-			=> FitProperties.FitMethod == FitMethod.P2P ? ChartTypeDataSeriesType.PointToPoint : ChartTypeDataSeriesType.FitLine;
+			=> FitProperties.FitMethod == FitMethod.PointToPoint ? ChartTypeDataSeriesType.Line : ChartTypeDataSeriesType.FitLine;
 
 		private ChartTypeDataSeries CreateEquationSeries(TransformCurveFitResult fitResult, string seriesName)
 		{
@@ -193,7 +193,7 @@ namespace NormeRex.Analysis.Core.Fitting
 			ChartTypeDataSeries equationSeries = new ChartTypeDataSeries
 			{
 				Name = seriesName,
-				Type = ChartTypeDataSeriesType.Equation,
+				Type = ChartTypeDataSeriesType.Calculated,
 				Equation = new ChartTypeDataSeriesEquation
 				{
 					Type = GetEquationName()
@@ -223,6 +223,6 @@ namespace NormeRex.Analysis.Core.Fitting
 		private const int Decimals = 7;
 		private const string LinearRegressionMethodName = "LinearRegression";
 		private const string LinearRegressionDisplayName = "Linear Regression";
-		private static readonly FitMethod[] SupportedEquationFitLineSeries = {FitMethod.FourParameterLogistic, FitMethod.FiveParameterLogistic, FitMethod.LinearRegression};
+		private static readonly FitMethod[] SupportedEquationFitLineSeries = {FitMethod.Item4PL, FitMethod.Item5PL, FitMethod.LinearRegression};
 	}
 }

@@ -255,7 +255,7 @@ namespace NormeRex.Analysis.Core.Fitting
 		}
 
 		private static bool IsLog(ChartAxisType chartAxisType)
-			=> chartAxisType == ChartAxisType.Log;
+			=> chartAxisType == ChartAxisType.Logarithmic;
 
 		/// <summary>
 		/// Default number of sampled points for fits without their own count.

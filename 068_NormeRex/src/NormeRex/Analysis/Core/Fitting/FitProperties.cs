@@ -14,8 +14,8 @@ namespace NormeRex.Analysis.Core.Fitting
 		/// a log transform.
 		/// </summary>
 		private static bool HasCurveAxisLogTransform(CurveTransformSettings curveSettings)
-			=> (curveSettings.XTransformSpecified ? (CurveLibraryFitLogType)curveSettings.XTransform : CurveLibraryFitLogType.TransformNone) != CurveLibraryFitLogType.TransformNone
-				|| (curveSettings.YTransformSpecified ? curveSettings.YTransform : CurveLibraryFitLogType.TransformNone) != CurveLibraryFitLogType.TransformNone;
+			=> (curveSettings.XTransformSpecified ? (CurveLibraryFitLogType)curveSettings.XTransform : CurveLibraryFitLogType.None) != CurveLibraryFitLogType.None
+				|| (curveSettings.YTransformSpecified ? curveSettings.YTransform : CurveLibraryFitLogType.None) != CurveLibraryFitLogType.None;
 
 		public bool HasAxisLogTransform { get; }
 		public FitMethod? FitMethod { get; }

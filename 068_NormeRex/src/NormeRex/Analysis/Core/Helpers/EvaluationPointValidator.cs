@@ -2,6 +2,8 @@ using NormeRex.Analysis.Core.Generators.CurveOverlayGenerators;
 using NormeRex.Data.Xml;
 using NormeRex.PlugIns;
 using NormeRex.PlugIns.Saam;
+using PluginSaamMessageInfo = NormeRex.PlugIns.Saam.PluginSaamMessageInfo;
+using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,9 +20,9 @@ namespace NormeRex.Analysis.Core.Helpers
 
 		private ChartBounds ChartBounds { get; }
 
-		private bool IsXAxisLog => AxisTypeSettings.XAxisType == ChartAxisType.Log;
+		private bool IsXAxisLog => AxisTypeSettings.XAxisType == ChartAxisType.Logarithmic;
 
-		private bool IsYAxisLog => AxisTypeSettings.YAxisType == ChartAxisType.Log;
+		private bool IsYAxisLog => AxisTypeSettings.YAxisType == ChartAxisType.Logarithmic;
 
 		private Bounds XAxisBounds => ChartBounds.XBounds;
 
@@ -109,7 +111,7 @@ namespace NormeRex.Analysis.Core.Helpers
 
 		private string GetPointDescription()
 		{
-			var context = Evaluation.Type == CurveEvaluationType.X
+			var context = Evaluation.Type == CurveEvaluationType.SpecifiedXCoordinate
 				? "specified X value"
 				: "computed result";
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using NormeRex.Analysis.Core.ReportContents;
 using NormeRex.Analysis.Core.Generators.TransformContentGenerators;
+using NormeRex.Common;
 using NormeRex.CurveFits.Data;
 using NormeRex.Data;
 using NormeRex.Data.Analysis;
@@ -13,6 +14,8 @@ using NormeRex.PlugIns;
 using NormeRex.PlugIns.CalculationLogging;
 using NormeRex.PlugIns.Fitting;
 using NormeRex.PlugIns.Saam;
+using PluginSaamMessageInfo = NormeRex.PlugIns.Saam.PluginSaamMessageInfo;
+using SaamMessageType = NormeRex.PlugIns.Saam.SaamMessageType;
 
 namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
 {
@@ -191,7 +194,7 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
             Logger.Write(message, CalculationLogLevel.Detailed);
             // Notifications name the element by Id, so the user can find which overlay failed.
             var notification = string.Format(@"For Curve Overlay report element {0}: {1}", this.Report.Id, message);
-            var messageInfo = new PluginSaamMessageInfo(kind, notification, SaamMessageType.Warning, showIcon: true, logResolution: true);
+            var messageInfo = new PluginSaamMessageInfo(kind, notification, SaamMessageType.Warning, canSuppress: true, shouldRaiseLogView: true);
             SaamService.ShowSaam(messageInfo);
         }
 
@@ -252,17 +255,17 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
             }
 
             Func<AnalysisControlChartData, bool> wherePredicate = _ => true;
-            if (transform != null && transform.ClassName == ClassName.Light)
+            if (transform != null && transform.ClassName == ClassName.StandardCurveFitFromLibrary)
             {
                 //there could be more containers for this transform output. However
                 //so far we only support single container output for light transform, regardless
                 //of whichever container user picks.
-                wherePredicate = c => c.UContainerIndex == 1;
+                wherePredicate = c => c.ContainerNum == 1;
             }
             else if (curve.Container > -1)
             {
                 //curve container is set
-                wherePredicate = c => c.UContainerIndex == (curve.Container + 1);
+                wherePredicate = c => c.ContainerNum == (curve.Container + 1);
             }
 
             //all transform outputs of specified container
@@ -355,15 +358,15 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
                 YMin = ExcelChartYBounds.Evaluate(this.ChartBounds.YBounds).Min,
                 XAxisTitle = xAxisTitle,
                 YAxisTitle = yAxisTitle,
-                Type = ReportChartType.xlXYScatter,
+                Type = ReportChartType.ScatterXY,
                 SheetName = string.IsNullOrEmpty(this.Report.SheetName) ? string.Empty : this.Report.SheetName,
                 CustomizableChartType = CustomizableChartType.XYPlot
             };
             // Log bases are applied after the chart is built because this helper sets axis values
             // on the finished ChartData.
-            CurveFitHelper.SetReportChartAxisLogValues(chart, this.Report.XAxisLogBase, this.Report.YAxisLogBase, reportName: CurveOverlayReportElementName, elementId: this.Report.Id);
+            CurveFitHelper.SetReportChartAxisLogValues(chart, this.Report.XAxisLogBase, this.Report.YAxisLogBase, reportName: CurveOverlayReportElementName, reportId: this.Report.Id);
             var customization = CurveFitHelper.UpdateCustomization(this.Report.ChartCustomization);
-            CurveFitHelper.ValidateAsReportCustomization(customization, reportName: CurveOverlayReportElementName, elementId: this.Report.Id);
+            CurveFitHelper.ValidateAsReportCustomization(customization, reportName: CurveOverlayReportElementName, reportId: this.Report.Id);
             chart.ChartCustomization = customization;
 
             return chart;
@@ -378,25 +381,25 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
             // The title doubles as the control chart Id, so two overlays with the same title get
             // the same Id.
             result.Id = title;
-            result.Type = ChartTypeType.custom;
+            result.Type = ChartTypeType.ScatterXY;
             result.Title = title;
             result.LegendShow = true;
-            result.LegendPosition = Position.top;
+            result.LegendPosition = Position.Top;
             result.LegendPositionSpecified = true;
             result.FitLine = new ChartTypeFitLine
             {
-                Type = ChartTypeFitLineType.none
+                Type = ChartTypeFitLineType.None
             };
             result.Axis = new[]
             {
                 new ChartTypeAxis
                 {
-                    Id = ChartTypeAxisID.x, Type = this.Report.XAxisType == ChartAxisType.Linear ? ChartTypeAxisType.linear : ChartTypeAxisType.log, Title = xAxisTitle,
+                    Id = ChartTypeAxisID.X, Type = this.Report.XAxisType == ChartAxisType.Linear ? ChartTypeAxisType.Lin : ChartTypeAxisType.Log, Title = xAxisTitle,
                     Min = (float)this.ChartBounds.XBounds.Min, MinSpecified = true, Max = this.ChartBounds.XBounds.Max, MaxSpecified = true
                 },
                 new ChartTypeAxis
                 {
-                    Id = ChartTypeAxisID.y, Type = this.Report.YAxisType == ChartAxisType.Linear ? ChartTypeAxisType.linear : ChartTypeAxisType.log, Title = yAxisTitle,
+                    Id = ChartTypeAxisID.Y, Type = this.Report.YAxisType == ChartAxisType.Linear ? ChartTypeAxisType.Lin : ChartTypeAxisType.Log, Title = yAxisTitle,
                     Min = (float)this.ChartBounds.YBounds.Min, MinSpecified = true, Max = this.ChartBounds.YBounds.Max, MaxSpecified = true
                 }
             };
@@ -482,11 +485,11 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
         {
             // Each setting is written under the header entry returned by Write, so it nests
             // beneath that header.
-            var log = Logger.Write(title, CalculationLogLevel.Header1);
+            var log = Logger.Write(title, CalculationLogLevel.Summary);
 
             foreach (var setting in settings)
             {
-                log.Write(setting, CalculationLogLevel.Header1);
+                log.Write(setting, CalculationLogLevel.Summary);
             }
         }
     }

@@ -116,15 +116,15 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
             if (GeneratorContext.GetContainers().Count == 1) {
                 return curveOverlayCurve.Name;
             }
-            return  GetCurveRelatedTransform(curveOverlayCurve)?.ClassName == ClassName.amCurveFitTransform ? curveOverlayCurve.Name : GetSeriesUpdatedName(curveOverlayCurve.Name, uContainerIndex);
+            return  GetCurveRelatedTransform(curveOverlayCurve)?.ClassName == ClassName.StandardCurveFitFromLibrary ? curveOverlayCurve.Name : GetSeriesUpdatedName(curveOverlayCurve.Name, uContainerIndex);
         }
 
         private SeriesData CreateSeries(CurveOverlayReportCurve curveOverlayCurve, Curve curve, string color, int uContainerIndex, ICalculationLoggerBase logger) {
-            var factory = new CurveFitFromLibraryFactory(GeneratorContext.AnalysisContext, TransformCurveFitFactory, Logger);
+            var factory = new Charting.CurveTransformFitter(GeneratorContext.AnalysisContext, TransformCurveFitFactory, Logger);
 
             // The container index is 1-based here, so it is converted to 0-based for the fit
             // factory.
-            var transformCurveFit = factory.Create(curve, uContainerIndex - 1);
+            var transformCurveFit = factory.FitTransformCurve(curve, uContainerIndex - 1, -1);
 
             var seriesData = new SeriesData(curveOverlayCurve, curve, transformCurveFit, ChartBounds, color, uContainerIndex);
             logger.Write(@"Curve '" + curve.Name + @"' created", CalculationLogLevel.Detailed);

@@ -37,7 +37,7 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
 
 		public EvaluationsData GetEvaluation(CurveEvaluation evaluation, Dictionary<string, double> variables, SeriesData seriesData)
 		{
-			var evaluationLogger = Logger.Write($"Evaluation of '{evaluation.Name}' started", CalculationLogLevel.L2Debug);
+			var evaluationLogger = Logger.Write($"Evaluation of '{evaluation.Name}' started", CalculationLogLevel.Detailed);
 			var plainEvaluator = GeneratorContextBase.GetEvaluator();
 			// Every known variable is added to an evaluator spanning all containers, so earlier
 			// named evaluations can be used in later expressions.
@@ -48,7 +48,7 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
 
 			// Logging evaluations only record the raw result as a variable and never plot or
 			// invert the curve.
-			if (evaluation.Type == CurveEvaluationType.Logging)
+			if (evaluation.Type == CurveEvaluationType.Parameter)
 			{
 				PopulateEvaluationVariable(variables, evaluation, error, result, evaluationLogger);
 				return new EvaluationsData(evaluation, seriesData.CurveElement.Name, null, ChartBounds, result, seriesData.Color, error, false);
@@ -56,13 +56,13 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
 
 			// For XCoordinate the expression gives y and the curve is solved for x. Otherwise the
 			// expression gives x and the curve gives y.
-			var first = evaluation.Type == CurveEvaluationType.XCoordinate ? "y" : "x";
+			var first = evaluation.Type == CurveEvaluationType.CalcX ? "y" : "x";
 			var second = first == "y" ? "x" : "y";
 
 			if (string.IsNullOrEmpty(error))
-				evaluationLogger.Write($"{first} = {evaluation.Expression} = {result}", CalculationLogLevel.L2Debug);
+				evaluationLogger.Write($"{first} = {evaluation.Expression} = {result}", CalculationLogLevel.Detailed);
 			else
-				evaluationLogger.Write($"{first} = {evaluation.Expression}: {error}", CalculationLogLevel.L3Warning);
+				evaluationLogger.Write($"{first} = {evaluation.Expression}: {error}", CalculationLogLevel.Detailed);
 
 
 			// resultY holds the curve output, which is x when the evaluation is XCoordinate. It
@@ -70,7 +70,7 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
 			var resultY = default(double);
 			if (string.IsNullOrEmpty(error))
 			{
-				var predictResult = evaluation.Type == CurveEvaluationType.XCoordinate
+				var predictResult = evaluation.Type == CurveEvaluationType.CalcX
 					? seriesData.TransformCurveFit.CalculateX(result)
 					: seriesData.TransformCurveFit.CalculateY(result);
 
@@ -93,12 +93,12 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
 			{
 				if (evaluation.Plot)
 				{
-					evaluationLogger.Write($"{second} at ({first} = {result}) = {predictResultString}", CalculationLogLevel.L2Debug);
+					evaluationLogger.Write($"{second} at ({first} = {result}) = {predictResultString}", CalculationLogLevel.Detailed);
 					var evaluationName = string.IsNullOrEmpty(evaluation.Name) ? "Calculated point" : evaluation.Name;
 					var evaluationPointName = GetEvaluationPointName(seriesData, evaluationName);
 					// The point's x and y are ordered according to which coordinate the expression
 					// supplied.
-					var evaluationPoint = evaluation.Type == CurveEvaluationType.XCoordinate
+					var evaluationPoint = evaluation.Type == CurveEvaluationType.CalcX
 						? new EvaluationPoint(resultY, result, $"{second} at ({first} = {result}) = {predictResultString}", evaluationPointName)
 						: new EvaluationPoint(result, resultY, $"{second} at ({first} = {result}) = {predictResultString}", evaluationPointName);
 					// The source description must be set before GetValidator, which copies it into
@@ -110,10 +110,10 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
 			}
 			else
 			{
-				evaluationLogger.Write($"{second} at ({first} = {result}): {error}", CalculationLogLevel.L3Warning);
+				evaluationLogger.Write($"{second} at ({first} = {result}): {error}", CalculationLogLevel.Detailed);
 			}
 
-			evaluationLogger.Write("Evaluation completed", CalculationLogLevel.L2Debug);
+			evaluationLogger.Write("Evaluation completed", CalculationLogLevel.Detailed);
 			return new EvaluationsData(evaluation, seriesData.CurveElement.Name, null, ChartBounds, resultY, seriesData.Color, error, false);
 		}
 
@@ -129,7 +129,7 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
 			// Container suffixes are skipped when there are no containers, when the curve has no
 			// transform, or when the transform is a Table class.
 			if (GeneratorContext.GetContainers().Count == 0 || !seriesData.OriginalCurve.TransformNumSpecified ||
-				GetCurveRelatedTransform(seriesData.OriginalCurve).ClassName == ClassName.Table)
+				GetCurveRelatedTransform(seriesData.OriginalCurve).ClassName == ClassName.StandardCurveFitFromLibrary)
 			{
 				return evaluationName;
 			}
@@ -149,11 +149,11 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
 					else
 						variables.Add(evaluation.Name, result);
 				}
-				logger.Write($"Expression '{evaluation.Expression}' = {result}", CalculationLogLevel.L2Debug);
+				logger.Write($"Expression '{evaluation.Expression}' = {result}", CalculationLogLevel.Detailed);
 			}
 			else
 			{
-				logger.Write($"Expression '{evaluation.Expression}': {errorMessage}", CalculationLogLevel.L3Warning);
+				logger.Write($"Expression '{evaluation.Expression}': {errorMessage}", CalculationLogLevel.Detailed);
 			}
 		}
 

@@ -73,7 +73,7 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
                 AllowFlagging = false,
                 AllowFlaggingSpecified = true,
                 Name = _dataPoint.Name,
-                Type = ChartTypeDataSeriesType.points_and_user_defined_line,
+                Type = ChartTypeDataSeriesType.InputPoints,
                 Hidden = false,
                 HiddenSpecified = true,
                 Appearance = series,
@@ -102,7 +102,7 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
 
             var reportChartSeries = new ReportChartSeries {
                 Name = repSeriesPoints[0].Name,
-                Type = ReportChartSeriesType.line_and_points,
+                Type = ReportChartSeriesType.Line,
                 Hidden = true,
                 HiddenSpecified = true,
                 Point = repSeriesPoints.Select(p => new ReportChartSeriesPoint {
@@ -110,7 +110,7 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
                     Y = p.Y,
                 }).ToArray(),
                 Appearance = new ReportChartSeriesAppearance {
-                    Marker = Data.Xml.ReportChartSeriesAppearanceMarker.defaultvalue,
+                    Marker = Data.Xml.ReportChartSeriesAppearanceMarker.None,
                     MarkerSpecified = true,
                     MarkerColour = _color,
                     LineColour = _color

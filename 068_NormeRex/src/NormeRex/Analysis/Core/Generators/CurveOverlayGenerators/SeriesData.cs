@@ -64,7 +64,7 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
             // empty one.
             if (CurveElement.CalibrationData?.AveragePoints?.Any(p => p.ErrorSpecified) == true) {
                 var plot = new ReportChartSeries {
-                    Type = ReportChartSeriesType.points,
+                    Type = ReportChartSeriesType.InputPoints,
                     Hidden = true,
                     HiddenSpecified = true,
                     Point = CurveElement.CalibrationData.AveragePoints.Where(p => p.ErrorSpecified).Select(x => new ReportChartSeriesPoint {
@@ -78,7 +78,7 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
                     ShowLegend = false,
                     Colour = Color,
                     Appearance = new ReportChartSeriesAppearance {
-                        Marker = ReportChartSeriesAppearanceMarker.defaultvalue,
+                        Marker = ReportChartSeriesAppearanceMarker.None,
                         MarkerSpecified = true,
                         ErrorBarColor = Color
                     }
