@@ -81,7 +81,7 @@ namespace Charting
             double result;
             evalMessage = evaluator.TryEvaluateInCurrentCulture(curveEvaluation.Expression, out result);
 
-            // Static evaluations store the raw expression value and never consult the curve fit or
+            // Parameter evaluations store the raw expression value and never consult the curve fit or
             // produce a point.
             if (curveEvaluation.Type == CurveEvaluationType.Parameter)
             {
@@ -90,7 +90,7 @@ namespace Charting
                 return new EvaluationSeries(curveEvaluation, curveDetails.CurveElement.Name, null, ChartBounds, result, curveDetails.Color, evalMessage, false);
             }
 
-            // For XGivenY the expression supplies y and the curve gives x; any other type supplies
+            // For CalcX the expression supplies y and the curve gives x; any other type supplies
             // x and the curve gives y.
             string descriptionYOrX = curveEvaluation.Type == CurveEvaluationType.CalcX ? "y" : "x";
             string descriptionOppositeYOrX = descriptionYOrX == "y" ? "x" : "y";
@@ -140,7 +140,7 @@ namespace Charting
                     string pointName = string.IsNullOrEmpty(curveEvaluation.Name) ? "Calculated point" : curveEvaluation.Name;
                     pointName = GetPointName(curveDetails, pointName);
 
-                    // Points are always built as (x, y): for XGivenY the computed value is x and
+                    // Points are always built as (x, y): for CalcX the computed value is x and
                     // the expression value is y, otherwise the order is reversed.
                     EvaluationPoint evaluationPoint = curveEvaluation.Type != CurveEvaluationType.CalcX ? new EvaluationPoint(result, targetValue, string.Format("{0} at ({1} = {2}) = {3}", descriptionOppositeYOrX, descriptionYOrX, result, targetValueText), pointName) : new EvaluationPoint(targetValue, result, string.Format("{0} at ({1} = {2}) = {3}", descriptionOppositeYOrX, descriptionYOrX, result, targetValueText), pointName);
 
@@ -175,7 +175,7 @@ namespace Charting
         string GetPointName(CurveSeriesBuilder curveDetails, string name)
         {
             // The container suffix is added only when the curve's transform is specified and is
-            // not of the NODotNodATNNoD class.
+            // not of the StandardCurveFitFromLibrary class.
             if (GeneratorContext.GetContainers().Count > 0 && curveDetails.OriginalCurve.TransformNumSpecified && GetCurveTransform(curveDetails.OriginalCurve).ClassName != ClassName.StandardCurveFitFromLibrary)
             {
                 return AppendContainerName(name, curveDetails.UContainerIndex);
@@ -186,7 +186,7 @@ namespace Charting
 
         /// <summary>
         /// Stores the value under the evaluation's name only when there is no error and the name is
-        /// non-empty, overwriting any earlier value with that name; errors are logged at Trace
+        /// non-empty, overwriting any earlier value with that name; errors are logged at Detailed
         /// level only.
         /// </summary>
         void SetReferenceValue(Dictionary<string, double> variables, CurveEvaluation curveEvaluation, string evalMessage, double result, ICalculationLoggerBase calcLogger)

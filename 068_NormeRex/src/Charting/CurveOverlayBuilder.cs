@@ -185,7 +185,7 @@ namespace Charting
             // the container appended.
             if ((transform != null) && (transform.ClassName == ClassName.StandardCurveFitFromLibrary))
             {
-                // We don't want to output the system index for inverse curves
+                // We don't want to output the system index for library curves
                 return curveOverlayCurve.Name;
             }
 

@@ -258,7 +258,7 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
             if (transform != null && transform.ClassName == ClassName.StandardCurveFitFromLibrary)
             {
                 //there could be more containers for this transform output. However
-                //so far we only support single container output for light transform, regardless
+                //so far we only support single container output for library curve transform, regardless
                 //of whichever container user picks.
                 wherePredicate = c => c.ContainerNum == 1;
             }

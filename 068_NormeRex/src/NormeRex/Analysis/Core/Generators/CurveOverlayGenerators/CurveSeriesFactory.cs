@@ -112,7 +112,7 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
 
         private string GetContainerBasedCurveName(CurveOverlayReportCurve curveOverlayCurve, int uContainerIndex) {
             // With a single container there is nothing to tell apart, so the plain name is used.
-            // Curve fit transforms also keep the plain name.
+            // Library curve fit transforms also keep the plain name.
             if (GeneratorContext.GetContainers().Count == 1) {
                 return curveOverlayCurve.Name;
             }

@@ -46,7 +46,7 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
 
 			var error = varCarryingEvaluator.TryEvaluateInCurrentCulture(evaluation.Expression, out var result);
 
-			// Logging evaluations only record the raw result as a variable and never plot or
+			// Parameter evaluations only record the raw result as a variable and never plot or
 			// invert the curve.
 			if (evaluation.Type == CurveEvaluationType.Parameter)
 			{
@@ -54,7 +54,7 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
 				return new EvaluationsData(evaluation, seriesData.CurveElement.Name, null, ChartBounds, result, seriesData.Color, error, false);
 			}
 
-			// For XCoordinate the expression gives y and the curve is solved for x. Otherwise the
+			// For CalcX the expression gives y and the curve is solved for x. Otherwise the
 			// expression gives x and the curve gives y.
 			var first = evaluation.Type == CurveEvaluationType.CalcX ? "y" : "x";
 			var second = first == "y" ? "x" : "y";
@@ -65,7 +65,7 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
 				evaluationLogger.Write($"{first} = {evaluation.Expression}: {error}", CalculationLogLevel.Detailed);
 
 
-			// resultY holds the curve output, which is x when the evaluation is XCoordinate. It
+			// resultY holds the curve output, which is x when the evaluation is CalcX. It
 			// stays 0 when an error occurs.
 			var resultY = default(double);
 			if (string.IsNullOrEmpty(error))
@@ -127,7 +127,7 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
 		private string GetEvaluationPointName(SeriesData seriesData, string evaluationName)
 		{
 			// Container suffixes are skipped when there are no containers, when the curve has no
-			// transform, or when the transform is a Table class.
+			// transform, or when the transform is a library curve fit.
 			if (GeneratorContext.GetContainers().Count == 0 || !seriesData.OriginalCurve.TransformNumSpecified ||
 				GetCurveRelatedTransform(seriesData.OriginalCurve).ClassName == ClassName.StandardCurveFitFromLibrary)
 			{
