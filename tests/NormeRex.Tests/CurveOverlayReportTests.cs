@@ -20,6 +20,7 @@ namespace NormeRex.Tests
     using NormeRex.Scripting.Events;
     using Xunit;
     using static NormeRex.Tests.AnswerFakes;
+    using static NormeRex.Tests.MatrixTransformRun;
 
     /// <summary>
     /// A curve overlay report item (068's CurveOverlayGenerator and Charting's overlay builders) of a protocol with a
@@ -52,8 +53,6 @@ namespace NormeRex.Tests
         {
             Directory.Delete(folder, true);
         }
-
-        private static double FourPL(double x) => 0.1 + (2.0 - 0.1) / (1 + Math.Pow(x / 50.0, -1.2));
 
         // The overlay of the standard curve step's curve: its series follows the fitted 4PL, and its evaluation of y at
         // x = 50 (the curve's midpoint) gives the fitted value there.
@@ -110,28 +109,8 @@ namespace NormeRex.Tests
                 .Select(p => (double.Parse((string)p.Attribute("X"), CultureInfo.InvariantCulture), double.Parse((string)p.Attribute("Y"), CultureInfo.InvariantCulture))).ToList();
         }
 
-        /// <summary>
-        /// The plug-in loaded and run through the proxy, as the Analysis program does (see ReportGeneratorItemsTests).
-        /// </summary>
-        private bool RunPlugIn(string assayXml, string reportPath)
-        {
-            var container = new DependencyContainer();
-            container.RegisterInstance(Fake<INormeRexDesktopLocations>(("get_PluginsFolder", _ => folder)));
-            container.RegisterInstance<IPlugInFactory>(new NormeRex.Factory.PlugInFactory());
-            container.RegisterInstance<IContentSaver>(new FileContentSaver());
-            container.RegisterInstance(Fake<IRootMacroSource>());
-            container.RegisterInstance<IScriptFolderData>(new ScriptFolderData(folder, folder, folder, Path.Combine(folder, "scripts.log")));
-            container.RegisterInstance(Fake<IAssayData>());
-            container.RegisterInstance(Fake<ICurveLibrary>());
-            container.RegisterInstance(Fake<ILog>(("Error", args => { errors.Add(string.Join(" ", args)); return null; })));
-            container.RegisterInstance(Fake<IAnalysisSaamService>(("ShowSaam", args => { errors.Add("Notice: " + args[0]?.GetType().GetProperty("Message")?.GetValue(args[0])); return null; })));
-
-            var proxyType = typeof(MatrixTransform).Assembly.GetType("ImportWizard.AnalysisPlugInProxy", true);
-            var proxy = Activator.CreateInstance(proxyType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { container }, CultureInfo.InvariantCulture);
-            Invoke(proxy, "InitializePlugIn", typeof(MatrixTransform).Assembly.Location, typeof(MatrixTransform).FullName);
-            Invoke(proxy, "ConfigureAssay", assayXml, RunDetailsFile(), new Dictionary<string, string>());
-            return (bool)Invoke(proxy, "BuildReport", reportPath);
-        }
+        /// <summary> The plug-in run on the standards read on the 4PL and the sample at 20, as the Analysis program runs it. </summary>
+        private bool RunPlugIn(string assayXml, string reportPath) => MatrixTransformRun.RunPlugIn(folder, errors, assayXml, RunDetailsFile(folder, Layout, FourPLReadings(Concentrations)), reportPath);
 
         /// <summary> One endpoint reading, a 4PL standard curve fit of it (standards of type 2), and the report item given. </summary>
         private static string Assay(ReportItemBase item)
@@ -169,44 +148,6 @@ namespace NormeRex.Tests
                 Report = new MatrixTransformAnalysisReport { FontName = "Arial", FontSize = 9, Items = new[] { item } },
             });
             return assay.SerializeToString();
-        }
-
-        /// <summary> The run details as the analysis writes them for the plug-in: the standards read on the 4PL, the sample at 20. </summary>
-        private string RunDetailsFile()
-        {
-            var readings = Concentrations.Select(FourPL).Concat(new[] { FourPL(20) }).Select(v => v.ToString("R", CultureInfo.InvariantCulture)).ToArray();
-            var run = new AssayRunDetails
-            {
-                Assay = new AssayRunDetailsAssay
-                {
-                    UserData = new AssayRunDetailsAssayUserData
-                    {
-                        Layout = new AssayRunDetailsAssayUserDataLayout { UserLayout = ModelSerializer.DeserializeString<UserLayoutType>(Layout) },
-                        RawData = new AssayRunDetailsAssayUserDataRawData
-                        {
-                            Contents = new AssayRunDetailsAssayUserDataRawDataContents
-                            {
-                                Value = "Plate 1\nReading\n" + string.Join(" ", readings.Take(4)) + "\n" + string.Join(" ", readings.Skip(4)) + "\n",
-                            },
-                        },
-                    },
-                },
-            };
-            var path = Path.Combine(folder, "run1.assayRunDetails.xml");
-            ModelSerializer.SerializeToFile(run, path);
-            return path;
-        }
-
-        private static object Invoke(object target, string method, params object[] args)
-        {
-            try
-            {
-                return target.GetType().GetMethod(method).Invoke(target, args);
-            }
-            catch (TargetInvocationException e)
-            {
-                throw e.InnerException;
-            }
         }
     }
 }

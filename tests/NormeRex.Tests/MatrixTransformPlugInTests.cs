@@ -6,8 +6,6 @@ namespace NormeRex.Tests
     using System.IO;
     using System.Linq;
     using System.Reflection;
-    using System.Runtime.Remoting.Messaging;
-    using System.Runtime.Remoting.Proxies;
     using NormeRex.Analysis.Context;
     using NormeRex.Analysis.Core.ReportContents;
     using NormeRex.Analysis.Serialization;
@@ -27,6 +25,8 @@ namespace NormeRex.Tests
     using NormeRex.PlugIns.Logging;
     using NormeRex.PlugIns.TransformReportItemGeneration;
     using Xunit;
+    using static NormeRex.Tests.AnswerFakes;
+    using static NormeRex.Tests.MatrixTransformRun;
 
     /// <summary>
     /// 072's MatrixTransform analysis plug-in as the Analysis program runs it: 028's AnalysisPlugInProxy
@@ -66,7 +66,7 @@ namespace NormeRex.Tests
         {
             var reportPath = Path.Combine(folder, "run1.report.xml");
 
-            var built = RunPlugIn(Assay(), RunDetailsFile("Plate 1\nReading\n10 20 30\n40 50 60\n"), reportPath);
+            var built = RunPlugIn(folder, errors, Assay(), RunDetailsFile(folder, PlateLayout, "Plate 1\nReading\n10 20 30\n40 50 60\n"), reportPath);
 
             Assert.Empty(errors);
             Assert.True(built);
@@ -89,7 +89,7 @@ namespace NormeRex.Tests
                 new MatrixTransformAnalysisMacro { Name = "Dose", Value = "2" },
             };
 
-            var built = RunPlugIn(Assay(macros), RunDetailsFile("Plate 1\nReading\n10 20 30\n40 50 60\n"), reportPath);
+            var built = RunPlugIn(folder, errors, Assay(macros), RunDetailsFile(folder, PlateLayout, "Plate 1\nReading\n10 20 30\n40 50 60\n"), reportPath);
 
             Assert.False(built);
             Assert.False(File.Exists(reportPath));
@@ -105,7 +105,7 @@ namespace NormeRex.Tests
         [Fact]
         public void TheRunsContentConverterGivesEvaluationTablesChartsAndSamplesTheirTables()
         {
-            var storage = new PluginsInputStorage(Assay(), RunDetailsFile("Plate 1\nReading\n10 20 30\n40 50 60\n"));
+            var storage = new PluginsInputStorage(Assay(), RunDetailsFile(folder, PlateLayout, "Plate 1\nReading\n10 20 30\n40 50 60\n"));
             var data = new ProcessorDataFactory(Fake<IRootMacroSource>()).Create(storage.Assay, storage.AssayRunDetails, storage.Containers, storage.FieldContainers, false);
             var dependencies = Fake<IAnalysisDependencies>(("get_Log", _ => Fake<ILog>()), ("get_SaamService", _ => Fake<IAnalysisSaamService>()));
             var evaluations = new NormeRex.Analysis.Core.ReportContents.EvaluationTable { ID = "Fit1" };
@@ -133,30 +133,6 @@ namespace NormeRex.Tests
                 Assert.Equal(new[] { "12.5", "Flagged" }, sampleTable.Rows.Select(r => r.Cells[1].Reps.Single().Value));
                 Assert.Equal(new[] { "Sample2", "Sample3" }, sampleTable.Rows.Select(r => r.Cells[0].Reps.Single().Value));
             }
-        }
-
-        /// <summary>
-        /// The plug-in loaded and run through the proxy, as the Analysis program does; its container holds the services
-        /// the program registers (content saver, macro source, script folders, protocol data, log, notices) and a curve library.
-        /// </summary>
-        private bool RunPlugIn(string assayXml, string runDetailsPath, string reportPath)
-        {
-            var container = new DependencyContainer();
-            container.RegisterInstance(Fake<INormeRexDesktopLocations>(("get_PluginsFolder", _ => folder)));
-            container.RegisterInstance<IPlugInFactory>(new NormeRex.Factory.PlugInFactory());
-            container.RegisterInstance<IContentSaver>(new FileContentSaver());
-            container.RegisterInstance(Fake<IRootMacroSource>());
-            container.RegisterInstance<IScriptFolderData>(new ScriptFolderData(folder, folder, folder, Path.Combine(folder, "scripts.log")));
-            container.RegisterInstance(Fake<IAssayData>());
-            container.RegisterInstance(Fake<ICurveLibrary>());
-            container.RegisterInstance(Fake<ILog>(("Error", args => { errors.Add((string)args[0]); return null; })));
-            container.RegisterInstance(Fake<IAnalysisSaamService>(("ShowSaam", args => { errors.Add(Describe(args[0])); return null; })));
-
-            var proxyType = typeof(MatrixTransform).Assembly.GetType("ImportWizard.AnalysisPlugInProxy", true);
-            var proxy = Activator.CreateInstance(proxyType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { container }, CultureInfo.InvariantCulture);
-            Invoke(proxy, "InitializePlugIn", "MatrixTransform", typeof(MatrixTransform).FullName);
-            Invoke(proxy, "ConfigureAssay", assayXml, runDetailsPath, new Dictionary<string, string>());
-            return (bool)Invoke(proxy, "BuildReport", reportPath);
         }
 
         /// <summary> The protocol: one endpoint reading, one Auto Flag transform flagging readings over 45, the macros given. </summary>
@@ -189,69 +165,6 @@ namespace NormeRex.Tests
                 Report = new MatrixTransformAnalysisReport { FontName = "Arial", FontSize = 9 },
             });
             return assay.SerializeToString();
-        }
-
-        /// <summary> The run details written as the analysis writes them for the plug-in (a *.assayRunDetails.xml file). </summary>
-        private string RunDetailsFile(string readings)
-        {
-            var run = new AssayRunDetails
-            {
-                Assay = new AssayRunDetailsAssay
-                {
-                    UserData = new AssayRunDetailsAssayUserData
-                    {
-                        Layout = new AssayRunDetailsAssayUserDataLayout { UserLayout = ModelSerializer.DeserializeString<UserLayoutType>(PlateLayout) },
-                        RawData = new AssayRunDetailsAssayUserDataRawData { Contents = new AssayRunDetailsAssayUserDataRawDataContents { Value = readings } },
-                    },
-                },
-            };
-            var path = Path.Combine(folder, "run1.assayRunDetails.xml");
-            ModelSerializer.SerializeToFile(run, path);
-            return path;
-        }
-
-        private static string Describe(object notice)
-        {
-            var message = notice?.GetType().GetProperty("Message")?.GetValue(notice);
-            return "Notice: " + (message ?? notice);
-        }
-
-        private static object Invoke(object target, string method, params object[] args)
-        {
-            try
-            {
-                return target.GetType().GetMethod(method).Invoke(target, args);
-            }
-            catch (TargetInvocationException e)
-            {
-                throw e.InnerException;
-            }
-        }
-
-        private static T Fake<T>(params (string Method, Func<object[], object> Answer)[] answers)
-        {
-            return (T)new FakeProxy(typeof(T), answers.ToDictionary(a => a.Method, a => a.Answer)).GetTransparentProxy();
-        }
-
-        private class FakeProxy : RealProxy
-        {
-            private readonly Dictionary<string, Func<object[], object>> answers;
-
-            public FakeProxy(Type type, Dictionary<string, Func<object[], object>> answers) : base(type)
-            {
-                this.answers = answers;
-            }
-
-            public override IMessage Invoke(IMessage message)
-            {
-                var call = (IMethodCallMessage)message;
-                var method = (MethodInfo)call.MethodBase;
-                var args = call.Args.ToArray();
-                var result = answers.TryGetValue(method.Name, out var answer)
-                    ? answer(args)
-                    : method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
-                return new ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
-            }
         }
     }
 }

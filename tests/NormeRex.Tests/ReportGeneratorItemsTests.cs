@@ -23,6 +23,7 @@ namespace NormeRex.Tests
     using NormeRex.Scripting.Events;
     using Xunit;
     using static NormeRex.Tests.AnswerFakes;
+    using static NormeRex.Tests.MatrixTransformRun;
 
     /// <summary>
     /// The report items of a calculated protocol (068's ReportGeneratorFactory and its generators): the protocol runs
@@ -143,29 +144,8 @@ namespace NormeRex.Tests
             return Values(report, id).Select(v => double.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out var x) ? x : double.NaN).ToList();
         }
 
-        /// <summary>
-        /// The plug-in loaded and run through the proxy, as the Analysis program does; its container holds the services
-        /// the program registers and a curve library.
-        /// </summary>
-        private bool RunPlugIn(string assayXml, string reportPath)
-        {
-            var container = new DependencyContainer();
-            container.RegisterInstance(Fake<INormeRexDesktopLocations>(("get_PluginsFolder", _ => folder)));
-            container.RegisterInstance<IPlugInFactory>(new NormeRex.Factory.PlugInFactory());
-            container.RegisterInstance<IContentSaver>(new FileContentSaver());
-            container.RegisterInstance(Fake<IRootMacroSource>());
-            container.RegisterInstance<IScriptFolderData>(new ScriptFolderData(folder, folder, folder, Path.Combine(folder, "scripts.log")));
-            container.RegisterInstance(Fake<IAssayData>());
-            container.RegisterInstance(Fake<ICurveLibrary>());
-            container.RegisterInstance(Fake<ILog>(("Error", args => { errors.Add(string.Join(" ", args)); return null; })));
-            container.RegisterInstance(Fake<IAnalysisSaamService>(("ShowSaam", args => { errors.Add(Describe(args[0])); return null; })));
-
-            var proxyType = typeof(MatrixTransform).Assembly.GetType("ImportWizard.AnalysisPlugInProxy", true);
-            var proxy = Activator.CreateInstance(proxyType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { container }, CultureInfo.InvariantCulture);
-            Invoke(proxy, "InitializePlugIn", typeof(MatrixTransform).Assembly.Location, typeof(MatrixTransform).FullName);
-            Invoke(proxy, "ConfigureAssay", assayXml, RunDetailsFile(), new Dictionary<string, string>());
-            return (bool)Invoke(proxy, "BuildReport", reportPath);
-        }
+        /// <summary> The plug-in run on the plate's readings, as the Analysis program runs it. </summary>
+        private bool RunPlugIn(string assayXml, string reportPath) => MatrixTransformRun.RunPlugIn(folder, errors, assayXml, RunDetailsFile(folder, PlateLayout, Readings), reportPath);
 
         /// <summary>
         /// The protocol: one endpoint reading, one Auto Flag transform flagging readings over 45, the two matrices' report
@@ -208,43 +188,6 @@ namespace NormeRex.Tests
                 Report = new MatrixTransformAnalysisReport { FontName = "Arial", FontSize = 9, Items = items },
             });
             return assay.SerializeToString();
-        }
-
-        /// <summary> The run details written as the analysis writes them for the plug-in (a *.assayRunDetails.xml file). </summary>
-        private string RunDetailsFile()
-        {
-            var run = new AssayRunDetails
-            {
-                Assay = new AssayRunDetailsAssay
-                {
-                    UserData = new AssayRunDetailsAssayUserData
-                    {
-                        Layout = new AssayRunDetailsAssayUserDataLayout { UserLayout = ModelSerializer.DeserializeString<UserLayoutType>(PlateLayout) },
-                        RawData = new AssayRunDetailsAssayUserDataRawData { Contents = new AssayRunDetailsAssayUserDataRawDataContents { Value = Readings } },
-                    },
-                },
-            };
-            var path = Path.Combine(folder, "run1.assayRunDetails.xml");
-            ModelSerializer.SerializeToFile(run, path);
-            return path;
-        }
-
-        private static string Describe(object notice)
-        {
-            var message = notice?.GetType().GetProperty("Message")?.GetValue(notice);
-            return "Notice: " + (message ?? notice);
-        }
-
-        private static object Invoke(object target, string method, params object[] args)
-        {
-            try
-            {
-                return target.GetType().GetMethod(method).Invoke(target, args);
-            }
-            catch (TargetInvocationException e)
-            {
-                throw e.InnerException;
-            }
         }
     }
 }

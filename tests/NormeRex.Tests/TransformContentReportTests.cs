@@ -22,6 +22,7 @@ namespace NormeRex.Tests
     using NormeRex.Scripting.Events;
     using Xunit;
     using static NormeRex.Tests.AnswerFakes;
+    using static NormeRex.Tests.MatrixTransformRun;
 
     /// <summary>
     /// A transform contents report item (068's TransformContentGenerator): a protocol with a standard curve fit step, run
@@ -54,8 +55,6 @@ namespace NormeRex.Tests
         {
             Directory.Delete(folder, true);
         }
-
-        private static double FourPL(double x) => 0.1 + (2.0 - 0.1) / (1 + Math.Pow(x / 50.0, -1.2));
 
         [Fact]
         public void TheStoredReportHoldsTheStepsCoefficientsTableAndChart()
@@ -93,28 +92,11 @@ namespace NormeRex.Tests
 
         private static XElement Element(XDocument report, string id) => report.Descendants().SingleOrDefault(e => (string)e.Attribute("Id") == id);
 
-        /// <summary>
-        /// The plug-in loaded and run through the proxy, as the Analysis program does (see ReportGeneratorItemsTests).
-        /// </summary>
+        /// <summary> The plug-in run on the standards read on the 4PL and the sample at 20, as the Analysis program runs it. </summary>
         private XDocument RunPlugIn(string assayXml)
         {
             var reportPath = Path.Combine(folder, "run1.report.xml");
-            var container = new DependencyContainer();
-            container.RegisterInstance(Fake<INormeRexDesktopLocations>(("get_PluginsFolder", _ => folder)));
-            container.RegisterInstance<IPlugInFactory>(new NormeRex.Factory.PlugInFactory());
-            container.RegisterInstance<IContentSaver>(new FileContentSaver());
-            container.RegisterInstance(Fake<IRootMacroSource>());
-            container.RegisterInstance<IScriptFolderData>(new ScriptFolderData(folder, folder, folder, Path.Combine(folder, "scripts.log")));
-            container.RegisterInstance(Fake<IAssayData>());
-            container.RegisterInstance(Fake<ICurveLibrary>());
-            container.RegisterInstance(Fake<ILog>(("Error", args => { errors.Add(string.Join(" ", args)); return null; })));
-            container.RegisterInstance(Fake<IAnalysisSaamService>(("ShowSaam", args => { errors.Add("Notice: " + args[0]?.GetType().GetProperty("Message")?.GetValue(args[0])); return null; })));
-
-            var proxyType = typeof(MatrixTransform).Assembly.GetType("ImportWizard.AnalysisPlugInProxy", true);
-            var proxy = Activator.CreateInstance(proxyType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { container }, CultureInfo.InvariantCulture);
-            Invoke(proxy, "InitializePlugIn", typeof(MatrixTransform).Assembly.Location, typeof(MatrixTransform).FullName);
-            Invoke(proxy, "ConfigureAssay", assayXml, RunDetailsFile(), new Dictionary<string, string>());
-            Assert.True((bool)Invoke(proxy, "BuildReport", reportPath));
+            Assert.True(MatrixTransformRun.RunPlugIn(folder, errors, assayXml, RunDetailsFile(folder, Layout, FourPLReadings(Concentrations)), reportPath));
             Assert.True(errors.Count == 0, string.Join("\n", errors));
             return XDocument.Load(reportPath);
         }
@@ -176,51 +158,6 @@ namespace NormeRex.Tests
                 Report = new MatrixTransformAnalysisReport { FontName = "Arial", FontSize = 9, Items = new ReportItemBase[] { contents } },
             });
             return assay.SerializeToString();
-        }
-
-        /// <summary> The run details written as the analysis writes them for the plug-in (a *.assayRunDetails.xml file). </summary>
-        private string RunDetailsFile()
-        {
-            var readings = Concentrations.Select(FourPL).Concat(new[] { FourPL(20) }).Select(v => v.ToString("R", CultureInfo.InvariantCulture)).ToArray();
-            var run = new AssayRunDetails
-            {
-                Assay = new AssayRunDetailsAssay
-                {
-                    UserData = new AssayRunDetailsAssayUserData
-                    {
-                        Layout = new AssayRunDetailsAssayUserDataLayout { UserLayout = ModelSerializer.DeserializeString<UserLayoutType>(Layout) },
-                        RawData = new AssayRunDetailsAssayUserDataRawData
-                        {
-                            Contents = new AssayRunDetailsAssayUserDataRawDataContents
-                            {
-                                Value = "Plate 1\nReading\n" + string.Join(" ", readings.Take(4)) + "\n" + string.Join(" ", readings.Skip(4)) + "\n",
-                            },
-                        },
-                    },
-                },
-            };
-            var path = Path.Combine(folder, "run1.assayRunDetails.xml");
-            ModelSerializer.SerializeToFile(run, path);
-            return path;
-        }
-
-        private sealed class Near : IEqualityComparer<double>
-        {
-            public bool Equals(double x, double y) => Math.Abs(x - y) <= 1e-6 * Math.Max(1.0, Math.Abs(x));
-
-            public int GetHashCode(double obj) => 0;
-        }
-
-        private static object Invoke(object target, string method, params object[] args)
-        {
-            try
-            {
-                return target.GetType().GetMethod(method).Invoke(target, args);
-            }
-            catch (TargetInvocationException e)
-            {
-                throw e.InnerException;
-            }
         }
     }
 }

@@ -20,6 +20,7 @@ namespace NormeRex.Tests
     using NormeRex.Scripting.Events;
     using Xunit;
     using static NormeRex.Tests.AnswerFakes;
+    using static NormeRex.Tests.MatrixTransformRun;
 
     /// <summary>
     /// The transforms configuration report item (068's TransformsConfigurationGenerator) describes each step by 099's
@@ -62,7 +63,7 @@ namespace NormeRex.Tests
         {
             var reportPath = Path.Combine(folder, "run1.report.xml");
 
-            var built = RunPlugIn(Assay(), reportPath);
+            var built = RunPlugIn(folder, errors, Assay(), RunDetailsFile(folder, PlateLayout, Readings), reportPath);
 
             Assert.True(errors.Count == 0, string.Join("\n", errors));
             Assert.True(built);
@@ -126,58 +127,6 @@ namespace NormeRex.Tests
                 },
             });
             return assay.SerializeToString();
-        }
-
-        /// <summary> The plug-in loaded and run through the proxy, as the Analysis program does. </summary>
-        private bool RunPlugIn(string assayXml, string reportPath)
-        {
-            var container = new DependencyContainer();
-            container.RegisterInstance(Fake<INormeRexDesktopLocations>(("get_PluginsFolder", _ => folder)));
-            container.RegisterInstance<IPlugInFactory>(new NormeRex.Factory.PlugInFactory());
-            container.RegisterInstance<IContentSaver>(new FileContentSaver());
-            container.RegisterInstance(Fake<IRootMacroSource>());
-            container.RegisterInstance<IScriptFolderData>(new ScriptFolderData(folder, folder, folder, Path.Combine(folder, "scripts.log")));
-            container.RegisterInstance(Fake<IAssayData>());
-            container.RegisterInstance(Fake<ICurveLibrary>());
-            container.RegisterInstance(Fake<ILog>(("Error", args => { errors.Add(string.Join(" ", args)); return null; })));
-            container.RegisterInstance(Fake<IAnalysisSaamService>(("ShowSaam", args => { errors.Add("Notice: " + (args[0]?.GetType().GetProperty("Message")?.GetValue(args[0]) ?? args[0])); return null; })));
-
-            var proxyType = typeof(MatrixTransform).Assembly.GetType("ImportWizard.AnalysisPlugInProxy", true);
-            var proxy = Activator.CreateInstance(proxyType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { container }, CultureInfo.InvariantCulture);
-            Invoke(proxy, "InitializePlugIn", typeof(MatrixTransform).Assembly.Location, typeof(MatrixTransform).FullName);
-            Invoke(proxy, "ConfigureAssay", assayXml, RunDetailsFile(), new Dictionary<string, string>());
-            return (bool)Invoke(proxy, "BuildReport", reportPath);
-        }
-
-        /// <summary> The run details written as the analysis writes them for the plug-in (a *.assayRunDetails.xml file). </summary>
-        private string RunDetailsFile()
-        {
-            var run = new AssayRunDetails
-            {
-                Assay = new AssayRunDetailsAssay
-                {
-                    UserData = new AssayRunDetailsAssayUserData
-                    {
-                        Layout = new AssayRunDetailsAssayUserDataLayout { UserLayout = ModelSerializer.DeserializeString<UserLayoutType>(PlateLayout) },
-                        RawData = new AssayRunDetailsAssayUserDataRawData { Contents = new AssayRunDetailsAssayUserDataRawDataContents { Value = Readings } },
-                    },
-                },
-            };
-            var path = Path.Combine(folder, "run1.assayRunDetails.xml");
-            ModelSerializer.SerializeToFile(run, path);
-            return path;
-        }
-
-        private static object Invoke(object target, string method, params object[] args)
-        {
-            try
-            {
-                return target.GetType().GetMethod(method).Invoke(target, args);
-            }
-            catch (TargetInvocationException e)
-            {
-                throw e.InnerException;
-            }
         }
     }
 }

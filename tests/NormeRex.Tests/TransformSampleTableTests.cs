@@ -20,6 +20,7 @@ namespace NormeRex.Tests
     using NormeRex.Scripting.Events;
     using Xunit;
     using static NormeRex.Tests.AnswerFakes;
+    using static NormeRex.Tests.MatrixTransformRun;
 
     /// <summary>
     /// A standard curve fit step's curve data table in a transform contents report item (068's report item generator
@@ -33,6 +34,16 @@ namespace NormeRex.Tests
 
         private static readonly double[] Concentrations = { 1, 3, 10, 30, 100, 300, 1000 };
 
+        // The standards of type 2 at 1-7, a sample at 8.
+        private const string Layout =
+            "<UserLayoutType><LayoutDimensions Width=\"4\" Height=\"2\" />" +
+            "<SampleTypes><SampleType Id=\"2\" Name=\"Standard\" Colour=\"Red\" /><SampleType Id=\"3\" Name=\"Sample\" Colour=\"Blue\" /></SampleTypes>" +
+            "<SingleLayoutLight NumPositions=\"8\"><LayoutPositions>" +
+            "<LayoutPos Id=\"1\" TypeId=\"2\" Group=\"1\" /><LayoutPos Id=\"2\" TypeId=\"2\" Group=\"2\" /><LayoutPos Id=\"3\" TypeId=\"2\" Group=\"3\" />" +
+            "<LayoutPos Id=\"4\" TypeId=\"2\" Group=\"4\" /><LayoutPos Id=\"5\" TypeId=\"2\" Group=\"5\" /><LayoutPos Id=\"6\" TypeId=\"2\" Group=\"6\" />" +
+            "<LayoutPos Id=\"7\" TypeId=\"2\" Group=\"7\" /><LayoutPos Id=\"8\" TypeId=\"3\" Group=\"1\" />" +
+            "</LayoutPositions></SingleLayoutLight></UserLayoutType>";
+
         public TransformSampleTableTests()
         {
             Directory.CreateDirectory(folder);
@@ -42,8 +53,6 @@ namespace NormeRex.Tests
         {
             Directory.Delete(folder, true);
         }
-
-        private static double FourPL(double x) => 0.1 + (2.0 - 0.1) / (1 + Math.Pow(x / 50.0, -1.2));
 
         // The standards A1-D1 and A2-C2 at the concentrations 1 to 1000, read on a 4PL: each row gives a standard's defined
         // concentration, its reading and the concentration calculated back from the fitted curve.
@@ -63,28 +72,11 @@ namespace NormeRex.Tests
             Assert.Equal(Concentrations, Column("Conc (Calc.)"), new Near(1e-4));
         }
 
-        /// <summary>
-        /// The plug-in loaded and run through the proxy, as the Analysis program does (see ReportGeneratorItemsTests).
-        /// </summary>
+        /// <summary> The plug-in run on the standards read on the 4PL and the sample at 20, as the Analysis program runs it. </summary>
         private XDocument RunPlugIn()
         {
             var reportPath = Path.Combine(folder, "run1.report.xml");
-            var container = new DependencyContainer();
-            container.RegisterInstance(Fake<INormeRexDesktopLocations>(("get_PluginsFolder", _ => folder)));
-            container.RegisterInstance<IPlugInFactory>(new NormeRex.Factory.PlugInFactory());
-            container.RegisterInstance<IContentSaver>(new FileContentSaver());
-            container.RegisterInstance(Fake<IRootMacroSource>());
-            container.RegisterInstance<IScriptFolderData>(new ScriptFolderData(folder, folder, folder, Path.Combine(folder, "scripts.log")));
-            container.RegisterInstance(Fake<IAssayData>());
-            container.RegisterInstance(Fake<ICurveLibrary>());
-            container.RegisterInstance(Fake<ILog>(("Error", args => { errors.Add(string.Join(" ", args)); return null; })));
-            container.RegisterInstance(Fake<IAnalysisSaamService>(("ShowSaam", args => { errors.Add("Notice: " + args[0]?.GetType().GetProperty("Message")?.GetValue(args[0])); return null; })));
-
-            var proxyType = typeof(MatrixTransform).Assembly.GetType("ImportWizard.AnalysisPlugInProxy", true);
-            var proxy = Activator.CreateInstance(proxyType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { container }, CultureInfo.InvariantCulture);
-            Invoke(proxy, "InitializePlugIn", typeof(MatrixTransform).Assembly.Location, typeof(MatrixTransform).FullName);
-            Invoke(proxy, "ConfigureAssay", Assay(), RunDetailsFile(), new Dictionary<string, string>());
-            Assert.True((bool)Invoke(proxy, "BuildReport", reportPath));
+            Assert.True(MatrixTransformRun.RunPlugIn(folder, errors, Assay(), RunDetailsFile(folder, Layout, FourPLReadings(Concentrations)), reportPath));
             Assert.True(errors.Count == 0, string.Join("\n", errors));
             return XDocument.Load(reportPath);
         }
@@ -132,66 +124,6 @@ namespace NormeRex.Tests
                 },
             });
             return assay.SerializeToString();
-        }
-
-        /// <summary> The run details as the analysis writes them for the plug-in: the standards of type 2 at 1-7, a sample at 8. </summary>
-        private string RunDetailsFile()
-        {
-            var readings = Concentrations.Select(FourPL).Concat(new[] { FourPL(20) }).Select(v => v.ToString("R", CultureInfo.InvariantCulture)).ToArray();
-            const string Layout =
-                "<UserLayoutType><LayoutDimensions Width=\"4\" Height=\"2\" />" +
-                "<SampleTypes><SampleType Id=\"2\" Name=\"Standard\" Colour=\"Red\" /><SampleType Id=\"3\" Name=\"Sample\" Colour=\"Blue\" /></SampleTypes>" +
-                "<SingleLayoutLight NumPositions=\"8\"><LayoutPositions>" +
-                "<LayoutPos Id=\"1\" TypeId=\"2\" Group=\"1\" /><LayoutPos Id=\"2\" TypeId=\"2\" Group=\"2\" /><LayoutPos Id=\"3\" TypeId=\"2\" Group=\"3\" />" +
-                "<LayoutPos Id=\"4\" TypeId=\"2\" Group=\"4\" /><LayoutPos Id=\"5\" TypeId=\"2\" Group=\"5\" /><LayoutPos Id=\"6\" TypeId=\"2\" Group=\"6\" />" +
-                "<LayoutPos Id=\"7\" TypeId=\"2\" Group=\"7\" /><LayoutPos Id=\"8\" TypeId=\"3\" Group=\"1\" />" +
-                "</LayoutPositions></SingleLayoutLight></UserLayoutType>";
-            var run = new AssayRunDetails
-            {
-                Assay = new AssayRunDetailsAssay
-                {
-                    UserData = new AssayRunDetailsAssayUserData
-                    {
-                        Layout = new AssayRunDetailsAssayUserDataLayout { UserLayout = ModelSerializer.DeserializeString<UserLayoutType>(Layout) },
-                        RawData = new AssayRunDetailsAssayUserDataRawData
-                        {
-                            Contents = new AssayRunDetailsAssayUserDataRawDataContents
-                            {
-                                Value = "Plate 1\nReading\n" + string.Join(" ", readings.Take(4)) + "\n" + string.Join(" ", readings.Skip(4)) + "\n",
-                            },
-                        },
-                    },
-                },
-            };
-            var path = Path.Combine(folder, "run1.assayRunDetails.xml");
-            ModelSerializer.SerializeToFile(run, path);
-            return path;
-        }
-
-        private sealed class Near : IEqualityComparer<double>
-        {
-            private readonly double relative;
-
-            public Near(double relative)
-            {
-                this.relative = relative;
-            }
-
-            public bool Equals(double x, double y) => Math.Abs(x - y) <= relative * Math.Max(1.0, Math.Abs(x));
-
-            public int GetHashCode(double obj) => 0;
-        }
-
-        private static object Invoke(object target, string method, params object[] args)
-        {
-            try
-            {
-                return target.GetType().GetMethod(method).Invoke(target, args);
-            }
-            catch (TargetInvocationException e)
-            {
-                throw e.InnerException;
-            }
         }
     }
 }

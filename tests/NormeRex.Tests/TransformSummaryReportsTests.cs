@@ -34,6 +34,7 @@ namespace NormeRex.Tests
     using NormeRex.PlugIns.TransformReportItemGeneration;
     using Xunit;
     using static AnswerFakes;
+    using static MatrixTransformRun;
 
     /// <summary>
     /// Issue 30: 068's report item generator factory turns a fitted standard curve's equation (MathML with the fitted
@@ -59,8 +60,6 @@ namespace NormeRex.Tests
         {
             Directory.Delete(folder, true);
         }
-
-        private static double FourPL(double x) => 0.1 + (2.0 - 0.1) / (1 + Math.Pow(x / 50.0, -1.2));
 
         private static List<ITableData> Convert(params IReportContent[] contents)
         {
@@ -115,7 +114,7 @@ namespace NormeRex.Tests
         [Fact]
         public void AClusterAnalysisStepsSummaryReportChartsEachClusterOfPositions()
         {
-            var storage = new PluginsInputStorage(ClusterAssay(), RunDetailsFile("Plate 1\nReading\n1 2 3\n40 50 60\n"));
+            var storage = new PluginsInputStorage(ClusterAssay(), RunDetailsFile(folder, ClusterLayout, "Plate 1\nReading\n1 2 3\n40 50 60\n"));
             var data = new ProcessorDataFactory(Fake<IRootMacroSource>()).Create(storage.Assay, storage.AssayRunDetails, storage.Containers, storage.FieldContainers, false);
             var dependencies = Fake<IAnalysisDependencies>(("get_Log", _ => Fake<ILog>()), ("get_SaamService", _ => Fake<IAnalysisSaamService>()));
 
@@ -138,9 +137,7 @@ namespace NormeRex.Tests
         public void AStandardCurveFitStepsSummaryReportChartsTheFittedCurveWithItsCoefficientsAndEquation()
         {
             // The standards A1-D1 and A2-C2 at the concentrations 1 to 1000, read on a 4PL; D2 a sample.
-            var readings = Concentrations.Select(FourPL).Concat(new[] { FourPL(20) }).Select(v => v.ToString("R", CultureInfo.InvariantCulture)).ToArray();
-            var storage = new PluginsInputStorage(StandardCurveAssay(), RunDetailsFile(
-                "Plate 1\nReading\n" + string.Join(" ", readings.Take(4)) + "\n" + string.Join(" ", readings.Skip(4)) + "\n", StandardCurveLayout));
+            var storage = new PluginsInputStorage(StandardCurveAssay(), RunDetailsFile(folder, StandardCurveLayout, FourPLReadings(Concentrations)));
             var data = new ProcessorDataFactory(Fake<IRootMacroSource>()).Create(storage.Assay, storage.AssayRunDetails, storage.Containers, storage.FieldContainers, false);
             var dependencies = Fake<IAnalysisDependencies>(("get_Log", _ => Fake<ILog>()), ("get_SaamService", _ => Fake<IAnalysisSaamService>()));
 
@@ -244,7 +241,7 @@ namespace NormeRex.Tests
         public void ADoseResponseStepsSummaryReportChartsEachSampleGroupsCurve()
         {
             // Group 1 on y = 10x + 5, group 2 on y = 20x, at the doses 1, 2 and 4.
-            var storage = new PluginsInputStorage(DoseResponseAssay(), RunDetailsFile("Plate 1\nReading\n15 25 45 0\n20 40 80 0\n", DoseLayout));
+            var storage = new PluginsInputStorage(DoseResponseAssay(), RunDetailsFile(folder, DoseLayout, "Plate 1\nReading\n15 25 45 0\n20 40 80 0\n"));
             var data = new ProcessorDataFactory(Fake<IRootMacroSource>()).Create(storage.Assay, storage.AssayRunDetails, storage.Containers, storage.FieldContainers, false);
             var dependencies = Fake<IAnalysisDependencies>(("get_Log", _ => Fake<ILog>()), ("get_SaamService", _ => Fake<IAnalysisSaamService>()));
 
@@ -347,7 +344,7 @@ namespace NormeRex.Tests
             return assay.SerializeToString();
         }
 
-        /// <summary> The run details as the analysis writes them for the plug-in: a 3 x 2 plate of samples, the readings. </summary>
+        // A 3 x 2 plate of samples (type 3), each its own group.
         private const string ClusterLayout =
             "<UserLayoutType><LayoutDimensions Width=\"3\" Height=\"2\" />" +
             "<SampleTypes><SampleType Id=\"1\" Name=\"Unused\" Colour=\"White\" /><SampleType Id=\"3\" Name=\"Sample\" Colour=\"Blue\" /></SampleTypes>" +
@@ -355,37 +352,5 @@ namespace NormeRex.Tests
             "<LayoutPos Id=\"1\" TypeId=\"3\" Group=\"1\" /><LayoutPos Id=\"2\" TypeId=\"3\" Group=\"2\" /><LayoutPos Id=\"3\" TypeId=\"3\" Group=\"3\" />" +
             "<LayoutPos Id=\"4\" TypeId=\"3\" Group=\"4\" /><LayoutPos Id=\"5\" TypeId=\"3\" Group=\"5\" /><LayoutPos Id=\"6\" TypeId=\"3\" Group=\"6\" />" +
             "</LayoutPositions></SingleLayoutLight></UserLayoutType>";
-
-        private string RunDetailsFile(string readings, string layout = ClusterLayout)
-        {
-            var run = new AssayRunDetails
-            {
-                Assay = new AssayRunDetailsAssay
-                {
-                    UserData = new AssayRunDetailsAssayUserData
-                    {
-                        Layout = new AssayRunDetailsAssayUserDataLayout { UserLayout = ModelSerializer.DeserializeString<UserLayoutType>(layout) },
-                        RawData = new AssayRunDetailsAssayUserDataRawData { Contents = new AssayRunDetailsAssayUserDataRawDataContents { Value = readings } },
-                    },
-                },
-            };
-            var path = Path.Combine(folder, "run1.assayRunDetails.xml");
-            ModelSerializer.SerializeToFile(run, path);
-            return path;
-        }
-
-        private sealed class Near : IEqualityComparer<double>
-        {
-            private readonly double relative;
-
-            public Near(double relative)
-            {
-                this.relative = relative;
-            }
-
-            public bool Equals(double x, double y) => Math.Abs(x - y) <= relative * Math.Max(1.0, Math.Abs(x));
-
-            public int GetHashCode(double obj) => 0;
-        }
     }
 }

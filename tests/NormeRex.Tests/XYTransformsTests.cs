@@ -24,6 +24,7 @@ namespace NormeRex.Tests
     using NormeRex.Scripting.Events;
     using Xunit;
     using static NormeRex.Tests.AnswerFakes;
+    using static NormeRex.Tests.MatrixTransformRun;
 
     /// <summary>
     /// 068's TransformFactory's XY transforms, group statistics and standard curve from the library, calculated by 072's
@@ -155,7 +156,7 @@ namespace NormeRex.Tests
                 Step(ClassName.XYReductionYAtX, new TransformSettingsXYReductionYAtX(), "Y"));
 
             var reportPath = Path.Combine(folder, "run1.report.xml");
-            var built = RunPlugIn(assay, RunDetailsFile(SamplesLayout, "Plate 1\nReading\nA1 1;1 2;2\n"), reportPath);
+            var built = RunPlugIn(folder, errors, assay, RunDetailsFile(folder, SamplesLayout, "Plate 1\nReading\nA1 1;1 2;2\n"), reportPath);
 
             Assert.False(built);
             Assert.False(File.Exists(reportPath));
@@ -212,7 +213,7 @@ namespace NormeRex.Tests
         private Dictionary<string, double[]> Run(string assayXml, string layout, string readings)
         {
             var reportPath = Path.Combine(folder, "run1.report.xml");
-            Assert.True(RunPlugIn(assayXml, RunDetailsFile(layout, "Plate 1\nReading\n" + readings), reportPath), string.Join("\n", errors));
+            Assert.True(RunPlugIn(folder, errors, assayXml, RunDetailsFile(folder, layout, "Plate 1\nReading\n" + readings), reportPath), string.Join("\n", errors));
             var text = File.ReadAllText(Path.Combine(folder, "run1.matrix.txt"));
             return ReadMatrices(text);
         }
@@ -243,56 +244,6 @@ namespace NormeRex.Tests
                 result[name] = values.ToArray();
             }
             return result;
-        }
-
-        private bool RunPlugIn(string assayXml, string runDetailsPath, string reportPath)
-        {
-            var container = new DependencyContainer();
-            container.RegisterInstance(Fake<INormeRexDesktopLocations>(("get_PluginsFolder", _ => folder)));
-            container.RegisterInstance<IPlugInFactory>(new NormeRex.Factory.PlugInFactory());
-            container.RegisterInstance<IContentSaver>(new FileContentSaver());
-            container.RegisterInstance(Fake<IRootMacroSource>());
-            container.RegisterInstance<IScriptFolderData>(new ScriptFolderData(folder, folder, folder, Path.Combine(folder, "scripts.log")));
-            container.RegisterInstance(Fake<IAssayData>());
-            container.RegisterInstance<ICurveLibrary>(new DiskCurveLibrary(Fake<IAssayPackageContent>()));
-            container.RegisterInstance(Fake<ILog>(("Error", args => { errors.Add((string)args[0]); return null; })));
-            container.RegisterInstance(Fake<IAnalysisSaamService>(("ShowSaam", args => { errors.Add("Notice: " + (args[0]?.GetType().GetProperty("Message")?.GetValue(args[0]) ?? args[0])); return null; })));
-
-            var proxyType = typeof(MatrixTransform).Assembly.GetType("ImportWizard.AnalysisPlugInProxy", true);
-            var proxy = Activator.CreateInstance(proxyType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { container }, CultureInfo.InvariantCulture);
-            Invoke(proxy, "InitializePlugIn", "MatrixTransform", typeof(MatrixTransform).FullName);
-            Invoke(proxy, "ConfigureAssay", assayXml, runDetailsPath, new Dictionary<string, string>());
-            return (bool)Invoke(proxy, "BuildReport", reportPath);
-        }
-
-        private string RunDetailsFile(string layout, string readings)
-        {
-            var run = new AssayRunDetails
-            {
-                Assay = new AssayRunDetailsAssay
-                {
-                    UserData = new AssayRunDetailsAssayUserData
-                    {
-                        Layout = new AssayRunDetailsAssayUserDataLayout { UserLayout = ModelSerializer.DeserializeString<UserLayoutType>(layout) },
-                        RawData = new AssayRunDetailsAssayUserDataRawData { Contents = new AssayRunDetailsAssayUserDataRawDataContents { Value = readings } },
-                    },
-                },
-            };
-            var path = Path.Combine(folder, "run1.assayRunDetails.xml");
-            ModelSerializer.SerializeToFile(run, path);
-            return path;
-        }
-
-        private static object Invoke(object target, string method, params object[] args)
-        {
-            try
-            {
-                return target.GetType().GetMethod(method).Invoke(target, args);
-            }
-            catch (TargetInvocationException e)
-            {
-                throw e.InnerException;
-            }
         }
     }
 }
