@@ -5,21 +5,10 @@ namespace NormeRex.Tests
     using System.Globalization;
     using System.IO;
     using System.Linq;
-    using System.Reflection;
     using System.Xml.Linq;
-    using NormeRex.AnalysisPlugins.MatrixTransform;
     using NormeRex.Data;
     using NormeRex.Data.Xml;
-    using NormeRex.Desktop.IO;
-    using NormeRex.Macro.Desktop;
-    using NormeRex.PlugIns;
-    using NormeRex.PlugIns.Configuration;
-    using NormeRex.PlugIns.Interfaces;
-    using NormeRex.PlugIns.IO;
-    using NormeRex.PlugIns.Logging;
-    using NormeRex.Scripting.Events;
     using Xunit;
-    using static NormeRex.Tests.AnswerFakes;
     using static NormeRex.Tests.MatrixTransformRun;
 
     /// <summary>

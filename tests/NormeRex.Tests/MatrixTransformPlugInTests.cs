@@ -2,10 +2,8 @@ namespace NormeRex.Tests
 {
     using System;
     using System.Collections.Generic;
-    using System.Globalization;
     using System.IO;
     using System.Linq;
-    using System.Reflection;
     using NormeRex.Analysis.Context;
     using NormeRex.Analysis.Core.ReportContents;
     using NormeRex.Analysis.Serialization;
@@ -15,13 +13,8 @@ namespace NormeRex.Tests
     using NormeRex.Data.Report;
     using NormeRex.Data.Xml;
     using NormeRex.Desktop.CalculationLogging;
-    using NormeRex.Desktop.IO;
     using NormeRex.Macro.Desktop;
-    using NormeRex.Scripting.Events;
     using NormeRex.PlugIns;
-    using NormeRex.PlugIns.Configuration;
-    using NormeRex.PlugIns.Interfaces;
-    using NormeRex.PlugIns.IO;
     using NormeRex.PlugIns.Logging;
     using NormeRex.PlugIns.TransformReportItemGeneration;
     using Xunit;

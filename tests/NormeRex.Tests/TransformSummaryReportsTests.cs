@@ -16,7 +16,6 @@ namespace NormeRex.Tests
     using NormeRex.CurveFits;
     using NormeRex.CurveFits.Data;
     using NormeRex.Data;
-    using NormeRex.Data.Layout;
     using NormeRex.Data.Report;
     using NormeRex.Data.Xml;
     using NormeRex.Desktop.CalculationLogging;
@@ -26,12 +25,6 @@ namespace NormeRex.Tests
     using NormeRex.PlugIns.CalculationLogging;
     using NormeRex.PlugIns.Fitting;
     using NormeRex.PlugIns.TransformDataCaching;
-    using NormeRex.Desktop.IO;
-    using NormeRex.Scripting.Events;
-    using NormeRex.PlugIns.Configuration;
-    using NormeRex.PlugIns.Interfaces;
-    using NormeRex.PlugIns.IO;
-    using NormeRex.PlugIns.TransformReportItemGeneration;
     using Xunit;
     using static AnswerFakes;
     using static MatrixTransformRun;
