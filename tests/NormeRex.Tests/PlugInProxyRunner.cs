@@ -4,14 +4,13 @@ namespace NormeRex.Tests
     using System.Collections.Generic;
     using System.Globalization;
     using System.IO;
-    using System.Linq;
     using System.Reflection;
-    using System.Runtime.Remoting.Messaging;
-    using System.Runtime.Remoting.Proxies;
     using System.Xml.Linq;
     using NormeRex.PlugIns;
     using NormeRex.PlugIns.Configuration;
     using NormeRex.PlugIns.Logging;
+    using static NormeRex.Tests.AnswerFakes;
+    using static NormeRex.Tests.MatrixTransformRun;
 
     /// <summary>
     /// Runs one of 001's analysis plug-ins as the Analysis program does: 028's AnalysisPlugInProxy creates it by assembly
@@ -40,44 +39,6 @@ namespace NormeRex.Tests
             if (!built || logAdvice)
                 Invoke(proxy, "LogAdvice");
             return File.Exists(reportPath) ? XDocument.Load(reportPath) : null;
-        }
-
-        internal static object Invoke(object target, string method, params object[] args)
-        {
-            try
-            {
-                return target.GetType().GetMethod(method).Invoke(target, args);
-            }
-            catch (TargetInvocationException e)
-            {
-                throw e.InnerException;
-            }
-        }
-
-        internal static T Fake<T>(params (string Method, Func<object[], object> Answer)[] answers)
-        {
-            return (T)new FakeProxy(typeof(T), answers.ToDictionary(a => a.Method, a => a.Answer)).GetTransparentProxy();
-        }
-
-        private class FakeProxy : RealProxy
-        {
-            private readonly Dictionary<string, Func<object[], object>> answers;
-
-            public FakeProxy(Type type, Dictionary<string, Func<object[], object>> answers) : base(type)
-            {
-                this.answers = answers;
-            }
-
-            public override IMessage Invoke(IMessage message)
-            {
-                var call = (IMethodCallMessage)message;
-                var method = (MethodInfo)call.MethodBase;
-                var args = call.Args.ToArray();
-                var result = answers.TryGetValue(method.Name, out var answer)
-                    ? answer(args)
-                    : method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
-                return new ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
-            }
         }
     }
 }
