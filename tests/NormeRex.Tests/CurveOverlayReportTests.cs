@@ -6,7 +6,6 @@ namespace NormeRex.Tests
     using System.IO;
     using System.Linq;
     using System.Xml.Linq;
-    using NormeRex.Data;
     using NormeRex.Data.Xml;
     using Xunit;
     using static NormeRex.Tests.MatrixTransformRun;
@@ -20,18 +19,6 @@ namespace NormeRex.Tests
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "CurveOverlayReportTests_" + Guid.NewGuid().ToString("N"));
         private readonly List<string> errors = new List<string>();
-
-        private static readonly double[] Concentrations = { 1, 3, 10, 30, 100, 300, 1000 };
-
-        // A 4 x 2 plate: the seven standards (type 2) and one sample.
-        private const string Layout =
-            "<UserLayoutType><LayoutDimensions Width=\"4\" Height=\"2\" />" +
-            "<SampleTypes><SampleType Id=\"2\" Name=\"Standard\" Colour=\"Red\" /><SampleType Id=\"3\" Name=\"Sample\" Colour=\"Blue\" /></SampleTypes>" +
-            "<SingleLayoutLight NumPositions=\"8\"><LayoutPositions>" +
-            "<LayoutPos Id=\"1\" TypeId=\"2\" Group=\"1\" /><LayoutPos Id=\"2\" TypeId=\"2\" Group=\"2\" /><LayoutPos Id=\"3\" TypeId=\"2\" Group=\"3\" />" +
-            "<LayoutPos Id=\"4\" TypeId=\"2\" Group=\"4\" /><LayoutPos Id=\"5\" TypeId=\"2\" Group=\"5\" /><LayoutPos Id=\"6\" TypeId=\"2\" Group=\"6\" />" +
-            "<LayoutPos Id=\"7\" TypeId=\"2\" Group=\"7\" /><LayoutPos Id=\"8\" TypeId=\"3\" Group=\"1\" />" +
-            "</LayoutPositions></SingleLayoutLight></UserLayoutType>";
 
         public CurveOverlayReportTests()
         {
@@ -99,44 +86,9 @@ namespace NormeRex.Tests
         }
 
         /// <summary> The plug-in run on the standards read on the 4PL and the sample at 20, as the Analysis program runs it. </summary>
-        private bool RunPlugIn(string assayXml, string reportPath) => MatrixTransformRun.RunPlugIn(folder, errors, assayXml, RunDetailsFile(folder, Layout, FourPLReadings(Concentrations)), reportPath);
+        private bool RunPlugIn(string assayXml, string reportPath) => MatrixTransformRun.RunPlugIn(folder, errors, assayXml, StandardCurveRunDetails(folder), reportPath);
 
         /// <summary> One endpoint reading, a 4PL standard curve fit of it (standards of type 2), and the report item given. </summary>
-        private static string Assay(ReportItemBase item)
-        {
-            var settings = ModelSerializer.DeserializeString<TransformSettings>("<TransformSettings Types=\"3\" />");
-            settings.Item = new StandardCurveFitSettings
-            {
-                StandardType = 2,
-                Concentrations = string.Join(",", Concentrations),
-                FitMethod = FitMethod.Item4PL,
-                FitToStandard = MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFitFitToStandard.Points,
-                CalculateFrom = CurveFitCalculateFrom.Replicates,
-            };
-            var assay = new assay
-            {
-                Layouts = new assayLayouts { Width = 4, Height = 2 },
-                Measurements = new[] { new Matrix { Id = "Raw", Name = "Reading", Type = MatrixType.Endpoint } },
-                sections = new assaySection[0],
-            };
-            assay.SetMTAConfiguration(new MatrixTransformAnalysis
-            {
-                Raw = new[] { new RawMatrix { Id = "Raw1", Type = RawMatrixType.Endpoint } },
-                Transforms = new MatrixTransformAnalysisTransforms
-                {
-                    Transform = new[]
-                    {
-                        new Transform
-                        {
-                            ClassName = ClassName.StandardCurveFit,
-                            Matrices = new TransformMatrices { Input = new[] { new InputMatrix { Id = "Raw1" } }, Output = new[] { new OutputMatrix { Id = "Conc" } } },
-                            Settings = settings,
-                        },
-                    },
-                },
-                Report = new MatrixTransformAnalysisReport { FontName = "Arial", FontSize = 9, Items = new[] { item } },
-            });
-            return assay.SerializeToString();
-        }
+        private static string Assay(ReportItemBase item) => StandardCurveAssay(null, new[] { item });
     }
 }

@@ -83,6 +83,64 @@ namespace NormeRex.Tests
             return "Plate 1\nReading\n" + string.Join(" ", readings.Take(4)) + "\n" + string.Join(" ", readings.Skip(4)) + "\n";
         }
 
+        /// <summary> The standards' concentrations, read on the 4PL. </summary>
+        public static readonly double[] Concentrations = { 1, 3, 10, 30, 100, 300, 1000 };
+
+        // A 4 x 2 plate: the seven standards (type 2) A1-D1 and A2-C2, each its own group, and a sample at D2.
+        public const string StandardCurveLayout =
+            "<UserLayoutType><LayoutDimensions Width=\"4\" Height=\"2\" />" +
+            "<SampleTypes><SampleType Id=\"2\" Name=\"Standard\" Colour=\"Red\" /><SampleType Id=\"3\" Name=\"Sample\" Colour=\"Blue\" /></SampleTypes>" +
+            "<SingleLayoutLight NumPositions=\"8\"><LayoutPositions>" +
+            "<LayoutPos Id=\"1\" TypeId=\"2\" Group=\"1\" /><LayoutPos Id=\"2\" TypeId=\"2\" Group=\"2\" /><LayoutPos Id=\"3\" TypeId=\"2\" Group=\"3\" />" +
+            "<LayoutPos Id=\"4\" TypeId=\"2\" Group=\"4\" /><LayoutPos Id=\"5\" TypeId=\"2\" Group=\"5\" /><LayoutPos Id=\"6\" TypeId=\"2\" Group=\"6\" />" +
+            "<LayoutPos Id=\"7\" TypeId=\"2\" Group=\"7\" /><LayoutPos Id=\"8\" TypeId=\"3\" Group=\"1\" />" +
+            "</LayoutPositions></SingleLayoutLight></UserLayoutType>";
+
+        /// <summary> The run details of the standards read on the 4PL and the sample at 20, on the standard curve plate. </summary>
+        public static string StandardCurveRunDetails(string folder) => RunDetailsFile(folder, StandardCurveLayout, FourPLReadings(Concentrations));
+
+        /// <summary>
+        /// One endpoint reading on a 4 x 2 plate and a 4PL standard curve fit of it into "Conc" (standards of type 2 at the
+        /// concentrations, on the sample types given), with the step's contents and the report's items given.
+        /// </summary>
+        public static string StandardCurveAssay(TransformContentItem[] stepContents, ReportItemBase[] reportItems, string types = "3")
+        {
+            var assay = new assay
+            {
+                Layouts = new assayLayouts { Width = 4, Height = 2 },
+                Measurements = new[] { new NormeRex.Data.Xml.Matrix { Id = "Raw", Name = "Reading", Type = MatrixType.Endpoint } },
+                sections = new assaySection[0],
+            };
+            var settings = ModelSerializer.DeserializeString<TransformSettings>("<TransformSettings Types=\"" + types + "\" />");
+            settings.Item = new StandardCurveFitSettings
+            {
+                StandardType = 2,
+                Concentrations = string.Join(",", Concentrations),
+                FitMethod = FitMethod.Item4PL,
+                FitToStandard = MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFitFitToStandard.Points,
+                CalculateFrom = CurveFitCalculateFrom.Replicates,
+            };
+            assay.SetMTAConfiguration(new MatrixTransformAnalysis
+            {
+                Raw = new[] { new RawMatrix { Id = "Raw1", Type = RawMatrixType.Endpoint } },
+                Transforms = new MatrixTransformAnalysisTransforms
+                {
+                    Transform = new[]
+                    {
+                        new Transform
+                        {
+                            ClassName = ClassName.StandardCurveFit,
+                            Matrices = new TransformMatrices { Input = new[] { new InputMatrix { Id = "Raw1" } }, Output = new[] { new OutputMatrix { Id = "Conc" } } },
+                            Settings = settings,
+                            ReportContent = stepContents == null ? null : new NormeRex.Data.Xml.TransformReportContent { Item = stepContents },
+                        },
+                    },
+                },
+                Report = new MatrixTransformAnalysisReport { FontName = "Arial", FontSize = 9, Items = reportItems },
+            });
+            return assay.SerializeToString();
+        }
+
         public static string Describe(object notice)
         {
             var message = notice?.GetType().GetProperty("Message")?.GetValue(notice);

@@ -8,7 +8,6 @@ namespace NormeRex.Tests
     using System.Xml.Linq;
     using NormeRex.CurveFits;
     using NormeRex.CurveFits.Data;
-    using NormeRex.Data;
     using NormeRex.Data.Xml;
     using Xunit;
     using static NormeRex.Tests.MatrixTransformRun;
@@ -22,18 +21,6 @@ namespace NormeRex.Tests
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "TransformContentReportTests_" + Guid.NewGuid().ToString("N"));
         private readonly List<string> errors = new List<string>();
-
-        private static readonly double[] Concentrations = { 1, 3, 10, 30, 100, 300, 1000 };
-
-        // The standards (type 2) A1-D1 and A2-C2 at the concentrations, D2 a sample.
-        private const string Layout =
-            "<UserLayoutType><LayoutDimensions Width=\"4\" Height=\"2\" />" +
-            "<SampleTypes><SampleType Id=\"2\" Name=\"Standard\" Colour=\"Red\" /><SampleType Id=\"3\" Name=\"Sample\" Colour=\"Blue\" /></SampleTypes>" +
-            "<SingleLayoutLight NumPositions=\"8\"><LayoutPositions>" +
-            "<LayoutPos Id=\"1\" TypeId=\"2\" Group=\"1\" /><LayoutPos Id=\"2\" TypeId=\"2\" Group=\"2\" /><LayoutPos Id=\"3\" TypeId=\"2\" Group=\"3\" />" +
-            "<LayoutPos Id=\"4\" TypeId=\"2\" Group=\"4\" /><LayoutPos Id=\"5\" TypeId=\"2\" Group=\"5\" /><LayoutPos Id=\"6\" TypeId=\"2\" Group=\"6\" />" +
-            "<LayoutPos Id=\"7\" TypeId=\"2\" Group=\"7\" /><LayoutPos Id=\"8\" TypeId=\"3\" Group=\"1\" />" +
-            "</LayoutPositions></SingleLayoutLight></UserLayoutType>";
 
         public TransformContentReportTests()
         {
@@ -85,7 +72,7 @@ namespace NormeRex.Tests
         private XDocument RunPlugIn(string assayXml)
         {
             var reportPath = Path.Combine(folder, "run1.report.xml");
-            Assert.True(MatrixTransformRun.RunPlugIn(folder, errors, assayXml, RunDetailsFile(folder, Layout, FourPLReadings(Concentrations)), reportPath));
+            Assert.True(MatrixTransformRun.RunPlugIn(folder, errors, assayXml, StandardCurveRunDetails(folder), reportPath));
             Assert.True(errors.Count == 0, string.Join("\n", errors));
             return XDocument.Load(reportPath);
         }
@@ -96,21 +83,6 @@ namespace NormeRex.Tests
         /// </summary>
         private static string Assay(bool includeChart)
         {
-            var assay = new assay
-            {
-                Layouts = new assayLayouts { Width = 4, Height = 2 },
-                Measurements = new[] { new Matrix { Id = "Raw", Name = "Reading", Type = MatrixType.Endpoint } },
-                sections = new assaySection[0],
-            };
-            var settings = ModelSerializer.DeserializeString<TransformSettings>("<TransformSettings Types=\"3\" />");
-            settings.Item = new StandardCurveFitSettings
-            {
-                StandardType = 2,
-                Concentrations = string.Join(",", Concentrations),
-                FitMethod = FitMethod.Item4PL,
-                FitToStandard = MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFitFitToStandard.Points,
-                CalculateFrom = CurveFitCalculateFrom.Replicates,
-            };
             var contents = new TransformContentReport
             {
                 Id = "TC1",
@@ -121,32 +93,13 @@ namespace NormeRex.Tests
                     new TransformContentReportContent { ItemId = "Curve", Include = includeChart },
                 },
             };
-            assay.SetMTAConfiguration(new MatrixTransformAnalysis
-            {
-                Raw = new[] { new RawMatrix { Id = "Raw1", Type = RawMatrixType.Endpoint } },
-                Transforms = new MatrixTransformAnalysisTransforms
+            return StandardCurveAssay(
+                new[]
                 {
-                    Transform = new[]
-                    {
-                        new Transform
-                        {
-                            ClassName = ClassName.StandardCurveFit,
-                            Matrices = new TransformMatrices { Input = new[] { new InputMatrix { Id = "Raw1" } }, Output = new[] { new OutputMatrix { Id = "Conc" } } },
-                            Settings = settings,
-                            ReportContent = new NormeRex.Data.Xml.TransformReportContent
-                            {
-                                Item = new[]
-                                {
-                                    new TransformContentItem { Id = "Curve", Name = "Chart", Type = TransformContentItemType.Chart },
-                                    new TransformContentItem { Id = "Coefficients", Name = "CoefficientsTable", Type = TransformContentItemType.Table },
-                                },
-                            },
-                        },
-                    },
+                    new TransformContentItem { Id = "Curve", Name = "Chart", Type = TransformContentItemType.Chart },
+                    new TransformContentItem { Id = "Coefficients", Name = "CoefficientsTable", Type = TransformContentItemType.Table },
                 },
-                Report = new MatrixTransformAnalysisReport { FontName = "Arial", FontSize = 9, Items = new ReportItemBase[] { contents } },
-            });
-            return assay.SerializeToString();
+                new ReportItemBase[] { contents });
         }
     }
 }

@@ -41,8 +41,6 @@ namespace NormeRex.Tests
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "TransformSummaryReportsTests_" + Guid.NewGuid().ToString("N"));
 
-        private static readonly double[] Concentrations = { 1, 3, 10, 30, 100, 300, 1000 };
-
         public TransformSummaryReportsTests()
         {
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
@@ -130,7 +128,14 @@ namespace NormeRex.Tests
         public void AStandardCurveFitStepsSummaryReportChartsTheFittedCurveWithItsCoefficientsAndEquation()
         {
             // The standards A1-D1 and A2-C2 at the concentrations 1 to 1000, read on a 4PL; D2 a sample.
-            var storage = new PluginsInputStorage(StandardCurveAssay(), RunDetailsFile(folder, StandardCurveLayout, FourPLReadings(Concentrations)));
+            var storage = new PluginsInputStorage(StandardCurveAssay(
+                new[]
+                {
+                    new TransformContentItem { Id = "Curve", Name = "Chart", Type = TransformContentItemType.Chart },
+                    new TransformContentItem { Id = "Coefficients", Name = "CoefficientsTable", Type = TransformContentItemType.Table },
+                    new TransformContentItem { Id = "Equation", Name = "FitEquationWithValues", Type = TransformContentItemType.Equation },
+                },
+                null), StandardCurveRunDetails(folder));
             var data = new ProcessorDataFactory(Fake<IRootMacroSource>()).Create(storage.Assay, storage.AssayRunDetails, storage.Containers, storage.FieldContainers, false);
             var dependencies = Fake<IAnalysisDependencies>(("get_Log", _ => Fake<ILog>()), ("get_SaamService", _ => Fake<IAnalysisSaamService>()));
 
@@ -173,62 +178,6 @@ namespace NormeRex.Tests
                 Assert.Equal(new[] { "d", "a", "d", "c", "b" }.Select(Coefficient).ToArray(), values, new Near(1e-4));
             }
         }
-
-        /// <summary> One endpoint reading, a 4PL standard curve fit of it (standards of type 2), its chart, coefficients and equation asked for. </summary>
-        private static string StandardCurveAssay()
-        {
-            var assay = new assay
-            {
-                Layouts = new assayLayouts { Width = 4, Height = 2 },
-                Measurements = new[] { new NormeRex.Data.Xml.Matrix { Id = "Raw", Name = "Reading", Type = MatrixType.Endpoint } },
-                sections = new assaySection[0],
-            };
-            var settings = ModelSerializer.DeserializeString<TransformSettings>("<TransformSettings Types=\"3\" />");
-            settings.Item = new StandardCurveFitSettings
-            {
-                StandardType = 2,
-                Concentrations = string.Join(",", Concentrations),
-                FitMethod = FitMethod.Item4PL,
-                FitToStandard = MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFitFitToStandard.Points,
-                CalculateFrom = CurveFitCalculateFrom.Replicates,
-            };
-            assay.SetMTAConfiguration(new MatrixTransformAnalysis
-            {
-                Raw = new[] { new RawMatrix { Id = "Raw1", Type = RawMatrixType.Endpoint } },
-                Transforms = new MatrixTransformAnalysisTransforms
-                {
-                    Transform = new[]
-                    {
-                        new Transform
-                        {
-                            ClassName = ClassName.StandardCurveFit,
-                            Matrices = new TransformMatrices { Input = new[] { new InputMatrix { Id = "Raw1" } }, Output = new[] { new OutputMatrix { Id = "Conc" } } },
-                            Settings = settings,
-                            ReportContent = new NormeRex.Data.Xml.TransformReportContent
-                            {
-                                Item = new[]
-                                {
-                                    new TransformContentItem { Id = "Curve", Name = "Chart", Type = TransformContentItemType.Chart },
-                                    new TransformContentItem { Id = "Coefficients", Name = "CoefficientsTable", Type = TransformContentItemType.Table },
-                                    new TransformContentItem { Id = "Equation", Name = "FitEquationWithValues", Type = TransformContentItemType.Equation },
-                                },
-                            },
-                        },
-                    },
-                },
-                Report = new MatrixTransformAnalysisReport { FontName = "Arial", FontSize = 9 },
-            });
-            return assay.SerializeToString();
-        }
-
-        private const string StandardCurveLayout =
-            "<UserLayoutType><LayoutDimensions Width=\"4\" Height=\"2\" />" +
-            "<SampleTypes><SampleType Id=\"2\" Name=\"Standard\" Colour=\"Red\" /><SampleType Id=\"3\" Name=\"Sample\" Colour=\"Blue\" /></SampleTypes>" +
-            "<SingleLayoutLight NumPositions=\"8\"><LayoutPositions>" +
-            "<LayoutPos Id=\"1\" TypeId=\"2\" Group=\"1\" /><LayoutPos Id=\"2\" TypeId=\"2\" Group=\"2\" /><LayoutPos Id=\"3\" TypeId=\"2\" Group=\"3\" />" +
-            "<LayoutPos Id=\"4\" TypeId=\"2\" Group=\"4\" /><LayoutPos Id=\"5\" TypeId=\"2\" Group=\"5\" /><LayoutPos Id=\"6\" TypeId=\"2\" Group=\"6\" />" +
-            "<LayoutPos Id=\"7\" TypeId=\"2\" Group=\"7\" /><LayoutPos Id=\"8\" TypeId=\"3\" Group=\"1\" />" +
-            "</LayoutPositions></SingleLayoutLight></UserLayoutType>";
 
         [Fact]
         public void ADoseResponseStepsSummaryReportChartsEachSampleGroupsCurve()
