@@ -117,6 +117,36 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void EachPageOfTheLibraryIsStoredUnderTheNameItsInitializeComponentAsksFor()
+        {
+            // The pages compiled from copies (the csproj's XamlCopy, pages whose file name another built page has).
+            var copies = new[]
+            {
+                "015/app", "015/mainwindow", "028/app", "028/mainwindow", "061/editgroupwindow", "065/finishstepcontrol",
+                "065/resultsnamingwindow", "065/wizardmainwindow", "097/mainwindow", "117/mainwindow", "158/app", "164/app",
+                "193/app", "193/mainwindow", "193/splashscreen", "200/app", "264/changepasswordwindow",
+                "264/groupmanagementwindow", "264/securityoptionswindow", "264/userdetailswindow",
+                "264/usermanagementwindow", "264/waitingwindow",
+            }.Select(page => "/NormeRex;component/xaml/" + page + ".xaml");
+            var asked = LibraryModule.Value.Types.SelectMany(t => t.Methods).Where(m => m.Name == "InitializeComponent" && m.HasBody)
+                .SelectMany(m => m.Body.Instructions.Where(i => i.OpCode == OpCodes.Ldstr).Select(i => (string)i.Operand))
+                .Where(s => s.Contains(";component/")).ToList();
+            var stored = new List<string>();
+            using (var reader = new ResourceReader(Library.GetManifestResourceStream(Library.GetName().Name + ".g.resources")))
+            {
+                var entry = reader.GetEnumerator();
+                while (entry.MoveNext())
+                {
+                    stored.Add((string)entry.Key);
+                }
+            }
+
+            Assert.Subset(new HashSet<string>(asked), new HashSet<string>(copies));
+            Assert.Empty(stored.Where(name => name.StartsWith("obj/")));
+            Assert.Empty(asked.Where(uri => OpenLibraryPart(new Uri(uri, UriKind.Relative)) == null));
+        }
+
+        [Fact]
         public void EachStyleOfTheGenericDictionaryTargetsABuiltControlWithThePartsItLooksUp()
         {
             var dictionary = XDocument.Load(Path.Combine(RepositoryRoot(), "190_NormeRex", "src", "NormeRex", "Desktop", "MeasurementsEditor", "Themes", "Generic.xaml"));
