@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -37,6 +38,7 @@ namespace NormeRex.MatrixTransform.EditorControl.Views
             // fails if the new context is not a TransformSectionViewModel.
             ViewModel.WarningMessageVisibilityChanged += OnWarningMessageVisibilityChanged;
             ViewModel.IsRelevantTransformsChanged += OnIsRelevantTransformsChanged;
+            ViewModel.PropertyChanged += OnViewModelPropertyChanged;
 
             // When any supported matrix is Auxiliary, the list and its header each grow by 90,
             // e.g. 200 to 290 and 190 to 280, so both widths stay in step.
@@ -46,6 +48,17 @@ namespace NormeRex.MatrixTransform.EditorControl.Views
                 RelevantTransformsColumn.Width =
                     new GridLength(RelevantTransformsColumn.Width.Value + columnExtension);
                 RelevantTransformColumnHeader.Width += columnExtension;
+            }
+        }
+
+        /// <summary>
+        /// WebBrowser.Source is no dependency property, so the help page of the chosen transform is navigated to here.
+        /// </summary>
+        private void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(TransformSectionViewModel.HelpFilePath) && !string.IsNullOrEmpty(ViewModel.HelpFilePath))
+            {
+                WebBrowser.Navigate(new Uri(ViewModel.HelpFilePath));
             }
         }
 
