@@ -140,7 +140,7 @@ namespace NormeRex.Tests
             Assert.Empty(faults);
         }
 
-        private static readonly Lazy<ModuleDefinition> LibraryModule = new Lazy<ModuleDefinition>(() => ModuleDefinition.ReadModule(Library.Location));
+        internal static readonly Lazy<ModuleDefinition> LibraryModule = new Lazy<ModuleDefinition>(() => ModuleDefinition.ReadModule(Library.Location));
 
         /// <summary>
         /// The name and extension each getter of the asset classes (021's ImageResources.cs) hands to the loader's
@@ -208,7 +208,7 @@ namespace NormeRex.Tests
             return null;
         }
 
-        private static string RepositoryRoot()
+        internal static string RepositoryRoot()
         {
             var folder = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
             while (folder != null && !File.Exists(Path.Combine(folder.FullName, "lib", "NormeRex.csproj")))
@@ -223,7 +223,7 @@ namespace NormeRex.Tests
         /// <summary>
         /// The library's control an {x:Type p:Name} names (read from the built library: WPF's types do not load here).
         /// </summary>
-        private static TypeDefinition ResolveType(XElement context, string typeExtension)
+        internal static TypeDefinition ResolveType(XElement context, string typeExtension)
         {
             var match = Regex.Match(typeExtension ?? string.Empty, @"^\{x:Type\s+(\w+):(\w+)\}$");
             if (!match.Success)

@@ -1,0 +1,280 @@
+namespace NormeRex.Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Linq;
+    using System.Reflection;
+    using System.Text.RegularExpressions;
+    using System.Xml.Linq;
+    using Mono.Cecil;
+    using NormeRex.Data;
+    using NormeRex.Data.Xml;
+    using NormeRex.MatrixTransform.EditorControl;
+    using NormeRex.PlugIns;
+    using NormeRex.PlugIns.Configuration;
+    using NormeRex.PlugIns.Licensing;
+    using NormeRex.PlugIns.Notifications;
+    using NormeRex.PlugIns.PropertyGrid;
+    using NormeRex.PlugIns.Saam;
+    using Xunit;
+    using static AnswerFakes;
+
+    /// <summary>
+    /// The views' bindings, read from their XAML (WPF does not run here): each path names a public property of the view
+    /// model the view is given. The members are read with Cecil from the built library, since a view model whose
+    /// fields or properties name WPF types does not load under Mono.
+    /// </summary>
+    public class ViewBindingsTests
+    {
+        private const string EditorViewModels = "NormeRex.MatrixTransform.EditorControl.ViewModels.";
+        private const string EditorViews = "043_NormeRexMatrixTransformEditorCon/src/";
+        private static readonly XNamespace Design = "http://schemas.microsoft.com/expression/blend/2008";
+
+        /// <summary>
+        /// A row: the XAML file (from the repository's top folder) and the full name of the view model it is given.
+        /// </summary>
+        [Theory]
+        [InlineData(EditorViews + "EditorControl.xaml", EditorViewModels + "MainWindowViewModel")]
+        [InlineData(EditorViews + "Views/TransformSection.xaml", EditorViewModels + "TransformSectionViewModel")]
+        [InlineData(EditorViews + "Views/MatrixSection.xaml", EditorViewModels + "MatrixSectionViewModel")]
+        [InlineData(EditorViews + "Views/ReportSection.xaml", EditorViewModels + "ReportSectionViewModel")]
+        [InlineData(EditorViews + "Views/XmlSection.xaml", EditorViewModels + "XmlSectionViewModel")]
+        [InlineData(EditorViews + "Views/TableTreeSection.xaml", EditorViewModels + "EvaluationSectionViewModel")]
+        [InlineData(EditorViews + "Views/ConfigurationManager.xaml", EditorViewModels + "ConfigurationViewModelBase")]
+        public void EachBindingOfTheViewNamesAPublicPropertyOfItsViewModel(string xaml, string viewModel)
+        {
+            var type = LibraryResourcesTests.LibraryModule.Value.GetType(viewModel);
+            Assert.NotNull(type);
+            var view = XDocument.Load(Path.Combine(LibraryResourcesTests.RepositoryRoot(), xaml));
+            var checkedPaths = new List<string>();
+
+            var faults = Faults(view.Root, type, checkedPaths).ToList();
+
+            Assert.Empty(faults);
+            Assert.NotEmpty(checkedPaths);
+        }
+
+        /// <summary>
+        /// The XML tab as the editor builds it: EditorControl.xaml gives its XmlSection the main view model's property of
+        /// the type the section's Save casts its DataContext to, and the editor's container (a child of the protocol's,
+        /// where the hub stands once, with the main view model as its singleton) makes that view model on the editor's
+        /// hub. Mono cannot make MainWindowViewModel itself (its transform and report sections hold WPF's Run); the view
+        /// derives from WPF's UserControl, so its cast is read with Cecil.
+        /// </summary>
+        [Fact]
+        public void TheXmlTabIsGivenTheXmlSectionViewModelItsSaveCastsTo()
+        {
+            var editorControl = XDocument.Load(Path.Combine(LibraryResourcesTests.RepositoryRoot(), EditorViews + "EditorControl.xaml"));
+            var section = editorControl.Descendants().Single(e => e.Name.LocalName == "XmlSection");
+            var given = typeof(TransformsDataHub).Assembly.GetType(EditorViewModels + "MainWindowViewModel", true)
+                .GetProperty(BindingPath((string)section.Attribute("DataContext"))).PropertyType;
+            var castTo = LibraryResourcesTests.LibraryModule.Value.GetType("NormeRex.MatrixTransform.EditorControl.Views.XmlSection")
+                .Properties.Single(p => p.Name == "ViewModel").PropertyType.FullName;
+            Assert.Equal(castTo, given.FullName);
+
+            var protocol = new MatrixTransformAnalysis { Raw = new[] { new RawMatrix { Id = "Raw1", Name = "Raw1", Type = RawMatrixType.Endpoint } } };
+            using (var host = new DependencyContainer())
+            {
+                host.RegisterInstance(Fake<ICommonSettings>());
+                host.RegisterInstance(Fake<ISaamProvider>());
+                host.RegisterInstance(Fake<INotificationService>());
+                host.RegisterInstance(Fake<ILocalSettingsProvider>());
+                host.RegisterInstance(Fake<ILicenseFeatures>());
+                // The security client names WPF's Window and cannot load here.
+                host.RegisterFactory<NormeRex.Desktop.Security.ISecurityManagerClient>(_ => null);
+                host.RegisterSingleton<TransformsDataHub>();
+                var hub = host.Resolve<TransformsDataHub>();
+                hub.ApplyExternalContext(Fake<IExternalContext>());
+                hub.ApplySupportedMeasurements(new SupportedMeasurements(protocol.GetRawMatrices(), 12, 8));
+                hub.ApplyConfigXml(ModelSerializer.SerializeToString(protocol));
+                var editor = host.CreateChildContainer();
+                typeof(IDependencyContainer).GetMethods().Single(m => m.Name == "RegisterSingleton" && m.GetGenericArguments().Length == 1 && m.GetParameters().Length == 0)
+                    .MakeGenericMethod(typeof(TransformsDataHub).Assembly.GetType(EditorViewModels + "MainWindowViewModel", true)).Invoke(editor, null);
+
+                var xmlSection = typeof(IDependencyContainer).GetMethods().Single(m => m.Name == "Resolve" && m.GetParameters().Length == 0)
+                    .MakeGenericMethod(given).Invoke(editor, null);
+
+                Assert.IsType(given, xmlSection);
+                Assert.Contains("Raw1", hub.ConfigXml);
+                Assert.Equal(hub.ConfigXml, given.GetProperty("ConfigXml").GetValue(xmlSection));
+                // Unedited, leaving the tab saves nothing (Save returns at once).
+                Assert.False((bool)given.GetProperty("IsApplyEnabled").GetValue(xmlSection));
+            }
+        }
+
+        /// <summary>
+        /// The faults of an element's bindings and of its children's, each path checked against the view model type its
+        /// element is given, member by member (a dotted path through the type of each property, as far as it is read
+        /// here). The type an element's bindings run on is, in this order: the type its d:DataContext names
+        /// ({d:DesignInstance p:T}), the type its DataType names ({x:Type p:T}), none within a template or style that
+        /// names neither (its items are of another type), else its parent's. A DataContext binding is checked on that
+        /// type and gives its property's type to the element's other bindings and its children. A binding that names
+        /// its own source (ElementName, RelativeSource, Source), has no path, or a path part that is attached or indexed
+        /// ("(...)", "[...]") is not checked from there on; nor are bindings written as elements.
+        /// </summary>
+        private static IEnumerable<string> Faults(XElement element, TypeDefinition context, List<string> checkedPaths)
+        {
+            var type = DesignType(element) ?? TypeOf(element, (string)element.Attribute("DataType"))
+                       ?? (IsTemplateOrStyle(element) ? null : context);
+
+            var dataContext = BindingPath((string)element.Attribute("DataContext"));
+            if (element.Attribute("DataContext") != null)
+            {
+                var faults = type == null || dataContext == null ? new List<string>() : Check(type, dataContext, checkedPaths, out type);
+                foreach (var fault in faults)
+                {
+                    yield return fault;
+                }
+
+                if (dataContext == null)
+                {
+                    type = null;
+                }
+            }
+
+            if (type != null)
+            {
+                var paths = element.Attributes()
+                    .Where(a => a.Name.LocalName != "DataContext" && a.Name.Namespace != Design)
+                    .Select(a => BindingPath(a.Value))
+                    .Where(p => p != null);
+                foreach (var fault in paths.SelectMany(p => Check(type, p, checkedPaths, out _)))
+                {
+                    yield return fault;
+                }
+            }
+
+            foreach (var fault in element.Elements().SelectMany(child => Faults(child, type, checkedPaths)))
+            {
+                yield return fault;
+            }
+        }
+
+        private static bool IsTemplateOrStyle(XElement element) =>
+            element.Name.LocalName.EndsWith("Template", StringComparison.Ordinal) || element.Name.LocalName == "Style";
+
+        private static TypeDefinition DesignType(XElement element)
+        {
+            var designInstance = Regex.Match((string)element.Attribute(Design + "DataContext") ?? string.Empty,
+                @"^\{d:DesignInstance\s+(?:Type=)?(\w+:\w+)");
+            return designInstance.Success ? TypeOf(element, "{x:Type " + designInstance.Groups[1].Value + "}") : null;
+        }
+
+        private static TypeDefinition TypeOf(XElement element, string typeExtension) =>
+            typeExtension == null ? null : LibraryResourcesTests.ResolveType(element, typeExtension);
+
+        /// <summary>
+        /// The path of a {Binding ...} (its first unnamed argument or its Path=), or null.
+        /// </summary>
+        private static string BindingPath(string value)
+        {
+            var binding = Regex.Match(value ?? string.Empty, @"^\{Binding(?:\s+(.*))?\}$", RegexOptions.Singleline);
+            if (!binding.Success)
+            {
+                return null;
+            }
+
+            string path = null;
+            foreach (var argument in TopLevelArguments(binding.Groups[1].Value))
+            {
+                var equals = argument.IndexOf('=');
+                var name = equals < 0 ? null : argument.Substring(0, equals).Trim();
+                if (name == "ElementName" || name == "RelativeSource" || name == "Source")
+                {
+                    return null;
+                }
+
+                if (name == null || name == "Path")
+                {
+                    path = argument.Substring(equals + 1).Trim();
+                }
+            }
+
+            return path == "." || path == string.Empty ? null : path;
+        }
+
+        /// <summary>
+        /// A markup extension's arguments: split at the commas that stand outside nested braces.
+        /// </summary>
+        private static IEnumerable<string> TopLevelArguments(string arguments)
+        {
+            var depth = 0;
+            var start = 0;
+            for (var i = 0; i < arguments.Length; i++)
+            {
+                depth += arguments[i] == '{' ? 1 : arguments[i] == '}' ? -1 : 0;
+                if (arguments[i] == ',' && depth == 0)
+                {
+                    yield return arguments.Substring(start, i - start);
+                    start = i + 1;
+                }
+            }
+
+            yield return arguments.Substring(start);
+        }
+
+        /// <summary>
+        /// Checks a path member by member; gives the type of its last property (null where it is not read here).
+        /// </summary>
+        private static List<string> Check(TypeDefinition type, string path, List<string> checkedPaths, out TypeDefinition last)
+        {
+            checkedPaths.Add(path);
+            last = type;
+            foreach (var part in path.Split('.'))
+            {
+                if (last == null || part.Contains("(") || part.Contains("["))
+                {
+                    last = null;
+                    break;
+                }
+
+                var property = PublicProperty(last, part);
+                if (property == null)
+                {
+                    var fault = path + ": " + last.FullName + " has no public property " + part;
+                    last = null;
+                    return new List<string> { fault };
+                }
+
+                last = Resolve(property.PropertyType);
+            }
+
+            return new List<string>();
+        }
+
+        /// <summary>
+        /// A public property of the type, of its base types or of the interfaces it extends.
+        /// </summary>
+        private static PropertyDefinition PublicProperty(TypeDefinition type, string name)
+        {
+            for (var t = type; t != null; t = Resolve(t.BaseType))
+            {
+                var property = t.Properties.FirstOrDefault(p => p.Name == name && (p.GetMethod ?? p.SetMethod).IsPublic)
+                               ?? t.Interfaces.Select(i => Resolve(i.InterfaceType)).Where(i => i != null)
+                                   .Select(i => PublicProperty(i, name)).FirstOrDefault(p => p != null);
+                if (property != null)
+                {
+                    return property;
+                }
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// The definition of a type (null for a generic parameter or a type whose assembly is not found here).
+        /// </summary>
+        private static TypeDefinition Resolve(TypeReference type)
+        {
+            try
+            {
+                return type?.Resolve();
+            }
+            catch (AssemblyResolutionException)
+            {
+                return null;
+            }
+        }
+    }
+}
