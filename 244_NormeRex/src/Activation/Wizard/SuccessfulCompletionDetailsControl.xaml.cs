@@ -7,7 +7,6 @@ namespace Activation.Wizard
     {
         public SuccessfulCompletionDetailsControl()
         {
-            // The view is an empty grid, so this control only builds its XAML content.
             InitializeComponent();
         }
     }
