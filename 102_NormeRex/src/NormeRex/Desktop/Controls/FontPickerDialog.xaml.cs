@@ -8,6 +8,9 @@ using NormeRex.Data.Helpers;
 
 namespace NormeRex.Desktop.Controls {
     public partial class FontPickerDialog : MonitoredWindow {
+        public FontPickerDialog() {
+            InitializeComponent();
+        }
         /// <summary>
         /// Keep this list in ascending order, because the wheel handler steps to the first entry
         /// larger than the current value.
