@@ -251,6 +251,40 @@ namespace NormeRex.Tests
             }
         }
 
+        /// <summary>
+        /// The archive settings window's choices, turned by its (internal) ArchiveViewModel into the archiver's request as
+        /// ArchiveSettingsPresenter does after OK: the request names the chosen folder, and an end date names the archive
+        /// and keeps the later entries in the log when the archived ones are deleted; all entries takes every one.
+        /// </summary>
+        [Fact]
+        public void ArchiveSettingsChooseTheEntriesTheArchiveTakesFromTheLogs()
+        {
+            using (var trail = LoadLog<IAuditTrail>("NormeRex.Security.Logs.SQLite.AuditTrailSQLiteLogProvider", "AuditTrail.logdb"))
+            {
+                trail.AddEntry("anna", "u1", "UserChanged", "bert locked");
+                var log = container.Resolve<ILog>();
+                var settings = Activator.CreateInstance(Internal("App.Archiving.ArchiveViewModel"), new DiskFileSystem(log), log);
+                void Choose(string property, object value) => settings.GetType().GetProperty(property).SetValue(settings, value);
+                LogRecordFilter Archived(object request) => (LogRecordFilter)Internal("App.Archiving.ArchiveFilters").GetMethod("CreateRecordFilter").Invoke(null, new[] { request });
+                var endDate = DateTime.Today.AddDays(-2);
+
+                Choose("IsAllEntries", false);
+                Choose("EndDate", endDate);
+                var request = Call(settings, "BuildArchiveSettings");
+
+                Assert.Equal(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ((IFolder)Get(request, "TargetFolder")).Path);
+                Assert.Equal(endDate.ToString("yy-MM-dd"), Internal("App.Archiving.ArchiveFilters").GetMethod("FormatCutoffDate").Invoke(null, new[] { request }));
+                Assert.True((bool)Get(request, "DeleteArchivedLogs"));
+                trail.DeleteRecords(Archived(request));
+                Assert.Single(trail.EnumerateRecords(_ => true));
+
+                Choose("IsAllEntries", true);
+                request = Call(settings, "BuildArchiveSettings");
+                trail.DeleteRecords(Archived(request));
+                Assert.Empty(trail.EnumerateRecords(_ => true));
+            }
+        }
+
         /// <summary> A user store of two users, recording the changes committed to it. </summary>
         private sealed class Store : IUserManagement
         {
