@@ -121,6 +121,9 @@ namespace NormeRex.MatrixTransform.EditorControl.ViewModels
             set
             {
                 _selectedTransformIndex = value;
+                // The configuration shows the selected transform's settings, by its display name's bindings.
+                _configurationViewModel.SelectedTransformDisplayName = SelectedTransform?.Name;
+                _configurationViewModel.SelectedTableIndex = value;
                 RaisePropertyChanged(() => SelectedTransformIndex);
                 RaisePropertyChanged(() => SelectedTransform);
             }
