@@ -2,8 +2,11 @@ namespace NormeRex.Tests
 {
     using System;
     using System.IO;
+    using System.Xml.Linq;
     using log4net;
     using log4net.Appender;
+    using log4net.Util;
+    using NormeRex.Desktop.Configuration;
     using NormeRex.Desktop.Logging;
     using NormeRex.PlugIns;
     using NormeRex.PlugIns.Configuration;
@@ -109,6 +112,32 @@ namespace NormeRex.Tests
             finally
             {
                 LogManager.ResetConfiguration();
+                Directory.Delete(root, true);
+            }
+        }
+
+        [Fact]
+        public void TheDefaultLoggingConfigurationIsWrittenFromTheLibraryOnFirstUseAndItsLevelSet()
+        {
+            var root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            var data = Directory.CreateDirectory(Path.Combine(root, "data")).FullName;
+            var installation = Directory.CreateDirectory(Path.Combine(root, "installation")).FullName;
+            try
+            {
+                // No template in the installation folder: the library's own configuration is written beside the logs.
+                var configuration = new Log4NetConfiguration(new Log(), new Locations(data, installation));
+                configuration.Configure(new LoggerOptions(LogLevel.Verbose));
+                Assert.Equal(LogLevel.Verbose, configuration.GetCurrent().Level);
+                configuration.Configure(new LoggerOptions(LogLevel.None));
+                Assert.Equal(LogLevel.None, configuration.GetCurrent().Level);
+
+                // Its one appender writes the log where the programs' logs are collected from.
+                var file = XDocument.Load(Path.Combine(data, "NormeRexLogging.config")).Root.Element("appender").Element("file").Attribute("value").Value;
+                var programData = new MADLocations(new MemoryStorage()).CommonAppData;
+                Assert.Equal(Path.GetFullPath(Path.Combine(programData, "NormeRexDesktop.log")), Path.GetFullPath(new PatternString(file).Format()));
+            }
+            finally
+            {
                 Directory.Delete(root, true);
             }
         }

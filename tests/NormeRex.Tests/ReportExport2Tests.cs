@@ -120,6 +120,33 @@ namespace NormeRex.Tests
             Assert.Contains("0.875", text);
         }
 
+        [Fact]
+        public void AStyledTextIsExportedWithItsIcon()
+        {
+            // As advice and validation texts are written: the style puts its stock icon beside the text.
+            var xml = "<Report xmlns=\"http://www.normerex.com/ReportSchema\"><Text Id=\"Advice\" Style=\"Warning\">Check the blanks</Text></Report>";
+
+            using (var book = new XLWorkbook(Convert(FileSaveFormat.Xlsx, "xlsx", reportXml: xml)))
+            {
+                Assert.Contains(book.Worksheet(1).CellsUsed(), c => c.GetString().Trim() == "Check the blanks");
+                Assert.Single(book.Worksheet(1).Pictures);
+            }
+
+            using (var doc = WordprocessingDocument.Open(Convert(FileSaveFormat.Docx, "docx", reportXml: xml), false))
+            {
+                Assert.Contains("Check the blanks", doc.MainDocumentPart.Document.Body.InnerText);
+                Assert.Single(doc.MainDocumentPart.ImageParts);
+            }
+
+            var pdf = Convert(FileSaveFormat.Pdf, "pdf", reportXml: xml);
+            Assert.Contains("Check the blanks", PdfText(pdf));
+            using (var document = PdfReader.Open(pdf, PdfDocumentOpenMode.Import))
+            {
+                Assert.Contains(document.Pages[0].Resources.Elements.GetDictionary("/XObject").Elements.Values,
+                    x => ((PdfSharp.Pdf.Advanced.PdfReference)x).Value is PdfSharp.Pdf.PdfDictionary image && image.Elements.GetName("/Subtype") == "/Image");
+            }
+        }
+
         // The text shown on the PDF's pages: the strings of its Tj/TJ operators (the fonts are WinAnsi encoded).
         internal static string PdfText(string path)
         {
