@@ -3,6 +3,8 @@ namespace NormeRex.Tests
     using System;
     using System.IO;
     using System.Linq;
+    using System.Text.RegularExpressions;
+    using System.Xml.Linq;
     using NormeRex.Data;
     using NormeRex.Data.Roslyn;
     using NormeRex.Desktop.Logging;
@@ -11,6 +13,7 @@ namespace NormeRex.Tests
     using NormeRex.PlugIns.Logging;
     using NormeRex.PlugIns.Scripts;
     using NormeRex.Scripting;
+    using NormeRex.Scripting.Ui.ViewModels;
     using NormeRex.Scripting.Validation;
     using Xunit;
     using Script = NormeRex.Data.Xml.Script.Script;
@@ -97,6 +100,44 @@ namespace NormeRex.Tests
                 // A script of the import event compiles against the import model, which has no In
                 Assert.False(validator.GetIsCodeValid("var n = In.Protocol;", EventType.ImportMeasurements));
             }
+        }
+
+        /// <summary>
+        /// The event script editor as the Analysis main window places it (MainWindow.xaml gives it the analysis view
+        /// model's ScriptingModel): its assemblies tab is given the assemblies view model the scripting view model holds,
+        /// which the tab's code casts its DataContext to, past the XML tab item; each tab item is given a tab the tab
+        /// switch saves. WPF's controls do not load here, nor can the scripting view model be made (its constructor asks
+        /// the security client), so the bindings are followed on the view models' types.
+        /// </summary>
+        [Fact]
+        public void TheEventScriptEditorsTabsAreGivenTheViewModelsTheirCodeCasts()
+        {
+            XNamespace x = "http://schemas.microsoft.com/winfx/2006/xaml";
+            var mainWindow = XDocument.Load(Path.Combine(LibraryResourcesTests.RepositoryRoot(), "028_ImportWizard", "src", "ImportWizard", "MainWindow.xaml"));
+            var analysisViewModel = typeof(EventScriptingViewModel).Assembly.GetType("ImportWizard.AnalysisViewModel", true);
+            var scriptingModel = PropertyType(analysisViewModel, BindingPath(mainWindow.Descendants().Single(e => e.Name.LocalName == "EventScriptingControl")));
+            Assert.Equal(typeof(EventScriptingViewModel), scriptingModel);
+
+            var editor = XDocument.Load(Path.Combine(LibraryResourcesTests.RepositoryRoot(), "218_NormeRexScriptingUi", "src", "EventScriptingControl.xaml"));
+            var assembliesTab = editor.Descendants().Single(e => (string)e.Attribute(x + "Name") == "AssembliesTab");
+            Assert.Contains("AncestorType={x:Type local:EventScriptingControl}", (string)assembliesTab.Attribute("DataContext"));
+            var path = BindingPath(assembliesTab);
+            Assert.StartsWith("DataContext.", path);
+            Assert.Equal(typeof(AssembliesTabViewModel), PropertyType(scriptingModel, path.Substring("DataContext.".Length)));
+
+            var tabs = editor.Descendants().Where(e => e.Name.LocalName == "TabItemExt").Select(e => PropertyType(scriptingModel, BindingPath(e))).ToArray();
+            Assert.Equal(new[] { typeof(CodeTabViewModel), typeof(XmlTabViewModel) }, tabs);
+            Assert.All(tabs, tab => Assert.Contains(typeof(AssemblyItemViewModel), tab.GetInterfaces()));
+        }
+
+        private static string BindingPath(XElement element)
+        {
+            return Regex.Match((string)element.Attribute("DataContext"), @"^\{Binding ([\w.]+)").Groups[1].Value;
+        }
+
+        private static Type PropertyType(Type type, string path)
+        {
+            return path.Split('.').Aggregate(type, (owner, name) => owner.GetProperty(name).PropertyType);
         }
 
         private static ScriptingHost CreateHost()

@@ -208,7 +208,7 @@ namespace NormeRex.Tests
             return null;
         }
 
-        private static string RepositoryRoot()
+        internal static string RepositoryRoot()
         {
             var folder = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
             while (folder != null && !File.Exists(Path.Combine(folder.FullName, "lib", "NormeRex.csproj")))
