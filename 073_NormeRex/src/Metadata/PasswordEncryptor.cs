@@ -11,7 +11,7 @@ namespace Metadata
         private readonly AesCryptoServiceProvider m_provider;
         private readonly ILog m_log;
 
-        private const string KEY = "<BASE64_AES_256_KEY>";
+        private const string KEY = "AAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAA=";
         private const string IV = "4nGuJyp8+Huryf6ywRAJVA==";
 
         private ILog Log { get { return m_log; } }

@@ -10,9 +10,9 @@ namespace NormeRex.Desktop.Security
     public class SymmetryStringEncryptor
     {
         //! 256 bit AES key, packed with Base64 encoding.
-        private const string AES_KEY64 = "<AES_KEY_BASE64>";
+        private const string AES_KEY64 = "AAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAA=";
         //! 128 bit IV
-        private const string AES_IV64 = "<AES_IV_BASE64>";
+        private const string AES_IV64 = "AAAAAAAAAAAAAAAAAAAAAA==";
 
         private readonly AesCryptoServiceProvider _provider;
 
