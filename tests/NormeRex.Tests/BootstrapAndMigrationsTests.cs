@@ -124,20 +124,7 @@ namespace NormeRex.Tests
         /// </summary>
         private string InRegistry(Func<RegistryReader, string> read)
         {
-            var registry = Path.Combine(folder, "registry");
-            var previous = Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH");
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", registry);
-            var domain = AppDomain.CreateDomain("registry", null, AppDomain.CurrentDomain.SetupInformation);
-            try
-            {
-                var reader = (RegistryReader)domain.CreateInstanceAndUnwrap(typeof(RegistryReader).Assembly.FullName, typeof(RegistryReader).FullName);
-                return read(reader);
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-                Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", previous);
-            }
+            return RegistryDomain.Run(Path.Combine(folder, "registry"), read);
         }
 
         /// <summary>

@@ -151,43 +151,57 @@ namespace NormeRex.Tests
         [Fact]
         public void SecurityConfigurationIsBackedUpToDocumentsAndImportedOnlyWithTheBackupPassword()
         {
-            // What the Security Backup (168) calls once the configuration is exported: 170's ConfigurationBackup, as
-            // 020's SecurityContainerExtensions registers it, over the desktop IO of NormeRexDesktopContainer (123). The
-            // registry settings stand in: the product's (073's Registry) cannot be made here (README).
-            var password = "";
-            container.RegisterSingleton<IFileSystem, NormeRex.Desktop.IO.DiskFileSystem>();
-            container.RegisterSingleton<IFileCompression, NormeRex.Desktop.IO.FileCompression>();
-            container.RegisterSingleton<IFileStorage, NormeRex.Desktop.IO.FileStorage>();
-            container.RegisterSingleton<ISandboxBuilder, NormeRex.Desktop.IO.SandboxBuilder>();
-            container.RegisterInstance(Fake<IRegistrySettings>(("get_BackupPassword", _ => password)));
-            container.RegisterSingleton<IConfigurationBackup, NormeRex.Security.Files.ConfigurationBackup>();
-            var fileSystem = container.Resolve<IFileSystem>();
-            var exported = fileSystem.GetFolder(Directory.CreateDirectory(Path.Combine(folder, "Export")).FullName);
-            File.WriteAllText(Path.Combine(exported.Path, "Security.config"), "<configuration/>");
-            File.WriteAllText(Path.Combine(exported.Path, "Users.xml"), "<users/>");
-            var backup = container.Resolve<IConfigurationBackup>();
+            var exported = Directory.CreateDirectory(Path.Combine(folder, "Export")).FullName;
+            File.WriteAllText(Path.Combine(exported, "Security.config"), "<configuration/>");
+            File.WriteAllText(Path.Combine(exported, "Users.xml"), "<users/>");
 
-            Assert.Null(backup.Create(fileSystem.GetFolder(Path.Combine(folder, "none"))));
-            var file = backup.Create(exported);
-            try
+            RegistryDomain.Run(Path.Combine(folder, "registry"), (SecurityBackup backup) =>
             {
-                Assert.Equal(fileSystem.KnownFolders.Documents.Path, Path.GetDirectoryName(file.Path));
-                Assert.Matches(@"^ES Backup \d\d-\d\d-\d\d_\d\d-\d\d-\d\d\.bak$", Path.GetFileName(file.Path));
-                Assert.DoesNotContain("<users/>", File.ReadAllText(file.Path));
-
-                using (var imported = backup.Import(file))
+                Assert.Null(backup.Create(Path.Combine(folder, "none")));
+                var file = backup.Create(exported);
+                try
                 {
-                    Assert.Equal("<users/>", File.ReadAllText(Path.Combine(imported.Path, "Users.xml")));
-                    Assert.Equal("<configuration/>", File.ReadAllText(Path.Combine(imported.Path, "Security.config")));
-                }
+                    Assert.Equal(backup.Documents, Path.GetDirectoryName(file));
+                    Assert.Matches(@"^ES Backup \d\d-\d\d-\d\d_\d\d-\d\d-\d\d\.bak$", Path.GetFileName(file));
+                    Assert.DoesNotContain("<users/>", File.ReadAllText(file));
+                    Assert.Equal(new[] { "<users/>", "<configuration/>" }, backup.Import(file, "Users.xml", "Security.config"));
 
-                // Made without a backup password (its fallback key), it cannot be imported once a password is set.
-                password = "changed";
-                Assert.Equal("Unable to extract files from the given backup.", Assert.Throws<ArgumentException>(() => backup.Import(file)).Message);
-            }
-            finally
+                    // Made without a backup password (its fallback key), it cannot be imported once a password is set.
+                    backup.SetPassword("changed");
+                    Assert.Equal("Unable to extract files from the given backup.", Assert.Throws<ArgumentException>(() => backup.Import(file)).Message);
+                    return file;
+                }
+                finally
+                {
+                    File.Delete(file);
+                }
+            });
+        }
+
+        /// <summary>
+        /// What the Security Backup (168) calls once the configuration is exported: 170's ConfigurationBackup, as 020's
+        /// RegisterSecurityTypes registers it on NormeRexDesktopContainer (its desktop IO, 123), with 073's Registry on the
+        /// test's machine registry.
+        /// </summary>
+        public class SecurityBackup : MarshalByRefObject
+        {
+            private readonly IDependencyContainer container = new Desktop.Shared.NormeRexDesktopContainer().RegisterSecurityTypes();
+
+            private IFileSystem FileSystem => container.Resolve<IFileSystem>();
+
+            public string Documents => FileSystem.KnownFolders.Documents.Path;
+
+            public string Create(string exported) => container.Resolve<IConfigurationBackup>().Create(FileSystem.GetFolder(exported))?.Path;
+
+            public void SetPassword(string password) => container.Resolve<IRegistrySettings>().BackupPassword = password;
+
+            /// <summary>The texts of the named files the backup holds.</summary>
+            public string[] Import(string file, params string[] names)
             {
-                File.Delete(file.Path);
+                using (var imported = container.Resolve<IConfigurationBackup>().Import(FileSystem.GetFile(file)))
+                {
+                    return names.Select(name => File.ReadAllText(Path.Combine(imported.Path, name))).ToArray();
+                }
             }
         }
 

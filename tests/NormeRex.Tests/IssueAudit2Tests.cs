@@ -38,30 +38,16 @@ namespace NormeRex.Tests
         public void AdminDataProviderKeepsTheDataRootAndGivesItsFoldersAndFilters()
         {
             var root = Path.Combine(folder, "Data");
-            var registry = Path.Combine(folder, "registry");
-            var previous = Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH");
-            // 124's provider keeps the data root in the user's registry: Mono keeps it in MONO_REGISTRY_PATH, read
-            // once a domain first uses the registry, so the provider runs in a domain of its own
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", registry);
-            var domain = AppDomain.CreateDomain("admin data", null, AppDomain.CurrentDomain.SetupInformation);
-            try
-            {
-                var folders = (AdminFolders)domain.CreateInstanceAndUnwrap(typeof(AdminFolders).Assembly.FullName, typeof(AdminFolders).FullName);
-                var found = folders.Initialize(root);
+            // 124's provider keeps the data root in the user's registry: Mono keeps it in MONO_REGISTRY_PATH
+            var found = RegistryDomain.Run(Path.Combine(folder, "registry"), (AdminFolders folders) => folders.Initialize(root));
 
-                Assert.Equal(root, found[0]);
-                Assert.Equal(Path.Combine(root, "Measurements"), found[1]);
-                Assert.Equal(Path.Combine(root, "Layouts"), found[2]);
-                Assert.Equal("*.assay-protocol;*.apr", found[3]);
-                Assert.Equal("*.*", found[4]);
-                foreach (var name in new[] { "Protocols", "Measurements", "Results", "Layouts", "Reports", "XSLT", "Tweaks", "QC", "Curves", "Scripts" })
-                    Assert.True(Directory.Exists(Path.Combine(root, name)), name);
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-                Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", previous);
-            }
+            Assert.Equal(root, found[0]);
+            Assert.Equal(Path.Combine(root, "Measurements"), found[1]);
+            Assert.Equal(Path.Combine(root, "Layouts"), found[2]);
+            Assert.Equal("*.assay-protocol;*.apr", found[3]);
+            Assert.Equal("*.*", found[4]);
+            foreach (var name in new[] { "Protocols", "Measurements", "Results", "Layouts", "Reports", "XSLT", "Tweaks", "QC", "Curves", "Scripts" })
+                Assert.True(Directory.Exists(Path.Combine(root, name)), name);
         }
 
         /// <summary> 146's AdminData over 124's provider, as the desktop programs make it from their configuration. </summary>

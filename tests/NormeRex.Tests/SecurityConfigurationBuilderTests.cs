@@ -20,8 +20,7 @@ namespace NormeRex.Tests
     /// RegistryConfigurationWriter into a security folder's Registry.config (as an export keeps them), beside the
     /// folder's MAD.config and Users.xml, and built back by SecurityConfigurationBuilder from that folder as a backup
     /// source (BackupConfigurationSourceProvider), the way 020's configuration files reader and 048's
-    /// SecurityConfigurator build it. The product's registry class (073's Registry) cannot be made here: its
-    /// password encryptor holds a placeholder key.
+    /// SecurityConfigurator build it.
     /// </summary>
     public class SecurityConfigurationBuilderTests : IDisposable
     {

@@ -7,8 +7,6 @@ namespace NormeRex.Tests
     using System.IO;
     using System.Linq;
     using System.Reflection;
-    using System.Runtime.Remoting.Messaging;
-    using System.Runtime.Remoting.Proxies;
     using System.ServiceModel;
     using System.ServiceModel.Configuration;
     using System.Text.RegularExpressions;
@@ -79,21 +77,34 @@ namespace NormeRex.Tests
         [Fact]
         public void SecurityManagementContainerGivesTheStoredConfigurationAndTheConsole()
         {
-            // As 133's start builds it (its Program's static constructor; the program itself names WPF types).
-            using (var container = (IDisposable)new NormeRexDesktopContainer().RegisterSecurityTypes())
-            {
-                var services = (IDependencyContainer)container;
-                services.RegisterInstance(ApplicationConfiguration.CreateManagement("NormeRex Desktop Security Management"));
-                // In place of 073's registry settings (its key cannot be made here, README) and the manager folder.
-                services.RegisterInstance((IRegistrySettings)new StandIn(typeof(IRegistrySettings), enabled: true).GetTransparentProxy());
-                services.RegisterInstance<IConfigurationLocation>(new ManagerLocation(new Desktop.IO.DiskFileSystem(new Log()).GetFolder(folder)));
-                // Windows' account store (directory services) does not load here: no account is found.
-                services.RegisterInstance((IWindowsAccounts)new StandIn(typeof(IWindowsAccounts)).GetTransparentProxy());
+            var started = RegistryDomain.Run(Path.Combine(folder, "registry"), (ManagementContainer management) => management.Start(folder));
 
-                Assert.True(services.Resolve<SecurityConfiguration>().Enable);
-                // The console itself is a WPF window's host (its fields name WPF types): registered, not made here.
-                Assert.True(services.IsRegistered<IUserManagementConsole>());
-                Assert.NotNull(services.Resolve<SecurityManagerFactory>());
+            // The stored configuration is enabled; the console itself is a WPF window's host (its fields name WPF
+            // types): registered, not made here.
+            Assert.Equal(new[] { true, true, true }, started);
+        }
+
+        /// <summary>
+        /// Security Management's container as 133's start builds it (its Program's static constructor; the program itself
+        /// names WPF types), with 073's Registry on the test's machine registry.
+        /// </summary>
+        public class ManagementContainer : MarshalByRefObject
+        {
+            /// <summary>Whether the configuration is enabled, the console registered and the manager factory made.</summary>
+            public bool[] Start(string folder)
+            {
+                using (var container = (IDisposable)new NormeRexDesktopContainer().RegisterSecurityTypes())
+                {
+                    var services = (IDependencyContainer)container;
+                    services.RegisterInstance(ApplicationConfiguration.CreateManagement("NormeRex Desktop Security Management"));
+                    // Enhanced security switched on as the Setup Wizard stores it; the manager folder in the test's.
+                    services.Resolve<IRegistrySettings>().IsEnabled = true;
+                    services.RegisterInstance<IConfigurationLocation>(new ManagerLocation(new Desktop.IO.DiskFileSystem(new Log()).GetFolder(folder)));
+                    // Windows' account store (directory services) does not load here: no account is found.
+                    services.RegisterInstance(AnswerFakes.Fake<IWindowsAccounts>());
+
+                    return new[] { services.Resolve<SecurityConfiguration>().Enable, services.IsRegistered<IUserManagementConsole>(), services.Resolve<SecurityManagerFactory>() != null };
+                }
             }
         }
 
@@ -230,29 +241,6 @@ namespace NormeRex.Tests
             }
 
             public IFolder ManagerFolder { get; }
-        }
-
-        /// <summary>
-        /// Answers each call with its type's default value; registry settings stand in with enhanced security switched on
-        /// as stored when asked.
-        /// </summary>
-        private sealed class StandIn : RealProxy
-        {
-            private readonly bool enabled;
-
-            public StandIn(Type type, bool enabled = false) : base(type)
-            {
-                this.enabled = enabled;
-            }
-
-            public override IMessage Invoke(IMessage message)
-            {
-                var call = (IMethodCallMessage)message;
-                var type = ((MethodInfo)call.MethodBase).ReturnType;
-                object result = call.MethodName == "get_IsEnabled" ? enabled
-                    : type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
-                return new ReturnMessage(result, call.Args, call.ArgCount, call.LogicalCallContext, call);
-            }
         }
     }
 }

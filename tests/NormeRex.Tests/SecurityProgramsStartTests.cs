@@ -4,8 +4,7 @@ namespace NormeRex.Tests
     using System.IO;
     using System.Linq;
     using System.Reflection;
-    using System.Runtime.Remoting.Messaging;
-    using System.Runtime.Remoting.Proxies;
+    using System.Text;
     using log4net;
     using log4net.Appender;
     using NormeRex.Desktop.Logging;
@@ -13,15 +12,15 @@ namespace NormeRex.Tests
     using NormeRex.Desktop.Security.ConfigurationSummary.ViewModels;
     using NormeRex.Desktop.Shared;
     using NormeRex.PlugIns;
+    using NormeRex.PlugIns.Configuration;
     using NormeRex.PlugIns.IO;
     using Xunit;
 
     /// <summary>
     /// The jobs of two security programs beneath their screens: the Configuration Summary's content (158, its
     /// App's container: 048's NormeRexDesktopContainer with 020's RegisterSecurityTypes) and the Security Backup's
-    /// export and archive (168, its DesktopContainer and ConfigurationBackupService, internal to its exe). The product's
-    /// registry settings (073's Registry) cannot be made here (README), so the configuration and the registry settings
-    /// they are built from stand in.
+    /// export and archive (168, its DesktopContainer and ConfigurationBackupService, internal to its exe) with the registry
+    /// settings (073's Registry) on a machine registry of the test's.
     /// </summary>
     [Collection("log4net")]
     public class SecurityProgramsStartTests : IDisposable
@@ -78,53 +77,87 @@ namespace NormeRex.Tests
         [Fact]
         public void SecurityBackupArchivesTheManagerFolderWithTheRegistrySettings()
         {
-            var backupProgram = Assembly.Load("NormeRex.Desktop.Security.Backup");
             var manager = Directory.CreateDirectory(Path.Combine(folder, "Manager")).FullName;
             File.WriteAllText(Path.Combine(manager, "Users.xml"), "<users/>");
-            using (var container = (IDisposable)Activator.CreateInstance(backupProgram.GetType("Launcher.DesktopContainer", true), true))
-            {
-                var dependencies = (IDependencyContainer)container;
-                // In place of 073's Registry and of the manager folder its impersonated provider gives.
-                dependencies.RegisterInstance((IRegistrySettings)new RegistryStandIn().GetTransparentProxy());
-                var fileSystem = dependencies.Resolve<IFileSystem>();
-                dependencies.RegisterInstance(ProtectedFolder.Create(fileSystem.GetFolder(manager)));
-                var service = typeof(IDependencyContainer).GetMethods()
-                    .Single(m => m.Name == nameof(IDependencyContainer.Resolve) && m.GetParameters().Length == 0)
-                    .MakeGenericMethod(backupProgram.GetType("Launcher.ConfigurationBackupService", true))
-                    .Invoke(container, null);
 
-                // What Run does before it reports the file (its reports are WPF message boxes, which cannot load here).
-                var backup = (IFile)service.GetType().GetMethod("CreateAndCompressExport", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(service, null);
-                try
+            var backup = RegistryDomain.Run(Path.Combine(folder, "registry"), (SecurityBackup security) => security.CreateAndImport(manager));
+
+            Assert.Equal(backup[1], Path.GetDirectoryName(backup[0]));
+            Assert.Equal("<users/>", backup[2]);
+            Assert.Contains(@"D:\Assays", backup[3]);
+        }
+
+        [Fact]
+        public void RegistryKeepsTheReportProtectionPasswordEncryptedForANewRegistry()
+        {
+            const string password = "Pr0tect-ä";
+
+            var stored = RegistryDomain.Run(Path.Combine(folder, "registry"), (SecuritySettings settings) => settings.StoreAndReadBack(password));
+
+            Assert.Equal(password, stored.ReadBack);
+            Assert.NotEmpty(stored.Bytes);
+            Assert.DoesNotContain("Pr0tect", Encoding.UTF8.GetString(stored.Bytes));
+            Assert.DoesNotContain("Pr0tect", Encoding.Unicode.GetString(stored.Bytes));
+        }
+
+        /// <summary>
+        /// The Security Backup's container (its DesktopContainer) with 073's Registry on the test's machine registry, and
+        /// its service (ConfigurationBackupService), as its start resolves them.
+        /// </summary>
+        public class SecurityBackup : MarshalByRefObject
+        {
+            /// <summary>The archive's path, the Documents folder, and the imported Users.xml and Registry.config.</summary>
+            public string[] CreateAndImport(string manager)
+            {
+                var backupProgram = Assembly.Load("NormeRex.Desktop.Security.Backup");
+                using (var container = (IDisposable)Activator.CreateInstance(backupProgram.GetType("Launcher.DesktopContainer", true), true))
                 {
-                    Assert.True(backup.Exists());
-                    Assert.Equal(fileSystem.KnownFolders.Documents.Path, Path.GetDirectoryName(backup.Path));
-                    using (var imported = dependencies.Resolve<IConfigurationBackup>().Import(backup))
+                    var dependencies = (IDependencyContainer)container;
+                    // The assay data folder as the Setup Wizard keeps it in the registry settings.
+                    dependencies.Resolve<IRegistrySettings>().ProtectedDataFolder = @"D:\Assays";
+                    // In place of the manager folder its impersonated provider gives (its account is looked up in
+                    // Windows' account store, which does not load here).
+                    var fileSystem = dependencies.Resolve<IFileSystem>();
+                    dependencies.RegisterInstance(ProtectedFolder.Create(fileSystem.GetFolder(manager)));
+                    var service = typeof(IDependencyContainer).GetMethods()
+                        .Single(m => m.Name == nameof(IDependencyContainer.Resolve) && m.GetParameters().Length == 0)
+                        .MakeGenericMethod(backupProgram.GetType("Launcher.ConfigurationBackupService", true))
+                        .Invoke(container, null);
+
+                    // What Run does before it reports the file (its reports are WPF message boxes, which cannot load here).
+                    var backup = (IFile)service.GetType().GetMethod("CreateAndCompressExport", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(service, null);
+                    try
                     {
-                        Assert.Equal("<users/>", File.ReadAllText(Path.Combine(imported.Path, "Users.xml")));
-                        Assert.True(File.Exists(Path.Combine(imported.Path, "Registry.config")));
+                        using (var imported = dependencies.Resolve<IConfigurationBackup>().Import(backup))
+                        {
+                            return new[] { backup.Path, fileSystem.KnownFolders.Documents.Path,
+                                File.ReadAllText(Path.Combine(imported.Path, "Users.xml")), File.ReadAllText(Path.Combine(imported.Path, "Registry.config")) };
+                        }
                     }
-                }
-                finally
-                {
-                    File.Delete(backup.Path);
+                    finally
+                    {
+                        File.Delete(backup.Path);
+                    }
                 }
             }
         }
 
-        /// <summary>Registry settings with nothing set (no backup password: the archive's fallback key).</summary>
-        private class RegistryStandIn : RealProxy
+        /// <summary>073's Registry as 020's RegisterSecurityTypes registers it, on the test's machine registry.</summary>
+        public class SecuritySettings : MarshalByRefObject
         {
-            public RegistryStandIn() : base(typeof(IRegistrySettings))
+            /// <summary>Stores the password through one Registry; reads it through a new one and as its stored bytes.</summary>
+            public (string ReadBack, byte[] Bytes) StoreAndReadBack(string password)
             {
-            }
-
-            public override IMessage Invoke(IMessage message)
-            {
-                var call = (IMethodCallMessage)message;
-                var type = ((MethodInfo)call.MethodBase).ReturnType;
-                var result = type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
-                return new ReturnMessage(result, call.Args, call.ArgCount, call.LogicalCallContext, call);
+                using (var first = (IDisposable)new NormeRexDesktopContainer().RegisterSecurityTypes())
+                {
+                    ((IDependencyContainer)first).Resolve<IRegistrySettings>().ExcelProtectionPassword = password;
+                }
+                using (var container = (IDisposable)new NormeRexDesktopContainer().RegisterSecurityTypes())
+                {
+                    var again = (IDependencyContainer)container;
+                    return (again.Resolve<IRegistrySettings>().ExcelProtectionPassword,
+                        again.Resolve<IPrimitiveStorage>().Machine.MAD.Security.GetBinary("ExcelProtectionPassword"));
+                }
             }
         }
     }
