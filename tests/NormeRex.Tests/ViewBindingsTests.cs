@@ -42,6 +42,20 @@ namespace NormeRex.Tests
         [InlineData(EditorViews + "Views/XmlSection.xaml", EditorViewModels + "XmlSectionViewModel")]
         [InlineData(EditorViews + "Views/TableTreeSection.xaml", EditorViewModels + "EvaluationSectionViewModel")]
         [InlineData(EditorViews + "Views/ConfigurationManager.xaml", EditorViewModels + "ConfigurationViewModelBase")]
+        [InlineData("218_NormeRexScriptingUi/src/EventScriptingControl.xaml", "NormeRex.Scripting.Ui.ViewModels.EventScriptingViewModel")]
+        [InlineData("218_NormeRexScriptingUi/src/BrowseAssembliesControl.xaml", "NormeRex.Scripting.Ui.ViewModels.GacAssemblyViewModel")]
+        [InlineData("028_ImportWizard/src/ImportWizard/ResultsNamingWindow.xaml", "ImportWizard.PackageNamingViewModel")]
+        [InlineData("203_NormeRex/src/Security/Common/Support/loginwindow.xaml", "Security.Common.Support.AuthenticationContext")]
+        [InlineData("203_NormeRex/src/NormeRex/Security/Common/UI/filtercontrol.xaml", "Reporting.AuditTrailReport")]
+        [InlineData("203_NormeRex/src/NormeRex/Security/Common/UI/filtercontrol.xaml", "Reporting.LoginLogProvider")]
+        [InlineData("061_App/src/App/Archiving/ArchiveSettingsWindow.xaml", "App.Archiving.ArchiveViewModel")]
+        [InlineData("193_NormeRex/src/NormeRex/Desktop/Explorer/Views/NivoPageControl.xaml", "NormeRex.Desktop.Explorer.ViewModels.NivoStepViewModel")]
+        [InlineData("244_NormeRex/src/NormeRex/Desktop/Licensing/UI/Views/LicenseWizardWindow.xaml", "Activation.Wizard.LicenseWizardViewModel")]
+        [InlineData("244_NormeRex/src/Activation/Wizard/SubscriptionLicenseActivationControl.xaml", "Activation.Wizard.SubscriptionLoginStepViewModel")]
+        [InlineData("244_NormeRex/src/Activation/Wizard/UserRegistrationControl.xaml", "Activation.Wizard.RegistrationStepViewModel")]
+        [InlineData("244_NormeRex/src/Activation/Wizard/SuccessfulCompletionDetailsControl.xaml", "Activation.Wizard.ActivationResultViewModel")]
+        [InlineData("015_CertificateValidation/src/NormeRex/Desktop/DataCertification/Validator/MainWindow.xaml", "NormeRex.Desktop.DataCertification.Validator.ViewModels.MainWindowViewModel")]
+        [InlineData("174_NormeRex/src/NormeRex/Desktop/Controls/LayoutEditor/LayoutEditor.xaml", "NormeRex.Desktop.Controls.LayoutEditor.LayoutEditorViewModel")]
         public void EachBindingOfTheViewNamesAPublicPropertyOfItsViewModel(string xaml, string viewModel)
         {
             var type = LibraryResourcesTests.LibraryModule.Value.GetType(viewModel);

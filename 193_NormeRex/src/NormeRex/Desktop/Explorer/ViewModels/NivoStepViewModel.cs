@@ -11,21 +11,21 @@ namespace NormeRex.Desktop.Explorer.ViewModels;
 /// </summary>
 public class NivoStepViewModel : PageStepViewModel
 {
-  private readonly MainWindowViewModel _configuration;
+  private readonly Nivo.Launcher.ViewModels.MainWindowViewModel _configuration;
   private const string ColumnWidthKey = "NivoColumnWidth";
   private const int DefaultColumnWidth = 320;
 
   public NivoStepViewModel(IDependencyContainer container)
     : base(container)
   {
-    this._configuration = container.Resolve<MainWindowViewModel>();
+    this._configuration = container.Resolve<Nivo.Launcher.ViewModels.MainWindowViewModel>();
   }
 
   private IPrimitiveStorage PrimitiveStorage => this.Container.Resolve<IPrimitiveStorage>();
 
   private IPrimitiveLocation UserSettings => this.PrimitiveStorage.User.MAD.Explorer;
 
-  public MainWindowViewModel Configuration => this._configuration;
+  public Nivo.Launcher.ViewModels.MainWindowViewModel Configuration => this._configuration;
 
   public override object Nivo => this.Configuration;
 
