@@ -53,11 +53,11 @@ namespace NormeRex.Tests
         {
             var container = new DependencyContainer();
             container.RegisterInstance<NormeRex.PlugIns.Logging.ILog>(new Log());
-            Register(container, protectedFolderExists);
+            Register(container, folder, state, steps, protectedFolderExists);
             return container;
         }
 
-        private void Register(IDependencyContainer container, bool protectedFolderExists = false)
+        private static void Register(IDependencyContainer container, string folder, object state, StepFactory steps, bool protectedFolderExists = false)
         {
             var fileSystem = new DiskFileSystem(new Log());
             container.RegisterInstance(StateType, state);
@@ -270,22 +270,34 @@ namespace NormeRex.Tests
         [Fact]
         public void ApplyingTheConfigurationReportsTheConfiguratorsFailureAndOffersBackAgain()
         {
-            using (var container = (IDisposable)new NormeRexDesktopContainer().RegisterSecurityTypes())
+            var applied = RegistryDomain.Run(Path.Combine(folder, "registry"), (ApplyStep step) => step.Apply(folder));
+
+            Assert.Equal("Enhanced Security: On", applied.FirstOperation);
+            Assert.Equal("Failed to apply changes: Failed to stop the authentication service. Try doing it manually or contact support.", applied.Error);
+            Assert.False(applied.Succeeded);
+        }
+
+        /// <summary> The wizard's last step in its container (020's RegisterSecurityTypes), with 073's Registry on the test's machine registry. </summary>
+        public class ApplyStep : MarshalByRefObject
+        {
+            /// <summary> The step's first operation listed, then its error and success once the Apply button's work is done. </summary>
+            public (string FirstOperation, string Error, bool Succeeded) Apply(string folder)
             {
-                var services = (IDependencyContainer)container;
-                Register(services);
-                services.RegisterInstance(StandIn.Of<IRegistrySettings>());
-                var visitor = Library.GetType("App.FolderSecurity.IFileSystemVisitor", true);
-                services.RegisterInstance(visitor, StandIn.Of(visitor));
-                var step = Step(services, "ApplyConfigurationStepViewModel");
-                Assert.Equal("Enhanced Security: On", ((IEnumerable<string>)Get(step, "Operations")).First());
+                using (var container = (IDisposable)new NormeRexDesktopContainer().RegisterSecurityTypes())
+                {
+                    var services = (IDependencyContainer)container;
+                    Register(services, folder, Activator.CreateInstance(StateType, true), new StepFactory());
+                    var visitor = Library.GetType("App.FolderSecurity.IFileSystemVisitor", true);
+                    services.RegisterInstance(visitor, StandIn.Of(visitor));
+                    var step = Step(services, "ApplyConfigurationStepViewModel");
+                    var firstOperation = ((IEnumerable<string>)Get(step, "Operations")).First();
 
-                // The Apply button's work, beneath its check for open desktop windows (whose message box is WPF's: the
-                // check cannot load here). Mono has no service manager: the configurator stops at the sync service
-                ((System.Threading.Tasks.Task)step.GetType().GetMethod("CreateConfigFolder", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(step, null)).Wait();
+                    // The Apply button's work, beneath its check for open desktop windows (whose message box is WPF's: the
+                    // check cannot load here). Mono has no service manager: the configurator stops at the sync service
+                    ((System.Threading.Tasks.Task)step.GetType().GetMethod("CreateConfigFolder", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(step, null)).Wait();
 
-                Assert.Equal("Failed to apply changes: Failed to stop the authentication service. Try doing it manually or contact support.", Get(step, "Error"));
-                Assert.False((bool)Get(step, "ApplyConfigSuccess"));
+                    return (firstOperation, (string)Get(step, "Error"), (bool)Get(step, "ApplyConfigSuccess"));
+                }
             }
         }
 

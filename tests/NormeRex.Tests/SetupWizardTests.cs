@@ -21,8 +21,8 @@ namespace NormeRex.Tests
     /// <summary>
     /// The Security Setup Wizard (200) beneath its screens: its "/disable" command line (CommandLineConfigurator
     /// over 020's Configurator, resolved from the wizard's container: 048's NormeRexDesktopContainer with 020's
-    /// RegisterSecurityTypes) and the manager folder's configurator beneath it, on a temporary manager folder. The product's
-    /// registry settings (073's Registry) cannot be made here, and the Windows accounts and the folders' access rules are
+    /// RegisterSecurityTypes) and the manager folder's configurator beneath it, on a temporary manager folder, the registry
+    /// settings (073's Registry) on a machine registry of the test's. The Windows accounts and the folders' access rules are
     /// Windows' own: they stand in. The wizard's classes are internal to the library: reached by their names.
     /// </summary>
     [Collection("log4net")]
@@ -32,7 +32,6 @@ namespace NormeRex.Tests
 
         private readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "NormeRexSetupWizard" + Guid.NewGuid().ToString("N"))).FullName;
         private readonly string managerFolder;
-        private readonly StandIn registry = new StandIn(typeof(IRegistrySettings));
 
         public SetupWizardTests()
         {
@@ -40,7 +39,6 @@ namespace NormeRex.Tests
             File.WriteAllText(Path.Combine(managerFolder, "Users.xml"), "<Users />");
             Directory.CreateDirectory(Path.Combine(managerFolder, "Logs"));
             File.WriteAllText(Path.Combine(managerFolder, "Logs", "AuditTrailMasterFile.xml"), "<AuditTrail />");
-            registry.Values["IsEnabled"] = true;
         }
 
         public void Dispose()
@@ -48,11 +46,10 @@ namespace NormeRex.Tests
             Directory.Delete(folder, true);
         }
 
-        /// <summary> The wizard's container with the manager folder, registry, accounts, access rules and assay data standing in. </summary>
-        private IDependencyContainer Container()
+        /// <summary> The wizard's container on the manager folder, with the accounts, access rules and assay data standing in. </summary>
+        private static IDependencyContainer Container(string managerFolder)
         {
             var container = new NormeRexDesktopContainer().RegisterSecurityTypes();
-            container.RegisterInstance((IRegistrySettings)registry.GetTransparentProxy());
             container.RegisterInstance(StandIn.Of<IWindowsAccounts>());
             container.RegisterInstance(StandIn.Of<IFileSystem>());
             // The desktop's assay data (its class names WPF types, which Mono cannot load)
@@ -91,24 +88,35 @@ namespace NormeRex.Tests
         [Fact]
         public void DisableStopsTheSyncServiceBeforeAnyChange()
         {
-            using (var container = (IDisposable)Container())
+            // As the launcher hands the wizard's arguments on. Mono has no service manager, so the sync service
+            // cannot be stopped: the configurator stops there, with nothing disabled yet.
+            var disabled = RegistryDomain.Run(Path.Combine(folder, "registry"), (CommandLine commandLine) => commandLine.DisableIfRequested(managerFolder, "/DISABLE"));
+
+            Assert.Equal("Failed to stop the authentication service. Try doing it manually or contact support.", disabled.Error);
+            Assert.True(disabled.IsEnabled);
+            Assert.Equal(2, ManagerFiles().Length);
+        }
+
+        /// <summary> The wizard's CommandLineConfigurator, with 073's Registry on the test's machine registry. </summary>
+        public class CommandLine : MarshalByRefObject
+        {
+            /// <summary> Its error, and whether security is still enabled (as the Setup Wizard stored it before). </summary>
+            public (string Error, bool IsEnabled) DisableIfRequested(string managerFolder, params string[] args)
             {
-                var commandLine = Resolve((IDependencyContainer)container, "SecuritySetup.CommandLineConfigurator");
-
-                // As the launcher hands the wizard's arguments on. Mono has no service manager, so the sync service
-                // cannot be stopped: the configurator stops there, with nothing disabled yet.
-                var error = Call(commandLine, "DisableIfRequested", (object)new[] { "/DISABLE" });
-
-                Assert.Equal("Failed to stop the authentication service. Try doing it manually or contact support.", error?.Message);
-                Assert.Equal(true, registry.Values["IsEnabled"]);
-                Assert.Equal(2, ManagerFiles().Length);
+                using (var container = (IDisposable)Container(managerFolder))
+                {
+                    var registry = ((IDependencyContainer)container).Resolve<IRegistrySettings>();
+                    registry.IsEnabled = true;
+                    var error = Call(Resolve((IDependencyContainer)container, "SecuritySetup.CommandLineConfigurator"), "DisableIfRequested", (object)args);
+                    return (error?.Message, registry.IsEnabled);
+                }
             }
         }
 
         [Fact]
         public void DisableWithDeletingTheDataRemovesTheManagerFolder()
         {
-            using (var container = (IDisposable)Container())
+            using (var container = (IDisposable)Container(managerFolder))
             {
                 var managerConfigurator = Resolve((IDependencyContainer)container, "App.FolderSecurity.SecurityConfigurator");
 
@@ -123,7 +131,7 @@ namespace NormeRex.Tests
         public void ManagerFolderIsRestoredFromItsBackupWhenEnablingFails()
         {
             File.WriteAllText(Path.Combine(managerFolder, "Users.xml"), "<Users LocalSysAdmin=\"PC\\anna\" />");
-            using (var container = (IDisposable)Container())
+            using (var container = (IDisposable)Container(managerFolder))
             {
                 var managerConfigurator = Resolve((IDependencyContainer)container, "App.FolderSecurity.SecurityConfigurator");
                 var configuration = new SecurityConfiguration { Enable = true };
@@ -219,7 +227,7 @@ namespace NormeRex.Tests
         /// </summary>
         private sealed class StandIn : RealProxy
         {
-            public readonly Dictionary<string, object> Values = new Dictionary<string, object>();
+            private readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
             public StandIn(Type type) : base(type)
             {
@@ -237,8 +245,8 @@ namespace NormeRex.Tests
                 var type = method.ReturnType;
                 object result = null;
                 if (method.Name.StartsWith("set_"))
-                    Values[method.Name.Substring(4)] = call.Args[0];
-                else if (method.Name.StartsWith("get_") && Values.TryGetValue(method.Name.Substring(4), out var value))
+                    values[method.Name.Substring(4)] = call.Args[0];
+                else if (method.Name.StartsWith("get_") && values.TryGetValue(method.Name.Substring(4), out var value))
                     result = value;
                 else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(IEnumerable<>))
                     result = Array.CreateInstance(type.GetGenericArguments()[0], 0);
