@@ -165,6 +165,22 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void A_MIS_protocol_runs_the_legacy_import_scripts_method_the_program_finds_among_its_own()
+        {
+            var script = Path.Combine(_dir, "reader.mis");
+            File.WriteAllText(script, "Sub Import\nEnd Sub");
+            var provider = _container.Resolve<IImportMethodProvider>();
+            var context = _container.Resolve<IImportContextFactory>().Create(DataType.Measurements, ImportMethodSettings.MIS(new MISConfig(script)));
+
+            var result = provider.Create(provider[ImportMethod.MIS]).Import(new ProtectedImportFile(ReaderFile().File, FileOperations.Default), context);
+
+            // The legacy software's scripts are not run here, so the protocol's script finds the file incompatible
+            Assert.False(result.Success);
+            Assert.Equal(ImportMethod.MIS, result.ImportedMethod);
+            Assert.Equal($"No ImportScript found to match file: {Path.Combine(_dir, "reader.txt")} with type: Measurements.", result.ErrorMessage.ToString());
+        }
+
+        [Fact]
         public void A_configured_method_that_fails_is_followed_by_the_others_only_when_asked()
         {
 

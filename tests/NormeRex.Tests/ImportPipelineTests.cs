@@ -36,7 +36,7 @@ namespace NormeRex.Tests
         }
 
         /// <summary>
-        /// An import method from outside the program, as an installation may add one: a concrete method (of the MIS kind,
+        /// An import method from outside the program, as an installation may add one: a concrete method (of the Script kind,
         /// which the program does not ship) and an abstract one.
         /// </summary>
         private static void WritePlugIn(string path)
@@ -44,12 +44,12 @@ namespace NormeRex.Tests
             var library = typeof(NormeRex.ImportMethods.Custom.Custom).Assembly.Location;
             var source = "using System.Collections.Generic; using System.Globalization; using NormeRex.Data.Import; using NormeRex.Data.Xml;\n" +
                          "using NormeRex.PlugIns.ImportMethod;\n" +
-                         "namespace Shipped { public class MisMethod : IImportMethod {\n" +
-                         "public ImportMethod Method => ImportMethod.MIS; public string Name => \"MIS\"; public bool IsFallback => false; public int Priority => 1;\n" +
+                         "namespace Shipped { public class ScriptMethod : IImportMethod {\n" +
+                         "public ImportMethod Method => ImportMethod.Script; public string Name => \"Script\"; public bool IsFallback => false; public int Priority => 1;\n" +
                          "public IImportResult Import(IImportFile file, IImportContext context) => null;\n" +
                          "public IImportResult ImportMultipleFiles(IEnumerable<IImportFile> files, IImportContext context) => null;\n" +
                          "public void SetSpecificCulture(CultureInfo cultureInfo) { } }\n" +
-                         "public abstract class HalfMethod : MisMethod { } }";
+                         "public abstract class HalfMethod : ScriptMethod { } }";
             var compilation = Microsoft.CodeAnalysis.CSharp.CSharpCompilation.Create(
                 Path.GetFileNameWithoutExtension(path),
                 new[] { Microsoft.CodeAnalysis.CSharp.CSharpSyntaxTree.ParseText(source) },
@@ -63,9 +63,9 @@ namespace NormeRex.Tests
         }
 
         /// <summary>
-        /// The built-in methods (Direct, Cells, ParseCells, Custom, Event), compiled into the library.
+        /// The built-in methods (Direct, Cells, ParseCells, MIS, Custom, Event), compiled into the library.
         /// </summary>
-        private static readonly string[] BuiltIn = { "Cells", "Custom", "Direct", "Event", "ParseCells" };
+        private static readonly string[] BuiltIn = { "Cells", "Custom", "Direct", "Event", "MIS", "ParseCells" };
 
         [Fact]
         public void Import_methods_are_found_in_the_ImportMethods_folder_of_the_installation_beside_the_built_in_ones()
@@ -79,15 +79,15 @@ namespace NormeRex.Tests
 
             var provider = new ImportMethodProvider(locations, new ProxyFactory(log), new PlugInFactory(), log);
 
-            Assert.Equal(BuiltIn.Concat(new[] { "MIS" }).OrderBy(m => m), provider.Enumerate().Select(m => m.Method.ToString()).OrderBy(m => m));
-            var method = provider[NormeRex.Data.Xml.ImportMethod.MIS];
-            Assert.Equal("Shipped.MisMethod", method.TypeName);
+            Assert.Equal(BuiltIn.Concat(new[] { "Script" }).OrderBy(m => m), provider.Enumerate().Select(m => m.Method.ToString()).OrderBy(m => m));
+            var method = provider[NormeRex.Data.Xml.ImportMethod.Script];
+            Assert.Equal("Shipped.ScriptMethod", method.TypeName);
             Assert.Equal(plugIn, method.AssemblyPath);
             Assert.Equal(typeof(NormeRex.ImportMethods.Custom.Custom).Assembly.Location, provider[NormeRex.Data.Xml.ImportMethod.Custom].AssemblyPath);
             Assert.Contains(log.Lines, l => l.Contains("Broken.dll") && l.Contains("could not be loaded"));
 
             var created = provider.Create(method);
-            Assert.Equal("Shipped.MisMethod", created.GetType().FullName);
+            Assert.Equal("Shipped.ScriptMethod", created.GetType().FullName);
             Assert.NotSame(created, provider.Create(method));
         }
 

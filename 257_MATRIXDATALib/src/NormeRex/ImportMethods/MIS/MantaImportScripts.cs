@@ -5,16 +5,21 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using log4net;
+using MANTAENUMSLib;
 using MATRIXDATALib;
 using MIMPORTSLib;
 using NormeRex.Common;
 using NormeRex.Data;
+using NormeRex.Data.Import;
+using NormeRex.Data.Import.Exceptions;
 using NormeRex.Data.Pmc;
 using NormeRex.Data.Xml;
+using NormeRex.PlugIns.ImportMethod;
+using Matrix = NormeRex.Data.Xml.Matrix;
 
 namespace NormeRex.ImportMethods.MIS
 {
-	public class MantaImportScripts : IImportMethod<double>
+	public class MantaImportScripts : IImportMethod
 	{
 		public ImportMethod Method
 		{
@@ -30,7 +35,7 @@ namespace NormeRex.ImportMethods.MIS
 
 		public int Priority { get; } = 1;
 
-		public ImportResult<double> Import(string fileToImport, ImportContext context)
+		public IImportResult Import(IImportFile fileToImport, IImportContext context)
 		{
 			using (var processor = new MeasurementsImportProcessor(context))
 			{
@@ -38,7 +43,7 @@ namespace NormeRex.ImportMethods.MIS
 			}
 		}
 
-		public ImportResult<double> ImportMultipleFiles(IEnumerable<string> files, ImportContext context)
+		public IImportResult ImportMultipleFiles(IEnumerable<IImportFile> files, IImportContext context)
 		{
 			using (var processor = new MeasurementsImportProcessor(context))
 			{
@@ -54,15 +59,15 @@ namespace NormeRex.ImportMethods.MIS
 		{
 			public static readonly ImportMethod Method = ImportMethod.MIS;
 
-			private readonly ImportContext _context;
+			private readonly IImportContext _context;
 			private readonly SupportedMeasurements _measurements;
 			private readonly bool _isUnrestricted;
 			private MantaImportScriptsEnumerator _scriptsEnumerator;
 			private IImportScript _importScripting;
-			private readonly MISConfig _config;
+			private readonly NormeRex.Data.Import.MISConfig _config;
 			private bool _useSingleScript = false;
 
-			public MeasurementsImportProcessor(ImportContext context)
+			public MeasurementsImportProcessor(IImportContext context)
 			{
 				_context = context;
 				_measurements = context.Measurements;
@@ -70,7 +75,7 @@ namespace NormeRex.ImportMethods.MIS
 				// layout checks against _measurements are skipped.
 				_isUnrestricted = _measurements == null || _measurements.GetNumWells() < 1;
 
-				_config = MISConfig.Parse(context.Config);
+				_config = context.Settings.MISConfig ?? new NormeRex.Data.Import.MISConfig();
 
 				_scriptsEnumerator = new MantaImportScriptsEnumerator();
 				_importScripting = _scriptsEnumerator.ImportScripting;
@@ -88,11 +93,11 @@ namespace NormeRex.ImportMethods.MIS
 				}
 			}
 
-			public ImportResult<double> Import(string fileToImport)
+			public IImportResult Import(IImportFile fileToImport)
 			{
-				if (_context.DataType != DataType.Kinetics)
+				if (_context.DataType != DataType.Measurements)
 				{
-					return new ImportResult<double>(
+					return new ImportResult(
 						String.Format("{0} data type is not supported by this version of the plugin.", _context.DataType), Method);
 				}
 
@@ -106,7 +111,7 @@ namespace NormeRex.ImportMethods.MIS
 				// find some compatible scripts
 				string errorMessage = null;
 				var foundScripts = new List<ImportScriptData>();
-				foreach (string scriptFilePath in _scriptsEnumerator.Enumerate(fileToImport))
+				foreach (string scriptFilePath in _scriptsEnumerator.Enumerate(fileToImport.Path))
 				{
 					// DoImport2 runs the current script on the current file; only scripts that
 					// import without failing are candidates.
@@ -127,7 +132,7 @@ namespace NormeRex.ImportMethods.MIS
 
 						// PlateHeight of -1 is passed as the same flag that ProcessPlates gives
 						// the converter and SupportedMeasurements.
-						foundScripts.Add(new ImportScriptData(scriptFilePath, _importScripting.PlateHeight == -1, false, ""));
+						foundScripts.Add(new ImportScriptData(scriptFilePath, _importScripting.PlateHeight == -1, Method, ""));
 					}
 				}
 
@@ -154,21 +159,21 @@ namespace NormeRex.ImportMethods.MIS
 
 				// Without a stored message, a generic "no ImportScript found" text naming the file
 				// is returned.
-				return FailedImportResult(DataType.Kinetics, errorMessage, fileToImport);
+				return FailedImportResult(DataType.Measurements, errorMessage, fileToImport.Path);
 			}
 
-			public ImportResult<double> ImportMultiple(IEnumerable<string> filePaths)
+			public IImportResult ImportMultiple(IEnumerable<IImportFile> filePaths)
 			{
 				var files = filePaths.ToList();
 
 				if (files.Any() == false)
 				{
-					return new ImportResult<double>("Files list is empty.", Method);
+					return new ImportResult("Files list is empty.", Method);
 				}
 
-				if (_context.DataType != DataType.Kinetics)
+				if (_context.DataType != DataType.Measurements)
 				{
-					return new ImportResult<double>(
+					return new ImportResult(
 						String.Format("{0} data type is not supported by this version of the plugin.", _context.DataType), Method);
 				}
 				
@@ -176,7 +181,7 @@ namespace NormeRex.ImportMethods.MIS
 				var results = new List<ImportedConfiguration>();
 				// Scripts are enumerated against the first file only, yet each candidate must
 				// import and validate every file in order.
-				foreach (var scriptFilePath in _scriptsEnumerator.Enumerate(files.First()))
+				foreach (var scriptFilePath in _scriptsEnumerator.Enumerate(files.First().Path))
 				{
 					var skipScript = false;
 					// Results from a previously rejected script must not leak into this attempt.
@@ -184,7 +189,7 @@ namespace NormeRex.ImportMethods.MIS
 
 					foreach (var file in files)
 					{
-						if ((_scriptsEnumerator.LoadFileAndScript(file, scriptFilePath) == false) || (_importScripting.DoImport2() == false))
+						if ((_scriptsEnumerator.LoadFileAndScript(file.Path, scriptFilePath) == false) || (_importScripting.DoImport2() == false))
 						{
 							skipScript = true;
 							break;
@@ -201,7 +206,7 @@ namespace NormeRex.ImportMethods.MIS
 						// do not allow multiple plates imports
 						if (result.Data.NumContainers != 1)
 						{
-							return new ImportResult<double>(String.Format("{0} contains more than 1 plate and is not allowed in multiple files import.", file), Method);
+							return new ImportResult(String.Format("{0} contains more than 1 plate and is not allowed in multiple files import.", file.Path), Method);
 						}
 						
 						// Each later file is compared with the first file's layout, so all files
@@ -225,18 +230,20 @@ namespace NormeRex.ImportMethods.MIS
 						// Plates are merged in file order, so container i comes from file i.
 						var pmc = new Containers<double>(results.SelectMany(d => d.Data.AsEnumerable()), null);
 
-						return new ImportResult<double>(
-							results.SelectMany((d, i) =>
+						return new ImportResult(Method, DataType.Measurements)
+						{
+							MetaData = results.SelectMany((d, i) =>
 											   MetaDataHelper.AppendNamePrefix(ProcessMeta(_importScripting, d.FilePath),
-																			   String.Format("Plate {0}", i))), 
-							null, pmc, null, null, results[0].Measurements,
-							_importScripting.ImportDescription, Method, scriptFilePath, DataType.Kinetics);
+																			   String.Format("Plate {0}", i))).ToArray(),
+							ImportedData = pmc, Measurements = results[0].Measurements,
+							ImportedMethodDescription = _importScripting.ImportDescription, ScriptFilePath = scriptFilePath
+						};
 					}
 				}
 
 				// The message from the last validation may be null, which gives the generic text
 				// without a file name.
-				return FailedImportResult(DataType.Kinetics, validationMessage);
+				return FailedImportResult(DataType.Measurements, validationMessage);
 			}
 
 			private void ResetScriptEnumerator()
@@ -264,10 +271,10 @@ namespace NormeRex.ImportMethods.MIS
 			/// Scripts are tried in enumeration order and the first that imports and validates
 			/// wins.
 			/// </summary>
-			private ImportResult<double> ProcessEnumerationFor(string fileToImport)
+			private IImportResult ProcessEnumerationFor(IImportFile fileToImport)
 			{
 				string errorMessage = null;
-				foreach (string scriptFilePath in _scriptsEnumerator.Enumerate(fileToImport))
+				foreach (string scriptFilePath in _scriptsEnumerator.Enumerate(fileToImport.Path))
 				{
 					if (_importScripting.DoImport2())
 					{
@@ -280,10 +287,10 @@ namespace NormeRex.ImportMethods.MIS
 					}
 				}
 
-				return FailedImportResult(DataType.Kinetics, errorMessage, fileToImport);
+				return FailedImportResult(DataType.Measurements, errorMessage, fileToImport.Path);
 			}
 
-			private string ValidateConfiguration(string filePath, string importScriptPath, out ImportedConfiguration result)
+			private string ValidateConfiguration(IImportFile filePath, string importScriptPath, out ImportedConfiguration result)
 			{
 				result = null;
 
@@ -324,7 +331,7 @@ namespace NormeRex.ImportMethods.MIS
 			/// This method assumes that the matrices have already been constructed, as this would occur with plate data. However, if we make it so that some plates dont have to be
 			/// measured, then we need to adapt this method where required.
 			/// </summary>
-			private static bool CheckMatrixTypes(assayMatrix[] matrices, out string errorMessage)
+			private static bool CheckMatrixTypes(Matrix[] matrices, out string errorMessage)
 			{
 				errorMessage = null;
 				if (matrices == null)
@@ -342,15 +349,17 @@ namespace NormeRex.ImportMethods.MIS
 				return true;
 			}
 
-			private ImportResult<double> PackImportResult(ImportedConfiguration imported)
+			private IImportResult PackImportResult(ImportedConfiguration imported)
 			{
-				return new ImportResult<double>(
-					ProcessMeta(_importScripting, imported.FilePath), _importScripting.DataToImport, imported.Data,
-					null, null, imported.Measurements,
-					_importScripting.ImportDescription, Method, imported.ImportScriptFilePath, DataType.Kinetics);
+				return new ImportResult(Method, DataType.Measurements)
+				{
+					MetaData = ProcessMeta(_importScripting, imported.FilePath).ToArray(), RawData = _importScripting.DataToImport, ImportedData = imported.Data,
+					Measurements = imported.Measurements,
+					ImportedMethodDescription = _importScripting.ImportDescription, ScriptFilePath = imported.ImportScriptFilePath
+				};
 			}
 
-			private static ImportResult<double> FailedImportResult(DataType dataType, string importSuccessButIncompatibleErrorMessage, string fileToImport = null)
+			private static IImportResult FailedImportResult(DataType dataType, string importSuccessButIncompatibleErrorMessage, string fileToImport = null)
 			{
 				string error;
 				if (!string.IsNullOrEmpty(importSuccessButIncompatibleErrorMessage))
@@ -364,7 +373,7 @@ namespace NormeRex.ImportMethods.MIS
 					: String.Format("No ImportScript found to match file: {0} with type: {1}.", fileToImport, dataType);
 				}
 				
-				return new ImportResult<double>(error, Method);
+				return new ImportResult(error, Method);
 			}
 
 			/// <summary>
@@ -377,7 +386,7 @@ namespace NormeRex.ImportMethods.MIS
 				measurements = null;
 				errorMessage = null;
 
-				PlatesData plates = importScripting.DoImport2PlatesData;
+				PlatesData plates = importScripting.DoImport2PlatesData as PlatesData;
 
 				var matrixNames = GetMatrixNames(importScripting).ToList();
 
@@ -385,9 +394,9 @@ namespace NormeRex.ImportMethods.MIS
 				// so a bad script is skipped instead of aborting enumeration.
 				try
 				{
-					assayMatrix[] matrices;
+					Matrix[] matrices;
 					pmc = PlatesDataToPmc.Convert(plates, matrixNames, 
-						importScripting.ReadingType == ReadingType.Continuous, 
+						(READINGTYPE)importScripting.ReadingType == READINGTYPE.READINGTYPE_SPECTRUM, 
 					    importScripting.PlateHeight == -1, out matrices);
 					
 					// PlateHeight of -1 is passed as the same flag given to the converter, so both
@@ -432,13 +441,13 @@ namespace NormeRex.ImportMethods.MIS
 			/// <summary>
 			/// Converts MIS experiment parameters to IMetaData.
 			/// </summary>
-			private static List<MetaData> ProcessMeta(IImportScript importScripting, string file)
+			private static List<MetaData> ProcessMeta(IImportScript importScripting, IImportFile file)
 			{
 				// Script parameters come first; a default entry is added only when no script entry
 				// shares its ShortName.
 				var meta = GetAdditionalParamData(importScripting).ToList();
 
-				foreach (var metaData in MetaDataHelper.GetDefaultMetaData(file))
+				foreach (var metaData in file.GetDefaultMetaData())
 				{
 					if (meta.Exists(m => m.ShortName.Equals(metaData.ShortName)) == false)
 					{
@@ -470,7 +479,7 @@ namespace NormeRex.ImportMethods.MIS
  importScripting.get_AdditionalParamLongName(i),
 												   additionalParamData));
 
-					yield return new MetaData(importScripting.get_AdditionalParamLongName(i), importScripting.get_AdditionalParamShortName(i), additionalParamData);
+					yield return new MetaData(importScripting.get_AdditionalParamLongName(i), importScripting[i], additionalParamData);
 				}
 
 				#endregion
@@ -512,7 +521,7 @@ namespace NormeRex.ImportMethods.MIS
 		/// </summary>
 		private class ImportedConfiguration
 		{
-			public ImportedConfiguration(string filePath, string importScriptFilePath, Containers<double> data, SupportedMeasurements measurements)
+			public ImportedConfiguration(IImportFile filePath, string importScriptFilePath, Containers<double> data, SupportedMeasurements measurements)
 			{
 				FilePath = filePath;
 				ImportScriptFilePath = importScriptFilePath;
@@ -520,7 +529,7 @@ namespace NormeRex.ImportMethods.MIS
 				Measurements = measurements;
 			}
 
-			public string FilePath { get; }
+			public IImportFile FilePath { get; }
 			public string ImportScriptFilePath { get; }
 			public Containers<double> Data { get; }
 			public SupportedMeasurements Measurements { get; }

@@ -1,6 +1,5 @@
 using GalaSoft.MvvmLight;
 using NormeRex.Security.SecurityManagement.Transactions;
-using NormeRex.Security.UserManagement.Models;
 
 namespace NormeRex.Security.UserManagement.ViewModels
 {
