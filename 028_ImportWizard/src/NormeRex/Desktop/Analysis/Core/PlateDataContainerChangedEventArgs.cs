@@ -4,6 +4,7 @@ using System.Linq;
 using NormeRex.ImportMethods;
 using Syncfusion.Windows.Shared;
 using NormeRex.Data.Pmc;
+using NormeRex.PlugIns.ImportMethod;
 
 namespace NormeRex.Desktop.Analysis.Core
 {
