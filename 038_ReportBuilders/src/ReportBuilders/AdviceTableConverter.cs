@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using NormeRex.Analysis.Reports;
-using NormeRex.Analysis.Reports.ReportPostprocessing;
 using NormeRex.Data;
-using NormeRex.Data.Analysis.Primitives;
 using NormeRex.Data.Report;
 using NormeRex.Data.Xml;
-using NormeRex.ReportConverter;
 
 namespace ReportBuilders {
     /// <summary>
@@ -38,7 +35,7 @@ namespace ReportBuilders {
                     Id = GetId(data, index),
                     MergeColumnsForSingleLine = !s.MessageMergeColumns.HasValue,
                     MergeColumnsForSingleLineSpecified = !s.MessageMergeColumns.HasValue,
-                    MergeColumns = s.MessageMergeColumns ?? false,
+                    MergeColumns = s.MessageMergeColumns ?? 0,
                     MergeColumnsSpecified = s.MessageMergeColumns.HasValue,
                     Link = s.Link,
                     LinkDisplayText = s.LinkDisplayText,

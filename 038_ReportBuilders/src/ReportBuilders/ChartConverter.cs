@@ -56,7 +56,7 @@ namespace ReportBuilders {
                 Width = "auto",
                 Height = "345pt",
                 CustomizableChartType = data.CustomizableChartType,
-                CustomizableChartTypeSpecified = data.CustomizableChartType != CustomizableChartType.Normal
+                CustomizableChartTypeSpecified = data.CustomizableChartType != CustomizableChartType.None
             };
             // The value is cast to ushort without a range check.
             if (data.RowSpaceAfter != null) {
@@ -81,15 +81,15 @@ namespace ReportBuilders {
         /// </summary>
         private ReportChartAxis GetAxis(ChartData data, bool yAxis) {
             var axis = new ReportChartAxis {
-                Id = yAxis ? ReportChartAxisID.Y : ReportChartAxisID.X,
+                Id = yAxis ? ReportChartAxisID.y : ReportChartAxisID.x,
                 Min = yAxis ? data.YMin : data.XMin,
                 MinSpecified = yAxis ? data.YMinSpecified : data.XMinSpecified,
                 Max = yAxis ? data.YMax : data.XMax,
                 MaxSpecified = yAxis ? data.YMaxSpecified : data.XMaxSpecified,
                 Title = yAxis ? data.YAxisTitle : data.XAxisTitle,
-                Type = (yAxis ? data.YAxisType : data.XAxisType) == ChartAxisType.Standard
-                    ? ReportChartAxisType.Standard
-                    : ReportChartAxisType.CategoryOrDateTime
+                Type = (yAxis ? data.YAxisType : data.XAxisType) == ChartAxisType.Linear
+                    ? ReportChartAxisType.Linear
+                    : ReportChartAxisType.Logarithmic
             };
             var axisLogBase = yAxis ? data.YAxisLogBase : data.XAxisLogBase;
             // Only bases of 2 or more are written; anything below leaves the axis linear.

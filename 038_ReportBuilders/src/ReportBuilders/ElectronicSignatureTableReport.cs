@@ -72,7 +72,7 @@ namespace ReportBuilders
 		{
 			return new TableCell
 			{
-				Alignment = Alignment.left,
+				Alignment = Alignment.Left,
 				AlignmentSpecified = true,
 				Text = new[] { row.OperationInfo },
 				Strikethrough = row.IsStrikethrough

@@ -27,7 +27,7 @@ namespace ReportBuilders
                 SheetName = data.SheetName,
                 GroupSeparatorStyle = LineStyle.Solid,
                 GroupSeparatorStyleSpecified = true,
-                AutoFit = AutoFitBehavior.FixedColumnWidth,
+                AutoFit = AutoFitBehavior.FixedColumnWidths,
                 AutoFitSpecified = true,
                 Header = CreateTableHeader(data),
                 Row = data.Rows.Select(CreateTableRow).ToArray()

@@ -25,7 +25,7 @@ namespace ReportBuilders
             {
                 yield return retVal;
             }
-            yield return new ReportImage
+            yield return new NormeRex.Data.Xml.ReportImage
             {
                 Id = data.Id,
                 SheetName = data.SheetName,

@@ -13,19 +13,19 @@ public MatrixTableConverter(MatrixTableData tableData) : base(tableData) {
 }
 
 protected override void ConfigureGroupTable(GroupTable table) {
-table.RepOrientation = RepOrientation.vertical;
+table.RepOrientation = RepOrientation.Vertical;
 table.RepOrientationSpecified = true;
 
-table.ColourScales = TableData.WholeTableColourScales;
+table.ColourScales = (ColourScales)TableData.WholeTableColourScales;
 // Colour scales are only flagged as specified when one is set, so "none" is left out of the XML.
-table.ColourScalesSpecified = TableData.WholeTableColourScales != MatrixTransformColourScale.none;
+table.ColourScalesSpecified = TableData.WholeTableColourScales != MatrixTransformColourScale.None;
 
 var repSettings = TableData.CombinedColorScales?.Select(pair => new TableRepSettingsRep() {
 Index = pair.Key,
-ColourScales = pair.Value,
+ColourScales = (ColourScales)pair.Value,
 }).ToArray();
 if (repSettings != null) {
-var anySettings = repSettings.Any(setting => setting.ColourScales != MatrixTransformColourScale.none);
+var anySettings = repSettings.Any(setting => setting.ColourScales != ColourScales.None);
 // Per-rep settings are attached only when at least one of them sets a colour scale.
 if (anySettings) {
 table.RepSettings = repSettings;
@@ -89,8 +89,8 @@ return tableCell;
 private TableCellRep CreateCellRep(MatrixType type, Rep rep) {
 StockImageType? stockImageType = default;
 switch (type) {
-case MatrixType.stockImagePlot:
-case MatrixType.stockImageIndividual:
+case MatrixType.Field:
+case MatrixType.Endpoint:
 
 StockImageTypeReset.ResetStockImageType(ref stockImageType);
 
@@ -99,20 +99,20 @@ var preview = rep;
 // The final flag is true only for stockImagePlot.
 return CreateTextCell(preview, stockImageType, null,
 
-type == MatrixType.stockImagePlot
+type == MatrixType.Field
 
 );
 
-case MatrixType.quadrantPlot:
-case MatrixType.positivePolarPlot:
-case MatrixType.negativePolarPlot:
+case MatrixType.Kinetics:
+case MatrixType.Spectral:
+case MatrixType.ZFocusScan:
 // With thumb plots off, the cell keeps an empty rep so its position still lines up with
 // TypesInCell.
 if (!TableData.IncludeThumbPlots) {
 return new TableCellRep();
 }
 return CreateThumbPlotCell(rep);
-case MatrixType.digits:
+case MatrixType.Scan:
 if (!TableData.IncludeThumbPlots) {
 return new TableCellRep();
 }

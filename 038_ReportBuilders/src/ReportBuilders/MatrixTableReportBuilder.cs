@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using D = NormeRex.Data;
 
-using dimas = NormeRex.Data.ImportableAssays;
 using NormeRex.Analysis.Reports;
-using NormeRex.Data.Map;
-using NormeRex.Data.Report.Base;
 
 namespace ReportBuilders
 {

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 
 using NormeRex.Analysis.Reports;
-using NormeRex.Data.Map;
 using D = NormeRex.Data;
 
-using NormeRex.Data.Report.Base;
 
 namespace ReportBuilders
 {

@@ -11,11 +11,11 @@ namespace ReportBuilders
     /// </summary>
     internal class ReportConverterRegistry
     {
-        public ReportConverterRegistry(IFontSource fonts, ILog log)
+        public ReportConverterRegistry(System.Lazy<IFontSource> fonts, ILog log)
         {
             DependencyContainer = new NormeRex.DependencyContainer();
 
-            DependencyContainer.RegisterInstance(fonts);
+            DependencyContainer.RegisterFactory(container => fonts.Value);
             DependencyContainer.RegisterInstance(log);
             // The registry registers itself so converters can resolve it back, for example to
             // convert nested data.

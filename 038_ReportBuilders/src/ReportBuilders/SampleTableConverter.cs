@@ -19,7 +19,7 @@ namespace ReportBuilders
         {
             // Computed once from the headers so every row is filtered against the same hidden set
             // that FilteredCoulmnHeaders drops from the header.
-            _indicesOfHiddenColumns = tableData.ColumnHeaders.IndexesWhere(c => c.IsHidden);
+            _indicesOfHiddenColumns = EnumerableExtensions.IndexesWhere(tableData.ColumnHeaders, c => c.IsHidden);
         }
 
         private IEnumerable<int> IndicesOfHiddenColumns => _indicesOfHiddenColumns;
@@ -66,7 +66,7 @@ namespace ReportBuilders
                     AutoFitSpecified = ch.AutoFit,
                     AutoFitExcel = TableData.AutoFitExcel,
                     AutoFitExcelSpecified = TableData.AutoFitExcel,
-                    ColourScales = ch.ColorScales,
+                    ColourScales = (XmlDataContract.ColourScales)ch.ColorScales,
                     ColourScalesSpecified = ch.ColorScales != 0,
                     FormatAsTextSpecified = ch.FormatAsText,
                     FormatAsText = ch.FormatAsText,
@@ -107,7 +107,7 @@ namespace ReportBuilders
             // Fast path: a lone, non-struck-out numeric value becomes a flat text cell with its
             // icon and colours on the cell itself. Any other count, a struck-out value or a
             // non-numeric type goes through the Rep array below.
-            if (cell.Reps.Count == 1 && !cell.Reps[0].IsStrikeout && cell.Type == Data.Report.RepDataType.Double)
+            if (cell.Reps.Count == 1 && !cell.Reps[0].IsStrikeout && cell.Type == Data.Report.RepDataType.None)
             {
 
                 var repConverted = CreateTextCell(cell.Reps[0], cell.StockImage, row.BackgroundColor, false);
@@ -121,13 +121,13 @@ namespace ReportBuilders
                     Bold = row.IsBold,
                     StockImageIcon = repConverted.StockImageIcon,
                     StockImageIconSpecified = repConverted.StockImageIconSpecified,
-                    ShapeIconFillColour = cell.HasSampleIcon ? cell.SampleIconColor : Data.Colors.White,
+                    ShapeIconFillColour = cell.HasSampleIcon ? cell.SampleIconColor : System.Drawing.Color.White.Name,
                     ShapeIconType = cell.HasSampleIcon ? cell.SampleIconType : Data.Xml.ShapeIconType.None,
                     ShapeIconTypeSpecified = cell.HasSampleIcon && cell.SampleIconType != Data.Xml.ShapeIconType.None
                 };
             }
 
-            var repCell = cell.Type == Data.Report.RepDataType.Double
+            var repCell = cell.Type == Data.Report.RepDataType.None
                 ? ConvertNumericReps(cell, row.BackgroundColor)
                 : ConvertOtherTypeReps(cell);
 
@@ -162,10 +162,10 @@ namespace ReportBuilders
             {
                 // Plot and heat-map types skip the empty-points check, so CreateThumbPlotCell and
                 // CreateHeatmapCell receive reps that may have no points.
-                case Data.Report.RepDataType.XYList:
+                case Data.Report.RepDataType.ThumbPlot:
                     repConvertedTyped = CreateThumbPlotCell(r);
                     break;
-                case Data.Report.RepDataType.Matrix:
+                case Data.Report.RepDataType.Heatmap:
                     repConvertedTyped = CreateHeatmapCell(r);
                     break;
                 default:
@@ -177,13 +177,13 @@ namespace ReportBuilders
                     {
                         switch (cell.Type)
                         {
-                            case Data.Report.RepDataType.DoubleList:
+                            case Data.Report.RepDataType.ListY:
                                 repConvertedTyped = ConvertDoubleList(r);
                                 break;
-                            case Data.Report.RepDataType.WavelengthMap:
+                            case Data.Report.RepDataType.ListXY:
                                 repConvertedTyped = ConvertWavelengthMap(r);
                                 break;
-                            case Data.Report.RepDataType.PolarizationMap:
+                            case Data.Report.RepDataType.ListIndexY:
                                 repConvertedTyped = ConvertPolarizationMap(r);
                                 break;
                             default:

@@ -28,7 +28,7 @@ namespace ReportBuilders
             }
 
             // Bold is set when either the Bold style or the IsBold flag asks for it.
-            var isBold = data.TextStyle == ReportTextStyle.Bold || data.IsBold;
+            var isBold = data.TextStyle == ReportTextStyle.CertificationError || data.IsBold;
             var style = data.TextStyle == ReportTextStyle.None ? ReportTextStyle.None : data.TextStyle;
             elements.Add(new ReportText
             {

@@ -31,7 +31,7 @@ namespace ReportBuilders
             var table = new GroupTable
             {
                 Id = tableData.Id,
-                RepOrientation = RepOrientation.RepsDownColumns,
+                RepOrientation = RepOrientation.Vertical,
                 RepOrientationSpecified = true,
                 Header = GenerateHeader(tableData, includeFailureDetails),
                 // Set auto fit columns always to true
@@ -71,7 +71,7 @@ namespace ReportBuilders
         /// </summary>
         private IEnumerable<TableHeaderCell> GetHeaders(ValidationTableData tableData, bool includeFailureDetails)
         {
-            if (tableData.ResultColumnPosition == TableResultsColumn.Start)
+            if (tableData.ResultColumnPosition == TableResultsColumn.Left)
                 yield return CreateHeaderCell(string.IsNullOrEmpty(tableData.ResultsColumnText) ? "Results" : tableData.ResultsColumnText);
 
             if (tableData.IncludeExpression)
@@ -80,7 +80,7 @@ namespace ReportBuilders
             if (tableData.IncludeDescription)
                 yield return CreateHeaderCell(string.IsNullOrEmpty(tableData.DescriptionColumnText) ? "Description" : tableData.DescriptionColumnText);
 
-            if (tableData.ResultColumnPosition == TableResultsColumn.End)
+            if (tableData.ResultColumnPosition == TableResultsColumn.Right)
                 yield return CreateHeaderCell(string.IsNullOrEmpty(tableData.ResultsColumnText) ? "Results" : tableData.ResultsColumnText);
 
             if (includeFailureDetails)
@@ -101,7 +101,7 @@ namespace ReportBuilders
         {
             // Any position other than Start puts the result after the description, so the result
             // cell is always emitted exactly once per row.
-            var resultsAtStart = tableData.ResultColumnPosition == TableResultsColumn.Start;
+            var resultsAtStart = tableData.ResultColumnPosition == TableResultsColumn.Left;
             if (resultsAtStart)
                 yield return GetResultCell(row);
 

@@ -18,11 +18,13 @@ namespace NormeRex.Analysis.Reports {
 /// - Convert from a tablular data object into an xml object which can be serialized to an xml file.
 /// </remarks>
 public class ReportConverter : IReportConverter {
-private readonly IFontSource _fontSource;
+private readonly Lazy<IFontSource> _fontSource;
 private readonly ILog _log;
 private readonly ReportConverterRegistry _converterFactory;
 
-public ReportConverter(IFontSource fontSource, ILog log) {
+// The font source is made when a converter first reads it (the electronic signature table), since the system fonts
+// are WPF's.
+public ReportConverter(Lazy<IFontSource> fontSource, ILog log) {
 _fontSource = fontSource;
 
 _log = log;
@@ -30,7 +32,7 @@ _converterFactory = new ReportConverterRegistry(fontSource, Log);
 }
 
 private IFontSource FontSource {
-get { return _fontSource; }
+get { return _fontSource.Value; }
 }
 
 private ILog Log {
@@ -61,11 +63,11 @@ var emptyElements =
 converted
 .OfType<EmptyReportElement>().ToArray();
 
-// Null entries returned by converters are dropped before trimming, so a null cannot hide a final
-// page break.
+// Null entries and the empty elements (named in WordTemplateRemoveReferences instead) are dropped
+// before trimming, so neither can hide a final page break.
 var elements =
 converted
-.Where(element => element != null)
+.Where(element => element != null && !(element is EmptyReportElement))
 .ToList();
 
 RemoveTrailingPageBreak(elements);

@@ -245,7 +245,7 @@ namespace NormeRex.Desktop.Shared
       RegisterSingleton<IProcessorDataFactory, ProcessorDataFactory>();
       RegisterSingleton<IAnalysisContextFactory, AnalysisContextFactory>();
       RegisterSingleton<IFontSource, SystemFontSource>();
-      RegisterFactory<IReportConverter>(container => NormeRex.Data.ReportConverter.ReportConverter.Instance);
+      RegisterSingleton<IReportConverter, ReportConverter>();
 
       #region XmlTweaks
       RegisterSingleton<ITweaksApplier, TweaksApplier>();

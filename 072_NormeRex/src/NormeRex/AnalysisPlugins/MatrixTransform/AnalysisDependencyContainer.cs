@@ -46,7 +46,7 @@ namespace NormeRex.AnalysisPlugins.MatrixTransform
             RegisterSingleton<IReportGeneratorFactory, ReportGeneratorFactory>();
             RegisterSingleton<ITransformReportItemGeneratorFactory, TransformReportItemGeneratorFactory>();
             RegisterSingleton<IFontSource, SystemFontSource>();
-            RegisterFactory<IReportConverter>(x => Data.ReportConverter.ReportConverter.Instance);
+            RegisterSingleton<IReportConverter, ReportConverter>();
         }
     }
 }
