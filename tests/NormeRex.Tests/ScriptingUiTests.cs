@@ -51,8 +51,8 @@ namespace NormeRex.Tests
     }
 
     /// <summary>
-    /// The report XML of an analysis built from its report data (table data) by the report converter the
-    /// engine's report generators are given (IReportConverter; 096's converters, see README on 038).
+    /// The report XML of an analysis built from its report data (table data) by 096's report converter (IReportConverter,
+    /// which its script data converter runs on a script's items; the programs register 038's).
     /// </summary>
     public class ReportBuildersTests
     {
