@@ -1,6 +1,7 @@
 namespace NormeRex.Tests
 {
     using System;
+    using System.Collections.Generic;
     using System.IO;
     using System.Linq;
     using System.Text.RegularExpressions;
@@ -107,27 +108,28 @@ namespace NormeRex.Tests
         /// model's ScriptingModel): its assemblies tab is given the assemblies view model the scripting view model holds,
         /// which the tab's code casts its DataContext to, past the XML tab item; each tab item is given a tab the tab
         /// switch saves. WPF's controls do not load here, nor can the scripting view model be made (its constructor asks
-        /// the security client), so the bindings are followed on the view models' types.
+        /// the security client), so the bindings are followed on the view models' types as the library declares them.
         /// </summary>
         [Fact]
         public void TheEventScriptEditorsTabsAreGivenTheViewModelsTheirCodeCasts()
         {
             XNamespace x = "http://schemas.microsoft.com/winfx/2006/xaml";
+            const string ViewModels = "NormeRex.Scripting.Ui.ViewModels.";
             var mainWindow = XDocument.Load(Path.Combine(LibraryResourcesTests.RepositoryRoot(), "028_ImportWizard", "src", "ImportWizard", "MainWindow.xaml"));
-            var analysisViewModel = typeof(EventScriptingViewModel).Assembly.GetType("ImportWizard.AnalysisViewModel", true);
+            var analysisViewModel = LibraryResourcesTests.LibraryModule.Value.GetType("ImportWizard.AnalysisViewModel");
             var scriptingModel = PropertyType(analysisViewModel, BindingPath(mainWindow.Descendants().Single(e => e.Name.LocalName == "EventScriptingControl")));
-            Assert.Equal(typeof(EventScriptingViewModel), scriptingModel);
+            Assert.Equal(ViewModels + "EventScriptingViewModel", scriptingModel.FullName);
 
             var editor = XDocument.Load(Path.Combine(LibraryResourcesTests.RepositoryRoot(), "218_NormeRexScriptingUi", "src", "EventScriptingControl.xaml"));
             var assembliesTab = editor.Descendants().Single(e => (string)e.Attribute(x + "Name") == "AssembliesTab");
             Assert.Contains("AncestorType={x:Type local:EventScriptingControl}", (string)assembliesTab.Attribute("DataContext"));
             var path = BindingPath(assembliesTab);
             Assert.StartsWith("DataContext.", path);
-            Assert.Equal(typeof(AssembliesTabViewModel), PropertyType(scriptingModel, path.Substring("DataContext.".Length)));
+            Assert.Equal(ViewModels + "AssembliesTabViewModel", PropertyType(scriptingModel, path.Substring("DataContext.".Length)).FullName);
 
             var tabs = editor.Descendants().Where(e => e.Name.LocalName == "TabItemExt").Select(e => PropertyType(scriptingModel, BindingPath(e))).ToArray();
-            Assert.Equal(new[] { typeof(CodeTabViewModel), typeof(XmlTabViewModel) }, tabs);
-            Assert.All(tabs, tab => Assert.Contains(typeof(AssemblyItemViewModel), tab.GetInterfaces()));
+            Assert.Equal(new[] { ViewModels + "CodeTabViewModel", ViewModels + "XmlTabViewModel" }, tabs.Select(t => t.FullName));
+            Assert.All(tabs, tab => Assert.Contains(ViewModels + "AssemblyItemViewModel", Interfaces(tab)));
         }
 
         private static string BindingPath(XElement element)
@@ -135,10 +137,29 @@ namespace NormeRex.Tests
             return Regex.Match((string)element.Attribute("DataContext"), @"^\{Binding ([\w.]+)").Groups[1].Value;
         }
 
-        private static Type PropertyType(Type type, string path)
+        /// <summary>
+        /// The type a property path ends at, read with Cecil: these view models name WPF types and do not load under Mono.
+        /// </summary>
+        private static Mono.Cecil.TypeDefinition PropertyType(Mono.Cecil.TypeDefinition type, string path)
         {
-            return path.Split('.').Aggregate(type, (owner, name) => owner.GetProperty(name).PropertyType);
+            return path.Split('.').Aggregate(type, (owner, name) =>
+            {
+                for (var declaring = owner; ; declaring = declaring.BaseType.Resolve())
+                {
+                    var property = declaring.Properties.SingleOrDefault(p => p.Name == name);
+                    if (property != null)
+                    {
+                        return property.PropertyType.Resolve();
+                    }
+                }
+            });
         }
+
+        /// <summary>
+        /// The interfaces a type and its base types of the library implement.
+        /// </summary>
+        private static IEnumerable<string> Interfaces(Mono.Cecil.TypeDefinition type) =>
+            type.Interfaces.Select(i => i.InterfaceType.FullName).Concat(type.BaseType is Mono.Cecil.TypeDefinition library ? Interfaces(library) : Enumerable.Empty<string>());
 
         private static ScriptingHost CreateHost()
         {

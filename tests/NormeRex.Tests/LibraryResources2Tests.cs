@@ -56,7 +56,8 @@ namespace NormeRex.Tests
 
         private static object ConfigurationOf(string viewModel)
         {
-            // The editor's hosts start the UI dispatcher the view models report their changes on.
+            // The editor's hosts start the UI dispatcher the view models report their changes on, here on the test's own thread.
+            GalaSoft.MvvmLight.Threading.DispatcherHelper.Reset();
             GalaSoft.MvvmLight.Threading.DispatcherHelper.Initialize();
             var container = new DependencyContainer();
             container.RegisterInstance(Fake<ICommonSettings>());
