@@ -14,7 +14,6 @@ namespace NormeRex.Tests
     using NormeRex.PlugIns.Logging;
     using NormeRex.PlugIns.Scripts;
     using NormeRex.Scripting;
-    using NormeRex.Scripting.Ui.ViewModels;
     using NormeRex.Scripting.Validation;
     using Xunit;
     using Script = NormeRex.Data.Xml.Script.Script;
@@ -140,20 +139,8 @@ namespace NormeRex.Tests
         /// <summary>
         /// The type a property path ends at, read with Cecil: these view models name WPF types and do not load under Mono.
         /// </summary>
-        private static Mono.Cecil.TypeDefinition PropertyType(Mono.Cecil.TypeDefinition type, string path)
-        {
-            return path.Split('.').Aggregate(type, (owner, name) =>
-            {
-                for (var declaring = owner; ; declaring = declaring.BaseType.Resolve())
-                {
-                    var property = declaring.Properties.SingleOrDefault(p => p.Name == name);
-                    if (property != null)
-                    {
-                        return property.PropertyType.Resolve();
-                    }
-                }
-            });
-        }
+        private static Mono.Cecil.TypeDefinition PropertyType(Mono.Cecil.TypeDefinition type, string path) =>
+            path.Split('.').Aggregate(type, (owner, name) => ViewBindingsTests.Resolve(ViewBindingsTests.PublicProperty(owner, name).PropertyType));
 
         /// <summary>
         /// The interfaces a type and its base types of the library implement.

@@ -260,7 +260,7 @@ namespace NormeRex.Tests
         /// <summary>
         /// A public property of the type, of its base types or of the interfaces it extends.
         /// </summary>
-        private static PropertyDefinition PublicProperty(TypeDefinition type, string name)
+        internal static PropertyDefinition PublicProperty(TypeDefinition type, string name)
         {
             for (var t = type; t != null; t = Resolve(t.BaseType))
             {
@@ -279,7 +279,7 @@ namespace NormeRex.Tests
         /// <summary>
         /// The definition of a type (null for a generic parameter or a type whose assembly is not found here).
         /// </summary>
-        private static TypeDefinition Resolve(TypeReference type)
+        internal static TypeDefinition Resolve(TypeReference type)
         {
             try
             {
