@@ -8,22 +8,25 @@ namespace Syncfusion.Windows.Tools.Controls
     {
         private bool reverting;
 
-        /// <summary>Raised when the user changes the tab; a handler may cancel the change (the tab left is selected again).</summary>
+        /// <summary>
+        /// Raised when the user changes the tab, while the tab left is still selected; a handler may cancel the change
+        /// (the tab left stays selected).
+        /// </summary>
         public event PreviewSelectedItemChangedEventHandler PreviewSelectedItemChangedEvent;
 
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)
         {
             if (!this.reverting && this.PreviewSelectedItemChangedEvent != null && e.RemovedItems.Count == 1 && e.AddedItems.Count == 1)
             {
+                // WPF has selected the new tab before this runs: the tab left is selected again for the preview, and
+                // the new one after it unless the change is cancelled.
                 var args = new PreviewSelectedItemChangedEventArgs(e.RemovedItems[0], e.AddedItems[0]);
+                this.reverting = true;
+                this.SelectedItem = args.OldSelectedItem;
                 this.PreviewSelectedItemChangedEvent(this, args);
-                if (args.Cancel)
-                {
-                    this.reverting = true;
-                    this.SelectedItem = args.OldSelectedItem;
-                    this.reverting = false;
-                    return;
-                }
+                this.SelectedItem = args.Cancel ? args.OldSelectedItem : args.NewSelectedItem;
+                this.reverting = false;
+                return;
             }
 
             base.OnSelectionChanged(e);
