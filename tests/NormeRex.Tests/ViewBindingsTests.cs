@@ -54,6 +54,11 @@ namespace NormeRex.Tests
         [InlineData("244_NormeRex/src/Activation/Wizard/SubscriptionLicenseActivationControl.xaml", "Activation.Wizard.SubscriptionLoginStepViewModel")]
         [InlineData("244_NormeRex/src/Activation/Wizard/UserRegistrationControl.xaml", "Activation.Wizard.RegistrationStepViewModel")]
         [InlineData("244_NormeRex/src/Activation/Wizard/SuccessfulCompletionDetailsControl.xaml", "Activation.Wizard.ActivationResultViewModel")]
+        [InlineData("244_NormeRex/src/NormeRex/Desktop/Licensing/UI/Views/licensetypeselectioncontrol.xaml", "Activation.Wizard.LicenseActivationChoiceViewModel")]
+        [InlineData("244_NormeRex/src/NormeRex/Desktop/Licensing/UI/Views/SerialLicenseActivationControl.xaml", "Activation.Wizard.SerialActivationStep")]
+        [InlineData("244_NormeRex/src/NormeRex/Desktop/Licensing/UI/Views/ManualLicenseActivationControl.xaml", "Activation.Wizard.ManualActivationStepViewModel")]
+        [InlineData("244_NormeRex/src/NormeRex/Desktop/Licensing/UI/Views/OfflineOperationUriControl.xaml", "Activation.Wizard.ActivationLinkStepViewModel")]
+        [InlineData("244_NormeRex/src/NormeRex/Desktop/Licensing/UI/Views/PerformingOperationControl.xaml", "Activation.Wizard.BackgroundOperationStep")]
         [InlineData("015_CertificateValidation/src/NormeRex/Desktop/DataCertification/Validator/MainWindow.xaml", "NormeRex.Desktop.DataCertification.Validator.ViewModels.MainWindowViewModel")]
         [InlineData("174_NormeRex/src/NormeRex/Desktop/Controls/LayoutEditor/LayoutEditor.xaml", "NormeRex.Desktop.Controls.LayoutEditor.LayoutEditorViewModel")]
         public void EachBindingOfTheViewNamesAPublicPropertyOfItsViewModel(string xaml, string viewModel)

@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using NormeRex.Desktop.Licensing.UI.ViewModels;
+using Activation.Wizard;
 
 namespace NormeRex.Desktop.Licensing.UI.Views
 {
@@ -24,14 +24,14 @@ namespace NormeRex.Desktop.Licensing.UI.Views
       private void OnControlLoaded(object sender, RoutedEventArgs e)
       {
          // A direct cast throws if the data context is another type; only null is tolerated.
-         var viewModel = (PerformingOperationStepViewModel) DataContext;
+         var viewModel = (BackgroundOperationStep) DataContext;
          if (viewModel == null)
             return;
 
          ErrorPanel.Visibility = Visibility.Collapsed;
          ProgressPanel.Visibility = Visibility.Visible;
 
-         viewModel.OperationCompleted += isSuccess =>
+         viewModel.ActivationStateUpdated2 += isSuccess =>
                                             {
                                                if (isSuccess)
                                                   return;
@@ -46,7 +46,7 @@ namespace NormeRex.Desktop.Licensing.UI.Views
                                                                     }));
                                             };
 
-         viewModel.PerformOperationAsync();
+         viewModel.StartBackgroundWork();
       }
    }
 }
