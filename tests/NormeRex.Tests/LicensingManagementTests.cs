@@ -72,17 +72,24 @@ namespace NormeRex.Tests
             Assert.Equal(ErrorType.IdentityValidationFailed, Assert.Single(seen));
         }
 
+        /// <summary>
+        /// From the activation method (serial, the default choice) through the serial to the background step, whose work
+        /// starts as its view starts it: the licence library refuses, the step shows its error and no licence is valid.
+        /// </summary>
         [Fact]
         public void OnlineSerialActivationIsRefusedWithTheLicensingError()
         {
-            var step = (WizardStepViewModelBase) Make("Activation.Wizard.SerialActivationStep", MakeLicenseService(), new Log());
+            var licensing = (IClientLicensing) MakeLicenseService();
+            var method = (WizardStepViewModelBase) Make("Activation.Wizard.ActivationMethodStep", licensing, new Log());
+            var step = RunToStep(method, "SerialActivationStep", () => ((RelayCommand) Get(method, "NextCommand")).Execute(null));
             Set(step, "Serial", "ABCDE-ABCDE-ABCDE-ABCDE-ABCDE-ABCDE-AZZZZ");
             Set(step, "Email", "user@example.com");
 
-            var operation = RunToOperationStep(step, () => ((RelayCommand) Get(step, "ActivateCommand")).Execute(null));
+            var operation = RunToStep(step, "BackgroundOperationStep", () => ((RelayCommand) Get(step, "ActivateCommand")).Execute(null));
 
             Assert.False(RunOperation(operation));
             Assert.False(string.IsNullOrEmpty((string) Get(operation, "Error")));
+            Assert.NotNull(licensing.TryValidateCurrentLicense());
         }
 
         [Fact]
@@ -96,7 +103,7 @@ namespace NormeRex.Tests
             Assert.False(step.IsOfflineActivation);
             Assert.True(step.NextCommand.CanExecute(null));
 
-            var operation = RunToOperationStep(step, () => step.NextCommand.Execute(null));
+            var operation = RunToStep(step, "BackgroundOperationStep", () => step.NextCommand.Execute(null));
 
             // No licence to take off this machine, so nothing is re-activated.
             Assert.False(RunOperation(operation));
@@ -162,19 +169,20 @@ namespace NormeRex.Tests
         }
 
         /// <summary>
-        /// The step the given action navigates to: the step running the licensing operation in the background.
+        /// The step the given action navigates to, of the type named.
         /// </summary>
-        private static WizardStepViewModelBase RunToOperationStep(WizardStepViewModelBase step, Action action)
+        private static WizardStepViewModelBase RunToStep(WizardStepViewModelBase step, string stepName, Action action)
         {
             WizardStepViewModelBase target = null;
             step.NavigatingTo += (sender, to) => target = to;
             action();
-            Assert.Equal("BackgroundOperationStep", target.GetType().Name);
+            Assert.Equal(stepName, target.GetType().Name);
             return target;
         }
 
         /// <summary>
-        /// Runs the background step's operation and gives whether it succeeded, as the step reports it when done.
+        /// Runs the background step's operation as its view does (on ActivationStateUpdated2, StartBackgroundWork) and gives
+        /// whether it succeeded, as the step reports it when done.
         /// </summary>
         private static bool RunOperation(WizardStepViewModelBase operation)
         {
