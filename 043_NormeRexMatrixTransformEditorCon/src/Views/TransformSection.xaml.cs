@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using System.Windows.Navigation;
 using System.Windows.Threading;
 using NormeRex.Desktop.Tools;
 using NormeRex.MatrixTransform.EditorControl.Helpers.WebBrowserUtility;
@@ -60,6 +61,21 @@ namespace NormeRex.MatrixTransform.EditorControl.Views
             {
                 WebBrowser.Navigate(new Uri(ViewModel.HelpFilePath));
             }
+        }
+
+        /// <summary>
+        /// The help page itself is let through; a link followed from it is cancelled here and handed to the view
+        /// model, which opens a help topic through the hub or an outside address in the shell.
+        /// </summary>
+        private void OnWebBrowserNavigating(object sender, NavigatingCancelEventArgs e)
+        {
+            if (e.Uri == null || string.IsNullOrEmpty(ViewModel.HelpFilePath) || e.Uri.Equals(new Uri(ViewModel.HelpFilePath)))
+            {
+                return;
+            }
+
+            e.Cancel = true;
+            ViewModel.UserNavigatedCommand.Execute(e.Uri);
         }
 
         private void OnIsRelevantTransformsChanged(object sender, EventArgs eventArgs)
