@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
@@ -72,6 +73,12 @@ namespace NormeRex.Desktop.Explorer.Views
 
         private void OnControlDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            // The report's PDF is made in the background; its path's change notice loads it.
+            if (e.OldValue is LocalResultsPreviewViewModel oldViewModel)
+                oldViewModel.PropertyChanged -= OnViewModelPropertyChanged;
+            if (e.NewValue is LocalResultsPreviewViewModel newViewModel)
+                newViewModel.PropertyChanged += OnViewModelPropertyChanged;
+
             // The PDF viewer can raise this before the tab control has loaded; the Loaded handler
             // runs the same update later.
             if (!_previewTabControlLoaded)
@@ -80,6 +87,12 @@ namespace NormeRex.Desktop.Explorer.Views
             }
 
             HandleDataContextChange();
+        }
+
+        private void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(LocalResultsPreviewViewModel.PdfReportFilePath) && previewTabControl.SelectedIndex == 1)
+                HandleReportTabSelection();
         }
 
         private void PreviewTabControl_OnLoaded(object sender, RoutedEventArgs e)
