@@ -9,7 +9,9 @@ namespace ICSharpCode.AvalonEdit
 
     public class TextEditor : Control
     {
-        private TextDocument document;
+        /// <summary>The document the editor shows; a binding may give it the view model's.</summary>
+        public static readonly DependencyProperty DocumentProperty = DependencyProperty.Register(
+            nameof(Document), typeof(TextDocument), typeof(TextEditor), new PropertyMetadata(null, OnDocumentPropertyChanged));
 
         public static readonly DependencyProperty IsReadOnlyProperty = DependencyProperty.Register(
             nameof(IsReadOnly), typeof(bool), typeof(TextEditor), new PropertyMetadata(false));
@@ -27,23 +29,8 @@ namespace ICSharpCode.AvalonEdit
 
         public TextDocument Document
         {
-            get => this.document;
-            set
-            {
-                if (this.document != null)
-                {
-                    this.document.TextChanged -= this.OnDocumentTextChanged;
-                }
-
-                this.document = value;
-                if (this.document != null)
-                {
-                    this.document.TextChanged += this.OnDocumentTextChanged;
-                }
-
-                this.TextChanged?.Invoke(this, EventArgs.Empty);
-                this.DocumentChanged?.Invoke(this, EventArgs.Empty);
-            }
+            get => (TextDocument)GetValue(DocumentProperty);
+            set => SetValue(DocumentProperty, value);
         }
 
         /// <summary>The editing area (caret and text view) of the editor.</summary>
@@ -53,15 +40,15 @@ namespace ICSharpCode.AvalonEdit
 
         public string Text
         {
-            get => this.document?.Text ?? string.Empty;
+            get => this.Document?.Text ?? string.Empty;
             set
             {
-                if (this.document == null)
+                if (this.Document == null)
                 {
                     this.Document = new TextDocument();
                 }
 
-                this.document.Text = value;
+                this.Document.Text = value;
             }
         }
 
@@ -78,6 +65,23 @@ namespace ICSharpCode.AvalonEdit
         /// <summary>Scrolls the given line and column into view (the stand-in has no view to scroll).</summary>
         public void ScrollTo(int line, int column)
         {
+        }
+
+        private static void OnDocumentPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var editor = (TextEditor)d;
+            if (e.OldValue is TextDocument oldDocument)
+            {
+                oldDocument.TextChanged -= editor.OnDocumentTextChanged;
+            }
+
+            if (e.NewValue is TextDocument newDocument)
+            {
+                newDocument.TextChanged += editor.OnDocumentTextChanged;
+            }
+
+            editor.TextChanged?.Invoke(editor, EventArgs.Empty);
+            editor.DocumentChanged?.Invoke(editor, EventArgs.Empty);
         }
 
         private void OnDocumentTextChanged(object sender, EventArgs e)

@@ -61,6 +61,7 @@ namespace NormeRex.Tests
         [InlineData("244_NormeRex/src/NormeRex/Desktop/Licensing/UI/Views/PerformingOperationControl.xaml", "Activation.Wizard.BackgroundOperationStep")]
         [InlineData("015_CertificateValidation/src/NormeRex/Desktop/DataCertification/Validator/MainWindow.xaml", "NormeRex.Desktop.DataCertification.Validator.ViewModels.MainWindowViewModel")]
         [InlineData("174_NormeRex/src/NormeRex/Desktop/Controls/LayoutEditor/LayoutEditor.xaml", "NormeRex.Desktop.Controls.LayoutEditor.LayoutEditorViewModel")]
+        [InlineData("218_NormeRexScriptingUi/src/ScriptCodeEditorControl.xaml", "NormeRex.Scripting.Ui.ViewModels.ScriptCodeEditorViewModel")]
         public void EachBindingOfTheViewNamesAPublicPropertyOfItsViewModel(string xaml, string viewModel)
         {
             var type = LibraryResourcesTests.LibraryModule.Value.GetType(viewModel);
