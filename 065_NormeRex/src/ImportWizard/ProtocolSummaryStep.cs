@@ -49,9 +49,12 @@ namespace ImportWizard
             _fieldMatrixNumberExceedsLimit = Context.IsFieldMatrixLimitExceeded();
 
             _isProFeatureAvailable = LicenseValidator.HasFeature(NormeRex.PlugIns.Licensing.Features.Pro);
+            IsShouldLaunchProtocolAvailable = IsProFeatureAvailable;
+            DisableLaunchWhenApprovalRequired();
 
             UpgradeLicenseCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(ExecuteDisplayUpgradePage, CanExecuteDisplayUpgradePage);
             ShowMeasurementsHelpCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(ExecuteShowMeasurementsHelp);
+            FinishCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(ExecuteCreateProtocol);
 
             IsBackButtonAvailable = true;
             IsFinishButtonAvailable = true;
