@@ -107,6 +107,49 @@ namespace NormeRex.Tests
         }
 
         /// <summary>
+        /// A row: the XAML file, an event one of its elements names and the handler it names for it. The handler is a
+        /// method of the view's class (x:Class) taking the sender and the event's arguments. An event of WPF's own
+        /// elements is subscribed by the class's connector (compiled from the XAML); one of an element of the library's
+        /// own types is hooked by name as the page loads, so the method's parameters are those of the event's delegate.
+        /// </summary>
+        [Theory]
+        [InlineData("028_ImportWizard/src/NormeRex/Desktop/Analysis/Views/ParamEntryListControl.xaml", "PreviewTextInput", "NumericTextBoxPreviewTextInput")]
+        [InlineData("028_ImportWizard/src/NormeRex/Desktop/Analysis/Views/ParamEntryListControl.xaml", "PreviewKeyDown", "NumericTextBoxPreviewKeyDown")]
+        [InlineData("066_Charting/src/NormeRex/Desktop/AnalysisControls/AnalysisControl.xaml", "ZoomOccurred", "OnZoomOccurred")]
+        [InlineData("066_Charting/src/NormeRex/Desktop/AnalysisControls/AnalysisControl.xaml", "ZoomSkipped", "OnZoomSkipped")]
+        [InlineData("098_NormeRexDesktopPlateControl/src/PlateControl3D.xaml", "SizeChanged", "BasicPlateControl_SizeChanged")]
+        public void EachHandlerTheViewNamesIsAMethodOfItsClassThatTakesTheEvent(string xaml, string eventName, string handler)
+        {
+            var library = LibraryResourcesTests.LibraryModule.Value;
+            var view = XDocument.Load(Path.Combine(LibraryResourcesTests.RepositoryRoot(), xaml));
+            var type = library.GetType((string)view.Root.Attribute(XNamespace.Get("http://schemas.microsoft.com/winfx/2006/xaml") + "Class"));
+            var method = type.Methods.Single(m => m.Name == handler);
+            var elements = view.Descendants().Where(e => (string)e.Attribute(eventName) == handler).ToList();
+
+            Assert.NotEmpty(elements);
+            Assert.Equal(2, method.Parameters.Count);
+            Assert.EndsWith("EventArgs", method.Parameters[1].ParameterType.Name);
+            foreach (var element in elements)
+            {
+                var clr = Regex.Match(element.Name.NamespaceName, "^clr-namespace:([^;]+)$");
+                var own = clr.Success ? library.GetType(clr.Groups[1].Value + "." + element.Name.LocalName) : null;
+                if (own == null)
+                {
+                    Assert.Contains(type.Methods.Where(m => m.HasBody && m.Name.EndsWith("Connect")).SelectMany(m => m.Body.Instructions),
+                        i => i.OpCode == Mono.Cecil.Cil.OpCodes.Ldftn && ((MethodReference)i.Operand).Name == handler);
+                    continue;
+                }
+
+                var declared = own.Events.SingleOrDefault(e => e.Name == eventName);
+                if (declared != null)
+                {
+                    var invoke = Resolve(declared.EventType).Methods.Single(m => m.Name == "Invoke");
+                    Assert.Equal(invoke.Parameters.Select(p => p.ParameterType.FullName), method.Parameters.Select(p => p.ParameterType.FullName));
+                }
+            }
+        }
+
+        /// <summary>
         /// The XML tab as the editor builds it: EditorControl.xaml gives its XmlSection the main view model's property of
         /// the type the section's Save casts its DataContext to, and the editor's container (a child of the protocol's,
         /// where the hub stands once, with the main view model as its singleton) makes that view model on the editor's
