@@ -82,7 +82,7 @@ namespace NormeRex.Tests
             var ic = report.Root.Elements("Text").Single().Value;
             Assert.Equal(10.0, double.Parse(ic.Substring("IC50 = ".Length), CultureInfo.CurrentCulture), 6);
             var table = report.Descendants("GroupTable").Single();
-            Assert.Equal(new[] { "Sample", "Wells", "Conc.", "Raw", "Raw\n(Average)", "Corrected", "%IA" }, table.Element("Header").Elements("Col").Select(c => c.Value).Skip(1));
+            Assert.Equal(new[] { "Sample", "Wells", "Conc.", "Raw", "Corrected", "%IA" }, table.Element("Header").Elements("Col").Select(c => c.Value).Skip(1));
             var inhibition = table.Elements("Row").Select(r => double.Parse(r.Elements("Col").Last().Value, CultureInfo.CurrentCulture)).ToArray();
             Assert.Equal(new[] { 0.0, 10, 23, 50, 75, 91 }, inhibition);
             // The chart shows the points the spline is fitted to: the rows from the third on.

@@ -37,19 +37,23 @@ namespace NormeRex.Tests
             return 2000 + (100 - 2000) / (1 + Math.Pow(dose / c, 1.5));
         }
 
-        [Fact]
-        public void ParallelLineFitsTheSampleBesideTheStandardAndReportsItsRelativePotency()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ParallelLineFitsTheSampleBesideTheStandardAndReportsItsRelativePotency(bool onTwoPlates)
         {
-            // A 6 x 2 plate: the standard's six doses on row 1, the sample's on row 2; the sample's curve is the
-            // standard's moved to twice the dose (its c doubled), its a, b and d the same.
+            // A 6 x 2 plate: the standard's six doses on row 1, the sample's on row 2 (or each on a 6 x 1 plate of its
+            // own); the sample's curve is the standard's moved to twice the dose (its c doubled), its a, b and d the same.
             var doses = new[] { 1.0, 3, 9, 27, 81, 243 };
-            var readings = string.Join(" ", doses.Select(x => Signal(x, 10).ToString("R", CultureInfo.InvariantCulture)))
-                + "\n" + string.Join(" ", doses.Select(x => Signal(x, 20).ToString("R", CultureInfo.InvariantCulture)));
-            var layout = string.Join(",", Enumerable.Repeat("2,1", 6).Concat(Enumerable.Repeat("5,1", 6)));
+            var standard = string.Join(" ", doses.Select(x => Signal(x, 10).ToString("R", CultureInfo.InvariantCulture)));
+            var sample = string.Join(" ", doses.Select(x => Signal(x, 20).ToString("R", CultureInfo.InvariantCulture)));
+            var readings = onTwoPlates ? "Plate 1\n" + standard + "\nPlate 2\n" + sample : standard + "\n" + sample;
+            var layout = onTwoPlates ? "[" + string.Join(",", Enumerable.Repeat("2,1", 6)) + "],[" + string.Join(",", Enumerable.Repeat("5,1", 6)) + "]"
+                : string.Join(",", Enumerable.Repeat("2,1", 6).Concat(Enumerable.Repeat("5,1", 6)));
             var runDetails = $@"<AssayRunDetails>
   <Assay ArrayTransNums='1,2,3'>
     <UserData>
-      <RawData IsGridMode='true' NumPlates='1'><Contents>{readings}</Contents></RawData>
+      <RawData IsGridMode='true' NumPlates='{(onTwoPlates ? 2 : 1)}'><Contents>{readings}</Contents></RawData>
       <Layout IsMultiple='false' Type='Default'><Data>{layout}</Data></Layout>
       <TableData>1,3,9,27,81,243</TableData><TableData>Sample A</TableData><TableData>20</TableData>
     </UserData>
@@ -59,7 +63,7 @@ namespace NormeRex.Tests
             var ids = Enumerable.Range(0, 20).Select(i => i * 100).Concat(new[] { 6464, 27, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15 });
             var names = new Dictionary<int, string> { { 1, "Unused" }, { 2, "Standard" }, { 3, "Blank" }, { 4, "Control" }, { 5, "Unknown" } };
             var types = string.Concat(ids.Select(id => $"<SampleType Id='{id}' Name='{(names.TryGetValue(id, out var name) ? name : "Type" + id)}' Colour='White' />"));
-            var assay = $"<assay><Layouts Width='6' Height='2'><SampleTypes>{types}</SampleTypes></Layouts>"
+            var assay = $"<assay><Layouts Width='6' Height='{(onTwoPlates ? 1 : 2)}'><SampleTypes>{types}</SampleTypes></Layouts>"
                 + "<PlugIn Type='ParallelLine'><ParallelLine xmlns='http://www.normerex/plugins'>"
                 + "<Acceptance PercentageRange='20'></Acceptance><Method Fit='4PL' /></ParallelLine></PlugIn></assay>";
 
@@ -69,11 +73,11 @@ namespace NormeRex.Tests
             // and the sample's potency relative to the standard: 2, its curve at twice the dose, parallel (its a, b
             // and d within 20% of the standard's), so it passes.
             Assert.True(built);
-            Assert.Equal(new[] { "Chart", "Text", "GroupTable" }, report.Root.Elements().Select(e => e.Name.LocalName));
+            Assert.Equal(new[] { "Chart", "Text" }.Concat(Enumerable.Repeat("GroupTable", onTwoPlates ? 2 : 1)), report.Root.Elements().Select(e => e.Name.LocalName));
             Assert.Equal(2, report.Root.Element("Chart").Element("Data").Elements("Series").Count(x => (string)x.Attribute("Type") == "FitLine"));
             Assert.Equal("Acceptance Criteria Range: 20%", report.Root.Element("Text").Value);
-            var rows = report.Root.Element("GroupTable").Elements("Row").Select(r => r.Elements("Col").Select(c => c.Value).ToList()).ToList();
-            // A row a fit, named by its group: the standard's first (no potency of its own), then the sample's.
+            var rows = report.Root.Elements("GroupTable").Elements("Row").Select(r => r.Elements("Col").Select(c => c.Value).ToList()).ToList();
+            // A row a fit (a table a plate), named by its group: the standard's first (no potency of its own), then the sample's.
             Assert.Equal(new[] { "Standard", "Unknown" }, rows.Select(r => r[1]));
             Assert.Equal(new[] { "-", "2" }, rows.Select(r => r.Last()));
             Assert.Equal("PASS - IC50 = 20", rows[1][7]);

@@ -520,8 +520,6 @@ namespace AssayPlugIns.Analysis
             var cntPlatesWithoutTypeInList = this.GetNumGroupsOfTypeForEachPlate(type).Count(x => x == 0);
             if (numPlates - cntPlatesWithoutTypeInList == 1)
             {
-                // The index is zero-based, while plates are numbered from 1 in
-                // GetNumGroupsOfTypeForEachPlate.
                 plateNum = this.GetNumGroupsOfTypeForEachPlate(type).IndexWhere(x => x != 0);
                 return true;
             }
@@ -532,7 +530,7 @@ namespace AssayPlugIns.Analysis
         protected IEnumerable<int> GetNumGroupsOfTypeForEachPlate(int type)
         {
             var numPlates = this.GetNumPlates();
-            for (int plateNo = 1; plateNo <= numPlates; plateNo++)
+            for (int plateNo = 0; plateNo < numPlates; plateNo++)
             {
                 var x = this.GetNumGroupsOfType(type, plateNo);
                 yield return x;
@@ -571,9 +569,9 @@ namespace AssayPlugIns.Analysis
 
         protected bool AreAllGroupsSinglet(int plateNum)
         {
-            // Uses replicate count of group 1 as the check, so each type passes when its group
-            // count equals that count, for example 1 group with 1 replicate.
-            return this.GetSampleTypes(false).All(sampleType => this.GetNumGroupsOfType(sampleType.Id, plateNum) == this.GetNumReplicatesOfGroup(sampleType.Id, 1, plateNum));
+            // Each type passes when every one of its groups on the plate has a single replicate;
+            // unused positions make no groups.
+            return this.GetSampleTypes(false).All(sampleType => sampleType.Id == LayoutDetails.UnusedType || this.AreAllGroupsOfTypeSinglet(sampleType.Id, plateNum));
         }
 
         public IEnumerable<SampleType> GetSampleTypes(List<int> typesToInclude)
