@@ -75,6 +75,7 @@ namespace AssayPlugIns.Analysis {
 					if(x != lastX)
 					{
 						++labelIndex;
+						lastX = x;
 					}
 					var endpointLabel = endpointLabels[labelIndex];
 					var endpointPosition = positions[labelIndex].ToString();
