@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.XPath;
 using AssayRun;
@@ -353,7 +354,7 @@ namespace AssayPlugIns.Analysis
             if (!string.IsNullOrEmpty(s))
             {
                 double value;
-                if (double.TryParse(s, out value))
+                if (double.TryParse(s, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
                 {
                     return value;
                 }

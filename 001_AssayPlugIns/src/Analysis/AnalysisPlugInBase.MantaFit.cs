@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using AssayRun;
 using AssayPlugIns.Utility;
@@ -29,7 +30,7 @@ namespace AssayPlugIns.Analysis
             out ResultEndpointGroup[] yValuesAll, out string[] groupLabels, int plateNum)
         {
             var tableForPlates = SplitStringTableByTypeAndContainer(type, GetTableDataForTransNum(transNumXValues)).ToArray();
-            xValuesAll = tableForPlates[plateNum].Select(x => double.Parse(x)).ToArray();
+            xValuesAll = tableForPlates[plateNum].Select(x => double.Parse(x, CultureInfo.InvariantCulture)).ToArray();
             GetXYValuesForType(inputMatrix, type, xValuesAll, plateNum, out yValuesAll, out groupLabels);
         }
 

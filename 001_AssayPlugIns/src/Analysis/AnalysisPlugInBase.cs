@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Linq;
+using System.Globalization;
 using System.Xml.Linq;
 using Manta2Integration;
 
@@ -390,9 +391,9 @@ namespace AssayPlugIns.Analysis
 
         public static double[] GetTableDataAsDouble(AssayRunDetails assayRunDetails, int target)
         {
-            // double.Parse uses the current culture, so the decimal separator depends on the
-            // machine's locale.
-            return GetTableDataAsString(assayRunDetails, target).Select(i => double.Parse(i)).ToArray();
+            // double.Parse uses the invariant culture, so the decimal separator does not depend on
+            // the machine's locale.
+            return GetTableDataAsString(assayRunDetails, target).Select(i => double.Parse(i, CultureInfo.InvariantCulture)).ToArray();
         }
 
         public static string[] GetTableDataAsString(AssayRunDetails assayRunDetails, int target)
@@ -558,6 +559,7 @@ namespace AssayPlugIns.Analysis
         double[] ConvertFlaggedToNaN(double[] rawData, int plateNum)
         {
             int[] flaggedPositions = GetFlaggedPositions(plateNum);
+            rawData = (double[])rawData.Clone();
 
             foreach (int flaggedWell in flaggedPositions)
             {
