@@ -59,9 +59,9 @@ namespace AssayPlugIns.Analysis
 
             Tuple<double, double> point1 = crossingPoints.First().Item1;
             Tuple<double, double> point2 = crossingPoints.First().Item2;
-            // Takes the midpoint of the two cycle numbers, whatever the readings are. For cycles 4
-            // and 5 the result is 4.5.
-            double xUsingLinearInterpolation = 0.5 * (point1.Item1 + point2.Item1);
+            // Interpolates linearly between the two readings to find the cycle where the threshold
+            // is met.
+            double xUsingLinearInterpolation = point1.Item1 + (threshold - point1.Item2) * (point2.Item1 - point1.Item1) / (point2.Item2 - point1.Item2);
             return new ResultEndpoint(xUsingLinearInterpolation, numberFormattingOptions);
         }
     }
