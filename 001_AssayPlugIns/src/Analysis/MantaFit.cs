@@ -497,8 +497,8 @@ namespace AssayPlugIns.Analysis
         /// <summary>
         /// Recursive search between xLeft and xRight for the leftmost x whose y can be plotted. It
         /// relies on xRight being plottable; when it is not, it returns false rather than keep
-        /// searching. Recursion stops only when the left end becomes plottable, so each level
-        /// halves the interval.
+        /// searching. Recursion stops when the left end becomes plottable or the interval can no
+        /// longer be halved, so each level halves the interval.
         /// </summary>
         private bool BisectLeftMostPlottable(double xLeft, double xRight, out Tuple<double, double> firstPlottable)
         {
@@ -520,6 +520,11 @@ namespace AssayPlugIns.Analysis
             }
 
             double xMid = (xLeft + xRight) / 2;
+            if (xMid <= xLeft || xMid >= xRight)
+            {
+                firstPlottable = new Tuple<double, double>(xRight, yRight);
+                return true;
+            }
             bool foundInLeftHalf = BisectLeftMostPlottable(xLeft, xMid, out firstPlottable);
             if (foundInLeftHalf)
             {
