@@ -118,7 +118,7 @@ namespace AssayPlugIns
                 minRegressionX = tmp;
             }
 
-            // ToList forces the lazy iterator to run here; each run adds rows to the result
+            // ToList forces the lazy iterator to run here; the report run adds rows to the result
             // matrices.
             List<XElement> series = BuildFitSeriesForReport(results, zMatrixNumForInputs, transNumForDilutionValues, minX, maxX, minRegressionX, maxRegressionX, abIIAverage).ToList();
             bool haveChart = series.Count > 0;
@@ -127,14 +127,14 @@ namespace AssayPlugIns
             {
                 // This is a bit unsatisfactory - have to rebuild some of the data, just to remove the regression lines for the analysis control
                 AnalysisControlChartProduced = true;
-                // Running the builder a second time adds a second row per group to the slope,
+                // Running the builder a second time for the analysis control adds no rows to the slope,
                 // intercept, R² and titer matrices.
                 List<XElement> seriesForAnalysisControl = BuildFitSeriesForReport(results, zMatrixNumForInputs, transNumForDilutionValues, minX, maxX, minRegressionX, maxRegressionX, abIIAverage, true).ToList();
                 BuildFitChartAnalysisControl(minX, maxX, seriesForAnalysisControl, layoutWidth: LayoutWidth);
             }
 
-            // Matrix 5 is given as the plate-layout matrix whether or not blank correction added
-            // the extra matrix.
+            // The group table shows the groups of type 5, the diluted samples
+            // (SampleGroupType.Concentration) that the result matrices hold a row each for.
             List<int> plateLayoutMatrixIds = new List<int> { 5 };
             return new XDocument
             (
@@ -212,8 +212,9 @@ namespace AssayPlugIns
         // need background correction for each result
         private IEnumerable<XElement> BuildFitSeriesForReport(ReportResults results, int zMatrixNumForResultsStart, int transNumForDilutionValues, double minX, double maxX, double regressionXMin, double regressionXMax, double abIIAverage, bool forAnalysisControl = false, int plateNum = 0)
         {
-            // Points always come from matrix 0 (raw), even when a blank-corrected matrix exists.
-            Matrix matrix = results[0];
+            // Points come from the input matrix just before the results: blank-corrected when it
+            // exists, otherwise raw.
+            Matrix matrix = results[zMatrixNumForResultsStart - 1];
 
             var markers = ExcelChart.GetMarkerEnumerator();
 
@@ -248,7 +249,8 @@ namespace AssayPlugIns
                 {
                     // The group still gets a row in each result matrix, so the rows stay in line
                     // with the groups.
-                    AddErrorMessage(results, zMatrixNumForResultsStart, "(Not enough points within specified X range)");
+                    if (!forAnalysisControl)
+                        AddErrorMessage(results, zMatrixNumForResultsStart, "(Not enough points within specified X range)");
                     continue;
                 }
 
@@ -257,22 +259,29 @@ namespace AssayPlugIns
                 if (!fit.LinearRegression())
                 {
                     string err = string.Format("(Could not perform linear regression - {0})", fit.ErrorMessage);
-                    AddErrorMessage(results, zMatrixNumForResultsStart, err);
+                    if (!forAnalysisControl)
+                        AddErrorMessage(results, zMatrixNumForResultsStart, err);
                 
                     continue;
                 }
 
                 // Add results matrices for slope, intercept, r2, and titer result 
-                int numMatricesForCoeffs = AddMatricesForCoefficients(results, zMatrixNumForResultsStart, fit);
+                int numMatricesForCoeffs = forAnalysisControl ? fit.NumCoeffs : AddMatricesForCoefficients(results, zMatrixNumForResultsStart, fit);
                 // R² goes in the matrix right after the coefficient matrices and the titer in the
                 // one after that; with two coefficients that is start+2 and start+3.
                 Matrix r2MatrixForResults = results[zMatrixNumForResultsStart + numMatricesForCoeffs];
-                r2MatrixForResults.Add(new ResultEndpointGroup(fit.GetR2(), NumberFormattingOptions.SigFigs(4)));
+                if (!forAnalysisControl)
+                    r2MatrixForResults.Add(new ResultEndpointGroup(fit.GetR2(), NumberFormattingOptions.SigFigs(4)));
 
                 Matrix titerMatrixForResults = results[zMatrixNumForResultsStart + numMatricesForCoeffs + 1];
                 // y is the fold dilution where the line meets the secondary-antibody-only level;
                 // it stays 0 when that fails, and the titer marker line then ends at X = 0.
-                double y = InterpolateAndAddResult(titerMatrixForResults, abIIAverage, fit);
+                double y = 0;
+                string titerErr;
+                if (forAnalysisControl)
+                    fit.CalculateX(abIIAverage, out y, out titerErr);
+                else
+                    y = InterpolateAndAddResult(titerMatrixForResults, abIIAverage, fit);
 
                 // Add last fit chart series for the linear regression results
                 string marker, markerLegend;

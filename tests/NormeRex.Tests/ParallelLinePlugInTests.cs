@@ -110,16 +110,17 @@ namespace NormeRex.Tests
 
             var report = RunPlugIn("AssayPlugIns.AntibodyTiters", assay, runDetails, out bool built);
 
-            // The secondary antibody's level less the background is 400: the first sample's line meets it at a
-            // dilution of 1000, the second's (its duplicates read by their columns) at 10^3.5.
+            // The secondary antibody's level less the background is 400, and the lines are drawn through the readings
+            // less the background (2750 and 3150 at 1): the first sample's meets it at a dilution of 10^2.9375, the
+            // second's (its duplicates read by their columns) at 10^3.4375.
             Assert.True(built);
             Assert.Equal("Average Background: 50", report.Root.Elements("Text").First().Value);
             Assert.Equal("Secondary Antibody Only Average (Corrected): 400", report.Root.Elements("Text").ElementAt(1).Value);
             Assert.Equal(6, report.Root.Element("Chart").Element("Data").Elements("Series").Count());
             var rows = report.Root.Element("GroupTable").Elements("Row").Select(r => r.Elements("Col").Select(c => c.Value).ToList()).ToList();
             // A row a sample: its slope (with the %CV of its one value), intercept, R² and titer.
-            Assert.Equal(new[] { "Unknown1", "-800", "-", "2800", "1", "1000" }, rows[0]);
-            Assert.Equal(new[] { "Unknown2", "-800", "-", "3200", "1", "3162" }, rows[1]);
+            Assert.Equal(new[] { "Unknown1", "-800", "-", "2750", "1", "866" }, rows[0]);
+            Assert.Equal(new[] { "Unknown2", "-800", "-", "3150", "1", "2738" }, rows[1]);
         }
 
         private XDocument RunPlugIn(string className, string assayXml, string runDetailsXml, out bool built, bool logAdvice = false)
