@@ -129,10 +129,16 @@ namespace AssayPlugIns
                 var ok = mantaFit.PointToPoint();
                 if (!ok)
                 {
-                    AddFailedFit(results);
+                    if (!forAnalysisControl)
+                    {
+                        AddFailedFit(results);
+                    }
                     continue;
                 }
-                AddInterpolants(results, mantaFit);
+                if (!forAnalysisControl)
+                {
+                    AddInterpolants(results, mantaFit);
+                }
                 String colourName;
                 String colourId;
                 ExcelChart.GetNextMarker(colorSchemeEnumerator, out colourId, out colourName);
@@ -215,12 +221,12 @@ namespace AssayPlugIns
                 if (ys.Where(y => y > value).Count() == total)
                 {
                     var maxX = xs.Max();
-                    yMessage = String.Format("> 1.00E-{0}", maxX);
+                    yMessage = String.Format("> {0:0.00E+00}", Math.Pow(10, maxX));
                 }
                 else if (ys.Where(y => y < value).Count() == total)
                 {
                     var minX = xs.Min();
-                    yMessage = String.Format("< 1.00E-{0}", minX);
+                    yMessage = String.Format("< {0:0.00E+00}", Math.Pow(10, minX));
                 }
 
                 else
