@@ -23,7 +23,7 @@ namespace AssayPlugIns
             {
                 // Field 0 is the well id and field 1 the dye. Every later field is one reading per
                 // cycle, in cycle order.
-                var split = row.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                var split = row.Split(new[] { "," }, StringSplitOptions.None);
                 Well = split[0];
                 Exclude = !string.IsNullOrEmpty(split[1]);
                 Dye = split[1];
@@ -31,7 +31,7 @@ namespace AssayPlugIns
                 Cycles = new List<double>();
                 for (int i = 2; i < split.Length; i++)
                 {
-                    Cycles.Add(double.Parse(split[i]));
+                    Cycles.Add(string.IsNullOrEmpty(split[i]) ? double.NaN : double.Parse(split[i]));
                 }
 
                 // The position is 1-based, so layout entries are read at WellPos - 1.
