@@ -317,7 +317,9 @@ namespace AssayPlugIns
                 {
                     // An averaged fit has no single source plate, so any plate's params carrying
                     // this standard type is used.
-                    calibratorUsed = reportForPlateParams.First(x => x.MantaFitResult.calibratorType == standardType);
+                    calibratorUsed = reportForPlateParams.FirstOrDefault(x => x.MantaFitResult.calibratorType == standardType);
+                    if (calibratorUsed == null)
+                        continue;
                 }
                 else
                 {
@@ -334,7 +336,9 @@ namespace AssayPlugIns
                         //CreateReportForPlateParams are using the same layout size - it doesn't really matter
                         //which one is used to create the table.
 
-                        calibratorUsed = reportForPlateParams.First(x => x.MantaFitResult.calibratorType == standardType);
+                        calibratorUsed = reportForPlateParams.FirstOrDefault(x => x.MantaFitResult.calibratorType == standardType);
+                        if (calibratorUsed == null)
+                            continue;
                         calibratorUsed.PlateNumCurveSource = plateNum;
                     }
                     
