@@ -122,8 +122,8 @@ namespace AssayPlugIns
         {
             // Both series are hidden, with a fit line of type "Defined", so the chart draws a line
             // from the origin to the standard. The numbers go in through string.Format, which
-            // follows the current culture.
-            string chartDef = string.Format(@"<Chart Id='Chart1' Type='ScatterXY' Title='' xmlns:exr='http://www.normerex.com/ReportExcelRender' exr:Width='8' LegendPosition='Top'><Axis Id='X' Type='Lin' Min='0' Title='Concentration (ng/ml)' /><Axis Id='Y' Type='Lin' Min='0' Title='Abs 450nm' /><FitLine Type='Defined'  /><Data><Series Name='Standard' Type='InputPoints' exr:Hidden='true'><Point X='0' Y='0'/><Point X='{0}' Y='{1}'/></Series><Series Name='Linear (Standard Curve)' Type='FitLine' exr:Hidden='true'><Point X='0' Y='0'/><Point X='{0}' Y='{1}'/></Series></Data></Chart>", x, y);
+            // uses the invariant culture.
+            string chartDef = string.Format(System.Globalization.CultureInfo.InvariantCulture, @"<Chart Id='Chart1' Type='ScatterXY' Title='' xmlns:exr='http://www.normerex.com/ReportExcelRender' exr:Width='8' LegendPosition='Top'><Axis Id='X' Type='Lin' Min='0' Title='Concentration (ng/ml)' /><Axis Id='Y' Type='Lin' Min='0' Title='Abs 450nm' /><FitLine Type='Defined'  /><Data><Series Name='Standard' Type='InputPoints' exr:Hidden='true'><Point X='0' Y='0'/><Point X='{0}' Y='{1}'/></Series><Series Name='Linear (Standard Curve)' Type='FitLine' exr:Hidden='true'><Point X='0' Y='0'/><Point X='{0}' Y='{1}'/></Series></Data></Chart>", x, y);
 
             return XElement.Parse(chartDef);
         }
