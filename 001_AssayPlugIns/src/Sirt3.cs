@@ -149,6 +149,11 @@ namespace AssayPlugIns
                     return null;
                 }
                 int ix = gs.First().Index;
+                if (!colBackgroundCorrected[ix].HasEndpoint)
+                {
+                    AddAdvice(TipType.Error, "The analysis could not be performed.  This is because the Unknown group with an Inhibition Concentration of 0 could not be read.");
+                    return null;
+                }
                 initialActivityCorrected = colBackgroundCorrected[ix].Endpoint.Value;
             }
 

@@ -90,12 +90,14 @@ namespace NormeRex.Tests
             Assert.Empty(loggedErrors);
         }
 
-        [Fact]
-        public void Sirt3AdvisesAndGivesNoReportWithoutAnUnknownAtConcentrationZero()
+        [Theory]
+        [InlineData("1000 600 300", "1,10,100")]
+        [InlineData("- 600 300", "0,10,100")]
+        public void Sirt3AdvisesAndGivesNoReportWithoutAnUnknownAtConcentrationZero(string unknowns, string concentrations)
         {
             var layout = string.Join(",", Enumerable.Range(1, 3).Select(g => "3," + g).Concat(Enumerable.Range(1, 3).Select(g => "5," + g)));
             var report = RunPlugIn("AssayPlugIns.Sirt3", AssayXml(3, 2, "Sirt3"),
-                RunDetailsXml("100 100 100\n1000 600 300", layout, "<TableData>1,10,100</TableData>"), out bool built);
+                RunDetailsXml("100 100 100\n" + unknowns, layout, "<TableData>" + concentrations + "</TableData>"), out bool built);
 
             Assert.False(built);
             Assert.Null(report);
