@@ -105,9 +105,9 @@ namespace AssayPlugIns.Utility
 
 		public static void SafeMove(string filePathSource, string filePathDestination)
 		{
-			// This is an ordinal string comparison, so the same file written with different case
-			// or form is not caught. ZapFile would then delete the source before the move.
-			if (filePathSource == filePathDestination)
+			// The full paths are compared ignoring case, so the same file written with different case
+			// or form is caught before ZapFile could delete the source.
+			if (string.Equals(Path.GetFullPath(filePathSource), Path.GetFullPath(filePathDestination), StringComparison.OrdinalIgnoreCase))
 			{
 				return;
 			}
@@ -404,13 +404,19 @@ namespace AssayPlugIns.Utility
 			}
 
 			int index = 0;
+			bool canCreate;
 			do
 			{
 				// The index is appended directly to the main name. For example "report" gives
 				// "report0.xls", then "report1.xls".
 				filepath = string.Format("{0}{1}{2}", path, index, filenameExtension);
 				index++;
-			} while (!CanCreate(filepath));
+				canCreate = CanCreate(filepath);
+				if (!canCreate && !File.Exists(filepath))
+				{
+					throw new IOException("Cannot create file: " + filepath);
+				}
+			} while (!canCreate);
 
 			return filepath;
 		}

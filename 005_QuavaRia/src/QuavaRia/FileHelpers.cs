@@ -165,9 +165,9 @@ namespace QuavaRia
             System.Diagnostics.Debug.Assert(!String.IsNullOrEmpty(filePathSource));
             System.Diagnostics.Debug.Assert(!String.IsNullOrEmpty(filePathDestination));
 
-            // This is an exact string comparison, so two different spellings of the same path are
-            // treated as different files.
-            if (filePathSource == filePathDestination)
+            // The full paths are compared ignoring case, so two spellings of the same file are
+            // caught before ZapFile could delete the source.
+            if (string.Equals(Path.GetFullPath(filePathSource), Path.GetFullPath(filePathDestination), StringComparison.OrdinalIgnoreCase))
             {
                 return;
             }
