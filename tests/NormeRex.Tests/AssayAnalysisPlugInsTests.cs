@@ -105,6 +105,11 @@ namespace NormeRex.Tests
             var texts = report.Root.Elements("Text").Select(t => t.Value).ToList();
             Assert.Contains("Crossing point was reached at X = 8", texts);
             Assert.Contains("Crossing point was not reached", texts);
+
+            // Four cycles do: each pass's last window counts, so the sharpest rise, into the last cycle, ends the lag.
+            report = RunPlugIn("AssayPlugIns.KineticLysis", AssayXml(2, 1, "KineticLysis"), RunDetailsXml(null, "0.1 0.1\n0.1 0.2\n0.1 0.3\n0.5 0.4", "5,1,5,2", ""), out built);
+            Assert.True(built);
+            Assert.Contains("X of end of lag phase = 2", report.Root.Elements("Text").Select(t => t.Value));
         }
 
         [Fact]

@@ -14,9 +14,9 @@ namespace AssayPlugIns.Utility.Kinetic
     {
         /// <summary>
         /// Fits a straight line to each window of numRegressionPoints consecutive points and
-        /// records its slope at the window's mean X. The loop runs numCycles - numRegressionPoints
-        /// times, so the window starting at the last possible point is not included; 10 cycles with
-        /// 2 points gives 8 slopes, not 9. If numRegressionPoints is numCycles or more, the result
+        /// records its slope at the window's mean X. The loop runs numCycles - numRegressionPoints + 1
+        /// times, so the window starting at the last possible point is included; 10 cycles with
+        /// 2 points gives 9 slopes. If numRegressionPoints is more than numCycles, the result
         /// is empty.
         /// </summary>
         public static XYPointList CalculateSlopes(KineticDataForPosition pos, int numRegressionPoints)
@@ -25,7 +25,7 @@ namespace AssayPlugIns.Utility.Kinetic
             var newX = new List<double>();
             var newY = new List<double>();
 
-            for (int i = numCycles - numRegressionPoints, ii = 0; ii < i; ii++)
+            for (int i = numCycles - numRegressionPoints, ii = 0; ii <= i; ii++)
             {
                 var x = new List<double>();
                 var y = new List<double>();
@@ -60,7 +60,7 @@ namespace AssayPlugIns.Utility.Kinetic
 
         /// <summary>
         /// Returns the first window with the highest slope. An empty slope list makes Max throw, so
-        /// the well needs more than numRegressionPoints cycles.
+        /// the well needs at least numRegressionPoints cycles.
         /// </summary>
         public static MaxSlopeResult CalculateMaxSlope(KineticDataForPosition pos, int numRegressionPoints)
         {
