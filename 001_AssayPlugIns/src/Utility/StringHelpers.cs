@@ -556,9 +556,12 @@ namespace AssayPlugIns.Utility
                 ms.Position = 0;
                 using (GZipStream zip = new GZipStream(ms, CompressionMode.Decompress))
                 {
-                    // A single Read call fills the buffer only as far as this one read delivers.
+                    // Read is repeated until the buffer is full or the stream ends.
                     // Any part of the buffer it does not reach stays zero.
-                    zip.Read(buffer, 0, buffer.Length);
+                    int offset = 0;
+                    int read;
+                    while (offset < buffer.Length && (read = zip.Read(buffer, offset, buffer.Length - offset)) > 0)
+                        offset += read;
                 }
 
                 return buffer;
