@@ -149,6 +149,10 @@ namespace Common
                     Thread.Sleep(attemptDelay);
                     attemptDelay *= 2;
                     attemptCount -= 1;
+                    if (attemptCount == 0)
+                    {
+                        throw;
+                    }
                     continue;
                 }
                 break;
