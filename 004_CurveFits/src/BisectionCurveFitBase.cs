@@ -69,9 +69,10 @@ namespace CurveFits
         protected bool Bisect(double x1, double x2, double y, out double result)
         {
             var diff = System.Math.Abs(x1 - x2);
-            // Once the interval is narrower than 1e-12, the endpoint is accepted only if its y
-            // lies within 0.01 of the target.
-            if (diff < NegDiff)
+            // Once the interval is narrower than 1e-12 or can no longer be split, the endpoint is
+            // accepted only if its y lies within 0.01 of the target.
+            var xHalf = (x1 + x2) / 2.0;
+            if (diff < NegDiff || xHalf == x1 || xHalf == x2)
             {
                 var yRes = CalculateY(x1);
                 if (!yRes.Success)

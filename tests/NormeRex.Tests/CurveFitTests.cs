@@ -62,6 +62,15 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void PointToPointInvertsASteepSegmentAtHighConcentrations()
+        {
+            // Near 9500 neighbouring doubles lie about 2e-12 apart, wider than the bisection's 1e-12 tolerance.
+            var fit = CurveFitFactory.Create("Point-to-Point", "", Data(x => (x - 9000) * 1000, 9000, 10000));
+            Assert.True(fit.Fit().Success);
+            Assert.Equal(9500.0003, fit.CalculateX(500000.3).Result, 4);
+        }
+
+        [Fact]
         public void UserDefinedEquationFitsFromItsEstimates()
         {
             // The equation is compiled by the expression compiler (132); the estimates are evaluated by the formula engine.

@@ -71,9 +71,10 @@ namespace NormeRex.CurveFits.Fits
 			out double result)
 		{
 			const double errorTolerance = 1e-12;
-			// Once the interval has collapsed, the point is accepted only if its y lies within
-			// 0.01 of the target.
-			if (Math.Abs(x1 - x2) < errorTolerance)
+			var xMidpoint = (x1 + x2) / 2.0;
+			// Once the interval has collapsed or can no longer be split, the point is accepted
+			// only if its y lies within 0.01 of the target.
+			if (Math.Abs(x1 - x2) < errorTolerance || xMidpoint == x1 || xMidpoint == x2)
 			{
 				//need to check that at these values there is a valid result, otherwise there is a chance of extrapolating
 				var yResult = calculateY(x1);
@@ -93,7 +94,6 @@ namespace NormeRex.CurveFits.Fits
 				return false;
 			}
 
-			var xMidpoint = (x1 + x2) / 2.0;
 			var yMidpoint = calculateY(xMidpoint);
 			if (!yMidpoint.Success)
 			{
