@@ -71,6 +71,15 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void BoilingCurveFitsBothTermsOfItsExponent()
+        {
+            Func<double, double> curve = x => Math.Exp(-0.3 * x + 0.05 * x * x) - 1;
+            var fit = CurveFitFactory.Create("BoilingCurve", "", Data(curve, 0.5, 1, 1.5, 2, 2.5, 3, 3.5, 4, 4.5, 5));
+            Assert.True(fit.Fit().Success);
+            Assert.Equal(curve(2), fit.CalculateY(2).Result, 4);
+        }
+
+        [Fact]
         public void UserDefinedEquationFitsFromItsEstimates()
         {
             // The equation is compiled by the expression compiler (132); the estimates are evaluated by the formula engine.

@@ -29,15 +29,16 @@ namespace CurveFits.Fits.NonLinear
         class CurveCalculator : NonlinearCurve
         {
             /// <summary>
-            /// All four parameters start at zero, which makes the initial curve identically 0.
+            /// Parameters start at distinct values (a = 1, b = -1, c = 1, d = 2) so that the two
+            /// terms of the exponent differ and the exponent stays bounded above.
             /// </summary>
             public CurveCalculator()
                 : base(4)
             {
-                base.Parameters[0] = 0.0;
-                base.Parameters[1] = 0.0;
-                base.Parameters[2] = 0.0;
-                base.Parameters[3] = 0.0;
+                base.Parameters[0] = 1.0;
+                base.Parameters[1] = -1.0;
+                base.Parameters[2] = 1.0;
+                base.Parameters[3] = 2.0;
             }
 
             public override double ValueAt(double x)

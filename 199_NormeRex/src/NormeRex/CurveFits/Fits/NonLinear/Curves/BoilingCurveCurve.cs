@@ -50,15 +50,15 @@ namespace NormeRex.CurveFits.Fits.NonLinear.Curves
         private class BoilingCurveModel : NonlinearCurve
         {
             /// <summary>
-            /// With all four parameters at zero the curve starts flat at exp(0) − 1 = 0 for every
-            /// x.
+            /// The parameters start at distinct values (a = 1, b = −1, c = 1, d = 2), so that the
+            /// two terms of the exponent differ and the exponent stays bounded above.
             /// </summary>
             public BoilingCurveModel() : base(4)
             {
-                this.Parameters[0] = 0.0;
-                this.Parameters[1] = 0.0;
-                this.Parameters[2] = 0.0;
-                this.Parameters[3] = 0.0;
+                this.Parameters[0] = 1.0;
+                this.Parameters[1] = -1.0;
+                this.Parameters[2] = 1.0;
+                this.Parameters[3] = 2.0;
             }
 
             /// <summary>
