@@ -57,12 +57,12 @@ namespace CurveFits.Fits.NonLinear
         class CurveCalculator : NonlinearCurve
         {
             /// <summary>
-            /// All starting estimates are zero, so the fit begins from a flat zero curve.
+            /// All starting estimates are one, so the fit begins from a curve defined at x = 0.
             /// </summary>
             public CurveCalculator() : base(2)
             {
-                base.Parameters[0] = 0.0;
-                base.Parameters[1] = 0.0;
+                base.Parameters[0] = 1.0;
+                base.Parameters[1] = 1.0;
             }
 
             public override double ValueAt(double x)
