@@ -29,6 +29,7 @@ namespace CurveFits
                 appender.File = "normerex.log";
                 appender.Layout = new PatternLayout("%date [%thread] %level %logger - %message%newline%exception");
                 appender.MaxFileSize = 10000000;
+                appender.ActivateOptions();
                 BasicConfigurator.Configure(appender);
             }
             _log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
