@@ -146,6 +146,14 @@ namespace CurveFits
         {
             var model = new NonlinearRegressionModel(y, x) { Curve = _curve, InitialGuess = (nonlinearCurveFitter).InitialGuess };
             SetOptimizerLimits(model.Optimizer);
+            if (_anyMinBounds)
+            {
+                model.LowerBounds = _lowerBoundsVector;
+            }
+            if (_anyMaxBounds)
+            {
+                model.UpperBounds = _upperBoundsVector;
+            }
 
             if (!string.IsNullOrEmpty(WeightMethod))
                 model.WeightVector = Weighting.CreateWeightVector(DataTransformed, WeightMethod);
