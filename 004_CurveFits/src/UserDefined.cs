@@ -248,6 +248,10 @@ namespace CurveFits
             /// </summary>
             public PredictResult CalculateYFromEstimates(double x)
             {
+                if (_initialEstimates == null)
+                {
+                    return PredictResult.CreateFail("No starting estimates are available for this equation.");
+                }
                 using (var calculate = new CalcQuickBase())
                 {
                     // set coefficients to their initial estimated values

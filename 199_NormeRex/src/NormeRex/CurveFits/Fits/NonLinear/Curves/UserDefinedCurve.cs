@@ -63,7 +63,7 @@ namespace NormeRex.CurveFits.Fits.NonLinear.Curves
                 : this(userDefinedExpression.Expression)
             {
                 // Only this constructor fills InitialEstimates and the bounds; after the other two
-                // they stay null, and PredictY would fail when it reads InitialEstimates.
+                // they stay null, and PredictY then returns a failed result.
                 InitializeFromEstimates(userDefinedExpression.Estimates, curveFitData);
             }
 
@@ -92,6 +92,10 @@ namespace NormeRex.CurveFits.Fits.NonLinear.Curves
             /// </summary>
             public PredictResult PredictY(double x)
             {
+                if (InitialEstimates == null)
+                {
+                    return PredictResult.CreateFail("No starting estimates are available for this equation.");
+                }
                 using (var compute = new CalcQuickBase())
                 {
                     // The engine's argument separator is static, so it is reset on each call to
