@@ -42,6 +42,10 @@ namespace CurveFits.Utility
             double dbFactor = Math.Pow(10, Convert.ToDouble(numPlaces));
             //Multiply with the factor
             double dbTemp = value * dbFactor;
+            // A product only a rounding error off a whole number is that number, so 1.1 with 2
+            // places gives 1.10, not 1.11.
+            if (Math.Round(dbTemp) / dbFactor == value)
+                dbTemp = Math.Round(dbTemp);
             //Round away from zero at the last decimal place
             if (value > 0)
                 dbTemp = Math.Ceiling(dbTemp);

@@ -26,6 +26,11 @@ namespace NormeRex.CurveFits.Utility {
             // Above zero this rounds up and otherwise down, always away from zero, e.g. 1.231 at
             // two places gives 1.24, not 1.23.
             var scaled = value * factor;
+            // A product only a rounding error off a whole number is that number, so 1.1 at two
+            // places gives 1.10, not 1.11.
+            if (Math.Round(scaled) / factor == value) {
+                scaled = Math.Round(scaled);
+            }
             if (value > 0) {
                 rounded = Math.Ceiling(scaled);
             }
