@@ -65,8 +65,8 @@ namespace CurveFits.Utility
         /// </returns>
         public static string WhitespaceStringToCsv(this string s)
         {
-            // Only "\r\n" pairs are replaced, so a bare '\n' or '\r' stays in the output.
-            var reduced = s.Replace(" ", ",").Replace("\t", ",").Replace("\r\n", ",");
+            // "\r\n" pairs, bare '\n' and bare '\r' are all replaced with commas.
+            var reduced = s.Replace(" ", ",").Replace("\t", ",").Replace("\r\n", ",").Replace("\n", ",").Replace("\r", ",");
             // Runs of commas are collapsed first, and the trim that follows removes the single
             // comma left at each end. Example: "  1\t2 " becomes "1,2".
             reduced = reduced.ReduceDuplicatedCharactersToOne(',');

@@ -23,12 +23,14 @@ namespace NormeRex.CurveFits.Utility {
         /// <param name="s"></param>
         /// <returns></returns>
         public static string WhitespaceStringToCsv(this string s) {
-            // Only "\r\n" pairs are replaced, so a bare "\n" stays inside an entry. Runs of commas
-            // collapse to one and the ends are trimmed, so " 1\t 2 " becomes "1,2".
+            // "\r\n" pairs, bare "\n" and bare "\r" all become commas. Runs of commas collapse to one
+            // and the ends are trimmed, so " 1\t 2 " becomes "1,2".
             var c = s
                 .Replace(" ", ",")
                 .Replace("\t", ",")
                 .Replace("\r\n", ",")
+                .Replace("\n", ",")
+                .Replace("\r", ",")
                 .ReduceDuplicatedCharactersToOne(',')
                 .Trim(new[] { ',' });
             return c;
