@@ -450,7 +450,16 @@ namespace CurveFits.Utility
             numberNfi.CurrencyGroupSeparator = string.Empty;
 
             // Use decimal to convert because doubles without fractional part convert to "1E+05" instead of "100000"
-            var result = Convert.ToDecimal(d).ToString(numberNfi);
+            string result;
+            try
+            {
+                result = Convert.ToDecimal(d).ToString(numberNfi);
+            }
+            catch (OverflowException)
+            {
+                // NaN, infinity and values beyond the decimal range are formatted as doubles
+                result = d.ToString(numberNfi);
+            }
             return result;
         }
     }

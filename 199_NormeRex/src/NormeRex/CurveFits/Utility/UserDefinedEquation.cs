@@ -309,8 +309,13 @@ namespace NormeRex.CurveFits.Utility {
             }
             formatInfo.CurrencyGroupSeparator = string.Empty;
             // Going through decimal produces plain digits rather than exponent notation.
-            // Infinities are handled above because Convert.ToDecimal throws for them.
-            return Convert.ToDecimal(d).ToString(formatInfo);
+            // Infinities are handled above; NaN and values beyond the decimal range, for which
+            // Convert.ToDecimal throws too, are written as doubles.
+            try {
+                return Convert.ToDecimal(d).ToString(formatInfo);
+            } catch (OverflowException) {
+                return d.ToString(formatInfo);
+            }
         }
 
         /// <summary>Compile expression into a function.</summary>
