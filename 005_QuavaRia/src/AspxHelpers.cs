@@ -230,14 +230,14 @@ public static class AspxHelpers
         Debug.Assert(functionImplementation.Contains(functionName), "The function implementation doesn't seem to match the function name.");
         Debug.Assert(functionImplementation.Contains("{"), "Make sure that you supply the opening { for the function.");
 
-        StringBuilder strScript = new StringBuilder("function");
+        StringBuilder strScript = new StringBuilder("");
         strScript.Append(functionImplementation);
         strScript.Append("\n");
 
         // RegisterClientScriptBlock doesn't allow for anything to exist outside of <script></script>
 
         Debug.Assert(!page.ClientScript.IsClientScriptBlockRegistered(typeof(Page), functionName), "Looks like this function '" + functionName + "' is already registered and wired into the page using RegisterClientScriptBlock. Aborting attempt to re-register.");
-        page.ClientScript.RegisterClientScriptBlock(typeof(Page), functionName, strScript.ToString());
+        page.ClientScript.RegisterClientScriptBlock(typeof(Page), functionName, strScript.ToString(), true);
     }
 
     public static void RegisterClientScriptNoParamFunction(this Page page, string functionBody, string functionName)
@@ -245,7 +245,7 @@ public static class AspxHelpers
         Debug.Assert(functionBody != null);
         Debug.Assert(!string.IsNullOrEmpty(functionName));
 
-        page.RegisterClientScriptFunction(@"" + functionName + @"()
+        page.RegisterClientScriptFunction(@"function " + functionName + @"()
 {
 " + functionBody + @"
 }
@@ -259,7 +259,7 @@ public static class AspxHelpers
         StringBuilder strScript = WrapIntoJavascript(implementation);
 
         Debug.Assert(!page.ClientScript.IsClientScriptBlockRegistered(typeof(Page), key), "Looks like this script '" + key + "' is already registered and wired into the page using RegisterClientScriptBlock. Aborting attempt to re-register.");
-        page.ClientScript.RegisterClientScriptBlock(typeof(Page), key, strScript.ToString());
+        page.ClientScript.RegisterClientScriptBlock(typeof(Page), key, strScript.ToString(), true);
     }
 
     public static void RegisterStartupScript(Page page, string implementation, string key)
@@ -269,7 +269,7 @@ public static class AspxHelpers
         StringBuilder strScript = WrapIntoJavascript(implementation);
 
         Debug.Assert(!page.ClientScript.IsClientScriptBlockRegistered(typeof(Page), key), "Looks like this script '" + key + "' is already registered and wired into the page using RegisterClientScriptBlock. Aborting attempt to re-register.");
-        page.ClientScript.RegisterStartupScript(typeof(Page), key, strScript.ToString());
+        page.ClientScript.RegisterStartupScript(typeof(Page), key, strScript.ToString(), true);
     }
 
     private static StringBuilder WrapIntoJavascript(string implementation)
@@ -467,11 +467,11 @@ public static class AspxHelpers
         // get base URL of this site
         if (HttpContext.Current.Request.ApplicationPath == "/")
         {
-            return _RefererURL + _refURL;
+            return _RefererURL + HttpContext.Current.Request.Url.Authority;
         }
         else
         {
-            return _RefererURL + _refURL + HttpContext.Current.Request.ApplicationPath;
+            return _RefererURL + HttpContext.Current.Request.Url.Authority + HttpContext.Current.Request.ApplicationPath;
         }
     }
 
