@@ -221,9 +221,9 @@ namespace QuavaRia
 
             if (bAscending == false)
             {
-                // DESC is added once at the end, so only the last key column sorts descending;
-                // keys A and B give "A,B DESC".
-                strSortKey += " DESC";
+                // DESC is added after every key column, so all keys sort descending;
+                // keys A and B give "A DESC,B DESC".
+                strSortKey = strSortKey.Replace(",", " DESC,") + " DESC";
             }
 
             view1.Sort = strSortKey;
