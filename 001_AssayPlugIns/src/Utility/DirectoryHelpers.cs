@@ -152,10 +152,12 @@ namespace AssayPlugIns.Utility
 
 	    public static string[] GetAllFilesFromSubFoldersExcludingRoot(string rootDirectory, bool isRelativeList)
 	    {
-		    // The result is always relative here, whatever isRelativeList says.
 		    string[] files = GetListOfFiles(rootDirectory, @"*.*", true, "", false);
 
-		    ConvertPathsToRelative(rootDirectory, files);
+		    if (isRelativeList)
+		    {
+			    ConvertPathsToRelative(rootDirectory, files);
+		    }
 
 		    return files;
 	    }

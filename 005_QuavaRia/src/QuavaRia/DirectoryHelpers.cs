@@ -160,7 +160,10 @@ namespace QuavaRia
 			// An empty exclude string is treated the same as null: nothing is filtered out.
 			string[] list = GetListOfFiles(rootDirectory, "*", true, "", false);
 			// To remove the path prefix (the current 'part of the path').
-			RemovePathPrefix(rootDirectory, list);
+			if (isRelativeList)
+			{
+				RemovePathPrefix(rootDirectory, list);
+			}
 			return list;
 		}
 
