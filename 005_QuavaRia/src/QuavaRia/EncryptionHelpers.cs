@@ -29,6 +29,11 @@ namespace QuavaRia
         private static readonly byte[] sDefaultIV = { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 }; //IV placeholder
 
         /// <summary>
+        /// Guards setting the shared key and IV together with their use.
+        /// </summary>
+        private static readonly object sCryptoLock = new object();
+
+        /// <summary>
         /// Encrypts a string with the default key and IV.
         /// </summary>
         public static string EncryptString(string s)
@@ -55,9 +60,12 @@ namespace QuavaRia
         {
             // The key and IV are stored in static fields of CryptoString and stay there after the
             // call. Any later call to CryptoString.Encrypt or Decrypt on its own will reuse them.
-            CryptoString.Key = key;
-            CryptoString.IV = IV;
-            return CryptoString.Encrypt(s);
+            lock (sCryptoLock)
+            {
+                CryptoString.Key = key;
+                CryptoString.IV = IV;
+                return CryptoString.Encrypt(s);
+            }
         }
 
         /// <summary>
@@ -67,9 +75,12 @@ namespace QuavaRia
         {
             // The key and IV must match the ones used to encrypt. Otherwise Decrypt fails on
             // padding or returns unreadable text.
-            CryptoString.Key = key;
-            CryptoString.IV = IV;
-            return CryptoString.Decrypt(s);
+            lock (sCryptoLock)
+            {
+                CryptoString.Key = key;
+                CryptoString.IV = IV;
+                return CryptoString.Decrypt(s);
+            }
         }
 
         /// <summary>
