@@ -518,6 +518,11 @@ namespace QuavaRia
             int i = 0;
             do
             {
+                // A name that cannot be created although no such file exists stops the search.
+                if (!File.Exists(filePath))
+                {
+                    throw new IOException(string.Format("Cannot create a file at {0}.", filePath));
+                }
                 filePath = string.Format(@"{0}({1}){2}", filePathOriginal, i, filenameExtension);
                 i++;
             }
@@ -881,9 +886,9 @@ namespace QuavaRia
             string hashCode = GetFileWriteTimeHashCode(filePath);
 
             // insert that hash code into the new filename
-            string filepathNew = string.Format("{0} ~ {1}{2}", Path.GetFileNameWithoutExtension(filePath), hashCode, Path.GetExtension(filePath));
+            string filepathNew = Path.Combine(Path.GetDirectoryName(filePath), string.Format("{0} ~ {1}{2}", Path.GetFileNameWithoutExtension(filePath), hashCode, Path.GetExtension(filePath)));
 
-            // Note that this doesnt take directory names into account
+            // The new file stays in the same directory as the original
             System.IO.File.Move(filePath, filepathNew);
 
             return filepathNew;
