@@ -100,9 +100,9 @@ namespace QuavaRia
             SqlHelpers hlpSql = new SqlHelpers(false);
             // The file path is written by the MySQL server, so it must be a path the server host
             // can write to.
-            String strSql     = "SELECT * INTO OUTFILE " + QuoteTableName(strTableName) + 
-                " CHARACTER SET 'utf8' FIELDS TERMINATED BY " +
-                hlpSql.AddSQLString(strFilePath);                
+            String strSql     = "SELECT * INTO OUTFILE " + hlpSql.AddSQLString(strFilePath) + 
+                " CHARACTER SET 'utf8' FIELDS TERMINATED BY '^~' FROM " +
+                QuoteTableName(strTableName);                
             MySqlCommand cmd = new MySqlCommand(strSql, this );
             int nRet = cmd.ExecuteNonQuery();
         }
