@@ -57,6 +57,7 @@ namespace QuavaRia
                 // The value is scaled so that the wanted decimals become whole digits, e.g. 1.234
                 // with 2 places gives 123.4.
                 double tempValue = value * multiplier;
+                if (Math.Round(tempValue) / multiplier == value) tempValue = Math.Round(tempValue);
 
                 double ceilingFloor;
 
@@ -88,9 +89,9 @@ namespace QuavaRia
                 {
                     if (numPlaces > 0) // numPlaces should never be negative here but check anyway
                     {
-                        // A literal "." is appended here regardless of culture, and then numPlaces
+                        // The current culture's decimal separator is appended here, and then numPlaces
                         // zeros follow, e.g. "3" with 2 places becomes "3.00".
-                        resultNumber += ".";
+                        resultNumber += numberDecimalSeparator.NumberDecimalSeparator;
                         resultNumber = ZeroPadDecimalPlaces(resultNumber, numPlaces);
                     }
                 }
