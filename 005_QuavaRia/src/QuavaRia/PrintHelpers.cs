@@ -93,7 +93,7 @@ namespace QuavaRia
         public static string GetDefaultPrinter()
         {
             var queue = LocalPrintServer.GetDefaultPrintQueue();
-            return queue.Name;
+            return queue.FullName;
         }
     }
 }
