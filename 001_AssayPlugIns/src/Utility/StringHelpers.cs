@@ -262,8 +262,6 @@ namespace AssayPlugIns.Utility
 
         public static void SkipUntilAfter(this StringReader stringReader, string expected)
         {
-            // Matching is naive. On a mismatch the match restarts at 1 only when the char equals
-            // expected[0], so overlapping prefixes such as "aab" inside "aaab" can be missed.
             int exLength = expected.Length;
             int i = 0;
             do
@@ -276,7 +274,12 @@ namespace AssayPlugIns.Utility
                         return;
                 }
                 else
-                    i = (c == expected[0]) ? 1 : 0;
+                {
+                    // The mismatching char may end a shorter prefix of the pattern.
+                    string seen = expected.Substring(0, i) + c;
+                    while (i > 0 && !seen.EndsWith(expected.Substring(0, i), StringComparison.Ordinal))
+                        --i;
+                }
             }
             while (!stringReader.PeekIsNextCharEnd());
 

@@ -538,8 +538,14 @@ namespace QuavaRia
                 }
                 else
                 {
-                    // The mismatching char may start a new match.
-                    numMatched = (ch == expected[0]) ? 1 : 0;
+                    // The mismatching char may end a shorter prefix of the pattern.
+                    string seen = expected.Substring(0, numMatched) + (char)ch;
+                    int k = numMatched;
+                    while (k > 0 && !seen.EndsWith(expected.Substring(0, k), StringComparison.Ordinal))
+                    {
+                        k--;
+                    }
+                    numMatched = k;
                 }
                 // Checked after the match test, so a pattern that ends exactly at the end of the
                 // string is still found before this throws.

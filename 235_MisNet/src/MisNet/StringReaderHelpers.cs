@@ -267,9 +267,8 @@ namespace MisNet {
         }
 
         /// <summary>
-        /// Consumes through the first occurrence of expected. On a mismatch the count restarts at 0
-        /// without rechecking the current char against the first one. Throws when the input ends
-        /// before a match.
+        /// Consumes through the first occurrence of expected. Throws when the input ends before a
+        /// match.
         /// </summary>
         public static void SkipUntilAfter(this StringReader stringReader, string expected) {
             int total = expected.Length;
@@ -283,7 +282,11 @@ namespace MisNet {
                     if (position == total) { return; }
 
                 } else {
-                    position = 0;
+                    // The mismatching char may end a shorter prefix of the pattern.
+                    string seen = expected.Substring(0, position) + (char)nextChar;
+                    while (position > 0 && !seen.EndsWith(expected.Substring(0, position), StringComparison.Ordinal)) {
+                        position -= 1;
+                    }
                 }
                 
                 if(stringReader.PeekIsNextCharEnd()) 
