@@ -101,6 +101,8 @@ namespace NormeRex.Tests
 
                     container.Resolve<ILogInitializer>().Init("Tests");
                     container.Resolve<ILog>().Trace("Trace entry.");
+                    // The configuration line the programs log at start; a failed hardware query gives its fallback text
+                    container.Resolve<ILog>().Debug(ConfigurationLogBuilder.Build());
                 }
 
                 LogManager.ResetConfiguration();
@@ -108,6 +110,7 @@ namespace NormeRex.Tests
                 Assert.Contains("INFO (Tests (", text);
                 Assert.Contains("Logger initialized for Tests.", text);
                 Assert.Contains("TRACE (Tests (", text);
+                Assert.Contains("App name: NormeRex.Tests, OC: ", text);
             }
             finally
             {

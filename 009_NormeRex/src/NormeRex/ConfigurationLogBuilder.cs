@@ -78,7 +78,7 @@ public static class ConfigurationLogBuilder
     /// </summary>
     private static IEnumerable<string> TryGet(Func<IEnumerable<string>> getter, string fallback = null)
     {
-        return TryGet<IEnumerable<string>>(getter, new[] { fallback ?? "" });
+        return TryGet<IEnumerable<string>>(() => getter().ToList(), new[] { fallback ?? "" });
     }
 
     private static string TryGetOrNotAvailable(Func<string> getter)
