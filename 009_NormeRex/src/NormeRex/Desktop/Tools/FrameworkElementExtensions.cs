@@ -75,10 +75,11 @@ namespace NormeRex.Desktop.Tools
             {
                 // Walk the Visual Tree searching for the specified Parent Type.
                 parent = searchLogicalAncestorsOnly ? ((FrameworkElement)parent).Parent : VisualTreeHelper.GetParent(parent);
-                // Stops at the first ancestor of type T, or with null when the tree runs out.
-                if (parent is null || parent is T)
+                // Stops at the first ancestor of type T that satisfies the condition, or with null
+                // when the tree runs out.
+                if (parent is null || (parent is T && whereCondition((FrameworkElement)parent)))
                     break;
-            } while (whereCondition((FrameworkElement)parent));
+            } while (true);
 
             return parent as T;
         }
