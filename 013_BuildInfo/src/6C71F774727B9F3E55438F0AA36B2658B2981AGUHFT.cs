@@ -379,7 +379,7 @@ namespace NormeRex.Security.Logs.SQLite
         protected virtual System.Collections.Generic.IEnumerable<string> GetProperties()
         {
             return new string[] {
-                        this.GetDateTime().ToString("u"),
+                        this.GetDateTime().ToUniversalTime().ToString("u"),
                         this.UserName,
                         this.UserId,
                         this.Type};
