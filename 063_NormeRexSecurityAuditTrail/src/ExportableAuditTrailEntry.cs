@@ -29,9 +29,9 @@ namespace NormeRex.Security.AuditTrail
 			int num = 0;
 			DateTime dateTime = Date;
 			// Date carries the day and Time the time of day, so they are joined here; format "u"
-			// then gives, for example, "2024-03-05 14:07:09Z" with no offset conversion.
+			// appends Z without converting, so the local time is converted to UTC first.
 			dateTime = dateTime.Add(Time.TimeOfDay);
-			array2[num] = dateTime.ToString("u");
+			array2[num] = dateTime.ToUniversalTime().ToString("u");
 			array[1] = UserName;
 			array[2] = UserId;
 			string[] array3 = array;

@@ -34,9 +34,9 @@ namespace NormeRex.Security.LoginLog
             var time = Date;
             time = time.Add(Time.TimeOfDay);
 
-            // The "u" format appends Z without converting, so a local time is written as if it
-            // were UTC.
-            result[0] = time.ToString("u");
+            // The "u" format appends Z without converting, so the time is converted to UTC
+            // first.
+            result[0] = time.ToUniversalTime().ToString("u");
             result[1] = UserName;
             result[2] = UserId;
             result[3] = $"{Type}";
