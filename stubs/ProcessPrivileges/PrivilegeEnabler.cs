@@ -9,6 +9,7 @@ namespace ProcessPrivileges
     public enum Privilege
     {
         TakeOwnership,
+        Restore,
     }
 
     /// <summary>

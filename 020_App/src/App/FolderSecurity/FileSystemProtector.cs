@@ -104,12 +104,13 @@ namespace App.FolderSecurity
                 return;
             }
 
-            // Setting an owner other than the caller needs the TakeOwnership privilege. It stays
-            // enabled only for this block.
+            // Setting an owner other than the caller needs the TakeOwnership and Restore
+            // privileges. They stay enabled only for this block.
             using (
                 new PrivilegeEnabler(
                     Process.GetCurrentProcess(),
-                    Privilege.TakeOwnership))
+                    Privilege.TakeOwnership,
+                    Privilege.Restore))
             {
                 Security.SetOwner(new SecurityIdentifier(identity.Id));
                 // The owner change is saved at once and then reloaded. Later edits therefore build
