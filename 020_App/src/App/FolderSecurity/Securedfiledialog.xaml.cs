@@ -208,11 +208,11 @@ internal partial class SecureFileDialog : Window, IWin32Window
         var selectedFilter = _filePatternsCache.ElementAtOrDefault(filterComboBox.SelectedIndex).Key;
         char[] t1 = new char[1];
         t1[0] = '*';
-        string filter =selectedFilter == null ? StringHolder.Value : selectedFilter.Trim(t1);
+        string filter =selectedFilter == null ? StringHolder.Value : selectedFilter.Split(';')[0].Trim().Trim(t1);
         // Appends the chosen filter's extension when it is missing. Example: pattern "*.txt" trims
         // to ".txt", so "report" becomes "report.txt". A wildcard-only pattern like "*.*" trims to
         // "." and is appended the same way.
-        if (!string.IsNullOrEmpty(filter)&&!fp.EndsWith(filter))
+        if (!string.IsNullOrEmpty(filter)&&!fp.EndsWith(filter, StringComparison.OrdinalIgnoreCase))
             fp = fp+filter;
         if (!Paths.TryValidate(fp, false, false, out var e))
         {
@@ -286,7 +286,7 @@ internal partial class SecureFileDialog : Window, IWin32Window
             fileList.Add(filePath);
         }
         // All typed names must resolve, otherwise nothing is returned.
-        if(fileList.Count!=orderedFilenames.Count)
+        if(orderedFilenames.Count==0||fileList.Count!=orderedFilenames.Count)
         {
             var result = MessageBox.Show(this, "'"+fileNameBox.Text+"' does not exist.\r\nCheck the file name and try again.",
                 Title,MessageBoxButton.OK,MessageBoxImage.Warning);
@@ -356,7 +356,8 @@ internal partial class SecureFileDialog : Window, IWin32Window
     {
         if(string.Equals(fullFilePath,_rootFolder,StringComparison.OrdinalIgnoreCase))
             return false;
-        return !GetRelativePath(fullFilePath, isFolder).StartsWith("..");
+        string relPath=GetRelativePath(fullFilePath, isFolder);
+        return !relPath.StartsWith("..")&&!relPath.StartsWith(Uri.UriSchemeFile+":", StringComparison.OrdinalIgnoreCase);
     }
 
     private void NavigateFolders()
