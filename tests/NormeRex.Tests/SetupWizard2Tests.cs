@@ -273,7 +273,7 @@ namespace NormeRex.Tests
             var applied = RegistryDomain.Run(Path.Combine(folder, "registry"), (ApplyStep step) => step.Apply(folder));
 
             Assert.Equal("Enhanced Security: On", applied.FirstOperation);
-            Assert.Equal("Failed to apply changes: Failed to stop the authentication service. Try doing it manually or contact support.", applied.Error);
+            Assert.Equal("Failed to apply changes: At least one administrator must be specified.", applied.Error);
             Assert.False(applied.Succeeded);
         }
 
@@ -293,7 +293,7 @@ namespace NormeRex.Tests
                     var firstOperation = ((IEnumerable<string>)Get(step, "Operations")).First();
 
                     // The Apply button's work, beneath its check for open desktop windows (whose message box is WPF's: the
-                    // check cannot load here). Mono has no service manager: the configurator stops at the sync service
+                    // check cannot load here). The configurator validates first: this configuration names no administrator
                     ((System.Threading.Tasks.Task)step.GetType().GetMethod("CreateConfigFolder", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(step, null)).Wait();
 
                     return (firstOperation, (string)Get(step, "Error"), (bool)Get(step, "ApplyConfigSuccess"));

@@ -62,6 +62,11 @@ namespace NormeRex.Desktop.Security.Configuration
             if (configuration is null) throw new ArgumentNullException(nameof(configuration));
 
             Configuration = configuration;
+            if (Configuration.Enable)
+            {
+                ConfigurationValidator.Validate(Configuration);
+            }
+
             // The service is stopped before any change and restarted only at the end, so it never
             // runs while identities, folders and registry settings are half applied.
             ServiceController.StopService();
@@ -120,13 +125,11 @@ namespace NormeRex.Desktop.Security.Configuration
         }
 
         /// <summary>
-        /// Validation comes first, so an invalid configuration throws before any identity, folder
-        /// or registry change. Accounts are set up before folders, and settings are written before
-        /// secure file operations are set up.
+        /// Configure has validated the configuration before the service was stopped. Accounts are
+        /// set up before folders, and settings are written before secure file operations are set up.
         /// </summary>
         private void Enable()
         {
-            ConfigurationValidator.Validate(Configuration);
             SecurityIdentityConfigurator.ConfigureAuthenticationGroup(Configuration);
             SecurityIdentityConfigurator.SetupInternalUsers(Configuration);
             ConfigureFolders();
