@@ -4,6 +4,7 @@ namespace NormeRex.Assets
   using System.Drawing;
   using System.IO;
   using System.Reflection;
+  using System.Runtime.InteropServices;
   using System.Windows;
   using System.Windows.Input;
   using System.Windows.Interop;
@@ -39,6 +40,10 @@ namespace NormeRex.Assets
         private string FontFolder { get { return _fontFolder; } }
         private string CursorsFolder { get { return _cursorsFolder; } }
 
+        [DllImport("gdi32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         public ImageSource LoadIcon(string name, int size = 16, string ext = ".ico")
         {
             try
@@ -50,10 +55,18 @@ namespace NormeRex.Assets
                 {
                     using (var bmp = icon.ToBitmap())
                     {
-                        // GetHbitmap creates a GDI bitmap handle that is never released here, so
-                        // every call leaves one handle behind. The size option scales the result,
+                        // GetHbitmap creates a GDI bitmap handle that is deleted once the source is
+                        // built. The size option scales the result,
                         // e.g. size 32 yields a 32x32 source.
-                        return Imaging.CreateBitmapSourceFromHBitmap(bmp.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(size, size));
+                        var hBitmap = bmp.GetHbitmap();
+                        try
+                        {
+                            return Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(size, size));
+                        }
+                        finally
+                        {
+                            DeleteObject(hBitmap);
+                        }
                     }
                 }
             }
