@@ -26,7 +26,7 @@ namespace Charts
 
         public bool HasError
         {
-            get { return string.IsNullOrEmpty(ErrorMessage); }
+            get { return !string.IsNullOrEmpty(ErrorMessage); }
         }
 
         public string ErrorMessage { get; private set; }
