@@ -319,15 +319,15 @@ namespace Charts
                                                      new Data.Xml.TableCell { Text = new String[1] { evaluation.Description }},
                                                  },
                                            AutoFit = true,
-                                           BackColour = GetBackColourForRow( evaluation.HasError )
+                                           BackColour = GetBackColourForRow( !evaluation.HasError )
                                        } );
         }
 
         private Data.Xml.TableCell GetExpressionEvaluationResultCell(EvaluationResult evaluation)
         {
             String text = evaluation.HasError
-                        ? GetTextForObservationCellColumnForPack( evaluation.Result )
-                        : evaluation.ErrorMessage;
+                        ? evaluation.ErrorMessage
+                        : GetTextForObservationCellColumnForPack( evaluation.Result );
             return new Data.Xml.TableCell()
                    {
                        Text = new String[1] { text ?? "" },
