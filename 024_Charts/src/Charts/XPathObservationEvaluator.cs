@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 using NormeRex.Data;
@@ -41,9 +42,9 @@ namespace Charts
                 if (xmlnsResolvedXpathExpression != null)
                 {
                     double value;
-                    // Parsing uses the current culture, so decimal separators in the XML must
-                    // match it.
-                    if (double.TryParse(xmlnsResolvedXpathExpression, out value))
+                    // Parsing uses the invariant culture, so the XML must use a period as the
+                    // decimal separator.
+                    if (double.TryParse(xmlnsResolvedXpathExpression, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
                         return Success(measurement, value, settings);
 
                     return Failure(measurement, "Failed to parse value: " + xmlnsResolvedXpathExpression + ".");
