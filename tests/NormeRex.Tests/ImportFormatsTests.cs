@@ -102,7 +102,7 @@ namespace NormeRex.Tests
                 "Program,Dalsalix,Build,2.1", "Batch,B7", "",
                 "Data Type:,Count", "Location, Sample,IL-6,TNF,Total Events,Notes", "A1,S1,5,6,50,", "",
                 "Data Type:,Median", "\"Location\",\" Sample\",\"IL-6\",\"TNF\",\"Total Events\",\"Notes\"",
-                "A1,S1,100,200,50,x", "B2,S2,300,n/a,60,x", "");
+                "A1,S1,100,200,50,x", "B2,S2,300,n/a,60,x", "C3,,400,500,70,x", "");
 
             var result = Import(typeof(NormeRex.ImportMethods.Custom.Dalsalix21.Dalsalix21), path, multiplex: true);
 
@@ -113,6 +113,8 @@ namespace NormeRex.Tests
             Assert.Equal(300, Value(result, 0, 0, 13));
             Assert.Equal(200, Value(result, 1, 0, 0));
             Assert.False(result.ImportedData[1][0][13][0].HasValue);
+            // a row without a sample name keeps its columns
+            Assert.Equal(400, Value(result, 0, 0, 26));
 
             // a median block whose titles lack the events column
             var bad = Import(typeof(NormeRex.ImportMethods.Custom.Dalsalix21.Dalsalix21),

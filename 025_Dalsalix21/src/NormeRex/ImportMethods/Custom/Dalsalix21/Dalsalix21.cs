@@ -194,8 +194,8 @@ namespace NormeRex.ImportMethods.Custom.Dalsalix21
 
         private static string[] SplitLine(string line)
         {
-            // Empty entries are dropped, so a blank cell shifts every later column left by one.
-            return line.Split(new[] { '"', ',' }, StringSplitOptions.RemoveEmptyEntries);
+            // Empty entries are kept, so a blank cell keeps its column position.
+            return line.Split(',').Select(x => x.Trim('"')).ToArray();
         }
     }
 }
