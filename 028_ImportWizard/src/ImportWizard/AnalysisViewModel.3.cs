@@ -178,7 +178,7 @@ namespace ImportWizard
 
         public bool DeveloperReportXmlControlVisible
         {
-            get { return !IsInProtocolMode; }
+            get { return ShowDeveloperTools && !IsInProtocolMode; }
         }
 
         public assayLayoutsType AssayMode

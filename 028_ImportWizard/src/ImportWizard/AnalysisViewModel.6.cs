@@ -268,7 +268,10 @@ namespace ImportWizard
         {
             // The plate view is updated only while a calculation is marked busy.
             if (isBusy)
+            {
+                isBusy = false;
                 Update3DPlateView();
+            }
         }
 
         private void RunCustomEvent()
