@@ -119,9 +119,10 @@ namespace ImportWizard
             var oldSection = SelectedSection;
             var oldIndex = SelectedSectionIndex;
 
-            if (sectionVm.IsEnabled && !activeSections.Contains(sectionVm))
+            if (sectionVm.IsEnabled)
             {
-                activeSections.Add(sectionVm);
+                if (!activeSections.Contains(sectionVm))
+                    activeSections.Add(sectionVm);
                 // Adding to the bound list can move the selection, so the section that was
                 // selected before the add is put back.
                 SelectedSection = oldSection;
