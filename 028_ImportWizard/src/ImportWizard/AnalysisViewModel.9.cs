@@ -130,6 +130,7 @@ namespace ImportWizard
                 {
                     // On failure the selection is rolled back and nothing is reloaded, so the
                     // current version stays in use.
+                    isResultsSaved = false;
                     RestorePreviousVersion();
                     MessageBoxManager.Show("Changing version failed due to some unexpected error. Please see detailed information in logs. \r\nCurrent version was not changed.", "NormeRex Analysis",
                         MessageBoxButton.OK, MessageBoxImage.Exclamation, (Window)Owner);
