@@ -67,8 +67,8 @@ namespace ImportWizard
             switch (MessageBoxManager.Show(prompt, caption, MessageBoxButton.YesNoCancel, MessageBoxImage.Question))
             {
                 case MessageBoxResult.Yes:
-                    // The print or export still proceeds after a failed calculation; only a
-                    // warning is shown, so the caller always gets true on this branch.
+                    // A failed calculation stops the print or export; a warning is shown and the
+                    // caller gets false on this branch.
                     if (await CheckProtocolAsync())
                     {
                         return true;
@@ -78,7 +78,7 @@ namespace ImportWizard
                         AuthoredOperationFormatting.ToActiveVerb(authored).ToTitleCase()
                         + " operation was aborted because of problems during calculation.");
 
-                    return true;
+                    return false;
                 case MessageBoxResult.Cancel:
                     return false;
             }
