@@ -527,11 +527,22 @@ namespace ImportWizard
         /// </summary>
         public async Task InitializeAsync()
         {
-            // The flag is only checked before the await. InitializeAsync does nothing once Refresh
-            // has run.
+            // The flag is checked before and after the await. InitializeAsync keeps no token once
+            // Refresh has run.
             if (!mDisposed)
             {
-                mPostScriptSyncToken = await ProgressNotification.RunAsync(true);
+                IDisposable token = await ProgressNotification.RunAsync(true);
+                if (mDisposed)
+                {
+                    if (token != null)
+                    {
+                        token.Dispose();
+                    }
+                }
+                else
+                {
+                    mPostScriptSyncToken = token;
+                }
             }
         }
 
@@ -619,8 +630,9 @@ namespace ImportWizard
         /// </summary>
         public void Dispose()
         {
-            // Dispose only calls the ReleaseResources hook. The synchronization token is released
-            // by Refresh, never here.
+            // Dispose calls the ReleaseResources hook and releases the synchronization token
+            // through Refresh.
+            Refresh();
             ReleaseResources(true);
         }
         #endregion
