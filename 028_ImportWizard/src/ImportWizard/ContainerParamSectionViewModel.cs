@@ -304,7 +304,7 @@ namespace ImportWizard
                     // cannot be extended.
                     if (currentCount > 0)
                     {
-                        containers.AddRange(d);
+                        containers.AddRange(d.Take(targetCount - currentCount));
                     }
                     else
                     {
