@@ -222,7 +222,9 @@ namespace ImportWizard
 
         private NormeRex.Data.MatrixTransform.EBSGSerializer createSerializer()
         {
-            // Expects SelectedTransformSettings to be set; callers check SelectedTransform first.
+            // Gives null when no settings were found for the selected transform.
+            if (SelectedTransformSettings == null)
+                return null;
             return new EBSGSerializer(DataHub.Layout.CurrentLayout, DataHub.Layout.ContainerCount, SelectedTransformSettings.Types);
         }
 
@@ -465,6 +467,7 @@ namespace ImportWizard
         /// </summary>
         private void checkableSampleType_IsSelectedChanged(CheckableItem arg1, bool arg2)
         {
+            saveTableDataToMtaConfigSettings();
             saveSampleTypesSelectionToMtaSettings();
             updateTableData();
             updateSampleTypesSummary();
