@@ -116,9 +116,9 @@ namespace ImportWizard
             }
 
             ReportInvalidSetout(setout);
-            // This assigns rather than combines, so an invalid setout with FailOnInvalidSetout
-            // false sets success back to true even after an earlier rejection.
-            _succeeded = !FailOnInvalidSetout;
+            // This combines with the current flag, so an invalid setout with FailOnInvalidSetout
+            // false keeps any earlier rejection.
+            _succeeded = _succeeded && !FailOnInvalidSetout;
             return false;
         }
 
