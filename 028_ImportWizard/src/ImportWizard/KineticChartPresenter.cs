@@ -112,7 +112,7 @@ namespace ImportWizard
             
             string matrixName = GetMTAMatrixNameForControl(TransformIndex);
             var extendedMatrixScale = TransformScaleOperations.GetMatrixScale(matrixName);
-            var extendedTransformScale = TransformScaleOperations.GetTransformScale(TransformIndex);
+            var extendedTransformScale = TransformScaleOperations.GetTransformScale(TransformIndex - 1);
 
             // Content is a WPF control, so it must be touched on the dispatcher thread.
             DispatcherHelper.CheckBeginInvokeOnUI(() => { Content.UpdateScaleSelectorsState(extendedTransformScale, extendedMatrixScale); });
@@ -162,7 +162,7 @@ namespace ImportWizard
         {
             MatrixTransformAnalysis mtaConfig = DataHub.GetMTAConfig();
 
-            var name = mtaConfig?.Transforms?.Transform?.ElementAtOrDefault(transformIndex)?.Matrices.Input.ElementAtOrDefault(0)?.Id;
+            var name = mtaConfig?.Transforms?.Transform?.ElementAtOrDefault(transformIndex - 1)?.Matrices.Input.ElementAtOrDefault(0)?.Id;
 
             if (name != null)
             {
@@ -186,10 +186,15 @@ namespace ImportWizard
                 {
                     _isUpdatingFlaggedPoints = true;
 
-                    bool unflagged = Content.UnflagAllPoints();
-                    this.SetFlaggedDataPoints();
-
-                    _isUpdatingFlaggedPoints = false;
+                    try
+                    {
+                        bool unflagged = Content.UnflagAllPoints();
+                        this.SetFlaggedDataPoints();
+                    }
+                    finally
+                    {
+                        _isUpdatingFlaggedPoints = false;
+                    }
                 }
             }
             catch (Exception e)
@@ -213,10 +218,15 @@ namespace ImportWizard
 
                 _isUpdatingFlaggedPoints = true;
 
-                bool unflagged = Content.UnflagAllPoints();
-                this.SetFlaggedPositions();
-
-                _isUpdatingFlaggedPoints = false;
+                try
+                {
+                    bool unflagged = Content.UnflagAllPoints();
+                    this.SetFlaggedPositions();
+                }
+                finally
+                {
+                    _isUpdatingFlaggedPoints = false;
+                }
 
             }
             catch (Exception ex)
@@ -259,7 +269,7 @@ namespace ImportWizard
 
         private void OnXScaleSelectorXAxisTimeChanged(object sender, MatrixXAxisTimeViewType viewType)
         {
-            TransformScaleOperations.SetTransformScale(TransformIndex, viewType);
+            TransformScaleOperations.SetTransformScale(TransformIndex - 1, viewType);
         }
 
         private void HandleChartControlFlagChange(object sender, ChartFlagChangedEventArgs e)
@@ -442,6 +452,7 @@ namespace ImportWizard
                 {
                     DataHub.FlaggedPositionsChanged -= DataHub_FlaggedPositionsChanged;
                     DataHub.FlaggedPointChanged -= OnFlaggedPointChange;
+                    DataHub.XmlSourceUpdateRequired -= OnXmlRequiredUpdate;
                 }
             }
             catch
