@@ -346,11 +346,11 @@ namespace ImportWizard
             LoadCustomLayouts();
 
             currentLayout = DataHub.Layout.CurrentBaseLayout;
-            // The repack must happen before RebuildLayouts, and it throws if there is no current
+            // The repack must happen before RebuildLayouts, and it gives null if there is no current
             // layout.
             BaseLayout repackedLayout =
                 currentLayout
-                    .RepackWithSampleTypes(
+                    ?.RepackWithSampleTypes(
                         DataHub.GetConfigSampleTypes());
 
             RebuildLayouts();
@@ -384,9 +384,10 @@ namespace ImportWizard
             {
                 // A layout not in the list becomes the new current layout and is appended, which
                 // keeps it selectable.
-                displayed = currentLayout = layout;
+                currentLayout = layout;
                 SampleType[] sampleTypes = DataHub.GetConfigSampleTypes();
-                displayedLayouts.Add(layout.RepackWithSampleTypes(sampleTypes));
+                displayed = layout.RepackWithSampleTypes(sampleTypes);
+                displayedLayouts.Add(displayed);
             }
 
             // Unhooked while the index is pushed to the control, so the change does not come back
