@@ -464,7 +464,7 @@ namespace ImportWizard
 			}
 
 			int eventsMinWidth = ViewModel.PropertiesPanelVisible && ActualWidth < OptimalWindowMinWidth
-				? EventEditorMinWidth - (int)(OptimalWindowMinWidth - ActualWidth)
+				? Math.Max(0, EventEditorMinWidth - (int)(OptimalWindowMinWidth - ActualWidth))
 				: EventEditorMinWidth;
 
 			const int optimalTotalWidhMagicModifierFromSyncfusionDockingManager = 7;
