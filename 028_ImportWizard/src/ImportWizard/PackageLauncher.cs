@@ -1127,8 +1127,8 @@ namespace ImportWizard
 
             if (!canOpenOutsideDataDir)
             {
-                // Throws if AssayPackageFilePath is null.
-                bool isOperatingWithinDataRootDir = this.launchParams.AssayPackageFilePath.StartsWith(this.AssayData.DataRootFilePath, StringComparison.OrdinalIgnoreCase);
+                // A null AssayPackageFilePath is treated as an empty path.
+                bool isOperatingWithinDataRootDir = (this.launchParams.AssayPackageFilePath ?? string.Empty).StartsWith(this.AssayData.DataRootFilePath, StringComparison.OrdinalIgnoreCase);
 
                 if (!isOperatingWithinDataRootDir)
                 {
