@@ -286,8 +286,8 @@ namespace ImportWizard
                     // what is reported.
                     finalMessage = RichTextMessageToTextConverter.ToText(exportMessage.ErrorMessage);
 
-                    // The loop stops after the first export that reports no error, so later
-                    // configurations are not run in that case.
+                    // The loop stops at the first export that reports an error (HasError is true
+                    // when the message is empty), so later configurations are not run then.
                     if (!exportMessage.HasError)
                         break;
                 }
