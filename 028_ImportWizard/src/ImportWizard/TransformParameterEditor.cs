@@ -45,6 +45,9 @@ namespace ImportWizard {
             foreach (var paramEntry in _allEntries) {
                 if (CanUseMtaXpath(paramEntry)) {
                     _observableEntries.Add(paramEntry);
+                    if (DataHub == null) {
+                        continue;
+                    }
                     if (bLoadOnly) {
                         var paramString = CsvFormatter.ConvertToCsv(DataHub.GetTransformParameterDataByHeader(paramEntry.Details).Data, CultureInfoHolder.Value);
                         _bUpdatingParameters = true;
@@ -122,6 +125,9 @@ namespace ImportWizard {
         private void LoadCachedEntries() {
             foreach (var parameterViewModel in _observableEntries) {
                 parameterViewModel.IsReadOnlyOverride = IsReadOnly;
+                if (DataHub == null) {
+                    continue;
+                }
                 var entryData = DataHub.GetTransformParameterDataByHeader(parameterViewModel.Details);
                 SetViewModelData(entryData, parameterViewModel);
             }
