@@ -63,13 +63,19 @@ namespace ImportWizard
 			// Setting SelectedOption raises the option-changed handler, so the flag stops applied
 			// hub values from being pushed back to the hub as a user edit.
 			_ignoreUpdates=true;
-			foreach(TweakCombo combo in _combos)
+			try
 			{
-				// Throws KeyNotFoundException if the sources lack any combo Id, and then the flag
-				// stays set, silencing later user changes.
-				combo.SelectedOption=sources[combo.Id];
+				foreach(TweakCombo combo in _combos)
+				{
+					// Throws KeyNotFoundException if the sources lack any combo Id; the flag is
+					// still cleared below.
+					combo.SelectedOption=sources[combo.Id];
+				}
 			}
-			_ignoreUpdates=false;
+			finally
+			{
+				_ignoreUpdates=false;
+			}
 		}
 	}
 }
