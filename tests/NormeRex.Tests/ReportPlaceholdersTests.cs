@@ -106,6 +106,32 @@ namespace NormeRex.Tests
             ((IDisposable)context).Dispose();
         }
 
+        // A validation table showing its description and result only: the failed samples of its placeholder's row go in
+        // the column after those, under one "Failed Samples" header.
+        [Fact]
+        public void AValidationTablesFailedSamplesFollowTheColumnsItShows()
+        {
+            var result = new TableCell { Text = new[] { "V1P" } };
+            var table = new GroupTable
+            {
+                Id = "V1",
+                Header = new TableHeader { Col = new[] { new TableHeaderCell { Value = "Description" }, new TableHeaderCell { Value = "Results" } } },
+                Row = new[] { new TableRow { Col = new[] { new TableCell { Text = new[] { "Check" } }, result } } },
+            };
+            var placeholder = Placeholder("V1", EvaluationResultsExpressionExpressionType.ZTable, "V1P", 0);
+            placeholder.UMatrixIndex = 1;
+            placeholder.UMatrixIndexSpecified = true;
+
+            using (var replacer = Replacer(placeholder))
+            {
+                replacer.ReplacePlaceholders(new Report { Items = new BaseReportElement[] { table } });
+            }
+
+            Assert.Equal("Fail", result.Text[0]);
+            Assert.Equal(new[] { "Description", "Results", "Failed Samples" }, table.Header.Col.Select(c => c.Value));
+            Assert.Equal("Sample1", table.Row[0].Col[2].Rep.Single().Text[0]);
+        }
+
         private static ValidationTableCondition Condition(ValidationType type, string expression)
         {
             return new ValidationTableCondition { Type = type, Expression = expression, Types = "3", Description = "Check" };
@@ -138,7 +164,7 @@ namespace NormeRex.Tests
         }
 
         /// <summary>
-        /// The protocol: one endpoint measurement, a Dilution parameter of 2, an evaluation table and an advice table.
+        /// The protocol: one endpoint measurement, a Dilution parameter of 2, an evaluation table, a validation table shown without its expressions and an advice table.
         /// </summary>
         private static assay Assay()
         {
@@ -164,6 +190,18 @@ namespace NormeRex.Tests
                         Evaluation = new[]
                         {
                             new EvaluationTableEvaluation { Expression = "Dilution * 3", ReportLabels = new[] { new Rule { Condition = "x > 5", Label = "High" } } },
+                        },
+                    },
+                },
+                ValidationTables = new[] { new ValidationTable { Id = "V1", Condition = new[] { Condition(ValidationType.ReplicateValidation, "x > 20") } } },
+                Report = new MatrixTransformAnalysisReport
+                {
+                    Items = new ReportItemBase[]
+                    {
+                        new ValidationsTableReport
+                        {
+                            Id = "V1", IncludeFailureDetails = true, IncludeExpressionSpecified = true,
+                            ResultsColumn = TableResultsColumn.Right, ResultsColumnSpecified = true,
                         },
                     },
                 },

@@ -136,9 +136,9 @@ namespace ImportWizard
         private void CreateFailedSamplesColumnHeader()
         {
             var headerCells = Table.Header.Col;
-            // The header is grown to a fourth column at most once, so several failing rows share
+            // The header is grown by one column at most once, so several failing rows share
             // one "Failed Samples" header.
-            if (headerCells.Length < 4)
+            if (headerCells.Length <= FailedSamplesColumnIndex)
             {
                 Table.Header.Col = Enumerable.Concat(headerCells, new[]
                 {
@@ -154,9 +154,9 @@ namespace ImportWizard
         
         private TableCell CreateFailedSamplesColumn(TableRow tableRow)
         {
-            // A row that already has four or more columns is reused rather than grown, so its
-            // fourth cell gets overwritten.
-            if (tableRow.Col.Length < 4)
+            // A row that already has the failed-samples column is reused rather than grown, so
+            // that cell gets overwritten.
+            if (tableRow.Col.Length <= FailedSamplesColumnIndex)
             {
                 tableRow.Col = Enumerable.Concat(tableRow.Col, new[]
                 {
@@ -164,10 +164,16 @@ namespace ImportWizard
                 }).ToArray();
             }
             
-            // Index 3 assumes the template has exactly three columns; with fewer than three, one
-            // appended cell still leaves index 3 out of range.
-            return tableRow.Col[3];   // Added to Template for Extra Column
+            return tableRow.Col[FailedSamplesColumnIndex];   // Added to Template for Extra Column
         }
+
+        /// <summary>
+        /// The failed samples stand after the result, expression and description columns the
+        /// table shows (the last two unless turned off), as the table's generator lays them out.
+        /// </summary>
+        private int FailedSamplesColumnIndex =>
+            1 + (!ReportItem.IncludeExpressionSpecified || ReportItem.IncludeExpression ? 1 : 0)
+              + (!ReportItem.IncludeDescriptionSpecified || ReportItem.IncludeDescription ? 1 : 0);
         
         private TableCell GetResultColumn(TableRow tableRow)
         {
