@@ -98,7 +98,7 @@ namespace ImportWizard
 
         public IntPtr Handle
         {
-            get { return _hwnd; }
+            get { return new WindowInteropHelper(this).Handle; }
         }
 
         #endregion
