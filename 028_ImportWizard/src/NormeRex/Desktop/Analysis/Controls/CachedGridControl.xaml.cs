@@ -66,6 +66,8 @@ namespace NormeRex.Desktop.Analysis.Controls
             if (TemplateSelector == null || Context == null)
                 return;
 
+            var context = Context;
+
             // Contexts are matched as dictionary keys. A cached view skips initialization and
             // template loading.
             if (!m_loadedTemplates.ContainsKey(Context))
@@ -76,6 +78,11 @@ namespace NormeRex.Desktop.Analysis.Controls
                 // against a prepared section.
                 if (configSection != null)
                     await configSection.InitializeAsync();
+
+                // The Context may have changed, or its view may have been built by another call,
+                // while initialization was awaited.
+                if (!Equals(Context, context) || m_loadedTemplates.ContainsKey(context))
+                    return;
 
                 var template = TemplateSelector.SelectTemplate(Context, this);
                 var templateContent = template?.LoadContent() as FrameworkElement;
