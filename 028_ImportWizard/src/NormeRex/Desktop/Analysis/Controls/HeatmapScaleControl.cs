@@ -107,7 +107,7 @@ namespace NormeRex.Desktop.Analysis.Controls
             MinimumProperty = DependencyProperty.Register("Minimum", typeof(double), typeof(HeatmapScaleControl), new PropertyMetadata(0d, MinimumChangedCallback));
             MaximumProperty = DependencyProperty.Register("Maximum", typeof(double), typeof(HeatmapScaleControl), new PropertyMetadata(0d, MaximumChangedCallback));
             LegendStringFormatProperty = DependencyProperty.Register("LegendStringFormat", typeof(string), typeof(HeatmapScaleControl), new PropertyMetadata("F2", LegendStringFormatChangedCallback));
-            TypeProperty = DependencyProperty.Register("Type", typeof(HeatmapSettings.ScaleType), typeof(HeatmapScaleControl), new PropertyMetadata(HeatmapSettings.ScaleType.DataPoint));
+            TypeProperty = DependencyProperty.Register("Type", typeof(HeatmapSettings.ScaleType), typeof(HeatmapScaleControl), new PropertyMetadata(HeatmapSettings.ScaleType.DataPoint, (d, e) => ((HeatmapScaleControl)d).UpdateGradients()));
             FunctionProperty = DependencyProperty.Register("Function", typeof(MatrixViewHeatMapScaleFunction), typeof(HeatmapScaleControl), new PropertyMetadata(MatrixViewHeatMapScaleFunction.Linear, FunctionChangedCallback));
             OrientationProperty = DependencyProperty.Register("Orientation", typeof(Orientation), typeof(HeatmapScaleControl), new PropertyMetadata(Orientation.Horizontal, OrientationChangedCallback));
             // ScaleWidth is only stored here for the template to use. Nothing in this class reads
