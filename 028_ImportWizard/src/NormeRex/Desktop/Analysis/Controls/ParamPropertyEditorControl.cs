@@ -234,8 +234,12 @@ namespace NormeRex.Desktop.Analysis.Controls
             Data.Layout.LayoutDetails.Layout layout = GetPropertyTypedValue<Data.Layout.LayoutDetails.Layout>(_externalContext, LayoutPropertyName);
             Data.Pmc.Containers<double> containers = GetPropertyTypedValue<Data.Pmc.Containers<double>>(_externalContext, ContainersPropertyName);
             bool usePlex = GetPropertyValue<bool>(_externalContext, UsePlexPropertyName);
+            if (layout == null || containers == null)
+            {
+                return;
+            }
             List<List<string>> positionExpressions = GetCurrentPositionExpressions();
-            if (layout == null || positionExpressions == null)
+            if (positionExpressions == null)
             {
                 return;
             }
@@ -252,8 +256,7 @@ namespace NormeRex.Desktop.Analysis.Controls
                         _isUpdatingContextFromGrid = true;
                         _editorControl.Containers = positionExpressions;
                         _editorControl.Layout = layout;
-                        // Containers is not null-checked here, unlike layout. A missing Containers
-                        // property throws on the dispatcher thread.
+                        // Containers is null-checked above, together with layout.
                         _editorControl.IsMultiplePlateView = containers.Count > 1;
                         _editorControl.UsePlexContainers = usePlex;
                         _isUpdatingContextFromGrid = false;
