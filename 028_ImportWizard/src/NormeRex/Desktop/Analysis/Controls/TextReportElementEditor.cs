@@ -64,7 +64,10 @@ namespace NormeRex.Desktop.Analysis.Controls
 
         protected void SetBoundValue()
         {
-            SetValue(_context, _valuePropertyName, _macrosEditor.ViewModel.ArgumentsString);
+            if (_isWriteable)
+            {
+                SetValue(_context, _valuePropertyName, _macrosEditor.ViewModel.ArgumentsString);
+            }
         }
 
         /// <summary>
