@@ -191,6 +191,11 @@ namespace NormeRex.Desktop.Analysis.Core
 			// branch replaces the protocol configuration made above.
 			if (package.Results() != null)
 			{
+				if (config != null)
+				{
+					GC.SuppressFinalize(config);
+				}
+
 				config = new AssayPackageSettings(false) { ResultsPackage = package, Results = package.Results(), OriginalResultsPath = sourceFilePath };
 				// Validation must run before RestoreProtocolFromResults: it guarantees Latest is
 				// not null when there is no NUV, which the protocol selection there relies on.
@@ -325,11 +330,11 @@ namespace NormeRex.Desktop.Analysis.Core
 			EnhancedSecurity.AddAuditTrailEntryOperation(Operations.RollBack);
 
 			List<string> allVersions = Results.Versions.Select(version => version.Path).ToList();
-			// Paths are sorted as strings, and Skip keeps the first versionIndex of them in that
+			// Paths are sorted by version number, and Skip keeps the first versionIndex of them in that
 			// order. Example: folders 1, 2, 3 and versionIndex 2 keep 1 and 2 and delete 3. With 0
 			// or a negative index every version is deleted; with an index at or above the count,
 			// none is.
-			allVersions.Sort();
+			allVersions = allVersions.OrderBy(p => (Path.GetFileName(p) ?? string.Empty).Length).ThenBy(p => p, StringComparer.Ordinal).ToList();
 
 			List<string> versions = allVersions.Skip(versionIndex).ToList();
 
@@ -805,6 +810,7 @@ namespace NormeRex.Desktop.Analysis.Core
 			catch (Exception exception)
 			{
 				Common.Logger.Write.Error($"Failed to path a protocol package to {targetFilePath}", exception);
+				throw;
 			}
 		}
 
