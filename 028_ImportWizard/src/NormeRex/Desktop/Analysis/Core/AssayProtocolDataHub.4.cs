@@ -358,8 +358,8 @@ namespace NormeRex.Desktop.Analysis.Core
 
                 // runDetails is used here, not RunDetails, because RunDetails is a copy. If
                 // runDetails.Containers was null and there are no measurement matrices,
-                // runContainers stays null and NumPositions throws here.
-                LoadTableData(runDetails, runContainers, runDetailsLayout.ToLayoutSequence(runContainers.NumPositions));
+                // runContainers stays null and -1 is passed as the position count.
+                LoadTableData(runDetails, runContainers, runDetailsLayout.ToLayoutSequence(runContainers?.NumPositions ?? -1));
                 RestoreContainerIds();
                 RestoreTweakSources();
                 var success = PushCurrentVersionSettings(false, false);
