@@ -342,7 +342,7 @@ namespace NormeRex.Desktop.Analysis.Core
 				return;
 
 			//If one of these two is true we have to raise an event to make the view update the field grid
-			if (ActiveFieldContainersCollection.ResizeMatrices(DataHub.Measurements, container.NumPositions) ||
+			if (ActiveFieldContainersCollection.ResizeMatrices(DataHub.Measurements, container.NumPositions) |
 				ActiveFieldContainersCollection.ResizeContainers(DataHub.Measurements, container.Count))
 			{
 				RaisePlateDataFieldContainerChange();
