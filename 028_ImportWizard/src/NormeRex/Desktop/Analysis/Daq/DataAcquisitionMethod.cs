@@ -293,6 +293,8 @@ namespace NormeRex.Desktop.Analysis.Daq
 
         private bool CanStart()
         {
+            if (IsRunning)
+                return false;
             if (IsConfiguringRequired)
             {
                 // The "New..." placeholder is only an entry point for creating a configuration, so
