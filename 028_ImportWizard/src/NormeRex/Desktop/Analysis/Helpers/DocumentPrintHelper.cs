@@ -73,7 +73,7 @@ namespace NormeRex.Desktop.Analysis.Helpers
 
         /// <summary>
         /// Preview does not ask for a print signature; the signature is only requested when
-        /// printing runs through PrintPdf.
+        /// printing runs, through PrintPdf or the preview's print command.
         /// </summary>
         public async void PrintPreviewPdf(Window ownerWindow)
         {
@@ -86,7 +86,7 @@ namespace NormeRex.Desktop.Analysis.Helpers
 
         private PrintJob CreatePrintJob()
         {
-            return new PrintJob(Container, m_documentProvider());
+            return new PrintJob(Container, m_documentProvider()) { ResolveSignature = ResolvePrintSignature };
         }
 
         /// <summary>
@@ -117,12 +117,13 @@ namespace NormeRex.Desktop.Analysis.Helpers
             private readonly PrintableDocument m_document;
             private bool m_customPageSize;
             /// <summary>
-            /// Nothing shown here assigns this package, so ShowPreviewWindow depends on it being
-            /// set before the preview opens; if it is null, the resulting exception is caught by
-            /// PrintPreview.
+            /// PrintPreview assigns this package before the preview opens; ShowPreviewWindow
+            /// depends on it, and any exception is caught by PrintPreview.
             /// </summary>
             private XpsDocument m_finalXpsPackage;    
             private Window m_ownerWindow;
+
+            public Func<bool, bool> ResolveSignature { get; set; }
 
             public PrintJob(IDependencyContainer container, PrintableDocument document)
             {
@@ -231,12 +232,26 @@ namespace NormeRex.Desktop.Analysis.Helpers
                 try
                 {
                     m_ownerWindow = ownerWindow;
+                    var previewPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xps");
+                    m_finalXpsPackage = CreatePreviewPackage(paginator, previewPath);
+                    // The preview is modal, so its package is closed and deleted once it is shut.
                     ShowPreviewWindow();
+                    m_finalXpsPackage.Close();
+                    System.IO.File.Delete(previewPath);
                 }
                 catch (Exception ex)
                 {
                     NotifyPrintError(ex, true, true);
                 }
+            }
+
+            private static XpsDocument CreatePreviewPackage(DocumentPaginator paginator, string path)
+            {
+                using (var xps = new XpsDocument(path, System.IO.FileAccess.ReadWrite))
+                {
+                    XpsDocument.CreateXpsDocumentWriter(xps).Write(paginator);
+                }
+                return new XpsDocument(path, System.IO.FileAccess.Read);
             }
 
             private void ShowPreviewWindow()
@@ -266,6 +281,7 @@ namespace NormeRex.Desktop.Analysis.Helpers
             private void ExecutedPrintCommand(object sender, ExecutedRoutedEventArgs args)
             {
                 // for print command from PrintPreviewWindow ribbon we need to print to printer
+                if (ResolveSignature != null && !ResolveSignature(true)) { return; }
                 PrintReport(true, true);
             }
 
