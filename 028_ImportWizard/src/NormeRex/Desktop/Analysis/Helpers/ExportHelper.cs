@@ -122,9 +122,9 @@ namespace NormeRex.Desktop.Analysis.Helpers
         {
             var key = "<MyResultsFolder>";
             var value = getDescription ? ResultFolderDescription : AdminData.ResultsFolderPath;
-            // Leading and trailing backslashes are removed, so "\\server\share\" becomes
-            // "server\share". This also applies to the description text.
-            value = value.Trim('\\');
+            // Trailing backslashes are removed, so "\\server\share\" becomes
+            // "\\server\share". This also applies to the description text.
+            value = value.TrimEnd('\\');
             return new KeyValuePair<string, string>(key, value);
         }
 
@@ -132,7 +132,7 @@ namespace NormeRex.Desktop.Analysis.Helpers
         {
             var key = "<MyReportsFolder>";
             var value = getDescription ? ReportsFolderDescription :AdminData.ReportsFolderPath;
-            value = value.Trim('\\');
+            value = value.TrimEnd('\\');
             return new KeyValuePair<string, string>(key, value);
         }
 
