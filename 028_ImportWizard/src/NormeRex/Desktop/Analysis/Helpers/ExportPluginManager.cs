@@ -114,6 +114,11 @@ namespace NormeRex.Desktop.Analysis.Helpers
 
         public ExportPluginSettings GetPluginSettings(string pluginPath, bool isMtaResults)
         {
+            if (!VerifyExportPluginIntegrity(pluginPath))
+            {
+                return null;
+            }
+
             using (var exportPluginProxy = CreateExportPluginProxy())
             {
                 try
