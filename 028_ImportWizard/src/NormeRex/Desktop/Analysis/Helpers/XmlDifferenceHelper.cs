@@ -250,9 +250,9 @@ namespace NormeRex.Desktop.Analysis.Helpers
             {
                 change.Type = Operation.ChangeAttribute;
                 change.XPath = GetXPath(dataNode.Attributes?[match.Substring(1)]);
-                // Reads the old value back through the generated XPath; if GetXPath returned null
-                // or the path finds nothing, OldValue stays null.
-                change.OldValue = dataDocument.SelectSingleNode(change.XPath)?.Value;
+                // Reads the old value straight from the matched attribute; if the attribute is not
+                // found, OldValue stays null.
+                change.OldValue = dataNode.Attributes?[match.Substring(1)]?.Value;
                 // The recursive call assigns the new attribute value from the text child of
                 // xd:change through diffCurrent.NewValue.
                 GetDiff(dataDocument, dataNode, childNode, change, false);
