@@ -49,6 +49,14 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void AChangedValueIsAuditedWithTheValueItHadBefore()
+        {
+            string entry = new XmlDifferenceHelper().GetXmlDiff("<Transform Id=\"T1\"><Input>Raw1</Input></Transform>", "<Transform Id=\"T1\"><Input>Raw2</Input></Transform>").ToString();
+
+            Assert.Equal("Element Name Changed: /Transform/Input\nBefore: Raw1\nAfter: Raw2", entry.Replace("\r", ""));
+        }
+
+        [Fact]
         public void AnUnchangedConfigurationGivesNoAuditTrailEntry()
         {
             Assert.True(MatrixTransformXmlHelper.TryGetMatrixTransformXmlFromAssay(string.Format(Assay, "Blanked", ""), out string saved));

@@ -265,7 +265,7 @@ namespace NormeRex.Desktop.Analysis.Helpers
                 // 247 returns to the parent.
                 dataNode = dataNode.ChildNodes[index - 1];
                 change.XPath = GetXPath(dataNode);
-                change.OldValue = dataNode.Name;
+                change.OldValue = dataNode.NodeType == XmlNodeType.Text ? dataNode.Value : dataNode.Name;
                 // NewValue holds the new element name; a text child of xd:change processed below
                 // overwrites it with the new value.
                 change.NewValue = childNode.Attributes?["name"]?.Value;

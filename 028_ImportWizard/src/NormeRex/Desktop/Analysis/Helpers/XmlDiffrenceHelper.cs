@@ -254,10 +254,10 @@ namespace NormeRex.Desktop.Analysis.Helpers
                 var attr = xPathValue.Substring(1);
                 diffCurrent.XPath = GetXPath(dataNode.Attributes?[attr]);
 
-                var selectedNode = dataDocument.SelectSingleNode(diffCurrent.XPath);
+                var selectedNode = dataNode.Attributes?[attr];
 
-                // The old value is read from the original document through the built path. If the
-                // path selects nothing, it becomes empty.
+                // The old value is read from the attribute on the current original-document element.
+                // If there is no such attribute, it becomes empty.
                 diffCurrent.OldValue = selectedNode != null ? selectedNode.Value : string.Empty;
                 GetDiff(dataDocument, dataNode, xmlTextNode, diffCurrent);
                 DiffElements.Add(diffCurrent);
@@ -269,7 +269,7 @@ namespace NormeRex.Desktop.Analysis.Helpers
                 diffCurrent.Type = Operation.ChangeElement;
                 dataNode = dataNode.ChildNodes[index - 1];
                 diffCurrent.XPath = GetXPath(dataNode);
-                diffCurrent.OldValue = dataNode.Name;
+                diffCurrent.OldValue = dataNode.NodeType == XmlNodeType.Text ? dataNode.Value : dataNode.Name;
                 // The new element name comes from the name attribute. A text child visited by
                 // GetDiff may overwrite it with a value.
                 diffCurrent.NewValue = xmlTextNode.Attributes?["name"]?.Value;
