@@ -541,7 +541,7 @@ namespace NormeRex.Desktop.Analysis
                      || !File.Exists(_launchParams.AssayPackageFilePath) 
                      && _launchParams.AssayPackageFilePath.EndsWith(".assay-protocol")))
                 {// the raw-file-drop launching.  A new protocol will be created.
-                    if (!TryValidatePackageOpenOperation(cs))
+                    if (!String.IsNullOrEmpty(_launchParams.AssayPackageFilePath) && !TryValidatePackageOpenOperation(cs))
                     {
                         return true;
                     }
