@@ -176,12 +176,21 @@ namespace NormeRex.Desktop.Analysis.Models
             var maximum = double.NegativeInfinity;
             var anyAssigned = false;
 
-            // A negative index keeps the stored one. The index is capped at the last container,
-            // but an empty collection gives -1.
+            if (containers.Count == 0)
+            {
+                return;
+            }
+
+            // A negative index keeps the stored one. The index is capped at the last container.
             this.containerIndex = Math.Min(containerIndex > -1 ? containerIndex : this.containerIndex,
                                       containers.Count - 1);
 
             var matrix = containers[this.containerIndex];
+
+            if (matrix.Count == 0)
+            {
+                return;
+            }
 
             this.matrixIndex = Math.Min(matrixIndex > -1 ? matrixIndex : this.matrixIndex, matrix.Count - 1);
 

@@ -78,7 +78,7 @@ namespace NormeRex.Data.Persistence.RCI.HeatmapSettings
             // The explicit limits are kept unless auto scaling is on or the caller forces an
             // update.
             if (!AutoScale && !forceEvenIfDisabled) return;
-            if (layout == null || containers == null) return;
+            if (layout == null || containers == null || containers.Count == 0) return;
             double min = double.PositiveInfinity;
             double max = double.NegativeInfinity;
             bool somethingFound = false;
@@ -88,6 +88,7 @@ namespace NormeRex.Data.Persistence.RCI.HeatmapSettings
             if (containerIndex > -1) actualContainerIndex = Math.Min(containerIndex, containers.Count - 1);
             int cI = actualContainerIndex;
             Container<double> container = containers[cI];
+            if (container.Count == 0) return;
             if (matrixIndex > -1) actualMatrixIndex = Math.Min(matrixIndex, container.Count - 1);
             int mI = actualMatrixIndex;
             Matrix matrix = container[mI].ToMatrix1D();
