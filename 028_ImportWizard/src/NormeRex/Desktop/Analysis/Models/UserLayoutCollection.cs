@@ -150,9 +150,12 @@ namespace NormeRex.Desktop.Analysis.Models
             CreateBackup(path);
 
             var index = _layoutsCache.IndexOf(realLayout);
-            // The file is rewritten from the passed layout, but the cached instance and its path
-            // entry stay as they were.
+            // The file is rewritten from the passed layout, which then takes the cached instance's
+            // place and path entry.
             WriteLayoutFile(layout, path);
+            _pathsCache.Remove(realLayout);
+            _pathsCache.Add(layout, path);
+            _layoutsCache[index] = layout;
         }
         private void CreateBackup(string filePath)
         {
