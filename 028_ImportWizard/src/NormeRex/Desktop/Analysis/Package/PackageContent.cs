@@ -399,10 +399,14 @@ namespace NormeRex.Desktop.Analysis.Package
 			// The audit trail gets one entry before the rollback and a second, with the target
 			// version, after it.
 			EnhancedSecurity.AddAuditTrailEntryOperation(Operations.RollBack);
-			// Paths are sorted as ordinal strings, not numbers, so "10" sorts before "2"; with ten
-			// or more versions Skip(versionIndex) may not keep the lowest-numbered ones.
+			// Paths are sorted by folder name length and then as strings, so "2" sorts before "10"
+			// and Skip(versionIndex) keeps the lowest-numbered ones.
 			List<string> paths = Results.Versions.Select(v => v.Path).ToList();
-			paths.Sort();
+			paths.Sort((a, b) =>
+			{
+				int byLength = (Path.GetFileName(a)?.Length ?? 0).CompareTo(Path.GetFileName(b)?.Length ?? 0);
+				return byLength != 0 ? byLength : string.CompareOrdinal(a, b);
+			});
 			// The first versionIndex paths are kept and the rest deleted, e.g. index 2 over five
 			// versions deletes three.
 			foreach (string path in paths.Skip(versionIndex))
@@ -660,14 +664,14 @@ namespace NormeRex.Desktop.Analysis.Package
 				if (!Directory.Exists(source))
 					return;
 			}
+			string sourceRoot = Path.GetDirectoryName(source) ?? "";
 			foreach (string file in Directory.EnumerateFiles(source, "*", SearchOption.AllDirectories))
 			{
 				if (File.Exists(file) == false)
 					continue;
-				// The relative path is cut using Protocol.UnPackedFolder's length, so every source
-				// passed here must sit under the protocol's unpacked folder; a source from
-				// elsewhere yields a wrong relative path or an out-of-range substring.
-				string relativeFilePath = file.Substring(Protocol.UnPackedFolder.Length + 1);
+				// The relative path is cut using the length of the source folder's parent, so the
+				// source folder's own name is kept in the relative path.
+				string relativeFilePath = file.Substring(sourceRoot.Length + 1);
 				string newFilePath = Path.Combine(targetPath, relativeFilePath);
 				string newFolderPath = Path.GetDirectoryName(newFilePath);
 				if (string.IsNullOrEmpty(newFolderPath) == false)
@@ -923,10 +927,16 @@ namespace NormeRex.Desktop.Analysis.Package
 					tempSandbox = CreateTempSandbox();
 					CopyAllFilesToNewFolder(unpackedFolder, tempSandbox.Root);
 				}
-				AssayPackageManager.Pack(unpackedFolder, temporaryFilePath);
-				if (!waitThreadToComplete)
+				try
 				{
-					CopyAllFilesToNewFolder(tempSandbox.Root, unpackedFolder);
+					AssayPackageManager.Pack(unpackedFolder, temporaryFilePath);
+				}
+				finally
+				{
+					if (!waitThreadToComplete)
+					{
+						CopyAllFilesToNewFolder(tempSandbox.Root, unpackedFolder);
+					}
 				}
 				FileOperations.Copy(temporaryFilePath, filePath, true, true);
 				FileStorage.DeleteFile(temporaryFilePath);
@@ -934,6 +944,7 @@ namespace NormeRex.Desktop.Analysis.Package
 			catch (Exception exception)
 			{
 				Log.Error($"Failed to pack a protocol package to {filePath}", exception);
+				throw;
 			}
 		}
 
