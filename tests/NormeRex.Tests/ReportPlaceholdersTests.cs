@@ -46,7 +46,8 @@ namespace NormeRex.Tests
             "</LayoutPositions></SingleLayoutLight></UserLayoutType>";
 
         // The evaluation table's QC cell gets its evaluated value and label; an advice paragraph whose condition passes gets
-        // the condition's message, one that fails leaves the report, one that cannot be evaluated is marked in red.
+        // the condition's message, one that fails leaves the report, one that cannot be evaluated is marked in red. A row
+        // whose cell holds no text is passed over.
         [Fact]
         public void PlaceholdersAreReplacedByEvaluationsAndCheckedConditions()
         {
@@ -62,7 +63,7 @@ namespace NormeRex.Tests
                     {
                         Id = "E1",
                         Header = new TableHeader { Col = new[] { new TableHeaderCell { Value = "QC" }, new TableHeaderCell { Value = "Result" } } },
-                        Row = new[] { new TableRow { Col = new[] { new TableCell { Text = new[] { "Dilution" } }, qcCell } } },
+                        Row = new[] { new TableRow { Col = new[] { new TableCell { Text = new[] { "Dilution" } }, qcCell } }, new TableRow { Col = new[] { new TableCell() } } },
                     },
                     passing, failing, invalid,
                 },

@@ -193,7 +193,7 @@ namespace NormeRex.Desktop.Analysis
 
 			// Conditional formatting is applied only when at least two rows have a last cell that
 			// parses as a double, so a table with a single numeric value gets none.
-			if (groupTable.Row.Count(r => double.TryParse(r.Col.Last().Text[0], out _)) < 2)
+			if (groupTable.Row.Count(r => double.TryParse(r.Col.Last().Text?[0], out _)) < 2)
 				return;
 
 			groupTable.Header.Col.Last().ApplyConditionalFormatting(evaluationTable.GetEvaluationTableConditionalFormatting());
