@@ -58,7 +58,10 @@ namespace NormeRex.Desktop.Analysis.ViewModels
                 if (!string.IsNullOrEmpty(AnalysisLaunchParametersEditorError))
                     return;
 
-                AutoCommandsGateway.Set(value);
+                if (IsEnabled)
+                    AutoCommandsGateway.Set(value);
+                else
+                    AutoCommandsGateway.SetBackup(value);
             }
         }
 
