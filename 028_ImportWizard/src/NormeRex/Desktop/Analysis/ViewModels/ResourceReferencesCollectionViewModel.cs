@@ -100,7 +100,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
             // Listeners hear about the removal only when the deleted entry had a link, since only
             // then can the link state change. The entry is still readable after it leaves the
             // list.
-            if (!string.IsNullOrEmpty(resourceReferences.Link))
+            if (!string.IsNullOrEmpty(resourceReferences?.Link))
             {
                 RaiseIsResourcesHasLinksValueUpdated(resourceReferences.Link);
             }
