@@ -82,9 +82,12 @@ namespace NormeRex.Desktop.Analysis.Views
         {
             TaskCompletionSource<object> animationCompleted = new TaskCompletionSource<object>();
 
-            // Blocks the calling thread until any running lock or unlock has finished, then claims
-            // the gate.
-            _isAnimationComplete.WaitOne();
+            // Waits, without blocking the calling thread, until any running lock or unlock has
+            // finished, then claims the gate.
+            while(!_isAnimationComplete.WaitOne(0))
+            {
+                await Task.Run(() => _isAnimationComplete.WaitOne());
+            }
             _isAnimationComplete.Reset();
 
             if(_lockAnimation != null)
@@ -121,7 +124,10 @@ namespace NormeRex.Desktop.Analysis.Views
         public async Task<object> UnlockWindow()
         {
             TaskCompletionSource<object> animationCompleted = new TaskCompletionSource<object>();
-            _isAnimationComplete.WaitOne();
+            while(!_isAnimationComplete.WaitOne(0))
+            {
+                await Task.Run(() => _isAnimationComplete.WaitOne());
+            }
             _isAnimationComplete.Reset();
 
             if(_unlockAnimation != null)
