@@ -1,6 +1,9 @@
 namespace NormeRex.Desktop.Analysis.Views
 {
+	using System;
+	using System.ComponentModel;
 	using System.Globalization;
+	using System.Runtime.CompilerServices;
 	using System.Windows;
 	using System.Windows.Controls;
 	using System.Windows.Input;
@@ -13,6 +16,9 @@ namespace NormeRex.Desktop.Analysis.Views
 	/// </summary>
 	public partial class ParamEntryListControl : UserControl
 	{
+		private readonly ConditionalWeakTable<TextBox, Tuple<ParamEntryViewModel, PropertyChangedEventHandler>> propertyChangedHandlers =
+			new ConditionalWeakTable<TextBox, Tuple<ParamEntryViewModel, PropertyChangedEventHandler>>();
+
 		public ParamEntryListControl()
 		{
 			this.InitializeComponent();
@@ -116,6 +122,12 @@ namespace NormeRex.Desktop.Analysis.Views
 
 		private void AttachPropertyChangedHandler(TextBox textBox)
 		{
+			if (textBox != null && this.propertyChangedHandlers.TryGetValue(textBox, out var previous))
+			{
+				previous.Item1.PropertyChanged -= previous.Item2;
+				this.propertyChangedHandlers.Remove(textBox);
+			}
+
 			var viewModel = textBox?.DataContext as ParamEntryViewModel;
 			if (viewModel == null)
 			{
@@ -123,10 +135,12 @@ namespace NormeRex.Desktop.Analysis.Views
 			}
 
 			this.UpdateTextBoxFromModel(textBox, viewModel.Data);
-			// Subscribes again on every load and data context change, and reformats on any
+			// Replaces any earlier subscription on every load and data context change, and reformats on any
 			// property change, not only Data.
-			viewModel.PropertyChanged += (_, _) =>
+			PropertyChangedEventHandler handler = (_, _) =>
 				this.UpdateTextBoxFromModel(textBox, viewModel.Data);
+			this.propertyChangedHandlers.Add(textBox, Tuple.Create(viewModel, handler));
+			viewModel.PropertyChanged += handler;
 		}
 
 		private void UpdateTextBoxFromModel(TextBox textBox, double value)
