@@ -69,6 +69,10 @@ namespace NormeRex.Desktop.Security.AuthenticationController
             if (_securityThread == null)
                 return;
 
+            var dispatcher = _dispatcher;
+            if (dispatcher != null)
+                dispatcher.InvokeShutdown();
+
             // Join blocks until Initialize returns.
             _securityThread.Join();
         }
