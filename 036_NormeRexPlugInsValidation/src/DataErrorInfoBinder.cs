@@ -80,9 +80,10 @@ namespace NormeRex.PlugIns.Validation
                 }
                 catch ( Exception exception )
                 {
-                    // A throwing rule becomes a General failure with the exception text, but the
-                    // loop does not break, so a later rule's result can overwrite it.
+                    // A throwing rule becomes a General failure with the exception text, and the
+                    // loop stops so that this failure is kept.
                     ValidationResult = ValidationResult.Failed( (RichTextMessage)exception.Message, ErrorType.General );
+                    break;
                 }
             }
 
