@@ -190,6 +190,14 @@ namespace NormeRex.Tests
                 AssertColor(Color.DarkOrange, At(bitmap, 2, 2, 20, 20));
                 AssertColor(Color.Red, At(bitmap, 2, 3, 12, 12));
             }
+
+            // the matrix runs over the whole grid: an unused well gets no chart and the wells after it keep their readings
+            readings = Enumerable.Range(0, 6).Select(i => new Position1D<double>(new[] { 1.0, 2.0, 3.0 }) { IsFlagged = i == 5 });
+            using (var bitmap = RegisteredRenderer().GenerateBitmap(RenderSettings.KineticMatrix(Plate(), new Matrix1D<double>(readings), 0, Style(PositionType.Square))))
+            {
+                AssertColor(Color.White, At(bitmap, 2, 2, 12, 12));
+                AssertColor(Color.DarkOrange, At(bitmap, 2, 3, 20, 20));
+            }
         }
 
         [Fact]

@@ -167,14 +167,18 @@ namespace App.Heatmap
 
             // Get actual sample set for current container being rendered.
             var matrix = this.GetLayout(settings).Containers[settings.ContainerIndex].Positions
-                                 .Where(item => item.IsUsed)
                                  .ToArray();
 
             // Iterate through the matrix for that container.
             for (int index = 0; index < matrix.Length; index++)
             {
-                // settings.Matrix is indexed by position among the used wells only, so it must
-                // line up with the filtered array and hold at least as many entries.
+                if (!matrix[index].IsUsed)
+                {
+                    continue;
+                }
+
+                // settings.Matrix is indexed by position in the full container grid, as the
+                // layout is.
                 var matrixItem = settings.Matrix[index];
                 if (matrixItem.HasPoints)
                 {
@@ -200,7 +204,7 @@ namespace App.Heatmap
                     // per-reading flags skipped above.
                     point.IsFlagged = matrixItem.IsFlagged;
 
-                    // Keys are positions among the used wells, which is the same index that
+                    // Keys are positions in the full container grid, which is the same index that
                     // DrawCellContent computes.
                     dataPoints.Add(index, point);
                 }
