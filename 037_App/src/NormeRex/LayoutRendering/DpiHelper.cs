@@ -25,11 +25,15 @@ namespace NormeRex.LayoutRendering
         /// <returns>the screen scaling factor (values can be 1, 1.25, 1.5 and possibly more)</returns>
         public static float GetScreenScalingFactor()
         {
-            IntPtr hdc = Graphics.FromHwnd(IntPtr.Zero).GetHdc();
-            int logicalScreenHeight = GetDeviceCaps(hdc, (int)DeviceCap.VERTRES);
-            int physicalScreenHeight = GetDeviceCaps(hdc, (int)DeviceCap.DESKTOPVERTRES);
-            // Example: a desktop height of 1350 over a logical height of 1080 gives 1.25.
-            return (float)(physicalScreenHeight) / logicalScreenHeight;
+            using (Graphics g = Graphics.FromHwnd(IntPtr.Zero))
+            {
+                IntPtr hdc = g.GetHdc();
+                int logicalScreenHeight = GetDeviceCaps(hdc, (int)DeviceCap.VERTRES);
+                int physicalScreenHeight = GetDeviceCaps(hdc, (int)DeviceCap.DESKTOPVERTRES);
+                g.ReleaseHdc(hdc);
+                // Example: a desktop height of 1350 over a logical height of 1080 gives 1.25.
+                return (float)(physicalScreenHeight) / logicalScreenHeight;
+            }
         }
 
         [DllImport("gdi32.dll")]
