@@ -47,7 +47,7 @@ namespace ReportBuilders {
         }
 
         protected override IEnumerable<EmptyReportElement> BuildEmptyElements(AdviceTableData data) {
-            return data.Items.Select((s, index) => new EmptyReportElement(GetId(data, index)));
+            return data.Items?.Select((s, index) => new EmptyReportElement(GetId(data, index))) ?? Enumerable.Empty<EmptyReportElement>();
         }
 
         /// <summary>
