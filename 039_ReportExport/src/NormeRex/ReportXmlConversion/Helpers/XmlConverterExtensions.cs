@@ -69,8 +69,7 @@ namespace NormeRex.ReportXmlConversion.Helpers
         public static string GetExtension(this FileSaveFormat saveFormat)
         {
             // Several formats share one extension, so this mapping cannot be inverted uniquely.
-            // Odt and Ott both give "odf" and Jpeg gives "jpg", which differ from the "odt", "ott"
-            // and "jpeg" in GetSaveFormatForExtension.
+            // Jpeg gives "jpg", which differs from the "jpeg" in GetSaveFormatForExtension.
             string extension = saveFormat switch
             {
                 FileSaveFormat.CSV => "csv",
@@ -102,8 +101,8 @@ namespace NormeRex.ReportXmlConversion.Helpers
                 FileSaveFormat.HtmlFixed => "html",
                 FileSaveFormat.Mhtml => "mhtml",
                 FileSaveFormat.Epub => "epub",
-                FileSaveFormat.Odt => "odf",
-                FileSaveFormat.Ott => "odf",
+                FileSaveFormat.Odt => "odt",
+                FileSaveFormat.Ott => "ott",
                 FileSaveFormat.Text => "txt",
                 FileSaveFormat.XamlFlow => "xaml",
                 FileSaveFormat.XamlFlowPack => "xaml",
@@ -122,6 +121,7 @@ namespace NormeRex.ReportXmlConversion.Helpers
                 FileSaveFormat.Potx => "potx",
                 FileSaveFormat.HTMLPage => "html",
                 FileSaveFormat.HTMLBody => "html",
+                FileSaveFormat.Odp => "odp",
                 _ => "",
             };
 
