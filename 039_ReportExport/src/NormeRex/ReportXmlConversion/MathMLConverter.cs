@@ -41,6 +41,8 @@ namespace NormeRex.ReportXmlConversion
 		{
 			using (var result = ToPng(mathMl))
 			{
+				if (result != null)
+					result.Position = 0;
 				return new Bitmap(result);
 			}
 		}
