@@ -47,7 +47,7 @@ namespace NormeRex.ReportXmlConversion
                 // Id "X" becomes "{X}".
                 var variable = "{" + TemplateHelper.AnalytePlaceholder.Replace(element.Id, string.Empty) + "}";
                 //Add placeholders for variables that do not exist
-                if (additionalElements.Elements.All(c => c.Text[0] != variable))
+                if (additionalElements.Elements.All(c => c.Text[0] != variable + " "))
                 {
                     // Placeholder ids are numbered from 1 in order of first appearance, so three
                     // distinct variables give Placeholder1 to Placeholder3.
