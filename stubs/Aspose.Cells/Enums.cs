@@ -27,6 +27,7 @@ namespace Aspose.Cells
         Dotted,
         Medium,
         MediumDashed,
+        Thick,
         Thin,
     }
 

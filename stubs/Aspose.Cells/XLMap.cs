@@ -49,6 +49,7 @@ namespace Aspose.Cells
                 case XLBorderStyleValues.Dotted: return CellBorderType.Dotted;
                 case XLBorderStyleValues.Medium: return CellBorderType.Medium;
                 case XLBorderStyleValues.MediumDashed: return CellBorderType.MediumDashed;
+                case XLBorderStyleValues.Thick: return CellBorderType.Thick;
                 default: return CellBorderType.Thin;
             }
         }
@@ -60,6 +61,7 @@ namespace Aspose.Cells
                 case CellBorderType.Dotted: return XLBorderStyleValues.Dotted;
                 case CellBorderType.Medium: return XLBorderStyleValues.Medium;
                 case CellBorderType.MediumDashed: return XLBorderStyleValues.MediumDashed;
+                case CellBorderType.Thick: return XLBorderStyleValues.Thick;
                 case CellBorderType.Thin: return XLBorderStyleValues.Thin;
                 default: return XLBorderStyleValues.None;
             }

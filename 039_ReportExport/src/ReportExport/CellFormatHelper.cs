@@ -533,7 +533,7 @@ namespace ReportExport
             Aspose.Cells.CellBorderType lineStyle = Aspose.Cells.CellBorderType.Thin;
             if (dataTable.GroupSeparatorStyle == LineStyle.Thick)
             {
-                lineStyle = Aspose.Cells.CellBorderType.Dotted;
+                lineStyle = Aspose.Cells.CellBorderType.Thick;
             }
 
             // Rows are grouped by their Col array, and the group key gives the array length. An
