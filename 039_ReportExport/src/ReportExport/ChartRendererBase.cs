@@ -169,8 +169,11 @@ namespace ReportExport
             var templatePortionFormat = templateShape.TextFrame.Paragraphs[0].Portions[0].PortionFormat;
 
             //Setting Title propeties
-            var titlePortionFormat = chart.ChartTitle.TextFrameForOverriding.Paragraphs[0].Portions[0].PortionFormat;
-            SetPortionProperties(titlePortionFormat, templatePortionFormat);
+            if (!String.IsNullOrEmpty(reportChart.Title))
+            {
+                var titlePortionFormat = chart.ChartTitle.TextFrameForOverriding.Paragraphs[0].Portions[0].PortionFormat;
+                SetPortionProperties(titlePortionFormat, templatePortionFormat);
+            }
 
             //Setting Legend propeties
             IChartPortionFormat legendPortionFormat = chart.Legend.TextFormat.PortionFormat;
