@@ -22,6 +22,8 @@ namespace ReportExport
     private int mShapeCount = 0;
     /// <summary> mFileName)</summary>
     private string mFileName = string.Empty;
+    /// <summary> mTableId)</summary>
+    private string mTableId;
     /// <summary> mPlotter)</summary>
     private TableLayout2 mPlotter;
     /// <summary> mWriter)</summary>
@@ -59,6 +61,7 @@ namespace ReportExport
       ReportHelpers.RequireNotNull(elementInfo, "elementInfo");
 
       GroupTable tableInfo = (GroupTable)elementInfo;
+      this.mTableId = tableInfo.Id;
 
       // Validate the table
       ReportHelpers.ValidateGroupTableRows(tableInfo);
@@ -212,7 +215,6 @@ namespace ReportExport
           int colIndex = 0;
           while (colIndex < table.Row[rowIndex].Col.Length)
           {
-            htmlWriter.AddAttribute(HtmlTextWriterAttribute.Id, rowid + ("Col" + colIndex.ToString()));
             this.RenderTableCell(htmlWriter, table, rowIndex, colIndex, lc, rowid + ("Col" + colIndex.ToString()));
             colIndex++;
           }
@@ -234,7 +236,6 @@ namespace ReportExport
           // row has the same width even when a cell has fewer reps.
           for (int lc = 0, repCount = ReportHelpers.MaxRepCount(table, colIndex); lc < repCount; lc++)
           {
-            htmlWriter.AddAttribute(HtmlTextWriterAttribute.Id, rowid + "Col" + colIndex.ToString() + "Rep" + lc.ToString());
             this.RenderTableCell(htmlWriter, table, rowIndex, colIndex, lc, rowid + "Col" + colIndex.ToString() + "Rep" + lc.ToString());
           }
           colIndex++;
@@ -280,6 +281,7 @@ namespace ReportExport
       }
 
       HtmlWriterExtensions.AddColspan(htmlWriter, colSpan);
+      htmlWriter.AddAttribute(HtmlTextWriterAttribute.Id, id);
       this.SetStylesByRepIndex(table, rowIndex, colIndex, repIndex, id);
 
       // <td>
@@ -485,10 +487,9 @@ namespace ReportExport
     {
       using (var dashboardImageStream = StockImageLoader.OpenStockImage(dashboardIconType))
       {
-        // File names come from a counter that Render resets, so each table numbers its images from
-        // 0; files with the same name from earlier tables in the same folder are overwritten by
-        // FileMode.Create.
-        string chartPath = Path.Combine(Path.GetDirectoryName(this.mFileName), string.Format("stockImage{0}.png", this.mShapeCount++));
+        // File names come from the table's id and a counter that Render resets, so each table numbers
+        // its images from 0; FileMode.Create replaces older files of the same name.
+        string chartPath = Path.Combine(Path.GetDirectoryName(this.mFileName), string.Format("{0}stockImage{1}.png", this.mTableId, this.mShapeCount++));
         using (var fs = new FileStream(chartPath, FileMode.Create))
         {
           dashboardImageStream.CopyTo(fs);
@@ -511,7 +512,7 @@ namespace ReportExport
       {
         // Plot files use their own counter, separate from stock images, so stockImage0 and
         // thumbPlot0 can sit side by side.
-        string chartPath = Path.Combine(Path.GetDirectoryName(this.mFileName), string.Format("thumbPlot{0}.png", this.mThumbPlotCount++));
+        string chartPath = Path.Combine(Path.GetDirectoryName(this.mFileName), string.Format("{0}thumbPlot{1}.png", this.mTableId, this.mThumbPlotCount++));
         using (var fs = new FileStream(chartPath, FileMode.Create))
         {
           chartMemSt.WriteTo(fs);
