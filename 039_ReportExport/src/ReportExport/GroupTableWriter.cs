@@ -311,8 +311,6 @@ namespace ReportExport
 
         private void DisplayXyData(XYData xyData, DocumentBuilder word)
         {
-            var currentCell = word.InsertCell();
-
             var columns = xyData.RepMatrixColumnsSpecified && xyData.RepMatrixColumns > 0;
 
             for (var idx = 0; idx < xyData.Chunk.Count(); idx++)
