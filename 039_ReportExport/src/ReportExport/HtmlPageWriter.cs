@@ -168,6 +168,13 @@ namespace ReportExport
 							floatStyleWritten: ref floatStyleWritten);
 					}
 
+					if (floatingOpen)
+					{
+						htmlWriter.RenderEndTag();
+						htmlWriter.RenderEndTag();
+						floatingOpen = false;
+					}
+
 					this.WriteWatermark(htmlWriter, reportStylingWriter);
 
 					this.WriteBodyHtml(htmlWriter, htmlPage, InsertLocation.After);
@@ -215,8 +222,6 @@ namespace ReportExport
 						this.WriteHtml(htmlWriter, htmlPage, InsertLocation.After);
 
 						htmlWriter.RenderEndTag();
-
-						this.WriteBodyHtml(htmlWriter, htmlPage, InsertLocation.Before);
 						break;
 				}
 			}
@@ -229,11 +234,6 @@ namespace ReportExport
 			/// <param name="htmlPage">HTML page.</param>
 			private void WriteEndReport(HtmlTextWriter htmlWriter, HtmlPage htmlPage)
 			{
-				if (Settings.SaveFormat == FileSaveFormat.HTMLPage)
-				{
-					this.WriteBodyHtml(htmlWriter, htmlPage, InsertLocation.After);
-				}
-
 				htmlWriter.RenderEndTag();
 			}
 
