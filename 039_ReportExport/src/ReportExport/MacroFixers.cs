@@ -67,6 +67,8 @@ namespace ReportExport
 
 		protected override Node ProcessRun(DocumentSnapshot word, Run originalMacroRun)
 		{
+			if (originalMacroRun == null)
+				return null;
 			var originalParagraph = originalMacroRun.ParentParagraph;
 			originalMacroRun.Remove();
 			// The paragraph is removed only if nothing but whitespace is left once the run is
