@@ -448,7 +448,7 @@ namespace ReportExport
                 if (reportChartSeries.Orientation == ReportChartSeriesOrientation.Columns)
                 {
                     // The width includes one extra column for the header cell.
-                    context.LastVisibleChartObjectWidth = reportChartSeries.Point.Length + 1;
+                    context.LastVisibleChartObjectWidth = reportChartSeries.Point != null ? reportChartSeries.Point.Length + 1 : 1;
                     context.LastVisibleChartObjectHeight = lastRowIndex;
                 }
                 else
