@@ -190,10 +190,10 @@ namespace ReportExport
             if (Settings.Report == null) return;
 
             if (Settings.Report.WordTemplateRemoveUnusedReferences)
-                MacroReplacer.ApplyStyleReplacements(document);
-            else
                 MacroReplacer.ReplaceReferences(document,
                     GetReferencesToRemove() ?? Enumerable.Empty<string>());
+
+            MacroReplacer.ApplyStyleReplacements(document);
         }
 
         /// <returns>Distinct placeholders and targets of unused hyperlinks.</returns>
@@ -263,9 +263,9 @@ namespace ReportExport
         /// <summary>Removes NormeRex comments.</summary>
         private static void RemoveDesktopComments(Document document)
         {
-            // GetChildNodes returns a live collection, so removing a comment inside this loop may
-            // disturb the iteration.
-            foreach (var node in document.GetChildNodes(NodeType.Comment, true))
+            // GetChildNodes returns a live collection, so it is copied to an array before
+            // comments are removed.
+            foreach (var node in document.GetChildNodes(NodeType.Comment, true).ToArray())
             {
                 if (!(node is Comment comment)) continue;
 
