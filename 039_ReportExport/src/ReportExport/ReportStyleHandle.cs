@@ -7,7 +7,7 @@ namespace ReportExport
         internal static RuntimeTypeHandle TypeHandle()
         {
             // Identifies exactly this type; derived types have their own handles.
-            return typeof(ChartRendererBase).TypeHandle;
+            return typeof(ReportStyleHandle).TypeHandle;
         }
     }
 }
