@@ -179,9 +179,9 @@ namespace ReportExport
 		{
 			// The quote and colon prefixes limit the replacement to values that start right after
 			// a delimiter, so values such as "1.5pt" are left as they are.
-			return content.Replace(":.5pt", "1pt")
-				.Replace("'.5pt", "1pt")
-				.Replace("\".5pt", "1pt");
+			return content.Replace(":.5pt", ":1pt")
+				.Replace("'.5pt", "'1pt")
+				.Replace("\".5pt", "\"1pt");
 		}
 
 		/// <summary>
