@@ -44,7 +44,7 @@ namespace ReportExport
             // The HTML path writes the effective values directly, with no fallback to an existing
             // font.
             writer.AddStyleAttribute(System.Web.UI.HtmlTextWriterStyle.FontFamily, settings.EffectiveFontName);
-            writer.AddStyleAttribute(System.Web.UI.HtmlTextWriterStyle.FontSize,   String.Format("{0}pt", settings.EffectiveFontSize));
+            writer.AddStyleAttribute(System.Web.UI.HtmlTextWriterStyle.FontSize,   String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}pt", settings.EffectiveFontSize));
         }
 
         // --------------------------------------------------------------------

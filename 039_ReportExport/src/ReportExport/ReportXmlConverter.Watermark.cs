@@ -1,3 +1,4 @@
+using System.Globalization;
 using NormeRex.Data.Xml;
 using NormeRex.ReportXmlConversion.Exceptions;
 
@@ -47,7 +48,7 @@ namespace ReportExport
             templateValues[4] = c.WatermarkOutline ? 1d - c.EffectiveWatermarkOutlineTransparency : 0d;
 
             // The template doubles its literal braces so that string.Format leaves them intact.
-            return string.Format(template, templateValues);
+            return string.Format(CultureInfo.InvariantCulture, template, templateValues);
         }
     }
 }
