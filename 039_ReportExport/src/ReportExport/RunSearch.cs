@@ -97,6 +97,7 @@ namespace ReportExport
                 later2.Text = later;
                 run.ParentNode.InsertAfter(later2, run);
             }
+            run.Text = run.Text.Substring(i, textToFind.Length);
         }
     }
 }
