@@ -56,9 +56,6 @@ namespace ReportExport
                 layoutSlide = presentation.LayoutSlides[i];
                 if (layoutSlide.LayoutType == Asp.Slides.SlideLayoutType.Blank)
                 {
-                    // Before adding, the current last slide is also switched to the blank layout,
-                    // so calling this changes an existing slide too.
-                    slides[slides.Count - 1].LayoutSlide = layoutSlide;
                     return presentation.Slides.AddEmptySlide(layoutSlide);
                 }
             }
