@@ -94,6 +94,30 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void XyDataOfACellStandsOneMatrixRowUnderTheOther()
+        {
+            // Four points over three matrix columns take two rows, the second holding the fourth point.
+            var xml = "<Report xmlns=\"http://www.normerex.com/ReportSchema\"><GroupTable Id=\"Xy\"><Header><Col>Sample</Col><Col>Points</Col></Header>" +
+                      "<Row><Col>S1</Col><Col><Rep><XYData RepMatrixColumns=\"3\"><Chunk>1</Chunk><Chunk>2</Chunk><Chunk>3</Chunk><Chunk>4</Chunk></XYData></Rep></Col></Row>" +
+                      "<Row><Col>S2</Col><Col>5</Col></Row></GroupTable></Report>";
+
+            using (var book = new XLWorkbook(Convert(FileSaveFormat.Xlsx, "xlsx", reportXml: xml)))
+            {
+                var s1 = book.Worksheet(1).CellsUsed().First(c => c.GetString() == "S1");
+                Assert.Equal("1 2 3", s1.CellRight().GetString().Trim());
+                Assert.Equal("4", s1.CellBelow().CellRight().GetString().Trim());
+                Assert.Equal("S2", s1.CellBelow(2).GetString());
+            }
+
+            // In a Word table the points fill the replicate's own cell, with no extra cell beside it.
+            using (var doc = WordprocessingDocument.Open(Convert(FileSaveFormat.Docx, "docx", reportXml: xml), false))
+            {
+                var cell = doc.MainDocumentPart.Document.Body.Descendants<DocumentFormat.OpenXml.Wordprocessing.TableCell>().Last(c => c.InnerText.Contains("1 2 3"));
+                Assert.Single(cell.Parent.Elements<DocumentFormat.OpenXml.Wordprocessing.TableCell>());
+            }
+        }
+
+        [Fact]
         public void ReportXmlBecomesAWordDocumentHoldingItsValues()
         {
             var output = Convert(FileSaveFormat.Docx, "docx");
@@ -184,11 +208,16 @@ namespace NormeRex.Tests
         [Fact]
         public void ReportXmlBecomesAnHtmlPage()
         {
-            var text = File.ReadAllText(Convert(FileSaveFormat.HTMLPage, "html", ConverterEngineType.HTML));
+            // The table floats beside the title, and the page's own snippet closes the body.
+            var xml = ReportXml.Replace("<GroupTable ", "<GroupTable h:HtmlFloat=\"true\" xmlns:h=\"http://www.normerex.com/ReportHtmlRender\" ")
+                .Replace("</Report>", "<h:HtmlPage xmlns:h=\"http://www.normerex.com/ReportHtmlRender\"><h:Body h:Insert=\"After\"><p>Footnote</p></h:Body></h:HtmlPage></Report>");
+            var text = File.ReadAllText(Convert(FileSaveFormat.HTMLPage, "html", ConverterEngineType.HTML, xml));
 
             Assert.Contains("Potency results", text);
             Assert.Contains("S2", text);
             Assert.Contains("0.875", text);
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(text, "Footnote"));
+            Assert.True(text.LastIndexOf("</table>") < text.IndexOf("Footnote") && text.IndexOf("Footnote") < text.IndexOf("</body>"));
         }
 
         [Fact]

@@ -670,9 +670,9 @@ namespace ReportExport
                         }
                         else
                         {
-                            // This is integer division: 7 chunks over 3 matrix columns give 2
+                            // A part-filled matrix row counts: 7 chunks over 3 matrix columns give 3
                             // rows. A RepMatrixColumns of 0 throws DivideByZeroException.
-                            numOfRow = numOfRow + (td.XYData.Chunk.Count() / td.XYData.RepMatrixColumns);
+                            numOfRow = numOfRow + ((td.XYData.Chunk.Count() + td.XYData.RepMatrixColumns - 1) / td.XYData.RepMatrixColumns);
                         }
 
 

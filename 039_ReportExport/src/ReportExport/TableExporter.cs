@@ -350,7 +350,7 @@ namespace ReportExport
             // A missing column count, or a count of zero, counts as single and avoids a division
             // by zero.
             return rep.XYData?.Chunk?.Any() != true || !rep.XYData.RepMatrixColumnsSpecified || rep.XYData.RepMatrixColumns == 0 ||
-                rep.XYData.Chunk.Length / rep.XYData.RepMatrixColumns <= 1;
+                rep.XYData.Chunk.Length <= rep.XYData.RepMatrixColumns;
         }
 
         private static void ApplyRowHeight(Worksheet worksheet, SheetLayoutState context, TableRow row)
@@ -1289,24 +1289,26 @@ namespace ReportExport
         {
             // Offsets are relative to the table's first data row, so a shown header pushes them
             // down by one. Example: start row 10, RowStart 2 and a header give first row 13.
+            var headerRows = table.Header != null
+                && (!table.Header.DisplayHeaderRowSpecified || table.Header.DisplayHeaderRow) ? 1 : 0;
             var firstRow = startRow + (table.ColourScalesRowStartSpecified ? (int)table.ColourScalesRowStart : 0)
-                + (table.Header?.DisplayHeaderRow == true ? 1 : 0);
+                + headerRows;
             var firstColumn = startColumn + (table.ColourScalesColStartSpecified ? (int)table.ColourScalesColStart : 0);
             var lastRow = table.ColourScalesRowEndSpecified ? startRow + (int)table.ColourScalesRowEnd +
-                (table.Header?.DisplayHeaderRow == true ? 1 : 0) : endRow;
+                headerRows : endRow;
             // The range is clamped to the written area below, so out-of-range offsets cannot go
             // past the table.
-            var lastColumn = startColumn + 1
-                + (table.ColourScalesColEndSpecified ? (int)table.ColourScalesColEnd : (int)table.Row.First().Col.Length);
+            var lastColumn = startColumn
+                + (table.ColourScalesColEndSpecified ? (int)table.ColourScalesColEnd : (int)table.Row.First().Col.Length - 1);
 
             if (endRow < lastRow)
             {
                 lastRow = endRow;
             }
 
-            if (endColumn < lastColumn)
+            if (endColumn - 1 < lastColumn)
             {
-                lastColumn = endColumn;
+                lastColumn = endColumn - 1;
             }
 
             // Per-column scales use the full written height, endRow, not the clamped lastRow.
