@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 namespace ReportExport
@@ -19,7 +20,7 @@ namespace ReportExport
             {
                 inText = inText.Remove(remainder.Index, remainder.Length)
                     .Insert(remainder.Index,
-                            Convert.ToSingle(remainder.Groups[1].Value).ToString());
+                            Convert.ToSingle(remainder.Groups[1].Value, CultureInfo.InvariantCulture).ToString());
             }
 
             return inText;
