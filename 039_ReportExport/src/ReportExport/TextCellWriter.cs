@@ -98,7 +98,7 @@ namespace ReportExport
             if (idx > -1)
             {
                 var sb = new StringBuilder(textToAddToCell);
-                sb = sb.Replace(match, linkdisplayText, idx, match.Length);
+                sb = sb.Remove(idx, match.Length).Insert(idx, linkdisplayText);
                 textToAddToCell = sb.ToString();
                 textToAddToCell = ReportHelpers.RemoveLinkPlaceholders(textToAddToCell);
             }
