@@ -36,16 +36,17 @@ namespace ReportExport
 			foreach (Node node in paragraphs)
 			{
 				Paragraph para = ParagraphCast.Convert(node);
-				// Only the first paragraph that starts on the current page gets a watermark, so
-				// each page receives exactly one; later paragraphs on that page no longer match
-				// pageNumber.
-				if (layoutCollector.GetStartPageIndex(para) == pageNumber)
+				// Only the first paragraph that starts on a page not yet watermarked gets a watermark,
+				// so each such page receives exactly one; later paragraphs on that page no longer
+				// reach pageNumber.
+				if (layoutCollector.GetStartPageIndex(para) >= pageNumber)
 				{
 					// Paragraphs inside a group shape are skipped, so that page's watermark goes
 					// to the next matching paragraph instead.
 					if (para.GetAncestor(NodeType.GroupShape) == null)
 					{
 						doc.CompatibilityOptions.OptimizeFor(Aspose.Words.Settings.MsWordVersion.Word2002);
+						pageNumber = layoutCollector.GetStartPageIndex(para);
 						Shape watermark = this.CreateWatermark(doc, pageNumber);
 						para.AppendChild(watermark);
 						pageNumber++;
