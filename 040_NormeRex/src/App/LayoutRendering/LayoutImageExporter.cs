@@ -111,9 +111,9 @@ namespace App.LayoutRendering
 
 		private LayoutImagePaths GetImagePaths(string reportPath, int containerIndex, int matrixIndex)
 		{
-			// The container and matrix indexes are joined without a separator: container 1 with
-			// matrix 12 and container 11 with matrix 2 both give "img112".
-			string outputFileName = string.Format("{0}-img{1}{2}", Path.GetFileNameWithoutExtension(reportPath), containerIndex, matrixIndex);
+			// The container and matrix indexes are joined with a separator, so each pair of indexes
+			// gives a distinct file name.
+			string outputFileName = string.Format("{0}-img{1}-{2}", Path.GetFileNameWithoutExtension(reportPath), containerIndex, matrixIndex);
 			string text = Path.GetDirectoryName(reportPath);
 			// GetDirectoryName returns null for a root path or a null report path; the current
 			// directory is used instead.
