@@ -163,14 +163,12 @@ namespace App.LayoutRendering
             if (PluginsInputStorage.AssayRunDetails.Assay.UserData.TableData?.Any() == true)
             {
                 container.Clear();
-                var ids = sections.First().ParamEntry.Select(x => x.TransNum).ToList();
                 var transformationNumbers =
                     PluginsInputStorage.AssayRunDetails.Assay.ArrayTransNums.ReadCsvToInts(CultureInfoHolder.Culture).ToList();
-                // For a repeated TransNum, First returns the same entry again, and Add then throws
-                // on the duplicate id.
-                foreach (var id in ids)
+                // Each parameter entry is visited once, even when TransNums repeat.
+                foreach (var entry in sections.First().ParamEntry)
                 {
-                    var entry = sections.First().ParamEntry.First(x => x.TransNum == id);
+                    var id = entry.TransNum;
                     var parameterId = entry.id;
                     var name = entry.NameTitle;
                     var value = entry.Data;

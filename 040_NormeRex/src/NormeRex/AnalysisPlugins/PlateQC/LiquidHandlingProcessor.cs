@@ -162,11 +162,11 @@ namespace NormeRex.AnalysisPlugins.PlateQC
                 // Clearing here means the required PlatePcv and PercentDifference entries are
                 // added again only if the section still defines them under those ids.
                 thresholds.Clear();
-                var paramEntryIds = plateValidationSections.First().ParamEntry.Select(x => x.TransNum).ToList();
                 var tableDataOrderIds = CsvFormatter.ReadCsvToInts(PluginsInputStorage.AssayRunDetails.Assay.ArrayTransNums).ToList();
-                foreach (var paramEntryNum in paramEntryIds)
+                // Each parameter entry is visited once, even when TransNums repeat.
+                foreach (var paramEntry in plateValidationSections.First().ParamEntry)
                 {
-                    var paramEntry = plateValidationSections.First().ParamEntry.First(x => x.TransNum == paramEntryNum);
+                    var paramEntryNum = paramEntry.TransNum;
                     var paramEntryId = paramEntry.id;
                     var paramEntryTitle = paramEntry.NameTitle;
                     var paramEntryValue = paramEntry.Data;
