@@ -40,7 +40,7 @@ namespace NormeRex.AnalysisPlugins.PlateQC
             // The same output path goes to CreateReport and becomes the file the report is written
             // to.
             bool serialized = ModelSerializer.SerializeToFile<NormeRex.Data.Xml.Report>(reportBuilder.CreateReport(filePathOutput), filePathOutput);
-            return true;
+            return serialized;
         }
 
         public bool BuildHtmlReport(string filePathOutput, string htmlHeaderAdditions)
