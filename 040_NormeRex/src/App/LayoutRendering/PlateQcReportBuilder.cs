@@ -175,7 +175,7 @@ namespace App.LayoutRendering
                     if (transformationNumbers.Contains(id))
                     {
                         var index = transformationNumbers.IndexOf(id);
-                        value = Convert.ToDouble(PluginsInputStorage.AssayRunDetails.Assay.UserData.TableData[index]);
+                        value = Convert.ToDouble(PluginsInputStorage.AssayRunDetails.Assay.UserData.TableData[index], CultureInfo.InvariantCulture);
                     }
 
                     container.Add(parameterId, new KeyValuePair<string, double>(name, value));
@@ -306,10 +306,10 @@ namespace App.LayoutRendering
         private StockImageType getConforms(double value, double percent, double mean)
         {
             // Both numbers are rounded to 4 places through decimal, so the check uses the same
-            // digits the report shows. Both must be finite, because casting NaN or infinity to
+            // digits the report shows. NaN is kept as it is and fails; casting infinity to
             // decimal throws.
-            value = (double) Math.Round((decimal) value, 4);
-            mean = (double) Math.Round((decimal) mean, 4);
+            value = Double.IsNaN(value) ? value : (double) Math.Round((decimal) value, 4);
+            mean = Double.IsNaN(mean) ? mean : (double) Math.Round((decimal) mean, 4);
             var min = 1 - percent / 100;
             var max = 1 + percent / 100;
             // Passes only strictly inside (1 - p/100, 1 + p/100). For example, with p = 10, mean

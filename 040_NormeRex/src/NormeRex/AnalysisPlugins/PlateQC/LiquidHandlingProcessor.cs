@@ -176,7 +176,7 @@ namespace NormeRex.AnalysisPlugins.PlateQC
                         // TableData value belongs to. For example "7,3" with TableData ["12","5"]
                         // sets TransNum 3 to 5.
                         var orderNum = tableDataOrderIds.IndexOf(paramEntryNum);
-                        paramEntryValue = Convert.ToDouble(PluginsInputStorage.AssayRunDetails.Assay.UserData.TableData[orderNum]);
+                        paramEntryValue = Convert.ToDouble(PluginsInputStorage.AssayRunDetails.Assay.UserData.TableData[orderNum], CultureInfo.InvariantCulture);
                     }
 
                     // Add throws if two entries in the section share an id.
@@ -302,9 +302,10 @@ namespace NormeRex.AnalysisPlugins.PlateQC
         private StockImageType GetStockImageByPosValue(double measurements, double maxDiff, double containerMean)
         {
             // Both values are rounded to four places first so the check agrees with the four-place
-            // figures shown in the report; the decimal casts throw for NaN or out-of-range values.
-            measurements = (double)Math.Round((decimal)measurements, 4);
-            containerMean = (double)Math.Round((decimal)containerMean, 4);
+            // figures shown in the report; NaN is kept as it is, and the decimal casts throw for
+            // out-of-range values.
+            measurements = double.IsNaN(measurements) ? measurements : (double)Math.Round((decimal)measurements, 4);
+            containerMean = double.IsNaN(containerMean) ? containerMean : (double)Math.Round((decimal)containerMean, 4);
             var leftRange = 1 - (maxDiff / 100);
             var rightRange = 1 + (maxDiff / 100);
             var ratio = containerMean / measurements;
