@@ -73,9 +73,9 @@ namespace NormeRex.AnalysisPlugins.PlateQC
 
         private LayoutImagePaths GetImagePaths(string reportPath, int containerIndex, int matrixIndex)
         {
-            // Indices are joined without a separator, so container 1 matrix 11 and container 11
-            // matrix 1 both give "img111" and overwrite each other.
-            var outFileName = $"{Path.GetFileNameWithoutExtension(reportPath)}-img{containerIndex}{matrixIndex}";
+            // Indices are joined with a separator, so container 1 matrix 11 and container 11
+            // matrix 1 give distinct names.
+            var outFileName = $"{Path.GetFileNameWithoutExtension(reportPath)}-img{containerIndex}-{matrixIndex}";
             // A report path with no directory part puts images in the working directory.
             return LayoutImagePaths.Generate(Path.GetDirectoryName(reportPath) ?? Directory.GetCurrentDirectory(), outFileName);
         }
