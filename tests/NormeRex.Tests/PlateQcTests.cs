@@ -118,6 +118,8 @@ namespace NormeRex.Tests
                     id = assaySectionID.Transform,
                     ParamTable = new assaySectionParamTable { id = "Concs", TransNum = 1, TransNumSpecified = true, DataType = assaySectionParamTableDataType.StandardConcs, Data = "1,2" },
                 },
+                // a later section's parameter leaves the table's transform in place
+                new assaySection { id = assaySectionID.Transform, ParamEntry = new[] { new assaySectionParamEntry { id = "Factor", Data = 2, TransNum = 2, TransNumSpecified = true } } },
             };
             assay.SetMTAConfiguration(new MatrixTransformAnalysis
             {

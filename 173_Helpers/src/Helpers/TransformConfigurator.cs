@@ -235,17 +235,17 @@ namespace Helpers
             {
                 if (assaySection.ParamEntry != null)
                 {
-                    // This assignment replaces the dictionary built from earlier sections, so only
-                    // the last section that has ParamEntry items keeps its entries. ToDictionary
-                    // throws if two entries share a TransNum.
-                    assayTransformsMap = assaySection.ParamEntry
+                    // Every section's entries are added to the same map; Add throws if two
+                    // entries share a TransNum.
+                    assaySection.ParamEntry
                         .Where(paramEntry => paramEntry.TransNumSpecified)
-                        .ToDictionary(
-                            paramEntry => (int)paramEntry.TransNum,
-                            paramEntry => new TransformEntry(
+                        .ToList()
+                        .ForEach(paramEntry => assayTransformsMap.Add(
+                            (int)paramEntry.TransNum,
+                            new TransformEntry(
                                 paramEntry.TransNum,
                                 paramEntry.MtaXPath,
-                                paramEntry.Data.ToString(System.Globalization.CultureInfo.InvariantCulture)));
+                                paramEntry.Data.ToString(System.Globalization.CultureInfo.InvariantCulture))));
                 }
 
                 if (assaySection.ParamTable is not null)

@@ -484,12 +484,12 @@ namespace NormeRex.AnalysisPlugins
             {
                 if (section.ParamEntry != null)
                 {
-                    // Only entries with TransNum are kept here, and ToDictionary throws if two of
+                    // Only entries with TransNum are kept here, and Add throws if two of
                     // them share a TransNum.
-                    transValues =
-                        section.ParamEntry.Where(x => x.TransNumSpecified).ToDictionary(
-                            x => x.TransNum,
-                            x => new ParamValues(x.TransNum, x.MtaXPath, x.Data.ToString(CultureInfo.InvariantCulture)));
+                    section.ParamEntry.Where(x => x.TransNumSpecified).ToList().ForEach(
+                        x => transValues.Add(
+                            x.TransNum,
+                            new ParamValues(x.TransNum, x.MtaXPath, x.Data.ToString(CultureInfo.InvariantCulture))));
                 }
 
                 var paramTable = section.ParamTable;
