@@ -53,7 +53,7 @@ namespace NormeRex.Tests
                 "FileName: plate.txt", "Stack ID: S1", "Spot: 1", "Type: 96 Multi-Spot 2", "Operator: Ann",
                 "==========Data", "Replicate 1",
                 "A 1 2 3 4 5 6 7 8 9 10 11 12", "  21 22 23 24 25 26 27 28 29 30 31 32",
-                "B 13 14", "  41 42",
+                "B 13 14", "  4.1E+01 42", " \t",
                 "==========");
 
             var result = Import(path, MatrixType.Raw);
@@ -64,6 +64,7 @@ namespace NormeRex.Tests
             Assert.Equal(1, Value(result, 0, 0));
             Assert.Equal(32, Value(result, 1, 11));
             Assert.Equal(13, Value(result, 0, 12));
+            Assert.Equal(41, Value(result, 1, 12));
             Assert.Contains(result.MetaData, m => m.ShortName == "Operator" && m.Value.Trim() == "Ann");
         }
 

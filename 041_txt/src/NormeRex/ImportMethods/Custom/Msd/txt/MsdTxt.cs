@@ -136,13 +136,13 @@ namespace NormeRex.ImportMethods.Custom.Msd.txt
 
             foreach (string line in lines)
             {
-                if (string.IsNullOrEmpty(line)) continue;
+                if (string.IsNullOrWhiteSpace(line)) continue;
 
                 // Splits into elements using the specified char as the delimiter.
                 List<string> elements = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries).ToList();
 
                 // A - H
-                if (Regex.IsMatch(elements[0], "([A-H])"))
+                if (Regex.IsMatch(elements[0], "^([A-H])$"))
                 {
                     row = elements[0];
                     alayteIndex = 0;

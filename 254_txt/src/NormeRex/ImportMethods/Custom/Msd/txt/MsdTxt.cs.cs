@@ -93,13 +93,13 @@ namespace NormeRex.ImportMethods.Custom.Msd.txt
 			var result = new double[analytesCount][][];
 			foreach (var line in lines)
 			{
-				if (!string.IsNullOrEmpty(line))
+				if (!string.IsNullOrWhiteSpace(line))
 				{
 					var words = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries).ToList();
 
 					// A leading row letter starts a new well row and resets to the first analyte;
 					// following lines without one are further analytes of the same row.
-					if (Regex.IsMatch(words[0], @"([A-H])"))
+					if (Regex.IsMatch(words[0], @"^([A-H])$"))
 					{
 						rowName = words[0];
 						rowIndex = 0;
