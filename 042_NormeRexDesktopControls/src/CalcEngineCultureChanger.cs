@@ -18,9 +18,9 @@ namespace NormeRex.Desktop.Controls
         {
             PreviousArgumentSeparator = CalcEngine.ParseArgumentSeparator;
             PreviousDecimalSeparator = CalcEngine.ParseDecimalSeparator;
-            // The culture's group separator becomes the argument separator. With the invariant
+            // The culture's list separator becomes the argument separator. With the invariant
             // culture that is ',', so "any(a,b)" splits into two arguments.
-            CalcEngine.ParseArgumentSeparator = cultureInfo.NumberFormat.NumberGroupSeparator[0];
+            CalcEngine.ParseArgumentSeparator = cultureInfo.TextInfo.ListSeparator[0];
             CalcEngine.ParseDecimalSeparator = cultureInfo.NumberFormat.NumberDecimalSeparator[0];
         }
 
