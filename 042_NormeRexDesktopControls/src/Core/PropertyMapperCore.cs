@@ -121,9 +121,13 @@ internal class PropertyMapperCore<T>
         // ReSharper disable once CatchAllClause
         try
         {
-            if (!TryGetValueSpecial(out sourceValue))
+            if (TryGetValueSpecial(out var special))
             {
-                sourceValue = (T) Convert.ChangeType(Source.Value, typeof(T));
+                sourceValue = special;
+            }
+            else
+            {
+                sourceValue = (T) Convert.ChangeType(Source.Value, typeof(T), CultureInfo.InvariantCulture);
             }
         }
         catch (Exception e)
