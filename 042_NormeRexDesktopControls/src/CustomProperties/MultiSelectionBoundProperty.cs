@@ -32,7 +32,11 @@ namespace NormeRex.Desktop.Controls.CustomProperties
 
         public MultiSelectionBoundProperty(PropertyMapperCore<string> core, BindingsCategory category,
             BindingsSelection selection)
-            : base(core, category, selection) => ResolveSettings();
+            : base(core, category, selection)
+        {
+            ResolveSettings();
+            SyncSelectionState(false);
+        }
 
         private string SelectedItems
         {
@@ -123,8 +127,8 @@ namespace NormeRex.Desktop.Controls.CustomProperties
                 : typeof(IEnumerable<SelectableItem>);
 
         /// <summary>
-        /// Runs from the constructor after the base constructor has already built the items, so
-        /// _selectAllByDefault is still false during that first sync.
+        /// Runs from the constructor after the base constructor has already built and synced the
+        /// items, so the constructor syncs them again once _selectAllByDefault is known.
         /// </summary>
         private void ResolveSettings()
         {
