@@ -86,9 +86,9 @@ namespace NormeRex.Desktop.Controls.Editors
 
         private void OnExternalContextPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // Only changes to the property named in the ItemsSource path trigger a reload; throws
-            // when PropertyName is null.
-            if (e.PropertyName.Equals(_itemPropertyName))
+            // Only changes to the property named in the ItemsSource path, or to all properties
+            // (null or empty PropertyName), trigger a reload.
+            if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName.Equals(_itemPropertyName))
             {
                 UpdateCollection();
             }
