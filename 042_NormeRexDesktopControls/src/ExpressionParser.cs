@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Text;
 
 namespace NormeRex.Desktop.Controls
 {
@@ -10,8 +11,8 @@ namespace NormeRex.Desktop.Controls
     public static class ExpressionParser
     {
         /// <summary>
-        /// Applied in dictionary order. Unescaping replaces "\\" before "\[", and the forms must
-        /// not occur in raw expressions or they will be altered.
+        /// Escaping applies them in dictionary order; unescaping reads the escaped forms in one pass
+        /// from the left. The forms must not occur in raw expressions or they will be altered.
         /// </summary>
         private static readonly Dictionary<string, string> EscapeMap = new Dictionary<string, string>
         {
@@ -29,6 +30,9 @@ namespace NormeRex.Desktop.Controls
 
         private static string ConvertXPathExpressions(string conditionExpression, bool escape)
         {
+            if (!escape)
+                return UnescapeInOnePass(conditionExpression);
+
             foreach (var kvp in EscapeMap)
             {
                 conditionExpression = escape
@@ -37,6 +41,30 @@ namespace NormeRex.Desktop.Controls
             }
 
             return conditionExpression;
+        }
+
+        private static string UnescapeInOnePass(string expression)
+        {
+            var result = new StringBuilder();
+            for (var i = 0; i < expression.Length;)
+            {
+                var matched = false;
+                foreach (var kvp in EscapeMap)
+                {
+                    if (string.CompareOrdinal(expression, i, kvp.Value, 0, kvp.Value.Length) == 0)
+                    {
+                        result.Append(kvp.Key);
+                        i += kvp.Value.Length;
+                        matched = true;
+                        break;
+                    }
+                }
+
+                if (!matched)
+                    result.Append(expression[i++]);
+            }
+
+            return result.ToString();
         }
 
         /// <summary>
