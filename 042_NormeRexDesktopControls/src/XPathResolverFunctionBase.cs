@@ -95,8 +95,7 @@ namespace NormeRex.Desktop.Controls
         }
 
         /// <summary>
-        /// Temporarily lowercases all XML under the navigator and restores the original on dispose,
-        /// including from the finalizer when dispose is skipped.
+        /// Temporarily lowercases all XML under the navigator and restores the original on dispose.
         /// </summary>
         protected class XmlLowercaseFormatter : IDisposable
         {
@@ -115,9 +114,9 @@ namespace NormeRex.Desktop.Controls
                 _rootNode.InnerXml = _originalInnerXml.ToLowerInvariant();
             }
 
-            private void ReleaseUnmanagedResources()
+            private void ReleaseUnmanagedResources(bool disposing)
             {
-                if (_rootNode != null)
+                if (disposing && _rootNode != null)
                 {
                     _rootNode.InnerXml = _originalInnerXml;
                 }
@@ -125,13 +124,13 @@ namespace NormeRex.Desktop.Controls
 
             public void Dispose()
             {
-                ReleaseUnmanagedResources();
+                ReleaseUnmanagedResources(true);
                 GC.SuppressFinalize(this);
             }
 
             ~XmlLowercaseFormatter()
             {
-                ReleaseUnmanagedResources();
+                ReleaseUnmanagedResources(false);
             }
         }
     }
