@@ -72,9 +72,8 @@ namespace NormeRex.MatrixTransform.EditorControl.AnalysisExtensions
 			T[] first = position < 1
 					? new T[0]
 					: elements.Take(position).ToArray();
-			// Except compares by equality and drops duplicates, so repeated or equal items after
-			// the position are lost from the tail.
-			T[] tail = elements.Except(first).ToArray();
+			// The tail keeps every item from the position onward, including repeated or equal items.
+			T[] tail = elements.Skip(position).ToArray();
 
 			return first.Add(element).Concat(tail).ToArray();
 		}
