@@ -97,6 +97,11 @@ namespace NormeRex.MatrixTransform.EditorControl.Controls
         {
             _setupValueBindingContext = context;
             _setupValueBindingValuePropertyName = valuePropertyName;
+
+            if (_summaryTextBox != null)
+            {
+                SetupValueBinding_HandleSummaryTextBoxCreated(context, valuePropertyName);
+            }
         }
 
         void SetupValueBinding_HandleSummaryTextBoxCreated(object context, string valuePropertyName)
@@ -172,7 +177,7 @@ namespace NormeRex.MatrixTransform.EditorControl.Controls
 			var curvesFolderPath = AdminData.CurvesFolderPath;
 			// The folder is created on first use so the dialog can open there even before any
 			// curve has been saved.
-			if (!Directory.Exists(curvesFolderPath))
+			if (!string.IsNullOrEmpty(curvesFolderPath) && !Directory.Exists(curvesFolderPath))
 			{
 				Directory.CreateDirectory(curvesFolderPath);
 			}
