@@ -84,8 +84,8 @@ namespace NormeRex.MatrixTransform.EditorControl.Controls
             _checkBox = GetTemplateChild("CheckBox") as CheckBox;
             if (_checkBox != null)
             {
-                // Read-only is enforced only through IsEnabled, so a binding set up after the
-                // template is applied does not change the enabled state.
+                // Read-only is enforced only through IsEnabled. SetupValueBinding also sets it
+                // when a binding is set up after the template is applied.
                 _checkBox.IsEnabled = _isWriteable;
                 // The box is set from Value before the handlers are attached, so this first state
                 // does not write back into Value.
@@ -162,6 +162,10 @@ namespace NormeRex.MatrixTransform.EditorControl.Controls
             _context = context;
             _valuePropertyName = valuePropertyName;
             _isWriteable = isWriteable;
+            if (_checkBox != null)
+            {
+                _checkBox.IsEnabled = _isWriteable;
+            }
 
             if (_context != null && !string.IsNullOrEmpty(_valuePropertyName))
             {
