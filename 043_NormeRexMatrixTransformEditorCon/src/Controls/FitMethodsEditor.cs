@@ -84,15 +84,12 @@ namespace NormeRex.MatrixTransform.EditorControl.Controls
             var bfsSerialized = BuildBestFitSearchString(weightCsv, methods);
             var bfs = ModelSerializer.DeserializeString<BestFitSearch>(bfsSerialized);
 
-            // SetData only ever sets IsChecked to true and never clears it, so calling it again
-            // keeps the earlier ticks.
+            // SetData sets every IsChecked from the new data, so calling it again clears the
+            // earlier ticks.
             FitMethodList.ForEach(model =>
                 {
-                    if (bfs.Method.FirstOrDefault(mta => mta.DisplayName == model.DisplayName
-                                                         && mta.FactoryName == model.FactoryName) != null)
-                    {
-                        model.IsChecked = true;
-                    }
+                    model.IsChecked = bfs.Method.FirstOrDefault(mta => mta.DisplayName == model.DisplayName
+                                                         && mta.FactoryName == model.FactoryName) != null;
                 });
 
             // An empty weightCsv splits to one empty string, which matches no factory name, so no
@@ -101,10 +98,7 @@ namespace NormeRex.MatrixTransform.EditorControl.Controls
 
             WeightingList.ForEach(model =>
                 {
-                    if (weights.FirstOrDefault(x => x == model.FactoryName) != null)
-                    {
-                        model.IsChecked = true;
-                    }
+                    model.IsChecked = weights.FirstOrDefault(x => x == model.FactoryName) != null;
                 });
         }
         
