@@ -438,20 +438,19 @@ namespace NormeRex.MatrixTransform.EditorControl.Controls
 
         private void ToggleButtons()
         {
-            // Returns before the template is applied. The list views are then assumed present
-            // whenever both all-buttons are.
+            // Returns before the template is applied.
             if (_addAllButton == null || _removeAllButton == null)
             {
                 return;
             }
 
-            // Reads the list views' ItemsSource rather than the properties, so this reflects what
-            // the template bound. An empty or non-ISelectableItem source disables the button.
-            _addAllButton.IsEnabled = _excludedListView.ItemsSource != null &&
-                                      _excludedListView.ItemsSource.OfType<ISelectableItem>().Any();
+            // Reads the content properties, which already hold the new collection when a change
+            // callback runs. An empty or non-ISelectableItem source disables the button.
+            _addAllButton.IsEnabled = ExcludedContent != null &&
+                                      ExcludedContent.OfType<ISelectableItem>().Any();
 
-            _removeAllButton.IsEnabled = _includedListView.ItemsSource != null &&
-                                         _includedListView.ItemsSource.OfType<ISelectableItem>().Any();
+            _removeAllButton.IsEnabled = IncludedContent != null &&
+                                         IncludedContent.OfType<ISelectableItem>().Any();
         }
 
         #endregion
