@@ -63,9 +63,9 @@ namespace NormeRex.MatrixTransform.EditorControl.Controls
 
         public string Value
         {
-            // Throws when Value is null, which is the default until a binding or setter supplies
-            // one.
-            get { return GetValue(ValueProperty).ToString(); }
+            // Returns null when Value is null, which is the default until a binding or setter
+            // supplies one.
+            get { return (string)GetValue(ValueProperty); }
             set { SetValue(ValueProperty, value); }
         }
 
@@ -112,17 +112,26 @@ namespace NormeRex.MatrixTransform.EditorControl.Controls
         private void ContentSelectorOnItemExcluded(object sender, NotifyCollectionChangedEventArgs e)
         {
             // A negative OldStartingIndex drops the whole cached selection rather than guessing
-            // which entry left, so cachedContent index positions are assumed to match
-            // includedContent.
-            cachedContent = e.OldStartingIndex > -1 ? cachedContent.RemoveItemAt(e.OldStartingIndex) : null;
+            // which entry left; otherwise the stored entries are removed by the excluded item ids.
+            if (e.OldStartingIndex > -1 && null != e.OldItems && null != cachedContent)
+            {
+                ISelectableItem[] removedItems = e.OldItems.OfType<ISelectableItem>().ToArray();
+                cachedContent = cachedContent.Where(x => !removedItems.Any(r => string.Equals(r.Value, x.ItemId))).ToArray();
+            }
+            else
+            {
+                cachedContent = e.OldStartingIndex > -1 ? cachedContent.RemoveItemAt(e.OldStartingIndex) : null;
+            }
             SerializeValueContent();
         }
 
         private void ContentSelectorOnIncludedItemMoved(object sender, NotifyCollectionChangedEventArgs e)
         {
-            // Reorders cachedContent by the same indexes as the included list; this holds only
-            // while both lists stay in the same order.
-            cachedContent.MoveItem(e.OldStartingIndex, e.NewStartingIndex);
+            // Stored ids not offered for this report have no row in the included list, so the
+            // stored entries are found by the ids of the moved row and of the row it swapped with.
+            int oldIndex = Array.FindIndex(cachedContent, x => string.Equals(x.ItemId, includedContent[e.NewStartingIndex].Value));
+            int newIndex = Array.FindIndex(cachedContent, x => string.Equals(x.ItemId, includedContent[e.OldStartingIndex].Value));
+            cachedContent.MoveItem(oldIndex, newIndex);
             SerializeValueContent();
         }
 
