@@ -22,7 +22,7 @@ namespace NormeRex.MatrixTransform.EditorControl
         /// <summary>
         /// Holds property changes that arrive before the hub exists, because dependency properties
         /// can be set from XAML or bindings before Loaded runs. They are replayed in order by
-        /// InitializeEditorControl. The queue is never cleared, so it must only be read once.
+        /// InitializeEditorControl. The queue is cleared after it has been replayed.
         /// </summary>
         private readonly Queue<Action> _whenHubReady = new Queue<Action>();
         /// <summary>
@@ -335,6 +335,7 @@ namespace NormeRex.MatrixTransform.EditorControl
             {
                 action();
             }
+            _whenHubReady.Clear();
 
             // The handlers are attached after the replay, so any loading done during the replay
             // raises no save, reload or error events here.
@@ -409,6 +410,8 @@ namespace NormeRex.MatrixTransform.EditorControl
                     DisplayErrorNotificationPanel();
                     return;
                 }
+                TabControl.Visibility = Visibility.Visible;
+                ConfigurationErrorPanel.Visibility = Visibility.Collapsed;
             }
 
             if (!_isViewModelFullyInitialized)
