@@ -79,12 +79,17 @@ namespace NormeRex.MatrixTransform.EditorControl.Helpers
             }
 
             // Fragments written by Serialize lose their xmlns declaration, so a root with no
-            // namespace is moved into the analysis namespace. Without this, the XmlRootAttribute
-            // below would not match the element and deserialization would fail.
+            // namespace, and its elements with no namespace, are moved into the analysis
+            // namespace. Without this, the XmlRootAttribute below would not match the element
+            // and deserialization would fail.
             if (document.Root.Name.Namespace == XNamespace.None)
             {
-                document.Root.Name = XName.Get(document.Root.Name.LocalName,
-                                               MatrixTransformAnalysisXmlNamespace);
+                foreach (XElement element in document.Root.DescendantsAndSelf()
+                                                     .Where(e => e.Name.Namespace == XNamespace.None).ToList())
+                {
+                    element.Name = XName.Get(element.Name.LocalName,
+                                             MatrixTransformAnalysisXmlNamespace);
+                }
             }
 
             try
