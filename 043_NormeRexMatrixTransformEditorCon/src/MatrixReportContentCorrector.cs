@@ -55,6 +55,10 @@ namespace NormeRex.MatrixTransform.EditorControl
 
          var tableIds = tableIdsCsv.Split( new[] { "," }, StringSplitOptions.None );
          int index = tableIds.GetIndexOf( id => ( id == oldTableId ) );
+         if ( index < 0 )
+         {
+            return tableIdsCsv;
+         }
          tableIds[ index ] = newTableId;
 
          // Empty entries are dropped when rejoining, so "a,,b" becomes "a,b"; an empty new id

@@ -71,6 +71,24 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void RenamingATableRenamesItInTheMatricesListsAndLeavesALongerIdThatStartsTheSame()
+        {
+            var model = new MatrixTransformAnalysis
+            {
+                Matrices = new[]
+                {
+                    new MatrixSettings { ReportContents = new MatrixReportContents { SampleTableIds = "T10,T1" } },
+                    new MatrixSettings { ReportContents = new MatrixReportContents { SampleTableIds = "T10" } }
+                }
+            };
+            var type = typeof(TransformsSettingsHelper).Assembly.GetType("NormeRex.MatrixTransform.EditorControl.MatrixReportContentCorrector", true);
+            type.GetMethod("Correct").Invoke(Activator.CreateInstance(type, model), new object[] { new SampleTableReport(), "T1", "T2" });
+
+            Assert.Equal("T10,T2", model.Matrices[0].ReportContents.SampleTableIds);
+            Assert.Equal("T10", model.Matrices[1].ReportContents.SampleTableIds);
+        }
+
+        [Fact]
         public void ReportContentItemsRoundTripThroughTheEditorsXmlFragments()
         {
             var items = new[]
