@@ -38,6 +38,7 @@ namespace NormeRex.MatrixTransform.EditorControl
                 // Every item of the added transform is renamed to the name plus the lowest free
                 // counter, e.g. name "Peak" with "Peak1" taken becomes "Peak2".
                 item.Id = this.GetFirstUniqueId(itemList, item.Name);
+                itemList.Add(item);
 
                 // An item that had no id cannot be referenced by any report entry, so there is
                 // nothing to repoint.
