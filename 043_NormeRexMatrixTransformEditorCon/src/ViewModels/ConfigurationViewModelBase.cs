@@ -193,12 +193,12 @@ namespace NormeRex.MatrixTransform.EditorControl.ViewModels
         }
 
         /// <summary>
-        /// Pushes an edited config back into the hub. An input equal to the hub config, ignoring
-        /// case, is dropped so no audit entry or save is raised without a change.
+        /// Pushes an edited config back into the hub. An input equal to the hub config
+        /// is dropped so no audit entry or save is raised without a change.
         /// </summary>
         private void OnConfigUpdated(string configXmlObj)
         {
-            if (configXmlObj.Equals(Hub.ConfigXml, StringComparison.InvariantCultureIgnoreCase))
+            if (configXmlObj.Equals(Hub.ConfigXml, StringComparison.Ordinal))
                 return;
 
             var oldModel = Hub.Model;
