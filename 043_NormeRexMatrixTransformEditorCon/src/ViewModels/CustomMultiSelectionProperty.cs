@@ -64,6 +64,9 @@ namespace NormeRex.MatrixTransform.EditorControl.ViewModels
             // The summary is rebuilt here because swapping the collection alone does not refresh
             // it.
             this.mManager.UpdateSummary();
+            RaisePropertyChanged(() => Items);
+            RaisePropertyChanged(() => Summary);
+            RaisePropertyChanged(() => SelectedItems);
         }
 
         public event Action UpdateTypes;
