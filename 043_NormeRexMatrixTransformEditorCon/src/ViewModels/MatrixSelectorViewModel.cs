@@ -21,7 +21,7 @@ namespace NormeRex.MatrixTransform.EditorControl.ViewModels
         /// </summary>
         private bool _suppressSelectedMatrixIndexChanged;
 
-        private int _selectedMatrixIndex;
+        private int _selectedMatrixIndex = -1;
 
         private readonly ObservableCollection<MatrixNodeViewModel> _availableMatrices = new ObservableCollection<MatrixNodeViewModel>();
 
