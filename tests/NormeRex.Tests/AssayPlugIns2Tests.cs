@@ -82,7 +82,7 @@ namespace NormeRex.Tests
             var ic = report.Root.Elements("Text").Single().Value;
             Assert.Equal(10.0, double.Parse(ic.Substring("IC50 = ".Length), CultureInfo.CurrentCulture), 6);
             var table = report.Descendants("GroupTable").Single();
-            Assert.Equal(new[] { "Sample", "Wells", "Conc.", "Raw", "Raw\n(Average)", "Corrected", "%IA" }, table.Element("Header").Elements("Col").Select(c => c.Value).Skip(1));
+            Assert.Equal(new[] { "Sample", "Wells", "Conc.", "Raw", "Corrected", "%IA" }, table.Element("Header").Elements("Col").Select(c => c.Value).Skip(1));
             var inhibition = table.Elements("Row").Select(r => double.Parse(r.Elements("Col").Last().Value, CultureInfo.CurrentCulture)).ToArray();
             Assert.Equal(new[] { 0.0, 10, 23, 50, 75, 91 }, inhibition);
             // The chart shows the points the spline is fitted to: the rows from the third on.
@@ -90,12 +90,14 @@ namespace NormeRex.Tests
             Assert.Empty(loggedErrors);
         }
 
-        [Fact]
-        public void Sirt3AdvisesAndGivesNoReportWithoutAnUnknownAtConcentrationZero()
+        [Theory]
+        [InlineData("1000 600 300", "1,10,100")]
+        [InlineData("- 600 300", "0,10,100")]
+        public void Sirt3AdvisesAndGivesNoReportWithoutAnUnknownAtConcentrationZero(string unknowns, string concentrations)
         {
             var layout = string.Join(",", Enumerable.Range(1, 3).Select(g => "3," + g).Concat(Enumerable.Range(1, 3).Select(g => "5," + g)));
             var report = RunPlugIn("AssayPlugIns.Sirt3", AssayXml(3, 2, "Sirt3"),
-                RunDetailsXml("100 100 100\n1000 600 300", layout, "<TableData>1,10,100</TableData>"), out bool built);
+                RunDetailsXml("100 100 100\n" + unknowns, layout, "<TableData>" + concentrations + "</TableData>"), out bool built);
 
             Assert.False(built);
             Assert.Null(report);

@@ -262,8 +262,6 @@ namespace AssayPlugIns.Utility
 
         public static void SkipUntilAfter(this StringReader stringReader, string expected)
         {
-            // Matching is naive. On a mismatch the match restarts at 1 only when the char equals
-            // expected[0], so overlapping prefixes such as "aab" inside "aaab" can be missed.
             int exLength = expected.Length;
             int i = 0;
             do
@@ -276,7 +274,12 @@ namespace AssayPlugIns.Utility
                         return;
                 }
                 else
-                    i = (c == expected[0]) ? 1 : 0;
+                {
+                    // The mismatching char may end a shorter prefix of the pattern.
+                    string seen = expected.Substring(0, i) + c;
+                    while (i > 0 && !seen.EndsWith(expected.Substring(0, i), StringComparison.Ordinal))
+                        --i;
+                }
             }
             while (!stringReader.PeekIsNextCharEnd());
 
@@ -556,9 +559,12 @@ namespace AssayPlugIns.Utility
                 ms.Position = 0;
                 using (GZipStream zip = new GZipStream(ms, CompressionMode.Decompress))
                 {
-                    // A single Read call fills the buffer only as far as this one read delivers.
+                    // Read is repeated until the buffer is full or the stream ends.
                     // Any part of the buffer it does not reach stays zero.
-                    zip.Read(buffer, 0, buffer.Length);
+                    int offset = 0;
+                    int read;
+                    while (offset < buffer.Length && (read = zip.Read(buffer, offset, buffer.Length - offset)) > 0)
+                        offset += read;
                 }
 
                 return buffer;

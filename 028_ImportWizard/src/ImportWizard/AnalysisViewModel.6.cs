@@ -119,9 +119,10 @@ namespace ImportWizard
             var oldSection = SelectedSection;
             var oldIndex = SelectedSectionIndex;
 
-            if (sectionVm.IsEnabled && !activeSections.Contains(sectionVm))
+            if (sectionVm.IsEnabled)
             {
-                activeSections.Add(sectionVm);
+                if (!activeSections.Contains(sectionVm))
+                    activeSections.Add(sectionVm);
                 // Adding to the bound list can move the selection, so the section that was
                 // selected before the add is put back.
                 SelectedSection = oldSection;
@@ -268,7 +269,10 @@ namespace ImportWizard
         {
             // The plate view is updated only while a calculation is marked busy.
             if (isBusy)
+            {
+                isBusy = false;
                 Update3DPlateView();
+            }
         }
 
         private void RunCustomEvent()

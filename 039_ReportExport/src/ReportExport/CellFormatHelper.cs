@@ -533,7 +533,7 @@ namespace ReportExport
             Aspose.Cells.CellBorderType lineStyle = Aspose.Cells.CellBorderType.Thin;
             if (dataTable.GroupSeparatorStyle == LineStyle.Thick)
             {
-                lineStyle = Aspose.Cells.CellBorderType.Dotted;
+                lineStyle = Aspose.Cells.CellBorderType.Thick;
             }
 
             // Rows are grouped by their Col array, and the group key gives the array length. An
@@ -670,9 +670,9 @@ namespace ReportExport
                         }
                         else
                         {
-                            // This is integer division: 7 chunks over 3 matrix columns give 2
+                            // A part-filled matrix row counts: 7 chunks over 3 matrix columns give 3
                             // rows. A RepMatrixColumns of 0 throws DivideByZeroException.
-                            numOfRow = numOfRow + (td.XYData.Chunk.Count() / td.XYData.RepMatrixColumns);
+                            numOfRow = numOfRow + ((td.XYData.Chunk.Count() + td.XYData.RepMatrixColumns - 1) / td.XYData.RepMatrixColumns);
                         }
 
 

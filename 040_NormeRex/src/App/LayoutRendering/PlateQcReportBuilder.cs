@@ -163,21 +163,19 @@ namespace App.LayoutRendering
             if (PluginsInputStorage.AssayRunDetails.Assay.UserData.TableData?.Any() == true)
             {
                 container.Clear();
-                var ids = sections.First().ParamEntry.Select(x => x.TransNum).ToList();
                 var transformationNumbers =
                     PluginsInputStorage.AssayRunDetails.Assay.ArrayTransNums.ReadCsvToInts(CultureInfoHolder.Culture).ToList();
-                // For a repeated TransNum, First returns the same entry again, and Add then throws
-                // on the duplicate id.
-                foreach (var id in ids)
+                // Each parameter entry is visited once, even when TransNums repeat.
+                foreach (var entry in sections.First().ParamEntry)
                 {
-                    var entry = sections.First().ParamEntry.First(x => x.TransNum == id);
+                    var id = entry.TransNum;
                     var parameterId = entry.id;
                     var name = entry.NameTitle;
                     var value = entry.Data;
                     if (transformationNumbers.Contains(id))
                     {
                         var index = transformationNumbers.IndexOf(id);
-                        value = Convert.ToDouble(PluginsInputStorage.AssayRunDetails.Assay.UserData.TableData[index]);
+                        value = Convert.ToDouble(PluginsInputStorage.AssayRunDetails.Assay.UserData.TableData[index], CultureInfo.InvariantCulture);
                     }
 
                     container.Add(parameterId, new KeyValuePair<string, double>(name, value));
@@ -308,10 +306,10 @@ namespace App.LayoutRendering
         private StockImageType getConforms(double value, double percent, double mean)
         {
             // Both numbers are rounded to 4 places through decimal, so the check uses the same
-            // digits the report shows. Both must be finite, because casting NaN or infinity to
+            // digits the report shows. NaN is kept as it is and fails; casting infinity to
             // decimal throws.
-            value = (double) Math.Round((decimal) value, 4);
-            mean = (double) Math.Round((decimal) mean, 4);
+            value = Double.IsNaN(value) ? value : (double) Math.Round((decimal) value, 4);
+            mean = Double.IsNaN(mean) ? mean : (double) Math.Round((decimal) mean, 4);
             var min = 1 - percent / 100;
             var max = 1 + percent / 100;
             // Passes only strictly inside (1 - p/100, 1 + p/100). For example, with p = 10, mean

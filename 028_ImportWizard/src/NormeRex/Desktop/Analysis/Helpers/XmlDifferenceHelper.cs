@@ -250,9 +250,9 @@ namespace NormeRex.Desktop.Analysis.Helpers
             {
                 change.Type = Operation.ChangeAttribute;
                 change.XPath = GetXPath(dataNode.Attributes?[match.Substring(1)]);
-                // Reads the old value back through the generated XPath; if GetXPath returned null
-                // or the path finds nothing, OldValue stays null.
-                change.OldValue = dataDocument.SelectSingleNode(change.XPath)?.Value;
+                // Reads the old value straight from the matched attribute; if the attribute is not
+                // found, OldValue stays null.
+                change.OldValue = dataNode.Attributes?[match.Substring(1)]?.Value;
                 // The recursive call assigns the new attribute value from the text child of
                 // xd:change through diffCurrent.NewValue.
                 GetDiff(dataDocument, dataNode, childNode, change, false);
@@ -265,7 +265,7 @@ namespace NormeRex.Desktop.Analysis.Helpers
                 // 247 returns to the parent.
                 dataNode = dataNode.ChildNodes[index - 1];
                 change.XPath = GetXPath(dataNode);
-                change.OldValue = dataNode.Name;
+                change.OldValue = dataNode.NodeType == XmlNodeType.Text ? dataNode.Value : dataNode.Name;
                 // NewValue holds the new element name; a text child of xd:change processed below
                 // overwrites it with the new value.
                 change.NewValue = childNode.Attributes?["name"]?.Value;
