@@ -129,8 +129,8 @@ namespace NormeRex.MatrixTransform.EditorControl.ViewModels
 			if (!IsActive)
 				return GetEmptyBindings();
 			// No table and at most one selection shows the top-level report bindings. A null
-			// SelectedIndexes makes the comparison false, so this branch is skipped then.
-			if ((_selectedTableIndex < 0) && (SelectedIndexes?.Length < 2))
+			// SelectedIndexes counts as no multiple selection.
+			if ((_selectedTableIndex < 0) && (SelectedIndexes == null || SelectedIndexes.Length < 2))
 				return BindingsUpdateHelper.LoadBindingsDocument("Reports.Report");
 
 			SetIsReadOnly();
