@@ -18,7 +18,7 @@ namespace NormeRex.MatrixTransform.EditorControl.Views
         public static readonly DependencyProperty IsReadOnlyProperty =
             DependencyProperty.Register("IsReadOnly", typeof(bool), typeof(ReportSection), new PropertyMetadata(false));
 
-        private ViewModels.ReportSectionViewModel ViewModel => (ViewModels.ReportSectionViewModel)DataContext;
+        private ViewModels.ReportSectionViewModel ViewModel => DataContext as ViewModels.ReportSectionViewModel;
 
         public bool IsReadOnly
         {
@@ -27,12 +27,15 @@ namespace NormeRex.MatrixTransform.EditorControl.Views
         }
 
         /// <summary>
-        /// Assumes the new DataContext is a non-null ReportSectionViewModel. Handlers are added on
+        /// Subscribes only when the new DataContext is a ReportSectionViewModel. Handlers are added on
         /// every change and never removed, so an old view model keeps this view alive.
         /// </summary>
         private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            ViewModel.WarningMessageVisibilityChanged += OnWarningMessageVisibilityChanged;
+            if (ViewModel != null)
+            {
+                ViewModel.WarningMessageVisibilityChanged += OnWarningMessageVisibilityChanged;
+            }
             // Renders the current state at once instead of waiting for the first event.
             OnWarningMessageVisibilityChanged(sender, EventArgs.Empty);
         }
@@ -42,7 +45,7 @@ namespace NormeRex.MatrixTransform.EditorControl.Views
             // Clearing first keeps repeated notifications from appending duplicate text.
             WarningMessageTextBlock.Inlines.Clear();
 
-            if (!ViewModel.ShowWarningMessage)
+            if (ViewModel == null || !ViewModel.ShowWarningMessage)
             {
                 return;
             }
