@@ -37,6 +37,11 @@ namespace NormeRex.MatrixTransform.EditorControl.Views
         {
             // Handlers are added on every DataContext change and never removed; the cast also
             // fails if the new context is not a TransformSectionViewModel.
+            if (ViewModel == null)
+            {
+                return;
+            }
+
             ViewModel.WarningMessageVisibilityChanged += OnWarningMessageVisibilityChanged;
             ViewModel.IsRelevantTransformsChanged += OnIsRelevantTransformsChanged;
             ViewModel.PropertyChanged += OnViewModelPropertyChanged;
