@@ -48,7 +48,8 @@ namespace LogsPanelInternal
       {
         Set(ref selectedLogLevel, value);
         FilterLogLevel = value.Value;
-        Content = CreateContent();
+        if (XmlLogs != null)
+          Content = CreateContent();
       }
     }
 
