@@ -154,6 +154,7 @@ namespace NormeRex.Desktop.Wizard.Steps
 			this.InitializeMatrices(measurements);
 			this.LoadMatricesReferences(references);
 			this.SelectedMatrixIndex = 0;
+			RaisePropertyChanged(() => this.IsArrangementSharedVisible);
 		}
 
 		private void LoadMatricesReferences(CellsReferences references)
