@@ -36,7 +36,7 @@ namespace NormeRex.Desktop.Wizard.Steps
         private string _filename;
         private ObservableCollection<IndexedFile> _files;
         private string _fileNameSecurity;
-        private List<IndexedFile> _selectedFiles;
+        private List<IndexedFile> _selectedFiles = new List<IndexedFile>();
         private int _selectedIndex;
         private bool _isMoveUpEnabled;
         private bool _isMoveDownEnabled;
