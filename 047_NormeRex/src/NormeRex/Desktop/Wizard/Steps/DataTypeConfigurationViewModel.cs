@@ -160,6 +160,10 @@ namespace NormeRex.Desktop.Wizard.Steps
 
         private void AddMeasurements()
         {
+            if (SelectedMatrixType == null)
+            {
+                return;
+            }
             var m = CreateMatrix();
             _matrices.Add(m);
             // Selecting the new last item also refreshes the move and remove buttons through the
@@ -170,8 +174,7 @@ namespace NormeRex.Desktop.Wizard.Steps
 
         private MatrixDetailsViewModel CreateMatrix()
         {
-            // SelectedMatrixType must be set before the add command runs, or this dereference
-            // throws.
+            // AddMeasurements calls this only once SelectedMatrixType is set.
             var matrixType = SelectedMatrixType.Type;
             var detectionTechnology = DefaultDetectionTechnology;
             // The existing matrices are snapshotted into an array so the builder sees the list as
