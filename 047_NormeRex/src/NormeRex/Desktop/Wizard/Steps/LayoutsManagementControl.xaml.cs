@@ -92,7 +92,7 @@ namespace NormeRex.Desktop.Wizard.Steps
 
             // ViewModel already reads the new DataContext, so this also covers a DataContext that
             // is not an ILayoutManagementViewModel.
-            if (e.NewValue == null || null == ViewModel.Selector)
+            if (e.NewValue == null || null == ViewModel?.Selector)
             {
                 return;
             }
