@@ -84,6 +84,10 @@ namespace NormeRex.Tests
             Assert.Equal("Endpoint 6", endpoint.Name);
             Assert.Equal("Field2", field.Id);
             Assert.Equal("Field 2", field.Name);
+
+            // With Raw1 deleted the count gives Raw2, which is still in use: the next free Id is taken.
+            var afterDeletion = MeasurementsBuilder.BuildMatrix(MatrixType.Endpoint, Technologies[0], existing.Skip(1).ToArray());
+            Assert.Equal("Raw3", afterDeletion.Id);
         }
 
         [Fact]

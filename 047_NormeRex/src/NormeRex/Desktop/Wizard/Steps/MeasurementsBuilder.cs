@@ -14,10 +14,10 @@ namespace NormeRex.Desktop.Wizard.Steps
     public static partial class MeasurementsBuilder
     {
         /// <summary>
-        /// Id and display number are counted independently: Id counts all field or all numeric
-        /// matrices, while the display number follows the highest trailing number among matrices of
-        /// the same type, so deleted entries leave gaps in Ids but never reuse a higher display
-        /// number.
+        /// Id and display number are counted independently: Id starts from the count of all field or
+        /// all numeric matrices and skips Ids already in use, while the display number follows the
+        /// highest trailing number among matrices of the same type, so after a deletion no Id is
+        /// given twice and no higher display number is reused.
         /// </summary>
         public static MatrixDetails BuildMatrix(
             MatrixType type,
@@ -50,12 +50,28 @@ namespace NormeRex.Desktop.Wizard.Steps
             // matrices present the next field Id is "Field3".
             if (type.IsField())
             {
-                return String.Format(
-                    "Field{0}", matrices.Count(c => c.IsField()) + 1);
+                return NextFreeId(
+                    "Field", matrices.Count(c => c.IsField()) + 1, matrices);
             }
 
-            return String.Format(
-                "Raw{0}", matrices.Count(c => c.IsNumeric()) + 1);
+            return NextFreeId(
+                "Raw", matrices.Count(c => c.IsNumeric()) + 1, matrices);
+        }
+
+        private static String NextFreeId(
+            string prefix,
+            int number,
+            IEnumerable<MatrixDetails> matrices)
+        {
+            var used = new HashSet<string>(matrices.Select(c => c.Id));
+            var id = String.Format("{0}{1}", prefix, number);
+            while (used.Contains(id))
+            {
+                number++;
+                id = String.Format("{0}{1}", prefix, number);
+            }
+
+            return id;
         }
 
         private static string GetMeasurementTypeDescription(MatrixType type)
