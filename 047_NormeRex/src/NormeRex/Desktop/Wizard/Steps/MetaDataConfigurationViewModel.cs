@@ -236,7 +236,7 @@ namespace NormeRex.Desktop.Wizard.Steps
 
             _items.Remove(item);
 
-            SelectedRowIndex = row;
+            SelectedRowIndex = Math.Min(row, _items.Count - 1);
             SelectedColumnIndex = NameColumnIndex;
         }
     }
