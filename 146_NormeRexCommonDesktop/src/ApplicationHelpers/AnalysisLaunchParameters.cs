@@ -219,11 +219,11 @@ namespace NormeRex.Common.Desktop.ApplicationHelpers
                     ? $":{XsltOutputExtension}:{XsltFilePath}"
                     : string.Empty;
 
-                // The format name is upper-cased here so "XSLT" would not match the parser's
-                // "XSLT1"; only Unknown produces an empty string.
+                // The format name is upper-cased, and Xslt is written as the parser's "XSLT1"; only
+                // Unknown produces an empty string.
                 return ReportFormat == ReportFormat.Unknown
                     ? string.Empty
-                    : $"{ExportReportKey}{ReportFormat.ToString().ToUpper()}{xsltPersisted}{(ReportNoLaunch ? ":nolaunch" : string.Empty)}";
+                    : $"{ExportReportKey}{(ReportFormat == ReportFormat.Xslt ? "XSLT1" : ReportFormat.ToString().ToUpper())}{xsltPersisted}{(ReportNoLaunch ? ":nolaunch" : string.Empty)}";
             }
         }
 

@@ -69,7 +69,7 @@ namespace NormeRex.Desktop.Shared
                 // Unknown produces no text. Other formats are written in upper case, which parsing
                 // accepts because it compares the format name case-insensitively.
                 return ReportFormat == ReportFormat.Unknown ? string.Empty :
-                    string.Format("{0}{1}{2}{3}", ExportReportKey, ReportFormat.ToString().ToUpper(), xsltExtra, ReportNoLaunch ? ":" + ExportNoLaunchKey : string.Empty);
+                    string.Format("{0}{1}{2}{3}", ExportReportKey, ReportFormat == ReportFormat.Xslt ? "XSLT1" : ReportFormat.ToString().ToUpper(), xsltExtra, ReportNoLaunch ? ":" + ExportNoLaunchKey : string.Empty);
             }
         }
 
