@@ -99,9 +99,10 @@ namespace NormeRex.Desktop.Shared
             // without one become named properties further down. Each header is matched against
             // trans flags first, then param flags, then a param layout.
             transformParameters = headers.ToDictionary(h => h, h => BuildParameterTable(h, baseLayout, pmcDefaultRawData, measurements));
-            // The sequence is sized by the number of positions in the default raw data, so the
-            // layout sequence and the parameter tables built above share one well count.
-            UserLayoutType layoutSequence = baseLayout.ToUserLayoutTypeSequence(pmcDefaultRawData.NumPositions);
+            // The sequence is sized by the number of positions in the default raw data, else by
+            // the measurements' well count, so the layout sequence and the parameter tables built
+            // above share one well count.
+            UserLayoutType layoutSequence = baseLayout.ToUserLayoutTypeSequence(pmcDefaultRawData?.NumPositions ?? measurements.GetNumWells());
 
             var assayRunDetails = new AssayRunDetailsExtended
             {
@@ -179,7 +180,7 @@ namespace NormeRex.Desktop.Shared
             {
                 // Trans-flag tables get one row per sequence entry. The row count comes from the
                 // layout sequence and the containers, taking multi-plate use into account.
-                return BuildTransFlagTable(header.TransFlags, baseLayout.ToLayoutSequence(containers.NumPositions), containers, measurements.UsePlexContainers);
+                return BuildTransFlagTable(header.TransFlags, baseLayout.ToLayoutSequence(containers?.NumPositions ?? measurements.GetNumWells()), containers, measurements.UsePlexContainers);
             }
             
             if (header.ParamFlags != null)
