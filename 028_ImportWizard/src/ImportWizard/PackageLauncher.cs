@@ -1629,7 +1629,7 @@ namespace ImportWizard
             };
 
             // Destination order: a configured results export with the same target type, then the
-            // file name from the first file-path config placed in the default reports folder, then
+            // file name from the results naming config placed in the default reports folder, then
             // a newly created report path.
             var exportTarget = this.TryGetCsvSpreadsheetExportTarget(this.launchParams.ReportFormat) ?? this.RetrieveXmlHtmlTxtReportTarget() ?? this.Reporting.CreateReportFilePath();
 
@@ -1667,16 +1667,17 @@ namespace ImportWizard
 
         private FilePath RetrieveXmlHtmlTxtReportTarget()
         {
-            var filePathConfigPaths = this.AssayPackageExports.GetFilePathConfigPaths()?.ToList();
+            var resultsNamingConfigPath = this.AssayPackageExports.GetFilePathConfigPaths()?.FirstOrDefault(path =>
+                Path.GetFileName(path).EqualsIgnoreCase("ResultsNaming.filepath.xml"));
 
-            if (filePathConfigPaths is null || !filePathConfigPaths.Any())
+            if (string.IsNullOrEmpty(resultsNamingConfigPath))
             {
                 return null;
             }
 
             var defaultExportTargetPath = this.TargetPathManager.GetDefaultReportsFilePathMacro();
 
-            var filePath = ModelSerializer.DeserializeFile<FilePath>(filePathConfigPaths.First());
+            var filePath = ModelSerializer.DeserializeFile<FilePath>(resultsNamingConfigPath);
 
             // Only the file name comes from the config; the folder always comes from the default
             // reports macro path.

@@ -182,8 +182,8 @@ namespace NormeRex.Desktop.Shared
             }
             else if (considerResultsFileNaming && filePathPaths.Any())
             {
-	            // Takes the first filepath config, which need not be ResultsNaming.filepath.xml.
-	            var resultsNamingConfig = filePathPaths.First().DeserializeFile<FilePath>();
+	            // Uses the same results naming config as results paths.
+	            var resultsNamingConfig = GetOrCreateResultsNamingConfig();
 
 	            uniqueFilePath = new FilePath
 	            {

@@ -217,11 +217,10 @@ namespace NormeRex.Desktop.Analysis.Helpers
             {
                 path = NormeRexObjectSerializer.DeserializeFile<ResultsExport>(exportConfigPath).Destination;
             }
-            else if (considerResultsFileNaming && protocol.FilePathConfigPaths.Any())
+            else if (considerResultsFileNaming && protocol.FilePathConfigPaths.Any(p => Path.GetFileName(p) == "ResultsNaming.filepath.xml"))
             {
-                // Takes the first config path whatever its file name, unlike the results methods,
-                // which look for "ResultsNaming.filepath.xml".
-                var sourcePath = NormeRexObjectSerializer.DeserializeFile<FilePath>(protocol.FilePathConfigPaths.First());
+                // The same results naming config as the results methods.
+                var sourcePath = NormeRexObjectSerializer.DeserializeFile<FilePath>(protocol.FilePathConfigPaths.First(p => Path.GetFileName(p) == "ResultsNaming.filepath.xml"));
                 path = new FilePath
                 {
                     FileName = sourcePath.FileName,
