@@ -220,8 +220,8 @@ namespace NormeRex.Desktop.Shared
         {
             if (layout == null || containers == null)
                 return false;
-            // Dose response tables are paginated only when plex containers are used.
-            if (!usePlexContainers &&
+            // Dose response tables and plex container results are never paginated.
+            if (usePlexContainers ||
                 details.DataType == assaySectionParamTableDataType.DoseResponseLevel)
                 return false;
             var sampleId = sampleTypeIdOverride > 0 ? sampleTypeIdOverride : details.GetAssociatedSampleTypeId();
