@@ -92,7 +92,7 @@ namespace NormeRex.Desktop.Reporting
 		/// <param name="notificationHandler">The notification handler.</param>
 		/// <returns>
 		/// Path of the result file. In general it's <paramref name="targetFilePath"/>,
-		/// but if it is not given, a path is generated in the sandbox.
+		/// but if it is not given, a path is generated in the sandbox. Empty when the conversion failed.
 		/// </returns>
 		public string ConvertXmlReport(IAssayPackageProtocol protocol, string xmlFilePath, FileSaveFormat format, string targetFilePath = null, TargetType targetType = TargetType.Export, SaamNotificationHandler notificationHandler = null)
 		{
@@ -128,8 +128,7 @@ namespace NormeRex.Desktop.Reporting
 		/// </summary>
 		private string CreateXmlReport(ReportConversionParameters parameters)
 		{
-			// With no target path, a path with the format's extension is generated in the sandbox,
-			// so the returned path is never empty.
+			// With no target path, a path with the format's extension is generated in the sandbox.
 			if (String.IsNullOrEmpty(parameters.OutputFilePath))
 			{
 				string extension = XmlConverterExtensions.GetExtension(parameters.Format);
@@ -141,20 +140,18 @@ namespace NormeRex.Desktop.Reporting
 			Report report = ModelSerializer.DeserializeFile<Report>(parameters.XmlReportPath);
 			ReportProtection(parameters, report);
 			CreateOutputDirectory(parameters);
-			// A failed conversion is only logged, so the output path is returned even when no file
-			// was written.
-			this.ConvertReportToRequiredFormat(parameters, report);
-
-			return parameters.OutputFilePath;
+			// A failed conversion is logged and returns an empty path.
+			return this.ConvertReportToRequiredFormat(parameters, report) ? parameters.OutputFilePath : string.Empty;
 		}
 
-		private void ConvertReportToRequiredFormat(ReportConversionParameters parameters, Report report)
+		private bool ConvertReportToRequiredFormat(ReportConversionParameters parameters, Report report)
 		{
 			try
 			{
 				// The parameters carry the output path, the format, the engine, the optional
 				// template and the macro source.
 				this.ReportConverter.Convert(report, parameters);
+				return true;
 			}
 			catch (Exception ex)
 			{
@@ -167,6 +164,7 @@ namespace NormeRex.Desktop.Reporting
 					+ $"output: {parameters.OutputFilePath})";
 
 				Logger.Error(message, ex);
+				return false;
 			}
 		}
 

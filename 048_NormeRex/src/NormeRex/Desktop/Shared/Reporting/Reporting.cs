@@ -232,10 +232,9 @@ namespace NormeRex.Desktop.Shared.Reporting
             var parameters = protocol.BeforeConvertXmlReport(xmlFilePath, format, targetFilePath, renderThumbPlotsAsBitmapForExcel, notificationHandler);
             var outputReport = InternalConvertXmlReport(parameters);
 
-            // The caller gets the planned output path even when conversion failed and
-            // InternalConvertXmlReport returned an empty string, so existence of the file must be
-            // checked by the caller.
-            return parameters.OutputFilePath;
+            // The caller gets an empty string when conversion failed, as returned by
+            // InternalConvertXmlReport.
+            return outputReport;
         }
 
 
