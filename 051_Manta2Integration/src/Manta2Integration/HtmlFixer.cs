@@ -50,6 +50,7 @@ namespace Manta2Integration
                 string actualExtension = Path.GetExtension(imgPath).ToLower();
                 if (!File.Exists(imgPath))
                 {
+                    FileHelpers.CreateFileFromString(contents, htmlFilePath, System.Text.Encoding.Default);
                     throw new FileNotFoundException(string.Format("Reference img file {0} is not found at {1}", imgName, imgPath));
                 }
 
