@@ -225,7 +225,7 @@ namespace Manta2Integration
 
                                         if (!bFindAll)
                                         {
-                                            return lsResults;
+                                            break;
                                         }
                                     }
                                 }
