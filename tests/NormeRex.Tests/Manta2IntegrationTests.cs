@@ -62,6 +62,23 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void ALayoutLeftUnreadKeepsItsSampleTypesForTheLayoutsSequence()
+        {
+            // Two layouts in the sequence, one plate read: the controls (type 3) stand only on the second layout.
+            var template = Template(2, 1, new[] { 1, 3, 5 }, new[] { (5, 1), (5, 2) }, new[] { (3, 1), (5, 1) });
+            template.TruncatePlateLayoutsToRead(1);
+            string path = Path.Combine(folder, "unread.xml");
+
+            new TemplateToLayoutDefinitionXml().ConvertTemplateToLayoutDefinitionXML(template, path, false);
+
+            var root = XDocument.Load(path).Root;
+            Assert.Equal(new[] { "1:1", "2:3", "3:5" },
+                root.Element("SampleTypes").Elements("SampleType").Select(t => (string)t.Attribute("Id") + ":" + (string)t.Attribute("IdGlobal")));
+            Assert.Equal("1", (string)root.Element("Layouts").Attribute("Count"));
+            Assert.Equal(new[] { "1:2:1", "2:3:1" }, Positions(root.Element("LayoutsSequence").Element("Layouts").Elements("Layout").Last()));
+        }
+
+        [Fact]
         public void RackModeWritesALayoutForEachRowOfEachPlate()
         {
             var template = Template(2, 2, new[] { 1, 5 }, new[] { (5, 1), (0, 0), (5, 2), (5, 3) });

@@ -47,7 +47,7 @@ namespace Manta2Integration
             using (XmlWriter xmlWriter = XmlWriter.Create(strOutputFile, settings))
             {
                 xmlWriter.WriteStartElement("LayoutDefinition");
-                OutputSampleTypeDetails(xmlWriter, template);
+                OutputSampleTypeDetails(xmlWriter, template, template.IsMultiplePlate && !bRackMode);
                 OutputLayoutDetails(xmlWriter, template, bRackMode);
                 OutputLayoutSequence(xmlWriter, template, bRackMode);
                 xmlWriter.WriteEndElement();
@@ -168,10 +168,12 @@ namespace Manta2Integration
         }
 
         /// <summary>
-        /// Assigns local ids 1..n, in the order of the selected types, to type 1 and to every type
-        /// used on a read plate. It also records the global-to-local map for later lookups.
+        /// Assigns local ids 1..n, in the order of the selected types, to type 1, to every type
+        /// used on a read plate and, with bAllLayouts (for the layouts sequence, which writes every
+        /// layout), to every type used on any plate. It also records the global-to-local map for
+        /// later lookups.
         /// </summary>
-        public void OutputSampleTypeDetails(XmlWriter xmlWriter, Template template)
+        public void OutputSampleTypeDetails(XmlWriter xmlWriter, Template template, bool bAllLayouts = false)
         {
             xmlWriter.WriteStartElement("SampleTypes");
             dictionaryTypesGlobalLocal.Clear();
@@ -194,7 +196,8 @@ namespace Manta2Integration
                 }
                 else
                 {
-                    if (template.IsTypeUsedOnAnyReadPlate(iGlobalSampleType))
+                    if (template.IsTypeUsedOnAnyReadPlate(iGlobalSampleType) ||
+                        (bAllLayouts && IsTypeUsedOnAnyPlate(template, iGlobalSampleType)))
                         bOutput = true;
                 }
 
@@ -208,6 +211,22 @@ namespace Manta2Integration
             }
 
             xmlWriter.WriteEndElement();
+        }
+
+        private bool IsTypeUsedOnAnyPlate(Template template, int iGlobalSampleType)
+        {
+            IPlateLayouts plateLayouts = template.PlateLayouts;
+            int iPlate = 1;
+            foreach (PlateLayout plateLayout in plateLayouts)
+            {
+                for (int iPos = 1; iPos <= template.NumWells; ++iPos)
+                {
+                    if (Manta2Helpers.IsWellUsed(plateLayouts, iPlate, iPos) && plateLayout.get_DetailWellType(iPos) == iGlobalSampleType)
+                        return true;
+                }
+                ++iPlate;
+            }
+            return false;
         }
 
         /// <summary>
