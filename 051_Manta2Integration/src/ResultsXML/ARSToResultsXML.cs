@@ -299,9 +299,10 @@ namespace ResultsXML
             TRANSFORMSLib.TransformCollection configuredTransforms = MantaExtensions.GetConfiguredTransforms(arv);
             foreach (TRANSFORMSLib.ITransform iTransformx in configuredTransforms)
             {
-                // A COM failure while handling one transform drops that transform, and the counter
-                // still advances. An element already opened at that point stays open, so the
-                // following output nests inside it.
+                // A COM failure while handling one transform ends that transform's output where it
+                // failed, and the counter still advances. Elements this transform had opened are
+                // closed again, so the following output does not nest inside them.
+                int iOpenElements = 0;
                 try
                 {
                     // As we run it each time, we can use the Results property to obtain a HTML-ised version
@@ -319,31 +320,39 @@ namespace ResultsXML
 
                         // Output our transform...
                         xmlWriter.WriteStartElement("Transform");
+                        ++iOpenElements;
                         xmlWriter.WriteAttributeString("id", iTransform.ToString());
 
                         xmlWriter.WriteStartElement("Configuration");
+                        ++iOpenElements;
                         xmlWriter.WriteAttributeString("Name", iTransformx.Name);
                         xmlWriter.WriteAttributeString("Text", iTransformx.ConfigurationText);
                         xmlWriter.WriteEndElement();
+                        --iOpenElements;
 
                         // Output the results...
                         if (iTransformx is TRANSFORMSLib.ITransformSupportsExportAsXml)
                         {
                             xmlWriter.WriteStartElement("Results");
+                            ++iOpenElements;
                             string strExport = (iTransformx as TRANSFORMSLib.ITransformSupportsExportAsXml).ExportResultsAsXml();
                             // The exported text is written raw, so it must already be well-formed
                             // XML. The writer does not check or escape it.
                             xmlWriter.WriteRaw(strExport);
                             xmlWriter.WriteEndElement();
+                            --iOpenElements;
                         }
 
                         // HTML and Files sit together under Legacy. The first WriteEndElement
                         // below closes Legacy and the second closes Transform.
                         xmlWriter.WriteStartElement("Legacy");
+                        ++iOpenElements;
                         xmlWriter.WriteStartElement("HTML");
+                        ++iOpenElements;
                         // WriteValue escapes the HTML, so it is stored as text, not as markup.
                         xmlWriter.WriteValue(strResults);
                         xmlWriter.WriteEndElement();
+                        --iOpenElements;
 
                         // Output each of our image files...Only when there's images to output.
                         if (strImageFilenames.Count > 0)
@@ -351,15 +360,19 @@ namespace ResultsXML
                             OutputImageFiles(xmlWriter, mantaPaths, strImageFilenames);
                         }
                         xmlWriter.WriteEndElement();
+                        --iOpenElements;
 
 
                         xmlWriter.WriteEndElement();
+                        --iOpenElements;
                     }
                 }
                 catch (System.Runtime.InteropServices.COMException e)
                 {
                     // This will happen sometimes, if there is no plate mask and we try to the visible plate mask...
-                    // Just so. Don't do anything...
+                    // Close whatever this transform had left open.
+                    for (; iOpenElements > 0; --iOpenElements)
+                        xmlWriter.WriteEndElement();
                 }
 
                 ++iTransform;
