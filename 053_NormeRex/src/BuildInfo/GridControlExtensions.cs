@@ -335,8 +335,8 @@ namespace BuildInfo
                 {
                     var color = GetForeColor(v);
                     // A cell value that is neither a string nor a StatusLabel makes this cast
-                    // throw; a null value also lands here because "as string" yields null for it.
-                    r[column - 1] = Tuple.Create(v as string != null ? (string)v : ((StatusLabel)v).Text, !syncfusionStyle.IsEditable, color);
+                    // throw; a null value gives an empty text.
+                    r[column - 1] = Tuple.Create(v is null ? string.Empty : v as string != null ? (string)v : ((StatusLabel)v).Text, !syncfusionStyle.IsEditable, color);
                 }
                     break;
 
@@ -357,7 +357,8 @@ namespace BuildInfo
 
         private static Color GetForeColor(object v)
         {
-            // Plain-string labels, including null, are reported as white.
+            // Plain-string labels are reported as white; a null value, like a StatusLabel whose colour
+            // is not a SolidColorBrush, gives transparent black.
             if (v as string != null)
                 return Color.White;
 
