@@ -1079,6 +1079,7 @@ namespace NormeRex.Desktop.Controls
                 }
                 if (rowColumnIndex.ColumnIndex == 2)
                 {
+                    if (m_concentrationColumn.Count <= row) return;
                     GridControlExtensions.ApplyRightColumnStyle(gridStyleInfo, m_concentrationColumn[row]);
                 }
             }
