@@ -62,7 +62,7 @@ namespace NormeRex.Desktop.Controls
                 new PropertyMetadata(default(Dictionary<int, List<Tuple<string, bool, Color>>>)));
 
         public static readonly DependencyProperty SelectedOperationProperty =
-            DependencyProperty.Register("DefaultOption", typeof(SeriesOperationType),
+            DependencyProperty.Register(nameof(SelectedOperation), typeof(SeriesOperationType),
                 typeof(SeriesTableEditor), new PropertyMetadata(SeriesOperationType.Plus, OnSelectedOperationChanged));
 
         public static readonly DependencyProperty EnableRepeatProperty =
@@ -298,6 +298,13 @@ namespace NormeRex.Desktop.Controls
                 editor.seriesToggle.Visibility =
                     (bool) e.NewValue ? Visibility.Collapsed : Visibility.Visible;
                 editor.seriesToggle.IsChecked = false;
+            }
+
+            if ((bool) e.NewValue && editor.IsSeriesToggleOn)
+            {
+                editor.IsSeriesToggleOn = false;
+                editor.FillRightColumnDataOnGrid(false, true);
+                editor.ShowHideGridRows();
             }
         }
 
@@ -1732,16 +1739,20 @@ namespace NormeRex.Desktop.Controls
                     case 1:
                         // Rows without their own colour reuse the last listed colour. Text the
                         // brush converter rejects draws white.
-                        string colorStr = colors.ElementAtOrDefault(index) ?? colors.LastOrDefault() ?? "";
-                        Brush c = converter.IsValid(colorStr)
-                            ? converter.ConvertFrom(colorStr) as Brush
-                            : Brushes.White;
-                        StatusLabel cm = new StatusLabel
+                        if (index < modelCollection.Count)
                         {
-                            Color = c, HasIcon = LeftColumnContainsIcons,
-                            Text = modelCollection[index].LeftColumnData
-                        };
-                        GridControlExtensions.ApplyLeftColumnStyle(style, true, cm);
+                            string colorStr = colors.ElementAtOrDefault(index) ?? colors.LastOrDefault() ?? "";
+                            Brush c = converter.IsValid(colorStr)
+                                ? converter.ConvertFrom(colorStr) as Brush
+                                : Brushes.White;
+                            StatusLabel cm = new StatusLabel
+                            {
+                                Color = c, HasIcon = LeftColumnContainsIcons,
+                                Text = modelCollection[index].LeftColumnData
+                            };
+                            GridControlExtensions.ApplyLeftColumnStyle(style, true, cm);
+                        }
+
                         break;
                     case 2:
                         if (index < modelCollection.Count)
@@ -2272,7 +2283,7 @@ namespace NormeRex.Desktop.Controls
             // always passes HasUniqueSampleDuplicates, so the loop returns the data unchanged with
             // replicates 1 when no larger divisor fits.
             foreach (int num in CalculateDoseReplicateAvailableOptions(totalCells, false).Reverse().ToList()) {
-                if (HasUniqueSampleDuplicates(data, num)) {
+                if (data.Length > 0 && HasUniqueSampleDuplicates(data, num)) {
                     replicates = num;
                     // Takes the first item of each run of num equal items, so the length shrinks
                     // by the factor num.
