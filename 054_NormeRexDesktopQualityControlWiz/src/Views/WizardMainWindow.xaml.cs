@@ -52,7 +52,7 @@ namespace NormeRex.Desktop.QualityControl.Wizard.Views {
         }
         
         public IntPtr Handle {
-            get { return _handle; }
+            get { return _handle != IntPtr.Zero ? _handle : new WindowInteropHelper(this).Handle; }
         }
     }
 }

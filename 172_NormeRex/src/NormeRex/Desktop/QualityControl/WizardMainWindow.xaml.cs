@@ -29,7 +29,7 @@ namespace NormeRex.Desktop.QualityControl
             _Handle = new WindowInteropHelper(this).Handle;
         }
 
-	    public IntPtr Handle => _Handle;
+	    public IntPtr Handle => _Handle != IntPtr.Zero ? _Handle : new WindowInteropHelper(this).Handle;
 
 	    private WizardViewModel ViewModel => DataContext as WizardViewModel;
 
