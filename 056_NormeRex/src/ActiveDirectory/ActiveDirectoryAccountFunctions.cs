@@ -42,17 +42,19 @@ namespace ActiveDirectory
         {
             var info = new UserIdentity(name, ".");
 
-            var ctx = CreateContext(info.Domain, credentials);
-            var principal = FindIdentityWithSearcher(info.UserName, ctx);
+            using (var ctx = CreateContext(info.Domain, credentials))
+            {
+                var principal = FindIdentityWithSearcher(info.UserName, ctx);
 
-            try
-            {
-                // Any principal that is not a UserPrincipal becomes null before it is wrapped.
-                return WrapPrincipal(principal as UserPrincipal);
-            }
-            finally
-            {
-                principal?.Dispose();
+                try
+                {
+                    // Any principal that is not a UserPrincipal becomes null before it is wrapped.
+                    return WrapPrincipal(principal as UserPrincipal);
+                }
+                finally
+                {
+                    principal?.Dispose();
+                }
             }
         }
 
