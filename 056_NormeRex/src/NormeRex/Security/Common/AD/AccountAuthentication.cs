@@ -14,14 +14,16 @@ namespace NormeRex.Security.Common.AD
         {
             IntPtr token = IntPtr.Zero;
 
-            // The return value is ignored; the outcome is read from the last Win32 error below.
+            // A returned token means success; otherwise the outcome is read from the last Win32 error.
             NativeMethods.LogonUser(userName, domain, password, 2, 0, ref token);
+
+            var lastError = token != IntPtr.Zero
+                ? NativeMethods.LogonErrorCode.ERROR_SUCCESS
+                : (NativeMethods.LogonErrorCode)Marshal.GetLastWin32Error();
 
             // The token is only a probe of the credentials and is released at once so no handle
             // leaks.
             if (token != IntPtr.Zero) NativeMethods.CloseHandle(token);
-
-            var lastError = (NativeMethods.LogonErrorCode)Marshal.GetLastWin32Error();
 
             return CreateResultBy(lastError);
         }
