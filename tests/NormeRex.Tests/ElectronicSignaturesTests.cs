@@ -74,6 +74,14 @@ namespace NormeRex.Tests
 
             Assert.Equal(SignaturesState.Invalid, signatures.ValidateSignatures(path));
             Assert.Empty(signatures.GetAllValidSignatures(path));
+
+            // A checksum damaged in the file (no longer base64) refuses them too.
+            WriteSignatures(path, Sign("anna", "approve"));
+            file = ModelSerializer.DeserializeFile<Signs>(path, true);
+            file.CheckSum = "*" + file.CheckSum.Substring(1);
+            ModelSerializer.SerializeToFile(file, path);
+
+            Assert.Equal(SignaturesState.Invalid, signatures.ValidateSignatures(path));
         }
 
         [Fact]

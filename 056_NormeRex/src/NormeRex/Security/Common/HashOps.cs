@@ -40,7 +40,15 @@ namespace NormeRex.Security.Common
                 return false;
 
             byte[] unicode = Encoding.Unicode.GetBytes(content);
-            byte[] existingHashCode = Convert.FromBase64String(hashCodeString);
+            byte[] existingHashCode;
+            try
+            {
+                existingHashCode = Convert.FromBase64String(hashCodeString);
+            }
+            catch (FormatException)
+            {
+                return false;
+            }
 
             var managed = new SHA256Managed();
 
@@ -75,7 +83,16 @@ namespace NormeRex.Security.Common
             var newHashCode = stringWithHash.Substring(stringWithHash.Length - 44);
             var unHashedString = stringWithHash.Substring(0, stringWithHash.Length - 44);
 
-            byte[] existingHashCode = Convert.FromBase64String(newHashCode);
+            byte[] existingHashCode;
+            try
+            {
+                existingHashCode = Convert.FromBase64String(newHashCode);
+            }
+            catch (FormatException)
+            {
+                originalStr = null;
+                return true;
+            }
             byte[] unicode = Encoding.Unicode.GetBytes(unHashedString);
 
             var managed = new SHA256Managed();
