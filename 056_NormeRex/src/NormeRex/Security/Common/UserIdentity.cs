@@ -38,9 +38,9 @@ namespace NormeRex.Security.Common
         {
             this.defaultDomain = WinContext.GetUnifiedDomainName(defaultDomain);
 
-            Identity.ParseIdentityName(identityName, out var parsedDomain, out var parsedUserName);
-            userName = parsedDomain;
-            domain = parsedUserName;
+            Identity.ParseIdentityName(identityName, out var parsedUserName, out var parsedDomain);
+            userName = parsedUserName;
+            domain = parsedDomain;
 
             // Str.E decides whether the parsed domain counts as absent.
             if (Str.E(Domain)) 
@@ -104,7 +104,7 @@ namespace NormeRex.Security.Common
             {
                 // 397 is an odd multiplier that mixes the domain hash with the user name hash.
                 // unchecked lets the product wrap on overflow instead of throwing.
-                return ((Domain != null ? Domain.GetHashCode() : 0) * 397) ^ (UserName != null ? UserName.GetHashCode() : 0);
+                return ((Domain != null ? StringComparer.OrdinalIgnoreCase.GetHashCode(Domain) : 0) * 397) ^ (UserName != null ? StringComparer.OrdinalIgnoreCase.GetHashCode(UserName) : 0);
             }
         }
 
