@@ -250,16 +250,18 @@ namespace App.Archiving
         private MessageBoxResult AskSaveBeforeRefresh() =>  MessageBoxManager.Show(RefreshUnsavedChangesMessage, "Save Changes?", MessageBoxButton.YesNoCancel, MessageBoxImage.Exclamation, null, ActionArraySlot.Actions);
 
         /// <summary>
-        /// Returns true when the refresh may proceed. Yes still returns true after a failed commit,
-        /// because CommitChangesWithFeedback reports the error but gives no result, so the reload
-        /// then runs over the unsaved state.
+        /// Returns true when the refresh may proceed. Yes returns false after a failed commit, so
+        /// the reload does not run over the unsaved state.
         /// </summary>
         private bool HandleRefreshAnswer(MessageBoxResult result)
         {
             switch (result)
             {
                 case MessageBoxResult.Yes:
-                    CommitChangesWithFeedback();
+                    if (!ConfirmSaveChanges())
+                    {
+                        return false;
+                    }
                     break;
                 case MessageBoxResult.No:
                     UserManagement.ResetChanges();
