@@ -63,13 +63,16 @@ namespace App.Archiving
       _isPasswordSettingsAvailable = isPasswordSettingsAvailable;
       _explicitAuthentication = explicitAuthentication;
 
-      FailedLoginAttemptsCount = options.FailedLoginAttemptsCount;
+      var failedLoginAttemptsCount = options.FailedLoginAttemptsCount;
+      FailedLoginAttemptsCount = failedLoginAttemptsCount > 0 ?
+        failedLoginAttemptsCount : FailedLoginAttemptsCountMin;
       // A count of 0 means lockout is off, and ToSecurityOptions writes 0 back when it is
-      // disabled. The count must be assigned before this line.
-      IsLockOutEnabled = FailedLoginAttemptsCount > 0;
-      PasswordAging = options.PasswordAging;
+      // disabled. The stored count is tested here.
+      IsLockOutEnabled = failedLoginAttemptsCount > 0;
+      var passwordAging = options.PasswordAging;
+      PasswordAging = passwordAging > 0 ? passwordAging : PasswordAgingMin;
       // A value of 0 means aging is off, matching what ToSecurityOptions saves.
-      IsAgingEnabled = PasswordAging > 0;
+      IsAgingEnabled = passwordAging > 0;
       PasswordHistoryCount = options.PasswordHistoryCount;
       PasswordMinLength = options.PasswordMinLength;
       var sessionDuration = options.SessionDuration;
