@@ -101,6 +101,10 @@ namespace App.Archiving
                     // account found; a real id leads on to the normal validation message.
                     UserNameNotificationVisibility(!IsUserIdTemporary);
                 }
+                catch (Exception ex)
+                {
+                    ShowErrorMessage(ex.Message);
+                }
                 finally
                 {
                     IsLoading = false;
