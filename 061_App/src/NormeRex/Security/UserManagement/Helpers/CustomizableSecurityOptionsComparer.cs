@@ -40,7 +40,25 @@ namespace NormeRex.Security.UserManagement.Helpers
 
 		public int GetHashCode(ISecurityOptions obj)
 		{
-			return obj.GetHashCode();
+			unchecked
+			{
+				int hash = 17;
+				hash = hash * 31 + Hash(obj.EncryptPassword);
+				hash = hash * 31 + Hash(obj.EncryptionKey);
+				hash = hash * 31 + Hash(obj.FailedLoginAttemptsCount);
+				hash = hash * 31 + Hash(obj.PasswordAging);
+				hash = hash * 31 + Hash(obj.PasswordHistoryCount);
+				hash = hash * 31 + Hash(obj.SessionDuration);
+				hash = hash * 31 + Hash(obj.RefreshUsersOnAppLaunch);
+				hash = hash * 31 + Hash(obj.RefreshUsersOnSMLaunch);
+				hash = hash * 31 + Hash(obj.PasswordMinLength);
+				return hash;
+			}
+		}
+
+		private static int Hash<T>(T value)
+		{
+			return EqualityComparer<T>.Default.GetHashCode(value);
 		}
 	}
 }
