@@ -26,7 +26,8 @@ namespace NormeRex.Tests
     /// <summary>
     /// 065's New Protocol Wizard (the dialog 048's container registers) beneath its screens: the measurement file the
     /// wizard's ImportService imports into its context (ProtocolWizardStep), the import configuration the context packs
-    /// into the new protocol (its ".import.xml" and script), and the measurement types its data type step offers.
+    /// into the new protocol (its ".import.xml" and script), the measurement types its data type step offers, and when
+    /// its data review step lets the user go on.
     /// The context is made without its constructor: its security client names WPF types, which Mono cannot load.
     /// </summary>
     public class NewProtocolWizardTests : IDisposable
@@ -189,6 +190,28 @@ namespace NormeRex.Tests
             Assert.Equal(new[] { 0.0, 0.0 }, endpoint.Skip(4));
             var kinetics = container[1].AsEnumerable().Select(p => p.NumPoints).ToArray();
             Assert.Equal(new[] { 10, 10, 10, 10, 0, 0 }, kinetics); // ten readings a used well, none in an unused one
+        }
+
+        [Fact]
+        public void DataThatIsNoNumberInAFieldMatrixKeepsTheReviewStepFromGoingOn()
+        {
+            // The review step made without the wizard's context (its constructor stops there): Next reads only the
+            // errors its editor reports, as the editor's binding sets them.
+            var container = new NormeRex.Desktop.Analysis.Core.NormeRexAnalysisContainer();
+            container.RegisterInstance(AnswerFakes.Fake<NormeRex.Desktop.Dialogs.IWizardStepFactory>());
+            var step = (NormeRex.Desktop.Dialogs.WizardStepViewModelBase)Activator.CreateInstance(Library.GetType("ImportWizard.DataReviewStep", true), container);
+            Assert.True(step.NextCommand.CanExecute(null));
+
+            try
+            {
+                Set(step, "HasFieldErrors", true);
+            }
+            catch (TargetInvocationException e) when (e.InnerException is FileNotFoundException missing && missing.Message.Contains("PresentationCore"))
+            {
+                // The setter ends by refreshing the Next button (WPF's CommandManager), which Mono does not have.
+            }
+
+            Assert.False(step.NextCommand.CanExecute(null));
         }
 
         private string Write(string name, string text)

@@ -196,8 +196,8 @@ namespace ImportWizard
         {
             get
             {
-                // Only pad view errors are counted here.
-                return HasPadViewErrors;
+                // Pad view and field view errors are both counted here.
+                return HasPadViewErrors || HasFieldErrors;
             }
         }
 
