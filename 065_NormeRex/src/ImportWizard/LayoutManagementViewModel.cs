@@ -174,11 +174,10 @@ namespace ImportWizard
 				PopupNotificationService.Show("Layout was not found.", "NormeRex", NotificationType.Error);
 				return;
             }
-			// SelectedLayout is non-null here, so its file name is looked up directly. The entry
-			// is removed because SaveLayoutFile adds a new key for the rebuilt layout under the
-			// same file name, so the old object no longer maps to a file.
+			// SelectedLayout is non-null here, so its file name is looked up directly. After a
+			// successful write SaveLayoutFile removes the entry and adds a new key for the rebuilt
+			// layout under the same file name, so the old object no longer maps to a file.
 			var fileName = _fileNames[SelectedLayout];
-			_fileNames.Remove(SelectedLayout);
 
 			layout.SampleTypes = Context.Builder.SampleTypes;
 			SaveLayoutFile(layout, fileName);
@@ -383,6 +382,8 @@ namespace ImportWizard
 			}
 
 			layoutDetails = LayoutDetailsFactory.ToLayoutDetailsBase(userLayout);
+			if (SelectedLayout != null)
+				_fileNames.Remove(SelectedLayout);
 			_fileNames.Add(layoutDetails, fileName);
 
 			// With no selection the saved layout is appended as new. Otherwise it replaces the
