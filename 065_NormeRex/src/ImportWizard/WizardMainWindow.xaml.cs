@@ -31,9 +31,6 @@ namespace ImportWizard
             this.InitializeComponent();
             this.Loaded += this.OnLoaded;
             this.Closing += this.OnClosing;
-            // OnLoaded is subscribed twice, so it runs twice per load: the dialog is brought to
-            // front and OnOpened is called two times.
-            this.Loaded += this.OnLoaded;
             // Binding the data context after InitializeComponent still updates all bindings in the
             // XAML.
             this.DataContext = this.ViewModel;
