@@ -160,7 +160,7 @@ namespace NormeRex.Desktop.ProtocolWizard.ViewModels
             if (_layouts.Count != 0) 
                 return;
 
-            var defaultLayout = UserLayoutHelpers.GetUserLayout(LayoutConfiguration, Data.Xml.LayoutType.Rectangular).CreateCopy();
+            var defaultLayout = UserLayoutHelpers.GetUserLayout(LayoutConfiguration, IsRack ? Data.Xml.LayoutType.Rack : Data.Xml.LayoutType.Rectangular).CreateCopy();
 
             CreateNewLayout(defaultLayout);
             // The generated default is listed but left unselected, so Next stays disabled until
@@ -377,6 +377,8 @@ namespace NormeRex.Desktop.ProtocolWizard.ViewModels
             {
                 Logger.Write.Error("Unable to write a layout data to the given location.", ex);
                 PopupNotification.Show(ex.Message, "NormeRex", NotificationType.Error);
+                if (SelectedLayout != null && !_layoutPath.ContainsKey(SelectedLayout))
+                    _layoutPath[SelectedLayout] = savePath;
                 return;
             }
 
