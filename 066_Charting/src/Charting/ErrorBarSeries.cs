@@ -75,9 +75,10 @@ namespace Charting
 
                 }
                 // Duplicates the first error so the two cursor points both have an entry; Errors
-                // grows by one on each draw.
+                // is only extended until it matches the point count.
                 double firstError = ((ErrorDataSeries)DataSeries).Errors[0];
-                ((ErrorDataSeries)DataSeries).Errors.Add(firstError);
+                if (((ErrorDataSeries)DataSeries).Errors.Count < DataSeries.Count)
+                    ((ErrorDataSeries)DataSeries).Errors.Add(firstError);
 
             }
             List<double> errors = errorSeries.Errors.ToList();
@@ -85,17 +86,17 @@ namespace Charting
             // Errors smaller than Double.Epsilon in magnitude count as zero and get no bar.
             System.Collections.Generic.IEnumerable<double> nonZeroErrors = errors.Where(error => Math.Abs(error) > Double.Epsilon);
 
-            IRange dataRange = XAxis.DataRange;
-            // Cap half-width is 1% of the X data span, so a range of 0 to 200 gives caps 2 units
-            // either side. Without a defined range the smallest non-zero error is used, and Min
-            // throws if every error is zero.
+            IRange dataRange = (Type == ToggleState.Active) ? XAxis.DataRange : YAxis.DataRange;
+            // Cap half-width is 1% of the data span of the axis the caps run along, so a range of
+            // 0 to 200 gives caps 2 units either side. Without a defined range the smallest
+            // non-zero error is used, or 0 if every error is zero.
             if (dataRange.IsDefined)
             {
                 capWidth = (double)dataRange.Diff / 100;
             }
             else
             {
-                capWidth = nonZeroErrors.Min(error => error);
+                capWidth = nonZeroErrors.DefaultIfEmpty(0).Min();
             }
 
             ICoordinateCalculator<double> xCalculator = XAxis.GetCurrentCoordinateCalculator();
