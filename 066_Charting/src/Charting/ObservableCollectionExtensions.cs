@@ -18,7 +18,12 @@ namespace Charting
 
             for (int i = 0; i < sorted.Count; i++)
             {
-                collection.Move(collection.IndexOf(sorted[i]), i);
+                int oldIndex = i;
+                while (!EqualityComparer<T>.Default.Equals(collection[oldIndex], sorted[i]))
+                {
+                    oldIndex++;
+                }
+                collection.Move(oldIndex, i);
             }
         }
     }
