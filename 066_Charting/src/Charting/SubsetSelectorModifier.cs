@@ -480,7 +480,7 @@ namespace Charting
                     var xDataSeries = TagValueSequenceCaster.AsItemSequence(series.DataSeries);
                     if (xDataSeries != null)
                     {
-                        if (!xDataSeries.XValues.Any<double>(x => x + offset < 0) ||
+                        if (xDataSeries.XValues.Any<double>(x => x + offset < 0) ||
                             xDataSeries.XValues[0] <
                                     DoubleUnbox.Unbox(xAxis.VisibleRange.Min) ||
                             xDataSeries.XValues[0] >
@@ -499,7 +499,7 @@ namespace Charting
                     ErrorDataSeries yDataSeries = TagValueSequenceCaster.AsItemSequence(series.DataSeries);
                     if (yDataSeries != null)
                     {
-                        if (!yDataSeries.YValues.Any<double>(y => y + offset < 0) ||
+                        if (yDataSeries.YValues.Any<double>(y => y + offset < 0) ||
                             yDataSeries.YValues[0] <
                                     DoubleUnbox.Unbox(yAxis.VisibleRange.Min) ||
                             yDataSeries.YValues[0] >
