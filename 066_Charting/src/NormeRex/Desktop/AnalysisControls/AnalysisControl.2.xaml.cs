@@ -54,7 +54,7 @@ namespace NormeRex.Desktop.AnalysisControls
                     : annotation.Y1.ToDouble();
                 annotation.Text = Regex.Replace(annotation.Text,
                     $@"\{toFindChar}(.*?)\{toReplaceChar}",
-                    $"{toFindChar}{(axisValue * coeff).ToString("0.###", CultureInfo.CurrentCulture)}{toReplaceChar}");
+                    $"{toFindChar}{(axisValue * coeff).ToString("0.###", CultureInfo.InvariantCulture)}{toReplaceChar}");
             }
         }
 
