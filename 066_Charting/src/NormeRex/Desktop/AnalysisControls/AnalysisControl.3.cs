@@ -255,7 +255,7 @@ namespace NormeRex.Desktop.AnalysisControls {
             {
                 var seriesHide = series.Hidden;
                 var seriesColours = GenerateColourFromPointSeriesName(series);
-                var appearanceWrapper = CreateSeriesAppearance(series);
+                var appearanceWrapper = GetPointAppearance(series);
                 // Raw points are drawn through the line-series path. The third-to-last argument,
                 // passed as false, differs from the true used by the line and band paths.
                 AddRenderLineSeries(seriesPointsInformation, appearanceWrapper, seriesColours, series, false
