@@ -133,11 +133,11 @@ namespace NormeRex.Desktop.AnalysisControls
                       .Where(scatter => scatter.DataSeries.SeriesName == dataSeriesName);
 
 
-            // Aggregate throws on an empty sequence. If no series carries this name, the call
-            // fails before the emptiness check below.
+            // Aggregate starts from an empty seed. If no series carries this name, the selection
+            // is empty and the emptiness check below returns.
             List<DataPoint> selection = series
                                               .Select(scatter => scatter.PointsInfo.AsEnumerable())
-                                              .Aggregate((left, right) => left.Union(right))
+                                              .Aggregate(Enumerable.Empty<DataPoint>(), (left, right) => left.Union(right))
                                               .OrderBy(point => point.X)
                                               .ToList();
 
@@ -152,9 +152,8 @@ namespace NormeRex.Desktop.AnalysisControls
                 return;
             }
 
-            // Looks up the owning series by comparing the X value as a string against the X
-            // values. The point is found only if the representations match exactly.
-            FlaggedLineRenderableSeries scatterSeries = series.FirstOrDefault(scatter => scatter.DataSeries.XValues.Contains(pointInfo.X.ToString()));
+            // Looks up the owning series as the one whose PointsInfo holds the point.
+            FlaggedLineRenderableSeries scatterSeries = series.FirstOrDefault(scatter => scatter.PointsInfo.Contains(pointInfo));
             ApplyFlagToSeries(flag, scatterSeries, pointInfo.AsArray());
         }
 
