@@ -171,6 +171,7 @@ namespace NormeRex.Desktop.AnalysisControls
         public AnalysisControl()
         {
             InitializeComponent();
+            SetCurrentValue(FlaggablePointsProperty, new Dictionary<Point, Tuple<Point, bool>>());
 
             // The slow engine (1000) and the fast engine (100) both feed refreshes. They differ
             // only in delay and in the dispatcher priority used when they fire.
@@ -393,7 +394,7 @@ namespace NormeRex.Desktop.AnalysisControls
 
         public event PointFlagChangedRoutedEventHandler PointFlagChanged
         {
-            add => AddHandler(PointFlagChangedEvent, new PointFlagChangedRoutedEventHandler((o, ea) => value(o, ea)));
+            add => AddHandler(PointFlagChangedEvent, value);
             remove => RemoveHandler(PointFlagChangedEvent, value);
         }
 
