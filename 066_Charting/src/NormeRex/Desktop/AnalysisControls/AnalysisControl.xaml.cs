@@ -397,7 +397,7 @@ namespace NormeRex.Desktop.AnalysisControls
             // Only visible series count toward the bounds. XyDataSeries<Double, Double> items sort
             // first, because OrderBy puts false ahead of true, so their points widen the bounds
             // before any later series is filtered against them.
-            foreach (var series in this.ChartSurface.RenderableSeries.Where((seriesTemp) => seriesTemp.IsVisible).OrderBy((seriesTemp) => !(seriesTemp is XyDataSeries<Double, Double>)))
+            foreach (var series in this.ChartSurface.RenderableSeries.Where((seriesTemp) => seriesTemp.IsVisible).OrderBy((seriesTemp) => !(seriesTemp.DataSeries is XyDataSeries<Double, Double>)))
             {
                 ErrorBarSeries cursorSeries = series as ErrorBarSeries;
 
