@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using NormeRex.Data;
 using NormeRex.Analysis.Core.Helpers;
 using NormeRex.Analysis.Core.ReportContents;
@@ -333,7 +334,7 @@ namespace Charting
 		{
 			// X values are strings, so anything that fails to parse or parses as NaN is left out
 			// of the Y range rather than throwing. Both limits are inclusive.
-			if (double.TryParse (point.X, out double x) &&
+			if (double.TryParse (point.X, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double x) &&
 				!double.IsNaN (x) &&
 				x <= XMax &&
 				x >= XMin)
