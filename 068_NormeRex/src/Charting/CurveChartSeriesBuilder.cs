@@ -63,11 +63,11 @@ namespace Charting
     {
       var name = getSmoothCurveDataSeriesName( equationString );
       // Parameter series are used only when showParameters holds; otherwise the curve is sampled.
-      // createDataSeriesEquation returns null when the fit has no parameters, and the appearance
-      // is then set on that null.
+      // createDataSeriesEquation returns null when the fit has no parameters, and no appearance
+      // is then set.
       var dataSeries = showParameters() ? createDataSeriesEquation( transformCurveFit.FittedResult, name ) :
         createSingleCurveChartTypeLine( transformCurveFit, name, TextValueHolder.TextValue );
-      if( !string.IsNullOrEmpty( appearanceString ) )
+      if( dataSeries != null && !string.IsNullOrEmpty( appearanceString ) )
         dataSeries.Appearance = createChartTypeDataSeriesAppearanceLine( appearanceString );
       return dataSeries;
     }
