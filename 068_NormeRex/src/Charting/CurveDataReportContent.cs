@@ -231,7 +231,7 @@ namespace Charting
 		private string GetInputMatrixName()
 		{
 			if (!HasMultipleInputs)
-				return InputMatrixNames[0];
+				return InputMatrixNames.Length > 0 ? InputMatrixNames[0] : string.Empty;
 
 			// The marker ties this label to the note from GetInputNotes, which starts with the
 			// same marker.
