@@ -89,14 +89,14 @@ namespace Charting
             var points = new List<Point>();
             var dataPoints = this.FilterByRange(curveFit.AveragedData, min, max).ToArray();
             // The end points at min and max come from the fit itself. Each is dropped if the fit
-            // has no value there. First() and Last() throw when no averaged point lies in the
-            // range.
-            if (min < dataPoints.First().X)
+            // has no value there. When no averaged point lies in the range, only the end points
+            // are used.
+            if (dataPoints.Length == 0 || min < dataPoints.First().X)
             {
                 points.AddRange(GetPointAt(curveFit, min));
             }
             points.AddRange(dataPoints.Select(point => new Point(point.X, point.Y)));
-            if (max > dataPoints.Last().X)
+            if (dataPoints.Length == 0 || max > dataPoints.Last().X)
             {
                 points.AddRange(GetPointAt(curveFit, max));
             }
@@ -244,7 +244,8 @@ namespace Charting
                 y
             };
             var middle = bounds.Average();
-            return this.FindValidY(curveFit, x, middle, filterPoints);
+            var inner = this.FindValidY(curveFit, x, middle, filterPoints);
+            return inner.Success ? inner : result;
         }
         private static IEnumerable<Point> RemoveDuplicateX(IEnumerable<Point> points)
         {
