@@ -251,7 +251,7 @@ internal class DoseResponseChartProvider : CurveFitChartBase<DoseResponseCurvesS
 		// The same filtered points drive the variation check, calibrator series and error bars, so
 		// these stay consistent.
 		CurveFitDataPoint[] points = GetPlottedPoints(curveFit);
-		if (!HasVariation(points))
+		if (points.Length == 0 || !HasVariation(points))
 			yield break;
 		yield return CreateFitReportSeries(curveFit, sampleName, colour);
 		// Any PlotCalibrators value not listed throws, after the fit series has already been
@@ -280,8 +280,8 @@ internal class DoseResponseChartProvider : CurveFitChartBase<DoseResponseCurvesS
 	}
 
 	private CurveFitDataPoint[] GetPlottedPoints(ITransformCurveFit curveFit) {
-		return (IsXAxisLogarithmic ? curveFit.InputData : from point in curveFit.InputData
-			where point.X > 0.0
+		return (from point in curveFit.InputData
+			where IsPlottableX(point.X)
 			select point).ToArray();
 	}
 
