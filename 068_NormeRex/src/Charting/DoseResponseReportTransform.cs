@@ -83,10 +83,9 @@ namespace Charting
             var tableContent = new Dictionary<SampleInfo, SampleTableRow>();
             foreach (var transformData in Context.TransformSessionData.Where(f => f.ZContainerIndex == ZContainerIndex).OfType<DrcTransformData>())
             {
-                // An empty result set ends the whole loop and returns the rows built so far, so
-                // later containers' samples are skipped, not just this one.
+                // An empty result set skips only this item; later items still get their rows.
                 if (transformData.CurveEvaluationResults.Any() == false)
-                    return tableContent;
+                    continue;
                 // Only the first sample of the group keys the row; the others in SampleData get no
                 // row of their own.
                 var sampleInfo = transformData.SampleData[0];
