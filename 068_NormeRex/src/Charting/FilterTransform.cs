@@ -145,7 +145,7 @@ namespace Charting
             var result = new List<RuleTextFilter>();
 
             if (Report.IsFilterRowsSpecified)
-                result.Add(value => value.Equals(Report.FilterRows));
+                result.Add(value => string.Equals(value, Report.FilterRows));
 
             if (Report.IsFilterRowsRegularExpressionSpecified)
                 result.Add(value => value != null && Regex.IsMatch(value, Report.FilterRowsRegularExpression));
