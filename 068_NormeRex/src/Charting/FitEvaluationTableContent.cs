@@ -111,7 +111,7 @@ namespace Charting
         {
 
             //required input
-            if (!LoadTransformData().FirstOrDefault().TransformCurveFit.FittedResult.IsSuccess)
+            if (!LoadTransformData()?.FirstOrDefault()?.TransformCurveFit?.FittedResult.IsSuccess ?? true)
                 yield break;
 
             //fill content
@@ -261,7 +261,7 @@ namespace Charting
 
                 // With SamplesAverage, a replicate group is added only when at least one unflagged
                 // position has points and the first of those has an unflagged value. Once that
-                // holds, all of s.Data is passed on, flagged replicates included. In the other
+                // holds, only the unflagged replicates of s.Data are passed on. In the other
                 // mode, each replicate is kept only if the replicate, its position and the
                 // position's first value are all unflagged.
                 if (Context.TransformSettings.CalculateFrom == CurveFitCalculateFrom.Average)
@@ -277,9 +277,9 @@ namespace Charting
                         // output matrix value is Y. Otherwise the two are swapped, so the points
                         // sit against the curve in the same orientation as the fit.
                         var avgPoints = Context.TransformSettings.PredictInput == GeneralCurveFitSettingsPredictInput.Concentration
-                            ? s.Data.Select(x => new ReplicateValue(x.ZPositionIndex, x.ZContainerIndex, x.Value,
+                            ? data.Select(x => new ReplicateValue(x.ZPositionIndex, x.ZContainerIndex, x.Value,
                                 PointHelpers.GetValue<double>(Context.Containers[x.ZContainerIndex][Context.TransformMatrixData.OutputMatrix.ZIndex][x.ZPositionIndex][0])))
-                            : s.Data.Select(x => new ReplicateValue(x.ZPositionIndex, x.ZContainerIndex,
+                            : data.Select(x => new ReplicateValue(x.ZPositionIndex, x.ZContainerIndex,
                                 PointHelpers.GetValue<double>(Context.Containers[x.ZContainerIndex][Context.TransformMatrixData.OutputMatrix.ZIndex][x.ZPositionIndex][0]), x.Value));
                         group.ChartSampleGroups.Add(new ReplicateSeriesGenerator(Context.ProcessorData, Context.TransformMatrixData, avgPoints, name));
                     }
