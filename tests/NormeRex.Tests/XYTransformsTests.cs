@@ -50,6 +50,24 @@ namespace NormeRex.Tests
             Assert.Equal(new double[] { 15, 18, 6, 6, 6, 6 }, matrices["Area"].Select(v => Math.Round(v, 9)));
         }
 
+        // A %CV outlier removal that may take two readings a well: A1's 30 lies far from 10 and 10.5, is taken out, and the
+        // two readings left (%CV under 15) stay, so the well's average is theirs; B1's 10 and 20 (%CV over 15) are both
+        // taken out after 40, and its average has no readings.
+        [Fact]
+        public void HorizontalOutlierRemovalKeepsTheTwoReadingsLeftOnceTheirCVIsUnderTheThreshold()
+        {
+            var removal = Step(ClassName.XYOutlierRemovalForHorizontal, new MatrixTransformAnalysisTransformsTransformSettingsXYOutlierRemovalForHorizontal { PCVThreshold = "15", OutliersToRemove = 2, OutliersToRemoveSpecified = true }, "Kept");
+            var average = Step(ClassName.XYReductionAverage, new TransformSettingsXYReductionAverage(), "Average");
+            average.Matrices.Input[0].Id = "Kept";
+            var assay = Assay(MatrixType.Kinetics, RawMatrixType.Kinetics, "3", removal, average);
+
+            var matrices = Run(assay, SamplesLayout, "A1 1;10 2;10.5 3;30\nA2 1;2 2;2 3;2\nA3 1;2 2;2 3;2\nB1 1;10 2;20 3;40\nB2 1;2 2;2 3;2\nB3 1;2 2;2 3;2\n");
+
+            Assert.Empty(errors);
+            Assert.Equal(10.25, Math.Round(matrices["Average"][0], 9));
+            Assert.True(double.IsNaN(matrices["Average"][3]));
+        }
+
         // The average and %CV of each sample group (A1 A2, A3 B1, B2 B3), given to each position of the group.
         [Fact]
         public void GroupStatisticsGiveEachSampleGroupsAverageAndCV()

@@ -193,9 +193,10 @@ namespace Charting
                     ? "New"
                     : "Final";
 
-                // With two values left and removals still allowed the loop exits, so this flag
-                // marks the final pass where both remaining points are dropped as well.
-                var removalOverride = yValueList.Count == 2 && localOutliersToRemove > 0;
+                // With two values left the loop exits; while removals are still allowed and the
+                // %CV is still above the threshold, this flag marks the final pass where both
+                // remaining points are dropped as well.
+                var removalOverride = yValueList.Count == 2 && localOutliersToRemove > 0 && pcv > PcvThreshold;
                 if (removalOverride)
                 {
                     // The label is forced to "New" here because the two remaining points are about
