@@ -49,15 +49,16 @@ namespace Charting
 				{
 					data = segment,
 					regression = this.GetRegression(segment)
-				}).Select(_ => new SlopeWindow
+				}).Where(_ => _.regression != null)
+				.Select(_ => new SlopeWindow
 				{
 					Data = _.data,
 					Slope = _.regression.Item1,
 					Intercept = _.regression.Item2
 				})
 				.ToList();
-			// Reached when the curve has fewer unflagged points than one window needs. The
-			// position then gets no result and no chart series.
+			// Reached when the curve has fewer unflagged points than one window needs, or when no
+			// window could be fitted. The position then gets no result and no chart series.
 			if(!segmentSource.Any())
 			{
 				this.CurrentLog.Write("No slopes found", CalculationLogLevel.Detailed);
