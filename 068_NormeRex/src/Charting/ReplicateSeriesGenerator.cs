@@ -22,7 +22,7 @@ namespace Charting{
                 // Average() also throws on an empty sequence, so it shares the same precondition
                 // as the output value.
                 var averageInput = containerGroup.Where(replicate => !replicate.IsFlagged).Select(replicate => replicate.InputValue).Average();
-                var nominalPositions = String.Join(",", this.GroupReplicates.Select(replicate => replicate.ZPositionIndex));
+                var nominalPositions = String.Join(",", containerGroup.Select(replicate => replicate.ZPositionIndex));
                 var equation = String.Concat(new []{
                     this.SampleName,
                     " [",
