@@ -95,9 +95,12 @@ namespace Charting
 				{
 				case MatrixTransformAnalysisTransformsTransformSettingsXYJoinCorrectSecondMatrixX.GapIsAverageInterval:
 				{
-					// The first series needs at least two points here, otherwise Average throws on
-					// an empty sequence; First and Last likewise throw when either series is
-					// empty.
+					// The offset is only computed when the first series has at least two points
+					// and the second series is not empty; otherwise no offset is applied.
+					if (count < 2 || secondPoints.Count == 0)
+					{
+						break;
+					}
 					double num2 = GetAverageSpacing(firstPoints);
 					double x = secondPoints.First().X;
 					double num3 = firstPoints.Last().X + num2;
