@@ -88,6 +88,17 @@ namespace NormeRex.Tests
             }
         }
 
+        // A protocol without a report section: the calculation stores the empty report.
+        [Fact]
+        public void AProtocolWithoutAReportStoresTheEmptyReport()
+        {
+            var reportPath = Path.Combine(folder, "run1.report.xml");
+
+            Assert.True(RunPlugIn(Assay(null), reportPath), string.Join("\n", errors));
+
+            Assert.Contains("(The report is empty.)", XDocument.Load(reportPath).Descendants().Select(e => e.Value.Trim()));
+        }
+
         // A custom-columns sample table naming a matrix the protocol does not have: its generator refuses the
         // configuration and the calculation stops with a notice naming the report element.
         [Fact]
@@ -138,7 +149,8 @@ namespace NormeRex.Tests
 
         /// <summary>
         /// The protocol: one endpoint reading, one Auto Flag transform flagging readings over 45, the two matrices' report
-        /// settings (as the protocol wizard writes them; the readings' sample rows list each replicate), an evaluation table (6 * 7) and the report items given.
+        /// settings (as the protocol wizard writes them; the readings' sample rows list each replicate), an evaluation table (6 * 7) and the report items given
+        /// (no report section for null).
         /// </summary>
         private static string Assay(ReportItemBase[] items)
         {
@@ -174,7 +186,7 @@ namespace NormeRex.Tests
                 {
                     new EvaluationTable { Id = "ET1", Evaluation = new[] { new EvaluationTableEvaluation { Description = "Answer", Expression = "6 * 7", MatrixId = "Raw1" } } },
                 },
-                Report = new MatrixTransformAnalysisReport { FontName = "Arial", FontSize = 9, Items = items },
+                Report = items == null ? null : new MatrixTransformAnalysisReport { FontName = "Arial", FontSize = 9, Items = items },
             });
             return assay.SerializeToString();
         }

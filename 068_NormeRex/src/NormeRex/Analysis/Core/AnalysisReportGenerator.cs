@@ -156,14 +156,14 @@ namespace NormeRex.Analysis.Core
 
         private void FillFontPrintSettings(Report report)
         {
-            // Unlike FillPrintSettings, this dereferences MatrixTransformAnalysis.Report without a
-            // null check.
-            report.FontName = string.IsNullOrEmpty(MatrixTransformAnalysis.Report.FontName)
+            // Like FillPrintSettings, this falls back to defaults when MatrixTransformAnalysis.Report
+            // is null.
+            report.FontName = string.IsNullOrEmpty(MatrixTransformAnalysis.Report?.FontName)
                 ? TextValueHolder.TextValue
                 : MatrixTransformAnalysis.Report.FontName;
             // A font size of exactly 0.0 means none was set; FontSize and FontSizeSpecified are
             // then left untouched.
-            if (MatrixTransformAnalysis.Report.FontSize == 0.0)
+            if (MatrixTransformAnalysis.Report == null || MatrixTransformAnalysis.Report.FontSize == 0.0)
             {
                 return;
             }
