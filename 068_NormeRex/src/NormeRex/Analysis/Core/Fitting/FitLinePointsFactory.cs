@@ -165,13 +165,11 @@ namespace NormeRex.Analysis.Core.Fitting
 					// so the line starts as far left as possible.
 					if (!anyIncluded && nextIndex != xValues.Length)
 					{
-						result = BisectLeftMost(curveFit, x, xValues[nextIndex], useEstimatesOnly);
+						result = BisectLeftMost(curveFit, x, xValues[nextIndex], useEstimatesOnly, out double xFound);
 						if (result.Success)
 						{
 							anyIncluded = true;
-							// The point keeps the original x even though y comes from the bisected
-							// position.
-							yield return new Point(x, result.Result);
+							yield return new Point(xFound, result.Result);
 						}
 					}
 				}
@@ -218,16 +216,19 @@ namespace NormeRex.Analysis.Core.Fitting
 
 		/// <summary>
 		/// Recurses toward the boundary where prediction starts to succeed; with no tolerance it
-		/// stops only once xLeft itself succeeds or xRight fails.
+		/// stops only once xLeft itself succeeds, xRight fails, or the range cannot be split further.
+		/// xFound is the x the returned result was calculated at.
 		/// </summary>
-		private PredictResult BisectLeftMost(CurveFitBase curveFit, double xLeft, double xRight, bool useEstimatesOnly)
+		private PredictResult BisectLeftMost(CurveFitBase curveFit, double xLeft, double xRight, bool useEstimatesOnly, out double xFound)
 		{
+			xFound = xLeft;
 			PredictResult leftResult = CalculateY(curveFit, xLeft, useEstimatesOnly);
 			if (leftResult.Success)
 			{
 				return leftResult;
 			}
 
+			xFound = xRight;
 			PredictResult rightResult = CalculateY(curveFit, xRight, useEstimatesOnly);
 			if (!rightResult.Success)
 			{
@@ -235,7 +236,15 @@ namespace NormeRex.Analysis.Core.Fitting
 			}
 
 			double xAverage = new[] { xLeft, xRight }.Average();
-			return BisectLeftMost(curveFit, xLeft, xAverage, useEstimatesOnly);
+			if (xAverage == xLeft || xAverage == xRight)
+			{
+				return rightResult;
+			}
+
+			PredictResult averageResult = CalculateY(curveFit, xAverage, useEstimatesOnly);
+			return averageResult.Success
+				? BisectLeftMost(curveFit, xLeft, xAverage, useEstimatesOnly, out xFound)
+				: BisectLeftMost(curveFit, xAverage, xRight, useEstimatesOnly, out xFound);
 		}
 		
 		private static IEnumerable<Point> FilterAlmostIdenticalXValues(IEnumerable<Point> sorted)
