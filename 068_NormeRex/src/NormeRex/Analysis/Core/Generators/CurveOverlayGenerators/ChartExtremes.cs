@@ -52,9 +52,12 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
 
 		private Func<T, T, bool> ProbeFunc { get; }
 
+		private bool _hasValue;
+
 		public Extremum(Func<T, T, bool> probeFunc, T current = default)
 		{
 			Current = current;
+			_hasValue = current != null && !current.Equals(default(T));
 			ProbeFunc = probeFunc ?? throw new ArgumentNullException(nameof(probeFunc));
 		}
 
@@ -62,16 +65,16 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
 		{
 			if (Current != null)
 			{
-				var defaultValue = default(T);
-				// A current value equal to default(T), which is 0 for double, counts as unset and
-				// is always replaced. So a genuine 0 extreme gets overwritten by the next probe.
-				if (!Current.Equals(defaultValue))
+				// A starting value equal to default(T) counts as unset and is always replaced;
+				// once a value has been probed it is kept unless probeFunc says otherwise.
+				if (_hasValue)
 				{
 					if (!ProbeFunc(Current, value))
 						return;
 				}
 			}
 			Current = value;
+			_hasValue = value != null;
 		}
 	}
 }
