@@ -91,7 +91,7 @@ namespace NormeRex.Analysis.Core.Generators.GeneratorBases
 			// An excluded element is still run for its side effects on dependent results, but its
 			// tables are discarded.
 			if (EvaluateIfExcluded)
-				GeneratePrivate(zContainerNum);
+				GeneratePrivate(zContainerNum).ToArray();
 
 			return Array.Empty<ITableData>();
 		}
