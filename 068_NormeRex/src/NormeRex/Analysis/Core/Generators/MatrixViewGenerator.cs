@@ -31,9 +31,9 @@ namespace NormeRex.Analysis.Core.Generators
 			if (GeneratorContext.GetMatrices().Contains(_reportMatrixView.MatrixId))
 			{
 				var matrix = GeneratorContext.GetMatrices()[_reportMatrixView.MatrixId];
-				// Accepted when the field type is Text, or when the type is neither Spectral nor
-				// Heatmap; anything else falls through to the error below.
-				if (matrix.FieldType == MatrixFieldType.Text || matrix.Type != MatrixType.Spectral && matrix.Type != MatrixType.Heatmap)
+				// Accepted when the field type is not Text and the type is not Spectral; anything
+				// else falls through to the error below.
+				if (matrix.FieldType != MatrixFieldType.Text && matrix.Type != MatrixType.Spectral)
 					return true;
 				errorMessage = "The specified matrix is not of Endpoint or Kinetic type";
 			}
