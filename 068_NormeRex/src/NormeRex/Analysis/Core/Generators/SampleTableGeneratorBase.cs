@@ -195,7 +195,7 @@ namespace NormeRex.Analysis.Core.Generators
             {
                 Id = reportId + "_Note",
                 Text = errorMessage,
-                SheetName = SampleTable.SheetName
+                SheetName = SampleTable.SheetName.ApplyMacros(ZContainerNum)
             };
         }
 
