@@ -177,7 +177,7 @@ namespace NormeRex.Analysis.Core.Generators
 
 		private bool ContainsReportContent(Transform transform)
 		{
-			return transform.ReportContent.Item.Select(item => item.Id)
+			return _reportTransformContent.Content != null && transform.ReportContent.Item.Select(item => item.Id)
 				.Intersect(_reportTransformContent.Content.Select(content => content.ItemId))
 				.Any();
 		}
