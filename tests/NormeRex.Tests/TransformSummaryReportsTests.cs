@@ -86,6 +86,9 @@ namespace NormeRex.Tests
                 .Where(v => double.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out _))
                 .Select(v => double.Parse(v, CultureInfo.InvariantCulture)).ToArray();
             Assert.Equal(new[] { "d", "a", "d", "c", "b" }.Select(Coefficient).ToArray(), values, new Near(1e-4));
+            // Its inverse, x = c ((a - d) / (y - d) - 1)^(1 / b): c multiplies the power and is not in its base.
+            var inverse = Assert.IsType<EquationData>(Assert.Single(Convert(new EquationContent("Inverse", result, EquationType.FitEquationInverse, FitMethod.Item4PL))));
+            Assert.Contains("<mi>x</mi><mo>=</mo><mi>c</mi><msup><mrow><mfenced", inverse.MathMLString);
 
             var rows = Assert.IsType<SampleTableData>(data[1]);
             Assert.Equal(new[] { "Parameter", "Value" }, rows.ColumnHeaders.Select(h => h.HeaderName));
