@@ -31,7 +31,7 @@ namespace NormeRex.Analysis.Core.Generators
                 throw new ArgumentNullException("reportXYPlot");
             }
             this.report = report;
-            matrix = GeneratorContext.GetMatrices()[Report.MatrixId];
+            matrix = GeneratorContext.GetMatrices().Contains(Report.MatrixId) ? GeneratorContext.GetMatrices()[Report.MatrixId] : null;
         }
         
         private static readonly Regex BracketsRegex = new Regex("\\((.*?)\\)");
