@@ -57,8 +57,8 @@ namespace NormeRex.Analysis.Core.Helpers
         private Dictionary<SampleInfo, string> GetSampleTypeColors()
         {
             var selectedSampleTypes = this.TransformSettings.Type.ReadCsvToInts();
-            // Colors are assigned by position after filtering, so the 129th selected group would
-            // index past this array and throw.
+            // Colors are assigned by position after filtering, and repeat once every color in this
+            // array has been used.
             var colors = ColorHelper.UniqueColors(128).ToArray();
             // Distinct merges groups repeated across containers, so a group keeps one color across
             // all containers; the order of first appearance decides which color it gets.
@@ -68,7 +68,7 @@ namespace NormeRex.Analysis.Core.Helpers
                     .Distinct()
                     .Where(si => selectedSampleTypes.Contains(si.TypeId))
                     .Select((si, i) => new {si, i})
-                    .ToDictionary(s => s.si, s => colors[s.i]);
+                    .ToDictionary(s => s.si, s => colors[s.i % colors.Length]);
             return chartSamples;
         }
     }
