@@ -156,8 +156,8 @@ namespace NormeRex.Analysis.Core.ReportContents
         {
             if (!HasDifferentInputMatricesNames)
             {
-                // With no samples this array is empty and indexing it throws.
-                return InputMatrixNames[0];
+                // With no samples this array is empty, so the name for the table's own container is used.
+                return InputMatrixNames.Length > 0 ? InputMatrixNames[0] : InputMatrix.GetName(ZContainerIndex);
             }
 
             // Gives "Inputs *", and the star matches the note from GetNotes.
