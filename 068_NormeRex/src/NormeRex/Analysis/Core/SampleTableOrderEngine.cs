@@ -52,7 +52,7 @@ namespace NormeRex.Analysis.Core {
         private RowKey GetRowKey(Row row) {
             // Only the first rep of the cell decides the order; short rows, null cells and missing
             // reps give a null key.
-            var stringValue = row.Cells.Count > ZColumnToOrderIndex ? row.Cells[ZColumnToOrderIndex]?.Reps?[0]?.Value : null;
+            var stringValue = row.Cells.Count > ZColumnToOrderIndex ? row.Cells[ZColumnToOrderIndex]?.Reps?.FirstOrDefault()?.Value : null;
             // The invariant culture with NumberStyles.Any makes "1,000.5" parse the same on every
             // machine. A value that does not parse is stored as NaN, marking it as text.
             var isDoubleValue = double.TryParse(stringValue, NumberStyles.Any, CultureInfo.InvariantCulture, out var doubleValue);
