@@ -50,11 +50,17 @@ namespace NormeRex.Analysis.Core.TransformContentGeneration.Generators.Charts
         private IEnumerable<IndexedItem<int>> EnumerateOutputMatrixData()
         {
             var outputMatrix = Context.Containers[ZContainerIndex][Context.TransformMatrixData.OutputMatrix.ZIndex];
-            // The index only advances for positions that are yielded. Positions that are flagged
-            // or empty, or whose first point is flagged, are skipped without using up an index.
-            var currentZPositionIndex = 0;
-            foreach (var position in outputMatrix.AsEnumerable().Where(x => !x.IsFlaggedOrEmpty()))
+            // The index advances for every position. Positions that are flagged or empty, or
+            // whose first point is flagged, are skipped but still use up an index.
+            var currentZPositionIndex = -1;
+            foreach (var position in outputMatrix.AsEnumerable())
             {
+                currentZPositionIndex++;
+                if (position.IsFlaggedOrEmpty())
+                {
+                    continue;
+                }
+
                 var firstPoint = position.AsEnumerable().First();
                 if (!firstPoint.IsFlagged)
                 {
@@ -62,7 +68,7 @@ namespace NormeRex.Analysis.Core.TransformContentGeneration.Generators.Charts
                     // group number is used directly as an index into UniqueColors, which means it
                     // must be in the range 0 to 251.
                     var output = (int)firstPoint.GetValue<double>();
-                    yield return new IndexedItem<int>(currentZPositionIndex++, output);
+                    yield return new IndexedItem<int>(currentZPositionIndex, output);
                 }
             }
         }
