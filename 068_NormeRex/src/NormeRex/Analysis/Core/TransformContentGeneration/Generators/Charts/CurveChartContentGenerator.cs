@@ -210,16 +210,16 @@ namespace NormeRex.Analysis.Core.TransformContentGeneration.Generators.Charts
                 // The chart X is always the x-side value: for yFromx the calculated value is Y and
                 // the input is X; for xFromy it is the other way round. For example, xFromy with
                 // input 50 that calculates 2.1 plots at (2.1, 50).
-                var point = resultPerTransform.CurveEvaluation.Type == CurveEvaluationType.yFromx
+                var point = resultPerTransform.CurveEvaluation.Type == CurveEvaluationType.xFromy
                     ? new EvaluationPoint(
                         resultPerTransform.CalculatedValue,
                         resultPerTransform.InputValue,
-                        $"{otherDirection} at ({type} = {resultPerTransform.InputValue}) = {result}",
+                        $"{type} at ({otherDirection} = {resultPerTransform.InputValue}) = {result}",
                         string.IsNullOrEmpty(resultPerTransform.CurveEvaluation.Name) ? "Calculated point" : resultPerTransform.CurveEvaluation.Name)
                     : new EvaluationPoint(
                         resultPerTransform.InputValue,
                         resultPerTransform.CalculatedValue,
-                        $"{otherDirection} at ({type} = {resultPerTransform.InputValue}) = {result}",
+                        $"{type} at ({otherDirection} = {resultPerTransform.InputValue}) = {result}",
                         string.IsNullOrEmpty(resultPerTransform.CurveEvaluation.Name) ? "Calculated point" : resultPerTransform.CurveEvaluation.Name);
 
                 // The point is still built before this check, but when Plot is false it is dropped
