@@ -283,10 +283,10 @@ namespace NormeRex.Analysis.Core.TransformContentGeneration.Generators.Charts
 		private IEnumerable<ReportChartSeries> GenerateSeries(ITransformCurveFit transformCurveFit, string sampleName, string sampleColor)
 		{
 			// The points are filtered before the render check, so on a log axis a sample whose X
-			// values are all zero or negative reaches CanRenderSeries with an empty array.
+			// values are all zero or negative leaves an empty array, which is skipped here.
 			CurveFitData.CurveFitDataPoint[] pointsToPlot = GetPointsToPlot(transformCurveFit);
 
-			if (!CanRenderSeries(pointsToPlot))
+			if (pointsToPlot.Length == 0 || !CanRenderSeries(pointsToPlot))
 				yield break;
 
 			// The fit line is always emitted before any point series, so it comes first in the
