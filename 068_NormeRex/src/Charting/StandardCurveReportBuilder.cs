@@ -213,8 +213,8 @@ namespace Charting
 
                 // In replicate mode a group is charted only if at least one unflagged output
                 // position has points, the first of those positions has an unflagged value at
-                // index 0, and some replicate is unflagged. The replicate values passed on still
-                // include flagged replicates.
+                // index 0, and some replicate is unflagged. Only the unflagged replicates' values
+                // are passed on.
                 if (((CurveFitSettingsBase)this.Context.TransformSettings).CalculateFrom == CurveFitCalculateFrom.Replicates)
                 {
                     var positions = group.Data
@@ -228,7 +228,7 @@ namespace Charting
                         && !positions.First()[0].IsFlagged
                         && replicates.Any())
                     {
-                        var replicateValues = group.Data.Select(this.CreateReplicateValue);
+                        var replicateValues = replicates.Select(this.CreateReplicateValue);
 
                         sampleGroup.ChartSampleGroups.Add(
                             new ReplicateSeriesGenerator(

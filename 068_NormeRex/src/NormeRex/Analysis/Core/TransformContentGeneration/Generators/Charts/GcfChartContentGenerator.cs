@@ -220,12 +220,11 @@ namespace NormeRex.Analysis.Core.TransformContentGeneration.Generators.Charts
                         // points sit on the same axes as the calibrators.
                         var inverse = Context.TransformSettings.PredictInput == GeneralCurveFitSettingsPredictInput.Response;
 
-                        // The replicates here still include flagged sample versions. Only the gate
-                        // above looks at flags, so the averaging group receives every version of
-                        // the sample.
+                        // The replicates here include only the unflagged sample versions, so the
+                        // averaging group receives just those versions of the sample.
                         var replicates = inverse
-                            ? sample.Data.Select(x => new ChartSampleReplicate(x.ZPositionIndex, x.ZContainerIndex, x.Value, Context.Containers[x.ZContainerIndex][Context.TransformMatrixData.OutputMatrix.ZIndex][x.ZPositionIndex][0].GetValue()))
-                            : sample.Data.Select(x => new ChartSampleReplicate(x.ZPositionIndex, x.ZContainerIndex, Context.Containers[x.ZContainerIndex][Context.TransformMatrixData.OutputMatrix.ZIndex][x.ZPositionIndex][0].GetValue(), x.Value));
+                            ? sampleVersions.Select(x => new ChartSampleReplicate(x.ZPositionIndex, x.ZContainerIndex, x.Value, Context.Containers[x.ZContainerIndex][Context.TransformMatrixData.OutputMatrix.ZIndex][x.ZPositionIndex][0].GetValue()))
+                            : sampleVersions.Select(x => new ChartSampleReplicate(x.ZPositionIndex, x.ZContainerIndex, Context.Containers[x.ZContainerIndex][Context.TransformMatrixData.OutputMatrix.ZIndex][x.ZPositionIndex][0].GetValue(), x.Value));
 
                         series.ChartSampleGroups.Add(new ChartAverageSampleGroup(Context.ProcessorData, Context.TransformMatrixData, replicates, sampleName));
                     }

@@ -157,11 +157,11 @@ namespace NormeRex.Analysis.Core.TransformContentGeneration.Generators.Charts
           List<SampleReplicateInfo> positionReplicateData = sample.Data.Where(x => !x.IsFlagged).ToList();
 
           // The average group is added only when the first unflagged position with points has a
-          // usable first value and at least one replicate is unflagged. Replicates that are
-          // flagged still go into the group.
+          // usable first value and at least one replicate is unflagged. Only the unflagged
+          // replicates go into the group.
           if (positionData.Any() && positionData.First()[0].HasValue && !positionData.First()[0].IsFlagged && positionReplicateData.Any())
           {
-            IEnumerable<ChartSampleReplicate> chartReplicates = sample.Data.Select(x =>
+            IEnumerable<ChartSampleReplicate> chartReplicates = positionReplicateData.Select(x =>
               new ChartSampleReplicate(x.ZPositionIndex, x.ZContainerIndex, x.Value, Context.ProcessorData.Containers[x.ZContainerIndex][Context.TransformMatrixData.OutputMatrix.ZIndex][x.ZPositionIndex][0].GetValue())
             );
             series.ChartSampleGroups.Add(new ChartAverageSampleGroup(Context.ProcessorData, Context.TransformMatrixData, chartReplicates, sampleName));
