@@ -75,11 +75,11 @@ namespace NormeRex.Analysis.Core.TransformContentGeneration
 		
 		private void LogGeneratedReportItems(IEnumerable<IReportContent> reportContent)
 		{
-			// Logger is dereferenced without a null check here, unlike in the constructor.
-			var logSection = Logger.Write("Report content generation");
+			// Logger may be null here, as in the constructor.
+			var logSection = Logger?.Write("Report content generation");
 			foreach (var report in reportContent)
 			{
-				logSection.Write($"'{report.ID}' generated");
+				logSection?.Write($"'{report.ID}' generated");
 			}
 		}
 		
