@@ -50,6 +50,23 @@ namespace NormeRex.Tests
             Assert.Equal(new double[] { 15, 18, 6, 6, 6, 6 }, matrices["Area"].Select(v => Math.Round(v, 9)));
         }
 
+        // Readings an XY step cannot use as its settings ask: a baseline correction by the average of the 0 lowest readings
+        // flags each well and the calculation goes on; an X at Y cursor (4) that falls between two readings taken at the same
+        // time (2;2 and 2;6) is at that time.
+        [Fact]
+        public void XYStepsFlagWellsTheyCannotCorrectAndReadACursorOnAVerticalStep()
+        {
+            var assay = Assay(MatrixType.Kinetics, RawMatrixType.Kinetics, "3",
+                Step(ClassName.XYBaselineCorrection, new MatrixTransformAnalysisTransformsTransformSettingsXYBaselineCorrection { Method = MatrixTransformAnalysisTransformsTransformSettingsXYBaselineCorrectionMethod.AverageOfNLowest, MethodSpecified = true, N = 0, NSpecified = true }, "Corrected"),
+                Step(ClassName.XYReductionXAtY, new MatrixTransformAnalysisTransformsTransformSettingsXYReductionXAtY { Cursor = "4" }, "X"));
+
+            var matrices = Run(assay, SamplesLayout, "A1 1;1 2;2 2;6 3;7\nA2 1;1 2;3 3;5 4;7\nA3 1;1 2;3 3;5 4;7\nB1 1;1 2;3 3;5 4;7\nB2 1;1 2;3 3;5 4;7\nB3 1;1 2;3 3;5 4;7\n");
+
+            Assert.Empty(errors);
+            Assert.All(matrices["Corrected"], v => Assert.True(double.IsNaN(v)));
+            Assert.Equal(new[] { 2, 2.5, 2.5, 2.5, 2.5, 2.5 }, matrices["X"].Select(v => Math.Round(v, 9)));
+        }
+
         // A %CV outlier removal that may take two readings a well: A1's 30 lies far from 10 and 10.5, is taken out, and the
         // two readings left (%CV under 15) stay, so the well's average is theirs; B1's 10 and 20 (%CV over 15) are both
         // taken out after 40, and its average has no readings.

@@ -168,8 +168,9 @@ namespace Charting
 			int self2 = TransformSettings.N2;
 
 			// Take would quietly return fewer points than asked for, so N1 or N2 above the count
-			// of usable points is rejected rather than averaged over fewer points.
-			if (self1 > dataPoints.Count || self2 > dataPoints.Count) {
+			// of usable points is rejected rather than averaged over fewer points, and a value
+			// below 1 leaves nothing to average.
+			if (self1 <= 0 || self2 <= 0 || self1 > dataPoints.Count || self2 > dataPoints.Count) {
 				CurrentLog.Write("N1 or N2 value is bigger than non flagged position data points", CalculationLogLevel.Detailed);
 				return false;
 			}
@@ -244,8 +245,8 @@ namespace Charting
 			}
 			var averageOfN = TransformSettings.N;
 			// Rejects N larger than the usable point count for the same reason, because Take would
-			// silently return fewer points.
-			if (averageOfN > dataPoints.Count) {
+			// silently return fewer points; N below 1 would leave nothing to average.
+			if (averageOfN <= 0 || averageOfN > dataPoints.Count) {
 				CurrentLog.Write("N value is bigger than non flagged position data points", CalculationLogLevel.Detailed);
 				return false;
 			}

@@ -202,9 +202,8 @@ namespace NormeRex.Analysis.Core.Transforms.XYInputTransforms
             }
 
             var n = TransformSettings.N;
-            // N must not exceed the number of usable points. N = 0 gets past this check, and
-            // Average then throws on an empty sequence.
-            if (n > data.Count)
+            // N must be positive and must not exceed the number of usable points.
+            if (n <= 0 || n > data.Count)
             {
                 CurrentLog.Write("N value is bigger than non flagged position data points", CalculationLogLevel.Error);
                 return false;
@@ -232,9 +231,8 @@ namespace NormeRex.Analysis.Core.Transforms.XYInputTransforms
 
             var n1 = TransformSettings.N1;
             var n2 = TransformSettings.N2;
-            // Zero for either N also gets past this check, and Average then throws on an empty
-            // sequence.
-            if (n1 > data.Count || n2 > data.Count)
+            // Both values must be positive and must not exceed the number of usable points.
+            if (n1 <= 0 || n2 <= 0 || n1 > data.Count || n2 > data.Count)
             {
                 CurrentLog.Write("N1 or N2 value is bigger than non flagged position data points", CalculationLogLevel.Error);
                 return false;
