@@ -74,9 +74,7 @@ namespace Charting
                 case "x/y":
                     calculatorFunc = (x, y) =>
                     {
-                        // Only the x/y form guards against a zero divisor and reports it as a
-                        // flagged point; y/x falls through to floating-point division and gives
-                        // infinity or NaN.
+                        // A zero divisor is reported as a flagged point, as in y/x.
                         if (Math.Abs(y) < double.Epsilon)
                         {
                             throw new Exception($"Divide by zero error in '{expression}'.");
@@ -88,7 +86,14 @@ namespace Charting
                     calculatorFunc = (x, y) => y - x;
                     break;
                 case "y/x":
-                    calculatorFunc = (x, y) => y / x;
+                    calculatorFunc = (x, y) =>
+                    {
+                        if (Math.Abs(x) < double.Epsilon)
+                        {
+                            throw new Exception($"Divide by zero error in '{expression}'.");
+                        }
+                        return y / x;
+                    };
                     break;
                 case "x*y":
                 case "y*x":

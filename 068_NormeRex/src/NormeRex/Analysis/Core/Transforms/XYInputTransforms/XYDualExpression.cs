@@ -134,9 +134,9 @@ namespace NormeRex.Analysis.Core.Transforms.XYInputTransforms
                     operation = (x, y) => y - x;
                     break;
                 case "y/x":
-                    // Unlike x/y, this division has no zero check, so x = 0 gives infinity or NaN
-                    // and the point is not flagged.
-                    operation = (x, y) => y / x;
+                    // As with x/y, any |x| below double.Epsilon, including zero, throws and the
+                    // point is flagged.
+                    operation = (x, y) => { if (Math.Abs(x) < double.Epsilon) throw new Exception($"Divide by zero error in '{expression}'."); return y / x; };
                     break;
                 case "x*y":
                 case "y*x":
