@@ -56,15 +56,16 @@ namespace NormeRex.Analysis.Core.Transforms.XYInputTransforms
 
         /// <summary>
         /// Flags positions left with no values and no unflagged points, and resets them to an empty
-        /// position. Standard and Kinetic outputs are skipped.
+        /// position. Standard outputs are skipped.
         /// </summary>
         protected void UnifyKineticFlaggedPositions(IMatrix<double> matrix)
         {
             switch (OutputMatrix.Type)
             {
                 case MatrixType.Standard:
-                case MatrixType.Kinetic:
                     return;
+                case MatrixType.Kinetic:
+                    break;
             }
 
             for (int i = 0; i < matrix.NumPositions; i++)
