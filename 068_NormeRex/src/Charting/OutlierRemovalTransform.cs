@@ -74,7 +74,7 @@ namespace Charting
         if (!TryCalculateLinearRegression(window, out slope, out intercept))
           throw GetInvalidTransformConfigurationException("Failed to calculate the linear regression parameters for the given input data.");
         foreach (var point in window)
-          if (Math.Abs((slope * point.X + intercept) / point.Y * 100 - 100) >= Threshold)
+          if (Math.Abs((slope * point.X + intercept) / point.Y * 100 - 100) >= Threshold && !outlierIndices.Contains(point.Index - 1))
             outlierIndices.Add(point.Index - 1);
       }
       return outlierIndices;

@@ -65,8 +65,6 @@ namespace Charting
                 // here are already 0-based, as produced by the outlier search.
                 matrix[positionIndex][index] = matrix[positionIndex][index].CloneWithFlaggedStatus(true);
             }
-            // The count includes every index passed in, so a duplicate index would be counted
-            // twice though flagged once.
             this.CurrentLog.Write(string.Format("{0} outliers flagged.", outlierPointIndexes.Count));
         }
 

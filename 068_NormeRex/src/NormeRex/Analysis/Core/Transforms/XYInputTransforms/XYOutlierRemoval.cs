@@ -61,7 +61,7 @@ namespace NormeRex.Analysis.Core.Transforms.XYInputTransforms
                     // actual 100 give an error of 15%, which is flagged at the default threshold.
                     var percErr = 100 * ((expectedY / actualY) - 1);
 
-                    if (Math.Abs(percErr) >= Threshold)
+                    if (Math.Abs(percErr) >= Threshold && !flagged.Contains(point.Index - 1))
                         // index is minus 1 because we add this value to point indexes
                         flagged.Add(point.Index - 1);
                 }
