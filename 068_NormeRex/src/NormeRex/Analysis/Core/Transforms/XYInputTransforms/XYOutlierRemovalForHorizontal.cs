@@ -109,9 +109,9 @@ namespace NormeRex.Analysis.Core.Transforms.XYInputTransforms
                 comparisonSign = positionCV > PcvThreshold ? MoreSign : LessSign;
 
                 cvHeader = (positionCV > PcvThreshold) && (outliersToRemove > 0) && (positionYValues.Count > 2) ? "New" : "Final";
-                // With two points left and budget remaining, the loop cannot go on, so both
-                // remaining points are flagged too and the label reads "New" instead of "Final".
-                if (positionYValues.Count == 2 && outliersToRemove > 0)
+                // With two points left, budget remaining and %CV still above the threshold, the loop
+                // cannot go on, so both remaining points are flagged too and the label reads "New" instead of "Final".
+                if (positionYValues.Count == 2 && outliersToRemove > 0 && positionCV > PcvThreshold)
                 {
                     cvHeader = "New";
                 }
@@ -119,7 +119,7 @@ namespace NormeRex.Analysis.Core.Transforms.XYInputTransforms
                 CurrentLog.Write(cvHeader + " %CV: " + positionCV.SignificantFigures(6) +
                                  $" is {comparisonSign} threshold ({PcvThreshold})", CalculationLogLevel.Info);
 
-                if (positionYValues.Count == 2 && outliersToRemove > 0)
+                if (positionYValues.Count == 2 && outliersToRemove > 0 && positionCV > PcvThreshold)
                 {
                     foreach (var point in remainingPoints)
                     {
