@@ -122,12 +122,13 @@ namespace Charting
 
 			// Slope of the line through the two bracketing points; their Ys lie on opposite sides
 			// of the cursor, so they differ and the slope is never zero. Equal X values in the
-			// pair would make it infinite. Example: (1, 2) and (3, 6) give slope 2.
+			// pair make it infinite, and that X is the result. Example: (1, 2) and (3, 6) give
+			// slope 2.
 			var slop = (endPoint.Y - startPoint.Y) / (endPoint.X - startPoint.X);
 			var intercept = startPoint.Y - (slop * startPoint.X);
 			// Inverts y = slope * x + intercept at the cursor. Continuing the example, intercept =
 			// 0, so a cursor of 5 gives X = 2.5.
-			var xValue = (yCursorRaw.Value - intercept) / slop;
+			var xValue = endPoint.X == startPoint.X ? startPoint.X : (yCursorRaw.Value - intercept) / slop;
 			var xInterpolated1 = EvaluateXResult(
 				reductionParameters.UnflaggedPoints,
 				reductionParameters.AllDataPoints.First(), xValue);

@@ -77,7 +77,7 @@ namespace NormeRex.Analysis.Core.Transforms.XYInputTransforms {
             // 2) and (3, 6) give a = 2, b = 0, and cursor 4 gives x = 2.
             var a = (secondPoint.Y - firstPoint.Y) / (secondPoint.X - firstPoint.X);
             var b = firstPoint.Y - a * firstPoint.X;
-            var x = (cursor.Value - b) / a;
+            var x = secondPoint.X == firstPoint.X ? firstPoint.X : (cursor.Value - b) / a;
 
             // The interpolated X is shifted by the result offset before it is drawn and described,
             // so the plotted point uses the shifted X.
