@@ -25,6 +25,7 @@ namespace NormeRex.MatrixTransform.Analysis
 
 		private Evaluator _evaluator;
 		private bool _dataChanged;
+		private int _evaluatorContainerIndex;
 		private XDocument _mtaXDocument;
 		private XDocument _runXDocument;
 
@@ -62,12 +63,12 @@ namespace NormeRex.MatrixTransform.Analysis
 		/// </summary>
 		internal Evaluator GetEvaluator(int zContainerIndex)
 		{
-			// The cache does not track zContainerIndex, so a call with a different container
-			// reuses the evaluator built for the earlier one unless a collection change set
-			// _dataChanged.
-			if (_evaluator == null || _dataChanged)
+			// The cache tracks zContainerIndex, so a call with a different container rebuilds
+			// the evaluator, as does a collection change that set _dataChanged.
+			if (_evaluator == null || _dataChanged || _evaluatorContainerIndex != zContainerIndex)
 			{
 				UpdateEvaluator(zContainerIndex);
+				_evaluatorContainerIndex = zContainerIndex;
 				_dataChanged = false;
 			}
 			// Context is reapplied on every call, so changing the context properties takes effect
