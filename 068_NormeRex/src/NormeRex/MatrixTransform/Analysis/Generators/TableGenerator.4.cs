@@ -117,7 +117,7 @@ namespace NormeRex.MatrixTransform.Analysis.Generators
                             {
                                 label = EvaluateLabelVariables(sampleReportLabelRule.Label, val,
                                     matrixSetting.NumericalFormatting);
-                                labelAlreadyEvaluated = true;
+                                labelAlreadyEvaluated |= sampleReportLabelRule.Label == "{x}";
                             }
                             if (!labelSymbol.HasValue)
                             {
