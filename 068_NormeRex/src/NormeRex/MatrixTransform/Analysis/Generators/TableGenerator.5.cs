@@ -180,7 +180,7 @@ namespace NormeRex.MatrixTransform.Analysis.Generators
                     flaggedNumbers.AddRange(
                         values.Select(
                             v => 
-                                v.IsFlagged || v[0].IsFlagged).ToList());
+                                v.IsFlagged || (v.HasPoints && v[0].IsFlagged)).ToList());
                 }
 
                 curveDataTable.AddFlaggedNumberCell(CurveDataTable.KeyIncludeRaw, flaggedNumbers);
