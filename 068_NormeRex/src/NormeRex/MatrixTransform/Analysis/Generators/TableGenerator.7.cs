@@ -15,8 +15,8 @@ namespace NormeRex.MatrixTransform.Analysis.Generators
             // Each *Specified flag tells whether the value was present in the source XML. When it
             // is false, the paired value is ignored and the fallback is used.
             tableSettings.ThumbAutoScaleMaxX = mtaTable.ThumbAutoScaleMaxXSpecified ? (ThumbAutoScale?)mtaTable.ThumbAutoScaleMaxX : ThumbAutoScale.FitToDataMax;
-            tableSettings.ThumbAutoScaleMaxY = mtaTable.ThumbAutoScaleMaxYSpecified ? (ThumbAutoScale?)mtaTable.ThumbAutoScaleMaxY : ThumbAutoScale.FitToDataMin;
-            tableSettings.ThumbAutoScaleMinX = mtaTable.ThumbAutoScaleMinXSpecified ? (ThumbAutoScale?)mtaTable.ThumbAutoScaleMinX : ThumbAutoScale.FitToDataMax;
+            tableSettings.ThumbAutoScaleMaxY = mtaTable.ThumbAutoScaleMaxYSpecified ? (ThumbAutoScale?)mtaTable.ThumbAutoScaleMaxY : ThumbAutoScale.FitToDataMax;
+            tableSettings.ThumbAutoScaleMinX = mtaTable.ThumbAutoScaleMinXSpecified ? (ThumbAutoScale?)mtaTable.ThumbAutoScaleMinX : ThumbAutoScale.FitToDataMin;
             tableSettings.ThumbAutoScaleMinY = mtaTable.ThumbAutoScaleMinYSpecified ? (ThumbAutoScale?)mtaTable.ThumbAutoScaleMinY : ThumbAutoScale.FitToDataMin;
 
             tableSettings.ThumbPlotHeight = mtaTable.ThumbPlotHeightSpecified ? mtaTable.ThumbPlotHeight : 40;
