@@ -99,9 +99,9 @@ namespace NormeRex.MatrixTransform.Analysis.Generators
                 });
             for (var zPositionRow = 0; zPositionRow < layoutHeight; zPositionRow++)
             {
-                // Row titles are letters counted from 'A'. Past 26 rows they continue into the
-                // characters after 'Z'.
-                var rowTitle = ((char)('A' + zPositionRow)).ToString();
+                // Row titles are letters counted from 'A'. Past 26 rows they continue as two
+                // letters, such as "AA".
+                var rowTitle = PositionHelpers.GetRowStringRepresentation(zPositionRow + 1);
                 var row = new MatrixTableRow {Title = rowTitle};
 
                 for (var zPositionColumn = 1;
