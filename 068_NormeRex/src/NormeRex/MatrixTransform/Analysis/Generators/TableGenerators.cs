@@ -151,11 +151,13 @@ namespace NormeRex.MatrixTransform.Analysis.Generators
                         {
                             case "CurveDataTable":
                                 // Every content with this ItemId is gathered here, and the outer
-                                // loop goes over the same set. With N matching tables, each of the
-                                // N passes adds all N, so N*N tables are produced.
+                                // loop goes over the same set. They are generated only on the pass
+                                // for the first of them, so each table is produced once.
                                 var curveDataTables = items.Where(x => x.ID == contentItem.ItemId)
                                     .Cast<CurveDataTable>()
                                     .ToArray();
+                                if (!ReferenceEquals(reportContent, curveDataTables[0]))
+                                    break;
 
                                 for (int plateIndex = 0; plateIndex < curveDataTables.Length; plateIndex++)
                                 {
@@ -166,7 +168,7 @@ namespace NormeRex.MatrixTransform.Analysis.Generators
                                 }
                                 break;
                             case "SampleContent":
-                                generationResult.Add(GenerateSampleContent(uniqueTransformContentId, contentItem, reportContent as SampleContent, i));
+                                generationResult.Add(GenerateSampleContent(uniqueTransformContentId, contentItem, reportContent as SampleContent, reportContent.PlateIndex));
                                 break;
                             case "SimpleCurveFitTable":
                                 generationResult.Add(GenerateSimpleCurveFitTable(uniqueTransformContentId, contentItem, (SimpleCurveFitTable)reportContent));
@@ -408,8 +410,8 @@ namespace NormeRex.MatrixTransform.Analysis.Generators
         protected string GetSampleName(int zContainerIndex, int zPositionIndex)
         {
             var sampleInfo = GetSample(zContainerIndex, zPositionIndex);
-            // This passes zPositionIndex into the overload's zContainerIndex argument.
-            return GetSampleName(sampleInfo, zPositionIndex);
+            // This passes zContainerIndex into the overload's zContainerIndex argument.
+            return GetSampleName(sampleInfo, zContainerIndex);
         }
 
         protected string GetSampleName(SampleInfo sampleInfo, int zContainerIndex)
