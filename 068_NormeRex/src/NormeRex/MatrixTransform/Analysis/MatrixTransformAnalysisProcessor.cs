@@ -506,10 +506,11 @@ namespace NormeRex.MatrixTransform.Analysis
         private void GenerateOutputPmc()
         {
             var resultFilePath = Path.GetDirectoryName(OutputReportFilePath);
-            // Only the first occurrence of the report extension is matched, and case must match
-            // exactly; a path without it leaves the data file name equal to the report path,
-            // overwriting it later.
-            var analysisFileName = Path.GetFileName(OutputReportFilePath).Replace(ReportExtension, PmcExtension);
+            // The report extension is stripped case-insensitively; a name without it just gets
+            // the data file extension appended.
+            var analysisFileName = Path.GetFileName(OutputReportFilePath) ?? string.Empty;
+            analysisFileName = (analysisFileName.EndsWith(ReportExtension, StringComparison.OrdinalIgnoreCase)
+                ? analysisFileName.Substring(0, analysisFileName.Length - ReportExtension.Length) : analysisFileName) + PmcExtension;
             var pmcFilename = Path.Combine(resultFilePath, analysisFileName);
         
             using (var file = File.CreateText(pmcFilename))
