@@ -150,9 +150,17 @@ namespace BuildInfo
             var settings = Parameters.Settings;
             // Analysis variables are substituted only when "tov" appears anywhere in the text,
             // case-insensitively. The expression is lowercased before substitution because
-            // reference names are matched in lower case.
+            // reference names are matched in lower case; the estimate names are lowercased with
+            // it, so they still name its coefficients.
             if (ContainsTovReference(settings.Method.Expression))
+            {
                 settings.Method.Expression = ReplaceAnalysisVariables(settings.Method.Expression.ToLower(), Parameters.AnalysisOutputs);
+                foreach (var estimate in settings.Method.Estimate ?? new MethodEstimate[0])
+                {
+                    if (estimate.Name != null)
+                        estimate.Name = estimate.Name.ToLower();
+                }
+            }
 
             // This changes the shared settings object, so the expression stays rewritten after
             // this call returns.
@@ -328,12 +336,12 @@ namespace BuildInfo
 
         /// <summary>
         /// Each matching reference name is replaced everywhere by its value to 8 significant
-        /// figures in invariant culture. Names are replaced in list order, so a name that is part
-        /// of a longer name can change that name before it is matched.
+        /// figures in invariant culture. Longer names are replaced first, so a name that is part
+        /// of a longer name cannot change that name before it is matched.
         /// </summary>
         private static string ReplaceAnalysisVariables(string expression, AnalysisOutputs analysisOutputs)
         {
-            foreach (var analysisVariable in analysisOutputs.AnalysisVariables.Where(variable => expression.Contains(variable.ReferenceName.ToLower())))
+            foreach (var analysisVariable in analysisOutputs.AnalysisVariables.OrderByDescending(variable => variable.ReferenceName.Length).Where(variable => expression.Contains(variable.ReferenceName.ToLower())))
             {
                 expression = expression.Replace(analysisVariable.ReferenceName.ToLower(), DoubleFormattingTypes.SignificantFigures(analysisVariable.Value, 8, CultureHolder.InvariantCulture));
             }

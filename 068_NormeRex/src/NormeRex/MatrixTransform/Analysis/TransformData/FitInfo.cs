@@ -154,6 +154,11 @@ namespace NormeRex.MatrixTransform.Analysis.TransformData
                         // The whole expression is lowercased before substitution, so any
                         // mixed-case names in it reach the fit in lowercase.
                         settings.Method.Expression = ReplaceTovToValue(settings.Method.Expression.ToLower(), transformOutputData);
+                        foreach (MethodEstimate estimate in (settings.Method.Estimate ?? new MethodEstimate[0]))
+                        {
+                            if (estimate.Name != null)
+                                estimate.Name = estimate.Name.ToLower();
+                        }
                     }
 
                     MethodEstimate[] estimates = (settings.Method.Estimate ?? new MethodEstimate[0]);
@@ -274,11 +279,10 @@ namespace NormeRex.MatrixTransform.Analysis.TransformData
 
         private static string ReplaceTovToValue(string expression, TransformOutputData transformOutputData)
         {
-            foreach (var item in transformOutputData.TransformOutputVariables)
+            foreach (var item in transformOutputData.TransformOutputVariables.OrderByDescending(v => v.ReferenceName.Length))
             {
-                // Names are matched as plain substrings in list order, so a reference name
-                // contained in a longer one can replace part of that longer name before the longer
-                // one is reached.
+                // Names are matched as plain substrings, longest first, so a reference name
+                // contained in a longer one cannot replace part of that longer name.
                 if (expression.Contains(item.ReferenceName.ToLower()))
                 {
                     // Values are inserted as text rounded to 8 significant figures, so a stored
