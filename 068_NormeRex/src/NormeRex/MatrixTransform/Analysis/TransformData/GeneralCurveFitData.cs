@@ -639,9 +639,9 @@ namespace NormeRex.MatrixTransform.Analysis.TransformData
 
             _minX = minX;
 
-            // A log axis cannot start below zero, so a negative minimum is replaced by 1E-12; a
-            // minimum of exactly zero is left unchanged.
-            if (_xAxisType == ChartAxisType.Log && _minX < 0)
+            // A log axis cannot start at or below zero, so a minimum that is zero or negative is
+            // replaced by 1E-12.
+            if (_xAxisType == ChartAxisType.Log && _minX <= 0)
                 _minX = 1E-12;
 
             _maxX = maxX;
