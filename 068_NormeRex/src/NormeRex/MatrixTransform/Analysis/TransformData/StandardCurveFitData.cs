@@ -542,16 +542,17 @@ namespace NormeRex.MatrixTransform.Analysis.TransformData
                 var groups = analysisData.LayoutDetails.SampleGroups(analysisData.LayoutDetails.GetContainerIndexByPlateIndex(scfData.UsedCurvePlate))
                     .Where(x=>(x.TypeId == scfSettings.ZeroType) && (x.Group == zeroGroup)).ToList();
                 
-                // Zero groups are added without a duplicate check, unlike standard groups.
+                // Zero groups already present are not added twice, as with standard groups.
                 samples[scfSettings.ZeroType] = new List<SampleInfo>(groups);
                 foreach (var group in groups)
-                    scfData.StandardData.Add(new ScfSampleGroupInfo
-                    {
-                        TypeId = group.TypeId,
-                        Group = group.Group,
-                        Concentration = 0,
-                        Data = new List<ScfSampleGroupPositionInfo>()
-                    });
+                    if (!scfData.StandardData.Any(x => x.Group == group.Group && x.TypeId == group.TypeId))
+                        scfData.StandardData.Add(new ScfSampleGroupInfo
+                        {
+                            TypeId = group.TypeId,
+                            Group = group.Group,
+                            Concentration = 0,
+                            Data = new List<ScfSampleGroupPositionInfo>()
+                        });
             }
             // Handling point to curve
             foreach (var type in CsvFormatter.ReadCsvToInts(scfSettings.PointsOnCurve, null).Where(x => x != standardType && x != scfSettings.ZeroType))
