@@ -369,8 +369,15 @@ namespace NormeRex.MatrixTransform.Analysis.Transforms
         {
             _chartContent.ID = id;
             // These read the dilution extents collected by AddChartContentSeries.
-            _chartContent.XMin = _chartXMin.Value;
-            _chartContent.XMax = _chartXMax.Value;
+            if (_chartXMin.HasValue)
+            {
+                _chartContent.XMin = _chartXMin.Value;
+            }
+
+            if (_chartXMax.HasValue)
+            {
+                _chartContent.XMax = _chartXMax.Value;
+            }
             _chartContent.XAxisType = _xAxisType;
             _chartContent.YAxisType = _yAxisType;
             _chartContent.XAxisTitle = "Dilution";
