@@ -183,11 +183,10 @@ var usedTypes = GetUsedTypes();
 							if (bothRemoved)
 							{
 								values.Clear();
+								// Both remaining positions are added to flaggedIndices, and
+								// skippedIndices keeps them so they are copied as flagged.
+								flaggedIndices.AddRange(usedIndices);
 								usedIndices.Clear();
-								// Clearing skippedIndices leaves nothing for this group to be
-								// copied, so both remaining positions end up without values. They
-								// are not added to flaggedIndices.
-								skippedIndices.Clear();
 								Logger.WriteCalculationLog(string.Format("The %CV exceeds threshold ({0}) with 2 replicates. Both replicates are removed.", _pcvThreshold), AnalysisLoggerLevel.Summary);
 							}
 						}
