@@ -409,7 +409,8 @@ namespace NormeRex.PlugIns
                 case ErrorBarsType.Range:
                     // Range gives asymmetric bars: the distance from Y up to the largest value and
                     // down to the smallest. With values {2, 5, 9} and Y = 5, ErrorPlus is 4 and
-                    // ErrorMinus is 3. Values.Max() and Min() throw on an empty list.
+                    // ErrorMinus is 3. Without values the point gets no error bar.
+                    if (values.Count == 0) return;
                     point.ErrorPlus = values.Max() - point.Y;
                     point.ErrorMinus = point.Y - values.Min();
                     point.ErrorPlusSpecified = point.ErrorMinusSpecified = true;
@@ -443,6 +444,8 @@ namespace NormeRex.PlugIns
                 case ErrorBarsType.Range:
                     // This point type holds one symmetric error, so Range keeps the larger of the
                     // two distances. With values {2, 5, 9} and Y = 5, Error is max(4, 3) = 4.
+                    // Without values the error stays unset.
+                    if (values.Count == 0) return;
                     point.Error = Math.Max(values.Max() - point.Y, point.Y - values.Min());
                     break;
                 case ErrorBarsType.StandardDeviation:

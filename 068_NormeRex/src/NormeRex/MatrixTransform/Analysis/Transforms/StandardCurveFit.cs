@@ -436,7 +436,7 @@ namespace NormeRex.MatrixTransform.Analysis.Transforms {
 					if(CalculateFrom == CurveFitCalculateFrom.Average) {
 						var posStr = string.Join(",", positions);
 						var rawValues = positions.Select(x => calcMatrix[x]).Where(x => x.HasPoints && !x.IsFlagged).ToList();
-						var geometricMeanValues = positions.Select(x => inputMatrix[x]).Where(x => x.HasPoints && !x.IsFlagged).ToList();
+						var geometricMeanValues = positions.Select(x => inputMatrix[x]).Where(x => x.HasPoints && !x.IsFlagged && x[0].HasValue && !x[0].IsFlagged).ToList();
 						if(rawValues.Any() && geometricMeanValues.Any() && rawValues.First()[0].HasValue && !rawValues.First()[0].IsFlagged) {
 							if(geometricMeanValues.Select(x => x.First()).Any(x => x.HasValue || x.IsFlagged)) {
 								var info = String.Format("{0} [{1}] = ({2},{3})", name, plateName, FormatValueAsOutputMatxix(rawValues.First()[0].Value), FormatValueAsInputMatxix(geometricMeanValues.Select(x => x[0].Value).Average()));
@@ -534,6 +534,8 @@ namespace NormeRex.MatrixTransform.Analysis.Transforms {
 				case ErrorBarsType.MinMax:
 					// The bar is half-width and symmetric, covering the farther extreme. For
 					// example, with average 5 and values 3..6, the error is max(1, 2) = 2.
+					if(values.Count == 0)
+						break;
 					point.Error = Math.Max(values.Max() - point.Y, point.Y - values.Min());
 					break;
 				case ErrorBarsType.STD:
