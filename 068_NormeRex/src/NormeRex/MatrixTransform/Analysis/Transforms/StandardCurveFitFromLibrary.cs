@@ -70,7 +70,7 @@ namespace NormeRex.MatrixTransform.Analysis.Transforms
             Logger.WriteCalculationLog(string.Format("Evaluating {0} transform.", nameof(StandardCurveFitFromLibrary)), AnalysisLoggerLevel.Summary);
 
             reportContent = new List<IReportContent>();
-            customFlagLabels = new Dictionary<string, string>();
+            customFlagLabels = _customFlagLabels;
 
             var transformInputMatrices = inputMatrices.ToList();
             if (!ValidateMatrixCountAndType(transformInputMatrices))
