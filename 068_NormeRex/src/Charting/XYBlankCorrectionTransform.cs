@@ -68,9 +68,12 @@ namespace Charting
                 // are 0-based, so index 1 maps to position 0.
                 var resultPointIndex = point.Index - 1;    // should equal the kinetic index - assuming it is never modified
 
-                // now apply the calculated blank-corrected value to the result matrix if it has been calculated for that well and kinetic position
+                // now apply the calculated blank-corrected value to the result matrix if it has been calculated for that well and kinetic position;
+                // against a flagged blank point the point keeps its flagged output
                 if (resultPointIndex < blankCalculationResult.Value.Count
-                    && blankCalculationResult.Value[resultPointIndex] != null)
+                    && blankCalculationResult.Value[resultPointIndex] != null
+                    && !blankCalculationResult.Value[resultPointIndex].IsFlagged
+                    && blankCalculationResult.Value[resultPointIndex].HasValue)
                 {
                     // The subtraction is done in decimal to match the blank value's type and avoid
                     // binary rounding in the difference; Y of 1.3 minus a blank of 0.2 gives

@@ -218,7 +218,7 @@ namespace NormeRex.MatrixTransform.Analysis.Transforms.XYInputTransforms
                         // A sample point past the end of the blank series, or with no blank at
                         // that index, is kept as a flagged or empty entry so the output keeps the
                         // input's point order.
-                        if (point == null || dp >= _blankValue.Count || _blankValue[dp] == null)
+                        if (point == null || dp >= _blankValue.Count || _blankValue[dp] == null || _blankValue[dp].IsFlagged || !_blankValue[dp].HasValue)
                         {
                             if (isMatrix1D)
                                 outputMatrix[posId].Add(Point1D<double>.Flagged);
