@@ -118,7 +118,9 @@ namespace NormeRex.MatrixTransform.Analysis.Transforms.XYInputTransforms
             if (!ValidateSettings())
                 return new List<IMatrix<double>> { GetFlaggedMatrix(input[0]) };
 
-            Logger.WriteCalculationLog(string.Format("Transform settings: XAxis={0}, YAxis={1}, XMin={2}, XMax={3}.", XAxisData, YAxisData, _reductionSettings.XMin, _reductionSettings.XMax), AnalysisLoggerLevel.Summary);
+            Logger.WriteCalculationLog(string.Format("Transform settings: XAxis={0}, YAxis={1}, XMin={2}, XMax={3}.", XAxisData, YAxisData,
+                _reductionSettings.GetType().GetProperty("XMin") != null ? _reductionSettings.XMin : null,
+                _reductionSettings.GetType().GetProperty("XMax") != null ? _reductionSettings.XMax : null), AnalysisLoggerLevel.Summary);
 
             // Only the first input matrix is transformed.
             return new List<IMatrix<double>> { GetCalculatedMatrix(input[0]) };
