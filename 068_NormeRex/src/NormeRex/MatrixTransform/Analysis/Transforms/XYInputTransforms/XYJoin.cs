@@ -118,6 +118,11 @@ namespace NormeRex.MatrixTransform.Analysis.Transforms.XYInputTransforms
                 // Rebase the second set so its first X lands one mean step after the first set's
                 // last X, while keeping its own internal spacing. Example: first X values end at 6
                 // with step 2, second X values 10, 11, 13 become 8, 9, 11.
+                if (!firstPoints.Any() || !secondPoints.Any())
+                {
+                    return secondPoints;
+                }
+
                 double interval = CalculateInterval(firstPoints);
 
                 var firstXOriginal = secondPoints.First().X;
@@ -158,7 +163,7 @@ namespace NormeRex.MatrixTransform.Analysis.Transforms.XYInputTransforms
         {
             var pointsCount = firstPoints.Count - 1;
             var sumInterval = firstPoints.Zip(firstPoints.Skip(1), (first, second) => second.X - first.X).Sum();
-            return sumInterval / pointsCount;
+            return pointsCount > 0 ? sumInterval / pointsCount : 0;
         }
 
         public override Data.Xml.AnalysisControl CreateAnalysisControl(string id)
