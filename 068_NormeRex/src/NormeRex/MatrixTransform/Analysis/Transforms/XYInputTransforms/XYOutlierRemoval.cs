@@ -85,6 +85,8 @@ namespace NormeRex.MatrixTransform.Analysis.Transforms.XYInputTransforms
                      * Perform regression
                      */
                     Tuple<double, double> mVal = LinearRegression(dataPoints);
+                    if (mVal == null)
+                        continue;
 
                     double m = mVal.Item1;
                     double c = mVal.Item2;
@@ -208,8 +210,7 @@ namespace NormeRex.MatrixTransform.Analysis.Transforms.XYInputTransforms
             }
             else
             {
-                // Callers read Item1 straight from the result, so a failed fit reaching them would
-                // throw.
+                // Callers skip the window when no fit is available.
                 return null;
             }
         }
