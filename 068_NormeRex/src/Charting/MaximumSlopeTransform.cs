@@ -68,8 +68,11 @@ namespace Charting
 			if(maxIs == MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeMaxIs.Auto)
 			{
 				// Auto picks the direction from one fit over all unflagged points. A slope of
-				// exactly 0 counts as an increase.
-				maxIs = this.GetRegression(partition.UnflaggedPoints).Item1 >= 0 ? MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeMaxIs.FastestIncrease : MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeMaxIs.FastestDecrease;
+				// exactly 0 counts as an increase. If that fit fails, the window with the largest
+				// absolute slope gives the direction.
+				var overallFit = this.GetRegression(partition.UnflaggedPoints);
+				var overallSlope = overallFit != null ? overallFit.Item1 : segmentSource.OrderByDescending(_ => Math.Abs(_.Slope)).First().Slope;
+				maxIs = overallSlope >= 0 ? MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeMaxIs.FastestIncrease : MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeMaxIs.FastestDecrease;
 			}
 			// OrderBy and OrderByDescending are stable, so when slopes tie, the earliest window
 			// wins.

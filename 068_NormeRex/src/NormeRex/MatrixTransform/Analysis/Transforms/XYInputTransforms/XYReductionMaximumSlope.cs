@@ -94,10 +94,11 @@ namespace NormeRex.MatrixTransform.Analysis.Transforms.XYInputTransforms
 
 			List<List<DataPoint>> dataSets = GetSequentialAdjacentDataSets(usedDataPoints, numRegressionPoints).ToList();
 
-			// Each window gets its own linear fit. Its slope and intercept are read straight from
-			// the fit result, with no check that the fit succeeded.
+			// Each window gets its own linear fit. Its slope and intercept are read from the fit
+			// result, and windows whose fit fails are skipped.
 			List<SlopeResult> slopes = dataSets.Select(
-				points => new { points, regression = LinearRegression(points) }).Select(
+				points => new { points, regression = LinearRegression(points) }).Where(
+				slope => slope.regression != null).Select(
 				slope => new SlopeResult { Data = slope.points, Slope = slope.regression.Item1, Intercept = slope.regression.Item2 }).
 				ToList();
 
@@ -120,10 +121,16 @@ namespace NormeRex.MatrixTransform.Analysis.Transforms.XYInputTransforms
 
 			// AbsoluteLargest becomes a direction by fitting one line through all used,
 			// non-flagged points. A zero overall slope counts as an increase. _slopeIs keeps the
-			// setting as given, so the description text stays empty in this mode.
+			// setting as given, so the description text stays empty in this mode. If that fit
+			// fails, the window with the largest absolute slope gives the direction.
 			if(slopeIs == MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeMaxIs.AbsoluteLargest)
-				slopeIs = (LinearRegression(usedDataPoints).Item1 >= 0 ? MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeMaxIs.MaximumIncrease :
+			{
+				Tuple<double, double> overallFit = LinearRegression(usedDataPoints);
+				double overallSlope = (overallFit != null ? overallFit.Item1 :
+					slopes.OrderByDescending(x => Math.Abs(x.Slope)).First().Slope);
+				slopeIs = (overallSlope >= 0 ? MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeMaxIs.MaximumIncrease :
 					MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeMaxIs.MaximumDecrease);
+			}
 
 			// Windows are ranked by slope alone, so on a tie the first window in X order wins,
 			// because OrderBy and OrderByDescending are stable.
