@@ -157,11 +157,11 @@ namespace Charting
 			}
 			if (!base.TransformSettings.PlotIncrements)
 			{
-				// Data X values that the stepping never hit exactly are predicted here; they also
-				// take part in the peak search, so the peak can come from a data X as well as from
-				// a step.
+				// Data X values within the search range that the stepping never hit exactly are
+				// predicted here; they also take part in the peak search, so the peak can come from
+				// a data X as well as from a step.
 				XYDataPoint[] missingPoints = partition.UnflaggedPoints
-					.Where(point => !fitPoints.Any(fitPoint => fitPoint.X == point.X))
+					.Where(point => point.X >= minX && point.X <= maxX && !fitPoints.Any(fitPoint => fitPoint.X == point.X))
 					.ToArray();
 				if (missingPoints.Any())
 				{

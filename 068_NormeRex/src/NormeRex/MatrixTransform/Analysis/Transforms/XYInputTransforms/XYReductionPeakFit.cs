@@ -132,7 +132,7 @@ namespace NormeRex.MatrixTransform.Analysis.Transforms.XYInputTransforms
 
             if (!ReductionSettings.PlotIncrements)
             {
-                var pointsNotInFit = pointsForGraph.Where(p => !fitPoints.Any(s => s.X == p.X)).ToArray();
+                var pointsNotInFit = pointsForGraph.Where(p => p.X >= min && p.X <= max && !fitPoints.Any(s => s.X == p.X)).ToArray();
                 if (pointsNotInFit.Any())
                 {
                     foreach (var point in pointsNotInFit)
