@@ -117,10 +117,12 @@ namespace NormeRex.MatrixTransform.Analysis.Transforms.XYInputTransforms
                 }
                 else
                 {
-                    // Flagged offsets from the first used, unflagged point; this throws when there
-                    // is none.
+                    // Flagged offsets from the first used, unflagged point; there is no cursor when
+                    // there is none.
                     if (settings.CursorType == MatrixTransformAnalysisTransformsTransformSettingsXYReductionXAtYCursorType.Flagged)
                     {
+                        if (!dataPoints.Any())
+                            return null;
                         Logger.WriteCalculationLog(string.Format("Cursor = {0}, Offset = {1}, Y = {2}", cursor, dataPoints.First().Y, cursor + dataPoints.First().Y), Logger.AnalysisLoggerLevel.Summary);
                         return cursor + dataPoints.First().Y;
                     }
