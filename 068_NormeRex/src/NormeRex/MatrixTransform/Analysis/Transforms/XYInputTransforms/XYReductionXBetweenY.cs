@@ -143,10 +143,11 @@ namespace NormeRex.MatrixTransform.Analysis.Transforms.XYInputTransforms
             }
             if (settings.CursorType == MatrixTransformAnalysisTransformsTransformSettingsXYReductionXBetweenYCursorType.DependantLast)
             {
-                Logger.WriteCalculationLog(String.Format("Cursor = {0}, Offset = {1}, Y = {2}", cursor, dataPoints.First().Y, (cursor + dataPoints.First().Y)), AnalysisLoggerLevel.Summary);
-                // The offset is the Y of the first used, unflagged point. With cursor 2 and that Y
+                if (!dataPoints.Any()) return null;
+                Logger.WriteCalculationLog(String.Format("Cursor = {0}, Offset = {1}, Y = {2}", cursor, dataPoints.Last().Y, (cursor + dataPoints.Last().Y)), AnalysisLoggerLevel.Summary);
+                // The offset is the Y of the last used, unflagged point. With cursor 2 and that Y
                 // at 5, the level is 7.
-                return cursor + dataPoints.First().Y;
+                return cursor + dataPoints.Last().Y;
             }
             if (settings.CursorType == MatrixTransformAnalysisTransformsTransformSettingsXYReductionXBetweenYCursorType.DependantFirst)
             {
