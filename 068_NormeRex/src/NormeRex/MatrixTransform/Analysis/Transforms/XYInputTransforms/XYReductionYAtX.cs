@@ -129,6 +129,10 @@ namespace NormeRex.MatrixTransform.Analysis.Transforms.XYInputTransforms
 
             if (reductionSettings.CursorType == MatrixTransformAnalysisTransformsTransformSettingsXYReductionYAtXCursorType.first)
             {
+                if (dataPoints.Count == 0)
+                {
+                    return null;
+                }
                 Logger.WriteCalculationLog(string.Format("Cursor = {0}, Offset = {1}, X = {2}", cursorFromExpression, dataPoints.First().X, cursorFromExpression + dataPoints.First().X), Logger.AnalysisLoggerLevel.Summary);
                 return cursorFromExpression + dataPoints.First().X;
             }
