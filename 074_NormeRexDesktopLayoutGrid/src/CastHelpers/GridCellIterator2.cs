@@ -69,9 +69,9 @@ namespace CastHelpers
                 ContentOffset = new Offset(ContentOffset.Row + PositionHeight, ContentOffset.Column);
             }
 
-            // Goes back to the top row and moves one column right. With zero positions no cells
+            // Goes back to the top row and moves right by one position width. With zero positions no cells
             // are returned, but the column still moves.
-            ContentOffset = new Offset(0, ContentOffset.Column + 1);
+            ContentOffset = new Offset(0, ContentOffset.Column + PositionWidth);
             return contentCells;
         }
 
