@@ -57,11 +57,11 @@ namespace NormeRex.Desktop.LayoutGrid.LayoutGridManagement.Formatting
             // falls back to the default formatting.
             var matrixNumericformat = NumericalFormattings?.ElementAtOrDefault(address.Matrix) ?? new MatrixNumericalFormatting();
 
-            // With default formatting the stored text is returned as it is rather than
-            // reformatted.
+            // With default formatting the number is shown in full in the current culture
+            // rather than reformatted.
             if (matrixNumericformat.Equals(new MatrixNumericalFormatting()))
             {
-                return value.ToString(CultureInfo.CurrentCulture);
+                return num.ToString("R", CultureInfo.CurrentCulture);
             }
 
             return DoubleFormatting.Format(num, matrixNumericformat, CultureInfo.CurrentCulture);
