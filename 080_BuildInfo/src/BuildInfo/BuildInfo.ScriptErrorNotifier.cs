@@ -111,9 +111,9 @@ namespace BuildInfo
             // Compilation errors take precedence in the label even if a runtime exception is also
             // present.
             string errorKind = result.HasCompilationErrors ? "Compilation failed:" : "Runtime error:";
-            // result.Exception is read unguarded, so every failed execution reaching here must
-            // carry an exception.
-            ShowError(TextArrayConcatenator.ConcatenateAll(new string[5] { prefix, " ", errorKind, " ", result.Exception.Message }));
+            // A run may reach here without an exception when its globals are not of the expected type.
+            string detail = result.Exception != null ? result.Exception.Message : "Script globals are not of the expected type.";
+            ShowError(TextArrayConcatenator.ConcatenateAll(new string[5] { prefix, " ", errorKind, " ", detail }));
         }
 
         private void ShowError(string message)
