@@ -72,9 +72,8 @@ namespace NormeRex.ImportMethods.Custom.VictorNivoXlsx {
 
             int lookAheadRow = currentRow + 1;
 
-            // Loops until the data reader matches; if no data row ever follows, this does not end
-            // by itself.
-            while (!_dataReader.IsMatch(lookAheadRow)) {
+            // Loops until the data reader matches or the last data row of the sheet is passed.
+            while (lookAheadRow <= Worksheet.Cells.MaxDataRow && !_dataReader.IsMatch(lookAheadRow)) {
                 string text = GetCellValue(lookAheadRow, 0);
 
                 if (SpectrumExtensions.IsValidName(text)) {
@@ -101,7 +100,7 @@ namespace NormeRex.ImportMethods.Custom.VictorNivoXlsx {
 
             var lines = new List<string>();
 
-            while (!_dataReader.IsMatch(currentRow)) {
+            while (currentRow <= Worksheet.Cells.MaxDataRow && !_dataReader.IsMatch(currentRow)) {
                 string text = ReadLine(currentRow);
 
                 if (!string.IsNullOrEmpty(text)) {

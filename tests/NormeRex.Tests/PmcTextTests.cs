@@ -204,6 +204,25 @@ namespace NormeRex.Tests
             Assert.Empty(kinetics[1]);
         }
 
+        [Fact]
+        public void VictorNivoOperationWithoutDataRowsIsRefused()
+        {
+            // 085: the well sheet's operation has its name row but no data rows after it.
+            var path = Path.Combine(_root, "nivo-cut.xlsx");
+            using (var workbook = new ClosedXML.Excel.XLWorkbook())
+            {
+                Rows(workbook.AddWorksheet("Parameters"), new[] { "Parameters" }, new[] { "PLATE FORMAT", "6 wells (2x3)" });
+                Rows(workbook.AddWorksheet("Well results"), new[] { "Well results" }, new[] { "Plate", "1" }, new[] { "Barcode", "PL-1" },
+                    new[] { "1 OPERATION", "ABS-Well Kinetics" }, new[] { "TEMPERATURE", "25" }, new[] { "Abs 600" });
+                workbook.SaveAs(path);
+            }
+
+            var import = System.Threading.Tasks.Task.Run(() => new VictorNivoXlsx().Import(new TestFile(path), new TestContext(null)));
+
+            var error = Record.Exception(() => import.Wait(TimeSpan.FromSeconds(60)));
+            Assert.Equal("Each matrix definition must be followed by the data.", error?.InnerException?.Message);
+        }
+
         private static void Rows(ClosedXML.Excel.IXLWorksheet sheet, params string[][] rows)
         {
             for (var r = 0; r < rows.Length; r++)
