@@ -103,7 +103,8 @@ namespace NormeRex.ImportMethods.Custom.VictorNivoXlsx
                         operations.Add(new ImportOperation(details, new DataRows(startRow, startRow))
                         {
                             MatrixName = worksheet.GetCellValue(startRow - 1, j),
-                            ColumnIndex = j
+                            ColumnIndex = j,
+                            IsPlateData = isPlateData
                         });
                     }
 
