@@ -65,13 +65,21 @@ namespace App.Interop
                     // The GDI+ bitmap is disposed once WPF has copied it into the BitmapSource.
                     using (var bitmap = layoutRenderer.GenerateBitmap(width, height))
                     {
-                        // The HBITMAP returned by GetHbitmap is not deleted here, so each
-                        // conversion leaves a GDI handle behind.
-                        returnBitmap = Imaging.CreateBitmapSourceFromHBitmap(
-                            bitmap.GetHbitmap(),
-                            IntPtr.Zero,
-                            System.Windows.Int32Rect.Empty,
-                            System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                        // GetHbitmap creates a GDI handle that the using block does not release,
+                        // so it is deleted once WPF has copied it.
+                        var hBitmap = bitmap.GetHbitmap();
+                        try
+                        {
+                            returnBitmap = Imaging.CreateBitmapSourceFromHBitmap(
+                                hBitmap,
+                                IntPtr.Zero,
+                                System.Windows.Int32Rect.Empty,
+                                System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                        }
+                        finally
+                        {
+                            DeleteObject(hBitmap);
+                        }
                     }
                 }
 			}
@@ -88,5 +96,8 @@ namespace App.Interop
 			// Thumbnails are one-way; there is no conversion from an image back to a layout.
 			throw new NotSupportedException();
 		}
+
+		[System.Runtime.InteropServices.DllImport("gdi32.dll")]
+		private static extern bool DeleteObject(IntPtr hObject);
 	}
 }

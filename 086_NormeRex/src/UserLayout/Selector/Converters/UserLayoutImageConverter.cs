@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Globalization;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Interop;
@@ -23,6 +24,10 @@ namespace NormeRex.UserLayout.Selector.Converters
         private const float MinImageHeight = 10;
 
         #endregion Constants
+
+        [DllImport("gdi32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool DeleteObject(IntPtr hObject);
 
         /// <summary>
         /// Converts values into a layout preview image.
@@ -80,8 +85,16 @@ namespace NormeRex.UserLayout.Selector.Converters
                         using (Bitmap bitmap = layoutRenderer.GenerateBitmap(imageWidth, imageHeight))
                         {
                             // GetHbitmap creates a GDI handle that the using block does not
-                            // release; only the managed Bitmap is disposed.
-                            ret = Imaging.CreateBitmapSourceFromHBitmap(bitmap.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                            // release, so it is deleted explicitly once the image is created.
+                            IntPtr hBitmap = bitmap.GetHbitmap();
+                            try
+                            {
+                                ret = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                            }
+                            finally
+                            {
+                                DeleteObject(hBitmap);
+                            }
                         }
                     }
 
@@ -105,7 +118,15 @@ namespace NormeRex.UserLayout.Selector.Converters
                         // Generate the bitmap.
                         using (Bitmap bitmap = rackLayoutRenderer.GenerateBitmap(imageWidth, imageHeight))
                         {
-                            ret = Imaging.CreateBitmapSourceFromHBitmap(bitmap.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                            IntPtr hBitmap = bitmap.GetHbitmap();
+                            try
+                            {
+                                ret = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                            }
+                            finally
+                            {
+                                DeleteObject(hBitmap);
+                            }
                         }
                     }
                 }

@@ -129,16 +129,30 @@ namespace NormeRex.Desktop.Explorer.ViewModels
             };
 
         /// <summary>
-        /// Converts the GDI+ bitmap into a WPF image source at the bitmap's own pixel size.
+        /// Converts the GDI+ bitmap into a WPF image source at the bitmap's own pixel size. The GDI
+        /// handle GetHbitmap creates is deleted once the source is built.
         /// </summary>
         private static ImageSource ToImageSource(System.Drawing.Bitmap bitmap)
-            => System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                   bitmap.GetHbitmap(),
-                   IntPtr.Zero,
-                   System.Windows.Int32Rect.Empty,
-                   System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(
-                       bitmap.Width,
-                       bitmap.Height));
+        {
+            var hBitmap = bitmap.GetHbitmap();
+            try
+            {
+                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
+                    hBitmap,
+                    IntPtr.Zero,
+                    System.Windows.Int32Rect.Empty,
+                    System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(
+                        bitmap.Width,
+                        bitmap.Height));
+            }
+            finally
+            {
+                DeleteObject(hBitmap);
+            }
+        }
+
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
 
         /// <summary>
         /// Launches the enclosed sample layout package in an appropriate editing application for further uses and studies.
