@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Interop;
@@ -68,7 +69,15 @@ namespace NormeRex.UserLayoutCore.UserLayoutSelector
                                     using (Bitmap bitmap = layoutRenderer.GenerateBitmap(input.ImageWidth, input.ImageHeight))
                                     {
                                         // Generate the preview image!
-                                        sources.Add(Imaging.CreateBitmapSourceFromHBitmap(bitmap.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions()));
+                                        IntPtr hBitmap = bitmap.GetHbitmap();
+                                        try
+                                        {
+                                            sources.Add(Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions()));
+                                        }
+                                        finally
+                                        {
+                                            DeleteObject(hBitmap);
+                                        }
                                     }
                                 }
 
@@ -98,7 +107,15 @@ namespace NormeRex.UserLayoutCore.UserLayoutSelector
                                         using (Bitmap bitmap = layoutRenderer.GenerateBitmap(maxWidth, maxHeight))
                                         {
                                             // Generate the preview image!
-                                            sources.Add(Imaging.CreateBitmapSourceFromHBitmap(bitmap.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions()));
+                                            IntPtr hBitmap = bitmap.GetHbitmap();
+                                            try
+                                            {
+                                                sources.Add(Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions()));
+                                            }
+                                            finally
+                                            {
+                                                DeleteObject(hBitmap);
+                                            }
                                         }
                                     }
                                 }
@@ -115,5 +132,9 @@ namespace NormeRex.UserLayoutCore.UserLayoutSelector
         {
             throw new NotImplementedException();
         }
+
+        [DllImport("gdi32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool DeleteObject(IntPtr hObject);
     }
 }
