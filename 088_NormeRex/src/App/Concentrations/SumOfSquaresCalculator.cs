@@ -57,14 +57,17 @@ namespace App.Concentrations
                         }
                     }
 
-                    // An empty or fully flagged group gets NaN here, which turns the whole curve
-                    // sum into NaN.
+                    // An empty or fully flagged group gets NaN here and is left out of the curve
+                    // sum.
                     var predicted = group.EmptyOrFlagged
                         ? double.NaN
                         : CalculateY(group.Parameter);
-                    sumSquaresCurve +=
-                        global::System.Math.Pow(
-                            group.Average - predicted, 2.0);
+                    if (!group.EmptyOrFlagged)
+                    {
+                        sumSquaresCurve +=
+                            global::System.Math.Pow(
+                                group.Average - predicted, 2.0);
+                    }
                 }
             }
 
