@@ -50,7 +50,7 @@ namespace NormeRex.Analysis.Transforms
         {
             // The result is recomputed on every call unless the group is a fixed number. Only then
             // is the blank the same for every sample, so the first result can be reused.
-            if (PreviousResult == null || settings.BlankGroupType != BlankCorrectionGroupType.Number)
+            if (PreviousResult == null || PreviousResult.Value == null || settings.BlankGroupType != BlankCorrectionGroupType.Number)
             {
                 // The step logger is stored in a field because every helper below writes under it.
                 // It must be set before CreateBlankCorrectionResult runs.
@@ -60,7 +60,7 @@ namespace NormeRex.Analysis.Transforms
             }
 
             // On reuse nothing is recalculated, so only the cached value is logged. A cached
-            // result whose Value is null would make string.Join throw here.
+            // result whose Value is null is never reused, so string.Join gets a value here.
             var result = logger.Write("Used previous blank value: " + string.Join(", ", PreviousResult.Value));
             return PreviousResult;
         }
