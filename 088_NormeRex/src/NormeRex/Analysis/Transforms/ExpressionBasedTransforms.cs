@@ -77,9 +77,9 @@ namespace NormeRex.Analysis.Transforms
         {
             var sample = GetSample(zPositionIndex);
             // An unknown type falls back to key 0. If key 0 was never configured either, the
-            // indexer on the next line throws KeyNotFoundException.
+            // identity expression "x" is used.
             int typeId = _expressionsByTypeId.ContainsKey(sample.TypeId) ? sample.TypeId : 0;
-            return _expressionsByTypeId[typeId];
+            return _expressionsByTypeId.TryGetValue(typeId, out string typeExpression) ? typeExpression : "x";
         }
 
         protected override bool ValidateSettings(out string errorMessage) => ValidateSettingsOfType<TransformSettingsExpressionBySampleType>(out errorMessage);
