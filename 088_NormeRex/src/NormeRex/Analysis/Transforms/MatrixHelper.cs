@@ -32,7 +32,7 @@ namespace NormeRex.Analysis.Transforms
 					switch (xAxisData)
 					{
 						case XYPlotReportXAxisData.Time:
-							// The time X value is scaled by the factor for the chosen time view
+							// The time X value (seconds) is scaled by the factor for the chosen time view
 							// type.
 							yield return new Point2D<double>(p2d.X * conversionValue, p2d.Y);
 							break;
@@ -53,13 +53,13 @@ namespace NormeRex.Analysis.Transforms
 			switch (timeViewType)
 			{
 				case XAxisTimeViewType.Seconds:
-					return 1000;
-				case XAxisTimeViewType.Minutes:
 					return 1;
-				case XAxisTimeViewType.Hours:
+				case XAxisTimeViewType.Minutes:
 					return 1 / 60d;
-				case XAxisTimeViewType.Days:
+				case XAxisTimeViewType.Hours:
 					return 1 / 3600d;
+				case XAxisTimeViewType.Days:
+					return 1 / 86400d;
 				default:
 					throw new ArgumentOutOfRangeException(nameof(timeViewType), timeViewType, null);
 			}
