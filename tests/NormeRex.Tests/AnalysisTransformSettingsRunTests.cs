@@ -52,6 +52,37 @@ namespace NormeRex.Tests
             Assert.Equal(5.0, output[3][0].Value);
             Assert.Equal(5.1, output[4][0].Value);
             Assert.False(output[3].IsFlagged);
+
+            // Two outliers allowed: once 30 is removed, the two left are under the threshold and both are kept.
+            run = new Run(Endpoint(10, 10.2, 30, 5, 5.1, 0));
+            transform = new ReplicateOutlierRemoval(Protocol(ClassName.ReplicateOutlierRemoval,
+                new TransformSettingsReplicateOutlierRemoval { PCVThreshold = "15", OutliersToRemove = 2, OutliersToRemoveSpecified = true }), run);
+            transform.Init(0, 0, null);
+            transform.Execute();
+
+            output = Assert.IsType<Matrix1D<double>>(run.Containers[0][1]);
+            Assert.Equal(10.0, output[0][0].Value);
+            Assert.Equal(10.2, output[1][0].Value);
+            Assert.True(output[2].IsFlagged);
+        }
+
+        [Fact]
+        public void ReplicateOutlierRemovalFlagsBothLastReplicatesOfAGroupStillAboveTheThreshold()
+        {
+            var run = new Run(Endpoint(10, 20, 40, 5, 5.1, 0));
+
+            // Two outliers may go: 40 goes first, and 10 and 20 (%CV about 47) stay above 15.
+            var transform = new ReplicateOutlierRemoval(Protocol(ClassName.ReplicateOutlierRemoval,
+                new TransformSettingsReplicateOutlierRemoval { PCVThreshold = "15", OutliersToRemove = 2, OutliersToRemoveSpecified = true }), run);
+            transform.Init(0, 0, null);
+            transform.Execute();
+
+            var output = Assert.IsType<Matrix1D<double>>(run.Containers[0][1]);
+            Assert.Contains(run.Logger.Lines, l => l.Contains("Both replicates are removed."));
+            Assert.True(output[0].IsFlagged);
+            Assert.True(output[1].IsFlagged);
+            Assert.True(output[2].IsFlagged);
+            Assert.False(output[3].IsFlagged);
         }
 
         [Fact]

@@ -232,9 +232,9 @@ namespace NormeRex.Analysis.Transforms
                             string label = sampleCv > _pcvThreshold && noOfRemainingOutliers > 0 && inputValues.Count > 2
                             ? "New" : "Final";
 
-                            // With two values left and removals still allowed, the loop stops on
-                            // the count rule, so this case is handled separately.
-                            bool twoRemainingReplicates = inputValues.Count == 2 && noOfRemainingOutliers > 0;
+                            // With two values left, removals still allowed and %CV above the threshold,
+                            // the loop stops on the count rule, so this case is handled separately.
+                            bool twoRemainingReplicates = inputValues.Count == 2 && noOfRemainingOutliers > 0 && sampleCv > _pcvThreshold;
                             if (twoRemainingReplicates)
                             {
                                 label = "New";
@@ -242,18 +242,18 @@ namespace NormeRex.Analysis.Transforms
 
                             CurrentLog.Write($"{label} %CV: {sampleCv.SignificantFigures(6)} (of values {valuesLabel}) is {operatorLabel} threshold ({_pcvThreshold})", CalculationLogLevel.Detailed);
 
-                            // Only two replicates remain with removals still allowed, so both are
-                            // dropped; clearing outputPositions leaves no unflagged value for this
-                            // group in the output.
+                            // Only two replicates remain with removals still allowed and %CV above the
+                            // threshold, so both are dropped: they join ignoredPositions and are
+                            // copied flagged, leaving no unflagged value for this group in the output.
                             if (twoRemainingReplicates)
                             {
                                 // Reset values because there were only 2 values remain within the well
                                 inputValues.Clear();
+                                ignoredPositions.AddRange(positions);
                                 positions.Clear();
-                                outputPositions.Clear();
 
-                                // This message is written whenever two replicates remain with
-                                // removals left, even when the %CV is already under the threshold.
+                                // This message is written when two replicates remain with
+                                // removals left and the %CV exceeds the threshold.
                                 CurrentLog.Write($"The %CV exceeds threshold ({_pcvThreshold}) with 2 replicates. Both replicates are removed.", CalculationLogLevel.Detailed);
                             }
                         }
