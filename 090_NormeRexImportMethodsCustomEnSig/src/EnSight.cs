@@ -1223,11 +1223,11 @@ namespace NormeRex.ImportMethods.Custom.EnSight30
                 }
                 case Data.Xml.MatrixType.Scan:
                 {
-                    // Coordinates are parsed with the current culture, unlike readings, which use
-                    // the invariant culture.
+                    // Coordinates are parsed with the invariant culture, like readings.
                     if (!double.TryParse(dataPointNode.Attributes?[XYZPointXAxisAttributeName]?.Value,
-                            out var posX) || !double.TryParse(
-                            dataPointNode.Attributes?[XYZPointYAxisAttributeName]?.Value, out var posY))
+                            NumberStyles.Float, CultureInfo.InvariantCulture, out var posX) || !double.TryParse(
+                            dataPointNode.Attributes?[XYZPointYAxisAttributeName]?.Value,
+                            NumberStyles.Float, CultureInfo.InvariantCulture, out var posY))
                     {
                         throw new InvalidDataException(
                             "Position coordinates x and y are expected for XYZ data points");
