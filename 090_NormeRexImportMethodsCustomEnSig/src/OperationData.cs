@@ -37,12 +37,12 @@ namespace NormeRex.ImportMethods.Custom.EnSight30
 				case OperationType.Imaging:
 					// The Imaging filter matches nodes whose AnalysisParameter equals the snippet
 					// name.
-					return node => node.Attributes?["AnalysisParameter"].Value == snippet.Name;
+					return node => node.Attributes?["AnalysisParameter"]?.Value == snippet.Name;
 
 				case OperationType.TimeResolvedFluorescence:
 					// The TRF filter compares against matrixIndex + 1, since the window index in
 					// the export starts at 1.
-					return node => node.Attributes?["trfwindowindex"].Value == $"{matrixIndex + 1}";
+					return node => node.Attributes?["trfwindowindex"]?.Value == $"{matrixIndex + 1}";
 
 				case OperationType.OtherStandard:
 				case OperationType.LabelFree:

@@ -1005,7 +1005,7 @@ namespace NormeRex.ImportMethods.Custom.EnSight20 {
         }
         private static IEnumerable<XmlNode> NodesFromNodeListWithAnalysisParameter(XmlNodeList nodeList, string analysisParameterValue) {
             foreach (XmlNode node in nodeList) {
-                if (node.Attributes?["AnalysisParameter"].Value == analysisParameterValue) {
+                if (node.Attributes?["AnalysisParameter"]?.Value == analysisParameterValue) {
                     yield return node;
                 }
             }
