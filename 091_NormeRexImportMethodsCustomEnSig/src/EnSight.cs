@@ -279,7 +279,9 @@ namespace NormeRex.ImportMethods.Custom.EnSight20 {
 
             var allOpearationDataChildNodes = importScreenNodes.SelectNodesFromNodeList("operationData/*").ToList();
 
-            DetermineIsLabelFree(xmlDoc, allOpearationDataChildNodes, out _isLabelFreeBioChemicalAssay);
+            if (!DetermineIsLabelFree(xmlDoc, allOpearationDataChildNodes, out _isLabelFreeBioChemicalAssay)) {
+                _isLabelFreeBioChemicalAssay = false;
+            }
 
             _platesBarCodeList = BuildBarCodesFromMeasurementData(importScreenNodes).ToList();
             var numPlates = _platesBarCodeList.Count;
@@ -642,8 +644,8 @@ namespace NormeRex.ImportMethods.Custom.EnSight20 {
                 var fieldContainers = importedFields
                     .GroupBy(p => p.zContainerIndex)
                     .OrderBy(g => g.Key)
-                    .Select(c => new Container<string>((from mi in _importInfo.FieldMatrices
-                        select GetEndpointMatrix(c, zFieldMatrixIndex, s => new Point1D<string>(s, false))).ToList()));
+                    .Select(c => new Container<string>(_importInfo.FieldMatrices
+                        .Select((mi, i) => GetEndpointMatrix(c, i, s => new Point1D<string>(s, false))).ToList()));
 
 
                 var measurements =
