@@ -29,7 +29,7 @@ namespace NormeRex.ImportMethods.Custom.Wizard2Xml.Builder
         readonly List<FieldDataMatrix> _fieldDataMatrices          = new List<FieldDataMatrix>();
 
         /// <summary>
-        /// With neither a spectrum matrix nor any numeric matrix for the first isotope, reports the
+        /// With no spectrum, isotope or field matrix at all, reports the
         /// layout with an empty matrix list.
         /// </summary>
         public SupportedMeasurements BuildSupportedMeasurements()
@@ -37,9 +37,9 @@ namespace NormeRex.ImportMethods.Custom.Wizard2Xml.Builder
             int rows, cols;
             _data.GetLayoutSize(out rows, out cols);
 
-            // Only the first isotope is checked; a file whose later isotopes have matrices but the
-            // first has none still takes this empty path.
-            if (_spectrumMatrices.Count == 0 && (_isotopMatrices.Count == 0 || _isotopMatrices[0].MeasurmentMatrices.Count == 0))
+            // Every isotope and the field data are checked; the empty path is taken only when no
+            // matrix of any kind was built.
+            if (_spectrumMatrices.Count == 0 && _fieldDataMatrices.Count == 0 && _isotopMatrices.All(m => m.MeasurmentMatrices.Count == 0 && m.FieldDataMatrices.Count == 0))
                 return new SupportedMeasurements(
                     new assayMatrix[0],
                     rows,
