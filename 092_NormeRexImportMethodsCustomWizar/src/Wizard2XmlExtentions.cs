@@ -383,7 +383,7 @@ namespace NormeRex.ImportMethods.Custom.Wizard2Xml
         }
 
         /// <summary>
-        /// Returns null if any rack number is not an integer; callers first pass
+        /// Skips any rack number that is not an integer; callers first pass
         /// IsMeasurementsDataValid, which needs a valid width but does not check rack numbers.
         /// </summary>
         private static IEnumerable<int> IdentifyRacks(this WizardMeasurementData measurementData)
@@ -396,7 +396,7 @@ namespace NormeRex.ImportMethods.Custom.Wizard2Xml
             foreach (var measurement in measurementData.MeasurementList.Measurement)
             {
                 if (!int.TryParse(measurement.Rack, out int rack))
-                    return null;
+                    continue;
 
                 racks.Add(rack);
             }
