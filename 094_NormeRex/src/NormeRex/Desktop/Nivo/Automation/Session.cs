@@ -409,6 +409,12 @@ namespace NormeRex.Desktop.Nivo.Automation
             // is open.
             if (_logReader == null)
             {
+                // No driver output exists yet when the driver was never started or failed early.
+                if (!File.Exists(_logFilePath))
+                {
+                    return;
+                }
+
                 _logReader = new StreamReader(
                   File.Open(_logFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)
               );
