@@ -49,15 +49,16 @@ namespace Charting
 				{
 					data = segment,
 					regression = this.GetRegression(segment)
-				}).Select(_ => new SlopeWindow
+				}).Where(_ => _.regression != null)
+				.Select(_ => new SlopeWindow
 				{
 					Data = _.data,
 					Slope = _.regression.Item1,
 					Intercept = _.regression.Item2
 				})
 				.ToList();
-			// Reached when the curve has fewer unflagged points than one window needs. The
-			// position then gets no result and no chart series.
+			// Reached when the curve has fewer unflagged points than one window needs, or when no
+			// window could be fitted. The position then gets no result and no chart series.
 			if(!segmentSource.Any())
 			{
 				this.CurrentLog.Write("No slopes found", CalculationLogLevel.Detailed);
@@ -67,8 +68,11 @@ namespace Charting
 			if(maxIs == MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeMaxIs.Auto)
 			{
 				// Auto picks the direction from one fit over all unflagged points. A slope of
-				// exactly 0 counts as an increase.
-				maxIs = this.GetRegression(partition.UnflaggedPoints).Item1 >= 0 ? MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeMaxIs.FastestIncrease : MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeMaxIs.FastestDecrease;
+				// exactly 0 counts as an increase. If that fit fails, the window with the largest
+				// absolute slope gives the direction.
+				var overallFit = this.GetRegression(partition.UnflaggedPoints);
+				var overallSlope = overallFit != null ? overallFit.Item1 : segmentSource.OrderByDescending(_ => Math.Abs(_.Slope)).First().Slope;
+				maxIs = overallSlope >= 0 ? MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeMaxIs.FastestIncrease : MatrixTransformAnalysisTransformsTransformSettingsXYReductionMaximumSlopeMaxIs.FastestDecrease;
 			}
 			// OrderBy and OrderByDescending are stable, so when slopes tie, the earliest window
 			// wins.
