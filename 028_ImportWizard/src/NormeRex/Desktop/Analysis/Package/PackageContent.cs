@@ -399,14 +399,9 @@ namespace NormeRex.Desktop.Analysis.Package
 			// The audit trail gets one entry before the rollback and a second, with the target
 			// version, after it.
 			EnhancedSecurity.AddAuditTrailEntryOperation(Operations.RollBack);
-			// Paths are sorted by folder name length and then as strings, so "2" sorts before "10"
-			// and Skip(versionIndex) keeps the lowest-numbered ones.
-			List<string> paths = Results.Versions.Select(v => v.Path).ToList();
-			paths.Sort((a, b) =>
-			{
-				int byLength = (Path.GetFileName(a)?.Length ?? 0).CompareTo(Path.GetFileName(b)?.Length ?? 0);
-				return byLength != 0 ? byLength : string.CompareOrdinal(a, b);
-			});
+			// Paths are taken in version number order, so "2" comes before "10" and
+			// Skip(versionIndex) keeps the lowest-numbered ones.
+			List<string> paths = Results.Versions.OrderBy(v => v.Version).Select(v => v.Path).ToList();
 			// The first versionIndex paths are kept and the rest deleted, e.g. index 2 over five
 			// versions deletes three.
 			foreach (string path in paths.Skip(versionIndex))
