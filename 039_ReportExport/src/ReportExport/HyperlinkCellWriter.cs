@@ -6,16 +6,13 @@ namespace ReportExport {
     class HyperlinkCellWriter : ReportElementWriter {
         internal override void WriteElement(Aspose.Cells.Worksheet worksheet, SheetLayoutState state, NormeRex.Data.Xml.BaseReportElement element) {
             NormeRex.Data.Xml.ReportHyperlink hyperlink = HyperlinkCast.Convert(element);
+            // The hyperlink, style and merge all target the cell at the last element's end column.
             state.CurrentColumn = state.LastElementEndColumn;
             Aspose.Cells.Cell cell = worksheet.Cells[state.CurrentCellRow, state.CurrentColumn];
             int linkIndex = worksheet.Hyperlinks.Add(cell.Name, 1, 1, hyperlink.Link);
             worksheet.Hyperlinks[linkIndex].TextToDisplay = ReportHelpers.GetHyperlinkText(hyperlink);
             worksheet.Hyperlinks[linkIndex].ScreenTip = hyperlink.ScreenTip;
             state.LastElementStartRow = state.CurrentCellRow;
-            // The style and merge target the cell at the last element's end column, the same
-            // cell the hyperlink was added to.
-            state.CurrentColumn = state.LastElementEndColumn;
-            cell = worksheet.Cells[state.CurrentCellRow, state.CurrentColumn];
             if (hyperlink.RowHeightSpecified) {
                 worksheet.Cells.Rows[state.CurrentCellRow].Height = hyperlink.RowHeight;
             };
