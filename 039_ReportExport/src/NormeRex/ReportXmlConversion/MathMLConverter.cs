@@ -41,8 +41,6 @@ namespace NormeRex.ReportXmlConversion
 		{
 			using (var result = ToPng(mathMl))
 			{
-				if (result != null)
-					result.Position = 0;
 				return new Bitmap(result);
 			}
 		}
@@ -87,9 +85,10 @@ namespace NormeRex.ReportXmlConversion
 				OfficeMath math = (OfficeMath)MathMLDocument.GetChild(NodeType.OfficeMath, 0, true);
 				ImageSaveOptions saveOptions = CreateSaveOptions(saveFormat);
 
-				// Saving leaves the position at the end of the stream, so readers may need to
-				// rewind before use.
+				// Saving leaves the position at the end of the stream, so it is rewound for the
+				// reader.
 				math.GetMathRenderer().Save(mathMlStream, saveOptions);
+				mathMlStream.Position = 0;
 
 				math.Remove();
 			}
