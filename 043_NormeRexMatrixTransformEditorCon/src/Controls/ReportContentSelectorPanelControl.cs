@@ -113,14 +113,14 @@ namespace NormeRex.MatrixTransform.EditorControl.Controls
         {
             // A negative OldStartingIndex drops the whole cached selection rather than guessing
             // which entry left; otherwise the stored entries are removed by the excluded item ids.
-            if (e.OldStartingIndex > -1 && null != e.OldItems && null != cachedContent)
+            if (e.OldStartingIndex > -1)
             {
                 ISelectableItem[] removedItems = e.OldItems.OfType<ISelectableItem>().ToArray();
                 cachedContent = cachedContent.Where(x => !removedItems.Any(r => string.Equals(r.Value, x.ItemId))).ToArray();
             }
             else
             {
-                cachedContent = e.OldStartingIndex > -1 ? cachedContent.RemoveItemAt(e.OldStartingIndex) : null;
+                cachedContent = null;
             }
             SerializeValueContent();
         }
