@@ -534,9 +534,9 @@ namespace NormeRex.MatrixTransform.Analysis.Transforms
 
       var matricesTypes = GetMatricesTypes(matrices).ToList();
       var supportMatrixTypes = TransformRelevance.GetInputMatrixTypeForTransform(Transform.ClassName);
-      // Compares the types as lists of equal length, position by position, so both the order and
-      // any repeated types must match.
-      if (matricesTypes.Count != supportMatrixTypes.Count || !matricesTypes.SequenceEqual(supportMatrixTypes))
+      // Compares the types position by position, so the count, the order and any repeated types
+      // must match.
+      if (!matricesTypes.SequenceEqual(supportMatrixTypes))
       {
         WriteCalcErrorLogMatrixNotCreated($"{GetType().Name} transform support only {string.Join(", ", supportMatrixTypes)} data type.");
         return false;
