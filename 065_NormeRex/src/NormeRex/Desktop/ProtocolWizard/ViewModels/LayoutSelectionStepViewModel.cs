@@ -265,10 +265,9 @@ namespace NormeRex.Desktop.ProtocolWizard.ViewModels
                 PopupNotification.Show("Layout was not found.", "NormeRex", NotificationType.Error);
                 return;
             }
-            // The old key is removed because the edited layout is reloaded as a new object and is
-            // registered under the same path.
+            // After a successful write SerializeAndLoadLayout removes the old key, because the
+            // edited layout is reloaded as a new object and is registered under the same path.
             var filePath = _layoutPath[SelectedLayout];
-            _layoutPath.Remove(SelectedLayout);
 
             layout.SampleTypes = _context.Builder.SampleTypes;
             SerializeAndLoadLayout(layout, filePath);
@@ -377,14 +376,14 @@ namespace NormeRex.Desktop.ProtocolWizard.ViewModels
             {
                 Logger.Write.Error("Unable to write a layout data to the given location.", ex);
                 PopupNotification.Show(ex.Message, "NormeRex", NotificationType.Error);
-                if (SelectedLayout != null && !_layoutPath.ContainsKey(SelectedLayout))
-                    _layoutPath[SelectedLayout] = savePath;
                 return;
             }
 
             // Replace layout
             newBase = LayoutDetailsFactory.ToLayoutDetailsBase(layout);
 
+            if (SelectedLayout != null)
+                _layoutPath.Remove(SelectedLayout);
             // Every layout shown in the list needs a path here so that a later edit can find its
             // file.
             _layoutPath.Add(newBase, savePath);
