@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Interop;
@@ -76,7 +75,7 @@ namespace NormeRex.UserLayoutCore.UserLayoutSelector
                                         }
                                         finally
                                         {
-                                            DeleteObject(hBitmap);
+                                            VisualUserLayout.DeleteObject(hBitmap);
                                         }
                                     }
                                 }
@@ -114,7 +113,7 @@ namespace NormeRex.UserLayoutCore.UserLayoutSelector
                                             }
                                             finally
                                             {
-                                                DeleteObject(hBitmap);
+                                                VisualUserLayout.DeleteObject(hBitmap);
                                             }
                                         }
                                     }
@@ -132,9 +131,5 @@ namespace NormeRex.UserLayoutCore.UserLayoutSelector
         {
             throw new NotImplementedException();
         }
-
-        [DllImport("gdi32.dll")]
-        [return: MarshalAs(UnmanagedType.Bool)]
-        private static extern bool DeleteObject(IntPtr hObject);
     }
 }

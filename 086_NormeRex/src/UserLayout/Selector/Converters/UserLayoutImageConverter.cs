@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Globalization;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Interop;
@@ -24,10 +23,6 @@ namespace NormeRex.UserLayout.Selector.Converters
         private const float MinImageHeight = 10;
 
         #endregion Constants
-
-        [DllImport("gdi32.dll")]
-        [return: MarshalAs(UnmanagedType.Bool)]
-        private static extern bool DeleteObject(IntPtr hObject);
 
         /// <summary>
         /// Converts values into a layout preview image.
@@ -93,7 +88,7 @@ namespace NormeRex.UserLayout.Selector.Converters
                             }
                             finally
                             {
-                                DeleteObject(hBitmap);
+                                VisualUserLayout.DeleteObject(hBitmap);
                             }
                         }
                     }
@@ -125,7 +120,7 @@ namespace NormeRex.UserLayout.Selector.Converters
                             }
                             finally
                             {
-                                DeleteObject(hBitmap);
+                                VisualUserLayout.DeleteObject(hBitmap);
                             }
                         }
                     }
