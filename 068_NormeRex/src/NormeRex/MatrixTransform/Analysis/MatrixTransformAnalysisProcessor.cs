@@ -90,15 +90,9 @@ namespace NormeRex.MatrixTransform.Analysis
         {
             var evaluationResults = EvaluationResultsHelper.GetEvaluationResults(AnalysisProcessorData, TransformOutputData);
             var analysisFilePath = Path.GetDirectoryName(OutputReportFilePath);
-            var analysisFileName = Path.GetFileName(OutputReportFilePath) ?? string.Empty;
             
-            // The extension is stripped case-insensitively, so "Run.REPORT.xml" becomes
-            // "Run.evaluationresult.xml"; names without that extension just get the suffix
-            // appended.
-            var analysisFileNameWithoutReportExtension = analysisFileName.EndsWith(ReportExtension, StringComparison.OrdinalIgnoreCase) 
-                ? analysisFileName.Substring(0, analysisFileName.Length - ReportExtension.Length) : analysisFileName;
-            
-            var evaluationResultsFileName = $"{analysisFileNameWithoutReportExtension}{EvaluationResultsExtension}";
+            // "Run.REPORT.xml" becomes "Run.evaluationresult.xml".
+            var evaluationResultsFileName = $"{GetReportFileNameWithoutReportExtension()}{EvaluationResultsExtension}";
             var evaluationResultsFilePath = Path.Combine(analysisFilePath, evaluationResultsFileName);
             
             NormeRexObjectSerializer.SerializeToFile(evaluationResults, evaluationResultsFilePath);
@@ -506,11 +500,7 @@ namespace NormeRex.MatrixTransform.Analysis
         private void GenerateOutputPmc()
         {
             var resultFilePath = Path.GetDirectoryName(OutputReportFilePath);
-            // The report extension is stripped case-insensitively; a name without it just gets
-            // the data file extension appended.
-            var analysisFileName = Path.GetFileName(OutputReportFilePath) ?? string.Empty;
-            analysisFileName = (analysisFileName.EndsWith(ReportExtension, StringComparison.OrdinalIgnoreCase)
-                ? analysisFileName.Substring(0, analysisFileName.Length - ReportExtension.Length) : analysisFileName) + PmcExtension;
+            var analysisFileName = GetReportFileNameWithoutReportExtension() + PmcExtension;
             var pmcFilename = Path.Combine(resultFilePath, analysisFileName);
         
             using (var file = File.CreateText(pmcFilename))
@@ -521,6 +511,17 @@ namespace NormeRex.MatrixTransform.Analysis
             }
 
             _outputPmcFilePath = pmcFilename;
+        }
+
+        /// <summary>
+        /// The report file name with the report extension stripped case-insensitively; a name
+        /// without that extension is returned whole, so the caller's suffix is just appended.
+        /// </summary>
+        private string GetReportFileNameWithoutReportExtension()
+        {
+            var analysisFileName = Path.GetFileName(OutputReportFilePath) ?? string.Empty;
+            return analysisFileName.EndsWith(ReportExtension, StringComparison.OrdinalIgnoreCase)
+                ? analysisFileName.Substring(0, analysisFileName.Length - ReportExtension.Length) : analysisFileName;
         }
 
         private void GenerateReport()
