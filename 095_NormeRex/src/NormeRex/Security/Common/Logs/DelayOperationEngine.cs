@@ -85,18 +85,16 @@ namespace NormeRex.Security.Common.Logs {
         /// Signal any subscriber(s) if they had not been signalled and stop the timer.
         /// </summary>
         private void Cleanup() {
+            if (_delayTimer.Enabled) {
+                // A pending delay is flushed on dispose, running subscribers with the last state.
+                OnElapsed();
+                _delayTimer.Stop();
+            }
+
             // Only the handler given to the constructor is removed here; others stay subscribed.
             if (_onElapsedAction != null) {
                 Elapsed -= _onElapsedAction;
             }
-
-            if (!_delayTimer.Enabled) {
-                return;
-            }
-
-            // A pending delay is flushed on dispose, running subscribers with the last state.
-            OnElapsed();
-            _delayTimer.Stop();
         }
 
         private void Dispose(bool disposing) {
