@@ -346,6 +346,7 @@ namespace NormeRex.Security.Common.Logs
                         // rewound so the whole file, old entries and new, is read back and hashed.
                         var seekIndexBefore = filestream.Seek(0, SeekOrigin.End);
                         logWriter(xmlWriter);
+                        xmlWriter.Flush();
                         var seekIndexAfter = filestream.Seek(0, SeekOrigin.Begin);
 
                         newWrittenText = streamreader.ReadToEnd();
