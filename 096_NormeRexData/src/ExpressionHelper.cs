@@ -64,17 +64,18 @@ namespace NormeRex.Data
                 }
             }
 
-            // If an infinity symbol appears anywhere, the whole result collapses to the target
-            // culture's infinity symbol; negative is checked first because it contains the
-            // positive symbol.
+            // Any infinity symbol is replaced by the target culture's infinity symbol; negative
+            // is checked first because it contains the positive symbol.
             if (translatedExpression.Contains(from.NumberFormat.NegativeInfinitySymbol))
             {
-                return to.NumberFormat.NegativeInfinitySymbol;
+                translatedExpression = translatedExpression.Replace(from.NumberFormat.NegativeInfinitySymbol,
+                    to.NumberFormat.NegativeInfinitySymbol);
             }
 
             if (translatedExpression.Contains(from.NumberFormat.PositiveInfinitySymbol))
             {
-                return to.NumberFormat.PositiveInfinitySymbol;
+                translatedExpression = translatedExpression.Replace(from.NumberFormat.PositiveInfinitySymbol,
+                    to.NumberFormat.PositiveInfinitySymbol);
             }
 
             return translatedExpression;

@@ -71,6 +71,14 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void TranslatingAnExpressionThatNamesInfinityKeepsTheWholeExpression()
+        {
+            var invariant = System.Globalization.CultureInfo.InvariantCulture;
+
+            Assert.Equal("max(A1, Infinity)", ExpressionHelper.Translate("max(A1, Infinity)", invariant, invariant));
+        }
+
+        [Fact]
         public void RackLayoutExpandsReplicatesAndPadsTheLastRow()
         {
             var userLayout = new UserLayoutType
