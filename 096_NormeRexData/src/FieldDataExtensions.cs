@@ -103,12 +103,10 @@ namespace NormeRex.Data
 
             if (fieldContainers.Count < plateCount)
             {
-                // Enumerable.Repeat gives the same Container instance diff times, so every added
-                // plate shares one object.
+                // Each added plate gets its own Container instance.
                 fieldContainers.AddRange(
-                        Enumerable.Repeat<Container<string>>(
-                            new Container<string>(FieldDataHelper.GenerateFieldDataMatrices(measurements.FieldMatrices, fieldContainers.NumPositions)), 
-                            diff));
+                        Enumerable.Range(0, diff).Select(_ =>
+                            new Container<string>(FieldDataHelper.GenerateFieldDataMatrices(measurements.FieldMatrices, fieldContainers.NumPositions))).ToList());
             }
             else
             {

@@ -83,11 +83,9 @@ namespace NormeRex.Data
         {
             var containers = new List<Container<string>>();
 
-            // Repeat places one shared Container instance in every slot, so editing one plate's
-            // data changes every plate.
-            containers.AddRange(Enumerable.Repeat<Container<string>>(
-                new Container<string>(GenerateFieldDataMatrices(fieldMatrices, positionCount)), 
-                containersNumber));
+            // Each plate gets its own Container instance.
+            containers.AddRange(Enumerable.Range(0, containersNumber).Select(_ =>
+                new Container<string>(GenerateFieldDataMatrices(fieldMatrices, positionCount))));
 
             // Each matrix is labelled with its Name, or its Id when the Name is null or empty.
             var fieldMatrixNames = fieldMatrices.Select(

@@ -71,6 +71,21 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void EachPlateGetsItsOwnFieldDataContainer()
+        {
+            var field = new Matrix { Id = "F1", Name = "Lot", Type = MatrixType.Field, FieldType = MatrixFieldType.Text };
+            var measurements = new SupportedMeasurements(new[] { field }, 3, 2);
+            var containers = FieldDataHelper.GenerateFieldDataContainers(measurements.FieldMatrices, 6, 2);
+
+            Assert.True(containers.ResizeContainers(measurements, 4));
+
+            // Four plates, four containers, four matrices: a plate's field data is its own.
+            Assert.Equal(4, containers.Count);
+            Assert.Equal(4, containers.Distinct().Count());
+            Assert.Equal(4, containers.Select(c => c[0]).Distinct().Count());
+        }
+
+        [Fact]
         public void TranslatingAnExpressionThatNamesInfinityKeepsTheWholeExpression()
         {
             var invariant = System.Globalization.CultureInfo.InvariantCulture;
