@@ -137,6 +137,14 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void HeatmapScaleOfASingleValueGivesThatValueTheScalesFirstColour()
+        {
+            var scale = new HeatmapScaleSettings { Minimum = 5, Maximum = 5 };
+
+            AssertColor(Color.Green, scale.GetTemperature(5));
+        }
+
+        [Fact]
         public void TrimmedHeatmapAddsItsLegendBandScaledToTheGridWidth()
         {
             var style = Style(PositionType.Square);

@@ -171,7 +171,7 @@ namespace NormeRex.Data.HeatmapSettings
         
         /// <summary>
         /// Values below Minimum clamp to 0 and values above Maximum clamp to 1. If Minimum equals
-        /// Maximum, a value equal to both divides zero by zero and gives NaN.
+        /// Maximum, a value equal to both maps to 0.
         /// </summary>
         public Color GetTemperature(double value)
         {
@@ -181,6 +181,8 @@ namespace NormeRex.Data.HeatmapSettings
                 scaleValue = 0;
             else if (Maximum < value)
                 scaleValue = 1;
+            else if (Maximum == Minimum)
+                scaleValue = 0;
             else
                 scaleValue = (value - Minimum) / (Maximum - Minimum);
 

@@ -144,9 +144,9 @@ namespace NormeRex.Desktop.Analysis.Models
         {
             // Maps the value onto 0..1, and values outside the range are clamped. Example: with
             // Minimum 10 and Maximum 30, a value of 25 gives 0.75. If Minimum equals Maximum and
-            // the value equals both, the result is NaN from 0/0.
+            // the value equals both, the result is 0.
             double temp = this.Minimum > value ? 0 :
-                this.Maximum < value ? 1 : (value - this.Minimum) / (this.Maximum - this.Minimum);
+                this.Maximum < value ? 1 : this.Maximum == this.Minimum ? 0 : (value - this.Minimum) / (this.Maximum - this.Minimum);
 
             return ScaleToColor.Factory(this.Type, this.Function).GetRGB(temp);
         }

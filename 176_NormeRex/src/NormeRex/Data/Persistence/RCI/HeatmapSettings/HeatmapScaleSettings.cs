@@ -63,9 +63,8 @@ namespace NormeRex.Data.Persistence.RCI.HeatmapSettings
         internal Color GetColor(double v)
         {
             // Values outside the limits clamp to 0 or 1, so Minimum 2, Maximum 6 and v 5 give
-            // 0.75. When Minimum equals Maximum and v equals both, this divides zero by zero and
-            // yields NaN.
-            double l = Minimum > v ? 0.0 : Maximum < v ? 1.0 : (v - Minimum) / (Maximum - Minimum);
+            // 0.75. When Minimum equals Maximum and v equals both, this gives 0.
+            double l = Minimum > v ? 0.0 : Maximum < v ? 1.0 : Maximum == Minimum ? 0.0 : (v - Minimum) / (Maximum - Minimum);
             return ColorScale.GetColorScale(Type, Function).GetColor(l);
         }
 
