@@ -75,9 +75,9 @@ namespace NormeRex.Data.Helpers
         return;
       if (fieldContainers.Count < plateCount)
         fieldContainers.AddRange(
-          Enumerable.Repeat(new Container<string>(
+          Enumerable.Range(0, diffPlateCount).Select(i => new Container<string>(
             FieldDataHelper.GenerateFieldDataMatrices(fieldContainers.NumMatrices,
-                                                      fieldContainers.NumPositions)), diffPlateCount));
+                                                      fieldContainers.NumPositions))).ToList());
 
       else
         fieldContainers.RemoveRange(plateCount, diffPlateCount);
