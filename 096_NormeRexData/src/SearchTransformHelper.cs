@@ -63,8 +63,9 @@ namespace NormeRex.Data
             var childStandardCurveFitTransform = config.FindChildWhere(selectedTransform, condition, out childErrorMessage);
 
             // A match both upstream and downstream counts as ambiguous and returns null with an
-            // error.
-            if (parentStandardCurveFitTransform != null && childStandardCurveFitTransform != null)
+            // error; the selected transform matching itself is found by both and is returned.
+            if (parentStandardCurveFitTransform != null && childStandardCurveFitTransform != null
+                && !ReferenceEquals(parentStandardCurveFitTransform, childStandardCurveFitTransform))
             {
                 errorMessage = "There is more than one Standard Curve Fit transform.";
                 return null;

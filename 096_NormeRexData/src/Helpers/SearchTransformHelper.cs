@@ -63,14 +63,14 @@ namespace NormeRex.Data.Helpers
             errorMessage = null;
             string pErrorMessage;
             // The selected transform is tested by both searches, so if it matches the condition
-            // itself, both tp and tc are set and the result is the ambiguity error.
+            // itself, both tp and tc are set to it and it is returned.
             Transform tp = config.FindParentWhere(selectedTransform, condition, out pErrorMessage);
             string cErrorMessage;
             Transform tc = config.FindChildWhere(selectedTransform, condition, out cErrorMessage);
 
             if (tp != null)
             {
-                if (tc != null)
+                if (tc != null && !ReferenceEquals(tp, tc))
                 {
                     errorMessage = "There is more than one Standard Curve Fit transform.";
                     return null;
