@@ -857,7 +857,7 @@ namespace NormeRex.Data.Layout
         }
 
         public static ExtendedLayout ToExtendedLayout(this LayoutDetails.RackLayout layout,
-            string rawData = "", string fieldData = "", string caption = "", string thumb = "")
+            string rawData = "", string fieldData = "", string caption = "Default", string thumb = "")
         {
             var userType = layout.ToUserLayout();
 
@@ -868,10 +868,10 @@ namespace NormeRex.Data.Layout
                            SampleTypes = userType.SampleTypes,
                            Type = userType.Type,
                            TypeSpecified = userType.TypeSpecified,
-                           Caption = "Default",
+                           Caption = caption,
                            RawData = rawData,
                            FieldData = fieldData,
-                           Thumb = ""
+                           Thumb = thumb
                        };
         }
 
