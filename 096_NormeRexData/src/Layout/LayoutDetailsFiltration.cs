@@ -330,7 +330,8 @@ namespace NormeRex.Data.Layout
                 // UseCurveContainer points at the plate itself, the shorter message is used.
                 var plate = layout.Containers.IndexOf(container) + 1;
                 if (container.UseCurveType > 0 && container.UseCurveContainer > 0
-                    && !layout.Containers[(container.UseCurveContainer ?? -1) - 1].Positions.Any(it => it.TypeId == container.UseCurveType))
+                    && (container.UseCurveContainer > layout.Containers.Count
+                        || !layout.Containers[(container.UseCurveContainer ?? -1) - 1].Positions.Any(it => it.TypeId == container.UseCurveType)))
                 {
                     var message = string.Format("Plate {0} does not include any {1} samples", container.UseCurveContainer, curveTypeName);
                     yield return container.UseCurveContainer == plate
