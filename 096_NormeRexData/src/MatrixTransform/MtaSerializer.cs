@@ -33,8 +33,8 @@ namespace NormeRex.Data.MatrixTransform
       }
       catch (Exception)
       {
-        // A failed write returns this message text, not null, so callers get a string either way.
-        return Strings.Compression_Error_Serialize;
+        // A failed write returns null, like the other failure paths.
+        return null;
       }
 
       if (doc.Root == null)
