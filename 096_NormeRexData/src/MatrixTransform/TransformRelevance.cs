@@ -140,7 +140,7 @@ namespace NormeRex.Data.MatrixTransform
         public static IReadOnlyList<IReadOnlyList<string>> GetRelevantMatricesForTransform(this MatrixTransformAnalysis config, int zTransformIndex)
         {
             // Get the indexth transform from the config, if it exists, and get the relevant matrices
-            if (config?.Transforms?.Transform == null || zTransformIndex >= config.Transforms.Transform.Length)
+            if (config?.Transforms?.Transform == null || zTransformIndex < 0 || zTransformIndex >= config.Transforms.Transform.Length)
             {
                 return Array.Empty<IReadOnlyList<string>>();
             }

@@ -119,7 +119,7 @@ namespace NormeRex.MatrixTransform.Analysis
 
         public static IEnumerable<string> GetRelevantMatricesForTransform(MatrixTransformAnalysis config, int transformIndex)
         {
-            if (config?.Transforms?.Transform == null || transformIndex >= config.Transforms.Transform.Length)
+            if (config?.Transforms?.Transform == null || transformIndex < 0 || transformIndex >= config.Transforms.Transform.Length)
             {
                 return Enumerable.Empty<string>();
             }
