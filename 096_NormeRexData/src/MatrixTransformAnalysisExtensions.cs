@@ -187,7 +187,9 @@ namespace NormeRex.Data
                 {
                     // Each output is appended before the next transform runs. A later transform
                     // can therefore take an earlier transform's output as its input.
-                    availableMatrices.Add(GetOutputAssayMatrix(transform, availableMatrices));
+                    var outputMatrix = GetOutputAssayMatrix(transform, availableMatrices);
+                    if (outputMatrix != null)
+                        availableMatrices.Add(outputMatrix);
                 }
             }
 
