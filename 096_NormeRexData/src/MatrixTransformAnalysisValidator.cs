@@ -460,7 +460,7 @@ namespace NormeRex.Data
             {
                 // Nodes().First() throws InvalidOperationException when the CurveOverlay has no
                 // child nodes. At least one Curve element must be found.
-                var curves = ((System.Collections.IEnumerable)curveOverlay.Nodes().First().XPathEvaluate("//ns:Curves/ns:Curve", Nm)).OfType<XElement>();
+                var curves = ((System.Collections.IEnumerable)curveOverlay.Nodes().First().XPathEvaluate("..//ns:Curves/ns:Curve", Nm)).OfType<XElement>();
                 if (!curves.Any())
                 {
                     errorMessage = "The Settings for the report item " + curveOverlay.Attribute("Id")?.Value +
