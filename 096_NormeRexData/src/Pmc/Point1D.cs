@@ -42,7 +42,7 @@ namespace NormeRex.Data.Pmc
                 ? FlaggedFriendlyString
                 : !HasValue
                     ? NoValueFriendlyString
-                    : Value.ToString();
+                    : $"{Value}";
         }
 
         /// <summary>
