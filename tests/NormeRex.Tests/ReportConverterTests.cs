@@ -85,5 +85,21 @@ namespace NormeRex.Tests
             Assert.Equal(2, report.Items.Length);
             Assert.Equal("TC1Coefficients", report.WordTemplateRemoveReferences);
         }
+
+        // A chart whose generator found no stored customization still gets its chart and both axes.
+        [Fact]
+        public void TheRegisteredConverterDrawsAChartThatHasNoCustomization()
+        {
+            IReportConverter converter;
+            using (var container = new AnalysisDependencyContainer(Fake<IAnalysisDependencies>(), null, null))
+                converter = container.Resolve<IReportConverter>();
+            var chart = new ChartData { Id = "Chart1", ChartSeries = new List<ReportChartSeries> { new ReportChartSeries() }, ChartCustomization = null };
+
+            var report = converter.Convert(new ITableData[] { chart });
+
+            var reportChart = Assert.Single(report.Items.OfType<ReportChart>());
+            Assert.Equal(2, reportChart.Axis.Length);
+            Assert.Equal((ReportChartAxisID.x, ReportChartAxisID.y), (reportChart.Axis[0].Id, reportChart.Axis[1].Id));
+        }
     }
 }

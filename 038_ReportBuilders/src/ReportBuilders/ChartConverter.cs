@@ -40,6 +40,10 @@ namespace ReportBuilders {
                 // so it is rendered like any other text element.
                 return ConverterFactory.GetConverter(textData).Convert(textData);
             }
+            // Assigned back onto data before any axis customisation reads it, and the chart
+            // customisation needs a non-null object.
+            data.ChartCustomization ??= new ChartCustomization();
+
             // Order is X first, then Y.
             var axis = new[] { GetAxis(data, false), GetAxis(data, true) };
             var chart = new ReportChart {
@@ -67,10 +71,6 @@ namespace ReportBuilders {
                 chart.Size = data.Size.Value;
                 chart.SizeSpecified = true;
             }
-            // Assigned back onto data before any axis customisation reads it, and the chart
-            // customisation needs a non-null object.
-            data.ChartCustomization ??= new ChartCustomization();
-
             NormeRex.Data.ReportConverter.ConvertersHelper.ApplyCustomizationToChart(chart, data.ChartCustomization);
             return new[] { chart };
         }

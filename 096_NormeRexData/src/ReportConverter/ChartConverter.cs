@@ -32,6 +32,10 @@ namespace NormeRex.Data.ReportConverter
                     SheetName = data.SheetName
                 });
 
+            // Create a temporary ChartCustomization object, if not provided
+            if (data.ChartCustomization == null)
+                data.ChartCustomization = new ChartCustomization();
+
             // The x axis comes first and the y axis second.
             var axis = new[]
             {
@@ -66,10 +70,6 @@ namespace NormeRex.Data.ReportConverter
                 chart.Size = data.Size.Value;
                 chart.SizeSpecified = true;
             }
-
-            // Create a temporary ChartCustomization object, if not provided
-            if (data.ChartCustomization == null)
-                data.ChartCustomization = new ChartCustomization();
 
             ConvertersHelper.ApplyCustomizationToChart(chart, data.ChartCustomization);
 
@@ -108,7 +108,7 @@ namespace NormeRex.Data.ReportConverter
             }
 
             // This reads the customization as it stands on the data when the axis is built, which
-            // is before Convert fills in a missing one.
+            // is after Convert fills in a missing one.
             ConvertersHelper.ApplyCustomizationToAxis(axis, chartData.ChartCustomization, chartData.CustomizableChartType, isY);
 
             return axis;
