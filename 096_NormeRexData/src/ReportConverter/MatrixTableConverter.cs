@@ -22,7 +22,7 @@ namespace NormeRex.Data.ReportConverter
 
             // The table is framed by a landscape break before it and a portrait break after it, so
             // the following content goes back to portrait. The early return for an empty table
-            // skips that closing break.
+            // also adds that closing break.
             reportItems.Add(new PageBreak
                 {Orientation = PageBreakOrientation.Landscape, OrientationSpecified = true});
 
@@ -43,6 +43,8 @@ namespace NormeRex.Data.ReportConverter
                     Text = new[] { "Any matrix are not specified to this MatrixTable" },
                     RowSpacingAfter = 0, RowSpacingAfterSpecified = true
                 });
+
+                reportItems.Add(new PageBreak {Orientation = PageBreakOrientation.Portrait, OrientationSpecified = true});
 
                 return reportItems;
             }
