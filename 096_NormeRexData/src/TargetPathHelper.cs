@@ -289,7 +289,12 @@ namespace NormeRex.Data
                 try
                 {
                     // Creating and deleting an empty file proves that writing is allowed. If a
-                    // file already exists at this path, it is overwritten and then deleted.
+                    // file already exists at this path, it is opened for writing and left as it is.
+                    if (File.Exists(path))
+                    {
+                        using (File.Open(path, FileMode.Open, FileAccess.Write)) { }
+                        return;
+                    }
                     using (File.Create(path)) { }
                     File.Delete(path);
                     return;

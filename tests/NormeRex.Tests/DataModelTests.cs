@@ -120,5 +120,22 @@ namespace NormeRex.Tests
             Assert.Equal(2, rack.Height);
             Assert.True(rack.Positions[3].IsDynamic && !rack.Positions[2].IsDynamic);
         }
+
+        [Fact]
+        public void WritabilityCheckKeepsAnExistingFile()
+        {
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+            File.WriteAllText(path, "results");
+            try
+            {
+                TargetPathHelper.CheckFileCreation(path);
+
+                Assert.Equal("results", File.ReadAllText(path));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
     }
 }
