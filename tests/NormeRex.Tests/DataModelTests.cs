@@ -122,6 +122,27 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void ClonedChartSeriesIsEditedApartFromItsOriginal()
+        {
+            var series = new ChartTypeDataSeries
+            {
+                Appearance = new ChartTypeDataSeriesAppearance { LineColour = "Red" },
+                Point = new[] { new ChartTypeDataSeriesPoint { X = 1, Y = 2 } },
+            };
+            var notified = 0;
+            series.PropertyChanged += (s, e) => notified++;
+
+            var clone = series.Clone();
+            clone.Point[0].Flagged = true;
+            clone.Appearance.LineColour = "Blue";
+            clone.Name = "Copy";
+
+            Assert.False(series.Point[0].Flagged);
+            Assert.Equal("Red", series.Appearance.LineColour);
+            Assert.Equal(0, notified);
+        }
+
+        [Fact]
         public void WritabilityCheckKeepsAnExistingFile()
         {
             var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");

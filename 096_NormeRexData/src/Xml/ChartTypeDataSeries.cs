@@ -323,7 +323,18 @@ namespace NormeRex.Data.Xml
 
         public ChartTypeDataSeries Clone()
         {
-            return (ChartTypeDataSeries)this.MemberwiseClone();
+            ChartTypeDataSeries clone = (ChartTypeDataSeries)this.MemberwiseClone();
+            clone.PropertyChanged = null;
+            clone.appearanceField = ModelExtensions.CopyReflectionObject(this.appearanceField);
+            if (this.pointField != null)
+            {
+                clone.pointField = Array.ConvertAll(this.pointField, p => ModelExtensions.CopyReflectionObject(p));
+            }
+            if (this.errorBarsField != null)
+            {
+                clone.errorBarsField = Array.ConvertAll(this.errorBarsField, e => ModelExtensions.CopyReflectionObject(e));
+            }
+            return clone;
         }
 
         /// <summary>The area the series fills (any text turns the fill on; the chart control draws no fill of its own).</summary>
