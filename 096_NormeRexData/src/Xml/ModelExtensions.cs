@@ -141,6 +141,10 @@ namespace NormeRex.Data.Xml
                         {
                             arr1.SetValue(single, i);
                         }
+                        else if (single is XmlNode node)
+                        {
+                            arr1.SetValue(node.CloneNode(true), i);
+                        }
                         else if (single != null)
                         {
                             arr1.SetValue(CopyDynamic(single), i);
@@ -323,9 +327,10 @@ namespace NormeRex.Data.Xml
                     if (oldValue != null && newValue == null)
                     {
                         // A missing destination object is created from the source's runtime type,
-                        // which needs a parameterless constructor. The recursion then copies only
-                        // the listed child names into it.
-                        property.SetValue(dest, Activator.CreateInstance(oldValue.GetType()), null);
+                        // which needs a parameterless constructor; a missing array becomes a copy
+                        // of the source's array. The recursion then copies only the listed child
+                        // names into it.
+                        property.SetValue(dest, oldValue is Array array ? array.Clone() : Activator.CreateInstance(oldValue.GetType()), null);
                         newValue = property.GetValue(dest, null);
                     }
 
@@ -502,7 +507,12 @@ namespace NormeRex.Data.Xml
 
                         // A missing old object is compared as defaults, either against the new
                         // value or against a fresh instance of the property type.
-                        if (oldObjectProperty == null)
+                        if (oldObjectProperty == null && property.PropertyType.IsArray)
+                        {
+                            if (newObjectProperty != null)
+                                AddNewPropertyNode(AddNewPropertyNode(changedPropertyNodes, objectType.Name).Children, property.Name);
+                        }
+                        else if (oldObjectProperty == null)
                         {
                             AddNewPropertyNodesAfterRecursiveCall(changedPropertyNodes, objectType.Name,
                                 newObjectProperty != null ? RecursiveCore(null, newObjectProperty) : RecursiveCore(null, Activator.CreateInstance(property.PropertyType)), property.Name);
