@@ -22,9 +22,7 @@ namespace NormeRex.Data.XmlValidation {
             _xmlReaderSettings = new XmlReaderSettings {
                 Schemas = XmlSchemaSet,
                 ValidationType = ValidationType.Schema,
-                ValidationFlags = XmlSchemaValidationFlags.ProcessInlineSchema |
-                                 XmlSchemaValidationFlags.ProcessSchemaLocation |
-                                 XmlSchemaValidationFlags.ReportValidationWarnings
+                ValidationFlags = XmlSchemaValidationFlags.ReportValidationWarnings
             };
             // Warnings also reach this handler because ReportValidationWarnings is set, so they
             // appear in the result mixed with errors.
