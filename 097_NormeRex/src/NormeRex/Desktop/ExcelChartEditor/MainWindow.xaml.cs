@@ -280,10 +280,10 @@ namespace NormeRex.Desktop.ExcelChartEditor {
         } else {
           switch (eventArgs.Result) {
             case MessageBoxResult.Yes:
-              // When apply succeeds the window is already closed here, and closing is requested
-              // again below.
+              // When apply succeeds the window is already closed here; on failure it stays
+              // open for correction.
               Apply_OnClick(null, null);
-              break;
+              return;
             case MessageBoxResult.No:
               break;
             case MessageBoxResult.Cancel:
