@@ -273,6 +273,8 @@ namespace NormeRex.Desktop.ExcelChartEditor.ViewModel
             catch (Exception eventException)
             {
                 Logger.Error(eventException.Message, eventException);
+                this.RaiseErrorOccurred("Unable to save chart changes. Change customization parameters and try again or select Cancel to disregard all changes.");
+                return false;
             }
 
             return true;
