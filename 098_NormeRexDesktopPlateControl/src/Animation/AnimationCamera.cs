@@ -25,9 +25,10 @@ namespace NormeRex.Desktop.PlateControl.Animation
 
             // Set the Storyboard to operate on the camera and target name
             camera = cam;
-            // The start position is used as the default target, so Zoom makes no move until a new
-            // target is set. DirectionCameraTo, however, defaults to a zero vector.
+            // The start position and look direction are used as the default targets, so Zoom makes
+            // no move until a new target is set.
             PositionCameraTo = camera.Position;
+            DirectionCameraTo = camera.LookDirection;
 
             Storyboard.SetTargetName(positionAnim, name);
             Storyboard.SetTargetProperty(positionAnim, new PropertyPath(ProjectionCamera.PositionProperty));
