@@ -65,10 +65,9 @@ namespace NormeRex.Desktop.PlateControl.Control2D
             get => _controlSize;
             set
             {
-                // The thickness is taken from the old size, before the new value is stored, so it
-                // lags one assignment behind. Example: going from 200 to 300 sets a thickness of
-                // 2, not 3.
-                var h = _controlSize / 100;
+                // The thickness is taken from the new size. Example: going from 200 to 300 sets a
+                // thickness of 3.
+                var h = value / 100;
                 SetThickness(h, h, h, h);
 
                 _controlSize = value;
