@@ -70,9 +70,8 @@ namespace NormeRex.Desktop.PlateControl.Control2D
             get => _controlSize;
             set
             {
-                // As in the circle, the thickness comes from the size before the update, so it
-                // reflects the previous value.
-                var thickness = _controlSize / 100;
+                // The thickness comes from the new size, so it reflects the assigned value.
+                var thickness = value / 100;
                 SetThickness(thickness, thickness, thickness, thickness);
 
                 _controlSize = value;
