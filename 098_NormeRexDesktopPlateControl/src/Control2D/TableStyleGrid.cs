@@ -959,6 +959,8 @@ namespace NormeRex.Desktop.PlateControl.Control2D
         {
             // The extra row and column hold the headers. When headers are hidden they are sized at
             // 0.01 rather than removed, so the index arithmetic stays the same.
+            mainGrid.RowDefinitions.Clear();
+            mainGrid.ColumnDefinitions.Clear();
             Rows = rowsCount + 1;
             Columns = columnsCount + 1;
             setHeaderDependentSize();
@@ -1105,7 +1107,7 @@ namespace NormeRex.Desktop.PlateControl.Control2D
                         plateControlDataType == PlateControlDataType.Numeric &&
                         !string.IsNullOrEmpty(newPlate.ControlText))
                     {
-                        newPlate.ToolTipText = double.Parse(newPlate.ControlText, CultureInfo.InvariantCulture).ToString(CultureInfo.CurrentCulture);
+                        newPlate.ToolTipText = double.Parse(newPlate.ControlText, CultureInfo.CurrentCulture).ToString(CultureInfo.CurrentCulture);
                     }
                 }
                 else if (plateControlDataType == PlateControlDataType.XYList ||
