@@ -28,7 +28,7 @@ namespace NormeRex.Desktop.PlateControl.Control3D
         private Model3DGroup fixModel = new Model3DGroup();
 
         public static readonly DependencyProperty IsFixNumberProperty =
-            DependencyProperty.Register("IsfixNumber", typeof(bool), typeof(Axis), 
+            DependencyProperty.Register(nameof(IsFixNumber), typeof(bool), typeof(Axis), 
             new PropertyMetadata(true, FixNumberChanged));
         public static readonly DependencyProperty RotateYProperty =
             DependencyProperty.Register(nameof(RotateY), typeof(double), typeof(Axis), 
@@ -81,12 +81,12 @@ namespace NormeRex.Desktop.PlateControl.Control3D
             set => SetValue(IsNoneProperty, value);
         }
         /// <summary>
-        /// The getter returns the backing field, not the dependency property value. A value set
-        /// through SetValue or a binding therefore does not show up here unless this setter ran.
+        /// The getter returns the dependency property value, so a value set through SetValue or a
+        /// binding shows up here as well.
         /// </summary>
         public double MaxValue
         {
-            get => maxvalue;
+            get => (double)GetValue(MaxValueProperty);
             set
             {
                 maxvalue = value;
@@ -171,6 +171,8 @@ namespace NormeRex.Desktop.PlateControl.Control3D
                         // Tick values are spaced evenly over the rounded range. With min 0, max 80
                         // and 8 intervals, the ticks fall at 0, 10, …, 80.
                         var value = (newMaxValue - newMinValue) / numoffix * i + newMinValue;
+                        if (value < MinValue)
+                            continue;
                         Math.DivRem(i, 2, out var devide);
                         double relativeHeight;
 
@@ -237,8 +239,8 @@ namespace NormeRex.Desktop.PlateControl.Control3D
 
         #region PointPositionSetup
         /// <summary>
-        /// Full rebuild of the bar, ticks and labels. Unlike GenerateFixNumbers, this path skips
-        /// ticks below MinValue and does not map a -1 maximum to zero.
+        /// Full rebuild of the bar, ticks and labels. Like GenerateFixNumbers, this path skips
+        /// ticks below MinValue, but unlike it, it does not map a -1 maximum to zero.
         /// </summary>
         protected override void GeneratePositions() {
             var point = new Point3DCollection();
@@ -516,7 +518,7 @@ namespace NormeRex.Desktop.PlateControl.Control3D
         {
             int accuracy = 1;
             bool isMax = false;
-            if (MaxValue > 0)
+            if (getMaxZScale(MaxValue, 1) > 0)
                 while ((maxValue - minValue) / (MaxValue - MinValue) < 0.7) {
                     if (!isMax) {
                         maxValue = getMaxZScale(MaxValue, accuracy);
