@@ -654,9 +654,9 @@ namespace NormeRex.Desktop.PlateControl.Control3D.Elements
 
             rotate.Axis = new Vector3D(0.0, -1.0, 0.0);
             rotate.Angle = 0.0;
-            // Z - Size/4 - Z reduces to -Size/4. The radial vector is that long, not unit length,
-            // and it scales both radii below.
-            normal = new Vector3D(0.0, 0.0, Z - Size / 4 - Z);
+            // The radial vector at angle 0 points along -Z with unit length, so the radii below
+            // are used as they are.
+            normal = new Vector3D(0.0, 0.0, -1.0);
 
             var innerRd = Size / 2.0 - Scope;
 
