@@ -805,7 +805,7 @@ namespace NormeRex.Desktop.PlateControl.Control3D.Elements
             zeroYPoint.Y = 0;
             points.Add(this.TransformPoint2DTo3D(zeroYPoint));
             zeroYPoint.X = zeroYPoint.X + (this.Scope / Math.Sin(this.GetAngleXAxis(p2, p1)));
-            extrapoint = this.TransformPoint2DTo3D(zeroYPoint);
+            extrapoint = points[points.Count - 1];
             extrapoint.X += this.Scope / Math.Sin(this.GetAngleXAxis(p2, p1));
             points.Add(extrapoint);
             extrapoint.X -= 2 * this.Scope / Math.Sin(this.GetAngleXAxis(p2, p1));
