@@ -268,7 +268,7 @@ namespace NormeRex.Desktop.PlateControl.Control3D
             GeometryModel3D model = new GeometryModel3D();
             Model3DGroup group = new Model3DGroup();
 
-            centralPointX = FirstPointX + Width / 2;
+            centralPointX = FirstPointX;
             centralPointY = FirstPointY + Height / 2;
             centralPointZ = FirstPointZ;
 
