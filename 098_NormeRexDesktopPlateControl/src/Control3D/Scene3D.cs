@@ -278,6 +278,7 @@ namespace NormeRex.Desktop.PlateControl.Control3D
             rotateTransform3DX.CenterX = CenterX;
             rotateTransform3DY.CenterX = CenterX;
             rotateTransform3DZ.CenterX = CenterX;
+            scaleTransform3D.CenterX = CenterX;
         }
 
         private void changeCenterY()
@@ -285,6 +286,7 @@ namespace NormeRex.Desktop.PlateControl.Control3D
             rotateTransform3DX.CenterY = CenterY;
             rotateTransform3DY.CenterY = CenterY;
             rotateTransform3DZ.CenterY = CenterY;
+            scaleTransform3D.CenterY = CenterY;
         }
 
         private void changeCenterZ()
@@ -292,6 +294,7 @@ namespace NormeRex.Desktop.PlateControl.Control3D
             rotateTransform3DX.CenterZ = CenterZ;
             rotateTransform3DY.CenterZ = CenterZ;
             rotateTransform3DZ.CenterZ = CenterZ;
+            scaleTransform3D.CenterZ = CenterZ;
         }
 
         private void changeOffsetX()
