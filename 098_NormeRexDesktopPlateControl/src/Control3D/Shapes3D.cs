@@ -443,7 +443,7 @@ namespace NormeRex.Desktop.PlateControl.Control3D
                 OutLine = this._outline
             };
             double xValue = Startposition.X + (GetColumn(id) * DistanceShape) + (DistanceShape / 2.0);
-            double zValue = Startposition.X + (GetRow(id) * DistanceShape) + (DistanceShape / 2.0);
+            double zValue = Startposition.Z + (GetRow(id) * DistanceShape) + (DistanceShape / 2.0);
             Element.X = xValue;
             Element.Z = zValue;
             Children.Add(Element);
@@ -564,7 +564,7 @@ namespace NormeRex.Desktop.PlateControl.Control3D
                     var r = (xyzPlate.Id - 1) / Columns;
                     var c = xyzPlate.Id - r * Columns - 1;
                     var x = Startposition.X + (c * DistanceShape) + (DistanceShape / 2);
-                    var y = Startposition.X + (r * DistanceShape) + (DistanceShape / 2);
+                    var y = Startposition.Z + (r * DistanceShape) + (DistanceShape / 2);
                     xyzPlate.X = x;
                     xyzPlate.Z = y;
                 }
@@ -1264,8 +1264,8 @@ namespace NormeRex.Desktop.PlateControl.Control3D
         }
 
         /// <summary>
-        /// num is the 1-based point index. The whole well is marked as well, and GetShape must find
-        /// a well or this throws.
+        /// num is the 1-based point index. The whole well is marked as well, when GetShape finds
+        /// a well.
         /// </summary>
         internal void SetPointIsCrossed(int iPosition, int num, bool isCrossed)
         {
@@ -1286,7 +1286,10 @@ namespace NormeRex.Desktop.PlateControl.Control3D
                 }
             }
             Shape3D plate2 = this.GetShape((uint)iPosition);
-            plate2.IsCrossed = isCrossed;
+            if (plate2 != null)
+            {
+                plate2.IsCrossed = isCrossed;
+            }
         }
 
         internal void SetPointIsFlagged(int iPosition, int num, bool isFlagged)
@@ -1305,7 +1308,7 @@ namespace NormeRex.Desktop.PlateControl.Control3D
             else if (this.PlateControlDataType == PlateControlDataType.XYZList)
             {
                 XYZPlate plate = this.GetXYZPlate((uint)iPosition);
-                if (plate != null)
+                if (plate != null && num <= plate.Points.Count)
                 {
                     plate.Points[(int)num - 1].IsFlagged = isFlagged;
                 }
@@ -1473,7 +1476,10 @@ namespace NormeRex.Desktop.PlateControl.Control3D
                 }
             }
             Shape3D plate2 = this.GetShape((uint)iPosition);
-            plate2.IsFlashing = isFlashing;
+            if (plate2 != null)
+            {
+                plate2.IsFlashing = isFlashing;
+            }
         }
 
         /// <summary>
