@@ -349,13 +349,14 @@ namespace NormeRex.Desktop.PlateControl.PlateControlData
             }
             catch (System.Runtime.Serialization.SerializationException)
             {
-                // Serialization failures are not passed to the caller; the method returns without
-                // reporting them.
-                return;
+                // Serialization failures are passed on to the caller after the writer is closed.
+                xmlWriter.Close();
+                throw;
             }
             catch (Exception)
             {
-                return;
+                xmlWriter.Close();
+                throw;
             }
 
             xmlWriter.Close();
@@ -471,11 +472,12 @@ namespace NormeRex.Desktop.PlateControl.PlateControlData
             //Chekc that root element exists
             try
             {
-                // The first Read positions the reader on the opening node, and ReadToFollowing
-                // then moves to the first "plateControl" element whose attributes are checked
-                // below.
-                xmlReader.Read();
-                xmlReader.ReadToFollowing("plateControl");
+                // MoveToContent positions the reader on the first content node, and ReadToFollowing
+                // moves on to the first "plateControl" element when that node is not it; its
+                // attributes are checked below.
+                xmlReader.MoveToContent();
+                if (xmlReader.NodeType != XmlNodeType.Element || xmlReader.Name != "plateControl")
+                    xmlReader.ReadToFollowing("plateControl");
             }
             catch (Exception) { throw new PlateXmlFormatException("Xml has corrupted structure"); }
 
