@@ -105,7 +105,7 @@ namespace NormeRex.Desktop.PlateControl.PlateControlData
             }
             // Fast path only for a full plate: when the list is full and the element at pos-1
             // carries ID pos, it is returned without a search.
-            if (positions.Count == PositionsDown*PositionsAcross)       //Assume that all the positions are in order
+            if (positions.Count == PositionsDown*PositionsAcross && pos <= positions.Count)       //Assume that all the positions are in order
             {
                 // A full list is not proof of order, so the ID is checked before the shortcut is
                 // used; on a mismatch the linear search below runs instead.
