@@ -225,9 +225,17 @@ namespace NormeRex.Desktop.PlateControl.PlateControlData
                 }
                 else
                 {
-                    // Next number is one past the last stored point, e.g. points numbered 1,2,5
+                    // Next number is one past the highest stored point, e.g. points numbered 1,2,5
                     // give 6; gaps are not refilled.
-                    lastNum = position.Points[position.Points.Count - 1].Num + 1;
+                    uint maxNum = 0;
+                    foreach (Point2D point in position.Points)
+                    {
+                        if (point.Num > maxNum)
+                        {
+                            maxNum = point.Num;
+                        }
+                    }
+                    lastNum = maxNum + 1;
                 }
                 position.AddPoint(new Point2D(dX, dY, lastNum));
             }

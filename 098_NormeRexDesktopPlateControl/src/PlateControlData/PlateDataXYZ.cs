@@ -4,6 +4,7 @@ namespace NormeRex.Desktop.PlateControl.PlateControlData
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.IO;
+    using System.Linq;
     using System.Xml;
     using System.Xml.Serialization;
 
@@ -349,9 +350,9 @@ namespace NormeRex.Desktop.PlateControl.PlateControlData
                 }
                 else
                 {
-                    // Next number is one past the last stored point; numbering restarts at 1 after
-                    // a clear.
-                    lastNum = position.Points[position.Points.Count - 1].Num + 1;
+                    // Next number is one past the highest stored point; numbering restarts at 1
+                    // after a clear.
+                    lastNum = position.Points.Max(p => p.Num) + 1;
                 }
                 position.AddPoint(new Point3D(uX, uY, dZ, lastNum));
             }
