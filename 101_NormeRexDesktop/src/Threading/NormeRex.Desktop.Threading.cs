@@ -118,7 +118,7 @@ public class Dispatcher : IDispatcher, IDisposable
         var result = priority switch
         {
             Priority.Background => DispatcherPriority.ApplicationIdle,
-            Priority.Loaded => DispatcherPriority.Render,
+            Priority.Loaded => DispatcherPriority.Loaded,
             Priority.Normal => DispatcherPriority.Normal,
             Priority.Render => DispatcherPriority.Send,
             _ => DispatcherPriority.Background,
