@@ -35,6 +35,23 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void EditorsBaseTypedInTheUsersCultureStartsTheSeries()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var lines = RightColumnDataManager.GetRightColumnValues(RightColumnType.Numeric, "2,5",
+                    x => x * 2, 0, 3, NumberFormatting.General, 0, true);
+                Assert.Equal(new[] { 2.5, 5, 10 }, lines.Select(l => l.Item1));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void EditorsDefaultOptionsOfferOnlyAdditionSoAMultiplicativePasteLoadsAsPlainValues()
         {
             // The editor's default SeriesOptions (the former None) shows only the plus toggle.

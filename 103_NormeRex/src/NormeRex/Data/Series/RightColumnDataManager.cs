@@ -358,7 +358,7 @@ namespace NormeRex.Data.Series
             double min;
 
             // An unparsable base starts the series at 0.
-            if (!NumericInputHelper.TryParseAsDouble(dataBase, false, out min))
+            if (!NumericInputHelper.TryParseAsDouble(dataBase, useCurrentCulture, out min))
                 min = 0;
 
             var useRepeat = repeat > 0;
