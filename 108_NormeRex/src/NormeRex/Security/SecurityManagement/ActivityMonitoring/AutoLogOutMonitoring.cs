@@ -228,7 +228,10 @@ namespace NormeRex.Security.SecurityManagement.ActivityMonitoring
             var window = sender as Window;
             while (_monitoredWindowsStack.Count > 0)
             {
-                _monitoredWindowsStack.Pop().Instance.Closed -= OnMonitoredWindowClosed;
+                window.Closed -= OnMonitoredWindowClosed;
+                var remaining = _monitoredWindowsStack.Where(w => !w.Instance.Equals(window)).Reverse().ToList();
+                _monitoredWindowsStack.Clear();
+                remaining.ForEach(_monitoredWindowsStack.Push);
                 Log.Debug($"Window \"{window.Title}\" is closed and removed from monitoring.", LogSource.Version);
                 return;
             }
