@@ -175,6 +175,20 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public async Task ALogInIntoTheOpenSessionWritesNoSecondLaunchEntry()
+        {
+            var securityManager = Create();
+            Module.Typed = ("anna", "secret");
+            Assert.True(await securityManager.LogIn());
+
+            // The user management console logs in again before it opens
+            Assert.True(await securityManager.LogIn());
+
+            var entries = container.Resolve<IAuditTrail>().EnumerateRecords(r => true).Select(r => r.ToCSV()).ToList();
+            Assert.Single(entries, e => e.EndsWith(",Launch Application,Analysis application launched."));
+        }
+
+        [Fact]
         public void ConfigurationWithoutAnAuthenticationModuleIsRefused()
         {
             var gateway = container.Resolve<IConfigurationFilesGateway>();

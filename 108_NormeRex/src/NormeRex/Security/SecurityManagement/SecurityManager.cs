@@ -450,7 +450,14 @@ namespace NormeRex.Security.SecurityManagement
 			}
 
 			AddAuditTrailEntryOperation("Launch Application", $"{Context.Name} application launched.");
+			applicationLaunchLogged = true;
 		}
+
+		/// <summary>
+		/// Whether this application has written its launch entry; a log-in into a session that is
+		/// already open writes it only once.
+		/// </summary>
+		private bool applicationLaunchLogged;
 
 		/// <summary>
 		/// Gets name of the currently logged in user.
@@ -588,6 +595,7 @@ namespace NormeRex.Security.SecurityManagement
 			}
 
 			var result = false;
+			var wasLoggedIn = IsLoggedIn;
 
 			// A repeated autologin reuses the existing anonymous session. Without autologin
 			// support, the result stays false and no new log-in is attempted.
@@ -609,7 +617,10 @@ namespace NormeRex.Security.SecurityManagement
 			UserManagement.ReadConfig();
 
 			// Writes nothing unless someone is logged in and the context asks for a launch entry.
-			AddOperationToAuditTrailApplicationLaunched();
+			if (!wasLoggedIn || !applicationLaunchLogged)
+			{
+				AddOperationToAuditTrailApplicationLaunched();
+			}
 
 			Log.Debug($"{GetType()}.{nameof(LogIn)}: returns {result}");
 			return result;
