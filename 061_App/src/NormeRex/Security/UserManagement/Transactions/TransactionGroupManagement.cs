@@ -220,10 +220,13 @@ namespace NormeRex.Security.UserManagement.Transactions
         public void Commit()
         {
             // Transactions replay in staging order, so a create followed by an update or removal
-            // of the same group reaches the store in that sequence.
-            foreach(GroupTransaction transaction in _transactions)
+            // of the same group reaches the store in that sequence. If Apply throws part way, only
+            // the transactions not yet sent remain queued.
+            while(_transactions.Any())
             {
-                transaction.Apply(_authorisation);
+                _transactions[0].Apply(_authorisation);
+                _transactions.RemoveAt(0);
+                Changed = true;
             }
 
             // Changed is sticky: once a commit has applied any transaction, later empty commits

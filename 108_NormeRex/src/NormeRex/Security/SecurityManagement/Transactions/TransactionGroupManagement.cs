@@ -258,11 +258,13 @@ namespace NormeRex.Security.SecurityManagement.Transactions
 
         public void Commit()
         {
-            foreach (var modification in _modifications)
+            while (_modifications.Any())
             {
-                // If Apply throws part way, the changes already sent stay applied and the whole
-                // list, including them, remains queued.
-                modification.Apply(_authorisation);
+                // If Apply throws part way, the changes already sent stay applied and only the
+                // changes not yet sent remain queued.
+                _modifications[0].Apply(_authorisation);
+                _modifications.RemoveAt(0);
+                HasSubmittedChanges = true;
             }
 
             // Once set, the flag stays true; Reset does not clear it.
