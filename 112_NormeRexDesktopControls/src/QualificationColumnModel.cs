@@ -166,6 +166,7 @@ namespace NormeRex.Desktop.Controls
             }
 
             _rules.RemoveAt(SelectedRuleIndex);
+            RaiseUpdated(this);
             // Keeps the selection on the same position, or on the new last item when the last one
             // was removed. For example, removing index 2 of 3 selects index 1.
             SelectedRuleIndex = Math.Min(SelectedRuleIndex, _rules.Count - 1);
@@ -253,6 +254,7 @@ namespace NormeRex.Desktop.Controls
             }
 
             _references.RemoveAt(SelectedReferenceIndex);
+            RaiseUpdated(this);
             SelectedReferenceIndex = Math.Min(SelectedReferenceIndex, _references.Count - 1);
         }
 
