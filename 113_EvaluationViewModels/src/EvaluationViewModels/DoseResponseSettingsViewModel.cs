@@ -35,6 +35,7 @@ namespace EvaluationViewModels
       };
 
       m_formattings = new List<FormattingModel>(rules);
+      m_manageSampleLabelsCommand = new RelayCommand(ManageSampleLabelsExecute);
     }
 
     private ReportLabelRule[] Rules
