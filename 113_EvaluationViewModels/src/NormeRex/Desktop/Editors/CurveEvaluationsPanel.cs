@@ -65,7 +65,7 @@ namespace NormeRex.Desktop.Editors
       // index 1.
       curveOverlay.Evaluations = GetEvals(0);
 
-      for (int i = 0; i < curveOverlay.Curves.Length; i++)
+      for (int i = 0; curveOverlay.Curves != null && i < curveOverlay.Curves.Length; i++)
         curveOverlay.Curves[i].Evaluations = GetEvals(i + 1);
     }
 
@@ -148,8 +148,8 @@ namespace NormeRex.Desktop.Editors
       // curves, position i+1 is Curves[i].
       yield return new Selectable("(All Curves)", null, string.Empty);
 
-      // Curves is read without a null check here, unlike in GetEvaluations.
-      for (int i = 0; i < reportData.Curves.Length; i++)
+      // Curves may be null when the report has no curves element, as in GetEvaluations.
+      for (int i = 0; reportData.Curves != null && i < reportData.Curves.Length; i++)
       {
         CurveOverlayReportCurve curve = reportData.Curves[i];
         string displayText = string.IsNullOrEmpty(curve.Name)
