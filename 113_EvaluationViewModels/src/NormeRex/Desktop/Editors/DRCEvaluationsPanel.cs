@@ -97,8 +97,8 @@ namespace NormeRex.Desktop.Editors
 
     public override bool ValidateCurrentValue(string propertyName, object value, XmlDocument document, out string errorMessage)
     {
-      // Throws if ViewModel is null, for example when the transform index is below 1.
-      errorMessage = ViewModel.GetValidationError();
+      // ViewModel is null, for example when the transform index is below 1; nothing is validated then.
+      errorMessage = ViewModel?.GetValidationError();
 
       return string.IsNullOrEmpty(errorMessage);
     }
@@ -112,6 +112,9 @@ namespace NormeRex.Desktop.Editors
     {
       // Overwrites the bound value with only the evaluation items, serialized under the
       // "Evaluation" element name.
+      if (ViewModel == null)
+        return;
+
       BindingSource.Value = GetSerializedEvaluations(ViewModel.ToEvaluationArray());
     }
 
