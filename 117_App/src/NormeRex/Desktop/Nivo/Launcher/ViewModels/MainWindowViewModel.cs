@@ -113,13 +113,14 @@ namespace NormeRex.Desktop.Nivo.Launcher.ViewModels
                     {
                         // This is logged before the measurement runs, so a failed run still leaves
                         // a start entry in the audit trail.
-                        EnhancedSecurity.AddAuditTrailEntryOperation("Nivo measurements", $"{SelectedProtocol.Name} measurements started.");
-                        var path = await session.Value.MeasureAndExport(SelectedProtocol.Name);
+                        var selected = SelectedProtocol;
+                        EnhancedSecurity.AddAuditTrailEntryOperation("Nivo measurements", $"{selected.Name} measurements started.");
+                        var path = await session.Value.MeasureAndExport(selected.Name);
                         // When no file exists at the returned path, nothing more happens: no
                         // export entry, no certificate and no launch.
                         if (File.Exists(path))
                         {
-                            EnhancedSecurity.AddAuditTrailEntryOperation("Nivo measurements", $"{SelectedProtocol.Name} measurements exported to {path}.");
+                            EnhancedSecurity.AddAuditTrailEntryOperation("Nivo measurements", $"{selected.Name} measurements exported to {path}.");
 
                             // Certification runs before the file is opened or handed to the
                             // analysis app, so the certified file is the one that is used.
@@ -133,7 +134,7 @@ namespace NormeRex.Desktop.Nivo.Launcher.ViewModels
                             // MeasureAndExport opens the file with its associated program.
                             // LaunchProtocol passes both the protocol package and the raw data.
                             // LaunchNPW passes only the raw data.
-                            switch (SelectedProtocol.GetWorkflow())
+                            switch (selected.GetWorkflow())
                             {
                                 case Workflow.MeasureAndExport:
                                     Process.Start(path);
@@ -141,12 +142,12 @@ namespace NormeRex.Desktop.Nivo.Launcher.ViewModels
                                 case Workflow.LaunchProtocol:
                                     var launchParameters = new AnalysisLaunchParameters
                                     {
-                                        AssayPackageFilePath = SelectedProtocol.NormeRexProtocolPath,
+                                        AssayPackageFilePath = selected.NormeRexProtocolPath,
                                         RawDataFilePath = path
                                     };
                                     var launchArguments = AnalysisArgumentsOperations.Serialize(launchParameters);
                                     Process.Start(Locations.AnalysisAppPath, launchArguments);
-                                    PopupNotificationService.Show($"Launching {SelectedProtocol.NormeRexProtocolName}...", "Launching Protocol", NormeRex.PlugIns.Notifications.NotificationType.Information);
+                                    PopupNotificationService.Show($"Launching {selected.NormeRexProtocolName}...", "Launching Protocol", NormeRex.PlugIns.Notifications.NotificationType.Information);
                                     break;
                                 case Workflow.LaunchNPW:
                                     var launchNPWParameters = new AnalysisLaunchParameters
