@@ -139,7 +139,7 @@ namespace NormeRex.Macro.Desktop
 
     private IMacro BuildEvaluatorMacro(string keyWithPrefix)
     {
-      string expressionStripped = keyWithPrefix.Replace(EvaluatorPrefix, string.Empty);
+      string expressionStripped = keyWithPrefix.Substring(EvaluatorPrefix.Length);
       // The evaluator is passed as a delegate, so the context is resolved when the value is read,
       // not when the placeholder is built.
       return new ExpressionMacro(keyWithPrefix, expressionStripped, this.GetEvaluator);
