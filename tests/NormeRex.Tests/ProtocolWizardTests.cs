@@ -197,6 +197,18 @@ namespace NormeRex.Tests
             Assert.True(step.HasErrors);
         }
 
+        [Fact]
+        public void ProbingADestinationFileThatExistsKeepsIt()
+        {
+            var manager = new TargetPathManager(new ImpersonatedFileOperations(new SecurityConfiguration(), new NativeImpersonation(), new Log()));
+            var path = Path.Combine(folder, "Assay1 results.assay-results");
+            File.WriteAllText(path, "results");
+
+            manager.CheckFileCreation(path);
+
+            Assert.Equal("results", File.ReadAllText(path));
+        }
+
         private class MacroSource : IRootMacroSource
         {
             private readonly string resultsFolder;

@@ -163,8 +163,9 @@ namespace NormeRex.Macro.Desktop
         }
 
         /// <summary>
-        /// Probes writability by creating and deleting an empty file; folders created for the probe
-        /// are removed even when it fails.
+        /// Probes writability by creating and deleting an empty file, or by opening an existing file
+        /// for writing and leaving it as it is; folders created for the probe are removed even when
+        /// it fails.
         /// </summary>
         public void CheckFileCreation(string path)
         {
@@ -176,10 +177,12 @@ namespace NormeRex.Macro.Desktop
                 var newDirs = TryCreateFolder(dir, out var existDir);
                 try
                 {
-                    using (File.Create(path))
+                    bool existed = File.Exists(path);
+                    using (new FileStream(path, existed ? FileMode.Open : FileMode.CreateNew, FileAccess.Write))
                     {
                     }
-                    File.Delete(path);
+                    if (!existed)
+                        File.Delete(path);
                 }
                 catch (Exception)
                 {
