@@ -16,5 +16,5 @@ public class DiCustomControl : Control, IHasContainer
     /// </summary>
     public IDependencyContainer? Container => this.GetContainer();
 
-    protected IMessageBoxManager? MessageBoxManager => Container.Resolve<IMessageBoxManager>();
+    protected IMessageBoxManager? MessageBoxManager => Container?.Resolve<IMessageBoxManager>();
 }

@@ -13,5 +13,5 @@ public class DiUserControl : UserControl, IHasContainer
     /// <inheritdoc />
     public IDependencyContainer? Container => this.GetContainer();
 
-    protected IMessageBoxManager? MessageBoxManager => Container.Resolve<IMessageBoxManager>();
+    protected IMessageBoxManager? MessageBoxManager => Container?.Resolve<IMessageBoxManager>();
 }
