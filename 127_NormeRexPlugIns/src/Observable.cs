@@ -33,12 +33,12 @@ namespace NormeRex.PlugIns
         }
 
         /// <summary>
-        /// Iterates the live list, so a subscriber that disposes its token from inside OnChanged
-        /// modifies the list mid-enumeration and makes foreach throw.
+        /// Iterates a snapshot of the list, so a subscriber may dispose its token from inside
+        /// OnChanged without disturbing the enumeration.
         /// </summary>
         public void Track(T updatedObject)
         {
-            foreach (var observer in Observers)
+            foreach (var observer in Observers.ToArray())
             {
                 observer.OnChanged(updatedObject);
             }

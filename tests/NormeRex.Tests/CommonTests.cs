@@ -14,5 +14,33 @@ namespace NormeRex.Tests
                 Assert.Equal(new[] { "Plate1", "Plate2", "Plate10" }, sorted);
             }
         }
+
+        [Fact]
+        public void AnObserverThatUnsubscribesWhenNotifiedLeavesTheOthersNotified()
+        {
+            var observable = new NormeRex.PlugIns.Observable<int>();
+            var first = new Observer();
+            var second = new Observer();
+            first.Token = observable.Subscribe(first);
+            observable.Subscribe(second);
+
+            observable.Track(5);
+            observable.Track(6);
+
+            Assert.Equal(new[] { 5 }, first.Seen);
+            Assert.Equal(new[] { 5, 6 }, second.Seen);
+        }
+
+        private sealed class Observer : NormeRex.PlugIns.IObserver<int>
+        {
+            public System.IDisposable Token { get; set; }
+            public System.Collections.Generic.List<int> Seen { get; } = new System.Collections.Generic.List<int>();
+
+            public void OnChanged(int value)
+            {
+                Seen.Add(value);
+                Token?.Dispose();
+            }
+        }
     }
 }
