@@ -24,8 +24,11 @@ public global::NormeRex.Desktop.Controls.INotificationScreen Create(System.IO.St
 return new global::SplashScreenSupport.NotificationScreen(new global::System.Func<global::NormeRex.PlugIns.Notifications.IPopupController<SplashScreen>>(delegate() {
    return this.PopupControllerFactory.Create<SplashScreen>(new global::System.Func<SplashScreen>(delegate() {
       SplashScreen splashScreen = new SplashScreen();
-      // Each window reads the same stream; a second window gets it at whatever position the first
-      // left it.
+      // Each window reads the same stream, so it is rewound before each read when it can seek.
+      if (imageStream.CanSeek)
+      {
+         imageStream.Position = 0;
+      }
       BitmapImage image = NotificationScreenFactory.LoadImage(imageStream);
       splashScreen.SetImage(image);
       return splashScreen;
