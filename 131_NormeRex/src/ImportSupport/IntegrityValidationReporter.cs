@@ -14,7 +14,7 @@ namespace ImportSupport
         private const string SkippedDescriptionFormat = "Integrity Validation has skipped for {0}: Unsupported.";
         private const string FailureDescriptionFormat = "Integrity Validation has failed for {0}: {1}.";
         private const string SuccessDescriptionFormat = "Integrity Validation has completed successfully for {0}.";
-        private const string SuccessIgnoredDescriptionFormat = "Integrity Validation has completed successfully for {0}.";
+        private const string SuccessIgnoredDescriptionFormat = "Integrity Validation has been ignored for {0}.";
 
         private readonly IAuthorizedOperations enhancedSecurity;
 
@@ -52,8 +52,8 @@ namespace ImportSupport
                 case FileIntegrityValidationResultType.Success:
                     return CreateSuccessDescription(fileValidationResult.FilePath);
 
-                // Ignored files get the same audit text as valid ones, so the trail does not tell
-                // them apart.
+                // Ignored files get their own audit text, so the trail tells them apart from
+                // valid ones.
                 case FileIntegrityValidationResultType.Ignored:
                     return CreateSuccessIgnoredDescription(fileValidationResult.FilePath);
                 
