@@ -37,15 +37,15 @@ namespace NormeRex.Tests
 
         /// <summary>
         /// An import method from outside the program, as an installation may add one: a concrete method (of the Script kind,
-        /// which the program does not ship) and an abstract one.
+        /// which the program does not ship, unless another kind is given) and an abstract one.
         /// </summary>
-        private static void WritePlugIn(string path)
+        private static void WritePlugIn(string path, string kind = "Script")
         {
             var library = typeof(NormeRex.ImportMethods.Custom.Custom).Assembly.Location;
             var source = "using System.Collections.Generic; using System.Globalization; using NormeRex.Data.Import; using NormeRex.Data.Xml;\n" +
                          "using NormeRex.PlugIns.ImportMethod;\n" +
                          "namespace Shipped { public class ScriptMethod : IImportMethod {\n" +
-                         "public ImportMethod Method => ImportMethod.Script; public string Name => \"Script\"; public bool IsFallback => false; public int Priority => 1;\n" +
+                         "public ImportMethod Method => ImportMethod." + kind + "; public string Name => \"" + kind + "\"; public bool IsFallback => false; public int Priority => 1;\n" +
                          "public IImportResult Import(IImportFile file, IImportContext context) => null;\n" +
                          "public IImportResult ImportMultipleFiles(IEnumerable<IImportFile> files, IImportContext context) => null;\n" +
                          "public void SetSpecificCulture(CultureInfo cultureInfo) { } }\n" +
@@ -89,6 +89,21 @@ namespace NormeRex.Tests
             var created = provider.Create(method);
             Assert.Equal("Shipped.ScriptMethod", created.GetType().FullName);
             Assert.NotSame(created, provider.Create(method));
+        }
+
+        [Fact]
+        public void A_method_in_the_ImportMethods_folder_is_taken_before_the_built_in_one_of_its_kind()
+        {
+            var locations = Locations();
+            Directory.CreateDirectory(locations.ImportMethodsFolderPath);
+            var plugIn = Path.Combine(locations.ImportMethodsFolderPath, "ShippedDirect.dll");
+            WritePlugIn(plugIn, "Direct");
+            var log = new TestLog();
+
+            var provider = new ImportMethodProvider(locations, new ProxyFactory(log), new PlugInFactory(), log);
+
+            Assert.Equal(BuiltIn, provider.Enumerate().Select(m => m.Method.ToString()).OrderBy(m => m));
+            Assert.Equal(plugIn, provider[NormeRex.Data.Xml.ImportMethod.Direct].AssemblyPath);
         }
 
         [Fact]

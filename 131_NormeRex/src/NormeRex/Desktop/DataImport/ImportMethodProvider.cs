@@ -27,11 +27,11 @@ namespace NormeRex.Desktop.DataImport
             Log = log ?? throw new ArgumentNullException(nameof(log));
 
             // Loading happens once here; plug-ins added to the folder later are not seen by this
-            // instance. ToDictionary throws if two plug-ins report the same Method, so one
-            // duplicate stops construction.
+            // instance. When two plug-ins report the same Method, the first one found is kept.
             Methods = this
                 .LoadMethodRefs()
-                .ToDictionary(c => c.Method);
+                .GroupBy(c => c.Method)
+                .ToDictionary(g => g.Key, g => g.First());
         }
 
         private IProxyFactory ProxyFactory { get; }
