@@ -318,9 +318,9 @@ namespace NormeRex.Desktop.DataImport
 
         private bool ValidateFileOrDirectoryInApprovedFolderPath(string path, bool addToAuditTrail)
         {
-            var approvedFolderPath = EnsurePathHasTrailingSeparator(Settings.ApprovedFolderPath);
+            var approvedFolderPath = EnsurePathHasTrailingSeparator(Path.GetFullPath(Settings.ApprovedFolderPath));
 
-            var result = path?.StartsWith(approvedFolderPath, StringComparison.OrdinalIgnoreCase);
+            var result = path == null ? (bool?)null : Path.GetFullPath(path).StartsWith(approvedFolderPath, StringComparison.OrdinalIgnoreCase);
             if (result == null)
             {
                 return true;
