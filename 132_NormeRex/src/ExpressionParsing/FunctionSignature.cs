@@ -63,14 +63,18 @@ namespace ExpressionParsing
         private MethodInfo GetMethodInfo(int argNumArguments, Type methodType, string methodName)
         {
             int numArgs = GetNumberArguments(argNumArguments);
-            // The first public method with the matching name and parameter count is chosen.
-            // Parameter types are not checked, so overloads with the same arity depend on the
-            // order reflection returns them in.
-            return
+            // The first public method with the matching name and parameter count is chosen,
+            // preferring one whose parameters are all double (or double[] for list functions).
+            var candidates =
                 methodType.GetMethods()
-                          .FirstOrDefault(
+                          .Where(
                               m =>
-                              m.Name == methodName && m.GetParameters().Count() == numArgs);
+                              m.Name == methodName && m.GetParameters().Count() == numArgs)
+                          .ToList();
+            return candidates.FirstOrDefault(
+                       m => m.GetParameters().All(
+                           p => p.ParameterType == typeof(double) || p.ParameterType == typeof(double[])))
+                   ?? candidates.FirstOrDefault();
         }
 
         private int GetNumberArguments(int argNumArguments)
