@@ -41,8 +41,8 @@ namespace NormeRex.ExpressionCompiler
 
         public static double Atan(double x)
         {
-            // For |x| = 1 the divisor is zero, and for |x| above 1 the square root is NaN.
-            return x / Math.Sqrt(-x * x + 1);
+            // Defined for every real x; the result lies between -PI/2 and PI/2.
+            return Math.Atan(x);
         }
 
         public static double Atanh(double x)
