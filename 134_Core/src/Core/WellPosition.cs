@@ -63,9 +63,9 @@ namespace Core
 
         public int CompareTo(IGridPosition target)
         {
-            // Both positions use this position's row plus column as the width, so the order
-            // depends on which position is compared.
-            return ToLinearIndex(this, Column + Row) - ToLinearIndex(target, Column + Row);
+            // Row-major order: rows are compared first, then columns.
+            int byRow = Row.CompareTo(target.Row);
+            return byRow != 0 ? byRow : Column.CompareTo(target.Column);
         }
 
         public override string ToString()
