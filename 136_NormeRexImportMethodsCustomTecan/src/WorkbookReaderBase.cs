@@ -91,7 +91,7 @@ namespace NormeRex.ImportMethods.Custom.Tecan
             for (int i = startRow ?? Worksheet.Cells.MaxDataRow; i > -1; i--)
             {
                 var stringValue = GetStringValue(i, 0);
-                if (predicate(stringValue))
+                if (stringValue != null && predicate(stringValue))
                 {
                     return i;
                 }
