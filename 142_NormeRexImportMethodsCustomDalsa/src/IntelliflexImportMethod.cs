@@ -86,19 +86,22 @@ namespace NormeRex.ImportMethods.Custom.DalsalixIntelliflex
         {
             ModelBuilder modelBuilder = GetModelBuilder();
 
-            CSVFileReader fileReader = new CSVFileReader(file.OpenRead());
-            // Returns false when no column matched a header required for compatibility, so the
-            // file is rejected before any row is read.
-            bool headerExists = modelBuilder.ReadHeader(fileReader.ReadLine());
-
-            if (!headerExists)
+            using (var stream = file.OpenRead())
             {
-                return ContentValidationResult.Failed();
+                CSVFileReader fileReader = new CSVFileReader(stream);
+                // Returns false when no column matched a header required for compatibility, so the
+                // file is rejected before any row is read.
+                bool headerExists = modelBuilder.ReadHeader(fileReader.ReadLine());
+
+                if (!headerExists)
+                {
+                    return ContentValidationResult.Failed();
+                }
+
+                modelBuilder.ReadRow(fileReader.ReadLine());
+
+                return ContentValidationResult.Success(GetSupportedMeasurements(modelBuilder));
             }
-
-            modelBuilder.ReadRow(fileReader.ReadLine());
-
-            return ContentValidationResult.Success(GetSupportedMeasurements(modelBuilder));
         }
 
         private CustomImportResult ImportUnsafe(IImportFile file, IImportContext context)
@@ -110,8 +113,12 @@ namespace NormeRex.ImportMethods.Custom.DalsalixIntelliflex
                 return new CustomImportResult("The specified file is not valid.");
             }
 
-            CSVFileReader csvFileReader = new CSVFileReader(file.OpenRead());
-            IReadOnlyList<IDataModel> dataModels = BuildModels(csvFileReader);
+            IReadOnlyList<IDataModel> dataModels;
+            using (var stream = file.OpenRead())
+            {
+                CSVFileReader csvFileReader = new CSVFileReader(stream);
+                dataModels = BuildModels(csvFileReader);
+            }
             ParserResult parserResult = ParseModels(dataModels);
 
             // File metadata comes first; Distinct removes entries that both the file defaults and
