@@ -70,9 +70,12 @@ namespace NormeRex.Common.Desktop.ApplicationHelpers
 		{
 			TaskCompletionSource<object> taskCompletion = new TaskCompletionSource<object>();
 			ManualResetEvent comokResetEvent = waitForAnimationCompleteMRE;
-			// Blocks the calling thread until the previous operation has finished, before the
-			// first await.
-			bool flag = comokResetEvent.WaitOne();
+			// Waits off the calling thread until the previous operation has finished.
+			bool flag = true;
+			while (!comokResetEvent.WaitOne(0))
+			{
+				flag = await Task.Run(() => comokResetEvent.WaitOne());
+			}
 			comokResetEvent = waitForAnimationCompleteMRE;
 			flag = comokResetEvent.Reset();
 			if (lockAnimation == null)
@@ -107,7 +110,11 @@ namespace NormeRex.Common.Desktop.ApplicationHelpers
 		{
 			TaskCompletionSource<object> taskCompletion = new TaskCompletionSource<object>();
 			ManualResetEvent comokResetEvent = waitForAnimationCompleteMRE;
-			bool flag = comokResetEvent.WaitOne();
+			bool flag = true;
+			while (!comokResetEvent.WaitOne(0))
+			{
+				flag = await Task.Run(() => comokResetEvent.WaitOne());
+			}
 			comokResetEvent = waitForAnimationCompleteMRE;
 			flag = comokResetEvent.Reset();
 			if (unlockAnimation != null)
