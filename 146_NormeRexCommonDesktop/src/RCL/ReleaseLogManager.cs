@@ -73,6 +73,7 @@ namespace NormeRex.Common.Desktop.RCL
             }
             else
             {
+                _hasChecked = true;
                 DownloadFileCompleted();
             }
             _hasChecked = true;
@@ -85,6 +86,11 @@ namespace NormeRex.Common.Desktop.RCL
         {
             try
             {
+                if (File.Exists(_accessUri))
+                {
+                    return !File.Exists(_cachedLogFile) ||
+                        File.GetLastWriteTimeUtc(_cachedLogFile) < File.GetLastWriteTimeUtc(_accessUri);
+                }
                 HttpWebRequest req = (HttpWebRequest) WebRequest.Create(_accessUri);
                 req.Method = WebRequestMethods.Http.Head;
                 var resp = await req.GetResponseAsync();
@@ -102,8 +108,8 @@ namespace NormeRex.Common.Desktop.RCL
 
         private static void DownloadFileCompleted(object o=null,System.ComponentModel.AsyncCompletedEventArgs args=null)
         {
-            _getRc.Set();
             LoadReleaseInfoFile();
+            _getRc.Set();
         }
         /// <summary>
         /// Gets the possibly updated log file
@@ -113,6 +119,7 @@ namespace NormeRex.Common.Desktop.RCL
             try
             {
                 _changeLog = NormeRexObjectSerializer.DeserializeFile<ReleaseChangeLog>(_cachedLogFile);
+                _getRc.Set();
                 var latestVersion = _changeLog.Version.FirstOrDefault();
                 if (latestVersion != null)
                 {
