@@ -145,8 +145,11 @@ namespace NormeRex.Common.Desktop.Saam
 
             // The view model is created inside the factory, so construction happens on the
             // dispatcher thread when the operation is processed, not on the caller's thread.
-            _operationQueue.Enqueue(Tuple.Create<OperationType, Func<IEnumerable<SaamSettingsViewModel>>>(OperationType.Add, () => new[] { new SaamSettingsViewModel(saam) }));
-            _queueOperationDispatcherTimer.Start();
+            Invoke(new Action(() =>
+            {
+                _operationQueue.Enqueue(Tuple.Create<OperationType, Func<IEnumerable<SaamSettingsViewModel>>>(OperationType.Add, () => new[] { new SaamSettingsViewModel(saam) }));
+                _queueOperationDispatcherTimer.Start();
+            }));
         }
 
         /// <summary>
