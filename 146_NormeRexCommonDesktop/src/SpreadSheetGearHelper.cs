@@ -281,18 +281,17 @@ namespace NormeRex.Common.Desktop
 				// update see the same value.
 				using (WorkbookLocker.Lock(workbook))
 				{
-					// Zoom changes only inside 10..400, and the step can push past either bound.
-					// For example, 400 zoomed in becomes 420, which then blocks all further
-					// changes. 10 zoomed out becomes 0.
+					// Zoom changes only inside 10..400, and the result is held within those bounds.
 					if (workbook.ActiveWorksheet.WindowInfo.Zoom <= 400 &&
 					    workbook.ActiveWorksheet.WindowInfo.Zoom >= ZoomInftdOutStep)
 					{
 						// This will choose one of the below operators. 
 						// ZoomInftdOutStep: represents how much to change the zoom by
-						workbook.ActiveWorksheet.WindowInfo.Zoom +=
-							zoomIn
+						workbook.ActiveWorksheet.WindowInfo.Zoom = Math.Min(400, Math.Max(ZoomInftdOutStep,
+							workbook.ActiveWorksheet.WindowInfo.Zoom +
+							(zoomIn
 								? ((workbook.ActiveWorksheet.WindowInfo.Zoom < 100 ? 1 : 2) * ZoomInftdOutStep)
-								: ((workbook.ActiveWorksheet.WindowInfo.Zoom <= 100 ? -1 : -2) * ZoomInftdOutStep);
+								: ((workbook.ActiveWorksheet.WindowInfo.Zoom <= 100 ? -1 : -2) * ZoomInftdOutStep))));
 					}
 				}
 			}
