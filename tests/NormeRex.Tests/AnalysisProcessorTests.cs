@@ -95,6 +95,19 @@ namespace NormeRex.Tests
             Assert.Equal("Red", script.Cell.CellBackgroundColor);
         }
 
+        [Fact]
+        public void EachContainerOfAMatrixHasItsOwnCellEvaluator()
+        {
+            var settings = new MatrixSettings { ReportContents = new MatrixReportContents() };
+            var matrix = AnswerFakes.Fake<IMatrixFacade>(("get_Id", _ => "Raw1"), ("get_Type", _ => MatrixType.Endpoint), ("GetSettings", _ => settings));
+            var context = new NormeRex.Analysis.CellEvaluation.CellEvaluatorContext(Fake<IGeneratorContext>(), Fake<ICalculationLoggerBase>(), default, default);
+
+            var second = context.GetCellEvaluator(matrix, 1);
+
+            Assert.NotSame(context.GetCellEvaluator(matrix, 0), second);
+            Assert.Same(second, context.GetCellEvaluator(matrix, 1));
+        }
+
         /// <summary>
         /// The processor on the run's one plate: the protocol's assay (one Auto Flag transform, flagging readings over 45)
         /// and the run made here, the processor data and analysis context built by 222's factories, 068's transform

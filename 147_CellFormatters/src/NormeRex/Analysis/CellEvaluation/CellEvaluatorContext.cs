@@ -9,7 +9,7 @@ namespace NormeRex.Analysis.CellEvaluation
     using NormeRex.PlugIns.CalculationLogging;
 
     /// <summary>
-    /// Hands out one evaluator per matrix and caches it for the lifetime of this context.
+    /// Hands out one evaluator per matrix and container index and caches it for the lifetime of this context.
     /// </summary>
     public class CellEvaluatorContext : ICellEvaluatorContext
     {
@@ -48,13 +48,14 @@ namespace NormeRex.Analysis.CellEvaluation
             {
                 throw new ArgumentNullException("matrixInfo");
             }
-            // The cache key is only the matrix Id, so a second call for the same matrix with a
-            // different zContainerIndex returns the evaluator built for the first index.
-            if (!this.cache.ContainsKey(matrixInfo.Id))
+            // The cache key combines the matrix Id and the zContainerIndex, so each container
+            // index of a matrix gets its own evaluator.
+            string key = matrixInfo.Id + "|" + zContainerIndex;
+            if (!this.cache.ContainsKey(key))
             {
-                this.cache[matrixInfo.Id] = this.Factory.CreateEvaluator(matrixInfo, zContainerIndex);
+                this.cache[key] = this.Factory.CreateEvaluator(matrixInfo, zContainerIndex);
             }
-            return this.cache[matrixInfo.Id];
+            return this.cache[key];
         }
     }
 }
