@@ -173,7 +173,7 @@ namespace NormeRex.Desktop.Reporting
 			// GetDirectoryName returns null for a root path, so the directory is not created in
 			// that case.
 			string directory = Path.GetDirectoryName(parameters.OutputFilePath);
-			if (directory != null && !Directory.Exists(directory))
+			if (!string.IsNullOrEmpty(directory) && !Directory.Exists(directory))
 			{
 				DirectoryInfo di = Directory.CreateDirectory(directory);
 			}
