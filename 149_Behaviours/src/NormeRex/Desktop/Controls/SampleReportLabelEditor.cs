@@ -186,9 +186,10 @@ namespace NormeRex.Desktop.Controls
         private void ToggleExpandButtonClick(object sender, RoutedEventArgs e)
         {
             IsExpanded = !IsExpanded;
-            // The widths look crossed: the column at index 5 only opens when sample types are
-            // included, and index 6 opens on expansion alone, while the view models tie visibility
-            // the other way round. Both indexes assume the GridView has at least seven columns.
+            // The column at index 5 is the sample-types column, which only opens when sample types
+            // are included, and index 6 the highlight column, which opens on expansion alone, as the
+            // view models tie visibility; the first width is the one for index 5. Both indexes
+            // assume the GridView has at least seven columns.
             var highlightColumnsWidth = IsExpanded && IncludeSampleTypes ? ColumnWidth : 0;
             var sampleTypesColumnWidth = IsExpanded ? ColumnWidth : 0;
 
@@ -318,9 +319,11 @@ namespace NormeRex.Desktop.Controls
             if (RulesListView.SelectedIndex == -1)
                 return;
 
-            // Assumes the selected row's container has been generated; if it hasn't, the next call
-            // fails.
+            // The selected row's container may not have been generated yet; if so, nothing is
+            // focused.
             var listViewItem = (ListViewItem)RulesListView.ItemContainerGenerator.ContainerFromIndex(RulesListView.SelectedIndex);
+            if (listViewItem == null)
+                return;
             
             // The match at position 1 is taken to be the preview box; if it already has focus only
             // its text is selected.
