@@ -252,7 +252,7 @@ public class ScriptCodeExecutor
 
 			// Only dependencies that have a file of the same name in the installation folder are
 			// added; any others are left for the host to resolve.
-			var loadedSourceFile = rootFiles.FirstOrDefault(_ => NameMatches(_, assemblyDefinition.DisplayName, true));
+			var loadedSourceFile = rootFiles.FirstOrDefault(_ => NameMatches(_, assemblyDefinition.FileName, true));
 
 			if (loadedSourceFile is null) { continue; }
 
