@@ -66,7 +66,7 @@ namespace NormeRex.CommandLine
 					quotes = !quotes;
 				}
 
-				if(quotes || cmdLine[pos] != ' ')
+				if(quotes || !char.IsWhiteSpace(cmdLine[pos]))
 				{
 					continue;
 				}

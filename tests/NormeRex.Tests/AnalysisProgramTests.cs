@@ -51,6 +51,24 @@ namespace NormeRex.Tests
             }
         }
 
+        [Fact]
+        public void ACommandLineFileWithOneArgumentALineIsParsed()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".txt");
+            File.WriteAllText(file, "/calc\r\n/print\r\n");
+            try
+            {
+                var launch = new AnalysisArgumentsOperations().Parse(new[] { "@" + file });
+
+                Assert.True(launch.Calculate);
+                Assert.True(launch.Print);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
         [Theory]
         [InlineData(true, "/calc")]
         [InlineData(false, null)]
