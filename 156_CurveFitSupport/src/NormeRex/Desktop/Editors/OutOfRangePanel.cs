@@ -85,9 +85,9 @@ namespace NormeRex.Desktop.Editors
             XmlDocument document,
             out string errorMessage)
         {
-            // Throws if no view model was created yet, for example while the external context is
-            // still null.
-            errorMessage = EditorViewModel.GetValidationError();
+            // With no view model yet, for example while the external context is still null, there
+            // is nothing to validate.
+            errorMessage = EditorViewModel == null ? null : EditorViewModel.GetValidationError();
             return string.IsNullOrEmpty(errorMessage);
         }
 
