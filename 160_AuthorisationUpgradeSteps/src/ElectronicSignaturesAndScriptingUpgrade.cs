@@ -224,9 +224,8 @@ namespace Authorisation.UpgradeSteps
 		{
 			DefinitionIdMatcher definitionIdMatcher = new DefinitionIdMatcher();
 			definitionIdMatcher.Definition = definition;
-			// The group's existing definitions must not be null here, since ToList throws on a
-			// null source.
-			List<AuthorisationGroupsGroupDefinition> list = definitions.ToList();
+			// A group with no existing definitions starts from an empty list.
+			List<AuthorisationGroupsGroupDefinition> list = (definitions ?? new AuthorisationGroupsGroupDefinition[0]).ToList();
 			int index = list.FindIndex(definitionIdMatcher.MatchesDefinition);
 			if (index > -1)
 			{

@@ -182,6 +182,7 @@ namespace NormeRex.Tests
                         Definition = new[] { Definition("General", "LaunchProtocol"), Definition("Analysis", "Calculate"), Definition("DataImport", "ImportMeasurement"), Definition("DataExport", "ExportDataPDF") },
                     },
                     new AuthorisationGroupsGroup { Id = "Lab", Name = "Lab", Definition = new[] { Definition("General", "OpenResults") } },
+                    new AuthorisationGroupsGroup { Id = "Empty", Name = "Empty" },
                 },
             });
             gateway.WriteAuthorisationDefinitions(new AuthorisationDefinitions { Definition = new[] { new AuthorisationDefinitionsDefinition { Id = "General", Name = "General" } } });
@@ -204,6 +205,8 @@ namespace NormeRex.Tests
             Bool(lab, "ElectronicSignatures", "ResultsAuthorshipForSaving", true);
             Bool(lab, "Scripting", "ExecuteScripts", true);
             Assert.Equal(3, lab.Definition.Length);
+            // A group saved without definitions gets them too
+            Bool(groups.Single(g => g.Id == "Empty"), "Scripting", "ExecuteScripts", true);
 
             Assert.Equal(new EmbeddedConfigurationGateway().ReadAuthorisationDefinitions().SerializeToString(), gateway.ReadAuthorisationDefinitions().SerializeToString());
             Assert.Equal(6, gateway.ReadSignatureDefinitions().Reason.Length);
