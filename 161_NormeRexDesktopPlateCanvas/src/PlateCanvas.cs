@@ -135,6 +135,8 @@ namespace NormeRex.Desktop.PlateCanvas
             this.flashTimer.Interval = TimeSpan.FromMilliseconds(FlashFrequency);
             this.flashTimer.Tick += new EventHandler(this.OnFlashAnimationTick);
             this.flashTimer.Start();
+            this.Loaded += (s, e) => this.flashTimer.Start();
+            this.Unloaded += (s, e) => this.flashTimer.Stop();
 
             this.canvasPopup.StaysOpen = true;
             this.canvasPopup.AllowsTransparency = true;
@@ -492,8 +494,8 @@ namespace NormeRex.Desktop.PlateCanvas
         {
             this.flaggedWells[zPosition] = isFlagged;
 
-            // No drawing needed if we don't have a canvas.
-            if (null == this.RootCanvas)
+            // No drawing needed if we don't have a canvas or a layout.
+            if (null == this.RootCanvas || null == this.Layout)
             {
                 return;
             }
@@ -1038,7 +1040,7 @@ namespace NormeRex.Desktop.PlateCanvas
         {
             int ndx = ResolveZIndexByCanvasCoordinates(yPosition, xPosition);
 
-            double? value = ticket?[0]?.Value;
+            double? value = (ticket?.Count > 0) ? ticket[0]?.Value : null;
 
             if (!value.HasValue)
             {
