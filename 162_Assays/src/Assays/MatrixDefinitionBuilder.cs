@@ -109,7 +109,7 @@ namespace Assays
         private MatrixAxis CreateYAxis() => new()
         {
             Name = Matrix.YAxisTitle
-            ?? ConfiguredName
+            ?? NullIfBlank(ConfiguredName)
             ?? Matrix.Name
             ?? Matrix.GenerateYAxisName(),
         };
