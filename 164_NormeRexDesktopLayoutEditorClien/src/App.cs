@@ -153,7 +153,9 @@ namespace NormeRex.Desktop.LayoutEditor.Client
         {
             // Files under the data root are always allowed. This is a case-insensitive prefix
             // match on the full path.
-            if (fileName.StartsWith(AssayData.DataRootFilePath, StringComparison.OrdinalIgnoreCase))
+            var dataRoot = AssayData.DataRootFilePath.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar)
+                + Path.DirectorySeparatorChar;
+            if (fileName.StartsWith(dataRoot, StringComparison.OrdinalIgnoreCase))
             {
                 return true;
             }

@@ -1128,7 +1128,8 @@ namespace ImportWizard
             if (!canOpenOutsideDataDir)
             {
                 // A null AssayPackageFilePath is treated as an empty path.
-                bool isOperatingWithinDataRootDir = (this.launchParams.AssayPackageFilePath ?? string.Empty).StartsWith(this.AssayData.DataRootFilePath, StringComparison.OrdinalIgnoreCase);
+                var dataRoot = this.AssayData.DataRootFilePath.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                bool isOperatingWithinDataRootDir = (this.launchParams.AssayPackageFilePath ?? string.Empty).StartsWith(dataRoot, StringComparison.OrdinalIgnoreCase);
 
                 if (!isOperatingWithinDataRootDir)
                 {

@@ -593,7 +593,8 @@ namespace NormeRex.Desktop.Analysis
                 // Packages may be opened from outside the data root only with the
                 // OpenFromOtherLocation right; the prefix test ignores case. AssayPackageFilePath
                 // must not be null here.
-                if (!EnhancedSecurity.CanPerformOperation(Operations.OpenFromOtherLocation) && !_launchParams.AssayPackageFilePath.StartsWith(AdminData.DataRootFilePath, StringComparison.OrdinalIgnoreCase))
+                var dataRoot = AdminData.DataRootFilePath.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                if (!EnhancedSecurity.CanPerformOperation(Operations.OpenFromOtherLocation) && !_launchParams.AssayPackageFilePath.StartsWith(dataRoot, StringComparison.OrdinalIgnoreCase))
                 {
                     Logger.Write.Error($"You do not have permission to open an assay package located outside {AdminData.DataRootFilePath} .");
                     _splash.CloseSplash();
