@@ -32,7 +32,7 @@ namespace App.Expressions
 
         private double AverageAcrossContainers(PositionExpression inputs)
         {
-            var averages = Enumerable.Range(0, NumericData.NumContainers)
+            var averages = Enumerable.Range(0, NumericData?.NumContainers ?? 1)
                 .SelectMany(i => GetValueOrEmpty(new PositionExpression(inputs, i + 1)).AsArrayOrEmpty())
                 .ToArray();
 
@@ -105,7 +105,7 @@ namespace App.Expressions
         {
             if (context.IsTopLevel)
             {
-                return Enumerable.Range(0, NumericData.NumContainers).Select(i => new SampleExpression(context, i + 1));
+                return Enumerable.Range(0, NumericData?.NumContainers ?? 1).Select(i => new SampleExpression(context, i + 1));
             }
             return context.AsArray();
         }
