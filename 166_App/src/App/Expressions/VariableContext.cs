@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using NormeRex.Analysis.Expressions;
 using NormeRex.Data;
 
@@ -112,7 +113,7 @@ namespace App.Expressions
 
         string GetVariableNamesDescendingOrderOfLengthList()
         {
-            var sortedList = _variableNamesByLength.OrderByDescending(x => x.Length).ToArray();
+            var sortedList = _variableNamesByLength.OrderByDescending(x => x.Length).Select(x => Regex.Escape(x)).ToArray();
             return string.Join("|", sortedList.Select(x => $"\\\"{x}\\\"").Concat(sortedList));
         }
 
