@@ -29,6 +29,11 @@ namespace NormeRex.Tests
                 // A format suffix rounds the result (two decimal places).
                 Assert.True(evaluator.TryEvaluate("10/3:dp2", out text));
                 Assert.Equal("3.33", text);
+
+                // A named value is not replaced inside a function name.
+                evaluator.DataContext.Scalars["x"] = 3;
+                Assert.Null(evaluator.Evaluate("max(x,1)", out result));
+                Assert.Equal(3, result, 10);
             }
         }
 

@@ -121,7 +121,7 @@ namespace NormeRex.Analysis.Expressions
                         .Select(_ => new Tuple<int, int>(_.Index, _.Length + _.Index)));
                 }
 
-                expression = Regex.Replace(expression, key + @"#?\d?", _ =>
+                expression = Regex.Replace(expression, "(?<=[^a-zA-Z0-9]|^)" + key + @"#?\d?", _ =>
                 {
                     // Names with and without '#' are kept apart. For example, the key "conc" does
                     // not replace "conc#2", and the key "conc#2" does not replace a plain "conc".
@@ -237,7 +237,7 @@ namespace NormeRex.Analysis.Expressions
         }
 
         /// <summary>
-        /// Turns rowN and colN into a comma-joined list of position ids, skipping flagged or empty
+        /// Turns rowN and colN into a list of position ids joined by the list separator, skipping flagged or empty
         /// positions. The regex needs N to be 1 or greater and not preceded by a letter, so
         /// "arrow2" is left unchanged. Errors quote the expression as it was before the row step.
         /// </summary>
@@ -1053,7 +1053,7 @@ namespace NormeRex.Analysis.Expressions
 
             // Row numbers start at 1 and indexes at 0. With Width 12, row 2 covers indexes 12 to
             // 23.
-            return string.Join(",", this.ForEachPositionByRow(row - 1));
+            return string.Join(ListSeparator, this.ForEachPositionByRow(row - 1));
         }
 
         private string ReplaceColReference(string expression, Match m)
@@ -1066,7 +1066,7 @@ namespace NormeRex.Analysis.Expressions
                     "Col number is out of range of layout in col reference.");
             }
 
-            return string.Join(",", this.ForEachPositionByCol(col - 1));
+            return string.Join(ListSeparator, this.ForEachPositionByCol(col - 1));
         }
 
         private IEnumerable<string> ForEachPositionByRow(int row)
