@@ -38,7 +38,7 @@ namespace NormeRex.Desktop.Controls
             }
             // Writes back the value just assigned; the property system sees no change, so this
             // does not call the callback again.
-            comboBox.SelectionBoxStaticItemTemplate = template;
+            comboBox.SetCurrentValue(SelectionBoxStaticItemTemplateProperty, template);
         }
 
         private ContentPresenter? Presenter { get; set; }
