@@ -37,9 +37,9 @@ namespace NormeRex.Desktop
 		private async Task<bool> SyncSizeStateAndLocation()
 		{
 			var results             = new Task<bool>[3];
-			results[0] = windowsSpaceAndPlaceSyncHelper.SyncWindowsState(windowSpaceAndPlaceModel.State, popupWindow);
-			results[1] = windowsSpaceAndPlaceSyncHelper.SyncWindowsSize(windowSpaceAndPlaceModel, popupWindow, popupWindowOffset);
-			results[2] = windowsSpaceAndPlaceSyncHelper.SyncWindowsLocation(windowSpaceAndPlaceModel, popupWindow, popupWindowOffset);
+			results[0] = windowsSpaceAndPlaceSyncHelper.SyncWindowsState(baseWindow, popupWindow);
+			results[1] = windowsSpaceAndPlaceSyncHelper.SyncWindowsSize(baseWindow, popupWindow, popupWindowOffset);
+			results[2] = windowsSpaceAndPlaceSyncHelper.SyncWindowsLocation(baseWindow, popupWindow, popupWindowOffset);
 
 			// The result is true only when all three syncs report true; all three are started
 			// before any is awaited.
