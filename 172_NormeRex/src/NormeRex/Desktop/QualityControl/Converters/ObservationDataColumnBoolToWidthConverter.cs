@@ -15,7 +15,7 @@ namespace NormeRex.Desktop.QualityControl.Converters
         {
             // Missing or unset bindings fall back to automatic width instead of throwing on the
             // casts.
-            if (values.Length != 2 || values[0] == null || values[1] == null)
+            if (values.Length != 2 || !(values[0] is bool) || !(values[1] is bool))
             {
                 return GridLength.Auto;
             }
