@@ -242,7 +242,7 @@ namespace NormeRex.Desktop.QualityControl.ViewModels
             {
                 EnhancedSecurity.ProtectedFileCopy(resultFile, tempFile, true, true);
 
-                tempResult = AssayPackageManager.AssayPackageManager.UnPack(resultFile).Unwrap(r => r.LatestEvaluationResults);
+                tempResult = AssayPackageManager.AssayPackageManager.UnPack(tempFile).Unwrap(r => r.LatestEvaluationResults);
 
                 // A null result means no latest evaluation. Any exception also yields null, and
                 // the caller treats null as a mismatch that turns the combo off.
@@ -377,6 +377,8 @@ namespace NormeRex.Desktop.QualityControl.ViewModels
             // shown.
             var queued = ThreadPool.QueueUserWorkItem(delegate
             {
+                try
+                {
                 var path = AdminData.ReportsFolderPath;
                 var fileName = "QC Report {0}";
                 // Find a unique file name for the report
@@ -417,7 +419,12 @@ namespace NormeRex.Desktop.QualityControl.ViewModels
                 CleanupTemporaryFile(tempReportPath);
 
                 tcs.SetResult(saveFileNameWithoutExtension);
-
+                }
+                catch (Exception ex)
+                {
+                    Logger.Write.Error("Failed to create QC report.", ex);
+                    tcs.TrySetResult(null);
+                }
             });
 
             var reportFilePath = await tcs.Task;
