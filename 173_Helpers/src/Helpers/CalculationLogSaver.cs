@@ -147,8 +147,8 @@ namespace Helpers
 
         /// <summary>
         /// For example, "C:\out\run.report.xml" with ".calculationLog.xml" gives
-        /// "C:\out\run.calculationLog.xml". If the name lacks ".report.xml", the file name is
-        /// unchanged.
+        /// "C:\out\run.calculationLog.xml". If the name lacks ".report.xml", the suffix replaces
+        /// its extension.
         /// </summary>
         private string GetLogFilePath(string reportPath, string suffix)
         {
@@ -156,8 +156,13 @@ namespace Helpers
             // working.
             var folder = Path.GetDirectoryName(reportPath) ?? "";
 
+            var reportName = Path.GetFileName(reportPath);
             var fileName =
-                Path.GetFileName(reportPath).Replace(".report.xml", suffix);
+                reportName.Replace(".report.xml", suffix);
+            if (fileName == reportName)
+            {
+                fileName = Path.GetFileNameWithoutExtension(reportName) + suffix;
+            }
 
             return Path.Combine(folder, fileName);
         }
