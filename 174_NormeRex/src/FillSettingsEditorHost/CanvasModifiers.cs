@@ -14,6 +14,6 @@ namespace FillSettingsEditorHost
         Alt = 4,
         Meta = 8,
         Extended = 16,
-        Any = 27,
+        Any = 31,
     }
 }
