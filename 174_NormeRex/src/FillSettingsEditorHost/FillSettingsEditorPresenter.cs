@@ -97,6 +97,7 @@ namespace FillSettingsEditorHost
       EditorWindowViewModel.ResultChosen -= OnFillSettingsSubmitted;
       EditorWindowViewModel.Dispose();
       EditorWindow.DataContext = null;
+      EditorWindow.Closed -= OnEditorWindowClosed;
 
       CleanUp();
 
@@ -125,6 +126,20 @@ namespace FillSettingsEditorHost
 
       EditorWindow = CreateNewEditorViewModel();
       EditorWindow.DataContext = EditorWindowViewModel;
+      EditorWindow.Closed += OnEditorWindowClosed;
+    }
+
+    private void OnEditorWindowClosed(object sender, EventArgs e)
+    {
+      if (!ReferenceEquals(sender, EditorWindow)) return;
+
+      EditorWindow.Closed -= OnEditorWindowClosed;
+      EditorWindowViewModel.ResultChosen -= OnFillSettingsSubmitted;
+      EditorWindowViewModel.Dispose();
+      EditorWindow.DataContext = null;
+
+      EditorWindowViewModel = null;
+      EditorWindow = null;
     }
 
     private FillSettingsEditorWindow CreateNewEditorViewModel()
