@@ -218,6 +218,20 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void RemovingAPlateShiftsTheCurveReferencesPastItDownByOne()
+        {
+            var plates = Enumerable.Range(0, 4).Select(i => new LayoutDetails.Container(Enumerable.Repeat(new LayoutDetails.SampleInfo(Standard, 1), 6))).ToList();
+            plates[0].UseCurveType = Standard;
+            plates[0].UseCurveContainer = 3;
+            var layout = new Layout(SampleTypes(), 3, 2, plates, true);
+
+            new UndoRedoStack<Layout>().Do(EditorCommand("RemoveContainerCommand", 1), layout);
+
+            // Plate 3 is now the second of the three plates left, not the last.
+            Assert.Equal(2, layout.Containers[0].UseCurveContainer);
+        }
+
+        [Fact]
         public void TheUsersFillDefaultsAreKeptAndStartTheNextEditor()
         {
             var first = new UserSettings(storage);

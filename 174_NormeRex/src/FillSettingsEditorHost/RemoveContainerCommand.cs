@@ -192,9 +192,9 @@ namespace FillSettingsEditorHost
             //  point to correct container already
             if (container.HasValue && container.Value >= (ContainerIndex + 1))
             {
-                // Example: removing index 2 from five containers leaves Count 4, so any reference
-                // of 3 or more becomes 4. References of 0 to 2 are kept.
-                container = layout.Containers.Count;
+                // Example: removing index 2 from five containers shifts any reference of 3 or
+                // more down by one. References of 0 to 2 are kept.
+                container = System.Math.Max(1, container.Value - 1);
             }
 
             return container;
