@@ -41,8 +41,8 @@ namespace NormeRex.Desktop.Controls.LayoutEditor.Controls
         private static void PropertyChangedCallback(DependencyObject  d, DependencyPropertyChangedEventArgs e)
         {
             DragAndDropPlateView view = (DragAndDropPlateView) d;
-            // Switching read-only off only sets the drop handler again; it does not turn the
-            // drag-source or drop-target flags back on.
+            // Switching read-only off sets the drop handler again, with the drag-source and
+            // drop-target flags.
             if ((bool) e.NewValue) view.DetachDropHandler();
             else view.SetDropHandler();
         }
@@ -99,6 +99,8 @@ namespace NormeRex.Desktop.Controls.LayoutEditor.Controls
         private void SetDropHandler()
         {
             DragDrop.SetDropHandler(this, this);
+            DragDrop.SetIsDragSource(this, true);
+            DragDrop.SetIsDropTarget(this, true);
         }
 
         private void DetachDropHandler()
