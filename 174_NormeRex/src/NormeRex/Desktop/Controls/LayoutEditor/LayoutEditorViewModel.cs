@@ -148,6 +148,7 @@ namespace NormeRex.Desktop.Controls.LayoutEditor
                 this.RaisePropertyChanged(nameof(this.IsReadOnly));
                 this.RaisePropertyChanged(nameof(this.IsSaveAvailable));
                 this.RaisePropertyChanged(nameof(this.IsPlateRemoveAvailable));
+                this.UpdateEditMode();
                 this.CheckMultiplePlateCheckNotification();
                 this.CheckUndoRedoStackReadOnlyStatus();
             }
