@@ -33,8 +33,8 @@ namespace NormeRex.Desktop.Controls.LayoutEditor.Models
 
     private void InitializeSampleTypes()
     {
-      // Built lazily with Select, so each enumeration creates new SampleTypeViewModel instances.
-      SampleTypes = LayoutBuilder.UserLayout.SampleTypes.Select(it => new SampleTypeViewModel(it));
+      // Built once into a list, so every enumeration yields the same SampleTypeViewModel instances.
+      SampleTypes = LayoutBuilder.UserLayout.SampleTypes.Select(it => new SampleTypeViewModel(it)).ToList();
       // First throws if the layout has no sample types, so construction needs at least one.
       SelectedSampleType = SampleTypes.First();
     }
