@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using NormeRex.Data;
 using NormeRex.Data.Assays;
 using NormeRex.Data.Layout;
@@ -55,6 +57,25 @@ namespace NormeRex.Tests
             var again = runDetails.Clone();
             Assert.Equal(new[] { "Unknown1", "Unknown2", "Unknown3" }, new TableDataReader(again).Read(sampleIds));
             Assert.Equal("1", again.Assay.UserData.Layout.UsersLayoutId);
+        }
+
+        [Fact]
+        public void AParameterLayoutsDefaultValueIsReadTheSameOnAGermanMachine()
+        {
+            var configuration = AssayConfiguration.Create(Parameters(), Measurements());
+            var volumes = new ParamLayoutDetails { Id = "V", Mode = assaySectionParamLayoutMode.Individuell, DefaultValue = "1.5" };
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var tables = new TransformParametersBuilder(configuration).Build(new ITransformParameterHeader[] { volumes });
+
+                Assert.Contains("1.5", tables[volumes].Single());
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -354,7 +354,7 @@ namespace ImportWizard
         /// <summary>
         /// In single mode a DefaultValues string is parsed as a full container set; otherwise one
         /// container with every well set to DefaultValue, or 0.0 if that does not parse in the
-        /// current culture.
+        /// invariant culture.
         /// </summary>
         private NormeRex.Data.Pmc.Containers<double> BuildDefaultContainers()
         {
@@ -367,7 +367,7 @@ namespace ImportWizard
                     return Model.Details.DefaultValues.Parse(SupportedMeasurements, Layout, null);
                 }
 
-                double.TryParse(Model.Details.DefaultValue, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.CurrentCulture, out defaultValue);
+                double.TryParse(Model.Details.DefaultValue, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out defaultValue);
             }
 
             var numWells = SupportedMeasurements.GetNumWells();

@@ -224,10 +224,9 @@ namespace NormeRex.Desktop.Shared
                     }
                 }
 
-                // The single default value is parsed with the current culture, so "1,5" is read as
-                // 1.5 where the decimal separator is a comma. If parsing fails, singleValue is
-                // left at 0.
-                var hasDefaultValue = double.TryParse(parameter.DefaultValue, NumberStyles.Float, CultureInfo.CurrentCulture, out singleValue);
+                // The single default value is parsed culture-neutral, like DefaultValues. If
+                // parsing fails, singleValue is left at 0.
+                var hasDefaultValue = double.TryParse(parameter.DefaultValue, NumberStyles.Float, CultureInfo.InvariantCulture, out singleValue);
             }
 
             // This fallback is used in table mode when no DefaultValues are given and in every

@@ -92,9 +92,9 @@ namespace NormeRex.Data.Assays
 
                     }
                 }
-                // Unlike entries, this is read with the current culture. If parsing fails,
+                // Like entries, this is read culture-neutral. If parsing fails,
                 // defaultValue becomes 0. It is only used when no stored defaults were parsed.
-                var x = double.TryParse(layoutDetails.DefaultValue, NumberStyles.Float, CultureInfo.CurrentCulture, out defaultValue);
+                var x = double.TryParse(layoutDetails.DefaultValue, NumberStyles.Float, CultureInfo.InvariantCulture, out defaultValue);
             }
 
             if (containers == null)
