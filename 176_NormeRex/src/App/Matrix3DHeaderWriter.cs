@@ -169,7 +169,7 @@ namespace App
             {
                 arg = "+";
             }
-            return string.Format("{0}{1:R}", arg, d);
+            return string.Format(this.Culture, "{0}{1:R}", arg, d);
         }
     }
 }
