@@ -61,7 +61,7 @@ namespace App
       IMatrix<double> ret = ResolveMatrix(padPlateMatrix, layoutContainer, isRack);
       // Rack matrices are sized by their highest position number, so only plate matrices are
       // checked against width*height.
-      if (!isRack && ret.NumPositions != _width * _height)
+      if (!isRack && _width > 0 && ret.NumPositions != _width * _height)
         throw new DimensionsNotRecognizedException($"Matrix {padPlateMatrix.Name} has invalid dimension. Expected dimension {_width}x{_height}");
 
       return ret;
@@ -399,9 +399,8 @@ namespace App
           break;
         case MatrixDataType.XY:
           ret = Parse_Multiple2DPoints(padPlateMatrix.Data, isRack);
-          // Unlike the 1D branch, this one also synchronizes for rack data whenever a layout is
-          // given.
-          if (hasLayoutContainer)
+          // Like the 1D branch, rack data is not synchronized with the layout.
+          if (!isRack && hasLayoutContainer)
             ret = SynchronizeMatrixWithLayout((Matrix2D<double>)ret, layoutContainer);
           break;
         default:
@@ -429,11 +428,12 @@ namespace App
           while (true)
           {
             var currentLine = enumerator.Current;
-            // A null token or an Indices line is skipped; the MoveNext result is not checked, so
-            // the stream must not end on such a line.
+            // A null token or an Indices line is skipped; reading stops when the stream ends on
+            // such a line.
             if (currentLine?.Equals("Indices", StringComparison.CurrentCultureIgnoreCase) ?? true)
             {
-              enumerator.MoveNext();
+              if (!enumerator.MoveNext())
+                break;
               continue;
             }
 
@@ -444,7 +444,8 @@ namespace App
               matrixHeader = new ScanMatrixHeaderParser(_provider).Parse(currentLine);
               xAxisMeasures = GetXAxisMeasures(matrixHeader);
 
-              enumerator.MoveNext();
+              if (!enumerator.MoveNext())
+                break;
               continue;
             }
 
