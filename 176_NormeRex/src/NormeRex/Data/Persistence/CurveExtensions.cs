@@ -80,7 +80,7 @@ namespace NormeRex.Data.Persistence
             // Renaming the sample type changes which series is picked up. The average series is
             // always the one named "Average".
             var calibratorSeries = chart.Data.Series.FirstOrDefault(c => c.Name == standardSampleName);
-            var calibratorSeriesColour = calibratorSeries.Appearance.MarkerColour;
+            var calibratorSeriesColour = calibratorSeries?.Appearance?.MarkerColour;
             // Build the curve from the template form and project settings.
             curve.TransformSettings = new CurveTransformSettings
             {
