@@ -153,6 +153,8 @@ namespace NormeRex.Data.Cells
 			// reference and the sheet name is empty.
 			var parts = s.Split(new[] { "!" }, 2, StringSplitOptions.RemoveEmptyEntries);
 			worksheetName = parts.Length <= 1 ? string.Empty : parts[0];
+			if (worksheetName.Length > 1 && worksheetName.StartsWith("'") && worksheetName.EndsWith("'"))
+				worksheetName = worksheetName.Substring(1, worksheetName.Length - 2).Replace("''", "'");
 			selectionRef = parts.Last();
 		}
 

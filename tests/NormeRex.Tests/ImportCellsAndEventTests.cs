@@ -79,6 +79,25 @@ namespace NormeRex.Tests
             return path;
         }
 
+        [Fact]
+        public void ASheetNameInQuotesIsFoundByBothCellReaders()
+        {
+            var path = Path.Combine(_dir, "quoted.xlsx");
+            using (var workbook = new ClosedXML.Excel.XLWorkbook())
+            {
+                var sheet = workbook.AddWorksheet("Plate Reader");
+                sheet.Cell("B4").Value = 0.5;
+                sheet.Cell("C4").Value = 1.5;
+                workbook.SaveAs(path);
+            }
+
+            Assert.Equal(new[] { "0.5", "1.5" }, NormeRex.Data.Persistence.ImportCells.ImportCellsHelper.ImportCellsAsString(path, "'Plate Reader'!B4:C4"));
+            using (var reader = new NormeRex.Data.Cells.ExcelReader(path))
+            {
+                Assert.Equal(new[] { "0.5", "1.5" }, reader.ReadCellsData("'Plate Reader'!B4:C4").ToArray());
+            }
+        }
+
         private static CellsReferences References(MatrixReferencesBase matrix)
             => new CellsReferences { Containers = new[] { new ContainerCellsReferences { Matrices = new[] { matrix } } } };
 

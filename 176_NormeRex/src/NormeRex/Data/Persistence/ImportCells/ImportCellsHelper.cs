@@ -336,8 +336,11 @@ namespace NormeRex.Data.Persistence.ImportCells
             if (reference.IndexOf('!') < 0)
                 return string.Empty;
 
-            // The name is everything before the first '!'; any quotes around it are kept.
-            return reference.Substring(0, reference.IndexOf('!'));
+            // The name is everything before the first '!'; any quotes around it are removed.
+            string name = reference.Substring(0, reference.IndexOf('!'));
+            if (name.Length > 1 && name.StartsWith("'") && name.EndsWith("'"))
+                name = name.Substring(1, name.Length - 2).Replace("''", "'");
+            return name;
         }
 
         #endregion
