@@ -97,7 +97,7 @@ namespace NormeRex.Data.Persistence
                     var sampleInfo = samples[j];
                     string sample = layoutDetails.SampleName(sampleInfo);
                     double measure = measures[j];
-                    builder.AppendLine(string.Format("{0}, {1}", sample, measure));
+                    builder.AppendLine(string.Format(culture.Culture, "{0}, {1}", sample, measure));
                 }
             }
 
