@@ -123,6 +123,17 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void FieldTextWithATabAfterTheWellIdIsRead()
+        {
+            var fields = new SupportedMeasurements(new[] { new Matrix { Id = "Field1", Name = "Operator", Type = MatrixType.Field, FieldType = MatrixFieldType.String } }, 3, 2);
+
+            var containers = PmcFieldDataParser.Parse("Operator\nA1\tAnna\nB2\tBen", fields);
+
+            Assert.Equal("Anna", ((Matrix1D<string>)containers[0][0])[0][0].Value);
+            Assert.Equal("Ben", ((Matrix1D<string>)containers[0][0])[4][0].Value);
+        }
+
+        [Fact]
         public void MalformedPadTextIsRefused()
         {
             // A garbled value line is read as the name of a third matrix, which the first plate does not have

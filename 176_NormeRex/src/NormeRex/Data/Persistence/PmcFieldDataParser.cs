@@ -165,9 +165,9 @@ namespace NormeRex.Data.Persistence
                 while (Regex.IsMatch(linesEnumerator.Current, GROUP_PATTERN) && !rawDataParser.DetectContainerKeyword(linesEnumerator.Current))
                 {
                     // Position number
-                    var delimiterIndex = linesEnumerator.Current.IndexOf(" ", StringComparison.Ordinal);
-                    // Each position line must contain a space, which the pattern guarantees
-                    // because it requires a trailing whitespace character.
+                    var delimiterIndex = Regex.Match(linesEnumerator.Current, @"\s").Index;
+                    // Each position line must contain a whitespace character, which the pattern
+                    // guarantees because it requires a trailing whitespace character.
                     var positionString = linesEnumerator.Current.Substring(0, delimiterIndex);
                     var positionNum = isRack
                         ? PositionHelpers.ToPositionNumRack(positionString, width)
