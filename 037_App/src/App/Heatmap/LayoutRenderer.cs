@@ -75,9 +75,8 @@ namespace App.Heatmap
                     return 0;
                 }
 
-                // Only the digits of the factor are counted, not the "1:" prefix or the brackets
-                // added when drawing.
-                return pOContainerPosInfo.Factor.ToString().Length;
+                // The factor is counted as it is drawn, with its "1:" prefix and any brackets.
+                return this.GetSampleFactorText(pOContainerPosInfo, renderSettings.Style.FactorDisplay).Length;
             }).DefaultIfEmpty(minimumCount).Max();
         }
 

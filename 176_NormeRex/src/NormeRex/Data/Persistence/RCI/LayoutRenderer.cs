@@ -611,7 +611,7 @@ namespace NormeRex.Data.Persistence.RCI
             // Factor lengths are counted across all containers, not only ContainerIndex, so font
             // size stays the same for every container. An empty layout gives defaultLength.
             return LayoutDetails.Containers.SelectMany(container => container.Positions)
-                                                .Select(size => size.FactorSpecified ? size.Factor.ToString().Length : 0)
+                                                .Select(size => GetFactorText(size, FactorDisplay).Length)
                                                 .DefaultIfEmpty(defaultLength)
                                                 .Max();
         }
