@@ -123,6 +123,23 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void EachPlateOfTheTextIsPlacedOnItsOwnLayoutContainer()
+        {
+            // The first container uses only its first two wells, the second all six
+            var sampleTypes = new[] { new SampleType { Id = 1, Name = "Unused", Colour = "#FFFFFFFF" }, new SampleType { Id = 5, Name = "Unknown", Colour = "LimeGreen" } };
+            var sparse = new LayoutDetails.Container(Enumerable.Range(0, 6).Select(i => new LayoutDetails.SampleInfo(i < 2 ? 5 : 1, i < 2 ? 1 : 0)));
+            var full = new LayoutDetails.Container(Enumerable.Repeat(new LayoutDetails.SampleInfo(5, 1), 6));
+            var layout = new LayoutDetails.Layout(sampleTypes, 3, 2, new[] { sparse, full }, true);
+            var absorbance = new SupportedMeasurements(new[] { new Matrix { Id = "Raw1", Name = "Absorbance", Type = MatrixType.Endpoint } }, 3, 2);
+
+            var containers = PmcExtensions.Parse("Plate 1\nAbsorbance\n7 8\nPlate 2\nAbsorbance\n1 2 3\n4 5 6".Split('\n'), absorbance, layout);
+
+            var first = (Matrix1D<double>)containers[0][0];
+            Assert.Equal(new[] { 7.0, 8.0 }, new[] { first[0][0].Value, first[1][0].Value });
+            Assert.Equal(6.0, ((Matrix1D<double>)containers[1][0])[5][0].Value);
+        }
+
+        [Fact]
         public void FieldTextWithATabAfterTheWellIdIsRead()
         {
             var fields = new SupportedMeasurements(new[] { new Matrix { Id = "Field1", Name = "Operator", Type = MatrixType.Field, FieldType = MatrixFieldType.String } }, 3, 2);

@@ -118,8 +118,12 @@ namespace NormeRex.Data.Persistence
 						matrixParser = new PmcMatrixParser(_cultureInfo, resolvedMeasurements.Width, resolvedMeasurements.Height);
 					}
 
+					if (currentPlate != null)
+					{
+						plateIndex++;
+					}
+
 					currentPlate = new MatrixGroup { Name = line };
-					plateIndex++;
 					continue;
 				}
 
