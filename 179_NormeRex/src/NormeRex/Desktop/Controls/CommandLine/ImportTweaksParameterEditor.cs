@@ -68,9 +68,10 @@ namespace NormeRex.Desktop.Controls.CommandLine
                 // and no update is raised for a repeated value.
                 if (!Set(ref _protocolTweaksFilePath, value))
                     return;
-                // The path is written through even while the option is unchecked;
-                // OnIsIncludedChanged clears it again when unchecked.
-                Parameters.TweaksFilePath = value;
+                // The path is written through only while the option is checked;
+                // OnIsIncludedChanged copies it over when rechecked.
+                if (IsIncluded)
+                    Parameters.TweaksFilePath = value;
                 RaiseParametersUpdated();
             }
         }
