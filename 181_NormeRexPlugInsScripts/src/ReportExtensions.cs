@@ -22,10 +22,9 @@ namespace NormeRex.PlugIns.Scripts
             if (string.IsNullOrEmpty(beforeReportItemId)) {
                 throw new ArgumentNullException(nameof(beforeReportItemId));
             }
-            // Ids compare case-insensitively, and the index counts only items with an id, so it
-            // can differ from the raw item position.
-            int elementIndex = report.Report.Items.OfType<BaseReportElementWithId>()
-                .IndexWhere(x => string.Equals(x.Id, beforeReportItemId, StringComparison.OrdinalIgnoreCase));
+            // Ids compare case-insensitively, and the index is the raw item position among all items.
+            int elementIndex = report.Report.Items.Cast<object>()
+                .IndexWhere(x => string.Equals((x as BaseReportElementWithId)?.Id, beforeReportItemId, StringComparison.OrdinalIgnoreCase));
 
             if (elementIndex < 0) {
                 throw new Exception("Element with Id " + beforeReportItemId + " not found.");

@@ -102,6 +102,20 @@ namespace NormeRex.Tests
             }
         }
 
+        [Fact]
+        public void TextInsertedBeforeAReportItemGoesRightBeforeItPastItemsWithoutAnId()
+        {
+            var report = new NormeRex.Scripting.Events.EventModels.ReportEventModel();
+            report.XmlDefaultNamespace = ModelSerializer.SerializeToString(new NormeRex.Data.Xml.Report
+            {
+                Items = new NormeRex.Data.Xml.BaseReportElement[] { new NormeRex.Data.Xml.PageBreak(), new NormeRex.Data.Xml.ReportText { Id = "A" }, new NormeRex.Data.Xml.ReportText { Id = "B" } },
+            });
+
+            report.InsertTextBefore("Note", "b", "N");
+
+            Assert.Equal(new[] { null, "A", "N", "B" }, report.Report.Items.Select(i => (i as NormeRex.Data.Xml.BaseReportElementWithId)?.Id));
+        }
+
         /// <summary>
         /// The event script editor as the Analysis main window places it (MainWindow.xaml gives it the analysis view
         /// model's ScriptingModel): its assemblies tab is given the assemblies view model the scripting view model holds,
