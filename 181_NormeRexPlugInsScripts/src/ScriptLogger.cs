@@ -46,7 +46,7 @@ namespace NormeRex.PlugIns.Scripts
             var dir = Path.GetDirectoryName(_logsFilePath);
             // The directory is created on first write so a missing log folder does not make
             // AppendAllText throw.
-            if (!Directory.Exists(dir)) {
+            if (!string.IsNullOrEmpty(dir) && !Directory.Exists(dir)) {
                 var info = Directory.CreateDirectory(dir);
             }
             File.AppendAllText(_logsFilePath, lineToWrite);
