@@ -25,7 +25,7 @@ namespace NormeRex.Desktop.Performance
             => Safe(() => RuntimeInformation.FrameworkDescription);
 
         public IEnumerable<CPUInfo> GetProcessors()
-            => Safe(GetCpuInfoUnsafe, Enumerable.Empty<CPUInfo>());
+            => Safe<IEnumerable<CPUInfo>>(() => GetCpuInfoUnsafe().ToList(), Enumerable.Empty<CPUInfo>());
 
         /// <summary>
         /// This is an iterator, so the WMI query runs on enumeration, and the searcher is disposed
@@ -48,7 +48,7 @@ namespace NormeRex.Desktop.Performance
         }
 
         public IEnumerable<MemoryInfo> GetPhysicalMemory()
-            => Safe(GetPhysicalMemoryUnsafe, Enumerable.Empty<MemoryInfo>());
+            => Safe<IEnumerable<MemoryInfo>>(() => GetPhysicalMemoryUnsafe().ToList(), Enumerable.Empty<MemoryInfo>());
 
         /// <summary>
         /// Lazy like the processor query; each enumeration runs a new WMI query.

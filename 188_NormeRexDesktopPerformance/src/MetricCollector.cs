@@ -72,7 +72,11 @@ namespace NormeRex.Desktop.Performance
         /// </summary>
         private static CPU GetCPUData(IMachineInfoProvider machineInfoProvider)
         {
-            var cpu = machineInfoProvider.GetProcessors().First();
+            var cpu = machineInfoProvider.GetProcessors().FirstOrDefault();
+            if (cpu == null)
+            {
+                return null;
+            }
 
             return new CPU
             {
