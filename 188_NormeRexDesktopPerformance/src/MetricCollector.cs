@@ -92,6 +92,10 @@ namespace NormeRex.Desktop.Performance
             // Root of the Windows system directory, for example "C:\".
             var systemPathRoot = Path.GetPathRoot(Environment.SystemDirectory);
             var systemDrive = machineInfoProvider.GetDriveInfo(systemPathRoot);
+            if (systemDrive == null)
+            {
+                return null;
+            }
 
             return new SystemDriveSpace
             {
