@@ -80,6 +80,8 @@ namespace NormeRex.Desktop.MeasurementsEditor
             ApplyFileTypeVisibility(out isReadOuput);
             if (isReadOuput)
             {
+                if (SelectedTabIndex != 5 || workbookView == null)
+                    return;
                 LoadWorkbook();
             }
             else
@@ -115,8 +117,8 @@ namespace NormeRex.Desktop.MeasurementsEditor
 
         private void LoadWorkbook()
         {
-            // The workbook is only read while the source tab (index 5) is selected, yet
-            // LoadMeasurementsSource marks the tab loaded regardless.
+            // The workbook is only read while the source tab (index 5) is selected, and
+            // LoadMeasurementsSource marks the tab loaded only then.
             if (SelectedTabIndex != 5)
                 return;
             if (workbookView == null)
@@ -377,9 +379,9 @@ namespace NormeRex.Desktop.MeasurementsEditor
             var title = SupportedMeasurements.Matrices[selectedMatrixIndex]?.GetXAxisTitle() ?? "";
             var yAxisTitle = SupportedMeasurements.Matrices[selectedMatrixIndex]?.GetYAxisTitle() ?? "";
 
-            // The scale is looked up here by matrix Name, but OnChartScaleChanged stores it under
+            // The scale is looked up here by matrix Id, as OnChartScaleChanged stores it under
             // matrix Id, so both keys must agree for a saved scale to come back.
-            var matrixScale = ScaleOperations?.GetMatrixScale(SupportedMeasurements.Matrices[selectedMatrixIndex].Name) ??
+            var matrixScale = ScaleOperations?.GetMatrixScale(SupportedMeasurements.Matrices[selectedMatrixIndex].Id) ??
                               (MatrixXAxisTimeViewType?)null;
             var chartInfo = new ChartType
             {
