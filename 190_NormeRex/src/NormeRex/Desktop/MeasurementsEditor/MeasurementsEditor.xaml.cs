@@ -376,7 +376,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
 
             var layoutGridStyle = CreateFieldStyle();
 
-            var visualData = new LayoutVisualDataSelector<double>(FieldContainers).SelectData(containerIndex, null).ToArray();
+            var visualData = new LayoutVisualDataSelector<string>(FieldContainers).SelectData(containerIndex, null).ToArray();
             var contentSize = GridContentSizeExtensions.CreateContentSize<string>(FieldContainers, visualData, layout.Width, layout.Height);
             var styleProvider = new CommonDataStyleProvider(layout.GetColoringSchema(containerIndex));
 
