@@ -271,7 +271,7 @@ namespace NormeRex.ExportMethods.Pristima
 
                     if (sampleType.Id == settings.StandardType)
                         content = GenerateStandardSection(concentrations, sampleType,
-                            workingLayout, plateIndex, containerName, evaluator);
+                            workingLayout, plateIndex, containerName, evaluator.ForContainer(containerIdx));
 
                     // Sample type 5 is the unknown-sample type; a sample type whose id also equals
                     // the standard type would have its standard section replaced by the sample
@@ -280,10 +280,9 @@ namespace NormeRex.ExportMethods.Pristima
                     {
                         Log.Info($"Switching evaluator context to {containerIdx + 1} container " +
                                  $"'{containerName}' and {ResultsMatrixNum} matrix '{_resultsMatrixId}'.");
-                        // The evaluator is rebound to the current plate only for the sample
-                        // section; the standard section of the next plate runs before the next
-                        // sample type, so it uses whatever container the evaluator was last
-                        // switched to.
+                        // The evaluator is rebound to the current plate for the sample
+                        // section; the standard section is given an evaluator bound to the
+                        // current plate as well.
                         evaluator = evaluator.ForContainer(containerIdx);
                         content = GenerateSampleSection(evaluator, sampleType, workingLayout, containerName, runSampleNames);
                     }
@@ -495,10 +494,10 @@ namespace NormeRex.ExportMethods.Pristima
             int lowestGroupNum = container.LowestGroupNum(sampleType.Id);
             int highestGroupNum = container.HighestGroupNum(sampleType.Id);
 
-            // Enumerable.Range takes a start and a count, so the highest group number is used as
-            // the count; for standards numbered 1..6 this gives groups 1 to 6, and the list length
+            // Enumerable.Range takes a start and a count, so the count is the span from the lowest
+            // to the highest group number; for standards numbered 1..6 this gives groups 1 to 6, and the list length
             // must then equal the number of concentrations or the section throws.
-            List<SampleInfo> sampleInfo = Enumerable.Range(lowestGroupNum, highestGroupNum)
+            List<SampleInfo> sampleInfo = Enumerable.Range(lowestGroupNum, highestGroupNum - lowestGroupNum + 1)
                 .Select(i => new SampleInfo(sampleType.Id, i)).ToList();
 
             if (sampleInfo.Count != concentrations.Length)
@@ -555,10 +554,9 @@ namespace NormeRex.ExportMethods.Pristima
             Container container = workingLayout.GetCorrespondingContainer(plateIndex);
             int lowestGroupNum = container.LowestGroupNum(sampleType.Id);
             int highestGroupNum = container.HighestGroupNum(sampleType.Id);
-            // The highest group number is passed as the count of the range starting at the lowest
-            // group number, so for groups numbered 1..N this yields groups 1 to N in ascending
-            // order.
-            List<SampleInfo> sampleInfo = Enumerable.Range(lowestGroupNum, highestGroupNum)
+            // The count of the range is the span from the lowest to the highest group number, so
+            // for groups numbered 1..N this yields groups 1 to N in ascending order.
+            List<SampleInfo> sampleInfo = Enumerable.Range(lowestGroupNum, highestGroupNum - lowestGroupNum + 1)
                 .Select(i => new SampleInfo(sampleType.Id, i)).ToList();
             foreach (var sample in sampleInfo)
             {

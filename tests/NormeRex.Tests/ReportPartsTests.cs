@@ -111,6 +111,29 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void PristimaExportWritesEachPlatesOwnLimitsOfQuantitation()
+        {
+            var export = new PristimaExport(log);
+            export.ApplySettings("<Pristima ResultsMatrix=\"1\" />");
+            var data = PristimaData(ClassName.StandardCurveFit);
+            // A second plate, whose fit has limits of its own.
+            var results = ModelSerializer.DeserializeString<EvaluationResults>(data.EvaluationResultsXml);
+            results.RawData += "Plate 2\nAbsorbance\n0.8 0.4 -\n0.6 0.2 -\nConc\n100 50 -\n70 20 -\n";
+            results.TransformOutputVariables = results.TransformOutputVariables.Concat(new[]
+            {
+                new EvaluationResultsVariable { ContainerIndex = 2, ReferenceName = "TOV1.LLOQ", Value = 6.25 },
+                new EvaluationResultsVariable { ContainerIndex = 2, ReferenceName = "TOV1.ULOQ", Value = 100 },
+            }).ToArray();
+            data.EvaluationResultsXml = ModelSerializer.SerializeToString(results);
+
+            var result = export.Export(data);
+
+            Assert.True(result.IsSuccess, result.ErrorMessage);
+            var lines = File.ReadAllText(result.Result, Encoding.GetEncoding("windows-1252")).Split(new[] { "\r\n" }, StringSplitOptions.None);
+            Assert.Equal(new[] { "LLoQ\t12.5000", "ULoQ\t200.000", "LLoQ\t6.25000", "ULoQ\t100.000" }, lines.Where(l => l.StartsWith("LLoQ") || l.StartsWith("ULoQ")));
+        }
+
+        [Fact]
         public void PristimaExportRefusesAnAnalysisWithoutAStandardCurveFit()
         {
             var export = new PristimaExport(log);
