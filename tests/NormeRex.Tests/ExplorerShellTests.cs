@@ -118,6 +118,38 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void AMissingSettingReadsItsDefaultAndANullValueDoesNotStopTheSave()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "explorer-settings-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                var locations = new Locations(folder);
+                var root = Property("AssayDataRoot", roaming: true);
+                root.DefaultValue = @"C:\Assay Data";
+                var width = Property("WindowWidth", roaming: false);
+
+                var read = new PortableSettingsProvider(locations, new Log()).GetPropertyValues(new SettingsContext(), new SettingsPropertyCollection { root });
+                Assert.Equal(@"C:\Assay Data", read["AssayDataRoot"].SerializedValue);
+
+                new PortableSettingsProvider(locations, new Log()).SetPropertyValues(new SettingsContext(), new SettingsPropertyValueCollection
+                {
+                    new SettingsPropertyValue(root) { SerializedValue = null },
+                    new SettingsPropertyValue(width) { SerializedValue = "800" },
+                });
+                var file = new XmlDocument();
+                file.Load(Path.Combine(folder, "user.settings"));
+                Assert.Equal("800", file.SelectSingleNode("Settings/" + Environment.MachineName + "/WindowWidth").InnerText);
+            }
+            finally
+            {
+                if (Directory.Exists(folder))
+                {
+                    Directory.Delete(folder, true);
+                }
+            }
+        }
+
+        [Fact]
         public void AnUnreadableSettingsFileIsReadAsEmptyAndOverwrittenOnSave()
         {
             var folder = Path.Combine(Path.GetTempPath(), "explorer-settings-" + Guid.NewGuid().ToString("N"));

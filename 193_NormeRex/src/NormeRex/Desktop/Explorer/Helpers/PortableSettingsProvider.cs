@@ -138,7 +138,7 @@ namespace NormeRex.Desktop.Explorer.Helpers
 
         private string GetValue(SettingsProperty property)
         {
-            string str = "";
+            string str = property.DefaultValue?.ToString() ?? "";
             try
             {
                 if (PortableSettingsProvider.IsRoaming(property))
@@ -160,8 +160,8 @@ namespace NormeRex.Desktop.Explorer.Helpers
             catch (Exception ex)
             {
                 this.Log.Warn("GetValue for " + property.Name + " failed.", ex);
-                // Only a failed query falls back to DefaultValue. A node that is simply absent
-                // yields an empty string.
+                // A failed query falls back to DefaultValue, as does a node that is simply
+                // absent.
                 str = property.DefaultValue?.ToString() ?? "";
             }
             return str;
@@ -175,7 +175,7 @@ namespace NormeRex.Desktop.Explorer.Helpers
             XmlNode node2 = PortableSettingsProvider.SelectNode(node1, propertyValue.Name);
             if (node2 == null)
                 node2 = node1.AppendChild((XmlNode)this.SettingsXml.CreateElement(propertyValue.Name));
-            node2.InnerText = propertyValue.SerializedValue.ToString();
+            node2.InnerText = propertyValue.SerializedValue?.ToString() ?? "";
         }
 
         private static XmlNode SelectNode(XmlNode parent, string xpath)
