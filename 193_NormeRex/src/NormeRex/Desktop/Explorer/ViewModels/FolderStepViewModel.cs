@@ -91,7 +91,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
             // The +1 skips the separator. For example, root "D:\Data\Assays" has base "D:\Data"
             // and gives Name "Assays". A drive root has no base directory, so Name is empty.
             Name = !string.IsNullOrEmpty(baseDir)
-                ? _currentFolderPath.Substring(baseDir.Length + 1)
+                ? _currentFolderPath.Substring(baseDir.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar).Length + 1)
                 : "";
         }
 
@@ -214,6 +214,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
                     var outputFile = Sandbox.GeneratePath(fileExtension, "AdminDataProvider");
 
                     File.Copy(previewFile, outputFile);
+                    return outputFile;
                 }
             }
             return null;
