@@ -131,7 +131,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
         }
 
         /// <summary>
-        /// The editor and options launcher skip both the permission check and the approval check
+        /// The editor skips both the permission check and the approval check
         /// that Launch applies.
         /// </summary>
         private void LaunchQuiPE() => PackageEditors.OpenProtocolEditor(_assayProtocolFilePath);
@@ -155,7 +155,20 @@ namespace NormeRex.Desktop.Explorer.ViewModels
 
         private void LaunchAssay() => Launch();
 
-        private void LaunchAssayWithOptions() => PackageEditors.OpenLauncher(_assayProtocolFilePath);
+        private void LaunchAssayWithOptions()
+        {
+            if (!Security.CanPerformOperation(Operations.LaunchProtocol))
+            {
+                return;
+            }
+
+            if (!ElectronicSignatures.ValidateProtocolApproval(_assayProtocolFilePath, true))
+            {
+                return;
+            }
+
+            PackageEditors.OpenLauncher(_assayProtocolFilePath);
+        }
 
     }
 }
