@@ -943,7 +943,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
         /// </summary>
         private void OnMoveUp() 
         {
-            FolderStepViewModel currentFolderStep = (FolderStepViewModel) SelectedStep;
+            FolderStepViewModel currentFolderStep = SelectedStep as FolderStepViewModel;
 
             if (currentFolderStep != null)
             {
