@@ -194,7 +194,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
                 IsShowDownloadButtons = false;
 
                 // Raised only after a successful download.
-                OnDownloadExecuted(prevAssayExistness);
+                OnDownloadExecuted(!prevAssayExistness);
 
                 // The audit entry is written only on success, after listeners are notified.
                 Security.AddAuditTrailEntryOperation(Operations.DownloadProtocol, "Downloaded: " + assayFilePath);
