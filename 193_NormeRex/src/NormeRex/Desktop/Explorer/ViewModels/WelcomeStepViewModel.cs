@@ -53,15 +53,15 @@ namespace NormeRex.Desktop.Explorer.ViewModels
             RecentResults = Container.Resolve<ResultsRecentFilesViewModel>();
             RecentResults.ItemsRefreshed += OnPackageCollectionChanged;
 
-            // This refresh runs after both ItemsRefreshed handlers are attached, so the first
-            // refresh already updates HasRecentFiles and the tab selection.
-            UpdateRecentFiles();
-
             ActiveProtocols = Container.Resolve<ProtocolWindowTracker>();
             ActiveProtocols.ItemsRefreshed += OnAnalysisWindowCollectionChanged;
             
             ActiveResults = Container.Resolve<ResultsWindowTracker>();
             ActiveResults.ItemsRefreshed += OnAnalysisWindowCollectionChanged;
+
+            // This refresh runs after both ItemsRefreshed handlers are attached, so the first
+            // refresh already updates HasRecentFiles and the tab selection.
+            UpdateRecentFiles();
         }
 
         /// <summary>
@@ -164,11 +164,10 @@ namespace NormeRex.Desktop.Explorer.ViewModels
                 RaisePropertyChanged("IsActiveTabAllowed");
                 RaisePropertyChanged("IsActiveTabVisible");
                
-                // When the Active tab becomes hidden, selection moves back to Recent. If the tab
-                // is being disallowed, value is false and this assignment does nothing.
+                // When the Active tab becomes hidden, selection moves back to Recent.
                 if (!IsActiveTabVisible)
                 {
-                    IsRecentTabSelected = value;
+                    IsRecentTabSelected = true;
                 }
             }
         }
