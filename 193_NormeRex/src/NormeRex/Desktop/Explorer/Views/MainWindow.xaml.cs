@@ -336,6 +336,13 @@ namespace NormeRex.Desktop.Explorer.Views
 		{	
 			stepTabControl.BeginInit();
 
+			foreach (var oldTab in stepTabControl.Items.OfType<TabItemExt>())
+			{
+				var oldBorder = oldTab.Content as Border;
+				if (oldBorder != null && oldTab.DataContext is FolderStepViewModel)
+					oldBorder.Child = null;
+			}
+
 			stepTabControl.Items.Clear();
 
 		    // One binding and one header template are shared by all tabs. Each tab's DataContext
