@@ -66,7 +66,13 @@ namespace NormeRex.CurveFits.Fits.NonLinear.Curves
             {
                 // This inverts y = a + b·e^(−c·x). For example a=1, b=2, c=1, y=3 gives ln(1)/−1 =
                 // 0.
-                return PredictResult.CreateSuccess(Math.Log((y - a)/b)/-c); //calculate x value for specified y
+                var x = Math.Log((y - a)/b)/-c; //calculate x value for specified y
+                if (double.IsNaN(x) || double.IsInfinity(x))
+                {
+                    return PredictResult.CreateFail("Cannot calculate X on this curve.");
+                }
+
+                return PredictResult.CreateSuccess(x);
             }
             catch (DivideByZeroException)
             {
