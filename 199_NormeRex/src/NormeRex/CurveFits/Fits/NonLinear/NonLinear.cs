@@ -291,9 +291,11 @@ namespace NormeRex.CurveFits.Fits.NonLinear
         private void InitializeConstrainableRanges()
         {
             // Bounds are rebuilt only after some Set...Bound call has marked the backing data.
-            // Until then the bound fields are left as they are.
+            // Until then no bounds are applied.
             if (backingDataInitialized == false)
             {
+                AnyMinBounds = false;
+                AnyMaxBounds = false;
                 return;
             }
 
@@ -402,7 +404,10 @@ namespace NormeRex.CurveFits.Fits.NonLinear
         {
             // Resets every bound to infinite and clears the flag that makes the next fit rebuild
             // the bound vectors.
-            InitializeConstraints();
+            if (constrainableCoefficients != null)
+            {
+                InitializeConstraints();
+            }
         }
 
         /// <summary>
