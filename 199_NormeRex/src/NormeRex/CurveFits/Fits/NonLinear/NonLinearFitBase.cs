@@ -176,6 +176,8 @@ namespace NormeRex.CurveFits.Fits.NonLinear
                 CoeffBoundsUpper.Add(coefficient.Name, double.PositiveInfinity);
             }
             AnyConstrainedCoeffs = false;
+            AnyMinBounds = false;
+            AnyMaxBounds = false;
         }
 
         private FitResult Fit(NonlinearCurveFitter f)
