@@ -31,6 +31,8 @@ namespace SecuritySetup
 
         private bool isDomainValidatable = true;
 
+        private int validationVersion;
+
         public DomainValidationStep(IDependencyContainer container)
         {
             windowsAccounts = container.Resolve<IWindowsAccounts>();
@@ -124,7 +126,12 @@ namespace SecuritySetup
             IsDomainValidatable = false;
             IsDomainValidating = true;
 
+            var version = validationVersion;
             var (isValid, message) = await ValidateDomainName();
+            if (version != validationVersion)
+            {
+                return;
+            }
 
             IsDomainValidating = false;
             IsDomainValidated = true;
@@ -156,6 +163,7 @@ namespace SecuritySetup
 
         private void ResetValidation()
         {
+            validationVersion++;
             IsDomainValidatable = true;
             IsDomainValidating = false;
             IsDomainValidated = false;
