@@ -99,11 +99,11 @@ namespace SecuritySetup
         private string GetProtectionPassword()
         {
             string password = Configuration.ReportProtection.Password;
-            // An empty stored password falls back to a default so the field is never blank on
-            // first show.
+            // An empty stored password leaves the field blank on first show, so the user must
+            // enter one.
             if (!Str.E(password))
                 return password;
-            return "Password123";
+            return string.Empty;
         }
 
         private void AddRules()
