@@ -264,8 +264,8 @@ namespace NormeRex.Desktop.RackLayoutEditor.Control.ViewModels
                             }
                             else
                             {
-                                enableIsFixed = this.GroupSequenceSamples[maxIndex].IsFixed ||
-                                                this.GroupSequenceSamples[maxIndex + 1].IsFixed;
+                                enableIsFixed = this.GroupSequenceSamples[maxIndex + selectedItems.Count - 1].IsFixed ||
+                                                this.GroupSequenceSamples[maxIndex + selectedItems.Count].IsFixed;
                             }
 
                             break;
