@@ -71,10 +71,21 @@ namespace NormeRex.Desktop.RackLayoutEditor.Control.ViewModels
         /// A colour name that ColorConverter cannot parse to a Color falls back to a white brush. A
         /// new brush is built on every read.
         /// </summary>
-        public SolidColorBrush Colour =>
-            ColorConverter.ConvertFromString(_colourName) is System.Windows.Media.Color foo
-                ? new SolidColorBrush(foo)
-                : new SolidColorBrush() {Color = Colors.White};
+        public SolidColorBrush Colour
+        {
+            get
+            {
+                try
+                {
+                    if (ColorConverter.ConvertFromString(_colourName) is System.Windows.Media.Color foo)
+                        return new SolidColorBrush(foo);
+                }
+                catch (System.FormatException)
+                {
+                }
+                return new SolidColorBrush() {Color = Colors.White};
+            }
+        }
 
         public string Name
         {
