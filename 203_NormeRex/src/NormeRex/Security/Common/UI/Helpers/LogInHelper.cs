@@ -16,8 +16,8 @@ namespace NormeRex.Security.Common.UI.Helpers
         public static AuthenticationResult DisplaySuspendedSessionDialog(AuthenticationValidator validator,
             string identity, string domain = ".", string message = null)
         {
-            // The domain argument is ignored here and the identity always uses ".".
-            return DisplayDialog(validator, new UserIdentity(identity, "."), message);
+            // The identity uses the domain passed by the caller.
+            return DisplayDialog(validator, new UserIdentity(identity, domain), message);
         }
 
         private static AuthenticationResult DisplayDialog(AuthenticationValidator validator, UserIdentity identity, string message)
