@@ -85,9 +85,10 @@ namespace NormeRex.Security.Common.UI.Helpers
                 var row = new TableRow();
                 for(var columnIndex = 0; columnIndex < dataGrid.Columns.Count; ++columnIndex)
                 {
-                    // Columns that are not DataGridBoundColumn throw on this cast; bound columns
-                    // without a plain Binding get no cell, which moves later cells left.
-                    var binding = ((DataGridBoundColumn)dataGrid.Columns[columnIndex]).Binding as Binding;
+                    // Columns that are not DataGridBoundColumn, and bound columns without a plain
+                    // Binding, get no cell, which moves later cells left.
+                    var boundColumn = dataGrid.Columns[columnIndex] as DataGridBoundColumn;
+                    var binding = boundColumn != null ? boundColumn.Binding as Binding : null;
                     if (binding != null)
                     {
                         var property = binding.Path;
