@@ -299,6 +299,20 @@ namespace NormeRex.Tests
             Assert.True(filter.HasActiveConstraints);
         }
 
+        /// <summary> A user listed by name only stays selected when the log is loaded again. </summary>
+        [Fact]
+        public void LogFilterKeepsTheSelectedNameOnlyUserOnReload()
+        {
+            var filter = new FilterOptionsViewModel<Record>(new DirectoryUsers());
+            var records = new[] { new Record("u1", "anna"), new Record(null, "bert"), new Record(null, "carl") };
+            filter.Initialize(records).Wait();
+            filter.SelectedUserIndex = 2;
+
+            filter.Initialize(records).Wait();
+
+            Assert.Equal("carl", filter.SelectedUser.UserName);
+        }
+
         // --- Context menu: the protected file operations the secure delete and duplicate run through, and their shell entries ---
 
         /// <summary> The operating system's impersonation: records the account each delegate runs under. </summary>

@@ -322,13 +322,13 @@ namespace NormeRex.Security.Common.UI.ViewModels
         }
 
         /// <summary>
-        /// Matching by id comes first; a null id in the settings also matches the first name-only
-        /// key, since string.Equals treats two nulls as equal. Returns -1 when nothing matches.
+        /// Matching by id comes first when the settings carry an id; otherwise matching is by name.
+        /// Returns -1 when nothing matches.
         /// </summary>
         private int FindUserIndex(List<UserFilterKey> source, UserFilterOption userSettings)
         {
             // try to find by the user id associated with the user settings
-            int index = source.FindIndex(u => string.Equals(u.UserId, userSettings.UserId));
+            int index = userSettings.UserId == null ? -1 : source.FindIndex(u => string.Equals(u.UserId, userSettings.UserId));
 
             // otherwise try adoption by user name only
             if (index < 0)
