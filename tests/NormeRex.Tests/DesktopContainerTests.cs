@@ -75,6 +75,19 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void AnEmptyCommandFileGivesNoParameters()
+        {
+            var file = Path.Combine(folder, "launch.txt");
+            File.WriteAllText(file, " \r\n");
+
+            var parameters = AnalysisLaunchParameters.ParseCommandLineParameters(new[] { "@" + file });
+
+            Assert.Equal(ReportFormat.Unknown, parameters.ReportFormat);
+            Assert.False(parameters.Calculate);
+            Assert.Null(NormeRex.Desktop.Shared.AnalysisLaunchParameters.ParseCommandLineParameters(new[] { "@" + file }).AssayPackageFilePath);
+        }
+
+        [Fact]
         public void RecentFilesKeepOneEntryAFileNewestLastAndOnlyAssayFiles()
         {
             WithRecentFilesIn(folder, () =>

@@ -394,6 +394,11 @@ namespace NormeRex.Common.Desktop.ApplicationHelpers
                 }
             }
 
+            if (passedArgs.Length == 0)
+            {
+                return new AnalysisLaunchParameters();
+            }
+
             // Only the first argument can name the protocol or results file. Anything else leaves
             // the path empty and the first argument is parsed like the rest.
             var path = PathIsAssay(passedArgs[0]) ? passedArgs[0] : string.Empty;

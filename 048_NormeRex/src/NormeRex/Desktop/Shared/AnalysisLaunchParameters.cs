@@ -168,6 +168,9 @@ namespace NormeRex.Desktop.Shared
 				}
 			}
 
+			if (allArgs.Length == 0)
+				return new AnalysisLaunchParameters();
+
 			// Only a protocol or results extension counts as the file to open, possibly still
 			// carrying a closing quote; anything else leaves the path null.
 			var path = IsValidFile(allArgs[0]) ? allArgs[0] : null;
