@@ -134,6 +134,27 @@ namespace NormeRex.Tests
             Assert.Equal(6, storage.Containers[0][0].NumPositions);
         }
 
+        // The run's value for a factor transform that has no settings in the protocol becomes its factor.
+        [Fact]
+        public void TheStorageGivesTheRunsValueToAFactorTransformWithoutSettings()
+        {
+            var assay = PlateQcAssay();
+            assay.sections = new[]
+            {
+                new assaySection { id = assaySectionID.Transform, ParamEntry = new[] { new assaySectionParamEntry { id = "Factor", Data = 2, TransNum = 1, TransNumSpecified = true } } },
+            };
+            assay.SetMTAConfiguration(new MatrixTransformAnalysis
+            {
+                Raw = new[] { new RawMatrix { Id = "Raw1", Type = RawMatrixType.Endpoint } },
+                Transforms = new MatrixTransformAnalysisTransforms { Transform = new[] { new Transform { ClassName = ClassName.Factor } } },
+            });
+
+            var storage = new PluginsInputStorage(assay.SerializeToString(), RunDetailsFile(Run("1", new[] { "4" })));
+
+            var factor = Assert.IsType<TransformSettingsFactor>(storage.Assay.GetMTAConfiguration().Transforms.Transform[0].Settings.Item);
+            Assert.Equal("4", factor.Value);
+        }
+
         // A run details file not named *.assayRunDetails.xml is refused.
         [Fact]
         public void TheStorageRefusesARunDetailsFileOfAnotherName()

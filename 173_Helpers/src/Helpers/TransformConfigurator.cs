@@ -65,6 +65,7 @@ namespace Helpers
                         // A null result keeps the transform's existing settings.
                         if (settings is not null)
                         {
+                            transform.Settings ??= new();
                             transform.Settings.Item = settings;
                         }
                     }
