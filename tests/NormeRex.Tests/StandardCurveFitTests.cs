@@ -112,6 +112,23 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void ACustomFitReadingAnOutputVariableLeavesTheConfiguredExpressionForTheNextFit()
+        {
+            // y = [a]*x + the output variable TOV1.Offset (5): the standards 15, 25 and 45 at 1, 2 and 4 give a = 10.
+            var settings = Settings();
+            settings.FitMethod = FitMethod.Custom;
+            settings.Method = new Method { Expression = "[a]*x+TOV1.Offset" };
+            var run = new Run(settings, 15, 15, 25, 25, 45, 45, 35, 55);
+            run.TransformOutputs.AddVariable(AnalysisVariable.Create("TOV1.Offset", 5, 1, 1, 1, false));
+
+            Execute(run);
+
+            // The next plate's fit substitutes its own value of the variable into the expression as configured.
+            Assert.Equal("[a]*x+TOV1.Offset", settings.Method.Expression);
+            Assert.Null(settings.Method.Estimate);
+        }
+
+        [Fact]
         public void AMultiplexAnalyteTakesItsOwnConcentrationsAndFitMethod()
         {
             // The transform's own fit a quadratic one without concentrations; the analyte (container 1) a linear one on 1, 2 and 4.

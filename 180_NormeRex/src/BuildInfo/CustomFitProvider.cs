@@ -148,26 +148,27 @@ namespace BuildInfo
         private void ApplyCustomExpression(NormeRex.Analysis.Fitting.FitInfo fitInfo)
         {
             var settings = Parameters.Settings;
+            // The configured method is copied, so substitution and expansion leave it as
+            // configured for later fits.
+            var method = ModelExtensions.CopyReflectionObject<NormeRex.Data.Xml.Method>(settings.Method);
             // Analysis variables are substituted only when "tov" appears anywhere in the text,
             // case-insensitively. The expression is lowercased before substitution because
             // reference names are matched in lower case; the estimate names are lowercased with
             // it, so they still name its coefficients.
-            if (ContainsTovReference(settings.Method.Expression))
+            if (ContainsTovReference(method.Expression))
             {
-                settings.Method.Expression = ReplaceAnalysisVariables(settings.Method.Expression.ToLower(), Parameters.AnalysisOutputs);
-                foreach (var estimate in settings.Method.Estimate ?? new MethodEstimate[0])
+                method.Expression = ReplaceAnalysisVariables(method.Expression.ToLower(), Parameters.AnalysisOutputs);
+                foreach (var estimate in method.Estimate ?? new MethodEstimate[0])
                 {
                     if (estimate.Name != null)
                         estimate.Name = estimate.Name.ToLower();
                 }
             }
 
-            // This changes the shared settings object, so the expression stays rewritten after
-            // this call returns.
             if (Evaluator != null)
-                settings.Method.Expression = Evaluator.ExpandLayoutExpressions(settings.Method.Expression);
+                method.Expression = Evaluator.ExpandLayoutExpressions(method.Expression);
 
-            var estimateArray = settings.Method.Estimate ?? new MethodEstimate[0];
+            var estimateArray = method.Estimate ?? new MethodEstimate[0];
             if (estimateArray.Any(estimate => ContainsTovReference(estimate.Expression)))
             {
                 var array = estimateArray;
@@ -181,7 +182,7 @@ namespace BuildInfo
 
             // Every coefficient in the expression that has no estimate gets a starting value of
             // "1". These defaults go first and the user's estimates follow, keeping their order.
-            var list = UserDefinedEquation.Coefficients(settings.Method.Expression, true, false, true).Where(coefficient => estimateArray.All(estimate => StringInequalityCheck.NotEqual(estimate.Name, coefficient))).ToList();
+            var list = UserDefinedEquation.Coefficients(method.Expression, true, false, true).Where(coefficient => estimateArray.All(estimate => StringInequalityCheck.NotEqual(estimate.Name, coefficient))).ToList();
             if (list.Any())
             {
                 var list2 = list.Select(coefficient => new MethodEstimate { Name = coefficient, Expression = "1" }).ToList();
@@ -189,14 +190,14 @@ namespace BuildInfo
                 estimateArray = list2.ToArray();
             }
 
-            settings.Method.Estimate = estimateArray;
+            method.Estimate = estimateArray;
             // Syntax is checked after substitution and expansion, so errors reflect the final
             // expression text.
-            CheckExpressionSyntax(settings);
+            CheckExpressionSyntax(method);
 
-            var fitMethodString = FitHelper.BuildJson(settings.Method);
+            var fitMethodString = FitHelper.BuildJson(method);
             fitInfo.FitMethodString = fitMethodString;
-            fitInfo.FitMethodDisplayName = string.IsNullOrEmpty(settings.Method.DisplayName) ? CustomFitDisplayName : settings.Method.DisplayName;
+            fitInfo.FitMethodDisplayName = string.IsNullOrEmpty(method.DisplayName) ? CustomFitDisplayName : method.DisplayName;
         }
 
         private void ApplyBestFitResults(NormeRex.Analysis.Fitting.FitInfo fitInfo, IReadOnlyList<ScoredFitResult> results)
@@ -290,9 +291,9 @@ namespace BuildInfo
                 throw new InvalidTransformConfigurationException("Custom Fit Expression is not valid.", TransformsInformation.DictionaryInfo[Parameters.TransformClassName].DisplayName, Parameters.ZTransformIndex + 1);
         }
 
-        private void CheckExpressionSyntax(IFitSettings settings)
+        private void CheckExpressionSyntax(NormeRex.Data.Xml.Method method)
         {
-            if (!HasBalancedBrackets(settings.Method.Expression))
+            if (!HasBalancedBrackets(method.Expression))
                 throw new InvalidTransformConfigurationException("There is error in Custom Fit Expression: Missed bracket.", TransformsInformation.DictionaryInfo[Parameters.TransformClassName].DisplayName, Parameters.ZTransformIndex + 1);
 
             // The check runs under the invariant culture so decimal points parse the same as the
@@ -300,7 +301,7 @@ namespace BuildInfo
             // SyntaxCheck throws.
             var currentCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
             System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
-            var text = UserDefinedEquation.SyntaxCheck(settings.Method.Expression, true, true, ParameterPairsHolder.ParameterPairs);
+            var text = UserDefinedEquation.SyntaxCheck(method.Expression, true, true, ParameterPairsHolder.ParameterPairs);
             System.Threading.Thread.CurrentThread.CurrentCulture = currentCulture;
             if (!string.IsNullOrEmpty(text))
                 throw new InvalidTransformConfigurationException(StringConcatenator.Concatenate("There is error in Custom Fit Expression: ", text), TransformsInformation.DictionaryInfo[Parameters.TransformClassName].DisplayName, Parameters.ZTransformIndex + 1);
