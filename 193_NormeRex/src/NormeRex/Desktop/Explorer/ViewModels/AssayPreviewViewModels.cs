@@ -130,7 +130,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
 
         /// <summary>
         /// Converts the GDI+ bitmap into a WPF image source at the bitmap's own pixel size. The GDI
-        /// handle GetHbitmap creates is deleted once the source is built.
+        /// handle GetHbitmap creates is deleted, and the bitmap disposed, once the source is built.
         /// </summary>
         private static ImageSource ToImageSource(System.Drawing.Bitmap bitmap)
         {
@@ -148,6 +148,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
             finally
             {
                 DeleteObject(hBitmap);
+                bitmap.Dispose();
             }
         }
 
