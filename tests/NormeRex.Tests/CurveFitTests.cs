@@ -120,6 +120,12 @@ namespace NormeRex.Tests
             });
             var results = search.Go(Data(FourPL, Concentrations)).ToList();
             Assert.Equal("LinearRegression", results[0].Method.FactoryName);
+
+            // Goodness measures inside parentheses are read as well.
+            search = new Search(new BestFitSearch { Method = search.Settings.Method, ScoreMethod = "(R²+aR²)/2" });
+            results = search.Go(Data(FourPL, Concentrations)).ToList();
+            Assert.Equal("4PL", results[0].Method.FactoryName);
+            Assert.True(results[0].Score > 0.99);
         }
 
         [Fact]

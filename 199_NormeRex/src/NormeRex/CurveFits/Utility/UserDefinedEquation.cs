@@ -67,7 +67,7 @@ namespace NormeRex.CurveFits.Utility {
 
         public static string ConvertReferencesToSquareBracketed(string equation, IEnumerable<string> references) {
             var joinedReferences = "(" + string.Join("|", references) + ")";
-            return ConvertRegExReferenceToSquareBracketed(equation, joinedReferences);
+            return ConvertAlphaReferenceToSquareBracketed(equation, joinedReferences);
         }
 
         public static string ConvertRegExReferenceToSquareBracketed(string equation, string referenceRegExTerm) {
