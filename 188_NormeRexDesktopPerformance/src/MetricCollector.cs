@@ -72,7 +72,11 @@ namespace NormeRex.Desktop.Performance
         /// </summary>
         private static CPU GetCPUData(IMachineInfoProvider machineInfoProvider)
         {
-            var cpu = machineInfoProvider.GetProcessors().First();
+            var cpu = machineInfoProvider.GetProcessors().FirstOrDefault();
+            if (cpu == null)
+            {
+                return null;
+            }
 
             return new CPU
             {
@@ -88,6 +92,10 @@ namespace NormeRex.Desktop.Performance
             // Root of the Windows system directory, for example "C:\".
             var systemPathRoot = Path.GetPathRoot(Environment.SystemDirectory);
             var systemDrive = machineInfoProvider.GetDriveInfo(systemPathRoot);
+            if (systemDrive == null)
+            {
+                return null;
+            }
 
             return new SystemDriveSpace
             {

@@ -71,6 +71,29 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void EachPlateGetsItsOwnFieldDataContainer()
+        {
+            var field = new Matrix { Id = "F1", Name = "Lot", Type = MatrixType.Field, FieldType = MatrixFieldType.Text };
+            var measurements = new SupportedMeasurements(new[] { field }, 3, 2);
+            var containers = FieldDataHelper.GenerateFieldDataContainers(measurements.FieldMatrices, 6, 2);
+
+            Assert.True(containers.ResizeContainers(measurements, 4));
+
+            // Four plates, four containers, four matrices: a plate's field data is its own.
+            Assert.Equal(4, containers.Count);
+            Assert.Equal(4, containers.Distinct().Count());
+            Assert.Equal(4, containers.Select(c => c[0]).Distinct().Count());
+        }
+
+        [Fact]
+        public void TranslatingAnExpressionThatNamesInfinityKeepsTheWholeExpression()
+        {
+            var invariant = System.Globalization.CultureInfo.InvariantCulture;
+
+            Assert.Equal("max(A1, Infinity)", ExpressionHelper.Translate("max(A1, Infinity)", invariant, invariant));
+        }
+
+        [Fact]
         public void RackLayoutExpandsReplicatesAndPadsTheLastRow()
         {
             var userLayout = new UserLayoutType
@@ -96,6 +119,44 @@ namespace NormeRex.Tests
             Assert.Equal(5, rack.NumPositionWithoutUnused);
             Assert.Equal(2, rack.Height);
             Assert.True(rack.Positions[3].IsDynamic && !rack.Positions[2].IsDynamic);
+        }
+
+        [Fact]
+        public void ClonedChartSeriesIsEditedApartFromItsOriginal()
+        {
+            var series = new ChartTypeDataSeries
+            {
+                Appearance = new ChartTypeDataSeriesAppearance { LineColour = "Red" },
+                Point = new[] { new ChartTypeDataSeriesPoint { X = 1, Y = 2 } },
+            };
+            var notified = 0;
+            series.PropertyChanged += (s, e) => notified++;
+
+            var clone = series.Clone();
+            clone.Point[0].Flagged = true;
+            clone.Appearance.LineColour = "Blue";
+            clone.Name = "Copy";
+
+            Assert.False(series.Point[0].Flagged);
+            Assert.Equal("Red", series.Appearance.LineColour);
+            Assert.Equal(0, notified);
+        }
+
+        [Fact]
+        public void WritabilityCheckKeepsAnExistingFile()
+        {
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+            File.WriteAllText(path, "results");
+            try
+            {
+                TargetPathHelper.CheckFileCreation(path);
+
+                Assert.Equal("results", File.ReadAllText(path));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
         }
     }
 }
