@@ -71,8 +71,8 @@ namespace CurveFits
             var diff = System.Math.Abs(x1 - x2);
             // Once the interval is narrower than 1e-12 or can no longer be split, the endpoint is
             // accepted only if its y lies within 0.01 of the target.
-            var xHalf = (x1 + x2) / 2.0;
-            if (diff < NegDiff || xHalf == x1 || xHalf == x2)
+            var xMid = (x1 + x2) / 2.0;
+            if (diff < NegDiff || xMid == x1 || xMid == x2)
             {
                 var yRes = CalculateY(x1);
                 if (!yRes.Success)
@@ -90,7 +90,6 @@ namespace CurveFits
                 return false;
             }
 
-            var xMid = (x1 + x2) / 2.0;
             var fxMidRes = CalculateY(xMid);
             if (!fxMidRes.Success)
             {

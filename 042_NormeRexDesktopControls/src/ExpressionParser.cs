@@ -35,9 +35,7 @@ namespace NormeRex.Desktop.Controls
 
             foreach (var kvp in EscapeMap)
             {
-                conditionExpression = escape
-                    ? conditionExpression.Replace(kvp.Key, kvp.Value)
-                    : conditionExpression.Replace(kvp.Value, kvp.Key);
+                conditionExpression = conditionExpression.Replace(kvp.Key, kvp.Value);
             }
 
             return conditionExpression;

@@ -279,9 +279,7 @@ namespace NormeRex.ImportMethods.Custom.EnSight20 {
 
             var allOpearationDataChildNodes = importScreenNodes.SelectNodesFromNodeList("operationData/*").ToList();
 
-            if (!DetermineIsLabelFree(xmlDoc, allOpearationDataChildNodes, out _isLabelFreeBioChemicalAssay)) {
-                _isLabelFreeBioChemicalAssay = false;
-            }
+            DetermineIsLabelFree(xmlDoc, allOpearationDataChildNodes, out _isLabelFreeBioChemicalAssay);
 
             _platesBarCodeList = BuildBarCodesFromMeasurementData(importScreenNodes).ToList();
             var numPlates = _platesBarCodeList.Count;
@@ -517,6 +515,7 @@ namespace NormeRex.ImportMethods.Custom.EnSight20 {
             var signal = first.SelectSingleNode("signal");
             if (signal != null) {
                 if (signal.Attributes?["isPrimaryResult"]?.Value != "true") {
+                    isBioChemicalAssay = false;
                     return false;
                 }
             }

@@ -120,6 +120,11 @@ namespace NormeRex.Tests
             Assert.Equal(new[] { "Operator", "Temperature" }, containers.NamesOfMatrices);
             Assert.Equal("1.5", ((Matrix1D<string>)containers[0][1])[0][0].Value);
             Assert.Equal("Operator\nA1 Anna B.\nTemperature\nA1 1.50000\nB2 37.0000", containers.Format(fields).Replace("\r\n", "\n"));
+
+            // A tab after the well id separates it from the value as well
+            var tabbed = PmcFieldDataParser.Parse("Operator\nA1\tAnna\nB2\tBen\nTemperature\nA1\t37", fields);
+            Assert.Equal("Anna", ((Matrix1D<string>)tabbed[0][0])[0][0].Value);
+            Assert.Equal("Ben", ((Matrix1D<string>)tabbed[0][0])[4][0].Value);
         }
 
         [Fact]
@@ -137,17 +142,6 @@ namespace NormeRex.Tests
             var first = (Matrix1D<double>)containers[0][0];
             Assert.Equal(new[] { 7.0, 8.0 }, new[] { first[0][0].Value, first[1][0].Value });
             Assert.Equal(6.0, ((Matrix1D<double>)containers[1][0])[5][0].Value);
-        }
-
-        [Fact]
-        public void FieldTextWithATabAfterTheWellIdIsRead()
-        {
-            var fields = new SupportedMeasurements(new[] { new Matrix { Id = "Field1", Name = "Operator", Type = MatrixType.Field, FieldType = MatrixFieldType.String } }, 3, 2);
-
-            var containers = PmcFieldDataParser.Parse("Operator\nA1\tAnna\nB2\tBen", fields);
-
-            Assert.Equal("Anna", ((Matrix1D<string>)containers[0][0])[0][0].Value);
-            Assert.Equal("Ben", ((Matrix1D<string>)containers[0][0])[4][0].Value);
         }
 
         [Fact]

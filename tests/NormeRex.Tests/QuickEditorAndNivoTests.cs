@@ -124,15 +124,10 @@ namespace NormeRex.Tests
         {
             // The launcher is closed before any Nivo page was opened: no driver ran, so it wrote no log.
             var log = new Log();
-            var session = new NormeRex.Desktop.Nivo.Automation.Session(new Pages(),
+            var session = new NormeRex.Desktop.Nivo.Automation.Session(AnswerFakes.Fake<NormeRex.Desktop.Nivo.Automation.INivoPages>(),
                 new NormeRex.Desktop.Nivo.Automation.SessionSettings(folder, "user", false, false), new NormeRex.Desktop.IO.FileStorage(log), log);
 
             session.Dispose();
-        }
-
-        private class Pages : NormeRex.Desktop.Nivo.Automation.INivoPages
-        {
-            public string GetHome() => "http://localhost/";
         }
 
         private class LoggingContainer : DependencyContainer

@@ -81,8 +81,7 @@ namespace NormeRex.Tests
                     new MatrixSettings { ReportContents = new MatrixReportContents { SampleTableIds = "T10" } }
                 }
             };
-            var type = typeof(TransformsSettingsHelper).Assembly.GetType("NormeRex.MatrixTransform.EditorControl.MatrixReportContentCorrector", true);
-            type.GetMethod("Correct").Invoke(Activator.CreateInstance(type, model), new object[] { new SampleTableReport(), "T1", "T2" });
+            Call(New("MatrixReportContentCorrector", model), "Correct", new SampleTableReport(), "T1", "T2");
 
             Assert.Equal("T10,T2", model.Matrices[0].ReportContents.SampleTableIds);
             Assert.Equal("T10", model.Matrices[1].ReportContents.SampleTableIds);

@@ -540,6 +540,9 @@ namespace AssayPlugIns.Analysis
 
         protected bool AreAllGroupsOfTypeSinglet(int type, int plateNum)
         {
+            // Unused positions make no groups, so they never hold a group of several replicates.
+            if (type == LayoutDetails.UnusedType)
+                return true;
             return this.LayoutListPlatePositionsForReport.AreAllGroupsOfTypeSinglet(type, plateNum);
         }
 
@@ -570,9 +573,8 @@ namespace AssayPlugIns.Analysis
 
         protected bool AreAllGroupsSinglet(int plateNum)
         {
-            // Each type passes when every one of its groups on the plate has a single replicate;
-            // unused positions make no groups.
-            return this.GetSampleTypes(false).All(sampleType => sampleType.Id == LayoutDetails.UnusedType || this.AreAllGroupsOfTypeSinglet(sampleType.Id, plateNum));
+            // Each type passes when every one of its groups on the plate has a single replicate.
+            return this.GetSampleTypes(false).All(sampleType => this.AreAllGroupsOfTypeSinglet(sampleType.Id, plateNum));
         }
 
         public IEnumerable<SampleType> GetSampleTypes(List<int> typesToInclude)

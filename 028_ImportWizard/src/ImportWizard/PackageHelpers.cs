@@ -195,9 +195,7 @@ namespace ImportWizard
             // The summary depends on whether internal import integrity validation is permitted for
             // the current user, so the same validation result can be graded differently for
             // different users.
-            var ivSummary = result.Result == null || result.Result.IntegrityValidationResult == null
-                ? null
-                : result.Result.IntegrityValidationResult.GetIVSummary(IsIVForInternalImportCommandEnabled);
+            var ivSummary = result.Result?.IntegrityValidationResult?.GetIVSummary(IsIVForInternalImportCommandEnabled);
 
             if (result.Result != null)
             {
@@ -254,7 +252,7 @@ namespace ImportWizard
 
         private RichTextMessage MakeImportFailureMessage(AutomaticImportResult result)
         {
-            return result.Target.ImportTargetName + " import operation failed: " + (result.Result == null ? null : result.Result.ErrorMessage);
+            return result.Target.ImportTargetName + " import operation failed: " + result.Result?.ErrorMessage;
         }
 
         private string MakeImportWarningText(AutomaticImportResult result)

@@ -172,7 +172,6 @@ namespace ReportExport
 					{
 						htmlWriter.RenderEndTag();
 						htmlWriter.RenderEndTag();
-						floatingOpen = false;
 					}
 
 					this.WriteWatermark(htmlWriter, reportStylingWriter);

@@ -3,6 +3,7 @@ namespace NormeRex.Desktop.PlateControl.PlateControlData
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
+    using System.Linq;
     using System.Xml.Serialization;
 
     using NormeRex.Desktop.PlateControl.Enumerations;
@@ -227,15 +228,7 @@ namespace NormeRex.Desktop.PlateControl.PlateControlData
                 {
                     // Next number is one past the highest stored point, e.g. points numbered 1,2,5
                     // give 6; gaps are not refilled.
-                    uint maxNum = 0;
-                    foreach (Point2D point in position.Points)
-                    {
-                        if (point.Num > maxNum)
-                        {
-                            maxNum = point.Num;
-                        }
-                    }
-                    lastNum = maxNum + 1;
+                    lastNum = position.Points.Max(p => p.Num) + 1;
                 }
                 position.AddPoint(new Point2D(dX, dY, lastNum));
             }

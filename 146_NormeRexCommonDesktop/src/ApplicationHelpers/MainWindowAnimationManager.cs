@@ -66,16 +66,21 @@ namespace NormeRex.Common.Desktop.ApplicationHelpers
 			});
 		}
 
+		private static async Task<bool> WaitOffCallingThread(ManualResetEvent resetEvent)
+		{
+			while (!resetEvent.WaitOne(0))
+			{
+				await Task.Run(() => resetEvent.WaitOne());
+			}
+			return true;
+		}
+
 		public async Task<object> LockWindow(string message)
 		{
 			TaskCompletionSource<object> taskCompletion = new TaskCompletionSource<object>();
 			ManualResetEvent comokResetEvent = waitForAnimationCompleteMRE;
 			// Waits off the calling thread until the previous operation has finished.
-			bool flag = true;
-			while (!comokResetEvent.WaitOne(0))
-			{
-				flag = await Task.Run(() => comokResetEvent.WaitOne());
-			}
+			bool flag = await WaitOffCallingThread(comokResetEvent);
 			comokResetEvent = waitForAnimationCompleteMRE;
 			flag = comokResetEvent.Reset();
 			if (lockAnimation == null)
@@ -110,11 +115,7 @@ namespace NormeRex.Common.Desktop.ApplicationHelpers
 		{
 			TaskCompletionSource<object> taskCompletion = new TaskCompletionSource<object>();
 			ManualResetEvent comokResetEvent = waitForAnimationCompleteMRE;
-			bool flag = true;
-			while (!comokResetEvent.WaitOne(0))
-			{
-				flag = await Task.Run(() => comokResetEvent.WaitOne());
-			}
+			bool flag = await WaitOffCallingThread(comokResetEvent);
 			comokResetEvent = waitForAnimationCompleteMRE;
 			flag = comokResetEvent.Reset();
 			if (unlockAnimation != null)

@@ -49,6 +49,23 @@ namespace NormeRex.UserLayout.Selector
         /// <returns><b>true</b> if th function succeeds, otherwise <b>false</b>.</returns>
         [DllImport("gdi32.dll")]
         public static extern bool DeleteObject(IntPtr hObject);
+
+        /// <summary>
+        /// Creates a WPF image of the bitmap. The GDI handle that GetHbitmap creates for it is
+        /// deleted once the image is made.
+        /// </summary>
+        public static BitmapSource CreateBitmapSource(Bitmap bitmap)
+        {
+            IntPtr hBitmap = bitmap.GetHbitmap();
+            try
+            {
+                return Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            }
+            finally
+            {
+                DeleteObject(hBitmap);
+            }
+        }
         #endregion
 
         #region Constructor

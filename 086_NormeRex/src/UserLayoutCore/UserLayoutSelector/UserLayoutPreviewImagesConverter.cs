@@ -68,15 +68,7 @@ namespace NormeRex.UserLayoutCore.UserLayoutSelector
                                     using (Bitmap bitmap = layoutRenderer.GenerateBitmap(input.ImageWidth, input.ImageHeight))
                                     {
                                         // Generate the preview image!
-                                        IntPtr hBitmap = bitmap.GetHbitmap();
-                                        try
-                                        {
-                                            sources.Add(Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions()));
-                                        }
-                                        finally
-                                        {
-                                            VisualUserLayout.DeleteObject(hBitmap);
-                                        }
+                                        sources.Add(VisualUserLayout.CreateBitmapSource(bitmap));
                                     }
                                 }
 
@@ -106,15 +98,7 @@ namespace NormeRex.UserLayoutCore.UserLayoutSelector
                                         using (Bitmap bitmap = layoutRenderer.GenerateBitmap(maxWidth, maxHeight))
                                         {
                                             // Generate the preview image!
-                                            IntPtr hBitmap = bitmap.GetHbitmap();
-                                            try
-                                            {
-                                                sources.Add(Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions()));
-                                            }
-                                            finally
-                                            {
-                                                VisualUserLayout.DeleteObject(hBitmap);
-                                            }
+                                            sources.Add(VisualUserLayout.CreateBitmapSource(bitmap));
                                         }
                                     }
                                 }

@@ -67,19 +67,7 @@ namespace App.Interop
                     {
                         // GetHbitmap creates a GDI handle that the using block does not release,
                         // so it is deleted once WPF has copied it.
-                        var hBitmap = bitmap.GetHbitmap();
-                        try
-                        {
-                            returnBitmap = Imaging.CreateBitmapSourceFromHBitmap(
-                                hBitmap,
-                                IntPtr.Zero,
-                                System.Windows.Int32Rect.Empty,
-                                System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
-                        }
-                        finally
-                        {
-                            DeleteObject(hBitmap);
-                        }
+                        returnBitmap = NormeRex.UserLayout.Selector.VisualUserLayout.CreateBitmapSource(bitmap);
                     }
                 }
 			}
@@ -96,8 +84,5 @@ namespace App.Interop
 			// Thumbnails are one-way; there is no conversion from an image back to a layout.
 			throw new NotSupportedException();
 		}
-
-		[System.Runtime.InteropServices.DllImport("gdi32.dll")]
-		private static extern bool DeleteObject(IntPtr hObject);
 	}
 }

@@ -81,15 +81,7 @@ namespace NormeRex.UserLayout.Selector.Converters
                         {
                             // GetHbitmap creates a GDI handle that the using block does not
                             // release, so it is deleted explicitly once the image is created.
-                            IntPtr hBitmap = bitmap.GetHbitmap();
-                            try
-                            {
-                                ret = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-                            }
-                            finally
-                            {
-                                VisualUserLayout.DeleteObject(hBitmap);
-                            }
+                            ret = VisualUserLayout.CreateBitmapSource(bitmap);
                         }
                     }
 
@@ -113,15 +105,7 @@ namespace NormeRex.UserLayout.Selector.Converters
                         // Generate the bitmap.
                         using (Bitmap bitmap = rackLayoutRenderer.GenerateBitmap(imageWidth, imageHeight))
                         {
-                            IntPtr hBitmap = bitmap.GetHbitmap();
-                            try
-                            {
-                                ret = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-                            }
-                            finally
-                            {
-                                VisualUserLayout.DeleteObject(hBitmap);
-                            }
+                            ret = VisualUserLayout.CreateBitmapSource(bitmap);
                         }
                     }
                 }

@@ -256,7 +256,6 @@ namespace NormeRex.Desktop.Analysis.Controls
                         _isUpdatingContextFromGrid = true;
                         _editorControl.Containers = positionExpressions;
                         _editorControl.Layout = layout;
-                        // Containers is null-checked above, together with layout.
                         _editorControl.IsMultiplePlateView = containers.Count > 1;
                         _editorControl.UsePlexContainers = usePlex;
                         _isUpdatingContextFromGrid = false;

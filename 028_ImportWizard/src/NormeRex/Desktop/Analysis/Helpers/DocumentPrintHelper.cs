@@ -232,12 +232,12 @@ namespace NormeRex.Desktop.Analysis.Helpers
                 try
                 {
                     m_ownerWindow = ownerWindow;
-                    var previewPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xps");
+                    var previewPath = NormeRex.Common.FilePathHelper.GenerateTemporaryFilePath(".xps");
                     m_finalXpsPackage = CreatePreviewPackage(paginator, previewPath);
                     // The preview is modal, so its package is closed and deleted once it is shut.
                     ShowPreviewWindow();
                     m_finalXpsPackage.Close();
-                    System.IO.File.Delete(previewPath);
+                    NormeRex.Common.FilePathHelper.DeleteTemporaryFile(previewPath);
                 }
                 catch (Exception ex)
                 {

@@ -82,13 +82,7 @@ namespace NormeRex.Desktop.Analysis.Views
         {
             TaskCompletionSource<object> animationCompleted = new TaskCompletionSource<object>();
 
-            // Waits, without blocking the calling thread, until any running lock or unlock has
-            // finished, then claims the gate.
-            while(!_isAnimationComplete.WaitOne(0))
-            {
-                await Task.Run(() => _isAnimationComplete.WaitOne());
-            }
-            _isAnimationComplete.Reset();
+            await ClaimAnimationGate();
 
             if(_lockAnimation != null)
             {
@@ -118,17 +112,26 @@ namespace NormeRex.Desktop.Analysis.Views
         }
 
         /// <summary>
+        /// Waits, without blocking the calling thread, until any running lock or unlock has
+        /// finished, then claims the gate.
+        /// </summary>
+        private async Task ClaimAnimationGate()
+        {
+            while(!_isAnimationComplete.WaitOne(0))
+            {
+                await Task.Run(() => _isAnimationComplete.WaitOne());
+            }
+            _isAnimationComplete.Reset();
+        }
+
+        /// <summary>
         /// Unlike LockWindow, this completes as soon as the unlock storyboard has begun and does
         /// not wait for it to finish.
         /// </summary>
         public async Task<object> UnlockWindow()
         {
             TaskCompletionSource<object> animationCompleted = new TaskCompletionSource<object>();
-            while(!_isAnimationComplete.WaitOne(0))
-            {
-                await Task.Run(() => _isAnimationComplete.WaitOne());
-            }
-            _isAnimationComplete.Reset();
+            await ClaimAnimationGate();
 
             if(_unlockAnimation != null)
             {

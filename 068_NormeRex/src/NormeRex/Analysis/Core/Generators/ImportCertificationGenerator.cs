@@ -132,8 +132,8 @@ namespace NormeRex.Analysis.Core.Generators
             // Wraps the source line so no report line grows too long: a break follows the first 65
             // characters, then every further 61 characters, and each break is followed by the {1}
             // indent. A 130-character line, for example, breaks after 65 and again after 126.
-            var dataFilename = Regex.Replace("Source: " + metaData.ElementAt(index).Value + ".", $@"(^.{{{65}}})|(.{{{61}}})", "$0\r\n{1}")
-                .Replace("{", "{{").Replace("}", "}}").Replace("\r\n{{1}}", "\r\n{1}");
+            var dataFilename = EscapeBraces(Regex.Replace("Source: " + metaData.ElementAt(index).Value + ".", $@"(^.{{{65}}})|(.{{{61}}})", "$0\r\n{1}"))
+                .Replace("\r\n{{1}}", "\r\n{1}");
             sb.Append(dataFilename);
 
             if (GeneratorContext.GetProcessorData().CertificationMetaData != null)
@@ -146,14 +146,20 @@ namespace NormeRex.Analysis.Core.Generators
                 // short name.
                 if (GeneratorContext.GetContainers().Count > 1 && certificationMetaData.Any())
                     foreach (var data in certificationMetaData)
-                        sb.Append($"\r\n{{0}}{_fieldNames[Regex.Replace(data.ShortName, @"^\w+ \d+ ", string.Empty)]}: {data.Value?.Replace("{", "{{").Replace("}", "}}")}");
+                        sb.Append($"\r\n{{0}}{_fieldNames[Regex.Replace(data.ShortName, @"^\w+ \d+ ", string.Empty)]}: {EscapeBraces(data.Value)}");
                 else
                     foreach (var data in GeneratorContext.GetProcessorData().CertificationMetaData)
-                        sb.Append($"\r\n{{0}}{_fieldNames[data.ShortName]}: {data.Value?.Replace("{", "{{").Replace("}", "}}")}");
+                        sb.Append($"\r\n{{0}}{_fieldNames[data.ShortName]}: {EscapeBraces(data.Value)}");
             }
 
             return sb.ToString();
         }
+
+        /// <summary>
+        /// Doubles the braces of a value written into the format text, so that only the {0} and {1}
+        /// placeholders are read as such.
+        /// </summary>
+        private static string EscapeBraces(string value) => value?.Replace("{", "{{").Replace("}", "}}");
         #endregion
     }
 }

@@ -410,7 +410,6 @@ namespace NormeRex.MatrixTransform.Analysis.Generators
         protected string GetSampleName(int zContainerIndex, int zPositionIndex)
         {
             var sampleInfo = GetSample(zContainerIndex, zPositionIndex);
-            // This passes zContainerIndex into the overload's zContainerIndex argument.
             return GetSampleName(sampleInfo, zContainerIndex);
         }
 

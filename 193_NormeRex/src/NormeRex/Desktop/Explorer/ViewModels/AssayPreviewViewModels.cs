@@ -147,13 +147,10 @@ namespace NormeRex.Desktop.Explorer.ViewModels
             }
             finally
             {
-                DeleteObject(hBitmap);
+                NormeRex.UserLayout.Selector.VisualUserLayout.DeleteObject(hBitmap);
                 bitmap.Dispose();
             }
         }
-
-        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
-        private static extern bool DeleteObject(IntPtr hObject);
 
         /// <summary>
         /// Launches the enclosed sample layout package in an appropriate editing application for further uses and studies.

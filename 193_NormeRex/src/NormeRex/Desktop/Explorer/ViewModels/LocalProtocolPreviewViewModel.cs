@@ -138,14 +138,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
       
         public override void Launch()
         {
-            if (!Security.CanPerformOperation(Operations.LaunchProtocol))
-            {
-                return;
-            }
-
-            // The permission check runs first, then approval. A failure at either step returns
-            // silently with nothing started.
-            if (!ElectronicSignatures.ValidateProtocolApproval(_assayProtocolFilePath, true))
+            if (!CanLaunchProtocol())
             {
                 return;
             }
@@ -153,16 +146,19 @@ namespace NormeRex.Desktop.Explorer.ViewModels
             PackageEditors.LaunchAssayPackage(_assayProtocolFilePath);
         }
 
+        /// <summary>
+        /// The permission check runs first, then approval. A failure at either step returns false,
+        /// silently, so that nothing is started.
+        /// </summary>
+        private bool CanLaunchProtocol() =>
+            Security.CanPerformOperation(Operations.LaunchProtocol) &&
+            ElectronicSignatures.ValidateProtocolApproval(_assayProtocolFilePath, true);
+
         private void LaunchAssay() => Launch();
 
         private void LaunchAssayWithOptions()
         {
-            if (!Security.CanPerformOperation(Operations.LaunchProtocol))
-            {
-                return;
-            }
-
-            if (!ElectronicSignatures.ValidateProtocolApproval(_assayProtocolFilePath, true))
+            if (!CanLaunchProtocol())
             {
                 return;
             }

@@ -111,7 +111,8 @@ namespace NormeRex.Analysis.Core.Transforms.XYInputTransforms
                 cvHeader = (positionCV > PcvThreshold) && (outliersToRemove > 0) && (positionYValues.Count > 2) ? "New" : "Final";
                 // With two points left, budget remaining and %CV still above the threshold, the loop
                 // cannot go on, so both remaining points are flagged too and the label reads "New" instead of "Final".
-                if (positionYValues.Count == 2 && outliersToRemove > 0 && positionCV > PcvThreshold)
+                var removeBoth = positionYValues.Count == 2 && outliersToRemove > 0 && positionCV > PcvThreshold;
+                if (removeBoth)
                 {
                     cvHeader = "New";
                 }
@@ -119,7 +120,7 @@ namespace NormeRex.Analysis.Core.Transforms.XYInputTransforms
                 CurrentLog.Write(cvHeader + " %CV: " + positionCV.SignificantFigures(6) +
                                  $" is {comparisonSign} threshold ({PcvThreshold})", CalculationLogLevel.Info);
 
-                if (positionYValues.Count == 2 && outliersToRemove > 0 && positionCV > PcvThreshold)
+                if (removeBoth)
                 {
                     foreach (var point in remainingPoints)
                     {

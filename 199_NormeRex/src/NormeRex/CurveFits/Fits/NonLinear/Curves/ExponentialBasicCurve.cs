@@ -67,7 +67,7 @@ namespace NormeRex.CurveFits.Fits.NonLinear.Curves
                 // This inverts y = a + b·e^(−c·x). For example a=1, b=2, c=1, y=3 gives ln(1)/−1 =
                 // 0.
                 var x = Math.Log((y - a)/b)/-c; //calculate x value for specified y
-                if (double.IsNaN(x) || double.IsInfinity(x))
+                if (!x.IsFiniteNumber())
                 {
                     return PredictResult.CreateFail("Cannot calculate X on this curve.");
                 }

@@ -63,7 +63,7 @@ namespace NormeRex.CurveFits.Fits.NonLinear.Curves
                 // This equals c·log2(b/(y − a)). For example a=0, b=8, c=1, y=2 gives log2(4) = 2,
                 // and ValueAt(2) = 8/4 = 2.
                 var x = Math.Log(Math.Pow((b/(y - a)), c), 2); //calculate x value for specified y
-                if (double.IsNaN(x) || double.IsInfinity(x))
+                if (!x.IsFiniteNumber())
                 {
                     return PredictResult.CreateFail("Cannot calculate X on this curve.");
                 }
