@@ -10,7 +10,7 @@ namespace Security.Common.Support
     internal class PasswordBoxHelper
     {
         public static readonly DependencyProperty PasswordProperty =
-            DependencyProperty.RegisterAttached("Password", typeof(string), typeof(PasswordBoxHelper), new FrameworkPropertyMetadata(string.Empty, OnPasswordPropertyChanged));
+            DependencyProperty.RegisterAttached("Password", typeof(string), typeof(PasswordBoxHelper), new FrameworkPropertyMetadata(string.Empty, OnPasswordPropertyChanged, AttachPasswordChanged));
 
         public static string GetPassword(DependencyObject dp)
         {
@@ -43,6 +43,19 @@ namespace Security.Common.Support
                 password.Password = (string)e.NewValue;
             }
             password.PasswordChanged += PasswordChanged;
+        }
+
+        // Coercion runs on every set, the binding's first one included even when the bound value
+        // equals the default and no change callback follows, so typed passwords reach the source
+        // whatever it starts with.
+        private static object AttachPasswordChanged(DependencyObject dp, object value)
+        {
+            if (dp is PasswordBox password)
+            {
+                password.PasswordChanged -= PasswordChanged;
+                password.PasswordChanged += PasswordChanged;
+            }
+            return value;
         }
 
         //Hooking event to update the password 
