@@ -246,9 +246,9 @@ namespace Reporting
     {
       IsLoading = true;
 
-      // LoadLog clears and refills the bound collection, so the view updates from whichever thread
-      // runs it.
-      await Task.Factory.StartNew(LoadLog);
+      // LoadLog clears and refills the bound collection, so it runs on the dispatcher thread that
+      // owns the view.
+      await Application.Current.Dispatcher.InvokeAsync(LoadLog);
     }
 
     /// <summary>
