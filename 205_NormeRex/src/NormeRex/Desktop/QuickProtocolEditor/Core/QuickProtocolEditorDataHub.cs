@@ -526,9 +526,10 @@ namespace NormeRex.Desktop.QuickProtocolEditor.Core
             }
             catch (Exception e)
             {
-                // Packing failures are logged and not rethrown, so SaveProtocol continues to the
+                // Packing failures are logged and rethrown, so SaveProtocol does not reach the
                 // copy step.
                 Logger.Error("Failed to pack a protocol package to " + saveFilePath + ".", e);
+                throw;
             }
         }
 
