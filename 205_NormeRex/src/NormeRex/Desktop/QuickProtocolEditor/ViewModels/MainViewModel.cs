@@ -119,7 +119,7 @@ namespace NormeRex.Desktop.QuickProtocolEditor.ViewModels
                 // against the values as they were at startup.
                 _auditTrailDelayEngine = new QuickEditAuditor(container);
                 AuditTrailDelayEngine.SetMacros(MacroList.ToList().CopyReflectionObject());
-                AuditTrailDelayEngine.SetScfModels(ScfTransforms.ToList().CopyReflectionObject());
+                AuditTrailDelayEngine.SetScfModels((ScfTransforms ?? Enumerable.Empty<ScfModel>()).ToList().CopyReflectionObject());
             }
 
             Log.Debug("MainWindow editors was successfully initialized.", ExceptionHolder.Error);
