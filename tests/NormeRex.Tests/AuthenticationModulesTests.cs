@@ -9,6 +9,7 @@ namespace NormeRex.Tests
     using System.Runtime.Remoting.Messaging;
     using System.Runtime.Remoting.Proxies;
     using System.ServiceModel;
+    using System.Threading;
     using System.Threading.Tasks;
     using NormeRex.Desktop.Configuration;
     using NormeRex.Desktop.IO;
@@ -167,6 +168,23 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void TheModuleStartsOnAThreadThatWaitsForItsStart()
+        {
+            // A UI thread's context: what is posted to it runs only once the thread is free again
+            Exception failure = null;
+            var thread = new Thread(() =>
+            {
+                SynchronizationContext.SetSynchronizationContext(new WaitingThreadContext());
+                try { Create(AuthenticationMethod.MAD); }
+                catch (Exception e) { failure = e; }
+            }) { IsBackground = true };
+            thread.Start();
+
+            Assert.True(thread.Join(TimeSpan.FromSeconds(30)));
+            Assert.Null(failure);
+        }
+
+        [Fact]
         public async Task WindowsGroupLogInRefusesAWrongPasswordAndLogsTheUserInWithTheRightOne()
         {
             var securityManager = Create(AuthenticationMethod.MAD);
@@ -207,6 +225,11 @@ namespace NormeRex.Tests
             Assert.False(await securityManager.LogIn());
             Assert.False(securityManager.IsLoggedIn);
             Assert.Equal("Your account is locked. Please contact your system administrator.", dialog.Errors.Single());
+        }
+
+        private sealed class WaitingThreadContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback callback, object state) { }
         }
 
         /// <summary> The log-in dialog: the user types the credentials, which the module's validator checks. </summary>

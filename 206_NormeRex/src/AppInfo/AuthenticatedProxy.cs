@@ -39,7 +39,7 @@ namespace AppInfo
 
         public async Task<TResult> InvokeAsync<TResult>(Func<TAuthenticationSvc, TResult> func, [CallerMemberName]string methodName = "")
         {
-            return await Task.Run(() => Invoke(func, methodName));
+            return await Task.Run(() => Invoke(func, methodName)).ConfigureAwait(false);
         }
 
         [SecurityCritical]

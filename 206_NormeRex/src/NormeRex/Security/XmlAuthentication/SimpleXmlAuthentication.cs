@@ -240,7 +240,7 @@ namespace NormeRex.Security.XmlAuthentication
 			_initWaitHandle.Reset();
 			Service = new AuthenticatedProxy<IAuthenticationControl>(Container, this);
 
-			return await StartSessionAsync();
+			return await StartSessionAsync().ConfigureAwait(false);
 		}
 
 		private async Task<bool> StartSessionAsync()
@@ -280,7 +280,7 @@ namespace NormeRex.Security.XmlAuthentication
 			UserState state;
 			try
 			{
-				state = await Service.InvokeAsync<UserState>(RegisterControllerSafe, nameof(RegisterControllerSafe));
+				state = await Service.InvokeAsync<UserState>(RegisterControllerSafe, nameof(RegisterControllerSafe)).ConfigureAwait(false);
 			}
 			catch (Exception exp)
 			{
