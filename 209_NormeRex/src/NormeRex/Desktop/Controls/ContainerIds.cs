@@ -6,6 +6,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
 using CastHelpers;
 using NormeRex.Desktop.Controls;
 using AssemblyInfoAttribute = CastHelpers.AssemblyInfoAttribute;
@@ -161,10 +162,9 @@ namespace NormeRex.Desktop.Controls
         /// </summary>
         public ContainerIdsEditor()
         {
-            // The template binds to the view model through DataContext. Setting DataContext in the
-            // constructor replaces any inherited context, so a parent's bindings on this control
-            // resolve against the view model.
-            DataContext = Context;
+            // The template binds to the view model through DataContext. It is set on the template
+            // root when the template is applied, so this control keeps its inherited context and a
+            // parent's bindings on this control resolve against the parent's data.
         }
 
         static ContainerIdsEditor()
@@ -178,6 +178,10 @@ namespace NormeRex.Desktop.Controls
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
+
+            if (VisualTreeHelper.GetChildrenCount(this) > 0 &&
+                VisualTreeHelper.GetChild(this, 0) is FrameworkElement root)
+                root.DataContext = Context;
 
             UpdateTemplateChildren();
         }
