@@ -116,8 +116,8 @@ namespace Infrastructure
                 int res = Registry.RegQueryValueEx(openKey, key, 0, ref valueKind, buffer, ref buffSize);
                 // Second call to read into appropriate buffer
                 buffer = new byte[buffSize];
-                // The second read uses a buffer of exactly the reported size. Because of that, a
-                // string comes back with its stored terminating nulls.
+                // The second read uses a buffer of exactly the reported size. Because of that, the
+                // buffer holds a string's stored terminating nulls.
                 res = Registry.RegQueryValueEx(openKey, key, 0, ref valueKind, buffer, ref buffSize);
 
                 // Value types that ConvertToObject does not handle give null, which then falls
@@ -252,8 +252,10 @@ namespace Infrastructure
 
                     Marshal.WriteInt64(result, ptql);
                     break;
-                // ExpandString produces no data and a size of 0.
+                // ExpandString is written like String, including the terminating null.
                 case RegistryValueKind.ExpandString:
+                    size = Encoding.Unicode.GetByteCount((string) value + "\0");
+                    result = Marshal.StringToHGlobalUni((string) value);
                     break;
             }
 
@@ -275,6 +277,7 @@ namespace Infrastructure
                     return BitConverter.ToInt64(buffer, 0);
                 case RegistryValueKind.String:
                 case RegistryValueKind.ExpandString:
+                    return Encoding.Unicode.GetString(buffer).TrimEnd('\0');
                 case RegistryValueKind.MultiString:
                     return Encoding.Unicode.GetString(buffer);
                 default:
