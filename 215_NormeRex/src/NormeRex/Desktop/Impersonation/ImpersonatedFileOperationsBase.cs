@@ -43,13 +43,14 @@ namespace NormeRex.Desktop.Impersonation
 
         public TResult Execute<TResult>(Func<string, object[], TResult> f, string filePath, params object[] args)
         {
-            const int argCount = 1;
+            const int argCount = 2;
 
             var fixedArgs = new object[argCount];
             fixedArgs[0] = filePath;
-            // Union is a set operation, so a trailing argument equal to filePath or to an earlier
-            // argument is dropped, and the delegate then receives fewer values than passed.
-            var argset = fixedArgs.Union(args).ToArray();
+            fixedArgs[1] = args;
+            // The trailing arguments are passed as one array, matching the delegate's second
+            // parameter, so every value reaches the delegate as passed.
+            var argset = fixedArgs;
             var impersonationAccount = GetImpersonationAccount(filePath);
             return (TResult) DoImpersonate(f, impersonationAccount, argset);
         }
@@ -122,11 +123,12 @@ namespace NormeRex.Desktop.Impersonation
 
         public void Execute(Action<string, object[]> a, string filePath, params object[] args)
         {
-            const int argCount = 1;
+            const int argCount = 2;
 
             var fixedArgs = new object[argCount];
             fixedArgs[0] = filePath;
-            var argset = fixedArgs.Union(args).ToArray();
+            fixedArgs[1] = args;
+            var argset = fixedArgs;
             var impersonationAccount = GetImpersonationAccount(filePath);
             DoImpersonate(a, impersonationAccount, argset);
         }
