@@ -365,6 +365,21 @@ namespace NormeRex.Tests
             Assert.True(impersonation.Accounts[3].IsEmpty);
         }
 
+        /// <summary> A folder beside the protected data folder, its name starting with the data folder's, is the user's. </summary>
+        [Fact]
+        public void FilesOfAFolderBesideTheDataFolderAreTheUsers()
+        {
+            var configuration = new SecurityConfiguration { Enable = true };
+            configuration.DataFolder.Path = Path.Combine(folder, "Data");
+            configuration.DataFolder.IsProtected = true;
+            var impersonation = new Impersonation();
+            IProtectedFileOperations operations = new ImpersonatedFileOperations(configuration, impersonation, container.Resolve<ILog>());
+
+            operations.Execute(f => File.Exists(f), Path.Combine(folder, "Data2", "Assay.mrx"));
+
+            Assert.True(impersonation.Accounts.Single().IsEmpty);
+        }
+
         private class Installation : NormeRex.PlugIns.Configuration.IInstallation
         {
             public string InstallationFolder { get; set; }

@@ -600,9 +600,8 @@ namespace NormeRex.Desktop.Shared
         }
 
         /// <summary>
-        /// This is a plain prefix match with case ignored, with no check for a path separator. For
-        /// example, with root C:\Data, both C:\Data\a.xml and C:\DataOld\a.xml are treated as
-        /// secured.
+        /// The root folder itself and the paths inside it, case ignored. For example, with root
+        /// C:\Data, C:\Data\a.xml is secured and C:\DataOld\a.xml is not.
         /// </summary>
         private static bool IsInSecuredRootFolder(string filePath)
         {
@@ -610,7 +609,9 @@ namespace NormeRex.Desktop.Shared
 
             if (!String.IsNullOrEmpty(rootFolder))
             {
-                return filePath.StartsWith(rootFolder, StringComparison.OrdinalIgnoreCase);
+                var folder = rootFolder.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+                return filePath.Equals(folder, StringComparison.OrdinalIgnoreCase)
+                       || filePath.StartsWith(folder + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase);
             }
 
             return false;

@@ -51,10 +51,10 @@ namespace NormeRex.Desktop.Impersonation
             if (!IsEnabled || string.IsNullOrEmpty(filePath)) return SelfImpersonation;
 
             if (!string.IsNullOrEmpty(ResolvedRootFolder)) {
-                if (filePath.StartsWith(ResolvedRootFolder, StringComparison.OrdinalIgnoreCase)) return AssayDataImpersonation;
+                if (IsInFolder(filePath, ResolvedRootFolder)) return AssayDataImpersonation;
             }
             if (!string.IsNullOrEmpty(ResolvedApprovedFolder)) {
-                if (filePath.StartsWith(ResolvedApprovedFolder, StringComparison.OrdinalIgnoreCase)) return ApprovedFolderImpersonation;
+                if (IsInFolder(filePath, ResolvedApprovedFolder)) return ApprovedFolderImpersonation;
             }
 
             return SelfImpersonation;

@@ -146,6 +146,19 @@ namespace NormeRex.Desktop.Impersonation
         }
 
         /// <summary>
+        /// The folder itself and the paths inside it, once relative segments are resolved; a
+        /// sibling folder whose name starts with the folder's name is outside.
+        /// </summary>
+        protected static bool IsInFolder(string filePath, string folderPath)
+        {
+            var folder = System.IO.Path.GetFullPath(folderPath)
+                .TrimEnd(System.IO.Path.DirectorySeparatorChar, System.IO.Path.AltDirectorySeparatorChar);
+            var fullPath = System.IO.Path.GetFullPath(filePath);
+            return fullPath.Equals(folder, StringComparison.OrdinalIgnoreCase)
+                   || fullPath.StartsWith(folder + System.IO.Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
         /// Arguments are passed by position to the delegate, so their count and types must fit its
         /// signature or the call fails at run time.
         /// </summary>

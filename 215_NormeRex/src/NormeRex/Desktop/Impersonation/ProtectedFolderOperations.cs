@@ -35,7 +35,7 @@ namespace NormeRex.Desktop.Impersonation
         protected override ImpersonationAccount GetImpersonationAccount(string filePath)
         {
             Log.Debug($"ProtectedFolderOperations.GetImpersonationAccount({filePath})");
-            var retval = filePath.StartsWith(Folder.Path, StringComparison.OrdinalIgnoreCase) ? Account : ImpersonationAccount.Empty;
+            var retval = IsInFolder(filePath, Folder.Path) ? Account : ImpersonationAccount.Empty;
             Log.Debug($"Impersonating access to `{filePath}` as `{retval.UserName}`.");
             return retval;
         }
