@@ -175,7 +175,7 @@ namespace NormeRex.Desktop.Editors
                 string value = container[0][n][0].GetValue<string>();
                 // Positions still holding the default "x" are not saved, and on load they are
                 // recreated as the default.
-                if (value.Equals(DefaultExpressionValue))
+                if (value == DefaultExpressionValue)
                     continue;
                 // Positions that share one expression are grouped into a single entry with a
                 // comma-separated, 1-based list. For example, "A" at indices 0 and 4 is saved as
