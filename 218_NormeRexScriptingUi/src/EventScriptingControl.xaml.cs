@@ -51,7 +51,7 @@ namespace NormeRex.Scripting.Ui
 
             // A tab switch is cancelled when the tab being left cannot be saved; otherwise the new
             // tab is selected explicitly.
-            e.Cancel = !Context.TrySaveTab(((FrameworkElement)e.OldSelectedItem).DataContext as AssemblyItemViewModel);
+            e.Cancel = e.OldSelectedItem != null && !Context.TrySaveTab(((FrameworkElement)e.OldSelectedItem).DataContext as AssemblyItemViewModel);
 
             if (!e.Cancel)
                 ((Selector)sender).SelectedItem = e.NewSelectedItem;
