@@ -799,9 +799,12 @@ namespace NormeRex.Scripting.Ui.ViewModels
             this.SelectedAssembly = this.Assemblies.FirstOrDefault(item => string.Equals(item.DisplayName, movedAssembly.DisplayName, StringComparison.OrdinalIgnoreCase));
 
             // The namespace checks of the old model are copied onto the reloaded one, so the copy
-            // keeps the user's namespace choices. This relies on the lookup above having found a
+            // keeps the user's namespace choices. This is skipped when the lookup above found no
             // match.
-            this.SelectAndRefreshNamespaces(movedAssembly);
+            if (this.SelectedAssembly != null)
+            {
+                this.SelectAndRefreshNamespaces(movedAssembly);
+            }
         }
 
         private void SelectAndRefreshNamespaces(AssemblyViewModel referencedViewModel)
@@ -838,7 +841,7 @@ namespace NormeRex.Scripting.Ui.ViewModels
             {
                 // The matching cache entry is unchecked so the browse dialog no longer shows it as
                 // included.
-                var gacItem = this.gacAssemblies.FirstOrDefault(item => string.Equals(item.DisplayName, this.SelectedAssembly.DisplayName) && item.Version == this.SelectedAssembly.Version);
+                var gacItem = this.gacAssemblies?.FirstOrDefault(item => string.Equals(item.DisplayName, this.SelectedAssembly.DisplayName) && item.Version == this.SelectedAssembly.Version);
                 if (gacItem != null)
                 {
                     gacItem.IsIncluded = false;
