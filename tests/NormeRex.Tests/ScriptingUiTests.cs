@@ -48,6 +48,15 @@ namespace NormeRex.Tests
             Assert.True(loaded.Equals(RecentAssemblyViewModel.CreateSuccessModel(otherFolder)));
             Assert.False(loaded.Equals(RecentAssemblyViewModel.CreateSuccessModel(otherVersion)));
         }
+
+        [Fact]
+        public void DistinctEntriesHoldAnAssemblyFromTwoFoldersOnce()
+        {
+            AssemblyViewModel Entry(string codeBase) => AssemblyViewModel.CreateSuccessModel(
+                AssemblyDefinitionModel.CreateFromAssemblyName(new AssemblyName("Plate.Tools") { Version = new Version(1, 2, 0, 0), CodeBase = codeBase }), new NamespaceViewModel[0], true);
+
+            Assert.Single(new[] { Entry("file:///tmp/lib/Plate.Tools.dll"), Entry("file:///opt/Plate.Tools.dll") }.Distinct());
+        }
     }
 
     /// <summary>

@@ -58,7 +58,7 @@ namespace NormeRex.Scripting.Ui.ViewModels
 
         public override bool Equals(object obj)
         {
-            return base.Equals(obj);
+            return Equals(obj as AssemblyViewModelBase);
         }
 
         public bool Equals(AssemblyViewModelBase other)
@@ -80,7 +80,7 @@ namespace NormeRex.Scripting.Ui.ViewModels
 
         public override int GetHashCode()
         {
-            return ((Path != null ? Path.GetHashCode() : 0) * 397) ^ (Version != null ? Version.GetHashCode() : 0);
+            return Version != null ? Version.GetHashCode() : 0;
         }
 
         public static bool operator ==(AssemblyViewModelBase left, AssemblyViewModelBase right)
