@@ -49,7 +49,7 @@ namespace NormeRex.Scripting.Ui.ViewModels
 
         public override bool Equals(object obj)
         {
-            return base.Equals(obj);
+            return Equals(obj as NamespaceViewModel);
         }
 
         /// <summary>
