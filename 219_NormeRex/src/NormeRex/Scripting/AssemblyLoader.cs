@@ -44,6 +44,11 @@ namespace NormeRex.Scripting
         /// </summary>
         public AssemblyDefinitionModel[] GetReferencedAssembliesRecursive(string path)
         {
+            return GetReferencedAssembliesRecursive(path, new HashSet<string>(StringComparer.OrdinalIgnoreCase));
+        }
+
+        private AssemblyDefinitionModel[] GetReferencedAssembliesRecursive(string path, HashSet<string> ancestors)
+        {
             if (RoslynHelpers.IsGacAssembly(path))
             {
                 return Array.Empty<AssemblyDefinitionModel>();
@@ -58,11 +63,17 @@ namespace NormeRex.Scripting
             // Snapshot of the direct references, so the loop visits only these while AddRange
             // grows the list.
             var children = assemblies.ToArray();
+            var key = Path.GetFullPath(path);
+            ancestors.Add(key);
             for (int assemblyIndex = 0; assemblyIndex < children.Length; assemblyIndex++)
             {
                 var child = children[assemblyIndex];
-                assemblies.AddRange(GetReferencedAssembliesRecursive(child.Path));
+                if (!ancestors.Contains(Path.GetFullPath(child.Path)))
+                {
+                    assemblies.AddRange(GetReferencedAssembliesRecursive(child.Path, ancestors));
+                }
             }
+            ancestors.Remove(key);
 
             return assemblies.ToArray();
         }
@@ -125,10 +136,12 @@ namespace NormeRex.Scripting
 
                     if (model != null)
                     {
-                        var definition = GetModuleDefinition(model);
-                        if (definition != null)
+                        using (var definition = GetModuleDefinition(model))
                         {
-                            assemblies.Add(AssemblyDefinitionModel.CreateFromModuleDefinition(definition));
+                            if (definition != null)
+                            {
+                                assemblies.Add(AssemblyDefinitionModel.CreateFromModuleDefinition(definition));
+                            }
                         }
                     }
                 }
@@ -137,8 +150,8 @@ namespace NormeRex.Scripting
             }
             finally
             {
-                // Disposes only the top-level module; the referenced ones are handed to the
-                // models.
+                // Disposes the top-level module; the referenced ones are disposed once their
+                // models are built.
                 module?.Dispose();
             }
         }
