@@ -96,7 +96,7 @@ namespace NormeRex.Tests
 
         /// <summary> The sync service reads its controller program from the application settings when the session
         /// handles are first used: each run gets its own domain with its own settings file. </summary>
-        private string RunSyncService(bool controllerExists)
+        private string RunSyncService(bool controllerExists, Func<SyncServiceRunner, string> run = null)
         {
             var controller = Path.Combine(folder, "AuthController" + Guid.NewGuid().ToString("N") + ".exe");
             if (controllerExists)
@@ -107,7 +107,7 @@ namespace NormeRex.Tests
             try
             {
                 var runner = (SyncServiceRunner)domain.CreateInstanceAndUnwrap(typeof(SyncServiceRunner).Assembly.FullName, typeof(SyncServiceRunner).FullName);
-                return runner.Run();
+                return (run ?? (r => r.Run()))(runner);
             }
             finally
             {
@@ -145,12 +145,39 @@ namespace NormeRex.Tests
                     return e.InnerException.GetType().Name + ": " + e.InnerException.Message;
                 }
             }
+
+            private class Controller : IAuthenticationControlCallback
+            {
+                public string Requests = "";
+                public void ControlRequested(ControlHandle handle) { }
+                public void AuthenticationRequested(string userName, string password) => Requests += userName;
+                public void MessageReceived(string message) { }
+                public void DialogToFrontRequested() { }
+            }
+
+            public string Authenticate()
+            {
+                using (var session = new IdentityHandle(3, new NormeRex.Desktop.Logging.Log()))
+                {
+                    // The registered controller gets the credentials, and the call completes
+                    var controller = new Controller();
+                    session.Register(controller);
+                    var done = session.Authenticate("anna", "secret").Wait(5000);
+                    return $"{done} {controller.Requests}";
+                }
+            }
         }
 
         [Fact]
         public void SyncServiceTellsEachSessionClientWhoIsLoggedIn()
         {
             Assert.Equal(@"CORP\anna/u1/False CORP\anna/u1/LoggedOutFromSession; nobody", RunSyncService(true));
+        }
+
+        [Fact]
+        public void SyncServiceHandsCredentialsToTheControllerAndCompletes()
+        {
+            Assert.Equal("True anna", RunSyncService(true, runner => runner.Authenticate()));
         }
 
         [Fact]

@@ -144,21 +144,28 @@ namespace NormeRex.Security.SyncService
         #region Controller Management
         private void CheckOrLaunchAuthenticationController()
         {
+            // A call made while a launch is in progress returns at once. The caller then
+            // relies on _controllerIsConnected to wait for the connection.
+            if (_isControllerStarting)
+            {
+                return;
+            }
+
             try
             {
-                // A call made while a launch is in progress returns at once. The caller then
-                // relies on _controllerIsConnected to wait for the connection.
-                if (_isControllerStarting)
-                {
-                    return;
-                }
-
                 _isControllerStarting = true;
 
                 Log.Trace("CheckOrLaunchAuthenticationController()");
 
-                // A known process is reused only while its callback channel is Opened. In any
-                // other state it is replaced.
+                // A launched process that has not registered yet is left to connect.
+                if (_controllerProcess != null && !_controllerIsConnected.WaitOne(0))
+                {
+                    Log.Trace("Controller process is launched and awaiting connection.");
+                    return;
+                }
+
+                // A registered process is reused only while its callback channel is Opened. In
+                // any other state it is replaced.
                 if (_controllerProcess != null)
                 {
                     Log.Trace("Controller process is already connected.");
@@ -527,7 +534,13 @@ namespace NormeRex.Security.SyncService
         {
             var source = new TaskCompletionSource<string>();
 
-            _ = ThreadPool.QueueUserWorkItem(AuthenticateImpl, new { userName, password });
+            _ = ThreadPool.QueueUserWorkItem(
+                                state =>
+                                {
+                                    AuthenticateImpl(state);
+                                    source.SetResult(null);
+                                },
+                                new { userName, password });
 
             _ = await source.Task;
         }
@@ -934,7 +947,15 @@ namespace NormeRex.Security.SyncService
                                     // same way as RequestAuthAction.
                                     _controllerIsConnected.WaitOne();
 
-                                    _controlCallback.DialogToFrontRequested();
+                                    try
+                                    {
+                                        _controlCallback.DialogToFrontRequested();
+                                    }
+                                    catch (Exception ex)
+                                    {
+                                        Log.Error("The control could not be reached.", ex);
+                                    }
+
                                     source.SetResult(null);
                                 });
 
@@ -979,11 +1000,19 @@ namespace NormeRex.Security.SyncService
 
         private void AuthenticateImpl(object arguments)
         {
-            // Does not wait for the controller to connect before calling it.
+            // Waits for the controller to connect before calling it.
             CheckOrLaunchAuthenticationController();
+            _ = _controllerIsConnected.WaitOne();
 
             dynamic state = arguments;
-            _controlCallback.AuthenticationRequested(state.userName, state.password);
+            try
+            {
+                _controlCallback.AuthenticationRequested(state.userName, state.password);
+            }
+            catch (Exception ex)
+            {
+                Log.Error("The control could not be reached.", ex);
+            }
         }
         #endregion
 
