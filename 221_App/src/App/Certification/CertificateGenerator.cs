@@ -198,7 +198,7 @@ namespace App.Certification
             metaData[2] = new CertificateMetaData
                 {
                     Key = "DateTime",
-                    Value = DateTime.Now.ToUniversalTime().ToString("dd MMMM yyyy hh:mm")
+                    Value = DateTime.Now.ToUniversalTime().ToString("dd MMMM yyyy HH:mm")
                 };
             return metaData;
         }
