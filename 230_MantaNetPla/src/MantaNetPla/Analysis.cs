@@ -176,6 +176,12 @@ namespace MantaNetPla
             DoRecalculate = null
           }
         };
+      // Without edit permission the settings are shown but never stored into the transform.
+      if (!canEdit)
+      {
+        PlaUi.Editor.Display(hWndParent, analysisData, false);
+        return (int)TransformEditDialog_AnswerEnum.tead_NONE;
+      }
       int retCode = DisplayEditorAndStoreAnyChanges(hWndParent, analysisData, plaTrans, false);
       return retCode;
     }
@@ -196,6 +202,14 @@ namespace MantaNetPla
               SettingsXml = GetSettingsXmlFromTransform(plaTrans)
             }
         };
+      // Without edit permission the settings and results are shown, with no recalculation, and
+      // never stored.
+      if (!canEdit)
+      {
+        analysisData.AnalysisInteractions = new AnalysisInteractions { DoRecalculate = null };
+        PlaUi.Editor.Display(hWndParent, analysisData, true);
+        return (int)TransformEditDialog_AnswerEnum.tead_NONE;
+      }
       // Assigned after construction because the lambda reads analysisData itself. Each
       // recalculation stores the current settings in the next uncalculated version, calculates,
       // and replaces the preview results.
