@@ -9,6 +9,7 @@ using System.Xml;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using System.Runtime.InteropServices;
+using System.Globalization;
 
 namespace MantaNetPla
 {
@@ -113,7 +114,7 @@ namespace MantaNetPla
       <TableData>
         <Item>{concentrationCsv}</Item>
         <Item>{sampleIdsCsv}</Item>
-        <Item>{percentageRange}</Item>
+        <Item>{percentageRange.ToString(CultureInfo.InvariantCulture)}</Item>
         <Item>{doseReplicateCount}</Item>
         <Item>{doseReplicateFillDirection}</Item>
       </TableData>
@@ -215,9 +216,9 @@ namespace MantaNetPla
 			string layoutXmlString,
 			string settingsXml)
 		{
-			// Concentrations are written with the current culture's number format, while the run
-			// details declare '.' as the decimal separator.
-			string concentrationCsv = string.Join(",", dsl.Concentrations);
+			// Concentrations are written with the invariant number format, matching the run
+			// details' declared '.' decimal separator.
+			string concentrationCsv = string.Join(",", dsl.Concentrations.Select(c => System.Convert.ToString(c, CultureInfo.InvariantCulture)));
 			string sampleIdsCsv = string.Join(",", dsl.SampleIds);
 
 			// Convert from Settings Xml to Settings
@@ -279,7 +280,7 @@ select (XElement)PlaSettings;
 			// empty list gives an empty grid and a count of zero.
 			if (numPlates == 1)
 			{
-				readings = string.Join(" ", plateReadings[0]);
+				readings = string.Join(" ", plateReadings[0].Select(r => r.ToString(CultureInfo.InvariantCulture)));
 			}
 			else
 			{
@@ -290,7 +291,7 @@ select (XElement)PlaSettings;
 					// 3", each followed by its readings line.
 					sb.AppendFormat("Plate {0}", i + 1);
 					sb.AppendLine();
-					sb.AppendLine(string.Join(" ", plateReadings[i]));
+					sb.AppendLine(string.Join(" ", plateReadings[i].Select(r => r.ToString(CultureInfo.InvariantCulture))));
 				}
 
 				readings = sb.ToString();
