@@ -176,9 +176,9 @@ namespace MiraVia.Caching
                 PopulationNum = sampleType.PopulationNum
             };
 
-            // A used position takes the type name as is; an unused one (type Id 1) gets the group
-            // appended, so TypeName "T" in group 3 gives "T3".
-            casNew.SampleName = casNew.IsUsed ? casNew.TypeName : casNew.TypeName + position.Group;
+            // A used position gets the group appended, so TypeName "T" in group 3 gives "T3"; an
+            // unused one (type Id 1) takes the type name as is.
+            casNew.SampleName = casNew.IsUsed ? casNew.TypeName + position.Group : casNew.TypeName;
 
             return casNew;
         }
