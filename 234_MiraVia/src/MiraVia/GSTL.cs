@@ -292,17 +292,20 @@ namespace MiraVia
             }
             catch (System.Runtime.Serialization.SerializationException)
             {
-                return;
+                throw;
             }
             catch (System.InvalidOperationException)
             {
-                return;
+                throw;
             }
             catch (System.Exception)
             {
-                return;
+                throw;
             }
-            writer.Close();
+            finally
+            {
+                writer.Close();
+            }
         }
 
         /// <summary>
@@ -376,7 +379,8 @@ namespace MiraVia
                 // This moves the reader onto the GSTL element so Deserialize starts at the root,
                 // past the declaration and anything before it. With no GSTL element the reader
                 // ends at EOF and deserialization fails.
-                reader.ReadToFollowing("GSTL");
+                if (!(reader.NodeType == XmlNodeType.Element && reader.Name == "GSTL"))
+                    reader.ReadToFollowing("GSTL");
 
             }
             catch (System.Exception)//unknown
