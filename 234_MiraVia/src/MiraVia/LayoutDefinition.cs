@@ -58,10 +58,12 @@ namespace MiraVia {
                     LayoutsSequenceObject.LayoutsElement.LayoutsType = lt;
             }
             catch (System.Runtime.Serialization.SerializationException) {
-                return;
+                xw.Close();
+                throw;
             }
             catch (System.Exception) {
-                return;
+                xw.Close();
+                throw;
             }
             xw.Close();
         }
@@ -103,10 +105,10 @@ namespace MiraVia {
                 xr2.XmlResolver = null;
 
                 xr.Read();
-                xr.ReadToFollowing("SampleTypes");
+                xr.MoveToContent();
 
                 xr2.Read();
-                xr2.ReadToFollowing("LayoutDefinition");
+                xr2.MoveToContent();
 
                 // Enum.Parse throws on a name that is not an OverlayType member. The catch below
                 // turns that into an XmlException.
