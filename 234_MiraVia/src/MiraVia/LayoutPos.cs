@@ -34,13 +34,13 @@ namespace MiraVia {
         [XmlAttribute("TypeId"),DefaultValue(0)]
         public int TypeId{
             get { return type; }
-            set { type = value; OnPropertyChanged("Rows");}            
+            set { type = value; OnPropertyChanged("TypeId");}            
         }
 
         [XmlAttribute("Group")]
         public int Group{
             get { return group; }
-            set { group = value; OnPropertyChanged("Cols"); }
+            set { group = value; OnPropertyChanged("Group"); }
         }
 
         [XmlIgnore]
