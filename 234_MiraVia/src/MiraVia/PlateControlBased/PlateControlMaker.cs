@@ -53,7 +53,7 @@ namespace MiraVia.PlateControlBased
             // rack style here and captured once after the loop.
             foreach (Layout lay in layoutDefinition.LayoutsObject.RangeOfLayouts)
             {
-                PlateControl2D plateControl = new PlateControl2D()
+                PlateControl2D plateControl = (layoutDefinition.LayoutsObject.LayoutsType == LayoutType.Rack && i > 0) ? control : new PlateControl2D()
                 {
                     BatchMode = true,
                     PlateControlDataType = Enumerations.PlateControlDataType.IdsAndNumeric,
@@ -106,7 +106,7 @@ namespace MiraVia.PlateControlBased
                     bitmapsList.Add(takeBitmap(plateControl));
                 }
             }
-            // After the loop, control is the control built for the last layout.
+            // After the loop, in rack mode control is the one control that holds every layout.
             if (layoutDefinition.LayoutsObject.LayoutsType == LayoutType.Rack)
             {
                 control.BatchMode = false;
@@ -132,7 +132,8 @@ namespace MiraVia.PlateControlBased
 
             foreach (Layout lay in layoutDefinition.LayoutsObject.RangeOfLayouts)
             {
-                control = new PlateControl2D();
+                if (layoutDefinition.LayoutsObject.LayoutsType != LayoutType.Rack || i == 0)
+                    control = new PlateControl2D();
                 control.BatchMode = true;
                 control.PlateControlDataType = Enumerations.PlateControlDataType.IdsAndNumeric;
                 control.PositionsAcross = width;
@@ -313,6 +314,7 @@ namespace MiraVia.PlateControlBased
 
             int count = layoutDefinition.SampleTypesObject.Count;
             bool a = false;
+            Dictionary<int, int> newIds = new Dictionary<int, int>();
 
             for (int i = 0; i < count; ++i)
             {
@@ -323,7 +325,9 @@ namespace MiraVia.PlateControlBased
                 {
                     // The new Id is one past the Id of the last entry in _gstl. If that Id is 41,
                     // the added type gets 42. This rewrites the Id inside the definition as well.
+                    int oldId = layoutDefinition.SampleTypesObject[i].Id;
                     layoutDefinition.SampleTypesObject[i].Id = (_gstl.SampleTypesObject[_gstl.SampleTypesObject.Count - 1].Id + 1);
+                    newIds[oldId] = layoutDefinition.SampleTypesObject[i].Id;
 
                     _gstl.SetSampleType(layoutDefinition.SampleTypesObject[i]);
                     a = true;
@@ -331,7 +335,18 @@ namespace MiraVia.PlateControlBased
             }
             // _gstl is written back only when at least one type was added.
             if (a)
-                _gstl.Save(_path + MiraVia.Constants.GSTLPath);
+            {
+                foreach (Layout lay in layoutDefinition.LayoutsObject.RangeOfLayouts)
+                    foreach (LayoutPos pos in lay.Positions)
+                        if (newIds.ContainsKey(pos.TypeId))
+                            pos.TypeId = newIds[pos.TypeId];
+                if (layoutDefinition.LayoutsSequenceObject != null && layoutDefinition.LayoutsSequenceObject.LayoutsElement != null)
+                    for (int j = 0; j < layoutDefinition.LayoutsSequenceObject.LayoutsElement.Count; ++j)
+                        foreach (LayoutPos pos in layoutDefinition.LayoutsSequenceObject.LayoutsElement[j].Positions)
+                            if (newIds.ContainsKey(pos.TypeId))
+                                pos.TypeId = newIds[pos.TypeId];
+                _gstl.Save(Path.Combine(_path, MiraVia.Constants.GSTLPath));
+            }
         }
 
         static private RenderTargetBitmap takeBitmap(PlateControl2D pc2d)
