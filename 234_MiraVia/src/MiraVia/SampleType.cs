@@ -154,7 +154,7 @@ namespace MiraVia
             Id = 0;
             IdGlobal = "";
             Name = "";
-            Colour = System.Windows.Media.Colors.White;
+            Colour = System.Windows.Media.Colors.Transparent;
             InherentType = InherentType.Unused;
 
             PopulationNum = 0;
