@@ -48,9 +48,8 @@ namespace MiraVia
         {
             System.Diagnostics.Debug.Assert(newSampleType != null, "parameter Null");
 
-            // The notification is raised before the match or add, so listeners reading the list in
-            // the handler see the state before this update.
-            OnPropertyChanged("SampleTypesList");
+            // The notification is raised after the match or add, so listeners reading the list in
+            // the handler see the state after this update.
 
             int i = 0;
             while (i < TempSampleTypes.Count)
@@ -69,6 +68,7 @@ namespace MiraVia
                     TempSampleTypes[i].PopulationNum = newSampleType.PopulationNum;
                     // Only the first entry with this IdGlobal is updated; any later duplicates are
                     // left as they were.
+                    OnPropertyChanged("SampleTypesList");
                     return;
                 }
                 i++;
@@ -77,6 +77,7 @@ namespace MiraVia
             // No entry has this IdGlobal, so a copy is appended at the end; the list is not
             // re-sorted, and Id uniqueness is not checked.
             AddNewSampleType(newSampleType);
+            OnPropertyChanged("SampleTypesList");
         }
 
         /// <summary>Обновляет цвет образца</summary>
