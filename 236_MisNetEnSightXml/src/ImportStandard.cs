@@ -23,9 +23,9 @@ namespace MisNetEnSightXml
 		public bool IsCompatible(string toImportFilePath, string importScriptText, out ImportInfo importInfo)
 		{
 			XmlDocument xmlDoc;
-			LoadFileToImport(toImportFilePath, out xmlDoc);
 			try
 			{
+				LoadFileToImport(toImportFilePath, out xmlDoc);
 				int plateWidth = int.Parse(xmlDoc.SelectSingleNode("/export/protocol/plateMap/@wellsX").Value);
 				int plateHeight = int.Parse(xmlDoc.SelectSingleNode("/export/protocol/plateMap/@wellsY").Value);
 				
@@ -47,18 +47,22 @@ namespace MisNetEnSightXml
 					default:
 						throw new NotImplementedException();
 				}
-				// _importInfo is kept only on success. After a failed check it keeps the value
-				// from any earlier successful call, so Import may reuse stale info for a different
-				// file.
+				// _importInfo is kept only on success. After a failed check it is cleared, so
+				// Import does not reuse info from an earlier file.
 				if (isCompatible)
 				{
 					_importInfo = importInfo;
+				}
+				else
+				{
+					_importInfo = null;
 				}
 				return isCompatible;
 			}
 			catch (Exception)
 			{
 				importInfo = null;
+				_importInfo = null;
 				return false;
 			}
 		}

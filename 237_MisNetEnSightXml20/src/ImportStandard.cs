@@ -30,12 +30,12 @@ namespace MisNetEnSightXml20
         public bool IsCompatible(string toImportFilePath, string importScriptText, out ImportInfo importInfo)
         {
             var xmlDoc = new XmlDocument();
-            // Loading happens outside the try. A missing or malformed file throws to the caller
-            // instead of returning false.
-            LoadFileToImport(toImportFilePath, out xmlDoc);
 
             try
             {
+                // A missing or malformed file is reported as not compatible.
+                LoadFileToImport(toImportFilePath, out xmlDoc);
+
                 // wellsX is the plate width and wellsY the height. A missing attribute or
                 // non-integer text makes the file incompatible.
                 int plateWidth = int.Parse(xmlDoc.SelectSingleNode("/export/protocol/plateMap/@wellsX").Value);
@@ -71,12 +71,9 @@ namespace MisNetEnSightXml20
                         throw new NotImplementedException();
                 }
 
-                if (isCompatible == true)
-                {
-                    // _importInfo is kept only when the file is compatible. Import uses it to
-                    // decide whether to call IsCompatible again.
-                    _importInfo = importInfo;
-                }
+                // _importInfo is kept only when the file is compatible, and cleared otherwise.
+                // Import uses it to decide whether to call IsCompatible again.
+                _importInfo = isCompatible ? importInfo : null;
 
                 return isCompatible;
 
@@ -84,6 +81,7 @@ namespace MisNetEnSightXml20
             catch (Exception)
             {
                 importInfo = null;
+                _importInfo = null;
                 return false;
             }
         }

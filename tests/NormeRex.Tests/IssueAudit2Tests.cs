@@ -136,6 +136,18 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void AnEnSightFileThatIsNotXmlIsNotCompatible()
+        {
+            var file = Path.Combine(folder, "broken.xml");
+            File.WriteAllText(file, "<export><protocol>");
+
+            Assert.False(new MisNetEnSightXml.ImportStandard().IsCompatible(file, "<ImportScript />", out ImportInfo info));
+            Assert.Null(info);
+            Assert.False(new MisNetEnSightXml20.ImportStandard().IsCompatible(file, "<ImportScript />", out info));
+            Assert.Null(info);
+        }
+
+        [Fact]
         public void EnSight20XmlEndpointExportIsReadIntoTheLegacyReadings()
         {
             var file = Path.Combine(folder, "screen20.xml");
