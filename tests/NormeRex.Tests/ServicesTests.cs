@@ -45,6 +45,31 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void XponentReaderGivesTheLayoutOfA384WellPlate()
+        {
+            var file = Path.Combine(Path.GetTempPath(), "xponent-" + Guid.NewGuid().ToString("N") + ".csv");
+            try
+            {
+                File.WriteAllLines(file, new[]
+                {
+                    "\"Program\",\"xPONENT\"",
+                    "\"ProtocolPlate\",\"Name\",\"384\"",
+                    "\"DataType:\",\"Median\"",
+                    "\"Location\",\"Sample\",\"IL-6\",\"Total Events\"",
+                    "",
+                });
+
+                Assert.True(new ImportMultiplex().IsCompatible(file, "", out ImportInfo info));
+                Assert.Equal(24, info.PlateWidth);
+                Assert.Equal(16, info.PlateHeight);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
         public void XponentReaderReadsTheAnalytesOfAMedianBlockAndRefusesOtherFiles()
         {
             var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "xponent-" + Guid.NewGuid().ToString("N")));

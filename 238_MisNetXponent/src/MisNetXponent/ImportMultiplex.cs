@@ -150,7 +150,7 @@ namespace MisNetXponent
             int numeratorColIndex = 1;
 			int numMatrixGroups = _analyteNames.Length;
 
-            importInfo = new ImportInfo(numeratorColIndex, 12, 8, numMatrixGroups, denominatorColIndex, true);
+            importInfo = new ImportInfo(numeratorColIndex, _layoutWidth, _layoutHeight, numMatrixGroups, denominatorColIndex, true);
 
             return true;
 		}
