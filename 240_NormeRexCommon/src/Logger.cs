@@ -72,7 +72,7 @@ namespace NormeRex.Common
                 AppendToFile = true,
                 ImmediateFlush = true,
                 RollingStyle = RollingFileAppender.RollingMode.Composite,
-                File = @"%envFolderPath{CommonApplicationData}\NormeRex\NormeRex Desktop\NormeRexDesktop.log",
+                File = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"NormeRex\NormeRex Desktop\NormeRexDesktop.log"),
                 Layout = layout,
                 LockingModel = new FileAppender.MinimalLock(),
                 MaxFileSize = 10000000, //10MB
