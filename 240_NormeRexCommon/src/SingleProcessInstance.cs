@@ -18,7 +18,18 @@ namespace NormeRex.Common
 
             // Waits up to one second, so a copy that is still shutting down can release the mutex
             // first. The mutex name joins the fixed GUID with the process name.
-            if (!mainMutex.WaitOne(1000))
+            bool acquired;
+            try
+            {
+                acquired = mainMutex.WaitOne(1000);
+            }
+            catch (AbandonedMutexException)
+            {
+                // The previous owner exited without releasing it; ownership now belongs to this thread.
+                acquired = true;
+            }
+
+            if (!acquired)
             {
                 Debug($"Other {currentProcess.ProcessName} owns mutex", currentProcess.Id);
 

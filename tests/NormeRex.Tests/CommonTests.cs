@@ -16,6 +16,22 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void TheSingleInstanceCheckTakesAMutexThatItsOwnerAbandoned()
+        {
+            var name = "{A603E267-A1B4-405A-89D3-CBEF404AA817" + System.Diagnostics.Process.GetCurrentProcess().ProcessName + "}";
+            var abandoned = new System.Threading.Mutex(false, name);
+            var owner = new System.Threading.Thread(() => abandoned.WaitOne());
+            owner.Start();
+            owner.Join();
+
+            System.Threading.Mutex mutex = null;
+            Assert.True(NormeRex.Common.SingleProcessInstance.Validate(ref mutex));
+            mutex.ReleaseMutex();
+            mutex.Dispose();
+            abandoned.Dispose();
+        }
+
+        [Fact]
         public void AnObserverThatUnsubscribesWhenNotifiedLeavesTheOthersNotified()
         {
             var observable = new NormeRex.PlugIns.Observable<int>();
