@@ -23,7 +23,18 @@ namespace NormeRex.Common
 
             // Waits up to one second so an instance that is just exiting can release the mutex
             // before this one gives up.
-            if (mainMutex.WaitOne(1000) == false)
+            bool acquired;
+            try
+            {
+                acquired = mainMutex.WaitOne(1000);
+            }
+            catch (AbandonedMutexException)
+            {
+                // The previous owner exited without releasing; this thread now owns the mutex.
+                acquired = true;
+            }
+
+            if (acquired == false)
             {
                 Logger.Write.Debug($"Other {currentProcess.ProcessName} owns mutex");
 
