@@ -36,9 +36,11 @@ namespace NormeRex.Common
             for (; i > -1; i--)
             {
                 // Drops one step per pass from the end, e.g. "a/b/c" becomes "a/b" and then "a",
-                // until a node is found.
+                // until a node is found or no step is left.
                 xPath = xPath.Remove(xPath.Length - nodes[i].Length);
                 xPath = xPath.TrimEnd(Separator);
+                if (xPath.Length == 0)
+                    break;
                 result = root.SelectSingleNode(xPath, _mngr);
                 if (result != null)
                     break;
@@ -56,7 +58,7 @@ namespace NormeRex.Common
                     return node.Attributes?.Append(_document.CreateAttribute(match.Groups["a"].Value));
 
                 Match mNode = Regex.Match(nodes[n], NodePattern);
-                xPath = xPath + Separator + mNode.Groups["node"].Value;
+                xPath = (xPath.Length == 0 ? string.Empty : xPath + Separator) + mNode.Groups["node"].Value;
                 Match mCondition = Regex.Match(nodes[n], ConditionsPattern);
 
                 // An index step such as "item[2]" selects an existing node by one-based position

@@ -16,6 +16,18 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void XmlNodeHelperCreatesAPathWhoseFirstStepIsMissing()
+        {
+            var document = new System.Xml.XmlDocument();
+            document.LoadXml("<Settings />");
+
+            var node = new NormeRex.Common.XmlNodeHelper(document).GetNodeByXPath("Plate/Name", document.DocumentElement);
+
+            Assert.Equal("<Settings><Plate><Name /></Plate></Settings>", document.OuterXml);
+            Assert.Same(document.DocumentElement.FirstChild.FirstChild, node);
+        }
+
+        [Fact]
         public void TheSingleInstanceCheckTakesAMutexThatItsOwnerAbandoned()
         {
             var name = "{A603E267-A1B4-405A-89D3-CBEF404AA817" + System.Diagnostics.Process.GetCurrentProcess().ProcessName + "}";
