@@ -258,7 +258,7 @@ namespace App.Interop
                 postionOnCanvas.X = LayoutCanvasControl.CellSize + 1;
                 this.TranslateMouseClickCanvasPoint(postionOnCanvas, out mouseClickPosition, out newMouseCellPosition);
             }
-            else if (mouseClickPosition == StepKind.Second)
+            if (mouseClickPosition == StepKind.Second)
             {
                 postionOnCanvas.Y = LayoutCanvasControl.CellSize + 1;
                 this.TranslateMouseClickCanvasPoint(postionOnCanvas, out mouseClickPosition, out newMouseCellPosition);
