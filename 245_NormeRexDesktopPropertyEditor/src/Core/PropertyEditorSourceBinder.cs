@@ -134,9 +134,9 @@ namespace NormeRex.Desktop.PropertyEditor.Core
 			{
 			}
 
-            // The comparison ignores case, so content differing only in letter case counts as
-            // unchanged and is not reloaded.
-            if (StringComparer.InvariantCultureIgnoreCase.Equals(this._documentContent, documentContent))
+            // The comparison is case-sensitive, so content differing only in letter case is
+            // reloaded.
+            if (StringComparer.Ordinal.Equals(this._documentContent, documentContent))
             {
 				return false;
 			}
