@@ -92,11 +92,16 @@ namespace NormeRex.Desktop.PropertyEditor.Core
 
 			try
 			{
-				if (!TryGetValueSpecial(out result))
+				T special;
+				if (!TryGetValueSpecial(out special))
 				{
-					// Convert.ChangeType uses the current culture, whereas TrySetValue writes with
+					// Convert.ChangeType uses the invariant culture, matching TrySetValue, which writes with
 					// the invariant culture.
-					result = (T)Convert.ChangeType(_source.Value, typeof(T));
+					result = (T)Convert.ChangeType(_source.Value, typeof(T), CultureInfo.InvariantCulture);
+				}
+				else
+				{
+					result = special;
 				}
 			}
 			catch (Exception)
