@@ -44,7 +44,7 @@ namespace NormeRex.Desktop.PropertyEditor.Core
 
             private void ReleaseUnmanagedResources()
             {
-                if(_convert) _rootNode.InnerXml = _originalInnerXml;
+                if(_convert && _rootNode != null) _rootNode.InnerXml = _originalInnerXml;
             }
 
 
@@ -141,8 +141,8 @@ namespace NormeRex.Desktop.PropertyEditor.Core
 
         private static string[] SplitParseArguments(string args)
         {
-            // Arguments are split on the invariant group separator, a comma.
-            return args.Split(new[] { CultureInfo.InvariantCulture.NumberFormat.NumberGroupSeparator },
+            // Arguments are split on the engine's argument separator.
+            return args.Split(new[] { CalcEngine.ParseArgumentSeparator.ToString() },
                 StringSplitOptions.None);
         }
 
@@ -168,14 +168,15 @@ namespace NormeRex.Desktop.PropertyEditor.Core
                 // Empty pieces, as from a trailing separator, are skipped rather than counted.
                 if (string.IsNullOrEmpty(splitArg)) continue;
                 bool value;
+                string argValue;
                 // Literal logical values are tried before the text is run as a path query.
                 if (TryParseAsLogicalArgument(splitArg, out value) || TryProcessValueAsXPathExpression(splitArg, true, out value))
                 {
                     yield return value;
                 }
-                else if (!string.IsNullOrEmpty(GetValueFromArgumentAsString(args, splitArg)))
+                else if (!string.IsNullOrEmpty(argValue = GetValueFromArgumentAsString(args, splitArg)))
                 {
-                    if (TryParseAsLogicalArgument(splitArg, out value))
+                    if (TryParseAsLogicalArgument(argValue, out value))
                         yield return value;
                 }
             }
