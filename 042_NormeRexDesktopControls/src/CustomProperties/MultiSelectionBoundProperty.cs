@@ -179,6 +179,7 @@ namespace NormeRex.Desktop.Controls.CustomProperties
         private IEnumerable<string> ParseSelectedItemNames()
         {
             string valueSerialized = _core.GetValue(null);
+            _selectedItems = valueSerialized;
             // SelectAllByDefault applies only when the document holds no value at all; an empty
             // stored value still selects nothing.
             if (valueSerialized == null && _selectAllByDefault)

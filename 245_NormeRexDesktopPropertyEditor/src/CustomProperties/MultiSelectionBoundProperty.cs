@@ -104,6 +104,7 @@ namespace NormeRex.Desktop.PropertyEditor.CustomProperties
         protected override void SyncSelectionState(bool suppressSelectionAdjustment)
         {
             var value = _core.GetValue(null);
+            _selectedItems = value;
             // Select-all applies only when nothing is stored; an empty string is a stored empty
             // selection.
             var selectAll = value == null && _selectAllByDefault;
