@@ -91,7 +91,7 @@ namespace NormeRex.Desktop.PropertyEditor.CustomProperties
                     var indx = BackupItems.ToList().IndexOf(BackupItems.FirstOrDefault(x => x == SelectedItem.DisplayName));
                     newItem = _items.Count - 1 > indx
                         ? _items[indx]
-                        : _items.Last();
+                        : _items.LastOrDefault();
                 }
                 SetSelectedItem(newItem);
                 if (SelectedItem != null)
