@@ -118,6 +118,8 @@ namespace NormeRex.Desktop.PropertyEditor.EditorControls
             _context = context;
             _valuePropertyName = valuePropertyName;
             _isWriteable = isWriteable;
+            if (_openPopupButton != null)
+            { _openPopupButton.IsEnabled = _isWriteable; }
             ApplyTextBoxBindings(_summaryTextBox);
         }
 
@@ -232,6 +234,7 @@ namespace NormeRex.Desktop.PropertyEditor.EditorControls
             { return; }
             if (_isWriteable)
             {
+                textBox.IsReadOnly = false;
                 // PropertyChanged writes the source on every keystroke, so binding validation runs
                 // as the user types.
                 var binding = new Binding(_valuePropertyName)
