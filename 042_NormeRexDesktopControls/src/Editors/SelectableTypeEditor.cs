@@ -71,7 +71,12 @@ namespace NormeRex.Desktop.Controls.Editors
 
             BindingOperations.SetBinding(selectionCombo, UIElement.IsEnabledProperty, selectableBinding);
 
+            // The package reads CustomControlSettings when it is built, so the references are
+            // resolved for that read alone and the property's own settings keep them.
+            var settings = customProperty.CustomControlSettings;
+            customProperty.CustomControlSettings = ResolveReferences(info);
             var package = new SelectionPropertyEditorPackage(editor, customProperty as SelectionBoundProperty);
+            customProperty.CustomControlSettings = settings;
             _packages.Add(package);
         }
 
@@ -79,10 +84,6 @@ namespace NormeRex.Desktop.Controls.Editors
         public DependencyObject Create(IPropertyItem property)
 
         {
-            // References must be resolved before the control exists, since the package reads
-            // CustomControlSettings when Attach builds it.
-            property.GetCustomProperty().CustomControlSettings =
-                ResolveReferences(property);
             return new TemplatedComboBox();
         }
 

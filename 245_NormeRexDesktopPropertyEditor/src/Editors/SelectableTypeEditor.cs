@@ -55,15 +55,17 @@ namespace NormeRex.Desktop.PropertyEditor.Editors
             BindingOperations.SetBinding(combo, Selector.SelectedIndexProperty, selectedValueBinding);
 
             var currentEditor = editor;
+            // The package reads CustomControlSettings when it is built, so the references are
+            // resolved for that read alone and the property's own settings keep them.
+            var settings = selectionProperty.CustomControlSettings;
+            selectionProperty.CustomControlSettings = ResolveReferences(info);
             var package = new SelectionPropertyEditorPackage(currentEditor, selectionProperty as SelectionBoundProperty);
+            selectionProperty.CustomControlSettings = settings;
             _packages.Add(package);
         }
 
         public DependencyObject Create(PropertyItem property)
         {
-			// References in the settings are swapped for current values before the control exists,
-			// so the package built in Attach reads the resolved text.
-			property.GetCustomProperty().CustomControlSettings = ResolveReferences(property);
             return new TemplatedComboBox();
         }
 
