@@ -162,18 +162,21 @@ namespace NormeRex.Desktop.Controls.Editors
                 // Null means "no source found" and is still handed to the property.
                 var items = GetDynamicExternalCollection()?.ToList();
 
-                if (items != null && EditorControl is TemplatedComboBox templatedComboBox)
-                {
-                    var currentItems = templatedComboBox.ItemsSource as IEnumerable<ISelectableValue>;
-                    // An unchanged list is skipped so the combo box keeps its selection; the
-                    // multi-select control is always updated.
-                    if (CompareCollection(items, currentItems))
-                        return;
-                }
-
                 // Queued on the control's dispatcher because context changes may be raised on
-                // other threads.
-                EditorControl.Dispatcher.BeginInvoke((Action)(() => Property.UpdateCollection(items, suppressSelectionAdjustment)));
+                // other threads; the control's items are read there too.
+                EditorControl.Dispatcher.BeginInvoke((Action)(() =>
+                {
+                    if (items != null && EditorControl is TemplatedComboBox templatedComboBox)
+                    {
+                        var currentItems = templatedComboBox.ItemsSource as IEnumerable<ISelectableValue>;
+                        // An unchanged list is skipped so the combo box keeps its selection; the
+                        // multi-select control is always updated.
+                        if (CompareCollection(items, currentItems))
+                            return;
+                    }
+
+                    Property.UpdateCollection(items, suppressSelectionAdjustment);
+                }));
             }
             catch (Exception exception)
             {

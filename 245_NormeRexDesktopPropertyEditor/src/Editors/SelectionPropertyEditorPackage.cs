@@ -96,9 +96,9 @@ namespace NormeRex.Desktop.PropertyEditor.Editors
 
         private void OnExternalContextPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // Only a change to the member named in the settings triggers a refill; that name is
-            // known only after the first lookup.
-            if (e.PropertyName.Equals(_itemPropertyName))
+            // A change to the member named in the settings, or to all members (a null or empty
+            // name), triggers a refill; that member's name is known only after the first lookup.
+            if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName.Equals(_itemPropertyName))
             {
                 UpdateCollection();
             }
@@ -158,13 +158,16 @@ namespace NormeRex.Desktop.PropertyEditor.Editors
             var items = GetDynamicExternalCollection()?.ToList();            
             var editorControl = EditorControl as TemplatedComboBox;
             // If the new items match the ones already shown by display name and value, nothing is
-            // posted, which avoids resetting the selection on repeated notifications.
-            if (items != null && editorControl != null && 
-                CompareCollection(items, editorControl.ItemsSource as IEnumerable<ISelectableItem>))
+            // updated, which avoids resetting the selection on repeated notifications.
+            Action action = () =>
             {
-                return;
-            }
-            Action action = () => Property.UpdateCollection(items, suppressSelectionAdjustment);
+                if (items != null && editorControl != null && 
+                    CompareCollection(items, editorControl.ItemsSource as IEnumerable<ISelectableItem>))
+                {
+                    return;
+                }
+                Property.UpdateCollection(items, suppressSelectionAdjustment);
+            };
             // The property update is posted to the control's dispatcher because context events may
             // arrive on another thread.
             EditorControl.Dispatcher.BeginInvoke(action);
