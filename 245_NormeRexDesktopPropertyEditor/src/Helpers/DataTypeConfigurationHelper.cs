@@ -28,6 +28,7 @@ namespace NormeRex.Desktop.PropertyEditor.Helpers
         if (property?.Attributes != null)
         {
           property.Attributes["Min"].Value = min.ToString();
+          ((XmlElement)property).SetAttribute("Max", max.ToString());
         }
       }
 
