@@ -123,6 +123,24 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void LeveyJenningsChartOfEqualResultsKeepsAHeightOnItsAxis()
+        {
+            var runs = new[] { 10.0, 10.0 }.Select((value, i) =>
+                new ResultsQualityMeasurement(null, null, WriteReport("run" + i, value), "Run" + i, new DateTime(2026, 1, i + 1), new assay()));
+            var current = ResultsQualityMeasurement.CreateCurrent(null, null, WriteReport("current", 10), "Run3.assay-results", new assay());
+            var observation = CreateObservation();
+            observation.Output = ObservationOutput.LeveyJennings;
+            observation.SDLimits = 2;
+            observation.SDLimitsSpecified = true;
+            var settings = new QualityControl { Files = new QualityControlFiles(), Observations = new[] { observation } };
+
+            var result = new QualityControlAnalysis(new MeasurementList(runs), log).PerformAnalysis(settings, new QcConfiguration(false), current);
+
+            var yAxis = result.GenerateMergedReport().Items.OfType<ReportChart>().Single().Axis.Single(a => a.Id == ReportChartAxisID.y);
+            Assert.True(yAxis.Min < 10 && yAxis.Max > 10, yAxis.Min + ".." + yAxis.Max);
+        }
+
+        [Fact]
         public void CurrentResultsWithoutTheirReportAreExcludedAndTheObservationReportsTheError()
         {
             var runs = new[] { 4.0, 4.5 }.Select((value, i) =>

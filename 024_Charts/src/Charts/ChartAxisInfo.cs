@@ -137,6 +137,16 @@ namespace Charts
             public static AxisRange Pad(AxisRange range, double padding)
             {
                 var halfDelta = range.GetAbsDelta() * padding;
+                // A range of one value would leave the axis no height; that value's share pads it
+                // then, else 1.
+                if (halfDelta == 0)
+                {
+                    halfDelta = Math.Abs(range.Min) * padding;
+                }
+                if (halfDelta == 0)
+                {
+                    halfDelta = 1;
+                }
 
                 return new AxisRange(range.Min - halfDelta, range.Max + halfDelta);
             }

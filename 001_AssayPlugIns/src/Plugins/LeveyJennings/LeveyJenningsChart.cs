@@ -34,6 +34,15 @@ namespace AssayPlugIns.Plugins.LeveyJennings
             // The axis spans the limits with a tenth of their band added either side: the rejected
             // readings are drawn at the limit they passed.
             double space = Math.Abs(upperLimit - lowerLimit) * 0.1;
+            // Equal readings leave the limits equal; a tenth of the mean, else 1, then pads the axis.
+            if (space == 0)
+            {
+                space = Math.Abs(average) * 0.1;
+            }
+            if (space == 0)
+            {
+                space = 1;
+            }
 
             return new XElement("Chart",
                 ReportElementHelpers.NewAttributeId(sampleName + "LeveyJenningsChart"),

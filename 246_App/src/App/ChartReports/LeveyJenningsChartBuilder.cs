@@ -33,6 +33,20 @@ namespace App.ChartReports
 
             //+ 10% for Min and Max point values
             double yAxisSpace10Percent = Math.Abs(upperLimitOfStandardDeviation - lowerLimitOfStandardDeviation) * 0.1;
+            // Equal limits (a multiplier of zero, or all results equal) would leave the axis no
+            // height, so the results' spread, else a tenth of the mean, else 1 pads it instead.
+            if (yAxisSpace10Percent == 0)
+            {
+                yAxisSpace10Percent = Math.Abs(values.Max() - values.Min()) * 0.1;
+            }
+            if (yAxisSpace10Percent == 0)
+            {
+                yAxisSpace10Percent = Math.Abs(average) * 0.1;
+            }
+            if (yAxisSpace10Percent == 0)
+            {
+                yAxisSpace10Percent = 1;
+            }
 
             // The axis is padded by 10% of the full limit band on each side, e.g. mean 100, SD 5,
             // n=2 gives limits 90..110 and axis 88..112; results beyond the limits are drawn as
