@@ -303,7 +303,9 @@ namespace App.Ui
                     cells[column - 1] = Tuple.Create(
                         value is string
                             ? (string)value
-                            : (value as ColoredLabel).Text,
+                            : value == null
+                                ? ""
+                                : (value as ColoredLabel).Text,
                         !style.IsEditable,
                         color);
                     break;
