@@ -1317,7 +1317,8 @@ namespace NormeRex.Desktop.Controls
             var concentrations = concentrationStrings.Select(s => ConcentrationParse(s)).ToArray();
             // The pasted values go to the selected analyte only. Extra clipboard lines are
             // ignored, and missing lines leave the existing values as they are.
-            var analyteConcentrations = m_analyteConcentrations[m_currentRow];
+            if (!m_analyteConcentrations.TryGetValue(m_currentRow, out var analyteConcentrations))
+                return;
             for (var i = 0; i < Math.Min(analyteConcentrations.Count, concentrations.Length); i++)
             {
                 analyteConcentrations[i] = concentrations[i];

@@ -771,6 +771,8 @@ namespace NormeRex.Desktop.SeriesTableEditor
                 }
                 if (rowColumnIndex.ColumnIndex == 2)
                 {
+                    if (_concentrationsModel.Count <= analyteIndex)
+                        return;
                     GridControlExtensions.ApplyRightColumnStyle(gridStyleInfo, _concentrationsModel[analyteIndex]);
                 }
             }
@@ -1039,6 +1041,7 @@ namespace NormeRex.Desktop.SeriesTableEditor
             var rawConcentrations = content.Split(new[] {'\n', '\r'}, StringSplitOptions.RemoveEmptyEntries);
             var concentrations = rawConcentrations.Select(ParseDouble).ToArray();
             StartConcentrations = concentrations;
+            UpdateConcentrations();
             UpdatePlexColumnWidths();
         }
 
@@ -1069,7 +1072,9 @@ namespace NormeRex.Desktop.SeriesTableEditor
             var rawConcentrations = content.Split(new[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
             var concentrations = rawConcentrations.Select(ParseDouble).ToArray();
 
-            var calibrators = _analyteConcentrations[_selectedRowIndex];
+            IList<double> calibrators;
+            if (!_analyteConcentrations.TryGetValue(_selectedRowIndex, out calibrators))
+                return;
             for (var i = 0; i < Math.Min(calibrators.Count, concentrations.Length); i++)
                 calibrators[i] = concentrations[i];
 
