@@ -691,7 +691,7 @@ namespace NormeRex.ImportMethods.Custom.EnSight20
                     .GroupBy(p => p.zContainerIndex)
                     .OrderBy(g => g.Key)
                     .Select(c => new Container<string>(
-                        _importInfo.FieldMatrices.Select(mi => this.GetEndpointMatrix(c, zFieldMatrixIndex, s => new Point1D<string>(s, false)))
+                        _importInfo.FieldMatrices.Select((mi, i) => this.GetEndpointMatrix(c, i, s => new Point1D<string>(s, false)))
                     ));
 
                 var importedData = new Containers<double>(importedDataPoints, _importInfo.Matrices.Select(m => m.Name).ToList());
