@@ -50,10 +50,10 @@ namespace NormeRex.ImportMethods.Custom.EnSight30 {
                 case OperationType.Imaging:
                     // Imaging nodes belong to a snippet when their AnalysisParameter equals the
                     // snippet name.
-                    return (node) => node.Attributes?["AnalysisParameter"].Value == snippet.Name;
+                    return (node) => node.Attributes?["AnalysisParameter"]?.Value == snippet.Name;
                 case OperationType.TimeResolvedFluorescence:
                     // trfwindowindex is 1-based, so matrix index 0 matches "1".
-                    return (node) => node.Attributes?["trfwindowindex"].Value == $"{matrixIndex + 1}";
+                    return (node) => node.Attributes?["trfwindowindex"]?.Value == $"{matrixIndex + 1}";
                 default:
                     return (node) => true;
             }
