@@ -63,7 +63,7 @@ namespace NormeRex.ImportMethods.Custom.VictorNivoXlsx.OperationParserVersions
                         isPlateData = true;
                     }
 
-                    if (dataStartRow == -1)
+                    if (dataStartRow == -1 || (isPlateData && dataStartRow == 0))
                     {
                         Logger.Write.Error(string.Format("Failed to determine operation data rows, operation: {0}",
                             plateName));
