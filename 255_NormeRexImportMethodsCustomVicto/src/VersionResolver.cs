@@ -65,7 +65,7 @@ namespace NormeRex.ImportMethods.Custom.VictorNivoXlsx
         public static Dictionary<MeasurementType, MatrixParserMethod> GetSupportedMatrixParsers(string version)
         {
             var ver = GetVersion(version, Versions);
-            if (ver == LegacyVersion3119)
+            if (ver == LegacyVersion3119 || ver == LegacyVersion3059)
             {
                 return new Dictionary<MeasurementType, MatrixParserMethod> {
                     { MeasurementType.EndPoint, MatrixParser.ParseEndpointMatrix },
