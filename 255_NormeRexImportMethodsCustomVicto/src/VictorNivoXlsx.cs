@@ -90,6 +90,8 @@ namespace NormeRex.ImportMethods.Custom.VictorNivoXlsx
 
                 IOperationParser parser;
                 var structure = ResolveFileStructure(file, out parser);
+                if (structure == null)
+                    return new CustomImportResult("Input file is not compatible with this import method.");
 
                 // Scan-only files are refused. A file that mixes scan data with other data still
                 // imports, because scan operations are skipped when the matrices are built.
@@ -169,6 +171,10 @@ namespace NormeRex.ImportMethods.Custom.VictorNivoXlsx
                 }
 
                 return new VictorNivoFileStructure(operationsList, measurements, version);
+            }
+            catch (CellsException)
+            {
+                throw;
             }
             catch
             {
@@ -371,7 +377,7 @@ namespace NormeRex.ImportMethods.Custom.VictorNivoXlsx
             private void ReleaseUnmanagedResources()
             {
                 // release the workbook object if loaded
-                if (_workbookLoader.IsValueCreated)
+                if (_workbookLoader != null && _workbookLoader.IsValueCreated)
                 {
                     this.Workbook?.Dispose();
                 }
