@@ -179,6 +179,7 @@ namespace NormeRex.ImportMethods.MIS
 				
 				string validationMessage = null;
 				var results = new List<ImportedConfiguration>();
+				var metas = new List<List<MetaData>>();
 				// Scripts are enumerated against the first file only, yet each candidate must
 				// import and validate every file in order.
 				foreach (var scriptFilePath in _scriptsEnumerator.Enumerate(files.First().Path))
@@ -186,6 +187,7 @@ namespace NormeRex.ImportMethods.MIS
 					var skipScript = false;
 					// Results from a previously rejected script must not leak into this attempt.
 					results.Clear();
+					metas.Clear();
 
 					foreach (var file in files)
 					{
@@ -223,6 +225,7 @@ namespace NormeRex.ImportMethods.MIS
 						}
 
 						results.Add(result);
+						metas.Add(ProcessMeta(_importScripting, file));
 					}
 
 					if (skipScript == false)
@@ -233,7 +236,7 @@ namespace NormeRex.ImportMethods.MIS
 						return new ImportResult(Method, DataType.Measurements)
 						{
 							MetaData = results.SelectMany((d, i) =>
-											   MetaDataHelper.AppendNamePrefix(ProcessMeta(_importScripting, d.FilePath),
+											   MetaDataHelper.AppendNamePrefix(metas[i],
 																			   String.Format("Plate {0}", i))).ToArray(),
 							ImportedData = pmc, Measurements = results[0].Measurements,
 							ImportedMethodDescription = _importScripting.ImportDescription, ScriptFilePath = scriptFilePath
