@@ -52,18 +52,17 @@ namespace PlaUi.Utility
     /// Converts a Report Xml string to a Html file
     /// </summary>
     /// <param name="reportXml"></param>
-    /// <returns>Path to Html file or an exception message.</returns>
+    /// <returns>Path to Html file.</returns>
     internal static string ConvertReportXmlStringToHtmlFile(string reportXml)
     {
       try
       {
         return CreateHtmlFileFromReportXml(reportXml);
       }
-      catch (Exception e)
+      catch (Exception)
       {
-        // On failure this returns the exception message instead of a path, so callers reading the
-        // result as a file will fail.
-        return e.Message;
+        // A failure reaches the caller as its exception, never as a path.
+        throw;
       }
     }
 
