@@ -45,6 +45,7 @@ namespace SecureFileOp
                 if (!prefs.UseSecurity)
                 {
                     System.Windows.Forms.MessageBox.Show("Enhanced Security is not in use so no operation will be performed. ", "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+                    return;
                 }
 
                 // The switch is case-insensitive, so "/DELETE" is accepted as well.
