@@ -376,6 +376,7 @@ namespace SecurityManagementLibrary
             {
                 // The previous user is logged out without a log out entry or UserLoggedOut event.
                 LogOutSilently();
+                LoggedInUser = null;
             }
 
             Func<object, Tuple<string, string>> caller = (Object ownderWindowHandle) =>
@@ -470,7 +471,7 @@ namespace SecurityManagementLibrary
                 // mandatory, and cancelling it fails the log in.
                 if ((_userManagement.PasswordManagement || _userManagement.OSManagedSecurity) && userSettings.IsPasswordChangeRequired)
                 {
-                    if (!DisplayChangePassword(userManagementConsole, userSettings.UserName, true))
+                    if (!DisplayChangePassword(null, userSettings.UserName, userManagementConsole, true))
                     {
                         UseLoginLog((log) => log.LogLogInAttempt(userSettings.UserName, false, "User cancelled password change requirement so was logged out."));
 
@@ -603,7 +604,7 @@ namespace SecurityManagementLibrary
                 // is shown. Cancelling it returns false.
                 if (DateTime.UtcNow.Subtract(userSettings.LastPasswordChange).TotalDays > securityOptions.PasswordAging)
                 {
-                    if (!DisplayChangePassword(userManagementConsole, userSettings.UserName, true))
+                    if (!DisplayChangePassword(null, userSettings.UserName, userManagementConsole, true))
                     {
                         return false;
                     }
@@ -851,7 +852,7 @@ namespace SecurityManagementLibrary
         /// <returns>Dialog result.</returns>
         public bool DisplayChangePassword(Object ownerWindowHandle, IUserManagementConsole console, bool force)
         {
-            if (LoggedInUser == null && !LogIn(console))
+            if (LoggedInUser == null && !LogIn(ownerWindowHandle, console))
             {
                 throw new SecurityManagerException("Only logged in users can change their passwords");
             }

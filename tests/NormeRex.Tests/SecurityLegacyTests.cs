@@ -80,6 +80,19 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void AnAutomaticLogInRefusedEndsThePreviousUsersSession()
+        {
+            using (var manager = SecurityManagerFactory.Create("Security.config", folder))
+            {
+                var console = new Console();
+                Assert.True(manager.AutoLogIn(null, "anna", "secret", console));
+
+                Assert.False(manager.AutoLogIn(null, "anna", "wrong", console));
+                Assert.Null(manager.LoggedInUser);
+            }
+        }
+
+        [Fact]
         public void SettingsWithoutTheAuthenticationModuleAreRefused()
         {
             var config = Path.Combine(folder, "Security.config");
