@@ -71,12 +71,11 @@ namespace UserManagementLibrary
 		/// </summary>
 		public void Close()
 		{
-			foreach (Window window in _openedWindows)
+			foreach (Window window in _openedWindows.ToArray())
 			{
 				Window localWindow = window;
 				window.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(localWindow.Close));
 			}
-			_openedWindows.Clear();
 		}
 
 

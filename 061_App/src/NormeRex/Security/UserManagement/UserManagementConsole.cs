@@ -97,7 +97,6 @@ namespace NormeRex.Security.UserManagement
                 Window localWindow = window;
                 window.Dispatcher.BeginInvoke(new Action(localWindow.Close));
             }
-            _openedWindows.Clear();
         }
 
         private readonly List<Window> _openedWindows = new List<Window>();
