@@ -118,7 +118,9 @@ namespace NormeRex.WebDesktopCommon.Layout
                 // All lists in matches lose A and B, then the largest gets both back, so the two
                 // types end up in one list even when each already sat in a different multi-type
                 // list. Example: {4,7},{8} with A=7,B=8 gives {4,7,8},{}.
-                var existing = matches.OrderByDescending(c => c.Count).First();
+                var existing = matches.OrderByDescending(c => c.Count).FirstOrDefault();
+                if (existing == null)
+                    continue;
                 foreach (var match in matches)
                 {
                     match.Remove(pair.A); // can't just remove the matched pair
