@@ -66,6 +66,7 @@ namespace NormeRex.Tests
                 LayoutValidation.Validate(Editor(5, 1, Pos(2, 1), Pos(2, 1), Pos(2, 2), Pos(2, 2), Pos(5, 1)), population).Single().Message);
             population.Rules.RemoveAll(r => r.TypeId == 5);
             Assert.Empty(LayoutValidation.Validate(Editor(5, 1, Pos(2, 1), Pos(2, 1), Pos(2, 2), Pos(2, 2), Pos(1, 0)), population));
+            Assert.Empty(LayoutValidation.Validate(Editor(5, 1, Pos(2, 2), Pos(2, 2), Pos(2, 3), Pos(2, 3), Pos(1, 0)), population));
             Assert.Equal(ValidationError.ErrorType.InvalidLayout, LayoutValidation.Validate(Editor(2, 2, Pos(1, 0), Pos(1, 0), Pos(1, 0), Pos(1, 0)), population).Single().Type);
             Assert.Equal(ValidationError.ErrorType.InvalidLayout, LayoutValidation.Validate(Editor(5, 1, Pos(9, 1), Pos(1, 0), Pos(1, 0), Pos(1, 0), Pos(1, 0)), population).Single().Type);
         }

@@ -175,7 +175,7 @@ namespace NormeRex.WebDesktopCommon.Layout
                     {
                         // The counts agree across groups, so checking one group's count covers
                         // them all.
-                        numReplicates = layoutAnalysis.GetNumReplicates(rule.TypeId, 1);
+                        numReplicates = layoutAnalysis.GetNumReplicatesZeroIndex(rule.TypeId, 0);
 
                         if (rule.NumReplicates != numReplicates)
                             errors.Add(CreateValidationError(rule, string.Format(Text.ValidationNumberOfReplicatesWrong, rule.NumReplicates, layoutAnalysis.GetSampleTypeNameFromTypeId(rule.TypeId), numReplicates)));
@@ -215,7 +215,7 @@ namespace NormeRex.WebDesktopCommon.Layout
                         // With no minimum and no maximum set there is nothing to compare.
                         if ((rule.MinNumReplicates != 0) || (rule.MaxNumReplicates != 0))
                         {
-                            numReplicates = layoutAnalysis.GetNumReplicates(rule.TypeId, 1);
+                            numReplicates = layoutAnalysis.GetNumReplicatesZeroIndex(rule.TypeId, 0);
 
                             if ((rule.MinNumReplicates != 0) && (numReplicates < rule.MinNumReplicates))
                                 errors.Add(CreateValidationError(rule, string.Format(Text.ValidationNumberOfReplicatesLessThanMinimum, rule.MinNumReplicates, layoutAnalysis.GetSampleTypeNameFromTypeId(rule.TypeId), numReplicates)));
