@@ -66,18 +66,17 @@ namespace NormeRex.WebDesktopCommon
 
         private LayoutEditorPopulation GetLayoutEditorPopulationPluginAnalysis()
         {
-	        // This path needs "microplate" to be the document element, not the one nested in
+	        // This path needs "microplate" to be a child of the assay element, not the one nested in
 	        // sections as on the Manta path.
-	        var microplateNode = SelectSingleNode("microplate");
+	        var microplateNode = SelectSingleNode("assay/microplate");
             if (microplateNode == null) return null;
             var sampleTypes = DeserializeNodeList<SampleType>(microplateNode.SelectNodes("sampleTypes/sampleType"));
             var rules = DeserializeNodeList<Rule>(microplateNode.SelectNodes("rules/rule"));
 
             var rackMode = false;
             var rackModeNode = microplateNode.SelectSingleNode("surface/rackMode");
-            // The value of an element node is null, so this parse only succeeds if the node
-            // returns text; a missing node leaves rack mode false.
-            if (rackModeNode != null) rackMode = bool.Parse(rackModeNode.Value);
+            // The element's text is parsed; a missing node leaves rack mode false.
+            if (rackModeNode != null) rackMode = bool.Parse(rackModeNode.InnerText);
             
             var isMultipleContainer = IsMultipleContainer();
 
@@ -149,7 +148,7 @@ namespace NormeRex.WebDesktopCommon
                 {
                     Height = int.Parse(microplateNode.SelectSingleNode("sampleLocationsList/@height").Value),
                     Width = int.Parse(microplateNode.SelectSingleNode("sampleLocationsList/@width").Value),
-                    RackMode = microplateNode.SelectSingleNode("surface/surfaceType").Value == "rack",
+                    RackMode = microplateNode.SelectSingleNode("surface/surfaceType").InnerText == "rack",
                     EraseOnly = rackMode,
                     Default = microplateNode.SelectSingleNode("default").InnerXml.TrimStart(),
                     SampleTypes = sampleTypes,

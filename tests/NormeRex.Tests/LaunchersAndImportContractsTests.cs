@@ -72,6 +72,21 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void LayoutOfAPluginAssayIsReadFromTheMicroplateUnderItsAssay()
+        {
+            const string assay = "<assay analysis='plugin'><microplate><sampleLocationsList height='1' width='4' />"
+                + "<surface><surfaceType>rack</surfaceType><rackMode>true</rackMode></surface><default>1</default>"
+                + "<sampleTypes><sampleType Id='2' Name='Standard' /></sampleTypes></microplate></assay>";
+
+            var population = XmlDocumentAssayBase.GetLayoutEditorPopulation(assay);
+
+            Assert.Equal(4, population.Width);
+            Assert.True(population.RackMode);
+            Assert.True(population.EraseOnly);
+            Assert.Equal("Standard", population.SampleTypes.Single().Name);
+        }
+
+        [Fact]
         public void FolderPollReportsAMissingInstallationAndRefusesOtherConfigurationsWithoutLaunching()
         {
             var folder = NewFolder();

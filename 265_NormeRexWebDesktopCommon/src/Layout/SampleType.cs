@@ -3,9 +3,9 @@ using System.Xml.Serialization;
 namespace NormeRex.WebDesktopCommon.Layout
 {
     /// <summary>
-    /// Id, Name and Colour are stored as XML attributes of a SampleType element.
+    /// Id, Name and Colour are stored as XML attributes of a sampleType element.
     /// </summary>
-    [XmlRootAttribute(ElementName = "SampleType")]
+    [XmlRootAttribute(ElementName = "sampleType")]
     public class SampleType
     {
         [XmlAttribute(AttributeName = "Id")]
