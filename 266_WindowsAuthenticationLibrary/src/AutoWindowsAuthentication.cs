@@ -12,8 +12,7 @@ namespace WindowsAuthenticationLibrary
     public class AutoWindowsAuthentication : WindowsAuthentication, IDefaultCredentialsContainer
     {
         /// <summary>
-        /// Hides the base GetUserCredentials and supplies DefaultUserName in place of the Windows
-        /// account name.
+        /// Supplies DefaultUserName in place of the Windows account name; AutoLogIn logs in with it.
         /// </summary>
         private UserCredentials? GetUserCredentials()
         {
@@ -60,7 +59,7 @@ namespace WindowsAuthenticationLibrary
             string providedUserName;
             // Succeeds when LogIn returns a null or empty message; it throws if a user is already
             // logged in.
-            var logInResult = LogIn(GetUserCredentials, null, out providedUserName);
+            var logInResult = LogIn(state => GetUserCredentials(), null, out providedUserName);
             return string.IsNullOrEmpty(logInResult);
         }
 

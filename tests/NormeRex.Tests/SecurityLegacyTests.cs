@@ -93,6 +93,18 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void WindowsAutoLogInLogsInTheConfiguredDefaultUser()
+        {
+            var authentication = new WindowsAuthenticationLibrary.AutoWindowsAuthentication();
+            authentication.Initialise(Path.Combine(folder, "Users.xml"));
+            var container = (IDefaultCredentialsContainer)authentication;
+            container.Initialise("operator", "");
+
+            Assert.True(container.AutoLogIn());
+            Assert.Equal("operator", authentication.LoggedInUser);
+        }
+
+        [Fact]
         public void SettingsWithoutTheAuthenticationModuleAreRefused()
         {
             var config = Path.Combine(folder, "Security.config");
