@@ -462,7 +462,7 @@ namespace WindowsGroupAuthenticationLibrary
 
                 return members
                     .Where(x => CompareDomainContext(x))
-                    .Select(x => new WindowsUserDetails { UserName = x.Name, FullName = x.DisplayName })
+                    .Select(x => new WindowsUserDetails { UserName = x.SamAccountName, FullName = x.DisplayName })
                     .ToArray();
             }
         }
