@@ -505,6 +505,7 @@ namespace PlateControls
             this.rotateTransformX.CenterX = CenterX;
             this.rotateTransformY.CenterX = CenterX;
             this.rotateTransformZ.CenterX = CenterX;
+            this.scaleTransform.CenterX = CenterX;
         }
 
 
@@ -516,6 +517,7 @@ namespace PlateControls
             this.rotateTransformX.CenterY = CenterY;
             this.rotateTransformY.CenterY = CenterY;
             this.rotateTransformZ.CenterY = CenterY;
+            this.scaleTransform.CenterY = CenterY;
         }
 
 
@@ -527,6 +529,7 @@ namespace PlateControls
             this.rotateTransformX.CenterZ = CenterZ;
             this.rotateTransformY.CenterZ = CenterZ;
             this.rotateTransformZ.CenterZ = CenterZ;
+            this.scaleTransform.CenterZ = CenterZ;
         }
 
 
@@ -565,9 +568,8 @@ namespace PlateControls
             this.scaleTransform.ScaleX = Scale;
             this.scaleTransform.ScaleY = Scale;
             this.scaleTransform.ScaleZ = Scale;
-            // The scale centre is refreshed only here. A change to CenterX, CenterY or CenterZ
-            // alone updates the three rotations but not the scale centre, which catches up on the
-            // next Scale change.
+            // The scale centre is refreshed here as well. A change to CenterX, CenterY or CenterZ
+            // updates the three rotations and the scale centre together.
             this.scaleTransform.CenterX = CenterX;
             this.scaleTransform.CenterY = CenterY;
             this.scaleTransform.CenterZ = CenterZ;
