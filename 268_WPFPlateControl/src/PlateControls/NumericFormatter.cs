@@ -146,10 +146,9 @@ namespace PlateControls
                     number = number.Substring(0, number.IndexOf(invariantSeparator)) + localSeparator + number.Substring(number.IndexOf(invariantSeparator) + 1);
                 }
             }
-            // The cut is taken from the input text with its separator swapped, not from the
-            // normalized text. It keeps width - 1 characters, so the appended marker brings the
-            // total to width.
-            string truncated = (number.Substring(0, width - 1));
+            // The cut is taken from the normalized text. It keeps width - 1 characters, so the
+            // appended marker brings the total to width.
+            string truncated = (normalized.Substring(0, width - 1));
             truncated += ErrorMessages.c877bb7faa708ae7694c5450bc186cdb6(2393);
 
             return truncated;
@@ -225,7 +224,13 @@ namespace PlateControls
                     text = text + (ErrorMessages.c877bb7faa708ae7694c5450bc186cdb6(2387));
                 return text;
             }
-            else return rounded.ToString(System.Globalization.CultureInfo.CurrentCulture);
+            else
+            {
+                int missing = places - (text.Length - text.IndexOf(System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator) - System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator.Length);
+                for (; missing > 0; missing--)
+                    text = text + (ErrorMessages.c877bb7faa708ae7694c5450bc186cdb6(2387));
+                return text;
+            }
         }
 
         /// <summary>
