@@ -250,7 +250,7 @@ namespace PlateControls
             System.Windows.Media.Media3D.GeometryModel3D mesh = new System.Windows.Media.Media3D.GeometryModel3D();
             System.Windows.Media.Media3D.Model3DGroup group = new System.Windows.Media.Media3D.Model3DGroup();
 
-            ComputedCenterX = OffsetX + Width / 2;
+            ComputedCenterX = OffsetX;
             ComputedCenterY = OffsetY + Height / 2;
             ComputedCenterZ = OffsetZ;
 
@@ -302,6 +302,8 @@ namespace PlateControls
             Material = mat;
             if (ShowBackMaterial)
                 BackMaterial = mat;
+            else
+                BackMaterial = null;
         }
         protected virtual void BuildTransform()
         {
