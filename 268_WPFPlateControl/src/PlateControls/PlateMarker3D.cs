@@ -644,9 +644,8 @@ namespace PlateControls
 
             axisAngleRotation3D.Axis = new Vector3D(0.0, -1.0, 0.0);
             axisAngleRotation3D.Angle = 0.0;
-            // Points along -Z with length Diameter / 4, so the radii below are scaled by that
-            // length. Diameter 2 gives a direction of length 0.5.
-            direction = new Vector3D(0.0, 0.0, CenterZ - Diameter / 4.0 - CenterZ);
+            // Points along -Z with unit length, so the radii below are used as they are.
+            direction = new Vector3D(0.0, 0.0, -1.0);
             // Reads the current Scope, which is 0.2 until CreateBoxBase has run.
             double innerRadius = Diameter / 2.0 - Scope;
             for (int i = 0; i <= _steps; i++)
