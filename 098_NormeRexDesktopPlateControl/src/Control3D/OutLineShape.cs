@@ -276,14 +276,13 @@ namespace NormeRex.Desktop.PlateControl.Control3D
                 // inner radius 2, outer radius 2 + Scope.
                 double offsetLength = Size / 2;
 
-                // Runs Slices + 1 times so the last pair returns to the starting angle when Slices
-                // divides 360. Slices 0 throws DivideByZeroException.
+                // Runs Slices + 1 times so the last pair returns to the starting angle.
                 for (int i = 0; i <= Slices; i++)
                 {
                     // Setting the angle on the shared rotator changes rotationOperator.Value, so
-                    // no new transform is needed per slice. 360 / Slices is integer division: 12
-                    // slices step by 30 degrees, 7 by 51.
-                    rotator.Angle = (360 / Slices) * i;
+                    // no new transform is needed per slice. With 12 slices each step is 30
+                    // degrees; the last step always reaches 360.
+                    rotator.Angle = i == 0 ? 0 : 360.0 * i / Slices;
                     var tangent = tangentCalc * rotationOperator.Value;
 
                     // Even index: inner edge point; odd index: outer edge point.
@@ -292,7 +291,7 @@ namespace NormeRex.Desktop.PlateControl.Control3D
                 }
 
                 // Two triangles per step join pair i (2i, 2i+1) to the next pair (2i+2, 2i+3).
-                for (int i = 0; i <= Slices; i++)
+                for (int i = 0; i < Slices; i++)
                 {
                     int firstIndicator = i * 2;
 

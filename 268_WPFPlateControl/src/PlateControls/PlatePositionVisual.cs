@@ -257,10 +257,8 @@ namespace PlateControls
                 // time; the last pair repeats the first angle, which closes the ring.
                 for (int i = 0; i <= SegmentCount; i++)
                 {
-                    // Integer division: with 12 segments each step is 30 degrees. When 360 is not
-                    // a multiple of SegmentCount the steps are truncated, and a SegmentCount of 0
-                    // throws DivideByZeroException.
-                    axis3DRotation.Angle = (360 / SegmentCount) *i;
+                    // With 12 segments each step is 30 degrees; the last step always reaches 360.
+                    axis3DRotation.Angle = i == 0 ? 0 : 360.0 * i / SegmentCount;
 
                     // Rotates the fixed radial vector about the Y axis by the current angle.
                     Vector3D transformvector = normal * rotateTransform.Value;
@@ -272,14 +270,14 @@ namespace PlateControls
                     point3DCollection.Add((center + scop * transformvector) + (Scope * transformvector));
                     
                 }
-                for (int i = 0; i <= SegmentCount; i++)
+                for (int i = 0; i < SegmentCount; i++)
                 {
                     // Each step has two vertices, so x is the inner vertex of step i and x + 1 its
                     // outer partner.
                     int x = i * 2;
 
                     // Two triangles join step i to step i + 1. On the last pass, x + 2 and x + 3
-                    // point past the vertices that were added.
+                    // are the closing pair that repeats the first angle.
                     int32Collection.Add(x);
                     int32Collection.Add(x + 1);
                     int32Collection.Add(x + 2);

@@ -670,7 +670,7 @@ namespace NormeRex.Desktop.PlateControl.Control3D.Elements
                 // Each slice adds an inner and an outer point. Pair k sits at indices 2k and 2k+1.
                 meshPositions.Add(startPoint + innerRd * normal2 + Scope * normal2);
             }
-            for (int slice = 0; slice <= slicesCount; slice++)
+            for (int slice = 0; slice < slicesCount; slice++)
             {
                 var end = slice * 2;
                 trianglesIndices.Add(end);
