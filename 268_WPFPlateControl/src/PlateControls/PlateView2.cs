@@ -811,13 +811,13 @@ namespace PlateControls
                             newSquare.SetInnerValue(posVal);
 
                         // When no hover text is given, a numeric well's hover text is its own
-                        // value in the current culture. Parsing DisplayText with the invariant
-                        // culture expects the invariant form.
+                        // value in the current culture. DisplayText holds the current-culture
+                        // form, so it is parsed with the current culture.
                         if (String.IsNullOrEmpty(newSquare.HoverText) && ctrlDataType == PlateControlDataType.Numeric)
                         {
                             if (!String.IsNullOrEmpty(newSquare.DisplayText))
                             {
-                                double tempd = double.Parse(newSquare.DisplayText, CultureInfo.InvariantCulture);
+                                double tempd = double.Parse(newSquare.DisplayText, CultureInfo.CurrentCulture);
                                 newSquare.HoverText = tempd.ToString(CultureInfo.CurrentCulture);
                             }
                         }
@@ -1141,7 +1141,7 @@ namespace PlateControls
         internal void SetCellFlagged(int posNum, bool flagValue)
         {
             if (!BatchMode)
-                ((PlatePosition)myGrid.Children[ToChildIndex(posNum)]).PosIsCrossed = flagValue;
+                ((PlatePosition)myGrid.Children[ToChildIndex(posNum)]).PosIsFlagged = flagValue;
             else
                 IsDirty = true;
         }
@@ -1149,7 +1149,7 @@ namespace PlateControls
         internal void SetCellCrossed(int posNum, bool crossedValue)
         {
             if (!BatchMode)
-                ((PlatePosition)myGrid.Children[ToChildIndex(posNum)]).PosIsFlagged = crossedValue;
+                ((PlatePosition)myGrid.Children[ToChildIndex(posNum)]).PosIsCrossed = crossedValue;
             else
                 IsDirty = true;
         }
