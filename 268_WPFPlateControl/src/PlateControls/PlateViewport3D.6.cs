@@ -136,8 +136,8 @@ return true;
 internal void AdjustCameraHeight() {
 if(!ProjectionMode) {
 // Camera height at which the plate length fills the field of view scaled by the control's aspect
-// ratio; Height of zero gives an infinite height.
-double cameraY=Width*PlateLength/(2d*Height*Math.Tan(Camera.FieldOfView/2d*3.141592653589793/180d));
+// ratio; an ActualHeight of zero gives an infinite height.
+double cameraY=ActualWidth*PlateLength/(2d*ActualHeight*Math.Tan(Camera.FieldOfView/2d*3.141592653589793/180d));
 Camera.Position=new Point3D(Camera.Position.X,cameraY,Camera.Position.Z);
 }
 }
