@@ -868,9 +868,9 @@ namespace PlateControls
         /// <param name="NegY"></param>
         private void CreateEntireRound(Point2D NormalSnakeElement, Point3DCollection PointsContainer, bool NegY)
         {
-            // The baseline point sits at X = ScaleMax.X, Y = 0. Its segment to the first point is
+            // The baseline point sits below the first point at Y = 0. Its segment to the first point is
             // offset to the outline side at both ends.
-            Point2D tmpBase = new Point2D(ScaleMax.X, 0, 0);
+            Point2D tmpBase = new Point2D(NormalSnakeElement.X, 0, 0);
             Point3D first = Translate3DSpace(tmpBase);
             Point3D second = Translate3DSpace(NormalSnakeElement);
             Vector3D baseVector = GetDifference(first, second);
@@ -898,7 +898,6 @@ namespace PlateControls
             // Dividing by sin of the segment's slope widens the horizontal step so the offset
             // measured across a sloped segment stays about Scope. Example: Scope 1 at a 30 degree
             // slope gives a step of 2.
-            tmpPoint2D.X += Scope / Math.Sin(AngleBetweenTwoPoints(myCurrentPoint, mylastPoint));
             tmpPoint3D = Translate3DSpace(tmpPoint2D);
             tmpPoint3D.X += Scope / Math.Sin(AngleBetweenTwoPoints(myCurrentPoint, mylastPoint));
             // Three positions are added: the crossing, then one point shifted right and one
@@ -1314,11 +1313,11 @@ namespace PlateControls
         {
             double yNotRatio;
             // The divisor is whichever Y bound has the larger magnitude. Example: DataMin.Y -4,
-            // DataMax.Y 2 and ScaleMin.Y 8 give 8 / -4 = -2.
+            // DataMax.Y 2 and ScaleMin.Y 8 give 8 / 4 = 2.
             if (Math.Abs(DataMin.Y) > Math.Abs(DataMax.Y))
             {
                 if (ScaleMin.Y >= 0)
-                    yNotRatio = ScaleMin.Y / DataMin.Y;
+                    yNotRatio = ScaleMin.Y / Math.Abs(DataMin.Y);
                 else yNotRatio = 0;
             }
             else
@@ -1367,11 +1366,11 @@ namespace PlateControls
         private double GetNormalisedSummand(Point2D NatPoint2D)
         {
             double summand;
-            // The point is divided by DataMin.Y itself, sign included, when that bound has the
-            // larger magnitude. Example: DataMin.Y -4, DataMax.Y 2 and Y -2 give 0.5, while Y 2
-            // gives -0.5.
+            // The point is divided by the magnitude of DataMin.Y when that bound has the
+            // larger magnitude. Example: DataMin.Y -4, DataMax.Y 2 and Y -2 give -0.5, while Y 2
+            // gives 0.5.
             if (Math.Abs(DataMin.Y) > Math.Abs(DataMax.Y))
-                summand = NatPoint2D.Y / DataMin.Y;
+                summand = NatPoint2D.Y / Math.Abs(DataMin.Y);
             else
             {
                 summand = NatPoint2D.Y / Math.Abs(DataMax.Y);
