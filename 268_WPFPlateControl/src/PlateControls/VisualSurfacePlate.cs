@@ -33,7 +33,7 @@ namespace PlateControls
 		//*---------------------HideFaces---------------------
 
 		public static readonly DependencyProperty HideFacesProperty =
-			DependencyProperty.Register("IsUsingSquareButton", typeof(bool), typeof(VisualSurfacePlate),
+			DependencyProperty.Register("HideFaces", typeof(bool), typeof(VisualSurfacePlate),
 			new PropertyMetadata(false, EverythingChanged));
 
 		public bool HideFaces
@@ -45,7 +45,7 @@ namespace PlateControls
 		//*---------------------SurfaceVisual---------------------
 
 		public static readonly DependencyProperty SurfaceVisualProperty =
-			DependencyProperty.Register("Visual", typeof(Visual), typeof(VisualSurfacePlate),
+			DependencyProperty.Register("SurfaceVisual", typeof(Visual), typeof(VisualSurfacePlate),
 			new PropertyMetadata(null, VisualChanged));
 
 		public Visual SurfaceVisual
