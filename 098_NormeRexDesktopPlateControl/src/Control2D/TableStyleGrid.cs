@@ -1262,8 +1262,8 @@ namespace NormeRex.Desktop.PlateControl.Control2D
                 if (!string.IsNullOrEmpty(Header2D.CurrentHeaderIDUnderMouse()))
                 {
                     // Column headers carry numeric text, while row headers carry letters. In rack
-                    // style the row labels are numeric too, so they are reported as columns.
-                    if (Char.IsDigit(Header2D.CurrentHeaderIDUnderMouse(), 0))
+                    // style the row labels are numeric too, so the row header column is checked.
+                    if (Char.IsDigit(Header2D.CurrentHeaderIDUnderMouse(), 0) && !isRowHeaderUnderMouse())
                     {
                         iData = int.Parse(Header2D.CurrentHeaderIDUnderMouse(), CultureInfo.InvariantCulture);
                         return Enumerations.LocationType.ColHeader;
@@ -1297,6 +1297,18 @@ namespace NormeRex.Desktop.PlateControl.Control2D
                 }
             }
             return 0;
+        }
+
+        private bool isRowHeaderUnderMouse()
+        {
+            for (var i = 1; i <= rowsCount && i * Columns < mainGrid.Children.Count; i++)
+            {
+                if (mainGrid.Children[i * Columns].IsMouseOver)
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         internal static string MakeLabel(int marker)

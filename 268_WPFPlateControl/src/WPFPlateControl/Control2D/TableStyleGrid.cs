@@ -88,7 +88,7 @@ internal class TableStyleGrid : UserControl
 
         set
         {
-            // Appends row definitions and never clears the existing ones. Row 0 is the header row;
+            // Appends row definitions; Clear removes the existing ones. Row 0 is the header row;
             // it is collapsed to 0.01 rather than 0 when headers are hidden.
             for (int i = 0; i < value; i++)
             {
@@ -158,7 +158,11 @@ internal class TableStyleGrid : UserControl
         currentColumn = 0;
 
         if (mainGrid != null)
+        {
             mainGrid.Children.Clear();
+            mainGrid.RowDefinitions.Clear();
+            mainGrid.ColumnDefinitions.Clear();
+        }
     }
 
     internal int getRealIndex(int index)
@@ -1011,7 +1015,7 @@ internal class TableStyleGrid : UserControl
                     if (plateControlDataType == PlateControlDataType.Numeric)
                         if (!string.IsNullOrEmpty(position.ControlText))
                             position.ToolTipText =
-                                Convert.ToDouble(position.ControlText, CultureInfo.InvariantCulture).ToString(CultureInfo.CurrentCulture);
+                                Convert.ToDouble(position.ControlText, CultureInfo.CurrentCulture).ToString(CultureInfo.CurrentCulture);
 
             }
             else if (plateControlDataType == PlateControlDataType.XYList
@@ -1147,9 +1151,10 @@ internal class TableStyleGrid : UserControl
         {
             if (!string.IsNullOrEmpty(Header2D.CurrentHeaderIDUnderMouse()))
             {
-                // A header ID that starts with a digit is a column number. Otherwise it is a row
+                // A header ID that starts with a digit is a column number, unless the mouse is over
+                // a row header. Otherwise it is a row
                 // label, which unLabel turns back into a row number.
-                if (char.IsDigit(Header2D.CurrentHeaderIDUnderMouse(), 0))
+                if (char.IsDigit(Header2D.CurrentHeaderIDUnderMouse(), 0) && !isRowHeaderUnderMouse())
                 {
                     iData = int.Parse(Header2D.CurrentHeaderIDUnderMouse(), CultureInfo.InvariantCulture);
                     return LocationType.ColHeader;
@@ -1189,6 +1194,14 @@ internal class TableStyleGrid : UserControl
                 return i;
         }
         return 0;
+    }
+
+    private bool isRowHeaderUnderMouse()
+    {
+        for (int i = 1; i <= rowsCount && i * Columns < mainGrid.Children.Count; i++)
+            if (mainGrid.Children[i * Columns].IsMouseOver)
+                return true;
+        return false;
     }
 
     internal static bool IsRackStyle { get; set; }
@@ -1446,11 +1459,11 @@ internal class TableStyleGrid : UserControl
         System.Drawing.Font calculatedfont;
         try
         {
-            calculatedfont = new System.Drawing.Font(fontFamily.ToString(), (float)fontSizeTarget, fontStyle);
+            calculatedfont = new System.Drawing.Font(fontFamily.ToString(), (float)FontSizeActual, fontStyle);
         }
         catch
         {
-            calculatedfont = new System.Drawing.Font(fontFamily.ToString(), (float)fontSizeTarget, defaultWindowsFontStyle);
+            calculatedfont = new System.Drawing.Font(fontFamily.ToString(), (float)FontSizeActual, defaultWindowsFontStyle);
         }
 
         double width = System.Windows.Forms.TextRenderer.MeasureText(maxText, calculatedfont).Width;
