@@ -41,6 +41,8 @@ namespace NormeRex.Desktop.PlateControl.Control3D
         public Axes()
         {
             createAxes();
+            ChangePositionAxes();
+            ChangePositionAngle();
         }
 
         /// <summary>

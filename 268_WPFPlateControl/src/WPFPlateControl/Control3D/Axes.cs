@@ -81,6 +81,8 @@ namespace WPFPlateControl.Control3D
         public Axes()
         {
             createAxes();
+            ChangePositionAxes();
+            ChangePositionAngle();
         }
 
         public bool ZScale
