@@ -107,12 +107,13 @@ namespace WPFPlateControl.Control3D
         }
 
         /// <summary>
-        /// The getter reads the backing field, which only this setter writes. The dependency
-        /// property value is set alongside it so FixNumberChanged still runs.
+        /// The getter reads the dependency property value, so bindings and styles are seen too.
+        /// The dependency property value is set alongside the backing field so FixNumberChanged
+        /// still runs.
         /// </summary>
         public double MaxValue
         {
-            get { return _maxValue1; }
+            get { return (double)GetValue(MaxValueProperty); }
             set
             {
                 _maxValue1 = value;
