@@ -768,9 +768,8 @@ namespace WPFPlateControl.Control3D.Elements
             // plane of the top face.
             rotate.Axis = new Vector3D(0, -1, 0);
             rotate.Angle = 0;
-            // The expression simplifies to (0, 0, -Size/4), so the vector's length scales with
-            // Size and multiplies both radius terms below.
-            vector = new Vector3D(0, 0, Z - Size / 4 - Z);
+            // A unit vector along -Z, so both radius terms below give the ring's radii directly.
+            vector = new Vector3D(0, 0, -1);
             double circleRadius = Size / 2 - Scope;
             for (int divNr = 0; divNr <= slicesCount; divNr++)
             {
