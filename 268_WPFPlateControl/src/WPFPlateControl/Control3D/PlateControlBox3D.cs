@@ -2516,6 +2516,8 @@ namespace NormeRex.Desktop.PlateControl.Base
         private bool CheckLenght(double posY)
         {
             double visiblewidth, visiblewidthpixel;
+            if (ActualHeight <= 0 || ActualWidth <= 0)
+                return true;
             if (DisplayHeaders)
             {
                 visiblewidth = 2 * (posY) * Math.Tan((camera.FieldOfView / 2) * Math.PI / 180);
@@ -2547,6 +2549,8 @@ namespace NormeRex.Desktop.PlateControl.Base
         private bool CheckLenghtPos(double posY)
         {
             double visiblewidth, visiblewidthpixel;
+            if (ActualHeight <= 0 || ActualWidth <= 0)
+                return true;
             visiblewidth = 2 * (posY) * Math.Tan((camera.FieldOfView / 2) * Math.PI / 180);
             visiblewidthpixel = (ActualWidth / visiblewidth) * (DistanceShape + 0.1);
             if (visiblewidthpixel > ActualHeight)
