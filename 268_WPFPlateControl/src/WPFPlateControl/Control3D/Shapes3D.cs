@@ -516,9 +516,9 @@ namespace WPFPlateControl.Control3D {
             shapeXYZ.UseRelativeGradient = this.ShapesHidden;
             shapeXYZ.ShowOutline = this.enabled;
             double valA = this.Startposition.X + getColumn(id) * this.DistanceShape + this.DistanceShape / 2.0;
-            // The row offset is built from Startposition.X, the same way setShapeSize rebuilds it,
+            // The row offset is built from Startposition.Z, the same way setShapeSize rebuilds it,
             // so both places must be changed together.
-            double valB = this.Startposition.X + getRow(id) * this.DistanceShape + this.DistanceShape / 2.0;
+            double valB = this.Startposition.Z + getRow(id) * this.DistanceShape + this.DistanceShape / 2.0;
             shapeXYZ.OriginX = valA;
             shapeXYZ.OriginZ = valB;
             this.Children.Add(shapeXYZ);
@@ -670,9 +670,8 @@ namespace WPFPlateControl.Control3D {
                     double column = shapeXYZ3D.Id - row * this.Columns - 1.0;
 
                     shapeXYZ3D.OriginX = this.Startposition.X + column * this.DistanceShape + this.DistanceShape / 2.0;
-                    // The Z offset is taken from Startposition.X, matching createShapeXYZ, so
-                    // moving Startposition.Z alone does not move XYZ wells.
-                    shapeXYZ3D.OriginZ = this.Startposition.X + row * this.DistanceShape + this.DistanceShape / 2.0;
+                    // The Z offset is taken from Startposition.Z, matching createShapeXYZ.
+                    shapeXYZ3D.OriginZ = this.Startposition.Z + row * this.DistanceShape + this.DistanceShape / 2.0;
                 }
             }
         }
@@ -1099,12 +1098,16 @@ namespace WPFPlateControl.Control3D {
             }
             else
             {
-                // Values within Tolerance of zero leave Thickness and Height as they were instead
-                // of setting them to zero.
+                // Values within Tolerance of zero set Thickness and Height to zero.
                 if (Math.Abs(value - 0.0) > Tolerance)
                 {
                     shape3D.Thickness = shape3D.TooltipValue / shape3D.Spacing;
                     shape3D.Height = shape3D.Thickness * shape3D.Inset;
+                }
+                else
+                {
+                    shape3D.Thickness = 0.0;
+                    shape3D.Height = 0.0;
                 }
             }
 
