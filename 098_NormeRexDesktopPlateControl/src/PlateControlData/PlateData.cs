@@ -488,9 +488,12 @@ namespace NormeRex.Desktop.PlateControl.PlateControlData
             // place.
             if (xmlReader.GetAttribute(sAttributeName) == null)
                 throw new PlateXmlFormatException("There is no required attributes");
-            // An unknown dataType value makes Enum.Parse throw an ArgumentException here; that
-            // exception is not wrapped in PlateXmlFormatException.
-            PlateControlDataType dataType = (PlateControlDataType) Enum.Parse(typeof(PlateControlDataType), xmlReader.GetAttribute(sAttributeName));
+            PlateControlDataType dataType;
+            try
+            {
+                dataType = (PlateControlDataType) Enum.Parse(typeof(PlateControlDataType), xmlReader.GetAttribute(sAttributeName));
+            }
+            catch (ArgumentException) { throw new PlateXmlFormatException("Xml has corrupted structure"); }
 
             sAttributeName = "positionsDown";
             if (xmlReader.GetAttribute(sAttributeName) == null)

@@ -244,7 +244,7 @@ namespace WPFPlateControl.PlateControlData
         }
 
         [XmlAttribute("headerColour")]
-        [DefaultValue("Transparent")]
+        [DefaultValue("LightGray")]
         public string HeaderColourStr
         {
             get
@@ -405,11 +405,13 @@ namespace WPFPlateControl.PlateControlData
             }
             catch (System.Runtime.Serialization.SerializationException)
             {
-                return;
+                xmlWriter.Close();
+                throw;
             }
             catch (System.Exception)
             {
-                return;
+                xmlWriter.Close();
+                throw;
             }
 
             xmlWriter.Close();
@@ -531,9 +533,17 @@ namespace WPFPlateControl.PlateControlData
             {
                 throw new PlateXmlFormatException("Element " + "dataType" + " not specified");
             }
-            PlateControlDataType plateCtrlDataType =
-                (PlateControlDataType)
-                System.Enum.Parse(typeof(PlateControlDataType), reader.GetAttribute("dataType"));
+            PlateControlDataType plateCtrlDataType;
+            try
+            {
+                plateCtrlDataType =
+                    (PlateControlDataType)
+                    System.Enum.Parse(typeof(PlateControlDataType), reader.GetAttribute("dataType"));
+            }
+            catch (ArgumentException)
+            {
+                throw new PlateXmlFormatException("XML file is not formatted correctly");
+            }
 
             if (reader.GetAttribute("positionsDown") == null)
             {
