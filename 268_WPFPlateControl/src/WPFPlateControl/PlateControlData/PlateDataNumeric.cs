@@ -61,7 +61,7 @@ namespace WPFPlateControl.PlateControlData
             // Fast path for a fully populated plate. When there is exactly one element per well,
             // the element for position N is expected at index N-1 (position 5 is at index 4). Its
             // ID is confirmed before it is returned, because list order is not guaranteed.
-            if (mPositions.Count == PositionsDown * PositionsAcross)
+            if (mPositions.Count == PositionsDown * PositionsAcross && uPosition <= mPositions.Count)
             {
                 int pos = (int)uPosition - 1;
                 if (mPositions[pos].ID == (int)uPosition)
@@ -220,7 +220,7 @@ namespace WPFPlateControl.PlateControlData
             // value.
             if (!string.IsNullOrEmpty(hoverText) || PlateControlDataType == Enumerations.PlateControlDataType.Textual)
                 return hoverText;
-            if (!string.IsNullOrEmpty(GetPosition(uPosition).Value))
+            if (GetPosition(uPosition) != null && !string.IsNullOrEmpty(GetPosition(uPosition).Value))
             {
                 posValueString = double.Parse(GetPosition(uPosition).Value, CultureInfo.InvariantCulture).ToString(CultureInfo.CurrentCulture);
                 if (!string.IsNullOrEmpty(posValueString))
