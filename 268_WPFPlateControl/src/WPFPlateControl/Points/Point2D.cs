@@ -147,7 +147,11 @@ namespace WPFPlateControl.Points
         /// <returns></returns>
         public override bool Equals(object obj)
         {
-            Point2D p = (Point2D)obj;
+            Point2D p = obj as Point2D;
+            if (p == null)
+            {
+                return false;
+            }
             // Only X and Y count here. Num and the flagged, selected, highlighted and crossed
             // states are ignored, so points with different numbers can be equal.
             if ((X == p.X && Y == p.Y))

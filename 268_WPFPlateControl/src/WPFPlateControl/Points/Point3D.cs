@@ -67,7 +67,11 @@ namespace WPFPlateControl.Points
         /// <returns></returns>
         public override bool Equals(object obj)
         {
-            Point3D p = (Point3D)obj;
+            Point3D p = obj as Point3D;
+            if (p == null)
+            {
+                return false;
+            }
             // Z joins X and Y in the comparison. Num and the state flags are still ignored.
             if ((X == p.X && Y == p.Y && Z == p.Z))
             {
