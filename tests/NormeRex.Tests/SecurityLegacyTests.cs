@@ -80,6 +80,27 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void ALockOutIsKeptForTheNextManager()
+        {
+            using (var manager = SecurityManagerFactory.Create("Security.config", folder))
+            {
+                manager.AutoLogIn(null, "anna", "wrong", new Console());
+                manager.AutoLogIn(null, "anna", "wrong", new Console());
+            }
+
+            using (var manager = SecurityManagerFactory.Create("Security.config", folder))
+                Assert.False(manager.AutoLogIn(null, "anna", "secret", new Console()));
+        }
+
+        [Fact]
+        public void AnUnreadableUsersFileIsRefused()
+        {
+            File.WriteAllText(Path.Combine(folder, "Users.xml"), "<Users><User UserName='anna'");
+
+            Assert.Throws<InvalidOperationException>(() => SecurityManagerFactory.Create("Security.config", folder));
+        }
+
+        [Fact]
         public void AnAutomaticLogInRefusedEndsThePreviousUsersSession()
         {
             using (var manager = SecurityManagerFactory.Create("Security.config", folder))

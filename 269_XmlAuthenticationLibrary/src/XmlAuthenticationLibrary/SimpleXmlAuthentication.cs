@@ -56,6 +56,7 @@ namespace XmlAuthenticationLibrary
       catch (Exception ex)
       {
         Debug.Fail(ex.Message, ex.StackTrace);
+        if (File.Exists(config)) throw;
         // create a default user
         _userCollection = new Users();
       }
@@ -328,6 +329,7 @@ namespace XmlAuthenticationLibrary
         throw new InvalidOperationException("User with a given name does not exist");
       }
       user.Locked = state;
+      SaveChanges();
     }
 
     private void SaveChanges()
