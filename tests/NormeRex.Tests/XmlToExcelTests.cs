@@ -140,6 +140,27 @@ namespace NormeRex.Tests
             }
         }
 
+        // Report numbers are written with a dot whatever the culture of the machine converting them.
+        [Fact]
+        public void ChartNumbersAreReadWithADotInACommaDecimalCulture()
+        {
+            object reader = Renderer("GetSheetPartProvider");
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var chart = (ScatterXYChartInfo)Parse(reader,
+                    "<Chart Id=\"Curve\" Type=\"ScatterXY\" WatermarkTransparency=\"0.5\"><Axis Id=\"X\" Type=\"Lin\" Title=\"Dose\"/><Axis Id=\"Y\" Type=\"Lin\" Title=\"Response\"/>" +
+                    "<Data><Series Name=\"Standard\" Type=\"StandardMarkerChartType\"><Point X=\"1\" Y=\"10\"/><Appearance LineWidth=\"1.5\"/></Series></Data></Chart>");
+                Assert.Equal(0.5, chart.WatermarkTransparency);
+                Assert.Equal(1.5, chart.ChartSeries[0].Appearance.LineWidth);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
         [Fact]
         public void LogAxisFromZeroIsRefused()
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using XmlToExcel;
 using ObjectModel = XmlToExcel.ObjectModel;
@@ -80,12 +81,12 @@ namespace Charting
                 chartInfo.WatermarkText = watermarkText;
             }
 
-            // double.Parse uses the current culture, so "0,5" or "0.5" is accepted depending on
+            // double.Parse uses the invariant culture, so "0.5" is accepted regardless of
             // the machine's locale.
             if (node.Attributes[ChartRenderer.WATERMARK_TRANSPARENCY] != null)
             {
                 double transparency = double.Parse(
-                    node.Attributes[ChartRenderer.WATERMARK_TRANSPARENCY].Value);
+                    node.Attributes[ChartRenderer.WATERMARK_TRANSPARENCY].Value, CultureInfo.InvariantCulture);
                 chartInfo.WatermarkTransparency = transparency;
             }
             else

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.Xml;
 using Aspose.Cells;
 using Aspose.Cells.Charts;
@@ -203,7 +204,7 @@ namespace Charting
           if (appearanceNode.Attributes[MarkerColour] != null) chartSeries.Appearance.MarkerColour = appearanceNode.Attributes[MarkerColour].Value;
           if (appearanceNode.Attributes[LineShow] != null) chartSeries.Appearance.LineShow = Boolean.Parse(appearanceNode.Attributes[LineShow].Value);
           if (appearanceNode.Attributes[LineColour] != null) chartSeries.Appearance.LineColour = appearanceNode.Attributes[LineColour].Value;
-          if (appearanceNode.Attributes[LineWidth] != null) chartSeries.Appearance.LineWidth = Double.Parse(appearanceNode.Attributes[LineWidth].Value);
+          if (appearanceNode.Attributes[LineWidth] != null) chartSeries.Appearance.LineWidth = Double.Parse(appearanceNode.Attributes[LineWidth].Value, CultureInfo.InvariantCulture);
           if (appearanceNode.Attributes[LineDashType] != null) chartSeries.Appearance.LineType = (ChartSeriesLineType)Enum.Parse(typeof(ChartSeriesLineType), appearanceNode.Attributes[LineDashType].Value);
         }
 
