@@ -36,6 +36,9 @@ namespace Charting
         private const string REP_ORIENTATION = "RepOrientation";
         protected const string Rotate90Attribute = "Rotate90";
 
+        // Sheet column where the table being rendered starts; column offsets are relative to it.
+        private int groupTableStartColumn;
+
         #endregion
 
         #region Public Methods
@@ -323,6 +326,7 @@ namespace Charting
             // is recorded so the height it uses can be measured afterwards.
             locationInfo.CurrentCellColumn = locationInfo.LastElementEndColumn;
             locationInfo.LastElementStartRow = locationInfo.CurrentCellRow;
+            this.groupTableStartColumn = locationInfo.CurrentCellColumn;
 
             if (info.HeaderRow != null)
             {
@@ -573,9 +577,9 @@ namespace Charting
             {
                 // A column that spans several cells vertically gets its left edge only on its
                 // first cell (Offset); a single-cell column, or the horizontal layout, draws it on
-                // every cell. Offset counts from zero, so the test matches only when the table
-                // starts at sheet column zero.
-                if (tableCellInfo.ColumnInfo.CellCount == 1 || cell.Column == tableCellInfo.ColumnInfo.Offset || groupTableInfo.RepOrientation == GroupTableRepOrientation.Horizontal)
+                // every cell. Offset counts from the table's first column, so the table's start
+                // column is added before comparing.
+                if (tableCellInfo.ColumnInfo.CellCount == 1 || cell.Column == (this.groupTableStartColumn + tableCellInfo.ColumnInfo.Offset) || groupTableInfo.RepOrientation == GroupTableRepOrientation.Horizontal)
                     cellStyle.Borders[BorderType.LeftBorder].LineStyle = CellBorderType.Thin;
             }
 
@@ -583,8 +587,8 @@ namespace Charting
             {
                 // Same rule for the right edge: with vertical reps only the last cell of the
                 // column, at Offset + CellCount - 1, takes it. For example, Offset 2 and CellCount
-                // 3 put the right edge on column 4 alone.
-                if (tableCellInfo.ColumnInfo.CellCount == 1 || cell.Column == (tableCellInfo.ColumnInfo.Offset + tableCellInfo.ColumnInfo.CellCount - 1) || groupTableInfo.RepOrientation == GroupTableRepOrientation.Horizontal)
+                // 3 put the right edge on table column 4 alone.
+                if (tableCellInfo.ColumnInfo.CellCount == 1 || cell.Column == (this.groupTableStartColumn + tableCellInfo.ColumnInfo.Offset + tableCellInfo.ColumnInfo.CellCount - 1) || groupTableInfo.RepOrientation == GroupTableRepOrientation.Horizontal)
                     cellStyle.Borders[BorderType.RightBorder].LineStyle = CellBorderType.Thin;
             }
 
