@@ -111,6 +111,14 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void TextElementIsWrittenAsItsPlainText()
+        {
+            object converter = Renderer("GetStylesPartProvider");
+            var text = (TextInfo)Parse(converter, "<Text Id=\"Note\">Dose &amp; response &lt; 5</Text>");
+            Assert.Equal("Dose & response < 5", text.Text);
+        }
+
+        [Fact]
         public void ChartSeriesIsPlottedFromItsHiddenColumnsXBesideY()
         {
             object reader = Renderer("GetSheetPartProvider");

@@ -38,7 +38,7 @@ namespace Charting
             HelperUtilities.ValidateNotNull(node, "node");
 
             HyperlinkInfo hyperlinkInfo = new HyperlinkInfo(node.Attributes[XmlConstants.NameAttribute].Value);
-            // Shared text attributes are read first, so Text comes from the node's inner XML and
+            // Shared text attributes are read first, so Text comes from the node's inner text and
             // becomes the link's display text.
             this.ReadProperties(node, hyperlinkInfo);
 

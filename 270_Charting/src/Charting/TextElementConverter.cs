@@ -39,7 +39,7 @@ namespace Charting
         protected internal void ReadProperties(XmlNode node, TextInfo textInfo)
         {
             this.ReadCommonAttributes(node, textInfo);
-            textInfo.Text = node.InnerXml;
+            textInfo.Text = node.InnerText;
 
             // Height and Merge are parsed with TryParseNumericValue; the merge value is truncated
             // toward zero by the int cast.
