@@ -1,5 +1,6 @@
 namespace Charting
 {
+    using System.Globalization;
     using System.Xml;
     using Aspose.Cells.Drawing;
     using XmlToExcel;
@@ -45,9 +46,9 @@ namespace Charting
 
             if (node.Attributes[TransparencyName] != null)
             {
-                // double.Parse uses the current culture, so a comma decimal separator may be
-                // required on some systems; no range check is applied.
-                watermarkInfo.Transparency = double.Parse(node.Attributes[TransparencyName].Value);
+                // The value is parsed with the invariant culture, so a dot decimal separator is
+                // expected; no range check is applied.
+                watermarkInfo.Transparency = double.Parse(node.Attributes[TransparencyName].Value, CultureInfo.InvariantCulture);
             }
             else
             {
