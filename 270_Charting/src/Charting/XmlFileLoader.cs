@@ -63,6 +63,9 @@ namespace Charting
 
             foreach (XmlNode xmlNode in xmlDocument.DocumentElement.ChildNodes)
             {
+                // Comments and other non-element nodes carry no definition.
+                if (xmlNode.NodeType != XmlNodeType.Element)
+                    continue;
                 ElementInfo baseElement = ParseDefinitionNode(xmlNode);
                 // ParseDefinitionNode returns null for an unrecognised node name, and this line
                 // would then throw; the schema check above is what keeps such nodes out.
