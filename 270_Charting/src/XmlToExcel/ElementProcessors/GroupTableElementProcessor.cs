@@ -505,7 +505,7 @@ namespace XmlToExcel.ElementProcessors
                         worksheet.Cells.Merge(currentCell.Row, currentCell.Column, 1, cellInfo.ColumnInfo.MergeColumns);
                         colIncrement = cellInfo.ColumnInfo.MergeColumns;
                     }
-                    else if (tableInfo.RepOrientation == GroupTableRepOrientation.Vertical && tableRowInfo.RowSpan > 1 && !tableRowInfo.IsHeader)
+                    else if (tableInfo.RepOrientation == GroupTableRepOrientation.Vertical && (tableRowInfo.RowSpan > 1 || cellInfo.ColumnInfo.MergeColumns > 1) && !tableRowInfo.IsHeader)
                     {
                         // Bring down element downwards if the reps are repeated downwards
                         for (int i = 1; i < tableRowInfo.RowSpan; i++)
