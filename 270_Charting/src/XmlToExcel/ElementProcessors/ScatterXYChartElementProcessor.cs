@@ -324,7 +324,7 @@ namespace XmlToExcel.ElementProcessors {
                 // Hidden tables never update these values, so the next visible table is placed
                 // relative to the last visible one.
                 exportContext.LastVisibleObjectBaseRow = exportContext.CurrentCellRow;
-                exportContext.LastVisibleChartObjectBaseColumn = exportContext.CurrentCellColumn;
+                exportContext.LastVisibleChartObjectBaseColumn = exportContext.CurrentCellColumn - exportContext.LastElementEndColumn;
                 if (series.Orientation == ChartSeriesOrientation.Horizontal) {
                     // A horizontal table is one header column plus one column per point, across
                     // two rows (X and Y).
@@ -478,11 +478,11 @@ namespace XmlToExcel.ElementProcessors {
             chart.CategoryAxis.Title.Font.Size = 10;
             chart.CategoryAxis.IsLogarithmic = xAxis.ChartAxisType == ChartAxisType.Log;
             if (xAxis.Min.HasValue) {
-                chart.CategoryAxis.IsAutomaticMinValue = true;
+                chart.CategoryAxis.IsAutomaticMinValue = false;
                 chart.CategoryAxis.MinValue = xAxis.Min.Value;
             }
             if (xAxis.Max.HasValue) {
-                chart.CategoryAxis.IsAutomaticMaxValue = true;
+                chart.CategoryAxis.IsAutomaticMaxValue = false;
                 chart.CategoryAxis.MaxValue = xAxis.Max.Value;
             }
 
@@ -494,11 +494,11 @@ namespace XmlToExcel.ElementProcessors {
             chart.ValueAxis.Title.RotationAngle = 90;
             chart.ValueAxis.IsLogarithmic = yAxis.ChartAxisType == ChartAxisType.Log;
             if (yAxis.Min.HasValue) {
-                chart.ValueAxis.IsAutomaticMinValue = true;
+                chart.ValueAxis.IsAutomaticMinValue = false;
                 chart.ValueAxis.MinValue = yAxis.Min;
             }
             if (yAxis.Max.HasValue) {
-                chart.ValueAxis.IsAutomaticMaxValue = true;
+                chart.ValueAxis.IsAutomaticMaxValue = false;
                 chart.ValueAxis.MaxValue = yAxis.Max;
             }
         }
