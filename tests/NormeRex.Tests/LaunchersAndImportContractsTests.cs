@@ -66,8 +66,24 @@ namespace NormeRex.Tests
                 LayoutValidation.Validate(Editor(5, 1, Pos(2, 1), Pos(2, 1), Pos(2, 2), Pos(2, 2), Pos(5, 1)), population).Single().Message);
             population.Rules.RemoveAll(r => r.TypeId == 5);
             Assert.Empty(LayoutValidation.Validate(Editor(5, 1, Pos(2, 1), Pos(2, 1), Pos(2, 2), Pos(2, 2), Pos(1, 0)), population));
+            Assert.Empty(LayoutValidation.Validate(Editor(5, 1, Pos(2, 2), Pos(2, 2), Pos(2, 3), Pos(2, 3), Pos(1, 0)), population));
             Assert.Equal(ValidationError.ErrorType.InvalidLayout, LayoutValidation.Validate(Editor(2, 2, Pos(1, 0), Pos(1, 0), Pos(1, 0), Pos(1, 0)), population).Single().Type);
             Assert.Equal(ValidationError.ErrorType.InvalidLayout, LayoutValidation.Validate(Editor(5, 1, Pos(9, 1), Pos(1, 0), Pos(1, 0), Pos(1, 0), Pos(1, 0)), population).Single().Type);
+        }
+
+        [Fact]
+        public void LayoutOfAPluginAssayIsReadFromTheMicroplateUnderItsAssay()
+        {
+            const string assay = "<assay analysis='plugin'><microplate><sampleLocationsList height='1' width='4' />"
+                + "<surface><surfaceType>rack</surfaceType><rackMode>true</rackMode></surface><default>1</default>"
+                + "<sampleTypes><sampleType Id='2' Name='Standard' /></sampleTypes></microplate></assay>";
+
+            var population = XmlDocumentAssayBase.GetLayoutEditorPopulation(assay);
+
+            Assert.Equal(4, population.Width);
+            Assert.True(population.RackMode);
+            Assert.True(population.EraseOnly);
+            Assert.Equal("Standard", population.SampleTypes.Single().Name);
         }
 
         [Fact]

@@ -80,6 +80,52 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void ALockOutIsKeptForTheNextManager()
+        {
+            using (var manager = SecurityManagerFactory.Create("Security.config", folder))
+            {
+                manager.AutoLogIn(null, "anna", "wrong", new Console());
+                manager.AutoLogIn(null, "anna", "wrong", new Console());
+            }
+
+            using (var manager = SecurityManagerFactory.Create("Security.config", folder))
+                Assert.False(manager.AutoLogIn(null, "anna", "secret", new Console()));
+        }
+
+        [Fact]
+        public void AnUnreadableUsersFileIsRefused()
+        {
+            File.WriteAllText(Path.Combine(folder, "Users.xml"), "<Users><User UserName='anna'");
+
+            Assert.Throws<InvalidOperationException>(() => SecurityManagerFactory.Create("Security.config", folder));
+        }
+
+        [Fact]
+        public void AnAutomaticLogInRefusedEndsThePreviousUsersSession()
+        {
+            using (var manager = SecurityManagerFactory.Create("Security.config", folder))
+            {
+                var console = new Console();
+                Assert.True(manager.AutoLogIn(null, "anna", "secret", console));
+
+                Assert.False(manager.AutoLogIn(null, "anna", "wrong", console));
+                Assert.Null(manager.LoggedInUser);
+            }
+        }
+
+        [Fact]
+        public void WindowsAutoLogInLogsInTheConfiguredDefaultUser()
+        {
+            var authentication = new WindowsAuthenticationLibrary.AutoWindowsAuthentication();
+            authentication.Initialise(Path.Combine(folder, "Users.xml"));
+            var container = (IDefaultCredentialsContainer)authentication;
+            container.Initialise("operator", "");
+
+            Assert.True(container.AutoLogIn());
+            Assert.Equal("operator", authentication.LoggedInUser);
+        }
+
+        [Fact]
         public void SettingsWithoutTheAuthenticationModuleAreRefused()
         {
             var config = Path.Combine(folder, "Security.config");

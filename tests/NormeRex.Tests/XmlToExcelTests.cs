@@ -111,6 +111,14 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void TextElementIsWrittenAsItsPlainText()
+        {
+            object converter = Renderer("GetStylesPartProvider");
+            var text = (TextInfo)Parse(converter, "<Text Id=\"Note\">Dose &amp; response &lt; 5</Text>");
+            Assert.Equal("Dose & response < 5", text.Text);
+        }
+
+        [Fact]
         public void ChartSeriesIsPlottedFromItsHiddenColumnsXBesideY()
         {
             object reader = Renderer("GetSheetPartProvider");
@@ -137,6 +145,27 @@ namespace NormeRex.Tests
                 Assert.Equal("Dose", sheet.Cell("B1").GetString());
                 Assert.Equal(new[] { 1.0, 2.0, 4.0 }, new[] { sheet.Cell("B2").GetDouble(), sheet.Cell("B3").GetDouble(), sheet.Cell("B4").GetDouble() });
                 Assert.Equal(new[] { 10.0, 20.0, 40.0 }, new[] { sheet.Cell("C2").GetDouble(), sheet.Cell("C3").GetDouble(), sheet.Cell("C4").GetDouble() });
+            }
+        }
+
+        // Report numbers are written with a dot whatever the culture of the machine converting them.
+        [Fact]
+        public void ChartNumbersAreReadWithADotInACommaDecimalCulture()
+        {
+            object reader = Renderer("GetSheetPartProvider");
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var chart = (ScatterXYChartInfo)Parse(reader,
+                    "<Chart Id=\"Curve\" Type=\"ScatterXY\" WatermarkTransparency=\"0.5\"><Axis Id=\"X\" Type=\"Lin\" Title=\"Dose\"/><Axis Id=\"Y\" Type=\"Lin\" Title=\"Response\"/>" +
+                    "<Data><Series Name=\"Standard\" Type=\"StandardMarkerChartType\"><Point X=\"1\" Y=\"10\"/><Appearance LineWidth=\"1.5\"/></Series></Data></Chart>");
+                Assert.Equal(0.5, chart.WatermarkTransparency);
+                Assert.Equal(1.5, chart.ChartSeries[0].Appearance.LineWidth);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
             }
         }
 
