@@ -101,16 +101,7 @@ namespace NormeRex.Tests
         [Fact]
         public void LeveyJenningsObservationFailsWithTheResultOutsideItsSDLimitsHighlighted()
         {
-            var runs = new[] { 10, 10.2, 9.8, 10.1, 9.9 }.Select((value, i) =>
-                new ResultsQualityMeasurement(null, null, WriteReport("run" + i, value), "Run" + i, new DateTime(2026, 1, i + 1), new assay()));
-            var current = ResultsQualityMeasurement.CreateCurrent(null, null, WriteReport("current", 15), "Run6.assay-results", new assay());
-            var observation = CreateObservation();
-            observation.Output = ObservationOutput.LeveyJennings;
-            observation.SDLimits = 2;
-            observation.SDLimitsSpecified = true;
-            var settings = new QualityControl { Files = new QualityControlFiles(), Observations = new[] { observation } };
-
-            var result = new QualityControlAnalysis(new MeasurementList(runs), log).PerformAnalysis(settings, new QcConfiguration(false), current);
+            var result = AnalyseLeveyJennings(new[] { 10, 10.2, 9.8, 10.1, 9.9 }, 15);
 
             Assert.True(result.IsSuccess, result.ErrorMessage);
             Assert.Equal(ObservationResultType.Fail, result.ObservationReports.Single().Result.Type);
@@ -125,16 +116,7 @@ namespace NormeRex.Tests
         [Fact]
         public void LeveyJenningsChartOfEqualResultsKeepsAHeightOnItsAxis()
         {
-            var runs = new[] { 10.0, 10.0 }.Select((value, i) =>
-                new ResultsQualityMeasurement(null, null, WriteReport("run" + i, value), "Run" + i, new DateTime(2026, 1, i + 1), new assay()));
-            var current = ResultsQualityMeasurement.CreateCurrent(null, null, WriteReport("current", 10), "Run3.assay-results", new assay());
-            var observation = CreateObservation();
-            observation.Output = ObservationOutput.LeveyJennings;
-            observation.SDLimits = 2;
-            observation.SDLimitsSpecified = true;
-            var settings = new QualityControl { Files = new QualityControlFiles(), Observations = new[] { observation } };
-
-            var result = new QualityControlAnalysis(new MeasurementList(runs), log).PerformAnalysis(settings, new QcConfiguration(false), current);
+            var result = AnalyseLeveyJennings(new[] { 10.0, 10.0 }, 10);
 
             var yAxis = result.GenerateMergedReport().Items.OfType<ReportChart>().Single().Axis.Single(a => a.Id == ReportChartAxisID.y);
             Assert.True(yAxis.Min < 10 && yAxis.Max > 10, yAxis.Min + ".." + yAxis.Max);
@@ -167,6 +149,21 @@ namespace NormeRex.Tests
                 Output = ObservationOutput.Table,
                 Rules = rules
             };
+        }
+
+        /// <summary> A ±2SD Levey–Jennings observation over the given earlier runs and the current one. </summary>
+        private QualityControlAnalysisResult AnalyseLeveyJennings(double[] earlier, double currentValue)
+        {
+            var runs = earlier.Select((value, i) =>
+                new ResultsQualityMeasurement(null, null, WriteReport("run" + i, value), "Run" + i, new DateTime(2026, 1, i + 1), new assay()));
+            var current = ResultsQualityMeasurement.CreateCurrent(null, null, WriteReport("current", currentValue), "Run" + (earlier.Length + 1) + ".assay-results", new assay());
+            var observation = CreateObservation();
+            observation.Output = ObservationOutput.LeveyJennings;
+            observation.SDLimits = 2;
+            observation.SDLimitsSpecified = true;
+            var settings = new QualityControl { Files = new QualityControlFiles(), Observations = new[] { observation } };
+
+            return new QualityControlAnalysis(new MeasurementList(runs), log).PerformAnalysis(settings, new QcConfiguration(false), current);
         }
 
         private string WriteReport(string name, double value)
