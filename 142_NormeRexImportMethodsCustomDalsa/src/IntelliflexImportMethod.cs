@@ -86,9 +86,8 @@ namespace NormeRex.ImportMethods.Custom.DalsalixIntelliflex
         {
             ModelBuilder modelBuilder = GetModelBuilder();
 
-            using (var stream = file.OpenRead())
+            using (CSVFileReader fileReader = new CSVFileReader(file.OpenRead()))
             {
-                CSVFileReader fileReader = new CSVFileReader(stream);
                 // Returns false when no column matched a header required for compatibility, so the
                 // file is rejected before any row is read.
                 bool headerExists = modelBuilder.ReadHeader(fileReader.ReadLine());
@@ -114,9 +113,8 @@ namespace NormeRex.ImportMethods.Custom.DalsalixIntelliflex
             }
 
             IReadOnlyList<IDataModel> dataModels;
-            using (var stream = file.OpenRead())
+            using (CSVFileReader csvFileReader = new CSVFileReader(file.OpenRead()))
             {
-                CSVFileReader csvFileReader = new CSVFileReader(stream);
                 dataModels = BuildModels(csvFileReader);
             }
             ParserResult parserResult = ParseModels(dataModels);

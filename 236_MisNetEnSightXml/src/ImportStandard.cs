@@ -49,14 +49,7 @@ namespace MisNetEnSightXml
 				}
 				// _importInfo is kept only on success. After a failed check it is cleared, so
 				// Import does not reuse info from an earlier file.
-				if (isCompatible)
-				{
-					_importInfo = importInfo;
-				}
-				else
-				{
-					_importInfo = null;
-				}
+				_importInfo = isCompatible ? importInfo : null;
 				return isCompatible;
 			}
 			catch (Exception)

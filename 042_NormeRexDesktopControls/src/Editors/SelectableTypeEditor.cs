@@ -71,12 +71,9 @@ namespace NormeRex.Desktop.Controls.Editors
 
             BindingOperations.SetBinding(selectionCombo, UIElement.IsEnabledProperty, selectableBinding);
 
-            // The package reads CustomControlSettings when it is built, so the references are
-            // resolved for that read alone and the property's own settings keep them.
-            var settings = customProperty.CustomControlSettings;
-            customProperty.CustomControlSettings = ResolveReferences(info);
-            var package = new SelectionPropertyEditorPackage(editor, customProperty as SelectionBoundProperty);
-            customProperty.CustomControlSettings = settings;
+            // The package reads the settings with their references resolved; the property's own
+            // settings keep the references.
+            var package = new SelectionPropertyEditorPackage(editor, customProperty as SelectionBoundProperty, ResolveReferences(info));
             _packages.Add(package);
         }
 

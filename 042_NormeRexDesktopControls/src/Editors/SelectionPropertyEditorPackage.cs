@@ -28,12 +28,12 @@ namespace NormeRex.Desktop.Controls.Editors
         readonly string _itemsSourcePropertyName;
         string _itemPropertyName;
 
-        public SelectionPropertyEditorPackage(DependencyObject editorControl, SelectionBoundProperty property)
+        public SelectionPropertyEditorPackage(DependencyObject editorControl, SelectionBoundProperty property, string customControlSettings = null)
         {
             EditorControl = editorControl ?? throw new ArgumentNullException(nameof(editorControl));
             Property = property ?? throw new ArgumentNullException(nameof(property));
             // Read once; a later change to CustomControlSettings does not change the source.
-            _itemsSourcePropertyName = ResolveDynamicCollectionReference(Property.CustomControlSettings);
+            _itemsSourcePropertyName = ResolveDynamicCollectionReference(customControlSettings ?? Property.CustomControlSettings);
             Property.ExternalContextChanged += OnExternalContextChanged;
             // Subscribes before the first load so a context swap is never missed.
             RebindToContext(property.ExternalContext);

@@ -15,7 +15,6 @@ namespace NormeRex.Desktop.PlateControl.Control3D
     /// </summary>
     public class Axis : CubePlate
     {
-        private double maxvalue;
         /// <summary>
         /// Number of intervals between ticks. The loops draw numoffix + 1 ticks, and every
         /// even-index tick gets a label.
@@ -87,11 +86,7 @@ namespace NormeRex.Desktop.PlateControl.Control3D
         public double MaxValue
         {
             get => (double)GetValue(MaxValueProperty);
-            set
-            {
-                maxvalue = value;
-                SetValue(MaxValueProperty, value);
-            }
+            set => SetValue(MaxValueProperty, value);
         }
         public double MinValue
         {

@@ -347,19 +347,11 @@ namespace NormeRex.Desktop.PlateControl.PlateControlData
                             {new XmlQualifiedName("")});
                 ser.Serialize(xmlWriter, this, ns);
             }
-            catch (System.Runtime.Serialization.SerializationException)
+            finally
             {
                 // Serialization failures are passed on to the caller after the writer is closed.
                 xmlWriter.Close();
-                throw;
             }
-            catch (Exception)
-            {
-                xmlWriter.Close();
-                throw;
-            }
-
-            xmlWriter.Close();
         }
 
         /// <summary>

@@ -229,7 +229,9 @@ namespace Infrastructure
                     GCHandle arrayHandle = GCHandle.Alloc(bytes, GCHandleType.Pinned);
                     result = Marshal.UnsafeAddrOfPinnedArrayElement(bytes, 0);
                     break;
+                // ExpandString is written like String, including the terminating null.
                 case RegistryValueKind.String:
+                case RegistryValueKind.ExpandString:
                     string convertToString = ((string) value);
                     // The size includes the terminating null. For example, "ab" gives (2 + 1) * 2
                     // = 6 bytes.
@@ -251,11 +253,6 @@ namespace Infrastructure
                     long ptql = Convert.ToInt64(value);
 
                     Marshal.WriteInt64(result, ptql);
-                    break;
-                // ExpandString is written like String, including the terminating null.
-                case RegistryValueKind.ExpandString:
-                    size = Encoding.Unicode.GetByteCount((string) value + "\0");
-                    result = Marshal.StringToHGlobalUni((string) value);
                     break;
             }
 

@@ -290,18 +290,6 @@ namespace MiraVia
                 System.Xml.Serialization.XmlSerializer writerObj = new System.Xml.Serialization.XmlSerializer(GetType());
                 writerObj.Serialize(writer, this);
             }
-            catch (System.Runtime.Serialization.SerializationException)
-            {
-                throw;
-            }
-            catch (System.InvalidOperationException)
-            {
-                throw;
-            }
-            catch (System.Exception)
-            {
-                throw;
-            }
             finally
             {
                 writer.Close();

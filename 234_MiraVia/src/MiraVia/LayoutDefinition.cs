@@ -57,15 +57,9 @@ namespace MiraVia {
                 if (LayoutsSequenceObject != null && LayoutsSequenceObject.LayoutsElement != null)
                     LayoutsSequenceObject.LayoutsElement.LayoutsType = lt;
             }
-            catch (System.Runtime.Serialization.SerializationException) {
+            finally {
                 xw.Close();
-                throw;
             }
-            catch (System.Exception) {
-                xw.Close();
-                throw;
-            }
-            xw.Close();
         }
 
         public static void Save(string strFilename, LayoutDefinition targetObject) {

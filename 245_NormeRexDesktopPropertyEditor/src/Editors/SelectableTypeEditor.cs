@@ -55,12 +55,9 @@ namespace NormeRex.Desktop.PropertyEditor.Editors
             BindingOperations.SetBinding(combo, Selector.SelectedIndexProperty, selectedValueBinding);
 
             var currentEditor = editor;
-            // The package reads CustomControlSettings when it is built, so the references are
-            // resolved for that read alone and the property's own settings keep them.
-            var settings = selectionProperty.CustomControlSettings;
-            selectionProperty.CustomControlSettings = ResolveReferences(info);
-            var package = new SelectionPropertyEditorPackage(currentEditor, selectionProperty as SelectionBoundProperty);
-            selectionProperty.CustomControlSettings = settings;
+            // The package reads the settings with their references resolved; the property's own
+            // settings keep the references.
+            var package = new SelectionPropertyEditorPackage(currentEditor, selectionProperty as SelectionBoundProperty, ResolveReferences(info));
             _packages.Add(package);
         }
 

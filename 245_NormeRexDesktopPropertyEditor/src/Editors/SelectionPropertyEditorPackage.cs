@@ -25,7 +25,7 @@ namespace NormeRex.Desktop.PropertyEditor.Editors
 
         private readonly string _itemsSourcePropertyName;
         private string _itemPropertyName;
-        public SelectionPropertyEditorPackage(DependencyObject editorControl, SelectionBoundProperty property)
+        public SelectionPropertyEditorPackage(DependencyObject editorControl, SelectionBoundProperty property, string customControlSettings = null)
         {
             if (editorControl == null)
             {
@@ -40,7 +40,7 @@ namespace NormeRex.Desktop.PropertyEditor.Editors
             EditorControl = editorControl;
             Property = property;
             // Settings must not be null here, since Split is called on them directly.
-            _itemsSourcePropertyName = ResolveDynamicCollectionReference(Property.CustomControlSettings);
+            _itemsSourcePropertyName = ResolveDynamicCollectionReference(customControlSettings ?? Property.CustomControlSettings);
 
             Property.ExternalContextChanged += OnExternalContextChanged;
             // Binds to whatever context is already present so the list is filled before the first

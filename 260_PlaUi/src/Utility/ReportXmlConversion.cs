@@ -55,15 +55,8 @@ namespace PlaUi.Utility
     /// <returns>Path to Html file.</returns>
     internal static string ConvertReportXmlStringToHtmlFile(string reportXml)
     {
-      try
-      {
-        return CreateHtmlFileFromReportXml(reportXml);
-      }
-      catch (Exception)
-      {
-        // A failure reaches the caller as its exception, never as a path.
-        throw;
-      }
+      // A failure reaches the caller as its exception, never as a path.
+      return CreateHtmlFileFromReportXml(reportXml);
     }
 
     private static string StringToTempFile(string reportXml)

@@ -136,16 +136,6 @@ namespace PlateControls
             // Numbers that already fit are returned in normalized form. Only longer ones are cut.
             if (normalized.Length <= width) return normalized;
 
-            string localSeparator = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
-            string invariantSeparator = System.Globalization.CultureInfo.InvariantCulture.NumberFormat.CurrencyDecimalSeparator;
-
-            if (number.Contains(localSeparator) == false)
-            {
-                if (number.Contains(invariantSeparator) == true)
-                {
-                    number = number.Substring(0, number.IndexOf(invariantSeparator)) + localSeparator + number.Substring(number.IndexOf(invariantSeparator) + 1);
-                }
-            }
             // The cut is taken from the normalized text. It keeps width - 1 characters, so the
             // appended marker brings the total to width.
             string truncated = (normalized.Substring(0, width - 1));

@@ -38,8 +38,8 @@ namespace NormeRex.Desktop
 		{
 			var results             = new Task<bool>[3];
 			results[0] = windowsSpaceAndPlaceSyncHelper.SyncWindowsState(baseWindow, popupWindow);
-			results[1] = windowsSpaceAndPlaceSyncHelper.SyncWindowsSize(baseWindow, popupWindow, popupWindowOffset);
-			results[2] = windowsSpaceAndPlaceSyncHelper.SyncWindowsLocation(baseWindow, popupWindow, popupWindowOffset);
+			results[1] = SyncSize();
+			results[2] = SyncWindowLocation();
 
 			// The result is true only when all three syncs report true; all three are started
 			// before any is awaited.

@@ -15,7 +15,6 @@ namespace WPFPlateControl.Control3D
     {
         #region Private Members
 
-        private double _maxValue1;
         private readonly int _numberSpectrum;
         private bool _isNegative;
         private static bool _canBeNegative2;
@@ -108,17 +107,11 @@ namespace WPFPlateControl.Control3D
 
         /// <summary>
         /// The getter reads the dependency property value, so bindings and styles are seen too.
-        /// The dependency property value is set alongside the backing field so FixNumberChanged
-        /// still runs.
         /// </summary>
         public double MaxValue
         {
             get { return (double)GetValue(MaxValueProperty); }
-            set
-            {
-                _maxValue1 = value;
-                SetValue(MaxValueProperty, value);
-            }
+            set { SetValue(MaxValueProperty, value); }
         } 
 
         public double MinValue

@@ -403,18 +403,10 @@ namespace WPFPlateControl.PlateControlData
                 // An empty namespace list drops the xsi/xsd declarations from the root element.
                 xmlSerializer.Serialize(xmlWriter, this, new XmlSerializerNamespaces(new[] {new XmlQualifiedName(string.Empty)}));
             }
-            catch (System.Runtime.Serialization.SerializationException)
+            finally
             {
                 xmlWriter.Close();
-                throw;
             }
-            catch (System.Exception)
-            {
-                xmlWriter.Close();
-                throw;
-            }
-
-            xmlWriter.Close();
         }
 
         /// <summary>

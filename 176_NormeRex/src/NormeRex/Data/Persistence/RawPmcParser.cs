@@ -116,10 +116,6 @@ namespace NormeRex.Data.Persistence
 						// height resolved from it, so later plates are parsed with that plate's
 						// dimensions instead of the initial guess.
 						matrixParser = new PmcMatrixParser(_cultureInfo, resolvedMeasurements.Width, resolvedMeasurements.Height);
-					}
-
-					if (currentPlate != null)
-					{
 						plateIndex++;
 					}
 

@@ -80,6 +80,8 @@ namespace NormeRex.Desktop.MeasurementsEditor
             ApplyFileTypeVisibility(out isReadOuput);
             if (isReadOuput)
             {
+                // The workbook is only read while the source tab (index 5) is selected, and the
+                // tab is marked loaded only then.
                 if (SelectedTabIndex != 5 || workbookView == null)
                     return;
                 LoadWorkbook();
@@ -117,13 +119,6 @@ namespace NormeRex.Desktop.MeasurementsEditor
 
         private void LoadWorkbook()
         {
-            // The workbook is only read while the source tab (index 5) is selected, and
-            // LoadMeasurementsSource marks the tab loaded only then.
-            if (SelectedTabIndex != 5)
-                return;
-            if (workbookView == null)
-                return;
-
             try
             {
                 // The workbook view is locked while its workbook and active sheet are replaced.

@@ -6,7 +6,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Media;
 using CastHelpers;
 using NormeRex.Desktop.Controls;
 using AssemblyInfoAttribute = CastHelpers.AssemblyInfoAttribute;
@@ -157,16 +156,6 @@ namespace NormeRex.Desktop.Controls
             set => SetValue(ContainerValueHeaderProperty, value);
         }
 
-        /// <summary>
-        /// Initializes a new instance of the <see cref="ContainerIdsEditor"/> class.
-        /// </summary>
-        public ContainerIdsEditor()
-        {
-            // The template binds to the view model through DataContext. It is set on the template
-            // root when the template is applied, so this control keeps its inherited context and a
-            // parent's bindings on this control resolve against the parent's data.
-        }
-
         static ContainerIdsEditor()
         {
             DefaultStyleKeyProperty.OverrideMetadata(
@@ -178,10 +167,6 @@ namespace NormeRex.Desktop.Controls
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
-
-            if (VisualTreeHelper.GetChildrenCount(this) > 0 &&
-                VisualTreeHelper.GetChild(this, 0) is FrameworkElement root)
-                root.DataContext = Context;
 
             UpdateTemplateChildren();
         }
@@ -200,6 +185,10 @@ namespace NormeRex.Desktop.Controls
             if (ContainersList == null)
                 return;
 
+            // The template binds to the view model through DataContext. It is set on the template
+            // root, the list, so this control keeps its inherited context and a parent's bindings
+            // on this control resolve against the parent's data.
+            ContainersList.DataContext = Context;
             ContainersList.SelectionChanged += OnContainersSelectionChanged;
         }
 

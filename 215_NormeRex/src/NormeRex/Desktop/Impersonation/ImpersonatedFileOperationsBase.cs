@@ -43,16 +43,9 @@ namespace NormeRex.Desktop.Impersonation
 
         public TResult Execute<TResult>(Func<string, object[], TResult> f, string filePath, params object[] args)
         {
-            const int argCount = 2;
-
-            var fixedArgs = new object[argCount];
-            fixedArgs[0] = filePath;
-            fixedArgs[1] = args;
             // The trailing arguments are passed as one array, matching the delegate's second
             // parameter, so every value reaches the delegate as passed.
-            var argset = fixedArgs;
-            var impersonationAccount = GetImpersonationAccount(filePath);
-            return (TResult) DoImpersonate(f, impersonationAccount, argset);
+            return Execute<object[], TResult>(f, filePath, args);
         }
 
         public TResult Execute<TResult>(Func<string, TResult> f, string filePath)
@@ -123,14 +116,7 @@ namespace NormeRex.Desktop.Impersonation
 
         public void Execute(Action<string, object[]> a, string filePath, params object[] args)
         {
-            const int argCount = 2;
-
-            var fixedArgs = new object[argCount];
-            fixedArgs[0] = filePath;
-            fixedArgs[1] = args;
-            var argset = fixedArgs;
-            var impersonationAccount = GetImpersonationAccount(filePath);
-            DoImpersonate(a, impersonationAccount, argset);
+            Execute<object[]>(a, filePath, args);
         }
 
         public void Execute(Action<string> a, string filePath)

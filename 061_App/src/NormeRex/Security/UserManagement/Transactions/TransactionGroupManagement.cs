@@ -226,19 +226,10 @@ namespace NormeRex.Security.UserManagement.Transactions
             {
                 _transactions[0].Apply(_authorisation);
                 _transactions.RemoveAt(0);
+                // Changed is sticky: once a commit has applied any transaction, later empty commits
+                // leave it true.
                 Changed = true;
             }
-
-            // Changed is sticky: once a commit has applied any transaction, later empty commits
-            // leave it true.
-            if(!Changed)
-            {
-                Changed = _transactions.Any();
-            }
-
-            // The queue is cleared after applying, so the next Commit does not replay the same
-            // changes.
-            _transactions.Clear();
         }
 
         /// <summary>

@@ -264,19 +264,9 @@ namespace NormeRex.Security.SecurityManagement.Transactions
                 // changes not yet sent remain queued.
                 _modifications[0].Apply(_authorisation);
                 _modifications.RemoveAt(0);
+                // Once set, the flag stays true; Reset does not clear it.
                 HasSubmittedChanges = true;
             }
-
-            // Once set, the flag stays true; Reset does not clear it.
-            if (!HasSubmittedChanges)
-            {
-                if (_modifications.Any())
-                {
-                    HasSubmittedChanges = true;
-                }
-            }
-
-            _modifications.Clear();
         }
 
         public void Reset()

@@ -138,6 +138,7 @@ namespace NormeRex.Desktop.Explorer.Helpers
 
         private string GetValue(SettingsProperty property)
         {
+            // A failed query falls back to DefaultValue, as does a node that is simply absent.
             string str = property.DefaultValue?.ToString() ?? "";
             try
             {
@@ -160,9 +161,6 @@ namespace NormeRex.Desktop.Explorer.Helpers
             catch (Exception ex)
             {
                 this.Log.Warn("GetValue for " + property.Name + " failed.", ex);
-                // A failed query falls back to DefaultValue, as does a node that is simply
-                // absent.
-                str = property.DefaultValue?.ToString() ?? "";
             }
             return str;
         }
