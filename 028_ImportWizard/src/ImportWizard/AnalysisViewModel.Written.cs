@@ -8,7 +8,7 @@ namespace ImportWizard
 {
     /// <summary>
     /// The members of the view model that its pieces call and none declares: the starts
-    /// of the state machines written in AnalysisViewModel.8.cs, and what the main window asks of it.
+    /// of the state machines written in AnalysisViewModel.StateMachinesAndClosures.cs, and what the main window asks of it.
     /// </summary>
     internal sealed partial class AnalysisViewModel : ViewModelBase, NormeRex.PlugIns.IObserver<ICustomNames>, IDisposable
     {
