@@ -6,7 +6,7 @@ namespace AssayPlugIns.Analysis
 {
     /// <summary>
     /// The advice (tips) an analysis gathers while it calculates: warnings and errors for the user,
-    /// which the loader reads back after the report is built (028's AnalysisPlugInProxy.LogAdvice).
+    /// which the loader reads back after the report is built (AnalysisPlugInProxy.LogAdvice).
     /// </summary>
     public abstract class AnalysisAdvice
     {

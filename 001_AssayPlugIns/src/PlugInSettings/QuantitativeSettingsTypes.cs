@@ -2,7 +2,7 @@ using System.Xml.Serialization;
 
 namespace PlugInSettings {
     // The enums and element classes QuantitativeSettings.cs names and does not declare, written from
-    // the analysis plug-ins that read them (001's Analysis, Utility/PluginSettingsHelpers.cs).
+    // the analysis plug-ins that read them (AssayPlugIns.Analysis, Utility/PluginSettingsHelpers.cs).
 
     /// <summary>
     /// How a column's numbers are written: significant figures, decimal places or exponent form,

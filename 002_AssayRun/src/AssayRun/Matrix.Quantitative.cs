@@ -2,7 +2,7 @@ using System.Linq;
 
 namespace AssayRun
 {
-    // What 001's Quantitative plug-ins (Analysis/QuantitativeBase.cs) read of a matrix and no piece declares,
+    // What the Quantitative plug-ins (Analysis/QuantitativeBase.cs) read of a matrix and no piece declares,
     // written from their reads: its groups and their replicates, and whether the group table shows its %CV.
     public partial class Matrix
     {

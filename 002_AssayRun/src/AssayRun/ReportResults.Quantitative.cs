@@ -3,7 +3,7 @@ using System.Linq;
 
 namespace AssayRun
 {
-    // What 001's Quantitative plug-ins (QuantitativeBase.cs, QuantitativeMulti.cs) read and set of the results and no
+    // What the Quantitative plug-ins (QuantitativeBase.cs, QuantitativeMulti.cs) read and set of the results and no
     // piece declares, written from their calls.
     public partial class ReportResults
     {

@@ -1,6 +1,6 @@
 namespace AssayRun
 {
-    // A result flagged with the reason given, as 001's KineticReduction makes it for a crossing point not found: written
+    // A result flagged with the reason given, as KineticReduction makes it for a crossing point not found: written
     // from that caller.
     public partial class ResultEndpoint
     {

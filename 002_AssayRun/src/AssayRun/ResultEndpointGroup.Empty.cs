@@ -1,6 +1,6 @@
 namespace AssayRun
 {
-    // An empty cell of a results table, as the fit plug-ins of 001 (ParallelLine, AntibodyTiters) write for a
+    // An empty cell of a results table, as the fit plug-ins (ParallelLine, AntibodyTiters) write for a
     // parameter of a fit that failed: written from those callers.
     public partial class ResultEndpointGroup
     {

@@ -1,6 +1,6 @@
 namespace AssayRun
 {
-    // A group reported as a text, as the fit plug-ins of 001 (PercentageGrowthInhibition, AntibodyTiters, ParallelLine)
+    // A group reported as a text, as the fit plug-ins (PercentageGrowthInhibition, AntibodyTiters, ParallelLine)
     // make it for a fit that failed: written from those callers.
     public partial class ResultEndpointGroup
     {

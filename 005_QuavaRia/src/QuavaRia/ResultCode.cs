@@ -1,7 +1,7 @@
 namespace QuavaRia
 {
     /// <summary>
-    /// Why an upload's raw data could not be used (0 is success), as 051's Manta2Import reports it.
+    /// Why an upload's raw data could not be used (0 is success), as Manta2Import reports it.
     /// </summary>
     public enum ResultCode
     {

@@ -3,8 +3,8 @@ using System.Globalization;
 namespace NormeRex;
 
 /// <summary>
-/// Text helpers for messages and captions. (Not named StringExtensions, which 028 names: in namespace NormeRex that
-/// name would hide the StringExtensions classes 166 and 199 call by their plain names.)
+/// Text helpers for messages and captions. (Not named StringExtensions: in namespace NormeRex that name would hide the
+/// StringExtensions classes the expression Evaluator and CurveFitBase call by their plain names.)
 /// </summary>
 public static class TextCaseExtensions
 {
