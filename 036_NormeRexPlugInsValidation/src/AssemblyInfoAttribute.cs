@@ -13,7 +13,7 @@ namespace NormeRex.PlugIns.Validation
         Warning,
         Operational,
         Product,
-        // A missing content item (the sample table columns editor's transform content column, 112)
+        // A missing content item (TransformContentColumnModel of the sample table columns editor)
         Content,
         VisibleInErrorProviderOnly
     }

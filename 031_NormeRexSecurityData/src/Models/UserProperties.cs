@@ -32,13 +32,13 @@ namespace NormeRex.Security.Data.Models
             return string.Concat(Domain, ";", Name, ";", Id);
         }
 
-        /// <summary> An account known with its directory properties (206's UserBuilder: a disabled user reported as such). </summary>
+        /// <summary> An account known with its directory properties (UserBuilder: a disabled user reported as such). </summary>
         public static UserProperties Complete(string id, string name, string domain, string displayName, bool isDisabled)
         {
             return new UserProperties { Id = id, Name = name, Domain = domain, DisplayName = displayName, HasExtendedProps = true, IsDisabled = isDisabled };
         }
 
-        /// <summary> An identity with no system account behind it and no domain (026's autologin account). </summary>
+        /// <summary> An identity with no system account behind it and no domain (WindowsUsersGateway's autologin account). </summary>
         public static UserProperties Virtual(string id, string name, string displayName)
         {
             return new UserProperties { Id = id, Name = name, DisplayName = displayName, HasExtendedProps = true, IsVirtual = true };

@@ -19,7 +19,7 @@ namespace NormeRex.Security.Data.Models
         public SessionChangedState State { get; private set; }
         public string ErrorMessage { get; private set; }
 
-        /// <summary> The state of a session as 206's SimpleXmlAuthentication sets it. </summary>
+        /// <summary> The state of a session as SimpleXmlAuthentication sets it. </summary>
         public UserStateChangedEventArgs(NormeRex.Security.XmlAuthentication.SyncServiceClients.UserSessionState state)
             : this(state.IdentityName, state.UserId, state.State, state.ErrorMessage)
         {

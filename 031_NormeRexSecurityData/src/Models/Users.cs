@@ -33,7 +33,7 @@ namespace NormeRex.Security.Data.Models
         [XmlAttribute]
         public string LocalSysAdmin { get; set; }
 
-        /// <summary> The authorisation group a new user who is not a system administrator gets (206's users gateway). </summary>
+        /// <summary> The authorisation group a new user who is not a system administrator gets (the XML users gateway). </summary>
         [XmlAttribute]
         public string DefaultAuthorisationGroup { get; set; }
     }

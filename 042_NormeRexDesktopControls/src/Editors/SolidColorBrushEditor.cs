@@ -8,7 +8,7 @@ using Syncfusion.Windows.Shared;
 
 namespace NormeRex.Desktop.Controls.Editors
 {
-    // Syncfusion's picker, not the palette-based NormeRex.Desktop.Controls.ColorPicker (167) of the enclosing namespace
+    // Syncfusion's picker, not the palette-based NormeRex.Desktop.Controls.ColorPicker of the enclosing namespace
     using ColorPicker = Syncfusion.Windows.Shared.ColorPicker;
 
     /// <summary>

@@ -18,7 +18,7 @@ namespace MHLDLib {
         }
 
         /// <summary>
-        /// A new reading configuration of the driver (its IReadConfigurationElementBase), as 016's processor creates it.
+        /// A new reading configuration of the driver (its IReadConfigurationElementBase), as Manta2XHldProcessor creates it.
         /// </summary>
         object CreateNew();
     }
@@ -168,7 +168,7 @@ namespace MHLDLib {
                                  ref string bstrDiffInfo);
 
         /// <summary>
-        /// The plate's width and height (positions across and down) of the configuration, as 016's run session reads them
+        /// The plate's width and height (positions across and down) of the configuration, as ReadingsRunSession reads them
         /// to build the run's template.
         /// </summary>
         int PlateWidth {

@@ -117,8 +117,8 @@ namespace NormeRex.Desktop.Shared
       RegisterSingleton<ILicenseValidator, NormeRexDesktopLicenseOperator>();
       RegisterSingleton<ILicenseOperator, NormeRexDesktopLicenseOperator>();
       RegisterSingleton<ILicensePermissions, LicensePermissions>();
-      // 060's view model, made from the licence operator, permissions and features registered above (048's older
-      // one of this namespace is made once, over MADLicense, as its static Instance)
+      // The NormeRex.Desktop.Controls view model, made from the licence operator, permissions and features registered
+      // above (the older one of this namespace is made once, over MADLicense, as its static Instance)
       RegisterSingleton<NormeRex.Desktop.Controls.LicenseManagementViewModel>();
 
       #region Data Import Support

@@ -1,7 +1,7 @@
 namespace NormeRex.Security.Common
 {
     /// <summary>
-    /// The XML text of a security configuration object, as ConfigSerializer writes it (206's authentication logs the
+    /// The XML text of a security configuration object, as ConfigSerializer writes it (the XML authentication logs the
     /// users file it reads and saves with it).
     /// </summary>
     public static class ConfigSerializerExtensions

@@ -3,14 +3,14 @@ using NormeRex.Security.Data.Models;
 namespace NormeRex.Security.Common
 {
     /// <summary>
-    /// The identity name of credentials as 206's authentication modules look users up by it.
+    /// The identity name of credentials as the XML authentication modules look users up by it.
     /// </summary>
     public static class UserCredentialsExtensions
     {
         /// <summary>
-        /// A user name that names its domain ("DOMAIN\user", as 110's Windows log-in and SimpleXmlAuthentication.AuthenticateUser
+        /// A user name that names its domain ("DOMAIN\user", as WindowsAuthentication and SimpleXmlAuthentication.AuthenticateUser
         /// build them) is kept; any other is named in the credentials' domain, the local context (".") leaving the plain
-        /// name (026 knows its autologin account by the plain "MAD Autologin").
+        /// name (WindowsUsersGateway knows its autologin account by the plain "MAD Autologin").
         /// </summary>
         public static string GetIdentityName(this UserCredentials credentials)
         {

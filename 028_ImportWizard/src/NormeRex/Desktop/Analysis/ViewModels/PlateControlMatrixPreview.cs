@@ -21,7 +21,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
     using Layout = NormeRex.Data.Layout.LayoutDetails.Layout;
 
     /// <summary>
-    /// The 3D preview of an endpoint matrix: 098's plate control (<see cref="PlateControl3D"/>), its wells showing the
+    /// The 3D preview of an endpoint matrix: the plate control (<see cref="PlateControl3D"/>), its wells showing the
     /// values of the selected container and matrix, outlined in their sample type's colour and, in the heatmap view,
     /// filled with the value's colour. Positions are 1-based, as the plate control numbers them.
     /// </summary>

@@ -21,7 +21,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
     using Layout = NormeRex.Data.Layout.LayoutDetails.Layout;
 
     /// <summary>
-    /// The plate preview of the transform editors (028's <see cref="IPreviewer"/>): holds the layout, containers, selected
+    /// The plate preview of the transform editors (<see cref="IPreviewer"/>): holds the layout, containers, selected
     /// container and matrix, heatmap settings and flashed positions; follows the data hub's layout, containers and flags;
     /// a derived previewer draws them (<see cref="AggregatePlatePreviewer"/>: the 3D plate control or the flat canvas).
     /// </summary>

@@ -67,7 +67,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
         }
 
         /// <summary>
-        /// Reporting is resolved by its Core name: the short name here is 148's namespace NormeRex.Desktop.Reporting.
+        /// Reporting is resolved by its Core name: the short name here is the namespace NormeRex.Desktop.Reporting.
         /// </summary>
         protected Desktop.Analysis.Core.Reporting Reporting
         {
