@@ -345,8 +345,8 @@ namespace AssayPlugIns.Analysis
             }
 
 
-            //TNG-7061 APC plate standard error (across plates), same idea as TNG-6346
-            //TNG-6346 NCDEha (across plate Std Err)
+            //APC plate standard error (across plates), same idea as the NCDEha one below
+            //NCDEha (across plate Std Err)
             //it's easier to do that here where we have label group types etc else we'd have to duplicate all the repositioning work if we used the outputs created in MantaFitReport.cs
 
             resultsWithStandardError = null;
@@ -439,7 +439,6 @@ namespace AssayPlugIns.Analysis
                 includeContainerInfoInLabel = plateNum == 0;
             }
 
-            //TNG-4374
             for (int resultIdx = 0; resultIdx < numResults; resultIdx++)
             {
 
@@ -574,7 +573,7 @@ namespace AssayPlugIns.Analysis
                 double result = 100 * (backFittedX / originalX);
 
                 //don't think result conversion factor makes sense here as recovery is such a % metric but been doing it for awhile...
-                //it was not done before V12.9: tested this introduction on 7 December 2016, in TNG-6089->TNG-6090 work
+                //it was not done before V12.9: tested this introduction on 7 December 2016
                 result /= resultConversionFactor;
                 return CreateTupleForValidResult(result);
             }
@@ -736,7 +735,7 @@ namespace AssayPlugIns.Analysis
             // null return.
             if (mantaFit.NumCoeffs == 0)
             {
-                //we might have used LC1 Ec50, etc, fit methods to produce our chart, but did not get a valid result: TNG-4199,6211
+                //we might have used LC1 Ec50, etc, fit methods to produce our chart, but did not get a valid result
                 return null;
             }
             return FitParametersTable.CreateFitParametersTable(ReportElements.ReportElementHelpers.XNamespaceExr, mantaFit, targetSheetName, id, attribute);
@@ -939,7 +938,7 @@ namespace AssayPlugIns.Analysis
                      pointOnCurves
                      .Where(point => (point.groupType != SampleTypeIdCalibrator)
                         && (point.fitPoint.X >= mantaFitResult.x1) && (point.fitPoint.X <= mantaFitResult.x2))
-                     .Where(point => (chartSettings.behaviour.onlyPassingSamplePoints==false) || (point.IsInErrorAtPlateLevel() == 0))     // TNG-5567
+                     .Where(point => (chartSettings.behaviour.onlyPassingSamplePoints==false) || (point.IsInErrorAtPlateLevel() == 0))
                      .GroupBy(i => i.groupType, i => i.fitPoint);
 
 

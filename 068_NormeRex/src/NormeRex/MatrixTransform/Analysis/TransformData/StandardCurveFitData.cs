@@ -532,7 +532,7 @@ namespace NormeRex.MatrixTransform.Analysis.TransformData
             }
 
             // Handling white-wells
-            // Bug 9061 - adding Group to scfSettings, to clarify that specific standard group will be used as Y-axis reference
+            // Group is added to scfSettings to clarify that specific standard group will be used as Y-axis reference
             // in contrast to type- or mixture- reference, concentration will be always zero
             if (scfSettings.ZeroTypeSpecified)
             {
@@ -884,7 +884,7 @@ namespace NormeRex.MatrixTransform.Analysis.TransformData
             // the mean of its unflagged wells, and skips groups where all wells are flagged.
             if (fitType == MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFitFitToStandard.Points)
             {
-                // tests #17153 and #16150 - fit curve line to all points. Fit Standard Types only
+                // fit curve line to all points. Fit Standard Types only
                 return StandardData.SelectMany(scfSampleGroupData => scfSampleGroupData.Data, (scfSampleGroupData, positionData) => new { scfSampleGroupData, positionData })
                 .Where(a => !a.positionData.IsFlagged)
                 .Select(a => new CurveFitDataPoint(a.scfSampleGroupData.Concentration, a.positionData.Value)).ToList();
