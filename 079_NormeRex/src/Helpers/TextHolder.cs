@@ -1,7 +1,7 @@
 namespace Helpers
 {
     /// <summary>
-    /// Static text slot, as 190's Charting.TextHolder; unset, it holds null.
+    /// Static text slot, as Charting.TextHolder; unset, it holds null.
     /// </summary>
     internal sealed class TextHolder
     {

@@ -9,7 +9,7 @@ namespace NormeRex
     /// The container the programs derive their own from, over a Unity container. Each container
     /// registers itself as IDependencyContainer, so a service that takes the container gets the
     /// one it is resolved from. A type that is not registered but can be built is built. It is reached from the
-    /// plug-in proxies the proxy factory makes in their own application domain (028's analysis plug-in proxy is given
+    /// plug-in proxies the proxy factory makes in their own application domain (AnalysisPlugInProxy is given
     /// the container), so it is passed there by reference.
     /// </summary>
     public class DependencyContainer : MarshalByRefObject, IDependencyContainer
