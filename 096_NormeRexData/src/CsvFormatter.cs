@@ -187,7 +187,7 @@ namespace NormeRex.Data
 		//---------------------------------------------------------------------
 
 		/// <summary>
-		/// The culture 109's series panels write their stored lists with: the invariant one, so items are joined by
+		/// The culture the series panels write their stored lists with: the invariant one, so items are joined by
 		/// a bare "," with "." decimals, whatever the user's culture.
 		/// </summary>
 		public static readonly CultureInfo Trimmed = CultureInfo.InvariantCulture;

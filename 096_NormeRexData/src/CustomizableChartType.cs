@@ -45,35 +45,35 @@ namespace NormeRex.Data
         /// </summary>
         ScatterPlotXY,
         /// <summary>
-        /// A flexible plot (the Excel chart editor, 097).
+        /// A flexible plot (the Excel chart editor).
         /// </summary>
         FlexiPlot,
         /// <summary>
-        /// A plot with one logarithmic axis (097).
+        /// A plot with one logarithmic axis (the Excel chart editor).
         /// </summary>
         LogLinearPlot,
         /// <summary>
-        /// A standard plot (097).
+        /// A standard plot (the Excel chart editor).
         /// </summary>
         StandardPlot,
         /// <summary>
-        /// A pie chart (097).
+        /// A pie chart (the Excel chart editor).
         /// </summary>
         Pie,
         /// <summary>
-        /// A chart whose type is not known (097 edits it as a RealTime chart).
+        /// A chart whose type is not known (the Excel chart editor edits it as a RealTime chart).
         /// </summary>
         Unknown,
         /// <summary>
-        /// A real-time chart (097).
+        /// A real-time chart (the Excel chart editor).
         /// </summary>
         RealTime,
         /// <summary>
-        /// No chart type given (097 edits it as an AnalyticalTool chart).
+        /// No chart type given (the Excel chart editor edits it as an AnalyticalTool chart).
         /// </summary>
         None,
         /// <summary>
-        /// A chart of an analytical tool (097).
+        /// A chart of an analytical tool (the Excel chart editor).
         /// </summary>
         AnalyticalTool,
 

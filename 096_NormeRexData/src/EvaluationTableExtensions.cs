@@ -4,7 +4,7 @@ using NormeRex.Data.Xml;
 namespace NormeRex.Data
 {
     /// <summary>
-    /// Written from its callers (028's ReportPlaceholdersReplacer, 068's EvaluationTableGenerator):
+    /// Written from its callers (ReportPlaceholdersReplacer, EvaluationTableGenerator):
     /// the conditional formatting of an evaluation table's results column.
     /// </summary>
     public static class EvaluationTableExtensions

@@ -15,7 +15,7 @@ namespace NormeRex.Data.Xml
 		[XmlIgnore]
 		public bool IsImportFileCertifiedSpecified { get; set; }
 
-		/// <summary>Whether the legacy analysis plug-ins add warnings for unknown samples (001's AnalysisPlugInBase).</summary>
+		/// <summary>Whether the legacy analysis plug-ins add warnings for unknown samples (AnalysisPlugInBase).</summary>
 		[XmlAttribute]
 		public bool IncludeUnknownSampleWarnings { get; set; }
 

@@ -21,11 +21,11 @@ namespace NormeRex.Data.Xml
 		[XmlAttribute]
 		public string DecimalSeparator { get; set; }
 
-		/// <summary>The folder the run's relative file paths start from (the legacy plug-ins' run details, 230).</summary>
+		/// <summary>The folder the run's relative file paths start from (the legacy plug-ins' run details, as the MantaNetPla Calculator writes them).</summary>
 		[XmlAttribute]
 		public string Root { get; set; }
 
-		/// <summary>The folder of the legacy software's protocols (.apr) a plug-in runs (001's Lorlemex).</summary>
+		/// <summary>The folder of the legacy software's protocols (.apr) a plug-in runs (Lorlemex).</summary>
 		[XmlAttribute]
 		public string AprFolder { get; set; }
 	}

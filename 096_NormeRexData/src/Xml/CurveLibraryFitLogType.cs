@@ -1,8 +1,8 @@
 namespace NormeRex.Data.Xml
 {
 	/// <summary>
-	/// Log transform of a curve-library fit's X or Y data; the values 099's CurveFitHelper maps onto the fitting library's
-	/// LogTransform.LogType, as it does for the transforms' CurveFitLogType.
+	/// Log transform of a curve-library fit's X or Y data; the values NormeRex.PlugIns.CurveFitHelper maps onto the
+	/// fitting library's LogTransform.LogType, as it does for the transforms' CurveFitLogType.
 	/// </summary>
 	public enum CurveLibraryFitLogType
 	{

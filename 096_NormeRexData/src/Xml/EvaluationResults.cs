@@ -59,11 +59,11 @@ namespace NormeRex.Data.Xml {
         [System.Xml.Serialization.XmlElementAttribute()]
         public string RawData { get; set; }
 
-        /// <remarks>The transforms' output properties (068's EvaluationResultsHelper writes them).</remarks>
+        /// <remarks>The transforms' output properties (EvaluationResultsHelper writes them).</remarks>
         [System.Xml.Serialization.XmlArrayItemAttribute("Value", IsNullable=false)]
         public EvaluationResultsValue[] TransformOutputValues { get; set; }
 
-        /// <remarks>The expressions left for later calculation (report placeholders; 068 writes them, 028's placeholder replacer reads them).</remarks>
+        /// <remarks>The expressions left for later calculation (report placeholders; EvaluationResultsHelper writes them, ReportPlaceholdersReplacer reads them).</remarks>
         [System.Xml.Serialization.XmlArrayItemAttribute("Expression", IsNullable=false)]
         public EvaluationResultsExpression[] UncalculatedExpressions { get; set; }
     }

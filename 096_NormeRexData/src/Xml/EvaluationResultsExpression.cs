@@ -3,8 +3,8 @@ namespace NormeRex.Data.Xml {
     
     
     /// <remarks>An expression left for later calculation (a report placeholder of an evaluation or validation table):
-    /// 068's EvaluationResultsHelper writes it from the analysis outputs' UncalculatedExpression, 028's placeholder
-    /// replacer and validation table processor read it.</remarks>
+    /// EvaluationResultsHelper writes it from the analysis outputs' UncalculatedExpression, ReportPlaceholdersReplacer
+    /// and ValidationTableProcessor read it.</remarks>
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]
     public class EvaluationResultsExpression {

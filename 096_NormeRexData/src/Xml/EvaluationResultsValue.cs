@@ -2,7 +2,7 @@ namespace NormeRex.Data.Xml {
     using System.Xml.Serialization;
     
     
-    /// <remarks>A transform's output property in the evaluation results (068's EvaluationResultsHelper writes it from
+    /// <remarks>A transform's output property in the evaluation results (EvaluationResultsHelper writes it from
     /// the analysis outputs' TransformProperty).</remarks>
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]

@@ -60,7 +60,7 @@ namespace NormeRex.Data.Xml {
             }
         }
         
-        /// <remarks>The one-based index of the matrix the variable was calculated on (068's EvaluationResultsHelper).</remarks>
+        /// <remarks>The one-based index of the matrix the variable was calculated on (EvaluationResultsHelper).</remarks>
         [System.Xml.Serialization.XmlAttributeAttribute()]
         public int MatrixIndex { get; set; }
     }

@@ -2,7 +2,7 @@ namespace NormeRex.Data.Xml {
     
     
     /// <remarks>
-    /// A measurement matrix as the protocol wizard edits it (047's MeasurementsBuilder, MatrixDetailsEditorViewModel):
+    /// A measurement matrix as the protocol wizard edits it (MeasurementsBuilder, MatrixDetailsEditorViewModel):
     /// the matrix with the name of the detection technology it was measured with.
     /// </remarks>
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]

@@ -30,7 +30,7 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks>Field data based on the plate map (the layout's positions).</remarks>
         PlateMap,
-        /// <remarks>An endpoint field (one value a well), read by the qualification references of 112.</remarks>
+        /// <remarks>An endpoint field (one value a well), read by the sample table columns editor's qualification references.</remarks>
         Endpoint,
         /// <remarks>A hit caller's calls (text), in a look-up table matrix.</remarks>
         HitCaller,

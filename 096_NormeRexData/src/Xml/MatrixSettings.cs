@@ -89,7 +89,7 @@ namespace NormeRex.Data.Xml {
             }
         }
         
-        /// <remarks>The matrix's sample report label rules (147's cell evaluators label the sample table's cells by them).</remarks>
+        /// <remarks>The matrix's sample report label rules (the cell evaluators label the sample table's cells by them).</remarks>
         [System.Xml.Serialization.XmlArrayItemAttribute("Rule", IsNullable=false)]
         public SampleReportLabelRule[] SampleReportLabel { get; set; }
     }

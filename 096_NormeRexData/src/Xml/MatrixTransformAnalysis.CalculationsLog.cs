@@ -3,7 +3,7 @@ namespace NormeRex.Data.Xml {
     
     /// <summary>
     /// The protocol's calculation log setting: how much of the run's calculation log is written beside the report
-    /// (read by 173's AnalysisResultSaver; unset, the low level).
+    /// (read by AnalysisResultSaver; unset, the low level).
     /// </summary>
     public partial class MatrixTransformAnalysis {
         

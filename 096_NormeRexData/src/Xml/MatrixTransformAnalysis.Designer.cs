@@ -28,10 +28,10 @@ namespace NormeRex.Data.Xml {
         /// <remarks>A numeric matrix of no other kind (the protocol wizard's fallback).</remarks>
         Numeric,
         
-        /// <remarks>A dynamic range matrix of a reading (173's plug-in input storage counts the raw matrices without them).</remarks>
+        /// <remarks>A dynamic range matrix of a reading (PluginsInputStorage counts the raw matrices without them).</remarks>
         DynamicRange,
         
-        /// <remarks>A calculated matrix among the raw ones, which 028's protocol property editor context leaves out of its matrix list (it lists the transforms' outputs after the raw matrices).</remarks>
+        /// <remarks>A calculated matrix among the raw ones, which PropertyEditorExternalContext leaves out of its matrix list (it lists the transforms' outputs after the raw matrices).</remarks>
         Calculated,
     }
 
@@ -111,7 +111,7 @@ namespace NormeRex.Data.Xml {
         /// <remarks>The replicates as the run's constants give them (the protocol wizard's choice).</remarks>
         RuntimeConstants,
         
-        /// <remarks>The distinct values of the replicates in one list (non-numeric field matrices; 147's cell evaluators).</remarks>
+        /// <remarks>The distinct values of the replicates in one list (non-numeric field matrices; the cell evaluators).</remarks>
         Distinct,
         
         /// <remarks>Both the replicates and their group (the matrix transforms' outputs).</remarks>

@@ -4,7 +4,7 @@ namespace NormeRex.Data.Xml
 
     /// <summary>
     /// One macro of an MTA configuration (/MatrixTransformAnalysis/Macros/Macro, attributes Name and Value), as the
-    /// Quick Protocol Editor (205) reads, edits and audits it.
+    /// Quick Protocol Editor reads, edits and audits it.
     /// </summary>
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
     [System.SerializableAttribute()]

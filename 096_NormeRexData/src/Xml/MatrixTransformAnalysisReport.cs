@@ -47,8 +47,8 @@ namespace NormeRex.Data.Xml {
             }
         }
         
-        /// <remarks>The report's print scaling, sheet order, font and Word template settings, which 068's report generator
-        /// copies onto the report it makes (028's analysis routine sets the font).</remarks>
+        /// <remarks>The report's print scaling, sheet order, font and Word template settings, which AnalysisReportGenerator
+        /// copies onto the report it makes (AnalysisRoutineWrapper sets the font).</remarks>
         [System.Xml.Serialization.XmlAttributeAttribute()]
         public SheetPrintScaling SheetPrintScaling { get; set; }
         

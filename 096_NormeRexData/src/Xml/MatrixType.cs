@@ -51,16 +51,16 @@ namespace NormeRex.Data.Xml {
         
         /// <remarks/>
         Calibration,
-        /// <remarks>What the sample table columns editor (112) takes a matrix it cannot find for.</remarks>
+        /// <remarks>What the sample table columns editor takes a matrix it cannot find for.</remarks>
         FullMicroscopy,
         
-        /// <remarks>A primary (measured) matrix, offered to a qualification reference (112).</remarks>
+        /// <remarks>A primary (measured) matrix, offered to a qualification reference of the sample table columns editor.</remarks>
         Primary,
         
-        /// <remarks>An imported matrix, offered to a qualification reference when its field type is Endpoint (112).</remarks>
+        /// <remarks>An imported matrix, offered to a qualification reference of the sample table columns editor when its field type is Endpoint.</remarks>
         Imported,
         
-        /// <remarks>A data matrix, which makes a qualification column available (112).</remarks>
+        /// <remarks>A data matrix, which makes a qualification column available (the sample table columns editor).</remarks>
         DataMatrix,
         
         /// <remarks/>
@@ -90,7 +90,7 @@ namespace NormeRex.Data.Xml {
         /// <remarks>An endpoint matrix of one container; routed as an endpoint.</remarks>
         EndpointContainer,
 
-        /// <remarks>An auxiliary matrix; the transform editor widens its relevant transforms list for one (043).</remarks>
+        /// <remarks>An auxiliary matrix; the transform editor widens its relevant transforms list for one.</remarks>
         Auxiliary,
 
         /// <remarks>One value for the whole container.</remarks>

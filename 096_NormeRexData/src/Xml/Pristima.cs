@@ -1,7 +1,7 @@
 namespace NormeRex.Data.Xml {
     
     /// <summary>
-    /// Settings of the Pristima export method (192): which matrix of the analysis its results file reports.
+    /// Settings of the Pristima export method: which matrix of the analysis its results file reports.
     /// </summary>
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]

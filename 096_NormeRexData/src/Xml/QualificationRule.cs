@@ -12,6 +12,6 @@ namespace NormeRex.Data.Xml {
         }
 
         // The rule's members (condition, label, colours, row highlight, symbol), which the sample table columns editor
-        // (112) and the qualification column's rules (071's RuleEvaluatorBase<TRule> where TRule : Rule) read, are Rule's.
+        // and the qualification column's rules (RuleEvaluatorBase<TRule> where TRule : Rule) read, are Rule's.
     }
 }

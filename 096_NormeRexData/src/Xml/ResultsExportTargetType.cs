@@ -1,7 +1,7 @@
 namespace NormeRex.Data.Xml {
     
     /// <summary>
-    /// What exported results are written as (148's ReportingExtensions maps each to its file extension,
+    /// What exported results are written as (ReportingExtensions maps each to its file extension,
     /// report conversion format and security operation).
     /// </summary>
     [System.SerializableAttribute()]

@@ -10,10 +10,10 @@ namespace NormeRex.Data.Xml
 		/// <remarks/>
 		Include,
 		
-		/// <remarks>Group numbers left out of the sample column (112).</remarks>
+		/// <remarks>Group numbers left out of the sample column (the sample table columns editor).</remarks>
 		IgnoreGroups,
 		
-		/// <remarks>Group numbers left out for sample types with one group (112).</remarks>
+		/// <remarks>Group numbers left out for sample types with one group (the sample table columns editor).</remarks>
 		UseGroupsUnlessFewerThanTwo,
 	}
 }

@@ -2,7 +2,7 @@ namespace NormeRex.Data.Xml {
     /// <summary>
     /// Settings of the scan (XYZ) transforms that read their points within optional X and Y ranges: the bounds as the
     /// analysis file stores them (a number or an expression evaluated per position; empty leaves that side open).
-    /// Read by 088's XYZ input transforms.
+    /// Read by the XYZ input transforms.
     /// </summary>
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.normerex.com/matrixtransformanalysis")]

@@ -13,10 +13,10 @@ namespace NormeRex.Data.Xml {
         /// <remarks>The scan data drawn as a spectrum (the value a script's sample value is read as).</remarks>
         Spectrum,
         
-        /// <remarks>The values as a list (the sample table columns editor, 112).</remarks>
+        /// <remarks>The values as a list (the sample table columns editor).</remarks>
         Plurals,
         
-        /// <remarks>The values arranged in lines (112).</remarks>
+        /// <remarks>The values arranged in lines (the sample table columns editor).</remarks>
         Lined,
     }
 }

@@ -14,7 +14,7 @@ namespace NormeRex.Data.Xml {
         }
 
         /// <remarks>The report script's code and the assemblies and namespaces it uses, as a script (Script) has them
-        /// (080's default report script runs them).</remarks>
+        /// (DefaultReportScript runs them).</remarks>
         [System.Xml.Serialization.XmlArrayAttribute(Namespace="http://schemas.example/ScriptBase")]
         [System.Xml.Serialization.XmlArrayItemAttribute("Assembly", IsNullable=false)]
         public NormeRex.Data.Xml.Script.ScriptAssembly[] Assemblies { get; set; }

@@ -15,7 +15,7 @@ namespace NormeRex.Data.Xml {
         /// <remarks/>
         cm,
         
-        /// <remarks>Inches (written "in"), which the layout renderers (176) size by the screen DPI.</remarks>
+        /// <remarks>Inches (written "in"), which the layout renderers size by the screen DPI.</remarks>
         [System.Xml.Serialization.XmlEnumAttribute("in")]
         inch,
     }

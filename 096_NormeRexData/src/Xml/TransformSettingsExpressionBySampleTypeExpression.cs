@@ -5,7 +5,8 @@
         
         
         /// <remarks>One expression of the ExpressionBySampleType transform: the sample type it applies to (0: every
-        /// type without its own) and the expression (088's ExpressionBySampleType, 043's generator, 099's descriptions).</remarks>
+        /// type without its own) and the expression (the ExpressionBySampleType transform,
+        /// its editor's generator and the transform descriptions).</remarks>
         [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.7.3101.0")]
         [System.SerializableAttribute()]
         [System.Diagnostics.DebuggerStepThroughAttribute()]

@@ -36,7 +36,7 @@ namespace NormeRex.Data.Xml
 		[XmlIgnore]
 		public bool TypeSpecified { get; set; }
 
-		/// <summary>The example plate's measurements file in the package (read by 055's package).</summary>
+		/// <summary>The example plate's measurements file in the package (read by UnpackedAssayPackage).</summary>
 		[XmlAttribute]
 		public string RawData { get; set; }
 

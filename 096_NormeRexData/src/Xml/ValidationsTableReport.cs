@@ -13,7 +13,7 @@ namespace NormeRex.Data.Xml {
         public ValidationsTableReport() {
         }
         
-        /// <remarks>Written: the settings 028's ValidationTableRowBuilder reads when it fills a
+        /// <remarks>Written: the settings ValidationTableRowBuilder reads when it fills a
         /// validation table's QC placeholder (the failed samples column, the result column's side).</remarks>
         [System.Xml.Serialization.XmlAttributeAttribute()]
         public bool IncludeFailureDetails { get; set; }

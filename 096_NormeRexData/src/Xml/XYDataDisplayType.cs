@@ -13,13 +13,13 @@ namespace NormeRex.Data.Xml {
         /// <remarks>The XY data drawn as a curve (the value a script's sample value is read as).</remarks>
         Curve,
         
-        /// <remarks>The Y values only (the sample table columns editor, 112).</remarks>
+        /// <remarks>The Y values only (the sample table columns editor).</remarks>
         YOnly,
         
-        /// <remarks>The X and Y values (112).</remarks>
+        /// <remarks>The X and Y values (the sample table columns editor).</remarks>
         XYPairs,
         
-        /// <remarks>The index and Y values (112).</remarks>
+        /// <remarks>The index and Y values (the sample table columns editor).</remarks>
         YOnlyIndexed,
     }
 }

@@ -13,7 +13,7 @@ namespace NormeRex.Data.Xml
 		/// <summary>The suite's own PDF report engine, used when the assay names none.</summary>
 		NormeRex,
 
-		/// <summary>PDF engines of the desktop's report conversion (148's ReportingExtensions reads them).</summary>
+		/// <summary>PDF engines of the desktop's report conversion (ReportingExtensions reads them).</summary>
 		ReportViewerPrintDocument,
 		ItextSharpXfaForm,
 		MigraDoc,

@@ -9,9 +9,9 @@ namespace NormeRex.Data.Xml
 	{
 		/// <summary>The protocol's parameters (scalar values expressions read by name).</summary>
 		Parameter,
-		/// <summary>The sample IDs table (028's wizard builds it from defaults, named "Sample IDs").</summary>
+		/// <summary>The sample IDs table (SectionFactory builds it from defaults, named "Sample IDs").</summary>
 		InputSampleIDs,
-		/// <summary>The measurements summary (028's wizard builds it from defaults, named "Results").</summary>
+		/// <summary>The measurements summary (SectionFactory builds it from defaults, named "Results").</summary>
 		InputMeasurements,
 		/// <summary>The plug-in's measurements (the import targets of the measurements).</summary>
 		PluginMeasurement,
@@ -27,7 +27,7 @@ namespace NormeRex.Data.Xml
 		IDs,
 		/// <summary>The blank plate read for recovery (its table's import target is the blank).</summary>
 		dataImportFromPlateReader_blankPlateForRecovery,
-		/// <summary>The plate QC limits (PlatePcv, PercentDifference) the plate QC plug-in (040) reads.</summary>
+		/// <summary>The plate QC limits (PlatePcv, PercentDifference) the plate QC plug-in reads.</summary>
 		THRESHOLD,
 	}
 }

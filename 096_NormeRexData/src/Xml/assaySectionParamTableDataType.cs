@@ -28,10 +28,10 @@ namespace NormeRex.Data.Xml
 		/// <remarks/>
 		Static,
 
-		/// <remarks>A dose table whose series editor offers the dose replicate options (053's table editor).</remarks>
+		/// <remarks>A dose table whose series editor offers the dose replicate options (SeriesTableEditor).</remarks>
 		DoseReplicateSampleTableData,
 
-		/// <remarks>A table whose values follow the plate's shape, one per position (028's data hub).</remarks>
+		/// <remarks>A table whose values follow the plate's shape, one per position (AssayProtocolDataHub).</remarks>
 		PlateShapeEnabled,
 	}
 }
