@@ -26,7 +26,7 @@ namespace NormeRex.PlugIns
         Doc,
         Htm,
         Xlsx,
-        // the legacy software's report built to be embedded in a page (001's plug-ins' Manta report path)
+        // the legacy software's report built to be embedded in a page (AnalysisPlugInBase's Manta report path)
         ReportFormatEmbedded
     }
 

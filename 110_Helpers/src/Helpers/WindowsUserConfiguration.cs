@@ -8,8 +8,8 @@ using NormeRex.Security.XmlAuthentication;
 // ReSharper disable once CheckNamespace
 namespace Helpers
 {
-    // Other copy built: Helpers.BuildInfo and Helpers.AssemblyInfoAttribute stand in 079 (Helpers/BuildInfo.cs,
-    // Helpers/AssemblyInfoAttribute.cs); this file's copies (used nowhere) are dropped.
+    // Other copy built: Helpers.BuildInfo and Helpers.AssemblyInfoAttribute stand in Helpers/BuildInfo.cs and
+    // Helpers/AssemblyInfoAttribute.cs; this file's copies (used nowhere) are dropped.
 
     #region		local types implementations
 

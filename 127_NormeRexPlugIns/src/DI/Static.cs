@@ -1,7 +1,7 @@
 namespace NormeRex.PlugIns.DI
 {
     /// <summary>
-    /// Typed values for expressions whose other branch is of a reference type (026's users gateway answers no
+    /// Typed values for expressions whose other branch is of a reference type (WindowsUsersGateway answers no
     /// identity with Static.Null&lt;ISecurityIdentity&gt;()).
     /// </summary>
     public static class Static

@@ -13,7 +13,7 @@ namespace NormeRex.PlugIns.Interfaces
 		Nivo,
 		[Description("SHA256 Hash")]
 		SHA256,
-		// The Setup Wizard's methods (200's CertificationMethodStep and ImportFolderStep)
+		// The Setup Wizard's methods (CertificationMethodStep and ImportFolderStep)
 		None,
 		Verified,
 		Checksum,

@@ -12,7 +12,7 @@ namespace NormeRex.PlugIns.Interfaces
 
         /// <summary>
         /// The dilution factor a sample group of the plate, as entered in the run's dilution factors
-        /// table (transform transNumDilutionFactors); "" for groups of other types (001's AnalysisPlugInBase).
+        /// table (transform transNumDilutionFactors); "" for groups of other types (AnalysisPlugInBase).
         /// </summary>
         IEnumerable<string> GetTableDataForDilutionFactors(int plateNum, int transNumDilutionFactors, int sampleTypeWithDilutionFactors, List<int> typesToInclude);
 

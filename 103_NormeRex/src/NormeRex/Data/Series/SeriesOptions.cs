@@ -4,7 +4,7 @@ namespace NormeRex.Data.Series
     {
         Sequence,
         Values,
-        // The left column as 053's editor extensions and 109's expression panel set it: a list the name parsed as
+        // The left column as SeriesEditorExtensions and GroupExpressionPanel set it: a list the name parsed as
         // (Special), the name as entered (Manual), the sample group names (Text); like Values, the editor splits
         // the data into one label a row
         Special,

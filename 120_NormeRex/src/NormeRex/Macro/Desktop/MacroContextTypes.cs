@@ -47,7 +47,7 @@ namespace NormeRex.Macro.Desktop
         ResultsExport = AnalysisApplication | ResultsFolder,
         ReportExport = AnalysisApplication | ReportsFolder,
         ReportTemplate = AnalysisApplication | ReportExtras,
-        // The quality-control contexts (172's KnownMacroContexts), named by their use: the QC folder's path macros;
+        // The quality-control contexts (KnownMacroContexts), named by their use: the QC folder's path macros;
         // the wider set for file names and observation text (folders, protocol and results, metadata, application)
         PathTypes = Application | ProtocolPackagePath | ResultsPackagePath,
         AllDirectories = ProtocolPackagePath | ResultsPackagePath | ResultsFolder | ReportsFolder,

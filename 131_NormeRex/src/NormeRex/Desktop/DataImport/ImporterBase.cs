@@ -82,7 +82,7 @@ namespace NormeRex.Desktop.DataImport
             using (var importSandbox = Sandbox.CreateNested("ImportContext"))
             {
                 var importConfiguration = CreateImportConfiguration(importSetout, importSandbox.Root);
-                // The import manager built (191's contract) takes the source, configuration and data type only.
+                // The import manager built (the IImportManager contract) takes the source, configuration and data type only.
                 var result = ImportManager.Import(importSource, importConfiguration, importSetout.ImportTarget.DataType);
 
                 // Reports the protocol's configured path, not the sandbox copy, which is gone once

@@ -13,7 +13,7 @@ namespace NormeRex.Desktop.LayoutEditor.Control.Properties
         
         public static Settings Default => defaultInstance;
 
-        // The colour of a layout well whose sample type is not among the layout's (174's plate canvas reads it)
+        // The colour of a layout well whose sample type is not among the layout's (PlateCanvas reads it)
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("#FFFFFFFF")]
         public string LayoutDefaultColour => (string)this["LayoutDefaultColour"];
