@@ -4,7 +4,7 @@ namespace NormeRex.Data.Analysis
 {
     /// <summary>
     /// Every container of the run is excluded from the analysis, so there is nothing to calculate. The message the
-    /// user sees names the containers as the measurements do (plates, racks or plexes; 072's message converter).
+    /// user sees names the containers as the measurements do (plates, racks or plexes; ExceptionToSaamMessageConverter).
     /// </summary>
     [Serializable]
     public class AllContainersExcludedException : Exception

@@ -15,7 +15,7 @@ namespace NormeRex.Data.Analysis
         }
 
         /// <summary>
-        /// An error with no details in the calculation log (068's processor: invalid field data).
+        /// An error with no details in the calculation log (MatrixTransformAnalysisProcessor: invalid field data).
         /// </summary>
         public CommonConfigurationException(string message) : this(message, false)
         {

@@ -62,7 +62,7 @@ namespace NormeRex.Data.Analysis
         }
 
         /// <summary>
-        /// Written where a name or id is missing (068's report element generation log).
+        /// Written where a name or id is missing (ReportItemGeneratorBase's report element generation log).
         /// </summary>
         public const string NotAvailable = "N/A";
     }

@@ -3,7 +3,7 @@ using System;
 namespace NormeRex.Data.Analysis
 {
     /// <summary>
-    /// The protocol's macros are configured wrongly (068's processor: two macros of one name).
+    /// The protocol's macros are configured wrongly (MatrixTransformAnalysisProcessor: two macros of one name).
     /// </summary>
     [Serializable]
     public class InvalidMacrosConfigurationException : Exception

@@ -7,7 +7,7 @@ namespace BuildInfo
     {
         internal static readonly CultureInfo InvariantCulture = CultureInfo.InvariantCulture;
 
-        /// <summary>The culture 053's series editor tests a name for a list with; unset (null): the invariant culture.</summary>
+        /// <summary>The culture SeriesEditorExtensions tests a name for a list with; unset (null): the invariant culture.</summary>
         internal static CultureInfo Culture;
     }
 }

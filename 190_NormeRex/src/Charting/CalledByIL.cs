@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-// Other copy built: Charting.BuildInfo stands in 068 (Charting/BuildInfo.cs) and Charting.AssemblyInfoAttribute in 270;
+// Other copy built: Charting.BuildInfo (BuildInfo.cs) and Charting.AssemblyInfoAttribute (AssemblyInfoAttribute.cs);
 // this file's copies (used nowhere) are dropped.
 namespace Charting
 {

@@ -14,7 +14,7 @@ namespace NormeRex.PlugIns.DataImport
         ListOfParameters,
         LayoutOfParameters,
         Other,
-        /// <summary>The blank plate read for recovery (028's parameter table section of that id).</summary>
+        /// <summary>The blank plate read for recovery (the TransformParameterSection of that id).</summary>
         Blank
     }
 }

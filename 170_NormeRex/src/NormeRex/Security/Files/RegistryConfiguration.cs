@@ -13,7 +13,7 @@ namespace NormeRex.Security.Files
     /// The registry-held security settings kept in a configuration file's appSettings (one key/value pair a setting),
     /// as a configuration export writes them (<see cref="ConfigurationExporter" />) and a backup reads them
     /// (<see cref="BackupConfigurationSourceProvider" />). Passwords are stored encrypted as the registry stores them
-    /// (073's Registry), as Base64 text.
+    /// (NormeRex.Desktop.Security.Registry), as Base64 text.
     /// </summary>
     public class RegistryConfiguration : RegistrySettingsBase
     {

@@ -11,7 +11,8 @@ namespace NormeRex.Desktop.LayoutDialog
     /// <summary>
     /// The layout editor as a dialog (the desktop container registers it as the <see cref="ILayoutEditorDialog"/> that
     /// the Layout Editor program, the protocol wizard's layout step and the analysis layout check open): a window
-    /// holding the layout editor (174) on a child container of the program's, in which the edited layout is held.
+    /// holding the layout editor (Controls.LayoutEditor.LayoutEditor) on a child container of the program's, in which
+    /// the edited layout is held.
     /// </summary>
     public class LayoutEditorDialog : ILayoutEditorDialog
     {
@@ -45,9 +46,10 @@ namespace NormeRex.Desktop.LayoutDialog
         }
 
         /// <summary>
-        /// Edits a rack layout in the rack layout editor (202): saved when the editor saves a layout that passes the rack
-        /// checks, cancelled when the window is closed without; with <paramref name="addToAuditTrail"/> a save is written
-        /// to the audit trail. The saved layout is handed back as a rack layout (its sequence, padded to whole rows).
+        /// Edits a rack layout in the rack layout editor (RackLayoutEditor.Control.RackLayoutEditor): saved when the editor
+        /// saves a layout that passes the rack checks, cancelled when the window is closed without; with
+        /// <paramref name="addToAuditTrail"/> a save is written to the audit trail. The saved layout is handed back as a
+        /// rack layout (its sequence, padded to whole rows).
         /// </summary>
         public LayoutEditorDialogResult ShowRack(UserLayoutType layoutToEdit, assayLayouts config, bool addToAuditTrail)
         {

@@ -7,8 +7,9 @@ using NormeRex.PlugIns;
 namespace NormeRex.Desktop.LayoutDialog
 {
     /// <summary>
-    /// The window of the <see cref="LayoutEditorDialog"/> for racks: the rack layout editor (202) on the layout to edit,
-    /// closed when the editor saves (its save checks the layout first) or by the user (cancel).
+    /// The window of the <see cref="LayoutEditorDialog"/> for racks: the rack layout editor
+    /// (RackLayoutEditor.Control.RackLayoutEditor) on the layout to edit, closed when the editor saves (its save checks
+    /// the layout first) or by the user (cancel).
     /// </summary>
     internal class RackLayoutEditorWindow : MonitoredWindow
     {
