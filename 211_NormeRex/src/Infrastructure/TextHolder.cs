@@ -1,7 +1,7 @@
 namespace Infrastructure
 {
     /// <summary>
-    /// Static text slot, as 079's Helpers.TextHolder; unset, it holds null.
+    /// Static text slot, as Helpers.TextHolder; unset, it holds null.
     /// </summary>
     internal sealed class TextHolder
     {

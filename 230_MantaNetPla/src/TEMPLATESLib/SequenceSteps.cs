@@ -2,7 +2,7 @@ namespace TEMPLATESLib
 {
 	/// <summary>
 	/// A template's sequence steps (ITemplate.SequenceSteps): each step names the plate layouts it reads and how often.
-	/// Written from 016's calls (the type library's declaration is not in the repo).
+	/// Written from ReadingsRunSession's calls (the type library's declaration is not in the repo).
 	/// </summary>
 	public interface SequenceSteps
 	{
@@ -17,7 +17,7 @@ namespace TEMPLATESLib
 		}
 
 		/// <summary>
-		/// The steps in order (051's layout converters walk them).
+		/// The steps in order (Manta2Integration's layout converters walk them).
 		/// </summary>
 		System.Collections.IEnumerator GetEnumerator();
 	}

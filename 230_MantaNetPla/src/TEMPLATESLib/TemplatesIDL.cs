@@ -120,7 +120,7 @@ namespace TEMPLATESLib
 		}
 
 		/// <summary>
-		/// Adds a plate layout at the end (as 016's run session builds its template).
+		/// Adds a plate layout at the end (as ReadingsRunSession builds its template).
 		/// </summary>
 		void AddItem(object pItem);
 	}
@@ -250,7 +250,7 @@ namespace TEMPLATESLib
 			get ;
 		}
 
-		// Members 016's run session calls (the type library's declarations of them are not in the repo)
+		// Members ReadingsRunSession calls (the type library's declarations of them are not in the repo)
 
 		/// <summary>
 		/// Starts the template afresh with the given number of plate layouts to add.

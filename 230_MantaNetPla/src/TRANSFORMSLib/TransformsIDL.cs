@@ -62,7 +62,7 @@ namespace TRANSFORMSLib
 			[param: In]
 			set;
 		}
-		// Members 051's Manta2 automation calls: the transform's name, results, configuration text and table data
+		// Members MantaAutomate calls: the transform's name, results, configuration text and table data
 		string Name { get; }
 		string Results { get; }
 		string ConfigurationText { get; }
@@ -89,7 +89,7 @@ namespace TRANSFORMSLib
 		[return: MarshalAs(UnmanagedType.CustomMarshaler, 
 			 MarshalTypeRef=typeof(System.Runtime.InteropServices.CustomMarshalers.EnumeratorToEnumVariantMarshaler))]
 		new System.Collections.IEnumerator GetEnumerator();
-		// Members 051's Manta2 automation calls: the number of transforms and a transform by its 1-based number
+		// Members MantaAutomate calls: the number of transforms and a transform by its 1-based number
 		int Count { get; }
 		object Item(object ElementNo);
 	}

@@ -30,11 +30,11 @@ namespace NormeRex.Scripting
             typeof(Queryable).Assembly, // System.Core
             typeof(ScriptingHost).Assembly,
             typeof(Position).Assembly,
-            // typeof(PmcExtensions).Assembly, stays out with 176's pad-text parsers (in the one library its assembly is ScriptingHost's, above)
+            // typeof(PmcExtensions).Assembly, in the one library its assembly is ScriptingHost's (above)
             typeof(AdviceMessageManager).Assembly,
-            typeof(global::NormeRex.PlugIns.Saam.PluginSaamMessageInfo).Assembly, // the Saam contracts (023); their SaamMessage stands nowhere
-            // typeof(MatrixCollection).Assembly, comes with 162 (the one library, as above)
-            // typeof(ContextualEvaluator).Assembly, comes with 222 (the one library, as above)
+            typeof(global::NormeRex.PlugIns.Saam.PluginSaamMessageInfo).Assembly, // the Saam contracts; their SaamMessage stands nowhere
+            // typeof(MatrixCollection).Assembly, comes with Assays (the one library, as above)
+            // typeof(ContextualEvaluator).Assembly, comes with AnalysisEvaluation (the one library, as above)
             typeof(Evaluator).Assembly
         };
 

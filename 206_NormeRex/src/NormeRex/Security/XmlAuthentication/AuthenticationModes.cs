@@ -1,12 +1,12 @@
 namespace NormeRex.Security.XmlAuthentication
 {
-    /// <summary> The session mode a derived module sets (110's Windows log-in: Windows). </summary>
+    /// <summary> The session mode a derived module sets (WindowsAuthentication: Windows). </summary>
     public enum SessionMode
     {
         Windows
     }
 
-    /// <summary> The authentication mode a derived module sets (026's Windows-group log-in: MultiUser). </summary>
+    /// <summary> The authentication mode a derived module sets (WindowsGroupAuthentication: MultiUser). </summary>
     public enum AuthenticationMode
     {
         MultiUser

@@ -34,7 +34,7 @@ namespace NormeRex.Security.XmlAuthentication
 
 		// Instance Scope Variables
 		internal ServiceHostHandle ServiceHost;
-		// The session mode (110's Windows log-in) and the authentication mode (026's Windows-group log-in) the derived
+		// The session mode (WindowsAuthentication's) and the authentication mode (WindowsGroupAuthentication's) the derived
 		// modules set; nothing reads them
 		protected SessionMode sessionMode;
 		protected AuthenticationMode Mode { get; set; }

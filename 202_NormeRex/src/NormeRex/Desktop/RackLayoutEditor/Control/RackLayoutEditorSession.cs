@@ -151,8 +151,8 @@ namespace NormeRex.Desktop.RackLayoutEditor.Control
         }
 
         /// <summary>
-        /// The edited layout, checked as a rack layout is before it is sequenced (225's rules; an invalid layout throws
-        /// <see cref="global::NormeRex.Desktop.RackLayoutEditor.Exceptions.InvalidLayoutException"/> or <see cref="global::NormeRex.Desktop.RackLayoutEditor.Exceptions.InvalidRackException"/>).
+        /// The edited layout, checked as a rack layout is before it is sequenced
+        /// (RackLayoutExtensions.AllValidation; an invalid layout throws <see cref="global::NormeRex.Desktop.RackLayoutEditor.Exceptions.InvalidLayoutException"/> or <see cref="global::NormeRex.Desktop.RackLayoutEditor.Exceptions.InvalidRackException"/>).
         /// </summary>
         public UserLayoutType Save()
         {

@@ -4,7 +4,7 @@ using NormeRex.Security.Data.Interfaces;
 namespace NormeRex.Security.XmlAuthentication.SyncServiceClients
 {
     /// <summary>
-    /// Client of the synchronisation service's IAuthenticationControl (220's AuthenticationService) with a callback
+    /// Client of the synchronisation service's IAuthenticationControl (AuthenticationService) with a callback
     /// channel; the endpoint is the client endpoint of the program's configuration file.
     /// </summary>
     public class AuthenticationControlClient : DuplexClientBase<IAuthenticationControl>, IAuthenticationControl

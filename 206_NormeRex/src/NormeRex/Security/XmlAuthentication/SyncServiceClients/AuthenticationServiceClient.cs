@@ -4,7 +4,7 @@ using NormeRex.Security.Data.Interfaces;
 namespace NormeRex.Security.XmlAuthentication.SyncServiceClients
 {
     /// <summary>
-    /// Client of the synchronisation service's IAuthenticationService (220's AuthenticationService) with a callback
+    /// Client of the synchronisation service's IAuthenticationService (AuthenticationService) with a callback
     /// channel; the endpoint is the client endpoint of the program's configuration file.
     /// </summary>
     public class AuthenticationServiceClient : DuplexClientBase<IAuthenticationService>, IAuthenticationService
