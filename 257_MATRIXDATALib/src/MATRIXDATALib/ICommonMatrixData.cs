@@ -36,8 +36,8 @@ namespace MATRIXDATALib
             [return: MarshalAs(UnmanagedType.Struct)]
             get;
         }
-        // Members 051's Manta2 automation calls, as 051's copy declares them: the matrix's name, the mean reading of
-        // a group by its 1-based index, and the scan's width and height (points)
+        // Members MantaAutomate calls, as the Manta2 integration's copy declares them: the matrix's name, the mean
+        // reading of a group by its 1-based index, and the scan's width and height (points)
         [DispId(7)]
         string Name { get; set; }
         [IndexerName("Mean")]

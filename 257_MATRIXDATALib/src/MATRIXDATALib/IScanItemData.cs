@@ -3,8 +3,8 @@ using System.Runtime.InteropServices;
 namespace MATRIXDATALib
 {
     /// <summary>
-    /// One point of a scanned well (051's declaration, as a single file: 051's MATRIXDATALib.cs holds other copies of
-    /// types built here; read by 051's ArsToMeasurementXml).
+    /// One point of a scanned well (the Manta2 integration's declaration, as a single file: that integration's
+    /// MATRIXDATALib.cs holds other copies of types built here; read by ArsToMeasurementXml).
     /// </summary>
     [ComImport]
     [Guid("132CECC3-A0EA-4D97-AE2F-75F5129122E3")]

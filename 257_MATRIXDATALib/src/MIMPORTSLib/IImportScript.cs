@@ -116,8 +116,8 @@ namespace MIMPORTSLib
         /// </summary>
         [DispId(42)]
         object DoImport2PlatesData { [MethodImpl(MethodImplOptions.InternalCall)] [DispId(42)] [return: MarshalAs(UnmanagedType.IDispatch)] get; }
-        // Joined from 051's copy: the read configuration of the imported data and the number of readings imported,
-        // which 051's Manta2Import reads after DoImport2
+        // Joined from the Manta2 integration's copy: the read configuration of the imported data and the number of
+        // readings imported, which Manta2Import reads after DoImport2
         [DispId(20)]
         object ImportedMantaUsage { [MethodImpl(MethodImplOptions.InternalCall)] [DispId(20)] [return: MarshalAs(UnmanagedType.IDispatch)] get; }
         [DispId(43)]

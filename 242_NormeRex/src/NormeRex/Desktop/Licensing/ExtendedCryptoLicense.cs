@@ -51,7 +51,7 @@ namespace NormeRex.Desktop.Licensing
                     guid.ToString("B"));
         }
 
-        // 243's MachineDataHelper (the encrypted machine code) is not built: its encryptor's keys stand nowhere. The
+        // MachineDataHelper (the encrypted machine code) is not built: its encryptor's keys stand nowhere. The
         // machine code and its check are the licence library's own, which refuses.
         public override byte[] GetLocalMachineCode()
         {
