@@ -3,7 +3,7 @@ using System;
 namespace NormeRex.Desktop.Analysis.Launcher
 {
     /// <summary>
-    /// The Analysis Launcher's start (116): runs the program's App (built in the library).
+    /// The Analysis Launcher's start: runs the program's App (built in the library).
     /// </summary>
     internal static class Program
     {

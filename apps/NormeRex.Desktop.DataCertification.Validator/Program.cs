@@ -3,7 +3,7 @@ using System;
 namespace NormeRex.Desktop.DataCertification.Validator
 {
     /// <summary>
-    /// The Certificate Validator's start (015): runs the program's App (built in the library).
+    /// The Certificate Validator's start: runs the program's App (built in the library).
     /// </summary>
     internal static class Program
     {

@@ -3,7 +3,7 @@ using System;
 namespace NormeRex.Desktop.Explorer
 {
     /// <summary>
-    /// The Explorer's start (193): runs the program's App (built in the library).
+    /// The Explorer's start: runs the program's App (built in the library).
     /// </summary>
     internal static class Program
     {

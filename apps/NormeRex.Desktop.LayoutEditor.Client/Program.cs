@@ -3,7 +3,7 @@ using System;
 namespace NormeRex.Desktop.LayoutEditor.Client
 {
     /// <summary>
-    /// The Layout Editor client's start (164): runs the program's App (built in the library).
+    /// The Layout Editor client's start: runs the program's App (built in the library).
     /// </summary>
     internal static class Program
     {

@@ -3,7 +3,7 @@ using System;
 namespace NormeRex.Desktop.Nivo.Launcher
 {
     /// <summary>
-    /// The Nivo launcher's start (117): runs the program's App (built in the library).
+    /// The Nivo launcher's start: runs the program's App (built in the library).
     /// </summary>
     internal static class Program
     {

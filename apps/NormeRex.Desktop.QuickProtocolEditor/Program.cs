@@ -3,7 +3,7 @@ using System;
 namespace NormeRex.Desktop.QuickProtocolEditor
 {
     /// <summary>
-    /// The Quick Protocol Editor's start (205): runs the program's App (built in the library).
+    /// The Quick Protocol Editor's start: runs the program's App (built in the library).
     /// </summary>
     internal static class Program
     {

@@ -3,7 +3,7 @@ using System;
 namespace NormeRex.Desktop.Security.ConfigurationSummary
 {
     /// <summary>
-    /// The Security Configuration Summary's start (158): runs the program's App (built in the library).
+    /// The Security Configuration Summary's start: runs the program's App (built in the library).
     /// </summary>
     internal static class Program
     {
