@@ -11,7 +11,7 @@ namespace MATRIXDATALib
         public object Plates { get; set; }
 
         /// <summary>
-        /// The template (TEMPLATESLib.Template) the plates were read with (used by 051).
+        /// The template (TEMPLATESLib.Template) the plates were read with (used by the Manta2 automation).
         /// </summary>
         public object Template { get; set; }
 

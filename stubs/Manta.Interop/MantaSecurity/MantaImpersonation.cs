@@ -1,5 +1,5 @@
 // Stand-in for the MantaImpersonation class that the legacy instrument software registers beside the MantaSecurity
-// wrapper (233): it switches to the account that owns the software's shared assay data folder, whose credentials are
+// wrapper: it switches to the account that owns the software's shared assay data folder, whose credentials are
 // kept in that software's own settings. That software is not installed here, so creating the class fails as COM does
 // when a class is not registered (REGDB_E_CLASSNOTREG).
 using System.Runtime.InteropServices;

@@ -1,7 +1,7 @@
 // Stand-in for the COM classes AssayProtocol, AssayResults, AssayResultVersion, AssayResultVersionCollection, AuditList and
 // UserFlagged of the legacy instrument software's type library MASSDATALib (no COM here): plain in-memory objects. It
 // compiles into the library (not into a stubs project), because it implements the type library's interfaces IAssayResults,
-// IAssayResultVersion, IAssayResultVersionCollection (230, 051) and MCOMMONLib's IDazFilePersist (051).
+// IAssayResultVersion, IAssayResultVersionCollection and MCOMMONLib's IDazFilePersist.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
 // Stand-in for the COM class MatrixDataCollection of the legacy instrument software's type library MATRIXDATALib (no COM
 // here): a plain in-memory collection. It compiles into the library (not into a stubs project, as PlatesData does), because
-// it implements the type library's interface IMatrixDataCollection, whose one copy stands in the parts (257).
+// it implements the type library's interface IMatrixDataCollection, whose one copy stands elsewhere in the library.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
 // Stand-in for the COM curve fits of the legacy instrument software's type library MCFITSLib (no COM here): the fit
-// interfaces and classes 001's MantaFit creates, over the library's FITERRORCODE and POLATECODE enums, whose one copy
-// stands in 051. The fits are made by 199's NormeRex.CurveFits (its CurveFitFactory, over the Extreme.Numerics
+// interfaces and classes MantaFit creates, over the library's FITERRORCODE and POLATECODE enums, whose one copy
+// stands elsewhere in the library. The fits are made by NormeRex.CurveFits (its CurveFitFactory, over the Extreme.Numerics
 // stand-in and MathNet.Numerics): the points (and their weights) are handed on, optionally as log10 values, and the
 // coefficients, the goodness of fit and the interpolations come back in the numbering and the codes of the legacy library.
 using System;
@@ -59,7 +59,7 @@ namespace MCFITSLib
     public interface IMCMichaelisMenten : IMCFit { }
 
     /// <summary>
-    /// What every fit of the stand-in shares: the points, the fit of 199's curve fits they are handed to, and the
+    /// What every fit of the stand-in shares: the points, the fit of NormeRex.CurveFits they are handed to, and the
     /// legacy numbering of its coefficients (from 1, in the order of <see cref="CoeffNames"/>).
     /// </summary>
     public abstract class MCFit : IMCFit
@@ -78,10 +78,10 @@ namespace MCFITSLib
             this.CoeffNames = coeffNames;
         }
 
-        /// <summary>The name of the fit in 199's CurveFitFactory.</summary>
+        /// <summary>The name of the fit in NormeRex.CurveFits' CurveFitFactory.</summary>
         protected string CurveFitName { get; set; }
 
-        /// <summary>The names of the fit's parameters in 199's fit, in the legacy order.</summary>
+        /// <summary>The names of the fit's parameters in the NormeRex.CurveFits fit, in the legacy order.</summary>
         protected string[] CoeffNames { get; set; }
 
         public string Name { get; private set; }

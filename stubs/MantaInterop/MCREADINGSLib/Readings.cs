@@ -1,7 +1,7 @@
 // Stand-in for the COM classes Readings and SingleReadData of the legacy instrument software's type library MCREADINGSLib
 // (no COM here): a plain in-memory collection of read points. It compiles into the library (not into a stubs project),
 // because it implements the type library's interfaces IReadings and ISingleReadData and names the MANTAENUMSLib enums,
-// whose one copy stands in the parts (235).
+// whose one copy stands elsewhere in the library.
 using System.Collections;
 using System.Collections.Generic;
 using MANTAENUMSLib;

@@ -1,8 +1,8 @@
 // Stand-in for the COM classes Template, PlateLayout, WellTypeGroup, SequenceStep, WellTypesManager, WellTypes and WellType
 // of the legacy instrument software's type library TEMPLATESLib (no COM here): plain in-memory objects. It compiles into the
 // library (not into a stubs project), because it implements the type library's interfaces ITemplate, PlateLayouts,
-// IPlateLayout and SequenceSteps, whose one copy stands in the parts (230); ISequenceStep, IWellTypes and IWellType, which
-// no part declares, are declared here. Indexes are 1-based, as the COM collections' are.
+// IPlateLayout and SequenceSteps, whose one copy stands elsewhere in the library; ISequenceStep, IWellTypes and
+// IWellType, which no part declares, are declared here. Indexes are 1-based, as the COM collections' are.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -145,7 +145,7 @@ namespace TEMPLATESLib
             }
         }
 
-        // Members 051's Manta2 automation calls
+        // Members the Manta2 automation calls
         private readonly List<Tuple<int, int>> sampleIdGroups = new List<Tuple<int, int>>();
 
         /// <summary>
@@ -302,7 +302,7 @@ namespace TEMPLATESLib
             return wells[lWellIndex - 1].WellGroup;
         }
 
-        // Members 051's Manta2 automation calls
+        // Members the Manta2 automation calls
 
         /// <summary>
         /// The template the layout belongs to (set when it is added to the template's layouts).
@@ -398,7 +398,7 @@ namespace TEMPLATESLib
     /// </summary>
     public class WellTypesManager
     {
-        // Members 051's Manta2 automation calls
+        // Members the Manta2 automation calls
         private readonly WellTypes wellTypes = new WellTypes();
 
         public WellTypes WellTypes
