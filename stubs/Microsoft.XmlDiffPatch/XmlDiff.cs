@@ -1,6 +1,7 @@
 // Stand-in for Microsoft's XML Diff and Patch library (not served): only XmlDiff.Compare, which our code calls. It compares
 // two documents node by node in document order (children matched by position, whitespace not significant) and writes the
-// differences as an XDL diffgram (xd:node, xd:change, xd:remove, xd:add), as the library's own diffgrams are read by 028.
+// differences as an XDL diffgram (xd:node, xd:change, xd:remove, xd:add), as the library's own diffgrams
+// are read by XmlDifferenceHelper.
 using System.Collections.Generic;
 using System.Xml;
 

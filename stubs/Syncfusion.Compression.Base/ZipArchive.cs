@@ -1,5 +1,5 @@
-// Stand-in for Syncfusion.Compression.Zip's ZipArchive (not served by any registry): the members our code calls (123's
-// FileCompression), with the archive written and read by SharpZipLib; a protected archive is AES-encrypted.
+// Stand-in for Syncfusion.Compression.Zip's ZipArchive (not served by any registry): the members our code calls
+// (FileCompression), with the archive written and read by SharpZipLib; a protected archive is AES-encrypted.
 using System;
 using System.Collections.Generic;
 using System.IO;

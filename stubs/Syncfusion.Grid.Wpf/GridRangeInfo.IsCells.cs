@@ -1,4 +1,4 @@
-// Stand-in for Syncfusion.Grid.Wpf (not served): GridRangeInfo's IsCells, which 190's measurements editor reads on the field
+// Stand-in for Syncfusion.Grid.Wpf (not served): GridRangeInfo's IsCells, which MeasurementsEditor reads on the field
 // grid's selected ranges (a range of cells: neither whole rows, whole columns nor the whole table).
 namespace Syncfusion.Windows.Controls.Grid
 {

@@ -1,4 +1,4 @@
-// Stand-in for Syncfusion.Grid.Wpf (not served): the members the layout grid (074's SyncfusionLayoutControl and
+// Stand-in for Syncfusion.Grid.Wpf (not served): the members the layout grid (SyncfusionLayoutControl and
 // LayoutGridExtensions) uses besides those in Grid.cs and Cells.cs: ranges, selection, inserted lines, covered cells,
 // borders, tooltips and the current cell's activation. Nothing is rendered.
 using System;

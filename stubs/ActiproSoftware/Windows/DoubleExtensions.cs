@@ -1,4 +1,4 @@
-// Stand-in for Actipro's shared WPF extension methods (not served): the one our plate canvas (161) calls.
+// Stand-in for Actipro's shared WPF extension methods (not served): the one our PlateCanvas calls.
 using System;
 
 namespace ActiproSoftware.Windows.Extensions

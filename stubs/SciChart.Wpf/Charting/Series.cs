@@ -1,5 +1,5 @@
-// Stand-in for SciChart's series, annotations, legend, point markers, render surfaces and zoom modifiers used by 066's
-// chart control (not served): plain WPF controls with the members our code uses; nothing is drawn.
+// Stand-in for SciChart's series, annotations, legend, point markers, render surfaces and zoom modifiers used by our
+// chart control AnalysisControl (not served): plain WPF controls with the members our code uses; nothing is drawn.
 namespace SciChart.Charting.Visuals.RenderableSeries
 {
     using SciChart.Charting.Model.DataSeries;

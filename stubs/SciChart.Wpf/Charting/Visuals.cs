@@ -1,5 +1,5 @@
-// Stand-in for SciChart's chart surface, axes, series, annotations and modifiers used by 066's chart control (not
-// served): plain WPF controls and collections with the members our code uses; nothing is drawn.
+// Stand-in for SciChart's chart surface, axes, series, annotations and modifiers used by our chart control
+// AnalysisControl (not served): plain WPF controls and collections with the members our code uses; nothing is drawn.
 namespace SciChart.Charting.Visuals
 {
     using System;

@@ -1,4 +1,4 @@
-// Stand-in for Syncfusion's TabControlExt (Syncfusion.Tools.Wpf, not served): its Dispose, which 190's measurements editor calls
+// Stand-in for Syncfusion's TabControlExt (Syncfusion.Tools.Wpf, not served): its Dispose, which MeasurementsEditor calls
 // when it is unloaded. The stand-in holds nothing to release.
 namespace Syncfusion.Windows.Tools.Controls
 {
