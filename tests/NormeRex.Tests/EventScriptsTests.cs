@@ -128,12 +128,12 @@ namespace NormeRex.Tests
         {
             XNamespace x = "http://schemas.microsoft.com/winfx/2006/xaml";
             const string ViewModels = "NormeRex.Scripting.Ui.ViewModels.";
-            var mainWindow = XDocument.Load(Path.Combine(LibraryResourcesTests.RepositoryRoot(), "028_ImportWizard", "src", "ImportWizard", "MainWindow.xaml"));
+            var mainWindow = XDocument.Load(Path.Combine(LibraryResourcesTests.RepositoryRoot(), "src", "ImportWizard", "MainWindow.xaml"));
             var analysisViewModel = LibraryResourcesTests.LibraryModule.Value.GetType("ImportWizard.AnalysisViewModel");
             var scriptingModel = PropertyType(analysisViewModel, BindingPath(mainWindow.Descendants().Single(e => e.Name.LocalName == "EventScriptingControl")));
             Assert.Equal(ViewModels + "EventScriptingViewModel", scriptingModel.FullName);
 
-            var editor = XDocument.Load(Path.Combine(LibraryResourcesTests.RepositoryRoot(), "218_NormeRexScriptingUi", "src", "EventScriptingControl.xaml"));
+            var editor = XDocument.Load(Path.Combine(LibraryResourcesTests.RepositoryRoot(), "src", "NormeRex", "Scripting", "Ui", "EventScriptingControl.xaml"));
             var assembliesTab = editor.Descendants().Single(e => (string)e.Attribute(x + "Name") == "AssembliesTab");
             Assert.Contains("AncestorType={x:Type local:EventScriptingControl}", (string)assembliesTab.Attribute("DataContext"));
             var path = BindingPath(assembliesTab);

@@ -122,11 +122,16 @@ namespace NormeRex.Tests
             // The pages compiled from copies (the csproj's XamlCopy, pages whose file name another built page has).
             var copies = new[]
             {
-                "015/app", "015/mainwindow", "028/app", "028/mainwindow", "061/editgroupwindow", "065/finishstepcontrol",
-                "065/resultsnamingwindow", "065/wizardmainwindow", "097/mainwindow", "117/mainwindow", "158/app", "164/app",
-                "193/app", "193/mainwindow", "193/splashscreen", "200/app", "264/changepasswordwindow",
-                "264/groupmanagementwindow", "264/securityoptionswindow", "264/userdetailswindow",
-                "264/usermanagementwindow", "264/waitingwindow",
+                "app/mainwindow", "importwizard/mainwindow", "importwizard/wizardmainwindow", "normerex/desktop/analysis/app",
+                "normerex/desktop/datacertification/validator/app", "normerex/desktop/datacertification/validator/mainwindow",
+                "normerex/desktop/excelcharteditor/mainwindow", "normerex/desktop/explorer/app",
+                "normerex/desktop/explorer/views/mainwindow", "normerex/desktop/explorer/views/splashscreen",
+                "normerex/desktop/layouteditor/client/app", "normerex/desktop/protocolwizard/views/finishstepcontrol",
+                "normerex/desktop/protocolwizard/views/resultsnamingwindow", "normerex/desktop/security/configurationsummary/app",
+                "normerex/desktop/security/setupwizard/app", "normerex/security/usermanagement/editgroupwindow",
+                "usermanagementlibrary/changepasswordwindow", "usermanagementlibrary/groupmanagementwindow",
+                "usermanagementlibrary/securityoptionswindow", "usermanagementlibrary/userdetailswindow",
+                "usermanagementlibrary/usermanagementwindow", "usermanagementlibrary/waitingwindow",
             }.Select(page => "/NormeRex;component/xaml/" + page + ".xaml");
             var asked = LibraryModule.Value.Types.SelectMany(t => t.Methods).Where(m => m.Name == "InitializeComponent" && m.HasBody)
                 .SelectMany(m => m.Body.Instructions.Where(i => i.OpCode == OpCodes.Ldstr).Select(i => (string)i.Operand))
@@ -149,7 +154,7 @@ namespace NormeRex.Tests
         [Fact]
         public void EachStyleOfTheGenericDictionaryTargetsABuiltControlWithThePartsItLooksUp()
         {
-            var dictionary = XDocument.Load(Path.Combine(RepositoryRoot(), "190_NormeRex", "src", "NormeRex", "Desktop", "MeasurementsEditor", "Themes", "Generic.xaml"));
+            var dictionary = XDocument.Load(Path.Combine(RepositoryRoot(), "src", "NormeRex", "Desktop", "MeasurementsEditor", "Themes", "Generic.xaml"));
             var styles = dictionary.Root.Elements().Where(e => e.Name.LocalName == "Style").ToList();
             var faults = new List<string>();
 

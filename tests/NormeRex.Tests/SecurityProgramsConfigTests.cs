@@ -111,7 +111,7 @@ namespace NormeRex.Tests
         [Fact]
         public void ConfigurationSummaryWindowBindsOnlyTheMembersOfItsViewModelAndLines()
         {
-            var xaml = File.ReadAllText(Path.Combine(Root, "158_NormeRex", "src", "NormeRex", "Desktop", "Security", "ConfigurationSummary", "ConfigurationSummaryWindow.xaml"));
+            var xaml = File.ReadAllText(Path.Combine(Root, "src", "NormeRex", "Desktop", "Security", "ConfigurationSummary", "ConfigurationSummaryWindow.xaml"));
             var bound = Regex.Matches(xaml, @"\{Binding (\w+)").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
             var members = typeof(ConfigurationSummaryMainViewModel).GetProperties().Concat(typeof(SummaryLine).GetProperties()).Select(p => p.Name).ToList();
 
