@@ -9,11 +9,11 @@ namespace NormeRex.Tests
     /// The security context menu's start (247's own Main, CastHelpers.FileOperationTool, internal to its exe): the name
     /// a duplicate is first offered under. Its other paths show WPF message boxes and dialogs, which do not run here.
     /// </summary>
-    public class ContextMenu247Tests : IDisposable
+    public class SecurityContextMenuTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "cm247-" + Guid.NewGuid().ToString("N"));
 
-        public ContextMenu247Tests()
+        public SecurityContextMenuTests()
         {
             Directory.CreateDirectory(folder);
         }

@@ -24,7 +24,7 @@ namespace NormeRex.Tests
     /// an EnSight 2.0 export.
     /// </summary>
     [Collection("log4net")]
-    public class IssueAudit2Tests : IDisposable
+    public class AdminDataPackageEditorsAndEnSightXmlTests : IDisposable
     {
         private readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "NormeRexAudit2" + Guid.NewGuid().ToString("N"))).FullName;
         private readonly Log log = new Log();

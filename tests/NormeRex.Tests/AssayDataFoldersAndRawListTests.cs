@@ -25,11 +25,11 @@ namespace NormeRex.Tests
     /// provider (032's AssayDataProvider, made by 211's factory) keeps; a raw list file read by 163's raw importer
     /// (beneath the Direct method, 078, found by 131's ImportMethodProvider in the ImportMethods folder).
     /// </summary>
-    public class IssueAuditTests : IDisposable
+    public class AssayDataFoldersAndRawListTests : IDisposable
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "nrx-audit-" + Guid.NewGuid().ToString("N"));
 
-        public IssueAuditTests() => Directory.CreateDirectory(_dir);
+        public AssayDataFoldersAndRawListTests() => Directory.CreateDirectory(_dir);
 
         public void Dispose() => Directory.Delete(_dir, true);
 
