@@ -11,8 +11,8 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The logic beneath the Analysis program's chart control (066's AnalysisControl; WPF, which Mono cannot
-    /// load): the series the measurements chart is built from (190's ChartBuilder and ChartSeriesBuilder, one series a
+    /// The logic beneath the Analysis program's chart control (AnalysisControl; WPF, which Mono cannot
+    /// load): the series the measurements chart is built from (ChartBuilder and ChartSeriesBuilder, one series a
     /// used layout position, read by the chart control as flaggable series of input points). The builders are internal,
     /// so the tests reach them by name.
     /// </summary>

@@ -8,9 +8,9 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The logic beneath the Analysis program's charts (066; the chart controls are WPF, which Mono cannot
-    /// load): the tick labels of a kinetic chart's time axis, whose values are seconds, shown in the unit the user
-    /// picks. The label providers are internal, so the tests reach them by name.
+    /// The logic beneath the Analysis program's charts (NormeRex.Desktop.AnalysisControls; the chart controls are WPF,
+    /// which Mono cannot load): the tick labels of a kinetic chart's time axis, whose values are seconds, shown in the
+    /// unit the user picks. The label providers are internal, so the tests reach them by name.
     /// </summary>
     public class AnalysisChartsTests
     {

@@ -23,8 +23,8 @@ namespace NormeRex.Tests
     using ImportMethod = NormeRex.Data.Xml.ImportMethod;
 
     /// <summary>
-    /// The Analysis program's (028) import of a protocol's measurement file as its import runners do it:
-    /// 131's ImporterBase, the base of the runners the command line's and the protocol's imports go through,
+    /// The Analysis program's import of a protocol's measurement file as its import runners do it:
+    /// ImporterBase, the base of the runners the command line's and the protocol's imports go through,
     /// turns the protocol's import configuration into the import manager's configuration. The command line's
     /// /import-raw, /calc and /export-report on a protocol made for it: the hub opens the
     /// protocol with its analysis plug-in, the command line's file is found for its measurements, the plug-in calculates
@@ -180,7 +180,7 @@ namespace NormeRex.Tests
                 Assert.True((bool)Call(Resolve(container, "ImportWizard.CalculationRunner"), "StoreReport", reportPath));
 
                 // The report the launch asks to export: the chart of the first well over the protocol's plate. (Its
-                // conversion, 148's Reporting, takes the security client and the security configurator, which name WPF's
+                // conversion, the desktop's Reporting, takes the security client and the security configurator, which name WPF's
                 // Window.)
                 Assert.Equal(NormeRex.PlugIns.Reporting.ReportFormat.XML, launch.ReportFormat);
                 var report = XDocument.Load(package.Results.Latest.ReportFilePath);
@@ -213,7 +213,7 @@ namespace NormeRex.Tests
         }
 
         /// <summary>
-        /// A runner of the protocol's import as the program's standard runner is (028's StandardImportRunner, which builds
+        /// A runner of the protocol's import as the program's standard runner is (StandardImportRunner, which builds
         /// with the data hub): the import, with no signature metadata.
         /// </summary>
         private class StandardRunner : ImporterBase

@@ -29,10 +29,10 @@ namespace NormeRex.Tests
     using ReportFormat = NormeRex.PlugIns.Reporting.ReportFormat;
 
     /// <summary>
-    /// The Analysis program's container (028's NormeRexAnalysisContainer on 048's NormeRexDesktopContainer) with the
+    /// The Analysis program's container (NormeRexAnalysisContainer on NormeRexDesktopContainer) with the
     /// services it registers that Mono can load, and the command line's import from it, as the program's App registers
     /// the parsed launch. The protocol's import configuration is given as the data hub gives it (the hub is not in yet);
-    /// the calculation and the report export of the same command line wait on the hub (README, 028).
+    /// the calculation and the report export of the same command line wait on the hub (README).
     /// </summary>
     [Collection("log4net")]
     public class AnalysisContainerTests : IDisposable
@@ -168,7 +168,7 @@ namespace NormeRex.Tests
                 gateway.Subscribe(watcher);
 
                 Assert.True(container.Resolve<IReadOnlyQCGateway>().Get().AddQCContentToReport);
-                // New settings pass the QC schemas (096's XSD, embedded) and are stored and sent to who watches them.
+                // New settings pass the QC schemas (NormeRex.Data's XSD, embedded) and are stored and sent to who watches them.
                 gateway.Set(new QualityControl { Observations = new[] { new ObservationSettings { Name = "Blank", Expression = "mean(Blank)", SDLimits = 2, SDLimitsSpecified = true, ChartCustomization = new ChartCustomization() } } });
                 Assert.False(gateway.Get().AddQCContentToReport);
                 Assert.Equal("Blank", gateway.Get().Observations.Single().Name);

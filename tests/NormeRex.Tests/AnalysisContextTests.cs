@@ -18,8 +18,8 @@ using Xunit;
 
 namespace NormeRex.Tests
 {
-    // What 048's desktop container registers of the analysis: 072's DiskCurveLibrary (ICurveLibrary),
-    // 222's ProcessorDataFactory (IProcessorDataFactory) and AnalysisContextFactory (IAnalysisContextFactory).
+    // What the desktop container registers of the analysis: DiskCurveLibrary (ICurveLibrary),
+    // ProcessorDataFactory (IProcessorDataFactory) and AnalysisContextFactory (IAnalysisContextFactory).
     public class AnalysisContextTests : IDisposable
     {
         private readonly string _root = Path.Combine(Path.GetTempPath(), "anactx-" + Guid.NewGuid().ToString("N"));
@@ -199,7 +199,7 @@ namespace NormeRex.Tests
         }
 
         /// <summary>
-        /// The opened package (its protocol unpacked into a folder): 055's package classes need a package file.
+        /// The opened package (its protocol unpacked into a folder): the package classes need a package file.
         /// </summary>
         private static IAssayPackageContent Package(string unpackedFolder)
         {

@@ -25,7 +25,7 @@ namespace NormeRex.Tests
 
     public class AnalysisCoreTests
     {
-        // Weight methods as the fit reports label them (099's WeightsParser), and the error path of a method it has no label for.
+        // Weight methods as the fit reports label them (WeightsParser), and the error path of a method it has no label for.
         [Fact]
         public void WeightMethodLabels()
         {
@@ -44,7 +44,7 @@ namespace NormeRex.Tests
             "</LayoutPositions></SingleLayoutLight></UserLayoutType>";
 
         // The Auto Flag transform of a protocol, run on the plate as the engine runs it (the run's processor data and
-        // analysis context built by 222's factories): the readings for which the expression is true are flagged, kept.
+        // analysis context built by their factories): the readings for which the expression is true are flagged, kept.
         [Fact]
         public void AutoFlagFlagsTheReadingsForWhichTheExpressionIsTrue()
         {
@@ -71,7 +71,7 @@ namespace NormeRex.Tests
             Assert.Throws<InvalidTransformConfigurationException>(() => Execute(none, plate));
         }
 
-        // 088's XYZFlag: the scan points flagged by an expression of x, y and z; an empty point counts as flagged
+        // XYZFlag: the scan points flagged by an expression of x, y and z; an empty point counts as flagged
         // (with the flags cascading, it comes out flagged without being evaluated).
         [Fact]
         public void ScanFlagFlagsThePointsOnXYAndZAndAnEmptyPoint()
@@ -89,7 +89,7 @@ namespace NormeRex.Tests
             Assert.Equal(31.0, output[0][2].Z);
         }
 
-        // 068's evaluation results of a run (what the analysis saves for later evaluation): the flags of the calculated
+        // The evaluation results of a run (what the analysis saves for later evaluation): the flags of the calculated
         // matrices (1-based container, matrix, position and point numbers), the measurements as pad text, the protocol.
         [Fact]
         public void EvaluationResultsHoldTheRunsFlagsDataAndProtocol()
@@ -123,7 +123,7 @@ namespace NormeRex.Tests
             Assert.True(data.MatricesInfo["Out"].IsExcluded(0));
         }
 
-        // 068's report generator: a report with no items says it is empty, and takes the protocol's font, print scaling
+        // The report generator: a report with no items says it is empty, and takes the protocol's font, print scaling
         // and the Word template references to remove.
         [Fact]
         public void AnEmptyReportSaysSoAndTakesTheProtocolsPrintSettings()
@@ -146,7 +146,7 @@ namespace NormeRex.Tests
             Assert.False(report.WordTemplateRemoveUnusedReferencesSpecified);
         }
 
-        // 071's row background of the sample table: a sample passes when its %CV is under the precision limit and its
+        // The row background of the sample table: a sample passes when its %CV is under the precision limit and its
         // accuracy (average / expected * 100) strictly within the accuracy limit around 100; pass green, fail red, none uncoloured.
         [Fact]
         public void SampleRowsAreColouredByPrecisionAndAccuracy()
@@ -194,7 +194,7 @@ namespace NormeRex.Tests
 
         /// <summary>
         /// The transform on the run's one plate: the protocol's assay and the run made here, the processor data and the
-        /// analysis context built by 222's factories, the run's calculation log by 022's service.
+        /// analysis context built by their factories, the run's calculation log by the calculation log service.
         /// </summary>
         private static IProcessorData Run(Transform transform, IMatrix<double> plate, out IAnalysisContext analysisContext)
         {
@@ -224,7 +224,7 @@ namespace NormeRex.Tests
             var context = new AnalysisContextFactory().Build(data);
             var logger = new CalculationLogService().Start();
             var protocolTransform = data.MatrixTransformAnalysis.Transforms.Transform[0];
-            // A transform the protocol leaves out is not run: 068's inclusion copies its input instead.
+            // A transform the protocol leaves out is not run: the transform inclusion copies its input instead.
             var inclusion = new TransformInclusionFactory(context, logger).Create(protocolTransform, 0, 0);
             if (!inclusion.IsIncluded())
             {
@@ -235,7 +235,7 @@ namespace NormeRex.Tests
 
             var transformContext = new TransformContext(Fake<IAnalysisDependencies>(), Fake<ITransformCurveFitFactory>(),
                 Fake<ITransformReportItemGeneratorFactory>(), Fake<IReportConverter>(), logger, context, Fake<IGeneratorContext>());
-            // Created as 068's TransformFactory creates them.
+            // Created as TransformFactory creates them.
             TransformBase evaluator = scan ? (TransformBase)new XYZFlag(protocolTransform, transformContext) : new AutoFlag(protocolTransform, transformContext);
             evaluator.Init(0, 0, null);
             evaluator.Execute();

@@ -22,13 +22,13 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The Analysis program's (028) data hub and what it stands on. The hub itself is not in yet (README, 028's data hub
-    /// row). The calculation runner asks the protocol version guard first: a protocol made by a newer version of the
-    /// program is not calculated; once the report is built, the protocol's report extras give it its header and footer.
-    /// The hub's configuration auditor (ConfigurationAuditor) is: when the protocol is saved it takes the matrix transform
-    /// configuration out of the assay XML read at the snapshot and of the saved one, and writes their difference to the
-    /// audit trail. The auditor resolves the security client, whose interface names WPF types, so the comparison it makes
-    /// is run here as it makes it.
+    /// The Analysis program's data hub and what it stands on. The hub itself is not in yet (README, the Analysis
+    /// program's data hub row). The calculation runner asks the protocol version guard first: a protocol made by a newer
+    /// version of the program is not calculated; once the report is built, the protocol's report extras give it its
+    /// header and footer. The hub's configuration auditor (ConfigurationAuditor) is: when the protocol is saved it takes
+    /// the matrix transform configuration out of the assay XML read at the snapshot and of the saved one, and writes
+    /// their difference to the audit trail. The auditor resolves the security client, whose interface names WPF types,
+    /// so the comparison it makes is run here as it makes it.
     /// </summary>
     public class AnalysisDataHubRunTests
     {

@@ -8,7 +8,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The Analysis program's (028) pieces beneath the data hub: the sections read from a protocol's assay sections and the
+    /// The Analysis program's pieces beneath the data hub: the sections read from a protocol's assay sections and the
     /// hub's sample table store.
     /// </summary>
     public class AnalysisDataHubTests

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace NormeRex.Tests
 {
-    // Parallel-line analysis report (259) over fits made by the curve-fit factory (199); rack layouts (049).
+    // Parallel-line analysis report over fits made by the curve-fit factory; rack layouts.
     public class AnalysisEngineTests
     {
         public AnalysisEngineTests()

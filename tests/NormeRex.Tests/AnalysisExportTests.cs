@@ -20,11 +20,11 @@ namespace NormeRex.Tests
     using static NormeRex.Tests.AnswerFakes;
 
     /// <summary>
-    /// The Analysis program's (028) report export: what the command line's
-    /// /export-report: and /export-all ask of the export (028's PackageLauncher, on the program's container with the
+    /// The Analysis program's report export: what the command line's
+    /// /export-report: and /export-all ask of the export (PackageLauncher, on the program's container with the
     /// launch parsed as the App registers it), and the export plug-ins the plug-in strategy runs (the container's
     /// ExportPluginManager and the proxy it runs them through in their own application domain). The strategies
-    /// themselves are not built here: their base (ExportStrategyBase) takes 148's Reporting, which takes the security
+    /// themselves are not built here: their base (ExportStrategyBase) takes the desktop's Reporting, which takes the security
     /// client and the security configurator, whose interfaces name WPF's Window (README).
     /// </summary>
     public class AnalysisExportTests : IDisposable
@@ -240,7 +240,7 @@ namespace NormeRex.Tests
         }
 
         /// <summary>
-        /// Calls the export plug-in proxy (028's ExportPluginProxy, internal) made as ExportPluginManager makes it: by the
+        /// Calls the export plug-in proxy (ExportPluginProxy, internal) made as ExportPluginManager makes it: by the
         /// container's proxy factory, in its own application domain, with the plug-in factory and the log.
         /// </summary>
         private static object RunInProxy(NormeRexAnalysisContainer container, string method, params object[] args)

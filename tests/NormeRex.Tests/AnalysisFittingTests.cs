@@ -20,7 +20,7 @@ namespace NormeRex.Tests
             return new CurveFitData(xs.Select(x => new CurveFitData.CurveFitDataPoint(x, curve(x))));
         }
 
-        // A transform's curve fit as 180's factory builds it: fit information for a built-in method named as
+        // A transform's curve fit as TransformCurveFitFactory builds it: fit information for a built-in method named as
         // FitHelper names it, the step's settings, then fit and interpolate an unknown's concentration.
         [Fact]
         public void FitsTransformCurveFromFitInfoAndInterpolates()

@@ -18,7 +18,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// What the Analysis program's (028) data hub stands on that builds without it: the import
+    /// What the Analysis program's data hub stands on that builds without it: the import
     /// targets the hub offers for the protocol's Expression By Sample Group transforms (one indexed target a transform,
     /// for its group table), and the protocol loader's reload after the protocol's XML was rewritten.
     /// </summary>

@@ -20,7 +20,7 @@ namespace NormeRex.Tests
     using static NormeRex.Tests.AnswerFakes;
 
     /// <summary>
-    /// Jobs of the Analysis program (028) on the data hub made as the command-line test makes
+    /// Jobs of the Analysis program on the data hub made as the command-line test makes
     /// it (AnalysisCommandLineTests): the results named by the protocol's results naming settings with the macros of the
     /// opened protocol. Saving the results or the protocol writes an audit entry through
     /// the security client, whose interface names WPF's Window, and is not run here (README).
@@ -51,7 +51,7 @@ namespace NormeRex.Tests
         }
 
         /// <summary>
-        /// The protocol of the command-line test (one of 001's analysis plug-ins, KineticCharts, on a 3x2 layout) with the
+        /// The protocol of the command-line test (one of AssayPlugIns' analysis plug-ins, KineticCharts, on a 3x2 layout) with the
         /// naming given, opened as PackageLauncher.InitializeLaunch opens it and the data hub built on it.
         /// </summary>
         private IDependencyContainer OpenProtocol(FilePath naming, out PackageContent package)

@@ -20,7 +20,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// Jobs of the Analysis program (028) beneath the data hub, through the classes the hub hands them to: the
+    /// Jobs of the Analysis program beneath the data hub, through the classes the hub hands them to: the
     /// flags the hub sets on the run details (AssayFlagsService), a results package opened, and the package's results
     /// versions and the run's notes as the calculation and the hub's save of the version settings keep them in the opened
     /// package (PackageContent).

@@ -23,9 +23,9 @@ namespace NormeRex.Tests
     using static NormeRex.Tests.AnswerFakes;
 
     /// <summary>
-    /// Calculation logs of the Analysis program (028) on the data hub made as the command-line test
-    /// makes it (AnalysisJobs2Tests): the logs panel of the main window's "Logs" toggle (045's AnalysisLogsPanelViewModel, as
-    /// AnalysisViewModel resolves it) on the program's calculation log service (022, in 048's container) and the hub as the
+    /// Calculation logs of the Analysis program on the data hub made as the command-line test
+    /// makes it (AnalysisJobs2Tests): the logs panel of the main window's "Logs" toggle (AnalysisLogsPanelViewModel, as
+    /// AnalysisViewModel resolves it) on the program's calculation log service (in NormeRexDesktopContainer) and the hub as the
     /// package's content (IAssayContent), and the plug-ins the toggle is offered for. The hub's flag events are not run here:
     /// it raises them on the UI thread through WPF's Dispatcher.Invoke(Action), which Mono's WindowsBase has not (README).
     /// </summary>
@@ -48,7 +48,7 @@ namespace NormeRex.Tests
                 Assert.Null(panel.CurrentViewModel);
 
                 // A calculation starts its log on the program's log service, as the matrix transform plug-in does on the
-                // child container the plug-in proxy gives it (072's AnalysisDependencies, AnalysisAdapter), and the panel
+                // child container the plug-in proxy gives it (AnalysisDependencies, AnalysisAdapter), and the panel
                 // follows it live; the log is complete when the calculation lets it go.
                 var logger = container.CreateChildContainer().ResolveOrCreate<ICalculationLogService>(c => null).Start();
                 var live = panel.CurrentViewModel;
@@ -59,7 +59,7 @@ namespace NormeRex.Tests
                 logger.Dispose();
                 Assert.Equal(new[] { "Standards fitted", "Well A1 out of range" }, Texts(live));
 
-                // The plug-in saves its log beside its report (173's CalculationLogSaver), the runner stores both as the
+                // The plug-in saves its log beside its report (CalculationLogSaver), the runner stores both as the
                 // first calculated version and, as its FinalizeCalculation does, the hub shows that version.
                 hub.InitResultsPackage();
                 var report = Path.Combine(folder, "Elisa.report.xml");
@@ -90,7 +90,7 @@ namespace NormeRex.Tests
         public void TheLogsAreOfferedForAPlugInThatKeepsCalculationLogsOnly()
         {
             // As the hub's analysis routine asks the protocol's plug-in when the hub is made (AnalysisViewModel and
-            // MainWindow2 show the Logs toggle by it): the matrix transform plug-in logs its calculations, 001's
+            // MainWindow2 show the Logs toggle by it): the matrix transform plug-in logs its calculations, AssayPlugIns'
             // plug-ins give advice to the program's log instead.
             using (var container = OpenProtocol(out var package, out var hub, typeof(NormeRex.AnalysisPlugins.MatrixTransform.MatrixTransform)))
             {
@@ -111,7 +111,7 @@ namespace NormeRex.Tests
         }
 
         /// <summary>
-        /// The protocol of the command-line test (one of 001's analysis plug-ins, KineticCharts, unless another plug-in is
+        /// The protocol of the command-line test (one of AssayPlugIns' analysis plug-ins, KineticCharts, unless another plug-in is
         /// given, on a 3x2 layout), opened as PackageLauncher.InitializeLaunch opens it and the data hub built on it (as
         /// AnalysisJobs2Tests makes them).
         /// </summary>

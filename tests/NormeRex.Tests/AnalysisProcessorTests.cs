@@ -31,8 +31,8 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// 068's MatrixTransformAnalysisProcessor (NormeRex.Analysis.Core), the run of a protocol's analysis: on the run's data
-    /// (222's processor data and analysis context), it runs the transforms on every container, then writes the CSV
+    /// MatrixTransformAnalysisProcessor (NormeRex.Analysis.Core), the run of a protocol's analysis: on the run's data
+    /// (its processor data and analysis context), it runs the transforms on every container, then writes the CSV
     /// report, the report and the evaluation results.
     /// </summary>
     public class AnalysisProcessorTests
@@ -80,7 +80,7 @@ namespace NormeRex.Tests
             Assert.Single(data.Containers[0]);
         }
 
-        // The protocol's start-up script reads a sample's cell through the processor's evaluator facade (147's cell
+        // The protocol's start-up script reads a sample's cell through the processor's evaluator facade (the cell
         // evaluators): with the sample table's replicates to be verified equal, the group's two readings are listed (in the
         // matrix's default formatting, four decimals) and, as they differ, the cell is marked red.
         [Fact]
@@ -110,8 +110,8 @@ namespace NormeRex.Tests
 
         /// <summary>
         /// The processor on the run's one plate: the protocol's assay (one Auto Flag transform, flagging readings over 45)
-        /// and the run made here, the processor data and analysis context built by 222's factories, 068's transform
-        /// inclusion, the run's calculation log by 022's service.
+        /// and the run made here, the processor data and analysis context built by their factories, the transform
+        /// inclusion, the run's calculation log by the calculation log service.
         /// </summary>
         private static MatrixTransformAnalysisProcessor Processor(MatrixTransformAnalysisMacro[] macros, CellReadingScript script, out IProcessorData data)
         {
@@ -197,7 +197,7 @@ namespace NormeRex.Tests
             }
         }
 
-        /// <summary> Creates the Auto Flag transform as 068's TransformFactory does (created, then Init). </summary>
+        /// <summary> Creates the Auto Flag transform as TransformFactory does (created, then Init). </summary>
         private sealed class AutoFlagFactory : ITransformFactory
         {
             private readonly ITransformContext context;

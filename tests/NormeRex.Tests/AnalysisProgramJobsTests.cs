@@ -11,7 +11,7 @@ namespace NormeRex.Tests
     using static NormeRex.Tests.AnswerFakes;
 
     /// <summary>
-    /// Jobs of the Analysis program (028) on its container and the data hub made as the command-line test makes them
+    /// Jobs of the Analysis program on its container and the data hub made as the command-line test makes them
     /// (AnalysisQualityPrintTweaksTests' protocol and calculation): the one QC gateway behind both its interfaces (the curve
     /// saved to the library is read back in XYTransformsTests). The print and the export on calculation go through
     /// the security client, and the start tab through the window's view model, which name WPF types and are not run here.

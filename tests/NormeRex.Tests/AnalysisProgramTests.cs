@@ -21,7 +21,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The Analysis program (028) beneath its screens: the launch routine's automation commands on the parsed command line,
+    /// The Analysis program beneath its screens: the launch routine's automation commands on the parsed command line,
     /// and the command line's import of the files it names.
     /// </summary>
     public class AnalysisProgramTests

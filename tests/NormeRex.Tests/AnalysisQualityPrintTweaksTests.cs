@@ -25,7 +25,7 @@ namespace NormeRex.Tests
     using static NormeRex.Tests.AnswerFakes;
 
     /// <summary>
-    /// Jobs of the Analysis program (028) on the data hub made as the command-line test makes it
+    /// Jobs of the Analysis program on the data hub made as the command-line test makes it
     /// (AnalysisCommandLineTests): the protocol's QC settings run after a calculation and their report goes into the
     /// results' report (CalculationRunner's quality control step, QualityControlReporter); the command line's /print
     /// after the calculation; the command line's protocol tweaks.
@@ -177,7 +177,7 @@ namespace NormeRex.Tests
 
         /// <summary>
         /// The hub's print of the first results version after a calculation (the calculation runner's, or the command
-        /// line's /print); the print itself (028's DocumentPrintHelper, its print job on WPF's document paginator) does
+        /// line's /print); the print itself (DocumentPrintHelper, its print job on WPF's document paginator) does
         /// not load under Mono.
         /// </summary>
         internal static void Print(AssayProtocolDataHub hub, bool isCommandLine)
@@ -209,7 +209,7 @@ namespace NormeRex.Tests
         }
 
         /// <summary>
-        /// The protocol of the command-line test (one of 001's analysis plug-ins, KineticCharts, on a 3x2 layout),
+        /// The protocol of the command-line test (one of AssayPlugIns' analysis plug-ins, KineticCharts, on a 3x2 layout),
         /// opened as PackageLauncher.InitializeLaunch opens it on the launch parsed from the arguments given, and the
         /// data hub built on it.
         /// </summary>

@@ -37,9 +37,9 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// What 068's MatrixTransformAnalysisProcessor reaches beyond its transforms: the protocol's
-    /// calculation-started script (080's CalculationStartedScript, created by 072's AnalysisDependencies, run by 153's script
-    /// executor) and the report (068's ReportGeneratorFactory).
+    /// What MatrixTransformAnalysisProcessor reaches beyond its transforms: the protocol's
+    /// calculation-started script (CalculationStartedScript, created by AnalysisDependencies, run by the script
+    /// executor) and the report (ReportGeneratorFactory).
     /// </summary>
     public class AnalysisReportGeneratorsTests : IDisposable
     {
@@ -95,7 +95,7 @@ namespace NormeRex.Tests
             Assert.Contains("Compilation failed:", message.Message);
         }
 
-        // The protocol's report items are made by 068's ReportGeneratorFactory, each by its generator, once a plate: the
+        // The protocol's report items are made by ReportGeneratorFactory, each by its generator, once a plate: the
         // text with the plate's number put in for its macro.
         [Fact]
         public void TheReportGeneratorFactoryMakesTheProtocolsReportItems()
@@ -110,7 +110,7 @@ namespace NormeRex.Tests
             Assert.Equal(new[] { true, false }, texts.Select(t => t.Bold));
         }
 
-        // A report script item is run by 080's default report script (072's dependencies); what the script writes is read as
+        // A report script item is run by the default report script (through AnalysisDependencies); what the script writes is read as
         // report XML, and output that is not XML is refused: the item is the error, with what the parser found.
         [Fact]
         public void AReportScriptsOutputThatIsNotXmlIsRefused()
@@ -140,8 +140,8 @@ namespace NormeRex.Tests
         }
 
         /// <summary>
-        /// 072's analysis dependencies on the plug-in's container (the protocol's script folder holding the CalculationStarted
-        /// script given): they create 080's calculation-started script.
+        /// AnalysisDependencies on the plug-in's container (the protocol's script folder holding the CalculationStarted
+        /// script given): they create the calculation-started script.
         /// </summary>
         private IAnalysisDependencies Dependencies(string code, IAnalysisSaamService saam)
         {
@@ -161,8 +161,8 @@ namespace NormeRex.Tests
 
         /// <summary>
         /// The processor on the run's one plate: the protocol's assay (one Auto Flag transform with the expression given)
-        /// and the run made here, the processor data and analysis context built by 222's factories, 068's transform
-        /// inclusion, the run's calculation log by 022's service.
+        /// and the run made here, the processor data and analysis context built by their factories, the transform
+        /// inclusion, the run's calculation log by the calculation log service.
         /// </summary>
         private static MatrixTransformAnalysisProcessor Processor(string flagExpression, IAnalysisDependencies dependencies, ReportItemBase[] reportItems, out IProcessorData data)
         {
@@ -250,7 +250,7 @@ namespace NormeRex.Tests
             public event EventHandler PathsUpdated;
         }
 
-        /// <summary> Creates the Auto Flag transform as 068's TransformFactory does (created, then Init). </summary>
+        /// <summary> Creates the Auto Flag transform as TransformFactory does (created, then Init). </summary>
         private sealed class AutoFlagFactory : ITransformFactory
         {
             private readonly ITransformContext context;

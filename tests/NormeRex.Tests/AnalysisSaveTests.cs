@@ -21,7 +21,7 @@ namespace NormeRex.Tests
     using static NormeRex.Tests.AnswerFakes;
 
     /// <summary>
-    /// Jobs of the Analysis program (028) on the data hub made as AnalysisJobs2Tests makes it:
+    /// Jobs of the Analysis program on the data hub made as AnalysisJobs2Tests makes it:
     /// a protocol saved with the run details the hub builds for it (as the Protocol Wizard writes them) opened again, and
     /// the auto commands the Automation page stores marking the protocol as to be saved, and
     /// a results version that cannot be restored rolled back (the hub's version switch; the switch that succeeds applies
@@ -42,7 +42,7 @@ namespace NormeRex.Tests
             AssayRunDetails runDetails;
             using (var first = OpenProtocol("new", null, out var package))
             {
-                // A protocol without run details: the hub builds them (175's AssayRunDetailsBuilder, which the Protocol
+                // A protocol without run details: the hub builds them (AssayRunDetailsBuilder, which the Protocol
                 // Wizard's CreateDefaultArd also writes a new protocol's default run details with).
                 runDetails = first.Resolve<AssayProtocolDataHub>().GetRunDetails();
                 package.Dispose();
@@ -114,7 +114,7 @@ namespace NormeRex.Tests
         }
 
         /// <summary>
-        /// The protocol of the command-line test (one of 001's analysis plug-ins, KineticCharts, on a 3x2 layout) with the
+        /// The protocol of the command-line test (one of AssayPlugIns' analysis plug-ins, KineticCharts, on a 3x2 layout) with the
         /// default run details given (if any), opened as PackageLauncher.InitializeLaunch opens it and the data hub built on it.
         /// </summary>
         private IDependencyContainer OpenProtocol(string name, AssayRunDetails runDetails, out PackageContent package)

@@ -8,9 +8,9 @@ using Xunit;
 namespace NormeRex.Tests
 {
     /// <summary>
-    /// The doses the Analysis program's dose response curves editor (028's
-    /// DoseResponseCurvesEditor, a WPF screen) shows in its dose grid for a transform doing its doses by containers:
-    /// 074's DRCSerializer lays the common doses out on the chosen sample types' groups and puts the saved uncommon
+    /// The doses the Analysis program's dose response curves editor
+    /// (DoseResponseCurvesEditor, a WPF screen) shows in its dose grid for a transform doing its doses by containers:
+    /// DRCSerializer lays the common doses out on the chosen sample types' groups and puts the saved uncommon
     /// doses back in their positions.
     /// </summary>
     public class AnalysisScreensDosesTests
@@ -47,7 +47,7 @@ namespace NormeRex.Tests
         [Fact]
         public void TheEditorShowsTheCommonDosesOnTheGroupsWithTheSavedUncommonDosesInTheirPositions()
         {
-            // (With more than one plate the shared container comes first, merged by 074's MergeContainers, whose
+            // (With more than one plate the shared container comes first, merged by MergeContainers, whose
             // class holds WPF lambdas: not run under Mono.)
             double[] common = { 10, 20 };
             var saved = new UncommonDosesSettingsData

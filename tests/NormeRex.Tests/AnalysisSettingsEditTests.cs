@@ -22,7 +22,7 @@ namespace NormeRex.Tests
     /// <summary>
     /// The Analysis program's protocol settings edits, each from where its screen hands the edit
     /// to the data hub (the protocol opened as AnalysisJobs2Tests opens it). The screens' own view models do not run under
-    /// Mono (README): the sample table's (SampleTableViewModel) editor is 053's SeriesTableEditor, a WPF control; the
+    /// Mono (README): the sample table's (SampleTableViewModel) editor is SeriesTableEditor, a WPF control; the
     /// sample types' (CheckableSampleTypeViewModel) holds a WPF brush and SampleTypeSelectionViewModel audits through the
     /// security client, whose interface names WPF's Window; the run details' (AssayRunDetailsViewModel) takes the
     /// message box manager, whose interface names WPF's Window; the developer XML is AnalysisViewModel.XmlSource.
@@ -138,7 +138,7 @@ namespace NormeRex.Tests
         }
 
         /// <summary>
-        /// The protocol of the command-line test (one of 001's analysis plug-ins, KineticCharts, on a 3x2 layout), opened as PackageLauncher.InitializeLaunch opens it and the data hub built on it.
+        /// The protocol of the command-line test (one of AssayPlugIns' analysis plug-ins, KineticCharts, on a 3x2 layout), opened as PackageLauncher.InitializeLaunch opens it and the data hub built on it.
         /// </summary>
         private IDependencyContainer OpenProtocol(out PackageContent package, out AssayProtocolDataHub hub)
         {

@@ -18,8 +18,8 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// A transform of the analysis engine (088's NormeRex.Analysis.Transforms) run as the engine runs it: its catalogue
-    /// entry (096's TransformsInformation, read from the embedded TransformData.xml) checks the input matrices, names the
+    /// A transform of the analysis engine (NormeRex.Analysis.Transforms) run as the engine runs it: its catalogue
+    /// entry (TransformsInformation, read from the embedded TransformData.xml) checks the input matrices, names the
     /// transform, and the output matrix is added to the plate's container.
     /// </summary>
     public class AnalysisTransformRunTests

@@ -18,7 +18,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// 088's transforms on settings 096 holds (ReplicateOutlierRemoval, DilutionFactors) run as the engine runs them:
+    /// Transforms on settings NormeRex.Data holds (ReplicateOutlierRemoval, DilutionFactors) run as the engine runs them:
     /// catalogue entry (TransformData.xml), Init, Execute, the output matrix added to the plate's container.
     /// </summary>
     public class AnalysisTransformSettingsRunTests

@@ -9,7 +9,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The analysis engine's transforms (088's NormeRex.Analysis.Transforms): the output matrix a transform starts from,
+    /// The analysis engine's transforms (NormeRex.Analysis.Transforms): the output matrix a transform starts from,
     /// with the samples it leaves out handled as the protocol's transform settings say.
     /// </summary>
     public class AnalysisTransformsTests

@@ -14,7 +14,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// 001's analysis plug-ins as the Analysis program runs them: 028's AnalysisPlugInProxy creates the
+    /// AssayPlugIns' analysis plug-ins as the Analysis program runs them: AnalysisPlugInProxy creates the
     /// plug-in by assembly and class name through the plug-in factory, gives it the protocol and the
     /// run details file, builds the report and logs the plug-in's advice.
     /// </summary>

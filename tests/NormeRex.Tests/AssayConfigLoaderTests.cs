@@ -20,7 +20,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The Analysis program's (028) protocol loader: a protocol package opened by the package content, read into its
+    /// The Analysis program's protocol loader: a protocol package opened by the package content, read into its
     /// sections by the section factory, and the import targets the sections offer, as the command line's import finds them.
     /// </summary>
     public class AssayConfigLoaderTests

@@ -20,10 +20,10 @@ using Xunit;
 namespace NormeRex.Tests
 {
     /// <summary>
-    /// The desktop's assay data (211's AssayData,
-    /// registered by 048's container as IAssayData) resolving the data folders under the data root that the admin data
-    /// provider (032's AssayDataProvider, made by 211's factory) keeps; a raw list file read by 163's raw importer
-    /// (beneath the Direct method, 078, found by 131's ImportMethodProvider in the ImportMethods folder).
+    /// The desktop's assay data (AssayData,
+    /// registered by the desktop container as IAssayData) resolving the data folders under the data root that the admin data
+    /// provider (AssayDataProvider, made by AssayDataProviderFactory) keeps; a raw list file read by the raw importer
+    /// (beneath the Direct method, found by ImportMethodProvider in the ImportMethods folder).
     /// </summary>
     public class AssayDataFoldersAndRawListTests : IDisposable
     {
@@ -40,7 +40,7 @@ namespace NormeRex.Tests
             ((IPrimitiveLocation)storage.Machine.MAD).SetString("InstallLocation", Path.Combine(_dir, "install"));
             using (var container = new DependencyContainer())
             {
-                // As 048's NormeRexDesktopContainer registers them
+                // As NormeRexDesktopContainer registers them
                 container.RegisterInstance<IPrimitiveStorage>(storage);
                 container.RegisterInstance<INormeRexDesktopLocations>(new MADLocations(storage));
                 container.RegisterInstance<ILog>(new TestLog());

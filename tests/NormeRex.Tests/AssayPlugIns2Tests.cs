@@ -14,8 +14,8 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// More of 001's analysis plug-ins (the quality-control charts CUSUM and Levey-Jennings, the SIRT3
-    /// inhibition assay) as the Analysis program runs them: 028's AnalysisPlugInProxy creates the plug-in
+    /// More of AssayPlugIns' analysis plug-ins (the quality-control charts CUSUM and Levey-Jennings, the SIRT3
+    /// inhibition assay) as the Analysis program runs them: AnalysisPlugInProxy creates the plug-in
     /// by assembly and class name through the plug-in factory, gives it the protocol and the run details
     /// file, builds the report and logs the plug-in's advice.
     /// </summary>

@@ -11,7 +11,8 @@ using Xunit;
 
 namespace NormeRex.Tests
 {
-    // Standard curves and unknowns through the curve-fit factory (199), best-fit search, and expressions through 132.
+    // Standard curves and unknowns through the curve-fit factory, best-fit search, and expressions through the
+    // expression compiler.
     public class CurveFitTests
     {
         public CurveFitTests()
@@ -82,7 +83,7 @@ namespace NormeRex.Tests
         [Fact]
         public void UserDefinedEquationFitsFromItsEstimates()
         {
-            // The equation is compiled by the expression compiler (132); the estimates are evaluated by the formula engine.
+            // The equation is compiled by the expression compiler; the estimates are evaluated by the formula engine.
             var name = "{userdefined:{'Estimates':[{'Name':'a','Expression':'slope'},{'Name':'b','Expression':'intercept'}],'Expression':'a*x^2+b'}}";
             var fit = CurveFitFactory.Create(name, "", Data(x => 0.5 * x * x + 3, 1, 2, 3, 4, 5, 6));
             var result = fit.Fit();

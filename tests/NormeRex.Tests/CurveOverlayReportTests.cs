@@ -11,8 +11,8 @@ namespace NormeRex.Tests
     using static NormeRex.Tests.MatrixTransformRun;
 
     /// <summary>
-    /// A curve overlay report item (068's CurveOverlayGenerator and Charting's overlay builders) of a protocol with a
-    /// standard curve fit step, calculated through 072's MatrixTransform plug-in loaded by 028's AnalysisPlugInProxy:
+    /// A curve overlay report item (CurveOverlayGenerator and Charting's overlay builders) of a protocol with a
+    /// standard curve fit step, calculated through the MatrixTransform plug-in loaded by AnalysisPlugInProxy:
     /// the stored report holds the overlay chart with the fitted curve and its evaluation.
     /// </summary>
     public class CurveOverlayReportTests : IClassFixture<XDisplayFixture>, IDisposable

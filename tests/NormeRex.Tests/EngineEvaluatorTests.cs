@@ -5,7 +5,7 @@ using Xunit;
 
 namespace NormeRex.Tests
 {
-    // The expression evaluator of the transforms (166) over the formula engine stand-in (NCalc).
+    // The expression evaluator of the transforms over the formula engine stand-in (NCalc).
     public class EngineEvaluatorTests
     {
         public EngineEvaluatorTests()

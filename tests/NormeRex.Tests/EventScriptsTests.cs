@@ -19,10 +19,10 @@ namespace NormeRex.Tests
     using Script = NormeRex.Data.Xml.Script.Script;
 
     /// <summary>
-    /// Protocol scripts through the scripting host (219): compiled with Roslyn against the default references and
+    /// Protocol scripts through the scripting host: compiled with Roslyn against the default references and
     /// imports, run against the script's globals, compile errors reported as the script editor shows them.
-    /// 153's event models wait for 176 (see lib/NormeRex.csproj), so the host runs a script against the report
-    /// script's output object (181), made as the report script runner makes its host.
+    /// The event models wait for NormeRex.Data.Persistence (see lib/NormeRex.csproj), so the host runs a script against
+    /// the report script's output object, made as the report script runner makes its host.
     /// </summary>
     public class EventScriptsTests
     {

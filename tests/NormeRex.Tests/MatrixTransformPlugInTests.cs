@@ -22,10 +22,11 @@ namespace NormeRex.Tests
     using static NormeRex.Tests.MatrixTransformRun;
 
     /// <summary>
-    /// 072's MatrixTransform analysis plug-in as the Analysis program runs it: 028's AnalysisPlugInProxy
-    /// creates it by assembly and class name through 182's plug-in factory, gives it the protocol and the run details file
-    /// and a child of its container, and asks for its report; the plug-in reads the run (173's PluginsInputStorage), runs
-    /// 068's processor in its per-run container (AnalysisDependencyContainer) and saves the results (173's saver).
+    /// The MatrixTransform analysis plug-in as the Analysis program runs it: AnalysisPlugInProxy
+    /// creates it by assembly and class name through the plug-in factory, gives it the protocol and the run details file
+    /// and a child of its container, and asks for its report; the plug-in reads the run (PluginsInputStorage), runs
+    /// MatrixTransformAnalysisProcessor in its per-run container (AnalysisDependencyContainer) and saves the results
+    /// (AnalysisResultSaver).
     /// </summary>
     public class MatrixTransformPlugInTests : IDisposable
     {

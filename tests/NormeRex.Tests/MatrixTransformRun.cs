@@ -21,7 +21,7 @@ namespace NormeRex.Tests
     using static NormeRex.Tests.AnswerFakes;
 
     /// <summary>
-    /// Runs a protocol through 072's MatrixTransform plug-in as the Analysis program does: 028's AnalysisPlugInProxy loads
+    /// Runs a protocol through the MatrixTransform plug-in as the Analysis program does: AnalysisPlugInProxy loads
     /// it by its id, gives it the protocol and the run details file and builds its report. The errors logged and the
     /// notices shown go to the list given.
     /// </summary>

@@ -13,7 +13,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// 001's ParallelLine and AntibodyTiters plug-ins, run as the Analysis program runs them: 028's AnalysisPlugInProxy
+    /// AssayPlugIns' ParallelLine and AntibodyTiters plug-ins, run as the Analysis program runs them: AnalysisPlugInProxy
     /// creates the plug-in by its class name, gives it the protocol (with the plug-in's settings) and the run details
     /// file, and builds the report.
     /// </summary>

@@ -18,10 +18,10 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// 040's plate QC plug-in (LiquidHandling), loaded as the analysis plug-in proxy loads the
-    /// protocol's plug-in (182's PlugInFactory, by assembly path and class name), given the protocol and the run details
-    /// file and asked for its XML report (App.LayoutRendering.PlateQcReportBuilder over 173's PluginsInputStorage); and
-    /// 173's storage mapping a run's table onto the protocol's analysis (TransformConfigurator) and its result saver.
+    /// The plate QC plug-in (LiquidHandling), loaded as the analysis plug-in proxy loads the
+    /// protocol's plug-in (PlugInFactory, by assembly path and class name), given the protocol and the run details
+    /// file and asked for its XML report (App.LayoutRendering.PlateQcReportBuilder over PluginsInputStorage); and
+    /// PluginsInputStorage mapping a run's table onto the protocol's analysis (TransformConfigurator) and its result saver.
     /// </summary>
     public class PlateQcTests : IDisposable
     {
@@ -49,7 +49,7 @@ namespace NormeRex.Tests
         // The plug-in loaded as the analysis loads the protocol's plug-in (by assembly path and class name), given a protocol
         // without its limits section and a run (layout and readings): it reads both, and the report builder refuses the
         // protocol before any statistics are reported. (A full run renders the plate's heat map, which needs an X display
-        // under Mono, and its vector copy, which needs Windows' gdi32: see the README, 040's row.)
+        // under Mono, and its vector copy, which needs Windows' gdi32: see the README, the plate QC plug-in's row.)
         [Fact]
         public void ThePlateQcPlugInRefusesAProtocolWithoutItsLimits()
         {

@@ -62,7 +62,7 @@ namespace NormeRex.Tests
                 },
             };
 
-            // As the MatrixTransform analysis processor (068) asks for them: no field data, XY matrices included.
+            // As the MatrixTransform analysis processor asks for them: no field data, XY matrices included.
             var tables = new SampleTableColumnsExtractor(null, true).GetSampleTableColumns(protocol);
 
             var columns = Assert.Single(tables, table => table.Key == "ST1").Value.ToList();

@@ -13,7 +13,7 @@ namespace NormeRex.Tests
     using static NormeRex.Tests.MatrixTransformRun;
 
     /// <summary>
-    /// Runs one of 001's analysis plug-ins as the Analysis program does: 028's AnalysisPlugInProxy creates it by assembly
+    /// Runs one of AssayPlugIns' analysis plug-ins as the Analysis program does: AnalysisPlugInProxy creates it by assembly
     /// and class name through the plug-in factory, gives it the protocol and the run details file (written in the folder
     /// given), builds the report and logs the plug-in's advice (the errors logged go to the list given).
     /// </summary>

@@ -18,10 +18,10 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// A report as 001's plug-ins write it (a ScatterXY chart, its axes X and Y of type Lin, its series of type
-    /// InputPoints), stored by the Analysis program's calculation runner (028's CalculationRunner.StoreReport): migrated as
-    /// the runner's caller migrates it, then given the protocol's report extras by 028's ReportHeaderFooterCustomizer,
-    /// which reads the report into 096's model and writes it back.
+    /// A report as AssayPlugIns' plug-ins write it (a ScatterXY chart, its axes X and Y of type Lin, its series of type
+    /// InputPoints), stored by the Analysis program's calculation runner (CalculationRunner.StoreReport): migrated as
+    /// the runner's caller migrates it, then given the protocol's report extras by ReportHeaderFooterCustomizer,
+    /// which reads the report into the NormeRex.Data model and writes it back.
     /// </summary>
     public class PlugInReportChartTests
     {

@@ -20,7 +20,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// 088's ExpressionByPosition (the Position Expression transform), ClusterAnalysis, the scan (XYZ) reductions and blank correction run as the engine runs them:
+    /// ExpressionByPosition (the Position Expression transform), ClusterAnalysis, the scan (XYZ) reductions and blank correction run as the engine runs them:
     /// catalogue entry (TransformData.xml), Init, Execute, the output matrix added to the plate's container; then their rules.
     /// </summary>
     public class PositionAndClusterTransformsTests

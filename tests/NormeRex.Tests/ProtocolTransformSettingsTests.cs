@@ -29,8 +29,9 @@ namespace NormeRex.Tests
 
     /// <summary>
     /// A protocol's transform settings as the protocol file holds them (the MTA XML of the assay's plug-in), read by the
-    /// run's processor data (222's factory, 096's deserializer) and run by 068's processor with the transform its
-    /// TransformFactory creates (088's): the settings element the XML names reaches the transform as the class it reads.
+    /// run's processor data (ProcessorDataFactory, NormeRex.Data's deserializer) and run by the processor with the
+    /// transform its TransformFactory creates (of NormeRex.Analysis.Transforms): the settings element the XML names
+    /// reaches the transform as the class it reads.
     /// </summary>
     public class ProtocolTransformSettingsTests
     {
@@ -59,7 +60,7 @@ namespace NormeRex.Tests
 
         /// <summary>
         /// The processor on the run's one plate (10 to 60), the protocol's MTA XML as the assay's plug-in holds it; the
-        /// processor data and analysis context by 222's factories, the transforms by 068's TransformFactory.
+        /// processor data and analysis context by their factories, the transforms by TransformFactory.
         /// </summary>
         private static MatrixTransformAnalysisProcessor Processor(string className, string settings, out IProcessorData data)
         {

@@ -14,8 +14,8 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// 001's Quantitative plug-in of several plates (QuantitativeMulti, on QuantitativeBase) as the Analysis program runs
-    /// it: 028's AnalysisPlugInProxy creates it by assembly and class name, gives it the protocol (its Quantitative
+    /// AssayPlugIns' Quantitative plug-in of several plates (QuantitativeMulti, on QuantitativeBase) as the Analysis program runs
+    /// it: AnalysisPlugInProxy creates it by assembly and class name, gives it the protocol (its Quantitative
     /// settings) and the run details (a layout a plate, each naming the plate whose standards its curve is fitted to),
     /// builds the report and logs the advice. The helpers are those of AssayFitPlugInsTests.
     /// </summary>

@@ -14,8 +14,9 @@ namespace NormeRex.Tests
     using static NormeRex.Tests.MatrixTransformRun;
 
     /// <summary>
-    /// The report converter the programs register (038's, in 072's MatrixTransform container and 048's): a report item's
-    /// table data turned into the stored report's elements, an empty item's ids named for the Word template to remove.
+    /// The report converter the programs register (ReportConverter, in the MatrixTransform container and
+    /// NormeRexDesktopContainer): a report item's table data turned into the stored report's elements, an empty item's
+    /// ids named for the Word template to remove.
     /// </summary>
     public class ReportConverterTests : IDisposable
     {
@@ -63,8 +64,9 @@ namespace NormeRex.Tests
             Assert.Contains("N1", removed);
         }
 
-        // The converter 072's container registers: a drawn image becomes a report image naming the keys its files are
-        // saved under; a transform content header (as the Word template's ids window generates it) only names its id.
+        // The converter the MatrixTransform container registers: a drawn image becomes a report image naming the keys
+        // its files are saved under; a transform content header (as the Word template's ids window generates it) only
+        // names its id.
         [Fact]
         public void TheRegisteredConverterGivesAnImageItsKeysAndNamesAHeader()
         {

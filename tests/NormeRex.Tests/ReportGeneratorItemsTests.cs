@@ -15,8 +15,8 @@ namespace NormeRex.Tests
     using static NormeRex.Tests.MatrixTransformRun;
 
     /// <summary>
-    /// The report items of a calculated protocol (068's ReportGeneratorFactory and its generators): the protocol runs
-    /// through 072's MatrixTransform plug-in, loaded by 028's AnalysisPlugInProxy as the Analysis program loads it, and
+    /// The report items of a calculated protocol (ReportGeneratorFactory and its generators): the protocol runs
+    /// through the MatrixTransform plug-in, loaded by AnalysisPlugInProxy as the Analysis program loads it, and
     /// its stored report holds each item the protocol's report asks for.
     /// </summary>
     public class ReportGeneratorItemsTests : IClassFixture<XDisplayFixture>, IDisposable

@@ -15,9 +15,10 @@ using Xunit;
 
 namespace NormeRex.Tests
 {
-    // The desktop's report export (148): a saved report exported through an XSL transformation (Reporting's
-    // XslTransformExport runs 148's XsltExporter, internal, reached here by its name), and the export configuration's rules;
-    // the Pristima export method (192) writing its results file from a calculated analysis; the QC analysis' CUSUM chart (024).
+    // The desktop's report export (NormeRex.Desktop.Reporting): a saved report exported through an XSL transformation
+    // (Reporting's XslTransformExport runs XsltExporter, internal, reached here by its name), and the export
+    // configuration's rules; the Pristima export method writing its results file from a calculated analysis; the QC
+    // analysis' CUSUM chart.
     public class ReportPartsTests : IDisposable
     {
         private const string TextIdsStylesheet =

@@ -19,9 +19,9 @@ using Xunit;
 
 namespace NormeRex.Tests
 {
-    // The QC report's placeholders (028's ReportPlaceholdersReplacer, which the QC reporter runs
-    // on the latest results version) filled from the saved evaluation results, on 222's processor data and analysis
-    // context, the conditions checked by 068's ConditionValidator.
+    // The QC report's placeholders (ReportPlaceholdersReplacer, which the QC reporter runs
+    // on the latest results version) filled from the saved evaluation results, on the processor data and analysis
+    // context, the conditions checked by ConditionValidator.
     public class ReportPlaceholdersTests : IDisposable
     {
         private readonly string _root = Path.Combine(Path.GetTempPath(), "qcph-" + Guid.NewGuid().ToString("N"));
@@ -86,7 +86,7 @@ namespace NormeRex.Tests
             Assert.Equal(("Red", ReportTextStyle.Error), (invalid.Colour, invalid.Style));
         }
 
-        // 068's validator on the replicates of each sample (their average as x) and on each sample position (its reading as
+        // The validator on the replicates of each sample (their average as x) and on each sample position (its reading as
         // x): a sample failing is named in the row's failed samples and fails the row.
         [Fact]
         public void ReplicateAndPerSampleConditionsNameTheFailedSamples()

@@ -6,7 +6,7 @@ using Xunit;
 namespace NormeRex.Tests
 {
     /// <summary>
-    /// A report script's output (181's ReportOut): what it writes is collected in call order, its log goes to the script log file.
+    /// A report script's output (ReportOut): what it writes is collected in call order, its log goes to the script log file.
     /// </summary>
     public class ScriptReportTests
     {

@@ -14,7 +14,7 @@ namespace NormeRex.Tests
     using ReportFormat = NormeRex.PlugIns.Reporting.ReportFormat;
 
     /// <summary>
-    /// The Analysis command line (154, 214), macros (143, 120) and context help (151), resolved as the
+    /// The Analysis command line, macros and context help, resolved as the
     /// desktop programs register them. The context help object itself (IContextHelp takes a WPF
     /// Window) does not load under Mono: its lookup is tested.
     /// </summary>

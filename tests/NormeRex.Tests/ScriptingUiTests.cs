@@ -12,11 +12,11 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The event-scripts editor of the Analysis program (218), below its screens: the entries of its assemblies tab.
+    /// The event-scripts editor of the Analysis program, below its screens: the entries of its assemblies tab.
     /// The rest does not run under Mono: the code editor's view model reaches AvalonEdit's editor (a WPF control)
     /// through its error markers, the main view model holds the tabs with WPF controls and resolves the security
-    /// client (whose contract names WPF types), and every assembly the tabs load goes through 219's global assembly
-    /// cache lookup (fusion.dll, Windows only).
+    /// client (whose contract names WPF types), and every assembly the tabs load goes through the scripting host's
+    /// global assembly cache lookup (fusion.dll, Windows only).
     /// </summary>
     public class ScriptingUiTests
     {
@@ -60,8 +60,8 @@ namespace NormeRex.Tests
     }
 
     /// <summary>
-    /// The report XML of an analysis built from its report data (table data) by 096's report converter (IReportConverter,
-    /// which its script data converter runs on a script's items; the programs register 038's).
+    /// The report XML of an analysis built from its report data (table data) by NormeRex.Data's report converter (IReportConverter,
+    /// which its script data converter runs on a script's items; the programs register ReportConverter).
     /// </summary>
     public class ReportBuildersTests
     {

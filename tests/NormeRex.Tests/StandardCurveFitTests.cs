@@ -27,8 +27,8 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// 088's Standard Curve Fit transform run as the engine runs it (catalogue entry, Init, Execute): the curve fitted by
-    /// 180's TransformCurveFitFactory on the standards at their concentrations, the unknowns read back from it, then its
+    /// The Standard Curve Fit transform run as the engine runs it (catalogue entry, Init, Execute): the curve fitted by
+    /// TransformCurveFitFactory on the standards at their concentrations, the unknowns read back from it, then its
     /// rules: the out-of-range label above the curve and the limits of quantitation (LLOQ/ULOQ) from the standards.
     /// </summary>
     public class StandardCurveFitTests

@@ -13,8 +13,8 @@ namespace NormeRex.Tests
     using static NormeRex.Tests.MatrixTransformRun;
 
     /// <summary>
-    /// A transform contents report item (068's TransformContentGenerator): a protocol with a standard curve fit step, run
-    /// through 072's MatrixTransform plug-in loaded by 028's AnalysisPlugInProxy, whose report asks for the step's
+    /// A transform contents report item (TransformContentGenerator): a protocol with a standard curve fit step, run
+    /// through the MatrixTransform plug-in loaded by AnalysisPlugInProxy, whose report asks for the step's
     /// coefficients table and chart; the stored report holds them with the fitted coefficients and the standards read.
     /// </summary>
     public class TransformContentReportTests : IDisposable

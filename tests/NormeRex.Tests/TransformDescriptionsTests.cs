@@ -11,9 +11,9 @@ namespace NormeRex.Tests
     using static NormeRex.Tests.MatrixTransformRun;
 
     /// <summary>
-    /// The transforms configuration report item (068's TransformsConfigurationGenerator) describes each step by 099's
+    /// The transforms configuration report item (TransformsConfigurationGenerator) describes each step by
     /// DescriptionBuilder, its describer filling the catalogue's text from the step's settings: the protocol runs through
-    /// 072's MatrixTransform plug-in, loaded by 028's AnalysisPlugInProxy as the Analysis program loads it.
+    /// the MatrixTransform plug-in, loaded by AnalysisPlugInProxy as the Analysis program loads it.
     /// </summary>
     public class TransformDescriptionsTests : IClassFixture<XDisplayFixture>, IDisposable
     {

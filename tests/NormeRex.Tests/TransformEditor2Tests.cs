@@ -17,8 +17,9 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The model's XSD schemas (096, embedded as NormeRex.Data.XSD.*): the transform editor's data hub
-    /// loads a protocol's configuration through them, and a report XML item (068's parser) is checked against them.
+    /// The model's XSD schemas (embedded as NormeRex.Data.XSD.*): the transform editor's data hub
+    /// loads a protocol's configuration through them, and a report XML item (the analysis core's parser) is checked
+    /// against them.
     /// </summary>
     public class TransformEditor2Tests
     {
@@ -114,7 +115,8 @@ namespace NormeRex.Tests
             Assert.Null(items);
         }
 
-        // The command line's protocol tweaks check the tweaked assay with 096's assay validator: its schema check comes first.
+        // The command line's protocol tweaks check the tweaked assay with NormeRex.Data's assay validator: its schema
+        // check comes first.
         [Fact]
         public void AnAssayIsCheckedAgainstTheSchemasBeforeItsLayouts()
         {
@@ -131,7 +133,7 @@ namespace NormeRex.Tests
             Assert.Contains("Bogus", error);
         }
 
-        // The transform section describes each transform in its list by 099's description builder: the transform's class
+        // The transform section describes each transform in its list by DescriptionBuilder: the transform's class
         // gives the text, its settings fill it ("not specified" for the P0 and P100 they lack); a transform without
         // settings has none.
         [Fact]

@@ -14,7 +14,7 @@ namespace NormeRex.Tests
     using static AnswerFakes;
 
     /// <summary>
-    /// Issue 30: 043's transform data hub opens a protocol whose steps are a plex template and a wavelength fit (the
+    /// The transform editor's data hub opens a protocol whose steps are a plex template and a wavelength fit (the
     /// model's ClassName and its schema hold both), and gives the wavelength fit the best fit search of the settings
     /// folder when the protocol has none, as it does a general curve fit.
     /// </summary>

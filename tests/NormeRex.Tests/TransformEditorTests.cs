@@ -16,7 +16,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The logic beneath the MatrixTransform editor control (043): the array edits it makes on the protocol's
+    /// The logic beneath the MatrixTransform editor control: the array edits it makes on the protocol's
     /// MatrixTransform model, the XML fragments its property editors hold, and the percentage transform's reference
     /// labels. Its screens are WPF (which Mono cannot load); the array edits are internal, so the tests reach them by name.
     /// </summary>
@@ -184,7 +184,7 @@ namespace NormeRex.Tests
             Assert.All(model.Matrices.Skip(1), m => Assert.Equal(MatrixTransformAnalysisMatrixReportContentsSampleTableReplicates.Average, m.ReportContents.SampleTableReplicates));
         }
 
-        // The transform section describes a step the editor makes by 099's description builder, from the settings the
+        // The transform section describes a step the editor makes by DescriptionBuilder, from the settings the
         // step's generator gives it: the X at Y reduction's cursor, the fit parameter reduction's parameter.
         [Fact]
         public void AnEditorMadeStepIsDescribedFromItsSettings()

@@ -30,8 +30,8 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// 068's TransformFactory (NormeRex.Analysis.Core): the transforms of a protocol, created by their ClassName, as
-    /// 068's MatrixTransformAnalysisProcessor runs them.
+    /// TransformFactory (NormeRex.Analysis.Core): the transforms of a protocol, created by their ClassName, as
+    /// MatrixTransformAnalysisProcessor runs them.
     /// </summary>
     public class TransformFactoryTests
     {
@@ -73,8 +73,8 @@ namespace NormeRex.Tests
         }
 
         /// <summary>
-        /// The processor on the run's one plate, with 068's TransformFactory; the processor data and analysis context built
-        /// by 222's factories, the run's calculation log by 022's service.
+        /// The processor on the run's one plate, with TransformFactory; the processor data and analysis context built
+        /// by their factories, the run's calculation log by the calculation log service.
         /// </summary>
         private static MatrixTransformAnalysisProcessor Processor(out IProcessorData data)
         {

@@ -11,8 +11,8 @@ namespace NormeRex.Tests
     using static NormeRex.Tests.MatrixTransformRun;
 
     /// <summary>
-    /// A standard curve fit step's curve data table in a transform contents report item (068's report item generator
-    /// factory, its sample table generator): the protocol run through 072's MatrixTransform plug-in loaded by 028's
+    /// A standard curve fit step's curve data table in a transform contents report item (the report item generator
+    /// factory, its sample table generator): the protocol run through the MatrixTransform plug-in loaded by
     /// AnalysisPlugInProxy; the stored report lists each standard with its reading and its calculated concentration.
     /// </summary>
     public class TransformSampleTableTests : IDisposable

@@ -30,12 +30,12 @@ namespace NormeRex.Tests
     using static MatrixTransformRun;
 
     /// <summary>
-    /// 068's report item generator factory turns a fitted standard curve's equation (MathML with the fitted
-    /// coefficients) and its curve fit table into report data, the coefficients those of a 4PL fitted by 199's fits; a
-    /// cluster analysis step's summary report (068's transform report generator factory, as the processor runs it in 072's
-    /// per-run container) charts each cluster of positions; a standard curve fit step's summary report charts the standards
-    /// and the fitted curve, with its coefficients table and its equation; a dose-response step's charts each sample group's
-    /// fitted curve.
+    /// The report item generator factory turns a fitted standard curve's equation (MathML with the fitted
+    /// coefficients) and its curve fit table into report data, the coefficients those of a 4PL fitted by the curve fits; a
+    /// cluster analysis step's summary report (the transform report generator factory, as the processor runs it in the
+    /// MatrixTransform plug-in's per-run container) charts each cluster of positions; a standard curve fit step's
+    /// summary report charts the standards and the fitted curve, with its coefficients table and its equation; a
+    /// dose-response step's charts each sample group's fitted curve.
     /// </summary>
     public class TransformSummaryReportsTests : IDisposable
     {

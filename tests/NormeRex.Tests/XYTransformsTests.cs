@@ -13,8 +13,8 @@ namespace NormeRex.Tests
     using static NormeRex.Tests.MatrixTransformRun;
 
     /// <summary>
-    /// 068's TransformFactory's XY transforms, group statistics and standard curve from the library, calculated by 072's
-    /// MatrixTransform plug-in as the Analysis program runs it (028's AnalysisPlugInProxy), on a 3 x 2 plate.
+    /// TransformFactory's XY transforms, group statistics and standard curve from the library, calculated by the
+    /// MatrixTransform plug-in as the Analysis program runs it (AnalysisPlugInProxy), on a 3 x 2 plate.
     /// </summary>
     public class XYTransformsTests : IDisposable
     {

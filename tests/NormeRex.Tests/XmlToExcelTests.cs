@@ -185,7 +185,7 @@ namespace NormeRex.Tests
                 "<GroupTable Id=\"Results\" RepOrientation=\"Vertical\" " + Exr + "><Header><Col exr:MergeColumns=\"2\">Sample</Col></Header></GroupTable>"));
         }
 
-        // 068's chart axis scaling: a data range is widened to about ten ticks of 2, 5 or 10 times a power of ten.
+        // The chart axis scaling: a data range is widened to about ten ticks of 2, 5 or 10 times a power of ten.
         [Fact]
         public void ChartAxisRangeIsWidenedToNiceTickBoundaries()
         {
