@@ -9,7 +9,8 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// 130's containers as the elevated processes (207's context menu) build them: the services without WPF types.
+    /// The AppMetadata containers as the elevated processes (the security context menu) build them: the services without
+    /// WPF types.
     /// </summary>
     public class AppMetadataContainerTests
     {

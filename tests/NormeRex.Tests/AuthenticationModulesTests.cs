@@ -31,9 +31,9 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The authentication modules the security configuration names (170's SystemConfigurationWriter takes them from 073's
-    /// SecuritySettings): 110's WindowsAuthentication, 026's WindowsGroupAuthentication and 206's DelegatedAuthentication,
-    /// on 206's SimpleXmlAuthentication, loaded by 108's SecurityManagerFactory from the one library. Windows' account
+    /// The authentication modules the security configuration names (SystemConfigurationWriter takes them from
+    /// SecuritySettings): WindowsAuthentication, WindowsGroupAuthentication and DelegatedAuthentication,
+    /// on SimpleXmlAuthentication, loaded by SecurityManagerFactory from the one library. Windows' account
     /// store (directory services, LogonUser) and the synchronisation service (a Windows service) do not run under Mono:
     /// they are given here, as are the log-in dialog (WPF) the user types into and, empty, the message boxes (WPF).
     /// </summary>

@@ -54,12 +54,12 @@ namespace NormeRex.Tests
     }
 
     /// <summary>
-    /// The legacy programs: SecureFileOp (261: the secure delete and duplicate of the legacy software's files)
-    /// and SecurityManager (263: log in, then 264's user management console), started from their own Mains under Mono.
-    /// Both make 233's MantaSecurityManager, which Mono cannot make (WPF), and SecureFileOp first reads the legacy
-    /// software's preferences, whose COM class is not registered here (stubs/Manta.Interop): each start ends in its error
-    /// message, which the tests answer. The user console's logic beneath its windows (264's user view model and its
-    /// checks) runs as the console's user details dialog uses it.
+    /// The legacy programs: SecureFileOp (the secure delete and duplicate of the legacy software's files)
+    /// and SecurityManager (log in, then UserManagementLibrary's user management console), started from their own Mains
+    /// under Mono. Both make MantaSecurityManager, which Mono cannot make (WPF), and SecureFileOp first reads the legacy
+    /// software's preferences, whose COM class is not registered here (stubs/Manta.Interop): each start ends in its
+    /// error message, which the tests answer. The user console's logic beneath its windows (UserManagementLibrary's user
+    /// view model and its checks) runs as the console's user details dialog uses it.
     /// </summary>
     public class LegacyPrograms2Tests : IClassFixture<LegacyXDisplayFixture>, IDisposable
     {
@@ -156,7 +156,7 @@ namespace NormeRex.Tests
         }
 
         /// <summary>
-        /// 016's readings (a driver found by its ProgID, which Mono cannot look up: no COM) need their settings and the
+        /// DataReader's readings (a driver found by its ProgID, which Mono cannot look up: no COM) need their settings and the
         /// positions to read before any driver is looked for.
         /// </summary>
         [Fact]
@@ -214,7 +214,7 @@ namespace NormeRex.Tests
             public string AuthenticationControllerAssemblyName => null;
         }
 
-        /// <summary> The groups of an authorisation module: g1, "Editors" (no authorisation module of 127's contracts stands in the repo). </summary>
+        /// <summary> The groups of an authorisation module: g1, "Editors" (no authorisation module of the plug-in contracts stands in the repo). </summary>
         private class Groups : IAuthorisation
         {
             public void Initialise(string groupsConfig, string definitionsConfig) { }

@@ -13,7 +13,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The licence client management (242's ClientLicensingManagement over 244's LicenseService, the client licensing
+    /// The licence client management (ClientLicensingManagement over LicenseService, the client licensing
     /// on the licence library's stand-in, which always refuses) and the licensing wizard's steps beneath its windows.
     /// The wizard's classes are internal: they are made by name, as the windows make them.
     /// </summary>

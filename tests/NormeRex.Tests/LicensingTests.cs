@@ -8,7 +8,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The client licensing (242) on the licence library's stand-in, which always refuses: the licence check stays in
+    /// The client licensing on the licence library's stand-in, which always refuses: the licence check stays in
     /// force, nothing validates and nothing activates. ClientLicensing is internal: it is made as its callers make it,
     /// from a ClientLicensingConfiguration, and used through IClientLicensing.
     /// </summary>

@@ -9,8 +9,8 @@ namespace NormeRex.Tests
     using NormeRex.Security.SyncService;
     using Xunit;
 
-    /// <summary> The security back-end's services: the authentication web service (126) called in-process, the sync
-    /// service's session bookkeeping (220) driven directly. </summary>
+    /// <summary> The security back-end's services: the authentication web service called in-process, the sync
+    /// service's session bookkeeping driven directly. </summary>
     public class SecurityBackEndTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "NormeRexSecurityBackEnd" + Guid.NewGuid().ToString("N"));
@@ -74,7 +74,7 @@ namespace NormeRex.Tests
             Assert.True(service.TryGetEditingRights(second));
         }
 
-        /// <summary> 123's compression, as the app metadata container registers it (IFileCompression over the disk file system). </summary>
+        /// <summary> The desktop IO's compression, as the app metadata container registers it (IFileCompression over the disk file system). </summary>
         [Fact]
         public void FolderIsZippedWithAPasswordAndRestored()
         {

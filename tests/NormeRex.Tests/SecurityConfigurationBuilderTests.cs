@@ -16,10 +16,10 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// 170's security configuration readers and writers: a configuration's registry settings written by
+    /// The security configuration readers and writers: a configuration's registry settings written by
     /// RegistryConfigurationWriter into a security folder's Registry.config (as an export keeps them), beside the
     /// folder's MAD.config and Users.xml, and built back by SecurityConfigurationBuilder from that folder as a backup
-    /// source (BackupConfigurationSourceProvider), the way 020's configuration files reader and 048's
+    /// source (BackupConfigurationSourceProvider), the way ConfigurationFilesReader and the shared desktop's
     /// SecurityConfigurator build it.
     /// </summary>
     public class SecurityConfigurationBuilderTests : IDisposable
@@ -234,7 +234,7 @@ namespace NormeRex.Tests
         [Fact]
         public void FolderWithoutItsUsersFileIsBuiltFromTheDefaultUsersFile()
         {
-            // Without the stored users file the builder falls back to the embedded default Users.xml (170's Assets):
+            // Without the stored users file the builder falls back to the embedded default Users.xml (the security files' Assets):
             // no administrators, the default group, local accounts
             WriteRegistry(new SecurityConfiguration());
             gateway.WriteSystemConfiguration(SystemConfiguration("AuthenticationClass", GroupAuthenticationClass));

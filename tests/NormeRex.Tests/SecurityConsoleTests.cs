@@ -22,10 +22,10 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The jobs beneath 061's user management console (registered by 020's RegisterSecurityTypes) and 204's log consoles:
-    /// the console's screens stage user changes in 108's TransactionUserManagement and group rights in its
-    /// TransactionGroupManagement (over 178's XML authorisation), list users by 061's UserViewModel, edit groups through
-    /// the (internal) GroupManagementViewModel/AuthorisationGroupViewModel, and show the logs through 204's (internal)
+    /// The jobs beneath the user management console (registered by RegisterSecurityTypes) and the log consoles:
+    /// the console's screens stage user changes in TransactionUserManagement and group rights in its
+    /// TransactionGroupManagement (over the XML authorisation), list users by UserViewModel, edit groups through
+    /// the (internal) GroupManagementViewModel/AuthorisationGroupViewModel, and show the logs through the (internal)
     /// LoginLogProvider/AuditTrailReport. The screens themselves are WPF and are not touched.
     /// </summary>
     public class SecurityConsoleTests : IDisposable

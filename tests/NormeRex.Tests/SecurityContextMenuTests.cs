@@ -6,7 +6,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The security context menu's start (247's own Main, CastHelpers.FileOperationTool, internal to its exe): the name
+    /// The security context menu's start (its own Main, CastHelpers.FileOperationTool, internal to its exe): the name
     /// a duplicate is first offered under. Its other paths show WPF message boxes and dialogs, which do not run here.
     /// </summary>
     public class SecurityContextMenuTests : IDisposable

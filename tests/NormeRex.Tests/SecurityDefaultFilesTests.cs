@@ -19,10 +19,10 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// 170's default security files (embedded under NormeRex.Security.Files.Assets): a new security folder written from a
-    /// configuration by 170's ConfigurationFilesWriter, as 020's SecurityConfigurator (the setup wizard's) writes it, and
-    /// built back by SecurityConfigurationBuilder; the rights the programs ask for (073's Operations) held by the
-    /// default groups; and an older folder brought up by 160's ConfigurationMigrator, as 020's ConfigurationFilesReader
+    /// The default security files (embedded under NormeRex.Security.Files.Assets): a new security folder written from a
+    /// configuration by ConfigurationFilesWriter, as SecurityConfigurator (the setup wizard's) writes it, and
+    /// built back by SecurityConfigurationBuilder; the rights the programs ask for (Operations) held by the
+    /// default groups; and an older folder brought up by ConfigurationMigrator, as ConfigurationFilesReader
     /// runs it by the folder's stored version.
     /// </summary>
     public class SecurityDefaultFilesTests : IDisposable
@@ -103,7 +103,8 @@ namespace NormeRex.Tests
             Assert.Equal("RunAndReview", read.Autologin.AuthorizationGroup);
             Assert.Equal(600, read.Options.SessionDuration);
             Assert.Equal(LoggingMethod.SQLite, read.Logs.Method);
-            // Kept from the default MAD.config: the authorisation module and the log files' frequency 108's factory reads
+            // Kept from the default MAD.config: the authorisation module and the log files' frequency
+            // SecurityManagerFactory reads
             var system = read.Extended.SystemConfiguration;
             Assert.Equal("NormeRex.Security.Authorisation.SimpleXmlAuthorisation", system.GetValueOrDefault("AuthorisationClass"));
             Assert.Equal("Month", system.GetValueOrDefault("LoginLogFileInitFrequency"));
@@ -127,7 +128,7 @@ namespace NormeRex.Tests
             var authorisation = new SimpleXmlAuthorisation(container);
             authorisation.Initialise();
 
-            // Every operation of 073's Operations (the rights the screens and tools check) is defined and set in each group
+            // Every operation in Operations (the rights the screens and tools check) is defined and set in each group
             var operations = typeof(Operations).GetFields(BindingFlags.Public | BindingFlags.Static).Select(f => (Operation)f.GetValue(null)).ToList();
             foreach (var group in new[] { "Unrestricted", "RunAndReview", "Review" })
             {

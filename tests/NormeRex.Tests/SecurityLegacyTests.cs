@@ -7,7 +7,7 @@ namespace NormeRex.Tests
     using SecurityManagementLibrary;
     using Xunit;
 
-    /// <summary> 262's older security manager, made by its factory from the settings file that names its modules. </summary>
+    /// <summary> The older security manager of SecurityManagementLibrary, made by its factory from the settings file that names its modules. </summary>
     public class SecurityLegacyTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "NormeRexSecurityLegacy" + Guid.NewGuid().ToString("N"));
@@ -133,7 +133,7 @@ namespace NormeRex.Tests
             Assert.Throws<SecurityManagerException>(() => SecurityManagerFactory.Create("Security.config", folder));
         }
 
-        /// <summary> Group g1 may edit protocols only (no authorisation module of 127's contracts stands in the repo). </summary>
+        /// <summary> Group g1 may edit protocols only (no authorisation module of the plug-in contracts stands in the repo). </summary>
         public class GroupAuthorisation : IAuthorisation
         {
             public void Initialise(string groupsConfig, string definitionsConfig) { }

@@ -23,11 +23,12 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// 108's security manager as the desktop client makes it: SecurityManagerFactory reads the security configuration
-    /// (MAD.config in the manager's folder, through 170's gateway) and loads the modules it names by assembly and class:
-    /// 178's XML authorisation, the SQLite login log and audit trail, and an authentication module. The project's own
-    /// authentication module of this generation (206) is not in, so the configuration names a small module of this file.
-    /// (020's SecurityManagerClient itself cannot load under Mono: its ISecurityManagerClient names WPF's Window.)
+    /// The security manager as the desktop client makes it: SecurityManagerFactory reads the security configuration
+    /// (MAD.config in the manager's folder, through the security files' gateway) and loads the modules it names by
+    /// assembly and class: the XML authorisation, the SQLite login log and audit trail, and an authentication module.
+    /// The project's own authentication module of this generation (NormeRex.Security.XmlAuthentication) is not in, so
+    /// the configuration names a small module of this file. (SecurityManagerClient itself cannot load under Mono: its
+    /// ISecurityManagerClient names WPF's Window.)
     /// </summary>
     public class SecurityManagerTests : IDisposable
     {
@@ -203,7 +204,7 @@ namespace NormeRex.Tests
         [Fact]
         public void UserChangesOfTheConsoleAreStagedThenCommittedToTheUserStoreAsAnUpdate()
         {
-            // The security manager opens its user management console over this transaction (108's own copy)
+            // The security manager opens its user management console over this transaction (its own copy)
             var module = new UsersModule(container);
             var transaction = new TransactionUserManagement(module);
             transaction.UpdateUser("u1", new UserSettings(module.GetUserSettings("u1")) { FullName = "Anna Berg" });

@@ -20,8 +20,8 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The log modules 170's SystemConfigurationWriter writes into MAD.config (their addresses from 073's SecuritySettings,
-    /// per logging method) are loaded by 108's SecurityManagerFactory through 182's PlugInFactory from the one library.
+    /// The log modules SystemConfigurationWriter writes into MAD.config (their addresses from SecuritySettings,
+    /// per logging method) are loaded by SecurityManagerFactory through PlugInFactory from the one library.
     /// The writer itself cannot run here (it starts from the embedded default files, which stand nowhere), so the test
     /// writes the log keys as it does; the authentication module is SecurityManagerTests' (the project's own is out).
     /// </summary>

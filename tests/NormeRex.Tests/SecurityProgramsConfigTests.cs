@@ -25,9 +25,9 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The security programs' configuration: Security Management's container (133, as its start builds it), the
-    /// Configuration Summary's window (158) and the authentication sync service's configuration and its clients' (220,
-    /// 206), as the build lays the programs out. The context menu's client (020's SecurityManagerClient) does not load
+    /// The security programs' configuration: Security Management's container (as its start builds it), the
+    /// Configuration Summary's window and the authentication sync service's configuration and its clients',
+    /// as the build lays the programs out. The context menu's client (SecurityManagerClient) does not load
     /// under Mono (its interface's members name WPF's Window), so it is not made here.
     /// </summary>
     [Collection("log4net")]
@@ -85,8 +85,8 @@ namespace NormeRex.Tests
         }
 
         /// <summary>
-        /// Security Management's container as 133's start builds it (its Program's static constructor; the program itself
-        /// names WPF types), with 073's Registry on the test's machine registry.
+        /// Security Management's container as its start builds it (its Program's static constructor; the program itself
+        /// names WPF types), with the security Registry on the test's machine registry.
         /// </summary>
         public class ManagementContainer : MarshalByRefObject
         {
@@ -147,7 +147,7 @@ namespace NormeRex.Tests
             // A TCP binding carries the contracts' callbacks (duplex).
             Assert.All(endpoints.Values, e => Assert.Equal("netTcpBinding", e.Binding));
 
-            // 220's IdentityHandle takes a relative controller path from the library's folder.
+            // IdentityHandle takes a relative controller path from the library's folder.
             var controller = configuration.AppSettings.Settings["AuthenticationControllerAssemblyName"].Value;
             var library = Path.Combine(ProgramFolder("NormeRex.Security.SyncService"), "NormeRex.dll");
             Assert.True(File.Exists(library));
@@ -187,8 +187,9 @@ namespace NormeRex.Tests
                     });
                     Assert.True(running.Wait(60000) && running.Result != null, "the service did not start");
 
-                    // A program's client (206's, with its callback) opens its session and pings it. Under Mono the service's
-                    // replies (RegisterClient's user state) do not reach the client: the test stops at the one-way calls.
+                    // A program's client (the XML authentication's, with its callback) opens its session and pings it.
+                    // Under Mono the service's replies (RegisterClient's user state) do not reach the client: the test
+                    // stops at the one-way calls.
                     using (var factory = new DuplexChannelFactory<IAuthenticationService>(new InstanceContext(new Callbacks()), new NetTcpBinding(), new EndpointAddress(client.Address)))
                     {
                         var channel = factory.CreateChannel();

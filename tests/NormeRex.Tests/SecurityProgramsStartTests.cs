@@ -17,10 +17,10 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The jobs of two security programs beneath their screens: the Configuration Summary's content (158, its
-    /// App's container: 048's NormeRexDesktopContainer with 020's RegisterSecurityTypes) and the Security Backup's
-    /// export and archive (168, its DesktopContainer and ConfigurationBackupService, internal to its exe) with the registry
-    /// settings (073's Registry) on a machine registry of the test's.
+    /// The jobs of two security programs beneath their screens: the Configuration Summary's content (its
+    /// App's container: NormeRexDesktopContainer with RegisterSecurityTypes) and the Security Backup's
+    /// export and archive (its DesktopContainer and ConfigurationBackupService, internal to its exe) with the registry
+    /// settings (the security Registry) on a machine registry of the test's.
     /// </summary>
     [Collection("log4net")]
     public class SecurityProgramsStartTests : IDisposable
@@ -101,7 +101,7 @@ namespace NormeRex.Tests
         }
 
         /// <summary>
-        /// The Security Backup's container (its DesktopContainer) with 073's Registry on the test's machine registry, and
+        /// The Security Backup's container (its DesktopContainer) with the security Registry on the test's machine registry, and
         /// its service (ConfigurationBackupService), as its start resolves them.
         /// </summary>
         public class SecurityBackup : MarshalByRefObject
@@ -142,7 +142,7 @@ namespace NormeRex.Tests
             }
         }
 
-        /// <summary>073's Registry as 020's RegisterSecurityTypes registers it, on the test's machine registry.</summary>
+        /// <summary>The security Registry as RegisterSecurityTypes registers it, on the test's machine registry.</summary>
         public class SecuritySettings : MarshalByRefObject
         {
             /// <summary>Stores the password through one Registry; reads it through a new one and as its stored bytes.</summary>

@@ -21,7 +21,7 @@ namespace NormeRex.Tests
     using Xunit;
     using Auth = NormeRex.PlugIns.Interfaces.Security;
 
-    /// <summary> The security programs: user management (264's transactions over 269's XML users), the protected file operations and shell entries of the context menu's secure delete and duplicate. </summary>
+    /// <summary> The security programs: user management (UserManagementLibrary's transactions over XmlAuthenticationLibrary's XML users), the protected file operations and shell entries of the context menu's secure delete and duplicate. </summary>
     public class SecurityProgramsTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "NormeRexSecurityPrograms" + Guid.NewGuid().ToString("N"));
@@ -102,7 +102,7 @@ namespace NormeRex.Tests
             Assert.True(store.GetOrAddUserSettings("anna").IsEnabled);
             Assert.Null(transaction.ValidateCollection());
         }
-        // --- Groups and rights (061's staged group changes) ---
+        // --- Groups and rights (the user management console's staged group changes) ---
 
         private class Op : Auth.AuthorisationOperation
         {
@@ -122,7 +122,7 @@ namespace NormeRex.Tests
             public override Auth.AuthorisationGroup DeepClone() => new Group(Id, Name, Definitions.Select(d => d.DeepClone()).ToArray());
         }
 
-        /// <summary> An authorisation module's stored groups (no module of 127's contracts stands in the repo). </summary>
+        /// <summary> An authorisation module's stored groups (no module of the plug-in contracts stands in the repo). </summary>
         private class GroupStore : Auth.IAuthorisation
         {
             public readonly List<Auth.AuthorisationGroup> Groups = new List<Auth.AuthorisationGroup>();
@@ -184,7 +184,7 @@ namespace NormeRex.Tests
             Assert.Single(store.Groups);
         }
 
-        // --- Configuration summary (158) ---
+        // --- Configuration summary ---
 
         private static string[] Summary(SecurityConfiguration configuration) =>
             new ConfigurationSummaryMainViewModel(configuration).ConfigurationSummary
@@ -239,7 +239,7 @@ namespace NormeRex.Tests
             Assert.Equal(new[] { "Enhanced Security", "Enabled:=No" }, Summary(new SecurityConfiguration()));
         }
 
-        // --- Log filters (203): the user list of the audit trail and login log views ---
+        // --- Log filters: the user list of the audit trail and login log views ---
 
         private class Record : IFilterableItem
         {
@@ -328,7 +328,7 @@ namespace NormeRex.Tests
             public T Impersonate<TArg, T>(ImpersonationAccount account, Func<TArg, T> func, TArg arg, T fallbackValue) { Accounts.Add(account); return func(arg); }
         }
 
-        /// <summary> A secure delete (207's DeleteOperation runs File.Delete through these operations): a file of the
+        /// <summary> A secure delete (DeleteOperation runs File.Delete through these operations): a file of the
         /// protected data folder is deleted under the internal data account, or the folder's own credentials; others as the user. </summary>
         [Fact]
         public void ProtectedFilesAreDeletedUnderTheDataFolderAccount()

@@ -14,8 +14,8 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// 020's ConfigurationFilesReader: the stored security configuration of a folder (as a backup or an export keeps it:
-    /// Registry.config, MAD.config, Users.xml) read through 170's builder, migrations run by the stored version.
+    /// ConfigurationFilesReader: the stored security configuration of a folder (as a backup or an export keeps it:
+    /// Registry.config, MAD.config, Users.xml) read through SecurityConfigurationBuilder, migrations run by the stored version.
     /// </summary>
     public class SecurityRegistrationTests : IDisposable
     {
@@ -83,7 +83,7 @@ namespace NormeRex.Tests
         }
 
         /// <summary>
-        /// 061's security options screen (SecurityOptionsWindow on SecuritySettingsViewModel, internal): the options as
+        /// The security options screen (SecurityOptionsWindow on SecuritySettingsViewModel, internal): the options as
         /// loaded are saved back with a disabled feature as 0, a short session shown and saved as 300 seconds and no
         /// encryption key while encryption is off.
         /// </summary>

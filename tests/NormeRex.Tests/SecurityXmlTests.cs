@@ -25,7 +25,7 @@ namespace NormeRex.Tests
             Directory.CreateDirectory(folder);
             container.RegisterSingleton<ILog, Log>();
             container.RegisterSingleton<IPlugInFactory, NormeRex.Factory.PlugInFactory>();
-            // The XML logs write through the protected folder; the direct one of 208 (no impersonation)
+            // The XML logs write through the protected folder; the direct one of NormeRex.PlugIns.IO (no impersonation)
             container.RegisterInstance<IProtectedFolder>(ProtectedFolder.Create(null));
             container.RegisterInstance<IConfigurationFilesGateway>(new FilesGateway(folder));
         }
@@ -54,7 +54,7 @@ namespace NormeRex.Tests
             public void WriteSignatureDefinitions(ElectronicSignatureDefinitions definitions) { }
         }
 
-        /// <summary> As 108's SecurityManagerFactory loads the audit trail: the plug-in factory from the container, then Initialise. </summary>
+        /// <summary> As SecurityManagerFactory loads the audit trail: the plug-in factory from the container, then Initialise. </summary>
         private IAuditTrail LoadAuditTrail()
         {
             var trail = container.Resolve<IPlugInFactory>().CreatePlugIn<IAuditTrail>("NormeRex", "NormeRex.Security.AuditTrail.SimplXmlAuditTrail", container);
@@ -110,7 +110,7 @@ namespace NormeRex.Tests
             "<User UserName='carl' Password='secret' Enabled='true' Locked='true' Group='g1' Level='User' />" +
             "</Users>";
 
-        /// <summary> 269's XML module, created by assembly and class name as the security configuration's AuthenticationAssembly/AuthenticationClass name it. </summary>
+        /// <summary> XmlAuthenticationLibrary's XML module, created by assembly and class name as the security configuration's AuthenticationAssembly/AuthenticationClass name it. </summary>
         [Fact]
         public void XmlAuthenticationAcceptsTheRightPasswordOnly()
         {

@@ -25,7 +25,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The Security Setup Wizard's steps (200) beneath their screens: the rules each step checks, the choices it
+    /// The Security Setup Wizard's steps beneath their screens: the rules each step checks, the choices it
     /// writes into the configuration being built (the wizard's SecurityConfigurationState) and the step it goes on to, as
     /// the wizard runs them from SecurityOptionsStep. The steps are made as the wizard's step factory makes them (with the
     /// container); the factory here records the step asked for. The message boxes are WPF's: none is registered (the
@@ -277,7 +277,7 @@ namespace NormeRex.Tests
             Assert.False(applied.Succeeded);
         }
 
-        /// <summary> The wizard's last step in its container (020's RegisterSecurityTypes), with 073's Registry on the test's machine registry. </summary>
+        /// <summary> The wizard's last step in its container (RegisterSecurityTypes), with the security Registry on the test's machine registry. </summary>
         public class ApplyStep : MarshalByRefObject
         {
             /// <summary> The step's first operation listed, then its error and success once the Apply button's work is done. </summary>

@@ -19,10 +19,10 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The Security Setup Wizard (200) beneath its screens: its "/disable" command line (CommandLineConfigurator
-    /// over 020's Configurator, resolved from the wizard's container: 048's NormeRexDesktopContainer with 020's
+    /// The Security Setup Wizard beneath its screens: its "/disable" command line (CommandLineConfigurator
+    /// over Configurator, resolved from the wizard's container: NormeRexDesktopContainer with
     /// RegisterSecurityTypes) and the manager folder's configurator beneath it, on a temporary manager folder, the registry
-    /// settings (073's Registry) on a machine registry of the test's. The Windows accounts and the folders' access rules are
+    /// settings (the security Registry) on a machine registry of the test's. The Windows accounts and the folders' access rules are
     /// Windows' own: they stand in. The wizard's classes are internal to the library: reached by their names.
     /// </summary>
     [Collection("log4net")]
@@ -97,7 +97,7 @@ namespace NormeRex.Tests
             Assert.Equal(2, ManagerFiles().Length);
         }
 
-        /// <summary> The wizard's CommandLineConfigurator, with 073's Registry on the test's machine registry. </summary>
+        /// <summary> The wizard's CommandLineConfigurator, with the security Registry on the test's machine registry. </summary>
         public class CommandLine : MarshalByRefObject
         {
             /// <summary> Its error, and whether security is still enabled (as the Setup Wizard stored it before). </summary>
