@@ -17,11 +17,11 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// 124's admin data provider gives 146's AdminData
-    /// the data root and its folders; 198's PackageEditors (048's container registers them) start the Quick Protocol
-    /// Editor and the Analysis Launcher with the quoted package path; 236's EnSight XML reader (the plug-in 235's
-    /// MisNetManager loads for the legacy software) reads an endpoint export into the legacy readings, and 237's reader
-    /// an EnSight 2.0 export.
+    /// The admin data provider (NormeRex.Desktop.AdminDataProvider) gives AdminData
+    /// the data root and its folders; PackageEditors (NormeRexDesktopContainer registers them) start the Quick Protocol
+    /// Editor and the Analysis Launcher with the quoted package path; MisNetEnSightXml's EnSight XML reader (the plug-in
+    /// MisNet's MisNetManager loads for the legacy software) reads an endpoint export into the legacy readings, and
+    /// MisNetEnSightXml20's reader an EnSight 2.0 export.
     /// </summary>
     [Collection("log4net")]
     public class AdminDataPackageEditorsAndEnSightXmlTests : IDisposable
@@ -38,7 +38,7 @@ namespace NormeRex.Tests
         public void AdminDataProviderKeepsTheDataRootAndGivesItsFoldersAndFilters()
         {
             var root = Path.Combine(folder, "Data");
-            // 124's provider keeps the data root in the user's registry: Mono keeps it in MONO_REGISTRY_PATH
+            // The provider keeps the data root in the user's registry: Mono keeps it in MONO_REGISTRY_PATH
             var found = RegistryDomain.Run(Path.Combine(folder, "registry"), (AdminFolders folders) => folders.Initialize(root));
 
             Assert.Equal(root, found[0]);
@@ -50,7 +50,7 @@ namespace NormeRex.Tests
                 Assert.True(Directory.Exists(Path.Combine(root, name)), name);
         }
 
-        /// <summary> 146's AdminData over 124's provider, as the desktop programs make it from their configuration. </summary>
+        /// <summary> AdminData over the admin data provider, as the desktop programs make it from their configuration. </summary>
         public class AdminFolders : MarshalByRefObject
         {
             public string[] Initialize(string root)

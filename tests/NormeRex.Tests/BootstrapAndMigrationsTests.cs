@@ -18,9 +18,9 @@ namespace NormeRex.Tests
     using ILog = NormeRex.PlugIns.Logging.ILog;
 
     /// <summary>
-    /// The FingerPrint bootstrapper (012) run from its start, apps/FingerPrintBootstrapper, as the README runs it;
-    /// the fingerprint it leaves in the registry is read by data certification's gateway (221). 148's ReportingHelper
-    /// finds a results export's XSL transform and export plug-in in a protocol package (055).
+    /// The FingerPrint bootstrapper run from its start, apps/FingerPrintBootstrapper, as the README runs it;
+    /// the fingerprint it leaves in the registry is read by data certification's gateway. ReportingHelper
+    /// finds a results export's XSL transform and export plug-in in a protocol package.
     /// </summary>
     [Collection("log4net")]
     public class BootstrapAndMigrationsTests : IDisposable
@@ -128,7 +128,7 @@ namespace NormeRex.Tests
         }
 
         /// <summary>
-        /// 221's registry gateway as the bootstrapper's container joins it: the registry storage (211) and the log (033).
+        /// The data certification's registry gateway as the bootstrapper's container joins it: the registry storage and the log.
         /// </summary>
         public class RegistryReader : MarshalByRefObject
         {

@@ -8,7 +8,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The Analysis program's chart control (066) shows a kinetic chart's time axis, whose values are
+    /// The Analysis program's chart control shows a kinetic chart's time axis, whose values are
     /// seconds, in the unit the user picks; the fourth scale is days. The label provider is internal: reached by name.
     /// </summary>
     public class ChartPreparationTests

@@ -19,8 +19,8 @@ namespace NormeRex.Tests
     using ILog = NormeRex.PlugIns.Logging.ILog;
 
     /// <summary>
-    /// Data certification as the desktop container joins it: 221's RegisterCertificationTypes, then
-    /// 224's generator and validators; the PC fingerprint is read through 221's RegistryConfigGateway.
+    /// Data certification as the desktop container joins it: RegisterCertificationTypes, then
+    /// the desktop's generator and validators; the PC fingerprint is read through RegistryConfigGateway.
     /// </summary>
     [Collection("log4net")]
     public class DataCertificationTests : IDisposable
@@ -35,7 +35,7 @@ namespace NormeRex.Tests
             if (!repository.Configured)
                 log4net.Config.BasicConfigurator.Configure(repository, new MemoryAppender());
 
-            // As NormeRexDesktopContainer (048) registers certification, over the project's in-memory storage.
+            // As NormeRexDesktopContainer registers certification, over the project's in-memory storage.
             container.RegisterSingleton<ILog, Log>();
             container.RegisterSingleton<IPrimitiveStorage, MemoryStorage>();
             container.RegisterInstance(FileOperations.Default);
@@ -145,7 +145,7 @@ namespace NormeRex.Tests
         [Fact]
         public void OlderDesktopPathChecksTheFingerPrintStoredInTheRegistry()
         {
-            // 048's DataCertification: 081's registry gateway, 007's generator and 062's validator.
+            // The shared desktop's DataCertification: the common RegistryGateway, the Generator and the Validator.
             // Mono keeps the machine registry in MONO_REGISTRY_PATH, read at its first use.
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(folder, "registry"));
             using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"Software\NormeRex\Common"))

@@ -15,7 +15,7 @@ namespace NormeRex.Tests
     using ILog = NormeRex.PlugIns.Logging.ILog;
 
     /// <summary>
-    /// A program's container (like Bootstrap's DesktopContainer) and 033's log4net logger.
+    /// A program's container (like Bootstrap's DesktopContainer) and the desktop's log4net logger.
     /// The tests share log4net's global configuration, so they run one after the other.
     /// </summary>
     [Collection("log4net")]

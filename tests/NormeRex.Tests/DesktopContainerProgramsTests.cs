@@ -17,9 +17,9 @@ namespace NormeRex.Tests
     using ILog = NormeRex.PlugIns.Logging.ILog;
 
     /// <summary>
-    /// The programs' containers: 048's NormeRexDesktopContainer as the Security Management start (133) builds it, and the
-    /// Quick Protocol Editor's (205), which its App builds, with the services their jobs resolve that Mono can load. The
-    /// licence validator, the message box manager, the security client and configurator (and what is made from them: 205's
+    /// The programs' containers: NormeRexDesktopContainer as the Security Management start builds it, and the
+    /// Quick Protocol Editor's, which its App builds, with the services their jobs resolve that Mono can load. The
+    /// licence validator, the message box manager, the security client and configurator (and what is made from them: the editor's
     /// LayoutManager, the assay data, the application context) name WPF's Window in their members and cannot load here.
     /// </summary>
     [Collection("log4net")]
@@ -50,7 +50,7 @@ namespace NormeRex.Tests
         {
             using (var container = new NormeRexDesktopContainer())
             {
-                // As 133's Main does before its first Resolve.
+                // As the Security Management start's Main does before its first Resolve.
                 container.RegisterInstance(ApplicationConfiguration.CreateManagement("NormeRex Desktop Security Management"));
 
                 var configuration = container.Resolve<ApplicationConfiguration>();

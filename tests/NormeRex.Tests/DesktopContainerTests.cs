@@ -16,9 +16,9 @@ namespace NormeRex.Tests
     using ReportFormat = NormeRex.Common.Desktop.ApplicationHelpers.ReportFormat;
 
     /// <summary>
-    /// The desktop shared services of NormeRex.Common.Desktop (146) as the Analysis program uses them: its command line
+    /// The desktop shared services of NormeRex.Common.Desktop as the Analysis program uses them: its command line
     /// (the launch parameters the launcher writes and the program reads back), the recent files list it writes on each
-    /// save, and the sample layout files. 048's NormeRexDesktopContainer is tested in DesktopContainerProgramsTests.
+    /// save, and the sample layout files. NormeRexDesktopContainer is tested in DesktopContainerProgramsTests.
     /// </summary>
     public class DesktopContainerTests : IDisposable
     {

@@ -8,7 +8,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The rules beneath the desktop controls, part 2. The out-of-range editor (156) reads its settings from
+    /// The rules beneath the desktop controls, part 2. The out-of-range editor reads its settings from
     /// the transform's description text; its classes are internal and its panel is WPF (which Mono cannot load), so the
     /// tests reach its own parser by name.
     /// </summary>

@@ -16,10 +16,10 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// Desktop controls, part 2: the rack layout editor's editing (202's <c>RackLayoutEditorSession</c>, which
+    /// Desktop controls, part 2: the rack layout editor's editing (<c>RackLayoutEditorSession</c>, which
     /// the rack layout editor control drives and the layout dialog's <c>ShowRack</c> opens for the Layout Editor program
-    /// and the wizard's layout step), the plate canvas's XYZ well heat map (161) and the Excel chart editor's writing of a chart's
-    /// customization into the protocol (097). The control, its window and the
+    /// and the wizard's layout step), the plate canvas's XYZ well heat map and the Excel chart editor's writing of a chart's
+    /// customization into the protocol. The control, its window and the
     /// canvas are WPF (which Mono cannot load); the session is internal, so it is reached by name.
     /// </summary>
     public class DesktopControls4Tests

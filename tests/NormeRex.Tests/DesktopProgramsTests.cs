@@ -28,7 +28,7 @@ namespace NormeRex.Tests
     using ILog = NormeRex.PlugIns.Logging.ILog;
 
     /// <summary>
-    /// The desktop programs' jobs beneath their screens. Their Apps start on 048's NormeRexDesktopContainer,
+    /// The desktop programs' jobs beneath their screens. Their Apps start on NormeRexDesktopContainer,
     /// whose WPF-bound services do not load under Mono: each test begins where the App goes on once its licence check
     /// has passed, with the registrations the App and that container make for the job.
     /// </summary>
@@ -179,8 +179,8 @@ namespace NormeRex.Tests
         }
 
         /// <summary>
-        /// What the Security Backup (168) calls once the configuration is exported: 170's ConfigurationBackup, as 020's
-        /// RegisterSecurityTypes registers it on NormeRexDesktopContainer (its desktop IO, 123), with 073's Registry on the
+        /// What the Security Backup calls once the configuration is exported: ConfigurationBackup, as
+        /// RegisterSecurityTypes registers it on NormeRexDesktopContainer (its desktop IO), with the security Registry on the
         /// test's machine registry.
         /// </summary>
         public class SecurityBackup : MarshalByRefObject

@@ -24,11 +24,11 @@ namespace NormeRex.Tests
     using ILog = NormeRex.PlugIns.Logging.ILog;
 
     /// <summary>
-    /// Electronic signatures beneath 077's signing dialogs (the desktop container's IElectronicSignatures) and 146's
-    /// common resource references. The operator is made without its constructor: it takes a
-    /// message box manager, whose members name WPF types, which Mono cannot load (not even as a fake); every rule
-    /// tested here runs without a message box. Its lock, approval and authorship readers cannot run under Mono: their
-    /// lambdas share a compiler-made class with the view-signatures window's row lambda, whose type is of that window.
+    /// Electronic signatures beneath the signing dialogs (the desktop container's IElectronicSignatures) and
+    /// NormeRex.Common.Desktop's common resource references. The operator is made without its constructor: it takes a
+    /// message box manager, whose members name WPF types, which Mono cannot load (not even as a fake); every rule tested
+    /// here runs without a message box. Its lock, approval and authorship readers cannot run under Mono: their lambdas
+    /// share a compiler-made class with the view-signatures window's row lambda, whose type is of that window.
     /// </summary>
     public class ElectronicSignaturesTests : IDisposable
     {

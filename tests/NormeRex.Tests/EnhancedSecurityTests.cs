@@ -18,10 +18,10 @@ namespace NormeRex.Tests
     using SaamSettings = NormeRex.PlugIns.Interfaces.Desktop.SaamSettings;
 
     /// <summary>
-    /// 048's older desktop services: the static security facade (EnhancedSecurity) whose client is built under the
-    /// licence's Enhanced Security feature (the licence library's stand-in refuses it), the licence view model's
-    /// support notice, and the macros manager's macros and results naming. No security client can be made here (its
-    /// interface names WPF types), so the macros are read as their descriptions, which need none.
+    /// The older desktop services of NormeRex.Desktop.Shared: the static security facade (EnhancedSecurity) whose client
+    /// is built under the licence's Enhanced Security feature (the licence library's stand-in refuses it), the licence
+    /// view model's support notice, and the macros manager's macros and results naming. No security client can be made
+    /// here (its interface names WPF types), so the macros are read as their descriptions, which need none.
     /// </summary>
     public class EnhancedSecurityTests : IDisposable
     {

@@ -19,7 +19,7 @@ namespace NormeRex.Tests
     using ILog = NormeRex.PlugIns.Logging.ILog;
 
     /// <summary>
-    /// The Quick Protocol Editor (205) on a protocol whose only editable values are a standard curve fit's
+    /// The Quick Protocol Editor on a protocol whose only editable values are a standard curve fit's
     /// concentrations, opened as the editor's workflow opens it. The editor's main view model goes no further here: its
     /// constructor reads the permissions from the security client, and its transform selection reads the sample types'
     /// colours (WPF types, which Mono cannot load).

@@ -21,7 +21,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The Explorer's protocol search (193's SearchEngine, as the search results step runs it): the assay
+    /// The Explorer's protocol search (SearchEngine, as the search results step runs it): the assay
     /// catalogue is fetched from the NormeRex service as a package, unpacked and searched.
     /// </summary>
     public class ExplorerSearchTests

@@ -23,7 +23,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The Explorer shell (193). Its folder-step history (back and forward, as the main window's
+    /// The Explorer shell. Its folder-step history (back and forward, as the main window's
     /// Backward/Forward commands use it) and its portable user settings file.
     /// </summary>
     public class ExplorerShellTests

@@ -14,7 +14,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The Explorer's start (193): its container over 048's NormeRexDesktopContainer, as its App builds it, with the
+    /// The Explorer's start: its container over NormeRexDesktopContainer, as its App builds it, with the
     /// services of its jobs that Mono can load (the main window, the file explorer, the folder step and the bootstrapper
     /// name WPF types), and the engine beneath the file explorer that refreshes its folder view.
     /// </summary>
@@ -33,7 +33,7 @@ namespace NormeRex.Tests
         public void TheExplorersServicesAreMadeFromTheDesktopContainerItsContainerExtends()
         {
             // NormeRexExplorerContainer's constructor registers the App, the main window and the file explorer (WPF types)
-            // and cannot run under Mono; its other services are made here as it makes them, from 048's container.
+            // and cannot run under Mono; its other services are made here as it makes them, from NormeRexDesktopContainer.
             using (var container = new NormeRexDesktopContainer())
             {
                 Assert.NotNull(container.Resolve<PortableSettingsProvider>());

@@ -12,7 +12,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The Explorer's previews (193's preview view models name WPF types, so they cannot be
+    /// The Explorer's previews (the preview view models name WPF types, so they cannot be
     /// loaded here): the logic beneath them, as the local protocol preview reads its protocol.
     /// </summary>
     public class ExplorerTests

@@ -21,7 +21,7 @@ using PlugInFactory = NormeRex.Factory.PlugInFactory;
 namespace NormeRex.Tests
 {
     /// <summary>
-    /// The Cells and ParseCells import methods (057) and the Event import method (187), found by 131's
+    /// The Cells and ParseCells import methods and the Event import method, found by
     /// ImportMethodProvider in the ImportMethods folder of the installation: a worksheet's cells imported, a
     /// delimited text file parsed into cells, and the files and data the methods refuse.
     /// </summary>
@@ -189,7 +189,7 @@ namespace NormeRex.Tests
 
         /// <summary>
         /// The Event method is found beside the others; of its import only the refusal before its script runs can be
-        /// followed here: the container it builds for the script (187's Container) holds its licence stand-in
+        /// followed here: the container it builds for the script (the Event method's Container) holds its licence stand-in
         /// (LicenseOperatorMock), an ILicenseValidator whose members take a WPF Window, which Mono cannot load. The
         /// import event script beneath it runs in PmcTextTests (ImportEventScriptParsesThePadTextOfItsFile).
         /// </summary>

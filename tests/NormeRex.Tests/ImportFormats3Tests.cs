@@ -14,9 +14,9 @@ using static NormeRex.Data.Layout.LayoutDetails;
 namespace NormeRex.Tests
 {
     /// <summary>
-    /// Dalsalix xPONENT (084) and EnSight 2.0 (091 with 251) files imported through the Custom
+    /// Dalsalix xPONENT and EnSight 2.0 files imported through the Custom
     /// method, which finds the format's method under the file name the import settings give (the format as shipped;
-    /// the library holds it), as the program does. The three Wizard2Xml methods (069, 119, 177) are imported in
+    /// the library holds it), as the program does. The three Wizard2Xml methods (CPM, SpectralCPM, All) are imported in
     /// ImportFormatsTests.
     /// </summary>
     public class ImportFormats3Tests : IDisposable

@@ -31,7 +31,7 @@ using PlugInFactory = NormeRex.Factory.PlugInFactory;
 namespace NormeRex.Tests
 {
     /// <summary>
-    /// 131's import manager, as 048's NormeRexDesktopContainer registers it with its validation, scenario
+    /// The import manager, as NormeRexDesktopContainer registers it with its validation, scenario
     /// enumerator factory, method provider, executor and context factory: a plate reader's text file imported through
     /// the methods found in the ImportMethods folder of the installation (run in the import host's own domain), the
     /// scenarios tried in turn, the imports the validation and the licence refuse, and the settings of the script scenario.

@@ -15,8 +15,8 @@ using Xunit;
 namespace NormeRex.Tests
 {
     /// <summary>
-    /// The import methods found by 131's ImportMethodProvider in the ImportMethods folder of the installation
-    /// (211's MADLocations), and the admin data provider made by 211's factory.
+    /// The import methods found by ImportMethodProvider in the ImportMethods folder of the installation
+    /// (MADLocations), and the admin data provider made by AssayDataProviderFactory.
     /// </summary>
     public class ImportPipelineTests : IDisposable
     {

@@ -23,8 +23,8 @@ namespace NormeRex.Tests
     using static NormeRex.Tests.AnswerFakes;
 
     /// <summary>
-    /// The import wizard's files step (028's ImportFilesStep), which the wizard window shows by a
-    /// template of its selector (047's DataFilesSelectorViewModel), on a protocol package opened by the package content:
+    /// The import wizard's files step (ImportFilesStep), which the wizard window shows by a
+    /// template of its selector (DataFilesSelectorViewModel), on a protocol package opened by the package content:
     /// for a list target, a single CSV file chosen in the selector offers the protocol's saved import configuration of
     /// the target (checked), other files do not, and a launch's predefined import settings take its place unless the
     /// wizard keeps the existing configuration. The step's Next goes through the steps' factory, which creates on WPF's

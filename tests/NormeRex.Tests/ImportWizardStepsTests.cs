@@ -25,7 +25,7 @@ namespace NormeRex.Tests
     using static NormeRex.Tests.AnswerFakes;
 
     /// <summary>
-    /// Steps of the Analysis program's wizards (028), which the wizard window shows by their
+    /// Steps of the Analysis program's wizards, which the wizard window shows by their
     /// templates, on a protocol package opened as the program opens it: the export wizard's extension and XSLT steps (what
     /// they offer, what the XSLT step hands on and where its Next leads) and the import wizard's incompatible measurements
     /// step (when it lets the user go on, and where). Steps whose Next goes through the steps' factory are not run: the

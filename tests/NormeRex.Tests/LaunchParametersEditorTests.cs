@@ -13,8 +13,8 @@ namespace NormeRex.Tests
     using ReportFormat = NormeRex.PlugIns.Reporting.ReportFormat;
 
     /// <summary>
-    /// The launch parameters editor (179) beneath its screen: each switch's editor writes the Analysis program's launch
-    /// parameters, which are written back as the command line 214 parses; and the editors' validation rules.
+    /// The launch parameters editor beneath its screen: each switch's editor writes the Analysis program's launch
+    /// parameters, which are written back as the command line App.LaunchArguments parses; and the editors' validation rules.
     /// </summary>
     public class LaunchParametersEditorTests : IDisposable
     {

@@ -19,7 +19,7 @@ namespace NormeRex.Tests
     using ILog = NormeRex.PlugIns.Logging.ILog;
 
     /// <summary>
-    /// The Certificate Validator's output (015), beneath its screen.
+    /// The Certificate Validator's output, beneath its screen.
     /// </summary>
     [Collection("log4net")]
     public class LaunchersAndValidatorTests : IDisposable

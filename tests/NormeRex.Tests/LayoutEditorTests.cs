@@ -20,7 +20,7 @@ namespace NormeRex.Tests
     using Layout = NormeRex.Data.Layout.LayoutDetails.Layout;
 
     /// <summary>
-    /// The layout editor (174) beneath its screens: the Layout Editor program opens a layout file in the
+    /// The layout editor beneath its screens: the Layout Editor program opens a layout file in the
     /// <see cref="LayoutEditorDialog"/> (a WPF window, which Mono cannot load), whose editor works on the layout held
     /// in its container's <see cref="LayoutBuilder"/> with the fill settings, the user's stored fill defaults and the
     /// undo history registered there; the program writes the saved layout back to the file.

@@ -20,10 +20,11 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The rules beneath the layout grid (074: where a plate's frames, name and wells land, the text shown and stored,
-    /// which matrices are shown, the dose grids' containers) and the rack layout editor control (202: its data hub's
-    /// undo and redo of the layout XML, adding samples and changing section types). Their screens are WPF (which Mono
-    /// cannot load); 202's classes are internal, so the tests reach them by name.
+    /// The rules beneath the layout grid (NormeRex.Desktop.LayoutGrid: where a plate's frames, name and wells land, the
+    /// text shown and stored, which matrices are shown, the dose grids' containers) and the rack layout editor control
+    /// (NormeRex.Desktop.RackLayoutEditor.Control: its data hub's undo and redo of the layout XML, adding samples and
+    /// changing section types). Their screens are WPF (which Mono cannot load); the editor control's classes are
+    /// internal, so the tests reach them by name.
     /// </summary>
     public class LayoutGridAndRackEditorTests
     {

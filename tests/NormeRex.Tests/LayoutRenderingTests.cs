@@ -16,7 +16,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The renderers (037) size images by the screen's resolution (a Graphics of the screen), which Mono's
+    /// The renderers size images by the screen's resolution (a Graphics of the screen), which Mono's
     /// System.Drawing takes from an X display: without one, a virtual X server (Xvfb) is started for these tests.
     /// </summary>
     public sealed class XDisplayFixture : IDisposable
@@ -89,7 +89,7 @@ namespace NormeRex.Tests
 
         private static ILayoutRenderer RegisteredRenderer()
         {
-            // as 048's NormeRexDesktopContainer registers it
+            // as NormeRexDesktopContainer registers it
             var container = new DependencyContainer();
             container.RegisterSingleton<ILayoutRenderer, RenderFacade>();
             return container.Resolve<ILayoutRenderer>();

@@ -19,7 +19,7 @@ namespace NormeRex.Tests
     using static AnswerFakes;
 
     /// <summary>
-    /// The transform editor's (043) property bindings, read from the library by the name of what is selected: a
+    /// The transform editor's property bindings, read from the library by the name of what is selected: a
     /// transform's by its display name, a report element's by its type's name, each bound into the protocol the
     /// editor holds. Its screens are WPF, so the configuration view models are made as their sections make them.
     /// </summary>
@@ -82,8 +82,8 @@ namespace NormeRex.Tests
         private static T Get<T>(object target, string property) => (T)target.GetType().GetProperty(property).GetValue(target);
 
         /// <summary>
-        /// Each property's value in the configuration the view model edits, as the property editor reads it (042's
-        /// PropertyMapperCore: the bindings' root and the property's path, with the bindings' namespaces).
+        /// Each property's value in the configuration the view model edits, as the property editor reads it
+        /// (PropertyMapperCore: the bindings' root and the property's path, with the bindings' namespaces).
         /// </summary>
         private static Func<string, string, string> Values(object configuration, out Bindings bindings)
         {
@@ -151,7 +151,7 @@ namespace NormeRex.Tests
         [Fact]
         public void EachStockIconAReportCanNameStandsInTheLibrary()
         {
-            // Charts', slides' and tables' stock icons are read by their StockImageType's name (039's StockImageLoader).
+            // Charts', slides' and tables' stock icons are read by their StockImageType's name (StockImageLoader).
             var open = typeof(NormeRex.ReportXmlConversion.XmlConverter).Assembly.GetType("ReportExport.StockImageLoader", true).GetMethod("OpenStockImage");
 
             foreach (StockImageType type in Enum.GetValues(typeof(StockImageType)))

@@ -18,7 +18,7 @@ namespace NormeRex.Tests
     /// library as WPF's Application.GetResourceStream finds them (the part of the URI after ";component/", lower-cased,
     /// in the assembly's "&lt;name&gt;.g" resources, a page's ".xaml" read as its ".baml"), the images it reads from its
     /// manifest, and the default styles of the generic dictionary with the template parts their controls look up.
-    /// WPF itself does not run here, so the URIs are those the code builds (021's ResourceLoader) or writes, read the
+    /// WPF itself does not run here, so the URIs are those the code builds (ResourceLoader) or writes, read the
     /// way WPF reads them; the "pack" scheme is registered by WPF's PackUriHelper.
     /// </summary>
     public class LibraryResourcesTests
@@ -35,7 +35,7 @@ namespace NormeRex.Tests
         [Fact]
         public void EachImageAndIconTheAssetClassesLoadStandsInTheLibrary()
         {
-            // The loader the asset classes share (021's ResourceHost) and the names their getters hand it.
+            // The loader the asset classes share (ResourceHost) and the names their getters hand it.
             var host = Library.GetType("NormeRex.Support.ResourceHost", true);
             var loader = (ResourceLoader)host.GetProperty("Resources", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
             var imageFolder = (string)typeof(ResourceLoader).GetProperty("ImageFolder", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(loader);
@@ -50,8 +50,8 @@ namespace NormeRex.Tests
         }
 
         [Theory]
-        [InlineData("Assets")] // the Explorer's start (193 App.xaml.cs)
-        [InlineData("Assets/Images")] // the Analysis program's start (028 app.xaml.cs)
+        [InlineData("Assets")] // the Explorer's start (its App.xaml.cs)
+        [InlineData("Assets/Images")] // the Analysis program's start (its app.xaml.cs)
         public void TheSplashImageTheProgramsLoadStandsInTheLibraryAsAPicture(string folder)
         {
             var loader = new ResourceLoader(Library, folder, "Fonts", "Cursors");
@@ -66,13 +66,13 @@ namespace NormeRex.Tests
         }
 
         [Theory]
-        [InlineData("/NormeRex;component/Resources/loading.gif")] // 028 ReportViewControl.xaml
-        [InlineData("pack://application:,,,/NormeRex;component/Assets/Images/Tick16.png")] // 112 SymbolModel, QualificationRuleModel
+        [InlineData("/NormeRex;component/Resources/loading.gif")] // ReportViewControl.xaml
+        [InlineData("pack://application:,,,/NormeRex;component/Assets/Images/Tick16.png")] // SymbolModel, QualificationRuleModel
         [InlineData("pack://application:,,,/NormeRex;component/Assets/Images/Cross16.png")]
         [InlineData("pack://application:,,,/NormeRex;component/Assets/Images/Question16.png")]
-        [InlineData("/NormeRex;component/Assets/Images/Copy16.png")] // 146 SpreadSheetGearHelper
-        [InlineData("/NormeRex;component/Assets/Icons/placeholder.png")] // 193 AssayPreviewViewModelBase
-        [InlineData("pack://application:,,,/NormeRex;component/Assets/Images/check16.png")] // 089 ImpersonationConfigurationViewModel
+        [InlineData("/NormeRex;component/Assets/Images/Copy16.png")] // SpreadSheetGearHelper
+        [InlineData("/NormeRex;component/Assets/Icons/placeholder.png")] // AssayPreviewViewModelBase
+        [InlineData("pack://application:,,,/NormeRex;component/Assets/Images/check16.png")] // ImpersonationConfigurationViewModel
         [InlineData("pack://application:,,,/NormeRex;component/Assets/Images/CancelIcon.png")]
         public void AnImageTheViewsNameByPackUriStandsInTheLibrary(string uri)
         {
@@ -83,13 +83,13 @@ namespace NormeRex.Tests
         }
 
         [Theory]
-        [InlineData("NormeRex.Desktop.ExcelChartEditor.Assets.Help16.png")] // 097 ChartHelpProvider
-        [InlineData("NormeRex.Desktop.Licensing.UI.Assets.Copy.png")] // 244 ImageBinder
+        [InlineData("NormeRex.Desktop.ExcelChartEditor.Assets.Help16.png")] // ChartHelpProvider
+        [InlineData("NormeRex.Desktop.Licensing.UI.Assets.Copy.png")] // ImageBinder
         [InlineData("NormeRex.Desktop.Licensing.UI.Assets.Warning.png")]
         [InlineData("NormeRex.Desktop.Licensing.UI.Assets.save.png")]
         [InlineData("NormeRex.Desktop.Licensing.UI.Assets.Info.png")]
         [InlineData("NormeRex.Desktop.Licensing.UI.Assets.Paste.png")]
-        [InlineData("NormeRex.Assets.normerex.png")] // 065 ProtocolWizardStep (the package logo)
+        [InlineData("NormeRex.Assets.normerex.png")] // ProtocolWizardStep (the package logo)
         public void AnImageTheCodeReadsFromTheLibrarysManifestStandsThere(string name)
         {
             using (var stream = Library.GetManifestResourceStream(name))
@@ -173,7 +173,7 @@ namespace NormeRex.Tests
         internal static readonly Lazy<ModuleDefinition> LibraryModule = new Lazy<ModuleDefinition>(() => ModuleDefinition.ReadModule(Library.Location));
 
         /// <summary>
-        /// The name and extension each getter of the asset classes (021's ImageResources.cs) hands to the loader's
+        /// The name and extension each getter of the asset classes (ImageResources.cs) hands to the loader's
         /// LoadImage or LoadIcon: the first and the last string the getter loads (a default extension is written in
         /// by the compiler).
         /// </summary>

@@ -15,9 +15,10 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// 051's Manta2 automation on the legacy software's coclass stand-ins (stubs/MantaInterop): the layout converter of a
-    /// template, a run calculated from plates data set up in memory (the path that needs no instrument and no legacy files),
-    /// its refusals, and 001's Lorlemex plug-in, which runs the legacy software's protocol.
+    /// The Manta2 automation (Manta2Integration) on the legacy software's coclass stand-ins (stubs/MantaInterop): the
+    /// layout converter of a template, a run calculated from plates data set up in memory (the path that needs no
+    /// instrument and no legacy files), its refusals, and AssayPlugIns' Lorlemex plug-in, which runs the legacy
+    /// software's protocol.
     /// </summary>
     public class Manta2IntegrationTests : IDisposable
     {

@@ -18,10 +18,10 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The logic beneath 190's measurements editor (MeasurementsEditor; WPF, which Mono cannot load): its pad
+    /// The logic beneath the measurements editor (MeasurementsEditor; WPF, which Mono cannot load): its pad
     /// view's text in the decimal separator chosen in the editor (the culture override it sets around formatting and
-    /// parsing), the size of the plate grid it draws the selected container's matrices in (074's layout grid), and the
-    /// container IDs tab's list (190's ContainerCollection over the editor as its IContainerSelector; both internal, so the
+    /// parsing), the size of the plate grid it draws the selected container's matrices in (the layout grid), and the
+    /// container IDs tab's list (ContainerCollection over the editor as its IContainerSelector; both internal, so the
     /// test reaches them by name and stands in for the editor with a proxy of the interface).
     /// </summary>
     public class MeasurementsEditorTests

@@ -11,7 +11,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The New Protocol Wizard (065) beneath its screens: the protocol its ExportSettings build from the chosen settings.
+    /// The New Protocol Wizard beneath its screens: the protocol its ExportSettings build from the chosen settings.
     /// </summary>
     public class NewProtocolExportTests
     {

@@ -24,7 +24,7 @@ namespace NormeRex.Tests
     using MetaData = NormeRex.PlugIns.ImportMethod.MetaData;
 
     /// <summary>
-    /// 065's New Protocol Wizard (the dialog 048's container registers) beneath its screens: the measurement file the
+    /// The New Protocol Wizard (the dialog NormeRexDesktopContainer registers) beneath its screens: the measurement file the
     /// wizard's ImportService imports into its context (ProtocolWizardStep), the import configuration the context packs
     /// into the new protocol (its ".import.xml" and script), the measurement types its data type step offers, and when
     /// its data review step lets the user go on.

@@ -22,7 +22,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// A results report exported to PDF as 148's Reporting exports it for the programs (its parameters for a protocol
+    /// A results report exported to PDF as the desktop's Reporting exports it for the programs (its parameters for a protocol
     /// naming no PDF engine: the converter's own choice, on the program's converter), and the context help's file set as
     /// each program's container is built at its start.
     /// </summary>

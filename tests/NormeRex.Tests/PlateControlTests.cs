@@ -8,7 +8,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The rules beneath the plate control (098). Its classes are WPF controls (which Mono cannot load); the
+    /// The rules beneath the plate control. Its classes are WPF controls (which Mono cannot load); the
     /// number format of the wells is internal, so the tests reach it by name.
     /// </summary>
     public class PlateControlTests

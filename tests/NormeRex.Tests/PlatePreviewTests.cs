@@ -9,7 +9,7 @@ namespace NormeRex.Tests
 {
     /// <summary>
     /// The positions a transform editor's selected table row flashes on the Analysis
-    /// program's plate preview (028's previewer over 098's plate control and 161's canvas, WPF): the row's group where
+    /// program's plate preview (the previewer over the plate control and the plate canvas, WPF): the row's group where
     /// the table counts layout groups, the row's replicate in each group where it counts replicates.
     /// </summary>
     public class PlatePreviewTests

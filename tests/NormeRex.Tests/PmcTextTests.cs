@@ -158,7 +158,7 @@ namespace NormeRex.Tests
         [Fact]
         public void ImportEventScriptParsesThePadTextOfItsFile()
         {
-            // 153: the protocol's ImportMeasurements event script turns the imported file into containers
+            // The protocol's ImportMeasurements event script turns the imported file into containers
             var dataPath = Path.Combine(_root, "plate.txt");
             File.WriteAllText(dataPath, TwoPlates);
             var scriptPath = Path.Combine(_root, "ImportMeasurements.script.xml");
@@ -185,7 +185,7 @@ namespace NormeRex.Tests
         [Fact]
         public void DirectImportMethodImportsARawTextFile()
         {
-            // 163/078: the "Split and Parse" import method reads the file's lines as pad text for the protocol's measurements
+            // The "Split and Parse" import method reads the file's lines as pad text for the protocol's measurements
             var path = Path.Combine(_root, "reader.txt");
             File.WriteAllText(path, TwoPlates.Replace("\n", "\r\n"));
 
@@ -202,7 +202,7 @@ namespace NormeRex.Tests
         [Fact]
         public void VictorNivoWellKineticsAreReadThroughThePadTextParser()
         {
-            // 085: a Victor Nivo export's well kinetics (time;value pairs per well) become pad text read by 176's parser
+            // A Victor Nivo export's well kinetics (time;value pairs per well) become pad text read by the pad text parser
             var path = Path.Combine(_root, "nivo.xlsx");
             using (var workbook = new ClosedXML.Excel.XLWorkbook())
             {
@@ -229,7 +229,7 @@ namespace NormeRex.Tests
         [Fact]
         public void VictorNivoOperationWithoutDataRowsIsRefused()
         {
-            // 085: the well sheet's operation has its name row but no data rows after it.
+            // The Victor Nivo well sheet's operation has its name row but no data rows after it.
             var path = Path.Combine(_root, "nivo-cut.xlsx");
             using (var workbook = new ClosedXML.Excel.XLWorkbook())
             {

@@ -7,9 +7,9 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The fit parameters the protocol property editor's context (028's PropertyEditorExternalContext, built with the data
+    /// The fit parameters the protocol property editor's context (PropertyEditorExternalContext, built with the data
     /// hub's switch) offers for a transform's fit method, as its GetFitParameters and transform output variables read them:
-    /// 028's CurveFitParameters, from the fit method's name as the context formats the model's
+    /// CurveFitParameters, from the fit method's name as the context formats the model's
     /// FitMethod.
     /// </summary>
     public class PropertyEditorContextTests

@@ -21,7 +21,7 @@ namespace NormeRex.Tests
     using ILog = NormeRex.PlugIns.Logging.ILog;
 
     /// <summary>
-    /// The New Protocol Wizard's steps (047) beneath their screens: the measurements a new protocol gets.
+    /// The New Protocol Wizard's steps beneath their screens: the measurements a new protocol gets.
     /// </summary>
     [Collection("log4net")]
     public class ProtocolWizardTests : IDisposable

@@ -9,7 +9,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// 028's protocol QC gateways, which the data hub registers as IProtocolQCGateway (the one keeping
+    /// The Analysis program's protocol QC gateways, which the data hub registers as IProtocolQCGateway (the one keeping
     /// the report inclusion in the QC settings, or the one keeping it as the analysis' QC results report). Their saves
     /// and removals write to the audit trail through the security client, which names WPF types and cannot load here:
     /// the tests follow the paths that write no entry.

@@ -18,8 +18,8 @@ namespace NormeRex.Tests
 {
     using QualityControl = NormeRex.Data.Xml.QualityControl;
 
-    // The QC settings (*.qc.xml), the results files they name, and the QC analysis (024) of results
-    // reports as the Analysis program's reporter runs it (172's current results measurement, 024's rules and tables).
+    // The QC settings (*.qc.xml), the results files they name, and the QC analysis (NormeRex.QualityControl) of results
+    // reports as the Analysis program's reporter runs it (its current results measurement, the QC analysis' rules and tables).
     public class QualityControlTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "qc-" + Guid.NewGuid().ToString("N"));
@@ -58,7 +58,7 @@ namespace NormeRex.Tests
                 Observations = new[] { CreateObservation(new ObservationSettingsRule { Expression = "x<5", Description = "Below 5" }) }
             };
 
-            // As the QC wizard saves and opens them (054's finish step and context factory).
+            // As the QC wizard saves and opens them (its finish step and context factory).
             FileOperations.Default.Serialize(qcFile, settings);
             var read = FileOperations.Default.Deserialize<QualityControl>(qcFile, false);
 

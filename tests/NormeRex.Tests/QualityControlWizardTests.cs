@@ -19,8 +19,8 @@ namespace NormeRex.Tests
 {
     using QualityControl = NormeRex.Data.Xml.QualityControl;
 
-    // 054's QC wizard beneath its screens: the QC settings it starts from (its data source), the
-    // observation it produces, and 172's macros replacer that expands the settings before the QC report runs.
+    // The QC wizard beneath its screens: the QC settings it starts from (its data source), the
+    // observation it produces, and QualityControlMacrosReplacer that expands the settings before the QC report runs.
     public class QualityControlWizardTests
     {
         public QualityControlWizardTests()

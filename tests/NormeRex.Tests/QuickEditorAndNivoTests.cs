@@ -16,8 +16,8 @@ namespace NormeRex.Tests
     using ILog = NormeRex.PlugIns.Logging.ILog;
 
     /// <summary>
-    /// The Nivo launcher's saved protocol list and workflows (117) and the Quick Protocol Editor's protocol
-    /// selection (205), beneath their screens.
+    /// The Nivo launcher's saved protocol list and workflows and the Quick Protocol Editor's protocol
+    /// selection, beneath their screens.
     /// </summary>
     [Collection("log4net")]
     public class QuickEditorAndNivoTests : IDisposable

@@ -20,9 +20,9 @@ namespace NormeRex.Tests
     using Layout = NormeRex.Data.Layout.LayoutDetails.Layout;
 
     /// <summary>
-    /// The sample table columns editor (112) beneath its popup (104), which loads the custom columns stored
+    /// The sample table columns editor beneath its popup, which loads the custom columns stored
     /// in a transform's setting, reports their summary and validity to the property editor and writes them back; and
-    /// the user layout selector's item settings (086), whose equality decides whether the selector redraws its items.
+    /// the user layout selector's item settings, whose equality decides whether the selector redraws its items.
     /// The editor's model is internal and its control WPF (which Mono cannot load), so the model is made by name and
     /// used through its public IColumnEditorContext. No qualification column is loaded: its rule symbols hold WPF images.
     /// </summary>

@@ -5,9 +5,9 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The protocol XML editor's schema bundle (043's XmlSectionViewModel takes 096's
+    /// The protocol XML editor's schema bundle (XmlSectionViewModel takes
     /// SchemaBundles.GetMtaSchemaBundle), loaded from the library's embedded schemas as the bundles are loaded
-    /// (XmlSchemaSetResolver, as 028's QualityControlGateway loads its bundle) and checked by XmlSchemaValidator.
+    /// (XmlSchemaSetResolver, as QualityControlGateway loads its bundle) and checked by XmlSchemaValidator.
     /// The XML editor's screen is WPF; its bundle is checked beneath it.
     /// </summary>
     public class SchemaBundlesTests

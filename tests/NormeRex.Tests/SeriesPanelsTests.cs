@@ -9,11 +9,11 @@ using Xunit;
 namespace NormeRex.Tests
 {
     /// <summary>
-    /// The rules beneath 109's series panels (sample data, plate concentrations, expression by sample group;
-    /// WPF, found by the property editor through a property's CustomControlClass) and 053's editor extensions that lay
-    /// their table out: the rows the layout context builds for a panel's settings, and the expressions the group
-    /// expression panel stores through EBSGSerializer and MtaSerializer, as the expression-by-sample-group transform
-    /// reads them.
+    /// The rules beneath the series panels (sample data, plate concentrations, expression by sample group;
+    /// WPF, found by the property editor through a property's CustomControlClass) and the series table editor's
+    /// extensions that lay their table out: the rows the layout context builds for a panel's settings, and the
+    /// expressions the group expression panel stores through EBSGSerializer and MtaSerializer, as the
+    /// expression-by-sample-group transform reads them.
     /// </summary>
     public class SeriesPanelsTests
     {

@@ -7,7 +7,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The rules beneath the series table editor (053's SeriesTableEditor and 109's analyte concentrations
+    /// The rules beneath the series table editor (SeriesTableEditor and the analyte concentrations
     /// panel, WPF controls that Mono cannot load): pasted values are resolved into a series under the editor's
     /// operation options and its lines are computed from the series' base, operation and factor, as its
     /// FillRightColumnNumbers and ApplyRightColumnDataToCells do; the panel saves its multiplex settings as XML.

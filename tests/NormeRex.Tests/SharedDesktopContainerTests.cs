@@ -17,8 +17,8 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The signatures imported with certified measurement files (131's SignatureImporter, the container's
-    /// ISignatureImporter) and the popups of 048's desktop container (its IPopupControllerFactory, which the splash screen and the Analysis
+    /// The signatures imported with certified measurement files (SignatureImporter, the container's
+    /// ISignatureImporter) and the popups of NormeRexDesktopContainer (its IPopupControllerFactory, which the splash screen and the Analysis
     /// program's busy window show through): one controller owns one popup, made when first shown. The container itself
     /// is not in yet (README, "Left out of the build").
     /// </summary>

@@ -14,7 +14,7 @@ using Xunit;
 namespace NormeRex.Tests
 {
     /// <summary>
-    /// The Excel import steps (047) and the workbook helper (146) beneath the SpreadsheetGear view:
+    /// The Excel import steps and the workbook helper beneath the SpreadsheetGear view:
     /// the logic that runs without WPF.
     /// </summary>
     public class SpreadsheetWorkbookStepsTests

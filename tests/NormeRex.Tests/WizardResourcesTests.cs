@@ -15,7 +15,8 @@ namespace NormeRex.Tests
 
     /// <summary>
     /// The resources the Analysis program's jobs load: the New Protocol Wizard's data type
-    /// configuration step edits each matrix in a property editor whose bindings are 047's embedded Matrix.bindings.xml.
+    /// configuration step edits each matrix in a property editor whose bindings are the wizard steps' embedded
+    /// Matrix.bindings.xml.
     /// </summary>
     public class WizardResourcesTests
     {
@@ -34,7 +35,7 @@ namespace NormeRex.Tests
             var configuration = new DataTypeConfigurationViewModel(container, technologies[0]);
             var editor = configuration.MatrixDetailsEditor;
 
-            // The property editor reads the bindings as the model's Bindings (042's PropertyEditorSourceBinder).
+            // The property editor reads the bindings as the model's Bindings (PropertyEditorSourceBinder).
             var bindings = (Bindings)new XmlSerializer(typeof(Bindings)).Deserialize(new StringReader(editor.Bindings));
             var properties = bindings.Categories[0].Property;
             Assert.Equal(new[] { "Name", "Detection Technology", "Units", "Formatting", "Precision" }, properties.Select(p => p.Name));

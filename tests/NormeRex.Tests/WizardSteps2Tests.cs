@@ -6,7 +6,7 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The rules beneath 047's layouts step control (LayoutsManagementControl, shown by the Protocol Wizard for its
+    /// The rules beneath the layouts step control (LayoutsManagementControl, shown by the Protocol Wizard for its
     /// LayoutManagementViewModel): the layout it hands to the layout editor when a single plate layout is edited in
     /// multiple plate mode (GetEditorLayout: RebuildForMultipleMode, then ToUserLayout). The control itself is WPF.
     /// </summary>
