@@ -97,7 +97,7 @@ namespace ImportWizard
             }
 
             //  Save the results to a file
-            await RunProgressNotificationAsync(new ResultsContext { Owner11 = this, DestinationPath = protocolFileName }.SaveResultsAsync);
+            await RunProgressNotificationAsync(new ResultsContext { Owner = this, DestinationPath = protocolFileName }.SaveResultsAsync);
 
             UpdatePackagePersistence();
 
@@ -162,7 +162,7 @@ namespace ImportWizard
             var previousSection = selectedSection;
             selectedSection = section;
 
-            await Dispatcher.CurrentDispatcher.InvokeAsync(() => new SelectedSectionClosure { Owner25 = this, PreviousSection = previousSection, NewSection = section }.ApplySectionChange());
+            await Dispatcher.CurrentDispatcher.InvokeAsync(() => new SelectedSectionClosure { Owner = this, PreviousSection = previousSection, NewSection = section }.ApplySectionChange());
 
             // A null section passes the reference check when a section was selected, so this line
             // dereferences null then.

@@ -702,7 +702,7 @@ namespace ImportWizard
         private void ShowSaamNotification(PluginSaamMessageInfo pluginMessage)
         {
             var messageClosure = new SaamMessageClosure();
-            messageClosure.Owner26 = this;
+            messageClosure.Owner = this;
             messageClosure.PluginMessage = pluginMessage;
 
             SaamMessageType messageType;

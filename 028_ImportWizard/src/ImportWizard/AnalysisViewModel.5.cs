@@ -250,7 +250,7 @@ namespace ImportWizard
             // The report is loaded (or detached) through the UI dispatcher because this event may
             // arrive off the UI thread. The notifications below are raised at once and may run
             // before the new report is in place.
-            DispatcherHelper.CheckBeginInvokeOnUI(new ReportUpdatedClosure { Owner9 = this, UpdateArgs = e }.ApplyReportUpdate);
+            DispatcherHelper.CheckBeginInvokeOnUI(new ReportUpdatedClosure { Owner = this, UpdateArgs = e }.ApplyReportUpdate);
 
             RaisePropertyChanged(() => SaveTipContent);
             RaisePropertyChanged(() => IsCalculateButtonEnabled);

@@ -28,7 +28,7 @@ namespace ImportWizard
             void IAsyncStateMachine.MoveNext()
             {
                 int state = State;
-                AnalysisViewModel owner = Owner7;
+                AnalysisViewModel owner = Owner;
                 try
                 {
                     TaskAwaiter saveAwaiter;
@@ -82,7 +82,7 @@ namespace ImportWizard
         {
             public int State;
             public AsyncVoidMethodBuilder Builder;
-            public AnalysisViewModel Owner4;
+            public AnalysisViewModel Owner;
             private TaskAwaiter Awaiter;
 
             /// <summary>
@@ -93,7 +93,7 @@ namespace ImportWizard
             void IAsyncStateMachine.MoveNext()
             {
                 int state = State;
-                AnalysisViewModel owner = Owner4;
+                AnalysisViewModel owner = Owner;
                 try
                 {
                     TaskAwaiter loadAwaiter;
@@ -176,7 +176,7 @@ namespace ImportWizard
 
         private sealed class SelectedSectionClosure
         {
-            public AnalysisViewModel Owner25;
+            public AnalysisViewModel Owner;
             public AssaySectionViewModel PreviousSection;
             public AssaySectionViewModel NewSection;
 
@@ -185,16 +185,16 @@ namespace ImportWizard
                 // The switch happens before the property-changed notifications so bindings read
                 // the new section; the save request is raised last, after both SelectedSection and
                 // SelectedSectionIndex have been announced.
-                Owner25.SwitchActiveSection(PreviousSection, NewSection);
-                Owner25.RaisePropertyChanged("SelectedSection");
-                Owner25.RaisePropertyChanged("SelectedSectionIndex");
-                Owner25.RaiseSaveRequested();
+                Owner.SwitchActiveSection(PreviousSection, NewSection);
+                Owner.RaisePropertyChanged("SelectedSection");
+                Owner.RaisePropertyChanged("SelectedSectionIndex");
+                Owner.RaiseSaveRequested();
             }
         }
 
         private sealed class SaamMessageClosure
         {
-            public AnalysisViewModel Owner26;
+            public AnalysisViewModel Owner;
             public NormeRex.PlugIns.Saam.PluginSaamMessageInfo PluginMessage;
 
             /// <summary>
@@ -203,9 +203,9 @@ namespace ImportWizard
             /// </summary>
             internal void OnSaamError(string link)
             {
-                Owner26.RaisePlateLayoutChanged();
-                Owner26.AnalysisLogsPanelViewModel.ShowErrorLogs();
-                Owner26.SaamProvider.Remove(PluginMessage.MessageInfo);
+                Owner.RaisePlateLayoutChanged();
+                Owner.AnalysisLogsPanelViewModel.ShowErrorLogs();
+                Owner.SaamProvider.Remove(PluginMessage.MessageInfo);
             }
         }
 
@@ -220,8 +220,8 @@ namespace ImportWizard
             /// </summary>
             internal void ShowHelpAndRemove(string link)
             {
-                Parent.Owner26.ContextHelp.ShowTopic(HelpTopic, ActiveWindowHolder.ActiveWindow);
-                Parent.Owner26.SaamProvider.Remove(
+                Parent.Owner.ContextHelp.ShowTopic(HelpTopic, ActiveWindowHolder.ActiveWindow);
+                Parent.Owner.SaamProvider.Remove(
                     Parent.PluginMessage.MessageInfo);
             }
         }
@@ -238,7 +238,7 @@ namespace ImportWizard
             /// </summary>
             internal void ApplySetting(string link)
             {
-                Parent.Owner26.ShowTransformProperty(ParameterValue, ParameterName);
+                Parent.Owner.ShowTransformProperty(ParameterValue, ParameterName);
             }
         }
 
@@ -256,7 +256,7 @@ namespace ImportWizard
 
         private sealed class ReportUpdatedClosure
         {
-            public AnalysisViewModel Owner9;
+            public AnalysisViewModel Owner;
             public AnalysisReportUpdatedEventArgs UpdateArgs;
 
             internal void ApplyReportUpdate()
@@ -264,17 +264,17 @@ namespace ImportWizard
                 // The report template file is updated before the report is reloaded or detached,
                 // and versions and signatures are refreshed afterwards, so both refreshes see the
                 // state that follows the update.
-                Owner9.Package.UpdateReportTemplateFile();
+                Owner.Package.UpdateReportTemplateFile();
                 // An empty or null ReportFilePath in the update means the report was removed, so
                 // the results section is detached instead of loaded.
                 if (!string.IsNullOrEmpty(UpdateArgs.ReportFilePath))
-                    Owner9.LoadReport(
+                    Owner.LoadReport(
                         UpdateArgs.ReportFilePath, UpdateArgs.ReportSideFilePaths);
                 else
-                    Owner9.DetachResultsSection();
+                    Owner.DetachResultsSection();
                 // RefreshVersions is called with false for this update path.
-                Owner9.RefreshVersions(false);
-                Owner9.RefreshSignatureState();
+                Owner.RefreshVersions(false);
+                Owner.RefreshSignatureState();
             }
         }
 
@@ -289,7 +289,7 @@ namespace ImportWizard
             {
                 var stateMachine = new ExecuteStateMachine();
                 stateMachine.Builder = AsyncTaskMethodBuilder.Create();
-                stateMachine.Owner22 = this;
+                stateMachine.Owner = this;
                 stateMachine.State = -1;
                 stateMachine.Builder.Start(ref stateMachine);
                 return stateMachine.Builder.Task;
@@ -305,13 +305,13 @@ namespace ImportWizard
             {
                 public int State;
                 public AsyncTaskMethodBuilder Builder;
-                public EventExecutionClosure Owner22;
+                public EventExecutionClosure Owner;
                 private TaskAwaiter<EventExecutionResults> Awaiter;
 
                 void IAsyncStateMachine.MoveNext()
                 {
                     int state = State;
-                    EventExecutionClosure owner = Owner22;
+                    EventExecutionClosure owner = Owner;
                     try
                     {
                         TaskAwaiter<EventExecutionResults> executeAwaiter;
@@ -361,7 +361,7 @@ namespace ImportWizard
 
         private sealed class ResultsContext
         {
-            public AnalysisViewModel Owner11;
+            public AnalysisViewModel Owner;
             public string DestinationPath;
             public Func<bool> SaveDelegate;
 
@@ -370,7 +370,7 @@ namespace ImportWizard
             {
                 var stateMachine = new SaveResultsStateMachine();
                 stateMachine.Builder = AsyncTaskMethodBuilder.Create();
-                stateMachine.Owner12 = this;
+                stateMachine.Owner = this;
                 stateMachine.State = -1;
                 stateMachine.Builder.Start(ref stateMachine);
                 return stateMachine.Builder.Task;
@@ -378,7 +378,7 @@ namespace ImportWizard
 
             internal bool SaveResults()
             {
-                return Owner11.DataHub.SaveResultsAs(DestinationPath, false);
+                return Owner.DataHub.SaveResultsAs(DestinationPath, false);
             }
 
             [StructLayout(LayoutKind.Auto)]
@@ -386,13 +386,13 @@ namespace ImportWizard
             {
                 public int State;
                 public AsyncTaskMethodBuilder Builder;
-                public ResultsContext Owner12;
+                public ResultsContext Owner;
                 private TaskAwaiter<bool> Awaiter;
 
                 void IAsyncStateMachine.MoveNext()
                 {
                     int state = State;
-                    ResultsContext owner = Owner12;
+                    ResultsContext owner = Owner;
                     try
                     {
                         TaskAwaiter<bool> saveAwaiter;
@@ -441,7 +441,7 @@ namespace ImportWizard
 
         private sealed class SaveContext
         {
-            public AnalysisViewModel Owner27;
+            public AnalysisViewModel Owner;
             public string DestinationPath;
 
             /// <summary>
@@ -449,18 +449,18 @@ namespace ImportWizard
             /// </summary>
             internal string SaveProtocol()
             {
-                return Owner27.DataHub.SaveProtocolAs(DestinationPath);
+                return Owner.DataHub.SaveProtocolAs(DestinationPath);
             }
         }
 
         private sealed class ExportContext
         {
-            public AnalysisViewModel Owner14;
+            public AnalysisViewModel Owner;
             public string DestinationPath;
 
             internal string ExportProtocol()
             {
-                return Owner14.DataHub.ExportProtocolTo(DestinationPath);
+                return Owner.DataHub.ExportProtocolTo(DestinationPath);
             }
         }
 
@@ -469,13 +469,13 @@ namespace ImportWizard
         {
             public int State;
             public AsyncTaskMethodBuilder Builder;
-            public AnalysisViewModel Owner13;
+            public AnalysisViewModel Owner;
             private TaskAwaiter<IDisposable> Awaiter;
 
             void IAsyncStateMachine.MoveNext()
             {
                 int state = State;
-                AnalysisViewModel owner = Owner13;
+                AnalysisViewModel owner = Owner;
                 try
                 {
                     IDisposable progress;
@@ -550,7 +550,7 @@ namespace ImportWizard
         {
             public int State;
             public AsyncTaskMethodBuilder<bool> Builder;
-            public AnalysisViewModel Owner15;
+            public AnalysisViewModel Owner;
             public AuthoredOperation AuthoredOperation;
             private NotificationKind Notification;
             private TaskAwaiter<bool> Awaiter;

@@ -43,7 +43,7 @@ namespace ImportWizard
         {
             var stateMachine = new SaveChangesStateMachine();
             stateMachine.Builder = AsyncTaskMethodBuilder.Create();
-            stateMachine.Owner7 = this;
+            stateMachine.Owner = this;
             stateMachine.State = -1;
             stateMachine.Builder.Start(ref stateMachine);
             return stateMachine.Builder.Task;
@@ -58,7 +58,7 @@ namespace ImportWizard
         {
             var stateMachine = new RefreshStateMachine();
             stateMachine.Builder = AsyncVoidMethodBuilder.Create();
-            stateMachine.Owner4 = this;
+            stateMachine.Owner = this;
             stateMachine.State = -1;
             stateMachine.Builder.Start(ref stateMachine);
         }
@@ -72,7 +72,7 @@ namespace ImportWizard
         {
             var stateMachine = new ReloadStateMachine();
             stateMachine.Builder = AsyncTaskMethodBuilder.Create();
-            stateMachine.Owner13 = this;
+            stateMachine.Owner = this;
             stateMachine.State = -1;
             stateMachine.Builder.Start(ref stateMachine);
             return stateMachine.Builder.Task;
@@ -82,7 +82,7 @@ namespace ImportWizard
         {
             public int State;
             public AsyncTaskMethodBuilder Builder;
-            public AnalysisViewModel Owner7;
+            public AnalysisViewModel Owner;
             private TaskAwaiter Awaiter;
         }
     }
