@@ -274,7 +274,7 @@ namespace NormeRex.Desktop.AnalysisControls
             public XyDataSeries<double, double> DataSeries;
             public AnalysisControl Control;
             public ChartTypeDataSeries Series;
-            public CustomSeriesInfo Container2;
+            public CustomSeriesInfo Info;
         }
         #endregion
 

@@ -44,7 +44,7 @@ namespace NormeRex.Desktop.AnalysisControls
         /// <summary>A calculated curve (4PL, 5PL, linear regression) drawn from its equation over the axis range.</summary>
         private void AddCalculatedLineSeries(ChartTypeDataSeries series, XyDataSeries<double, double> dataSeries, CustomSeriesInfo info)
         {
-            new CalculatedRenderer { Control = this, Series = series, DataSeries = dataSeries, Container2 = info }.Build();
+            new CalculatedRenderer { Control = this, Series = series, DataSeries = dataSeries, Info = info }.Build();
         }
 
         /// <summary>A data series with flaggable points (the general line): its points, flags and labels.</summary>

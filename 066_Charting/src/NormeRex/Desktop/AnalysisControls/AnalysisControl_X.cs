@@ -66,7 +66,7 @@ namespace NormeRex.Desktop.AnalysisControls
                 Control.AddSeriesTagValues(Series, lineSeries, !Series.Hidden);
 
                 // The container is optional; without one the curve is only added to the chart.
-                Container2?.AddSeries(lineSeries, wrapper);
+                Info?.AddSeries(lineSeries, wrapper);
             }
         }
 
