@@ -23,7 +23,7 @@ namespace ImportWizard
         private IDependencyContainer Container => _container;
         private AssayProtocolDataHub DataHub => Container.Resolve<AssayProtocolDataHub>();
         private PackageContent PackageContent => Container.Resolve<PackageContent>();
-        private ILog Logger2 => Container.Resolve<ILog>();
+        private ILog Logger => Container.Resolve<ILog>();
 
         /// <summary>
         /// The export data type depends on the assay plug-in named in the config XML; any other
@@ -59,7 +59,7 @@ namespace ImportWizard
                         var text = !filesFound1 && !filesFound
                             ? "Cannot find files: \n" + assayRunDetailsFilePath + "\n" + evaluationResultFilePath
                             : "Cannot find file: " + (!filesFound1 ? assayRunDetailsFilePath : evaluationResultFilePath);
-                        Logger2.Error(text);
+                        Logger.Error(text);
                         return null;
                     }
                     return new MTAExportReportData

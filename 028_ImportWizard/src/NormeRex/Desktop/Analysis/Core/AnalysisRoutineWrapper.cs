@@ -90,7 +90,7 @@ namespace NormeRex.Desktop.Analysis.Core
             }
         }
 
-        ILog Logger2
+        ILog Logger
         {
             get
             {
@@ -153,7 +153,7 @@ namespace NormeRex.Desktop.Analysis.Core
 
         public bool TryPerformAnalysis(bool showPopupNotifications, out string reportFilePath)
         {
-            Logger2.Debug("Attempting to perform Assay Analysis...", "AnalysisRoutineWrapper");
+            Logger.Debug("Attempting to perform Assay Analysis...", "AnalysisRoutineWrapper");
 
             var notification = new NotificationScope(NotificationService, "Calculating results.",
                 "Calculating...", showPopupNotifications);
@@ -168,7 +168,7 @@ namespace NormeRex.Desktop.Analysis.Core
                 {
                     if (!plugIn.IsLoaded())
                     {
-                        Logger2.Error("The requested plugin could not be loaded.", "AnalysisRoutineWrapper");
+                        Logger.Error("The requested plugin could not be loaded.", "AnalysisRoutineWrapper");
 
                         ShowError(notification, "The requested plugin could not be loaded.");
 
@@ -187,7 +187,7 @@ namespace NormeRex.Desktop.Analysis.Core
 
                     var protocolDocument = AssayXmlDocument.LoadAssayXml(protocol);
 
-                    Logger2.Debug("Validating analysis pro features.", "AnalysisRoutineWrapper");
+                    Logger.Debug("Validating analysis pro features.", "AnalysisRoutineWrapper");
                     string featureName;
                     // License checks run before the plugin is configured, so a protocol that needs
                     // Pro features never reaches ConfigureAssay or BuildReport.
@@ -195,7 +195,7 @@ namespace NormeRex.Desktop.Analysis.Core
                     {
                         CleanAfterFailedAnalysis(notification);
 
-                        Logger2.Error("Some MTA features are not supported in this license.", "AnalysisRoutineWrapper");
+                        Logger.Error("Some MTA features are not supported in this license.", "AnalysisRoutineWrapper");
                         string warningMessage = "The calculations cannot be performed. Your software license does not include "
                             + featureName + ". <a>Upgrade your license to Pro</a> to enable this feature.";
                         DisplayMessage(KnownNotifications.AnalysisProFeatureMissing, warningMessage);
@@ -203,7 +203,7 @@ namespace NormeRex.Desktop.Analysis.Core
                         return false;
                     }
 
-                    Logger2.Debug("Validating permission.", "AnalysisRoutineWrapper");
+                    Logger.Debug("Validating permission.", "AnalysisRoutineWrapper");
                     string resultMessage;
                     // This check runs only after the Pro check has passed; it covers licensed
                     // users who lack script permission.
@@ -211,7 +211,7 @@ namespace NormeRex.Desktop.Analysis.Core
                     {
                         CleanAfterFailedAnalysis(notification);
 
-                        Logger2.Error("MTA configuration contains forbidden options.", "AnalysisRoutineWrapper");
+                        Logger.Error("MTA configuration contains forbidden options.", "AnalysisRoutineWrapper");
                         // Shows the same forbidden message twice, first here and then through
                         // DisplayMessage, both with the license link as the callback.
                         MsgProvider.Display(KnownNotifications.AnalysisForbidden, SaamMessageType.Error, true, false, resultMessage, LicenseManagement);
@@ -220,12 +220,12 @@ namespace NormeRex.Desktop.Analysis.Core
                         return false;
                     }
                     
-                    Logger2.Debug("Configuring analysis plugin.", "AnalysisRoutineWrapper");
+                    Logger.Debug("Configuring analysis plugin.", "AnalysisRoutineWrapper");
                     plugIn.ConfigureAssay(protocol, runDetailsPath, BuildParameters(protocolDocument));
 
                     reportFilePath = Sandbox.GeneratePath(".report.xml", "Report");
 
-                    Logger2.Debug("Building XML report and saving to temporary file: \"" + reportFilePath + "\".", "AnalysisRoutineWrapper");
+                    Logger.Debug("Building XML report and saving to temporary file: \"" + reportFilePath + "\".", "AnalysisRoutineWrapper");
 
                     // A false result leaves reportFilePath set to the generated path even though
                     // the method reports failure; the log line records whether that file exists.
@@ -233,7 +233,7 @@ namespace NormeRex.Desktop.Analysis.Core
                     {
                         CleanAfterFailedAnalysis(notification);
 
-                        Logger2.Error("BuildXmlReport returned false. "
+                        Logger.Error("BuildXmlReport returned false. "
                             + "The result file exists: " + File.Exists(reportFilePath) + ". "
                             + "Its path: " + reportFilePath
                             , "AnalysisRoutineWrapper");
@@ -249,7 +249,7 @@ namespace NormeRex.Desktop.Analysis.Core
                     // reported, so callers always receive a report in the current format.
                     MigrateIfStandard(reportFilePath);
 
-                    Logger2.Debug("Report was successfully produced.", "AnalysisRoutineWrapper");
+                    Logger.Debug("Report was successfully produced.", "AnalysisRoutineWrapper");
 
                     notification.WithController(n => n.Complete("Calculations successfully completed.", "Calculations Complete", null, false));
                     // Layout warnings are informational and are raised only after a successful
@@ -259,7 +259,7 @@ namespace NormeRex.Desktop.Analysis.Core
                 }
                 catch (Exception ex)
                 {
-                    Logger2.Error("Unable to produce a valid report for the given configuration.", ex);
+                    Logger.Error("Unable to produce a valid report for the given configuration.", ex);
                     ShowError(notification, "Unable to produce a valid report for the given configuration. Please see details in a log file.");
 
                     return false;
@@ -300,7 +300,7 @@ namespace NormeRex.Desktop.Analysis.Core
             }
             catch (Exception ex)
             {
-                Logger2.Error("Failed to clean temporary run details file:" + runDetailsFile + ".", ex);
+                Logger.Error("Failed to clean temporary run details file:" + runDetailsFile + ".", ex);
             }
         }
 
