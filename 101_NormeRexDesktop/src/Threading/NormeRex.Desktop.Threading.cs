@@ -33,13 +33,13 @@ public class Dispatcher : IDispatcher, IDisposable
     /// </summary>
     System.Windows.Threading.Dispatcher CreateAltDispatcher()
     {
-        var Dispatcher2 = DispatcherHolder.FallbackDispatcher;
-        var ReadyEvent = new AutoResetEvent(false);
+        var dispatcher = DispatcherHolder.FallbackDispatcher;
+        var readyEvent = new AutoResetEvent(false);
 
         var thread = new Thread(() =>
         {
-            Dispatcher2 = System.Windows.Threading.Dispatcher.CurrentDispatcher;
-            ReadyEvent.Set();
+            dispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
+            readyEvent.Set();
             System.Windows.Threading.Dispatcher.Run();
         })
         { IsBackground = false };
@@ -48,9 +48,9 @@ public class Dispatcher : IDispatcher, IDisposable
 
         // Without this wait the method could return the fallback value before the thread has
         // assigned its own dispatcher.
-        ReadyEvent.WaitOne();
+        readyEvent.WaitOne();
 
-        return Dispatcher2;
+        return dispatcher;
     }
 
     public object Invoke(Priority priority, Delegate d, params object[] args) =>
