@@ -164,21 +164,21 @@ namespace Charting
 				CurrentLog.Write("Proportional N1 Lowest And N2 Highest method requires N1 and N2 value to be specified", CalculationLogLevel.Detailed);
 				return false;
 			}
-			int self1 = TransformSettings.N1;
-			int self2 = TransformSettings.N2;
+			int lowestCount = TransformSettings.N1;
+			int highestCount = TransformSettings.N2;
 
 			// Take would quietly return fewer points than asked for, so N1 or N2 above the count
 			// of usable points is rejected rather than averaged over fewer points, and a value
 			// below 1 leaves nothing to average.
-			if (self1 <= 0 || self2 <= 0 || self1 > dataPoints.Count || self2 > dataPoints.Count) {
+			if (lowestCount <= 0 || highestCount <= 0 || lowestCount > dataPoints.Count || highestCount > dataPoints.Count) {
 				CurrentLog.Write("N1 or N2 value is bigger than non flagged position data points", CalculationLogLevel.Detailed);
 				return false;
 			}
 
 			// Low and high sets are picked separately, so they may overlap when N1 + N2 exceeds
 			// the point count.
-			lowAverage = dataPoints.OrderBy(x => x.Y).Take(self1).Average(y => y.Y);
-			highAverage = dataPoints.OrderByDescending(x => x.Y).Take(self2).Average(y => y.Y);
+			lowAverage = dataPoints.OrderBy(x => x.Y).Take(lowestCount).Average(y => y.Y);
+			highAverage = dataPoints.OrderByDescending(x => x.Y).Take(highestCount).Average(y => y.Y);
 
 			// Equal averages would make largestGreyValue zero, and the division would give NaN or
 			// infinity for every point, so the position is rejected instead.
@@ -187,7 +187,7 @@ namespace Charting
 				return false;
 			}
 
-			AddTextContent(outputPositionId, string.Format("All points scaled between average of {0} lowest points = {1} and average of {2} highest points = {3}", self1, lowAverage, self2, highAverage));
+			AddTextContent(outputPositionId, string.Format("All points scaled between average of {0} lowest points = {1} and average of {2} highest points = {3}", lowestCount, lowAverage, highestCount, highAverage));
 			return true;
 		}
 
