@@ -87,15 +87,15 @@ namespace ReportExport
             {
                 // Cloning deeply keeps the run's formatting on the text placed before and after
                 // it.
-                Run later1 = (Run)run.Clone(true);
-                later1.Text = first;
-                run.ParentNode.InsertBefore(later1, run);
+                Run firstRun = (Run)run.Clone(true);
+                firstRun.Text = first;
+                run.ParentNode.InsertBefore(firstRun, run);
             }
             if (!string.IsNullOrEmpty(later))
             {
-                Run later2 = (Run)run.Clone(true);
-                later2.Text = later;
-                run.ParentNode.InsertAfter(later2, run);
+                Run laterRun = (Run)run.Clone(true);
+                laterRun.Text = later;
+                run.ParentNode.InsertAfter(laterRun, run);
             }
             run.Text = run.Text.Substring(i, textToFind.Length);
         }
