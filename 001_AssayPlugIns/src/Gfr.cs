@@ -109,22 +109,22 @@ namespace AssayPlugIns
 
             // Absolute GFR in ml/min before proper surface area correction
             double x2 = plasmactiv * (Math.Abs(Math.Log(yy))) / x1;
-            // corrected is not used in the results; the reported values come from guy2 and guy3.
+            // corrected is not used in the results; the reported values come from absoluteGfr and normalizedGfr.
             double corrected = 1.73 * x2 / BSA;
             // Quadratic correction of the slope-method clearance, for example x2 = 100 gives
             // 100.04 - 14.59 = 85.45 ml/min.
-            double guy2 = 1.0004 * x2 - 0.001459 * Math.Pow(x2, 2);
+            double absoluteGfr = 1.0004 * x2 - 0.001459 * Math.Pow(x2, 2);
 
             // Normalised to 1.73 m², for example 85.45 ml/min with a BSA of 1.9 m² gives about
             // 77.8.
-            double guy3 = 1.73 * guy2 / BSA;        // corrected by surface area
+            double normalizedGfr = 1.73 * absoluteGfr / BSA;        // corrected by surface area
 
             // Label and formatted value pairs, shown in this order in the Results table. Half-time
             // is ln 2 over k, for example k = 0.01 per minute gives about 69.3 minutes.
             var results = new List<Tuple<string ,string>>
             {
-                new Tuple<string,string> (@"Absolute GFR (ml/min)", NumberFormattingHelpers.DecimalPlaces(guy2,1)),
-                new Tuple<string,string> (@"Normalized GFR (ml/min/1.73m²)", NumberFormattingHelpers.DecimalPlaces(guy3,1)),
+                new Tuple<string,string> (@"Absolute GFR (ml/min)", NumberFormattingHelpers.DecimalPlaces(absoluteGfr,1)),
+                new Tuple<string,string> (@"Normalized GFR (ml/min/1.73m²)", NumberFormattingHelpers.DecimalPlaces(normalizedGfr,1)),
 
                 new Tuple<string,string> (@"Intercept (%)", NumberFormattingHelpers.DecimalPlaces(Y1,1)),
                 new Tuple<string,string> (@"Slope half-time (mins)", NumberFormattingHelpers.DecimalPlaces((Math.Log(0.5))/-Math.Abs(Math.Log(yy)),1)),
