@@ -91,21 +91,21 @@ namespace Charts
 		private IEnumerable<CusumBounds> CalculateBounds(double startValue)
 		{
 			double mean = Mean;
-			double num = SD / 2.0;
+			double slack = SD / 2.0;
 			double upper;
 			double lower;
 			upper = (lower = startValue);
 			double[] values = EvaluationResults;
 			for (int i = 0; i < values.Length; i++)
 			{
-				double num2 = values[i];
+				double value = values[i];
 				// Tabular CUSUM with slack k = SD/2: an observation only adds to the upper sum
 				// when it exceeds mean + k, and the sum is clamped at zero, so it never goes
 				// negative. E.g. mean 10, SD 2, value 12 adds 1.
-				upper = Math.Max(0.0, upper + num2 - (mean + num));
+				upper = Math.Max(0.0, upper + value - (mean + slack));
 				// Mirror of the upper sum: only values below mean - k pull it down, and it is
 				// clamped at zero from above, so it never goes positive.
-				lower = Math.Min(0.0, lower + num2 - (mean - num));
+				lower = Math.Min(0.0, lower + value - (mean - slack));
 				yield return new CusumBounds(upper, lower);
 			}
 		}
