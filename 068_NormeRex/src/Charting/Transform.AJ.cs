@@ -38,9 +38,9 @@ namespace Charting
 
 		private IMatrix<double> TransformMatrix(IReadOnlyList<IMatrix<double>> matrices)
 		{
-			var matrix = matrices[0];
-			var matrix2 = matrices[1];
-			var empty = matrix.GetEmptyMatrix();
+			var firstMatrix = matrices[0];
+			var secondMatrix = matrices[1];
+			var output = firstMatrix.GetEmptyMatrix();
 			using (IEnumerator<int> enumerator = GetAllPositions().GetEnumerator())
 			{
 				int positionNdx;
@@ -49,46 +49,46 @@ namespace Charting
 					positionNdx = enumerator.Current;
 					string positionId = ((NormeRex.Data.Layout.LayoutDetails.BaseLayout)base.LayoutDetails).GetPositionId(positionNdx);
 					base.CurrentLog = GetPositionLog(positionNdx);
-					List<XYDataPoint> list = GetPointsInRange(matrix[positionNdx], base.InputMatrices[0].ZIndex, positionNdx, false);
-					List<XYDataPoint> list2 = GetPointsInRange(matrix2[positionNdx], base.InputMatrices[1].ZIndex, positionNdx, false);
-					list2 = ShiftSecondSeries(list, list2);
-					LogJoinedPoints(list, list2);
-					List<XYDataPoint> list3 = list.Concat(list2).ToList();
-					if (list3.Any())
+					List<XYDataPoint> firstPoints = GetPointsInRange(firstMatrix[positionNdx], base.InputMatrices[0].ZIndex, positionNdx, false);
+					List<XYDataPoint> secondPoints = GetPointsInRange(secondMatrix[positionNdx], base.InputMatrices[1].ZIndex, positionNdx, false);
+					secondPoints = ShiftSecondSeries(firstPoints, secondPoints);
+					LogJoinedPoints(firstPoints, secondPoints);
+					List<XYDataPoint> concatenatedPoints = firstPoints.Concat(secondPoints).ToList();
+					if (concatenatedPoints.Any())
 					{
-						foreach (XYDataPoint item in list3)
+						foreach (XYDataPoint item in concatenatedPoints)
 						{
 							// Unused or flagged points are still stored, but marked as excluded.
-							empty.AppendPointToKineticPosition(positionNdx, item.X, item.Y, !item.IsUsed || item.IsFlagged);
+							output.AppendPointToKineticPosition(positionNdx, item.X, item.Y, !item.IsUsed || item.IsFlagged);
 						}
 						// Only used, unflagged points are charted as the fit series.
-						AddFlaggableSeries(list3.Where(point => point.IsUsed && !point.IsFlagged).ToList(), positionId, PointType.Fit, positionNdx, base.OutputMatrix.ZIndex);
+						AddFlaggableSeries(concatenatedPoints.Where(point => point.IsUsed && !point.IsFlagged).ToList(), positionId, PointType.Fit, positionNdx, base.OutputMatrix.ZIndex);
 					}
 					else
 					{
 						// A position with no points in either series still gets an empty entry,
 						// keeping every position present in the output.
-						empty.AppendPointToKineticPosition(positionNdx);
+						output.AppendPointToKineticPosition(positionNdx);
 					}
 					ICalculationLoggerBase currentLog = base.CurrentLog;
 					currentLog.Write("Position calculated", CalculationLogLevel.Detailed);
 				}
-				return empty;
+				return output;
 			}
 		}
 
 		private void LogJoinedPoints(IReadOnlyList<XYDataPoint> firstPoints, IReadOnlyList<XYDataPoint> secondPoints)
 		{
-			int num = firstPoints.Count((XYDataPoint point) => point.IsUsed && !point.IsFlagged);
-			int num2 = secondPoints.Count((XYDataPoint point) => point.IsUsed && !point.IsFlagged);
+			int firstCountUsed = firstPoints.Count((XYDataPoint point) => point.IsUsed && !point.IsFlagged);
+			int secondCountUsed = secondPoints.Count((XYDataPoint point) => point.IsUsed && !point.IsFlagged);
 			NormeRex.PlugIns.CalculationLogging.ICalculationLoggerBase currentLog = base.CurrentLog;
-			currentLog.Write(StringConcatenator2.JoinNoteText($"Joined {num} point from '{base.InputMatrices[0].Name}' matrix and {num2} points ", $"from '{base.InputMatrices[1].Name}' matrix. Total points: {num + num2}"), CalculationLogLevel.Detailed);
+			currentLog.Write(StringConcatenator2.JoinNoteText($"Joined {firstCountUsed} point from '{base.InputMatrices[0].Name}' matrix and {secondCountUsed} points ", $"from '{base.InputMatrices[1].Name}' matrix. Total points: {firstCountUsed + secondCountUsed}"), CalculationLogLevel.Detailed);
 		}
 
 		private List<XYDataPoint> ShiftSecondSeries(List<XYDataPoint> firstPoints, List<XYDataPoint> secondPoints)
 		{
 			int count = firstPoints.Count;
-			double num = 0.0;
+			double correction = 0.0;
 			if (TransformSettings.CorrectSecondMatrixXSpecified)
 			{
 				switch (TransformSettings.CorrectSecondMatrixX)
@@ -101,12 +101,12 @@ namespace Charting
 					{
 						break;
 					}
-					double num2 = GetAverageSpacing(firstPoints);
-					double x = secondPoints.First().X;
-					double num3 = firstPoints.Last().X + num2;
+					double interval = GetAverageSpacing(firstPoints);
+					double currentSecondMatrixFirst = secondPoints.First().X;
+					double firstMatrixLast = firstPoints.Last().X + interval;
 					// With a first series ending at 10 and spacing 2, a second series starting at
 					// 0 is moved by 12, so it starts at 12.
-					num = num3 - x;
+					correction = firstMatrixLast - currentSecondMatrixFirst;
 					break;
 				}
 				}
@@ -115,10 +115,10 @@ namespace Charting
 			{
 				// The second series' indexes continue after the first: with 5 first points, index
 				// 0 becomes 5.
-				int num4 = point.Index + count;
+				int index = point.Index + count;
 				// On an index axis the value is shifted by the first series' count, not by the
 				// offset; on other axes X gets the offset and Y is left unchanged.
-				return new XYDataPoint(num4, (XAxisDataType != XYReductionAxisDataType.Index) ? (point.X + num) : (point.X + count), (YAxisDataType != XYReductionAxisDataType.Index) ? point.Y : point.Y + (double)count, point.IsUsed, point.IsFlagged);
+				return new XYDataPoint(index, (XAxisDataType != XYReductionAxisDataType.Index) ? (point.X + correction) : (point.X + count), (YAxisDataType != XYReductionAxisDataType.Index) ? point.Y : point.Y + (double)count, point.IsUsed, point.IsFlagged);
 			}).ToList();
 		}
 
