@@ -58,7 +58,7 @@ namespace App
             return security;
         }
 
-        protected void Dispose2(bool disposing)
+        protected void Dispose(bool disposing)
         {
             if (isDisposed)
                 return;
@@ -85,13 +85,13 @@ namespace App
 
         public void Dispose()
         {
-            Dispose2(true);
+            Dispose(true);
             GC.SuppressFinalize(this);
         }
 
         ~SharedFileAccess()
         {
-            Dispose2(false);
+            Dispose(false);
         }
 
         /// <summary>
