@@ -85,12 +85,12 @@ namespace NormeRex.Desktop.MantaIntegration
             // the session is being built are not forwarded.
             this.runEvents = new ReadingsRunSession(plugin, readingPointSetup, readPositions);
             this.runEvents.ReadingEventPosEndpoint += this.RunEvents_ReadingEventPosEndpoint;
-            this.runEvents.ReadingEventPlateRead += this.RunEvents_ReadingEventPlateRead1;
+            this.runEvents.ReadingEventPlateRead += this.RunEvents_ReadingEventPlateRead;
             this.runEvents.ReadingEventCompleted += this.RunEvents_ReadingEventCompleted;
             var mlcu = this.runEvents.StartReadings();
         }
 
-        private void RunEvents_ReadingEventPlateRead1() => this.OnContainerCompleted();
+        private void RunEvents_ReadingEventPlateRead() => this.OnContainerCompleted();
 
         /// <summary>
         /// Valid only after StartReadings has created the session. Stopping also disposes this
