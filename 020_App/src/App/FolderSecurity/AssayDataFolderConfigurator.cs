@@ -126,7 +126,7 @@ namespace App.FolderSecurity
         private void CreateAssayDataFolder()
         {
             Directory.CreateDirectory(AssayDataFolder.Path);
-            FolderPermissions.SetCurrentUserOwnership2(AssayDataFolder.Path);
+            FolderPermissions.SetCurrentUserOwnership(AssayDataFolder.Path);
         }
 
         private void SetupAssayDataFolderLocation()

@@ -47,7 +47,7 @@ namespace App.FolderSecurity
         /// <summary>
         /// Takes ownership of the folder at the given path and resets access on its whole tree.
         /// </summary>
-        public void SetCurrentUserOwnership2(string folderPath)
+        public void SetCurrentUserOwnership(string folderPath)
         {
             Log.Trace("SetCurrentUserOwnership()");
             IFolder folder = FileSystem.GetFolder(folderPath);

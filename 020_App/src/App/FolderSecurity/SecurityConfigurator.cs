@@ -161,7 +161,7 @@ namespace App.FolderSecurity
         /// </summary>
         private void CleanUp()
         {
-            folderPermissions.SetCurrentUserOwnership2(managerFolderPath);
+            folderPermissions.SetCurrentUserOwnership(managerFolderPath);
         }
 
         private void FinalizeFolderCleanUp()
