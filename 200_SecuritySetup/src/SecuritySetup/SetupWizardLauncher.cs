@@ -112,7 +112,7 @@ namespace SecuritySetup
         private bool ValidateElevated()
         {
             // On failure a message is shown and the run stops, with no elevation prompt.
-            if (this.ValidateElevated2())
+            if (this.IsWindowsAdministrator())
             {
                 return true;
             }
@@ -125,7 +125,7 @@ namespace SecuritySetup
         /// Validates that the current user is an administrator.
         /// </summary>
         /// <returns></returns>
-        private bool ValidateElevated2()
+        private bool IsWindowsAdministrator()
         {
             this.Log.Debug("ValidateElevated call.");
 
