@@ -310,7 +310,7 @@ namespace NormeRex.Desktop.Analysis.Core
                 LoadMeasurements(details, runDetailsLayout, out runContainers);
             }
 
-            var allMetaData = GetMetaData2(details);
+            var allMetaData = GetMetaData(details);
 
             var fieldContainers = runDetails.FieldContainers;
             if (fieldContainers == null && Measurements.FieldMatrices.Length != 0)

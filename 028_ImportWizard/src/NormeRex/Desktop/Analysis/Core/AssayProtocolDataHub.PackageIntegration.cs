@@ -160,7 +160,7 @@ namespace NormeRex.Desktop.Analysis.Core
             }
         }
 
-        private List<MetaData> GetMetaData2(AssayRunDetailsAssayUserData assayUserData)
+        private List<MetaData> GetMetaData(AssayRunDetailsAssayUserData assayUserData)
         {
             var metaDatas = assayUserData?.RawData?.Meta;
 
