@@ -91,7 +91,7 @@ namespace ImportWizard
             }
         }
         async Task SavePendingChangesAsync() {
-            if (CanExportReport2())
+            if (CanSaveChanges())
                 await InitializeAsync();
         }
     }

@@ -173,7 +173,7 @@ namespace ImportWizard
             return null;
         }
 
-        private bool CanExportReport2()
+        private bool CanSaveChanges()
         { 
             // A result that was not opened as a protocol must never be in protocol mode. That
             // state is treated as an error rather than returned as false.
