@@ -148,8 +148,7 @@ namespace AssayPlugIns
       IEnumerable<Row> query = data.Where(row => row.FAMMGBName == assayName);
 
       // OrderBy is a stable sort, so rows with the same sample number keep their file order.
-      IOrderedEnumerable<Row> sorted = query.OrderBy(row => row.ID, new SampleIdComparer());
-      return sorted;
+      return query.OrderBy(row => row.ID, new SampleIdComparer());
     }
 
     private static string GetRegExpNumber(char decimalSeparator)

@@ -132,8 +132,7 @@ namespace AssayPlugIns
                 this.PopulateMatrixWithSampleStandardDeviation(measurementMatrix, sdOutputMatrix, 0);
             }
 
-            MultiplexAnalyisResultsForAnalyte result = new MultiplexAnalyisResultsForAnalyte(analyteName, mantaFitResult, chartSettings, reportResults);
-            return result;
+            return new MultiplexAnalyisResultsForAnalyte(analyteName, mantaFitResult, chartSettings, reportResults);
         }
 
         private void PopulateRawDataEndpointMatrixForAnalyte(Matrix output, List<List<double>> rawForAnalyte, int numSpotReplicates)

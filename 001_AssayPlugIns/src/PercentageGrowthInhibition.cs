@@ -126,8 +126,7 @@ namespace AssayPlugIns
                 var mantaFit = new MantaFit(points.ToList());
                 // Groups whose point-to-point fit fails produce no series. The caller's series
                 // count is therefore zero only when every group fails.
-                var ok = mantaFit.PointToPoint();
-                if (!ok)
+                if (!mantaFit.PointToPoint())
                 {
                     if (!forAnalysisControl)
                     {

@@ -289,7 +289,7 @@ namespace AssayPlugIns
 
                 // A type 24 group's corrected value becomes the initial activity used for every
                 // %IA row.
-                if (type == 24)
+                if (type == B0)
                 {
                     if (hasFlags)
                     {
@@ -324,13 +324,13 @@ namespace AssayPlugIns
         private static void AddResultForColumnConc(Matrix colConc, double[] concValuesOfUnknowns, int type, int groupNumForType)
         {
             ResultEndpoint se;
-            if (type == 5)
+            if (type == UNKNOWN)
             {
                 // Type 5 group N takes entry N-1 of the concentration table, which needs at least
                 // as many entries as groups.
                 se = new ResultEndpoint(concValuesOfUnknowns[groupNumForType - 1], NumberFormattingOptions.ZeroDecimalPlaces());
             }
-            else if (type == 24)
+            else if (type == B0)
             {
                 // The type 24 row is plotted at concentration 0.
                 se = new ResultEndpoint(0.0, NumberFormattingOptions.ZeroDecimalPlaces());
@@ -605,8 +605,7 @@ namespace AssayPlugIns
                     numDataCols++;
             }
 
-            int x1 = numDataCols;
-            return x1;
+            return numDataCols;
         }
 
         /// <summary>

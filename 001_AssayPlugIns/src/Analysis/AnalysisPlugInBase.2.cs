@@ -333,7 +333,7 @@ namespace AssayPlugIns.Analysis
 
         protected IEnumerable<double> GetDilutionFactorsUnknownsOnly(int transNumDilutionFactors, int plateNum)
         {
-            return this.GetDilutionFactors(transNumDilutionFactors, 5, plateNum, new List<int> { 5 });
+            return this.GetDilutionFactors(transNumDilutionFactors, UNKNOWN, plateNum, new List<int> { UNKNOWN });
         }
 
         protected double[] GetDilutionFactorsOfUnknowns(int transNumDilutionFactors, int plateNum)
@@ -364,7 +364,7 @@ namespace AssayPlugIns.Analysis
 
         protected void ApplyDilutionFactorToUnknown(int transNumDilutionFactors, double[] dilutionFactorsOfUnknowns, SampleType sampleType, int groupNum, ref double result)
         {
-            if (sampleType.Id == 5)
+            if (sampleType.Id == UNKNOWN)
             {
                 if (transNumDilutionFactors != -1)
                 {
@@ -613,12 +613,12 @@ namespace AssayPlugIns.Analysis
                 yield return this.SampleTypes.First(x => x.Id == 1700);
                 yield return this.SampleTypes.First(x => x.Id == 1800);
                 yield return this.SampleTypes.First(x => x.Id == 1900);
-                yield return this.SampleTypes.First(x => x.Id == 6464);
-                yield return this.SampleTypes.First(x => x.Id == 5);
-                yield return this.SampleTypes.First(x => x.Id == 3);
-                yield return this.SampleTypes.First(x => x.Id == 1);
-                yield return this.SampleTypes.First(x => x.Id == 2);
-                yield return this.SampleTypes.First(x => x.Id == 4);
+                yield return this.SampleTypes.First(x => x.Id == multiDilutionGroupedTypeId);
+                yield return this.SampleTypes.First(x => x.Id == UNKNOWN);
+                yield return this.SampleTypes.First(x => x.Id == BLANK);
+                yield return this.SampleTypes.First(x => x.Id == UNUSED);
+                yield return this.SampleTypes.First(x => x.Id == STANDARD);
+                yield return this.SampleTypes.First(x => x.Id == CONTROL);
                 yield return this.SampleTypes.First(x => x.Id == 10);
                 yield return this.SampleTypes.First(x => x.Id == 8);
                 yield return this.SampleTypes.First(x => x.Id == 7);

@@ -411,8 +411,7 @@ namespace AssayPlugIns.Analysis
                     {
                         if (replicateResult.HasValue)
                         {
-                            bool eval = EvaluateBoolean(replicateResult.Value, GetBooleanGroupExpressionOp(expression), right);
-                            if (!eval)
+                            if (!EvaluateBoolean(replicateResult.Value, GetBooleanGroupExpressionOp(expression), right))
                             {
                                 failedOneEvaluation = true;
                                 break;

@@ -258,7 +258,7 @@ namespace AssayPlugIns.Analysis
 
 
             // An empty weight name means an unweighted fit, passed as a null weight function.
-            MantaFit mantaFit = new MantaFit(fitToAverage ? averagedList : ps, string.IsNullOrEmpty(weightMethod) ? (AssayPlugIns.Analysis.MantaFit.SetWeight)null : PluginSettingsHelpers.GetWeightFunctionFromName(weightMethod))
+            MantaFit mantaFit = new MantaFit(fitToAverage ? averagedList : ps, string.IsNullOrEmpty(weightMethod) ? null : PluginSettingsHelpers.GetWeightFunctionFromName(weightMethod))
             {
                 LogDataX = logDataX,
                 LogDataY = logDataY,
@@ -270,8 +270,7 @@ namespace AssayPlugIns.Analysis
 
             // A failed fit still builds a result carrying the error message, so the report can
             // show the raw points. The false return tells callers not to use the concentrations.
-            bool success = mantaFit.FitMethod(fitMethod);
-            if (!success)
+            if (!mantaFit.FitMethod(fitMethod))
             {
                 AddAdviceIfNotEnoughUniqueXValues(fitMethod, numUniqueXValues, TipType.Warning);
                 /*this is just a warning and we continue, consistent with what the Excel Fit DLL did*/
@@ -458,7 +457,7 @@ namespace AssayPlugIns.Analysis
                     // Unknowns have group type 5 in this check; only they get their dilution
                     // divided back out, so the plotted point sits on the fitted curve rather than
                     // at the diluted concentration.
-                    if ((groupType == 5) && dilutionFactorApplies)
+                    if ((groupType == UNKNOWN) && dilutionFactorApplies)
                     {
                         // Group numbers are 1-based, so group 1 reads the first dilution factor. A
                         // group number beyond the array length throws.
@@ -983,7 +982,7 @@ namespace AssayPlugIns.Analysis
             // results, extrapolation on and a conversion factor of 1.
             return MantaFit(matrixCrossingPoint, matrixCrossingPoint, matrixConc,
                                                                 AnalysisPlugInBase.SampleTypeIdCalibrator,
-                                                                results.LayoutWidth, "LinearRegression", (string)null,
+                                                                results.LayoutWidth, "LinearRegression", null,
 
                                                                 transNumXValues, transNumDilutionFactors, 1, /*resultConversionFactor*/
 

@@ -726,7 +726,7 @@ namespace AssayPlugIns.Analysis
             var position = positions[index];
 
             // Positions of type 1 show as blank cells in the layout matrix.
-            if (position.Type == 1)
+            if (position.Type == UNUSED)
             {
                 // Empty cells are used for type 1 positions.
                 return new XElement("Col", "");
@@ -859,7 +859,7 @@ namespace AssayPlugIns.Analysis
                 // we want to highlight only unknowns - standards outside of the range are potentially outliers
                 // and they are adding 'noise' to the highlighting
 
-                if (createReportForPlateParams.TypeByIncludedRow[includedRow].Id == 5)
+                if (createReportForPlateParams.TypeByIncludedRow[includedRow].Id == UNKNOWN)
                 {
                     // One row can be counted under both reasons but is counted once here.
                     numHighlightedUnknownRows++;
@@ -897,7 +897,7 @@ namespace AssayPlugIns.Analysis
             // A null element is yielded when there is no LDL, so consumers of this sequence must
             // allow null entries.
             var ldlElement = (!createReportForPlateParams.ShowLdlResult)
-                                    ? (XElement)null
+                                    ? null
                                     : ReportElementHelpers.NewTextElement("LDL", createReportForPlateParams.LdlText, 0, targetSheetName);
             // Callers must skip this element when it is null.
             yield return ldlElement;

@@ -170,8 +170,7 @@ namespace AssayPlugIns.ReportElements
 
 		private static XElement GetYValuesUsedInFit(MantaFitResult mantaFitResult, int row)
 		{
-			var fitResultColumnRow = CreateFitResultColumnRow(mantaFitResult, mantaFitResult.yValuesAll, row);
-			return fitResultColumnRow;
+			return CreateFitResultColumnRow(mantaFitResult, mantaFitResult.yValuesAll, row);
 		}
 
 		private static IEnumerable<XElement> GetRecovery(CreateFitDataTableParams createFitDataTableParams, int row)

@@ -233,8 +233,7 @@ namespace AssayPlugIns.Plugins.Multiplex
                 sb.AppendLine(fileLine);
             }
 
-            string result = sb.ToString();
-            return result;
+            return sb.ToString();
         }
 
         internal string GetSampleNameForBlock(int blockNumber)

@@ -70,8 +70,7 @@ namespace AssayPlugIns.Plugins.Multiplex
             // Parsing is deferred until enumeration and uses the invariant culture, so a decimal
             // point is expected regardless of the machine locale; a non-numeric spot throws a
             // FormatException when enumerated.
-            var spotVals = spots.Select(x => double.Parse(x.Value, CultureInfo.InvariantCulture));
-            return spotVals;
+            return spots.Select(x => double.Parse(x.Value, CultureInfo.InvariantCulture));
         }
     }
 }

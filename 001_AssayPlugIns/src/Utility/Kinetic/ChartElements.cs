@@ -40,7 +40,7 @@ namespace AssayPlugIns.Utility.Kinetic
     {
       // Relies on ChartLineInfo converting or deriving to ChartLine, which supplies the
       // coordinates.
-      return CreateTwoPointLineSeries((ChartLine)chartLineInfo, chartLineInfo.Name, chartLineInfo.Colour);
+      return CreateTwoPointLineSeries(chartLineInfo, chartLineInfo.Name, chartLineInfo.Colour);
     }
 
     /// <summary>

@@ -23,7 +23,7 @@ namespace AssayPlugIns.Utility.LinqExtensions
         {
             // Cast throws if the first selected node is not an attribute.
             var result = at.Cast<XAttribute>().FirstOrDefault();
-            return result == null ? (string)null : result.Value;
+            return result == null ? null : result.Value;
         }
 
         public static bool XPathEvaluateAttributeAsBoolean(this XDocument xDoc, string xPath, bool defaultIfAttributeNotFound)
