@@ -392,8 +392,7 @@ namespace AssayRun
 				throw new System.InvalidProgramException("Current implementation assumes a LayoutPos for every position");
 
 			var positions = layoutPositions.Select((pos, i) => new Position(pos.TypeId, pos.Group, i / userLayout.LayoutDimensions.Width, i % userLayout.LayoutDimensions.Width));
-			var platePositions = new PlatePositions(positions.ToList<Position>(), plateNum);
-			return platePositions;
+			return new PlatePositions(positions.ToList<Position>(), plateNum);
 		}
 
 

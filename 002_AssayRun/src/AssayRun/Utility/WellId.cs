@@ -39,8 +39,7 @@ namespace AssayRun.Utility
 			}
             // Positions are one-based and run row by row, e.g. "B7" with width 12 gives 1 + 12*1 +
             // 6 = 19. layoutHeight is not used to check the range.
-            var pos = 1 + layoutWidth * (row - 1) + (col - 1);
-			return pos;
+            return 1 + layoutWidth * (row - 1) + (col - 1);
 		}
 	}
 }
