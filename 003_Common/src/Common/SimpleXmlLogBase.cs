@@ -197,8 +197,7 @@ namespace Common
         {
             // Log files are named "<Name>.<Extension>", with the extension taken from the master
             // file.
-            string logFilePath = Path.Combine(_logFolder, log.Name) + "." + _logMaster.Extension;
-            return logFilePath;
+            return Path.Combine(_logFolder, log.Name) + "." + _logMaster.Extension;
         }
 
         private void ValidateLogFile(LogMasterLog lastLogFile)
@@ -269,8 +268,7 @@ namespace Common
         private string CalculateMasterChecksum()
         {
             string concatenatedFileNames = GetMasterChecksumOriginalString();
-            string checksum = HashOps.CreateStringHash(concatenatedFileNames);
-            return checksum;
+            return HashOps.CreateStringHash(concatenatedFileNames);
         }
 
         private bool CheckMasterChecksum()
