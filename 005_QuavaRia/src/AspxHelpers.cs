@@ -506,8 +506,7 @@ public static class AspxHelpers
     {
         Debug.Assert(!string.IsNullOrEmpty(path));
 
-        string path2 = path.Replace('\\', '/');
-        return path2;
+        return path.Replace('\\', '/');
     }
 
     public static string Combine(string path1, string path2)

@@ -21,8 +21,7 @@ namespace QuavaRia
             foreach (string strFile in original)
             {
                 // Check for duplicates.
-                bool bDuplicate = listFiltered.Contains(strFile);
-                if (!bDuplicate)
+                if (!listFiltered.Contains(strFile))
                 {
                     listFiltered.Add(strFile);
                 }
@@ -56,8 +55,7 @@ namespace QuavaRia
                 string strFilePathNormalized = strFile.ToLower().Replace('/', '\\');
 
                 // Check for duplicates.
-                bool bDuplicate = listFilesNormal.Contains(strFilePathNormalized);
-                if (!bDuplicate)
+                if (!listFilesNormal.Contains(strFilePathNormalized))
                 {
                      listFilesNormal.Add(strFilePathNormalized);
                  

@@ -363,7 +363,7 @@ namespace QuavaRia
 
             // Return the percentage of how similar they are.
             // NOTE: Returns an integer (rounds DOWN if need be).
-            return (int)(((double)intMatched / (double)intLine1) * 100);
+            return (int)(((double)intMatched / intLine1) * 100);
         } // FileComapareLineByLine
 
         /// <summary>

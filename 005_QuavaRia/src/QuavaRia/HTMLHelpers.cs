@@ -56,7 +56,7 @@ namespace QuavaRia
             {
                 //create the thumbnail bitmap
                 int thumbnailHeight = (int)(thumbnailWidth *
-                                         ((double)virtualHeight / (double)virtualWidth));
+                                         ((double)virtualHeight / virtualWidth));
                 using(Bitmap thumbbmp = ImageHelpers.Resize(mainbmp, thumbnailWidth, thumbnailHeight))
                 {
                     thumbbmp.Save(filePathPng, ImageFormat.Png);

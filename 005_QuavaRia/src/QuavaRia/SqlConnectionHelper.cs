@@ -198,7 +198,7 @@ namespace QuavaRia
         {
             dbConnection.Close();
 
-            IDisposable disposableConnection = dbConnection as IDisposable;
+            IDisposable disposableConnection = dbConnection;
             if(disposableConnection !=null)
             {
                 disposableConnection.Dispose();
