@@ -75,7 +75,6 @@ internal class CertificateFileValidationService
         // The factory registers validators on first use, so this must go through it rather than
         // resolve a validator directly.
         var validator = CertificateValidatorFactory.ResolveValidator(certificate);
-        var vResult = validator.Validate(certificate, validateOrigin);
-        return vResult;
+        return validator.Validate(certificate, validateOrigin);
     }
 }
