@@ -125,8 +125,7 @@ namespace NormeRex.ImportMethods.Custom.Wizard2Xml
         private SupportedMeasurements BuildSupportedMeasurements(WizardMeasurementData data)
         {
             var layoutSize = GetLayoutSize(data);
-            var supportedMeasurements = new SupportedMeasurements(Parser.GetMatrixDefinitions().ToArray(), layoutSize.Width, layoutSize.Height, false, true);
-            return supportedMeasurements;
+            return new SupportedMeasurements(Parser.GetMatrixDefinitions().ToArray(), layoutSize.Width, layoutSize.Height, false, true);
         }
 
         /// <summary>
@@ -145,8 +144,7 @@ namespace NormeRex.ImportMethods.Custom.Wizard2Xml
             // Returns null rather than an empty container when no text fields were collected.
             FieldContainers result = null;
 
-            var hasData = Collector.FieldData.Any();
-            if (!hasData)
+            if (!Collector.FieldData.Any())
             {
                 return result;
             }
