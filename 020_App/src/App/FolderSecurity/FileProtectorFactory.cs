@@ -24,12 +24,12 @@ namespace App.FolderSecurity
         /// </summary>
         public ISession VisitFile(IFile file)
         {
-            if ((object)file == null)
+            if (file == null)
             {
                 throw new ArgumentNullException(nameof(file));
             }
 
-            if (!((IFileSystemEntity)file).Exists())
+            if (!file.Exists())
             {
                 throw new InvalidOperationException(
                     string.Format("The specified file \"{0}\" does not exist or is not accessible.", file));
@@ -37,12 +37,12 @@ namespace App.FolderSecurity
 
             // FileProtector reads the file's current access rules in its constructor, so a file
             // that is not accessible fails at this point.
-            return new FileProtector(new FileInfo(((IFileSystemEntity)file).Path), Log);
+            return new FileProtector(new FileInfo(file.Path), Log);
         }
 
         public ISession VisitFolder(IFolder folder)
         {
-            if ((object)folder == null)
+            if (folder == null)
             {
                 throw new ArgumentNullException(nameof(folder));
             }
@@ -52,7 +52,7 @@ namespace App.FolderSecurity
             try
             {
                 EnsureFolderExists(folder);
-                return new FolderProtector(new DirectoryInfo(((IFileSystemEntity)folder).Path), Log);
+                return new FolderProtector(new DirectoryInfo(folder.Path), Log);
             }
             catch (Exception ex)
             {
@@ -71,7 +71,7 @@ namespace App.FolderSecurity
                 string.Format("{0}.{1}({2})", "FolderProtector", "EnsureFolderExists", folder),
                 ExceptionHolder.LastException);
 
-            if (!((IFileSystemEntity)folder).Exists())
+            if (!folder.Exists())
             {
                 folder.Create();
             }

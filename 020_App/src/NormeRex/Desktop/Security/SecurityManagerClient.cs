@@ -290,7 +290,7 @@ namespace NormeRex.Desktop.Security
             return SecurityManager.Authenticate(userName, password);
         }
 
-        public UserLevel? UserType => SafeSecurityManager != null ? (UserLevel?)SafeSecurityManager.LoggedInUserLevel : null;
+        public UserLevel? UserType => SafeSecurityManager != null ? SafeSecurityManager.LoggedInUserLevel : null;
 
         public bool IsLoggedIn => SafeSecurityManager?.IsLoggedIn ?? false;
         public string LoggedInUserName => SafeSecurityManager?.LoggedInUserName;
