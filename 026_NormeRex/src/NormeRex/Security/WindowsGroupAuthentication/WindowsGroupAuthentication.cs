@@ -208,7 +208,7 @@
       {
         // The cast assumes that the gateway created by CreateGateway derives from
         // UserConfigurationBase.
-        return $@"The user must be a member of the preconfigured group(s): {((UserConfigurationBase)UsersGateway).Config.WindowsGroup}.";
+        return $@"The user must be a member of the preconfigured group(s): {UsersGateway.Config.WindowsGroup}.";
       }
 
       /// <exception cref="Exception">
