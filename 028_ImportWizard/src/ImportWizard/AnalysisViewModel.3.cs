@@ -490,7 +490,7 @@ namespace ImportWizard
             {
                 if (Permissions.CanModifyNotes)
                 {
-                    return !((IAuthorizedOperations)Security).CanPerformOperation(Operations.EditNotes, false, false);
+                    return !Security.CanPerformOperation(Operations.EditNotes, false, false);
                 }
                 return true;
             }
@@ -539,7 +539,7 @@ namespace ImportWizard
             get
             {
                 return Permissions.CanModifyResultsVersions
-                       && ((IAuthorizedOperations)Security).CanPerformOperation(Operations.Purge, false, false);
+                       && Security.CanPerformOperation(Operations.Purge, false, false);
             }
         }
 
@@ -548,7 +548,7 @@ namespace ImportWizard
             get
             {
                 return Permissions.CanModifyResultsVersions
-                       && ((IAuthorizedOperations)Security).CanPerformOperation(Operations.RollBack, false, false);
+                       && Security.CanPerformOperation(Operations.RollBack, false, false);
             }
         }
 
@@ -598,22 +598,22 @@ namespace ImportWizard
 
         private bool CanPerformSaveProtocolOperation
         {
-            get { return ((IAuthorizedOperations)Security).CanPerformOperation(Operations.SaveProtocol, false, false); }
+            get { return Security.CanPerformOperation(Operations.SaveProtocol, false, false); }
         }
 
         private bool CanPerformSaveResultsOperation
         {
-            get { return ((IAuthorizedOperations)Security).CanPerformOperation(Operations.SaveResults, false, false); }
+            get { return Security.CanPerformOperation(Operations.SaveResults, false, false); }
         }
 
         private bool CanPerformSaveProtocolAsOperation
         {
-            get { return ((IAuthorizedOperations)Security).CanPerformOperation(Operations.SaveProtocolAs, false, false); }
+            get { return Security.CanPerformOperation(Operations.SaveProtocolAs, false, false); }
         }
 
         private bool CanPerformSaveResultsAsOperation
         {
-            get { return ((IAuthorizedOperations)Security).CanPerformOperation(Operations.SaveResultsAs, false, false); }
+            get { return Security.CanPerformOperation(Operations.SaveResultsAs, false, false); }
         }
 
         /// <summary>

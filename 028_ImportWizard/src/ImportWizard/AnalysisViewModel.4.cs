@@ -140,7 +140,7 @@ namespace ImportWizard
                 return;
             }
 
-            handler((global::System.Object)this, global::System.EventArgs.Empty);
+            handler(this, global::System.EventArgs.Empty);
         }
 
         /// <summary>
@@ -185,7 +185,7 @@ namespace ImportWizard
                 return;
             }
 
-            handler((global::System.Object)this, global::System.EventArgs.Empty);
+            handler(this, global::System.EventArgs.Empty);
         }
 
         /// <summary>
@@ -230,7 +230,7 @@ namespace ImportWizard
                 return;
             }
 
-            handler((global::System.Object)this, global::System.EventArgs.Empty);
+            handler(this, global::System.EventArgs.Empty);
         }
 
         /// <summary>
@@ -277,7 +277,7 @@ namespace ImportWizard
 
             // The args carry the Mode value read at raise time, so handlers see the mode current
             // when the event fires.
-            handler((global::System.Object)this, new ModeChangedEventArgs(Mode));
+            handler(this, new ModeChangedEventArgs(Mode));
         }
 
         /// <summary>
@@ -322,7 +322,7 @@ namespace ImportWizard
                 return;
             }
 
-            handler((global::System.Object)this, global::System.EventArgs.Empty);
+            handler(this, global::System.EventArgs.Empty);
         }
 
         /// <summary>

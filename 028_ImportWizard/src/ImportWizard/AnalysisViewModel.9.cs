@@ -32,7 +32,7 @@ namespace ImportWizard
 
             // The check runs only after a successful import that asked for calculation, and a
             // refusal is reported rather than thrown.
-            if (!((IAuthorizedOperations)Security).CanPerformOperation(Operations.Calculate, true, false))
+            if (!Security.CanPerformOperation(Operations.Calculate, true, false))
             {
                 SaamProvider.Display(KnownNotifications.CanNotPerformCalculate, SaamMessageType.Error, true, false,
                     "You do not have permission to perform this operation\n(" + Operations.Calculate.Def + " " + Operations.Calculate.Op + ").");
@@ -69,7 +69,7 @@ namespace ImportWizard
                 vm.Title = "Save To Library";
                 vm.Init(step);
 
-                ((Window)CreateDialogWindow(container)).ShowDialog();
+                CreateDialogWindow(container).ShowDialog();
             }
         }
 
@@ -92,7 +92,7 @@ namespace ImportWizard
 
             var calculated = await Calculator.CalculateAsync(true);
             UpdatePackagePersistence();
-            ((ObservableObject)this).RaisePropertyChanged(() => Title);
+            this.RaisePropertyChanged(() => Title);
             return calculated;
         }
 
@@ -108,7 +108,7 @@ namespace ImportWizard
                             string.Format("By changing the version you will lose the changes that have been made to pending Version {0} data. ", latestVersion.Index) +
                             string.Format("Press OK to change the version anyway or press Cancel to continue with pending Version {0}.", latestVersion.Index),
                             "NormeRex Analysis",
-                            MessageBoxButton.OKCancel, MessageBoxImage.Exclamation, (Window)Owner) != MessageBoxResult.OK)
+                            MessageBoxButton.OKCancel, MessageBoxImage.Exclamation, Owner) != MessageBoxResult.OK)
                     {
                         // Puts the selection back so the version picker matches the data still
                         // loaded.
@@ -133,7 +133,7 @@ namespace ImportWizard
                     isResultsSaved = false;
                     RestorePreviousVersion();
                     MessageBoxManager.Show("Changing version failed due to some unexpected error. Please see detailed information in logs. \r\nCurrent version was not changed.", "NormeRex Analysis",
-                        MessageBoxButton.OK, MessageBoxImage.Exclamation, (Window)Owner);
+                        MessageBoxButton.OK, MessageBoxImage.Exclamation, Owner);
                     return;
                 }
 
@@ -146,9 +146,9 @@ namespace ImportWizard
                 isResultsSaved = false;
             }
 
-            ((ObservableObject)this).RaisePropertyChanged(() => IsPurgeEnable);
-            ((ObservableObject)this).RaisePropertyChanged(() => IsRollbackEnable);
-            ((ObservableObject)this).RaisePropertyChanged(() => IsCalculateButtonEnabled);
+            this.RaisePropertyChanged(() => IsPurgeEnable);
+            this.RaisePropertyChanged(() => IsRollbackEnable);
+            this.RaisePropertyChanged(() => IsCalculateButtonEnabled);
         }
     }
 #pragma warning restore VSTHRD100 // Avoid async void methods

@@ -20,7 +20,7 @@ namespace ImportWizard
 		}
 
 		public IToggle GetModifier(DataPointReference dataPointReference) =>
-			dataPointReference.IsPosition ? (IToggle)PositionFlagModifier(dataPointReference) : PointFlagModifier(dataPointReference);
+			dataPointReference.IsPosition ? PositionFlagModifier(dataPointReference) : PointFlagModifier(dataPointReference);
 
 		private PositionFlagModifier PositionFlagModifier(DataPointReference dataPointReference)
 		{

@@ -29,7 +29,7 @@ namespace ImportWizard
       // Only the first line of the raw data is logged; with no newline the whole text is logged.
       var newLineIndex = rawData.IndexOf("\n", StringComparison.Ordinal);
       Logger.Debug("Applying imported data for " + Target.ImportTargetName + " section, data: "
-                   + (newLineIndex < 0 ? rawData : rawData.Substring(0, newLineIndex)) + ".", (Exception)null);
+                   + (newLineIndex < 0 ? rawData : rawData.Substring(0, newLineIndex)) + ".", null);
 
       // The imported data is formatted against the hub's measurements before it is written into
       // the run details transform parameters.
@@ -65,7 +65,7 @@ namespace ImportWizard
       var stringifiedList = string.Join(", ", importResult.ListData);
 
       Logger.Debug(
-        "Applying imported data for " + Target.ImportTargetName + " section, data: " + stringifiedList + ".", (Exception)null);
+        "Applying imported data for " + Target.ImportTargetName + " section, data: " + stringifiedList + ".", null);
       
       DataHub.WriteRunDetailsTransformParameterData(Target.Details, correctedImportData, false);
     }

@@ -45,8 +45,7 @@ namespace ImportWizard
         /// </summary>
         public string GetNextCalculatedVersionNumber()
         {
-            var nextVersionNo = Package.Results?.Latest == null ? "1" : (Package.Results.NumberVersions + 1).ToString(CultureInfo.InvariantCulture);
-            return nextVersionNo;
+            return Package.Results?.Latest == null ? "1" : (Package.Results.NumberVersions + 1).ToString(CultureInfo.InvariantCulture);
         }
 
         public IEnumerable<string> GetFilePathConfigPaths() => Package.Protocol.FilePathConfigPaths;

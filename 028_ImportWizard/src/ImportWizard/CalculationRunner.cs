@@ -166,8 +166,7 @@ namespace ImportWizard
                 return PerformCalculation(isRecalculation, isFirstCalculation);
             }
 
-            var flag = await RunOnThreadPoolAsync(() => PerformCalculation(isRecalculation, isFirstCalculation));
-            return flag;
+            return await RunOnThreadPoolAsync(() => PerformCalculation(isRecalculation, isFirstCalculation));
         }
 
         private async Task<TResult> RunOnThreadPoolAsync<TResult>(Func<TResult> work)

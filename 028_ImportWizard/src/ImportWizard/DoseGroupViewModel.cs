@@ -47,7 +47,7 @@ namespace ImportWizard
             this.SeriesEditor.AutoResolveSequence = true;
             // The dose sequence is built from the row count just set, so NumRows must be assigned
             // first; the result is cast, not copied.
-            this.SeriesEditor.RightColumnData = (IEnumerable<string>)this.ParameterDetails.BuildSequence(this.SeriesEditor.NumRows);
+            this.SeriesEditor.RightColumnData = this.ParameterDetails.BuildSequence(this.SeriesEditor.NumRows);
         }
 
         /// <inheritdoc />

@@ -138,7 +138,7 @@ namespace ImportWizard
                 _isTableEditor = value;
                 // true shows the layout control and false the series table editor, the same
                 // mapping that UpdateEditor uses.
-                TableEditor = value ? (Control)_paramLayoutControl : _seriesTableEditor;
+                TableEditor = value ? _paramLayoutControl : _seriesTableEditor;
                     RaisePropertyChanged(nameof(TableEditor));
                 }
         }

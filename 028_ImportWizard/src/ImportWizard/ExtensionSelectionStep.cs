@@ -84,7 +84,7 @@ namespace ImportWizard
       if (string.IsNullOrEmpty(this.SelectedExtension))
       {
         MessageBoxManager.Show(
-          "Please specify the file extension.", null, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.None, (System.Windows.Window)null);
+          "Please specify the file extension.", null, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.None, null);
       }
       else
       {

@@ -38,7 +38,7 @@ namespace ImportWizard
 
         public FilePathResolver(IProtectedFileOperations protectedFileOperations, IRootMacroSource rootMacroSource, IFileDialog fileDialog, INotificationScreen notificationScreen, TargetPathManager targetPathManager, IFileSystem fileSystem, AnalysisLaunchParameters analysisLaunchParameters, ILog log)
         {
-            if ((object)protectedFileOperations == null)
+            if (protectedFileOperations == null)
                 throw new ArgumentNullException("protectedFileOperations");
 
             fileOperations = protectedFileOperations;

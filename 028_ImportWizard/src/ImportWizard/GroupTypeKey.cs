@@ -33,7 +33,7 @@ namespace ImportWizard
             var casted = value as GroupTypeKey<TGroup, TTypeId>;
             // Equal only to another GroupTypeKey with the same type arguments; a key with swapped
             // generic arguments never matches, even with the same values.
-            return (object) this == (object) casted || (casted != null && global::System.Collections.Generic.EqualityComparer<TGroup>.Default.Equals(this.group, casted.group) && global::System.Collections.Generic.EqualityComparer<TTypeId>.Default.Equals(this.typeId, casted.typeId));
+            return this == casted || (casted != null && global::System.Collections.Generic.EqualityComparer<TGroup>.Default.Equals(this.group, casted.group) && global::System.Collections.Generic.EqualityComparer<TTypeId>.Default.Equals(this.typeId, casted.typeId));
         }
 
         [global::System.Diagnostics.DebuggerHidden]
@@ -51,7 +51,7 @@ namespace ImportWizard
             // Null parts print as empty, e.g. "{ Group = , TypeId = 7 }".
             values[0] = this.group == null ? default(string) : this.group.ToString();
             values[1] = this.typeId == null ? default(string) : this.typeId.ToString();
-            return string.Format((global::System.IFormatProvider) null, "{{ Group = {0}, TypeId = {1} }}", values);
+            return string.Format(null, "{{ Group = {0}, TypeId = {1} }}", values);
         }
     }
 }

@@ -365,16 +365,14 @@ namespace ImportWizard
                 // to the importer.
                 if (!files.Any())
                 {
-                    const string text = "Files list is empty, please provide valid paths to files.";
-                    return text;
+                    return "Files list is empty, please provide valid paths to files.";
                 }
 
                 // Compares extensions exactly, so ".csv" and ".CSV" count as different formats.
                 var haveDifferentFormats = files.Select(f => Path.GetExtension(f.Name)).Distinct().Count() > 1;
                 if (haveDifferentFormats)
                 {
-                    const string text = "All files must be of the same format.";
-                    return text;
+                    return "All files must be of the same format.";
                 }
                 return string.Empty;
             }

@@ -81,7 +81,7 @@ namespace ImportWizard
                 importResult.IntegrityValidationResult.GetIVSummary(isDataIntegritySecurityEnabled));
             // Null when there is no summary; a null value matches no case and leads to the next
             // step.
-            IntegrityValidationSummaryType? ivType = (ivSummary == null ? null : (IntegrityValidationSummaryType?)ivSummary.Type);
+            IntegrityValidationSummaryType? ivType = (ivSummary == null ? null : ivSummary.Type);
 
             switch (ivType)
             {

@@ -343,7 +343,7 @@ namespace ImportWizard
                 var isDynamic = Paths.ParseDynamicPath(importSettings.Path, out folder, out fileName);
 
                 var resolvedFilePath = _targetPathManager
-                    .GenerateCleanFilePath(new FilePath() { FileName = fileName, Folder = folder }, ((IMacroSource<MacroContext>) MacroSource).GetMacros(KnownMacroContexts.ResultsPathExport));
+                    .GenerateCleanFilePath(new FilePath() { FileName = fileName, Folder = folder }, MacroSource.GetMacros(KnownMacroContexts.ResultsPathExport));
 
                 return resolvedFilePath;
             }

@@ -33,7 +33,7 @@ namespace ImportWizard
             var casted = value as IndexPosition<TIndex, TPosition>;
             // Both parts must match under their default comparers. For reference types without an
             // Equals override, that means the same instance.
-            return (object) this == (object) casted || (casted != null && global::System.Collections.Generic.EqualityComparer<TIndex>.Default.Equals(this.index, casted.index) && global::System.Collections.Generic.EqualityComparer<TPosition>.Default.Equals(this.position, casted.position));
+            return this == casted || (casted != null && global::System.Collections.Generic.EqualityComparer<TIndex>.Default.Equals(this.index, casted.index) && global::System.Collections.Generic.EqualityComparer<TPosition>.Default.Equals(this.position, casted.position));
         }
 
         [global::System.Diagnostics.DebuggerHidden]
@@ -51,7 +51,7 @@ namespace ImportWizard
             // Null parts become empty in the output, e.g. "{ i = 4, pos = }".
             values[0] = this.index == null ? default(string) : this.index.ToString();
             values[1] = this.position == null ? default(string) : this.position.ToString();
-            return string.Format((global::System.IFormatProvider) null, "{{ i = {0}, pos = {1} }}", values);
+            return string.Format(null, "{{ i = {0}, pos = {1} }}", values);
         }
     }
 }

@@ -46,8 +46,7 @@ namespace ImportWizard
         {
             foreach (ImportOutcome attempt in Attempts)
             {
-                bool isValid = attempt.IsValid;
-                if (!isValid)
+                if (!attempt.IsValid)
                 {
                     // Failed attempts are still yielded so the caller can report them; only
                     // TryCreateSetout failures are skipped silently.

@@ -87,7 +87,7 @@ namespace ImportWizard
         {
             // Needs the hub to be usable as IAssayContent; the explicit cast throws at bundle
             // creation if it is not.
-            return new EvaluationMacroBundle(keyStyle, (IAssayContent)this.DataHub, ProcessorDataFactory, AnalysisContextFactory);
+            return new EvaluationMacroBundle(keyStyle, this.DataHub, ProcessorDataFactory, AnalysisContextFactory);
         }
     }
 }

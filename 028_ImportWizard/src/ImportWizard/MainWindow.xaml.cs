@@ -160,7 +160,7 @@ namespace ImportWizard
 
 		private void _delayOperationEngineOnElapsed(object obj)
 		{
-			Dispatcher.Invoke((Action)OperationEvent);
+			Dispatcher.Invoke(OperationEvent);
 		}
 
 		private void OnLoaded(object sender, RoutedEventArgs e)
@@ -168,7 +168,7 @@ namespace ImportWizard
 			RegisterVisualOperationManager();
 
 			ribbon.IsQATCustomizationEnabled =
-		((IPrimitiveLocation)PrimitiveStorage.Machine.MAD).GetBool("EnableQATCustomization", false);
+		PrimitiveStorage.Machine.MAD.GetBool("EnableQATCustomization", false);
 
 			developerTab.Visibility = LocalSettingsProvider.IsCurrentUserDeveloper ? Visibility.Visible : Visibility.Collapsed;
 
@@ -717,7 +717,7 @@ namespace ImportWizard
 		{
 			Logger.Debug(@"Calculate RibbonButton clicked.");
 
-			if (((IAuthorizedOperations)Security).CanPerformOperation(Operations.Calculate, true, false))
+			if (Security.CanPerformOperation(Operations.Calculate, true, false))
 			{
 				await ViewModel.CheckProtocolAsync();
 			}

@@ -76,8 +76,7 @@ namespace ImportWizard
 
 			// Resizes the imported values to one per sample name, using "x" as the filler for
 			// resizing.
-			var fixedArray = importedArray.ExecuteSmartDataResize("x", ebsgSerializer.SampleNames.Count);
-			return fixedArray;
+			return importedArray.ExecuteSmartDataResize("x", ebsgSerializer.SampleNames.Count);
 		}
 	}
 }

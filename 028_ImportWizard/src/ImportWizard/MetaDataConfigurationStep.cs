@@ -89,7 +89,7 @@ namespace ImportWizard
 			// message.
 			return result != null ?
 				result.Success
-				? (IWizardStep)StepFactory.Create<AutoImportConfigurationStep>()
+				? StepFactory.Create<AutoImportConfigurationStep>()
 				: StepFactory.CreateFailure(new ErrorDetails(result.ErrorMessage))
 				: StepFactory.CreateFailure(GetGenericImportError())
 				;

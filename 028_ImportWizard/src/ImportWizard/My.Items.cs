@@ -255,7 +255,7 @@ namespace ImportWizard
                 // The import settings are saved first, then the data is applied, the summary is
                 // published and the package is flagged as edited. If any of these throws, the
                 // settings for later runs are not saved and a failure step is shown.
-                Context.SaveImportConfiguration( ( ImportDataOrigin? )null, null );
+                Context.SaveImportConfiguration( null, null );
 
                 Log.Debug( "Applying imported data..." );
 

@@ -674,9 +674,9 @@ namespace ImportWizard
 
             // The same PackageContent instance is also registered under the two types given by
             // these handles, so every consumer resolves one shared object.
-            this.container.RegisterInstance(typeof(IAssayPackageContent), (object)packageContent);
+            this.container.RegisterInstance(typeof(IAssayPackageContent), packageContent);
 
-            this.container.RegisterInstance(typeof(NormeRex.Desktop.Analysis.Package.IAssayPackageOperations), (object)packageContent);
+            this.container.RegisterInstance(typeof(NormeRex.Desktop.Analysis.Package.IAssayPackageOperations), packageContent);
 
             this.container.RegisterSingleton<IAutoCommandsGateway, AutoCommandsGateway>();
 

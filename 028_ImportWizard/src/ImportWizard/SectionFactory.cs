@@ -129,7 +129,7 @@ namespace ImportWizard
 			var isReadOnly = source.ReadOnlySpecified && source.ReadOnly;
 			// The transform number stays null unless its Specified flag is set, so that an absent
 			// number is not read as 0.
-			byte? transNum = source.TransNumSpecified ? source.TransNum : (byte?)null;
+			byte? transNum = source.TransNumSpecified ? source.TransNum : null;
 			return new ParamEntryDetails(source.id, source.NameTitle, transNum, value, isReadOnly, source.MtaXPath);
 		}
 
@@ -138,7 +138,7 @@ namespace ImportWizard
 			return new ParamLayoutDetails
 			{
 				Id = source.id,
-				TransNum = source.TransNumSpecified ? source.TransNum : (byte?)null,
+				TransNum = source.TransNumSpecified ? source.TransNum : null,
 				Description = source.Description,
 				DefaultValue = source.DefaultValue,
 				DefaultValues = (source.DefaultValues ?? "").Trim(),

@@ -231,7 +231,7 @@ namespace ImportWizard
             // gives null, the same as creating a new one.
             exportContext.Apply(
                 IsEditExistingExportConfigurationSelected
-                ? ((IEnumerable<ExportConfiguration>)exportContext.Configurations).
+                ? exportContext.Configurations.
                     ElementAtOrDefault(SelectedNamedExportConfigurationIndex)
                 : null);
 

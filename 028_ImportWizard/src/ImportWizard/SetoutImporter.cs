@@ -20,7 +20,7 @@ namespace ImportWizard
         protected SetoutImporter(INotificationScreen notificationScreen, IImporterProvider importerProvider, ISaamProvider saamProvider, IAutomaticImportHandler automaticImportHandler, ILog log, ISetoutsCollection setoutsCollection, IImportSourceResolver importFilePathResolver) : base(notificationScreen, importerProvider, saamProvider, automaticImportHandler, log)
         {
             // Null is rejected at construction, so the overriding property never returns null.
-            if ((object)setoutsCollection == null)
+            if (setoutsCollection == null)
                 throw new ArgumentNullException("setoutsCollection");
 
             this.setoutsCollection = setoutsCollection;

@@ -44,8 +44,7 @@ namespace ImportWizard
         /// </summary>
         public ImportOutcome CreateAttempt()
         {
-            bool isImportRequired = IsImportRequired();
-            if (!isImportRequired)
+            if (!IsImportRequired())
                 return null;
 
             NormeRex.Desktop.DataImport.IImportTarget importTarget = CreateImportTarget();

@@ -435,7 +435,6 @@ internal partial class SignatureLockCoordinator
 
 		// If the referenced path is not a protocol package, false is returned with no message, and
 		// the caller shows only the generic failure.
-		bool success = writeAndSave<IAssayPackageProtocol>(package) && protocol.TrySave();
-		return success;
+		return writeAndSave<IAssayPackageProtocol>(package) && protocol.TrySave();
 	}
 }

@@ -38,7 +38,7 @@ namespace ImportWizard
             var casted = value as TableIndexExpression<TTableId, TUContainerIndex, TExpressionType>;
             // Same pattern as the other keys: an identity shortcut, then an exact-type match, then
             // each part compared with its default comparer. Null parts equal only null parts.
-            return (object) this == (object) casted || (casted != null && global::System.Collections.Generic.EqualityComparer<TTableId>.Default.Equals(this.tableId, casted.tableId) && global::System.Collections.Generic.EqualityComparer<TUContainerIndex>.Default.Equals(this.uContainerIndex, casted.uContainerIndex) && global::System.Collections.Generic.EqualityComparer<TExpressionType>.Default.Equals(this.expressionType, casted.expressionType));
+            return this == casted || (casted != null && global::System.Collections.Generic.EqualityComparer<TTableId>.Default.Equals(this.tableId, casted.tableId) && global::System.Collections.Generic.EqualityComparer<TUContainerIndex>.Default.Equals(this.uContainerIndex, casted.uContainerIndex) && global::System.Collections.Generic.EqualityComparer<TExpressionType>.Default.Equals(this.expressionType, casted.expressionType));
         }
 
         [global::System.Diagnostics.DebuggerHidden]
@@ -57,7 +57,7 @@ namespace ImportWizard
             values[0] = this.tableId == null ? default(string) : this.tableId.ToString();
             values[1] = this.uContainerIndex == null ? default(string) : this.uContainerIndex.ToString();
             values[2] = this.expressionType == null ? default(string) : this.expressionType.ToString();
-            return string.Format((global::System.IFormatProvider) null, "{{ TableId = {0}, UContainerIndex = {1}, ExpressionType = {2} }}", values);
+            return string.Format(null, "{{ TableId = {0}, UContainerIndex = {1}, ExpressionType = {2} }}", values);
         }
     }
 }

@@ -35,7 +35,7 @@ namespace ImportWizard
             // Reference check first makes self-comparison cheap; otherwise the other object must
             // be this exact generic type, and both parts must match under their default comparers.
             // Null parts compare equal to null parts.
-            return (object) this == (object) casted || (casted != null && global::System.Collections.Generic.EqualityComparer<TTransform>.Default.Equals(this.transform, casted.transform) && global::System.Collections.Generic.EqualityComparer<TIndex>.Default.Equals(this.index, casted.index));
+            return this == casted || (casted != null && global::System.Collections.Generic.EqualityComparer<TTransform>.Default.Equals(this.transform, casted.transform) && global::System.Collections.Generic.EqualityComparer<TIndex>.Default.Equals(this.index, casted.index));
         }
 
         [global::System.Diagnostics.DebuggerHidden]
@@ -53,7 +53,7 @@ namespace ImportWizard
             // A null part shows as empty rather than throwing, e.g. "{ Transform = , Index = 3 }".
             values[0] = this.transform == null ? default(string) : this.transform.ToString();
             values[1] = this.index == null ? default(string) : this.index.ToString();
-            return string.Format((global::System.IFormatProvider) null, "{{ Transform = {0}, Index = {1} }}", values);
+            return string.Format(null, "{{ Transform = {0}, Index = {1} }}", values);
         }
     }
 }

@@ -58,8 +58,7 @@ namespace ImportWizard
 
         private DataType DataTypeFromParamTableDetails(ParamTableDetails details)
         {
-            var dataType = details.GetRightColumnType() == NormeRex.Data.Series.RightColumnType.String ? DataType.ListText : DataType.ListNumeric;
-            return dataType;
+            return details.GetRightColumnType() == NormeRex.Data.Series.RightColumnType.String ? DataType.ListText : DataType.ListNumeric;
         }
 
         public IEnumerable<ITransformParameterHeader> GetParameters()

@@ -97,7 +97,7 @@ namespace ImportWizard
                             LastExceptionHolder.LastException);
             // A null, empty or whitespace path gives null instead of asking the file system for a
             // file.
-            return string.IsNullOrWhiteSpace(tweaksFilePath) ? (IFile)null : this.FileSystem.GetFile(tweaksFilePath);
+            return string.IsNullOrWhiteSpace(tweaksFilePath) ? null : this.FileSystem.GetFile(tweaksFilePath);
         }
 
         private ProtocolTweaks GetTweak(IFile file)

@@ -25,11 +25,11 @@ namespace NormeRex.Desktop.Analysis.Core
     {
       if (string.IsNullOrEmpty(xpath))
         return AssayProtocolDataHub.NodeReference.Empty;
-      XmlNamespaceManager xmlNamespaceManager = new XmlNamespaceManager((XmlNameTable) new NameTable());
+      XmlNamespaceManager xmlNamespaceManager = new XmlNamespaceManager(new NameTable());
       xmlNamespaceManager.AddNamespace("tns", "http://www.normerex.com/matrixtransformanalysis");
       // Counts the leading characters accepted by IsPathPrefixChar, so "PlugIn" is inserted right
       // after that prefix and before the first name step of the path.
-      int length = Enumerable.Count<char>(Enumerable.TakeWhile<char>((IEnumerable<char>) xpath, AssayProtocolDataHub.DelegateCache.PathPrefixCharTest ?? (AssayProtocolDataHub.DelegateCache.PathPrefixCharTest = new System.Func<char, bool>(AssayProtocolDataHub.DelegateCache.Callbacks.IsPathPrefixChar))));
+      int length = Enumerable.Count<char>(Enumerable.TakeWhile<char>(xpath, AssayProtocolDataHub.DelegateCache.PathPrefixCharTest ?? (AssayProtocolDataHub.DelegateCache.PathPrefixCharTest = new System.Func<char, bool>(AssayProtocolDataHub.DelegateCache.Callbacks.IsPathPrefixChar))));
       // The path arrives without the "PlugIn" segment of the configuration document; e.g. a prefix
       // of length 2 turns the path into those two characters, then "PlugIn", then the rest.
       string path = xpath.Insert(length, "PlugIn");
@@ -40,7 +40,7 @@ namespace NormeRex.Desktop.Analysis.Core
         XElement root = XDocument.Parse(this.ConfigXml).Root;
         // XPathEvaluate returns a number, string or bool for scalar expressions; the "as" cast
         // then yields null, and an empty result is returned without logging.
-        IEnumerable<object> result = root?.XPathEvaluate(path, (IXmlNamespaceResolver) xmlNamespaceManager) as IEnumerable<object>;
+        IEnumerable<object> result = root?.XPathEvaluate(path, xmlNamespaceManager) as IEnumerable<object>;
         // Single throws when the path selects no node or more than one node, so an ambiguous or
         // missing match ends in the catch block and not in a silent pick.
         XObject node = result?.OfType<XObject>().Single<XObject>();
@@ -87,8 +87,8 @@ namespace NormeRex.Desktop.Analysis.Core
       {
         // The edited node's owning document is serialized in full and saved back, because the node
         // is a detached copy of ConfigXml.
-        node.Document?.Save((TextWriter) utf8StringWriter);
-        string inXml = ((StringWriter) utf8StringWriter).GetStringBuilder().ToString();
+        node.Document?.Save(utf8StringWriter);
+        string inXml = utf8StringWriter.GetStringBuilder().ToString();
         // A node with no owning document saves an empty string here.
         this.SaveUpdatedConfigFile(inXml, suppressUserChangeMarkers);
       }
@@ -144,7 +144,7 @@ namespace NormeRex.Desktop.Analysis.Core
       // WriteTransformParameterData for a header does not.
       string[] data1 = new string[1]{ data };
       this.headerDataById.SetData(details.Id, data1);
-      this.WriteTransformParameterData((ITransformParameterHeader) details, data1, false);
+      this.WriteTransformParameterData(details, data1, false);
     }
 
     public void WriteRunDetailsTransformParameterData(ParamEntryDetails details, string data)
@@ -158,7 +158,7 @@ namespace NormeRex.Desktop.Analysis.Core
     internal void WriteTransformParameterData(ParamEntryDetails details, string[] data)
     {
       this.headerDataById.SetData(details.Id, data);
-      this.WriteTransformParameterData((ITransformParameterHeader) details, data, false);
+      this.WriteTransformParameterData(details, data, false);
     }
 
     private void ApplyTransformParameterChange(
@@ -180,7 +180,7 @@ namespace NormeRex.Desktop.Analysis.Core
       bool resizeReason = false)
     {
       this.headerDataById.SetData(details, data);
-      this.WriteTransformParameterData((ITransformParameterHeader) details, data, resizeReason);
+      this.WriteTransformParameterData(details, data, resizeReason);
     }
 
     private void WriteTransformParameterData(
@@ -190,7 +190,7 @@ namespace NormeRex.Desktop.Analysis.Core
     {
       // Only the first element of data reaches this method, and only for logging; an empty array
       // logs as "".
-      this.ApplyTransformParameterChange(this.UpdateRunDetailsTransformParameter(header, Enumerable.FirstOrDefault<string>((IEnumerable<string>) data) ?? ""), header, resizeReason);
+      this.ApplyTransformParameterChange(this.UpdateRunDetailsTransformParameter(header, Enumerable.FirstOrDefault<string>(data) ?? ""), header, resizeReason);
     }
 
     private TableDataRecord UpdateRunDetailsTransformParameter(
@@ -201,7 +201,7 @@ namespace NormeRex.Desktop.Analysis.Core
       TableDataRecord recordData;
       if (header.TransNum.HasValue)
       {
-        this.Log.Debug(string.Format("Writing as TableData with TransNum={0}", (object) header.TransNum.Value), LastExceptionHolder.LastException);
+        this.Log.Debug(string.Format("Writing as TableData with TransNum={0}", header.TransNum.Value), LastExceptionHolder.LastException);
         recordData = this.WriteTableDataParameter(header);
       }
       else
@@ -220,12 +220,12 @@ namespace NormeRex.Desktop.Analysis.Core
       // While changes are pending, nothing is written and null is returned;
       // ApplyTransformParameterChange then skips marking the state changed and raising the event.
       if (this.hasPendingChanges)
-        return (TableDataRecord) null;
+        return null;
       // The record stored by the caller through headerDataById.SetData is the one that gets
       // written; the data argument passed on to UpdateRunDetailsTransformParameter is used only in
       // the log message.
       TableDataRecord tableDataRecord = this.headerDataById[header.Id];
-      string s = CsvFormatter.EscapeAndConvertToCsv((IEnumerable<string>) tableDataRecord.Data, CultureInfoHolder.Value);
+      string s = CsvFormatter.EscapeAndConvertToCsv(tableDataRecord.Data, CultureInfoHolder.Value);
       this.SetTableData(this.RunDetails, header, s);
       return tableDataRecord;
     }
@@ -243,20 +243,20 @@ namespace NormeRex.Desktop.Analysis.Core
       // ArrayTransNums maps each TransNum to its slot in TableData; a TransNum seen for the first
       // time is appended, giving it the next slot.
       byte[] array = this.GetArrayTransNums(runDetails);
-      if (!((IEnumerable<byte>) array).Contains<byte>(num))
+      if (!array.Contains<byte>(num))
       {
-        array = Enumerable.ToArray<byte>(Enumerable.Concat<byte>((IEnumerable<byte>) array, (IEnumerable<byte>) NormeRex.ObjectExtensions.AsArray<byte>(num)));
-        this.SetArrayTransNums(runDetails, (IEnumerable<byte>) array);
+        array = Enumerable.ToArray<byte>(Enumerable.Concat<byte>(array, NormeRex.ObjectExtensions.AsArray<byte>(num)));
+        this.SetArrayTransNums(runDetails, array);
       }
       // e.g. ArrayTransNums "4,7" and TransNum 7 gives index 1, so TableData[1] receives the data.
       int index = Array.IndexOf<byte>(array, num);
-      List<string> stringList = new List<string>((IEnumerable<string>) runDetails.Assay.UserData.TableData);
+      List<string> stringList = new List<string>(runDetails.Assay.UserData.TableData);
       // TableData is padded with null entries up to the index, so a TableData shorter than
       // ArrayTransNums still takes the write.
       if (stringList.Count <= index)
       {
         string[] collection = new string[index - stringList.Count + 1];
-        stringList.AddRange((IEnumerable<string>) collection);
+        stringList.AddRange(collection);
       }
       stringList[index] = data;
       runDetails.Assay.UserData.TableData = stringList.ToArray();
@@ -271,7 +271,7 @@ namespace NormeRex.Desktop.Analysis.Core
         char[] separator = new char[1]{ ',' };
         // byte.Parse throws on any entry that is not a 0-255 integer, including blanks left by a
         // doubled or trailing comma.
-        return ((IEnumerable<string>) str2.Split(separator)).Select<string, byte>(byte.Parse).ToArray<byte>();
+        return str2.Split(separator).Select<string, byte>(byte.Parse).ToArray<byte>();
       }
       return Array.Empty<byte>();
     }
@@ -289,13 +289,13 @@ namespace NormeRex.Desktop.Analysis.Core
       AssayProtocolDataHub.ParameterUpdateContext context = new AssayProtocolDataHub.ParameterUpdateContext();
       context.header = header;
       if (this.hasPendingChanges)
-        return (TableDataRecord) null;
+        return null;
       this.EnsureRunDetailsUserData();
       TableDataRecord tableDataRecord = this.headerDataById[context.header.Id];
-      List<AssayRunDetailsAssayUserDataItem> list = Enumerable.ToList<AssayRunDetailsAssayUserDataItem>((IEnumerable<AssayRunDetailsAssayUserDataItem>) this.RunDetails.Assay.UserData.Properties);
+      List<AssayRunDetailsAssayUserDataItem> list = Enumerable.ToList<AssayRunDetailsAssayUserDataItem>(this.RunDetails.Assay.UserData.Properties);
       // Properties are matched by header Id; the first match is updated, and a new entry is
       // appended only when none exists.
-      AssayRunDetailsAssayUserDataItem data = Enumerable.FirstOrDefault<AssayRunDetailsAssayUserDataItem>((IEnumerable<AssayRunDetailsAssayUserDataItem>) list, new System.Func<AssayRunDetailsAssayUserDataItem, bool>(context.HasSameUserDataId));
+      AssayRunDetailsAssayUserDataItem data = Enumerable.FirstOrDefault<AssayRunDetailsAssayUserDataItem>(list, new System.Func<AssayRunDetailsAssayUserDataItem, bool>(context.HasSameUserDataId));
       if (data == null)
       {
         data = new AssayRunDetailsAssayUserDataItem()
@@ -306,7 +306,7 @@ namespace NormeRex.Desktop.Analysis.Core
       }
       // Every value in the record is escaped and joined into a single CSV string stored on the
       // property.
-      data.Value = CsvFormatter.EscapeAndConvertToCsv((IEnumerable<string>) tableDataRecord.Data, CultureInfoHolder.Value);
+      data.Value = CsvFormatter.EscapeAndConvertToCsv(tableDataRecord.Data, CultureInfoHolder.Value);
       this.RunDetails.Assay.UserData.Properties = list.ToArray();
       return tableDataRecord;
     }
@@ -340,14 +340,14 @@ namespace NormeRex.Desktop.Analysis.Core
           scope.analysis = this.GetMTAConfig();
           // uTransformIndex is one-based. Each input matrix name maps through
           // FindMatrixOneBasedIndex, and an out-of-range index falls into the catch block.
-          return Enumerable.ToList<int>(Enumerable.Select<string, int>(Enumerable.Select<NormeRex.Data.Xml.InputMatrix, string>((IEnumerable<NormeRex.Data.Xml.InputMatrix>) scope.analysis.Transforms.Transform[uTransformIndex - 1].Matrices.Input, AssayProtocolDataHub.DelegateCache.MatrixNameSelector ?? (AssayProtocolDataHub.DelegateCache.MatrixNameSelector = new System.Func<NormeRex.Data.Xml.InputMatrix, string>(AssayProtocolDataHub.DelegateCache.Callbacks.GetMatrixName))), new System.Func<string, int>(scope.FindMatrixOneBasedIndex)));
+          return Enumerable.ToList<int>(Enumerable.Select<string, int>(Enumerable.Select<NormeRex.Data.Xml.InputMatrix, string>(scope.analysis.Transforms.Transform[uTransformIndex - 1].Matrices.Input, AssayProtocolDataHub.DelegateCache.MatrixNameSelector ?? (AssayProtocolDataHub.DelegateCache.MatrixNameSelector = new System.Func<NormeRex.Data.Xml.InputMatrix, string>(AssayProtocolDataHub.DelegateCache.Callbacks.GetMatrixName))), new System.Func<string, int>(scope.FindMatrixOneBasedIndex)));
         }
         // Non-plugin configurations return the shared holder list, as do failures.
         return IntListHolder.Value;
       }
       catch (System.Exception ex)
       {
-        this.Log.Error(string.Format("Failed to find matrix index used in transform number: {0}.", (object) uTransformIndex), ex);
+        this.Log.Error(string.Format("Failed to find matrix index used in transform number: {0}.", uTransformIndex), ex);
         return IntListHolder.Value;
       }
     }
@@ -381,7 +381,7 @@ namespace NormeRex.Desktop.Analysis.Core
       }
       else if (assayConfigLayouts.Item2.Contains<NormeRex.Data.Layout.LayoutDetails.BaseLayout>(c.eventArgs.Layout, UserLayoutHelpers.BaseLayoutComparer))
       {
-        NormeRex.Data.Layout.LayoutDetails.BaseLayout baseLayout = Enumerable.FirstOrDefault<NormeRex.Data.Layout.LayoutDetails.BaseLayout>((IEnumerable<NormeRex.Data.Layout.LayoutDetails.BaseLayout>) assayConfigLayouts.Item2, new System.Func<NormeRex.Data.Layout.LayoutDetails.BaseLayout, bool>(c.IsSameLayout));
+        NormeRex.Data.Layout.LayoutDetails.BaseLayout baseLayout = Enumerable.FirstOrDefault<NormeRex.Data.Layout.LayoutDetails.BaseLayout>(assayConfigLayouts.Item2, new System.Func<NormeRex.Data.Layout.LayoutDetails.BaseLayout, bool>(c.IsSameLayout));
         int num = assayConfigLayouts.Item2.IndexOf(baseLayout);
         // Item2 positions shift by two: a match at index 0 of Item2 gives id "3", since "1" is
         // taken by the Item1 layout.

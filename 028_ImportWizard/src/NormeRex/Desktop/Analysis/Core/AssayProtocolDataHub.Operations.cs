@@ -344,7 +344,7 @@ namespace NormeRex.Desktop.Analysis.Core
         {
             if (HasResultsVersions())
             {
-                return ((IAuthorizedOperations)SecurityManager).CanPerformOperation(Operations.SaveResults, false, false);
+                return SecurityManager.CanPerformOperation(Operations.SaveResults, false, false);
             }
 
             return false;
@@ -365,7 +365,7 @@ namespace NormeRex.Desktop.Analysis.Core
             }
 
             // Without save-protocol permission the user is notified and nothing is written.
-            if (((IAuthorizedOperations)SecurityManager).CanPerformOperation(Operations.SaveProtocol, true, false))
+            if (SecurityManager.CanPerformOperation(Operations.SaveProtocol, true, false))
             {
                 var protocolFilePath = Package.OriginalProtocolPath;
                 SaveProtocolFile(protocolFilePath);
@@ -420,7 +420,7 @@ namespace NormeRex.Desktop.Analysis.Core
             // afterwards.
             var versionName = GetResultsVersionFileName(CurrentResultsVersion);
 
-            ((IAuthorizedOperations)SecurityManager).AddAuditTrailEntryOperation(Operations.SaveResultsAs);
+            SecurityManager.AddAuditTrailEntryOperation(Operations.SaveResultsAs);
 
             var versionSettingsWasPushed = PushCurrentVersionSettings(true, false);
 
@@ -456,7 +456,7 @@ namespace NormeRex.Desktop.Analysis.Core
             // so a later export of this file can reuse it.
             SaveSignatureReportForNextExportOperation(savePath, signatureReport);
 
-            ((IAuthorizedOperations)SecurityManager).AddAuditTrailEntryOperation(Operations.SaveResults);
+            SecurityManager.AddAuditTrailEntryOperation(Operations.SaveResults);
 
             // The pre-save event fires after the audit entry and before the package is written, so
             // a script sees the target path before any results land there.
@@ -540,7 +540,7 @@ namespace NormeRex.Desktop.Analysis.Core
 
         public string SaveProtocolAs(string targetFilePath)
         {
-            ((IAuthorizedOperations)SecurityManager).AddAuditTrailEntryOperation(Operations.SaveProtocolAs);
+            SecurityManager.AddAuditTrailEntryOperation(Operations.SaveProtocolAs);
 
             var protocolFilePath = targetFilePath;
             var targetFile = Path.GetFileName(protocolFilePath);
@@ -550,7 +550,7 @@ namespace NormeRex.Desktop.Analysis.Core
 
         public string ExportProtocolTo(string targetFilePath)
         {
-            ((IAuthorizedOperations)SecurityManager).AddAuditTrailEntryOperation(Operations.SaveProtocolAs);
+            SecurityManager.AddAuditTrailEntryOperation(Operations.SaveProtocolAs);
 
             var protocolFilePath = targetFilePath;
             var targetFile = Path.GetFileName(protocolFilePath);

@@ -286,16 +286,14 @@ namespace NormeRex.Desktop.Analysis.Core
             var transformParameterSections = Sections.OfType<ITransformParameterSection>();
             var headers = transformParameterSections.SelectMany(section => section.GetParameters());
 
-            var tweakParameterValues = tweakParameterValuesBuilder.Build(headers);
-            return tweakParameterValues;
+            return tweakParameterValuesBuilder.Build(headers);
         }
 
         private AssayRunDetails BuildRunDetails(
             AssayConfiguration assayConfiguration,
             Dictionary<ITransformParameterHeader, string[]> tweakParameterValues)
         {
-            var assay = new AssayRunDetailsBuilder(assayConfiguration, tweakParameterValues).Build();
-            return assay;
+            return new AssayRunDetailsBuilder(assayConfiguration, tweakParameterValues).Build();
         }
 
         private void ProcessTransformParameters(NormeRex.Data.Layout.LayoutDetails.Layout layoutDetails, Containers<double> measurements)

@@ -83,8 +83,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
         {
             if (ConfigPath != null)
             {
-                var result = Path.GetFileName(ConfigPath);
-                return result;
+                return Path.GetFileName(ConfigPath);
             }
 
             // Only file names are compared, so a clash in any folder counts as taken.

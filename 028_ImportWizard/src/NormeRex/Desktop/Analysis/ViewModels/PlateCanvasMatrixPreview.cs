@@ -117,7 +117,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
 
 			if (matrix == null)
 			{
-				Log.Debug("Selected container is empty or its first matrix type is not supported.", (Exception)null);
+				Log.Debug("Selected container is empty or its first matrix type is not supported.", null);
 				// Returns null here, unlike the empty dictionary returned for out-of-range input,
 				// so LayoutHeatmap may be set to null.
 				return null;

@@ -74,7 +74,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
             var matrix = data[zContainerIndex][zMatrixIndex] as Matrix1D<double>;
             if (matrix == null)
             {
-                _log.Debug("Selected container is empty or its matrix is not an endpoint one.", (Exception)null);
+                _log.Debug("Selected container is empty or its matrix is not an endpoint one.", null);
                 return;
             }
 

@@ -26,7 +26,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
 
         private QualityControlWizardResult ShowWizard()
         {
-            ((IAuthorizedOperations)Security).AddAuditTrailEntryOperation(Operations.EditProtocolQC);
+            Security.AddAuditTrailEntryOperation(Operations.EditProtocolQC);
             var settings = GetQualityControlWizardSettings();
             // Takes the setup currently held by the protocol, not one loaded from file.
             var qc = ProtocolQCGateway.Get();

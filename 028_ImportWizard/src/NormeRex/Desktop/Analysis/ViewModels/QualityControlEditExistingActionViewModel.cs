@@ -46,7 +46,7 @@ namespace NormeRex.Desktop.Analysis.ViewModels
             // Closes the owning drop-down first so it does not stay open over the file dialog.
             OnInvoked();
 
-            ((IAuthorizedOperations)Security).AddAuditTrailEntryOperation(Operations.EditProtocolQC);
+            Security.AddAuditTrailEntryOperation(Operations.EditProtocolQC);
             string path;
             // Starts in the assay's QC folder; nothing further happens if the user cancels the
             // dialog.

@@ -134,7 +134,7 @@ namespace NormeRex.Desktop.Analysis.Views
       Visibility = success ? Visibility.Visible : Visibility.Hidden;
 
       // Queued so the show animation starts after the position and visibility changes are applied.
-      Dispatcher.BeginInvoke((Action)(() => showStoryboard.Begin()));
+      Dispatcher.BeginInvoke(() => showStoryboard.Begin());
     }
 
     private void BeginHideAnimation()
@@ -147,7 +147,7 @@ namespace NormeRex.Desktop.Analysis.Views
 
     public void RequestClose()
     {
-      Dispatcher.BeginInvoke((Action)BeginHideAnimation);
+      Dispatcher.BeginInvoke(BeginHideAnimation);
     }
 
     public Task RequestCloseAsync()

@@ -62,14 +62,14 @@ namespace NormeRex.Desktop.Analysis.Views
 					case Key.Back:
 						if (start > 0)
 						{
-							newText = newText.Remove((int)(start - 1), 1);
+							newText = newText.Remove(start - 1, 1);
 						}
 
 						break;
 					case Key.Delete:
 						if (start < newText.Length)
 						{
-							newText = newText.Remove((int)start, 1);
+							newText = newText.Remove(start, 1);
 						}
 
 						break;
@@ -78,7 +78,7 @@ namespace NormeRex.Desktop.Analysis.Views
 			else
 			{
 				// delete selection
-				newText = newText.Remove((int)start, (int)length);
+				newText = newText.Remove(start, length);
 			}
 
 			// The key is blocked if the text left over would not parse, so emptying the box is

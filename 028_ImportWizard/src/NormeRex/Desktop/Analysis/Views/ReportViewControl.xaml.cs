@@ -65,8 +65,7 @@ namespace NormeRex.Desktop.Analysis.Views
             set
             {
                 _sheetReportFilePath = value;
-                bool initSucceeded = TryInitSheetReport();
-                if (!initSucceeded)
+                if (!TryInitSheetReport())
                 {
                     // initializing of the report view failed
                     IDisposable disposable = PopupNotificationService.Show("Unable to display the report in a spreadsheet view.", "Report Initialization", NotificationType.Error, null);
@@ -86,8 +85,7 @@ namespace NormeRex.Desktop.Analysis.Views
             set
             {
                 _pageReportFilePath = value;
-                bool initSucceeded = TryInitPageReport();
-                if (!initSucceeded)
+                if (!TryInitPageReport())
                 {
                     // initializing of the report view failed
                     IDisposable disposable = PopupNotificationService.Show("Unable to display the report in a page view.", "Report Initialization", NotificationType.Error, null);
@@ -215,7 +213,7 @@ namespace NormeRex.Desktop.Analysis.Views
             {
                 // Disposal of the workbook view is queued on its dispatcher rather than done
                 // inline, so it also runs when this method is reached from the finalizer thread.
-                workbookView?.Dispatcher.BeginInvoke((Action)(() => workbookView.Dispose()));
+                workbookView?.Dispatcher.BeginInvoke(() => workbookView.Dispose());
                 pdfViewer?.Document?.Dispose();
                 // Both temporary report files are deleted here, so the paths cannot be reused once
                 // the control is disposed.
