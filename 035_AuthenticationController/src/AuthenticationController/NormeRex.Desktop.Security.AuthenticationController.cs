@@ -69,7 +69,7 @@ namespace AuthenticationController
             }
             finally
             {
-                ((System.IDisposable)container).Dispose();
+                container.Dispose();
             }
         }
     }
@@ -81,13 +81,13 @@ namespace AuthenticationController
         public AuthContainer()
         {
             RegisterInstance(NormeRex.PlugIns.Security.ApplicationConfiguration.Controller);
-            ((NormeRex.PlugIns.IDependencyContainer)this).RegisterSecurityTypes();
+            this.RegisterSecurityTypes();
             // Registered as a singleton so Dispose releases the same client that Main started.
             RegisterSingleton<NormeRex.Desktop.Security.ISecurityManagerClient, NormeRex.Desktop.Security.SecurityManagerClient>();
         }
         public override void Dispose()
         {
-            ((System.IDisposable)(Resolve<NormeRex.Desktop.Security.ISecurityManagerClient>())).Dispose();
+            Resolve<NormeRex.Desktop.Security.ISecurityManagerClient>().Dispose();
             // The client is resolved and disposed before the base container is disposed; resolving
             // it afterwards could fail.
             base.Dispose();
