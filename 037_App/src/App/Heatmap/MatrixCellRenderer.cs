@@ -159,10 +159,10 @@ namespace App.Heatmap
             {
                 if (formatting.Type != NumericalFormattingType.DecimalPlaces)
                 {
-                    return DoubleFormattingTypes.SignificantFigures(value, (int)formatting.Precision, CultureHolder.Culture);
+                    return DoubleFormattingTypes.SignificantFigures(value, formatting.Precision, CultureHolder.Culture);
                 }
 
-                return DoubleFormattingTypes.DecimalPlaces(value, (int)formatting.Precision, CultureHolder.Culture);
+                return DoubleFormattingTypes.DecimalPlaces(value, formatting.Precision, CultureHolder.Culture);
             }
 
             return DoubleFormattingTypes.SignificantFigures(value, 4, CultureHolder.Culture);

@@ -748,8 +748,7 @@ namespace NormeRex.LayoutRendering.Renderers
             var positionSideByHeight = imageOffsetHeight /
                                        (renderSettings.LayoutDetails.Height +
                                         (renderSettings.Style.UsePositionHeaders ? 1 : 0));
-            var positionSide = Math.Min(positionSideByWidth, positionSideByHeight);
-            return positionSide;
+            return Math.Min(positionSideByWidth, positionSideByHeight);
         }
 
         private ImageSize CalculateImageSize(RenderSettings renderSettings)
