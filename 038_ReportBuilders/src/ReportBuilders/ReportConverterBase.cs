@@ -34,7 +34,7 @@ namespace ReportBuilders {
         /// slot present.
         /// </summary>
         protected BaseReportElement CreateTitleElement(T data) {
-            return string.IsNullOrWhiteSpace(data.Title) ? (BaseReportElement)new EmptyReportElement(BuildTitleId(data)) : GetTitle(data);
+            return string.IsNullOrWhiteSpace(data.Title) ? new EmptyReportElement(BuildTitleId(data)) : GetTitle(data);
         }
 
         private ReportText GetTitle(T data) {

@@ -88,9 +88,8 @@ namespace ReportBuilders
                 // configurations give 4*3 + 2 = 14 rows.
                 if (i < data.Configurations.Count - 1)
                 {
-                    // The literal 8 matches SheetWidth, so separator rows are as wide as the
-                    // content rows.
-                    yield return ConstructSeparatorRow(8);
+                    // Separator rows are as wide as the content rows.
+                    yield return ConstructSeparatorRow(SheetWidth);
                 }
             }
         }
