@@ -208,7 +208,7 @@ namespace ReportExport
         /// </summary>
         private void SetPortionProperties(dynamic originalPortionFormat, IPortionFormat templatePortionFormat)
         {
-            if ((object)templatePortionFormat.LatinFont != null)
+            if (templatePortionFormat.LatinFont != null)
                 originalPortionFormat.LatinFont = new Aspose.Slides.FontData(templatePortionFormat.LatinFont.FontName);
             if (templatePortionFormat.FillFormat.FillType == FillType.NotDefined)
             {

@@ -259,8 +259,7 @@ namespace ReportExport
         {
             // ChartsLocation points store the row in X and the column in Y. With no chart to the
             // right, short.MaxValue acts as an unbounded limit.
-            int maxColNmberByDataNodesLocation = exportContext.ChartsLocation.Where(point => point.X == row && point.Y > col).DefaultIfEmpty(new Point(row, short.MaxValue)).Min(point => point.Y);
-            return maxColNmberByDataNodesLocation;
+            return exportContext.ChartsLocation.Where(point => point.X == row && point.Y > col).DefaultIfEmpty(new Point(row, short.MaxValue)).Min(point => point.Y);
         }
 
         private bool CanUseRightColumnForMerging(int row, int column)

@@ -425,7 +425,7 @@ namespace ReportExport
       ShapeIconType? type;
       if (!noShapeIcon)
       {
-        type = cell.Shape != null ? cell.Shape.Type : (ShapeIconType?)null;
+        type = cell.Shape != null ? cell.Shape.Type : null;
       }
       else
       {

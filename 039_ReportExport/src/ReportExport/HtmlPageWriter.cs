@@ -422,9 +422,9 @@ namespace ReportExport
 
 					// Only group tables with a style template contribute CSS, keyed by their
 					// element id.
-					if (((TableBase) table).StyleTemplateSpecified)
+					if (table.StyleTemplateSpecified)
 					{
-						reportStylingWriter.Write(TableStyles.GetStyleCss(((TableBase) table).StyleTemplate, ((BaseReportElementWithId) table).Id));
+						reportStylingWriter.Write(TableStyles.GetStyleCss(table.StyleTemplate, table.Id));
 					}
 				}
 			}

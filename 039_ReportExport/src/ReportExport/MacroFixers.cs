@@ -38,8 +38,7 @@ namespace ReportExport
 
 		private Run SwapText(DocumentSnapshot word)
 		{
-			var foundText = RunSearch.FindFirstRun(word.Document, CurrentKey);
-			return foundText;
+			return RunSearch.FindFirstRun(word.Document, CurrentKey);
 		}
 
 		private static void Replace(

@@ -311,7 +311,7 @@ namespace ReportExport
             var maxY = double.MinValue; //look for max value
 
             Func<ReportChartSeriesPoint, double> sign =
-                isXAxis ? (Func<ReportChartSeriesPoint, double>)(point => double.Parse(point.X)) : point => point.Y;
+                isXAxis ? (point => double.Parse(point.X)) : point => point.Y;
 
             try
             {

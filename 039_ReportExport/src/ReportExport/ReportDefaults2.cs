@@ -192,10 +192,10 @@ namespace ReportExport
             } else {
                 // X and Y are checked separately, so a chart with only Y gets X prepended, and one
                 // with neither gets Y then X at the front.
-                if ((System.Linq.Enumerable.FirstOrDefault(chart.Axis, ((global::System.Func<global::NormeRex.Data.Xml.ReportChartAxis, bool>)(axis => (axis.Id == global::NormeRex.Data.Xml.ReportChartAxisID.x)))) == null)) {
+                if ((System.Linq.Enumerable.FirstOrDefault(chart.Axis, (axis => (axis.Id == global::NormeRex.Data.Xml.ReportChartAxisID.x))) == null)) {
                     InsertAxis(chart, global::NormeRex.Data.Xml.ReportChartAxisID.x);
                 }
-                if ((System.Linq.Enumerable.FirstOrDefault(chart.Axis, ((global::System.Func<global::NormeRex.Data.Xml.ReportChartAxis, bool>)(axis => (axis.Id == global::NormeRex.Data.Xml.ReportChartAxisID.y)))) == null)) {
+                if ((System.Linq.Enumerable.FirstOrDefault(chart.Axis, (axis => (axis.Id == global::NormeRex.Data.Xml.ReportChartAxisID.y))) == null)) {
                     InsertAxis(chart, global::NormeRex.Data.Xml.ReportChartAxisID.y);
                 }
             }

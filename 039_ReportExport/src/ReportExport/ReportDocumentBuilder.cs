@@ -34,7 +34,7 @@ namespace ReportExport
             license.SetLicense("Aspose.Total.lic");
         }
 
-        public ReportDocumentBuilder(ReportExportSettings settings, ILog log) : this(settings, (WordReportDefinition) null, log) {}
+        public ReportDocumentBuilder(ReportExportSettings settings, ILog log) : this(settings, null, log) {}
 
         public ReportDocumentBuilder(ReportExportSettings settings, WordReportDefinition wordReportDefinition, ILog log) : base(settings, log)
         {
@@ -317,7 +317,7 @@ namespace ReportExport
             // appended.
             paragraph.Runs[paragraph.Runs.Count - 1].Font.Color = Color.Blue;
 
-            var textAfterRun = ((InlineStory) comment).LastParagraph.AppendChild(
+            var textAfterRun = comment.LastParagraph.AppendChild(
                 new Run(document, textAfter));
 
             // The comment is inserted where a new DocumentBuilder starts, the beginning of the
@@ -456,7 +456,7 @@ namespace ReportExport
             if (!WordTemplatePresent)
                 foreach (var node in document.Sections)
                 {
-                    var section = node as Section;
+                    var section = node;
                     section.PageSetup.TopMargin = ConvertUtil.InchToPoint(1.0);
                     section.PageSetup.BottomMargin = ConvertUtil.InchToPoint(1.0);
                     section.PageSetup.LeftMargin = ConvertUtil.InchToPoint(1.0);

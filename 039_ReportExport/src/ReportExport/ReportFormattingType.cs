@@ -61,7 +61,7 @@ namespace ReportExport
         internal static void ApplyDefaultFont(Aspose.Cells           .Font font, SheetLayoutState settings) { if (font    ==                                      null                             ) { throw new ArgumentNullException("font");     } if (settings ==                         null) { throw new ArgumentNullException("reportProps"); } ApplyFont(font,                               settings.DefaultFontName,                    settings.DefaultFontSize); }
 
         // --------------------------------------------------------------------
-        private static void ApplyFont(Aspose.Cells           .Font font, string fontName, double fontSize)  { if (font == null) { throw new ArgumentNullException("font"); } string v = NonEmptyOrDefault(font.Name, fontName);      if (!String.IsNullOrEmpty(v)) { if (!String.Equals(v, font.Name, StringComparison.OrdinalIgnoreCase)) { font.Name = v; } } double w = NonZeroOrDefault((double) font.Size,  fontSize); font.DoubleSize  = w; }
+        private static void ApplyFont(Aspose.Cells           .Font font, string fontName, double fontSize)  { if (font == null) { throw new ArgumentNullException("font"); } string v = NonEmptyOrDefault(font.Name, fontName);      if (!String.IsNullOrEmpty(v)) { if (!String.Equals(v, font.Name, StringComparison.OrdinalIgnoreCase)) { font.Name = v; } } double w = NonZeroOrDefault(font.Size,  fontSize); font.DoubleSize  = w; }
 
         // --------------------------------------------------------------------
         internal static void ApplyPortionFont(Aspose.Slides.IBasePortionFormat portionFormat, WatermarkSettingsBase settings)

@@ -294,7 +294,7 @@ namespace ReportExport
             if (ReportChartBuilder.IsAutoDimension(chart.Width))
             {
                 // When the auto width cannot be parsed, the result falls back to 4.
-                maxnum = ReportChartBuilder.ParseDimension(chart.Width) ?? 4;
+                maxnum = ReportChartBuilder.ParseDimension(chart.Width) ?? DefaultChartWidth;
             }
 
             // With point-unit widths the size comes from the width alone, and the data series are

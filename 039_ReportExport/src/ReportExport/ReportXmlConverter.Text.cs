@@ -181,7 +181,7 @@ namespace ReportExport
             {
                 var linkText = !string.IsNullOrEmpty(element.LinkDisplayText) ? element.LinkDisplayText : element.Link;
 
-                var originalText = ((ReportText)element).Text[0];
+                var originalText = element.Text[0];
 
                 // A '{link}' placeholder splits the text: the part before it, then the link, then
                 // the rest with remaining placeholders stripped. Without a placeholder the text is

@@ -31,8 +31,7 @@ namespace ReportExport
 
 		private IMacro CreateMacro(string key)
 		{
-			var macro = new NamedMacro(key);
-			return macro;
+			return new NamedMacro(key);
 		}
 
 		public void Dispose()

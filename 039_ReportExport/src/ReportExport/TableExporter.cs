@@ -1299,7 +1299,7 @@ namespace ReportExport
             // The range is clamped to the written area below, so out-of-range offsets cannot go
             // past the table.
             var lastColumn = startColumn
-                + (table.ColourScalesColEndSpecified ? (int)table.ColourScalesColEnd : (int)table.Row.First().Col.Length - 1);
+                + (table.ColourScalesColEndSpecified ? (int)table.ColourScalesColEnd : table.Row.First().Col.Length - 1);
 
             if (endRow < lastRow)
             {

@@ -134,7 +134,7 @@ namespace ReportExport
 			DocumentSnapshot word,
 			NormeRex.Macro.Desktop.IMacroSource source)
 		{
-			return ((NormeRex.Macro.IMacroSource<NormeRex.Macro.Desktop.MacroContext>)source)
+			return source
 				.GetMacros(KnownMacroContexts.Reporting)
 				.FindAll(word.CachedDocumentText);
 		}

@@ -82,8 +82,7 @@ namespace NormeRex.ReportXmlConversion.ExcelManager.Helpers
 
         private static int GetPadding(ReportText nodeData)
         {
-            int padding = nodeData.Style == ReportTextStyle.Control ? 64 : 16;
-            return padding;
+            return nodeData.Style == ReportTextStyle.Control ? 64 : 16;
         }        
 
         /// <summary>
