@@ -39,8 +39,7 @@ namespace NormeRex.AnalysisPlugins.PlateQC
             PlateQcReportBuilder reportBuilder = new PlateQcReportBuilder(AssayXml, AssayRunDetailsFilePath);
             // The same output path goes to CreateReport and becomes the file the report is written
             // to.
-            bool serialized = ModelSerializer.SerializeToFile<NormeRex.Data.Xml.Report>(reportBuilder.CreateReport(filePathOutput), filePathOutput);
-            return serialized;
+            return ModelSerializer.SerializeToFile<NormeRex.Data.Xml.Report>(reportBuilder.CreateReport(filePathOutput), filePathOutput);
         }
 
         public bool BuildHtmlReport(string filePathOutput, string htmlHeaderAdditions)
