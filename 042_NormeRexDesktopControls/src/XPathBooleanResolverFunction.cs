@@ -33,8 +33,7 @@ namespace NormeRex.Desktop.Controls
             try
             {
                 xPath = TrimXPath(xPath);
-                var isInverted = IsConditionInverted(xPath);
-                if (isInverted)
+                if (IsConditionInverted(xPath))
                 {
                     xPath = xPath.Substring(1);
                 }

@@ -257,10 +257,10 @@ namespace NormeRex.Desktop.Controls
             {
                 // Binder events may arrive off the UI thread; the text block may only be touched
                 // on the dispatcher thread.
-                TryInvokeInUIThread((Func<string>) (() => _errorTextBlock.Text = property.ErrorMessage));
+                TryInvokeInUIThread(() => _errorTextBlock.Text = property.ErrorMessage);
                 return;
             }
-            TryInvokeInUIThread((Func<string>)(() => _errorTextBlock.Text = ""));
+            TryInvokeInUIThread(() => _errorTextBlock.Text = "");
 
             // A temporary display name is switched to user-defined on its first change without
             // restarting the conditional check; every other valid change restarts the 400 ms

@@ -71,8 +71,7 @@ namespace NormeRex.Desktop.Controls.Core
             var xPaths = GetPropertyXPaths(property);
             if (xPaths.Count == 1)
             {
-                var singleBoundProperty = BuildSingleProperty(category, property);
-                return singleBoundProperty;
+                return BuildSingleProperty(category, property);
             }
             var xPathProperties = BuildXPathProperties(xPaths, property, category);
             if (property.Type == BindingsCategoryPropertyType.MultipleStrings)

@@ -54,8 +54,7 @@ namespace NormeRex.Desktop.Controls.Core
 
         public override object[] GetCustomAttributes(bool inherit)
         {
-            Attribute[] objAttributes = _attributes;
-            return objAttributes;
+            return _attributes;
         }
 
         /// <summary>

@@ -74,8 +74,7 @@ namespace NormeRex.Desktop.Controls.CustomProperties
             {
                 // Null is matched as empty text, and the pattern is unanchored unless it anchors
                 // itself.
-                var status = Regex.IsMatch(value ?? string.Empty, _validationRegex);
-                return status;
+                return Regex.IsMatch(value ?? string.Empty, _validationRegex);
             }
 
             return true;

@@ -39,8 +39,7 @@ namespace NormeRex.Desktop.Controls.Editors
 
             // Only the multiline subtype gets the extra layout; other strings keep a single-line
             // box.
-            var multiline = (sourceObject is MultilineStringBoundProperty);
-            if (!multiline)
+            if (!(sourceObject is MultilineStringBoundProperty))
                 return;
 
             ConfigureMultiLine(textBox);
@@ -95,8 +94,7 @@ namespace NormeRex.Desktop.Controls.Editors
         /// <returns></returns>
         public DependencyObject Create(IPropertyItem property)
         {
-            var editor = new TextBox();
-            return editor;
+            return new TextBox();
         }
 
         /// <summary>

@@ -139,8 +139,7 @@ namespace NormeRex.Desktop.Controls.Editors
                 }
 
                 // Throws when the index is out of range; UpdateCollection catches and logs it.
-                var value = arrays[index];
-                return value;
+                return arrays[index];
             }
             else
             {
@@ -164,7 +163,7 @@ namespace NormeRex.Desktop.Controls.Editors
 
                 // Queued on the control's dispatcher because context changes may be raised on
                 // other threads; the control's items are read there too.
-                EditorControl.Dispatcher.BeginInvoke((Action)(() =>
+                EditorControl.Dispatcher.BeginInvoke(() =>
                 {
                     if (items != null && EditorControl is TemplatedComboBox templatedComboBox)
                     {
@@ -176,7 +175,7 @@ namespace NormeRex.Desktop.Controls.Editors
                     }
 
                     Property.UpdateCollection(items, suppressSelectionAdjustment);
-                }));
+                });
             }
             catch (Exception exception)
             {

@@ -15,8 +15,7 @@ namespace NormeRex.Desktop.Controls.Helpers
         {
             // Round-trips with Unpack through the same CSV formatter, so separators inside items
             // are handled by quoting there.
-            var csv = CsvFormatter.ConvertToCsv(strings);
-            return csv;
+            return CsvFormatter.ConvertToCsv(strings);
         }
 
         /// <summary>
@@ -26,8 +25,7 @@ namespace NormeRex.Desktop.Controls.Helpers
         /// <returns></returns>
         public static string[] Unpack(string @string)
         {
-            var strings = CsvFormatter.ReadCsvToStrings(@string);
-            return strings;
+            return CsvFormatter.ReadCsvToStrings(@string);
         }
     }
 
