@@ -27,7 +27,7 @@ namespace NormeRex.MatrixTransform.EditorControl
             return new TransformSettingsBlankCorrection
             {
                 BlankGroup = "1",
-                BlankType = (byte)TransformInformationHelper.GetLayoutSampleTypeValueOrDefault(SampleTypes, (int)KnownSampleTypes.Blank),
+                BlankType = (byte)TransformInformationHelper.GetLayoutSampleTypeValueOrDefault(SampleTypes, KnownSampleTypes.Blank),
                 BlankTypeSpecified = true,
             };
         }

@@ -26,7 +26,7 @@ namespace NormeRex.MatrixTransform.EditorControl
         {
             return new TransformSettingsDilutionFactors
             {
-                Types = SampleTypes.Contains((int)KnownSampleTypes.Unknown)
+                Types = SampleTypes.Contains(KnownSampleTypes.Unknown)
                     ? "5"
                     : string.Empty,
             };

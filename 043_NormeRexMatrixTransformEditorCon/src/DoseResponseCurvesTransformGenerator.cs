@@ -27,7 +27,7 @@ namespace NormeRex.MatrixTransform.EditorControl
             return new DoseResponseCurvesSettings
             {
                 FitMethod = FitMethod.Item4PL,
-                Type = $"{TransformInformationHelper.GetLayoutSampleTypeValueOrDefault(SampleTypes, (int)KnownSampleTypes.Unknown)}",
+                Type = $"{TransformInformationHelper.GetLayoutSampleTypeValueOrDefault(SampleTypes, KnownSampleTypes.Unknown)}",
                 Doses = CommonSettings.DefaultConcentrations,
                 ResponseForDoseCalculation = "1",
                 TableSampleIcons = TableSampleIcons.Colors

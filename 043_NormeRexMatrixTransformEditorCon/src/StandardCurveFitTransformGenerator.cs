@@ -24,7 +24,7 @@ namespace NormeRex.MatrixTransform.EditorControl
             return new StandardCurveFitSettings
             {
                 FitMethod = FitMethod.Item4PL,
-                StandardType = TransformInformationHelper.GetLayoutSampleTypeValueOrDefault(SampleTypes, (int)KnownSampleTypes.Standard),
+                StandardType = TransformInformationHelper.GetLayoutSampleTypeValueOrDefault(SampleTypes, KnownSampleTypes.Standard),
                 Concentrations = CommonSettings.DefaultConcentrations,
                 XAxisTitle = "Concentration",
                 Item = SupportedMeasurements.UsePlexContainers ? GeneratePlexConcentrations() : null,

@@ -700,7 +700,7 @@ namespace NormeRex.MatrixTransform.EditorControl
             }
 
             MatrixCollection =
-                (IMatrixCollection)new NormeRex.Analysis.Matrices.MatrixCollectionBuilder(SupportedMeasurements,
+                new NormeRex.Analysis.Matrices.MatrixCollectionBuilder(SupportedMeasurements,
                     Model, MatrixNames)
                 .Build();
 

@@ -33,7 +33,7 @@ namespace NormeRex.MatrixTransform.EditorControl.ViewModels
         /// Checks the same operation as SecurityEditOperation, so edit rights for tables and for
         /// the section agree.
         /// </summary>
-        public override bool CanEditTables => ((IAuthorizedOperations) EnhancedSecurity).CanPerformOperation(Operations.EditEvaluation, false, false);
+        public override bool CanEditTables => EnhancedSecurity.CanPerformOperation(Operations.EditEvaluation, false, false);
 
         protected override void RegisterEvents()
         {

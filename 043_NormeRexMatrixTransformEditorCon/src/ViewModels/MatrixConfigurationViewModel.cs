@@ -184,8 +184,7 @@ namespace NormeRex.MatrixTransform.EditorControl.ViewModels
         private XDocument GetBindingsFile()
         {
             var bindingsFile = GetBindingsFileName();
-            var result = BindingsUpdateHelper.LoadBindingsDocument(bindingsFile);
-            return result;
+            return BindingsUpdateHelper.LoadBindingsDocument(bindingsFile);
         }
 
         private string GetBindingsFileName()
