@@ -128,8 +128,7 @@ namespace NormeRex.Desktop.Wizard.Steps
         {
             // This is a deferred query over the live collection, so a caller that enumerates it
             // later sees additions, removals and reordering made after this call.
-            var matrices = Matrices.Where(m => m.Matrix.IsField()).Select(m => m.Matrix);
-            return matrices;
+            return Matrices.Where(m => m.Matrix.IsField()).Select(m => m.Matrix);
         }
 
         /// <summary>
@@ -181,8 +180,7 @@ namespace NormeRex.Desktop.Wizard.Steps
             // it was before this one is added.
             var allMatrices = _matrices.Select(m => m.Matrix).ToArray();
             var matrix = MeasurementsBuilder.BuildMatrix(matrixType, detectionTechnology, allMatrices);
-            var viewModel = new MatrixDetailsViewModel(matrix);
-            return viewModel;
+            return new MatrixDetailsViewModel(matrix);
         }
 
         private void RemoveMeasurements()

@@ -52,7 +52,7 @@ namespace NormeRex.Desktop.Wizard.Steps
         {
             InitializeComponent();
 
-            ((ItemsControl) CreateDropDown).ItemsSource = LayoutPlateTypes;
+            CreateDropDown.ItemsSource = LayoutPlateTypes;
             
             Unloaded += OnControlUnloaded;
 
@@ -65,11 +65,11 @@ namespace NormeRex.Desktop.Wizard.Steps
         /// Resolved from the view model's container on every access, so this is null whenever the
         /// DataContext is not an ILayoutManagementViewModel.
         /// </summary>
-        private ISecurityManagerClient EnhancedSecurity => ((ILayoutManagementViewModel)ViewModel)?.Container.Resolve<ISecurityManagerClient>();
+        private ISecurityManagerClient EnhancedSecurity => ViewModel?.Container.Resolve<ISecurityManagerClient>();
 
-        private INotificationService PopupNotificationService => ((ILayoutManagementViewModel)ViewModel)?.Container.Resolve<INotificationService>();
+        private INotificationService PopupNotificationService => ViewModel?.Container.Resolve<INotificationService>();
 
-        private ILog Log => ((ILayoutManagementViewModel)ViewModel)?.Container.Resolve<ILog>();
+        private ILog Log => ViewModel?.Container.Resolve<ILog>();
 
         /// <summary>
         /// Multiplex data never counts as multiple plate mode, even when the view model also
@@ -111,7 +111,7 @@ namespace NormeRex.Desktop.Wizard.Steps
         /// </summary>
         private void OnControlUnloaded(object sender, RoutedEventArgs e)
         {
-            if (null != ((ILayoutManagementViewModel)ViewModel)?.Selector)
+            if (null != ViewModel?.Selector)
             {
                 ViewModel.Selector.ItemLeftDoubleClicked -= OnSelectorDoubleClick;
             }

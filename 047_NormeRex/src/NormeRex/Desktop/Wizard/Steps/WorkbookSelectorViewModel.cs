@@ -223,8 +223,7 @@ namespace NormeRex.Desktop.Wizard.Steps
 			// ApplyColor paints as white.
 			if (!(System.Windows.Media.ColorConverter.ConvertFromString(color) is MediaColor mediaColor))
 			{
-				Nullable<Color> color2 = default(Nullable<Color>);
-				return color2;
+				return default(Nullable<Color>);
 			}
 			MediaColor val = mediaColor;
 			return Color.FromArgb(val.A, val.R, val.G, val.B);
@@ -243,7 +242,7 @@ namespace NormeRex.Desktop.Wizard.Steps
 
 		private IRange[] EvaluateRanges(string reference)
 		{
-			return ((ISheet)Workbook.ActiveWorksheet).EvaluateRanges(reference);
+			return Workbook.ActiveWorksheet.EvaluateRanges(reference);
 		}
 
 		internal static string StripSheetName(string reference)
