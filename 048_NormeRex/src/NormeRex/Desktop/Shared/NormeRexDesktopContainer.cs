@@ -171,7 +171,7 @@ namespace NormeRex.Desktop.Shared
       RegisterSingleton<ParseCellsConverter>();
       RegisterSingleton<IAnalysisSaamService, AnalysisSaamService>();
 
-      ((IDependencyContainer)this).RegisterCertificationTypes();
+      this.RegisterCertificationTypes();
       RegisterSingleton<ICertificateValidationSettings, CertificateValidationSettings>();
       RegisterSingleton<ICertificateGenerator,NormeRexCertificateGenerator>();
       RegisterSingleton<DataCertificationFactory>();
