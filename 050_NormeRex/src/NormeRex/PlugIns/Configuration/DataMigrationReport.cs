@@ -30,7 +30,7 @@ namespace NormeRex.PlugIns.Configuration
         /// Success carries a null ErrorMessage, so callers must check HasErrors before reading the
         /// message.
         /// </summary>
-        public static DataMigrationReport Success() => new DataMigrationReport(false, (string)null, false);
+        public static DataMigrationReport Success() => new DataMigrationReport(false, null, false);
 
         public static DataMigrationReport WithErrors(
           string errorMessage)
