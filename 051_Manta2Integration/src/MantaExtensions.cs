@@ -298,7 +298,7 @@ public static class MantaExtensions
         {
             int iWellType = (int)o;
             // This walks PlateLayouts, not PlateLayoutsToRead as the other methods here do.
-            var plateLayouts = template.PlateLayouts as PlateLayouts;
+            var plateLayouts = template.PlateLayouts;
             foreach (PlateLayout pl in plateLayouts)
             {
                 var iNum = pl[iWellType];
@@ -422,7 +422,7 @@ public static class MantaExtensions
     /// <returns>the collection of transforms</returns>
     public static TransformCollection GetConfiguredTransforms(this AssayResultVersion arv)
     {
-        return ((TransformManager)arv.GetTransformManager()).Configured as TransformCollection;
+        return arv.GetTransformManager().Configured as TransformCollection;
     }
 
     /// <summary>

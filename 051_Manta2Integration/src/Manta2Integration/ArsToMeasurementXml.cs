@@ -253,7 +253,7 @@ namespace Manta2Integration
                 xmlWriter.WriteAttributeString("Id", thisPlateIndex.ToString());
 
                 // Work out which rows and columns of the multi assay are used
-                PlateLayout plateLayoutToRead = (PlateLayout)MantaExtensions.GetPlateLayoutToRead(template, thisPlateIndex);
+                PlateLayout plateLayoutToRead = MantaExtensions.GetPlateLayoutToRead(template, thisPlateIndex);
 
                 // Extract the data matrix collection
                 IMatrixDataCollection matrixDataCollection = MantaExtensions.GetMatrixDataCollection(platesData, thisPlateIndex);

@@ -346,8 +346,7 @@ namespace Manta2Integration
                 Debug.Assert(false, s);
                 throw new ArgumentException(s);
             }
-            PlateLayout pl = plateLayouts.Item(iPlateNum) as PlateLayout;
-            return pl;
+            return plateLayouts.Item(iPlateNum) as PlateLayout;
         }
 
         /// <summary>

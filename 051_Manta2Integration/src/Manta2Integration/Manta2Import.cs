@@ -150,8 +150,7 @@ namespace Manta2Integration
             {
                 if (import.Load(strIScriptFile))
                 {
-                    bool checkIsCompatible = import.CheckIsCompatible();
-                    if (checkIsCompatible)
+                    if (import.CheckIsCompatible())
                     {
                         bool okSoFar = true;
                         if (this.templateToUse != null)

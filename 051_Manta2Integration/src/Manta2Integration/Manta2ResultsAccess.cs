@@ -69,8 +69,7 @@ namespace Manta2Integration
             PlatesData platesData = Manta2Helpers.GetPlatesDataForMatrix(arv, matrix, out plateMatrix);
             MatrixDataCollection mdc = GetMatrixDataCollection(platesData, plate);
 
-            ICommonMatrixData cmd = mdc.GetCommonMatrixData(plateMatrix - 1);
-            return cmd;
+            return mdc.GetCommonMatrixData(plateMatrix - 1);
         }
 
         public static MatrixDataCollection GetMatrixDataCollection(PlatesData platesData, int plate)

@@ -748,8 +748,7 @@ namespace Manta2Integration
         /// </summary>
         protected virtual Manta2ReportConversionOptions SetupReportOptionsFromProfile(HttpServerUtility server, string userName, bool isUserPremium)
         {
-            Manta2ReportConversionOptions reportOptions = new Manta2ReportConversionOptions();
-            return reportOptions;
+            return new Manta2ReportConversionOptions();
         }
 
         private bool BuildReportAsXps(Manta2ReportConversionOptions reportOptions, ReportBuilder reportBuilder)

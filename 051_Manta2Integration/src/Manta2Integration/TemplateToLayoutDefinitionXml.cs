@@ -238,7 +238,7 @@ namespace Manta2Integration
             xmlWriter.WriteStartElement("SampleTypes");
 
             // This uses a new, default well types manager, not the one from any template.
-            WellTypesManager wtm = new WellTypesManager() as WellTypesManager;
+            WellTypesManager wtm = new WellTypesManager();
 
             // Output the SampleType Data
             IWellTypes iWT = wtm.WellTypes;
@@ -246,7 +246,7 @@ namespace Manta2Integration
             {
                 // The item is looked up by a 1-based position, and its global Index is then
                 // written beside it.
-                IWellType iWellType = iWT.Item((object)iLocalID) as IWellType;
+                IWellType iWellType = iWT.Item(iLocalID) as IWellType;
                 OutputWellType(xmlWriter, wtm, iLocalID, iWellType.Index);
             }
             xmlWriter.WriteEndElement();
