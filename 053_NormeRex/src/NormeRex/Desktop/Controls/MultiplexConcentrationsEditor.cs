@@ -126,7 +126,7 @@ namespace NormeRex.Desktop.Controls
                 "PlexCells",
                 typeof(Dictionary<int, List<Tuple<string, bool, System.Drawing.Color>>>),
                 typeof(MultiplexConcentrationsEditor),
-                new PropertyMetadata((PropertyChangedCallback)null));
+                new PropertyMetadata(null));
 
         /// <summary>
         /// Dictionary of left column cells (for plex containers).
@@ -145,7 +145,7 @@ namespace NormeRex.Desktop.Controls
                 "ConcentrationCells",
                 typeof(Dictionary<int, List<Tuple<string, bool, System.Drawing.Color>>>),
                 typeof(MultiplexConcentrationsEditor),
-                new PropertyMetadata((PropertyChangedCallback)null));
+                new PropertyMetadata(null));
 
         /// <summary>
         /// Dictionary of left column cells (for analytes).
@@ -1233,8 +1233,8 @@ namespace NormeRex.Desktop.Controls
         {
             var formatting = new MatrixNumericalFormatting { Type = FormattingType, Precision = (byte)FormattingPrecision };
             return string.Equals(
-                DoubleFormatting.Format(first, formatting, (CultureInfo)null),
-                DoubleFormatting.Format(second, formatting, (CultureInfo)null));
+                DoubleFormatting.Format(first, formatting, null),
+                DoubleFormatting.Format(second, formatting, null));
         }
 
         /// <summary>

@@ -164,7 +164,7 @@ namespace NormeRex.Desktop.Controls
 			Grid_CellMouseUp(sender, e);
 			currentGrid.InvalidateCell(currentGrid.CurrentCell.CellRowColumnIndex);
 
-			var currentEditor = currentGrid.GetCellEditorControl() as TextBox;
+			var currentEditor = currentGrid.GetCellEditorControl();
 
 			if (currentEditor != null)
 			{

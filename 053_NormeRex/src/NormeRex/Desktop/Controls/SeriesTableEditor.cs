@@ -1494,8 +1494,7 @@ namespace NormeRex.Desktop.Controls
             // Each value is repeated numsamples times in place. Example: {"1","2"} with numsamples
             // 3 becomes {"1","1","1","2","2","2"}.
             IEnumerable<string> newdata = array.SelectMany(c => Enumerable.Repeat(c, numsamples));
-            string[] newdataarr = newdata.ToArray();
-            return newdataarr;
+            return newdata.ToArray();
         }
 
         /// <summary>
@@ -1763,7 +1762,7 @@ namespace NormeRex.Desktop.Controls
                                 IsNumeric = hasNumeric,
                                 IsReadonly = (index > VisibleStartIndex && IsSeriesToggleOn) || IsReadOnly,
                                 Value = hasNumeric
-                                    ? (object) modelCollection[index].RightColumnNumericData
+                                    ? modelCollection[index].RightColumnNumericData
                                     : modelCollection[index].RightColumnData
                             };
                             GridControlExtensions.ApplyRightColumnStyle(style, rm);
