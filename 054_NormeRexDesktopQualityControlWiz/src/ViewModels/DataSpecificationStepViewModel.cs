@@ -233,7 +233,7 @@ namespace NormeRex.Desktop.QualityControl.Wizard.ViewModels
             MacroEditorConfiguration configuration = new MacroEditorConfiguration("Edit Folder", "Please specify the folder path using text and/or macros.", FolderPath, false, false);
             // Folder editing uses the path macro context, whereas the search pattern uses the
             // common context.
-            IMacroBundle macros = ((IMacroSource<MacroContext>)MacroSource).GetMacros(KnownMacroContexts.GetPathMacroContext());
+            IMacroBundle macros = MacroSource.GetMacros(KnownMacroContexts.GetPathMacroContext());
             MacroEditorResult macroEditorResult = service.ShowDialog(configuration, macros);
             // A cancelled or failed edit leaves the value unchanged.
             if (macroEditorResult.Success)
@@ -246,7 +246,7 @@ namespace NormeRex.Desktop.QualityControl.Wizard.ViewModels
         {
             IMacroEditor service = Container.Resolve<IMacroEditor>();
             MacroEditorConfiguration configuration = new MacroEditorConfiguration("Edit Search", "Please specify the search pattern using text and/or macros.", SearchPattern, false, false);
-            MacroEditorResult macroEditorResult = service.ShowDialog(configuration, ((IMacroSource<MacroContext>)MacroSource).GetMacros(KnownMacroContexts.GetCommonMacroContext()));
+            MacroEditorResult macroEditorResult = service.ShowDialog(configuration, MacroSource.GetMacros(KnownMacroContexts.GetCommonMacroContext()));
             if (macroEditorResult.Success)
             {
                 SearchPattern = macroEditorResult.ArgumentsString;

@@ -200,7 +200,7 @@ namespace NormeRex.Desktop.QualityControl.Wizard.ViewModels
             }
 
             IsActionInProgress = true;
-            await Task.Run((Action)GenerateQcReport);
+            await Task.Run(GenerateQcReport);
             IsActionInProgress = false;
         }
 
