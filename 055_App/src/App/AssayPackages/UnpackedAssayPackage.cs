@@ -173,8 +173,7 @@ namespace App.AssayPackages
         /// </summary>
         private string GetAssayRunDetailsFilePath()
         {
-            var result = EnumerateFiles(".assayRunDetails.xml", string.Empty).FirstOrDefault();
-            return result;
+            return EnumerateFiles(".assayRunDetails.xml", string.Empty).FirstOrDefault();
         }
 
         /// <summary>
@@ -182,8 +181,7 @@ namespace App.AssayPackages
         /// </summary>
         private string GetAssayBindingsFilePath()
         {
-            var result = EnumerateFiles(".bindings.xml", string.Empty).FirstOrDefault();
-            return result;
+            return EnumerateFiles(".bindings.xml", string.Empty).FirstOrDefault();
         }
 
         /// <summary>
