@@ -77,7 +77,7 @@ namespace ActiveDirectory
 
         private string TranslateAccountIntoSid(string account, string domain)
         {
-            Log.Debug("GetUserSid('" + account + "', '" + domain + "')", (Exception)null);
+            Log.Debug("GetUserSid('" + account + "', '" + domain + "')", null);
             var securityIdentifier = TranslateAccountIntoIdentity(account, domain);
 
             if (securityIdentifier == null)
@@ -90,7 +90,7 @@ namespace ActiveDirectory
 
         private SecurityIdentifier TranslateAccountIntoIdentity(string account, string domain)
         {
-            Log.Debug("TranslateAccountIntoIdentity('" + account + "', '" + domain + "')", (Exception)null);
+            Log.Debug("TranslateAccountIntoIdentity('" + account + "', '" + domain + "')", null);
 
             // An empty account would make NTAccount throw, so it short-circuits to null instead.
             if (String.IsNullOrEmpty(account))
@@ -149,11 +149,11 @@ namespace ActiveDirectory
         /// </summary>
         private string LookupIdentityName(string sid)
         {
-            Log.Debug("WinUsers.LookupIdentityName("+ sid + ")", (Exception)null);
+            Log.Debug("WinUsers.LookupIdentityName("+ sid + ")", null);
             try
             {
                 var identityName = InternalLookupIdentityName(sid);
-                Log.Debug("<-" + identityName, (Exception)null);
+                Log.Debug("<-" + identityName, null);
                 return identityName;
             }
             catch (Exception ex)

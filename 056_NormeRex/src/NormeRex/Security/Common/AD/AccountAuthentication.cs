@@ -69,7 +69,7 @@ namespace NormeRex.Security.Common.AD
             dom = WinContext.GetExtendedDomainName(dom);
 
             // The native return value is the error code itself; zero means success.
-            var errorCode = (NativeMethods.ChangePasswordErrorCode)NativeMethods.NetUserChangePassword(dom, usr, oldPassword, newPassword);
+            var errorCode = NativeMethods.NetUserChangePassword(dom, usr, oldPassword, newPassword);
             
             if (errorCode == NativeMethods.ChangePasswordErrorCode.ERROR_SUCCESS) 
                 return ChangePasswordResult.Success;
