@@ -96,8 +96,7 @@ namespace App.Archiving
             var archiveFileName = this.GetArchiveFileName(request);
             // The target folder supplies a unique name so an earlier archive with the same cutoff
             // date is not overwritten.
-            var archiveFile = request.TargetFolder.GetUniqueFile(archiveFileName, Extension, true);
-            return archiveFile;
+            return request.TargetFolder.GetUniqueFile(archiveFileName, Extension, true);
         }
 
         private void LogCsvFiles(LogFileInfo[] csvInfos)

@@ -75,8 +75,7 @@ namespace NormeRex.Security.UserManagement.ViewModels
       // A group lookup that returns null (no group or unknown id) shows "None".
       var groupName = group != null ? group.Name : "None";
 
-      var viewModel = new UserViewModel(settings, groupName);
-      return viewModel;
+      return new UserViewModel(settings, groupName);
     }
 
     public UserSettings GetSettings()
