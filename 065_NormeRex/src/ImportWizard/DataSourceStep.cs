@@ -183,7 +183,7 @@ namespace ImportWizard
         {
             // Only imports go to file selection; manual and example data both go to data type
             // selection.
-            return MeasurementsImport ? Container.Resolve<FileSelectionStep>() : (IWizardStep) Container.Resolve<DataTypeSelectionStep>();
+            return MeasurementsImport ? Container.Resolve<FileSelectionStep>() : Container.Resolve<DataTypeSelectionStep>();
         }
     }
 }

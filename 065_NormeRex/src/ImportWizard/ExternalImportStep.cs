@@ -136,7 +136,7 @@ namespace ImportWizard
             isSourceTabAllowed = HasImportSource && Context.FileSelection.IsSingle;
 
             // Measurements source path
-            measurementsSource = IsSourceTabAllowed ? ((IFileSystemEntity)Context.FileSelection.GetFirstOrSingle()).Path : "";
+            measurementsSource = IsSourceTabAllowed ? Context.FileSelection.GetFirstOrSingle().Path : "";
 
             // Left null when unavailable; DoMoveNext relies on the null-conditional check to skip
             // the folder poll branch.

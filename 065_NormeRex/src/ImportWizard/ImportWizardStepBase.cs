@@ -77,8 +77,7 @@ namespace ImportWizard
             Context.IsImportPending = true;
             Context.IsFallbackImport = true;
 
-            var step = StepFactory.Create<DataTypeSelectionStep>();
-            return step;
+            return StepFactory.Create<DataTypeSelectionStep>();
         }
 
         /// <summary>
@@ -88,13 +87,11 @@ namespace ImportWizard
         {
             if (Context.IsExcelFileImport)
             {
-                var cellsSelectionStep = StepFactory.Create<CellsSelectionStepViewModel>();
-                return cellsSelectionStep;
+                return StepFactory.Create<CellsSelectionStepViewModel>();
             }
             else
             {
-                IWizardStep parseCellsStep = StepFactory.Create<ParseCellsStepViewModel>();
-                return parseCellsStep;
+                return StepFactory.Create<ParseCellsStepViewModel>();
             }
         }
 

@@ -214,7 +214,7 @@ namespace ImportWizard
 			// The example measurements step is shown only when a plate matrix exists and the
 			// selected layout places a negative or positive control in at least one position.
 			return Context.Builder.MeasurementMatrices.Any(matrix => matrix.Type == MatrixType.Plate) && HasUsedSpecialSampleTypes() ?
-					Container.Resolve<ExampleMeasurementsStepViewModel>() as IWizardStep :
+					Container.Resolve<ExampleMeasurementsStepViewModel>() :
 					Container.Resolve<DataReviewStep>();
 		}
 

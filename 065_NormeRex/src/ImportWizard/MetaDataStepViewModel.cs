@@ -54,7 +54,7 @@ namespace ImportWizard
         private IWizardStep GetNextStep()
         {
             // The dimensions step is skipped once the context already has a width.
-            return !Context.HasWidth ? (IWizardStep)StepFactory.Create<RackDimensionsViewModel>() : StepFactory.Create<SampleTypeSelectionStep>();
+            return !Context.HasWidth ? StepFactory.Create<RackDimensionsViewModel>() : StepFactory.Create<SampleTypeSelectionStep>();
         }
 
         private bool SaveMetaSettings(out string message)

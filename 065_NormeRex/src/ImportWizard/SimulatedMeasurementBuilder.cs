@@ -264,8 +264,8 @@ namespace ImportWizard
                   var measurement = AddStrongMeasurementNoise(slope * j + yIntercept); // Simulated positive linear slope
                   if (precision != null)
                   {
-                     time = Math.Round(time, (int)precision.Value);
-                     measurement = Math.Round(measurement, (int)precision.Value);
+                     time = Math.Round(time, precision.Value);
+                     measurement = Math.Round(measurement, precision.Value);
                   }
 
                   row.Add(Tuple.Create(time, measurement));
@@ -357,8 +357,8 @@ namespace ImportWizard
 
                if (precision != null)
                {
-                  var time = Math.Round(result.time, (int)precision.Value);
-                  var value = Math.Round(result.value, (int)precision.Value);
+                  var time = Math.Round(result.time, precision.Value);
+                  var value = Math.Round(result.value, precision.Value);
 
                   result = new { time, value };
                }
@@ -523,8 +523,7 @@ namespace ImportWizard
 
       private Container<double> CreateMissingMeasurementsContainer(int containerIndex)
       {
-         var container = new Container<double>(GenerateMeasurements(containerIndex));
-         return container;
+         return new Container<double>(GenerateMeasurements(containerIndex));
       }
 
       #endregion Technology-Specific Methods

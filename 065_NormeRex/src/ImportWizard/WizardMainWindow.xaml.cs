@@ -78,7 +78,7 @@ namespace ImportWizard
             // Unsubscribe and clean up only on a close that actually proceeds; a cancelled close
             // keeps the window fully wired.
             this.ViewModel.Closing -= this.OnViewModelClosingRequested;
-            ((ViewModelBase)this.ViewModel).Cleanup();
+            this.ViewModel.Cleanup();
         }
 
         //========================================================================================
