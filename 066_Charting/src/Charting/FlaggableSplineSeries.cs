@@ -72,7 +72,7 @@ namespace Charting
         /// </summary>
         public int LineThickness
         {
-            get => (int)this.StrokeThickness;
+            get => this.StrokeThickness;
             set { StrokeThickness = value; UpdateStroke(); }
         }
 

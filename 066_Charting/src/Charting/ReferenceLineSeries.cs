@@ -44,7 +44,7 @@ namespace Charting
             double xValue = dataSeries.XValues[0];
             double yValue = dataSeries.YValues[0];
 
-            using (IPen2D pen = renderContext.CreatePen(this.Stroke, true, (float)this.StrokeThickness, 1.0, null, System.Windows.Media.PenLineCap.Round))
+            using (IPen2D pen = renderContext.CreatePen(this.Stroke, true, this.StrokeThickness, 1.0, null, System.Windows.Media.PenLineCap.Round))
             {
                 // The horizontal line runs from the visible X minimum to the point; the next line
                 // drops from the point to the visible Y minimum. The lines follow the viewport as

@@ -74,7 +74,7 @@ namespace NormeRex.Desktop.AnalysisControls
             {
                 // Any parse or load failure is logged and not rethrown, so a bad document leaves
                 // the previous or partly built chart in place.
-                var chart = (ChartType) ModelSerializer.DeserializeString<ChartType>(data);
+                var chart = ModelSerializer.DeserializeString<ChartType>(data);
                 InitializeFromChart(chart);
             }
             catch (Exception excp)

@@ -157,7 +157,7 @@ namespace NormeRex.Desktop.AnalysisControls
                 {
                     foreach (TagValue tagValue in tagKey.Values)
                     {
-                        List<ErrorBarSeries> cursorSeries = ((System.Collections.IEnumerable)tagValue.Series)
+                        List<ErrorBarSeries> cursorSeries = tagValue.Series
                             .OfType<ErrorBarSeries>()
                             .Where(DelegateCache.Shared.IsCursorSeries)
                             .ToList();
@@ -181,7 +181,7 @@ namespace NormeRex.Desktop.AnalysisControls
                     double right = !double.IsNaN(this.ChartConfig.KineticSubsetSelectorRight) ? this.ChartConfig.KineticSubsetSelectorRight : maxX;
                     // An unparsable colour string makes ConvertFromString throw rather than return
                     // null. The DefaultLineColor fallback covers only a null result.
-                    var selectorColor = (Color)(ColorConverter.ConvertFromString(this.ChartConfig.KineticSubsetSelectorColour) ?? (object)this.Owner.DefaultLineColor);
+                    var selectorColor = (Color)(ColorConverter.ConvertFromString(this.ChartConfig.KineticSubsetSelectorColour) ?? this.Owner.DefaultLineColor);
                     this.Owner.DataSelector.AddSelectorPair(
                         left,
                         right,

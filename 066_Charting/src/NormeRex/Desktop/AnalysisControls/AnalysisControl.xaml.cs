@@ -465,7 +465,7 @@ namespace NormeRex.Desktop.AnalysisControls
                     // Series that AnalysisSeriesCast accepts only keep points whose X lies inside
                     // the range built so far. They never widen the X bounds, so the result depends
                     // on the sort order above.
-                    if ((object)AnalysisSeriesCast.TryCast(series) != null)
+                    if (AnalysisSeriesCast.TryCast(series) != null)
                     {
                         if (value.Key < minX || value.Key > maxX)
                         {
