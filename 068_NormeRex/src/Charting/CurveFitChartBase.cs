@@ -411,7 +411,7 @@ namespace Charting
 		protected Dictionary<int, Tuple<string, string>> GetSampleTypeLabels()
 		{
 			// Throws if the layout is not a BaseLayout or if two sample types share an Id.
-			return ((BaseLayout)Context.ProcessorData.LayoutDetails).SampleTypes.ToDictionary((SampleType t) => t.Id, (SampleType t) => new Tuple<string, string>(t.Name, t.Colour));
+			return Context.ProcessorData.LayoutDetails.SampleTypes.ToDictionary((SampleType t) => t.Id, (SampleType t) => new Tuple<string, string>(t.Name, t.Colour));
 		}
 
 		protected string GetSampleName(SampleInfo sample)

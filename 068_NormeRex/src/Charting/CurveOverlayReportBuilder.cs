@@ -389,7 +389,7 @@ namespace Charting
         private ChartData CreateChartData(IEnumerable<CurveSeriesBuilder> curves, string title, string xAxisTitle, string yAxisTitle)
         {
             CloneableList<ReportChartSeries> series = new CloneableList<ReportChartSeries>();
-            ((List<ReportChartSeries>)series).AddRange(curves.SelectMany(curve => curve.ReportSeries).OrderBy(chartSeries => chartSeries.ShowLegendSpecified && !chartSeries.ShowLegend));
+            series.AddRange(curves.SelectMany(curve => curve.ReportSeries).OrderBy(chartSeries => chartSeries.ShowLegendSpecified && !chartSeries.ShowLegend));
             ChartData chartData = new ChartData
             {
                 Id = Report.Id,
@@ -417,7 +417,7 @@ namespace Charting
         private ChartType CreateChartType(IEnumerable<CurveSeriesBuilder> curves, string title, string xAxisTitle, string yAxisTitle)
         {
             CloneableList<ChartTypeDataSeries> series = new CloneableList<ChartTypeDataSeries>();
-            ((List<ChartTypeDataSeries>)series).AddRange(curves.SelectMany(curve => curve.ChartTypeSeries));
+            series.AddRange(curves.SelectMany(curve => curve.ChartTypeSeries));
             return new ChartType
             {
                 Id = title,

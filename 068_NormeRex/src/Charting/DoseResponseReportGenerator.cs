@@ -102,7 +102,7 @@ namespace Charting
         private string GetSampleName(LayoutDetails.SampleInfo sample)
         {
             return Context.ProcessorData.LayoutDetails.GetSampleName(
-                (LayoutDetails.ISampleInfo)sample,
+                sample,
                 ZContainerIndex,
                 Context.ProcessorData.Measurements.UsePlexContainers,
                 Context.ProcessorData.UnknownSampleNames);

@@ -121,7 +121,7 @@ namespace Charting
         private IContextualEvaluator GetCustomEvaluator(DrcTransformData transformData, SampleInfo sampleInfo)
         {
             var hasMultiplexContainers = Context.ProcessorData.Measurements.UsePlexContainers;
-            var sampleName             = Context.ProcessorData.LayoutDetails.GetSampleName((LayoutDetails.ISampleInfo) sampleInfo, transformData.ZContainerIndex, hasMultiplexContainers, Context.ProcessorData.UnknownSampleNames);
+            var sampleName             = Context.ProcessorData.LayoutDetails.GetSampleName(sampleInfo, transformData.ZContainerIndex, hasMultiplexContainers, Context.ProcessorData.UnknownSampleNames);
             // With a single container the index is replaced by -1, and the variable filter below
             // uses that same value, so variables must carry -1 in that case.
             var z                      = Context.ProcessorData.Containers.Count > 1 ? transformData.ZContainerIndex : -1;

@@ -157,7 +157,7 @@ namespace Charting
                     CurrentLog
                         .Write($"Input '{InputMatrices[0].Name}' point {pointIndex + 1} with value y = {dataPoint.Y}, " +
                                $"Input '{InputMatrices[1].Name}' point {pointIndex + 1} with value y = {dataPoint2.Y}, " +
-                               $"calculated '{Expression}' = {(string.IsNullOrEmpty(calculatedValue) ? value : (object)calculatedValue)}",
+                               $"calculated '{Expression}' = {(string.IsNullOrEmpty(calculatedValue) ? value : calculatedValue)}",
                                CalculationLogLevel.Detailed);
                 }
                 else

@@ -58,7 +58,7 @@ namespace Charting
                // normal calculated point.
                newCalculatedInputPoints.Add(new XYDataPoint(point.Index, point.X, newValue, true, false));
 
-               this.CurrentLog.Write($"Input point {point.Index} with value y = {point.Y}, " + $"calculated '{this.Expression}' = {(string.IsNullOrEmpty(expressionError) ? (object)newValue : expressionError)}", CalculationLogLevel.Detailed);
+               this.CurrentLog.Write($"Input point {point.Index} with value y = {point.Y}, " + $"calculated '{this.Expression}' = {(string.IsNullOrEmpty(expressionError) ? newValue : expressionError)}", CalculationLogLevel.Detailed);
             }
             else
             {

@@ -181,8 +181,7 @@ namespace Charting
 
             var data = datapoints.Select(a => new CurveFitDataPoint(a.X, a.Y));
             var curveFitDataContext = new CurveFitData(data);
-            var model = TransformContext.TransformCurveFitFactory.Create(curveFitDataContext, fitBaseQualifiedName, null);
-            return model;
+            return TransformContext.TransformCurveFitFactory.Create(curveFitDataContext, fitBaseQualifiedName, null);
         }
 
         private IReportContent ReportEquationContent(TransformCurveFitResult fittedResult, string id)

@@ -154,7 +154,7 @@ namespace Charting
                     // A series is hidden unless its sample type is listed in the PointsOnCurve
                     // setting.
                     var hidden = !CsvFormatter
-                        .ReadCsvToInts(((CurveFitSettingsBase)this.Context.TransformSettings).PointsOnCurve)
+                        .ReadCsvToInts(this.Context.TransformSettings.PointsOnCurve)
                         .Contains(sampleType.Id);
                     var seriesName = multiplePlates
                         ? sampleType.Name + string.Format(" [Plate {0}]", containerGroup.Key)
@@ -215,7 +215,7 @@ namespace Charting
                 // position has points, the first of those positions has an unflagged value at
                 // index 0, and some replicate is unflagged. Only the unflagged replicates' values
                 // are passed on.
-                if (((CurveFitSettingsBase)this.Context.TransformSettings).CalculateFrom == CurveFitCalculateFrom.Replicates)
+                if (this.Context.TransformSettings.CalculateFrom == CurveFitCalculateFrom.Replicates)
                 {
                     var positions = group.Data
                         .Select(this.GetOutputPosition)
@@ -379,7 +379,7 @@ namespace Charting
                 return null;
             }
 
-            var sampleType = ((BaseLayout)this.Context.LayoutDetails).GetSampleType(
+            var sampleType = this.Context.LayoutDetails.GetSampleType(
                 this.Context.TransformSettings.StandardType,
                 false);
 
@@ -426,7 +426,7 @@ namespace Charting
 
         private ChartTypeDataSeriesPoint CreateReplicatePoint(SampleGroupInfo group, SampleReplicateInfo replicate, int replicateNumber)
         {
-            var positionId = ((BaseLayout)this.Context.LayoutDetails).GetPositionId(replicate.ZPositionIndex);
+            var positionId = this.Context.LayoutDetails.GetPositionId(replicate.ZPositionIndex);
             var containerName = this.Context.ProcessorData.GetContainerName(replicate.ZContainerIndex);
             var label = this.FormatReplicateLabel(
                 this.Context.LayoutDetails.SampleName(group.Sample),
@@ -524,7 +524,7 @@ namespace Charting
             this.RemoveNonPositivePoints(points);
 
             return this.CreateFitPointSeries(
-                ((BaseLayout)this.Context.ProcessorData.LayoutDetails).SampleName(this.Context.TransformSettings.StandardType),
+                this.Context.ProcessorData.LayoutDetails.SampleName(this.Context.TransformSettings.StandardType),
                 points);
         }
 
@@ -579,7 +579,7 @@ namespace Charting
         private IEnumerable<SampleGroupInfo> GetPointsOnCurveGroups()
         {
             var sampleTypes = CsvFormatter
-                .ReadCsvToInts(((CurveFitSettingsBase)this.Context.TransformSettings).PointsOnCurve)
+                .ReadCsvToInts(this.Context.TransformSettings.PointsOnCurve)
                 .Where(this.IsNotCalibratorType)
                 .ToArray();
 

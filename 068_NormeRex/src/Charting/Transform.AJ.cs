@@ -47,7 +47,7 @@ namespace Charting
 				while (enumerator.MoveNext())
 				{
 					positionNdx = enumerator.Current;
-					string positionId = ((NormeRex.Data.Layout.LayoutDetails.BaseLayout)base.LayoutDetails).GetPositionId(positionNdx);
+					string positionId = base.LayoutDetails.GetPositionId(positionNdx);
 					base.CurrentLog = GetPositionLog(positionNdx);
 					List<XYDataPoint> list = GetPointsInRange(matrix[positionNdx], base.InputMatrices[0].ZIndex, positionNdx, false);
 					List<XYDataPoint> list2 = GetPointsInRange(matrix2[positionNdx], base.InputMatrices[1].ZIndex, positionNdx, false);
@@ -118,7 +118,7 @@ namespace Charting
 				int num4 = point.Index + count;
 				// On an index axis the value is shifted by the first series' count, not by the
 				// offset; on other axes X gets the offset and Y is left unchanged.
-				return new XYDataPoint(num4, (XAxisDataType != XYReductionAxisDataType.Index) ? (point.X + num) : (point.X + count), (YAxisDataType != XYReductionAxisDataType.Index) ? point.Y : point.Y + (double)count, point.IsUsed, point.IsFlagged);
+				return new XYDataPoint(num4, (XAxisDataType != XYReductionAxisDataType.Index) ? (point.X + num) : (point.X + count), (YAxisDataType != XYReductionAxisDataType.Index) ? point.Y : point.Y + count, point.IsUsed, point.IsFlagged);
 			}).ToList();
 		}
 

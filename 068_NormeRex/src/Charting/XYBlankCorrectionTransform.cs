@@ -104,7 +104,7 @@ namespace Charting
             try
             {
                 this.CurrentLog = log;
-                return this.GetPointsInRange(inputm[position], (int)this.InputMatrix.ZIndex, position, false);
+                return this.GetPointsInRange(inputm[position], this.InputMatrix.ZIndex, position, false);
             }
             finally
             {
@@ -120,7 +120,7 @@ namespace Charting
                 = new BlankCorrectionSettings<IMatrix<double>>(
                     inputMatrices[0],
                     BlankCorrectionCalculationType.PointByPointAverage,
-                    (int)this.TransformSettings.BlankType,
+                    this.TransformSettings.BlankType,
                     this.TransformSettings.BlankGroup);
         }
 
@@ -157,7 +157,7 @@ namespace Charting
             }
 
             // Check to ensure that sample used as a blank is defined in the layout
-            if (this.UsedTypes.Contains((int)TransformSettings.BlankType))
+            if (this.UsedTypes.Contains(TransformSettings.BlankType))
             {
                 return true;
             }
@@ -168,7 +168,7 @@ namespace Charting
 
         private string GetSampleName()
         {
-            var sampleName = LayoutDetails.SampleName((int)TransformSettings.BlankType);
+            var sampleName = LayoutDetails.SampleName(TransformSettings.BlankType);
             if (!string.IsNullOrEmpty(sampleName))
             {
                 return sampleName;

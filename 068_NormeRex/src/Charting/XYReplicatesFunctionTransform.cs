@@ -24,25 +24,25 @@ namespace Charting
         private readonly Dictionary<MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction, Func<IReadOnlyList<XYDataPoint>, double?>> functionCalculator = new Dictionary<MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction, Func<IReadOnlyList<XYDataPoint>, double?>>
         {
             {
-                MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction.Average, points => points.Count == 0 ? (double?)null : points.Select(point => point.Y).Average()
+                MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction.Average, points => points.Count == 0 ? null : points.Select(point => point.Y).Average()
             },
             {
-                MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction.Median, points => points.Count == 0 ? (double?)null : points.Select(point => point.Y).Median()
+                MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction.Median, points => points.Count == 0 ? null : points.Select(point => point.Y).Median()
             },
             {
-                MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction.StandardDeviation, points => points.Count < 2 ? (double?)null : points.SampleStandardDeviation(point => point.Y)
+                MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction.StandardDeviation, points => points.Count < 2 ? null : points.SampleStandardDeviation(point => point.Y)
             },
             {
-                MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction.PercentageCV, points => points.Count < 2 ? (double?)null : points.Select(point => point.Y).SamplePercentageCV()
+                MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction.PercentageCV, points => points.Count < 2 ? null : points.Select(point => point.Y).SamplePercentageCV()
             },
             {
-                MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction.Sum, points => points.Count == 0 ? (double?)null : points.Sum(point => point.Y)
+                MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction.Sum, points => points.Count == 0 ? null : points.Sum(point => point.Y)
             },
             {
-                MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction.Minimum, points => points.Count == 0 ? (double?)null : points.OrderBy(point => point.Y).First().Y
+                MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction.Minimum, points => points.Count == 0 ? null : points.OrderBy(point => point.Y).First().Y
             },
             {
-                MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction.Maximum, points => points.Count == 0 ? (double?)null : points.OrderBy(point => point.Y).Last().Y
+                MatrixTransformAnalysisTransformsTransformSettingsXYReplicatesFunctionFunction.Maximum, points => points.Count == 0 ? null : points.OrderBy(point => point.Y).Last().Y
             }
         };
 

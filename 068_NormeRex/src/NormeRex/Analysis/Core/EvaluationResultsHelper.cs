@@ -48,7 +48,7 @@ namespace NormeRex.Analysis.Core {
             var containers = calculatedContainers.Format(processorData.GetCalculatedMeasurements(), false);
             // The assay is cast to the XML model type, so a different runtime type throws
             // InvalidCastException.
-            var resultsAssay = (assay) processorData.Assay;
+            var resultsAssay = processorData.Assay;
 
             return new EvaluationResults {
                 Flagged = flagged,

@@ -116,7 +116,7 @@ namespace NormeRex.Analysis.Core.Fitting
 		private RangeEnumeratorBase GetRangeEnumerator(double xMin, double xMax, int pointCount)
 		{
 			return IsXAxisLog
-				? (RangeEnumeratorBase)new LogArrangementRangeEnumerator(xMin, xMax, pointCount)
+				? new LogArrangementRangeEnumerator(xMin, xMax, pointCount)
 				: new LinearArrangementRangeEnumerator(xMin, xMax, pointCount);
 		}
 

@@ -14,7 +14,7 @@ namespace NormeRex.Analysis.Core.Fitting
 		/// a log transform.
 		/// </summary>
 		private static bool HasCurveAxisLogTransform(CurveTransformSettings curveSettings)
-			=> (curveSettings.XTransformSpecified ? (CurveLibraryFitLogType)curveSettings.XTransform : CurveLibraryFitLogType.None) != CurveLibraryFitLogType.None
+			=> (curveSettings.XTransformSpecified ? curveSettings.XTransform : CurveLibraryFitLogType.None) != CurveLibraryFitLogType.None
 				|| (curveSettings.YTransformSpecified ? curveSettings.YTransform : CurveLibraryFitLogType.None) != CurveLibraryFitLogType.None;
 
 		public bool HasAxisLogTransform { get; }

@@ -84,10 +84,10 @@ namespace NormeRex.Analysis.Core.Generators
                         {
                             Message = isMatched ? validationRow.Result : condition.Message,
                             MessageType = condition.MessageType,
-                            MessageMergeColumns = condition.MessageColumnsCountSpecified ? condition.MessageColumnsCount : (uint?)null,
+                            MessageMergeColumns = condition.MessageColumnsCountSpecified ? condition.MessageColumnsCount : null,
                             Link = condition.Link,
                             LinkDisplayText = condition.LinkDisplayText,
-                            IconPosition = condition.IconPositionSpecified ? condition.IconPosition : (IconPosition?)null
+                            IconPosition = condition.IconPositionSpecified ? condition.IconPosition : null
                         });
                     }
                     else if(validationRow.Result != "Fail")

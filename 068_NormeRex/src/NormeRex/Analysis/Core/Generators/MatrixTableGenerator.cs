@@ -241,8 +241,7 @@ namespace NormeRex.Analysis.Core.Generators
             }
 
             var evaluator = cellEvalContext.GetCellEvaluator(matrix, ZContainerNum);
-            var rep = evaluator.FormatPosition(positionIndex);
-            return rep;
+            return evaluator.FormatPosition(positionIndex);
         }
 
         protected override bool IsMatrixTypeIncluded(IMatrixFacade matrix)
@@ -268,8 +267,7 @@ namespace NormeRex.Analysis.Core.Generators
                 return false;
             }
             
-            var result = CsvContains(reportContents.MatrixTableIds, Id);
-            return result;
+            return CsvContains(reportContents.MatrixTableIds, Id);
         }
     }
 }

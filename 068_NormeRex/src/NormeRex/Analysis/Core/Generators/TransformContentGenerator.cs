@@ -240,8 +240,7 @@ namespace NormeRex.Analysis.Core.Generators
 			var plateProcessingType = CsvFormatter.ReadCsvToInts(plateProcessingTypeStr);
 			// Uses the plate stored in ZContainerNum, so it must be set before placeholders are
 			// built.
-			var exp = GeneratorContext.GetLayout().GetTotalSampleGroups(ZContainerNum, plateProcessingType);
-			return exp;
+			return GeneratorContext.GetLayout().GetTotalSampleGroups(ZContainerNum, plateProcessingType);
 		}
 
 		private IEnumerable<ITableData> GenerateEmptyPrivate(string reportElementId, Transform transform)

@@ -136,7 +136,7 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
             var evaluation = new EvaluationTableData.Row {
                 FirstColumn = _curveName,
                 Description = string.IsNullOrEmpty(_evaluation.Description) ? _evaluation.Expression : _evaluation.Description,
-                Result = string.IsNullOrEmpty(_errorMessage) ? DoubleFormatting.Format(_result, null as CultureInfo) : _errorMessage,
+                Result = string.IsNullOrEmpty(_errorMessage) ? DoubleFormatting.Format(_result, null) : _errorMessage,
                 IsError = !string.IsNullOrEmpty(_errorMessage),
             };
             return evaluation;

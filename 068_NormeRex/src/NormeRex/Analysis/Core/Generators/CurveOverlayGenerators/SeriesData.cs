@@ -48,8 +48,7 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
         private FitLineFactory CreateFitLineFactory() {
             var fitProperties = new FitProperties(CurveElement.TransformSettings);
             Bounds xBounds = Context.XBounds;
-            var factory = new FitLineFactory(fitProperties, xBounds, CurveElement.TransformSettings, CurveElement.Name);
-            return factory;
+            return new FitLineFactory(fitProperties, xBounds, CurveElement.TransformSettings, CurveElement.Name);
         }
 
         /// <summary>

@@ -47,27 +47,27 @@ namespace NormeRex.Analysis.Core.Generators.GeneratorBases
 			// decides the range.
 			tableData.ThumbScaleMaxX = ThumbPlotItem.ThumbScaleMaxXSpecified
 				? ThumbPlotItem.ThumbScaleMaxX
-				: (double?)null;
+				: null;
 
 			tableData.ThumbScaleMaxY = ThumbPlotItem.ThumbScaleMaxYSpecified
 				? ThumbPlotItem.ThumbScaleMaxY
-				: (double?)null;
+				: null;
 
 			tableData.ThumbScaleMaxZ = ThumbPlotItem.ThumbScaleMaxZSpecified
 				? ThumbPlotItem.ThumbScaleMaxZ
-				: (double?)null;
+				: null;
 
 			tableData.ThumbScaleMinX = ThumbPlotItem.ThumbScaleMinXSpecified
 				? ThumbPlotItem.ThumbScaleMinX
-				: (double?)null;
+				: null;
 
 			tableData.ThumbScaleMinY = ThumbPlotItem.ThumbScaleMinYSpecified
 				? ThumbPlotItem.ThumbScaleMinY
-				: (double?)null;
+				: null;
 
 			tableData.ThumbScaleMinZ = ThumbPlotItem.ThumbScaleMinZSpecified
 				? ThumbPlotItem.ThumbScaleMinZ
-				: (double?)null;
+				: null;
 
 			// Height below the minimum resets to the default rather than the minimum; for example
 			// 10 gives 40, 500 gives 450 and 200 stays 200.
