@@ -156,8 +156,7 @@ namespace Generated
                 RowBackgroundColor =  getRowBackGroundColor( sample )
             };
 
-            var props = CellProperties.GetPredefined( x );
-            return props;
+            return CellProperties.GetPredefined( x );
         }
 
         string getRowBackGroundColor( ISampleReference sample ) {

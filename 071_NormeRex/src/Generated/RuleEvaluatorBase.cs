@@ -133,7 +133,7 @@ internal abstract class RuleEvaluatorBase<TRule> : IRuleCollectionProvider<TRule
 
     public IReadOnlyCollection<TRule> GetRules(IContextualEvaluator evaluator)
     {
-        if ((object)evaluator == null)
+        if (evaluator == null)
         {
             throw new ArgumentNullException("evaluator");
         }
@@ -172,8 +172,7 @@ internal abstract class RuleEvaluatorBase<TRule> : IRuleCollectionProvider<TRule
     {
         // Order follows the input collection; unevaluated rules have IsPass false and are dropped
         // here.
-        var passing = rules.Where(p => p.Result.IsPass).Select(AssignLabel).ToArray();
-        return passing;
+        return rules.Where(p => p.Result.IsPass).Select(AssignLabel).ToArray();
     }
     private bool AnyFlaggedPass(IEnumerable<RuleEvaluation> rules)
     {

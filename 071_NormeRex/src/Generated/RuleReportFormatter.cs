@@ -48,7 +48,7 @@ namespace Generated
         {
             // The variables are bound to a new evaluator, so rule selection sees them without
             // changing the shared evaluator.
-            IContextualEvaluator contextualEvaluator = Evaluator.WithVars((IEnumerable<KeyValuePair<string, Variable>>)variables);
+            IContextualEvaluator contextualEvaluator = Evaluator.WithVars(variables);
             return FormatRules(contextualEvaluator);
         }
         
