@@ -189,8 +189,7 @@ namespace NormeRex.Desktop.Security
         {
             var config = this.AppSettings;
             // If duplicate keys exist, only the first match is ever read or written.
-            var setting = config.FirstOrDefault(s => Str.Cmpi(s.key, key));
-            return setting;
+            return config.FirstOrDefault(s => Str.Cmpi(s.key, key));
         }
 
         #endregion
