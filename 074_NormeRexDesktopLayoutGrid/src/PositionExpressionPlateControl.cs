@@ -316,7 +316,7 @@ public class PositionExpressionPlateControl : Control, IGridControl
     /// </summary>
     public void ResetPlatesToDefault()
     {
-        ((IMatrix)Containers[GetSelectedMatrixIndex()][SelectedMatrixIndex]).AsEnumerable().ForEach(position =>
+        Containers[GetSelectedMatrixIndex()][SelectedMatrixIndex].AsEnumerable().ForEach(position =>
         {
             position[0] = new Point1D<string>("x");
         });
