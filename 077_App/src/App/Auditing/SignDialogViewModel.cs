@@ -306,7 +306,7 @@ namespace App.Auditing
             // A reason that locks or unlocks forces the save on and disables the checkbox, so the
             // user cannot untick it. A null reason or null Action list gives null, which leaves
             // the option editable.
-            var shouldSave = (bool?) reason?.Action?
+            var shouldSave = reason?.Action?
                                           .Any(action => action.Type == ActionType.Lock || 
                                                          action.Type == ActionType.Unlock);
             if (shouldSave == true)
