@@ -118,7 +118,7 @@ namespace NormeRex.Analysis.Scripts
 
         private void FillReportResult(ReportScriptEventModel data, ReportScriptExecutionResult result)
         {
-            if (string.IsNullOrEmpty(((ScriptErrorReporting)data.Out).Error))
+            if (string.IsNullOrEmpty(data.Out.Error))
             {
                 result.ReportXmlNodes = data.Out.OutStrings.ToArray();
             }
@@ -126,7 +126,7 @@ namespace NormeRex.Analysis.Scripts
             {
                 // A script that ran but recorded its own error yields no report nodes; the default
                 // Roslyn stack trace is stripped from that error text.
-                result.Error = ScriptingHost.RemoveDefaultRoslynStackTrace(((ScriptErrorReporting)data.Out).Error);
+                result.Error = ScriptingHost.RemoveDefaultRoslynStackTrace(data.Out.Error);
             }
         }
 
