@@ -64,8 +64,7 @@ namespace NormeRex.DataCertification.Common.Gateways
 			RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(RegistryGateway.PathNormeRexDataCertificationCommon);
 			if (registryKey != null)
 			{
-				bool flag = StringEqualityHelper.AreEqual(Convert.ToString(registryKey.GetValue("HideCertificateFiles")), "0");
-				if (flag)
+				if (StringEqualityHelper.AreEqual(Convert.ToString(registryKey.GetValue("HideCertificateFiles")), "0"))
 				{
 					result = false;
 				}
