@@ -100,7 +100,7 @@ namespace NormeRex.ImportMethods.Custom.VictorNivoXlsx
         /// </summary>
         private IMatrix<double> BuildMatrix(string data, SupportedMeasurements measurements)
         {
-            return ((Containers<double>)PmcExtensions.Parse(data, measurements, null, null, false, true))[0][0];
+            return PmcExtensions.Parse(data, measurements, null, null, false, true)[0][0];
         }
 
         public IMatrix<double> ParseKineticWithHorizontalOrVerticalOrientation(Worksheet worksheet, ImportOperation importOperation)
