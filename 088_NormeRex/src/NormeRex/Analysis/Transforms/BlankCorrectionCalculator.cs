@@ -233,8 +233,7 @@ namespace NormeRex.Analysis.Transforms
 
                 // A set holding any null point is dropped whole, so the averages never read a null
                 // point.
-                var containsNull = points.Contains(null);
-                if (containsNull)
+                if (points.Contains(null))
                 {
                     continue;
                 }

@@ -99,7 +99,7 @@ namespace NormeRex.Analysis.Transforms
                     }
                     // Layout position ids are 1-based while matrix indexes are 0-based, so index 0
                     // maps to position 1.
-                    var sampleId = LayoutDetailsExtensions.GetPositionId((BaseLayout)LayoutDetails, (uint)(x.Index + 1));
+                    var sampleId = LayoutDetailsExtensions.GetPositionId(LayoutDetails, (uint)(x.Index + 1));
                     // CustomFlagLabels is never cleared here, so a second output pass in the same
                     // instance throws on a duplicate sample id; each position id may be labelled
                     // only once per instance.

@@ -107,16 +107,14 @@ namespace NormeRex.Analysis.Transforms
 			topicId = null;
 			// Non-deficit errors fall through to the overridable GetFittingErrorMessage so derived
 			// transforms can add their own text and help topic.
-			var isPointDeficitError = IsPointDeficitError(transformFit.CurveFit, errorMessage);
-			if (!isPointDeficitError)
+			if (!IsPointDeficitError(transformFit.CurveFit, errorMessage))
 				return GetFittingErrorMessage(transformFit.InputData, errorMessage, out topicId);
 
 			var fitMethod = FitHelper.GetFitMethodStringForDisplaying(FitSettings.FitMethod);
 			var suffix = string.IsNullOrEmpty(fitName) ? "" : " in " + fitName;
 			// The fitter's own message is appended after the explanation, e.g. "...not enough
 			// unique data points defined in Std for Linear. The number of data points...".
-			var message = "For transform " + GetTransformName() + ", there are not enough unique data points defined" + suffix + " for " + fitMethod + ". " + errorMessage;
-			return message;
+			return "For transform " + GetTransformName() + ", there are not enough unique data points defined" + suffix + " for " + fitMethod + ". " + errorMessage;
 		}
 
 		/// <summary>

@@ -150,7 +150,7 @@ namespace NormeRex.Analysis.Transforms
                 // Separate copy of the kept positions, because the loop removes from positions
                 // while the output still needs the survivors.
                 List<int> outputPositions = positions.Select(position => position).ToList();
-                IEnumerable<string> returnedStringValues = positions.Select(position => LayoutDetailsExtensions.GetPositionId((BaseLayout)LayoutDetails, (uint)(position + 1)));
+                IEnumerable<string> returnedStringValues = positions.Select(position => LayoutDetailsExtensions.GetPositionId(LayoutDetails, (uint)(position + 1)));
                 string positionsLabel = string.Join(", ", returnedStringValues);
                 // Zero-based positions are turned back into one-based well numbers for the layout
                 // lookup.
@@ -211,7 +211,7 @@ namespace NormeRex.Analysis.Transforms
 
                             // positions and inputValues stay index-aligned, so the same index
                             // identifies the well and its value.
-                            string outlierWellPositionId = LayoutDetailsExtensions.GetPositionId((BaseLayout)LayoutDetails, (uint)(positions[positionOfMaximumDeviation] + 1));
+                            string outlierWellPositionId = LayoutDetailsExtensions.GetPositionId(LayoutDetails, (uint)(positions[positionOfMaximumDeviation] + 1));
                             CurrentLog.Write($"{outlierWellPositionId} ({inputValues[positionOfMaximumDeviation]}) is outlier.", CalculationLogLevel.Detailed);
                             // Flag this value
                             inputValues.RemoveAt(positionOfMaximumDeviation);

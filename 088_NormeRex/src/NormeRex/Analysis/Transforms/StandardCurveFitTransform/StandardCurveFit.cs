@@ -504,8 +504,7 @@ namespace NormeRex.Analysis.Transforms.StandardCurveFitTransform
         protected override IEnumerable<string> EnumerateTransformSettings()
         {
             var fitSettings = EnumerateFitSettings();
-            var settings = fitSettings.Concat(base.EnumerateTransformSettings());
-            return settings;
+            return fitSettings.Concat(base.EnumerateTransformSettings());
         }
 
         private IEnumerable<string> EnumerateFitSettings()

@@ -224,7 +224,7 @@ namespace NormeRex.Analysis.Transforms.XYZInputTransforms
             }
             // The blank type must occur among the sample types used on the layout; otherwise no
             // blank could be found.
-            if (UsedTypes.Contains((int)TransformSettings.BlankType))
+            if (UsedTypes.Contains(TransformSettings.BlankType))
             {
                 return true;
             }
@@ -234,7 +234,7 @@ namespace NormeRex.Analysis.Transforms.XYZInputTransforms
 
         private string GetBlankTypeName()
         {
-            string blankTypeName = LayoutDetails.SampleName((int)TransformSettings.BlankType);
+            string blankTypeName = LayoutDetails.SampleName(TransformSettings.BlankType);
             // Falls back to the enum text when the layout has no name for the type.
             return string.IsNullOrEmpty(blankTypeName) ? $"{TransformSettings.BlankType}" : blankTypeName;
         }
