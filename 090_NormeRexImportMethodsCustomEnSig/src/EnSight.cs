@@ -116,19 +116,16 @@ namespace NormeRex.ImportMethods.Custom.EnSight30
                     throw new NotImplementedException(
                         "All results have a plateIteration of 1 but there are less than 2 iteration values");
 
-                var kineticHandling = KineticHandling.IterationsAsCycle;
-                return kineticHandling;
+                return KineticHandling.IterationsAsCycle;
             }
 
             if (maxPlateIteration == maxIteration)
             {
-                var kineticHandling = KineticHandling.IterationsAsCycle;
-                return kineticHandling;
+                return KineticHandling.IterationsAsCycle;
             }
             else
             {
-                var kineticHandling = KineticHandling.IterationLookupList;
-                return kineticHandling;
+                return KineticHandling.IterationLookupList;
             }
         }
 
@@ -1269,8 +1266,7 @@ namespace NormeRex.ImportMethods.Custom.EnSight30
                 throw new InvalidDataException(
                     $"There is a not a {(isPrimary ? "primary" : "reference")} result node under /export/protocol/screen/measurementData/operationData/dpXXX");
 
-            var readingNodeValue = readingNode.InnerText;
-            return readingNodeValue;
+            return readingNode.InnerText;
         }
         #endregion
     }
