@@ -553,8 +553,7 @@ namespace NormeRex.ImportMethods.Custom.EnSight20 {
         }
 
         private static int MaxAttributeString(IEnumerable<XmlAttribute> allAttributes) {
-            var maxPlateIteration = allAttributes.Select(n => int.Parse(n.Value)).Max();
-            return maxPlateIteration;
+            return allAttributes.Select(n => int.Parse(n.Value)).Max();
         }
 
 
