@@ -66,7 +66,7 @@ namespace NormeRex.Data
             }
 
             // Wrapped in a Container so callers can pass it straight to a Container constructor.
-            return (IEnumerable<IMatrix<string>>)new Container<string>(matrices);
+            return new Container<string>(matrices);
         }
 
         /// <summary>

@@ -46,14 +46,14 @@ namespace NormeRex.Data.Layout
 			{
 				TypeId = position.TypeId;
 				Group = position.Group;
-				_factor = position.FactorSpecified ? position.Factor : (int?)null;
+				_factor = position.FactorSpecified ? position.Factor : null;
 			}
 
 			public SampleInfo(UserLayoutTypeLayoutPositionsLayoutPos position)
 			{
 				TypeId = position.TypeId;
 				Group = position.Group;
-				_factor = position.FactorSpecified ? position.Factor : (int?)null;
+				_factor = position.FactorSpecified ? position.Factor : null;
 			}
 
 			public int TypeId { get; }

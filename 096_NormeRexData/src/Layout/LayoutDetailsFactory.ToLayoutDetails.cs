@@ -25,8 +25,8 @@ namespace NormeRex.Data.Layout
                 foreach (var layoutPositions in userLayout.MultiLayout)
                 {
                     containers.Add(AddContainerFromLayout(userLayout, layoutPositions.LayoutPos,
-                        layoutPositions.UseCurveTypeSpecified ? layoutPositions.UseCurveType : (int?)null,
-                        layoutPositions.UseCurveContainerSpecified ? layoutPositions.UseCurveContainer : (int?)null));
+                        layoutPositions.UseCurveTypeSpecified ? layoutPositions.UseCurveType : null,
+                        layoutPositions.UseCurveContainerSpecified ? layoutPositions.UseCurveContainer : null));
                 }
             }
             else

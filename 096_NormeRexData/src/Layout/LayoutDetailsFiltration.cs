@@ -113,8 +113,8 @@ namespace NormeRex.Data.Layout
             {
                 foreach (var rule in layoutConfig.Rules.Where(it => it.MergeGroupsWithType != 0))
                 {
-                    result.Add((int)rule.MergeGroupsWithType);
-                    result.Add((int)rule.TypeId);
+                    result.Add(rule.MergeGroupsWithType);
+                    result.Add(rule.TypeId);
                 }
             }
             return result.Distinct().ToList();
@@ -433,7 +433,7 @@ namespace NormeRex.Data.Layout
             LayoutDetails.Layout layout, int container)
         {
             var groups = layout.Containers[container].NumGroupsOfTypeId(layoutRule.TypeId);
-            var sampleName = layout.SampleName((int)layoutRule.TypeId);
+            var sampleName = layout.SampleName(layoutRule.TypeId);
             return ValidateNumberOfGroupsRule(layoutRule, groups, sampleName);
         }
 
@@ -441,7 +441,7 @@ namespace NormeRex.Data.Layout
             LayoutDetails.RackLayout layout)
         {
             var groups = layout.NumGroupsOfTypeId(layoutRule.TypeId);
-            var sampleName = layout.SampleName((int)layoutRule.TypeId);
+            var sampleName = layout.SampleName(layoutRule.TypeId);
             return ValidateNumberOfGroupsRule(layoutRule, groups, sampleName);
         }
 
@@ -519,7 +519,7 @@ namespace NormeRex.Data.Layout
             {
                 return Enumerable.Empty<string>();
             }
-            var sampleName = layout.SampleName((int)layoutRule.TypeId);
+            var sampleName = layout.SampleName(layoutRule.TypeId);
             return ValidateNumberOfReplicatesPerGroupRule(layoutRule, positionsGroupedByGroup, sampleName);
         }
 
@@ -534,7 +534,7 @@ namespace NormeRex.Data.Layout
             {
                 return Enumerable.Empty<string>();
             }
-            var sampleName = layout.SampleName((int)layoutRule.TypeId);
+            var sampleName = layout.SampleName(layoutRule.TypeId);
             return ValidateNumberOfReplicatesPerGroupRule(layoutRule, positionsGroupedByGroup, sampleName);
         }
 
@@ -635,8 +635,8 @@ namespace NormeRex.Data.Layout
             {
                 if (numberOfGroups != numberOfMatchGroups)
                 {
-                    yield return string.Format("The number of {0} groups ({1}) ", layout.SampleName((int) layoutRule.TypeId), numberOfGroups)
-                                 + string.Format("should equal the number of {0} groups ({1}). ", layout.SampleName((int) layoutRule.MatchGroupsInTypeId), numberOfMatchGroups);
+                    yield return string.Format("The number of {0} groups ({1}) ", layout.SampleName(layoutRule.TypeId), numberOfGroups)
+                                 + string.Format("should equal the number of {0} groups ({1}). ", layout.SampleName(layoutRule.MatchGroupsInTypeId), numberOfMatchGroups);
                 }
             }
         }

@@ -486,7 +486,7 @@ namespace NormeRex.Data.ReportConverter
                 // is 2, so ConditionalFormattings[0] styles header 2.
                 reportTableHeaderCol[headerColIndex + columnOffset].ConditionalFormatting =
                     colConfig.ConditionalFormattingSpecified
-                        ? (ConditionalFormatting)colConfig.ConditionalFormatting
+                        ? colConfig.ConditionalFormatting
                         : ConditionalFormatting.None;
                 reportTableHeaderCol[headerColIndex + columnOffset].ConditionalFormattingSpecified = true;
                 reportTableHeaderCol[headerColIndex + columnOffset].ConditionalFormattingDataBarFill =
