@@ -172,7 +172,7 @@ namespace NormeRex.Desktop.ExcelChartEditor.ViewModel
                 // Each newline in the error text becomes a blank line, and the whole message is
                 // padded with blank lines so it stands apart inside the surrounding dialog text.
                 return Environment.NewLine + Environment.NewLine
-                    + ((ValidationViewModel)this.currentCustomizationParameters).Error?.Replace("\n", Environment.NewLine + Environment.NewLine)
+                    + this.currentCustomizationParameters.Error?.Replace("\n", Environment.NewLine + Environment.NewLine)
                     + Environment.NewLine + Environment.NewLine;
             }
         }
@@ -259,7 +259,7 @@ namespace NormeRex.Desktop.ExcelChartEditor.ViewModel
         {
             // Invalid parameters block saving and leave ReportChart unchanged; the user is told to
             // fix them or cancel.
-            if (((ValidationViewModel)this.CustomizationParameters).HasErrors)
+            if (this.CustomizationParameters.HasErrors)
             {
                 this.RaiseErrorOccurred("Parameters are invalid:" + this.FormattedErrorMessage + "Please fix errors and try again or select Cancel to disregard all changes.");
                 return false;
