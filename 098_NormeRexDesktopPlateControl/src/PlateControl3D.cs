@@ -377,7 +377,7 @@ namespace NormeRex.Desktop.PlateControl
         public static readonly DependencyProperty OpacityProperty =
            DependencyProperty.Register("Opacity", typeof(double),
                typeof(PlateControl3D),
-               new PropertyMetadata((double)1.0, new PropertyChangedCallback(OpacityChanged)));
+               new PropertyMetadata(1.0, new PropertyChangedCallback(OpacityChanged)));
 
         /// <summary>
         /// Hides UIElement.Opacity. The value is applied to the inner view, not to this control,
@@ -1381,7 +1381,7 @@ namespace NormeRex.Desktop.PlateControl
             else
             {
                 plateData.SetPosIsHighlighted(uPosition, isHighlighted);
-                plateView.SetPosIsHighlighted((int)uPosition, (bool)isHighlighted);
+                plateView.SetPosIsHighlighted((int)uPosition, isHighlighted);
             }
         }
 
@@ -1406,7 +1406,7 @@ namespace NormeRex.Desktop.PlateControl
             else
             {
                 plateData.SetPosIsFlashing(uPosition, isFlashing);
-                plateView.SetPosIsFlashing((int)uPosition, (bool)isFlashing);
+                plateView.SetPosIsFlashing((int)uPosition, isFlashing);
             }
         }
         public override void SetPointIsCrossed(uint uPosition, int num, bool isCrossed)
@@ -1425,7 +1425,7 @@ namespace NormeRex.Desktop.PlateControl
                 if (this.IsXYList || this.IsXYZList)
                 {
                     plateData.SetPointIsCrossed(uPosition, num, isCrossed);
-                    plateView.SetPointIsCrossed((int)uPosition, num, (bool)isCrossed);
+                    plateView.SetPointIsCrossed((int)uPosition, num, isCrossed);
                 }
             }
         }
@@ -1444,7 +1444,7 @@ namespace NormeRex.Desktop.PlateControl
                 if (this.IsXYList || this.IsXYZList)
                 {
                     plateData.SetPointIsFlagged(uPosition, num, isFlagged);
-                    plateView.SetPointIsFlagged((int)uPosition, num, (bool)isFlagged);
+                    plateView.SetPointIsFlagged((int)uPosition, num, isFlagged);
                 }
             }
         }
@@ -1463,7 +1463,7 @@ namespace NormeRex.Desktop.PlateControl
                 if (this.IsXYList || this.IsXYZList)
                 {
                     plateData.SetPointIsHighlighted(uPosition, num, isHighlighted);
-                    plateView.SetPointIsHighlighted((int)uPosition, num, (bool)isHighlighted);
+                    plateView.SetPointIsHighlighted((int)uPosition, num, isHighlighted);
                 }
             }
         }

@@ -1274,7 +1274,7 @@ namespace NormeRex.Desktop.PlateControl.Control3D
                 XYPlate plate = this.GetXYPlate((uint)iPosition);
                 if (num <= plate?.Points.Count)
                 {
-                    plate.Points[((int)num - 1)].IsCrossed = isCrossed;
+                    plate.Points[(num - 1)].IsCrossed = isCrossed;
                 }
             }
             else if (this.PlateControlDataType == PlateControlDataType.XYZList)
@@ -1282,7 +1282,7 @@ namespace NormeRex.Desktop.PlateControl.Control3D
                 XYZPlate plate = this.GetXYZPlate((uint)iPosition, (uint)num - 1);
                 if (num <= plate?.Points.Count)
                 {
-                    plate.Points[((int)num - 1)].IsCrossed = isCrossed;
+                    plate.Points[(num - 1)].IsCrossed = isCrossed;
                 }
             }
             Shape3D plate2 = this.GetShape((uint)iPosition);
@@ -1301,7 +1301,7 @@ namespace NormeRex.Desktop.PlateControl.Control3D
                 {
                     if (num <= plate.Points.Count)
                     {
-                        plate.Points[((int)num - 1)].IsFlagged = isFlagged;
+                        plate.Points[(num - 1)].IsFlagged = isFlagged;
                     }
                 }
             }
@@ -1310,7 +1310,7 @@ namespace NormeRex.Desktop.PlateControl.Control3D
                 XYZPlate plate = this.GetXYZPlate((uint)iPosition);
                 if (plate != null && num <= plate.Points.Count)
                 {
-                    plate.Points[(int)num - 1].IsFlagged = isFlagged;
+                    plate.Points[num - 1].IsFlagged = isFlagged;
                 }
             }
         }
@@ -1324,7 +1324,7 @@ namespace NormeRex.Desktop.PlateControl.Control3D
                 {
                     if (num <= plate.Points.Count)
                     {
-                        plate.Points[((int)num - 1)].IsHighlighted = isHighlighted;
+                        plate.Points[(num - 1)].IsHighlighted = isHighlighted;
                     }
                 }
             }
@@ -1335,7 +1335,7 @@ namespace NormeRex.Desktop.PlateControl.Control3D
                 {
                     if (num <= plate.Points.Count)
                     {
-                        plate.Points[((int)num - 1)].IsHighlighted = isHighlighted;
+                        plate.Points[(num - 1)].IsHighlighted = isHighlighted;
                     }
                 }
             }
@@ -1348,7 +1348,7 @@ namespace NormeRex.Desktop.PlateControl.Control3D
                 XYPlate plate = this.GetXYPlate((uint)iPosition);
                 if (plate != null && num <= plate.Points.Count && num <= plate.Points.Count)
                 {
-                    plate.Points[((int)num - 1)].IsSelected = isSelected;
+                    plate.Points[(num - 1)].IsSelected = isSelected;
                 }
             }
             else
@@ -1358,7 +1358,7 @@ namespace NormeRex.Desktop.PlateControl.Control3D
                     XYZPlate plate = this.GetXYZPlate((uint)iPosition, (uint)num - 1);
                     if (plate != null)
                     {
-                        plate.Points[((int)num - 1)].IsSelected = isSelected;
+                        plate.Points[(num - 1)].IsSelected = isSelected;
                     }
                 }
             }

@@ -335,12 +335,12 @@ namespace NormeRex.Desktop.PlateControl.Control3D.Elements
             {
                 // Integer arithmetic: slice*360/slices is truncated before the cast. With 40
                 // slices the angle goes 0, 9, ... 360.
-                rotate.Angle = (double)(slice * 360 / slices);
+                rotate.Angle = slice * 360 / slices;
                 var normal2 = normal * xform.Value;
 
                 for (var stack = 0; stack <= stacks; stack++)
                 {
-                    var center = startPoint + (double)stack * (endPoint - startPoint) / (double)stacks;
+                    var center = startPoint + stack * (endPoint - startPoint) / stacks;
                     var rad = innerRad + stack * (outerRad - innerRad) / stacks;
 
                     // Each slice contributes stacks+1 side points followed by 2 cap-edge points,
@@ -663,7 +663,7 @@ namespace NormeRex.Desktop.PlateControl.Control3D.Elements
             for (int slice = 0; slice <= slicesCount; slice++)
             {
                 // With 40 slices, 360/40 = 9, so the angles match the body's slices.
-                rotate.Angle = (double)(360 / slicesCount * slice);
+                rotate.Angle = 360 / slicesCount * slice;
 
                 Vector3D normal2 = normal * xform.Value;
                 meshPositions.Add(startPoint + innerRd * normal2);

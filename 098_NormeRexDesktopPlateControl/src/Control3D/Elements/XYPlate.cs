@@ -1095,13 +1095,13 @@ namespace NormeRex.Desktop.PlateControl.Control3D.Elements
                 for (int j = 0; j < 16; j++)
                 {
                     uint pixel = 0;
-                    pixel += (uint)bitmap.GetPixel(i, j).A;
+                    pixel += bitmap.GetPixel(i, j).A;
                     pixel <<= 8;
-                    pixel += (uint)bitmap.GetPixel(i, j).R;
+                    pixel += bitmap.GetPixel(i, j).R;
                     pixel <<= 8;
-                    pixel += (uint)bitmap.GetPixel(i, j).G;
+                    pixel += bitmap.GetPixel(i, j).G;
                     pixel <<= 8;
-                    pixel += (uint)bitmap.GetPixel(i, j).B;
+                    pixel += bitmap.GetPixel(i, j).B;
                     // Row-major order: j is the row and i the column, matching the GetPixel(x, y)
                     // calls above.
                     imageArray[(j * 16) + i] = pixel;
