@@ -81,7 +81,7 @@ namespace NormeRex.PlugIns
                 foreach (var parameter in fitResult.FitParameters)
                 {
                     var writeAfterVoiding = parameterLogger.Write(parameter.Parameter + "(" + parameter.Description + "): " +
-                                                                  parameter.Value.SignificantFigures((int)DoubleFormatting
+                                                                  parameter.Value.SignificantFigures(DoubleFormatting
                                                                       .DefaultFormatPrecision, CultureInfo.CurrentCulture),
                         CalculationLogLevel.Detailed);
                 }
@@ -93,7 +93,7 @@ namespace NormeRex.PlugIns
                 foreach (var goodness in fitResult.GoodnessMeasures)
                 {
                     goodnessLogger.Write(goodness.ShortName + ": " +
-                                         goodness.Value.SignificantFigures((int)DoubleFormatting.DefaultFormatPrecision, CultureInfo.CurrentCulture),
+                                         goodness.Value.SignificantFigures(DoubleFormatting.DefaultFormatPrecision, CultureInfo.CurrentCulture),
                         CalculationLogLevel.Detailed);
                 }
             }
@@ -389,9 +389,9 @@ namespace NormeRex.PlugIns
                 case MatrixNumericalFormattingType.DecimalPlaces:
                     // A precision of 0 gives the plain integer format "0".
                     if (numericalFormatting.Precision == 0) return "0";
-                    return DoubleFormattingTypes.GetDecimalPlacesFormat((int)numericalFormatting.Precision);
+                    return DoubleFormattingTypes.GetDecimalPlacesFormat(numericalFormatting.Precision);
                 case MatrixNumericalFormattingType.Scientific:
-                    return DoubleFormattingTypes.GetScientificFormat((int)numericalFormatting.Precision);
+                    return DoubleFormattingTypes.GetScientificFormat(numericalFormatting.Precision);
                 default:
                     // No formatting type, or an unhandled one, gives an empty string, while an
                     // unknown matrix gives null. Both leave the axis format empty, so a later

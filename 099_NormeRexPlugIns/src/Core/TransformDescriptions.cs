@@ -114,7 +114,7 @@ namespace Core
 
 		static string GetConcentrations(this StandardCurveFitSettings item)
 		{
-			var multiplex = ((CurveFitSettingsBase)item).Item as MultiplexSettings;
+			var multiplex = item.Item as MultiplexSettings;
 			if (multiplex == null)
 				return !(item.Concentrations?.StartsWith("{") ?? true)
 					? CsvFormatter.ConvertDoublesCsvCulture(item.Concentrations, CultureInfo.InvariantCulture, CultureInfo.CurrentCulture)

@@ -186,7 +186,7 @@ namespace NormeRex.PlugIns.TransformDescriptionHelper
 			// InvalidCastException here rather than failing at compile time; each entry in
 			// Replacers must therefore name a type that matches the settings class stored for that
 			// ClassName.
-			return new ItemDescription<T>( (T) (object) container.Transform.Settings.Item, container.Context,
+			return new ItemDescription<T>( (T) container.Transform.Settings.Item, container.Context,
 					container.Transform.Settings.Types, _GetTransformDescriptor(container.Transform.ClassName));
 		}
 
