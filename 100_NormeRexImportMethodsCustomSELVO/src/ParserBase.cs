@@ -48,7 +48,7 @@ namespace NormeRex.ImportMethods.Custom.SELVOVAN
             var value = ReadValue(row, 0);
             var match = Regex.Match(value, regex);
             // Returns null when the label does not match; a matched group always holds digits.
-            return !match.Success ? (double?)null : ParseDouble(match.Groups[key].Value);
+            return !match.Success ? null : ParseDouble(match.Groups[key].Value);
         }
 
         protected int ParseIntOrDefault(string value, int fallbackValue = 0)
