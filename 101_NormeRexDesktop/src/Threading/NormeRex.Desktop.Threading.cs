@@ -107,8 +107,7 @@ public class Dispatcher : IDispatcher, IDisposable
     System.Windows.Threading.Dispatcher GetDefaultDispatcher()
     {
         // Order: the calling thread's dispatcher, then the main one, then the dedicated thread's.
-        var dispatcher = System.Windows.Threading.Dispatcher.FromThread(Thread.CurrentThread) ?? MainDispatcher ?? AltDispatcher;
-        return dispatcher;
+        return System.Windows.Threading.Dispatcher.FromThread(Thread.CurrentThread) ?? MainDispatcher ?? AltDispatcher;
     }
 
     DispatcherPriority ToDispatcherPriority(Priority priority)
