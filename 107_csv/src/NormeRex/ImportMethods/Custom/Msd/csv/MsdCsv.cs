@@ -76,7 +76,7 @@ public class MsdCsv : MarshalByRefObject, IImportMethodCustom
                Type = Data.Xml.MatrixType.Float_and_String
                }
                   },
-      12, 8,
+      LayoutWidth, LayoutHeight,
       usePlexContainers: true,
       isRack: false
       
