@@ -75,7 +75,7 @@ namespace Auditing
             var members = new List<IntPtr>();
             foreach (ProcessThread thread in Process.GetProcessById(processId).Threads)
             {
-                var id = ((ProcessThread)thread).Id;
+                var id = thread.Id;
                 Windows.EnumThreadDelegate func = (window, id1) =>
                 {
                     // Returning true keeps enumeration going, so every top-level window of the

@@ -683,8 +683,7 @@ namespace NormeRex.Security.SecurityManagement
 			{
 				// The exception is turned into false so that callers can treat "nobody to log out"
 				// the same as a refused log-out.
-				var loggedOut = await Authentication.LogOut();
-				return loggedOut;
+				return await Authentication.LogOut();
 			}
 			catch (UserNotLoggedInException ex)
 			{
