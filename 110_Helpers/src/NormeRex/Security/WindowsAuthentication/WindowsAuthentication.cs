@@ -152,8 +152,7 @@ namespace NormeRex.Security.WindowsAuthentication
             }
 
             // System administrators skip every local or domain check and always pass.
-            var isSystemManagement = this.UsersGateway.IsSysAdmin(userName);
-            if (isSystemManagement)
+            if (this.UsersGateway.IsSysAdmin(userName))
             {
                 return null;
             }
