@@ -18,7 +18,7 @@ namespace NormeRex.Desktop.Controls
         /// Validate reports the id.
         /// </summary>
         public MatrixColumnModel(MatrixColumn mc, IProtocolContext context)
-            : this(context, mc.ContainerSpecified ? mc.Container : (int?)null) {
+            : this(context, mc.ContainerSpecified ? mc.Container : null) {
             OriginalModel = mc;
             Name = mc.Name;
             SelectedMatrix = _matrices.FirstOrDefault(m => m.Value == mc.MatrixId);

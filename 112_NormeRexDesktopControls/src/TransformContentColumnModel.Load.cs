@@ -19,7 +19,7 @@ namespace NormeRex.Desktop.Controls
         /// Validate asks for one.
         /// </summary>
         public TransformContentColumnModel(TransformContentColumn tc, IProtocolContext context)
-            : this(context, tc.ContainerSpecified ? tc.Container : (int?)null)
+            : this(context, tc.ContainerSpecified ? tc.Container : null)
         {
             this.Name = tc.Name;
             this.SelectedContentItem = this._contentItems.FirstOrDefault(c => c.Value == tc.TransformContentId);

@@ -345,7 +345,7 @@ namespace NormeRex.Desktop.Controls
 
         public abstract IColumnModel Clone();
 
-        SampleTableColumnBase IColumnModel.GetDataModel() => (SampleTableColumnBase)GetDataModel();
+        SampleTableColumnBase IColumnModel.GetDataModel() => GetDataModel();
     }
 
     /// <summary>
