@@ -133,7 +133,7 @@ namespace NormeRex.Macro.Desktop
     /// </summary>
     protected override IMacro Get(string key)
     {
-      return this.ContainsEvaluator(key) ? (IMacro)this.BuildEvaluatorMacro(key) : new FixedMacro(key, string.Empty, "The requested macro " + key + " is not an expression.");
+      return this.ContainsEvaluator(key) ? this.BuildEvaluatorMacro(key) : new FixedMacro(key, string.Empty, "The requested macro " + key + " is not an expression.");
     }
 
 
