@@ -51,7 +51,7 @@ namespace Helpers {
         /// A null part is treated as an empty string, so the result is never null.
         /// </summary>
         internal static string Join(string a, string b, string c) {
-            return ((string)(a + b + c));
+            return (a + b + c);
         }
     }
     
@@ -79,7 +79,7 @@ namespace Helpers {
     internal sealed class StringPairJoiner {
         
         internal static string Join(string a, string b) {
-            return ((string)(a + b));
+            return (a + b);
         }
     }
     
