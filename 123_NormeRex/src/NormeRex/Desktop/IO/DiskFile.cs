@@ -189,8 +189,7 @@ namespace NormeRex.Desktop.IO
         /// <inheritdoc />
         public bool Equals(DiskFile other)
         {
-            var isOtherNull = other == null;
-            if (isOtherNull)
+            if (other == null)
             {
                 return false;
             }
@@ -203,21 +202,18 @@ namespace NormeRex.Desktop.IO
         /// <inheritdoc />
         public override bool Equals(object obj)
         {
-            var isOtherNull = obj == null;
-            if (isOtherNull)
+            if (obj == null)
             {
                 return false;
             }
 
-            var isSameGuy = ReferenceEquals(this, obj);
-            if (isSameGuy)
+            if (ReferenceEquals(this, obj))
             {
                 return true;
             }
 
             // Exact type match, so a DiskFile never equals an instance of a derived type.
-            var isOfSameType = obj.GetType() == GetType();
-            if (!isOfSameType)
+            if (obj.GetType() != GetType())
             {
                 return false;
             }
