@@ -51,7 +51,7 @@ namespace AuthenticationWebService
             {
                 try
                 {
-                    ( (SimpleXmlAuthentication)_authImplementation ).LogOut();
+                    _authImplementation.LogOut();
                 }
                 catch ( UserNotLoggedInException )
                 {
