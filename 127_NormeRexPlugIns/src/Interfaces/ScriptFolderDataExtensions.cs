@@ -83,7 +83,7 @@ namespace NormeRex.PlugIns.Interfaces
                   default:
                     // Reached only for values outside the enum's declared Local and Global
                     // members.
-                    throw new ArgumentOutOfRangeException("destinationType", (object) destinationType, ValidationException.GeneralMessage);
+                    throw new ArgumentOutOfRangeException("destinationType", destinationType, ValidationException.GeneralMessage);
                 }
             }
             else
