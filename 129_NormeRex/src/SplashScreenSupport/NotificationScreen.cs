@@ -64,7 +64,7 @@ public async global::System.Threading.Tasks.Task Show() {
       return;
    }
    this.Controller = this.ControllerFactory.Invoke();
-   await ((global::NormeRex.PlugIns.Notifications.IPopupController)this.Controller).Show();
+   await this.Controller.Show();
    // Re-sends the message stored before the window existed, so text set ahead of Show still
    // appears.
    this.UpdateMessage(this.CurrentMessage);
@@ -88,7 +88,7 @@ public void Close() {
    {
       return;
    }
-   ((global::NormeRex.PlugIns.Notifications.IPopupController)this.Controller).Close();
+   this.Controller.Close();
    // Replaces the closed controller so Window and UpdateMessage no longer reach the closed window.
    this.Controller = global::SplashScreenSupport.ControllerHolder.NullController;
 }
@@ -96,7 +96,7 @@ public void Close() {
 public void Dispose() {
    // A controller that is not IDisposable makes this cast throw InvalidCastException rather than
    // yield null.
-   global::System.IDisposable disposable = (global::System.IDisposable)this.Controller;
+   global::System.IDisposable disposable = this.Controller;
    if (disposable == null)
    {
       return;

@@ -116,14 +116,14 @@ public void UpdateMessage(string content) {
       action();
       return;
    }
-   this.Dispatcher.BeginInvoke((global::System.Delegate)action, new object[0]);
+   this.Dispatcher.BeginInvoke(action, new object[0]);
 }
 
 private void DoEvents() {
    DispatcherFrame frame = new DispatcherFrame();
    // Queued at Render priority, so the nested frame exits only after layout and rendering work
    // ahead of it has run.
-   Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Render, (global::System.Delegate)new System.Action(delegate() {
+   Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Render, new System.Action(delegate() {
       frame.Continue = false;
    }));
    Dispatcher.PushFrame(frame);
@@ -135,7 +135,7 @@ public void RequestClose() {
    {
       return;
    }
-   this.Dispatcher.BeginInvoke((global::System.Delegate)new System.Action(this.Close), new object[0]);
+   this.Dispatcher.BeginInvoke(new System.Action(this.Close), new object[0]);
 } // RequestClose()
 
 public global::System.Threading.Tasks.Task RequestCloseAsync() {
@@ -153,7 +153,7 @@ private void OnLoaded(object sender, System.Windows.RoutedEventArgs e) {
       return;
    }
    // Shown is raised on Loaded, after the window is laid out, not when Show is called.
-   shown.Invoke((global::NormeRex.PlugIns.Notifications.IPopup)this);
+   shown.Invoke(this);
 } // OnLoaded
 
 protected override void OnClosed(System.EventArgs e) {
@@ -165,7 +165,7 @@ protected override void OnClosed(System.EventArgs e) {
    {
       return;
    }
-   handler.Invoke((global::NormeRex.PlugIns.Notifications.IPopup)this);
+   handler.Invoke(this);
 } // OnClosed(EventArgs)
 
 void NormeRex.PlugIns.Notifications.IPopup.Show() {
