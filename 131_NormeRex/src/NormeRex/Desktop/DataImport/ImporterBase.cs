@@ -119,7 +119,7 @@ namespace NormeRex.Desktop.DataImport
             // choice to the import manager.
             var importMethod = importSetout.ImportConfig == null
                 ? (ImportMethod?)null
-                : (ImportMethod?)importSetout.ImportConfig.Method;
+                : importSetout.ImportConfig.Method;
 
             return new ImportConfiguration(
                 importMethod,
