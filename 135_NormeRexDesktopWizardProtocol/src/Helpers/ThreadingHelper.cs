@@ -10,7 +10,7 @@ namespace NormeRex.Desktop.Wizard.Protocol.Helpers
         {
             // Dispatcher.Invoke blocks the calling thread until the UI thread builds the step;
             // constructor exceptions surface to the caller.
-            return (T)GalaSoft.MvvmLight.Threading.DispatcherHelper.UIDispatcher.Invoke(new Func<T>(()=> (T)Activator.CreateInstance(typeof(T), ctorParams)));
+            return GalaSoft.MvvmLight.Threading.DispatcherHelper.UIDispatcher.Invoke(new Func<T>(()=> (T)Activator.CreateInstance(typeof(T), ctorParams)));
         }
     }
 }
