@@ -105,20 +105,20 @@ namespace NormeRex.ImportMethods.Custom.Tecan
             var cell = Worksheet.Cells[row, column];
             // Numeric cells are read directly; text is parsed with invariant culture so "1.5"
             // reads the same everywhere. Unparsable text gives null.
-            return cell?.IsNumericValue == true ? cell.DoubleValue : double.TryParse(cell?.StringValue, NumberStyles.Float, CultureInfo.InvariantCulture, out double db) ? (double?)db : null;
+            return cell?.IsNumericValue == true ? cell.DoubleValue : double.TryParse(cell?.StringValue, NumberStyles.Float, CultureInfo.InvariantCulture, out double db) ? db : null;
         }
 
         protected double? GetDoubleValue(CellLocation cellLocation)
         {
             var cell = Worksheet.Cells[cellLocation.Row, cellLocation.Column];
-            return cell?.IsNumericValue == true ? cell.DoubleValue : double.TryParse(cell?.StringValue, NumberStyles.Float, CultureInfo.InvariantCulture, out double db) ? (double?)db : null;
+            return cell?.IsNumericValue == true ? cell.DoubleValue : double.TryParse(cell?.StringValue, NumberStyles.Float, CultureInfo.InvariantCulture, out double db) ? db : null;
         }
 
         protected int? GetIntValue(int row, int column)
         {
             var cell = Worksheet.Cells[row, column];
             // Text uses NumberStyles.Number, so thousands separators like "1,000" parse.
-            return cell?.IsNumericValue == true ? cell.IntValue : int.TryParse(cell?.StringValue, NumberStyles.Number, CultureInfo.InvariantCulture, out int i) ? (int?)i : null;
+            return cell?.IsNumericValue == true ? cell.IntValue : int.TryParse(cell?.StringValue, NumberStyles.Number, CultureInfo.InvariantCulture, out int i) ? i : null;
         }
 
         protected string GetStringValue(int row, int column)
