@@ -80,8 +80,7 @@ namespace NormeRex.Common.Desktop
 				Rules = UserLayoutHelpers.ToPopulationRules(layoutParameters.Rules)
 			};
 
-			var serializedLayoutPopulation = ModelSerializer.SerializeToString(layoutPopulation);
-			return serializedLayoutPopulation;
+			return ModelSerializer.SerializeToString(layoutPopulation);
 		}
 	}
 }

@@ -36,8 +36,7 @@ namespace NormeRex.Common.Desktop.Converters
             if (myEnum == null)
                 return null;
 
-            string description = GetEnumDescription(myEnum);
-            return description;
+            return GetEnumDescription(myEnum);
         }
 
         object IValueConverter.ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

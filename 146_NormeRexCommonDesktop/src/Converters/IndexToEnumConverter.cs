@@ -12,8 +12,7 @@ namespace NormeRex.Common.Desktop.Converters
             {
                 // Unboxing to int succeeds only for a boxed int; a boxed enum or other type falls
                 // to the catch and yields 0.
-                var r = (int) value;
-                return r;
+                return (int) value;
             }
             catch (Exception)
             {
@@ -25,8 +24,7 @@ namespace NormeRex.Common.Desktop.Converters
         {
             try
             {
-                var r = (T) value;
-                return r;
+                return (T) value;
             }
             catch (Exception)
             {
