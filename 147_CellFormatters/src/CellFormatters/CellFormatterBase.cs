@@ -216,7 +216,7 @@ namespace CellFormatters
 			return cell;
 		}
 
-		private string GetPositionId(int zIndex) => ((BaseLayout)Layout).GetPositionId((uint)(zIndex + 1)); // PositionIds are 1-based
+		private string GetPositionId(int zIndex) => Layout.GetPositionId((uint)(zIndex + 1)); // PositionIds are 1-based
 		private string GetCustomFlagLabel(string flag) => GeneratorContext.GetProcessorData().CustomFlagLabels.Get(ZContainerIndex, Matrix.Id, flag);
 	}
 }
