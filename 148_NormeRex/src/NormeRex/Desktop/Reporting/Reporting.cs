@@ -118,8 +118,7 @@ namespace NormeRex.Desktop.Reporting
 			};
 
 			// Failures come back as false plus errorMessage instead of an exception.
-			bool result = transform.TryExport(out errorMessage);
-			return result;
+			return transform.TryExport(out errorMessage);
 		}
 
 		/// <summary>
