@@ -27,7 +27,7 @@ namespace Behaviours
             // to one overall count.
             for (var i = 0; i < VisualTreeHelper.GetChildrenCount(depObj); ++i)
             {
-                visual = (VisualTreeHelper.GetChild(depObj, i) as Visual).FindVisualChild<T>(limit, childName) as Visual;
+                visual = (VisualTreeHelper.GetChild(depObj, i) as Visual).FindVisualChild<T>(limit, childName);
                 if (visual == null) continue;
                 if (index == limit)
                     break;
