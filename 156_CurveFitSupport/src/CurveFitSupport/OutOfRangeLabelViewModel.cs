@@ -226,7 +226,7 @@ namespace CurveFitSupport
         {
             // The transform context is cast to IExternalContext; a context of another type throws
             // InvalidCastException.
-            IMacroEditor macroEditor = ((IExternalContext)Context.EvaluationContext.TransformContext).Resolve<IMacroEditor>();
+            IMacroEditor macroEditor = Context.EvaluationContext.TransformContext.Resolve<IMacroEditor>();
             IDialogSessionManager sessionManager = Context.EvaluationContext.SessionManager;
             IDialogSession session;
             // Without a session manager a shared holder's session is used, yet the using block
