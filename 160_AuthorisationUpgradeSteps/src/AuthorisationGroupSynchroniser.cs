@@ -21,7 +21,7 @@ namespace Authorisation.UpgradeSteps
 
         public override void Apply()
         {
-            var authorisationGroups = ((IConfigurationReadonlyGateway)ConfigurationGateway).ReadAuthorisationGroups();
+            var authorisationGroups = ConfigurationGateway.ReadAuthorisationGroups();
             var templateAuthorisationGroups = TemplateConfigurationGateway.ReadAuthorisationGroups();
 
             // A null result, a null group array or an empty one all mean the user has no groups,

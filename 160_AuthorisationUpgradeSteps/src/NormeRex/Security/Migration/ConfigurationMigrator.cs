@@ -43,7 +43,7 @@ namespace NormeRex.Security.Migration
 			foreach (MigrationStepBase item in CreateMigrationSteps().Where((ConfigurationMigrationStep step) => step.IsApplicableTo(version)))
 			{
 				// Only applicable steps are logged, so a skipped step leaves no trace.
-				Log.Debug("Migrator " + item.GetType().Name + " started.", (Exception)null);
+				Log.Debug("Migrator " + item.GetType().Name + " started.", null);
 				item.Apply();
 			}
 		}
