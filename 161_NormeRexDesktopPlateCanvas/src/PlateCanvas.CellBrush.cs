@@ -15,7 +15,7 @@ namespace NormeRex.Desktop.PlateCanvas
         /// </summary>
         private void layRedrawCellBrush(int yPosition, int xPosition, string wellColor)
         {
-            Shape cell = this.PosShape == PlateControlPosShape.Circle ? (Shape)new Ellipse() : new Rectangle();
+            Shape cell = this.PosShape == PlateControlPosShape.Circle ? new Ellipse() : new Rectangle();
             cell.Name = this.GetShapeName(ShapeTypeCellLayout, yPosition, xPosition);
             cell.Width = this.canvasWidth;
             cell.Height = this.canvasHeight;
