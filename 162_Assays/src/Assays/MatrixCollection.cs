@@ -127,7 +127,7 @@ namespace Assays
             }
 
             this.Dictionary[matrix.Id] = matrix;
-            this.Add(matrix as IMatrixFacade);
+            this.Add(matrix);
 
             matrix.SetCollection(this);
         }

@@ -143,13 +143,13 @@ namespace Assays
 			if (settings == null)
 				yield break;
 
-			var multiplex = MultiplexSettingsCast.AsMultiplexSettings(((CurveFitSettingsBase)settings).Item);
+			var multiplex = MultiplexSettingsCast.AsMultiplexSettings(settings.Item);
 			if (multiplex == null)
 				yield break;
 
 			// A container whose units are a parent path takes the first input's units at the same
 			// index; empty units yield nothing, leaving the base units in place.
-			for (int i = 0; i < (int)MultiplexSettingsContainerCounter.GetLength(multiplex.Container); i++)
+			for (int i = 0; i < MultiplexSettingsContainerCounter.GetLength(multiplex.Container); i++)
 			{
 				var container = multiplex.Container[i];
 				if (UnitsProvider.IsParentPath(container.Units))
