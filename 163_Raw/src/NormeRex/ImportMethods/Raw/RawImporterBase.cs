@@ -123,8 +123,7 @@ namespace NormeRex.ImportMethods.Raw
             var layout = file.Context.Layout;
             if (layout is null && (measurements is null || !measurements.Matrices.Any()))
             {
-                var result = GetParser().ParseUnconstrained(file.Lines, measurements, out measurements);
-                return result;
+                return GetParser().ParseUnconstrained(file.Lines, measurements, out measurements);
             }
 
             return GetParser().Parse(file.Lines, measurements, layout, null, false);
