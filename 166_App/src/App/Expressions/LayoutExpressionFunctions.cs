@@ -16,15 +16,15 @@ namespace App.Expressions
 
         public string GetLayoutWidth(string arguments)
         {
-            return FormatValue(((BaseLayout)LayoutReader.GetLayout("LayoutWidth")).Width);
+            return FormatValue(LayoutReader.GetLayout("LayoutWidth").Width);
         }
         public string GetLayoutHeight(string arguments)
         {
-            return FormatValue(((BaseLayout)LayoutReader.GetLayout("LayoutHeight")).Height);
+            return FormatValue(LayoutReader.GetLayout("LayoutHeight").Height);
         }
         public string GetLayoutPositions(string arguments)
         {
-            return FormatValue(((BaseLayout)LayoutReader.GetLayout("LayoutPositions")).NumPositions);
+            return FormatValue(LayoutReader.GetLayout("LayoutPositions").NumPositions);
         }
         public string GetLayoutNumContainers(string arguments)
         {
@@ -148,8 +148,7 @@ namespace App.Expressions
             // The parser checks the argument count against min and max before the callback runs,
             // so the callbacks index values without their own length checks.
             double[] values = Context.Parser.ParseNumeric(arguments, functionName, min, max);
-            TResult result = evaluate(values);
-            return result;
+            return evaluate(values);
         }
         public string GetNumFlaggedGroups(string arguments)
         {

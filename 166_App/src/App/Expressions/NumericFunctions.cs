@@ -122,7 +122,7 @@ namespace App.Expressions
 
 					// Values above the range map to true, values below it to false, and values
 					// inside it to null, which never equals the current run direction.
-					bool? v3 = v2 > upper ? true : (v2 < lower ? new bool?(false) : (bool?)null);
+					bool? v3 = v2 > upper ? true : (v2 < lower ? new bool?(false) : null);
 
 					// A null run ends here. A value on the opposite side from the current run also
 					// ends it.

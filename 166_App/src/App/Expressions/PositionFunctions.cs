@@ -41,7 +41,7 @@ namespace App.Expressions
             // The range check is on the 0-based index, so valid arguments run from 1 to
             // NumPositions; anything else, including 0 or a negative number, returns the default
             // formatted as a number rather than raising an error.
-            if ( idx < 0 || idx >= ( (IMatrix)mtrx ).NumPositions )
+            if ( idx < 0 || idx >= mtrx.NumPositions )
             {
                 return Context.Formatter.Format( defaultValue );
             }

@@ -20,7 +20,7 @@ namespace App.Expressions
         internal string FormatJoin(string args)
         {
             var values = Context.Parser.ParseNumeric(args, "Join", 1, null);
-            return Context.Formatter.Format((IEnumerable<double>)values);
+            return Context.Formatter.Format(values);
         }
 
         internal string FormatItem(string args)
@@ -74,7 +74,7 @@ namespace App.Expressions
         private string Run(string args, Func<double[], int, IEnumerable<double>> handler, [CallerMemberName] string function = "")
         {
             var parsedArgs = Context.Parser.ParseNumeric(args, function, 2, null);
-            var data = parsedArgs.Take((int)parsedArgs.Count() - 1).ToArray();
+            var data = parsedArgs.Take(parsedArgs.Count() - 1).ToArray();
             // The cast truncates toward zero, so 2.9 becomes 2.
             var index = (int)parsedArgs.Last();
 

@@ -766,8 +766,7 @@ namespace NormeRex.Analysis.Expressions
 
         private LibraryFunction CreateLibraryFunction(CustomFunctionDefinition d)
         {
-            var libFn = new LibraryFunction(_ => d.Function(this.FunctionContext, _));
-            return libFn;
+            return new LibraryFunction(_ => d.Function(this.FunctionContext, _));
         }
 
         /// <summary>
