@@ -29,11 +29,11 @@ namespace NormeRex.Desktop.Controls
         {
 
             // SelectedItem binds two-way by default so a bound source receives each chosen item.
-            DropDownButton.SelectedItemProperty = DependencyProperty.Register("SelectedItem", typeof(object), typeof(DropDownButton), new FrameworkPropertyMetadata((object)null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+            DropDownButton.SelectedItemProperty = DependencyProperty.Register("SelectedItem", typeof(object), typeof(DropDownButton), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
 
-            DropDownButton.LabelProperty = DependencyProperty.Register("Label", typeof(string), typeof(DropDownButton), new FrameworkPropertyMetadata((object)string.Empty));
+            DropDownButton.LabelProperty = DependencyProperty.Register("Label", typeof(string), typeof(DropDownButton), new FrameworkPropertyMetadata(string.Empty));
 
-            DropDownButton.IsOpenProperty = DependencyProperty.Register("IsOpen", typeof(bool), typeof(DropDownButton), new FrameworkPropertyMetadata((object)false));
+            DropDownButton.IsOpenProperty = DependencyProperty.Register("IsOpen", typeof(bool), typeof(DropDownButton), new FrameworkPropertyMetadata(false));
 
             DropDownButton.CommandProperty = DependencyProperty.Register("Command", typeof(ICommand), typeof(DropDownButton), new FrameworkPropertyMetadata(propertyChangedCallback: null));
 
@@ -68,19 +68,19 @@ namespace NormeRex.Desktop.Controls
         public string Label
         {
             get => (string)this.GetValue(DropDownButton.LabelProperty);
-            set => this.SetValue(DropDownButton.LabelProperty, (object)value);
+            set => this.SetValue(DropDownButton.LabelProperty, value);
         }
 
         public bool IsOpen
         {
             get => (bool)this.GetValue(DropDownButton.IsOpenProperty);
-            set => this.SetValue(DropDownButton.IsOpenProperty, (object)value);
+            set => this.SetValue(DropDownButton.IsOpenProperty, value);
         }
 
         public ICommand Command
         {
             get => (ICommand)this.GetValue(DropDownButton.CommandProperty);
-            set => this.SetValue(DropDownButton.CommandProperty, (object)value);
+            set => this.SetValue(DropDownButton.CommandProperty, value);
         }
 
         public static readonly DependencyProperty PopupWidthProperty;
