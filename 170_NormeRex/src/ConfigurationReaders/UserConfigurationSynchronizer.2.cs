@@ -167,8 +167,7 @@ namespace ConfigurationReaders
         {
             // The local SID lookup is tried first and the account identity only when it returns
             // null, so the result may be null.
-            var sid = WinUsers.GetUserSid(name) ?? Accounts.FindIdentity(name)?.Id;
-            return sid;
+            return WinUsers.GetUserSid(name) ?? Accounts.FindIdentity(name)?.Id;
         }
 
         private bool IsThereAutologinToMigrate()

@@ -23,8 +23,7 @@ namespace NormeRex.Security.Files
 		private IRegistrySettings CreateRegistry()
 		{
 			var gateway = new ConfigurationFilesGateway(this.ProtectedFolder, this.Log);
-			var registryConfiguration = new RegistryConfiguration(gateway.ReadRegistryConfiguration(), this.Log);
-			return registryConfiguration;
+			return new RegistryConfiguration(gateway.ReadRegistryConfiguration(), this.Log);
 		}
 	}
 }
