@@ -150,8 +150,7 @@ namespace NormeRex.Desktop.QualityControl
                 {
                     // The default namespace is removed so that consumers can query element names
                     // without a namespace prefix.
-                    var reportXml = XmlMigrator.RemoveReportDefaultNamespace(File.ReadAllText(reportXmlPath));
-                    return reportXml;
+                    return XmlMigrator.RemoveReportDefaultNamespace(File.ReadAllText(reportXmlPath));
                 }
                 catch (Exception e)
                 {
@@ -275,8 +274,7 @@ namespace NormeRex.Desktop.QualityControl
                 var b = matricesB[k];
                 // Names are compared without case under the current culture, so "Plasma" and
                 // "PLASMA" count as the same matrix.
-                var m1 = string.Equals(a.Name, b.Name, StringComparison.CurrentCultureIgnoreCase);
-                if (!m1)
+                if (!string.Equals(a.Name, b.Name, StringComparison.CurrentCultureIgnoreCase))
                     return false;
             }
 
