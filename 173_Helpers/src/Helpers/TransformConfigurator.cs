@@ -242,7 +242,7 @@ namespace Helpers
                         .Where(paramEntry => paramEntry.TransNumSpecified)
                         .ToList()
                         .ForEach(paramEntry => assayTransformsMap.Add(
-                            (int)paramEntry.TransNum,
+                            paramEntry.TransNum,
                             new TransformEntry(
                                 paramEntry.TransNum,
                                 paramEntry.MtaXPath,
