@@ -66,7 +66,7 @@ namespace NormeRex.Desktop.Controls.LayoutEditor.PlateCanvasControl
         #region PlateCursor
 
         public static readonly DependencyProperty PlateCursorProperty = DependencyProperty.Register(
-            "PlateCursor", typeof(Cursor), typeof(PlateCanvas), new PropertyMetadata((object)null, OnPlateCursorPropertyChanged));
+            "PlateCursor", typeof(Cursor), typeof(PlateCanvas), new PropertyMetadata(null, OnPlateCursorPropertyChanged));
 
         private static void OnPlateCursorPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -87,7 +87,7 @@ namespace NormeRex.Desktop.Controls.LayoutEditor.PlateCanvasControl
         #region Behavior
 
         public static readonly DependencyProperty BehaviorProperty = DependencyProperty.Register(
-            "Behavior", typeof (ICanvasBehavior), typeof (PlateCanvas), new PropertyMetadata((object) null, OnBehaviorPropertyChanged));
+            "Behavior", typeof (ICanvasBehavior), typeof (PlateCanvas), new PropertyMetadata(null, OnBehaviorPropertyChanged));
 
         private static void OnBehaviorPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -113,7 +113,7 @@ namespace NormeRex.Desktop.Controls.LayoutEditor.PlateCanvasControl
         #region Layout Properties
         
         public static readonly DependencyProperty LayoutProperty = DependencyProperty.Register(
-            "Layout", typeof (InnerLayout), typeof (PlateCanvas), new PropertyMetadata((InnerLayout) null, OnLayoutPropertyChaged));
+            "Layout", typeof (InnerLayout), typeof (PlateCanvas), new PropertyMetadata(null, OnLayoutPropertyChaged));
 
         private static void OnLayoutPropertyChaged(DependencyObject dependencyObject,
             DependencyPropertyChangedEventArgs e)
@@ -715,7 +715,7 @@ namespace NormeRex.Desktop.Controls.LayoutEditor.PlateCanvasControl
         /// </summary>
         private void UpdateLayoutAssay(Int32 indexRow, Int32 indexCol, SampleInfo info)
         {
-            Border border = new Border {Width = 100, Height = 100, BorderThickness = new Thickness(1)};
+            Border border = new Border {Width = CellSize, Height = CellSize, BorderThickness = new Thickness(1)};
             border.BorderBrush = Brushes.Black;
             border.Background = Brushes.White;
             border.Name = GenerateName(ShapeTypeCellRectanglContent, indexRow, indexCol);
@@ -771,7 +771,7 @@ namespace NormeRex.Desktop.Controls.LayoutEditor.PlateCanvasControl
                 textBlock.Text = info.Group.ToString("f0", CultureInfo.CurrentCulture); 
             }
 
-            ContentControl contentControl = new ContentControl{IsHitTestVisible = false, Width = 100, Height = 100, Content = textBlock};
+            ContentControl contentControl = new ContentControl{IsHitTestVisible = false, Width = CellSize, Height = CellSize, Content = textBlock};
             Int32 textBlockIndex = mainCanvas.Children.Add(contentControl);
 
             Canvas.SetLeft(contentControl, indexCol * CellSize);

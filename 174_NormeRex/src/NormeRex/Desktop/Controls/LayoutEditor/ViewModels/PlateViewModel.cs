@@ -106,8 +106,8 @@ namespace NormeRex.Desktop.Controls.LayoutEditor.ViewModels
 
             // Scales by the layout's size plus one over 12, e.g. width 12 and view width 600 gives
             // 13 * 600 / 12 = 650 pixels.
-            var width = (Layout.Width + 1) * (int) _width / 12;
-            var height = (Layout.Height + 1) * (int) _width / 12;
+            var width = (Layout.Width + 1) * _width / 12;
+            var height = (Layout.Height + 1) * _width / 12;
             if (height > 0 && width > 0)
             {
                 var renderStyle = GetRenderStyle(width, height);
