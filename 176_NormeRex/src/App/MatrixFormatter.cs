@@ -37,16 +37,16 @@ namespace App
             // The one-dimensional check runs first, so a matrix that passes both casts is labelled
             // as an indexed series.
             var matrix1D = Matrix1DCaster.AsMatrix1D(matrix);
-            if ((object)matrix1D != null)
+            if (matrix1D != null)
             {
-                return this.IndexedFormatter.GetLabel((NormeRex.Data.Pmc.Matrix1D<double>)matrix1D);
+                return this.IndexedFormatter.GetLabel(matrix1D);
             }
             else
             {
                 var matrix2D = Matrix2DCaster.AsMatrix2D(matrix);
-                if ((object)matrix2D != null)
+                if (matrix2D != null)
                 {
-                    return this.XyFormatter.GetLabel((NormeRex.Data.Pmc.Matrix2D<double>)matrix2D);
+                    return this.XyFormatter.GetLabel(matrix2D);
                 }
                 else
                 {

@@ -173,8 +173,7 @@ namespace NormeRex.Data.Persistence
 					// returns an empty string.
 					long positionAfterSeek = byteProcessor.Seek(0, SeekOrigin.Begin);
 
-					string result = streamReader.ReadToEnd();
-					return result;
+					return streamReader.ReadToEnd();
 				}
 			}
 		}

@@ -40,7 +40,7 @@ namespace NormeRex.Data.Persistence
             ExportContext culture = GetFormatterCulture(type);
             var formatter = new ContainerTextFormatter(measurements, culture);
             // Single-matrix output has no multiple mode and no matrix name line.
-            return formatter.FormatMatrix((IMatrix)matrix, uMatrixIndex);
+            return formatter.FormatMatrix(matrix, uMatrixIndex);
         }
 
         /// <summary>
@@ -63,7 +63,7 @@ namespace NormeRex.Data.Persistence
             // An explicit matrixName is used as given. Only a name looked up from the containers
             // gets quoted when it could be read as data.
             sb.AppendLine(matrixName ?? containers.GetContainerName(zMatrixIndex, culture));
-            sb.Append(formatter.FormatMatrix((IMatrix)matrix, zMatrixIndex));
+            sb.Append(formatter.FormatMatrix(matrix, zMatrixIndex));
             return sb.ToString();
         }
 
