@@ -211,8 +211,7 @@ namespace NormeRex.Security.Authorisation
                 SigningRightsResults = "Review"
             };
 
-            var authorisationGroup = authorisationGroupsGroup.Convert(this.authorisationDefinitions);
-            return authorisationGroup;
+            return authorisationGroupsGroup.Convert(this.authorisationDefinitions);
         }
 
         /// <summary>
