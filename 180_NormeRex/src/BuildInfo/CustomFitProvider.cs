@@ -111,7 +111,7 @@ namespace BuildInfo
                 var standardCurveFitSettings = StandardCurveFitSettingsCast.AsStandardCurveFitSettings(Parameters.AnalysisData.MatrixTransformAnalysis.Transforms.Transform[Parameters.ZTransformIndex].Settings.Item);
                 if (standardCurveFitSettings != null)
                 {
-                    var multiplexSettings = MultiplexSettingsCast.AsMultiplexSettings(((CurveFitSettingsBase)standardCurveFitSettings).Item);
+                    var multiplexSettings = MultiplexSettingsCast.AsMultiplexSettings(standardCurveFitSettings.Item);
                     if (multiplexSettings != null)
                     {
                         // ElementAtOrDefault yields null for an out-of-range container index, so a
