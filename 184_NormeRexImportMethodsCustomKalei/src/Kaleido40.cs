@@ -94,7 +94,7 @@ namespace NormeRex.ImportMethods.Custom.Kaleido40
 				ids,
 				importer.Measurements,
 				Name,
-				(FieldContainers)null
+				null
 			);
 		}
 	}
