@@ -144,8 +144,7 @@ namespace NormeRex.ImportMethods.Event
             // empty error text.
             if (model.Import?.ImportResult?.Success != true)
             {
-                var resultFail = ImportResult.CreateError((executionResult.ErrorMessage ?? ""));
-                return resultFail;
+                return ImportResult.CreateError((executionResult.ErrorMessage ?? ""));
             }
 
             return ValidateAndConvertFromEventImportResult(model);
