@@ -159,8 +159,7 @@ namespace Charting
             string positionId = Layout.GetPositionId((uint)(positionIndex + 1));
             // Every series starts hidden, and ChartBuilder shows only the first one. In a preview
             // layout the tag is just the position id. Otherwise it is "sampleName,positionId".
-            ChartTypeDataSeries series = new ChartTypeDataSeries { Point = points, Type = ChartTypeDataSeriesType.InputPoints, Hidden = true, HiddenSpecified = true, Name = ChartHelpers.GenerateSeriesName(PointType.Input, positionIndex + 1, 1, TextHolder.Text), Tags = IsPreviewLayout ? positionId : GetSampleName(sampleInfo) + "," + positionId, MatrixIndex = matrixIndex + 1, MatrixIndexSpecified = true, ContainerIndex = containerIndex + 1, ContainerIndexSpecified = true };
-            return series;
+            return new ChartTypeDataSeries { Point = points, Type = ChartTypeDataSeriesType.InputPoints, Hidden = true, HiddenSpecified = true, Name = ChartHelpers.GenerateSeriesName(PointType.Input, positionIndex + 1, 1, TextHolder.Text), Tags = IsPreviewLayout ? positionId : GetSampleName(sampleInfo) + "," + positionId, MatrixIndex = matrixIndex + 1, MatrixIndexSpecified = true, ContainerIndex = containerIndex + 1, ContainerIndexSpecified = true };
         }
         private IEnumerable<ChartTypeDataSeriesPoint> GetPoints(IPosition position)
         {
@@ -184,8 +183,7 @@ namespace Charting
                 // The point index comes from SelectMany's indexed overload, so it counts empty and
                 // NaN points too. Skipped points leave gaps, so the output X and PointIndex values
                 // can jump, for example 1, 2, 4.
-                IEnumerable<ChartTypeDataSeriesPoint> points = CreatePoint(point, pointIndex).AsArray();
-                return points;
+                return CreatePoint(point, pointIndex).AsArray();
             }
 
             return Enumerable.Empty<ChartTypeDataSeriesPoint>();
@@ -236,8 +234,7 @@ namespace Charting
             {
                 name = SampleNames[globalSample];
             }
-            string sampleName = name ?? Layout.SampleName(sampleInfo);
-            return sampleName;
+            return name ?? Layout.SampleName(sampleInfo);
         }
     }
 }

@@ -69,9 +69,9 @@ namespace NormeRex.Desktop.MeasurementsEditor
         {
             // rowVisibility[5] marks the source tab as already loaded, so the file is read only
             // once until that flag is cleared.
-            if (rowVisibility.ContainsKey(5))
+            if (rowVisibility.ContainsKey(SourceTabIndex))
             {
-                if (rowVisibility[5])
+                if (rowVisibility[SourceTabIndex])
                     return;
             }
             bool isReadOuput;
@@ -82,7 +82,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
             {
                 // The workbook is only read while the source tab (index 5) is selected, and the
                 // tab is marked loaded only then.
-                if (SelectedTabIndex != 5 || workbookView == null)
+                if (SelectedTabIndex != SourceTabIndex || workbookView == null)
                     return;
                 LoadWorkbook();
             }
@@ -100,7 +100,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
                 {
                 }
             }
-            rowVisibility[5] = true;
+            rowVisibility[SourceTabIndex] = true;
         }
 
         private void ApplyFileTypeVisibility(out bool isReadOuput)
@@ -142,14 +142,14 @@ namespace NormeRex.Desktop.MeasurementsEditor
             if (containerIdsEditor == null)
                 return;
 
-            if ( rowVisibility.ContainsKey(6) )
+            if ( rowVisibility.ContainsKey(ContainerIdsTabIndex) )
             { 
-                if (rowVisibility[6])
+                if (rowVisibility[ContainerIdsTabIndex])
                 {
                     return;
                 }
             }
-            rowVisibility[6] = true;
+            rowVisibility[ContainerIdsTabIndex] = true;
         }
 
         private bool HasAnyMatrix()
@@ -160,10 +160,10 @@ namespace NormeRex.Desktop.MeasurementsEditor
         /// </summary>
         private void ReloadChartTabIfSelected()
         {
-            if ( SelectedTabIndex != 3 )
+            if ( SelectedTabIndex != ChartTabIndex )
                 return;
 
-            rowVisibility[3] = false;
+            rowVisibility[ChartTabIndex] = false;
             InvokeChartRefresh();
         }
 
@@ -244,9 +244,9 @@ namespace NormeRex.Desktop.MeasurementsEditor
 
         private async void OnChartTabMatrixComboSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (SelectedTabIndex != 3)
+            if (SelectedTabIndex != ChartTabIndex)
                 return;
-            rowVisibility[3] = false;
+            rowVisibility[ChartTabIndex] = false;
             OnMatrixComboSelectionChanged(sender, e);
         }
 
@@ -377,7 +377,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
             // The scale is looked up here by matrix Id, as OnChartScaleChanged stores it under
             // matrix Id, so both keys must agree for a saved scale to come back.
             var matrixScale = ScaleOperations?.GetMatrixScale(SupportedMeasurements.Matrices[selectedMatrixIndex].Id) ??
-                              (MatrixXAxisTimeViewType?)null;
+                              null;
             var chartInfo = new ChartType
             {
                 Id = "Chart1",

@@ -63,7 +63,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
 
             // Only reached after the chart is drawn. Any early return leaves the chart tab
             // unflagged, so it is tried again the next time it is shown.
-            rowVisibility[3] = true;
+            rowVisibility[ChartTabIndex] = true;
         }
 
         async Task ReloadAsync()
@@ -73,36 +73,36 @@ namespace NormeRex.Desktop.MeasurementsEditor
             // becomes visible.
             if (!IsVisibleInWindow()) return;
 
-            var selectedIndex = ((Selector)mainTabControl).SelectedIndex;
+            var selectedIndex = mainTabControl.SelectedIndex;
             // Each tab index loads once. A true entry means that tab is already filled, so
             // selecting it again does nothing until the entry is reset to false.
             if (rowVisibility.ContainsKey(selectedIndex) && rowVisibility[selectedIndex]) return;
 
             switch (selectedIndex)
             {
-                case 0:
+                case PadTabIndex:
                     UpdatePadText();
                     break;
-                case 1:
+                case PlateTabIndex:
                     UpdateContainerVisibility();
                     UpdateFieldPanelVisibility();
                     await MeasurementsLayoutChanged();
                     break;
-                case 2:
+                case FieldTabIndex:
                     UpdateContainerVisibility();
                     await LayoutChanged();
                     break;
-                case 3:
+                case ChartTabIndex:
                     UpdateContainerVisibility();
                     ReloadChartTabIfSelected();
                     break;
-                case 4:
+                case MetaTabIndex:
                     await CacheMeta();
                     break;
-                case 5:
+                case SourceTabIndex:
                     LoadMeasurementsSource();
                     break;
-                case 6:
+                case ContainerIdsTabIndex:
                     UpdateContainerHeaders();
                     MarkContainerHeadersLoaded();
                     break;
@@ -115,7 +115,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
         {
             // Resetting the field layout tab's flag forces ReloadAsync to redraw it with the new
             // coloring state instead of skipping it as already loaded.
-            rowVisibility[2] = false;
+            rowVisibility[FieldTabIndex] = false;
             isPadViewLoaded = fieldColoringButton.IsChecked.Value;
             await ReloadAsync();
         }
@@ -124,7 +124,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
         {
             // Reset for the same reason as the coloring button, so the layout is redrawn in the
             // newly chosen view.
-            rowVisibility[2] = false;
+            rowVisibility[FieldTabIndex] = false;
             isLayoutChanging = fieldListViewButton.IsChecked.Value;
             await ReloadAsync();
         }

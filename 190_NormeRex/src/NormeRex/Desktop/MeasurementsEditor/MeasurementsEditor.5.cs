@@ -27,7 +27,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
     private static async void OnMetaChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
     {
       var self = (MeasurementsEditor)o;
-      self.rowVisibility[4] = false;
+      self.rowVisibility[MetaTabIndex] = false;
       self.UpdateMetaTabVisibility();
       await self.ReloadAsync();
     }
@@ -35,9 +35,9 @@ namespace NormeRex.Desktop.MeasurementsEditor
     private static async void OnContainersChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
     {
       var self = (MeasurementsEditor)o;
-      self.rowVisibility[1] = self.isUpdatingSelection;
-      self.rowVisibility[0] = self.isInitialized;
-      self.rowVisibility[3] = self.rowVisibility[6] = false;
+      self.rowVisibility[PlateTabIndex] = self.isUpdatingSelection;
+      self.rowVisibility[PadTabIndex] = self.isInitialized;
+      self.rowVisibility[ChartTabIndex] = self.rowVisibility[ContainerIdsTabIndex] = false;
 
       // Null containers give -1 positions to the layout sequence.
       self.layout = LayoutDetailsExtensions.ToLayoutSequence(self.Layout, (e.NewValue as Containers<double>)?.NumPositions ?? -1);
@@ -55,7 +55,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
       if (e.NewValue == null)
         return;
 
-      self.rowVisibility[2] = false;
+      self.rowVisibility[FieldTabIndex] = false;
       self.UpdateFieldVisibility();
       self.UpdateItemControls();
 
@@ -108,7 +108,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
         return;
 
       selectedContainerItem = (IndexedItem)metaSelector.SelectedItem;
-      rowVisibility[3] = false;
+      rowVisibility[ChartTabIndex] = false;
 
       await ReloadAsync();
     }

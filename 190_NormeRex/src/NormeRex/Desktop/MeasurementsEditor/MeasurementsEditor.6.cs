@@ -24,7 +24,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
             editor.layout = ((BaseLayout)e.NewValue).ToLayoutSequence(editor.Containers?.NumPositions ?? -1);
             // Hides the cached sections tied to the old layout so InitializeAsync2 rebuilds them
             // instead of showing stale rows.
-            editor.rowVisibility[1] = editor.rowVisibility[3] = editor.rowVisibility[2] = false;
+            editor.rowVisibility[PlateTabIndex] = editor.rowVisibility[ChartTabIndex] = editor.rowVisibility[FieldTabIndex] = false;
             await editor.InitializeAsync();
         }
 
@@ -84,7 +84,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
         {
             var editor = (MeasurementsEditor)oChanged;
 
-            editor.rowVisibility[5] = false;
+            editor.rowVisibility[SourceTabIndex] = false;
             editor.UpdateSourceTabVisibility();
             await editor.ReloadAsync();
         }
@@ -102,7 +102,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
 
             containerIndex = index;
             SelectedFieldContainerIndexes = Charting.SelectionIndexes.Items;
-            rowVisibility[2] = false;
+            rowVisibility[FieldTabIndex] = false;
             await ReloadAsync();
         }
 
@@ -117,7 +117,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
                 return;
 
             plateSelectedIndex = index;
-            rowVisibility[1] = false;
+            rowVisibility[PlateTabIndex] = false;
             await ReloadAsync();
         }
 
@@ -131,7 +131,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
                 return;
 
             decimalSeparatorIndex = index;
-            rowVisibility[1] = false;
+            rowVisibility[PlateTabIndex] = false;
             await ReloadAsync();
         }
 

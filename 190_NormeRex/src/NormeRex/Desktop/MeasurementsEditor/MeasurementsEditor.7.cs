@@ -15,7 +15,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
         private static async void InitializeEditor(DependencyObject control)
         {
             var editor = (MeasurementsEditor)control;
-            editor.rowVisibility[6] = editor.rowVisibility[1] = false;
+            editor.rowVisibility[ContainerIdsTabIndex] = editor.rowVisibility[PlateTabIndex] = false;
             await editor.InitializeAsync();
             editor.UpdateContainerHeaders();
             editor.UpdateRowLabelText();
@@ -45,13 +45,13 @@ namespace NormeRex.Desktop.MeasurementsEditor
             isSyncingTabs = fieldToggle.IsChecked.Value;
             // Clearing row 1 lets the next MeasurementsLayoutChanged call redraw the measurements
             // layout after the toggle.
-            rowVisibility[1] = false;
+            rowVisibility[PlateTabIndex] = false;
             await ReloadAsync();
         }
 
         private async void PlateListViewButton_Click(object sender, RoutedEventArgs e)
         {
-            rowVisibility[1] = false;
+            rowVisibility[PlateTabIndex] = false;
             isRefreshing = plateListViewButton.IsChecked.Value;
             await ReloadAsync();
         }
@@ -82,8 +82,8 @@ namespace NormeRex.Desktop.MeasurementsEditor
             this.HasPadViewErrors = false;
             this.PadViewErrorSummary = string.Empty;
 
-            if (rowVisibility.ContainsKey(2) &&
-                rowVisibility[2])
+            if (rowVisibility.ContainsKey(FieldTabIndex) &&
+                rowVisibility[FieldTabIndex])
             {
                 return;
             }
@@ -117,7 +117,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
             await RedrawFieldLayoutWithProgress();
             // Row 2 is marked only after the redraw completes, so a later LayoutChanged call
             // returns early and does not draw the field layout a second time.
-            rowVisibility[2] = true;
+            rowVisibility[FieldTabIndex] = true;
         }
 
         async Task MeasurementsLayoutChanged()
@@ -127,8 +127,8 @@ namespace NormeRex.Desktop.MeasurementsEditor
 
             // Unlike LayoutChanged, a missing key for row 1 skips the redraw; row 1 must be
             // present and false before the measurements layout is drawn again.
-            if (!rowVisibility.ContainsKey(1) ||
-                rowVisibility[1])
+            if (!rowVisibility.ContainsKey(PlateTabIndex) ||
+                rowVisibility[PlateTabIndex])
             {
                 return;
             }
@@ -159,7 +159,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
             await RedrawMeasurementsLayoutWithProgress();
             // Marking row 1 makes further calls no-ops until a tab button click or initialization
             // resets it to false.
-            rowVisibility[1] = true;
+            rowVisibility[PlateTabIndex] = true;
         }
         #endregion
     }

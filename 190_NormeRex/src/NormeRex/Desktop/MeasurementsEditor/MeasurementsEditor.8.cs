@@ -22,7 +22,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
         /// </summary>
         private async Task CacheMeta()
         {
-            if (padTabItem?.Visibility == Visibility.Visible && kineticGrid != null && mainTabControl?.SelectedIndex == 4)
+            if (padTabItem?.Visibility == Visibility.Visible && kineticGrid != null && mainTabControl?.SelectedIndex == MetaTabIndex)
             {
                 kineticGrid.IsEnabled = false;
 
@@ -36,7 +36,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
 
                 // Marks section 4 loaded only after the fill completes; a throw inside the block
                 // leaves it unset.
-                rowVisibility[4] = true;
+                rowVisibility[MetaTabIndex] = true;
             }
         }
 

@@ -286,7 +286,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
         private static void OnContainerIDsPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var editor = (MeasurementsEditor)d;
-            editor.rowVisibility[6] = false;
+            editor.rowVisibility[ContainerIdsTabIndex] = false;
             if (editor.containerIdsEditor != null && e.NewValue != null)
             {
                 editor.UpdatePlateComboItems();

@@ -20,12 +20,12 @@ namespace NormeRex.Desktop.MeasurementsEditor
             if (clickedButton == plateListViewButton || clickedButton == fieldToggle)
             {
                 otherButton = clickedButton == plateListViewButton ? fieldToggle : plateListViewButton;
-                rowVisibility[1] = false;
+                rowVisibility[PlateTabIndex] = false;
             }
             else
             {
                 otherButton = clickedButton == fieldListViewButton ? fieldColoringButton : fieldListViewButton;
-                rowVisibility[2] = false;
+                rowVisibility[FieldTabIndex] = false;
             }
 
             if (otherButton != null)

@@ -265,7 +265,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
             {
                 this.gridView.CellsDataChanged -= this.ApplyCellValues;
                 this.gridView.SelectionChanged -= this.HandleCellBeginEdit;
-                ((IDisposable)this.gridView).Dispose();
+                this.gridView.Dispose();
             }
 
             this.gridView = this.GetTemplateChild("GridViewControl") as ILayoutVisual;
@@ -378,7 +378,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
                 this.dataFieldEditor.CellsDataChanged -= this.ApplyCellValues2;
                 this.dataFieldEditor.SelectionChanged -= this.BeginFieldEdit;
                 this.dataFieldEditor.ContextMenuOpening -= this.SetSelectedDataPoint;
-                ((IDisposable)this.dataFieldEditor).Dispose();
+                this.dataFieldEditor.Dispose();
             }
 
             this.dataFieldEditor = this.GetTemplateChild("DataFieldEditor") as ILayoutVisual;
