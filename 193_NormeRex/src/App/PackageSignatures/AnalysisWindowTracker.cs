@@ -44,7 +44,7 @@ internal abstract class AnalysisWindowTracker :
     get => this.Container.Resolve<INormeRexDesktopLocations>();
   }
 
-  public override string Title => (string) null;
+  public override string Title => null;
 
   private void OnRefreshTimerTick(
     object sender,
@@ -61,7 +61,7 @@ internal abstract class AnalysisWindowTracker :
     int processId;
     if (!int.TryParse(id, out processId))
       return;
-    Process process = ((IEnumerable<Process>)Process.GetProcessesByName(this.AnalysisProcessName)).FirstOrDefault<Process>((Func<Process, bool>) (candidate => candidate.Id == processId));
+    Process process = Process.GetProcessesByName(this.AnalysisProcessName).FirstOrDefault<Process>(candidate => candidate.Id == processId);
     if (process == null)
       return;
     // A minimized window is restored first, then maximized and focused.
@@ -75,10 +75,10 @@ internal abstract class AnalysisWindowTracker :
 
   protected override IEnumerable<RecentListItem> LoadItems()
   {
-    return ((IEnumerable<Process>)Process.GetProcessesByName(this.AnalysisProcessName)).Select<Process, RecentListItem>(
-      (Func<Process, RecentListItem>) (process => this.CreateItem(process)))
-      .Where<RecentListItem>((Func<RecentListItem, bool>) (item => item != null))
-      .OrderBy<RecentListItem, string>((Func<RecentListItem, string>) (item => item.DisplayName));
+    return Process.GetProcessesByName(this.AnalysisProcessName).Select<Process, RecentListItem>(
+      process => this.CreateItem(process))
+      .Where<RecentListItem>(item => item != null)
+      .OrderBy<RecentListItem, string>(item => item.DisplayName);
   }
 
   private RecentListItem CreateItem(Process process)
@@ -87,11 +87,11 @@ internal abstract class AnalysisWindowTracker :
     // match; a trailing " *" before the suffix is left out of the name.
     Match match = Regex.Match(process.MainWindowTitle, "^((?<p>Protocol:)|(?<r>Results:)) (?<name>[\\w\\W]+?)(?:\\s\\*)? \\- NormeRex Analysis\\s*$");
     if (!match.Success)
-      return (RecentListItem) null;
+      return null;
     bool isProtocol = match.Groups["p"].Success;
     // Windows whose title does not match, or whose kind the subclass rejects, yield null and are
     // filtered out by LoadItems.
-    return !this.ShouldInclude(isProtocol) ? (RecentListItem) null : new RecentListItem($"{process.Id}", match.Groups["name"].Value, StringHolder.Value);
+    return !this.ShouldInclude(isProtocol) ? null : new RecentListItem($"{process.Id}", match.Groups["name"].Value, StringHolder.Value);
   }
 
   protected abstract bool ShouldInclude(bool isProtocol);
@@ -113,6 +113,6 @@ internal abstract class AnalysisWindowTracker :
   public void Dispose()
   {
     this.StopRefreshTimer();
-    GC.SuppressFinalize((object) this);
+    GC.SuppressFinalize(this);
   }
 }

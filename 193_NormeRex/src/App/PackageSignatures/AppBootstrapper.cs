@@ -428,7 +428,7 @@ namespace App.PackageSignatures
             {
                 ShutdownData();
 
-                ((IDisposable)Container).Dispose();
+                Container.Dispose();
             }
             catch (Exception e)
             {

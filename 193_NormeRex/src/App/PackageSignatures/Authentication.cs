@@ -132,7 +132,7 @@ namespace App.PackageSignatures
         {
             if (SecurityConfigurator.Init(owner, force))
             {
-                return (Security.IsEnabled) ? true : (bool?)null;
+                return (Security.IsEnabled) ? true : null;
             }
             else
             {

@@ -86,7 +86,7 @@ namespace NormeRex.Desktop.Explorer.Helpers
                 SettingsPropertyValue propertyValue = new SettingsPropertyValue(current)
                 {
                     IsDirty = false,
-                    SerializedValue = (object)this.GetValue(current)
+                    SerializedValue = this.GetValue(current)
                 };
                 propertyValueCollection.Add(propertyValue);
             }
@@ -112,7 +112,7 @@ namespace NormeRex.Desktop.Explorer.Helpers
         {
             // A missing file is the normal first-run case, so nothing is logged.
             if (!File.Exists(path))
-                return (XmlDocument)null;
+                return null;
             try
             {
                 XmlDocument xmlDocument = new XmlDocument();
@@ -123,14 +123,14 @@ namespace NormeRex.Desktop.Explorer.Helpers
             {
                 this.Log.Error("Failed to load XML from " + path + ".", ex);
             }
-            return (XmlDocument)null;
+            return null;
         }
 
         private static XmlDocument CreateEmptyDocument()
         {
             XmlDocument xmlDocument = new XmlDocument();
             XmlDeclaration node = xmlDocument.CreateXmlDeclaration("1.0", "utf-8", string.Empty);
-            xmlDocument.AppendChild((XmlNode)node);
+            xmlDocument.AppendChild(node);
             XmlNode xmlNode = xmlDocument.CreateNode(XmlNodeType.Element, "Settings", "");
             xmlDocument.AppendChild(xmlNode);
             return xmlDocument;
@@ -167,12 +167,12 @@ namespace NormeRex.Desktop.Explorer.Helpers
 
         private void SetValue(SettingsPropertyValue propertyValue)
         {
-            XmlNode node1 = PortableSettingsProvider.SelectNode(this.SettingsXml, "Settings") ?? this.SettingsXml.AppendChild((XmlNode)this.SettingsXml.CreateElement("Settings"));
+            XmlNode node1 = PortableSettingsProvider.SelectNode(this.SettingsXml, "Settings") ?? this.SettingsXml.AppendChild(this.SettingsXml.CreateElement("Settings"));
             if (!PortableSettingsProvider.IsRoaming(propertyValue.Property))
-                node1 = PortableSettingsProvider.SelectNode(node1, Environment.MachineName) ?? node1.AppendChild((XmlNode)this.SettingsXml.CreateElement(Environment.MachineName));
+                node1 = PortableSettingsProvider.SelectNode(node1, Environment.MachineName) ?? node1.AppendChild(this.SettingsXml.CreateElement(Environment.MachineName));
             XmlNode node2 = PortableSettingsProvider.SelectNode(node1, propertyValue.Name);
             if (node2 == null)
-                node2 = node1.AppendChild((XmlNode)this.SettingsXml.CreateElement(propertyValue.Name));
+                node2 = node1.AppendChild(this.SettingsXml.CreateElement(propertyValue.Name));
             node2.InnerText = propertyValue.SerializedValue?.ToString() ?? "";
         }
 
@@ -186,7 +186,7 @@ namespace NormeRex.Desktop.Explorer.Helpers
             }
             catch
             {
-                return (XmlNode)null;
+                return null;
             }
         }
 

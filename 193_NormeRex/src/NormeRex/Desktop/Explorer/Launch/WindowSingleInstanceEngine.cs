@@ -141,7 +141,7 @@ namespace NormeRex.Desktop.Explorer.Launch
             var mutex = mainMutex;
             var controller = ShowStartupPopupNotification
                 ? NotificationService.ShowPuppet("Launching Explorer...", "NormeRex Desktop", NotificationType.Information)
-                : (INotificationController)null;
+                : null;
 
             // Up to five waits of 800 ms each, about 4 s in total. Any stops at the first wait
             // that succeeds.

@@ -543,8 +543,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
 
         protected static string GetAssayProtocolOverview(IAssayPackageProtocol protocol)
         {
-            string parsed = OverviewSectionParser.ExtractFormattedText(protocol);
-            return parsed;
+            return OverviewSectionParser.ExtractFormattedText(protocol);
 
         }
 

@@ -56,7 +56,7 @@ public class DiagnosticLogsViewModel : ViewModelBase
 
   private ILog Log => this._log;
 
-  public IEnumerable<LogLevelViewModel> LogLevels => (IEnumerable<LogLevelViewModel>) this._logLevels;
+  public IEnumerable<LogLevelViewModel> LogLevels => this._logLevels;
 
   public LogLevelViewModel SelectedLogLevel
   {
@@ -68,8 +68,8 @@ public class DiagnosticLogsViewModel : ViewModelBase
       if (this._selectedLogLevel == value)
         return;
       this._selectedLogLevel = value;
-      this.RaisePropertyChanged<LogLevelViewModel>((Expression<Func<LogLevelViewModel>>) (() => this.SelectedLogLevel));
-      this.RaisePropertyChanged<int>((Expression<Func<int>>) (() => this.SelectedLogLevelIndex));
+      this.RaisePropertyChanged<LogLevelViewModel>(() => this.SelectedLogLevel);
+      this.RaisePropertyChanged<int>(() => this.SelectedLogLevelIndex);
       this.ApplyLoggerOptions();
     }
   }
@@ -115,7 +115,7 @@ public class DiagnosticLogsViewModel : ViewModelBase
     {
       // A stored level missing from the list, for example one other than Detailed or Verbose,
       // falls back to the first entry.
-      LogLevelViewModel logLevelViewModel = this._logLevels.FirstOrDefault<LogLevelViewModel>((Func<LogLevelViewModel, bool>) (level => level.Level == current.Level)) ?? this._logLevels.FirstOrDefault<LogLevelViewModel>();
+      LogLevelViewModel logLevelViewModel = this._logLevels.FirstOrDefault<LogLevelViewModel>(level => level.Level == current.Level) ?? this._logLevels.FirstOrDefault<LogLevelViewModel>();
       this._selectedLogLevel = logLevelViewModel;
       this._shouldCollectLogs = true;
     }
@@ -144,7 +144,7 @@ public class DiagnosticLogsViewModel : ViewModelBase
   private void OnDeleteLogs()
   {
     this.LoggerConfiguration.DeleteLogs();
-    this.MessageBoxManager.Show("All log files were deleted.", "Logs Deleted", MessageBoxButton.OK, MessageBoxImage.Asterisk, (Window) null, ActionArrayHolder.Value);
+    this.MessageBoxManager.Show("All log files were deleted.", "Logs Deleted", MessageBoxButton.OK, MessageBoxImage.Asterisk, null, ActionArrayHolder.Value);
   }
 
   private void ApplyLoggerOptions()

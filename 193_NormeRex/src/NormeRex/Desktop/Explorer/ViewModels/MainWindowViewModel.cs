@@ -1105,7 +1105,7 @@ namespace NormeRex.Desktop.Explorer.ViewModels
                     nextPageStep.IsVisible = ShowNivoTab;
                 }
                 nextPageStep.RequestNavigate += OnRequestNavigate;
-                steps.Add((StepViewModelBase) nextPageStep);
+                steps.Add(nextPageStep);
             }
             // The search results step is added without being made visible. PerformSearchAsync
             // shows it on the first search.

@@ -32,7 +32,7 @@ public class NivoStepViewModel : PageStepViewModel
   public GridLength ColumnWidth
   {
     // Falls back to 320 pixels when no width has been stored yet.
-    get => new GridLength((double) this.UserSettings.GetInt(ColumnWidthKey, DefaultColumnWidth));
+    get => new GridLength(this.UserSettings.GetInt(ColumnWidthKey, DefaultColumnWidth));
     set
     {
       // Auto and star widths are not saved. Absolute widths are cut to whole pixels, so 250.7 is

@@ -730,7 +730,7 @@ namespace NormeRex.Desktop.Explorer.Views
 
 			if (newContent?.DataContext as FolderStepViewModel != null)
 			{
-				((Border)newContent.Content).Child = (UIElement)((FolderStepViewModel)newContent.DataContext).FileExplorer;
+				((Border)newContent.Content).Child = ((FolderStepViewModel)newContent.DataContext).FileExplorer;
 			}
 		}
 

@@ -20,7 +20,7 @@ namespace NormeRex.Desktop.Explorer.Views
         private void OnRequestAssayProtocolHyperlinkClick(object sender, RoutedEventArgs e)
         {
             // Resolving through the container supplies the window's view model dependency.
-            Window window = (Window)this.Container.Resolve<RequestProtocolWindow>();
+            Window window = this.Container.Resolve<RequestProtocolWindow>();
             // An owned window stays above its owner.
             window.Owner = Window.GetWindow(this);
 
