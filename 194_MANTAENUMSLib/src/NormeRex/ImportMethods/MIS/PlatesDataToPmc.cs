@@ -218,8 +218,7 @@ namespace NormeRex.ImportMethods.MIS
             // Only OK counts as a value. Overflow, underflow, pending, not-read and error statuses
             // all count as missing.
             hasValue = endpointPosition.ReadStatus == READSTATUS.READSTATUS_OK;
-            var readingValue = endpointPosition.Reading;
-            return readingValue;
+            return endpointPosition.Reading;
         }
 
         private static IEnumerator GetWellDataEnumerator(ICommonMatrixData cmd)
@@ -243,15 +242,13 @@ namespace NormeRex.ImportMethods.MIS
         {
             // The COM collection is one-based, so the zero-based matrix index is shifted by one.
             var pmd = mdcArray[zPlateNum].Item(zMatrixNum + 1);
-            ICommonMatrixData cmd = pmd as ICommonMatrixData;
-            return cmd;
+            return pmd as ICommonMatrixData;
         }
 
         private static IMatrixDataCollection[] GetMdcArray(PlatesData platesData)
         {
             //Get the plates
-            IMatrixDataCollection[] mdcArray = (platesData.Plates as IEnumerable).Cast<Object>().Select(plate => ((plate as IMatrixDataCollection))).ToArray();
-            return mdcArray;
+            return (platesData.Plates as IEnumerable).Cast<Object>().Select(plate => ((plate as IMatrixDataCollection))).ToArray();
         }
 
         private static Tuple<double,double> GetKineticPoint(IEnumerator kineticCycles)
