@@ -136,7 +136,7 @@ namespace NormeRex.CurveFits
         {
             PointSequence sequence = isXAxisLog ?
                 new LogPointSequence(minX, maxX, numPoints) :
-                (PointSequence)new LinearPointSequence(minX, maxX, numPoints);
+                new LinearPointSequence(minX, maxX, numPoints);
 
             return CreateFitLinePoints(curveFit, sequence.GetPoints().ToArray(),
                 useInitialEstimatesOnly).ToArray();

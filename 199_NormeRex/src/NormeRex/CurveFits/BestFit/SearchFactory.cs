@@ -68,8 +68,7 @@ namespace NormeRex.CurveFits.BestFit
             {
                 // The direct cast throws on a wrong root type, unlike the string overload, so the
                 // two entry points fail differently.
-                var res = (BestFitSearch)serializer.Deserialize(sw);
-                return res;
+                return (BestFitSearch)serializer.Deserialize(sw);
             }
         }
     }

@@ -81,8 +81,7 @@ namespace NormeRex.CurveFits.Fits.Compiled
         public double Evaluate(double[] coefficientValues, double x)
         {
             var intermediates = GetIntermediates(coefficientValues, x);
-            var value = CompiledExpression(intermediates);
-            return value;
+            return CompiledExpression(intermediates);
         }
 
         private double[] GetIntermediates(double[] coefficientValues, double x)

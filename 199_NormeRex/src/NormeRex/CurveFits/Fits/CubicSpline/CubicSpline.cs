@@ -81,8 +81,7 @@ namespace NormeRex.CurveFits.Fits.CubicSpline
         protected virtual Extreme.Mathematics.Curves.CubicSpline CreateSpline()
         {
             // Create a spline from the data, using knots based on the X-co-ordinates
-            var spline = new Extreme.Mathematics.Curves.CubicSpline(AveragedData.X.ToArray(), AveragedData.Y.ToArray(), Kind);
-            return spline;
+            return new Extreme.Mathematics.Curves.CubicSpline(AveragedData.X.ToArray(), AveragedData.Y.ToArray(), Kind);
         }
 
         public override PredictResult CalculateXTransformed(double y)
@@ -152,8 +151,7 @@ namespace NormeRex.CurveFits.Fits.CubicSpline
         protected override Extreme.Mathematics.Curves.CubicSpline CreateSpline()
         {
             // Create a spline from the data, using knots based on the X-co-ordinates
-            var spline = Extreme.Mathematics.Curves.CubicSpline.CreateSmooth(AveragedData.X.ToArray(), AveragedData.Y.ToArray(), SmoothingParameter);
-            return spline;
+            return Extreme.Mathematics.Curves.CubicSpline.CreateSmooth(AveragedData.X.ToArray(), AveragedData.Y.ToArray(), SmoothingParameter);
         }
     }
 }

@@ -220,7 +220,7 @@ namespace NormeRex.CurveFits.Fits.CubicSpline.AutoSmoothed
                 // values, including equality with either end.
                 if ((y0 - y) * (yMax - y) <= 0.0)
                 {
-                    return FunctionMath.FindZero((Func<double, double>)(x => this._spline.ValueAt(x) - y), x0, xMax);
+                    return FunctionMath.FindZero(x => this._spline.ValueAt(x) - y, x0, xMax);
                 }
 
                 x0 = xMax;
@@ -232,7 +232,7 @@ namespace NormeRex.CurveFits.Fits.CubicSpline.AutoSmoothed
 
             if ((y0 - y) * (yN - y) <= 0.0)
             {
-                return FunctionMath.FindZero((Func<double, double>)(x => this._spline.ValueAt(x) - y), x0, xN);
+                return FunctionMath.FindZero(x => this._spline.ValueAt(x) - y, x0, xN);
             }
 
             var slope = this._spline.SlopeAt(xN);

@@ -139,8 +139,7 @@ namespace NormeRex.CurveFits.Fits.NonLinear.Curves
 
                     compute["x"] = UserDefinedEquation.DoubleAsDecimalString(x);
 
-                    var result = ComputeYFromEstimate(x, compute);
-                    return result;
+                    return ComputeYFromEstimate(x, compute);
                 }
             }
             #endregion Public Methods
