@@ -81,8 +81,7 @@ namespace SecuritySetup
         protected System.Windows.Window FindMainWindow()
         {
             if (!Container.IsRegistered<IMainWindow>()) return null;
-            var window = Container.Resolve<IMainWindow>() as System.Windows.Window;
-            return window;
+            return Container.Resolve<IMainWindow>() as System.Windows.Window;
         }
 
         #endregion

@@ -159,7 +159,7 @@ internal class ImportFolderStep : ConfigurationStepViewModelBase
 
         // The dialog may have changed the path or account, so both are copied back.
         ImportFolder = folderImpersonationDialog.FolderPath;
-        Credentials.Import((ImpersonationAccount)folderImpersonationDialog.ImpersonationSettings);
+        Credentials.Import(folderImpersonationDialog.ImpersonationSettings);
     }
 
     private void ValidationRulesDeclaration()

@@ -217,7 +217,7 @@ namespace SecuritySetup
             }
             catch (Exception exception)
             {
-                return (configuration: (SecurityConfiguration)null, errorMessage: exception.Message);
+                return (configuration: null, errorMessage: exception.Message);
             }
         }
 

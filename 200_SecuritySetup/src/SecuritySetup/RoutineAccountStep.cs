@@ -98,7 +98,7 @@ namespace SecuritySetup
             {
                 // An internal account goes on to the shared-folder step; Windows login goes to the
                 // private-folder step.
-                return !UseWindowsLogin ? StepFactory.Create<SharedFolderStep2>() : (IWizardStep)StepFactory.Create<PrivateFolderStep>();
+                return !UseWindowsLogin ? StepFactory.Create<SharedFolderStep2>() : StepFactory.Create<PrivateFolderStep>();
             }
         }
 

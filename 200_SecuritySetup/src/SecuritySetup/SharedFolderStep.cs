@@ -131,7 +131,7 @@ namespace SecuritySetup
             {
                 SharedFolder = dlg.FolderPath;
 
-                Credentials.Import((ImpersonationAccount)dlg.ImpersonationSettings);
+                Credentials.Import(dlg.ImpersonationSettings);
             }
         }
 
@@ -233,7 +233,7 @@ namespace SecuritySetup
             {
                 // Internal authentication continues with user groups; every other method goes to
                 // the import folder step.
-                return Configuration.Authentication.Method != AuthenticationMethod.MAD ? StepFactory.Create<ImportFolderStep>() : (IWizardStep)StepFactory.Create<UserGroupStep>();
+                return Configuration.Authentication.Method != AuthenticationMethod.MAD ? StepFactory.Create<ImportFolderStep>() : StepFactory.Create<UserGroupStep>();
             }
         }
 
