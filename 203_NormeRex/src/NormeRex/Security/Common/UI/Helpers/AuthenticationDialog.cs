@@ -165,7 +165,7 @@ namespace NormeRex.Security.Common.UI.Helpers
             var window = (LoginWindow) sender;
             var authenticationContext = window.Context;
 
-            var authenticationResult = authenticationContext == null ? (AuthenticationResult)null : authenticationContext.AuthenticationResult;
+            var authenticationResult = authenticationContext == null ? null : authenticationContext.AuthenticationResult;
             Log.Debug(string.Format("Current authentication window was closed (title: {0}), IsSuccess: {1}.", window.Title, authenticationResult == null ? new bool?() : authenticationResult.IsSuccess));
             _currentAuthenticationWindow = null;
 
