@@ -77,7 +77,7 @@ namespace Reporting
 			// Every type other than the audit log gets the login view model, so the two views must
 			// match the column layout chosen below.
 			return Configuration.ConsoleType != LogConsoleType.AuditTrail
-				? (object)container.Resolve<LoginLogProvider>()
+				? container.Resolve<LoginLogProvider>()
 				: container.Resolve<AuditTrailReport>();
 		}
 
