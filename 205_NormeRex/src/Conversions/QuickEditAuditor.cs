@@ -109,7 +109,7 @@ namespace Conversions
                 AppendAttributeChange(builder, MacroValuePathFormat, nameof(MatrixTransformAnalysisMacro.Value), index ?? -1, mainMacro?.Value, change.Value);
             }
 
-			((IAuthorizedOperations)this.EnhancedSecurity).AddAuditTrailEntryOperation(Operations.EditXml, builder.ToString().TrimEnd());
+			this.EnhancedSecurity.AddAuditTrailEntryOperation(Operations.EditXml, builder.ToString().TrimEnd());
         }
 
         /// <summary>
@@ -134,7 +134,7 @@ namespace Conversions
                 AppendAttributeChange(builder, ConcentrationsPathFormat, nameof(StandardCurveFitSettings.Concentrations), index ?? -1, oldValue, change.Value);
             }
 
-            ((IAuthorizedOperations)this.EnhancedSecurity).AddAuditTrailEntryOperation(Operations.EditTransforms, builder.ToString().TrimEnd());
+            this.EnhancedSecurity.AddAuditTrailEntryOperation(Operations.EditTransforms, builder.ToString().TrimEnd());
         }
 
         /// <summary>
