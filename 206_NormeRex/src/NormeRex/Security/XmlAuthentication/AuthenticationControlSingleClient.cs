@@ -139,7 +139,7 @@ namespace NormeRex.Security.XmlAuthentication
 
             // Invoke blocks until the sign-out has run on the dispatcher thread, so the following
             // log reflects the new state.
-            _control.Invoke((Action)DispatchedTimeOut);
+            _control.Invoke(DispatchedTimeOut);
 
             Log.Debug($"Timeout completed. IsTimeOutEnabled: {IsSessionActive}");
         }

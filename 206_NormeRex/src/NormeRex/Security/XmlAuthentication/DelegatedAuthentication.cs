@@ -169,7 +169,7 @@ namespace NormeRex.Security.XmlAuthentication
 
             // Stale logout state must be checked before a new login request, since a leftover flag
             // throws here rather than sending the request.
-            await Task.Run((Action)ValidateAuthenticationState);
+            await Task.Run(ValidateAuthenticationState);
 
             return await PerformLoginAsync(autologin, requestOnly);
         }
