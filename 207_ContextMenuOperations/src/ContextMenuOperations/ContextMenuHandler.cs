@@ -133,8 +133,7 @@ namespace ContextMenuOperations
 
         private bool IsSecurityEnabled()
         {
-            var isEnabled = Security.IsEnabled;
-            if(!isEnabled)
+            if(!Security.IsEnabled)
             {
                 Messaging.ShowError("Enhanced Security is not in use so no operation will be performed.");
                 return false;

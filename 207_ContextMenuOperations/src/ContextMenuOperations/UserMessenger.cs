@@ -19,7 +19,7 @@ namespace ContextMenuOperations
 
         public UserMessenger(IMessageBoxManager messageBoxManager, INotificationService notificationService)
         {
-            this._messageBoxManager = ((object)messageBoxManager) != null ? messageBoxManager : throw new System.ArgumentNullException("messageBoxManager");
+            this._messageBoxManager = messageBoxManager != null ? messageBoxManager : throw new System.ArgumentNullException("messageBoxManager");
             this._notificationService = notificationService ?? throw new System.ArgumentNullException("notificationService");
         }
 
