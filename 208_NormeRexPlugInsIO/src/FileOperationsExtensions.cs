@@ -291,8 +291,7 @@ namespace NormeRex.PlugIns.IO
             using (var memoryStream = new MemoryStream())
             {
                 fileStream.CopyTo(memoryStream);
-                var bytes = memoryStream.ToArray();
-                return bytes;
+                return memoryStream.ToArray();
             }
         }
 
