@@ -390,7 +390,7 @@ namespace CastHelpers
 
         private void OnPaste()
         {
-            var contents = Clipboard.GetText() as string;
+            var contents = Clipboard.GetText();
             if (string.IsNullOrEmpty(contents))
                 return;
 
