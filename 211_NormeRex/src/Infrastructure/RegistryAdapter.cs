@@ -224,7 +224,7 @@ namespace Infrastructure
             {
                 case RegistryValueKind.Binary:
                     byte[] bytes = ((byte[]) value);
-                    size = (int) bytes.Length;
+                    size = bytes.Length;
 
                     GCHandle arrayHandle = GCHandle.Alloc(bytes, GCHandleType.Pinned);
                     result = Marshal.UnsafeAddrOfPinnedArrayElement(bytes, 0);

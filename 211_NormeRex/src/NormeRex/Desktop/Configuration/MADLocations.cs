@@ -27,7 +27,7 @@ namespace NormeRex.Desktop.Configuration
 		/// <summary>
 		/// Gets the primary installation folder.
 		/// </summary>
-		public override string InstallationFolder => ((IPrimitiveLocation)Storage.Machine.MAD).GetString("InstallLocation", "");
+		public override string InstallationFolder => Storage.Machine.MAD.GetString("InstallLocation", "");
 
 		/// <summary>
 		/// Gets the path to the explorer application.
@@ -111,7 +111,7 @@ namespace NormeRex.Desktop.Configuration
 		{
 			get
 			{
-				string pluginsFolder = ((IPrimitiveLocation)Storage.Machine.MAD).GetString("PlugInsRoot", "");
+				string pluginsFolder = Storage.Machine.MAD.GetString("PlugInsRoot", "");
 				// An empty stored value counts as unset, so null is returned and PluginsFolder
 				// falls back to the default.
 				if (!string.IsNullOrEmpty(pluginsFolder)) return pluginsFolder;
