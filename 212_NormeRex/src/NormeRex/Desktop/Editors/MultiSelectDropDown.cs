@@ -112,14 +112,14 @@ public class MultiSelectDropDown : ComboBox
         Grid.SetRow(scrollViewer, 1);
         // The ScrollViewer must be detached from the border before it can be added as a child of
         // the new grid.
-        border.Child = (UIElement)null;
-        int index1 = grid.Children.Add((UIElement)scrollViewer);
+        border.Child = null;
+        int index1 = grid.Children.Add(scrollViewer);
 
         //"Select All" checkbox.
         _selectAllCheckBox.Checked += delegate { CheckAll = _selectAllCheckBox.IsChecked; };
         _selectAllCheckBox.Unchecked += delegate { CheckAll = _selectAllCheckBox.IsChecked; };
-        int index2 = grid.Children.Add((UIElement)_selectAllCheckBox);
-        border.Child = (UIElement)grid;
+        int index2 = grid.Children.Add(_selectAllCheckBox);
+        border.Child = grid;
         // Applies the current visibility, since CheckAllVisibleChanged may have run before the
         // template existed.
         _selectAllCheckBox.Visibility = CheckAllVisible ? Visibility.Visible : Visibility.Collapsed;
