@@ -59,7 +59,7 @@ namespace NormeRex.Desktop.Editors
             if (Thread.CurrentThread == Dispatcher.Thread)
                 SyncControlsAndUpdateBinding();
             else
-                Dispatcher.BeginInvoke((Action)SyncControlsAndUpdateBinding, new object[0]);
+                Dispatcher.BeginInvoke(SyncControlsAndUpdateBinding, new object[0]);
         }
         /// <summary>
         /// Initializes the editor with specified serialized settings
