@@ -503,8 +503,7 @@ public partial class EventScriptingViewModel : ViewModelBase
     private bool Validate()
     {
         _validator.UpdateAssemblies(_script.Assemblies,_script.Namespaces);
-        var isValid = _validator.GetIsCodeValid(_script.Code, SelectedEventType?.Type);
-        return isValid;
+        return _validator.GetIsCodeValid(_script.Code, SelectedEventType?.Type);
     }
 
 
