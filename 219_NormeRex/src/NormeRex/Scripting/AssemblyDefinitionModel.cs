@@ -77,7 +77,7 @@ namespace NormeRex.Scripting
                 // models hash alike; unchecked lets the product wrap instead of throwing.
                 var result = (Path != null ? Path.GetHashCode() : 0);
                 result = (result * 397) ^ (DisplayName != null ? DisplayName.GetHashCode() : 0);
-                result = (result * 397) ^ (Version != (Version)null ? Version.GetHashCode() : 0);
+                result = (result * 397) ^ (Version != null ? Version.GetHashCode() : 0);
                 return result;
             }
         }
