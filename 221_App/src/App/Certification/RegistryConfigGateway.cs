@@ -88,8 +88,7 @@ namespace App.Certification
 		public bool LoadHideCertificateFiles()
 		{
 			// Defaults to not hiding when the setting is absent.
-			var hideFiles = Settings.GetBool(HideCertificateFiles, false);
-			return hideFiles;
+			return Settings.GetBool(HideCertificateFiles, false);
 		}
 
 		public void RemovePcFingerPrint()
