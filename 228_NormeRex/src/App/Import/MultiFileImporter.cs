@@ -46,11 +46,11 @@ namespace App.Import
             // All files share one size here, so the first file's measurement stands for all.
             var actualMeasurement = measurementOfEachFile[0];
             return new CustomImportResult(fileMetaData,null,
-                    new Containers<double>(importedData,(IEnumerable<string>)null),
+                    new Containers<double>(importedData,null),
                     containerIds,
                     actualMeasurement,
                     customDataImportResults[0].ImportedMethodDescription,
-                    (FieldContainers)null){
+                    null){
                         IntegrityValidationResult = new IntegrityValidationResult(intergrityResults)
                     };
         }
