@@ -86,8 +86,7 @@ namespace MisNet
         {
             // Ids are letters only, so "<Import:FD>" yields "FD" while "<Import:F1>" is not
             // matched. Duplicates are removed so each macro is replaced once.
-            var ids = Regex.Matches(input, @"<Import:(?<ids>\p{L}+)>").Cast<Match>().Select(m => m.Groups[1].ToString()).Distinct();
-            return ids;
+            return Regex.Matches(input, @"<Import:(?<ids>\p{L}+)>").Cast<Match>().Select(m => m.Groups[1].ToString()).Distinct();
         }
 
     }

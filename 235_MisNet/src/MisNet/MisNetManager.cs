@@ -60,8 +60,7 @@ namespace MisNet
                 var importImpl = CreateImportImplOrReuseExisting(misFilePath, moduleName, className);
 
                 //delegate actual reading to plugin assembly
-                var success = importImpl.Import(readings, toImportFilePath, importScriptText, out _matrixNames);
-                return success;
+                return importImpl.Import(readings, toImportFilePath, importScriptText, out _matrixNames);
             }
             catch (Exception ex)
             {
@@ -86,8 +85,7 @@ namespace MisNet
             {
                 // This always creates a fresh plug-in instance, replacing any cached one.
                 _importImpl = CreateImportImpl(misFilePath, moduleName, className);
-                var isCompatible = _importImpl.IsCompatible(toImportFilePath, importScriptText, out importInfo);
-                return isCompatible;
+                return _importImpl.IsCompatible(toImportFilePath, importScriptText, out importInfo);
             }
             catch (Exception ex)
             {

@@ -41,7 +41,7 @@ namespace MisNet
             var singleReadData = AddKineticPointNoTime(readings, reading, zPlateNumber, zMatrix, zWellNumber, zCycleNum);
 
             // Time is the zero-based cycle index, not seconds, so cycle 0 gets time 0.0.
-            singleReadData.Time = (double)zCycleNum;
+            singleReadData.Time = zCycleNum;
         }
 
         private static ISingleReadData AddBasicPoint(MCREADINGSLib.IReadings readings, double reading, int zPlateNumber, int zMatrix, int zWellNumber)
