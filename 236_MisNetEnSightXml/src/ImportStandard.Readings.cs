@@ -65,7 +65,7 @@ namespace MisNetEnSightXml
 				int time = result.Time;
 
 				// The time attribute is divided by 1000. For example, 6210 becomes 6.21.
-				double timeInSeconds = (double)time / 1000.0;
+				double timeInSeconds = time / 1000.0;
 
 				AddKineticResult(readings, plateNum, zMatrix, value, timeInSeconds, position, cycle);
 			}

@@ -324,8 +324,7 @@ namespace MisNetEnSightXml
 				throw new InvalidProgramException(string.Format("Attribute {0} not found in results", attributeName));
 			}
 			IEnumerable<int> allPlateInteration = allPlateIterationAttributeNodes.Cast<XmlNode>().Select((XmlNode n) => int.Parse(n.Value));
-			int maxPlateIteration =  allPlateInteration.Max();
-			return maxPlateIteration;
+			return allPlateInteration.Max();
 		}
 
 		/// <summary>
@@ -366,8 +365,7 @@ namespace MisNetEnSightXml
 		{
 			IEnumerable<string> primaryResults = GetOperationDataPrimaryResultNames(xmlDoc);
 			// Imaging operations ("file") are counted through the evaluation results instead.
-			var numDataPoints = primaryResults.Count(x => x != "file");
-			return numDataPoints;
+			return primaryResults.Count(x => x != "file");
 		}
 
 		/// <summary>
@@ -407,8 +405,7 @@ namespace MisNetEnSightXml
 				throw new InvalidDataException("No operation data elements found");
 			}
 
-			List<string> primaryResults = operationData.Cast<XmlNode>().Select(x => x.Name).ToList();
-			return primaryResults;
+			return operationData.Cast<XmlNode>().Select(x => x.Name).ToList();
 		}
 
 		/// <summary>
@@ -482,8 +479,7 @@ namespace MisNetEnSightXml
 		private static int MaxAttributeString(IEnumerable<XmlAttribute> allAttributes)
 		{
 			IEnumerable<int> allNums = allAttributes.Select(n => int.Parse(n.Value));
-			int numindexes = allNums.Max();
-			return numindexes;
+			return allNums.Max();
 		}
 
 		public List<AdditionalParam> AdditionalParams 
@@ -1225,8 +1221,7 @@ namespace MisNetEnSightXml
 			// Takes the first attribute whose name ends in "wavelength". If none matches, First()
 			// throws InvalidOperationException.
 			XmlNode wavelengthNode = dataPointNode.Attributes.Cast<XmlNode>().First(x => x.Name.EndsWith("wavelength"));
-			int wavelenth = int.Parse(wavelengthNode.InnerText);
-			return wavelenth;
+			return int.Parse(wavelengthNode.InnerText);
 		}
 
 		private static double ImportReading(XmlNode dataPointNode, bool isPrimary)
