@@ -425,15 +425,13 @@ namespace MisNetEnSightXml20
         {
             var plateIterationNodes = GetEvaluationResultAllAttributes(evaluationResult, attributeName);
             var plateIterations = plateIterationNodes.Cast<XmlNode>().Select(n => int.Parse(n.Value));
-            var maxIteration = plateIterations.Max();
-            return maxIteration;
+            return plateIterations.Max();
         }
         private static int GetMaxResultsAttributeSingleNode(XmlNode evaluationResult, string attributeName)
         {
             var plateIterationNodes = GetEvaluationResultAllAttributesSingleNode(evaluationResult, attributeName);
             var plateIterations = plateIterationNodes.Cast<XmlNode>().Select(n => int.Parse(n.Value));
-            var maxIteration = plateIterations.Max();
-            return maxIteration;
+            return plateIterations.Max();
         }
 
         private static XmlNodeList GetEvaluationResultAllAttributesSingleNode(XmlNode evaluationResult, string attributeName)
@@ -543,8 +541,7 @@ namespace MisNetEnSightXml20
                 throw new InvalidDataException("No operation data elements found");
             }
 
-            var operationDataResultsNames = allOperationDataFirstScreen.Cast<XmlNode>().Select(x => x.Name).ToList();
-            return operationDataResultsNames;
+            return allOperationDataFirstScreen.Cast<XmlNode>().Select(x => x.Name).ToList();
         }
 
         private static bool DetermineIsLabelFree(XmlDocument xmlDoc, IEnumerable<XmlNode> allOpearationDataChildNodes, out bool isBioChemicalAssay)
@@ -639,8 +636,7 @@ namespace MisNetEnSightXml20
         private static int MaxAttributeString(IEnumerable<XmlAttribute> allAttributes)
         {
             var allattributeIntValues = from n in allAttributes select int.Parse(n.Value);
-            var max = allattributeIntValues.Max();
-            return max;
+            return allattributeIntValues.Max();
         }
 
         public List<AdditionalParam> AdditionalParams
@@ -908,7 +904,7 @@ namespace MisNetEnSightXml20
                 int time = result.Time;
 
                 // The time attribute is divided by 1000. For example, 6210 becomes 6.21.
-                double timeInSeconds = (double)time / 1000.0;
+                double timeInSeconds = time / 1000.0;
 
                 AddKineticResult(readings, plateNum, zMatrix, value, timeInSeconds, position, cycle);
             }
@@ -1695,8 +1691,7 @@ namespace MisNetEnSightXml20
         private int GetPlateNumberFromScreenNode(XmlNode screenNode)
         {
             string screenIdentifier = GetUniqueIdentifierFromScreen(screenNode);
-            int plateNum = GetPlateNumberFromScreenGuid(screenIdentifier);
-            return plateNum;
+            return GetPlateNumberFromScreenGuid(screenIdentifier);
         }
 
         private List<string> _screenGuids;
