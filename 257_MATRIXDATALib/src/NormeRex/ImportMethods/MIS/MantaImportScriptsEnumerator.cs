@@ -19,7 +19,7 @@ namespace NormeRex.ImportMethods.MIS
 
 		public MantaImportScriptsEnumerator()
 		{
-			ImportScripting = (IImportScript)new ImportScript();
+			ImportScripting = new ImportScript();
 		}
 
 		public IImportScript ImportScripting { get; private set; }
