@@ -130,8 +130,7 @@ namespace UserManagementLibrary
 
         private ViewModels.UserViewModel GetViewModel()
         {
-            var viewModel = (ViewModels.UserViewModel)DataContext;
-            return viewModel;
+            return (ViewModels.UserViewModel)DataContext;
         }
 
         private void OnPasswordBoxPasswordChanged(object sender, RoutedEventArgs e)

@@ -77,8 +77,7 @@ namespace UserManagementLibrary.Transactions
         {
             // Case-insensitive, so CreateUser rejects "Bob" when "bob" exists. The setters below
             // compare with ==, which is case-sensitive.
-            UserSettings us = _users.SingleOrDefault(u => StringComparer.InvariantCultureIgnoreCase.Equals(u.UserName, userName));
-            return us;
+            return _users.SingleOrDefault(u => StringComparer.InvariantCultureIgnoreCase.Equals(u.UserName, userName));
         }
 
         public void CreateUser(IUserSettings settings)
@@ -189,8 +188,7 @@ namespace UserManagementLibrary.Transactions
         public string ValidateCollection()
         {
             // The validator sees staged state, including uncommitted changes.
-            var error = _validator(_users);
-            return error;
+            return _validator(_users);
         }
 
         public void CommitChanges()

@@ -367,8 +367,7 @@ namespace UserManagementLibrary.ViewModels
 				// each validation.
 				_validationContext.MemberName = columnName;
 				Validator.TryValidateProperty(propertyInfo.GetValue(this, null), _validationContext, validationResults);
-				string error = validationResults.Any() ? validationResults.First().ErrorMessage : null;
-				return error;
+				return validationResults.Any() ? validationResults.First().ErrorMessage : null;
 			}
 		}
 
