@@ -43,8 +43,7 @@ namespace NormeRex.WebDesktopCommon
         /// </summary>
         public LayoutEditorPopulation GetLayoutEditorPopulation()
         {
-            var isManta = GetAnalysisTypeIsManta();
-            if (isManta)
+            if (GetAnalysisTypeIsManta())
             {
                 var microplateNode = SelectMicroplateNode();
                 // Returns null when the section or its microplate element is absent, rather than

@@ -65,8 +65,7 @@ namespace NormeRex.WebDesktopCommon.Layout
 
 			// Types with zero-group rules come first, then types with no rule at all; a type in
 			// both is not possible since the second set excludes ruled types.
-			var list = rulesNoGroupsOnly.Concat(remainingOnly).ToList();
-			return list;
+			return rulesNoGroupsOnly.Concat(remainingOnly).ToList();
 		}
 
         public IEnumerable<int> GetMergedTypesSingle()
@@ -183,8 +182,7 @@ namespace NormeRex.WebDesktopCommon.Layout
 			var match = this.matchedTypes.Where(c => c.Contains(typeId));
 
 			// Null when the type matches no other type.
-			var result = match.FirstOrDefault();
-			return result;
+			return match.FirstOrDefault();
 
 		}
 	}

@@ -17,8 +17,7 @@ namespace NormeRex.WebDesktopCommon.Layout {
             // the list can be shorter than NumPositions.
             NumPositions = singleLayoutEditor.NumPositions;
             foreach(var layoutPosEditor in singleLayoutEditor.LayoutPositions) {
-                var isUsed = layoutPosEditor.LayoutPos.IsUsed;
-                if(isUsed) {
+                if(layoutPosEditor.LayoutPos.IsUsed) {
                     LayoutPositions.Add(layoutPosEditor.LayoutPos);
                 }
             }
