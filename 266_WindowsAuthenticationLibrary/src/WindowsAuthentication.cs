@@ -197,8 +197,7 @@ namespace WindowsAuthenticationLibrary
 
             // The file name comes straight from the user name, one file per user under the local
             // application data folder.
-            string path = Path.Combine(subFolder, userName + ".txt");
-            return path;
+            return Path.Combine(subFolder, userName + ".txt");
         }
 
         public override string DefaultUserName
