@@ -37,8 +37,7 @@ namespace WindowsGroupAuthenticationLibrary
             var currentIdentity = WindowsIdentity.GetCurrent();
             if (currentIdentity == null)
                 return string.Empty;
-            var userName = currentIdentity.Name.Substring(currentIdentity.Name.IndexOf("\\") + 1);
-            return userName;
+            return currentIdentity.Name.Substring(currentIdentity.Name.IndexOf("\\") + 1);
         }
 
         #endregion
@@ -169,8 +168,7 @@ namespace WindowsGroupAuthenticationLibrary
                 return null;
             }
 
-            var result = WindowsGroupAuthenticationUtility.GetAuthenticateUserErrorMessage(errorCode);
-            return result;
+            return WindowsGroupAuthenticationUtility.GetAuthenticateUserErrorMessage(errorCode);
         }
 
         protected override string LogIn(Func<object, UserCredentials?> credentialsProvider, object ownerWindowHandle, out string providedUserName)
@@ -319,8 +317,7 @@ namespace WindowsGroupAuthenticationLibrary
         {
             var windowsUsers = GetAllWindowsUsersByGroups(_userCollection.WindowsGroup);
 
-            var result = windowsUsers.Select(GetUserSettings).ToList();
-            return result;
+            return windowsUsers.Select(GetUserSettings).ToList();
         }
 
         private IUserSettings GetUserSettings(WindowsUserDetails details)
