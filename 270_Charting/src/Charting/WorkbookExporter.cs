@@ -48,8 +48,8 @@ namespace Charting
                     worksheet = workbook.Worksheets.Add(sheetInfo.WorksheetName);
                 if (!string.IsNullOrEmpty(sheetInfo.WorksheetName))
                     worksheet.Name = sheetInfo.WorksheetName;
-                worksheet.Cells.StandardWidth = 8.40;
-                worksheet.Cells.StandardHeight = 15.0;
+                worksheet.Cells.StandardWidth = DefaultColumnWidth;
+                worksheet.Cells.StandardHeight = DefaultRowHeight;
                 UpdateMaxColumn(sheetInfo,
                     layout);
                 layout.FileSaveFormat = saveFormat;

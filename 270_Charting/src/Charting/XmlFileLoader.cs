@@ -154,8 +154,7 @@ namespace Charting
             // Returns null when no resource has this name, so renaming the schema file or
             // namespace breaks loading.
             Stream fileStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(schemaFile);
-            XmlSchema schema = XmlSchema.Read(fileStream, eventHandler);
-            return schema;
+            return XmlSchema.Read(fileStream, eventHandler);
         }
 
         /// <summary>
