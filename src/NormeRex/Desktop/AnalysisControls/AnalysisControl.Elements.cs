@@ -7,7 +7,7 @@ using SciChart.Charting.Visuals;
 namespace NormeRex.Desktop.AnalysisControls
 {
     /// <summary>
-    /// The named elements of AnalysisControl.xaml, which the connector (AnalysisControl.2.xaml.cs, IComponentConnector.Connect)
+    /// The named elements of AnalysisControl.xaml, which the connector (AnalysisControl.ConnectorAndSurface.xaml.cs, IComponentConnector.Connect)
     /// sets.
     /// </summary>
     public partial class AnalysisControl
