@@ -2,7 +2,7 @@ namespace Accessors
 {
     /// <summary>
     /// Shared slot for the state the expression node hands its name-update delay; while it is unset (null) the
-    /// delay restarts with no state, as DelayOperationEngine.Restart does by default. Written from its caller.
+    /// delay restarts with no state, as DelayOperationEngine.Restart does by default.
     /// </summary>
     internal sealed class ObjectHolder
     {

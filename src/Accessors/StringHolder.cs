@@ -3,7 +3,7 @@ namespace Accessors
     /// <summary>
     /// Shared slot for the placeholder that the validation configuration replaces in a bindings attribute; while it is
     /// unset (null) the whole attribute value is replaced, as BindingsUpdateHelper.UpdatePropertyAttribute does without a
-    /// key. Written from its caller.
+    /// key.
     /// </summary>
     internal sealed class StringHolder
     {

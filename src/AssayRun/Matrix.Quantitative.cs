@@ -2,8 +2,8 @@ using System.Linq;
 
 namespace AssayRun
 {
-    // What the Quantitative plug-ins (Analysis/QuantitativeBase.cs) read of a matrix and no piece declares,
-    // written from their reads: its groups and their replicates, and whether the group table shows its %CV.
+    // What the Quantitative plug-ins (Analysis/QuantitativeBase.cs) read of a matrix:
+    // its groups and their replicates, and whether the group table shows its %CV.
     public partial class Matrix
     {
         /// <summary>

@@ -3,8 +3,7 @@ using System.Linq;
 
 namespace AssayRun
 {
-    // What the Quantitative plug-ins (QuantitativeBase.cs, QuantitativeMulti.cs) read and set of the results and no
-    // piece declares, written from their calls.
+    // What the Quantitative plug-ins (QuantitativeBase.cs, QuantitativeMulti.cs) read and set of the results.
     public partial class ReportResults
     {
         /// <summary>

@@ -1,7 +1,7 @@
 namespace AssayRun
 {
     // An empty cell of a results table, as the fit plug-ins (ParallelLine, AntibodyTiters) write for a
-    // parameter of a fit that failed: written from those callers.
+    // parameter of a fit that failed.
     public partial class ResultEndpointGroup
     {
         /// <summary>

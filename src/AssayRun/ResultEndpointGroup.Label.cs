@@ -1,7 +1,7 @@
 namespace AssayRun
 {
     // A group reported as a text, as the fit plug-ins (PercentageGrowthInhibition, AntibodyTiters, ParallelLine)
-    // make it for a fit that failed: written from those callers.
+    // make it for a fit that failed.
     public partial class ResultEndpointGroup
     {
         /// <summary>

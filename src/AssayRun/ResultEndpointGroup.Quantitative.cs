@@ -1,6 +1,6 @@
 namespace AssayRun
 {
-    // What the Quantitative plug-ins (Analysis/QuantitativeBase.cs) read of a group and no piece declares.
+    // What the Quantitative plug-ins (Analysis/QuantitativeBase.cs) read of a group.
     public partial class ResultEndpointGroup
     {
         /// <summary>

@@ -5,7 +5,7 @@ using AssayRun;
 
 namespace AssayPlugIns.Analysis
 {
-    // What the ParallelLine plug-in calls on the base and no piece declares: written from that caller.
+    // What the ParallelLine plug-in calls on the base.
     public abstract partial class AnalysisPlugInBase
     {
         /// <summary>

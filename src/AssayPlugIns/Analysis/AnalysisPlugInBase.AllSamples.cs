@@ -5,7 +5,7 @@ using AssayRun;
 namespace AssayPlugIns.Analysis
 {
     // The group table of the samples of the types given, which the plug-ins PercentageGrowthInhibition, AntibodyTiters and
-    // Sirt3 write at the end of their report and no piece declares: written from those callers over the base's group table.
+    // Sirt3 write at the end of their report, built over the base's group table.
     public abstract partial class AnalysisPlugInBase
     {
         /// <summary>

@@ -5,7 +5,7 @@ using NormeRex.PlugIns;
 
 namespace AssayPlugIns.Analysis
 {
-    // What the AntibodyTiters plug-in calls on the base and no piece declares: written from that caller.
+    // What the AntibodyTiters plug-in calls on the base.
     public abstract partial class AnalysisPlugInBase
     {
         /// <summary>

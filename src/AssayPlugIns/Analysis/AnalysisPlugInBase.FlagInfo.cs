@@ -5,7 +5,7 @@ using System.Xml.Linq;
 namespace AssayPlugIns.Analysis
 {
     // The flag information of an analysis control, which the fit plug-ins (MantaFitPlugInBase, PercentageGrowthInhibition,
-    // AntibodyTiters, ParallelLine) write beside their chart and no piece declares: written from those callers.
+    // AntibodyTiters, ParallelLine) write beside their chart.
     public abstract partial class AnalysisPlugInBase
     {
         /// <summary>

@@ -9,7 +9,7 @@ using AssayPlugIns.Utility.LinqExtensions;
 namespace AssayPlugIns.Analysis
 {
     // The members of the analysis plug-in base that the fit plug-in base (MantaFitPlugInBase), its fit data table
-    // (ReportElements/FitDataTable.cs) and the plug-ins built on it call and no piece declares, written from those callers.
+    // (ReportElements/FitDataTable.cs) and the plug-ins built on it call.
     public abstract partial class AnalysisPlugInBase
     {
         /// <summary>

@@ -5,7 +5,7 @@ using AssayPlugIns.Utility.LinqExtensions;
 
 namespace AssayPlugIns.Analysis
 {
-    // Members of the base that the Multiplex plug-in calls and no piece declares, written from its calls.
+    // Members of the base that the Multiplex plug-in calls.
     public abstract partial class AnalysisPlugInBase
     {
         /// <summary>

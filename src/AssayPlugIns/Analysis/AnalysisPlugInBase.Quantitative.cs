@@ -10,7 +10,7 @@ using AssayPlugIns.Utility.LinqExtensions;
 namespace AssayPlugIns.Analysis
 {
     // The members of the analysis plug-in base that the Quantitative plug-ins (Analysis/QuantitativeBase.cs and
-    // QuantitativeMulti.cs) call and no piece declares, written from those callers.
+    // QuantitativeMulti.cs) call.
     public abstract partial class AnalysisPlugInBase
     {
         /// <summary>

@@ -14,7 +14,7 @@ using IAnalysisAdvice = NormeRex.PlugIns.Interfaces.IAnalysisAdvice;
 namespace AssayPlugIns.Analysis
 {
     /// <summary>
-    /// The members the base's other pieces and the plug-ins call and no piece declares: the
+    /// The members the base's other pieces and the plug-ins call: the
     /// calculation the plug-ins write, the run's readings by sample group, the matrices of results
     /// filled group by group, and the report's group table.
     /// </summary>

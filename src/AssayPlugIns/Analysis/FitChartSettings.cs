@@ -40,7 +40,7 @@ namespace AssayPlugIns.Analysis
         /// <summary>
         /// The points of the other samples worked out on the curve, which MantaFitPlugInBase adds to the analysis
         /// control's chart (BuildNonStandardPointsSeriesForAnalysisControl): whether they are added, shown when above
-        /// zero, and how (written from that caller; no settings set them, so they are shown).
+        /// zero, and how (no settings set them, so they are shown).
         /// </summary>
         public bool addPointsOnCurveSeriesOnChart = true;
         public int showPointsOnCurveSeriesOnChart = 1;

@@ -1,8 +1,8 @@
 namespace AssayPlugIns.Analysis
 {
     /// <summary>
-    /// The group of a sample type the plug-ins' settings read (numbered from 1), which stood nowhere: written from
-    /// its caller, the AntibodyTiters plug-in, which takes its background and secondary antibody values from the
+    /// The group of a sample type the plug-ins' settings read (numbered from 1), as used by
+    /// the AntibodyTiters plug-in, which takes its background and secondary antibody values from the
     /// first group of their types.
     /// </summary>
     public static class TransformationSetForSettings

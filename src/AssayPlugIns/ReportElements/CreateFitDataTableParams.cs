@@ -6,7 +6,7 @@ namespace AssayPlugIns.ReportElements
 {
     /// <summary>
     /// What the fit data table (<see cref="FitDataTable.CreateFitDataTable"/>) is built from, in the order
-    /// MantaFitPlugInBase.CreateFitDataTable hands it over. Written from that caller and the table's reads.
+    /// MantaFitPlugInBase.CreateFitDataTable hands it over.
     /// </summary>
     public class CreateFitDataTableParams
     {

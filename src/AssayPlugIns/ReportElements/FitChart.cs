@@ -207,7 +207,7 @@ namespace AssayPlugIns.ReportElements
         }
 
         /// <summary>
-        /// A series of scatter points (the point elements given), written from MantaFitPlugInBase's points on curve:
+        /// A series of scatter points (the point elements given), as MantaFitPlugInBase's points on curve use it:
         /// its marker, the marker's colour (its name, and its HTML colour for the analysis control) and size, a line
         /// between the points when asked, hidden in the report when asked.
         /// </summary>

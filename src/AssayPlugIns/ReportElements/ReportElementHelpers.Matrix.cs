@@ -4,7 +4,7 @@ using System.Xml.Linq;
 
 namespace AssayPlugIns.ReportElements
 {
-    // The builder Analysis/QuantitativeBase.cs calls for its matrix sheet and no piece declares, written from its calls.
+    // The builder Analysis/QuantitativeBase.cs calls for its matrix sheet.
     public static partial class ReportElementHelpers
     {
         /// <summary>

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace AssayPlugIns.ReportElements.Chart
 {
     /// <summary>
-    /// Chart helpers of the report elements, written from MantaFitPlugInBase's point-on-curve series (the one caller):
+    /// Chart helpers of the report elements, for MantaFitPlugInBase's point-on-curve series (the one caller):
     /// the colour names the Excel report writes (AnalysisPlugInBase.ConvertHtmlColourStringToColourName's names, taken
     /// back to the layout's HTML colours, and the plain names the fit chart uses) as the HTML colours of the analysis control.
     /// </summary>
