@@ -9,7 +9,7 @@ namespace ImportWizard
     using NormeRex.ReportXmlConversion;
 
     // The conversions and casts that the export strategies, the export plug-in proxy and its
-    // manager call by these names, written from their calls (they stood nowhere).
+    // manager call by these names.
 
     /// <summary>
     /// A plain text as a rich text message.

@@ -3,7 +3,7 @@ namespace MHLDLib {
     /// <summary>
     /// A driver's reading configuration (what IMantaHLD.CreateNew gives): edited in the driver's own dialog, persisted
     /// through MCOMMONLib.IDazFilePersist, and giving the usage object (IReadConfigurationMantaUsage) a reading run is
-    /// created from. Written from the calls of Manta2XHldProcessor and ReadingsRunSession (the type library declaring
+    /// created from, as Manta2XHldProcessor and ReadingsRunSession use it (the type library declaring
     /// it is not in the repo).
     /// </summary>
     public interface IReadConfigurationElementBase {

@@ -4,7 +4,7 @@ namespace MiraVia
 {
     /// <summary>
     /// The base of an overlay's filters (PosFilter, SampleTypeFilter): tells of changes to what they select, as Data
-    /// does for an overlay's data. Written from its subclasses' calls (the older library holding it is not in the repo).
+    /// does for an overlay's data (the older library holding it is not in the repo).
     /// </summary>
     public abstract class Filter : INotifyPropertyChanged
     {

@@ -2,7 +2,7 @@ namespace MiraVia
 {
     /// <summary>
     /// The names of the sample types every sample type list holds, as the plate control maker looks them up ("Unknown",
-    /// "Unused"). Written from GSTL's calls (the older library holding it is not in the repo).
+    /// "Unused"), as GSTL uses them (the older library holding it is not in the repo).
     /// </summary>
     public static class TypeFactory
     {

@@ -4,8 +4,8 @@ using NormeRex.Data.Xml;
 namespace NormeRex.Data
 {
     /// <summary>
-    /// Written from its callers (ReportPlaceholdersReplacer, EvaluationTableGenerator):
-    /// the conditional formatting of an evaluation table's results column.
+    /// The conditional formatting of an evaluation table's results column, as its callers
+    /// (ReportPlaceholdersReplacer, EvaluationTableGenerator) use it.
     /// </summary>
     public static class EvaluationTableExtensions
     {

@@ -1,6 +1,6 @@
 namespace NormeRex.Data.Xml {
     /// <summary>
-    /// A model element holding an expression that may name transform outputs (written from its caller,
+    /// A model element holding an expression that may name transform outputs (used by
     /// TransformOutputVariableCorrector, which renumbers those names when a transform is added or removed).
     /// </summary>
     public interface IHasExpression {

@@ -1,7 +1,7 @@
 namespace NormeRex.Data.Xml {
     
     
-    /// <remarks>How an XY baseline correction finds the baseline (written from the transform editor, its caller).</remarks>
+    /// <remarks>How an XY baseline correction finds the baseline (used by the transform editor).</remarks>
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.normerex.com/matrixtransformanalysis")]
     public enum TransformSettingsXYBaselineCorrectionMethod {

@@ -13,8 +13,7 @@ namespace NormeRex.Desktop.AnalysisControls
 {
     /// <summary>
     /// The series adders the renderers call (one builder each, see AnalysisControl.4.xaml.cs), the legend entry of a
-    /// series, the axis ranges of the subset selector and the dash patterns; written from their callers (the pieces of
-    /// the control that held them stand nowhere).
+    /// series, the axis ranges of the subset selector and the dash patterns.
     /// </summary>
     public partial class AnalysisControl
     {

@@ -5,7 +5,8 @@ using NormeRex.Data.Xml;
 namespace NormeRex.Desktop.MeasurementsEditor
 {
     /// <summary>
-    /// The members the other pieces call that stood in none of them, written from their callers.
+    /// The pairing of the tabs' view toggle buttons, the tab selection kept in step with SelectedTabIndex, and the
+    /// Z-focus scan test of a matrix.
     /// </summary>
     public partial class MeasurementsEditor
     {

@@ -92,8 +92,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
             }
         }
 
-        // The template is applied in MeasurementsEditor.PropertyCallbacksAndTemplate.cs (OnApplyTemplate binds every part, the chart's too); this
-        // piece's OnApplyTemplate, of another version (it called InitializeEndpointControl, which stands nowhere), is dropped.
+        // The template is applied in MeasurementsEditor.PropertyCallbacksAndTemplate.cs (OnApplyTemplate binds every part, the chart's too).
 
         private void CommitDataFieldEdit()
         {

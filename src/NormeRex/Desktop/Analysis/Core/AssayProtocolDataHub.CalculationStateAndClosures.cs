@@ -13,7 +13,7 @@ using NormeRex.PlugIns.Scripts;
 namespace NormeRex.Desktop.Analysis.Core
 {
     /// <summary>
-    /// Members the other pieces of the hub call and no piece had: the state's calls of
+    /// Members the other pieces of the hub call: the state's calls of
     /// the other pieces, and the small closures and cached delegates of their queries.
     /// </summary>
     public sealed partial class AssayProtocolDataHub : MarshalByRefObject, IFlagging, ISections, IMatrixTransformAnalysisOperations, IAssayContent, IMeasurementsOperations, IDisposable

@@ -19,7 +19,7 @@ using Patagames.Pdf.Net;
 namespace NormeRex.Desktop.Analysis.Core
 {
     /// <summary>
-    /// Members the other pieces of the hub call and no piece had: the
+    /// Members the other pieces of the hub call: the
     /// measurements and container captions after run details are applied, the template-opened
     /// notice's suppression, the signature report kept for the next export, and the automatic print.
     /// </summary>

@@ -4,7 +4,7 @@ using NormeRex.Data.Xml;
 namespace NormeRex.Desktop.Analysis.Core
 {
     /// <summary>
-    /// The run details' metadata entries that GetMetaData gives (written from its calls).
+    /// The run details' metadata entries that GetMetaData gives.
     /// </summary>
     public sealed partial class AssayProtocolDataHub
     {

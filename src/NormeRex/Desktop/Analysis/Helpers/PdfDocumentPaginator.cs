@@ -8,7 +8,7 @@ using Patagames.Pdf.Net;
 namespace NormeRex.Desktop.Analysis.Helpers
 {
     /// <summary>
-    /// The pages of a PDF document for WPF printing (written from DocumentPrintHelper's use): each page is
+    /// The pages of a PDF document for WPF printing (as DocumentPrintHelper uses it): each page is
     /// the PDF page drawn to fill PageSize (XPS device units, 1/96 inch).
     /// </summary>
     public class PdfDocumentPaginator : DocumentPaginator
