@@ -1,8 +1,8 @@
 using System.Xml.Serialization;
 
 namespace PlugInSettings {
-    // The enums and element classes QuantitativeSettings.cs names and does not declare, written from
-    // the analysis plug-ins that read them (AssayPlugIns.Analysis, Utility/PluginSettingsHelpers.cs).
+    // The enums and element classes QuantitativeSettings.cs names, as the analysis plug-ins that read
+    // them use them (AssayPlugIns.Analysis, Utility/PluginSettingsHelpers.cs).
 
     /// <summary>
     /// How a column's numbers are written: significant figures, decimal places or exponent form,

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 namespace SecuritySetup
 {
     /// <summary>
-    /// The backup validation BrowseBackupFile awaits (written from its callers): the chosen backup is read on a
+    /// The backup validation BrowseBackupFile awaits: the chosen backup is read on a
     /// worker thread; a readable one becomes the imported configuration, an unreadable one leaves its error message.
     /// </summary>
     internal partial class RestoreBackupStep

@@ -3,7 +3,7 @@ using NormeRex.Data.Xml;
 namespace NormeRex.MatrixTransform.EditorControl
 {
     /// <summary>
-    /// The corrector's piece that picks the transforms whose settings hold an expression (written from its caller).
+    /// The corrector's piece that picks the transforms whose settings hold an expression.
     /// </summary>
     internal partial class TransformOutputVariableCorrector
     {

@@ -7,8 +7,8 @@ namespace NormeRex.MatrixTransform.EditorControl
     {
         /// <summary>
         /// The hub is resolved from the protocol's container (AssayProtocolDataHub registers it, the editor
-        /// control and the view models resolve it) and reads its services from that container. Written from its
-        /// callers: which report types stand only once in a report is named nowhere, so none is kept single.
+        /// control and the view models resolve it) and reads its services from that container. No report type is
+        /// kept single in a report (SingletonReportTypes is empty).
         /// </summary>
         public TransformsDataHub(IDependencyContainer container)
         {

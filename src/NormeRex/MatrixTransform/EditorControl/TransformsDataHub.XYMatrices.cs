@@ -8,8 +8,8 @@ namespace NormeRex.MatrixTransform.EditorControl
     {
         /// <summary>
         /// The XY matrices: raw matrices holding a series of readings per well (kinetics, spectral,
-        /// z-focus scans) and the outputs of transforms that produce them. Written from its caller,
-        /// InitXYMatrices, beside the endpoint and scan lists.
+        /// z-focus scans) and the outputs of transforms that produce them. Its caller,
+        /// InitXYMatrices, builds them beside the endpoint and scan lists.
         /// </summary>
         private List<OutputMatrix> GetXYMatrices()
         {

@@ -2,7 +2,7 @@ namespace NormeRex.MatrixTransform.EditorControl
 {
    /// <summary>
    /// What a configuration XML check allows: the hub refuses changed script items unless scripts may be modified.
-   /// Written from its callers (the data hub and the XML section).
+   /// Used by the data hub and the XML section.
    /// </summary>
    public class ValidationSettings
    {

@@ -2,7 +2,7 @@ namespace NormeRex.UserLayout.Selector
 {
     /// <summary>
     /// How the size of each item of the user layout selector is determined (its SizingMethod):
-    /// written from the control, its item size converters and the wizards that set it.
+    /// the control and its item size converters read it, the wizards set it.
     /// </summary>
     public enum ItemSizingMethod
     {

@@ -5,7 +5,7 @@ using System.Windows;
 namespace NormeRex.UserLayoutCore.UserLayoutSelector
 {
     /// <summary>
-    /// The conversions the converter lacks, written from its description: true is Visible, false
+    /// The converter's conversions: true is Visible, false
     /// (or no boolean) Collapsed, and back.
     /// </summary>
     public sealed partial class BooleanToVisibilityConverter

@@ -4,7 +4,7 @@ using System.Globalization;
 namespace NormeRex.UserLayoutCore.UserLayoutSelector
 {
     /// <summary>
-    /// The Convert piece the converter lacks, written from its description: true if the object is
+    /// The converter's Convert: true if the object is
     /// not null, false otherwise.
     /// </summary>
     public sealed partial class ObjectToBooleanConverter

@@ -4,7 +4,7 @@ using NormeRex.Data.Xml;
 namespace NormeRex.MatrixTransform.EditorControl.AnalysisExtensions
 {
     /// <summary>
-    /// The piece of the model edits that adds an expression table with its report entry (written from its callers,
+    /// The piece of the model edits that adds an expression table with its report entry (for its callers,
     /// AddEvaluationTable/AddValidationTable/AddAdviceTable, and RemoveTable, which finds the entry by the table's id).
     /// </summary>
     internal static partial class MatrixTransformAnalysisExtensions

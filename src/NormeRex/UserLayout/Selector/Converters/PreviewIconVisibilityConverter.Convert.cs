@@ -7,7 +7,7 @@ using System.Windows;
 namespace NormeRex.UserLayout.Selector.Converters
 {
     /// <summary>
-    /// The Convert piece the converter lacks, written from its description: Visible when the
+    /// The converter's Convert: Visible when the
     /// preview images hold at least one image, otherwise Hidden.
     /// </summary>
     public sealed partial class PreviewIconVisibilityConverter
