@@ -48,8 +48,7 @@ namespace NormeRex.Tests
 
                 var request = Call(launcher, "PrepareExportContentForCalculationExport", report);
 
-                // The XSLT strategy reads the style sheet of a custom location (mended: the request named another
-                // location, and the command line's style sheet was never read).
+                // The XSLT strategy reads the style sheet of a custom location, the one the command line gives.
                 var configuration = (ResultsExport)Get(request, "Configuration");
                 Assert.Equal(ResultsExportTargetType.XSLT, configuration.TargetType);
                 Assert.Equal(ResultsExportXsltOptionsXsltLocation.Custom, configuration.XsltOptions.XsltLocation);
