@@ -1,7 +1,6 @@
 namespace AssayRun
 {
-    // A result flagged with the reason given, as KineticReduction makes it for a crossing point not found: written
-    // from that caller.
+    // A result flagged with the reason given, as KineticReduction makes it for a crossing point not found.
     public partial class ResultEndpoint
     {
         /// <summary>

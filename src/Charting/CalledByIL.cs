@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-// Other copy built: Charting.BuildInfo (BuildInfo.cs) and Charting.AssemblyInfoAttribute (AssemblyInfoAttribute.cs);
-// this file's copies (used nowhere) are dropped.
 namespace Charting
 {
     using NormeRex.Data.Pmc;

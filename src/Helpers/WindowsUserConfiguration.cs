@@ -8,9 +8,6 @@ using NormeRex.Security.XmlAuthentication;
 // ReSharper disable once CheckNamespace
 namespace Helpers
 {
-    // Other copy built: Helpers.BuildInfo and Helpers.AssemblyInfoAttribute stand in Helpers/BuildInfo.cs and
-    // Helpers/AssemblyInfoAttribute.cs; this file's copies (used nowhere) are dropped.
-
     #region		local types implementations
 
     #region		local classes implementations

@@ -3,7 +3,7 @@ namespace ImportWizard
     /// <summary>
     /// The view model of a plain configuration section (the one the section view model factory makes for a
     /// <c>PlainConfigSection</c>; the results section is one). Its members stand with the section view models,
-    /// which are not built yet.
+    /// which are not built.
     /// </summary>
     internal partial class Container2
     {
@@ -11,7 +11,7 @@ namespace ImportWizard
 
     /// <summary>
     /// The view model of a measurements section, whose import targets are shown on tabs (the measurements
-    /// management control's data context). Its members stand with the section view models, which are not built yet.
+    /// management control's data context). Its members stand with the section view models, which are not built.
     /// </summary>
     internal partial class ITabbedImportTarget
     {

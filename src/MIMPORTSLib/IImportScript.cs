@@ -116,7 +116,7 @@ namespace MIMPORTSLib
         /// </summary>
         [DispId(42)]
         object DoImport2PlatesData { [MethodImpl(MethodImplOptions.InternalCall)] [DispId(42)] [return: MarshalAs(UnmanagedType.IDispatch)] get; }
-        // Joined from the Manta2 integration's copy: the read configuration of the imported data and the number of
+        // The read configuration of the imported data and the number of
         // readings imported, which Manta2Import reads after DoImport2
         [DispId(20)]
         object ImportedMantaUsage { [MethodImpl(MethodImplOptions.InternalCall)] [DispId(20)] [return: MarshalAs(UnmanagedType.IDispatch)] get; }

@@ -789,7 +789,7 @@ namespace AssayPlugIns.Analysis
             else
             {
                 numGroups = GetNumGroupsOfType(mantaFitResult.calibratorType, plateNumOfCurve);
-                // the wells of each calibrator group (the base's GetPositionsAsGroup, of another version, gives a multi-dilution layout's rows)
+                // the wells of each calibrator group (the base's GetPositionsAsGroup would give a multi-dilution layout's rows)
                 groupsWithPositions = Enumerable.Range(1, numGroups).Select(groupNum => LayoutDetails.GetPositionIdsOfGroup(LayoutListPlatePositionsForReport,
                     mantaFitResult.calibratorType, groupNum, layoutWidth, mantaFitResult.plateNumWithStandardOn)).ToList();
 

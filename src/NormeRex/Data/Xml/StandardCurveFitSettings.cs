@@ -34,8 +34,8 @@
                 }
             }
 
-            // Joined from MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFit (the same
-            // settings under the xsd's long name; left out of the build): the members it had that this lacked.
+            // Members also held by MatrixTransformAnalysisTransformsTransformSettingsStandardCurveFit (the same
+            // settings under the xsd's long name, not built).
             
             private int standardTypeField;
             
