@@ -31,8 +31,7 @@ namespace NormeRex.Tests
     /// <summary>
     /// The Analysis program's container (NormeRexAnalysisContainer on NormeRexDesktopContainer) with the
     /// services it registers that Mono can load, and the command line's import from it, as the program's App registers
-    /// the parsed launch. The protocol's import configuration is given as the data hub gives it (the hub is not in yet);
-    /// the calculation and the report export of the same command line wait on the hub (README).
+    /// the parsed launch. The protocol's import configuration is given as the data hub gives it.
     /// </summary>
     [Collection("log4net")]
     public class AnalysisContainerTests : IDisposable

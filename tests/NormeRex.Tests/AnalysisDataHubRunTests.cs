@@ -22,8 +22,8 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The Analysis program's data hub and what it stands on. The hub itself is not in yet (README, the Analysis
-    /// program's data hub row). The calculation runner asks the protocol version guard first: a protocol made by a newer
+    /// The Analysis program's data hub and what it stands on.
+    /// The calculation runner asks the protocol version guard first: a protocol made by a newer
     /// version of the program is not calculated; once the report is built, the protocol's report extras give it its
     /// header and footer. The hub's configuration auditor (ConfigurationAuditor) is: when the protocol is saved it takes
     /// the matrix transform configuration out of the assay XML read at the snapshot and of the saved one, and writes

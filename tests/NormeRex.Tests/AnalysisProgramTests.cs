@@ -220,7 +220,7 @@ namespace NormeRex.Tests
         }
 
         /// <summary>
-        /// A stand-in for the package and its stored commands (their classes are not in yet): members answer their
+        /// A stand-in for the package and its stored commands: members answer their
         /// type's default unless given.
         /// </summary>
         private static T Fake<T>(params (string Method, Func<object[], object> Answer)[] answers)

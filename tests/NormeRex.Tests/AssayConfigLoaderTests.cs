@@ -152,7 +152,7 @@ namespace NormeRex.Tests
             return Activator.CreateInstance(typeof(ConfigSectionBase).Assembly.GetType(typeName, true), args);
         }
 
-        /// <summary>A stand-in for the protocol's import configuration provider (it stands on the data hub, not in yet).</summary>
+        /// <summary>A stand-in for the protocol's import configuration provider (it stands on the data hub).</summary>
         private static T Fake<T>(params (string Method, Func<object[], object> Answer)[] answers)
         {
             return (T)new FakeProxy(typeof(T), answers.ToDictionary(a => a.Method, a => a.Answer)).GetTransparentProxy();

@@ -6,8 +6,7 @@ using Xunit;
 namespace NormeRex.Tests
 {
     /// <summary>
-    /// The assay plug-ins' report elements on the AssayRun results model (the plug-ins
-    /// themselves are not in yet, see README).
+    /// The assay plug-ins' report elements on the AssayRun results model.
     /// </summary>
     public class AssayPlugInTests
     {

@@ -19,8 +19,7 @@ namespace NormeRex.Tests
     /// <summary>
     /// The signatures imported with certified measurement files (SignatureImporter, the container's
     /// ISignatureImporter) and the popups of NormeRexDesktopContainer (its IPopupControllerFactory, which the splash screen and the Analysis
-    /// program's busy window show through): one controller owns one popup, made when first shown. The container itself
-    /// is not in yet (README, "Left out of the build").
+    /// program's busy window show through): one controller owns one popup, made when first shown.
     /// </summary>
     public class SharedDesktopContainerTests
     {
