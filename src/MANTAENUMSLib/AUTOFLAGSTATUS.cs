@@ -1,8 +1,8 @@
 namespace MANTAENUMSLib
 {
     /// <summary>
-    /// Whether a well was flagged automatically (read by MATRIXDATALib.IStatusesBase). Taken from
-    /// 230_MantaNetPla's COMenums.cs, whose other enums stand here already; values must match the COM enumeration.
+    /// Whether a well was flagged automatically (read by MATRIXDATALib.IStatusesBase); the same enum as in
+    /// unbuilt/MANTAENUMSLib/COMenums.cs, whose other enums stand here; values must match the COM enumeration.
     /// </summary>
     public enum AUTOFLAGSTATUS
     {

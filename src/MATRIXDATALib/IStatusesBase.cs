@@ -5,7 +5,7 @@ namespace MATRIXDATALib
 {
     /// <summary>
     /// The statuses every well and kinetic item carries; the interop interfaces beside this file derive from it.
-    /// Taken from 230_MantaNetPla's MatrixDataIDL.cs, which cannot come in whole: its other interfaces stand here.
+    /// The same interface as in unbuilt/MATRIXDATALib/MatrixDataIDL.cs, whose other interfaces stand here.
     /// </summary>
     [ComImport]
     [Guid("C9421E9A-E0CA-11D4-845B-0050DAE00239")]
