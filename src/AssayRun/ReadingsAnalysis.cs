@@ -8,7 +8,7 @@ namespace AssayRun
     /// <summary>
     /// Reads the run's readings text (the run details' RawData Contents in grid mode): the values of
     /// one plate separated by spaces, tabs or line ends; with several plates each plate's values
-    /// follow a "Plate N" header line (as the MantaNetPla Calculator writes them).
+    /// follow a "Plate N" header line (as the legacy software's Calculator (unbuilt/MantaNetPla/Calculator.cs) writes them).
     /// </summary>
     public static class ReadingsAnalysis
     {

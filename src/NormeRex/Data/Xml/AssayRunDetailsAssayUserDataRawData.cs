@@ -28,7 +28,7 @@ namespace NormeRex.Data.Xml
 		[XmlArrayItem("Data", IsNullable = false)]
 		public MetaDataData[] CertificationMetaData { get; set; }
 
-		/// <summary>The raw data file of the run, relative to the system's Root (the legacy plug-ins' run details, as the MantaNetPla Calculator writes them).</summary>
+		/// <summary>The raw data file of the run, relative to the system's Root (the legacy plug-ins' run details, as the legacy software's Calculator (unbuilt/MantaNetPla/Calculator.cs) writes them).</summary>
 		[XmlAttribute]
 		public string RawDataFilePath { get; set; }
 	}

@@ -21,7 +21,7 @@ namespace NormeRex.Data.Xml
 		[XmlAttribute]
 		public string DecimalSeparator { get; set; }
 
-		/// <summary>The folder the run's relative file paths start from (the legacy plug-ins' run details, as the MantaNetPla Calculator writes them).</summary>
+		/// <summary>The folder the run's relative file paths start from (the legacy plug-ins' run details, as the legacy software's Calculator (unbuilt/MantaNetPla/Calculator.cs) writes them).</summary>
 		[XmlAttribute]
 		public string Root { get; set; }
 

@@ -65,7 +65,7 @@ namespace NormeRex.Desktop.AnalysisControls
                 // Tags follow the series' hidden state so hidden curves show no tag values.
                 Control.AddSeriesTagValues(Series, lineSeries, !Series.Hidden);
 
-                // The container is optional; without one the curve is only added to the chart.
+                // The legend entry (Info) is optional; without one the curve is only added to the chart.
                 Info?.AddSeries(lineSeries, wrapper);
             }
         }

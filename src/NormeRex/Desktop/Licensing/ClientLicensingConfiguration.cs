@@ -8,7 +8,7 @@ namespace NormeRex.Desktop.Licensing
     /// <summary>
     /// The settings a program hands to the client licensing (<see cref="IClientLicensingConfiguration" />): the
     /// application's id, name and features, and where the licensing service and website are. The optional settings
-    /// are set by object initializer, as the desktop's default configuration (MADLicensingDefaultConfiguration) does.
+    /// are set by object initializer, as MADLicense does for the desktop.
     /// </summary>
     public class ClientLicensingConfiguration : IClientLicensingConfiguration
     {

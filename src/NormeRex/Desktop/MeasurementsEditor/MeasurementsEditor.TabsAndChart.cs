@@ -31,7 +31,7 @@ namespace NormeRex.Desktop.MeasurementsEditor
             if (endpointTab != null)
             {
                 endpointTab.Visibility = Visibility.Visible;
-                endpointTab.IsSelected = (SelectedTabIndex == 1);
+                endpointTab.IsSelected = (SelectedTabIndex == PlateTabIndex);
             }
             if (fieldTabItem != null)
             {
