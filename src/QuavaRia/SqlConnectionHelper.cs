@@ -198,7 +198,7 @@ namespace QuavaRia
         {
             dbConnection.Close();
 
-            IDisposable disposableConnection = dbConnection;
+            IDisposable disposableConnection = dbConnection as IDisposable;
             if(disposableConnection !=null)
             {
                 disposableConnection.Dispose();

@@ -456,7 +456,7 @@ namespace ReportExport
             if (!WordTemplatePresent)
                 foreach (var node in document.Sections)
                 {
-                    var section = node;
+                    var section = node as Section;
                     section.PageSetup.TopMargin = ConvertUtil.InchToPoint(1.0);
                     section.PageSetup.BottomMargin = ConvertUtil.InchToPoint(1.0);
                     section.PageSetup.LeftMargin = ConvertUtil.InchToPoint(1.0);

@@ -94,8 +94,6 @@ public void Close() {
 }
 
 public void Dispose() {
-   // A controller that is not IDisposable makes this cast throw InvalidCastException rather than
-   // yield null.
    global::System.IDisposable disposable = this.Controller;
    if (disposable == null)
    {

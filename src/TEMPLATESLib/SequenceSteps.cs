@@ -2,7 +2,7 @@ namespace TEMPLATESLib
 {
 	/// <summary>
 	/// A template's sequence steps (ITemplate.SequenceSteps): each step names the plate layouts it reads and how often.
-	/// ReadingsRunSession reads them (the type library's declaration is not in the repo).
+	/// ReadingsRunSession adds a step to them (the type library's declaration is not in the repo).
 	/// </summary>
 	public interface SequenceSteps
 	{

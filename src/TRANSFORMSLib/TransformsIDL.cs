@@ -62,7 +62,7 @@ namespace TRANSFORMSLib
 			[param: In]
 			set;
 		}
-		// Members MantaAutomate calls: the transform's name, results, configuration text and table data
+		// Members MantaAutomate calls (the transform's name and table data) and ARSToResultsXML reads (results, configuration text)
 		string Name { get; }
 		string Results { get; }
 		string ConfigurationText { get; }

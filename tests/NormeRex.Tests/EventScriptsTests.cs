@@ -21,8 +21,7 @@ namespace NormeRex.Tests
     /// <summary>
     /// Protocol scripts through the scripting host: compiled with Roslyn against the default references and
     /// imports, run against the script's globals, compile errors reported as the script editor shows them.
-    /// The event models wait for NormeRex.Data.Persistence (see lib/NormeRex.csproj), so the host runs a script against
-    /// the report script's output object, made as the report script runner makes its host.
+    /// The host runs a script against the report script's output object, made as the report script runner makes its host.
     /// </summary>
     public class EventScriptsTests
     {

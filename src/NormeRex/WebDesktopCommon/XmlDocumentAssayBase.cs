@@ -39,7 +39,7 @@ namespace NormeRex.WebDesktopCommon
 
         /// <summary>
         /// Manta assays take the microplate element from the "microplate" section as it stands; any
-        /// other kind is built field by field from a top-level "microplate" element.
+        /// other kind is built field by field from the assay element's "microplate" child.
         /// </summary>
         public LayoutEditorPopulation GetLayoutEditorPopulation()
         {

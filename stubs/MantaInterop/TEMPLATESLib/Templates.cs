@@ -2,7 +2,7 @@
 // of the legacy instrument software's type library TEMPLATESLib (no COM here): plain in-memory objects. It compiles into the
 // library (not into a stubs project), because it implements the type library's interfaces ITemplate, PlateLayouts,
 // IPlateLayout and SequenceSteps, whose one copy stands elsewhere in the library; ISequenceStep, IWellTypes and
-// IWellType, which no part declares, are declared here. Indexes are 1-based, as the COM collections' are.
+// IWellType, which the library declares nowhere else, are declared here. Indexes are 1-based, as the COM collections' are.
 using System;
 using System.Collections;
 using System.Collections.Generic;

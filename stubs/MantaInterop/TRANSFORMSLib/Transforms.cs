@@ -1,6 +1,6 @@
 // Stand-in for the COM classes TransformManager and TransformCollection of the legacy instrument software's type library
 // TRANSFORMSLib (no COM here): plain in-memory objects. It compiles into the library (not into a stubs project), because it
-// implements the type library's interface ITransformCollection and declares the transform interfaces no part declares.
+// implements the type library's interface ITransformCollection and declares the transform interfaces the library declares nowhere else.
 using System;
 using System.Collections;
 using System.Collections.Generic;

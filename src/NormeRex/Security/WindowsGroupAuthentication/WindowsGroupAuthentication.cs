@@ -206,8 +206,6 @@
 
       private string missingGroupMembershipMessage()
       {
-        // The cast assumes that the gateway created by CreateGateway derives from
-        // UserConfigurationBase.
         return $@"The user must be a member of the preconfigured group(s): {UsersGateway.Config.WindowsGroup}.";
       }
 
