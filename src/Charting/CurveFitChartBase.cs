@@ -410,7 +410,7 @@ namespace Charting
 
 		protected Dictionary<int, Tuple<string, string>> GetSampleTypeLabels()
 		{
-			// Throws if the layout is not a BaseLayout or if two sample types share an Id.
+			// Throws if two sample types share an Id.
 			return Context.ProcessorData.LayoutDetails.SampleTypes.ToDictionary((SampleType t) => t.Id, (SampleType t) => new Tuple<string, string>(t.Name, t.Colour));
 		}
 

@@ -224,8 +224,6 @@ namespace CurveFitSupport
         // Show editor and extract expression from the editor result.
         private void ManageExpression()
         {
-            // The transform context is cast to IExternalContext; a context of another type throws
-            // InvalidCastException.
             IMacroEditor macroEditor = Context.EvaluationContext.TransformContext.Resolve<IMacroEditor>();
             IDialogSessionManager sessionManager = Context.EvaluationContext.SessionManager;
             IDialogSession session;

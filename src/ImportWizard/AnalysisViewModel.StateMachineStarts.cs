@@ -7,8 +7,8 @@ using NormeRex.Desktop.Analysis.Helpers;
 namespace ImportWizard
 {
     /// <summary>
-    /// The starts of the view model's state machines (declared in AnalysisViewModel.StateMachinesAndClosures.cs), and
-    /// what the main window asks of it.
+    /// The starts of the view model's state machines (declared in AnalysisViewModel.StateMachinesAndClosures.cs; the
+    /// fields of SaveChangesStateMachine stand here), and what the main window asks of it.
     /// </summary>
     internal sealed partial class AnalysisViewModel : ViewModelBase, NormeRex.PlugIns.IObserver<ICustomNames>, IDisposable
     {

@@ -46,7 +46,7 @@ namespace ImportWizard
             this.SeriesEditor.HasDoseReplicateOptions = true;
             this.SeriesEditor.AutoResolveSequence = true;
             // The dose sequence is built from the row count just set, so NumRows must be assigned
-            // first; the result is cast, not copied.
+            // first; the array is assigned as built, not copied.
             this.SeriesEditor.RightColumnData = this.ParameterDetails.BuildSequence(this.SeriesEditor.NumRows);
         }
 

@@ -85,8 +85,6 @@ namespace ImportWizard
         private IAnalysisContextFactory AnalysisContextFactory { get { return this.analysisContextFactory; } }
         private IMacroBundle CreateEvaluationBundle(IMacroKeyStyle keyStyle)
         {
-            // Needs the hub to be usable as IAssayContent; the explicit cast throws at bundle
-            // creation if it is not.
             return new EvaluationMacroBundle(keyStyle, this.DataHub, ProcessorDataFactory, AnalysisContextFactory);
         }
     }

@@ -46,8 +46,6 @@ namespace NormeRex.Analysis.Core {
             // The false argument is passed through to Format unchanged; the containers here are
             // the same ones scanned for flags.
             var containers = calculatedContainers.Format(processorData.GetCalculatedMeasurements(), false);
-            // The assay is cast to the XML model type, so a different runtime type throws
-            // InvalidCastException.
             var resultsAssay = processorData.Assay;
 
             return new EvaluationResults {
