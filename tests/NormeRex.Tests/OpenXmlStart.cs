@@ -11,9 +11,9 @@ namespace System.Runtime.CompilerServices
 
 namespace NormeRex.Tests
 {
-    // Mono's test host crashed now and then (a native fault) in SpreadsheetDocument's static constructor, where a test
-    // wrote the first workbook of the run: the Open XML packages' static constructors run as the test assembly loads,
-    // before any test.
+    // Mono's test host at times crashes (a native fault) in SpreadsheetDocument's static constructor when a test writes
+    // the first workbook of the run: the Open XML packages' static constructors run as the test assembly loads, before
+    // any test.
     internal static class OpenXmlStart
     {
         [ModuleInitializer]

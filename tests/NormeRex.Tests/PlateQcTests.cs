@@ -49,7 +49,7 @@ namespace NormeRex.Tests
         // The plug-in loaded as the analysis loads the protocol's plug-in (by assembly path and class name), given a protocol
         // without its limits section and a run (layout and readings): it reads both, and the report builder refuses the
         // protocol before any statistics are reported. (A full run renders the plate's heat map, which needs an X display
-        // under Mono, and its vector copy, which needs Windows' gdi32: see the README, the plate QC plug-in's row.)
+        // under Mono, and its vector copy, which needs Windows' gdi32.)
         [Fact]
         public void ThePlateQcPlugInRefusesAProtocolWithoutItsLimits()
         {

@@ -12,8 +12,8 @@ namespace NormeRex.Tests
     using Xunit;
 
     /// <summary>
-    /// The security logs carried by the security configuration (NormeRex.Security.Files): written into the security
-    /// manager's folder and read back into an export through LogsAccess, by the storage the configuration's Logs name.
+    /// The security logs carried by the security configuration: written into the security manager's folder and read
+    /// back into an export through NormeRex.Security.Files' LogsAccess, by the storage the configuration's Logs name.
     /// </summary>
     public class SecurityConfigurationTests : IDisposable
     {

@@ -11,7 +11,7 @@ namespace NormeRex.Tests
     /// </summary>
     public class SecurityContextMenuTests : IDisposable
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "cm247-" + Guid.NewGuid().ToString("N"));
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "SecurityContextMenu-" + Guid.NewGuid().ToString("N"));
 
         public SecurityContextMenuTests()
         {

@@ -26,8 +26,7 @@ namespace NormeRex.Tests
     /// The security manager as the desktop client makes it: SecurityManagerFactory reads the security configuration
     /// (MAD.config in the manager's folder, through the security files' gateway) and loads the modules it names by
     /// assembly and class: the XML authorisation, the SQLite login log and audit trail, and an authentication module.
-    /// The project's own authentication module of this generation (NormeRex.Security.XmlAuthentication) is not in, so
-    /// the configuration names a small module of this file. (SecurityManagerClient itself cannot load under Mono: its
+    /// The configuration names a small authentication module of this file. (SecurityManagerClient itself cannot load under Mono: its
     /// ISecurityManagerClient names WPF's Window.)
     /// </summary>
     public class SecurityManagerTests : IDisposable

@@ -22,8 +22,7 @@ namespace NormeRex.Tests
     /// <summary>
     /// The log modules SystemConfigurationWriter writes into MAD.config (their addresses from SecuritySettings,
     /// per logging method) are loaded by SecurityManagerFactory through PlugInFactory from the one library.
-    /// The writer itself cannot run here (it starts from the embedded default files, which stand nowhere), so the test
-    /// writes the log keys as it does; the authentication module is SecurityManagerTests' (the project's own is out).
+    /// The test writes the log keys as the writer does; the authentication module is SecurityManagerTests'.
     /// </summary>
     public class SecurityModuleLoadingTests : IDisposable
     {
