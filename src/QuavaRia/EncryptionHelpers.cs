@@ -155,9 +155,7 @@ namespace QuavaRia
             {
                 string encryptedStr;
                 byte[] encryptedBytes = new byte[0];
-                // Characters outside ASCII become '?' in this step, so they do not come back
-                // unchanged after a round trip.
-                byte[] toBeEncryptedBytes = Encoding.ASCII.GetBytes(originalStr);
+                byte[] toBeEncryptedBytes = Encoding.UTF8.GetBytes(originalStr);
                 MemoryStream memStream = new MemoryStream(toBeEncryptedBytes.Length);
                 RijndaelManaged algorithm = new RijndaelManaged();
 
@@ -247,7 +245,7 @@ namespace QuavaRia
                 algorithm.Clear();
 
                 // get the plain text data string from the decrypted bytes
-                string originalStr = Encoding.ASCII.GetString(fromBeEncryptedBytes);
+                string originalStr = Encoding.UTF8.GetString(fromBeEncryptedBytes);
 
                 // Removes the zero bytes left over where the buffer is longer than the plain text.
                 // For example, 16 ciphertext bytes holding "hello" leave 11 trailing zeros. Any
