@@ -49,9 +49,10 @@ namespace ReportExport
 
             DocumentBuilder builder = new DocumentBuilder(this.Document);
 
-            FontFormatter.ApplyFont(builder.Font, ReportProperties);
-
             builder.MoveToDocumentEnd();
+
+            // Moving the cursor takes the font of the new position, so the report font follows it.
+            FontFormatter.ApplyFont(builder.Font, ReportProperties);
             
             Node node = CreateNode(builder, elementInfo);
             builder.Writeln();

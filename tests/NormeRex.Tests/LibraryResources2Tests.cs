@@ -115,6 +115,18 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void AClearedMatrixSelectionShowsTheEmptyBindings()
+        {
+            var configuration = ConfigurationOf("MatrixConfigurationViewModel");
+
+            // As the matrix section hands on a selection with no table: no kind and no index.
+            Set(configuration, "MultiSelectionType", NormeRex.Data.Helpers.MatrixGroupType.None);
+            Set(configuration, "SelectedTableIndex", -1);
+
+            Assert.Empty(((Bindings)new XmlSerializer(typeof(Bindings)).Deserialize(new StringReader(Get<string>(configuration, "Bindings")))).Categories);
+        }
+
+        [Fact]
         public void ASelectedReportElementShowsTheSettingsOfItsPlaceAmongItsType()
         {
             var configuration = ConfigurationOf("ReportConfigurationViewModel");

@@ -306,6 +306,27 @@ namespace NormeRex.Tests
             Assert.Null(hub.Transforms);
         }
 
+        [Fact]
+        public void RemovingAStepRenumbersTheReportItemsOfTheLaterStepsOfItsClass()
+        {
+            var model = Protocol();
+            model.Matrices = model.Matrices.Concat(new[] { "F1", "F2", "F3" }.Select(id => new MatrixSettings { Id = id })).ToArray();
+            model.Transforms = new MatrixTransformAnalysisTransforms
+            {
+                Transform = Enumerable.Range(1, 3).Select(i => new Transform
+                {
+                    ClassName = ClassName.DilutionFactors,
+                    Matrices = new TransformMatrices { Input = new[] { new InputMatrix { Id = "Raw1" } }, Output = new[] { new OutputMatrix { Id = "F" + i } } },
+                    Settings = new TransformSettings { Item = new TransformSettingsDilutionFactors() },
+                    ReportContent = new TransformReportContent { Item = new[] { new TransformContentItem { Id = "Factor" + i, Name = "Factor", Type = TransformContentItemType.SampleTableColumn } } },
+                }).ToArray()
+            };
+            var hub = Hub(model);
+
+            hub.RemoveTransform(0);
+            Assert.Equal(new[] { "Factor1", "Factor2" }, hub.Transforms.Select(t => t.ReportContent.Item.Single().Id));
+        }
+
         private sealed class Context : IExternalContext
         {
             public event EventHandler<PropertyChangedEventArgs> PropertyChanged { add { } remove { } }

@@ -772,10 +772,9 @@ namespace NormeRex.MatrixTransform.EditorControl
                 return;
             }
 
-            // The loop starts at Length - fromIndex, not at fromIndex; for example with 5
-            // transforms and fromIndex 1 it visits indexes 4 only, and with fromIndex 4 it visits
-            // 1 to 4.
-            for (int i = Model.Transforms.Transform.Length - fromIndex;
+            // Every transform from fromIndex on is visited, the added one included; for example
+            // with 5 transforms and fromIndex 1 it visits indexes 1 to 4.
+            for (int i = fromIndex;
                 i < Model.Transforms.Transform.Length;
                 i++)
             {

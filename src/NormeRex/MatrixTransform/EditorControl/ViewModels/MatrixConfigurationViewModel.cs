@@ -215,13 +215,12 @@ namespace NormeRex.MatrixTransform.EditorControl.ViewModels
                     break;
                 default:
                     // The default case covers combined flags: any overlap with the Multiple*
-                    // groups selects "Multiple Any", otherwise the name part is empty.
-                    str = (MultiSelectionType & (MatrixGroupType.MultipleEndpoint | MatrixGroupType.MultipleNumeric | MatrixGroupType.MultipleField)) > 0 ? "Multiple Any" : string.Empty;
+                    // groups selects "Multiple Any", otherwise there is no name part.
+                    str = (MultiSelectionType & (MatrixGroupType.MultipleEndpoint | MatrixGroupType.MultipleNumeric | MatrixGroupType.MultipleField)) > 0 ? "Multiple Any" : null;
                     break;
             }
 
-            // str is never null here, so the result always starts with "Matrices."; None gives
-            // "Matrices.".
+            // Without a name part (None, or single kinds combined) the empty bindings are used.
             return str != null
                 ? "Matrices." + str
                 : EmptyBindingsFileName;
