@@ -143,6 +143,18 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void AHashCertificateGivenForAnotherFileIsCheckedAgainstTheDataFile()
+        {
+            var validator = container.Resolve<SHA256HashCertificateValidator>();
+            var data = WriteData("export.xlsx", "Nivo export");
+            var other = WriteData("other.xlsx", "Other export");
+            File.WriteAllText(other + ".sha256", Convert.ToBase64String(SHA256.Create().ComputeHash(File.ReadAllBytes(other))));
+            Assert.Null(validator.ValidateFile(other, other + ".sha256"));
+
+            Assert.Equal("The data in the file has changed.", validator.ValidateFile(data, other + ".sha256"));
+        }
+
+        [Fact]
         public void OlderDesktopPathChecksTheFingerPrintStoredInTheRegistry()
         {
             // The shared desktop's DataCertification: the common RegistryGateway, the Generator and the Validator.

@@ -45,14 +45,14 @@ namespace NormeRex.DataCertification.HashAlgorithms
       return originalFilePath + CertificateFileExtension;
     }
 
-    public string ValidateCertificateFile(string certificateFilePath)
+    public string ValidateCertificateFile(string certificateFilePath, string originalFilePath = null)
     {
       if (!File.Exists(certificateFilePath))
       {
         return "Certificate file '" + certificateFilePath + "' does not exist.";
       }
 
-      var originalFilePath = ReplaceLastOccurrence(certificateFilePath);
+      originalFilePath = originalFilePath ?? ReplaceLastOccurrence(certificateFilePath);
       if (!File.Exists(originalFilePath))
       {
         return "Original file '" + originalFilePath + "' does not exist.";

@@ -62,9 +62,8 @@ namespace NormeRex.Desktop.DataCertification
         }
 
         private string ValidateExistingCertificate(string dataFilePath, string certificateFilePath) {
-            // Only the certificate file is passed to the hash validator; the data path is not used
-            // here.
-            return HashValidator.ValidateCertificateFile(certificateFilePath);
+            // The data file's own hash is compared with the certificate file.
+            return HashValidator.ValidateCertificateFile(certificateFilePath, dataFilePath);
         }
     }
 }

@@ -117,6 +117,13 @@ namespace NormeRex.Desktop.Signatures
 			// check if configured to use signatures
 			this.ValidateRequirements();
 
+			// signatures whose checksum no longer matches them cannot be signed, else the new checksum would cover them
+			if (this.ValidateSignatures(electronicSignaturesFilePath) == SignaturesState.Invalid)
+			{
+				var invalidMessageBoxResult = MessageBoxManager.Show("The electronic signatures file is invalid or damaged and cannot be signed. Contact your administrator for more information.", "Enhanced Security", MessageBoxButton.OK, MessageBoxImage.Hand);
+				return SignatureReport.CreateUnsigned();
+			}
+
 			bool isLocked = this.GetIsLocked(electronicSignaturesFilePath);
 			bool canSignAuthorship = !isProtocol && this.AuthorizedOperations.CanPerformOperation(Operations.ResultsAuthorshipForSaving, false) && !this.IsAuthor(electronicSignaturesFilePath);
 
@@ -174,7 +181,7 @@ namespace NormeRex.Desktop.Signatures
 				{
 					if (false == reason.HasAction(ActionType.TakeAuthorship))
 					{
-						var firstReasonSupportingAuthorship = allReasons.First(r => r.HasAction(ActionType.TakeAuthorship));
+						var firstReasonSupportingAuthorship = allReasons.First(r => r.HasAction(ActionType.TakeAuthorship) && this.SignaturesSettings.CanUserSignDocument(r.Id, false));
 						signature = this.CreateElectronicSignature(false, firstReasonSupportingAuthorship);
 						signsXmlFile.Sign = (signsXmlFile.Sign != null) ? signsXmlFile.Sign.Union(new[] { signature }).ToArray() : new[] { signature };
 					}
