@@ -164,9 +164,8 @@ namespace ImportWizard
 
             await Dispatcher.CurrentDispatcher.InvokeAsync(() => new SelectedSectionClosure { Owner = this, PreviousSection = previousSection, NewSection = section }.ApplySectionChange());
 
-            // A null section passes the reference check when a section was selected, so this line
-            // dereferences null then.
-            Log.Debug($"SetSelectedSection complete: {section.CustomName}");
+            // A null section clears the selection, so its name is read only when there is one.
+            Log.Debug($"SetSelectedSection complete: {section?.CustomName}");
         }
     }
 }
