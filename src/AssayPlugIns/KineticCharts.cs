@@ -33,12 +33,7 @@ namespace AssayPlugIns
 
             foreach (KineticDataForPosition dynamicDataForPos in kineticContainer)
             {
-                // Only the well whose position equals plateNum + 1 is charted, so this yields at
-                // most one chart, position 1 for plateNum 0.
-                if (plateNum + 1 == dynamicDataForPos.Position)
-                {
-                    yield return CreateKineticChart(dynamicDataForPos, xAxisTitle, yAxisTitle, $"Position {dynamicDataForPos.Position}", maxY);
-                }
+                yield return CreateKineticChart(dynamicDataForPos, xAxisTitle, yAxisTitle, $"Position {dynamicDataForPos.Position}", maxY);
             }
         }
 

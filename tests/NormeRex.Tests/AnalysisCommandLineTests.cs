@@ -179,14 +179,14 @@ namespace NormeRex.Tests
                 // The runner stores the report as the results' first calculated version.
                 Assert.True((bool)Call(Resolve(container, "ImportWizard.CalculationRunner"), "StoreReport", reportPath));
 
-                // The report the launch asks to export: the chart of the first well over the protocol's plate. (Its
+                // The report the launch asks to export: a chart of each well over the protocol's plate. (Its
                 // conversion, the desktop's Reporting, takes the security client and the security configurator, which name WPF's
                 // Window.)
                 Assert.Equal(NormeRex.PlugIns.Reporting.ReportFormat.XML, launch.ReportFormat);
                 var report = XDocument.Load(package.Results.Latest.ReportFilePath);
-                var chart = report.Descendants().Single(e => e.Name.LocalName == "Chart");
-                Assert.Equal("Position 1", chart.Attribute("Title").Value);
-                Assert.Equal("0.1", chart.Descendants().Single(e => e.Name.LocalName == "Point").Attribute("Y").Value);
+                var charts = report.Descendants().Where(e => e.Name.LocalName == "Chart").ToList();
+                Assert.Equal(Enumerable.Range(1, 6).Select(i => "Position " + i), charts.Select(c => c.Attribute("Title").Value));
+                Assert.Equal("0.1", charts[0].Descendants().Single(e => e.Name.LocalName == "Point").Attribute("Y").Value);
                 package.Dispose();
             }
         }

@@ -57,8 +57,8 @@ namespace NormeRex.Tests
                 Call(Resolve(container, "ImportWizard.CalculationRunner"), "ExecuteQualityControl");
 
                 var report = ModelSerializer.DeserializeFile<Report>(package.Results.Latest.ReportFilePath);
-                // The observation's tables (named after it) come before the plug-in's chart; its rule failed on the well.
-                Assert.Equal(new[] { "First wellIncludedObservationsTable", "First wellRulesTable", "Chart1" }, report.Items.Cast<BaseReportElementWithId>().Select(i => i.Id));
+                // The observation's tables (named after it) come before the plug-in's charts, one a well; its rule failed on the well.
+                Assert.Equal(new[] { "First wellIncludedObservationsTable", "First wellRulesTable" }.Concat(Enumerable.Range(1, 6).Select(i => "Chart" + i)), report.Items.Cast<BaseReportElementWithId>().Select(i => i.Id));
                 var rules = (GroupTable)report.Items[1];
                 Assert.Equal(new[] { " Fail" }, rules.Row.Select(r => r.Col[0].Text[0]));
                 package.Dispose();

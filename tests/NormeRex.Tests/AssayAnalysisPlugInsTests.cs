@@ -79,16 +79,16 @@ namespace NormeRex.Tests
         }
 
         [Fact]
-        public void KineticChartsChartTheFirstWellOverItsCycles()
+        public void KineticChartsChartEachWellOverItsCycles()
         {
             var runDetails = RunDetailsXml(null, "0.1 0.9\n0.2 0.8\n0.4 0.7", "5,1,5,2", "");
             var report = RunPlugIn("AssayPlugIns.KineticCharts", AssayXml(2, 1, "KineticCharts"), runDetails, out bool built);
 
             Assert.True(built);
-            var chart = Assert.Single(report.Root.Elements("Chart"));
-            Assert.Equal("Position 1", chart.Attribute("Title").Value);
-            var ys = chart.Descendants("Point").Select(p => double.Parse(p.Attribute("Y").Value, CultureInfo.InvariantCulture)).ToArray();
-            Assert.Equal(new[] { 0.1, 0.2, 0.4 }, ys);
+            var charts = report.Root.Elements("Chart").ToList();
+            Assert.Equal(new[] { "Position 1", "Position 2" }, charts.Select(c => c.Attribute("Title").Value));
+            var ys = charts.Select(c => c.Descendants("Point").Select(p => double.Parse(p.Attribute("Y").Value, CultureInfo.InvariantCulture)).ToArray());
+            Assert.Equal(new[] { new[] { 0.1, 0.2, 0.4 }, new[] { 0.9, 0.8, 0.7 } }, ys);
         }
 
         [Fact]
