@@ -772,8 +772,8 @@ namespace NormeRex.MatrixTransform.EditorControl
                 return;
             }
 
-            // Every transform from fromIndex on is visited, the added one included; for example
-            // with 5 transforms and fromIndex 1 it visits indexes 1 to 4.
+            // Every transform from the changed position on is visited (the added one, or the one
+            // after the removed one); with 5 transforms and fromIndex 1 it visits indexes 1 to 4.
             for (int i = fromIndex;
                 i < Model.Transforms.Transform.Length;
                 i++)
