@@ -47,7 +47,7 @@ namespace Manta2Integration
                 // eg imgSrcMatch = img src="AssayReportG10_new.bmp"
                 string imgName = imgSrcMatch.Remove(0, "img src=\"".Length).TrimEnd('\"');
                 string imgPath = Path.Combine(filePathFolder, imgName);
-                string actualExtension = Path.GetExtension(imgPath).ToLower();
+                string actualExtension = Path.GetExtension(imgPath);
                 if (!File.Exists(imgPath))
                 {
                     FileHelpers.CreateFileFromString(contents, htmlFilePath, System.Text.Encoding.Default);
@@ -57,7 +57,7 @@ namespace Manta2Integration
                 ImageFormat imageFormat = ImageHelpers.GetImageFormat(imgPath);
                 if (imageFormat == ImageFormat.Png)
                 {
-                    if (actualExtension != ".png")
+                    if (actualExtension.ToLower() != ".png")
                     {
                         // Replaces every occurrence of the extension text within the name, e.g.
                         // "a.bmp.bmp" becomes "a.png.png", and the same string changes anywhere in

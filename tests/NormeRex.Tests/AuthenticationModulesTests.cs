@@ -28,6 +28,7 @@ namespace NormeRex.Tests
     using NormeRex.Security.Data.Models;
     using NormeRex.Security.Files;
     using NormeRex.Security.SecurityManagement;
+    using NormeRex.Security.XmlAuthentication;
     using Xunit;
 
     /// <summary>
@@ -227,9 +228,47 @@ namespace NormeRex.Tests
             Assert.Equal("Your account is locked. Please contact your system administrator.", dialog.Errors.Single());
         }
 
+        [Fact]
+        public void AUsersBuildReadsItsOwnCredentialsWhileAnotherBuildWaitsForIt()
+        {
+            var users = new HeldUsersGateway(container.Resolve<ILog>());
+            var first = new Thread(() => users.Build(new UserCredentials("anna", "secret"))) { IsBackground = true };
+            first.Start();
+            Assert.True(users.Building.Wait(TimeSpan.FromSeconds(30)));
+
+            // The second build waits for the first one to end
+            var second = new Thread(() => users.Build(new UserCredentials("bert", "other"))) { IsBackground = true };
+            second.Start();
+            Assert.True(SpinWait.SpinUntil(() => (second.ThreadState & ThreadState.WaitSleepJoin) != 0, TimeSpan.FromSeconds(30)));
+            users.Release.Set();
+
+            Assert.True(first.Join(TimeSpan.FromSeconds(30)) && second.Join(TimeSpan.FromSeconds(30)));
+            Assert.Equal(new[] { "anna", "bert" }, users.Read);
+        }
+
         private sealed class WaitingThreadContext : SynchronizationContext
         {
             public override void Post(SendOrPostCallback callback, object state) { }
+        }
+
+        /// <summary> A users gateway whose first build holds until released; each build notes the user name of the credentials it reads. </summary>
+        private sealed class HeldUsersGateway : UsersGatewayBase
+        {
+            public HeldUsersGateway(ILog log) : base(Fake<IWindowsAccounts>(), Fake<IWinUsers>(), log) { }
+
+            public ManualResetEventSlim Building { get; } = new ManualResetEventSlim();
+            public ManualResetEventSlim Release { get; } = new ManualResetEventSlim();
+            public List<string> Read { get; } = new List<string>();
+
+            protected override UsersInternalBuildResult BuildUsers()
+            {
+                Building.Set();
+                Release.Wait();
+                Read.Add(Credentials?.UserName);
+                return new UsersInternalBuildResult(new UserBuildResult[0], true, false);
+            }
+
+            public override UsersUser FetchUser(string identityName, UserCredentials? credentials) => null;
         }
 
         /// <summary> The log-in dialog: the user types the credentials, which the module's validator checks. </summary>

@@ -210,6 +210,20 @@ namespace NormeRex.Tests
             Assert.Equal("23.5 24.1 ", File.ReadAllText(Path.Combine(folder, "reportdataformanta.txt")));
         }
 
+        [Fact]
+        public void AReportsPngImageNamedWithAnUppercaseExtensionIsRenamedToPng()
+        {
+            string report = Path.Combine(folder, "report.htm");
+            File.WriteAllText(report, "<img src=\"chart.BMP\">");
+            // A 1x1 PNG image
+            File.WriteAllBytes(Path.Combine(folder, "chart.BMP"), Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg=="));
+
+            HtmlFixer.FixManta25HtmlReport(report);
+
+            Assert.Equal("<img src=\"chart.png\">", File.ReadAllText(report));
+            Assert.Equal(new[] { "chart.png", "report.htm" }, Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(name => name, StringComparer.Ordinal));
+        }
+
         private static IEnumerable<string> Positions(XElement layout)
         {
             return layout.Elements("Pos").Select(p => string.Join(":", (string)p.Attribute("Id"), (string)p.Attribute("TypeId"), (string)p.Attribute("Group")));

@@ -47,12 +47,12 @@ namespace NormeRex.Security.XmlAuthentication
         public CollectionBuildResult Build(UserCredentials? credentials)
         {
             Log.Debug($"{nameof(UsersGatewayBase)}.{nameof(Build)}({credentials})", null);
-            Credentials = credentials;
 
             // Serializes builds on this instance, so the stored collection is only rewritten by
-            // one build at a time.
+            // one build at a time, and each build reads its own credentials.
             lock (this)
             {
+                Credentials = credentials;
                 try
                 {
                     // Any exception is logged and turned into a failure result instead of
