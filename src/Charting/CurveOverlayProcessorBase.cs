@@ -104,17 +104,16 @@ namespace Charting
 
         protected Transform GetCurveTransform(CurveOverlayReportCurve reportCurve)
         {
-            // TransformNum is one-based, so TransformNum 1 selects transform index 0; 0 or a
-            // number past the end of the transforms list throws.
+            // TransformNum is one-based, so TransformNum 1 selects transform index 0; a specified
+            // 0 or a number past the end of the transforms list throws.
             int transformIndex = reportCurve.TransformNum - 1;
 
-            if (transformIndex < 0 || transformIndex >= GeneratorContext.GetConfig().Transforms.Transform.Length)
+            if (reportCurve.TransformNumSpecified && (transformIndex < 0 || transformIndex >= GeneratorContext.GetConfig().Transforms.Transform.Length))
             {
                 throw new Exception("Curve transform number must be greater than 0 and less than transforms length.");
             }
 
-            // The range check runs before this test, so an out-of-range TransformNum throws even
-            // when TransformNumSpecified is false.
+            // A curve without a transform number has no transform.
             if (!reportCurve.TransformNumSpecified) return null;
 
             return GeneratorContext.GetConfig().Transforms.Transform[reportCurve.TransformNum - 1];

@@ -80,15 +80,15 @@ namespace NormeRex
                 return firstWhereNotEqual;
             }
 
-            // When all shared parts match, the string with more parts sorts first.
+            // When all shared parts match, the string with fewer parts sorts first.
             if (rigth.Count > left.Count)
             {
-                return 1;
+                return -1;
             }
 
             if (left.Count > rigth.Count)
             {
-                return -1;
+                return 1;
             }
             return 0;
         }

@@ -16,6 +16,16 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void NaturalStringComparerSortsANameBeforeItsNumberedForm()
+        {
+            using (var comparer = new NaturalStringComparer())
+            {
+                var sorted = new[] { "Plate1", "Plate" }.OrderBy(x => x, comparer).ToArray();
+                Assert.Equal(new[] { "Plate", "Plate1" }, sorted);
+            }
+        }
+
+        [Fact]
         public void XmlNodeHelperCreatesAPathWhoseFirstStepIsMissing()
         {
             var document = new System.Xml.XmlDocument();

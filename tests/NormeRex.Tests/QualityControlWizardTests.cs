@@ -12,7 +12,9 @@ using NormeRex.Desktop.QualityControl.Wizard.ViewModels;
 using NormeRex.Macro;
 using NormeRex.Macro.Desktop;
 using NormeRex.PlugIns;
+using NormeRex.PlugIns.Expressions;
 using NormeRex.PlugIns.IO;
+using NormeRex.QualityControl;
 using Xunit;
 
 namespace NormeRex.Tests
@@ -131,6 +133,26 @@ namespace NormeRex.Tests
             Assert.False(step.IsAddToReportAvailable);
         }
 
+        [Fact]
+        public void ObservationStepRebuildsTheGridInTheModeOfTheMeasurementsTheEditedXmlSelects()
+        {
+            var context = QualityControlWizardContext.CreateNew(new QualityControl { Files = QualityControlDataSource.FromFolder("results", "*.assay-results").ToSettings() });
+            var container = StepContainer(context);
+            container.RegisterInstance<IQualityMeasurementProvider>(new MeasurementsBySearch());
+            var step = new ObservationStepViewModel(container);
+            Assert.True(step.IsInMTAMode);
+
+            // The XML tab now searches report files, whose observations are XPaths.
+            step.XmlSource = step.XmlSource.Replace("*.assay-results", "*.report.xml");
+            Assert.True(step.ValidateAndApplyXmlSource(true));
+
+            Assert.False(step.IsInMTAMode);
+            var observation = Assert.Single(step.Observations).GetObservationModel();
+            Assert.True(observation.IsExpressionXPath);
+            // Report files offer no matrices to pick, so the typed matrix is kept, not a position.
+            Assert.Null(observation.Matrix);
+        }
+
         private static IDependencyContainer StepContainer(QualityControlWizardContext context)
         {
             var container = new DependencyContainer();
@@ -151,6 +173,36 @@ namespace NormeRex.Tests
             public IProgressStep CreateProgress(WizardOperationProcessor processor) => throw new NotSupportedException();
             public IFailureStep CreateFailure(ErrorDetails errorDetails) => throw new NotSupportedException();
             public IWarningStep CreateWarning(RichTextMessage message, Func<IWizardStep> nextStepFunc) => throw new NotSupportedException();
+        }
+
+        // Results files take expressions; any other search finds report files, read by XPath.
+        private class MeasurementsBySearch : IQualityMeasurementProvider
+        {
+            public IEnumerable<IQualityMeasurement> GetMeasurements(QualityControl qualityControl)
+            {
+                yield return new Measurement(qualityControl.Files.Search == "*.assay-results");
+            }
+        }
+
+        private class Measurement : IQualityMeasurement
+        {
+            public Measurement(bool isExpressionSupported)
+            {
+                IsExpressionSupported = isExpressionSupported;
+            }
+
+            public string Name => "Run1";
+            public DateTime Timestamp => new DateTime(2026, 1, 1);
+            public bool IsCurrent => false;
+            public bool IsMandatory { get; set; }
+            public bool IsXmlSupported => !IsExpressionSupported;
+            public bool IsExpressionSupported { get; }
+            public IContextualEvaluator GetEvaluator(int uContainerIndex = 1, int uMatrixIndex = 1) => throw new NotSupportedException();
+            public string GetXml() => throw new NotSupportedException();
+            public bool IsCompatibleWith(IQualityMeasurement other) => true;
+            public List<Matrix> GetAvailableMatrices() => new List<Matrix> { new Matrix { Name = "Raw", NumericalFormatting = new MatrixNumericalFormatting() } };
+            public bool Equals(IQualityMeasurement other) => ReferenceEquals(this, other);
+            public void Dispose() { }
         }
 
         private class MacroSource : IRootMacroSource

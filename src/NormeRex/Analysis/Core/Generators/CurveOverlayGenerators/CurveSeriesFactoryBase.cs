@@ -48,9 +48,9 @@ namespace NormeRex.Analysis.Core.Generators.CurveOverlayGenerators
 		protected Transform GetCurveRelatedTransform(CurveOverlayReportCurve curve)
 		{
 			var transformIndex = curve.TransformNum - 1;
-			// TransformNum is 1-based and must fall within 1..Transforms.Transform.Length. This is
-			// checked even when TransformNumSpecified is false.
-			if (transformIndex < 0 || transformIndex >= GeneratorContext.GetConfig().Transforms.Transform.Length)
+			// TransformNum is 1-based and, when specified, must fall within
+			// 1..Transforms.Transform.Length; a curve without one has no transform.
+			if (curve.TransformNumSpecified && (transformIndex < 0 || transformIndex >= GeneratorContext.GetConfig().Transforms.Transform.Length))
 				throw new Exception("Curve transform number must be greater than 0 and less than transforms length.");
 
 			return curve.TransformNumSpecified ? GeneratorContext.GetConfig().Transforms.Transform[curve.TransformNum - 1] : null;

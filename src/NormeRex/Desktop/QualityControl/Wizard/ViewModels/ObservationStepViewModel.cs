@@ -383,6 +383,7 @@ namespace NormeRex.Desktop.QualityControl.Wizard.ViewModels
 
             if (UseMatrixNamesCombo == false)
             {
+                matrixNames = null;
                 return;
             }
 
@@ -554,12 +555,12 @@ namespace NormeRex.Desktop.QualityControl.Wizard.ViewModels
                 return false;
             }
 
-            // The order matters: the context is parsed first, then the grid is rebuilt and the
-            // measurement-dependent flags are recomputed from the new settings.
+            // The order matters: the context is parsed first, then the measurement-dependent flags
+            // are recomputed from the new settings, and the grid is rebuilt with them.
             _context.ParseSettings(XmlSource);
 
-            OnContextParsed();
             OnContextMeasurementsChanged();
+            OnContextParsed();
 
             return true;
         }
