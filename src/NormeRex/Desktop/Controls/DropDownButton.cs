@@ -240,9 +240,9 @@ namespace NormeRex.Desktop.Controls
 
         private void OnSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            SelectedItem = listView.SelectedItem;
             if (this.listView.SelectedItem != null)
             {
+                SelectedItem = listView.SelectedItem;
                 // Command gets a null parameter; the popup closes only when the command can run.
                 if (this.Command?.CanExecute(null) ?? false)
                 {
@@ -253,7 +253,8 @@ namespace NormeRex.Desktop.Controls
                 // ItemSelected is raised whether or not the command ran.
                 itemSelected?.Invoke(this, new SelectedItemEventArgs(SelectedItem));
                 // Clearing the selection lets the same item be chosen again; it re-enters this
-                // handler with null and takes the else branch, which closes the popup.
+                // handler with null and takes the else branch, which closes the popup and keeps
+                // SelectedItem.
                 this.listView.SelectedItem = null;
             }
             else

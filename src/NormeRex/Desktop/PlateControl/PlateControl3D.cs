@@ -826,6 +826,7 @@ namespace NormeRex.Desktop.PlateControl
                 if (this.PlateControlDataType == PlateControlDataType.Textual)
                 {
                     if (value != ViewState3d.ViewTopWhole) throw new System.InvalidOperationException();
+                    plateView.ViewState3dInit = value;
                 }
                 else
                 {
@@ -841,6 +842,7 @@ namespace NormeRex.Desktop.PlateControl
                 if (this.PlateControlDataType == PlateControlDataType.Textual)
                 {
                     if (value != ViewState3d.ViewTopWhole) throw new System.InvalidOperationException();
+                    this.plateView.ViewState3dLoad = value;
                 }
                 else
                 {

@@ -505,9 +505,10 @@ namespace NormeRex.UserLayout.Selector
 
             //Assign new items and maintain any selected state
             UpdateItemsControl(newItems);
-            // This writes back the index read before the rebuild. If the value is unchanged, no
-            // property-changed callback fires and no SelectedItemChanged event is raised.
-            SelectedItemIndex = selectedIndex;
+            // This writes back the index read before the rebuild, or -1 when the list has shrunk
+            // below it. If the value is unchanged, no property-changed callback fires and no
+            // SelectedItemChanged event is raised.
+            SelectedItemIndex = selectedIndex < newItems.Count ? selectedIndex : -1;
             // The scroll is deferred through the delay engine and not performed here.
             if (SelectedItemIndex != -1)
                 ScrollIntoView(SelectedItemIndex);

@@ -122,12 +122,12 @@ namespace NormeRex.Common.Desktop.DropDownButton
         /// </summary>
         private void OnSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // update label
-            SelectedItem = _listView.SelectedItem;
-
             // Notify via Event that Selected Item has been updated
             if (_listView.SelectedItem != null)
             {
+                // update label
+                SelectedItem = _listView.SelectedItem;
+
                 // The popup closes before Execute so the command runs with the menu already
                 // dismissed; the command always gets a null parameter, callers read SelectedItem
                 // instead.
@@ -139,7 +139,7 @@ namespace NormeRex.Common.Desktop.DropDownButton
                 // Raised whether or not the command could execute.
                 ItemSelected?.Invoke(this, new SelectedItemEventArgs(SelectedItem));
                 // Clearing re-enters this handler with a null selection, which takes the else
-                // branch and closes the popup.
+                // branch and closes the popup and keeps SelectedItem.
                 _listView.SelectedItem = null;
             }
             else

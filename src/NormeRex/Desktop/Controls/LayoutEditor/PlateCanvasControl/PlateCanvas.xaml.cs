@@ -183,6 +183,9 @@ namespace NormeRex.Desktop.Controls.LayoutEditor.PlateCanvasControl
 
             if (Layout != null)
             {
+                // A layout drawn before the click detector existed has no mouse handlers, so it is
+                // drawn again in full.
+                _oldPositions = null;
                 UpdateCanvasLayout();
             }
         }
