@@ -91,6 +91,21 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void SampleTableWithoutEnteredValuesTakesItsSequenceForEachContextBuilt()
+        {
+            var layout = LayoutDetailsFactory.ToLayoutDetails(Layouts().GetUserLayout(0), 2);
+            var details = ParamTableDetails.CreateSampleIds(new[] { 5 });
+            details.Sequence.NameBase = "S";
+            var builder = new TableDataBuilder();
+
+            var onePlate = builder.Build(new SampleDataContextSlim(layout, 1), details);
+            var twoPlates = builder.Build(new SampleDataContextSlim(layout, 2), details);
+
+            Assert.Equal(new[] { "S1", "S2", "S3" }, onePlate.Values);
+            Assert.Equal(new[] { "S1", "S2", "S3", "S4", "S5", "S6" }, twoPlates.Values);
+        }
+
+        [Fact]
         public void ReadingATableWhoseTransformNumberTheRunDetailsLackFails()
         {
             var runDetails = new AssayRunDetails

@@ -72,6 +72,20 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void Selvovan_file_of_three_wavelengths_is_imported_as_a_spectral_matrix()
+        {
+            var lines = new[] { "SELVOVAN", "Plate 1", "", "No. of Channels / Multichromatics: 3", "No. of Cycles: 1" }
+                .Concat(SelvovanPlate("Wavelength: 450nm", 0)).Concat(SelvovanPlate("Wavelength: 500nm", 1000)).Concat(SelvovanPlate("Wavelength: 600nm", 2000));
+            var measurements = new SupportedMeasurements(new[] { new Matrix { Id = "Raw", Type = MatrixType.Spectral } }, 12, 8, false, false);
+
+            var result = Import(Write("selvovan.csv", lines), measurements);
+
+            Assert.True(result.Success, result.ErrorMessage?.ToString());
+            Assert.Equal(MatrixType.Spectral, result.Measurements.Matrices.Single().Type);
+            Assert.Equal(new[] { 450.0, 500, 600 }, ((NormeRex.Data.Pmc.Matrix2D<double>)result.ImportedData[0][0])[0].Select(p => p.X));
+        }
+
+        [Fact]
         public void Tecan_icontrol_endpoint_workbook_is_imported()
         {
             var path = Path.Combine(_dir, "tecan.xlsx");

@@ -156,6 +156,21 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void AShortPlateIsRefusedWithTheValueCountOfItsOwnPlateSize()
+        {
+            var sampleTypes = new[] { new SampleType { Id = 5, Name = "Unknown", Colour = "LimeGreen" } };
+            string refusal(int width, int height)
+            {
+                var layout = new LayoutDetails.Layout(sampleTypes, width, height, new[] { new LayoutDetails.Container(Enumerable.Repeat(new LayoutDetails.SampleInfo(5, 1), width * height)) }, true);
+                var absorbance = new SupportedMeasurements(new[] { new Matrix { Id = "Raw1", Name = "Absorbance", Type = MatrixType.Endpoint } }, width, height);
+                return Assert.Throws<PmcParserException>(() => PmcExtensions.Parse("Absorbance\n1 2 3", absorbance, layout)).Message;
+            }
+
+            Assert.EndsWith("The raw data should contain 6 numerical values separated by spaces.", refusal(3, 2));
+            Assert.EndsWith("The raw data should contain 4 numerical values separated by spaces.", refusal(2, 2));
+        }
+
+        [Fact]
         public void ImportEventScriptParsesThePadTextOfItsFile()
         {
             // The protocol's ImportMeasurements event script turns the imported file into containers

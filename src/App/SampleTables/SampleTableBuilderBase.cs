@@ -55,21 +55,20 @@ namespace App.SampleTables
         #region Methods
 
         /// <summary>
-        /// The values are loaded before the schema is rebuilt, so at that point they pair with the
-        /// schema from the previous call, which is null on the first call.
+        /// The schema is built from this context first, so the default values and the loaded
+        /// values pair with it and not with the schema of a previous call.
         /// </summary>
         public SampleTableData Build(ISampleDataContext context, string[] currentValues = null)
         {
             if (context is null) throw new ArgumentNullException(nameof(context));
             Context = context;
+            Schema = SchemaBuilder.Build(context);
 
-            // The default values are built from the layout and depend on Context being assigned
-            // just above.
+            // The default values are built from the layout and depend on Context and Schema being
+            // assigned just above.
             if (currentValues == null) currentValues = CreateDefaultValues();
 
             loadDataCollectionValues(currentValues);
-            // The schema is built from this context and replaces the one used during loading.
-            Schema = SchemaBuilder.Build(context);
 
             return new SampleTableData(
                 orderedValues: orderedSchemaValues(),
@@ -80,13 +79,12 @@ namespace App.SampleTables
 
         private void loadDataCollectionValues(string[] values)
         {
-            DataCollection.SetData(values);
             DataCollection.SetSchema(Schema);
+            DataCollection.SetData(values);
         }
 
         /// <summary>
-        /// The schema is applied again so an empty map can now pair the values with the fresh
-        /// schema.
+        /// The schema is applied again; the values were already paired with it while loading.
         /// </summary>
         private string[] orderedSchemaValues()
         {

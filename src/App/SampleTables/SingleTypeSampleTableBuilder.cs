@@ -10,8 +10,8 @@ namespace App.SampleTables
             : base(details) { }
 
         /// <summary>
-        /// Relies on the schema left by the previous Build; before any build, or with several
-        /// types, it returns null and Build continues with no values.
+        /// Relies on the schema Build has just built from the context; with several types it
+        /// returns null and Build continues with no values.
         /// </summary>
         protected override string[] CreateDefaultValues()
         {

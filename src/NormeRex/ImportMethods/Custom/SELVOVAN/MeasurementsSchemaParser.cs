@@ -28,9 +28,9 @@ namespace NormeRex.ImportMethods.Custom.SELVOVAN
                 case KnownStructure.DualEndpoint:
                     return GetDualEndpoint();
                 case KnownStructure.Kinetics:
-                    // Kinetic files labelled with a wavelength on row 6 are spectral; others are
-                    // indexed by cycle or interval.
-                    return HasWavelength() ? GetSpectral() : GetIndexedKinetics();
+                    // Multichannel files whose blocks are labelled with a wavelength are spectral;
+                    // others are indexed by channel, cycle or interval, as DataParser reads them.
+                    return properties.Channels > 1 && HasWavelength() ? GetSpectral() : GetIndexedKinetics();
                 default:
                     throw new NotSupportedException("The given number of channels and cycles/intervals is not supported.");
             }
@@ -50,11 +50,11 @@ namespace NormeRex.ImportMethods.Custom.SELVOVAN
         }
 
         /// <summary>
-        /// Row 6 is the first block label row when the block starts directly at row 5 after no
-        /// blank lines.
+        /// Row 5, where DataParser starts, is the first block label row when no blank lines come
+        /// before it.
         /// </summary>
         private bool HasWavelength()
-            => ParseWavelength(6) != null;
+            => ParseWavelength(5) != null;
 
         /// <summary>
         /// Ids Raw1 and Raw2 follow the order of the two plates in the file.
