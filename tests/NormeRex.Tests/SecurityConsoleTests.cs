@@ -143,6 +143,22 @@ namespace NormeRex.Tests
         }
 
         /// <summary>
+        /// Settings edited under the same name but with another user ID update the store's user by the ID it has there.
+        /// </summary>
+        [Fact]
+        public void UserUpdatedWithAnotherIdIsUpdatedInTheStoreByItsStoredId()
+        {
+            var users = new TransactionUserManagement(store);
+            var edited = new UserSettings(users.GetUserSettings("u1")) { UserId = "u7", IsEnabled = false };
+
+            users.UpdateUser(edited.UserId, edited);
+            users.CommitChanges();
+
+            Assert.Equal(new[] { "Update u1" }, store.Calls);
+            Assert.False(store.Users[0].IsEnabled);
+        }
+
+        /// <summary>
         /// The group window changes a group's rights: the edited switches are written into the group (as after the edit
         /// dialog's OK) and saved, which commits them to the authorisation files.
         /// </summary>

@@ -131,14 +131,14 @@ namespace CastHelpers
 
         public void Undo()
         {
-            XmlSource = mImmediateUndoableComponentCommandsManager.Redo(XmlSource);
+            XmlSource = mImmediateUndoableComponentCommandsManager.Undo(XmlSource);
             // The flags are read after the history call, so listeners get the availability that
             // holds after this step.
             UndoStateChanged?.Invoke(this, new UndoRedoStateEventArgs(mImmediateUndoableComponentCommandsManager.CanRedo, mImmediateUndoableComponentCommandsManager.CanUndo));
         }
         public void Redo()
         {
-            XmlSource = mImmediateUndoableComponentCommandsManager.Undo(XmlSource);
+            XmlSource = mImmediateUndoableComponentCommandsManager.Redo(XmlSource);
             RedoStateChanged?.Invoke(this, new UndoRedoStateEventArgs(mImmediateUndoableComponentCommandsManager.CanRedo, mImmediateUndoableComponentCommandsManager.CanUndo));
         }
 

@@ -195,6 +195,7 @@ namespace NormeRex.Security.SecurityManagement.Transactions
             // If the ID is not found, the user is looked up by the new name. This throws if
             // neither lookup matches.
             var user = this.GetUserSettingsPrivate(userId) ?? this.GetUserSettingsByName(updatedSettings.UserName);
+            var originalUserId = user.UserId;
 
             user.UserName = updatedSettings.UserName;
             user.UserId = updatedSettings.UserId;
@@ -205,7 +206,7 @@ namespace NormeRex.Security.SecurityManagement.Transactions
             user.Group = updatedSettings.Group;
             user.Level = updatedSettings.Level;
 
-            this.RegisterAction(UserChangeRequest.ForUpdateUser(user.UserId, updatedSettings));
+            this.RegisterAction(UserChangeRequest.ForUpdateUser(originalUserId, updatedSettings));
         }
 
 
