@@ -280,7 +280,11 @@ namespace App
             // Copies are filled, so the shared entries keep their message templates for the next
             // plate size.
             var possibleFormats = FormatCfgEntries.FindAll(c => c.DataType == candidates.DataType)
-                .ConvertAll(c => new MatrixPattern { SingleLineRegex = c.SingleLineRegex, Regex = c.Regex, MatrixCount = c.MatrixCount, ErrorMessage = c.ErrorMessage, DataType = c.DataType, MatrixDataType = c.MatrixDataType });
+                .ConvertAll(c => new MatrixPattern
+                {
+                    SingleLineRegex = c.SingleLineRegex, Regex = c.Regex, MatrixCount = c.MatrixCount,
+                    ErrorMessage = c.ErrorMessage, DataType = c.DataType, MatrixDataType = c.MatrixDataType
+                });
             FillErrorMessages(possibleFormats, measurements);
             return possibleFormats;
         }

@@ -12,7 +12,6 @@ using NormeRex.Desktop.QualityControl.Wizard.ViewModels;
 using NormeRex.Macro;
 using NormeRex.Macro.Desktop;
 using NormeRex.PlugIns;
-using NormeRex.PlugIns.Expressions;
 using NormeRex.PlugIns.IO;
 using NormeRex.QualityControl;
 using Xunit;
@@ -175,34 +174,20 @@ namespace NormeRex.Tests
             public IWarningStep CreateWarning(RichTextMessage message, Func<IWizardStep> nextStepFunc) => throw new NotSupportedException();
         }
 
-        // Results files take expressions; any other search finds report files, read by XPath.
+        // Results files are those of an MTA assay, which take expressions; any other search finds report files, read by XPath.
         private class MeasurementsBySearch : IQualityMeasurementProvider
         {
             public IEnumerable<IQualityMeasurement> GetMeasurements(QualityControl qualityControl)
             {
-                yield return new Measurement(qualityControl.Files.Search == "*.assay-results");
+                var assay = new assay();
+                if (qualityControl.Files.Search == "*.assay-results")
+                {
+                    var mta = new System.Xml.XmlDocument();
+                    mta.LoadXml("<MatrixTransformAnalysis xmlns=\"http://www.normerex.com/matrixtransformanalysis\"><Raw><Matrix Id=\"Raw\" Type=\"Endpoint\" /></Raw><Matrices /></MatrixTransformAnalysis>");
+                    assay.PlugIn = new assayPlugIn { Type = assayPlugInType.MatrixTransformAnalysis, Any = mta.DocumentElement };
+                }
+                yield return new ResultsQualityMeasurement(null, null, "Run1.report.xml", "Run1", new DateTime(2026, 1, 1), assay);
             }
-        }
-
-        private class Measurement : IQualityMeasurement
-        {
-            public Measurement(bool isExpressionSupported)
-            {
-                IsExpressionSupported = isExpressionSupported;
-            }
-
-            public string Name => "Run1";
-            public DateTime Timestamp => new DateTime(2026, 1, 1);
-            public bool IsCurrent => false;
-            public bool IsMandatory { get; set; }
-            public bool IsXmlSupported => !IsExpressionSupported;
-            public bool IsExpressionSupported { get; }
-            public IContextualEvaluator GetEvaluator(int uContainerIndex = 1, int uMatrixIndex = 1) => throw new NotSupportedException();
-            public string GetXml() => throw new NotSupportedException();
-            public bool IsCompatibleWith(IQualityMeasurement other) => true;
-            public List<Matrix> GetAvailableMatrices() => new List<Matrix> { new Matrix { Name = "Raw", NumericalFormatting = new MatrixNumericalFormatting() } };
-            public bool Equals(IQualityMeasurement other) => ReferenceEquals(this, other);
-            public void Dispose() { }
         }
 
         private class MacroSource : IRootMacroSource

@@ -120,7 +120,7 @@ namespace NormeRex.Desktop.Signatures
 			// signatures whose checksum no longer matches them cannot be signed, else the new checksum would cover them
 			if (this.ValidateSignatures(electronicSignaturesFilePath) == SignaturesState.Invalid)
 			{
-				var invalidMessageBoxResult = MessageBoxManager.Show("The electronic signatures file is invalid or damaged and cannot be signed. Contact your administrator for more information.", "Enhanced Security", MessageBoxButton.OK, MessageBoxImage.Hand);
+				MessageBoxManager.Show("The electronic signatures file is invalid or damaged and cannot be signed. Contact your administrator for more information.", "Enhanced Security", MessageBoxButton.OK, MessageBoxImage.Hand);
 				return SignatureReport.CreateUnsigned();
 			}
 
