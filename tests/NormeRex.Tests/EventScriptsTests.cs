@@ -116,6 +116,22 @@ namespace NormeRex.Tests
         }
 
         /// <summary>
+        /// A tab marked changed after an edit raises StateChanged with its changes already shown, so a listener
+        /// requerying its commands reads them.
+        /// </summary>
+        [Fact]
+        public void TabStateChangedListenerReadsTheNewChangesState()
+        {
+            var tab = new EditedTab(new DependencyContainer());
+            var seen = new List<bool>();
+            tab.StateChanged += (sender, e) => seen.Add(tab.HasChanges);
+
+            tab.Edit();
+
+            Assert.Equal(new[] { true }, seen);
+        }
+
+        /// <summary>
         /// The event script editor as the Analysis main window places it (MainWindow.xaml gives it the analysis view
         /// model's ScriptingModel): its assemblies tab is given the assemblies view model the scripting view model holds,
         /// which the tab's code casts its DataContext to, past the XML tab item; each tab item is given a tab the tab
@@ -165,6 +181,25 @@ namespace NormeRex.Tests
         {
             ILog log = new Log();
             return new ScriptingHost(new AssemblyLoader(new Locations(Path.GetTempPath()), log), log) { ExecuteIsolated = false };
+        }
+
+        private class EditedTab : NormeRex.Scripting.Ui.ViewModels.ScriptTabViewModelBase
+        {
+            public EditedTab(NormeRex.PlugIns.IDependencyContainer container) : base(container)
+            {
+            }
+
+            public void Edit() => HasChanges = true;
+
+            public override void ClearContent()
+            {
+            }
+
+            public override bool TrySaveConfiguration(out string errorMessage)
+            {
+                errorMessage = null;
+                return true;
+            }
         }
 
         private class ScriptFolder : IScriptFolderData

@@ -69,8 +69,8 @@ namespace NormeRex.Scripting.Ui.ViewModels
             get => hasChanges;
             protected set
             {
-                RaiseStateChanged();
                 hasChanges = value;
+                RaiseStateChanged();
             }
         }
 

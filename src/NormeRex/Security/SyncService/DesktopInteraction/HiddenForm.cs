@@ -53,13 +53,11 @@ namespace NormeRex.Security.SyncService.DesktopInteraction
         }
 
         /// <summary>
-        /// Preference changes are forwarded through SessionEnding too, so subscribers receive both
-        /// kinds of notification on one event.
+        /// A preference change (display, theme and the like) ends no session, so it is not
+        /// forwarded through SessionEnding.
         /// </summary>
         private void SystemEvents_UserPreferenceChanged(object sender, EventArgs e)
         {
-            if (SessionEnding == null) return;
-            SessionEnding(sender, e);
         }
         #endregion
 
