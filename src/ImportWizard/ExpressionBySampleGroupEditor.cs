@@ -269,7 +269,7 @@ namespace ImportWizard
             editor.LeftColumnType = LeftColumnType.Text;
             editor.LeftColumnColors = CsvFormatter.ConvertToCsv(Serializer.SampleColors);
             editor.LeftColumnData = CsvFormatter.ConvertToCsv(Serializer.SampleNames);
-            editor.RightColumnData = serializedData;
+            editor.RightColumnData = serializedData.Select(ExpressionHelper.TranslateFromInvariantToCurrent).ToArray();
             this.isDataSetting = false;
         }
 

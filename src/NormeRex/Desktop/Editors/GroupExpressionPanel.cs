@@ -100,7 +100,7 @@ namespace NormeRex.Desktop.Editors
             _tableEditor.LeftColumnType = LeftColumnType.Text;
             _tableEditor.LeftColumnColors = Serializer.SampleColors.ConvertToCsv(CsvFormatter.Trimmed);
             _tableEditor.LeftColumnData = Serializer.SampleNames.ConvertToCsv(CsvFormatter.Trimmed);
-            _tableEditor.RightColumnData = data;
+            _tableEditor.RightColumnData = data.Select(ExpressionHelper.TranslateFromInvariantToCurrent).ToArray();
         }
 
         private EBSGSerializer CreateSerializer()

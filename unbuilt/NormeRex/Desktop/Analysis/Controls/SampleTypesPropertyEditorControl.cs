@@ -181,7 +181,7 @@ namespace NormeRex.Desktop.Analysis.Controls
             // stored in _sampleTypeIds, so each row's text, color and id stay aligned.
             var names = expressions.Select(pair => layout.GetSampleType(pair.Key, false)?.Name);
             var colors = expressions.Select(pair => layout.GetSampleTypeColorName(pair.Key));
-            var values = expressions.Values.ToList();
+            var values = expressions.Values.Select(ExpressionHelper.TranslateFromInvariantToCurrent).ToList();
 
             _tableEditor.NumRows = expressions.Count;
             _tableEditor.LeftColumnType = LeftColumnType.Text;
