@@ -496,7 +496,7 @@ namespace ImportWizard
                 int transNum = _transNums[index];
                 // Transform numbers are 1-based positions in the transform list. A number that is
                 // out of range, or points to a transform of another kind, is reported as missing.
-                object settingsItem = MtaConfig.Transforms.Transform?.ElementAtOrDefault(transNum - 1)?.Settings.Item;
+                object settingsItem = MtaConfig?.Transforms.Transform?.ElementAtOrDefault(transNum - 1)?.Settings.Item;
 
                 var settings = settingsItem as DoseResponseCurvesSettings;
                 if (settings == null)

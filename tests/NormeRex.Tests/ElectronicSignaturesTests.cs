@@ -127,6 +127,19 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void TheSignDialogWithNoReasonsLetsItsOptionsBeRead()
+        {
+            var type = typeof(ElectronicSignaturesOperator).Assembly.GetType("App.Auditing.SignDialogViewModel", true);
+            var viewModel = Activator.CreateInstance(type, true);
+            object Get(string name) => type.GetProperty(name).GetValue(viewModel);
+            type.GetMethod("Configure").Invoke(viewModel, new object[] { new ElectronicSignatureDefinitionsReason[0], true, true, true, "results" });
+
+            Assert.Null(Get("SelectedReason"));
+            Assert.True((bool)Get("ShouldTakeAuthorship"));
+            Assert.True((bool)Get("ShouldMakeWritable"));
+        }
+
+        [Fact]
         public void CommonResourceReferencesAreReadFromTheSettingsFolder()
         {
             var assayData = Fake<IAssayData>(("get_DataRootFilePath", _ => folder), ("get_SettingsFolderPath", _ => "Settings"));

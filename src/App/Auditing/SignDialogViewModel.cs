@@ -240,9 +240,9 @@ namespace App.Auditing
         /// </summary>
         public bool ShouldTakeAuthorship
         {
-            // Throws if SelectedReason is null, which happens when Configure receives an empty
-            // list and the property is read or raised.
-            get => _shouldTakeAuthorship && ShouldSaveDocument && !SelectedReason.HasAction(ActionType.TakeAuthorship);
+            // With no reason selected (before Configure selects one, or for an empty list) only the
+            // flags decide.
+            get => _shouldTakeAuthorship && ShouldSaveDocument && SelectedReason?.HasAction(ActionType.TakeAuthorship) != true;
         }
 
         /// <summary>
@@ -250,9 +250,8 @@ namespace App.Auditing
         /// </summary>
         public bool ShouldMakeWritable
         {
-            // Also throws when SelectedReason is null. A reason with a Lock action always yields
-            // false.
-            get => _shouldMakeWritable && !SelectedReason.HasAction(ActionType.Lock);
+            // A reason with a Lock action always yields false; with no reason only the flag decides.
+            get => _shouldMakeWritable && SelectedReason?.HasAction(ActionType.Lock) != true;
         }
 
         /// <summary>
