@@ -130,6 +130,16 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void KineticCrossingPointFindsAFallingCrossingWhenAskedForADownwardSlope()
+        {
+            // Readings falling from 1 to 0 between the second and third cycle cross 0.5 half way, at cycle 2.5.
+            var crossing = AssayPlugIns.Analysis.KineticReduction.CrossingPoint(new List<double> { 1, 1, 0, 0 }, 0.5, -1, AssayRun.NumberFormattingOptions.SigFigs(4));
+
+            Assert.True(crossing.HasValue, crossing.ReportedResult);
+            Assert.Equal(2.5, crossing.Value, 9);
+        }
+
+        [Fact]
         public void FitCompareReportsNoFitAndAdvisesWhenTheStandardsHaveOneConcentration()
         {
             // One standard, read twice: a single concentration, no curve.

@@ -216,6 +216,14 @@ namespace NormeRex.Tests
             Assert.Equal("WellId B is not a valid Well ID", bad.ErrorMessage.ToString());
         }
 
+        [Fact]
+        public void EnSight30_finds_a_file_that_is_not_xml_incompatible()
+        {
+            var method = new NormeRex.ImportMethods.Custom.EnSight30.EnSight();
+
+            Assert.False(method.CheckCompatibility(new TestFile(Write("plate.csv", "Well,Value", "A1,0.25")), null));
+        }
+
         private class TestFile : IImportFile
         {
             public TestFile(string path) => Path = path;

@@ -170,6 +170,23 @@ namespace NormeRex.Tests
             Assert.All(matrices[1].Elements("Row"), row => Assert.Equal(UnknownConcs, row.Elements("Col").Select(c => double.Parse(c.Value, CultureInfo.CurrentCulture))));
         }
 
+        // The curve fitted to the raw readings of each replicate, the readings as a percentage of the top standard beside
+        // them: each column of the curve's data table is headed, the normalised average (the top standard's is 100) too.
+        [Fact]
+        public void QuantitativeFitDataTableHeadsEachColumnWhenTheCurveIsFittedToTheRawReplicates()
+        {
+            var settings = AssayXml(GroupTable).Replace("CalculateConcentrationForEachReplicate='true' />",
+                "CalculateConcentrationForEachReplicate='true' FitToRawOrBlankCorrected='true' /><Normalise Type='Absolute' Sample1Type='2' Sample1Group='6' Percentage='true' ResultTitle='%Top' />")
+                .Replace("<CurveDataTable />", "<CurveDataTable IncludeRaw='true' IncludeRawAverage='true' IncludeRawPCV='true' />");
+
+            var report = RunPlugIn("AssayPlugIns.QuantitativeMulti", settings, RunDetails().Replace("NumPlates='2'", "NumPlates='1'"), out bool built);
+
+            Assert.True(built);
+            var table = report.Root.Elements("GroupTable").Single(t => (string)t.Attribute("Id") == "FitDataTable");
+            Assert.All(table.Elements("Row"), row => Assert.Equal(table.Element("Header").Elements("Col").Count(), row.Elements("Col").Count()));
+            Assert.Equal(100, double.Parse(Column(table, "%Top\n(Average)").Last(), CultureInfo.CurrentCulture), 6);
+        }
+
         private XDocument RunPlugIn(string className, string assayXml, string runDetailsXml, out bool built, bool logAdvice = false)
         {
             return PlugInProxyRunner.Run(folder, loggedErrors, className, assayXml, runDetailsXml, out built, logAdvice);

@@ -44,10 +44,12 @@ namespace AssayPlugIns.Analysis
         {
 
             // A crossing counts only when one reading is strictly below the threshold and the next
-            // is strictly above it. A reading equal to the threshold breaks the pair, and downward
-            // crossings are never found. slopeDirection is not used here.
+            // is strictly above it (strictly above, then below, for a negative slopeDirection). A
+            // reading equal to the threshold breaks the pair.
             var crossingPoints =
-                dataXY.AdjacentPairWhere((point1, point2) => point1.Item2 < threshold && point2.Item2 > threshold);
+                dataXY.AdjacentPairWhere((point1, point2) => slopeDirection < 0
+                    ? point1.Item2 > threshold && point2.Item2 < threshold
+                    : point1.Item2 < threshold && point2.Item2 > threshold);
 
             if (!crossingPoints.Any()) 
                 return ResultEndpoint.CreateFlagged("Threshold not found");

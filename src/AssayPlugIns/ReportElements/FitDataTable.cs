@@ -340,9 +340,12 @@ namespace AssayPlugIns.ReportElements
 		private static IEnumerable<XElement> GetRawAndNormalisedHeaders(CreateFitDataTableParams createFitDataTableParams)
 		{
 			// The raw headers come first in both modes, matching the order in GetRawAndNormalised.
+			// When the fit is to the raw data, the raw average and %CV cells are those of the fit
+			// input, which are only produced for fits to the average.
+			var rawSummaryCells = !createFitDataTableParams.RawAndNormalisedButFitToRaw || createFitDataTableParams.MantaFitResult.fittedToAverage;
 			yield return ReportElementHelpers.NewColAutoFit(createFitDataTableParams.IncludeRaw, createFitDataTableParams.RawText);
-			yield return ReportElementHelpers.NewColAutoFit(createFitDataTableParams.IncludeRawAverage, ReportElementHelpers.FormatWithAverageOnNewLine(createFitDataTableParams.RawText));
-			yield return ReportElementHelpers.NewColAutoFit(createFitDataTableParams.IncludeRawPcv, string.Format("{0} %CV", createFitDataTableParams.RawText));
+			yield return ReportElementHelpers.NewColAutoFit(createFitDataTableParams.IncludeRawAverage && rawSummaryCells, ReportElementHelpers.FormatWithAverageOnNewLine(createFitDataTableParams.RawText));
+			yield return ReportElementHelpers.NewColAutoFit(createFitDataTableParams.IncludeRawPcv && rawSummaryCells, string.Format("{0} %CV", createFitDataTableParams.RawText));
 			if (createFitDataTableParams.RawAndNormalisedButFitToRaw)
 			{
 				if (createFitDataTableParams.IncludeNormalised)
@@ -351,9 +354,9 @@ namespace AssayPlugIns.ReportElements
 				}
 				if (createFitDataTableParams.IncludeNormalisedAverage)
 				{
-					// Shown only for fits to the average, because the matching row cell is only
-					// produced in that case.
-					yield return ReportElementHelpers.NewColAutoFit(createFitDataTableParams.MantaFitResult.fittedToAverage, ReportElementHelpers.FormatWithAverageOnNewLine(createFitDataTableParams.CurveFitInputTextForAverage));
+					// Shown whether the fit was to the average or to the replicates, as the matching
+					// row cell of the normalised data is.
+					yield return ReportElementHelpers.NewColAutoFit(ReportElementHelpers.FormatWithAverageOnNewLine(createFitDataTableParams.CurveFitInputTextForAverage));
 				}
 			}
 			else

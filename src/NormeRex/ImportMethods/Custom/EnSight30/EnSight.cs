@@ -69,12 +69,10 @@ namespace NormeRex.ImportMethods.Custom.EnSight30
             if (file == null || !file.Exists)
                 return false;
 
-            // A file that is not well-formed XML fails here, before the try block. Its exception
-            // reaches the caller instead of producing false.
-            var xmlDoc = LoadFileToImport(file);
-
             try
             {
+                // A file that is not well-formed XML fails here and counts as incompatible.
+                var xmlDoc = LoadFileToImport(file);
                 if (!IsVersionCompatible(xmlDoc))
                     return false;
 

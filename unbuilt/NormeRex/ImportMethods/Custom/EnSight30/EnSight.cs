@@ -60,10 +60,10 @@ namespace NormeRex.ImportMethods.Custom.EnSight30
         private bool IsCompatible(string toImportFilePath, out SupportedMeasurementsEx measurements)
         {
             measurements = null;
-            var xmlDoc = this.LoadFileToImport(toImportFilePath);
 
             try
             {
+                var xmlDoc = this.LoadFileToImport(toImportFilePath);
                 if (!this.IsVersionCompatible(xmlDoc))
                 {
                     return false;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using NormeRex.CurveFits;
 using NormeRex.CurveFits.Data;
@@ -27,7 +28,7 @@ namespace NormeRex.MatrixTransform.Analysis.Transforms.XYInputTransforms
         {
             if (!string.IsNullOrEmpty(ReductionSettings.InterpolationIncrement))
             {
-                if (!double.TryParse(ReductionSettings.InterpolationIncrement, out _interpolationIncrement))
+                if (!double.TryParse(ReductionSettings.InterpolationIncrement, NumberStyles.Float, CultureInfo.InvariantCulture, out _interpolationIncrement))
                 {
                     throw new InvalidTransformConfigurationException("Interpolation increment is invalid. Only double or integer values accepted.")
                     { TransformName = TransformName, TransformNumber = TransformIndex + 1 };
