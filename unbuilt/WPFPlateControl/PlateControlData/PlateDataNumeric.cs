@@ -238,8 +238,9 @@ namespace WPFPlateControl.PlateControlData
                 var maxValue = -2147483648.0;
                 foreach (var point in mPositions)
                 {
-                    if (!string.IsNullOrEmpty(point.Value) && double.Parse(point.Value, CultureInfo.InvariantCulture) > maxValue)
-                        maxValue = double.Parse(point.Value, CultureInfo.InvariantCulture);
+                    // Values that are not invariant-culture numbers, empty ones or text, are skipped.
+                    if (double.TryParse(point.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var value) && value > maxValue)
+                        maxValue = value;
                 }
                 return maxValue;
             }

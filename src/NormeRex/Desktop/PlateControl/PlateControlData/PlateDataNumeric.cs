@@ -343,11 +343,12 @@ namespace NormeRex.Desktop.PlateControl.PlateControlData
                 double max = int.MinValue;
                 foreach (var position in positions)
                 {
-                    // Empty values are skipped; any other non-numeric text makes double.Parse
-                    // throw.
-                    if (!string.IsNullOrEmpty(position.Value) && double.Parse(position.Value, CultureInfo.InvariantCulture) > max)
+                    // Values that do not parse as invariant-culture numbers, empty ones or text,
+                    // are skipped.
+                    double value;
+                    if (double.TryParse(position.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value) && value > max)
                     {
-                        max = double.Parse(position.Value, CultureInfo.InvariantCulture);
+                        max = value;
                     }
                 }
                 return max;
