@@ -1230,12 +1230,13 @@ namespace PlateControls
         internal LocationType GetLocationType()
         {
             // Site 0 means the mouse is not over a well. A header whose text starts with a digit
-            // is a column header; any other header text is looked up as a row label.
+            // is a column header, unless it is in the row header column (rack style numbers the
+            // rows too); any other header text is looked up as a row label.
             if (PlatePosition.returnSiteNo() == 0)
             {
                 if (!string.IsNullOrEmpty(PlateHeaderCell.GetMouseOverText()))
                 {
-                    if (char.IsDigit(PlateHeaderCell.GetMouseOverText(), 0))
+                    if (char.IsDigit(PlateHeaderCell.GetMouseOverText(), 0) && !isRowHeaderUnderMouse())
                     {
                         iData = int.Parse(PlateHeaderCell.GetMouseOverText(), CultureInfo.InvariantCulture);
                         return LocationType.ColHeader;
@@ -1274,6 +1275,17 @@ namespace PlateControls
             }
 
             return 0;
+        }
+
+        private bool isRowHeaderUnderMouse()
+        {
+            for (int i = 1; i <= plateHeight; i++)
+            {
+                if (this.myGrid.Children[(i * ColumnCount)].IsMouseOver)
+                    return true;
+            }
+
+            return false;
         }
 
         internal static bool IsRackStyle

@@ -157,9 +157,9 @@ namespace NormeRex.Desktop.LayoutEditor.Control
         {
             var layoutEditor = (LayoutEditor)d;
             bool canEditAndSaveValue = (bool)e.NewValue;
-            // Only the change to false is acted on. The template parts must already exist, because
-            // the fields set in OnApplyTemplate are used without null checks.
-            if (!canEditAndSaveValue)
+            // Only the change to false is acted on. Before the template is applied its parts don't
+            // exist yet, so OnApplyTemplate applies the setting then.
+            if (!canEditAndSaveValue && layoutEditor._topBar != null)
             {
                 layoutEditor._saveButton.IsEnabled = false;
                 layoutEditor._clearButton.IsEnabled = false;
@@ -363,6 +363,11 @@ namespace NormeRex.Desktop.LayoutEditor.Control
             }
 
             Init();
+
+            if (!CanEditAndSave)
+            {
+                OnCanEditAndSavePropertyChange(this, new DependencyPropertyChangedEventArgs(CanEditAndSaveProperty, true, false));
+            }
         }
 
         private void FillSettingsWindowOnCancelClicked(object sender, SelectionEventArgs eventArgs)
@@ -560,7 +565,7 @@ namespace NormeRex.Desktop.LayoutEditor.Control
         // BOTTOM BAR
         private void SampleTypeListViewOnSelectionChanged(object sender, SelectionChangedEventArgs selectionChangedEventArgs)
         {
-            if (_sampleTypeListView.Items.Count > 0)
+            if (_sampleTypeListView.SelectedItem != null)
             {
                 SampleTypeViewModel sampleType = (SampleTypeViewModel)_sampleTypeListView.SelectedItem;
                

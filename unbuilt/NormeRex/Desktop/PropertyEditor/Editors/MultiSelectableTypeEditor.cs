@@ -76,9 +76,11 @@ namespace NormeRex.Desktop.PropertyEditor.Editors
                 BindingOperations.ClearBinding(editor, ItemsControl.ItemsSourceProperty);
                 BindingOperations.ClearBinding(editor, MultiSelectDropDownControl.SummaryProperty);
 
-                // Found by reference; an unknown editor yields null and Remove then does nothing.
+                // Found by reference; an unknown editor yields null, Remove then does nothing and
+                // Dispose is skipped.
                 var package = _packages.FirstOrDefault(p => p.EditorControl == editor);
                 _packages.Remove(package);
+                package?.Dispose();
             }
         }
     }

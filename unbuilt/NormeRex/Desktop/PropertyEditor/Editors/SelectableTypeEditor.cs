@@ -75,6 +75,7 @@ namespace NormeRex.Desktop.PropertyEditor.Editors
 
                 var package = _packages.FirstOrDefault(p => Equals(p.EditorControl, editor));
                 _packages.Remove(package);
+                package?.Dispose();
             }
         }
 

@@ -15,7 +15,7 @@ namespace NormeRex.Desktop.PropertyEditor.Editors
     /// Ties one editor control to a selection property and refills the property's items whenever
     /// the external context, or the named member on it, changes.
     /// </summary>
-    internal class SelectionPropertyEditorPackage
+    internal class SelectionPropertyEditorPackage : IDisposable
     {
         /// <summary>
         /// CustomControlSettings is a semicolon-separated list; the entry starting with this key
@@ -54,12 +54,22 @@ namespace NormeRex.Desktop.PropertyEditor.Editors
 
         /// <summary>
         /// Unhooks from the context and the property when collected; until then those events keep
-        /// this package reachable.
+        /// this package reachable, so the editor's Detach unhooks it through Dispose.
         /// </summary>
         ~SelectionPropertyEditorPackage()
         {
             RebindToContext(null);
             Property.ExternalContextChanged -= OnExternalContextChanged;
+        }
+
+        public void Dispose()
+        {
+            if (ExternalContext != null)
+            {
+                ExternalContext.PropertyChanged -= OnExternalContextPropertyChanged;
+            }
+            Property.ExternalContextChanged -= OnExternalContextChanged;
+            GC.SuppressFinalize(this);
         }
 
         private string ResolveDynamicCollectionReference(string customControlSettings)

@@ -671,8 +671,9 @@ namespace NormeRex.Desktop.Controls.LayoutEditor.PlateCanvasControl
                 }
                 else
                 {
-                    // First throws if the cached type id is missing from Layout.SampleTypes.
-                    var color = (System.Windows.Media.ColorConverter.ConvertFromString(Layout.SampleTypes.First(a => a.Id == _oldPositions[actionOnPosition].TypeId).Colour) as Color?);
+                    // A cached type id missing from Layout.SampleTypes gets the default colour, as in
+                    // a full draw.
+                    var color = (System.Windows.Media.ColorConverter.ConvertFromString(Layout.SampleTypes.FirstOrDefault(a => a.Id == _oldPositions[actionOnPosition].TypeId)?.Colour ?? Settings.Default.LayoutDefaultColour) as Color?);
                     foundEllipse.Fill = new SolidColorBrush(color ?? Colors.White);
                 }
             }
@@ -698,15 +699,16 @@ namespace NormeRex.Desktop.Controls.LayoutEditor.PlateCanvasControl
         #region Additional service methodsmethods
         
         /// <summary>
-        /// Throws if the type id has no entry in the brush map. The brush is cloned so that each
-        /// well can later be recoloured on its own.
+        /// A type id with no entry in the brush map gets the default colour, as in a full draw. The
+        /// brush is cloned so that each well can later be recoloured on its own.
         /// </summary>
         private void ShowCellText(Int32 indexRow, Int32 indexCol, SampleInfo info)
         {
             TextBlock foundTextBlock = _layoutTextBlockArray[indexRow, indexCol];
             foundTextBlock.Text = info.IsUsed ? info.Group.ToString("f0", CultureInfo.CurrentCulture) : string.Empty;
 
-            Brush backgroundColor = _cellBackgroundBrushes[info.TypeId].Clone();
+            SolidColorBrush typeBrush;
+            Brush backgroundColor = _cellBackgroundBrushes.TryGetValue(info.TypeId, out typeBrush) ? typeBrush.Clone() : new SolidColorBrush((System.Windows.Media.ColorConverter.ConvertFromString(Settings.Default.LayoutDefaultColour) as Color?) ?? Colors.White);
             Ellipse ellipse = _typeEllipseArray[indexRow, indexCol];
             ellipse.Fill = backgroundColor;
         }
