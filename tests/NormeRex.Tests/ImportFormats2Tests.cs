@@ -217,6 +217,19 @@ namespace NormeRex.Tests
         }
 
         [Fact]
+        public void EnSight30_data_point_without_iteration_attributes_is_imported()
+        {
+            var path = EnSightFile("ensight.xml", "B2");
+            File.WriteAllText(path, File.ReadAllText(path).Replace("<dp2 wellId=\"B2\" plateBC=\"BC-9 \" plateIteration=\"1\" iteration=\"1\"", "<dp2 wellId=\"B2\" plateBC=\"BC-9 \""));
+
+            var result = Import(typeof(NormeRex.ImportMethods.Custom.EnSight30.EnSight), path);
+
+            Assert.True(result.Success, result.ErrorMessage?.ToString());
+            Assert.Equal(MatrixType.Endpoint, result.Measurements.Matrices[0].Type);
+            Assert.Equal(1.5, Value(result, 0, 0, 13));
+        }
+
+        [Fact]
         public void EnSight30_finds_a_file_that_is_not_xml_incompatible()
         {
             var method = new NormeRex.ImportMethods.Custom.EnSight30.EnSight();

@@ -519,7 +519,7 @@ namespace NormeRex.ImportMethods.Custom.EnSight30
 
         private static int MaxNumOperationDataChildNodeAttribute(IEnumerable<XmlNode> allOpearationDataChildNodes, string attributeName)
         {
-            var attributes = allOpearationDataChildNodes.Select(x => x.Attributes?[attributeName]);
+            var attributes = allOpearationDataChildNodes.Select(x => x.Attributes?[attributeName]).Where(x => x != null);
 
             return GetMaxAttributeValue(attributes);
         }

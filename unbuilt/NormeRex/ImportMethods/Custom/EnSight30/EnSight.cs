@@ -562,7 +562,8 @@ namespace NormeRex.ImportMethods.Custom.EnSight30
             string attributeName)
         {
             var iterations = allOpearationDataChildNodes
-                .Select(x => x.Attributes?[attributeName]);
+                .Select(x => x.Attributes?[attributeName])
+                .Where(x => x != null);
 
             return GetMaxAttributeValue(iterations);
         }
