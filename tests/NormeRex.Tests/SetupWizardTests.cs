@@ -146,6 +146,19 @@ namespace NormeRex.Tests
             }
         }
 
+        [Fact]
+        public void ProtectorFailsOnCloseWhenItsAccessRulesCannotBeWritten()
+        {
+            // A file's protector whose file is gone before its rules are written (made without its constructor: Mono
+            // cannot read access rules)
+            var type = Library.GetType("App.FolderSecurity.FileProtector", true);
+            var protector = (IDisposable)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(type);
+            foreach (var (field, value) in new (string, object)[] { ("fileSystemInfo", new FileInfo(Path.Combine(folder, "Gone.xml"))), ("security", new System.Security.AccessControl.FileSecurity()), ("log", new Log()) })
+                type.BaseType.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(protector, value);
+
+            Assert.ThrowsAny<Exception>(() => protector.Dispose());
+        }
+
         private string[] Summary(SecurityConfiguration configuration, bool protectedFolderExists)
         {
             var protectedFolder = ProtectedFolder.Create(new DiskFileSystem(new Log()).GetFolder(protectedFolderExists ? managerFolder : Path.Combine(folder, "None")));

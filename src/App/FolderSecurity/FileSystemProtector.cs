@@ -194,7 +194,7 @@ namespace App.FolderSecurity
 
             disposed = true;
             GC.SuppressFinalize(this);
-            ReleaseResources();
+            SaveSecurity();
         }
 
         protected void ReleaseResources()
@@ -203,7 +203,7 @@ namespace App.FolderSecurity
         }
 
         /// <summary>
-        /// Errors are logged and swallowed, because this also runs from finalizers, where an
+        /// Errors are logged and swallowed, because this runs from finalizers, where an
         /// exception must not escape.
         /// </summary>
         private void TrySaveSecurity()

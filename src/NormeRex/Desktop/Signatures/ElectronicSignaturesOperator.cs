@@ -173,6 +173,7 @@ namespace NormeRex.Desktop.Signatures
 			var reason = dialog.SignReason;
 			var signature = this.CreateElectronicSignature(isProtocol, reason);
 			signsXmlFile.Sign = (signsXmlFile.Sign != null) ? signsXmlFile.Sign.Union(new[] { signature }).ToArray() : new[] { signature };
+			Data.Xml.SignsSign authorshipSignature = null;
 
 			// if authorship is requested and the document is saved, make sure to sign for authorship
 			if (canSignAuthorship)
@@ -182,8 +183,8 @@ namespace NormeRex.Desktop.Signatures
 					if (false == reason.HasAction(ActionType.TakeAuthorship))
 					{
 						var firstReasonSupportingAuthorship = allReasons.First(r => r.HasAction(ActionType.TakeAuthorship) && this.SignaturesSettings.CanUserSignDocument(r.Id, false));
-						signature = this.CreateElectronicSignature(false, firstReasonSupportingAuthorship);
-						signsXmlFile.Sign = (signsXmlFile.Sign != null) ? signsXmlFile.Sign.Union(new[] { signature }).ToArray() : new[] { signature };
+						authorshipSignature = this.CreateElectronicSignature(false, firstReasonSupportingAuthorship);
+						signsXmlFile.Sign = (signsXmlFile.Sign != null) ? signsXmlFile.Sign.Union(new[] { authorshipSignature }).ToArray() : new[] { authorshipSignature };
 					}
 				}
 			}
@@ -201,6 +202,8 @@ namespace NormeRex.Desktop.Signatures
 
 			// log the result of the signature
 			AuthorizedOperations.AddAuditTrailEntryOperation($"Electronic Signature", signature.Description);
+			if (authorshipSignature != null)
+				AuthorizedOperations.AddAuditTrailEntryOperation($"Electronic Signature", authorshipSignature.Description);
 			var signatureDisplayName = documentDisplayName.ToTitleCase();
 			var notificationResult = NotificationService.Show($"The {documentDisplayName} file was electronically signed.", $"{signatureDisplayName} Signed", NotificationType.Success);
 
