@@ -243,7 +243,7 @@ namespace NormeRex.Desktop.Wizard.Steps
 
         ~WorkbookSelectorViewModelBase()
         {
-            Cleanup();
+            Cleanup(false);
         }
 
         public void Dispose()
@@ -251,11 +251,16 @@ namespace NormeRex.Desktop.Wizard.Steps
             // Suppressed before Cleanup so the finalizer does not run Cleanup a second time after
             // an explicit Dispose.
             System.GC.SuppressFinalize(this);
-            Cleanup();
+            Cleanup(true);
         }
 
-        private void Cleanup()
+        private void Cleanup(bool disposing)
         {
+            // From the finalizer the view belongs to the UI thread and the objects below may be
+            // finalized already, so they are left alone; the sandbox removes its folder itself.
+            if (!disposing)
+                return;
+
             this.Workbook.ActiveTabChanged -= OnActiveTabChanged_EventHandler;
             this.Workbook.ShowError -= OnShowError_EventHandler;
             this.Workbook.RangeSelectionChanging -= OnRangeSelectionChanging;
@@ -266,8 +271,8 @@ namespace NormeRex.Desktop.Wizard.Steps
             if (IsInvalid || IsDisposing)
                 return;
 
-            // Set before disposing so a second call, from Dispose and then a finalizer or twice
-            // from Dispose, returns early instead of disposing again.
+            // Set before disposing so a second call from Dispose returns early instead of
+            // disposing again.
             IsDisposing = true;
 
             this.Workbook?.ActiveWorkbookSet?.Dispose();
